@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+
+using Mivoza.Pdf.Core.Cos;
+using System.Collections.ObjectModel;
+
+namespace Mivoza.Pdf.Actions
+{
+    /// <summary>
+    /// Represents a collection of <see cref="PdfAction"/> objects.
+    /// </summary>
+    public class PdfActionCollection : Collection<PdfAction>
+    {
+        /// <summary>
+        /// Keeps a list of actions in step with a COS array of action dictionaries.
+        /// </summary>
+        private PdfCosArray cosArray;
+
+        public PdfActionCollection()
+        {
+            cosArray = new PdfCosArray();
+        }
+
+        internal PdfActionCollection(PdfCosArray cosArray)
+        {
+            this.cosArray = cosArray;
+
+            for (int i = 0; i < cosArray.Length; ++i)
+            {
+                PdfCosDictionary cosPdfAction = cosArray[i] as PdfCosDictionary;
+                // Non-dictionary entries are skipped, but the loop index is still used as the
+                // insert position, which can be past the end of the list.
+                if (cosPdfAction != null)
+                {
+                    // An action of unknown type is added as null.
+                    PdfAction action = PdfAction.CreateAction(cosPdfAction);
+                    base.InsertItem(i, action);
+                }
+            }
+        }
+
+        internal PdfCosArray BatchBuildStream
+        {
+            get { return this.cosArray; }
+        }
+
+        /// <summary>
+        /// Inserts an item into the <see cref="PdfActionCollection"/> atthe specified index.
+        /// </summary>
+        /// <param name="index">The zero-based index at which <paramref name="newAction" /> should be inserted.</param>
+        /// <param name="newAction">The <see cref="PdfAction"/> to insert.</param>
+        protected override void InsertItem(int index, PdfAction newAction)
+        {
+            base.InsertItem(index, newAction);
+
+            // The dictionary is added to the array only if it is not already there, so a duplicate
+            // appears twice in the list but once in the array.
+            if (cosArray.IndexOf(newAction.CosAction) == -1)
+            {
+                this.cosArray.Insert(index, newAction.CosAction);
+            }
+        }
+
+        /// <summary>
+        /// Only the list changes; the array keeps the old dictionary.
+        /// </summary>
+        protected override void SetItem(int index, PdfAction action)
+        {
+            base.SetItem(index, action);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            PdfAction removedAction = base[index];
+            base.RemoveItem(index);
+            // The first array entry equal to that dictionary is removed, found by value rather
+            // than by index.
+            this.cosArray.Remove(removedAction.CosAction);
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            this.cosArray.Clear();
+        }
+
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Annotations
+{
+    public class Pdf3DNode
+  {
+    private PdfCosDictionary currentUrl;
+
+    public Pdf3DNode()
+    {
+      BatchBuildStream = new PdfCosDictionaryContainer();
+      // The 100.0 is clamped by the setter, so a new node stores an opacity of 1.0.
+      Opacity = 100.0;
+    }
+
+    internal Pdf3DNode(PdfCosDictionary currentUrl) => BatchBuildStream = currentUrl;
+
+    internal PdfCosDictionary BatchBuildStream
+    {
+      get => currentUrl;
+      set => currentUrl = value;
+    }
+
+    public string Name
+    {
+      get => (string) BatchBuildStream.UncheckConfig("/N", null);
+      set
+      {
+        // Null or empty names are rejected because a node is identified by its name.
+        if (string.IsNullOrEmpty(value))
+          throw new ArgumentNullException("Name", "Name cannot be null or empty.");
+        BatchBuildStream[PdfNames.N] = new PdfCosString( value );
+      }
+    }
+
+    public double Opacity
+    {
+      get => BatchBuildStream.AddSolution("/O", 1.0 );
+      set
+      {
+        // Clamped into 0..1, so a value of 100 is stored as 1.0.
+        if (value < 0.0)
+          value = 0.0;
+        if (value > 1.0)
+          value = 1.0;
+        BatchBuildStream[PdfNames.O] = new PdfCosNumber( value );
+      }
+    }
+
+    public bool Visible
+    {
+      // A missing /V reads as true.
+      get => BatchBuildStream.ChangeBookmark("/V", true );
+      set => BatchBuildStream[PdfNames.V] = new PdfCosBoolean( value );
+    }
+
+    public double[] Matrix
+    {
+      get
+      {
+        double[] numArray = null;
+        if (BatchBuildStream[PdfNames.M] is PdfCosArray pdfCosArray)
+          numArray = pdfCosArray.HideTemplate();
+        return numArray;
+      }
+      set
+      {
+        if (value != null)
+        {
+          // Non-null values must hold exactly 12 numbers; null removes the entry.
+          if (value.Length != 12)
+            throw new ArgumentOutOfRangeException("Matrix", "Matrix array must have 12 elements.");
+          PdfCosArray element = new PdfCosArray(value);
+          BatchBuildStream[PdfNames.M] = element;
+        }
+        else
+          BatchBuildStream[PdfNames.M] = null;
+      }
+    }
+  }
+}

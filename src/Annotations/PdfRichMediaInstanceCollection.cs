@@ -1,0 +1,90 @@
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Annotations
+{
+	/// <summary>
+	/// Pdf RichMedia Instance collection.
+	/// </summary>
+	public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
+	{
+		private PdfRichMediaConfiguration _owner;
+
+		internal PdfRichMediaInstanceCollection(PdfRichMediaConfiguration owner, PdfRichMediaAssetCollection assetCollection)
+		{
+			this._owner = owner;
+
+			// Makes sure /Instances exists on the owning configuration so later edits have an
+			// array to write into.
+			PdfCosArray instanceArray = owner.ReduceStream[PdfNames.Instances] as PdfCosArray;
+			if (instanceArray == null)
+			{
+				instanceArray = new PdfCosArray();
+				owner.ReduceStream[PdfNames.Instances] = instanceArray;
+			}
+
+			// Non-dictionary entries are skipped, so collection positions may not match array
+			// positions.
+			for (int i = 0, index = 0; i < instanceArray.Length; i++)
+			{
+				PdfCosDictionary instanceElement = instanceArray[i] as PdfCosDictionary;
+				if (instanceElement != null)
+				{
+					PdfRichMediaInstance instance = new PdfRichMediaInstance(instanceElement, assetCollection);
+					// Calls the base method directly so loading does not append the element to the
+					// array again.
+					base.InsertItem(index, instance);
+					index++;
+				}
+			}
+		}
+
+		protected override void InsertItem(int index, PdfRichMediaInstance newItem)
+		{
+			// Duplicates are ignored silently, and new elements are always appended to the end of
+			// the array whatever the index.
+			if (IndexOf(newItem) == -1)
+			{
+				PdfCosArray instanceArray = _owner.ReduceStream[PdfNames.Instances] as PdfCosArray;
+				if (instanceArray == null)
+				{
+					instanceArray = new PdfCosArray();
+					_owner.ReduceStream[PdfNames.Instances] = instanceArray;
+				}
+
+				base.InsertItem(index, newItem);
+				instanceArray.Add(newItem.ProcessQueue);
+			}
+		}
+
+		protected override void SetItem(int index, PdfRichMediaInstance newItem)
+		{
+			base.SetItem(index, newItem);
+
+			PdfCosArray instanceArray = _owner.ReduceStream[PdfNames.Instances] as PdfCosArray;
+			if (instanceArray == null)
+			{
+				instanceArray = new PdfCosArray();
+				_owner.ReduceStream[PdfNames.Instances] = instanceArray;
+			}
+
+			instanceArray[index] = newItem.ProcessQueue;
+		}
+
+		protected override void RemoveItem(int index)
+		{
+			// Assumes the array is still present and aligned with the collection. After ClearItems
+			// it is null, and this cast fails.
+			base.RemoveItem(index);
+			((PdfCosArray) _owner.ReduceStream[PdfNames.Instances]).RemoveAt(index);
+		}
+
+		protected override void ClearItems()
+		{
+			// Removes the /Instances key entirely.
+			_owner.ReduceStream[PdfNames.Instances] = null;
+			base.ClearItems();
+		}
+	}
+}

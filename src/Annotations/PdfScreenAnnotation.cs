@@ -1,0 +1,368 @@
+using System;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.NetStandard;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Annotations
+{
+	/// <summary>
+	/// Screen annotation (PDF 1.5).
+	/// </summary>
+	/// <remarks>
+	/// <para>In PDF 1.5 screen annotation is not fully documented and actually only used to show media clips.</para>
+	/// </remarks>
+	public class PdfScreenAnnotation : PdfAnnotation
+	{
+		/// <summary>
+		/// Media clip action.
+		/// </summary>
+		private PartitionToken handlerEnabled;
+
+		/// <summary>
+		/// Icon of the annotation.
+		/// </summary>
+		private PdfFormXObject filterMap;
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfScreenAnnotation"/> class.
+		/// </summary>
+		public PdfScreenAnnotation()
+		{
+			this.DeleteActivity[PdfNames.Subtype] = PdfNames.Screen;
+			this.annotationType = PdfAnnotationType.Screen;
+
+			// The whole action chain is built up front so the media setters can follow it without
+			// null checks down to ProcessQueue.
+			this.handlerEnabled = new PartitionToken();
+			// The action points back to this annotation.
+			this.handlerEnabled.PrintBitmap = this;
+			this.handlerEnabled.ReplaceDeployment = new AssistantLayout();
+			this.handlerEnabled.ReplaceDeployment.DeployIcon = new AspectCollection();
+			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon = new ActivityConverter();
+			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon = new SelectionOptions();
+			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue = new ComponentList();
+
+			// The action dictionary is stored as the A entry so it is saved with the annotation.
+			this.DeleteActivity[PdfNames.A] = this.handlerEnabled.CosAction;
+		}
+
+                /// <summary>
+                /// Initializes a new instance of the <see cref="PdfScreenAnnotation"/> class.
+                /// </summary>
+                /// <param name="currentUrl">Annotation dictionary.</param>
+                internal PdfScreenAnnotation(PdfCosDictionary currentUrl)
+                                : base(currentUrl)
+		{
+			// When the dictionary has no A entry, handlerEnabled stays null. The media getters
+			// then return their defaults and the setters do nothing.
+			PdfCosDictionary jsObject = currentUrl[PdfNames.A] as PdfCosDictionary;
+
+			if (jsObject != null)
+			{
+				this.handlerEnabled = new PartitionToken(jsObject);
+				this.handlerEnabled.PrintBitmap = this;
+			}
+
+			PdfCosDictionary mkObject = currentUrl[PdfNames.MK] as PdfCosDictionary;
+
+			if (mkObject != null)
+			{
+				PdfCosStream appearanceStreamObject = mkObject[PdfNames.I] as PdfCosStream;
+
+				if (appearanceStreamObject != null)
+				{
+					// An existing MK /I icon stream is wrapped so that Placeholder returns it.
+					this.filterMap = new PdfFormXObject(appearanceStreamObject);
+				}
+			}
+
+			// A loaded appearance is kept. OpenBuilder then only updates its Matrix and does not
+			// redraw it.
+			if (this.appearance != null)
+			{
+				this.isStandardAppearance = false;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets annotation's icon label text.
+		/// </summary>
+		public string Title
+		{
+			get
+			{
+				// Returns an empty string when there is no T entry.
+				return this.DeleteActivity.UncheckConfig("/T", "");
+			}
+
+			set
+			{
+				if (value != null)
+				{
+					this.DeleteActivity[PdfNames.T] = new PdfCosString(value);
+				}
+				else
+				{
+					// Assigning null removes the T entry.
+					this.DeleteActivity[PdfNames.T] = null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the media clip data dictionary.
+		/// </summary>
+		public byte[] MoviePayload
+		{
+			get
+			{
+				byte[] clone = null;
+
+				if (this.handlerEnabled != null)
+				{
+					clone = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ReduceStream;
+				}
+
+				return clone;
+			}
+
+			set
+			{
+				if (value == null)
+				{
+					throw new ArgumentNullException("MoviePayload", "MoviePayload cannot be null.");
+				}
+
+				if (this.handlerEnabled != null)
+				{
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ReduceStream = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets MIME type for the in-memory media clip data.
+		/// </summary>
+		public string MimeType
+		{
+			get
+			{
+				string insertPath = null;
+
+				if (this.handlerEnabled != null)
+				{
+					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ProcessQueue;
+				}
+
+				return insertPath;
+			}
+
+			set
+			{
+				if (string.IsNullOrEmpty(value))
+				{
+					throw new ArgumentNullException("MimeType", "MimeType cannot be null or empty.");
+				}
+
+				if (this.handlerEnabled != null)
+				{
+					// The MIME type is written at two levels of the media chain, and the two have
+					// to stay equal.
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.DeployIcon = value;
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ProcessQueue = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the annotation's icon.
+		/// </summary>
+		public PdfFormXObject Placeholder
+		{
+			get
+			{
+				return this.filterMap;
+			}
+
+			set
+			{
+				// Reference comparison: assigning the same icon object again does not rebuild the
+				// appearance.
+				if ((object)this.filterMap != (object)value)
+				{
+					this.filterMap = value;
+
+					if (this.filterMap != null)
+					{
+						PdfCosDictionary queuePointer = this.DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+
+						if (queuePointer == null)
+						{
+							queuePointer = new PdfCosDictionary();
+							this.DeleteActivity[PdfNames.MK] = queuePointer;
+						}
+
+						queuePointer[PdfNames.I] = this.filterMap.ContentStreamContainer;
+					}
+					else
+					{
+						PdfCosDictionary divisionHandler = this.DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+
+						if (divisionHandler != null)
+						{
+							divisionHandler[PdfNames.I] = null;
+
+							// The MK dictionary is removed once removing the icon has left it
+							// empty.
+							if (divisionHandler.Count == 0)
+							{
+								this.DeleteActivity[PdfNames.MK] = null;
+							}
+						}
+					}
+
+					// Setting an icon switches to a generated appearance and replaces any
+					// appearance that was loaded.
+					this.isStandardAppearance = true;
+					this.OpenBuilder();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets flag specifying whether the movie player for the media clip should have user interface. Default value: false.
+		/// </summary>
+		public bool ShowMoviePlayerUserInterface
+		{
+			get
+			{
+				bool wasUpdate = false;
+
+				if (this.handlerEnabled != null)
+				{
+					wasUpdate = this.handlerEnabled.ReplaceDeployment.SaveIcon;
+				}
+
+				return wasUpdate;
+			}
+
+			set
+			{
+				if (this.handlerEnabled != null)
+				{
+					this.handlerEnabled.ReplaceDeployment.SaveIcon = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the media clip duration in seconds (as a positive real number), or -1 if no duration is specified.
+		/// </summary>
+		public double Duration
+		{
+			get
+			{
+				double clone = -1;
+
+				if (this.handlerEnabled != null)
+				{
+					clone = this.handlerEnabled.ReplaceDeployment.ReduceTemplate;
+				}
+
+				return clone;
+			}
+
+			set
+			{
+				if (this.handlerEnabled != null)
+				{
+					this.handlerEnabled.ReplaceDeployment.ReduceTemplate = value;
+				}
+			}
+		}
+
+        internal override void OpenBuilder()
+        {
+            if (this.isStandardAppearance)
+            {
+                if (this.filterMap != null)
+                {
+                    double width = 0;
+                    double height = 0;
+
+                    // The rectangle is used first, then VisualRectangle. If both are null, the
+                    // size is 0x0.
+                    if (this.GenerateLine != null)
+                    {
+                        width = this.GenerateLine.Width;
+                        height = this.GenerateLine.Height;
+                    }
+                    else if (this.VisualRectangle != null)
+                    {
+                        width = this.VisualRectangle.Width;
+                        height = this.VisualRectangle.Height;
+                    }
+
+                    PdfAnnotationAppearance updateResource = new PdfAnnotationAppearance(width, height);
+                    // The icon is stretched to fill the whole appearance area.
+                    updateResource.Graphics.DrawFormXObject(this.filterMap, 0, 0, updateResource.Width, updateResource.Height);
+                    this.NormalAppearance = updateResource;
+                }
+                else
+                {
+                    // With no icon, the generated appearance is removed.
+                    this.NormalAppearance = null;
+                }
+            }
+            else
+            {
+                PdfCosArray matrix = this.QuoteMenu();
+                // A loaded appearance only has its Matrix refreshed; its content is never changed
+                // here.
+                this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
+            }
+        }
+
+		/// <summary>
+		/// Gets or sets the file for the media clip data.
+		/// </summary>
+		/// <remarks>
+		/// <para>Media can be specified only with its file name or full file path dependent on how you want Adobe Acrobat to open it.</para>
+		/// <para>Remove values from the File, T, F and Dos properties of specification to specify in-memory media otherwise media with file name or path will be used.</para>
+		/// </remarks>
+		public string MovieFile
+		{
+			get
+			{
+				// Returns an empty string rather than null when there is no media action.
+				string insertPath = "";
+
+				if (this.handlerEnabled != null)
+				{
+					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.ProcessQueue;
+				}
+
+				return insertPath;
+			}
+
+			set
+			{
+				if (string.IsNullOrEmpty(value))
+				{
+					throw new ArgumentNullException("MovieFile", "MovieFile cannot be null or empty.");
+				}
+
+				if (this.handlerEnabled != null)
+				{
+					string file = value;
+					// The same path is written to three levels of the media chain so they stay
+					// consistent.
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.ProcessQueue = file;
+					this.handlerEnabled.ReplaceDeployment.ProcessQueue = file;
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.ProcessQueue = file;
+				}
+			}
+		}
+	}
+}

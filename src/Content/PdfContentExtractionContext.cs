@@ -1,0 +1,52 @@
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Content.Resources;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.CrossReference;
+using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.ColorSpace;
+using Mivoza.Pdf.Graphics.Functions;
+using Mivoza.Pdf.Graphics.Patterns;
+using Mivoza.Pdf.Graphics.Shadings;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Content
+{
+    /// <summary>
+    /// Settings shared by content extraction. Both helpers are created once with null arguments and
+    /// live as long as this context.
+    /// </summary>
+    public class PdfContentExtractionContext
+    {
+        private readonly ResourceProvider syncMessage;
+        private readonly DatabaseScope dataMap;
+
+        public PdfContentExtractionContext()
+        {
+            syncMessage = new ResourceProvider(null);
+            dataMap = new DatabaseScope(null);
+        }
+
+        internal ResourceProvider ReduceStream
+        {
+            get => syncMessage;
+        }
+
+        /// <summary>
+        /// Passes straight through to the resource provider, so options set here apply to every
+        /// extraction that uses this context.
+        /// </summary>
+        public PdfTextExtractionOptions TextExtractionOptions
+        {
+            set => syncMessage.AttachConnection = value;
+            get => syncMessage.AttachConnection;
+        }
+
+        internal DatabaseScope ProcessQueue
+        {
+            get => dataMap;
+        }
+    }
+}

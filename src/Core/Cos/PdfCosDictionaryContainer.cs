@@ -1,0 +1,198 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.NetStandard;
+using System.ComponentModel;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	/// <summary>
+	/// Represents an indirect COS dictionary object.
+	/// </summary>
+	public class PdfCosDictionaryContainer : PdfCosDictionary, PartitionSite
+	{
+		long number;
+		long publishValue;
+		long existingNumber;
+		protected int processContextID;
+		protected int setObjectNumberContextID;
+		protected int saveContextID;
+		long originalObjectNumber;
+
+		/// <summary>
+		/// Creates new empty instance of <see cref="PdfCosDictionaryContainer"/> class.
+		/// </summary>
+		public PdfCosDictionaryContainer()
+		{
+			this.existingNumber = 0;
+			this.rootUserData = PdfCosObjectType.Cos;
+		}
+
+		/// <summary>
+		/// Creates new instance of <see cref="PdfCosDictionaryContainer"/> class
+		/// using specified <see cref="PdfCosDictionary"/>
+		/// </summary>
+		/// <param name="items"><see cref="PdfCosDictionary"/> that will be set as a dictionary
+		/// of new indirect object.</param>
+		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> items) : base(items)
+		{
+			this.existingNumber = 0;
+			this.rootUserData = PdfCosObjectType.Cos;
+		}
+
+		/// <summary>
+		/// Creates new intance of <see cref="PdfCosDictionaryContainer"/> class.
+		/// </summary>
+		internal PdfCosDictionaryContainer(params PdfCosObject[] items) : base(items)
+		{
+			this.existingNumber = 0;
+			this.rootUserData = PdfCosObjectType.Cos;
+		}
+
+		/// <summary>
+		/// Creates new indirect dictionary object.
+		/// </summary>
+		/// <param name="dictionary">Dictionary that will be set as a 
+		/// dictionary for specified indirect object.</param>
+		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
+		{
+			this.existingNumber = 0;
+			this.rootUserData = PdfCosObjectType.Cos;
+			
+			foreach (string key in dictionary.Keys)
+				this[key] = dictionary[key];
+
+			// Copying keys through the indexer marks the container modified, so the flag is
+			// cleared afterwards.
+			this.JoinCommand = false;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long Number { get{ return this.number; } set{ } }
+
+		internal long ReducePciture
+		{
+			get { return this.number; }
+			set { this.number = value; }
+		}
+
+		internal long Publish
+		{
+			get { return this.publishValue; }
+			set { this.publishValue = value; }
+		}
+
+		internal long AllocateToolbar
+		{
+			get { return this.existingNumber; }
+			set { this.existingNumber = value; }
+		}
+
+		/// <summary>
+		/// Gets original indirect object number of this <see cref="PdfCosDictionaryContainer"/>, zero is returned if indirect object was not imported.
+		/// </summary>
+		public long OriginalObjectNumber
+		{
+			get{ return this.originalObjectNumber; }
+			internal set{ this.originalObjectNumber = value; }
+		}
+
+		internal override void SelectMenuItem()
+		{
+			this.CleanBookmark.Clear();
+		}
+
+		internal virtual long ChangeEmulator(XmlFileResolver saveContext, long objectNumber)
+		{
+			// A number is given only once per pass; later calls in the same pass return
+			// objectNumber unchanged.
+			if (this.setObjectNumberContextID != saveContext.ReplaceDeployment)
+			{
+				this.setObjectNumberContextID = saveContext.ReplaceDeployment;
+				if (saveContext.CloneAssistant == true)
+				{
+					// With CloneAssistant set, an object that already has a number keeps it and
+					// the counter does not move. A new object takes the next number, for example
+					// 7, and 8 is returned.
+					if (this.existingNumber == 0)
+					{
+						this.number = objectNumber;
+						objectNumber++;
+					}
+					else
+					{
+						this.number = this.existingNumber;
+					}
+				}
+				else
+				{
+					this.number = objectNumber;
+					objectNumber++;
+				}
+			}
+
+			return objectNumber;
+		}
+
+		public bool ProcessObject(object saveContext)
+		{
+			XmlFileResolver invocationContext = saveContext as XmlFileResolver;
+
+			// True only on the first call within a pass, so each object is processed once.
+			bool result = (this.processContextID != invocationContext.ReplaceDeployment);
+			this.processContextID = invocationContext.ReplaceDeployment;
+			return result;
+		}
+
+		internal bool ConnectCondition(int invocationContextID)
+		{
+			return this.processContextID == invocationContextID;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumber(object saveContext, long objectNumber)
+		{
+			return this.ChangeEmulator(saveContext as XmlFileResolver, objectNumber);
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
+		{
+			this.setObjectNumberContextID = (saveContext as XmlFileResolver).ReplaceDeployment;
+			this.number = objectNumber;
+			return ++objectNumber;
+		}
+		
+		internal override void Save(XmlFileResolver saveContext, long objectNumber)
+		{
+			// When CloneAssistant is set, only modified objects are written; otherwise every
+			// object is. In both cases each object is written at most once per pass.
+			if (this.JoinCommand == true || saveContext.CloneAssistant == false)
+				if (this.saveContextID != saveContext.ReplaceDeployment)
+					this.WriteNoCheck(saveContext, objectNumber);
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public void Write(object saveContext, long objectNumber)
+		{
+			this.Save(saveContext as XmlFileResolver, objectNumber);
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never )]
+		public virtual void WriteNoCheck(object saveContextObj, long objectNumber)
+		{
+			XmlFileResolver saveContext = saveContextObj as XmlFileResolver;	
+
+			// The pass id is recorded first, so a reference cycle that reaches this object again
+			// does not write it twice.
+			this.saveContextID = saveContext.ReplaceDeployment;
+
+			// Records the object's byte offset under its number before writing any of it.
+			saveContext.AllocateStream[number] = saveContext.PrintBitmap.Position;
+			Mivoza.Pdf.NetStandard.FileHelper.DeployIcon(saveContext.PrintBitmap, number);
+			saveContext.PrintBitmap.Write(PdfCosObject.rootWindow, 0, PdfCosObject.userDataCollection);
+
+			base.Save(saveContext, number);
+
+			saveContext.PrintBitmap.Write(PdfCosObject.versionInitialized, 0, PdfCosObject.filterEnabled);
+		}
+	}
+}

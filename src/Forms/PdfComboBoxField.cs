@@ -1,0 +1,213 @@
+namespace Mivoza.Pdf.Forms
+{
+	using Annotations;
+	using Core;
+	using Core.Cos;
+	using Graphics;
+	using NetStandard;
+
+	/// <summary>
+	/// Represents combo box field in PDF AcroForm.
+	/// </summary>
+	public class PdfComboBoxField : PdfListField
+	{
+		#region PdfComboBoxField()
+
+		/// <summary>
+		/// Initializes new instance of PdfComboBoxField.
+		/// </summary>
+		/// <param name="name">Field name.</param>
+		public PdfComboBoxField(string name)
+			: base(name)
+		{
+			// Rejects a null or empty name, or one with an empty segment between dots, before the
+			// base dictionary is touched.
+			EditAddin(name);
+			Type = PdfFieldType.ComboBox;
+			EditAddin(name);
+
+			Type = PdfFieldType.ComboBox;
+
+			// Ff 0x00020000 is bit 18 (Combo), which turns the choice field into a combo box.
+			// Editable (262144) and the other flags are added on top of it later.
+			ReplacePackage[PdfNames.FT] = PdfNames.Ch;
+			ReplacePackage[PdfNames.Ff] = new PdfCosNumber(0x00020000);
+
+			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
+			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
+			// A 1x1 placeholder rectangle. It is expected to be replaced once the widget is placed
+			// on a page.
+			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			ReplacePackage[PdfNames.F] = new PdfCosNumber(4); // Print flag
+			ReplacePackage[PdfNames.T] = new PdfCosString(name);
+			ReplacePackage[PdfNames.Opt] = new PdfCosArray();
+
+			PdfCosDictionary borderStyleDictionary = new PdfCosDictionary();
+			borderStyleDictionary[PdfNames.S] = PdfNames.S; // solid dashe, beveled, inset, underline
+			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
+
+			ReplacePackage[PdfNames.BS] = borderStyleDictionary;
+
+			// Must come after every ReplacePackage key is set, because the reduced field
+			// dictionary is derived from the dictionary as it is at this point.
+			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+			// Widgets[0] only exists after this call. Because the dictionary's Subtype is /Widget,
+			// exactly one widget is built from it.
+			SplitLine();
+			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
+			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
+		}
+
+		#endregion
+
+		#region PdfComboBoxField(string name, PdfCosDictionary fieldDictionary, bool isNewField)
+
+		/// <summary>
+		/// When isNewField is false, the existing OpenComponent and the name built from the parent
+		/// chain are kept.
+		/// </summary>
+		internal PdfComboBoxField(string name, PdfCosDictionary fieldDictionary, bool isNewField)
+			: base(name)
+		{
+			Type = PdfFieldType.ComboBox;
+
+			// A missing /Opt is created empty and written back into the source dictionary, so the
+			// caller's dictionary changes too.
+			PdfCosArray options = fieldDictionary[PdfNames.Opt] as PdfCosArray;
+			if (options == null)
+			{
+				options = new PdfCosArray();
+				fieldDictionary[PdfNames.Opt] = options;
+			}
+
+			// Assigning ReplacePackage rebuilds the dotted name from the /Parent chain and reloads
+			// the actions. For a new field, the explicit name then overrides that result.
+			ReplacePackage = fieldDictionary;
+
+			if (isNewField)
+			{
+				this.name = name;
+				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+			}
+
+			// Widgets must exist before PopulateField runs.
+			SplitLine();
+			PopulateField();
+		}
+
+		#endregion
+
+		#region Editable
+
+		/// <summary>
+		/// Gets or sets 'Editable' flag of the field.
+		/// </summary>
+		public bool Editable
+		{
+			get
+			{
+				return (this.InsertContext & 262144) == 262144;
+			}
+
+			set
+			{
+				int ff = this.InsertContext;
+				if (value)
+				{
+					ff |= 262144;
+				}
+				else
+				{
+					ff &= ~262144;
+				}
+
+				this.InsertContext = ff;
+				// Reads the flag back from /Ff instead of from value, so edit always matches what
+				// was stored.
+				edit = Editable;
+			}
+		}
+
+		#endregion
+
+		#region EnableSpellCheck
+
+		/// <summary>
+		/// Gets or sets 'DoNotSpellCheck' flag of the text field.
+		/// </summary>
+		public bool EnableSpellCheck
+		{
+			get
+			{
+				// The stored bit means "do not spell check", so the result is the inverse of the
+				// bit.
+				return !((this.InsertContext & 4194304) == 4194304);
+			}
+
+			set
+			{
+				int ff = this.InsertContext;
+				if (value)
+				{
+					ff &= ~4194304;
+				}
+				else
+				{
+					ff |= 4194304;
+				}
+
+				this.InsertContext = ff;
+			}
+		}
+
+		#endregion
+
+		#region AllocateStream(StreamEditor fieldInfo)
+
+		internal override void AllocateStream(StreamEditor fieldInfo)
+		{
+			// ReadOnly is cleared for a moment so HideGroup can be assigned, then restored. The
+			// field's read-only state is therefore unchanged by the time the base flags are
+			// applied.
+			bool readOnly = ReadOnly;
+			ReadOnly = false;
+			HideGroup = fieldInfo.ReduceContext;
+			ReadOnly = readOnly;
+
+			base.AllocateStream(fieldInfo);
+
+			// long.MaxValue means "not supplied". A set ReduceAction takes priority over both
+			// other sources.
+			if (fieldInfo.ReduceAction != long.MaxValue)
+			{
+				Editable = (fieldInfo.ReduceAction & 262144L) == 262144L;
+				Sort = (fieldInfo.ReduceAction & 524288L) == 524288L;
+				EnableSpellCheck = !((fieldInfo.ReduceAction & 4194304L) == 4194304L);
+				CommitOnSelectionChange = (fieldInfo.ReduceAction & 67108864L) == 67108864L;
+			}
+			else
+			{
+				if (fieldInfo.CloneAssistant != long.MaxValue)
+				{
+					Editable = (fieldInfo.CloneAssistant & 262144L) == 262144L;
+					Sort = (fieldInfo.CloneAssistant & 524288L) == 524288L;
+					EnableSpellCheck = !((fieldInfo.CloneAssistant & 4194304L) == 4194304L);
+					CommitOnSelectionChange = (fieldInfo.CloneAssistant & 67108864L) == 67108864L;
+				}
+
+				// ReplacePackage acts as a clear mask, so each bit is inverted. When both masks
+				// are supplied, it runs after CloneAssistant and its values win.
+				if (fieldInfo.ReplacePackage != long.MaxValue)
+				{
+					Editable = !((fieldInfo.ReplacePackage & 262144L) == 262144L);
+					Sort = !((fieldInfo.ReplacePackage & 524288L) == 524288L);
+					EnableSpellCheck = (fieldInfo.ReplacePackage & 4194304L) == 4194304L;
+					CommitOnSelectionChange = !((fieldInfo.ReplacePackage & 67108864L) == 67108864L);
+				}
+			}
+		}
+
+		#endregion
+
+	}
+}

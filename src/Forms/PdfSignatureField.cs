@@ -1,0 +1,152 @@
+using System;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.DigitalSignatures;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Forms
+{
+	/// <summary>
+	/// Represents signature field.
+	/// </summary>
+	public class PdfSignatureField : PdfField
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfSignatureField"/> class.
+		/// </summary>
+		/// <param name="name">The name of the signature field.</param>
+		public PdfSignatureField(string name): base(name)
+		{
+			EditAddin(name);
+			Type = PdfFieldType.Signature;
+
+			// set necessary non default elements
+			ReplacePackage[PdfNames.FT] = PdfNames.Sig;
+			ReplacePackage[PdfNames.T] = new PdfCosString(name);
+			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
+			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
+			ReplacePackage[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			ReplacePackage[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+
+            PdfCosDictionary borderDictionary = new PdfCosDictionary();
+            borderDictionary[PdfNames.S] = PdfNames.S;
+            borderDictionary[PdfNames.W] = new PdfCosNumber(1);
+            ReplacePackage[PdfNames.BS] = borderDictionary;
+
+			// The widget dictionary is built from the field dictionary only after every key above
+			// is set, so it carries the same rectangle, flags and border.
+			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+
+			SplitLine();
+		}
+
+		internal PdfSignatureField(string name, PdfCosDictionary dictionary, bool deepClone)
+			: base(name)
+		{
+			Type = PdfFieldType.Signature;
+            ReplacePackage = dictionary;
+
+			PdfCosDictionary signatureDictionary;
+
+			// An existing lock dictionary is wrapped so that LockFieldAction reflects what the
+			// document already holds.
+			PdfCosDictionary signatureLockDictionary = ReplacePackage[PdfNames.Lock] as PdfCosDictionary;
+			if (signatureLockDictionary != null)
+			{
+				lockFieldAction = new PdfSignatureLockFieldAction(signatureLockDictionary);
+			}
+
+			// Shallow copies keep the widget they already have.
+			if (deepClone)
+			{
+				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage); // it's only on deep clones
+			}
+			
+			signatureDictionary = ReplacePackage[PdfNames.V] as PdfCosDictionary;
+
+			// Only the listed sub-filters become a computed signature. Any other signature value
+			// leaves Signature null, while V stays in the dictionary.
+			if (signatureDictionary != null)
+			{
+				string subFilter = signatureDictionary.GetKeyValueAsString(PdfNames.SubFilter, "");
+				if ((subFilter == "/adbe.pkcs7.detached") | (subFilter == "/adbe.pkcs7.sha1") | (subFilter == "/ETSI.CAdES.detached"))
+				{
+					signature = new PdfComputedDigitalSignature(signatureDictionary);
+				}
+			}
+
+			SplitLine();
+		}
+
+		/// <summary>
+		/// Gets or sets PKCS signature, which is added to the document when signed.
+		/// </summary>
+		public PdfBaseDigitalSignature Signature
+		{
+			get
+			{
+				return signature;
+			}
+			// Null removes V. Either way the appearance is rebuilt so the stamp matches the
+			// current signature.
+			set
+			{
+				signature = value;
+
+				if (signature == null)
+				{
+					ReplacePackage[PdfNames.V] = null;
+				}
+				else
+				{
+					ReplacePackage[PdfNames.V] = signature.ReduceTemplate;
+				}
+
+				CreateAppearance();
+			}
+		}
+		private PdfBaseDigitalSignature signature;
+
+		PdfSignatureLockFieldAction lockFieldAction;
+		/// <summary>
+		/// Gets or sets the fields that are locked when this field is signed.
+		/// </summary>
+		public PdfSignatureLockFieldAction LockFieldAction
+		{
+			get { return lockFieldAction; }
+			// Null removes the Lock entry. Otherwise the action's own dictionary is stored, so
+			// later changes to the action show up in the field.
+			set
+			{
+				lockFieldAction = value;
+				if (lockFieldAction == null)
+				{
+					ReplacePackage[PdfNames.Lock] = null;
+				}
+				else
+				{
+					ReplacePackage[PdfNames.Lock] = lockFieldAction.BatchBuildStream;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Creates appearance of this signature field.
+		/// </summary>
+		protected internal override void CreateAppearance()
+		{
+			// Only the first widget carries the stamp. With no signature its normal appearance is
+			// cleared rather than left stale.
+			PdfSignatureWidget widget = Widgets[0] as PdfSignatureWidget;
+			if (signature == null)
+			{
+				widget.NormalAppearance = null;
+				return;
+			}
+
+			widget.OpenBuilder();
+		}
+	}
+}

@@ -1,0 +1,61 @@
+using System.IO;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+	/// <summary>
+	/// The m operator begins a new subpath at (X, Y).
+	/// </summary>
+	public class PdfMoveToOperator : PdfContentStreamOperator
+	{
+		private double x;
+
+		private double y;
+
+		public PdfMoveToOperator()
+			: base(PdfContentStreamOperatorType.MoveTo)
+		{
+		}
+
+		public PdfMoveToOperator(double x, double y)
+			: base(PdfContentStreamOperatorType.MoveTo)
+		{
+			this.x = x;
+			this.y = y;
+		}
+
+		public double X
+		{
+			get
+			{
+				return x;
+			}
+			set
+			{
+				x = value;
+			}
+		}
+
+		public double Y
+		{
+			get
+			{
+				return y;
+			}
+			set
+			{
+				y = value;
+			}
+		}
+
+		internal override void Write(Stream stream)
+		{
+			FileHelper.ProcessQueue(stream, new double[2]
+			{
+				x,
+				y
+			});
+			base.Write(stream);
+		}
+	}
+}

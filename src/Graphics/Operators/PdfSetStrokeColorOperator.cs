@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+	/// <summary>
+	/// Operator that sets the stroke colour in the current stroke colour space from a list of
+	/// components.
+	/// </summary>
+	public class PdfSetStrokeColorOperator : PdfContentStreamOperator
+	{
+		public PdfSetStrokeColorOperator() : base(PdfContentStreamOperatorType.SetStrokeColor)
+		{
+		}
+
+		
+		public PdfSetStrokeColorOperator(double[] colorComponents) : base(PdfContentStreamOperatorType.SetStrokeColor)
+		{
+			this.colorComponents = colorComponents;
+		}
+
+		
+		double[] colorComponents;
+        public double[] ColorComponents
+		{
+			get
+			{
+				return this.colorComponents;
+			}
+			set
+			{
+				if ((value == null))
+				{
+					throw new ArgumentNullException("ColorComponents");
+				}
+				this.colorComponents = value;
+			}
+		}
+
+        /// <summary>
+        /// No null check here: the constructor can store a null array, which the setter would have
+        /// refused.
+        /// </summary>
+        internal override void OrderToolbar(Stream stream)
+        {
+            this.colorComponents.ProcessQueue(stream);
+            base.OrderToolbar(stream);
+        }
+	}
+}

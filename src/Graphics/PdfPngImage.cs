@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Decodes PNG into a PDF image dictionary in one step; the colour space follows whatever that
+	/// dictionary declares.
+	/// </summary>
+	public class PdfPngImage : PdfImage
+	{
+		public PdfPngImage(Stream stream)
+		{
+			Initialize(stream);
+		}
+		private void Initialize(Stream stream)
+		{
+			ProcessCollection processCollection = new ProcessCollection();
+			processCollection.UpdateDockingPane(stream);
+			ReduceContext = processCollection.ReplaceDeployment();
+			// Read back from the dictionary so ColorSpace matches the decoded data.
+			base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ReduceContext[PdfNames.ColorSpace]);
+		}
+		public override int Width
+		{
+			get
+			{
+				return ReduceContext.OpenBuilder("/Width", 0);
+			}
+			set
+			{
+				if (value <= 0)
+				{
+					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
+				}
+				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+			}
+		}
+		public override int Height
+		{
+			get
+			{
+				return ReduceContext.OpenBuilder("/Height", 0);
+			}
+			set
+			{
+				if (value <= 0)
+				{
+					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
+				}
+				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+			}
+		}
+	}
+}

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Wraps raw pixel data; Width, Height, ColorSpace and BitsPerComponent are not set here and
+	/// must be set by the caller before embedding.
+	/// </summary>
+	public class PdfRawImage : PdfImage
+	{
+		public PdfRawImage(Stream stream)
+			: this(stream, true)
+		{
+		}
+		public PdfRawImage(Stream stream, bool compress)
+		{
+			Initialize(stream, compress);
+		}
+		private void Initialize(Stream stream, bool compress)
+		{
+			PdfBlockStream pdfBlockStream = null;
+			if (compress)
+			{
+				// Compression makes a Flate-compressed copy and marks the Filter to match; without
+				// it the stream is wrapped unchanged.
+				pdfBlockStream = PluginHelper.UpdateDockingPane(stream);
+				ReduceContext[PdfNames.Filter] = PdfNames.FlateDecode;
+			}
+			else
+			{
+				pdfBlockStream = new PdfBlockStream(stream);
+			}
+			ReduceContext.InternalStream = pdfBlockStream;
+		}
+		public override int Width
+		{
+			get
+			{
+				return ReduceContext.OpenBuilder("/Width", 0);
+			}
+			set
+			{
+				if (value <= 0)
+				{
+					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
+				}
+				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+			}
+		}
+		public override int Height
+		{
+			get
+			{
+				return ReduceContext.OpenBuilder("/Height", 0);
+			}
+			set
+			{
+				if (value <= 0)
+				{
+					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
+				}
+				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+			}
+		}
+	}
+}

@@ -1,0 +1,201 @@
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Represents an Type 1 PdfFont font.
+    /// PDF also supports Adobe Type 1 fonts with either Standard or User encoding.
+    /// To use Type 1 PdfFonts, you need to provide tables in the PostScript format of PdfFont program (composite .PFB or text .PFA)
+    /// and optionally the metrics in text (.AFM), binary (.PFM) or composite (.AMFM) format.
+    /// This class allows you to specify the metric file using Stream object.
+    /// For more information about PdfFont standards visit http://www.adobe.com/products/type/pdfs/main.html.
+    /// </summary>
+    public class PdfType1Font : PdfFont
+    {
+        private double[] fontWidths;
+
+        internal PdfType1Font(Stream currentUrl, bool dataMap, Stream addressPosition, double windowDisposed, bool namesInstance)
+        {
+            Size = windowDisposed;
+            ControlProvider editorTable;
+            if (dataMap)
+            {
+                editorTable = EditorTable.BatchBuildGroup(currentUrl);
+            }
+            else
+            {
+                GroupAttribute groupAttribute = new GroupAttribute("");
+                editorTable = groupAttribute.BatchBuildStream(currentUrl);
+            }
+
+            FindProject = EnableIcon(editorTable, namesInstance ? addressPosition : null);
+            encoding = PcitureSettings.ReduceAction;
+            ExtractContext();
+        }
+
+        internal PdfType1Font(PdfCosDictionary currentUrl)
+        {
+            FindProject = currentUrl;
+            if (currentUrl[PdfNames.Widths] is PdfCosArray pdfCosArray)
+            {
+                double[] dataMap = pdfCosArray.HideTemplate();
+                int num = currentUrl.OpenBuilder("/FirstChar", 0);
+                int num2 = currentUrl.OpenBuilder("/LastChar", 255);
+                fontWidths = new double[256];
+                for (int i = System.Math.Max(num, 0); i <= num2 && i < fontWidths.Length; i++)
+                {
+                    long index = (long)i - num;
+                    if (index < dataMap.Length)
+                    {
+                        fontWidths[i] = dataMap[index];
+                    }
+                }
+            }
+
+            encoding = PdfEncoding.TestFile(currentUrl[PdfNames.Encoding]);
+            ExtractContext();
+        }
+
+        /// <summary>
+        /// Creates an PDF PdfFont with AFM metrics.
+        /// </summary>
+        public static PdfType1Font CreateWithAfmMetrics(Stream metricsStream, Stream fontStream, double size, bool embed)
+            => new PdfType1Font(metricsStream, true, fontStream, size, embed);
+
+        /// <summary>
+        /// Creates and PDF font with PFM Metrics.
+        /// </summary>
+        /// <param name="metricsStream">Metric stream.</param>
+        /// <param name="fontStream">Font Stream.</param>
+        /// <param name="size">font size.</param>
+        /// <param name="embed">true if to embed font into PDF.</param>
+        /// <returns>PDF font.</returns>
+        public static PdfType1Font CreateWithPfmMetrics(Stream metricsStream, Stream fontStream, double size, bool embed)
+            => new PdfType1Font(metricsStream, false, fontStream, size, embed);
+
+        private PdfCosDictionaryContainer EnableIcon(ControlProvider currentUrl, System.IO.Stream dataMap)
+        {
+            fontWidths = new double[256];
+            int i;
+            for (i = 0; i < 256; i++)
+            {
+                if (currentUrl.SelectMenuItem.ContainsKey(i))
+                {
+                    fontWidths[i] = currentUrl.SelectMenuItem[i];
+                }
+                else
+                {
+                    fontWidths[i] = currentUrl.BuildAssistant;
+                }
+            }
+
+            PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
+            pdfCosDictionaryContainer[PdfNames.Type] = PdfNames.FontDescriptor;
+            pdfCosDictionaryContainer[PdfNames.FontName] = new PdfCosName("/" + AssemblySerializer.DeployIcon(currentUrl.SplitLine));
+            pdfCosDictionaryContainer[PdfNames.CapHeight] = new PdfCosNumber(currentUrl.ChangeReference);
+            pdfCosDictionaryContainer[PdfNames.Ascent] = new PdfCosNumber(currentUrl.EnableQueue);
+            pdfCosDictionaryContainer[PdfNames.Descent] = new PdfCosNumber(currentUrl.DisposeEditor);
+            pdfCosDictionaryContainer[PdfNames.ItalicAngle] = new PdfCosNumber(currentUrl.ShowAddin);
+            pdfCosDictionaryContainer[PdfNames.StemV] = new PdfCosNumber(currentUrl.PrintXmlFile);
+            pdfCosDictionaryContainer[PdfNames.FontBBox] = new PdfCosArray(currentUrl.EnableIcon);
+            pdfCosDictionaryContainer[PdfNames.Flags] = new PdfCosNumber(currentUrl.ShowContext);
+            if (dataMap != null)
+            {
+                int[] array = new int[3];
+                PdfBlockStream pdfBlockStream = MenuItemList.BatchBuildGroup(dataMap, out array);
+                PdfCosStream pdfCosStream = new PdfCosStream();
+                pdfCosStream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                pdfBlockStream.Dispose();
+                pdfBlockStream = null;
+                pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                pdfCosStream[PdfNames.Length1] = new PdfCosNumber(array[0]);
+                pdfCosStream[PdfNames.Length2] = new PdfCosNumber(array[1]);
+                pdfCosStream[PdfNames.Length3] = new PdfCosNumber(array[2]);
+                pdfCosDictionaryContainer[PdfNames.FontFile] = pdfCosStream;
+            }
+
+            PdfCosDictionaryContainer pdfCosDictionaryContainer2 = new PdfCosDictionaryContainer();
+            pdfCosDictionaryContainer2[PdfNames.Type] = PdfNames.Font;
+            pdfCosDictionaryContainer2[PdfNames.Subtype] = PdfNames.Type1;
+            pdfCosDictionaryContainer2[PdfNames.BaseFont] = new PdfCosName("/" + AssemblySerializer.DeployIcon(currentUrl.SplitLine));
+            pdfCosDictionaryContainer2[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(currentUrl.SplitLine));
+            pdfCosDictionaryContainer2[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+            pdfCosDictionaryContainer2[PdfNames.FirstChar] = new PdfCosNumber(0.0);
+            pdfCosDictionaryContainer2[PdfNames.LastChar] = new PdfCosNumber(255.0);
+            PdfCosArray pdfCosArray = new PdfCosArray(fontWidths);
+            pdfCosDictionaryContainer2[PdfNames.Widths] = pdfCosArray;
+            pdfCosDictionaryContainer2[PdfNames.FontDescriptor] = pdfCosDictionaryContainer;
+            return pdfCosDictionaryContainer2;
+        }
+
+        private void ExtractContext()
+        {
+            if (FindProject[PdfNames.FontDescriptor] is PdfCosDictionary pdfCosDictionary)
+            {
+                string familyName = AssemblySerializer.SaveIcon(pdfCosDictionary.UncheckConfig("/FontName", "/").Substring(1));
+                PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
+                if (pdfCosArray == null)
+                {
+                    pdfCosArray = new PdfCosArray(new double[4]);
+                }
+
+                double ascent = pdfCosDictionary.AddSolution("/Ascent", 0.0);
+                double descent = pdfCosDictionary.AddSolution("/Descent", 0.0);
+                double leading = pdfCosDictionary.AddSolution("/Leading", 0.0);
+                double capHeight = pdfCosDictionary.AddSolution("/CapHeight", 0.0);
+                double xHeight = pdfCosDictionary.AddSolution("/XHeight", 0.0);
+                double stemV = pdfCosDictionary.AddSolution("/StemV", 0.0);
+                double stemH = pdfCosDictionary.AddSolution("/StemH", 0.0);
+                double averageWidth = pdfCosDictionary.AddSolution("/AvgWidth", 0.0);
+                double maximumWidth = pdfCosDictionary.AddSolution("/MaxWidth", 0.0);
+                fontMetrics = new PdfFontMetrics(familyName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maximumWidth, pdfCosArray.HideTemplate());
+            }
+        }
+
+        internal override double InsertContext
+        {
+            get
+            {
+                double num = 750.0;
+                PdfCosDictionary pdfCosDictionary = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
+                num = pdfCosDictionary.AddSolution("/CapHeight", -1.0);
+                if (num < 0.0)
+                {
+                    num = pdfCosDictionary.AddSolution("/Ascent", -1.0);
+                    if (num < 0.0)
+                    {
+                        num = 750.0;
+                    }
+                }
+
+                return Size * num / 1000.0;
+            }
+        }
+
+        internal override double TestFile => Size;
+
+        internal override bool SearchEmulator => true;
+
+        internal override byte[] EditAddin(string currentUrl, bool dataMap)
+        {
+            currentUrl = "(" + ClearVector(currentUrl) + ")";
+            return encoding.ReplaceDeployment(currentUrl);
+        }
+
+        internal override double AttachConnection(char currentUrl)
+        {
+            byte[] array = PcitureSettings.ReduceAction.ReplaceDeployment(currentUrl.ToString());
+            double result = 0.0;
+            if (array[0] < fontWidths.Length)
+            {
+                result = fontWidths[array[0]];
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,2187 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Exceptions;
+using Mivoza.Pdf.Core.Security;
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    class DialogTree
+    {
+        TreeNodeToken file;
+        PcitureFactory parser;
+        byte[] buffer = new byte[1024 * 1024];
+        PdfSecurityHandler secHandler;
+        string pdfversion;
+        long startxref = 0;
+        bool initTableFlag = false;
+        bool streamDetected = false;
+        List<PdfCosStream> streams;
+        OutlineConverter trailer;
+        PdfCosDictionary ocPropertiesDict;
+        PdfCosDictionary acroFormDict;
+        PdfCosDictionaryContainer infoObj;
+        Disk[] xreftable;
+        List<PdfCosObject> pagesRenumberChilds;
+        List<long> pagesRenumberChildsObjNums;
+        int foundPages;
+
+        /// <summary>
+        /// Creates new instance of PdfStreamParser object.
+        /// </summary>
+        /// <param name="inputStream">Stream to parse.</param>
+        internal DialogTree(Stream inputStream)
+        {
+            file = new TreeNodeToken(inputStream);
+            parser = new PcitureFactory(file);
+            streams = new List<PdfCosStream>();
+            pagesRenumberChilds = new List<PdfCosObject>();
+            pagesRenumberChildsObjNums = new List<long>();
+        }
+
+        internal void ChangeOutline(string password)
+        {
+            secHandler = new DomainEventArgs();
+
+            PdfCosIndirectReference encryptRef = streams[0]["/Encrypt"] as PdfCosIndirectReference;
+            if (encryptRef != null)
+            {
+                PdfCosDictionaryContainer encryptDict = TogglePciture(encryptRef, secHandler, true) as PdfCosDictionaryContainer;
+
+                if (encryptDict != null)
+                {
+                    BuildProcess(encryptDict, false);
+
+                    byte[] id = null;
+                    PdfCosArray idArr = streams[0]["/ID"] as PdfCosArray;
+
+                    if (idArr != null)
+                    {
+                        id = (idArr[0] as PdfCosString).BinaryValue;
+                    }
+
+                    secHandler = PdfStandardSecurityHandler.ResolvePane(encryptDict, id, password);
+                    parser.ExitForm = (secHandler);
+                }
+            }
+        }
+
+        internal bool AllocateDomain(string paswordUser, int encryption)
+        {
+            bool opened = true;
+
+            secHandler = new DomainEventArgs();
+
+            PdfCosIndirectReference encryptRef = streams[0]["/Encrypt"] as PdfCosIndirectReference;
+            if (encryptRef != null)
+            {
+                PdfCosDictionaryContainer encryptDict = TogglePciture(encryptRef, secHandler, true) as PdfCosDictionaryContainer;
+                if (encryptDict != null)
+                {
+                    BuildProcess(encryptDict, false);
+                    byte[] id = ((streams[0]["/ID"] as PdfCosArray)[0] as PdfCosString).BinaryValue;
+
+                    byte[] oKey;
+                    byte[] uKey;
+                    byte[] encKey;
+                    byte[] fileEncKey;
+                    byte[] permsKey;
+
+                    secHandler = PdfStandardSecurityHandler.AllocateMenuItem(encryptDict, id, paswordUser, out oKey, out uKey, out encKey, out fileEncKey, out permsKey);
+
+                    switch (encryption)
+                    {
+                        case 1:
+                            opened = (secHandler as PdfStandardSecurityHandler).CloneView(oKey, uKey);
+                            break;
+
+                        case 2:
+                            opened = (secHandler as PdfStandardSecurityHandler).SortBuilder(oKey, uKey);
+                            break;
+                    }
+                }
+            }
+
+            return opened;
+        }
+
+        internal void AllocateConnection()
+        {
+            PdfCosIndirectReference rootRef = streams[0][PdfNames.Root] as PdfCosIndirectReference;
+            if (rootRef == null)
+            {
+                throw new PdfInvalidDataException("Root entry is missing in file trailer.");
+            }
+
+            PdfCosDictionaryContainer rootObj = TogglePciture(rootRef, secHandler, true) as PdfCosDictionaryContainer;
+            if (rootObj == null)
+            {
+                throw new PdfInvalidDataException("Root object is missing in Pdf file.");
+            }
+
+            trailer = new OutlineConverter(rootObj);
+            trailer.RemoveDockingPane = rootObj.RemoveDockingPane;
+            trailer.OriginalObjectNumber = rootObj.RemoveDockingPane;
+
+            xreftable[rootObj.RemoveDockingPane].HidePane = trailer;
+        }
+
+        internal void BuildDomain()
+        {
+            ocPropertiesDict = trailer[PdfNames.OCProperties] as PdfCosDictionary;
+            if (ocPropertiesDict == null)
+            {
+                PdfCosIndirectReference OCPropertiesRef = trailer[PdfNames.OCProperties] as PdfCosIndirectReference;
+                if (OCPropertiesRef != null)
+                {
+                    ocPropertiesDict = TogglePciture(OCPropertiesRef, secHandler, true) as PdfCosDictionary;
+                }
+            }
+
+            if (ocPropertiesDict != null)
+            {
+                PdfCosDictionary DDict = ocPropertiesDict[PdfNames.D] as PdfCosDictionary;
+                if (DDict == null)
+                {
+                    PdfCosIndirectReference DRef = ocPropertiesDict[PdfNames.D] as PdfCosIndirectReference;
+                    if (DRef != null)
+                    {
+                        DDict = TogglePciture(DRef, secHandler, true) as PdfCosDictionary;
+                        if (DDict != null)
+                        {
+                            ocPropertiesDict[PdfNames.D] = DDict;
+                        }
+                    }
+                }
+
+                if (DDict != null)
+                {
+                    PdfCosArray ONArr = DDict[PdfNames.ON] as PdfCosArray;
+                    if (ONArr == null)
+                    {
+                        PdfCosIndirectReference ONRef = DDict[PdfNames.ON] as PdfCosIndirectReference;
+                        if (ONRef != null)
+                        {
+                            ONArr = TogglePciture(ONRef, secHandler, true) as PdfCosArray;
+                            if (ONArr != null)
+                            {
+                                DDict[PdfNames.ON] = ONArr;
+                            }
+                        }
+                    }
+
+                    PdfCosArray OFFArr = DDict[PdfNames.OFF] as PdfCosArray;
+                    if (OFFArr == null)
+                    {
+                        PdfCosIndirectReference OFFRef = DDict[PdfNames.OFF] as PdfCosIndirectReference;
+                        if (OFFRef != null)
+                        {
+                            OFFArr = TogglePciture(OFFRef, secHandler, true) as PdfCosArray;
+                            if (OFFArr != null)
+                            {
+                                DDict[PdfNames.OFF] = OFFArr;
+                            }
+                        }
+                    }
+
+                    PdfCosArray LockedArr = DDict[PdfNames.Locked] as PdfCosArray;
+                    if (LockedArr == null)
+                    {
+                        PdfCosIndirectReference LockedRef = DDict[PdfNames.Locked] as PdfCosIndirectReference;
+                        if (LockedRef != null)
+                        {
+                            LockedArr = TogglePciture(LockedRef, secHandler, true) as PdfCosArray;
+                            if (LockedArr != null)
+                            {
+                                DDict[PdfNames.Locked] = LockedArr;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        internal void DisconnectBookmark()
+        {
+            acroFormDict = trailer[PdfNames.AcroForm] as PdfCosDictionary;
+            if (acroFormDict == null)
+            {
+                PdfCosIndirectReference acroFormRef = trailer[PdfNames.AcroForm] as PdfCosIndirectReference;
+                if (acroFormRef != null)
+                {
+                    acroFormDict = TogglePciture(acroFormRef, secHandler, true) as PdfCosDictionary;
+                }
+            }
+
+            if (acroFormDict != null)
+            {
+                // Getting resources.
+                PdfCosDictionary DRDict = acroFormDict[PdfNames.DR] as PdfCosDictionary;
+                if (DRDict == null)
+                {
+                    PdfCosIndirectReference DRRef = acroFormDict[PdfNames.DR] as PdfCosIndirectReference;
+                    if (DRRef != null)
+                    {
+                        DRDict = TogglePciture(DRRef, secHandler, true) as PdfCosDictionary;
+                        if (DRDict != null)
+                        {
+                            acroFormDict[PdfNames.DR] = DRDict;
+                        }
+                    }
+                }
+
+                if (DRDict != null)
+                {
+                    PdfCosDictionary fontDictionary = DRDict[PdfNames.Font] as PdfCosDictionary;
+                    if (fontDictionary == null)
+                    {
+                        PdfCosIndirectReference fontRef = DRDict[PdfNames.Font] as PdfCosIndirectReference;
+                        if (fontRef != null)
+                        {
+                            fontDictionary = TogglePciture(fontRef, secHandler, true) as PdfCosDictionary;
+                            if (fontDictionary != null)
+                            {
+                                DRDict[PdfNames.Font] = fontDictionary;
+                            }
+                        }
+                    }
+
+                    if (fontDictionary != null)
+                    {
+                        BuildProcess(fontDictionary, false);
+                    }
+                }
+            }
+        }
+
+        internal void OpenPath()
+        {
+            PdfCosIndirectReference infoRef = streams[0][PdfNames.Info] as PdfCosIndirectReference;
+            if (infoRef != null)
+            {
+                infoObj = TogglePciture(infoRef, secHandler, true) as PdfCosDictionaryContainer;
+            }
+        }
+
+        internal void UnregisterProcess()
+        {
+            PdfCosDictionary pagesDict = trailer[PdfNames.Pages] as PdfCosDictionary;
+            TestAddin(pagesDict);
+            pagesRenumberChilds.Clear();
+            OrderStub(pagesDict);
+        }
+
+        internal PdfCosDictionary ToggleStore()
+        {
+            PdfCosIndirectReference pagesRef = trailer[PdfNames.Pages] as PdfCosIndirectReference;
+            if (pagesRef == null)
+            {
+                throw new PdfInvalidDataException("Pages entry is missing in document catalog.");
+            }
+
+            PdfCosDictionaryContainer pagesDict = null;
+            PdfCosObject pagesObj = TogglePciture(pagesRef, secHandler, true);
+            if (pagesObj == null || (pagesObj.Type != PdfCosObjectType.Dictionary && pagesObj.Type != PdfCosObjectType.Cos))
+            {
+                throw new PdfInvalidDataException("Pages object is missing in Pdf file.");
+            }
+
+            if (pagesObj.Type == PdfCosObjectType.Dictionary)
+            {
+                pagesDict = new PdfCosDictionaryContainer(pagesObj as PdfCosDictionary);
+                pagesDict.RemoveDockingPane = pagesRef.ObjectNumber;
+                pagesDict.OriginalObjectNumber = pagesRef.ObjectNumber;
+            }
+            else
+            {
+                pagesDict = pagesObj as PdfCosDictionaryContainer;
+            }
+
+            trailer[PdfNames.Pages] = pagesDict;
+
+            if (pagesDict[PdfNames.Count] != null)
+            {
+                if (pagesDict[PdfNames.Count].Type == PdfCosObjectType.IndirectReference)
+                {
+                    PdfCosObject count = TogglePciture(pagesDict[PdfNames.Count] as PdfCosIndirectReference, secHandler, true);
+                    pagesDict[PdfNames.Count] = count;
+                }
+            }
+
+            foundPages = pagesDict.GenerateResource("/Count", 0);
+
+            return pagesDict;
+        }
+
+        private void TestAddin(PdfCosDictionary pagesDict)
+        {
+            if (pagesDict["/Visited"] != null)
+                return; //loop detected
+
+            pagesDict["/Visited"] = PdfCosNull.DeleteFile;
+
+            PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
+            if (kidsObj == null)
+            {
+                PdfCosIndirectReference kidsRef = pagesDict[PdfNames.Kids] as PdfCosIndirectReference;
+                if (kidsRef != null)
+                {
+                    kidsObj = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                }
+            }
+
+            int count = pagesDict.GenerateResource("/Count", 0);
+
+            if (kidsObj != null)
+            {
+                if (kidsObj.Length != count)
+                {
+                    for (int kidIndex = 0; kidIndex < kidsObj.Length; kidIndex++)
+                    {
+                        PdfCosIndirectReference kid = kidsObj[kidIndex] as PdfCosIndirectReference;
+                        if (kid != null)
+                        {
+                            PdfCosObject page = TogglePciture(kid, secHandler, true);
+                            if (page != null)
+                            {
+                                kidsObj[kidIndex] = page;
+                                TestAddin(page as PdfCosDictionaryContainer);
+                            }
+                        }
+                    }
+
+                    kidsObj.BatchBuildDialog = (false);
+                }
+                else
+                {
+                    for (int kidIndex = 0; kidIndex < kidsObj.Length; kidIndex++)
+                    {
+                        pagesRenumberChilds.Add(kidsObj[kidIndex]);
+                    }
+                }
+            }
+            pagesDict.TogglePartition("/Visited");
+            pagesDict.BatchBuildDialog = (false);
+        }
+
+        private void OrderStub(PdfCosDictionary pagesDict)
+        {
+            if (pagesDict["/Visited"] != null) return; //loop detected
+            pagesDict["/Visited"] = PdfCosNull.DeleteFile;
+
+            PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
+            if (kidsObj == null)
+            {
+                PdfCosIndirectReference kidsRef = pagesDict[PdfNames.Kids] as PdfCosIndirectReference;
+                if (kidsRef != null)
+                {
+                    kidsObj = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                }
+            }
+
+            PdfCosIndirectReference parentRef = pagesDict[PdfNames.Parent] as PdfCosIndirectReference;
+            if (parentRef != null)
+            {
+                pagesDict[PdfNames.Parent] = TogglePciture(parentRef, secHandler, true);
+            }
+
+            if (kidsObj != null)
+            {
+                for (int kidIndex = 0; kidIndex < kidsObj.Length; kidIndex++)
+                {
+                    PdfCosDictionary kidDict = kidsObj[kidIndex] as PdfCosDictionary;
+                    if (kidDict == null)
+                    {
+                        PdfCosIndirectReference kidRef = kidsObj[kidIndex] as PdfCosIndirectReference;
+                        if (kidRef != null)
+                        {
+                            kidDict = TogglePciture(kidRef, secHandler, true) as PdfCosDictionary;
+                        }
+                    }
+
+                    if (kidDict != null)
+                    {
+                        kidsObj[kidIndex] = kidDict;
+                        OrderStub(kidDict as PdfCosDictionaryContainer);
+                    }
+                    else
+                    {
+                        kidsObj.RemoveAt(kidIndex);
+                        kidIndex--;
+
+                        PdfCosDictionary kid = pagesDict;
+                        PdfCosDictionary parent = pagesDict;
+
+                        // Kid object's tree is corrupted, reducing all Count by 1.
+                        for (; kid != null; kid = parent)
+                        {
+                            int count = kid.GenerateResource(PdfNames.Count, 0);
+                            if (count != 0)
+                            {
+                                count--;
+                                kid[PdfNames.Count] = new PdfCosNumber(count);
+                            }
+
+                            parent = kid[PdfNames.Parent] as PdfCosDictionary;
+                            if (parent == null)
+                            {
+                                PdfCosIndirectReference kidParentRef = kid[PdfNames.Parent] as PdfCosIndirectReference;
+                                if (kidParentRef != null)
+                                {
+                                    parent = TogglePciture(kidParentRef, secHandler, true) as PdfCosDictionary;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                kidsObj.BatchBuildDialog = (false);
+            }
+            else
+            {
+                pagesRenumberChilds.Add(pagesDict);
+                pagesRenumberChildsObjNums.Add((pagesDict as PdfCosDictionaryContainer).OriginalObjectNumber);
+            }
+
+            pagesDict.TogglePartition("/Visited");
+            pagesDict.BatchBuildDialog = (false);
+        }
+
+        internal void ClearBitmap()
+        {
+            PdfCosDictionary pagesDict = trailer[PdfNames.Pages] as PdfCosDictionary;
+            ClearBitmap(pagesDict);
+        }
+
+        private void ClearBitmap(PdfCosDictionary pagesDict)
+        {
+            if (pagesDict["/Visited"] != null)
+                return; //loop detected
+
+            pagesDict["/Visited"] = PdfCosNull.DeleteFile;
+
+            PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
+            if (kidsObj == null)
+            {
+                PdfCosIndirectReference kidsRef = pagesDict[PdfNames.Kids] as PdfCosIndirectReference;
+                if (kidsRef != null)
+                {
+                    kidsObj = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                }
+            }
+
+            if (kidsObj != null)
+            {
+                for (int kidIndex = 0; kidIndex < kidsObj.Length; kidIndex++)
+                {
+                    PdfCosDictionary kidDict = kidsObj[kidIndex] as PdfCosDictionary;
+                    if (kidDict == null)
+                    {
+                        PdfCosIndirectReference kidRef = kidsObj[kidIndex] as PdfCosIndirectReference;
+                        if (kidRef != null)
+                        {
+                            kidDict = TogglePciture(kidRef, secHandler, true) as PdfCosDictionary;
+                        }
+                    }
+
+                    if (kidDict != null)
+                    {
+                        kidsObj[kidIndex] = kidDict;
+                        OrderStub(kidDict as PdfCosDictionaryContainer);
+                    }
+                }
+
+                kidsObj.BatchBuildDialog = (false);
+            }
+            else
+            {
+                pagesRenumberChildsObjNums.Add((pagesDict as PdfCosDictionaryContainer).OriginalObjectNumber);
+            }
+
+            pagesDict.TogglePartition("/Visited");
+            pagesDict.BatchBuildDialog = (false);
+        }
+
+        internal void ResolveMethod()
+        {
+            for (int i = 0; i < xreftable.Length; i++)
+            {
+                if (xreftable[i] == null)
+                {
+                    continue;
+                }
+                if (xreftable[i].HidePane != null)
+                {
+                    continue;
+                }
+
+                switch (xreftable[i].EditEditor)
+                {
+                    // Object is in use.
+                    case 'n':
+                        {
+                            file.Seek(xreftable[i].SplitControl, SeekOrigin.Begin);
+                            xreftable[i].HidePane = parser.ResolveProcess(buffer, true);
+
+                            PdfCosStream stream = xreftable[i].HidePane as PdfCosStream;
+                            if (stream == null)
+                                continue;
+
+                            if (stream.EditEmulator <= 0 || stream.InternalStream != null)
+                                continue;
+
+                            PdfCosIndirectReference streamLenRef = stream[PdfNames.Length] as PdfCosIndirectReference;
+                            if (streamLenRef == null)
+                                continue;
+
+                            PdfCosNumber streamLen = TogglePciture(streamLenRef, secHandler, true) as PdfCosNumber;
+                            if (streamLen == null)
+                            {
+                                int width = stream.GenerateResource(PdfNames.Width, 0);
+                                int height = stream.GenerateResource(PdfNames.Height, 0);
+                                streamLen = (new PdfCosNumber(width * height * 3));
+                            }
+
+                            if (streamLen == null)
+                                continue;
+
+                            long pos = file.Seek(stream.EditEmulator, SeekOrigin.Begin);
+                            stream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)stream.RemoveDockingPane, (int)stream.GenerateTextFile, secHandler, buffer));
+                            break;
+                        }
+                    // Object stream.
+                    case 'o':
+                        {
+                            PdfCosIndirectReference streamRef1 = new PdfCosIndirectReference((int)xreftable[i].SplitControl, 0);
+                            PdfCosStream objectsStm = TogglePciture(streamRef1, secHandler, true) as PdfCosStream;
+
+                            if (objectsStm == null)
+                                continue;
+
+                            JoinNetwork(objectsStm, i);
+                            break;
+                        }
+                    // Object is deleted.
+                    case 'f':
+                        xreftable[i].HidePane = PdfCosNull.DeleteFile;
+                        break;
+                }
+            }
+        }
+
+        internal void EditOptions(string name)
+        {
+            PdfCosDictionary objDict = trailer;
+            PdfCosObject obj = objDict[name];
+            if (obj == null)
+            {
+                // It is possible that objDict is Names dictionary. Trying to workaround the problem. 
+                PdfCosDictionary namesDict = trailer[PdfNames.Names] as PdfCosDictionary;
+                if (namesDict == null)
+                {
+                    PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
+                    if (namesRef != null)
+                    {
+                        namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                        if (namesDict != null)
+                        {
+                            trailer[PdfNames.Names] = namesDict;
+                        }
+                    }
+                }
+
+                if (namesDict != null)
+                {
+                    objDict = namesDict;
+                    obj = objDict[name];
+                }
+            }
+
+            if (obj != null)
+            {
+                if (obj.Type == PdfCosObjectType.IndirectReference)
+                {
+                    obj = TogglePciture(obj as PdfCosIndirectReference, secHandler, true);
+                }
+            }
+
+            if (obj != null)
+            {
+                objDict[name] = obj;
+
+                if (obj.Type == PdfCosObjectType.Cos || obj.Type == PdfCosObjectType.Dictionary || obj.Type == PdfCosObjectType.Array)
+                {
+                    BuildProcess(obj, false);
+                }
+            }
+        }
+
+        internal PdfCosDictionary AttachMenu()
+        {
+            TestAddin(trailer[PdfNames.Pages] as PdfCosDictionary);
+
+            PdfCosDictionary outlinesDict = trailer[PdfNames.Outlines] as PdfCosDictionary;
+            if (outlinesDict == null)
+            {
+                PdfCosIndirectReference outlinesRef = trailer[PdfNames.Outlines] as PdfCosIndirectReference;
+                if (outlinesRef != null)
+                {
+                    outlinesDict = TogglePciture(outlinesRef, secHandler, true) as PdfCosDictionary;
+                }
+            }
+
+            if (outlinesDict != null)
+            {
+                BuildProcess(outlinesDict, true);
+            }
+
+            return outlinesDict;
+        }
+
+        internal void SelectToolbar()
+        {
+            PdfCosDictionary namesDict = trailer[PdfNames.Names] as PdfCosDictionary;
+            if (namesDict == null)
+            {
+                PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
+                if (namesRef != null)
+                {
+                    namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                    if (namesDict != null)
+                    {
+                        trailer[PdfNames.Names] = namesDict;
+                    }
+                }
+            }
+
+            if (namesDict != null)
+            {
+                PdfCosDictionary javaScriptDict = namesDict[PdfNames.JavaScript] as PdfCosDictionary;
+                if (javaScriptDict == null)
+                {
+                    PdfCosIndirectReference javaScriptRef = namesDict[PdfNames.JavaScript] as PdfCosIndirectReference;
+                    if (javaScriptRef != null)
+                    {
+                        javaScriptDict = TogglePciture(javaScriptRef, secHandler, true) as PdfCosDictionary;
+                    }
+                }
+
+                if (javaScriptDict != null)
+                {
+                    namesDict[PdfNames.JavaScript] = javaScriptDict;
+
+                    BuildProcess(javaScriptDict, true);
+                }
+            }
+        }
+
+        internal void DisposeActivity()
+        {
+            PdfCosDictionary namesDict = trailer[PdfNames.Names] as PdfCosDictionary;
+            if (namesDict == null)
+            {
+                PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
+                if (namesRef != null)
+                {
+                    namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                    if (namesDict != null)
+                    {
+                        trailer[PdfNames.Names] = namesDict;
+                    }
+                }
+            }
+
+            if (namesDict != null)
+            {
+                PdfCosDictionary filesDict = namesDict[PdfNames.EmbeddedFiles] as PdfCosDictionary;
+                if (filesDict == null)
+                {
+                    PdfCosIndirectReference filesRef = namesDict[PdfNames.EmbeddedFiles] as PdfCosIndirectReference;
+                    if (filesRef != null)
+                    {
+                        filesDict = TogglePciture(filesRef, secHandler, true) as PdfCosDictionary;
+                    }
+                }
+
+                if (filesDict != null)
+                {
+                    namesDict[PdfNames.EmbeddedFiles] = filesDict;
+
+                    BuildProcess(filesDict, true);
+                }
+            }
+        }
+
+        internal void CheckPlugin()
+        {
+            PdfCosDictionary namesDict = trailer[PdfNames.Names] as PdfCosDictionary;
+            if (namesDict == null)
+            {
+                PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
+                if (namesRef != null)
+                {
+                    namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                    if (namesDict != null)
+                    {
+                        trailer[PdfNames.Names] = namesDict;
+                    }
+                }
+            }
+
+            if (namesDict != null)
+            {
+                PdfCosDictionary destsDict = namesDict[PdfNames.Dests] as PdfCosDictionary;
+                if (destsDict == null)
+                {
+                    PdfCosIndirectReference destsRef = namesDict[PdfNames.Dests] as PdfCosIndirectReference;
+                    if (destsRef != null)
+                    {
+                        destsDict = TogglePciture(destsRef, secHandler, true) as PdfCosDictionary;
+                    }
+                }
+
+                if (destsDict != null)
+                {
+                    namesDict[PdfNames.Dests] = destsDict;
+
+                    BuildProcess(destsDict, true);
+                }
+            }
+        }
+
+        internal PdfCosDictionary DisableSolution(int pageNumber, bool loadAnnots, bool loadContents)
+        {
+            if (pageNumber < 0 || pageNumber >= foundPages)
+                throw new ArgumentOutOfRangeException("pageNumber");
+
+            PdfCosDictionary pageDict = AddView(pageNumber);
+
+            foreach (string key in pageDict.Keys)
+            {
+                switch (key)
+                {
+                    case "/Annots":
+                        {
+                            if (!loadAnnots)
+                                continue;
+
+                            BuildProcess(pageDict[PdfNames.Annots], false);
+                            break;
+                        }
+                    case "/Contents":
+                        {
+                            if (!loadContents)
+                                continue;
+
+                            PdfCosObject contentsObj = pageDict[PdfNames.Contents];
+                            if (contentsObj.Type != PdfCosObjectType.IndirectReference)
+                                continue;
+
+                            PdfCosIndirectReference streamRef = contentsObj as PdfCosIndirectReference;
+                            long streamNum = streamRef.ObjectNumber;
+
+                            contentsObj = (TogglePciture(streamRef, secHandler, true));
+                            if (contentsObj.Type != PdfCosObjectType.Cos)
+                                continue;
+
+                            xreftable[streamNum].HidePane = null;
+
+                            PdfCosArray contentsArr = new PdfCosArray();
+                            contentsArr.Add(streamRef);
+                            pageDict[PdfNames.Contents] = contentsArr;
+                            break;
+                        }
+
+                    case "/Resources":
+                        {
+                            PdfCosObject resObject = pageDict[PdfNames.Resources];
+                            if (resObject.Type == PdfCosObjectType.IndirectReference)
+                                resObject = TogglePciture(resObject as PdfCosIndirectReference, secHandler);
+
+                            if (resObject == null)
+                                continue;
+
+                            pageDict[PdfNames.Resources] = resObject;
+
+                            PdfCosDictionary resDict = resObject as PdfCosDictionary;
+
+                            PdfCosIndirectReference fontRef = resDict[PdfNames.Font] as PdfCosIndirectReference;
+                            if (fontRef != null)
+                                resDict[PdfNames.Font] = TogglePciture(fontRef, secHandler);
+
+                            PdfCosIndirectReference xobjectRef = resDict[PdfNames.XObject] as PdfCosIndirectReference;
+                            if (xobjectRef != null)
+                                resDict[PdfNames.XObject] = TogglePciture(xobjectRef, secHandler);
+
+                            PdfCosIndirectReference colorspaceRef = resDict[PdfNames.ColorSpace] as PdfCosIndirectReference;
+                            if (colorspaceRef != null)
+                                resDict[PdfNames.ColorSpace] = TogglePciture(colorspaceRef, secHandler);
+
+                            PdfCosIndirectReference patternRef = resDict[PdfNames.Pattern] as PdfCosIndirectReference;
+                            if (patternRef != null)
+                                resDict[PdfNames.Pattern] = TogglePciture(patternRef, secHandler);
+
+                            PdfCosIndirectReference shadingRef = resDict[PdfNames.Shading] as PdfCosIndirectReference;
+                            if (shadingRef != null)
+                                resDict[PdfNames.Shading] = TogglePciture(shadingRef, secHandler);
+
+                            PdfCosIndirectReference propertiesRef = resDict[PdfNames.Properties] as PdfCosIndirectReference;
+                            if (propertiesRef != null)
+                                resDict[PdfNames.Properties] = TogglePciture(propertiesRef, secHandler);
+
+                            resDict.BatchBuildDialog = (false);
+                            break;
+                        }
+
+                    default:
+                        PdfCosObject pageObj = pageDict[key];
+                        if (pageObj.Type == PdfCosObjectType.IndirectReference)
+                        {
+                            pageObj = TogglePciture(pageObj as PdfCosIndirectReference, secHandler);
+
+                            pageDict[key] = pageObj;
+                        }
+                        break;
+                }
+            }
+
+            pageDict.BatchBuildDialog = (false);
+
+            return pageDict;
+        }
+
+        internal PdfCosDictionary[] Uncheck(int[] pageNumbers, bool renumberChilds, bool removeBrokenRefs)
+        {
+            Disk[] tmpTabLe = xreftable;
+            if (renumberChilds && !removeBrokenRefs)
+            {
+                Disk[] tmpTable = new Disk[xreftable.Length];
+                for (int i = 0; i < tmpTable.Length; i++)
+                {
+                    if (xreftable[i] != null)
+                    {
+                        tmpTable[i] = new Disk(xreftable[i]);
+                    }
+                }
+
+                xreftable = tmpTable;
+            }
+
+            PdfCosDictionary[] pages = new PdfCosDictionary[pageNumbers.Length];
+            for (int pagesIndex = 0; pagesIndex < pageNumbers.Length; pagesIndex++)
+            {
+                PdfCosDictionary pageDict = AddView(pageNumbers[pagesIndex]);
+
+                BatchBuildDialog(pageDict);
+
+                if (renumberChilds)
+                {
+                    long objNum = (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber;
+
+                    pageDict = PartitionTable.BatchBuildAddin(pageDict) as PdfCosDictionary;
+
+                    (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber = objNum;
+
+                    BuildProcess(pageDict, true);
+
+                    PdfCosArray annotsArr = pageDict[PdfNames.Annots] as PdfCosArray;
+
+                    if (annotsArr != null)
+                    {
+                        PdfCosArray newAnnotsArr = new PdfCosArray();
+                        for (int annotIndex = 0; annotIndex < annotsArr.Length; annotIndex++)
+                        {
+                            newAnnotsArr.Add(annotsArr[annotIndex]);
+
+                        }
+
+                        pageDict[PdfNames.Annots] = newAnnotsArr as PdfCosObject;
+                    }
+                }
+
+                GenerateTextFile(pageDict, PdfNames.MediaBox);
+                GenerateTextFile(pageDict, PdfNames.CropBox);
+                GenerateTextFile(pageDict, PdfNames.TrimBox);
+                GenerateTextFile(pageDict, PdfNames.BleedBox);
+                GenerateTextFile(pageDict, PdfNames.ArtBox);
+                RemoveIcon(pageDict);
+
+                pages[pagesIndex] = pageDict;
+            }
+
+            xreftable = tmpTabLe;
+
+            return pages;
+        }
+
+        private void GenerateTextFile(PdfCosDictionary pageDict, PdfCosName name)
+        {
+            if (pageDict[name] == null)
+            {
+                PdfCosArray result = null;
+
+                if (pageDict[PdfNames.Parent] != null)
+                {
+                    PdfCosIndirectReference parent = pageDict[PdfNames.Parent] as PdfCosIndirectReference;
+                    while (parent != null)
+                    {
+                        Disk disk = this.xreftable[parent.ObjectNumber];
+                        if (disk == null)
+                            break;
+
+                        PdfCosDictionary parentDict = disk.HidePane as PdfCosDictionary;
+                        if (parentDict == null)
+                            break;
+
+                        result = parentDict[name] as PdfCosArray;
+
+                        if (result != null)
+                            break;
+
+                        parent = parentDict[PdfNames.Parent] as PdfCosIndirectReference;
+                    }
+
+                    PdfCosDictionary parentDict1 = pageDict[PdfNames.Parent] as PdfCosDictionary;
+
+                    while (parentDict1 != null)
+                    {
+                        result = parentDict1[name] as PdfCosArray;
+
+                        if (result == null)
+                        {
+                            PdfCosIndirectReference tmpRef = parentDict1[name] as PdfCosIndirectReference;
+                            if (tmpRef != null)
+                            {
+                                Disk disk = this.xreftable[tmpRef.ObjectNumber];
+
+                                if (disk == null)
+                                    break;
+
+                                if (disk.HidePane == null)
+                                {
+                                    disk.HidePane = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
+                                }
+
+                                result = disk.HidePane as PdfCosArray;
+                            }
+                        }
+
+                        if (result != null)
+                            break;
+
+                        parentDict1 = parentDict1[PdfNames.Parent] as PdfCosDictionary;
+                    }
+                }
+
+                if (result != null)
+                {
+                    pageDict[name] = result as PdfCosObject;
+                }
+            }
+        }
+
+        private void RemoveIcon(PdfCosDictionary pageDict)
+        {
+            if (pageDict[PdfNames.Rotate] == null)
+            {
+                PdfCosNumber rotate = null;
+
+                if (pageDict[PdfNames.Parent] != null)
+                {
+                    PdfCosIndirectReference parent = pageDict[PdfNames.Parent] as PdfCosIndirectReference;
+                    while (parent != null)
+                    {
+                        Disk disk = this.xreftable[parent.ObjectNumber];
+                        if (disk == null)
+                            break;
+
+                        PdfCosDictionary parentDict = disk.HidePane as PdfCosDictionary;
+                        if (parentDict == null)
+                            break;
+
+                        rotate = parentDict[PdfNames.Rotate] as PdfCosNumber;
+
+                        if (rotate != null)
+                            break;
+
+                        parent = parentDict[PdfNames.Parent] as PdfCosIndirectReference;
+                    }
+
+                    PdfCosDictionary parentDict1 = pageDict[PdfNames.Parent] as PdfCosDictionary;
+
+                    while (parentDict1 != null)
+                    {
+                        rotate = parentDict1[PdfNames.Rotate] as PdfCosNumber;
+
+                        if (rotate == null)
+                        {
+                            PdfCosIndirectReference tmpRef = parentDict1[PdfNames.Rotate] as PdfCosIndirectReference;
+                            if (tmpRef != null)
+                            {
+                                Disk disk = this.xreftable[tmpRef.ObjectNumber];
+
+                                if (disk == null)
+                                    break;
+
+                                if (disk.HidePane == null)
+                                {
+                                    disk.HidePane = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
+                                }
+
+                                rotate = disk.HidePane as PdfCosNumber;
+                            }
+                        }
+
+                        if (rotate != null)
+                            break;
+
+                        parentDict1 = parentDict1[PdfNames.Parent] as PdfCosDictionary;
+                    }
+                }
+
+                if (rotate != null)
+                {
+                    pageDict[PdfNames.Rotate] = rotate as PdfCosObject;
+                }
+            }
+        }
+
+        private void BatchBuildDialog(PdfCosDictionary pageDict)
+        {
+            if (pageDict[PdfNames.Resources] == null)
+            {
+                PdfCosDictionary result = null;
+
+                if (pageDict[PdfNames.Parent] != null)
+                {
+                    PdfCosIndirectReference parent = pageDict[PdfNames.Parent] as PdfCosIndirectReference;
+                    while (parent != null)
+                    {
+                        Disk disk = this.xreftable[parent.ObjectNumber];
+                        if (disk == null)
+                            break;
+
+                        PdfCosDictionary parentDict = disk.HidePane as PdfCosDictionary;
+                        if (parentDict == null)
+                            break;
+
+                        result = parentDict[PdfNames.Resources] as PdfCosDictionary;
+
+                        if (result != null)
+                            break;
+
+                        parent = parentDict[PdfNames.Parent] as PdfCosIndirectReference;
+                    }
+
+                    PdfCosDictionary parentDict1 = pageDict[PdfNames.Parent] as PdfCosDictionary;
+
+                    while (parentDict1 != null)
+                    {
+                        result = parentDict1[PdfNames.Resources] as PdfCosDictionary;
+
+                        if (result == null)
+                        {
+                            PdfCosIndirectReference tmpRef = parentDict1[PdfNames.Resources] as PdfCosIndirectReference;
+                            if (tmpRef != null)
+                            {
+                                pageDict[PdfNames.Resources] = tmpRef;
+                            }
+                        }
+
+                        if (result != null)
+                            break;
+
+                        parentDict1 = parentDict1[PdfNames.Parent] as PdfCosDictionary;
+                    }
+                }
+
+                if (result != null)
+                {
+                    pageDict[PdfNames.Resources] = result as PdfCosObject;
+                }
+            }
+        }
+
+        internal PdfCosDictionary OrderImage(int pageNumber)
+        {
+            if (pageNumber < 0 || pageNumber >= foundPages)
+                throw new ArgumentOutOfRangeException("pageNumber");
+
+            PdfCosDictionary pageDict = AddView(pageNumber);
+
+            GenerateTextFile(pageDict, PdfNames.MediaBox);
+            GenerateTextFile(pageDict, PdfNames.CropBox);
+
+            PdfCosDictionary newPageDict = new PdfCosDictionary();
+
+            newPageDict[PdfNames.MediaBox] = pageDict[PdfNames.MediaBox];
+            newPageDict[PdfNames.CropBox] = pageDict[PdfNames.CropBox];
+            newPageDict[PdfNames.Rotate] = pageDict[PdfNames.Rotate];
+            newPageDict[PdfNames.Contents] = pageDict[PdfNames.Contents];
+            newPageDict[PdfNames.Resources] = pageDict[PdfNames.Resources];
+            newPageDict[PdfNames.Group] = pageDict[PdfNames.Group];
+
+            BuildProcess(newPageDict, true);
+
+            GenerateTextFile(newPageDict, PdfNames.MediaBox);
+            GenerateTextFile(newPageDict, PdfNames.CropBox);
+
+            return newPageDict;
+        }
+
+        internal PcitureFactory ViewBuilder
+        {
+            get { return parser; }
+        }
+
+        internal PdfSecurityHandler ListPartition
+        {
+            get { return secHandler; }
+        }
+
+        internal string ExitAspect
+        {
+            get { return pdfversion; }
+        }
+
+        internal long RebuildIcon
+        {
+            get { return startxref; }
+        }
+
+        internal bool SplitWindow
+        {
+            get { return streamDetected; }
+        }
+
+        internal OutlineConverter EditMenuItem
+        {
+            get { return trailer; }
+        }
+
+        internal PdfCosDictionary ReduceXmlFile
+        {
+            get { return ocPropertiesDict; }
+        }
+
+        internal PdfCosDictionary CloneView
+        {
+            get { return acroFormDict; }
+        }
+
+        internal PdfCosDictionaryContainer SortBuilder
+        {
+            get { return infoObj; }
+        }
+
+        internal Disk[] ResolvePane
+        {
+            get { return xreftable; }
+        }
+
+        internal List<PdfCosObject> AllocateMenuItem
+        {
+            get { return pagesRenumberChilds; }
+        }
+
+        internal int GenerateResource
+        {
+            get { return foundPages; }
+        }
+
+        internal long FreeDirectory
+        {
+            get { return xreftable.Length; }
+        }
+
+        internal bool DisconnectForm()
+        {
+            bool cont = false;
+
+            if (OpenBuilder())
+            {
+                startxref = BuildImage();
+                if (startxref > 0)
+                {
+                    if (ExtractDisk(buffer, startxref))
+                    {
+                        cont = true;
+                        for (int i = 0; i < xreftable.Length; i++)
+                        {
+                            if (xreftable[i] != null && xreftable[i].EditEditor == 'n')
+                            {
+                                if (xreftable[i].SplitControl >= 0)
+                                {
+                                    if (xreftable[i].SplitControl < file.Length)
+                                    {
+                                        continue;
+                                    }
+                                }
+
+                                cont = false;
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+
+            return cont;
+        }
+
+        private void TogglePartition(long newSize)
+        {
+            if (xreftable == null)
+            {
+                xreftable = new Disk[newSize];
+            }
+            else if (newSize > xreftable.Length)
+            {
+                Disk[] tmpTable = new Disk[newSize];
+                Array.Copy(xreftable, 0, tmpTable, 0, xreftable.Length);
+
+                xreftable = tmpTable;
+            }
+        }
+
+        internal bool OpenBuilder()
+        {
+            long pos = file.Seek(0, SeekOrigin.Begin);
+
+            int read = file.Read(buffer, 0, 1024);
+
+            // Searching for PDF/FDF version header (bytes 25 50 44 46 2D) anywhere withing first 1024 bytes.
+            byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
+            int headerOffset = StubStack.BatchBuildAddin(buffer, 0, header);
+
+            if (headerOffset >= 0)
+            {
+                pdfversion = ActivatorFactory.GenerateBookmark.ConnectDirectory(buffer, headerOffset + 5, 3);
+            }
+
+            return headerOffset >= 0;
+        }
+
+        internal long BuildImage()
+        {
+            byte[] buffer = new byte[4096];
+            long startxref = -1;
+
+            long filesize = file.Length;
+            long seekPos = filesize < buffer.Length ? 0 : filesize - buffer.Length;
+            file.Seek(seekPos, SeekOrigin.Begin);
+            int read = file.Read(buffer, 0, buffer.Length);
+
+            if (read > 0)
+            {
+                byte[] keyword = new byte[] { (byte)'s', (byte)'t', (byte)'a', (byte)'r', (byte)'t', (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
+
+                for (int i = read - keyword.Length; i >= 0; i--)
+                {
+                    if (StubStack.FreeReference(buffer, i, keyword, 0, keyword.Length))
+                    {
+                        i += 9;
+
+                        while (StubStack.BatchBuildTextFile(buffer[i]) && i < read)
+                            i++;
+
+                        int start = i;
+
+                        while (buffer[i] >= (byte)'0' && buffer[i] <= (byte)'9' && i < read)
+                            i++;
+
+                        startxref = (long)ComponentStream.DeletePage(buffer, start, i - start);
+                        break;
+                    }
+                }
+            }
+
+            return startxref;
+        }
+
+        internal bool ExtractDisk(byte[] buffer, long offset)
+        {
+            if (AttachActivity(buffer, offset))
+            {
+                PdfCosStream stream = streams[streams.Count - 1];
+
+                long xrefstm = (long)stream.AllocateMenuItem("/XRefStm", -1d);
+                if (xrefstm > 0)
+                {
+                    if (!ExtractDisk(buffer, xrefstm))
+                        return false;
+                }
+
+                long prev = (long)stream.AllocateMenuItem("/Prev", -1d);
+                if (prev > 0)
+                {
+                    if (!ExtractDisk(buffer, prev))
+                        return false;
+                }
+
+                return true;
+            }
+
+            return false;
+        }
+
+        internal bool AttachActivity(byte[] buffer, long offset)
+        {
+            bool result = false;
+
+            long oldpos = file.Seek(offset, SeekOrigin.Begin);
+
+            int peek = file.ReadByte();
+            while (StubStack.BatchBuildTextFile(peek))
+                peek = file.ReadByte();
+
+            long newpos = file.Seek(-1, SeekOrigin.Current);
+
+            if (peek == 'x')
+            {
+                if (!initTableFlag)
+                {
+                    initTableFlag = true;
+                    streamDetected = false;
+                }
+
+                result = OrderPath(buffer);
+            }
+            else if (peek >= (byte)'0' && peek <= (byte)'9')
+            {
+                if (!initTableFlag)
+                {
+                    initTableFlag = true;
+                    streamDetected = true;
+                }
+
+                result = RemoveDockingPane(buffer);
+            }
+
+            return result;
+        }
+
+        private bool OrderPath(byte[] buffer)
+        {
+            byte[] buff4 = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
+            int offset = file.AllocateConnection(buffer);
+            if (StubStack.BatchBuildAddin(buffer, 0, buff4) == -1)
+                return false;
+
+            ConditionLayout ret;
+            int number;
+
+            while (true)
+            {
+                parser.SplitControl.ViewForm();
+                int peek = file.Peek();
+                if (peek < (byte)'0' || peek > (byte)'9')
+                    break;
+
+                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                if (ret != ConditionLayout.nodeCount)
+                    return false;
+                long num = (int)ComponentStream.DeletePage(buffer, 0, number);
+
+                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                if (ret != ConditionLayout.nodeCount)
+                    return false;
+                int count = (int)ComponentStream.DeletePage(buffer, 0, number);
+
+                if (num < 0 || count < 0 || num + count > file.Length)
+                    return false;
+
+                TogglePartition(num + count);
+
+                for (int i = (int)num; i < num + count; i++)
+                {
+                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                    if (ret != ConditionLayout.nodeCount)
+                        return false;
+                    long objOffset = (long)ComponentStream.DeletePage(buffer, 0, number);
+
+                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                    if (ret != ConditionLayout.nodeCount)
+                        return false;
+                    int objGen = (int)ComponentStream.DeletePage(buffer, 0, number);
+
+                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                    char objFreeOrUsed = (char)buffer[0];
+
+                    // Creating dummy object for 0 object number.
+                    if (objOffset == 0 && objGen == 65535 && objFreeOrUsed == 'f' && i == 1)
+                    {
+                        i = 0;
+                    }
+
+                    if (xreftable[i] == null)
+                    {
+                        xreftable[i] = new Disk(objOffset, objGen, objFreeOrUsed);
+                    }
+                }
+            }
+
+            number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+            if (ret != ConditionLayout.containerMap)
+                return false;
+
+            number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+            if (ret != ConditionLayout.rootHandler)
+                return false;
+
+            PdfCosDictionary dict = parser.HidePane(buffer, 0, 0);
+            if (dict == null)
+                return false;
+
+            PdfCosStream stream = dict.BuildImage();
+            streams.Add(stream);
+
+            return true;
+        }
+
+        internal bool RemoveDockingPane(byte[] buffer)
+        {
+            bool result = false;
+
+            PdfCosStream stream = parser.ResolveProcess(buffer, true) as PdfCosStream;
+
+            if (stream != null)
+            {
+                streams.Add(stream);
+
+                int size = stream.GenerateResource("/Size", 0);
+                if (size < 0 || size > file.Length || stream.RemoveDockingPane < 0 || stream.RemoveDockingPane >= file.Length)
+                    return false;
+
+                this.TogglePartition(size);
+
+                if (stream.RemoveDockingPane >= xreftable.Length)
+                {
+                    this.TogglePartition(stream.RemoveDockingPane + 1);
+                }
+
+                PdfCosArray wArr = stream["/W"] as PdfCosArray;
+                if (wArr != null)
+                {
+                    int xrefentrysize1 = wArr.ListPartition(0);
+                    int xrefentrysize2 = wArr.ListPartition(1);
+                    int xrefentrysize3 = wArr.ListPartition(2);
+
+                    PdfBlockStream decodedStream = stream.DecodedStream as PdfBlockStream;
+
+                    PdfCosArray indexArr = stream["/Index"] as PdfCosArray;
+                    if (indexArr == null)
+                    {
+                        result = ResolveForm(decodedStream, 0, size, xrefentrysize1, xrefentrysize2, xrefentrysize3);
+                    }
+                    else
+                    {
+                        for (int i = 0; i < indexArr.Length; i += 2)
+                        {
+                            int first = indexArr.ListPartition(i);
+                            int count = indexArr.ListPartition(i + 1);
+
+                            if (first < 0 || count < 0 || (long)first + count > file.Length)
+                                return false;
+
+                            this.TogglePartition((long)first + count);
+
+                            result = ResolveForm(decodedStream, first, count, xrefentrysize1, xrefentrysize2, xrefentrysize3);
+                        }
+                    }
+                }
+            }
+
+            return result;
+        }
+
+        internal bool ResolveForm(PdfBlockStream stream, int first, int count, int nxrefentrysize1, int nxrefentrysize2, int nxrefentrysize3)
+        {
+            int xrefentrysize1 = 0;
+            int xrefentrysize2 = 0;
+            int xrefentrysize3 = 0;
+
+            for (int i = first; i < first + count; i++)
+            {
+                xrefentrysize1 = xrefentrysize2 = xrefentrysize3 = 0;
+
+                for (int j = 0; j < nxrefentrysize1; j++)
+                {
+                    xrefentrysize1 = (xrefentrysize1 << 8) + stream.ReadByte();
+                }
+
+                for (int j = 0; j < nxrefentrysize2; j++)
+                {
+                    xrefentrysize2 = (xrefentrysize2 << 8) + stream.ReadByte();
+                }
+
+                for (int j = 0; j < nxrefentrysize3; j++)
+                {
+                    xrefentrysize3 = (xrefentrysize3 << 8) + stream.ReadByte();
+                }
+
+                if (xreftable[i] == null)
+                {
+                    int entryType1 = nxrefentrysize1 != 0 ? xrefentrysize1 : 1;
+                    char entry1 = entryType1 == 0 ? 'f' : (entryType1 == 1 ? 'n' : (entryType1 == 2 ? 'o' : '\0'));
+
+                    long entry2 = nxrefentrysize2 != 0 ? xrefentrysize2 : 0;
+                    int entry3 = nxrefentrysize3 != 0 ? xrefentrysize3 : 0;
+
+                    xreftable[i] = new Disk(entry2, entry3, entry1);
+                }
+            }
+
+            return true;
+        }
+
+        internal PdfCosObject TogglePciture(PdfCosIndirectReference objRef, PdfSecurityHandler secHandler, bool lockObj = true)
+        {
+            PdfCosObject obj = null;
+
+            long objNum = objRef.ObjectNumber;
+
+            if (objNum > 0 && objNum < xreftable.Length)
+            {
+                Disk xreftableEntry = xreftable[objNum];
+
+                if (xreftableEntry != null)
+                {
+                    obj = xreftableEntry.HidePane;
+                    PdfCosStream stream = obj as PdfCosStream;
+                    bool alloc = (stream != null && stream.SortActivator) && lockObj;
+
+                    if (obj == null || alloc)
+                    {
+                        switch (xreftableEntry.EditEditor)
+                        {
+                            case 'n':
+                                {
+                                    long pos = file.Seek(xreftableEntry.SplitControl, SeekOrigin.Begin);
+                                    obj = parser.ResolveProcess(buffer, lockObj);
+
+                                    PdfCosStream tmpStream = obj as PdfCosStream;
+                                    if (tmpStream != null && tmpStream.EditEmulator > 0 && tmpStream.InternalStream == null && lockObj)
+                                    {
+                                        PdfCosIndirectReference streamLenRef = tmpStream[PdfNames.Length] as PdfCosIndirectReference;
+
+                                        if (streamLenRef != null)
+                                        {
+                                            PdfCosNumber streamLen = TogglePciture(streamLenRef, secHandler, true) as PdfCosNumber;
+
+                                            if (streamLen != null)
+                                            {
+                                                long pos1 = file.Seek(tmpStream.EditEmulator, SeekOrigin.Begin);
+                                                tmpStream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)tmpStream.RemoveDockingPane, (int)tmpStream.GenerateTextFile, secHandler, buffer));
+                                            }
+                                        }
+                                    }
+
+                                    break;
+                                }
+
+                            case 'o':
+                                {
+                                    PdfCosIndirectReference objStmRef = new PdfCosIndirectReference((int)xreftableEntry.SplitControl, 0);
+
+                                    PdfCosStream objStm = TogglePciture(objStmRef, secHandler, true) as PdfCosStream;
+                                    if (objStm != null)
+                                    {
+                                        JoinNetwork(objStm, (int)objNum);
+                                        obj = xreftable[objNum].HidePane;
+
+                                        PdfCosDictionary dict = obj as PdfCosDictionary;
+                                        if (dict != null)
+                                        {
+                                            // It's just an Dictionary. Relocating it.
+                                            PdfCosDictionaryContainer newDict = new PdfCosDictionaryContainer(dict);
+                                            newDict.RemoveDockingPane = objNum;
+                                            newDict.OriginalObjectNumber = objNum;
+
+                                            xreftable[objNum].HidePane = newDict;
+                                            obj = newDict;
+                                        }
+                                    }
+
+                                    break;
+                                }
+
+                            case 'f':
+                                obj = PdfCosNull.DeleteFile;
+                                break;
+                        }
+
+                        xreftableEntry.HidePane = obj;
+                    }
+                }
+            }
+
+            return obj;
+        }
+
+        private void JoinNetwork(PdfCosStream stream, int objNum)
+        {
+            int number = stream.GenerateResource("/N", 0);
+
+            int first = stream.GenerateResource("/First", 0);
+            int[] objNums = new int[number];
+            int[] offsets = new int[number];
+
+            PdfBlockStream decodedStream = stream.DecodedStream as PdfBlockStream;
+
+            PcitureFactory tmpParser = new PcitureFactory(decodedStream);
+            ConditionLayout ret = ConditionLayout.nodeCount;
+            for (int i = 0; i < number; i++)
+            {
+                int num = tmpParser.SplitControl.ConnectDirectory(buffer, out ret);
+                if (ret == ConditionLayout.nodeCount)
+                {
+                    objNums[i] = (int)ComponentStream.DeletePage(buffer, 0, num);
+                }
+
+                num = tmpParser.SplitControl.ConnectDirectory(buffer, out ret);
+                if (ret == ConditionLayout.nodeCount)
+                {
+                    offsets[i] = (int)ComponentStream.DeletePage(buffer, 0, num);
+                }
+            }
+
+            for (int i = 0; i < number; i++)
+            {
+                if (objNums[i] < 1 || objNums[i] >= xreftable.Length)
+                    throw new PdfInvalidDataException(string.Format("Object {0} is out of range (1..{1})", objNums[i], xreftable.Length - 1));
+
+                long pos = decodedStream.Seek(first + offsets[i], SeekOrigin.Begin);
+
+                PdfCosObject o = tmpParser.ConnectDirectory(buffer, objNums[i]);
+
+                if (xreftable[objNums[i]].EditEditor == 'o')
+                {
+                    if (xreftable[objNums[i]].SplitControl == stream.RemoveDockingPane)
+                        xreftable[objNums[i]].HidePane = o;
+                }
+            }
+        }
+
+        internal void JoinDockingPane()
+        {
+            for (int i = 0; i < xreftable.Length; i++)
+            {
+                if (xreftable[i] != null && xreftable[i].HidePane != null)
+                {
+                    PdfCosObjectType type = xreftable[i].HidePane.Type;
+                    switch (type)
+                    {
+                        case PdfCosObjectType.Cos:
+                        case PdfCosObjectType.Dictionary:
+                            ViewBookmark(xreftable[i].HidePane as PdfCosDictionary);
+                            break;
+                        case PdfCosObjectType.Array:
+                            DeleteFile(xreftable[i].HidePane as PdfCosArray);
+                            break;
+                    }
+                }
+            }
+        }
+
+        private void ViewBookmark(PdfCosDictionary dict)
+        {
+            foreach (string key in dict.Keys)
+            {
+                PdfCosObjectType type = dict[key].Type;
+                switch (type)
+                {
+                    case PdfCosObjectType.IndirectReference:
+                        {
+                            PdfCosObject obj = this.TogglePciture(dict[key] as PdfCosIndirectReference, secHandler);
+                            if (obj == null)
+                                obj = PdfCosNull.DeleteFile;
+
+                            dict[key] = obj;
+                            break;
+                        }
+                    case PdfCosObjectType.Dictionary:
+                        ViewBookmark(dict[key] as PdfCosDictionary);
+                        break;
+                    case PdfCosObjectType.Array:
+                        DeleteFile(dict[key] as PdfCosArray);
+                        break;
+                }
+            }
+        }
+
+        private void DeleteFile(PdfCosArray array)
+        {
+            for (int i = 0; i < array.Length; i++)
+            {
+                PdfCosObjectType type = array[i].Type;
+                switch (type)
+                {
+                    case PdfCosObjectType.IndirectReference:
+                        {
+                            PdfCosObject obj = this.TogglePciture(array[i] as PdfCosIndirectReference, secHandler);
+                            if (obj == null)
+                                obj = PdfCosNull.DeleteFile;
+
+                            array[i] = obj;
+                            break;
+                        }
+                    case PdfCosObjectType.Dictionary:
+                        ViewBookmark(array[i] as PdfCosDictionary);
+                        break;
+                    case PdfCosObjectType.Array:
+                        DeleteFile(array[i] as PdfCosArray);
+                        break;
+                }
+            }
+        }
+
+        internal int SortActivator(long objNum)
+        {
+            return pagesRenumberChildsObjNums.IndexOf(objNum);
+        }
+
+        internal PdfCosDictionary AddView(int pageNumber)
+        {
+            if (pageNumber < 0 || pageNumber >= foundPages)
+                throw new ArgumentOutOfRangeException("pageNumber");
+
+            PdfCosDictionary pagesDict = trailer[PdfNames.Pages] as PdfCosDictionary;
+
+            PdfCosArray path = new PdfCosArray();
+            path.Add(pagesDict);
+
+            int firstPageNum = 0;
+
+            return AddView(pagesDict, pageNumber, ref firstPageNum);
+        }
+
+        private PdfCosDictionary AddView(PdfCosDictionary pageNode, int pageNumber, ref int firstPageNum)
+        {
+            if ((pageNode.FreeDirectory("/Type", "") == "/Page" || pageNode[PdfNames.Kids] == null) && pageNumber == firstPageNum)
+            {
+                return pageNode;
+            }
+
+            // PDF Reference 1.7, 3.6.2. Page Tree.
+            int count = pageNode.GenerateResource("/Count", 1);
+
+            if (pageNumber >= firstPageNum && pageNumber < firstPageNum + count)
+            {
+                // This node has leaf node, we should search it.
+                PdfCosArray kids = pageNode[PdfNames.Kids] as PdfCosArray;
+                if (kids == null)
+                {
+                    PdfCosIndirectReference kidsRef = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
+                    if (kidsRef != null)
+                    {
+                        kids = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                    }
+                }
+
+                if (kids == null)
+                    return null;
+
+                PdfCosDictionary kidDict = null;
+                for (int j = 0; j < kids.Length; j++)
+                {
+                    kidDict = kids[j] as PdfCosDictionary;
+                    if (kidDict == null)
+                    {
+                        PdfCosIndirectReference kid = kids[j] as PdfCosIndirectReference;
+
+                        if (kid != null)
+                        {
+                            kidDict = TogglePciture(kid, secHandler, true) as PdfCosDictionary;
+                        }
+                    }
+
+                    kidDict = AddView(kidDict, pageNumber, ref firstPageNum);
+
+                    // Found target page.
+                    if (kidDict != null)
+                    {
+                        return kidDict;
+                    }
+                }
+            }
+            else
+            {
+                firstPageNum += count;
+            }
+
+            return null;
+        }
+
+        private void BuildProcess(PdfCosObject o, bool lockObj)
+        {
+            Stack<PdfCosObject> objects = new Stack<PdfCosObject>();
+            objects.Push(o);
+
+            Dictionary<PdfCosDictionaryContainer, bool> relocatedDicts = new Dictionary<PdfCosDictionaryContainer, bool>();
+
+            while (objects.Count > 0)
+            {
+                PdfCosObject pdfCosObject = objects.Pop();
+                PdfCosObjectType type = pdfCosObject.Type;
+
+                switch (type)
+                {
+                    case PdfCosObjectType.Cos:
+                    case PdfCosObjectType.Dictionary:
+                        {
+                            if (pdfCosObject.Type == PdfCosObjectType.Cos && lockObj)
+                            {
+                                (pdfCosObject as PdfCosDictionaryContainer).RemoveDockingPane = 0;
+                                (pdfCosObject as PdfCosDictionaryContainer).BatchBuildDialog = true;
+                            }
+
+                            PdfCosDictionary dict = pdfCosObject as PdfCosDictionary;
+
+                            string[] keys = dict.Keys;
+                            for (int i = 0; i < keys.Length; i++)
+                            {
+                                pdfCosObject = dict[keys[i]];
+
+                                type = pdfCosObject.Type;
+
+                                if (type == PdfCosObjectType.IndirectReference)
+                                {
+                                    pdfCosObject = TogglePciture(pdfCosObject as PdfCosIndirectReference, secHandler, true);
+                                    if (pdfCosObject != null)
+                                    {
+                                        PdfCosObject prevKid = dict[keys[i]];
+                                        type = pdfCosObject.Type;
+
+                                        dict[keys[i]] = pdfCosObject;
+
+                                        if (pdfCosObject.Type == PdfCosObjectType.Cos)
+                                        {
+                                            // Converting original dictionaries to extended ones and to subobjects too.
+                                            pdfCosObject = pdfCosObject as PdfCosDictionaryContainer;
+
+                                            type = PdfCosObjectType.Dictionary;
+                                            string dictType = (pdfCosObject as PdfCosDictionary).FreeDirectory("/Type", "");
+                                            if ("/Page" == dictType || "/Pages" == dictType)
+                                            {
+                                                type = PdfCosObjectType.IndirectReference;
+                                                dict[keys[i]] = prevKid;
+                                            }
+                                        }
+                                    }
+                                }
+
+                                if (type == PdfCosObjectType.Array || type == PdfCosObjectType.Dictionary)
+                                {
+                                    objects.Push(pdfCosObject);
+                                }
+                            }
+
+                            dict.BatchBuildDialog = (false);
+
+                            break;
+                        }
+                    case PdfCosObjectType.Array:
+                        {
+                            PdfCosArray arr = pdfCosObject as PdfCosArray;
+
+                            for (int i = 0; i < arr.Length; i++)
+                            {
+                                pdfCosObject = arr[i];
+
+                                type = pdfCosObject.Type;
+
+                                if (type == PdfCosObjectType.IndirectReference)
+                                {
+                                    pdfCosObject = TogglePciture(pdfCosObject as PdfCosIndirectReference, secHandler, true);
+
+                                    if (pdfCosObject != null)
+                                    {
+                                        if (pdfCosObject.Type == PdfCosObjectType.Cos)
+                                        {
+                                            string dictType = (pdfCosObject as PdfCosDictionary).FreeDirectory("/Type", "");
+                                            if ("/Page" != dictType)
+                                            {
+                                                arr[i] = pdfCosObject;
+
+                                                type = PdfCosObjectType.Dictionary;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            type = pdfCosObject.Type;
+                                            arr[i] = pdfCosObject;
+                                        }
+                                    }
+                                }
+
+                                if (type == PdfCosObjectType.Array || type == PdfCosObjectType.Dictionary)
+                                {
+                                    objects.Push(pdfCosObject);
+                                }
+                            }
+
+                            arr.BatchBuildDialog = (false);
+
+                            break;
+                        }
+                }
+            }
+
+            relocatedDicts.Clear();
+        }
+
+        internal bool EditEmulator(long offset)
+        {
+            file.Position = offset;
+
+            long currentPosition = file.Position;
+
+            int read = file.Read(buffer, 0, 1024);
+
+            file.Position = currentPosition;
+
+            // Searching for PDF version header (bytes 25 50 44 46 2D) anywhere withing first 1024 bytes.
+            byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
+            int versionOffset = StubStack.BatchBuildAddin(buffer, 0, header);
+
+            if (versionOffset >= 0)
+            {
+                file.Position = currentPosition + versionOffset + 8;
+            }
+
+            PdfCosObject encrypt = null;
+            PdfCosObject id = null;
+            PdfCosObject root = null;
+            PdfCosObject info = null;
+            PdfCosObject prev = null;
+
+            long trailerOffset = 0;
+            long newObjNum = 0;
+            long newObjCount = 0;
+            long newObjGen = 0;
+            long buf = 0;
+            long newObjOffset = 0;
+
+            List<long[]> newEntries = new List<long[]>();
+
+            int number;
+            ConditionLayout ret;
+            do
+            {
+                trailerOffset = file.Position;
+                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                if (ret == ConditionLayout.nodeCount)
+                {
+                    buf = newObjOffset;
+                    newObjNum = newObjGen;
+                    newObjOffset = trailerOffset;
+                    newObjGen = (int)ComponentStream.DeletePage(buffer, 0, number);
+                }
+
+                if (ret == ConditionLayout.keywordsToken)
+                {
+                    long[] newEntry = new long[3];
+
+                    newEntry[0] = newObjNum;
+                    newEntry[1] = newObjGen;
+                    newEntry[2] = buf;
+
+                    if (newObjNum >= 0 && newObjNum < file.Length)
+                    {
+                        newEntries.Add(newEntry);
+
+                        if (newObjNum > newObjCount)
+                            newObjCount = newObjNum;
+                    }
+
+                    PdfCosDictionary trailerDict = OrderDialog(ref encrypt, ref id);
+
+                    if (trailerDict != null)
+                    {
+                        if (trailerDict.GetKeyValueAsString(PdfNames.Type, "") == "/XRef")
+                        {
+                            if (trailerDict[PdfNames.Encrypt] != null)
+                                encrypt = trailerDict[PdfNames.Encrypt];
+
+                            if (trailerDict[PdfNames.ID] != null)
+                                id = trailerDict[PdfNames.ID];
+
+                            if (trailerDict[PdfNames.Root] != null)
+                                root = trailerDict[PdfNames.Root];
+
+                            if (trailerDict[PdfNames.Info] != null)
+                                info = trailerDict[PdfNames.Info];
+
+                            if (trailerDict[PdfNames.Prev] != null)
+                                prev = trailerDict[PdfNames.Prev];
+
+                            PdfCosStream xrefStm = new PdfCosStream();
+
+                            xrefStm[PdfNames.Size] = (new PdfCosNumber(newObjCount + 1));
+                            xrefStm[PdfNames.Root] = root;
+                            xrefStm[PdfNames.Encrypt] = encrypt;
+                            xrefStm[PdfNames.Info] = info;
+                            xrefStm[PdfNames.Prev] = prev;
+                            xrefStm[PdfNames.ID] = id;
+
+                            streams.Insert(0, xrefStm);
+                        }
+                    }
+                }
+
+                if (ret == ConditionLayout.rootHandler)
+                {
+                    PdfCosDictionary trailerDict = parser.HidePane(buffer, 0, 0);
+
+                    if (trailerDict[PdfNames.Encrypt] != null)
+                        encrypt = trailerDict[PdfNames.Encrypt];
+
+                    if (trailerDict[PdfNames.ID] != null)
+                        id = trailerDict[PdfNames.ID];
+
+                    if (trailerDict[PdfNames.Root] != null)
+                        root = trailerDict[PdfNames.Root];
+
+                    if (trailerDict[PdfNames.Info] != null)
+                        info = trailerDict[PdfNames.Info];
+
+                    if (trailerDict[PdfNames.Prev] != null)
+                        prev = trailerDict[PdfNames.Prev];
+
+                    PdfCosStream xrefStm = new PdfCosStream();
+
+                    xrefStm[PdfNames.Size] = (new PdfCosNumber(newObjCount + 1));
+                    xrefStm[PdfNames.Root] = root;
+                    xrefStm[PdfNames.Encrypt] = encrypt;
+                    xrefStm[PdfNames.Info] = info;
+                    xrefStm[PdfNames.Prev] = prev;
+                    xrefStm[PdfNames.ID] = id;
+
+                    streams.Insert(0, xrefStm);
+                }
+
+                if (ret == ConditionLayout.variableCollection)
+                {
+                    file.ReadByte();
+                }
+            }
+            while (ret != ConditionLayout.previousFilter);
+
+            this.TogglePartition(newObjCount + 1);
+
+            // Updating xreftable.
+            for (int i = 0; i < newEntries.Count; i++)
+            {
+                long[] newEntry = newEntries[i];
+                newObjNum = newEntry[0];
+                newObjGen = newEntry[1];
+                buf = newEntry[2];
+
+                xreftable[newObjNum] = new Disk(buf, (int)newObjGen, 'n');
+            }
+            xreftable[0] = new Disk(0, 65536, 'f');
+
+            return true;
+        }
+
+        private PdfCosDictionary OrderDialog(ref PdfCosObject encrypt, ref PdfCosObject id)
+        {
+            long length = 0;
+            long pos = 0;
+            PdfCosDictionary trailerDict = null;
+
+            ConditionLayout ret;
+
+            int number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+            if (ret == ConditionLayout.rootHandler)
+            {
+                trailerDict = parser.HidePane(buffer, 0, 0);
+                if (trailerDict == null)
+                    throw new PdfInvalidDataException("Cannot parse dictionary.");
+
+                if (trailerDict.FreeDirectory("/Type", "") == "/XRef")
+                {
+                    if (trailerDict[PdfNames.Encrypt] != null)
+                        encrypt = trailerDict[PdfNames.Encrypt];
+
+                    if (trailerDict[PdfNames.ID] != null)
+                        id = trailerDict[PdfNames.ID];
+                }
+
+                length = trailerDict.GenerateResource("/Length", 0);
+                if (length == 0 && trailerDict[PdfNames.Length] is PdfCosIndirectReference)
+                {
+                    length++;
+                }
+            }
+
+            while (ret != ConditionLayout.captionInitialized && ret != ConditionLayout.childHandler &&
+                ret != ConditionLayout.variableCollection && ret != ConditionLayout.previousFilter)
+            {
+                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+            }
+
+            if (ret == ConditionLayout.captionInitialized)
+            {
+                int b = file.ReadByte();
+                if (b == 13)
+                {
+                    b = file.Peek();
+                    if (b == 10)
+                        file.ReadByte();
+                }
+
+                pos = file.Position;
+
+                if (length > 0)
+                {
+                    file.Position = pos + length;
+
+                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                    if (ret != ConditionLayout.nextId)
+                    {
+                        file.Position = pos;
+
+                        byte[] buff9 = new byte[] { (byte)'e', (byte)'n', (byte)'d', (byte)'s', (byte)'t', (byte)'r', (byte)'e', (byte)'a', (byte)'m' };
+                        byte[] buff6 = new byte[] { (byte)'e', (byte)'n', (byte)'d', (byte)'o', (byte)'b', (byte)'j' };
+                        int len = buff6.Length;
+
+                        int read = file.Read(buffer, 0, len);
+
+                        while (!StubStack.FreeReference(buffer, 0, buff9, 0, len) && !StubStack.FreeReference(buffer, 0, buff6, 0, len))
+                        {
+                            b = file.ReadByte();
+                            if (b == -1)
+                            {
+                                break;
+                            }
+
+                            for (int i = 0; i < len - 1; i++)
+                            {
+                                buffer[i] = buffer[i + 1];
+                            }
+                            buffer[len - 1] = (byte)b;
+                        }
+
+                        length = (file.Position - pos) - len;
+                    }
+                }
+            }
+
+            return trailerDict;
+        }
+
+        internal void DeployImage()
+        {
+            PdfCosIndirectReference rootRef = streams[0][PdfNames.Root] as PdfCosIndirectReference;
+            if (rootRef != null)
+            {
+                Disk disk = xreftable[rootRef.ObjectNumber];
+                trailer = new OutlineConverter(disk.HidePane as PdfCosDictionary);
+            }
+        }
+    }
+}

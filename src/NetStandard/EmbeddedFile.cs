@@ -1,0 +1,186 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Provides access to embedded file.
+	/// </summary>
+	internal class EmbeddedFile
+    {
+
+        #region private fields
+
+        private PdfCosStream stream;
+
+        #endregion //private fields
+
+        #region constructos
+
+        internal EmbeddedFile()
+        {
+            stream = new PdfCosStream();
+        }
+
+        internal EmbeddedFile(PdfCosStream stream)
+		{
+            this.stream = stream;
+		}
+
+		#endregion //constructos
+
+		/// <summary>
+		/// Gets embedded file object. 
+		/// </summary>
+		internal PdfCosStream Stream
+		{
+			get
+			{
+				return stream;
+			}
+		}
+
+		#region internal properties
+
+		/// <summary>
+		/// Gets or sets file data. 
+		/// </summary>
+		internal byte[] Data
+		{
+			get
+			{
+				return (stream.DecodedStream as PdfBlockStream).ChangeOutline();
+			}
+
+			set
+			{
+                if (value == null)
+                {
+                    throw new System.ArgumentNullException("fileData", "fileData cannot be null.");
+                }
+
+                // The bytes are stored through a new stream, and /Filter is set to FlateDecode so
+                // readers decode it as compressed data.
+                stream.InternalStream = PartitionContext.EditEditor(new System.IO.MemoryStream(value));
+                stream[PdfNames.Filter] = PdfNames.FlateDecode;
+                // /DL holds the decoded length, meaning the raw byte count before compression.
+                stream[PdfNames.DL] = new PdfCosNumber(value.Length);
+
+                // A /Params dictionary is created on demand so an existing one, with its dates, is
+                // kept.
+                PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
+                if (paramsObject == null)
+                {
+                    paramsObject = new PdfCosDictionary();
+                    stream[PdfNames.Params] = paramsObject;
+                }
+
+                // /Size repeats the uncompressed length. An empty array gives 0.
+                paramsObject[PdfNames.Size] = new PdfCosNumber(value.Length);
+                // Every data change also stamps the modification date with the local time.
+                SplitControl = DateTime.Now;
+            }
+		}
+
+		/// <summary>
+		/// Gets or sets file MIME subtype. 
+		/// </summary>
+		internal string MimeType
+		{
+			get
+			{
+                // Returns "" when there is no /Subtype. Otherwise the leading slash of the name is
+                // removed before the value is converted back.
+                string subtype = stream.FreeDirectory("/Subtype", "");
+                if (subtype.Length > 0)
+                {
+                    subtype = StubStack.SplitControl(subtype.Substring(1));
+                }
+                return subtype;
+            }
+
+            set
+			{
+                // The value is passed to StubStack.ViewForm before it is stored.
+                StubStack.ViewForm(value);
+                // The value is stored as a PDF name, which needs the leading slash.
+                stream[PdfNames.Subtype] = new PdfCosName("/" + value);
+            }
+		}
+
+		/// <summary>
+		/// Gets or sets file creation date. 
+		/// </summary>
+		internal DateTime CreationDate
+		{
+			get
+			{
+                // DateTime.MinValue means there is no /Params, no /CreationDate, or the date is
+                // empty.
+                DateTime creationDate = DateTime.MinValue;
+                PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
+                if (paramsObject != null)
+                {
+                    string encodedDate = paramsObject.FreeDirectory("/CreationDate", "");
+                    if (encodedDate != "")
+                    {
+                        creationDate = ComponentStream.ExitForm(encodedDate);
+                    }
+                }
+                return creationDate;
+            }
+
+            set
+			{
+                PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
+                if (paramsObject == null)
+                {
+                    paramsObject = new PdfCosDictionary();
+                    stream[PdfNames.Params] = paramsObject;
+                }
+
+                // The date is written as a PDF string in the form produced by
+                // ComponentStream.SplitControl.
+                paramsObject[PdfNames.CreationDate] = new PdfCosString(ComponentStream.SplitControl(value));
+            }
+		}
+
+		/// <summary>
+		/// Gets or sets modification date. 
+		/// </summary>
+		public DateTime SplitControl
+		{
+			get
+			{
+                // Like CreationDate, this returns DateTime.MinValue when no /ModDate is stored.
+                DateTime modDate = DateTime.MinValue;
+                PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
+                if (paramsObject != null)
+                {
+                    string encodedDate = paramsObject.FreeDirectory("/ModDate", "");
+                    if (encodedDate != "")
+                    {
+                        modDate = ComponentStream.ExitForm(encodedDate);
+                    }
+                }
+                return modDate;
+            }
+
+			set
+			{
+                PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
+                if (paramsObject == null)
+                {
+                    paramsObject = new PdfCosDictionary();
+                    stream[PdfNames.Params] = paramsObject;
+                }
+
+                paramsObject[PdfNames.ModDate] = new PdfCosString(ComponentStream.SplitControl(value));
+            }
+		}
+
+		#endregion //internal properties
+	}
+}

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Provides member to get display form xobject operators from page operator which pass through method.
+	/// </summary>
+	internal class FormXObjectOperatorCollector:Mivoza.Pdf.Transforms.PdfPageTransform
+	{
+		#region private fields
+
+		private PdfContentStreamOperatorCollection operators;
+
+		#endregion //private fields
+
+		#region constructors
+
+		internal FormXObjectOperatorCollector()
+		{
+            operators = new PdfContentStreamOperatorCollection();
+        }
+
+		#endregion //constructors
+
+		internal PdfContentStreamOperatorCollection Operators
+		{
+			get
+			{
+				return operators;
+			}
+		}
+
+		/// <summary>
+		/// An empty output stream is pushed and outputOperators is reset before Setup, so each run
+		/// starts fresh.
+		/// </summary>
+		internal override void SortOutline()
+		{
+            transformedStreams.Push(new PdfBlockStream());
+            outputOperators = new System.Collections.Generic.List<PdfContentStreamOperator>();
+
+            Setup();
+
+            // Only a /Contents array is parsed. A single stream or a missing entry adds no
+            // operators.
+            PdfCosArray contentsObject = context.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            if (contentsObject != null)
+            {
+                Deployment operatorParser = new Deployment(this);
+                operatorParser.Context = base.context;
+                // The streams are parsed in array order into one parser. Non-stream entries are
+                // skipped.
+                for (int i = 0; i < contentsObject.Length; ++i)
+                {
+                    PdfCosStream contentStreamObject = contentsObject[i] as PdfCosStream;
+                    if (contentStreamObject != null)
+                    {
+                        operatorParser.ParseContent(contentStreamObject.DecodedStream, false, false);
+                    }
+                }
+                // HandleEndParsing is called once, after the last stream, and only when an array
+                // was present.
+                operatorParser.HandleEndParsing();
+            }
+            // CleanUp runs even when nothing was parsed.
+            CleanUp();
+        }
+
+		protected override void TransformOperator(PdfContentStreamOperator input, List<PdfContentStreamOperator> output)
+		{
+            // Every operator is recorded in Operators, but only form XObject display operators are
+            // sent to the output.
+            operators.Add(input);
+            PdfDisplayFormXObjectOperator displayFormOperator = input as PdfDisplayFormXObjectOperator;
+            if (displayFormOperator != null)
+            {
+                output.Add(displayFormOperator);
+            }
+        }
+	}
+}

@@ -1,0 +1,108 @@
+using Mivoza.Pdf.Core;
+using System.ComponentModel;
+using System.IO;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Encryption;
+using System.Globalization;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class FunctionSettings : PdfCosStream
+	{
+		#region Fields
+
+		protected Stream _rawData;
+		private bool _ownRawData;
+		internal DeploymentEventArgs StreamSaver;
+
+		#endregion Fields
+
+		#region Constructors and Destructors
+
+		/// <summary>
+		/// The stream is disposed after saving only when ownRawData is true.
+		/// </summary>
+		internal FunctionSettings(Stream rawData, bool ownRawData)
+		{
+			_rawData = rawData;
+			_ownRawData = ownRawData;
+			// Length is an indirect number because its value is known only after the data is
+			// written.
+			StoreEditor lengthObject = new StoreEditor(new PdfCosNumber());
+			this[PdfNames.Length] = lengthObject;
+		}
+
+		#endregion Constructors and Destructors
+
+		#region Properties
+
+		internal bool OwnRawData
+		{
+			get
+			{
+				return _ownRawData;
+			}
+			set
+			{
+				_ownRawData = value;
+			}
+		}
+
+		#endregion Properties
+
+		#region Methods
+
+		/// <summary>
+		/// Readable summary; the stream data is shown as "...".
+		/// </summary>
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ObjectNumber, ObjectOffset, base.ToString());
+		}
+
+		internal override void Save(XmlFileResolver saveContext, long objectNumber)
+		{
+			if (IsCompressIndirect || !saveContext.IsInvalidAddress)
+			{
+				// Writes at most once per save context.
+				if (saveContext.ContextID != processedContextID)
+				{
+					WriteNoCheck(saveContext, objectNumber);
+				}
+			}
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override void WriteNoCheck(object saveContextObj, long objectNumber)
+		{
+			XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
+			// Marked as processed before writing, so a nested save of this stream does nothing.
+			processedContextID = saveContext.ContextID;
+			saveContext.ProcessObject[ObjectNumber] = saveContext.BaseIdentity.Position;
+			FileHelper.WriteNumbers(saveContext.BaseIdentity, new long[]
+				{
+					ObjectNumber
+				});
+			saveContext.BaseIdentity.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
+			// The dictionary, with Length as a reference, is written before the data.
+			SaveDictionaryToStream(saveContext, ObjectNumber);
+			saveContext.BaseIdentity.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
+			long streamPosition = saveContext.BaseIdentity.Position;
+			if (StreamSaver != null)
+			{
+				StreamSaver(_rawData, saveContext, ObjectNumber);
+			}
+			// With no StreamSaver nothing is written and Length becomes 0.
+			long streamEnd = saveContext.BaseIdentity.Position;
+			saveContext.BaseIdentity.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
+			saveContext.BaseIdentity.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
+			((this[PdfNames.Length] as StoreEditor).CosObject as PdfCosNumber).Value = streamEnd - streamPosition;
+			if (_ownRawData)
+			{
+				_rawData.Dispose();
+			}
+		}
+
+		#endregion Methods
+	}
+}

@@ -1,0 +1,194 @@
+using System;
+using System.IO;
+
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Builds font metrics from a binary printer font metrics stream; the current URL gives a
+	/// fallback name when the file holds none.
+	/// </summary>
+	internal class GroupAttribute
+	{
+		protected string currentUrl;
+
+		internal GroupAttribute(string currentUrl)
+		{
+			this.currentUrl = currentUrl;
+		}
+
+		/// <summary>
+		/// Reads in a fixed order: header first, then extended metrics, name and widths, each found
+		/// by seeking to an offset taken from the header.
+		/// </summary>
+		internal ControlProvider BatchBuildStream(Stream stream)
+		{
+			BitmapManager reader = new BitmapManager(stream);
+			ProjectInfo header = ReadHeader(reader);
+			VectorLayout extMetrics = ReadExtendedMetrics(reader, header.generatorCount);
+			string fullname = ReadFontName(reader, header.nameToken);
+
+			int startIndex;
+			int endIndex;
+
+			// An empty embedded name falls back to the file name without folder or extension, e.g.
+			// "C:\\fonts\\abc.pfm" gives "abc".
+			if (fullname == "")
+			{
+				startIndex = this.currentUrl.LastIndexOf("\\");
+				// A path with no backslash keeps the name from position zero.
+				startIndex = startIndex == -1 ? 0 : startIndex + 1;
+
+				endIndex = this.currentUrl.LastIndexOf(".");
+				// A name with no dot keeps everything up to the end of the string.
+				endIndex = endIndex == -1 ? this.currentUrl.Length : endIndex;
+
+				fullname = this.currentUrl.Substring(startIndex, endIndex - startIndex);
+			}
+
+			// Widths cover the character codes from the first to the last character in the header,
+			// one value per code.
+			int[] widths = ReadCharWidths(reader, header.optionsCache, header.optionsHandle, header.syncObjectCount);
+
+			ControlProvider fontMetrics = new ControlProvider
+			{
+				SplitLine = fullname,
+				HideGroup = (header.previousValues & 0x1) == 1 || header.firstSession == header.nextGenerator,
+				EnableQueue = header.reasonCollection,
+				ChangeReference = extMetrics.addressPosition,
+				DisposeEditor = extMetrics.lastCaption,
+				EnableIcon = new double[] { 
+					((header.previousValues & 0x1) == 1 || header.firstSession == header.nextGenerator) ? -20 : -100,
+					-(extMetrics.lastCaption + 5),
+                    header.nextGenerator + 10,
+                    header.reasonCollection + 5 
+				},
+				ShowAddin = extMetrics.firstTimer / 10.0f,
+				PrintXmlFile = 80,
+				EnableResource = extMetrics.windowDisposed,
+				CloseProject = header.optionsHandle,
+				ReducePciture = header.syncObjectCount
+			};
+
+			// Stays zero when the character range does not include code 32.
+			double spaceWidth = 0;
+			// The upper bound is inclusive, so the loop needs last minus first plus one widths,
+			// which is exactly what ReadCharWidths returns.
+			for (int i = header.optionsHandle; i <= header.syncObjectCount; i++)
+			{
+				fontMetrics.SelectMenuItem[i] = widths[i - header.optionsHandle];
+				if (i == 32)
+				{
+					// Code 32 is the space character, and its width is kept apart from the others.
+					spaceWidth = widths[i - header.optionsHandle];
+				}
+			}
+
+			fontMetrics.BuildAssistant = spaceWidth;
+
+			return fontMetrics;
+		}
+
+		/// <summary>
+		/// Every field is read in turn from the start of the stream, so the order of these reads
+		/// must follow the file layout.
+		/// </summary>
+		private ProjectInfo ReadHeader(DatabaseAttribute reader)
+		{
+			return new ProjectInfo
+			{
+				currentUrl = reader.ProcessQueue(),
+				dataMap = reader.SaveIcon(),
+				addressPosition = reader.ReplaceDeployment(60),
+				windowDisposed = reader.ProcessQueue(),
+				namesInstance = reader.ProcessQueue(),
+				lastCaption = reader.ProcessQueue(),
+				firstTimer = reader.ProcessQueue(),
+				reasonCollection = reader.ProcessQueue(),
+				currentColor = reader.ProcessQueue(),
+				previousMessage = reader.ProcessQueue(),
+				optionsList = (byte)reader.ReduceTemplate(),
+				pathID = (byte)reader.ReduceTemplate(),
+				syncObjectID = (byte)reader.ReduceTemplate(),
+				nextUserData = reader.ProcessQueue(),
+				addressToken = (byte)reader.ReduceTemplate(),
+				timer = reader.ProcessQueue(),
+				currentAddress = reader.ProcessQueue(),
+				previousValues = (byte)reader.ReduceTemplate(),
+				firstSession = reader.ProcessQueue(),
+				nextGenerator = reader.ProcessQueue(),
+				optionsHandle = (byte)reader.ReduceTemplate(),
+				syncObjectCount = (byte)reader.ReduceTemplate(),
+				dataSet = (byte)reader.ReduceTemplate(),
+				rootGenerator = (byte)reader.ReduceTemplate(),
+				rootWindow = reader.ProcessQueue(),
+				userDataCollection = reader.SaveIcon(),
+				versionInitialized = reader.SaveIcon(),
+				filterEnabled = reader.SaveIcon(),
+				versionLength = reader.SaveIcon(),
+				cancelCollection = reader.ProcessQueue(),
+				generatorCount = reader.SaveIcon(),
+				optionsCache = reader.SaveIcon(),
+				rootUserData = reader.SaveIcon(),
+				currentFilter = reader.SaveIcon(),
+				manager = reader.SaveIcon(),
+				nameToken = reader.SaveIcon()
+			};
+		}
+
+		/// <summary>
+		/// Seeks to an absolute offset before reading, so it does not depend on where the header
+		/// read stopped.
+		/// </summary>
+		private VectorLayout ReadExtendedMetrics(DatabaseAttribute reader, long offset)
+		{
+			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
+			return new VectorLayout
+			{
+				currentUrl = reader.ProcessQueue(),
+				dataMap = reader.ReplaceDeployment(12),
+				addressPosition = reader.ProcessQueue(),
+				windowDisposed = reader.ProcessQueue(),
+				namesInstance = reader.ProcessQueue(),
+				lastCaption = reader.ProcessQueue(),
+				firstTimer = reader.ReduceStream(),
+				reasonCollection = reader.ReduceStream(),
+				currentColor = reader.ReduceStream(),
+				previousMessage = reader.ReduceStream(),
+				optionsList = reader.ReduceStream(),
+				pathID = reader.ReduceStream(),
+				syncObjectID = reader.ReduceStream()
+			};
+		}
+
+		private string ReadFontName(DatabaseAttribute reader, long offset)
+		{
+			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
+			// The name is read as a fixed 256-byte block and ends at the first zero byte, or after
+			// 256 bytes when there is none.
+			byte[] buffer = reader.ReplaceDeployment(256);
+			int length = 0;
+			for (; length < 256; length++)
+			{
+				if (buffer[length] == (byte)'\0')
+					break;
+			}
+
+			return PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, length);
+		}
+
+		private int[] ReadCharWidths(DatabaseAttribute reader, long offset, byte firstChar, byte lastChar)
+		{
+			// Both bounds are inclusive; a last character below the first gives a negative length,
+			// and the array allocation throws.
+			int[] numbers = new int[lastChar - firstChar + 1];
+			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
+			for (int i = 0; i < numbers.Length; i++)
+			{
+				numbers[i] = reader.ProcessQueue();
+			}
+
+			return numbers;
+		}
+	}
+}

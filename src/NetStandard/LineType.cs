@@ -1,0 +1,31 @@
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class LineType {
+		private Stream output;
+		private XmlFile deflater;
+		private byte[] buffer = new byte[0x4000];
+
+		internal LineType(Stream output) {
+			this.output = output;
+			deflater = new XmlFile(output, ControlContext.currentCancel, TemplateDesigner.nodeCount);
+		}
+		internal void ViewForm(Stream input)
+		{
+			int num = input.Read(buffer, 0, buffer.Length);
+			while (num > 0)
+			{
+				int num2 = deflater.GenerateBookmark(buffer, 0, num);
+				num = input.Read(buffer, 0, buffer.Length);
+			}
+		}
+
+		internal void SplitControl()
+		{
+			deflater.ReduceReference();
+			deflater.EnableOutline();
+			output.Position = 0L;
+		}
+	}
+}

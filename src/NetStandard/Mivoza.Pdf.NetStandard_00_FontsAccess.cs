@@ -1,0 +1,998 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Encodings;
+
+namespace Mivoza.Pdf.NetStandard
+{
+  internal class EmulatorCollection
+  {
+    private PdfEncoding encoding;
+    internal EmulatorCollection(PdfCosDictionary fontDictionary, PdfEncodingCollection customEncodings)
+    {
+    this.encoding = CreateEncoding(fontDictionary, customEncodings);
+    }
+    internal PdfEncoding FreeReference
+    {
+    get { return encoding; }
+    }
+    internal List<PdfTextGlyph> BatchBuildTextFile(byte[] data)
+  {
+  List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
+    if (encoding is WindowService)
+    {
+      for (int x = 0; x < data.Length; ++x)
+      {
+        PdfTextGlyph glyph = new PdfTextGlyph();
+        glyph.SplitControl = data[x];
+        glyph.Text = new string(encoding.HidePane(data[x]));
+      glyphs.Add(glyph);
+      }
+    }
+    else if (encoding is ActivatorEditor)
+    {
+      for (int x = 0; x < data.Length; ++x)
+      {
+        PdfTextGlyph glyph = new PdfTextGlyph();
+        if (data[x] < 128 || x + 1 >= data.Length)
+        {
+        glyph.SplitControl = data[x];
+        glyph.Text = new string(encoding.HidePane(data[x]));
+        }
+        else
+        {
+        glyph.SplitControl = data[x] * 256 + data[x + 1];
+        glyph.ExitForm = 2;
+        glyph.Text = new string(encoding.HidePane(glyph.SplitControl));
+        ++x;
+        }
+      glyphs.Add(glyph);
+      }
+    }
+    else if (encoding is TextFileInfo)
+    {
+      TextFileInfo unicodeEncoding = (TextFileInfo)encoding;
+      for (int x = 0; x < data.Length; ++x)
+      {
+        PdfTextGlyph glyph = new PdfTextGlyph();
+        if (unicodeEncoding.EnableOutline(data[x]))
+        {
+        glyph.SplitControl = data[x];
+        }
+      int twoByteCode;
+        if (x + 1 < data.Length)
+        {
+        twoByteCode = data[x] * 256 + data[x + 1];
+        if (unicodeEncoding.UnregisterServer(twoByteCode))
+        {
+            ++x;
+            glyph.SplitControl = twoByteCode;
+            glyph.ExitForm = 2;
+        }
+        }
+      char[] text = encoding.HidePane(glyph.SplitControl);
+      if (text != null)
+      {
+        glyph.Text = new string(text);
+      }
+      glyphs.Add(glyph);
+      }
+    }
+    else if (encoding is DiskStream || encoding is StoreQueue)
+    {
+      for (int x = 0; x < data.Length / 2; ++x)
+      {
+        PdfTextGlyph glyph = new PdfTextGlyph();
+        glyph.ExitForm = 2;
+        glyph.SplitControl = data[2 * x] * 256 + data[2 * x + 1];
+        glyph.Text = new string(encoding.HidePane(glyph.SplitControl));
+      glyphs.Add(glyph);
+      }
+    }
+    else
+    {
+      for (int x = 0; x < data.Length; ++x)
+      {
+        PdfTextGlyph glyph = new PdfTextGlyph();
+        glyph.SplitControl = data[x];
+        glyph.Text = ((char)data[x]).ToString();
+      glyphs.Add(glyph);
+      }
+    }
+  return glyphs;
+  }
+private PdfEncoding CreateEncoding(PdfCosDictionary fontDictionary, PdfEncodingCollection customEncodings)
+  {
+  this.encoding = null;
+    bool isWinAnsi = false;
+  PdfCosName encodingName = fontDictionary[PdfNames.Encoding] as PdfCosName;
+  if (fontDictionary[PdfNames.Encoding] != null)
+  {
+      if (encodingName != null)
+    {
+      isWinAnsi = encodingName.Value == PdfNames.WinAnsiEncoding.Value;
+      SetNamedEncoding(encodingName, false);
+    if (this.encoding == null && customEncodings != null)
+    {
+    for (int i = 0; i < customEncodings.Count; ++i)
+    {
+      if (encodingName.Value == customEncodings[i].AllocateConnection)
+      {
+        this.encoding = customEncodings[i];
+      break;
+      }
+    }
+    }
+    }
+    else
+    {
+    PdfCosDictionary encodingDictionary = fontDictionary[PdfNames.Encoding] as PdfCosDictionary;
+    if (encodingDictionary != null)
+    {
+    SetDictionaryEncoding(encodingDictionary);
+    }
+    }
+  }
+    else
+    {
+      SetNamedEncoding(PdfNames.WinAnsiEncoding, false);
+    }
+  PdfCosStream toUnicode = fontDictionary[PdfNames.ToUnicode] as PdfCosStream;
+    if (!isWinAnsi && toUnicode != null)
+    {
+    this.encoding = new TextFileInfo(this.encoding as WindowService);
+    LoadToUnicode(toUnicode);
+    }
+  return this.encoding;
+  }
+
+private void SetNamedEncoding(PdfCosName name, bool createInstance)
+{
+if (name.Value == "/StandardEncoding" || name.Value == "/AdobeStandardEncoding" || name.Value == "/WinAnsiEncoding")
+{
+this.encoding = createInstance ? (PdfEncoding)new FileStack() : (PdfEncoding)ActivatorFactory.GenerateBookmark;
+}
+else if (name.Value == "/PdfDocEncoding")
+{
+this.encoding = createInstance ? (PdfEncoding)new OptionsFactory() : (PdfEncoding)OptionsFactory.GenerateBookmark;
+}
+else if (name.Value == "/MacRomanEncoding")
+{
+this.encoding = createInstance ? (PdfEncoding)new XmlFileList() : (PdfEncoding)XmlFileList.GenerateBookmark;
+}
+else if (name.Value == "/UniGB-UCS2-H" || name.Value == "/UniGB-UCS2-V" || name.Value == "/UniGB-UTF16-H" || name.Value == "/UniGB-UTF16-V" ||
+name.Value == "/UniCNS-UCS2-H" || name.Value == "/UniCNS-UCS2-V" || name.Value == "/UniCNS-UTF16-H" || name.Value == "/UniCNS-UTF16-V" ||
+name.Value == "/UniJIS-UCS2-H" || name.Value == "/UniJIS-UCS2-V" || name.Value == "/UniJIS-UTF16-H" || name.Value == "/UniJIS-UTF16-V" ||
+name.Value == "/UniKS-UCS2-H" || name.Value == "/UniKS-UCS2-V" || name.Value == "/UniKS-UTF16-H" || name.Value == "/UniKS-UTF16-V" ||
+name.Value == "/Identity-H" || name.Value == "/Identity-V")
+{
+this.encoding = StoreQueue.GenerateBookmark;
+}
+}
+
+private void SetDictionaryEncoding(PdfCosDictionary encodingDictionary)
+{
+PdfCosName baseEncoding = encodingDictionary[PdfNames.BaseEncoding] as PdfCosName;
+if (baseEncoding == null)
+{
+baseEncoding = PdfNames.WinAnsiEncoding;
+}
+SetNamedEncoding(baseEncoding, true);
+PdfCosArray differences = encodingDictionary[PdfNames.Differences] as PdfCosArray;
+if (differences != null)
+{
+int code = 0;
+for (int i = 0; i < differences.Length; ++i)
+{
+PdfCosName glyphName = differences[i] as PdfCosName;
+if (glyphName != null)
+{
+string name = glyphName.Value.Substring(1);
+if (name.EndsWith(".sc"))
+{
+  name = name.Remove(name.Length - 3);
+}
+char unicode;
+if (PdfAdobeGlyphList.FreeReference.TryGetValue(name, out unicode))
+{
+this.encoding.ResolveProcess(code, unicode.ToString());
+}
+else if (name.StartsWith("uni"))
+{
+  name = name.Substring(3);
+  if (name.Length == 4)
+  {
+  int uniValue = 0;
+  if (int.TryParse(name, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out uniValue))
+  {
+  this.encoding.ResolveProcess(code, ((char)uniValue).ToString());
+  }
+  }
+}
+else if (name.StartsWith("u"))
+{
+  name = name.Substring(1);
+  if (name.Length > 0)
+  {
+  int codePoint = 0;
+  if (int.TryParse(name, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out codePoint))
+  {
+  if (codePoint <= 65535)
+  {
+  if ((codePoint < 55296 || codePoint > 57343))
+  {
+  this.encoding.ResolveProcess(code, ((char)codePoint).ToString());
+  }
+  }
+  else if (codePoint <= 1114111)
+  {
+  this.encoding.ResolveProcess(code, char.ConvertFromUtf32(codePoint));
+  }
+  }
+  }
+}
+  ++code;
+}
+else
+{
+PdfCosNumber startCode = differences[i] as PdfCosNumber;
+if (startCode != null)
+{
+code = (int)startCode.Value;
+}
+}
+}
+}
+}
+private void LoadToUnicode(PdfCosStream toUnicode)
+{
+byte[] tokenBuffer = new byte[1024 * 16];
+byte[] entryBuffer = new byte[1024 * 16];
+int entryLength = 0;
+byte[] hexDigits = new byte[] { 0x30,0x31,0x32,0x33,0x34,0x35,0x36,0x37,0x38,0x39,0x41,0x42,0x43,0x44,0x45,0x46 };
+bool inRange = false;
+bool inChar = false;
+PdfBlockStream stream = toUnicode.DecodedStream as PdfBlockStream;
+bool done = false;
+int length = 0;
+int tokenCount = 0;
+PcitureFactory reader = new PcitureFactory(stream);
+while (!done)
+{
+ConditionLayout tokenType;
+length = reader.SplitControl.ConnectDirectory(tokenBuffer, out tokenType);
+if (length < 0)
+{
+done = true;
+return;
+}
+switch (tokenType)
+{
+case ConditionLayout.nextId:
+case ConditionLayout.previousFilter:
+done = true;
+break;
+case ConditionLayout.versionLength:
+while (tokenType != ConditionLayout.pathPosition && tokenType != ConditionLayout.nextId && tokenType != ConditionLayout.previousFilter)
+{
+  if (tokenType == ConditionLayout.versionLength)
+  {
+  EnsureCapacity(ref entryBuffer, entryLength + length);
+  System.Array.Copy(tokenBuffer, 0, entryBuffer, entryLength, length);
+  entryLength += length;
+  }
+  else if (tokenType == ConditionLayout.childOutput)
+  {
+  EnsureCapacity(ref entryBuffer, entryLength + 2 * length + 2);
+  entryBuffer[entryLength++] = 0x3c;
+  for (int a = 0; a < length; ++a)
+  {
+  entryBuffer[entryLength++] = hexDigits[tokenBuffer[a] / 16];
+  entryBuffer[entryLength++] = hexDigits[tokenBuffer[a] % 16];
+  }
+  entryBuffer[entryLength++] = 0x3e;
+  }
+  length = reader.SplitControl.ConnectDirectory(tokenBuffer, out tokenType);
+  if (length < 0)
+  {
+  break;
+  }
+}
+if (tokenType == ConditionLayout.pathPosition && length >= 0)
+  {
+  EnsureCapacity(ref entryBuffer, entryLength + length);
+  System.Array.Copy(tokenBuffer, 0, entryBuffer, entryLength, length);
+  entryLength += length;
+    if (inRange)
+    {
+      ParseBfRange(entryBuffer, entryLength);
+    }
+  tokenCount = 0;
+  entryLength = 0;
+  }
+else
+  {
+  done = true;
+  }
+break;
+case ConditionLayout.childOutput:
+EnsureCapacity(ref entryBuffer, entryLength + 2 * length + 2);
+entryBuffer[entryLength++] = 0x3c;
+for (int a = 0; a < length; ++a)
+{
+entryBuffer[entryLength++] = hexDigits[tokenBuffer[a] / 16];
+entryBuffer[entryLength++] = hexDigits[tokenBuffer[a] % 16];
+}
+entryBuffer[entryLength++] = 0x3e;
+  ++tokenCount;
+if (tokenCount == 2)
+{
+if (inChar)
+{
+  ParseBfChar(entryBuffer, entryLength);
+  tokenCount = 0;
+  entryLength = 0;
+}
+else if (!inRange)
+{
+  tokenCount = 0;
+  entryLength = 0;
+}
+}
+if (tokenCount == 3)
+{
+if (inRange)
+{
+  ParseBfRange(entryBuffer, entryLength);
+}
+tokenCount = 0;
+entryLength = 0;
+}
+break;
+case ConditionLayout.propStoreEnabled:
+string keyword = ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, length);
+if (keyword == "beginbfchar")
+{
+  inChar = true;
+  tokenCount = 0;
+  entryLength = 0;
+}
+if (keyword == "beginbfrange")
+{
+  inRange = true;
+  tokenCount = 0;
+  entryLength = 0;
+}
+if (keyword == "endbfchar")
+{
+  inChar = false;
+}
+if (keyword == "endbfrange")
+{
+  inRange = false;
+}
+break;
+}
+}
+}
+private static void EnsureCapacity(ref byte[] buffer, int required)
+{
+if (required > buffer.Length)
+{
+Array.Resize(ref buffer, Math.Max(required, buffer.Length * 2));
+}
+}
+private void ParseBfRange(byte[] data, int length)
+{
+int[] rangeBounds = new int[2];
+int[] boundLengths = new int[2];
+int boundCount = 0;
+List<List<char>> destinations = new List<List<char>>();
+List<char> destination = new List<char>();
+ int value = 0;
+ int digitCount = 0;
+bool inHex = false;
+bool inDestination = false;
+for (int i = 0; i < length; ++i)
+{
+if (data[i] == '<')
+{
+inHex = true;
+}
+else if (data[i] == '>')
+{
+inHex = false;
+if (inDestination)
+{
+if (digitCount > 0)
+{
+  destination.Add((char)value);
+  value = 0;
+  digitCount = 0;
+}
+destinations.Add(destination);
+destination = new List<char>();
+}
+else if (boundCount < 2)
+{
+boundLengths[boundCount] = digitCount / 2;
+rangeBounds[boundCount++] = value;
+if (boundCount >= 2)
+{
+  inDestination = true;
+}
+}
+value = 0;
+digitCount = 0;
+}
+else if (data[i] == '[')
+{
+inDestination = true;
+}
+else if (data[i] == ']')
+{
+inDestination = false;
+}
+else if (inHex)
+{
+value = (value << 4) + ProcessSettings.BatchBuildTextFile(data[i]);
+++digitCount;
+if (digitCount == 4 && inDestination)
+{
+destination.Add((char)value);
+value = 0;
+digitCount = 0;
+}
+}
+}
+if (destinations.Count == 1)
+{
+List<char> first = destinations[0];
+if (first.Count > 0)
+{
+int lastChar = first[first.Count - 1];
+for (int code = rangeBounds[0]; code <= rangeBounds[1]; ++code)
+{
+string text = new string(first.ToArray());
+this.encoding.ResolveProcess(code, text);
+(this.encoding as TextFileInfo).TestEditor(code, boundLengths[0]);
+++lastChar;
+first[first.Count - 1] = (char)lastChar;
+}
+}
+}
+else
+{
+for (int code = rangeBounds[0]; code <= rangeBounds[1] && code - rangeBounds[0] < destinations.Count; ++code)
+{
+string text = new string(destinations[code - rangeBounds[0]].ToArray());
+this.encoding.ResolveProcess(code, text);
+(this.encoding as TextFileInfo).TestEditor(code, boundLengths[0]);
+}
+}
+}
+
+private void ParseBfChar(byte[] data, int length)
+{
+int[] sourceCodes = new int[1];
+int[] sourceLengths = new int[1];
+int sourceCount = 0;
+List<List<char>> destinations = new List<List<char>>();
+List<char> destination = new List<char>();
+int value = 0;
+int digitCount = 0;
+bool inHex = false;
+bool inDestination = false;
+for (int i = 0; i < length; ++i)
+{
+if (data[i] == '<')
+{
+inHex = true;
+}
+else if (data[i] == '>')
+{
+inHex = false;
+if (inDestination)
+{
+destinations.Add(destination);
+destination = new List<char>();
+}
+else
+{
+sourceLengths[sourceCount] = digitCount / 2;
+sourceCodes[sourceCount++] = value;
+if (sourceCount >= 1)
+{
+  inDestination = true;
+}
+}
+value = 0;
+digitCount = 0;
+}
+else if (inHex)
+{
+value = (value << 4) + ProcessSettings.BatchBuildTextFile(data[i]);
+++digitCount;
+if (digitCount == 4 && inDestination)
+{
+destination.Add((char)value);
+value = 0;
+digitCount = 0;
+}
+}
+}
+if (destinations.Count == 1)
+{
+string text = new string(destinations[0].ToArray());
+this.encoding.ResolveProcess(sourceCodes[0], text);
+(this.encoding as TextFileInfo).TestEditor(sourceCodes[0], sourceLengths[0]);
+}
+}
+}
+internal class StoreList : DeviceEventArgs
+{
+private bool nodeCount;
+private bool captionInitialized;
+internal StoreList(PdfCosDictionary dictionary) : base(dictionary)
+{
+}
+internal bool AllocateDomain
+{
+get {return nodeCount;}
+set {nodeCount = value;}
+}
+internal bool AllocateConnection
+{
+get {return captionInitialized;}
+set {captionInitialized = value;}
+}
+}
+internal class PageList : PdfAction
+{
+protected XmlFileScope keywordsToken;
+  internal PageList() : this(new PdfCosDictionaryContainer())
+  {
+    CosAction[PdfNames.Type] = (PdfCosObject)PdfNames.Action;
+    CosAction[PdfNames.S] = (PdfCosObject)PdfNames.Rendition;
+  SortOutline = new XmlFileScope();
+  ResolveProcess = 0;
+  CosAction[PdfNames.Next] = null;
+  }
+  internal PageList(PdfCosDictionary dictionary) : base(dictionary)
+  {
+  PdfCosDictionaryContainer rendition = dictionary[PdfNames.R] as PdfCosDictionaryContainer;
+  if (rendition != null)
+  {
+  keywordsToken = new XmlFileScope(rendition);
+  }
+  }
+  internal XmlFileScope SortOutline
+  {
+  get
+  {
+  return keywordsToken;
+  }
+  set
+  {
+  keywordsToken = value;
+  if (keywordsToken != null)
+  {
+  CosAction[PdfNames.R] = keywordsToken.DeletePage;
+  }
+  else
+  {
+  CosAction[PdfNames.R] = null;
+  }
+  }
+  }
+internal PdfScreenAnnotation ConnectDirectory
+{
+  set
+  {
+    CosAction[PdfNames.AN] = value.ProcessTextFile;
+  }
+}
+internal int ResolveProcess
+{
+  get
+  {
+    return CosAction.GenerateResource("/OP", 0);
+  }
+  set
+  {
+    CosAction[PdfNames.OP] = new PdfCosNumber(value);
+  }
+}
+}
+internal sealed class ReferenceToken
+{
+internal static uint ToggleControl(string value)
+{
+  uint hash = default(uint);
+  if (value != null)
+  {
+  hash = 2166136261;
+  for (int index = 0; index < value.Length; ++index)
+  {
+  hash = (value[index] ^ hash) * 16777619;
+  }
+  }
+  return hash;
+}
+}
+internal enum ActionConverter
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+    containerMap = 5,
+  }
+internal enum AddinOptions
+  {
+    currentCancel = 9,
+    previousManager = 12,
+    activeNode = 0x1000,
+    namesInstance = 0x100,
+    outputInstance = 0x101,
+    containerMap = 0x102,
+    keywordsToken = 0x1001,
+  }
+internal delegate void AssemblyConverter(System.IO.Stream sourceStream, SolutionConverter saveContext, long objectNumber);
+internal enum AssistantDictionary
+  {
+    currentCancel = 0,
+    previousManager = 1,
+  }
+internal enum BookmarkHelper
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+  }
+internal enum BookmarkLayout
+  {
+    currentCancel = 2,
+    previousManager = 3,
+    activeNode = 4,
+    namesInstance = 5,
+  }
+internal enum BuilderCollection
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+  }
+internal enum ConditionLayout
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+    containerMap = 5,
+    keywordsToken = 6,
+    childHandler = 7,
+    nodeCount = 8,
+    captionInitialized = 9,
+    nextId = 10,
+    messageList = 11,
+    nextOptions = 12,
+    propStoreEnabled = 13,
+    previousFilter = 14,
+    variableCollection = 15,
+    rootHandler = 16,
+    previousOutput = 17,
+    versionLength = 18,
+    pathPosition = 19,
+    windowID = 20,
+    captionInstance = 21,
+    parentName = 22,
+    childOutput = 23,
+  }
+internal enum ControlContext
+  {
+    currentCancel = 0,
+    previousManager = 1,
+  }
+[System.Flags]
+  internal enum DeploymentQueue
+  {
+    currentCancel = 1,
+  }
+internal enum DirectoryToken
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+  }
+internal struct DomainCollection
+  {
+  internal const short currentCancel = - 173, previousManager = - 174, activeNode = - 156, namesInstance = - 157, outputInstance = - 39, containerMap = - 110, keywordsToken = 2;
+  internal const int childHandler = 2, nodeCount = 1, captionInitialized = 38, nextId = 65535, messageList = 65535;
+  internal const short nextOptions = - 169, propStoreEnabled = - 168, previousFilter = - 161, variableCollection = - 160, rootHandler = - 159;
+  internal const int previousOutput = 65535;
+  internal const short versionLength = - 163, pathPosition = - 164, windowID = 1, captionInstance = - 162;
+  internal const int parentName = 0, childOutput = 1, activeUserData = 2;
+  internal const int lineToken = 8;
+  internal const int currentUserData = 1;
+  internal const int colorToken = 4;
+  internal const int childCategory = 2;
+  internal const int sessionPosition = 16;
+  internal const short captionID = -175, captionToken = -177, firstUserData = - 109, dataHeader = - 111, lastLog = 6, addressCollection = - 112;
+  internal const int currentSession = 31, optionsAvailable = 3, colorMap = 7, namesHeader = 5, namesPosition = 0, uriCollection = 1, wrapper = 2, versionCollection = 0, pathLength = 7;
+  internal const short queryInitialized = -171;
+  }
+internal interface EmulatorContext
+{
+int Uncheck{get; }
+int DisableSolution{get; }
+byte OrderImage();
+byte ExitAspect();
+short RebuildIcon();
+int SplitWindow();
+int EditMenuItem();
+long ReduceXmlFile();
+long CloneView();
+double SortBuilder();
+double ResolvePane();
+int AllocateMenuItem(int value);
+void DisconnectForm(int value);
+void TogglePartition(int value);
+void OpenBuilder(int value);
+void BuildImage(long value);
+void ExtractDisk(double value);
+void AttachActivity(double value);
+void GenerateResource();
+void GenerateTextFile();
+int BatchBuildDialog();
+void RemoveIcon(int value);
+byte ViewBuilder();
+void ListPartition(byte[] buffer, int offset, int count);
+void FreeDirectory(byte value);
+}
+internal enum EmulatorStack
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+  }
+internal enum FormEventArgs
+  {
+    currentCancel = 0,
+    previousManager = 1,
+  }
+internal enum MemoryLoader
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+    containerMap = 5,
+  }
+internal interface MemoryManager
+{
+int ConnectXmlFile{get; }
+int ExtractReference{get; }
+int DeleteReference{get; }
+int FindDrive{get; }
+int DeleteDirectory{get; }
+int AttachDeployment{get; }
+int ResolveProject{get; }
+int Replace{get; }
+int DeleteDomain{get; }
+int ListView{get; }
+int DeleteContext{get; }
+int NavigatePage{get; }
+int OpenToolbox(int value);
+int SplitFunction(int value);
+int QuoteLine(int value, int count);
+int ReduceImage(int value, int count);
+int EditGroup(int value);
+int PrintStore(int value);
+int ExtractFile(int value);
+void ShowActivity(int value, int count);
+void ToggleCondition();
+TreeNodeEventArgs NavigatePciture(TreeNodeEventArgs node);
+int DetachMethod(int value);
+int LoadOutline(int value);
+TreeNodeEventArgs AttachGroup(TreeNodeEventArgs node);
+int AttachGroup();
+int NavigateMenu(int value);
+NetworkHelper ResolveSolution(NetworkHelper helper, int value);
+NetworkHelper InsertGroup(NetworkHelper helper, int value);
+}
+internal enum MenuItemOptions
+  {
+    currentCancel = 254,
+    previousManager = 255,
+    activeNode = 256,
+    namesInstance = 257,
+    outputInstance = 258,
+    containerMap = 259,
+    keywordsToken = 262,
+    childHandler = 263,
+    nodeCount = 264,
+    captionInitialized = 265,
+    nextId = 266,
+    messageList = 269,
+    nextOptions = 270,
+    propStoreEnabled = 271,
+    previousFilter = 272,
+    variableCollection = 273,
+    rootHandler = 274,
+    previousOutput = 277,
+    versionLength = 278,
+    pathPosition = 279,
+    windowID = 280,
+    captionInstance = 281,
+    parentName = 282,
+    childOutput = 283,
+  activeUserData = 284,
+  lineToken = 285,
+  currentUserData = 286,
+  colorToken = 287,
+  childCategory = 288,
+  sessionPosition = 289,
+  captionID = 290,
+  captionToken = 291,
+  firstUserData = 292,
+  dataHeader = 293,
+  lastLog = 296,
+  addressCollection = 297,
+  currentSession = 301,
+  optionsAvailable = 305,
+  colorMap = 306,
+  namesHeader = 315,
+  namesPosition = 316,
+  uriCollection = 317,
+  wrapper = 318,
+  versionCollection = 319,
+  pathLength = 320,
+  queryInitialized = 321,
+  lockHandle = 322,
+  syncObjectHeader = 323,
+  rootWrapper = 324,
+  dataHandle = 325,
+  valuesHeader = 332,
+  activeOptions = 333,
+  managerLength = 334,
+  parentId = 336,
+  keywordsID = 337,
+  parentAddress = 338,
+  pathInstance = 339,
+  nextCaption = 340,
+  previousUrl = 341,
+  dataList = 342,
+  outputCount = 512,
+  addressSet = 513,
+  timerToken = 514,
+  generatorHeader = 515,
+  optionsPosition = 517,
+  wrapperMap = 518,
+  wrapperCount = 519,
+  previousOptions = 520,
+  nextNames = 521,
+  nodeHandle = 529,
+  keywordsList = 530,
+  colorCollection = 531,
+  syncObjectSet = 532,
+  containerAvailable = 33432,
+  }
+[System.Flags]
+internal enum MethodContext
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+    containerMap = 5,
+    keywordsToken = 6,
+  }
+internal enum OutlineEventArgs
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+    containerMap = 5,
+    keywordsToken = 6,
+  childHandler = 7,
+  nodeCount = 8,
+  captionInitialized = 9,
+  nextId = 10,
+  messageList = 11,
+  nextOptions = 12,
+  propStoreEnabled = 13,
+  previousFilter = 14,
+  variableCollection = 15,
+  rootHandler = 16,
+  previousOutput = 17,
+  versionLength = 18,
+  pathPosition = 19,
+  windowID = 20,
+  captionInstance = 21,
+  parentName = 22,
+  childOutput = 23,
+  activeUserData = 24,
+  lineToken = 25,
+  currentUserData = 26,
+  colorToken = 27,
+  childCategory = 28,
+  sessionPosition = 29,
+  captionID = 30,
+  captionToken = 21,
+  }
+internal enum PageToken
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+  }
+internal static class PaneHelper
+  {
+    internal const int currentCancel = 15;
+    internal const int previousManager = 15;
+    internal const int activeNode = 0;
+    internal const int namesInstance = 1;
+    internal const int outputInstance = 2;
+    internal const int containerMap = -2;
+    internal const int keywordsToken = - 3;
+    internal const int childHandler = - 5;
+    internal const int nodeCount = 0x4000;
+    internal const int captionInitialized = 1024;
+  }
+[System.Flags]
+internal enum PartitionDesigner
+  {
+    currentCancel = 1,
+    previousManager = 2,
+    activeNode = 4,
+    namesInstance = 0x4000,
+    outputInstance = 0x8000,
+    containerMap = 0x10000,
+    keywordsToken = 0x2000000,
+    childHandler = 4096,
+    nodeCount = 8192,
+    captionInitialized = 0x100000,
+    nextId = 0x400000,
+    messageList = 0x800000,
+    nextOptions = 0x1000000,
+    propStoreEnabled = 0x2000000,
+    previousFilter = 131072,
+    variableCollection = 262144,
+    rootHandler = 524288,
+    previousOutput = 2097152,
+    versionLength = 67108864,
+  }
+internal enum PartitionEventArgs
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+  }
+internal enum PartitionService
+  {
+    currentCancel = 0,
+    previousManager = 1,
+    activeNode = 2,
+    namesInstance = 3,
+    outputInstance = 4,
+    containerMap = 5,
+  }
+}

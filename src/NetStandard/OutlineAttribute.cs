@@ -1,0 +1,31 @@
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Represents a PDF COS null object.
+	/// </summary>
+	internal class OutlineAttribute : PdfCosObject
+	{
+		private object value;
+
+		internal OutlineAttribute() { }
+		internal OutlineAttribute(object value) { this.value = value; }
+
+		internal object CopyMenu
+		{
+			get { return this.value; }
+			set { this.value = value; }
+		}
+
+		public virtual string BuildAssistant()
+		{
+			return "null";
+		}
+
+		internal override void Save(XmlFileResolver saveContext, long objectNumber)
+		{
+			FileHelper.BatchBuildStream(saveContext.PrintBitmap, "null");
+		}
+	}
+}

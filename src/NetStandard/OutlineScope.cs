@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+
+namespace Mivoza.Pdf.NetStandard{
+internal class OutlineScope
+    {
+        private int bufferSize = 16384;
+    
+        
+        private FileSite codec;
+
+        private bool endOfStream = false;
+
+        private OutlineEditor flushMode;
+        
+        private DialogOptions mode;
+
+        private SelectionSettings level = null;
+        private byte[]  workBuffer ;
+        private Stream  baseStream;
+
+        private ResourceService codecService;
+
+        internal OutlineScope(Stream baseStream, DialogOptions mode, SelectionSettings level)
+        {
+            this.flushMode    = OutlineEditor.currentUrl;
+            this.baseStream   = baseStream;
+            this.mode     = mode;
+            this.level      = level;
+            
+            this.Codec.addressPosition = 0;
+        }
+
+        private FileSite Codec
+        {
+            get
+            {
+                if (this.codec == null)
+                {
+                    this.codec = new FileSite();
+                    if (this.mode == DialogOptions.dataMap)
+                    {
+                        this.codec.OpenComponent(true);
+                    }
+                    else
+                    {
+                        this.codec.addressToken = this.codecService;
+                        this.codec.SearchEmulator(this.level, true);
+                    }
+                }
+                return this.codec;
+            }
+        }
+
+        private byte[] WorkBuffer
+        {
+            get
+            {
+                if (this.workBuffer == null)
+                {
+                    this.workBuffer = new byte[this.bufferSize];
+                }
+                return this.workBuffer;
+            }
+        }
+
+        internal int ReduceContext(byte[] buffer, int offset, int count)
+        {                      
+            if (count == 0)
+            {
+                return 0;
+            }
+            if (this.endOfStream && this.mode == DialogOptions.dataMap)
+            {
+                return 0;
+            }            
+            if (buffer == null)            
+            {
+                throw new System.ArgumentNullException("buffer");
+            }
+            if (count < 0)
+            {
+                throw new ArgumentOutOfRangeException("count");
+            }
+            if (offset < buffer.GetLowerBound(0))
+            {
+                throw new ArgumentOutOfRangeException("offset");
+            }
+            if (offset + count > buffer.GetLength(0))
+            {
+                throw new ArgumentOutOfRangeException("count");
+            }
+
+            int result = 0;
+
+            this.codec.namesInstance = buffer;
+            this.codec.lastCaption = offset;
+            this.codec.firstTimer = count;
+            this.codec.currentUrl = this.WorkBuffer;
+            
+            do
+            {
+                if (this.codec.addressPosition == 0 && !this.endOfStream)
+                {
+                    this.codec.dataMap = 0;
+                    this.codec.addressPosition = this.baseStream.Read(this.workBuffer, 0, this.workBuffer.Length);
+                    if (this.codec.addressPosition == 0)
+                    {
+                        this.endOfStream = true;
+                    }                        
+                }
+                result = this.mode == DialogOptions.dataMap ? this.codec.SplitLine(this.flushMode) : this.codec.AttachConnection(this.flushMode);
+                if (this.endOfStream && result == (int)SelectionCriteria.addressPosition)
+                {
+                    return 0;
+                }
+                if (result != (int)SelectionCriteria.reasonCollection && result != (int)SelectionCriteria.namesInstance)
+                {
+                    return 0;
+                }
+                if ((this.endOfStream || result == (int)SelectionCriteria.namesInstance) && this.codec.firstTimer == count)
+                {
+                    break;
+                }
+            } while (this.codec.firstTimer > 0 && !this.endOfStream && result == (int)SelectionCriteria.reasonCollection);
+
+            if (this.codec.firstTimer > 0)
+            {
+                if (this.endOfStream && this.mode == DialogOptions.dataMap)
+                {
+                    // feed end of block.
+                    result = this.codec.SplitLine(OutlineEditor.namesInstance);
+                    if (result != (int)SelectionCriteria.reasonCollection && result != (int)SelectionCriteria.namesInstance)
+                    {
+                        return 0;
+                    }
+                }
+            }
+            result = count - this.codec.firstTimer;
+            return result;
+        }
+
+        internal int AllocateStream(byte[] buffer, int offset, int count)
+        {
+            if (count == 0)
+            {
+                return 0;
+            }
+
+            this.Codec.currentUrl   = buffer;
+            this.codec.dataMap         = offset;
+            this.codec.addressPosition = count;
+
+            bool done = false;
+            
+            do
+            {
+                this.codec.namesInstance     = this.WorkBuffer;
+                this.codec.lastCaption  = 0;
+                this.codec.firstTimer = this.workBuffer.Length;
+                int res = this.mode == DialogOptions.dataMap ? this.codec.SplitLine(this.flushMode) : this.codec.AttachConnection(this.flushMode);
+
+                if (res != (int)SelectionCriteria.reasonCollection && res != (int)SelectionCriteria.namesInstance)
+                {
+                    return 0;
+                }
+                this.baseStream.Write(this.workBuffer, 0, this.workBuffer.Length - this.codec.firstTimer);
+
+                done = (this.codec.addressPosition == 0 && this.codec.firstTimer != 0) || (this.workBuffer.Length - this.codec.firstTimer == 0);
+
+            } while (!done);
+            return this.codec.addressPosition;
+        }
+
+        internal void ReduceAction()
+        {
+            if (this.codec != null)
+            {
+                bool done = false;
+                do
+                {
+                    this.codec.namesInstance = this.WorkBuffer;
+                    this.codec.lastCaption = 0;
+                    this.codec.firstTimer = this.workBuffer.Length;
+
+                    int res = this.mode == DialogOptions.dataMap ? this.codec.SplitLine(OutlineEditor.namesInstance) : this.codec.AttachConnection(OutlineEditor.namesInstance);
+                
+                    if (res != (int)SelectionCriteria.reasonCollection && res != (int)SelectionCriteria.namesInstance)
+                    {
+                        return;
+                    }
+                
+                    if (this.workBuffer.Length - this.codec.firstTimer > 0)
+                    {
+                        this.baseStream.Write(this.workBuffer, 0, this.workBuffer.Length - this.codec.firstTimer);
+                    }
+                
+                    done = (this.codec.addressPosition == 0 && this.codec.firstTimer != 0) || (this.workBuffer.Length - this.codec.firstTimer == 0);
+
+                } while (!done);
+            }
+        }
+
+        internal void CloneAssistant()
+        {
+            if (this.Codec != null)
+            {
+                if (this.mode == DialogOptions.dataMap)
+                {
+                    this.codec.FormatNode();
+                }
+                else
+                {
+                    this.codec.InsertContext();
+                }
+                this.codec = null;
+            }
+        }
+    }
+}

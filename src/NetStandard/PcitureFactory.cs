@@ -1,0 +1,671 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Security;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Parses the object syntax of a document from a shared tokenizer; strings and stream data pass
+    /// through the current security handler, with the owning object and generation numbers as
+    /// input.
+    /// </summary>
+    internal class PcitureFactory 
+    {
+        private PdfStream inputStream;
+        private ProcessSettings tokenizer;
+        private PdfSecurityHandler securityHandler;
+
+        internal PcitureFactory(PdfStream stream)
+        {
+            this.inputStream = stream;
+            tokenizer = new ProcessSettings(stream);
+            // The handler starts as a DomainEventArgs instance and is replaced through
+            // SecurityHandler once the document's encryption settings are known. Every later
+            // string and stream read uses whichever handler is set at that moment.
+            securityHandler = new DomainEventArgs();
+        }
+
+        internal PdfStream Stream
+        {
+            get { return inputStream; }
+        }
+
+        internal ProcessSettings TokenizerInternal
+        {
+            get { return tokenizer; }
+        }
+
+        internal PdfSecurityHandler SecurityHandler
+        {
+            get { return securityHandler; }
+            set { securityHandler = value; }
+        }
+
+        /// <summary>
+        /// Arrays and dictionaries parse each other recursively, so nesting depth comes from the
+        /// file. Checking the remaining stack lets a deeply nested input fail with null, because a
+        /// real stack overflow cannot be caught.
+        /// </summary>
+        private static bool HasSufficientStack()
+        {
+            try
+            {
+                RuntimeHelpers.EnsureSufficientExecutionStack();
+                return true;
+            }
+            catch (InsufficientExecutionStackException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Returns null on a tokenizer error, an unexpected token, a failed nested parse or too
+        /// deep nesting. Plain integers are held back because an activeNode token may follow two of
+        /// them and turn them into one indirect reference.
+        /// </summary>
+        internal PdfCosArray ParseArray(byte[] tokenBuffer, long parentObjectNumber, int parentGenerationNumber)
+        {
+            if (!HasSufficientStack())
+                return null;
+
+            int objNumber = 0;
+            int genNumber = 0;
+
+            // Stage counts the integers currently held back, 0 to 2: objNumber is the first and
+            // genNumber the second.
+            int stage = 0;
+
+            PdfCosArray array = new PdfCosArray();
+            while (true)
+            {
+
+                ConditionLayout token;
+
+                int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                if (tokenLength < 0)
+                    return null;
+
+                switch (token)
+                {
+                    // Any token other than an integer or activeNode means the held integers were
+                    // plain numbers, so they are added in their original order before the new
+                    // token is handled.
+                    case ConditionLayout.currentCancel:
+                    case ConditionLayout.activeNode:
+                        break;
+                    default:
+                        if (stage > 0)
+                        {
+                            array.Add(new PdfCosNumber((double)objNumber));
+                        }
+                        if (stage > 1)
+                        {
+                            array.Add(new PdfCosNumber((double)genNumber));
+                        }
+                        stage = 0;
+                        break;
+                }
+
+                // A third integer in a row means the oldest one cannot belong to a reference. It
+                // is added as a number and the second moves up to objNumber. For example, 1 2 3
+                // activeNode gives the number 1 and then a reference to object 2, generation 3.
+                if (token == ConditionLayout.currentCancel && stage == 2)
+                {
+                    array.Add(new PdfCosNumber((double)objNumber));
+                    objNumber = genNumber;
+                    stage--;
+                }
+
+                switch (token)
+                {
+                    case ConditionLayout.currentCancel:
+                        // Held integers are kept as int, so a value outside the int range is
+                        // truncated before it is added as a number or used in a reference.
+                        if (stage == 0)
+                        {
+                            objNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                        }
+                        if (stage == 1)
+                        {
+                            genNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                        }
+                        stage++;
+                        break;
+                    case ConditionLayout.activeNode:
+                        // activeNode is only valid straight after exactly two integers; anything
+                        // else fails the whole array.
+                        if (stage != 2)
+                            return null;
+                        array.Add(new PdfCosIndirectReference(objNumber, genNumber));
+                        stage = 0;
+                        break;
+                    case ConditionLayout.versionLength:
+                        PdfCosArray nestedArray = this.ParseArray(tokenBuffer, parentObjectNumber, parentGenerationNumber);
+                        if (nestedArray == null)
+                        {
+                            return null;
+                        }
+                        array.Add(nestedArray);
+                        break;
+                    case ConditionLayout.rootHandler:
+                        PdfCosDictionary dictionary = this.ParseDictionary(tokenBuffer, parentObjectNumber, parentGenerationNumber);
+                        if (dictionary == null)
+                        {
+                            return null;
+                        }
+                        array.Add(dictionary);
+                        break;
+                    case ConditionLayout.parentName:
+                        array.Add(PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength)));
+                        break;
+                    case ConditionLayout.previousManager:
+                        array.Add(new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength)));
+                        break;
+                    case ConditionLayout.childOutput:
+                        byte[] literalBuffer = new byte[tokenLength];
+                        System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
+                        // Strings are decrypted with the numbers of the indirect object that
+                        // contains them, not with the position of the array.
+                        literalBuffer = securityHandler.OrderStub(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                        // When decryption yields nothing, the element is kept as an empty string
+                        // so the array length and later indexes do not change.
+                        if (literalBuffer == null)
+                        {
+                            literalBuffer = new byte[0];
+                        }
+                        PdfCosString literalEscapedValue = new PdfCosString(ComponentStream.FreeReference(literalBuffer, 0, literalBuffer.Length));
+                        literalEscapedValue.BinaryValue = literalBuffer;
+                        array.Add(literalEscapedValue);
+                        break;
+                    case ConditionLayout.namesInstance:
+                        array.Add(new PdfCosBoolean(true));
+                        break;
+                    case ConditionLayout.outputInstance:
+                        array.Add(new PdfCosBoolean(false));
+                        break;
+                    case ConditionLayout.nodeCount:
+                        array.Add(PdfCosNull.DeleteFile);
+                        break;
+                    case ConditionLayout.pathPosition:
+                        // Reaching pathPosition is the only way to return a non-null array.
+                        array.BatchBuildDialog = false;
+                        return array;
+                    default:
+                        return null;
+                }
+
+            }
+
+        }
+
+        /// <summary>
+        /// Wraps the parsed entries in a dictionary object. A null result from
+        /// ParseDictionaryContent is passed on unchanged.
+        /// </summary>
+        internal PdfCosDictionary ParseDictionary(byte[] tokenBuffer, long parentObjectNumber, int parentGenerationNumber)
+        {
+            return new PdfCosDictionary(ParseDictionaryContent(tokenBuffer, parentObjectNumber, parentGenerationNumber));
+        }
+
+        /// <summary>
+        /// Reads key and value pairs until previousOutput or the ID token. Returns null on any key
+        /// that is not a name, a tokenizer error or a failed value. A repeated key keeps the last
+        /// value.
+        /// </summary>
+        internal Dictionary<PdfCosName, PdfCosObject> ParseDictionaryContent
+            (byte[] tokenBuffer, long parentObjectNumber, int parentGenerationNumber)
+        {
+            if (!HasSufficientStack())
+                return null;
+
+            string keyname = null;
+            bool repeatDictionary = true;
+
+            Dictionary<PdfCosName, PdfCosObject> dictionaryContent = new Dictionary<PdfCosName, PdfCosObject>();
+
+            while (true)
+            {
+
+                ConditionLayout token;
+
+                int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                if (tokenLength < 0)
+                    return null;
+
+                repeatDictionary = true;
+
+                // This inner loop runs again without reading a new token when an integer value
+                // turns out not to start a reference. The token read ahead (previousOutput, the
+                // next key or ID) is then handled as if it had just been read.
+                while (repeatDictionary)
+                {
+
+                    repeatDictionary = false;
+
+                    if (token == ConditionLayout.previousOutput)
+                    {
+                        return dictionaryContent;
+                    }
+
+                    // The ID token also ends the content, so it can be read where it follows a
+                    // dictionary with no closing token. The caller continues from the tokenizer's
+                    // position after ID.
+                    if (token == ConditionLayout.propStoreEnabled && tokenLength == 2 &&
+                            tokenBuffer[0] == 73 && tokenBuffer[1] == 68) // ID token
+                    {
+                        return dictionaryContent;
+                    }
+
+                    if (token != ConditionLayout.parentName)
+                        return null;
+
+                    // keyname stores the key without its slash; the slash is added back when the
+                    // name object is looked up.
+                    keyname = ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength);
+
+                    tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                    if (tokenLength < 0)
+                        return null;
+
+                    PdfCosObject value;
+
+                    switch (token)
+                    {
+                        case ConditionLayout.versionLength:
+                            value = ParseArray(tokenBuffer, parentObjectNumber, parentGenerationNumber);
+                            if (value == null)
+                                return null;
+                            break;
+                        case ConditionLayout.rootHandler:
+                            value = ParseDictionary(tokenBuffer, parentObjectNumber, parentGenerationNumber);
+                            if (value == null)
+                                return null;
+                            break;
+                        case ConditionLayout.parentName:
+                            value = PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength));
+                            break;
+                        case ConditionLayout.previousManager:
+                            value = new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength));
+                            break;
+                        case ConditionLayout.childOutput:
+                            byte[] literalBuffer = new byte[tokenLength];
+                            System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
+                            literalBuffer = securityHandler.OrderStub(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                            // A failed decryption leaves an empty PdfCosString here, unlike the
+                            // array path, which stores an empty binary value, and the top-level
+                            // path, which stores a null object.
+                            if (literalBuffer != null)
+                            {
+                                value = new PdfCosString(ComponentStream.FreeReference(literalBuffer, 0, literalBuffer.Length));
+                                (value as PdfCosString).BinaryValue = literalBuffer;
+                            }
+                            else
+                            {
+                                value = new PdfCosString();
+                            }
+                            break;
+                        case ConditionLayout.namesInstance:
+                            value = new PdfCosBoolean(true);
+                            break;
+                        case ConditionLayout.outputInstance:
+                            value = new PdfCosBoolean(false);
+                            break;
+                        case ConditionLayout.nodeCount:
+                            value = PdfCosNull.DeleteFile;
+                            break;
+                        case ConditionLayout.currentCancel:
+
+                            // One integer of look-ahead decides between a plain number and a
+                            // reference. A second integer must be followed by activeNode,
+                            // otherwise the whole dictionary fails.
+                            long obj = (long)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+
+                            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                            if (tokenLength < 0)
+                                return null;
+
+                            // An integer followed by an end token, a name or ID is a numeric
+                            // value. It is stored at once under the current key, and the token
+                            // read ahead is processed again through the repeat loop.
+                            if (token == ConditionLayout.previousOutput || token == ConditionLayout.parentName ||
+                                (token == ConditionLayout.propStoreEnabled && tokenLength == 2 &&
+                                 tokenBuffer[0] == 73 && tokenBuffer[1] == 68)) // ID token
+                            {
+                                PdfCosName numberKey = PdfNames.GetMatchingName("/" + keyname);
+                                dictionaryContent[numberKey] = new PdfCosNumber((double)obj);
+                                repeatDictionary = true;
+                                continue;
+                            }
+
+                            if (token != ConditionLayout.currentCancel)
+                                return null;
+
+                            long gen = (long)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+
+                            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                            if (tokenLength < 0)
+                                return null;
+
+                            if (token != ConditionLayout.activeNode)
+                                return null;
+
+                            value = new PdfCosIndirectReference((int)obj, (int)gen);
+                            break;
+                        default:
+                            return null;
+                    }
+
+                    // Keys that are null or empty are dropped together with their value, so an
+                    // empty name key never appears in the result.
+                    if (keyname != null)
+                        if (keyname.Length > 0)
+                        {
+                            PdfCosName key = PdfNames.GetMatchingName("/" + keyname);
+                            dictionaryContent[key] = value;
+                        }
+
+                    keyname = null;
+                    value = null;
+
+                }
+
+            }
+
+        }
+
+        /// <summary>
+        /// Parses one bare value with no object header. Strings here are not decrypted and nested
+        /// values use 0 and 0 as owner numbers, so this suits only content that does not need
+        /// decryption.
+        /// </summary>
+        internal PdfCosObject ParseObject(byte[] tokenBuffer, int objectNumber)
+        {
+
+            PdfCosObject value = null;
+
+            ConditionLayout token;
+
+            int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            if (tokenLength < 0)
+                return null;
+
+            switch (token)
+            {
+                // Both integer and real tokens become numbers here; no reference look-ahead is
+                // done at this level.
+                case ConditionLayout.currentCancel:
+                case ConditionLayout.previousManager:
+                    value = new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength));
+                    break;
+                case ConditionLayout.namesInstance:
+                    value = new PdfCosBoolean(true);
+                    break;
+                case ConditionLayout.outputInstance:
+                    value = new PdfCosBoolean(false);
+                    break;
+                case ConditionLayout.nodeCount:
+                    value = new PdfCosNull();
+                    break;
+                case ConditionLayout.rootHandler:
+                    Dictionary<PdfCosName, PdfCosObject> dictionaryContent = ParseDictionaryContent(tokenBuffer, 0, 0);
+                    if (dictionaryContent == null)
+                        return null;
+                    PdfCosDictionaryContainer container = new PdfCosDictionaryContainer(dictionaryContent);
+                    // Dictionaries record the given objectNumber so they can be related to their
+                    // source object later.
+                    container.RemoveDockingPane = objectNumber;
+                    container.OriginalObjectNumber = objectNumber;
+                    value = container;
+                    break;
+                case ConditionLayout.versionLength:
+                    value = ParseArray(tokenBuffer, 0, 0);
+                    if (value == null)
+                        return null;
+                    break;
+                case ConditionLayout.parentName:
+                    value = PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength));
+                    break;
+                case ConditionLayout.childOutput:
+                    value = new PdfCosString(ComponentStream.FreeReference(tokenBuffer, 0, tokenLength));
+                    break;
+                default:
+                    return null;
+            }
+
+            return value;
+
+        }
+
+        /// <summary>
+        /// Reads an indirect object as "number generation keywordsToken value", followed by stream
+        /// data if it has any. resolveObject set to false skips copying the stream bytes and only
+        /// records where they start.
+        /// </summary>
+        internal PdfCosObject ResolveProcess(byte[] tokenBuffer, bool resolveObject = true)
+        {
+
+            PdfCosObject value = null;
+            long parentObjectNumber = 0;
+            int parentGenerationNumber = 0;
+
+            long streamPosition = 0;
+            PdfBlockStream internalStream = null;
+
+            ConditionLayout token;
+
+            int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            if (tokenLength < 0)
+                return null;
+            if (token != ConditionLayout.currentCancel)
+                return null;
+            // The object and generation numbers read here are used as decryption input for every
+            // string and stream inside this object.
+            parentObjectNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+
+            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            if (tokenLength < 0)
+                return null;
+            if (token != ConditionLayout.currentCancel)
+                return null;
+            parentGenerationNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+
+            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            if (tokenLength < 0)
+                return null;
+            if (token != ConditionLayout.keywordsToken)
+                return null;
+
+            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            if (tokenLength < 0)
+                return null;
+
+            bool readLength = false;
+
+            switch (token)
+            {
+                case ConditionLayout.versionLength:
+                    value = ParseArray(tokenBuffer, parentObjectNumber, parentGenerationNumber);
+                    if (value == null)
+                        return null;
+                    break;
+                case ConditionLayout.rootHandler:
+                    value = ParseDictionary(tokenBuffer, parentObjectNumber, parentGenerationNumber);
+                    if (value == null)
+                        return null;
+                    break;
+                case ConditionLayout.parentName:
+                    value = PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength));
+                    break;
+                case ConditionLayout.previousManager:
+                    value = new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength));
+                    break;
+                case ConditionLayout.childOutput:
+                    byte[] literalBuffer = new byte[tokenLength];
+                    System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
+                    literalBuffer = securityHandler.OrderStub(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                    if (literalBuffer != null)
+                    {
+                        value = new PdfCosString(ComponentStream.FreeReference(literalBuffer, 0, literalBuffer.Length));
+                        (value as PdfCosString).BinaryValue = literalBuffer;
+                    }
+                    else
+                    {
+                        value = PdfCosNull.DeleteFile;
+                    }
+                    break;
+                case ConditionLayout.namesInstance:
+                    value = new PdfCosBoolean(true);
+                    break;
+                case ConditionLayout.outputInstance:
+                    value = new PdfCosBoolean(false);
+                    break;
+                case ConditionLayout.nodeCount:
+                    value = PdfCosNull.DeleteFile;
+                    break;
+                // An integer value needs one extra token to tell it apart from a reference. If
+                // that token is captionInitialized or childHandler, it is the token after the
+                // value, so readLength stops a second read that would skip it.
+                case ConditionLayout.currentCancel:
+
+                    int length = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+
+                    tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                    if (tokenLength < 0)
+                        return null;
+                    if (token == ConditionLayout.captionInitialized || token == ConditionLayout.childHandler)
+                    {
+                        value = new PdfCosNumber((double)length);
+                        readLength = true;
+                        break;
+                    }
+                    else if (token != ConditionLayout.currentCancel)
+                    {
+                        return null;
+                    }
+
+                    int gen = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+
+                    tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                    if (tokenLength < 0)
+                        return null;
+                    if (token != ConditionLayout.activeNode)
+                        return null;
+
+                    value = new PdfCosIndirectReference(length, gen);
+
+                    break;
+                // A childHandler token right after the header leaves the object as null.
+                case ConditionLayout.childHandler:
+                    value = PdfCosNull.DeleteFile;
+                    readLength = true;
+                    break;
+                default:
+                    return null;
+            }
+
+            if (!readLength)
+            {
+                tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                if (tokenLength < 0)
+                    return null;
+            }
+
+            // After the stream keyword, the parser skips spaces and then either a single CR or a
+            // CR followed by LF, so the recorded position is the first data byte. A lone LF is not
+            // skipped.
+            if (token == ConditionLayout.captionInitialized)
+            {
+                int ch = this.inputStream.ReadByte();
+                while (ch == 32)
+                {
+                    ch = this.inputStream.ReadByte();
+                }
+                if (ch == 13)
+                {
+                    ch = this.inputStream.Peek();
+                    if (ch == 10)
+                    {
+                        ch = this.inputStream.ReadByte();
+                    }
+                }
+                streamPosition = this.inputStream.Position;
+
+                // A missing /Length gives -1, and then no bytes are copied, but the data position
+                // is still recorded. A Length given as a reference is treated the same way here.
+                int objectLegth = (value as PdfCosDictionary).GenerateResource("/Length", -1);
+
+                if (objectLegth >= 0 && resolveObject)
+                {
+                    internalStream = CopyStreamContent(objectLegth, (int)parentObjectNumber, parentGenerationNumber, securityHandler, tokenBuffer);
+                }
+
+            }
+            else if (token == ConditionLayout.childHandler)
+            {
+
+                streamPosition = 0;
+            }
+            else
+            {
+                streamPosition = 0;
+            }
+
+            if (value.Type == PdfCosObjectType.Dictionary)
+            {
+                PdfCosDictionaryContainer dict = null;
+                // Only a dictionary followed by stream data becomes a stream object. The start
+                // offset is kept so the data can be read later when resolveObject is false.
+                if (streamPosition > 0)
+                {
+                    dict = (value as PdfCosDictionary).BuildImage();
+                    (dict as PdfCosStream).InternalStream = internalStream;
+                    (dict as PdfCosStream).EditEmulator = streamPosition;
+                    (dict as PdfCosStream).SortActivator = !resolveObject;
+                }
+                else
+                {
+                    dict = (value as PdfCosDictionary).OpenBuilder();
+                }
+                // The object number and generation are stamped on every top-level dictionary or
+                // stream, whether or not it has stream data.
+                dict.RemoveDockingPane = parentObjectNumber;
+                dict.OriginalObjectNumber = parentObjectNumber;
+                dict.GenerateTextFile = parentGenerationNumber;
+                value = dict;
+            }
+
+            return value;
+
+        }
+
+        /// <summary>
+        /// Copies streamLength bytes from the current input position in chunks the size of
+        /// tokenBuffer, then passes the whole copy through the handler. The contents of tokenBuffer
+        /// are overwritten.
+        /// </summary>
+        internal PdfBlockStream CopyStreamContent(int streamLength, int objectNumber, int generationNumber, PdfSecurityHandler handler, byte[] tokenBuffer)
+        {
+            int numberOfBytesToRead;
+            int numberOfBytesRead = 0;
+            PdfBlockStream tempStream = new PdfBlockStream();
+            do
+            {
+                // Each chunk is the smaller of the buffer size and the bytes still needed. With a
+                // 4096-byte buffer and a length of 10000, the reads are 4096, 4096 and 1808.
+                numberOfBytesToRead = tokenBuffer.Length < streamLength ? tokenBuffer.Length : streamLength;
+                numberOfBytesRead = this.inputStream.Read(tokenBuffer, 0, numberOfBytesToRead);
+                tempStream.Write(tokenBuffer, 0, numberOfBytesRead);
+                streamLength -= numberOfBytesRead;
+            } while (streamLength > 0 && numberOfBytesToRead == numberOfBytesRead);
+            // The copy is rewound before it is passed on, so the handler reads it from the start.
+            tempStream.Position = 0;
+            tempStream = handler.OrderStub((Stream)tempStream, objectNumber, generationNumber) as PdfBlockStream;
+            return tempStream;
+        }
+    }
+}

@@ -1,0 +1,358 @@
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Imaging.Png;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class ProcessCollection
+    {
+        private int m_Width;
+        private int m_Height;
+        private int m_BitsPerComponent;
+        private int m_ColorType;
+        private PdfBlockStream m_ImageData;
+        private PdfBlockStream m_Palette;
+        private PdfBlockStream m_TransparencyColor;
+
+        internal ProcessCollection()
+        {
+            m_ImageData = new PdfBlockStream();
+        }
+
+        internal void UpdateDockingPane(Stream input)
+        {
+            byte[] buffer = new byte[1024];
+            int readedLength = input.Read(buffer, 0, 8);
+
+            if ((buffer[0] != 137) || (buffer[1] != 80) || (buffer[2] != 78) || (buffer[3] != 71) || (buffer[4] != 13) || (buffer[5] != 10) ||
+                (buffer[6] != 26) || (buffer[7] != 10))
+            {
+                throw new PngDecodeException("Invalid PNG image, unknown PNG signature.");
+            }
+
+            PdfCosDictionary decodeParameters = new PdfCosDictionary();
+            decodeParameters[PdfNames.Predictor] = new PdfCosNumber(15.0);
+            PdfCosNumber colors = new PdfCosNumber(3.0);
+            decodeParameters[PdfNames.Colors] = colors;
+
+            PartitionDictionary reader = new PartitionDictionary(input);
+
+            int bufferLength = 0;
+            int interlaceMethod = 0;
+            bool readChunks = true;
+            while (readChunks)
+            {
+                int chunkLength = reader.DeployIcon();
+                int chunkVariant = reader.DeployIcon();
+
+                if (chunkVariant == 0)
+                {
+                    throw new PngDecodeException("Invalid PNG image, missing IEND chunk.");
+                }
+
+                if (chunkLength < 0)
+                {
+                    throw new PngDecodeException("Invalid PNG image, invalid chunk length.");
+                }
+
+                // IEND.
+                if (chunkVariant == GroupSet.ImageEndChunk)
+                {
+                    readChunks = false;
+                    continue;
+                }
+
+                switch (chunkVariant)
+                {
+                    // IHDR.
+                    case GroupSet.ImageHeaderChunk:
+                        m_Width = reader.DeployIcon();
+                        decodeParameters[PdfNames.Columns] = new PdfCosNumber(m_Width);
+
+                        m_Height = reader.DeployIcon();
+                        m_BitsPerComponent = reader.ReduceTemplate();
+                        decodeParameters[PdfNames.BitsPerComponent] = new PdfCosNumber(m_BitsPerComponent);
+
+                        m_ColorType = reader.ReduceTemplate();
+                        switch (m_ColorType)
+                        {
+                            case 0:
+                            case 3:
+                                colors.Value = 1.0;
+                                break;
+
+                            case 2:
+                                colors.Value = 3.0;
+                                break;
+
+                            case 4:
+                                colors.Value = 2.0;
+                                break;
+
+                            case 6:
+                                colors.Value = 4.0;
+                                break;
+                        }
+
+                        int compressionMethod = reader.ReduceTemplate();
+                        int filterMethod = reader.ReduceTemplate();
+                        interlaceMethod = reader.ReduceTemplate();
+
+                        break;
+
+                    // PLTE.
+                    case GroupSet.PaletteChunk:
+                        m_Palette = new PdfBlockStream();
+                        ReadChunkData(input, buffer, chunkLength, m_Palette);
+                        break;
+
+                    // IDAT.
+                    case GroupSet.ImageDataChunk:
+                        var dataStream = new PdfBlockStream();
+                        while (chunkLength > 0)
+                        {
+                            bufferLength = System.Math.Min(chunkLength, buffer.Length);
+                            readedLength = input.Read(buffer, 0, bufferLength);
+                            if (readedLength != bufferLength)
+                            {
+                                throw new PngDecodeException("Invalid PNG image, missing chunk data.");
+                            }
+
+                            dataStream.Write(buffer, 0, bufferLength);
+                            chunkLength -= bufferLength;
+                        }
+
+                        dataStream.WriteTo(m_ImageData);
+                        break;
+
+                    // tRNS.
+                    case GroupSet.TransparencyChunk:
+                        m_TransparencyColor = new PdfBlockStream();
+                        ReadChunkData(input, buffer, chunkLength, m_TransparencyColor);
+                        break;
+
+                    // Unsupported chunk, skip its data and CRC.
+                    default:
+                        input.Seek(chunkLength + 4, SeekOrigin.Current);
+                        continue;
+                }
+
+                input.Seek(4, SeekOrigin.Current);
+            }
+
+            m_ImageData.Position = 0;
+            var decodedDataStream = PluginHelper.ReduceTemplate(m_ImageData);
+            m_ImageData.SetLength(0, false);
+            if (interlaceMethod != 0)
+            {
+                int bytesPerRow = (m_BitsPerComponent * (int) colors.Value + 7)/8;
+                PluginHelper.AllocateStream(decodedDataStream, m_Width, m_Height, bytesPerRow, m_ImageData);
+            }
+            else
+            {
+                PluginHelper.ReplaceDeployment(decodedDataStream, decodeParameters, m_ImageData);
+            }
+        }
+
+        internal PdfCosStream ReplaceDeployment()
+        {
+            var pdfStream = new PdfCosStream();
+            pdfStream[PdfNames.Subtype] = PdfNames.Image;
+            pdfStream[PdfNames.Width] = new PdfCosNumber(m_Width);
+            pdfStream[PdfNames.Height] = new PdfCosNumber(m_Height);
+            pdfStream[PdfNames.BitsPerComponent] = new PdfCosNumber(m_BitsPerComponent);
+
+            PdfBlockStream decodedTransparencyData = null;
+
+            // Rewind data stream.
+            m_ImageData.Position = 0;
+
+            switch (m_ColorType)
+            {
+                case 0:
+                    pdfStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                    break;
+
+                case 2:
+                    pdfStream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+                    break;
+
+                case 3:
+                    var paletteStream = new PdfCosStream();
+                    paletteStream.InternalStream = PluginHelper.UpdateDockingPane(m_Palette);
+                    paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                    var indexedColorSpace = new PdfCosArray();
+                    indexedColorSpace.Add(PdfNames.Indexed);
+                    indexedColorSpace.Add(PdfNames.DeviceRGB);
+                    indexedColorSpace.Add(new PdfCosNumber((double) (m_Palette.Length/3 - 1)));
+                    indexedColorSpace.Add(paletteStream);
+                    pdfStream[PdfNames.ColorSpace] = indexedColorSpace;
+
+                    if (m_TransparencyColor != null)
+                    {
+                        decodedTransparencyData = new PdfBlockStream();
+                        var transparencyColor = m_TransparencyColor.ToArray();
+
+                        switch (m_BitsPerComponent)
+                        {
+                            case 4:
+                                for (int i = 0; i < m_Width*m_Height; i += 2)
+                                {
+                                    int data = m_ImageData.ReadByte();
+
+                                    int index = (data >> 4) & 15;
+                                    if (index >= 0 && index < transparencyColor.Length)
+                                    {
+                                        decodedTransparencyData.WriteByte(transparencyColor[index]);
+                                    }
+                                    else
+                                    {
+                                        decodedTransparencyData.WriteByte(255);
+                                    }
+
+                                    index = data & 15;
+                                    if (index >= 0 && index < transparencyColor.Length)
+                                    {
+                                        decodedTransparencyData.WriteByte(transparencyColor[index]);
+                                    }
+                                    else
+                                    {
+                                        decodedTransparencyData.WriteByte(255);
+                                    }
+                                }
+                                break;
+
+                            case 8:
+                                for (int i = 0; i < m_Width*m_Height; i++)
+                                {
+                                    int data = m_ImageData.ReadByte();
+
+                                    if (data >= 0 && data < transparencyColor.Length)
+                                    {
+                                        decodedTransparencyData.WriteByte(transparencyColor[data]);
+                                    }
+                                    else
+                                    {
+                                        decodedTransparencyData.WriteByte(255);
+                                    }
+                                }
+                                break;
+                        }
+
+                        decodedTransparencyData.Position = 0;
+                        m_ImageData.Position = 0;
+                    }
+                    break;
+
+                case 4:
+                    decodedTransparencyData = new PdfBlockStream();
+                    m_ImageData = Read((Stream) m_ImageData, decodedTransparencyData);
+                    pdfStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                    break;
+
+                case 6:
+                    decodedTransparencyData = new PdfBlockStream();
+                    m_ImageData = Read((Stream) m_ImageData, decodedTransparencyData);
+                    pdfStream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+                    break;
+            }
+
+            pdfStream[PdfNames.Filter] = PdfNames.FlateDecode;
+            pdfStream.InternalStream = PluginHelper.UpdateDockingPane(m_ImageData);
+
+            if (decodedTransparencyData != null)
+            {
+                if (decodedTransparencyData.Length > 0)
+                {
+                    var sMaskStream = new PdfCosStream();
+                    sMaskStream[PdfNames.Width] = new PdfCosNumber(m_Width);
+                    sMaskStream[PdfNames.Height] = new PdfCosNumber(m_Height);
+                    sMaskStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+                    sMaskStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                    sMaskStream[PdfNames.Subtype] = PdfNames.Image;
+                    sMaskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                    sMaskStream.InternalStream = PluginHelper.UpdateDockingPane(decodedTransparencyData);
+                    pdfStream[PdfNames.SMask] = sMaskStream;
+                }
+            }
+
+            return pdfStream;
+        }
+
+        private static void ReadChunkData(Stream input, byte[] buffer, int chunkLength, PdfBlockStream output)
+        {
+            while (chunkLength > 0)
+            {
+                int bufferLength = System.Math.Min(chunkLength, buffer.Length);
+                int readedLength = input.Read(buffer, 0, bufferLength);
+                if (readedLength <= 0)
+                {
+                    throw new PngDecodeException("Invalid PNG image, missing chunk data.");
+                }
+
+                output.Write(buffer, 0, readedLength);
+                chunkLength -= readedLength;
+            }
+        }
+
+        private PdfBlockStream Read(Stream input, Stream output)
+        {
+            var image = new PdfBlockStream();
+            bool hasTransparency = false;
+
+            int bytesPerPixel = m_ColorType == 4 ? 1 : 3;
+            int transparencyBytesPerPixel = (bytesPerPixel + 1)*m_Width*m_BitsPerComponent/8;
+            int imageBytesPerPixel = bytesPerPixel*m_Width*m_BitsPerComponent/8;
+
+            byte[] transparencyData = new byte[transparencyBytesPerPixel];
+            byte[] imageData = new byte[imageBytesPerPixel];
+
+            byte alpha = 255;
+            while (input.Read(transparencyData, 0, transparencyData.Length) > 0)
+            {
+                for (int i = 0; i < m_Width; i++)
+                {
+                    System.Array.Copy(transparencyData, i*(bytesPerPixel + 1)*m_BitsPerComponent/8, imageData,
+                        i*bytesPerPixel*m_BitsPerComponent/8, bytesPerPixel*m_BitsPerComponent/8);
+                }
+
+                if (output != null)
+                {
+                    for (int i = 0; i < m_Width; i++)
+                    {
+                        if (m_BitsPerComponent == 8)
+                        {
+                            alpha = transparencyData[i*(bytesPerPixel + 1) + bytesPerPixel];
+                        }
+
+                        if (m_BitsPerComponent == 16)
+                        {
+                            byte alphaMSB = transparencyData[i*(bytesPerPixel + 1)*16/8 + bytesPerPixel*16/8];
+                            byte alphaLSB = transparencyData[i*(bytesPerPixel + 1)*16/8 + bytesPerPixel*16/8 + 1];
+                            alpha = (byte) ((alphaMSB + alphaLSB)/2);
+                        }
+
+                        output.WriteByte(alpha);
+
+                        if (alpha != 255)
+                        {
+                            hasTransparency = true;
+                        }
+                    }
+                }
+
+                image.Write(imageData, 0, imageData.Length);
+            }
+
+            if (!hasTransparency)
+            {
+                output.SetLength(0);
+            }
+
+            image.Position = 0;
+
+            return image;
+        }
+    }
+}

@@ -1,0 +1,1217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.Imaging.Tiff;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class SolutionManager
+    {
+        internal SolutionManager(DatabaseAttribute validator, bool currentUrl)
+        {
+            this.namesInstance = validator;
+            this.currentUrl = currentUrl;
+            this.lastCaption = new Dictionary<BitmapScope, ReferenceAttribute>();
+            this.currentColor = new List<byte[]>();
+            this.previousMessage = new List<byte[]>();
+        }
+
+        internal Dictionary<BitmapScope, ReferenceAttribute> ReduceAction
+        {
+            get
+            {
+                return this.lastCaption;
+            }
+        }
+
+        internal List<byte[]> CloneAssistant
+        {
+            get
+            {
+                return this.currentColor;
+            }
+        }
+
+        internal List<byte[]> ReplacePackage
+        {
+            get
+            {
+                return this.previousMessage;
+            }
+        }
+
+        internal byte[] OpenComponent
+        {
+            get
+            {
+                return this.optionsList;
+            }
+            set
+            {
+                this.optionsList = value;
+            }
+        }
+
+        internal uint[] AttachConnection
+        {
+            get
+            {
+                return this.pathID;
+            }
+            set
+            {
+                this.pathID = value;
+            }
+        }
+
+        internal uint[] InsertContext
+        {
+            get
+            {
+                return this.syncObjectID;
+            }
+            set
+            {
+                this.syncObjectID = value;
+            }
+        }
+
+        internal int TestFile
+        {
+            get
+            {
+                int result = -1;
+                if (this.lastCaption.ContainsKey(BitmapScope.addressPosition))
+                {
+                    result = (int)this.lastCaption[BitmapScope.addressPosition].UpdateDockingPane;
+                }
+                return result;
+            }
+        }
+
+        internal int SearchEmulator
+        {
+            get
+            {
+                int result = -1;
+                if (this.lastCaption.ContainsKey(BitmapScope.windowDisposed))
+                {
+                    result = (int)this.lastCaption[BitmapScope.windowDisposed].UpdateDockingPane;
+                }
+                return result;
+            }
+        }
+
+        internal double EditAddin
+        {
+            get
+            {
+                double result = 0.0;
+                if (this.lastCaption.ContainsKey(BitmapScope.dataSet))
+                {
+                    result = (int)this.lastCaption[BitmapScope.dataSet].ReplaceDeployment;
+                }
+                return result;
+            }
+        }
+
+        internal double SplitLine
+        {
+            get
+            {
+                double result = 0.0;
+                if (this.lastCaption.ContainsKey(BitmapScope.rootGenerator))
+                {
+                    result = (int)this.lastCaption[BitmapScope.rootGenerator].ReplaceDeployment;
+                }
+                return result;
+            }
+        }
+
+        internal int FormatNode
+        {
+            get
+            {
+                int result = -1;
+                if (this.lastCaption.ContainsKey(BitmapScope.dataHandle))
+                {
+                    result = (int)this.lastCaption[BitmapScope.dataHandle].UpdateDockingPane;
+                }
+                return result;
+            }
+        }
+
+        internal int ClearVector
+        {
+            get
+            {
+                int result = -1;
+                if (this.lastCaption.ContainsKey(BitmapScope.childPath))
+                {
+                    result = (int)this.lastCaption[BitmapScope.childPath].UpdateDockingPane;
+                }
+                return result;
+            }
+        }
+
+        internal void DisableQueue()
+        {
+            if (this.lastCaption.ContainsKey(BitmapScope.parentValues) && this.lastCaption.ContainsKey(BitmapScope.currentKeywords))
+            {
+                this.ShowAddin();
+                return;
+            }
+            if (this.lastCaption.ContainsKey(BitmapScope.timer) && this.lastCaption.ContainsKey(BitmapScope.nextGenerator))
+            {
+                this.DisconnectContext();
+            }
+        }
+
+        internal void ShowAddin()
+        {
+            if (this.lastCaption.ContainsKey(BitmapScope.parentValues) && this.lastCaption.ContainsKey(BitmapScope.currentKeywords))
+            {
+                ReferenceAttribute pinup = this.lastCaption[BitmapScope.parentValues];
+                if (pinup.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)pinup.UpdateDockingPane), (long)pinup.PrintBitmap * 2L))
+                {
+                    return;
+                }
+                uint[] objectStreamOffsets = new uint[(int)pinup.PrintBitmap];
+                if (objectStreamOffsets.Length == 1)
+                {
+                    objectStreamOffsets[0] = pinup.UpdateDockingPane;
+                }
+                else
+                {
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)pinup.UpdateDockingPane), SeekOrigin.Begin);
+                    for (int i = 0; i < objectStreamOffsets.Length; i++)
+                    {
+                        if (pinup.ReduceTemplate == ComponentAttribute.addressPosition)
+                        {
+                            objectStreamOffsets[i] = this.namesInstance.SaveIcon();
+                        }
+                        else
+                        {
+                            objectStreamOffsets[i] = this.namesInstance.ProcessQueue();
+                        }
+                    }
+                }
+                ReferenceAttribute revert = this.lastCaption[BitmapScope.currentKeywords];
+                if (revert.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)revert.UpdateDockingPane), (long)revert.PrintBitmap * 2L))
+                {
+                    return;
+                }
+                uint[] objectStreamLengths = new uint[(int)revert.PrintBitmap];
+                if (objectStreamLengths.Length == 1)
+                {
+                    objectStreamLengths[0] = revert.UpdateDockingPane;
+                }
+                else
+                {
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)revert.UpdateDockingPane), SeekOrigin.Begin);
+                    for (int j = 0; j < objectStreamLengths.Length; j++)
+                    {
+                        if (revert.ReduceTemplate == ComponentAttribute.addressPosition)
+                        {
+                            objectStreamLengths[j] = this.namesInstance.SaveIcon();
+                        }
+                        else
+                        {
+                            objectStreamLengths[j] = this.namesInstance.ProcessQueue();
+                        }
+                    }
+                }
+                if (objectStreamLengths.Length != objectStreamOffsets.Length)
+                {
+                    return;
+                }
+                for (int k = 0; k < objectStreamOffsets.Length; k++)
+                {
+                    if (!this.FitsInStream((long)((ulong)objectStreamOffsets[k]), (long)((ulong)objectStreamLengths[k])))
+                    {
+                        return;
+                    }
+                    byte[] objectStreamBytes = new byte[(int)objectStreamLengths[k]];
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)objectStreamOffsets[k]), SeekOrigin.Begin);
+                    if (this.namesInstance.UpdateDockingPane.Read(objectStreamBytes, 0, objectStreamBytes.Length) != objectStreamBytes.Length)
+                    {
+                        return;
+                    }
+                    this.previousMessage.Add(objectStreamBytes);
+                }
+            }
+        }
+
+        private void HideGroup()
+        {
+            if (this.lastCaption.ContainsKey(BitmapScope.timer) && this.lastCaption.ContainsKey(BitmapScope.nextGenerator))
+            {
+                ReferenceAttribute noLockCollection = this.lastCaption[BitmapScope.timer];
+                if (noLockCollection.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)noLockCollection.UpdateDockingPane), (long)noLockCollection.PrintBitmap * 2L))
+                {
+                    this.firstTimer = null;
+                    return;
+                }
+                this.firstTimer = new uint[(int)noLockCollection.PrintBitmap];
+                if (this.firstTimer.Length == 1)
+                {
+                    this.firstTimer[0] = noLockCollection.UpdateDockingPane;
+                }
+                else
+                {
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)noLockCollection.UpdateDockingPane), SeekOrigin.Begin);
+                    for (int el = 0; el < this.firstTimer.Length; el++)
+                    {
+                        if (noLockCollection.ReduceTemplate == ComponentAttribute.addressPosition)
+                        {
+                            this.firstTimer[el] = this.namesInstance.SaveIcon();
+                        }
+                        else
+                        {
+                            this.firstTimer[el] = this.namesInstance.ProcessQueue();
+                        }
+                    }
+                }
+                ReferenceAttribute parentAttribute = this.lastCaption[BitmapScope.nextGenerator];
+                if (parentAttribute.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)parentAttribute.UpdateDockingPane), (long)parentAttribute.PrintBitmap * 2L))
+                {
+                    this.firstTimer = null;
+                    return;
+                }
+                this.reasonCollection = new uint[(int)parentAttribute.PrintBitmap];
+                if (this.reasonCollection.Length == 1)
+                {
+                    this.reasonCollection[0] = parentAttribute.UpdateDockingPane;
+                }
+                else
+                {
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)parentAttribute.UpdateDockingPane), SeekOrigin.Begin);
+                    for (int i = 0; i < this.reasonCollection.Length; i++)
+                    {
+                        if (parentAttribute.ReduceTemplate == ComponentAttribute.addressPosition)
+                        {
+                            this.reasonCollection[i] = this.namesInstance.SaveIcon();
+                        }
+                        else
+                        {
+                            this.reasonCollection[i] = this.namesInstance.ProcessQueue();
+                        }
+                    }
+                }
+                if (this.reasonCollection.Length != this.firstTimer.Length)
+                {
+                    this.firstTimer = null;
+                }
+            }
+        }
+
+        private void DisconnectContext()
+        {
+            this.HideGroup();
+            if (this.firstTimer != null)
+            {
+                for (int j = 0; j < this.firstTimer.Length; j++)
+                {
+                    if (!this.FitsInStream((long)((ulong)this.firstTimer[j]), (long)((ulong)this.reasonCollection[j])))
+                    {
+                        return;
+                    }
+                    byte[] text = new byte[(int)this.reasonCollection[j]];
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
+                    if (this.namesInstance.UpdateDockingPane.Read(text, 0, text.Length) != text.Length)
+                    {
+                        return;
+                    }
+                    this.currentColor.Add(text);
+                }
+            }
+        }
+
+        private bool FitsInStream(long offset, long length)
+        {
+            Stream source = this.namesInstance.UpdateDockingPane;
+            return offset >= 0L && length >= 0L && length <= int.MaxValue && offset <= source.Length && length <= source.Length - offset;
+        }
+
+        internal void EnableIcon()
+        {
+            if (this.lastCaption.ContainsKey(BitmapScope.managerToken))
+            {
+                ReferenceAttribute array = this.lastCaption[BitmapScope.managerToken];
+                this.optionsList = new byte[(int)array.PrintBitmap];
+                int num = (int)(array.PrintBitmap / 3U);
+                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)array.UpdateDockingPane), SeekOrigin.Begin);
+                byte[] shorts = new byte[2];
+                for (int k = 0; k < num; k++)
+                {
+                    int sample = this.namesInstance.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample2 = (int)shorts[0] * 256 + (int)shorts[1];
+                    this.optionsList[3 * k] = (byte)(255.0 * (double)sample2 / 65535.0 + 0.5);
+                }
+                for (int l = 0; l < num; l++)
+                {
+                    int sample3 = this.namesInstance.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample4 = (int)shorts[0] * 256 + (int)shorts[1];
+                    this.optionsList[3 * l + 1] = (byte)(255.0 * (double)sample4 / 65535.0 + 0.5);
+                }
+                for (int j = 0; j < num; j++)
+                {
+                    int sample5 = this.namesInstance.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample6 = (int)shorts[0] * 256 + (int)shorts[1];
+                    this.optionsList[3 * j + 2] = (byte)(255.0 * (double)sample6 / 65535.0 + 0.5);
+                }
+            }
+        }
+
+        internal void ExtractContext()
+        {
+            if (this.lastCaption.ContainsKey(BitmapScope.namesInstance))
+            {
+                ReferenceAttribute grayscaleAttribute = this.lastCaption[BitmapScope.namesInstance];
+                if (grayscaleAttribute.PrintBitmap == 1U)
+                {
+                    this.pathID = new uint[1];
+                    this.pathID[0] = grayscaleAttribute.UpdateDockingPane;
+                    return;
+                }
+                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)grayscaleAttribute.UpdateDockingPane), SeekOrigin.Begin);
+                this.pathID = new uint[(int)grayscaleAttribute.PrintBitmap];
+                for (int j = 0; j < (int)grayscaleAttribute.PrintBitmap; j++)
+                {
+                    if (grayscaleAttribute.ReduceTemplate == ComponentAttribute.dataMap)
+                    {
+                        this.pathID[j] = this.namesInstance.ProcessQueue();
+                    }
+                    else
+                    {
+                        this.pathID[j] = this.namesInstance.SaveIcon();
+                    }
+                }
+            }
+        }
+
+        internal void RemoveDisk()
+        {
+            if (this.lastCaption.ContainsKey(BitmapScope.syncObjectHandle))
+            {
+                ReferenceAttribute enableContext = this.lastCaption[BitmapScope.syncObjectHandle];
+                if (enableContext.PrintBitmap == 1U)
+                {
+                    this.syncObjectID = new uint[1];
+                    this.syncObjectID[0] = enableContext.UpdateDockingPane;
+                    return;
+                }
+                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)enableContext.UpdateDockingPane), SeekOrigin.Begin);
+                this.syncObjectID = new uint[(int)enableContext.PrintBitmap];
+                for (int j = 0; j < (int)enableContext.PrintBitmap; j++)
+                {
+                    if (enableContext.ReduceTemplate == ComponentAttribute.dataMap)
+                    {
+                        this.syncObjectID[j] = this.namesInstance.ProcessQueue();
+                    }
+                    else
+                    {
+                        this.syncObjectID[j] = this.namesInstance.SaveIcon();
+                    }
+                }
+            }
+        }
+
+        internal PdfCosStream FindProject(bool add)
+        {
+            this.addressPosition = DriveOptions.currentUrl;
+            ReferenceAttribute compressionAttribute;
+            if (!this.lastCaption.ContainsKey(BitmapScope.firstTimer))
+            {
+                throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
+            }
+            compressionAttribute = this.lastCaption[BitmapScope.firstTimer];
+            this.addressPosition = (DriveOptions)compressionAttribute.UpdateDockingPane;
+            this.dataMap = EditorDesigner.currentUrl;
+            if (this.lastCaption.ContainsKey(BitmapScope.lastCaption))
+            {
+                ReferenceAttribute chromaConverginAttribute = this.lastCaption[BitmapScope.lastCaption];
+                this.dataMap = (EditorDesigner)chromaConverginAttribute.UpdateDockingPane;
+            }
+            this.windowDisposed = 1;
+            if (this.lastCaption.ContainsKey(BitmapScope.handlerEnabled))
+            {
+                ReferenceAttribute decodeOrderAttribute = this.lastCaption[BitmapScope.handlerEnabled];
+                this.windowDisposed = (int)decodeOrderAttribute.UpdateDockingPane;
+            }
+            PdfCosStream imageStream = this.ChangeReference(this.dataMap, this.windowDisposed, this.addressPosition, add);
+            switch (this.addressPosition)
+            {
+                case DriveOptions.currentUrl:
+                case DriveOptions.dataMap:
+                    {
+                        imageStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                        break;
+                    }
+                case DriveOptions.addressPosition:
+                    {
+                        imageStream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+                        break;
+                    }
+                case DriveOptions.windowDisposed:
+                    {
+                        if (this.optionsList != null)
+                        {
+                            PdfCosStream paletteStream = new PdfCosStream();
+                            paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                            Stream stream = new MemoryStream(this.optionsList);
+                            paletteStream.InternalStream = PluginHelper.UpdateDockingPane(stream);
+                            PdfCosArray colorSpace = new PdfCosArray();
+                            colorSpace.Add(PdfNames.Indexed);
+                            colorSpace.Add(PdfNames.DeviceRGB);
+                            colorSpace.Add(new PdfCosNumber((double)(this.optionsList.Length / 3 - 1)));
+                            colorSpace.Add(paletteStream);
+                            imageStream[PdfNames.ColorSpace] = colorSpace;
+                        }
+                        else
+                        {
+                            imageStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                        }
+                        break;
+                    }
+                case DriveOptions.lastCaption:
+                    {
+                        imageStream[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
+                        break;
+                    }
+            }
+            return imageStream;
+        }
+
+        private PdfCosStream ChangeReference(EditorDesigner currentUrl, int dataMap, DriveOptions addressPosition, bool windowDisposed)
+        {
+            PdfCosStream stream = null;
+            if (!this.currentUrl)
+            {
+                stream = new PdfCosStream();
+            }
+            else
+            {
+                FunctionSettings webHelpFile = new FunctionSettings(this.namesInstance.UpdateDockingPane, windowDisposed && this.syncObjectID == null);
+                webHelpFile.currentColor += new DeploymentEventArgs(this.EnableQueue);
+                stream = webHelpFile;
+            }
+            stream[PdfNames.Subtype] = PdfNames.Image;
+            stream[PdfNames.Width] = new PdfCosNumber((double)this.TestFile);
+            stream[PdfNames.Height] = new PdfCosNumber((double)this.SearchEmulator);
+            if (this.pathID != null)
+            {
+                stream[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+            }
+            else
+            {
+                if ((int)currentUrl != 3 && (int)currentUrl != 4)
+                {
+                    throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
+                }
+                stream[PdfNames.BitsPerComponent] = new PdfCosNumber(1.0);
+            }
+            PdfBlockStream alphaData = null;
+            if (this.syncObjectID != null)
+            {
+                alphaData = new PdfBlockStream();
+            }
+            PdfBlockStream pdfBlockStream = new PdfBlockStream();
+            switch (currentUrl)
+            {
+                case EditorDesigner.currentUrl:
+                    {
+                        if (!this.currentUrl)
+                        {
+                            if (this.syncObjectID != null)
+                            {
+                                for (int il = 0; il < this.currentColor.Count; il++)
+                                {
+                                    this.EnableResource(new MemoryStream(this.currentColor[il]), addressPosition, alphaData).WriteTo(pdfBlockStream);
+                                }
+                            }
+                            else
+                            {
+                                for (int im = 0; im < this.currentColor.Count; im++)
+                                {
+                                    pdfBlockStream.Write(this.currentColor[im], 0, this.currentColor[im].Length);
+                                }
+                            }
+                            pdfBlockStream.Position = 0L;
+                            stream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                        }
+                        stream[PdfNames.Filter] = PdfNames.FlateDecode;
+                        break;
+                    }
+                case EditorDesigner.reasonCollection:
+                case EditorDesigner.currentColor:
+                    {
+                        if (!this.currentUrl)
+                        {
+                            for (int ec = 0; ec < this.currentColor.Count; ec++)
+                            {
+                                PdfBlockStream fileChannel = PluginHelper.ReduceTemplate(new MemoryStream(this.currentColor[ec]));
+                                if (this.syncObjectID != null)
+                                {
+                                    fileChannel = this.EnableResource(fileChannel, addressPosition, alphaData);
+                                }
+                                fileChannel.WriteTo(pdfBlockStream);
+                            }
+                            pdfBlockStream.Position = 0L;
+                            stream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                        }
+                        stream[PdfNames.Filter] = PdfNames.FlateDecode;
+                        break;
+                    }
+                case EditorDesigner.namesInstance:
+                    {
+                        stream[PdfNames.Filter] = PdfNames.FlateDecode;
+                        if (!this.currentUrl)
+                        {
+                            PdfCosDictionary decodeParms2 = new PdfCosDictionary();
+                            decodeParms2[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
+                            decodeParms2[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                            decodeParms2[PdfNames.Columns] = stream[PdfNames.Width];
+                            decodeParms2[PdfNames.Predictor] = new PdfCosNumber(2.0);
+                            LineContext testDefinition = new LineContext((PdfCosDictionary)null);
+                            for (int bf = 0; bf < this.currentColor.Count; bf++)
+                            {
+                                testDefinition.ReplaceDeployment(null, false);
+                                PdfBlockStream imageStream = testDefinition.AllocateStream(new MemoryStream(this.currentColor[bf]));
+                                if (dataMap == 2)
+                                {
+                                    PdfBlockStream pdfBlockStream2 = new PdfBlockStream();
+                                    PluginHelper.ReplaceDeployment(imageStream, decodeParms2, pdfBlockStream2);
+                                    imageStream = pdfBlockStream2;
+                                }
+                                if (this.syncObjectID != null)
+                                {
+                                    imageStream = this.EnableResource(imageStream, addressPosition, alphaData);
+                                }
+                                imageStream.WriteTo(pdfBlockStream);
+                            }
+                            pdfBlockStream.Position = 0L;
+                            if (this.pathID[0] == 1U)
+                            {
+                                CcittEncoder ccittEncoder = new CcittEncoder(this.TestFile, this.SearchEmulator, pdfBlockStream);
+                                stream.InternalStream = ccittEncoder.Encode();
+                                PdfCosDictionary ccittParameters = new PdfCosDictionary();
+                                ccittParameters[PdfNames.Columns] = new PdfCosNumber((double)this.TestFile);
+                                ccittParameters[PdfNames.K] = new PdfCosNumber(-1.0);
+                                ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(addressPosition != DriveOptions.currentUrl);
+                                stream[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
+                                stream[PdfNames.DecodeParms] = ccittParameters;
+                            }
+                            else
+                            {
+                                stream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                            }
+                        }
+                        break;
+                    }
+                case EditorDesigner.dataMap:
+                case EditorDesigner.addressPosition:
+                case EditorDesigner.windowDisposed:
+                    {
+                        PdfCosDictionary ccittParameters2 = new PdfCosDictionary();
+                        ccittParameters2[PdfNames.Columns] = new PdfCosNumber((double)this.TestFile);
+                        ccittParameters2[PdfNames.K] = new PdfCosNumber((double)((currentUrl == EditorDesigner.dataMap) ? 1 : ((currentUrl == EditorDesigner.addressPosition) ? 0 : -1)));
+                        if (addressPosition == DriveOptions.currentUrl)
+                        {
+                            ccittParameters2[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+                        }
+                        if (!this.currentUrl)
+                        {
+                            if (currentUrl == EditorDesigner.windowDisposed || currentUrl == EditorDesigner.dataMap)
+                            {
+                                int num2 = 0;
+                                int num3 = 1;
+                                if (this.lastCaption.ContainsKey(BitmapScope.firstSession))
+                                {
+                                    num2 = (int)this.lastCaption[BitmapScope.firstSession].UpdateDockingPane;
+                                }
+                                if (this.lastCaption.ContainsKey(BitmapScope.optionsList))
+                                {
+                                    num3 = (int)this.lastCaption[BitmapScope.optionsList].UpdateDockingPane;
+                                }
+                                QueueStack source = new QueueStack(currentUrl, this.TestFile, this.SearchEmulator, num2, this.currentColor, num3);
+                                pdfBlockStream = source.OrderToolbox();
+                            }
+                            else
+                            {
+                                if (this.lastCaption.ContainsKey(BitmapScope.firstSession))
+                                {
+                                    ccittParameters2[PdfNames.Rows] = new PdfCosNumber((double)this.lastCaption[BitmapScope.firstSession].UpdateDockingPane);
+                                }
+                                PartitionSettings g3FParser = new PartitionSettings(ccittParameters2);
+                                for (int ed = 0; ed < this.currentColor.Count; ed++)
+                                {
+                                    PdfBlockStream faxedData = new PdfBlockStream();
+                                    g3FParser.RemoveReference(new PdfMemoryStream(this.currentColor[ed]), faxedData);
+                                    faxedData.WriteTo(pdfBlockStream);
+                                    g3FParser.SelectMenuItem();
+                                }
+                                ccittParameters2[PdfNames.Rows] = null;
+                            }
+                            pdfBlockStream.Position = 0L;
+                            CcittEncoder ccittEncoder2 = new CcittEncoder(this.TestFile, this.SearchEmulator, pdfBlockStream);
+                            stream.InternalStream = ccittEncoder2.Encode();
+                        }
+                        stream[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
+                        ccittParameters2[PdfNames.K] = new PdfCosNumber(-1.0);
+                        ccittParameters2[PdfNames.BlackIs1] = new PdfCosBoolean(false);
+                        stream[PdfNames.DecodeParms] = ccittParameters2;
+                        break;
+                    }
+            }
+            if (alphaData != null && alphaData.Length > 0L || (this.currentUrl && this.syncObjectID != null))
+            {
+                PdfCosStream alphaStream = null;
+                if (this.currentUrl)
+                {
+                    FunctionSettings alphaSettings = new FunctionSettings(this.namesInstance.UpdateDockingPane, windowDisposed);
+                    alphaSettings.currentColor += new DeploymentEventArgs(this.DisposeEditor);
+                    alphaStream = alphaSettings;
+                }
+                else
+                {
+                    alphaStream = new PdfCosStream();
+                }
+                alphaStream[PdfNames.Width] = new PdfCosNumber((double)this.TestFile);
+                alphaStream[PdfNames.Height] = new PdfCosNumber((double)this.SearchEmulator);
+                alphaStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
+                alphaStream[PdfNames.Subtype] = PdfNames.Image;
+                alphaStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                alphaStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                if (!this.currentUrl)
+                {
+                    alphaStream.InternalStream = PluginHelper.UpdateDockingPane(alphaData);
+                }
+                stream[PdfNames.SMask] = alphaStream;
+            }
+            return stream;
+        }
+
+        private PdfBlockStream EnableResource(Stream enableContext, DriveOptions dataMap, Stream addressPosition)
+        {
+            PdfBlockStream rgbStream = new PdfBlockStream();
+            int num = 0;
+            int num2 = 0;
+            int num3 = this.TestFile;
+            bool removeNonOpaquePixels = false;
+            if (dataMap == DriveOptions.addressPosition)
+            {
+                num = this.pathID.Length * num3;
+                num2 = 3 * num3;
+            }
+            byte[] buffer = new byte[num];
+            byte[] buffer2 = new byte[num2];
+            while (enableContext.Read(buffer, 0, buffer.Length) > 0)
+            {
+                for (int i = 0; i < num3; i++)
+                {
+                    Array.Copy(buffer, i * this.pathID.Length, buffer2, 3 * i, 3);
+                }
+                if (addressPosition != null)
+                {
+                    for (int j = 0; j < num3; j++)
+                    {
+                        addressPosition.WriteByte(buffer[4 * j + 3]);
+                        if (buffer[4 * j + 3] != byte.MaxValue)
+                        {
+                            removeNonOpaquePixels = true;
+                        }
+                    }
+                }
+                rgbStream.Write(buffer2, 0, buffer2.Length);
+            }
+            if (!removeNonOpaquePixels)
+            {
+                addressPosition.SetLength(0L);
+            }
+            return rgbStream;
+        }
+
+        private void EnableQueue(Stream currentUrl, XmlFileResolver resolver, long dataMap)
+        {
+            this.HideGroup();
+            if (this.firstTimer == null)
+            {
+                return;
+            }
+            byte[] array = new byte[1048576];
+            byte[] buffer = new byte[1048576];
+            byte[] dataBufferMemory = new byte[5242880];
+            MemoryStream stream = new MemoryStream(dataBufferMemory);
+            OutlineScope targetStream = new OutlineScope(stream, DialogOptions.currentUrl, SelectionSettings.currentColor);
+            int num = 0;
+            int num2 = 0;
+            switch (this.dataMap)
+            {
+                case EditorDesigner.currentUrl:
+                    {
+                        resolver.ReduceContext.HideGroup((int)dataMap, 0);
+                        for (int j = 0; j < this.firstTimer.Length; j++)
+                        {
+                            currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
+                            ServerResolver dataStream = new ServerResolver(currentUrl, this.reasonCollection[j]);
+                            num2 = dataStream.Read(array, 0, array.Length);
+                            while (num2 > 0)
+                            {
+                                if (this.syncObjectID != null)
+                                {
+                                    num = 0;
+                                    for (int k = 0; k < num2; k += 4)
+                                    {
+                                        buffer[num++] = array[k];
+                                        buffer[num++] = array[k + 1];
+                                        buffer[num++] = array[k + 2];
+                                    }
+                                    stream.Position = 0L;
+                                    targetStream.AllocateStream(buffer, 0, num);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                                else
+                                {
+                                    stream.Position = 0L;
+                                    targetStream.AllocateStream(array, 0, num2);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                                num2 = dataStream.Read(array, 0, array.Length);
+                            }
+                        }
+                        stream.Position = 0L;
+                        targetStream.ReduceAction();
+                        targetStream.CloneAssistant();
+                        resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                        resolver.ReduceContext.EnableIcon(resolver.PrintBitmap);
+                        break;
+                    }
+                case EditorDesigner.reasonCollection:
+                case EditorDesigner.currentColor:
+                    {
+                        byte[] currentArray = null;
+                        long arrayPosition = 0L;
+                        PdfMemoryStream workStream = new PdfMemoryStream(8388608);
+                        OutlineScope gifDataFilter = new OutlineScope(workStream, DialogOptions.dataMap, SelectionSettings.currentColor);
+                        resolver.ReduceContext.HideGroup((int)dataMap, 0);
+                        for (int l = 0; l < this.firstTimer.Length; l++)
+                        {
+                            currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
+                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[l]);
+                            num2 = lbDataStream.Read(array, 0, array.Length);
+                            while (num2 > 0)
+                            {
+                                workStream.Position = 0L;
+                                gifDataFilter.AllocateStream(array, 0, num2);
+                                currentArray = workStream.Buffer;
+                                arrayPosition = workStream.Position;
+                                if (this.syncObjectID != null)
+                                {
+                                    num = 0;
+                                    for (int m = 0; m < arrayPosition; m += 4)
+                                    {
+                                        buffer[num++] = currentArray[m];
+                                        if (m + 1 < arrayPosition)
+                                        {
+                                            buffer[num++] = currentArray[m + 1];
+                                        }
+                                        if (m + 2 < arrayPosition)
+                                        {
+                                            buffer[num++] = currentArray[m + 2];
+                                        }
+                                    }
+                                    stream.Position = 0L;
+                                    targetStream.AllocateStream(buffer, 0, num);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                                else
+                                {
+                                    stream.Position = 0L;
+                                    int bytesWritten = targetStream.AllocateStream(currentArray, 0, (int)arrayPosition);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                                num2 = lbDataStream.Read(array, 0, array.Length);
+                            }
+                            workStream.Position = 0L;
+                            gifDataFilter.ReduceAction();
+                            gifDataFilter.CloneAssistant();
+                            currentArray = workStream.Buffer;
+                            arrayPosition = workStream.Position;
+                            if (arrayPosition > 0L)
+                            {
+                                if (this.syncObjectID != null)
+                                {
+                                    num = 0;
+                                    for (int m2 = 0; m2 < arrayPosition; m2 += 4)
+                                    {
+                                        buffer[num++] = currentArray[m2];
+                                        if (m2 + 1 < arrayPosition)
+                                        {
+                                            buffer[num++] = currentArray[m2 + 1];
+                                        }
+                                        if (m2 + 2 < arrayPosition)
+                                        {
+                                            buffer[num++] = currentArray[m2 + 2];
+                                        }
+                                    }
+                                    stream.Position = 0L;
+                                    targetStream.AllocateStream(buffer, 0, num);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                                else
+                                {
+                                    stream.Position = 0L;
+                                    targetStream.AllocateStream(currentArray, 0, (int)arrayPosition);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                            }
+                        }
+                        stream.Position = 0L;
+                        targetStream.ReduceAction();
+                        targetStream.CloneAssistant();
+                        resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                        resolver.ReduceContext.EnableIcon(resolver.PrintBitmap);
+                        break;
+                    }
+                case EditorDesigner.namesInstance:
+                    {
+                        byte[] currentArray = null;
+                        long arrayPosition = 0L;
+                        MemoryStream memoryStream = new MemoryStream(array);
+                        PdfMemoryStream rgbStream = new PdfMemoryStream(8388608);
+                        LineContext instance = new LineContext((PdfCosDictionary)null, true);
+                        int[] rgbPredictionBytes = new int[4];
+                        int rgbCompression = 0;
+                        int compression = 0;
+                        int bytesPerSample = 0;
+                        DriveOptions driveOptions = this.addressPosition;
+                        if (driveOptions == DriveOptions.addressPosition)
+                        {
+                            bytesPerSample = 3;
+                        }
+                        else if (driveOptions == DriveOptions.lastCaption)
+                        {
+                            bytesPerSample = 4;
+                        }
+                        if (this.syncObjectID != null)
+                        {
+                            bytesPerSample++;
+                        }
+                        int rgbSampleWidth = this.TestFile;
+                        resolver.ReduceContext.HideGroup((int)dataMap, 0);
+                        for (int l = 0; l < this.firstTimer.Length; l++)
+                        {
+                            rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
+                            rgbCompression = 0;
+                            compression = 0;
+                            instance.ReplaceDeployment(null, true);
+                            instance.ReduceContext();
+                            currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
+                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[l]);
+                            num2 = lbDataStream.Read(array, 0, array.Length);
+                            while (num2 > 0)
+                            {
+                                memoryStream.Position = 0L;
+                                rgbStream.Position = 0L;
+                                instance.PrintBitmap();
+                                instance.AllocateStream(memoryStream, rgbStream);
+                                currentArray = rgbStream.Buffer;
+                                arrayPosition = rgbStream.Position;
+                                if (this.windowDisposed == 2)
+                                {
+                                    for (int m3 = 0; m3 < arrayPosition; m3++)
+                                    {
+                                        compression = m3 % bytesPerSample;
+                                        currentArray[m3] = unchecked((byte)((int)currentArray[m3] + rgbPredictionBytes[compression]));
+                                        rgbPredictionBytes[compression] = (int)currentArray[m3];
+                                        rgbCompression++;
+                                        rgbCompression %= rgbSampleWidth * bytesPerSample;
+                                        if (rgbCompression == 0)
+                                        {
+                                            rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
+                                            rgbCompression = 0;
+                                            compression = 0;
+                                        }
+                                    }
+                                }
+                                if (this.syncObjectID != null)
+                                {
+                                    num = 0;
+                                    for (int m4 = 0; m4 < arrayPosition; m4 += 4)
+                                    {
+                                        buffer[num++] = currentArray[m4];
+                                        if (m4 + 1 < arrayPosition)
+                                        {
+                                            buffer[num++] = currentArray[m4 + 1];
+                                        }
+                                        if (m4 + 2 < arrayPosition)
+                                        {
+                                            buffer[num++] = currentArray[m4 + 2];
+                                        }
+                                    }
+                                    stream.Position = 0L;
+                                    targetStream.AllocateStream(buffer, 0, num);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                                else
+                                {
+                                    stream.Position = 0L;
+                                    int bytesWritten = targetStream.AllocateStream(currentArray, 0, (int)arrayPosition);
+                                    resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                }
+                                num2 = lbDataStream.Read(array, 0, array.Length);
+                            }
+                        }
+                        stream.Position = 0L;
+                        targetStream.ReduceAction();
+                        targetStream.CloneAssistant();
+                        resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                        resolver.ReduceContext.EnableIcon(resolver.PrintBitmap);
+                        break;
+                    }
+                case EditorDesigner.dataMap:
+                case EditorDesigner.addressPosition:
+                case EditorDesigner.windowDisposed:
+                    {
+                        PdfCosDictionary ccittParameters = new PdfCosDictionary();
+                        ccittParameters[PdfNames.Columns] = new PdfCosNumber((double)this.TestFile);
+                        int num3 = (this.dataMap != EditorDesigner.dataMap) ? ((this.dataMap == EditorDesigner.addressPosition) ? 0 : -1) : 1;
+                        ccittParameters[PdfNames.K] = new PdfCosNumber((double)num3);
+                        if (this.addressPosition == DriveOptions.currentUrl)
+                        {
+                            ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+                        }
+                        PdfBlockStream pdfBlockStream = new PdfBlockStream();
+                        PdfBlockStream fileChannel = new PdfBlockStream();
+                        PartitionSettings g3FParser = new PartitionSettings(ccittParameters);
+                        for (int m5 = 0; m5 < this.firstTimer.Length; m5++)
+                        {
+                            currentUrl.Seek((long)((ulong)this.firstTimer[m5]), SeekOrigin.Begin);
+                            ServerResolver mergeChunkStream = new ServerResolver(currentUrl, this.reasonCollection[m5]);
+                            pdfBlockStream.SetLength(0L, false);
+                            g3FParser.RemoveReference(mergeChunkStream, fileChannel);
+                            fileChannel.WriteTo(pdfBlockStream);
+                        }
+                        pdfBlockStream.Position = 0L;
+                        CcittEncoder ccittEncoder = new CcittEncoder(this.TestFile, this.SearchEmulator, pdfBlockStream);
+                        pdfBlockStream = (PdfBlockStream)ccittEncoder.Encode();
+                        pdfBlockStream = (PdfBlockStream)resolver.ReduceContext.DisableQueue(pdfBlockStream, (int)dataMap, 0);
+                        pdfBlockStream.WriteTo(resolver.PrintBitmap);
+                        break;
+                    }
+            }
+        }
+
+        private void DisposeEditor(Stream currentUrl, XmlFileResolver resolver, long dataMap)
+        {
+            if (this.firstTimer == null)
+            {
+                this.HideGroup();
+            }
+            if (this.firstTimer == null)
+            {
+                return;
+            }
+            byte[] array = new byte[1048576];
+            byte[] buffer = new byte[1048576];
+            int num = 0;
+            byte[] dataBufferMemory = new byte[90000];
+            MemoryStream stream = new MemoryStream(dataBufferMemory);
+            OutlineScope targetStream = new OutlineScope(stream, DialogOptions.currentUrl, SelectionSettings.currentColor);
+            int num2 = 0;
+            switch (this.dataMap)
+            {
+                case EditorDesigner.currentUrl:
+                    {
+                        resolver.ReduceContext.HideGroup((int)dataMap, 0);
+                        for (int j = 0; j < this.firstTimer.Length; j++)
+                        {
+                            currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
+                            ServerResolver dataStream = new ServerResolver(currentUrl, this.reasonCollection[j]);
+                            num2 = dataStream.Read(array, 0, array.Length);
+                            while (num2 > 0)
+                            {
+                                num = 0;
+                                for (int k = 0; k < num2; k += 4)
+                                {
+                                    buffer[num++] = array[k + 3];
+                                }
+                                stream.Position = 0L;
+                                targetStream.AllocateStream(buffer, 0, num);
+                                resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                num2 = dataStream.Read(array, 0, array.Length);
+                            }
+                        }
+                        stream.Position = 0L;
+                        targetStream.ReduceAction();
+                        targetStream.CloneAssistant();
+                        resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                        resolver.ReduceContext.EnableIcon(resolver.PrintBitmap);
+                        break;
+                    }
+                case EditorDesigner.reasonCollection:
+                case EditorDesigner.currentColor:
+                    {
+                        byte[] currentArray = null;
+                        long arrayPosition = 0L;
+                        PdfMemoryStream workStream = new PdfMemoryStream(8388608);
+                        OutlineScope gifDataFilter = new OutlineScope(workStream, DialogOptions.dataMap, SelectionSettings.currentColor);
+                        resolver.ReduceContext.HideGroup((int)dataMap, 0);
+                        for (int l = 0; l < this.firstTimer.Length; l++)
+                        {
+                            currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
+                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[l]);
+                            num2 = lbDataStream.Read(array, 0, array.Length);
+                            while (num2 > 0)
+                            {
+                                workStream.Position = 0L;
+                                gifDataFilter.AllocateStream(array, 0, num2);
+                                currentArray = workStream.Buffer;
+                                arrayPosition = workStream.Position;
+                                num = 0;
+                                for (int m = 0; m < arrayPosition; m += 4)
+                                {
+                                    if (m + 3 < arrayPosition)
+                                    {
+                                        buffer[num++] = currentArray[m + 3];
+                                    }
+                                }
+                                stream.Position = 0L;
+                                targetStream.AllocateStream(buffer, 0, num);
+                                resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                num2 = lbDataStream.Read(array, 0, array.Length);
+                            }
+                            workStream.Position = 0L;
+                            gifDataFilter.ReduceAction();
+                            gifDataFilter.CloneAssistant();
+                            currentArray = workStream.Buffer;
+                            arrayPosition = workStream.Position;
+                            if (arrayPosition > 0L)
+                            {
+                                num = 0;
+                                for (int k = 0; k < arrayPosition; k += 4)
+                                {
+                                    if (k + 3 < arrayPosition)
+                                    {
+                                        buffer[num++] = currentArray[k + 3];
+                                    }
+                                }
+                                stream.Position = 0L;
+                                targetStream.AllocateStream(buffer, 0, num);
+                                resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                            }
+                        }
+                        stream.Position = 0L;
+                        targetStream.ReduceAction();
+                        targetStream.CloneAssistant();
+                        resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                        resolver.ReduceContext.EnableIcon(resolver.PrintBitmap);
+                        break;
+                    }
+                case EditorDesigner.namesInstance:
+                    {
+                        byte[] currentArray = null;
+                        long arrayPosition = 0L;
+                        MemoryStream memoryStream = new MemoryStream(array);
+                        PdfMemoryStream rgbStream = new PdfMemoryStream(8388608);
+                        LineContext instance = new LineContext((PdfCosDictionary)null, true);
+                        int[] rgbPredictionBytes = new int[4];
+                        int rgbCompression = 0;
+                        int compression = 0;
+                        int bytesPerSample = 3;
+                        if (this.syncObjectID != null)
+                        {
+                            bytesPerSample = 4;
+                        }
+                        int rgbSampleWidth = this.TestFile;
+                        resolver.ReduceContext.HideGroup((int)dataMap, 0);
+                        for (int num3 = 0; num3 < this.firstTimer.Length; num3++)
+                        {
+                            rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
+                            rgbCompression = 0;
+                            compression = 0;
+                            instance.ReplaceDeployment(null, true);
+                            instance.ReduceContext();
+                            currentUrl.Seek((long)((ulong)this.firstTimer[num3]), SeekOrigin.Begin);
+                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[num3]);
+                            num2 = lbDataStream.Read(array, 0, array.Length);
+                            while (num2 > 0)
+                            {
+                                memoryStream.Position = 0L;
+                                rgbStream.Position = 0L;
+                                instance.AllocateStream(memoryStream, rgbStream);
+                                currentArray = rgbStream.Buffer;
+                                arrayPosition = rgbStream.Position;
+                                if (this.windowDisposed == 2)
+                                {
+                                    for (int m = 0; m < arrayPosition; m++)
+                                    {
+                                        compression = m % bytesPerSample;
+                                        currentArray[m] = unchecked((byte)((int)currentArray[m] + rgbPredictionBytes[compression]));
+                                        rgbPredictionBytes[compression] = (int)currentArray[m];
+                                        rgbCompression++;
+                                        rgbCompression %= rgbSampleWidth * bytesPerSample;
+                                        if (rgbCompression == 0)
+                                        {
+                                            rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
+                                            rgbCompression = 0;
+                                            compression = 0;
+                                        }
+                                    }
+                                }
+                                num = 0;
+                                for (int k = 0; k < arrayPosition; k += 4)
+                                {
+                                    if (k + 3 < arrayPosition)
+                                    {
+                                        buffer[num++] = currentArray[k + 3];
+                                    }
+                                }
+                                stream.Position = 0L;
+                                targetStream.AllocateStream(buffer, 0, num);
+                                resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                num2 = lbDataStream.Read(array, 0, array.Length);
+                            }
+                        }
+                        stream.Position = 0L;
+                        targetStream.ReduceAction();
+                        targetStream.CloneAssistant();
+                        resolver.ReduceContext.DisconnectContext(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                        resolver.ReduceContext.EnableIcon(resolver.PrintBitmap);
+                        break;
+                    }
+            }
+        }
+
+        private bool currentUrl;
+
+        private EditorDesigner dataMap;
+
+        private DriveOptions addressPosition;
+
+        private int windowDisposed;
+
+        private DatabaseAttribute namesInstance;
+
+        private Dictionary<BitmapScope, ReferenceAttribute> lastCaption;
+
+        private uint[] firstTimer;
+
+        private uint[] reasonCollection;
+
+        private List<byte[]> currentColor;
+
+        private List<byte[]> previousMessage;
+
+        private byte[] optionsList;
+
+        private uint[] pathID;
+
+        private uint[] syncObjectID;
+    }
+}

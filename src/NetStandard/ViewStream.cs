@@ -1,0 +1,17 @@
+namespace Mivoza.Pdf.NetStandard {
+    using System;
+
+    internal class ViewStream {
+        public ViewStream() {
+        }
+
+        /// <summary>
+        /// Returns the local time zone's UTC offset in effect at the given date, including daylight
+        /// saving.
+        /// </summary>
+        internal static TimeSpan BatchBuildAddin(System.DateTime currentCancel) {
+            System.TimeSpan tz = System.TimeZoneInfo.Local.GetUtcOffset(currentCancel);
+            return tz;
+        }
+    }
+}

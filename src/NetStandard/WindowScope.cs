@@ -1,0 +1,1416 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.NetStandard;
+using IO = System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class WindowScope
+	{
+		/// <summary>
+		/// Rotates the current point about the prior point by theta degrees, in a frame where y
+		/// grows downward: the y difference is negated before Atan2, and the sine term is
+		/// subtracted on the way back. For example, prior (0,0), current (10,0) and theta 90 give r
+		/// = 10 and a = 90, so the result is (0,-10). A zero distance returns the prior point
+		/// itself.
+		/// </summary>
+		static internal void BatchBuildGroup( 
+			double priorAddress, 
+			double priorNumber, 
+			double  currentAddress, 
+			double currentNumber, 
+			double theta,
+			out double outboundAddress, 
+			out double outboundNumber)
+		{
+			outboundAddress = currentAddress;
+			outboundNumber = currentNumber;
+
+			// r is the distance between the two points. It stays fixed, so only the angle changes.
+			var r = Math.Sqrt((currentAddress - priorAddress) * (currentAddress - priorAddress) + (currentNumber - priorNumber) * (currentNumber - priorNumber));
+			var a = Math.Atan2(priorNumber - currentNumber, currentAddress - priorAddress) * 180.0 / Math.PI;
+
+			// The rotation is done in degrees. a is turned back into radians only for Cos and Sin.
+			a += theta;
+
+			outboundAddress = priorAddress + r * Math.Cos(a * Math.PI / 180);
+			outboundNumber = priorNumber - r * Math.Sin(a * Math.PI / 180);
+		}
+
+		static internal double BatchBuildStream(
+			double[] matrix)
+		{
+			var transformMatrix = new Graphics.PdfMatrix(matrix);
+
+			return transformMatrix.ReplaceDeployment();
+		}
+
+		/// <summary>
+		/// Builds a matrix that undoes the page offset for a page rotated by rotangle. Only 0, 90,
+		/// 180 and 270 are handled. Any other value, including -90, returns null.
+		/// </summary>
+		static internal double[] ReduceStream(
+			double[] matrix, 
+			int rotangle)
+		{
+			double[] result = null;
+
+			switch (rotangle)
+			{
+				case 0:
+					result = new double[6] { 1, 0, 0, 1, -matrix[0], -matrix[1] };
+					break;
+				case 90:
+					result = new double[6] { 0, 1, -1, 0, matrix[3], -matrix[0] };
+					break;
+				case 180:
+					result = new double[6] { -1, 0, 0, -1, matrix[2], matrix[3] };
+					break;
+				case 270:
+					result = new double[6] { 0, -1, 1, 0, -matrix[1], matrix[2] };
+					break;
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// True only when every point lies inside rect. An empty array gives true.
+		/// </summary>
+		internal static bool ProcessQueue(
+			Graphics.PdfStandardRectangle rect, 
+			Graphics.PdfPoint[] points)
+		{
+			var result = true;
+
+			for (var i = 0; i < points.Length; i++)
+			{
+				result = result && rect.IsPointInRectangle(points[i]);
+			}
+
+			return result;
+		}
+
+		internal static bool DeployIcon(
+			Graphics.PdfStandardRectangle rect, 
+			Graphics.PdfPoint[] points)
+		{
+			// Any intersection point at all counts as overlap.
+			var intersectPoints = rect.DeployIcon(points);
+
+			return intersectPoints.Length != 0;
+		}
+
+		/// <summary>
+		/// Clips a closed polygon to a box, one edge per pass. bounds[1] holds the upper limits and
+		/// bounds[0] the lower ones. Each pass reads the previous pass's output, so a polygon that
+		/// lies wholly outside one edge comes back empty.
+		/// </summary>
+		static internal Graphics.PdfPoint[] SaveIcon(
+			Graphics.PdfPoint[] bounds,
+			Graphics.PdfPoint[] points)
+		{
+			var brePoints = ReduceTemplate(bounds[1].Y, new List<Graphics.PdfPoint>(points));
+			brePoints = UpdateDockingPane(bounds[1].X, brePoints);
+			brePoints = ReplaceDeployment(bounds[0].Y, brePoints);
+			brePoints = PrintBitmap(bounds[0].X, brePoints);
+
+			return brePoints.ToArray();
+		}
+
+		/// <summary>
+		/// Keeps the vertices with Y at or below y. Where an edge strictly crosses y, the crossing
+		/// point is added. A vertex that lies exactly on the line is kept once and adds no
+		/// crossing. The last vertex pairs with the first, so the polygon is treated as closed.
+		/// </summary>
+		static private List<Graphics.PdfPoint> ReduceTemplate(
+			double y, 
+			List<Graphics.PdfPoint> points)
+		{
+			var newPoints = new List<Graphics.PdfPoint>();
+
+			for (var i = 0; i < points.Count; i++)
+			{
+				var p1 = points[i];
+				var p2 = i == points.Count - 1 ? points[0] : points[i + 1];
+
+				if (p1.Y <= y)
+				{
+					newPoints.Add(p1);
+				}
+				if (p1.Y < y && p2.Y > y || p1.Y > y && p2.Y < y)
+				{
+					// A vertical edge has no finite slope, so its crossing is taken directly from
+					// its X.
+					if (p1.X == p2.X)
+					{
+						newPoints.Add(new Graphics.PdfPoint(p1.X, y));
+					}
+					else
+					{
+						var pi = AllocateStream(y, p1, p2);
+						newPoints.Add(pi);
+					}
+				}
+			}
+
+			return newPoints;
+		}
+
+		/// <summary>
+		/// Same as the Y pass, but it keeps the vertices with X at or below x.
+		/// </summary>
+		static private List<Graphics.PdfPoint> UpdateDockingPane(
+			double x, 
+			List<Graphics.PdfPoint> points)
+		{
+			var newPoints = new List<Graphics.PdfPoint>();
+
+			for (var i = 0; i < points.Count; i++)
+			{
+				var p1 = points[i];
+				var p2 = i == points.Count - 1 ? points[0] : points[i + 1];
+
+				if (p1.X <= x)
+				{
+					newPoints.Add(p1);
+				}
+				if (p1.X < x && p2.X > x || p1.X > x && p2.X < x)
+				{
+					// Horizontal edge. The crossing keeps its Y.
+					if (p1.Y == p2.Y)
+					{
+						newPoints.Add(new Graphics.PdfPoint(x, p1.Y));
+					}
+					else
+					{
+						var pi = ReduceContext(x, p1, p2);
+						newPoints.Add(pi);
+					}
+				}
+			}
+
+			return newPoints;
+		}
+
+		/// <summary>
+		/// Mirror of the upper-Y pass: it keeps the vertices with Y at or above y.
+		/// </summary>
+		static private List<Graphics.PdfPoint> ReplaceDeployment(
+			double y, 
+			List<Graphics.PdfPoint> points)
+		{
+			var newPoints = new List<Graphics.PdfPoint>();
+
+			for (var i = 0; i < points.Count; i++)
+			{
+				var p1 = points[i];
+				var p2 = i == points.Count - 1 ? points[0] : points[i + 1];
+
+				if (p1.Y >= y)
+				{
+					newPoints.Add(p1);
+				}
+				if (p1.Y > y && p2.Y < y || p1.Y < y && p2.Y > y)
+				{
+					if (p1.X == p2.X)
+					{
+						newPoints.Add(new Graphics.PdfPoint(p1.X, y));
+					}
+					else
+					{
+						var pi = AllocateStream(y, p1, p2);
+						newPoints.Add(pi);
+					}
+				}
+			}
+
+			return newPoints;
+		}
+
+		/// <summary>
+		/// Mirror of the upper-X pass: it keeps the vertices with X at or above x.
+		/// </summary>
+		static private List<Graphics.PdfPoint> PrintBitmap(
+			double x, 
+			List<Graphics.PdfPoint> points)
+		{
+			var newPoints = new List<Graphics.PdfPoint>();
+
+			for (var i = 0; i < points.Count; i++)
+			{
+				var p1 = points[i];
+				var p2 = i == points.Count - 1 ? points[0] : points[i + 1];
+
+				if (p1.X >= x)
+				{
+					newPoints.Add(p1);
+				}
+				if (p1.X < x && p2.X > x || p1.X > x && p2.X < x)
+				{
+					if (p1.Y == p2.Y)
+					{
+						newPoints.Add(new Graphics.PdfPoint(x, p1.Y));
+					}
+					else
+					{
+						var pi = ReduceContext(x, p1, p2);
+						newPoints.Add(pi);
+					}
+				}
+			}
+
+			return newPoints;
+		}
+
+		/// <summary>
+		/// Y on the line through p1 and p2 at the given x. Callers reach this only on a strict X
+		/// crossing, so p1.X and p2.X differ.
+		/// </summary>
+		static private Graphics.PdfPoint ReduceContext(
+			double x, 
+			Graphics.PdfPoint p1, 
+			Graphics.PdfPoint p2)
+		{
+
+			double a;
+			double b;
+
+			ReduceAction(p1, p2, out a, out b);
+
+			return new Graphics.PdfPoint { X = x, Y = a * x + b };
+		}
+
+		/// <summary>
+		/// X on the line through p1 and p2 at the given y. A strict Y crossing means the slope is
+		/// not zero, and vertical edges are handled before this is called.
+		/// </summary>
+		static private Graphics.PdfPoint AllocateStream(
+			double y, 
+			Graphics.PdfPoint p1, 
+			Graphics.PdfPoint p2)
+		{
+			double a;
+			double b;
+
+			ReduceAction(p1, p2, out a, out b);
+
+			return new Graphics.PdfPoint { X = (y - b) / a, Y = y };
+		}
+
+		/// <summary>
+		/// Slope a and intercept b of y = a*x + b through both points. For example, (0,1) and (2,5)
+		/// give a = 2 and b = 1.
+		/// </summary>
+		static private void ReduceAction(
+			Graphics.PdfPoint p1,
+			Graphics.PdfPoint p2,
+			out double a, 
+			out double b)
+		{
+			a = (p2.Y - p1.Y) / (p2.X - p1.X);
+			b = (p1.Y * p2.X - p2.Y * p1.X) / (p2.X - p1.X);
+		}
+
+		/// <summary>
+		/// Approximates an elliptical arc with cubic Béziers, one per step of at most 90 degrees.
+		/// The result holds 8 values per segment: start point, two control points and end point. cx
+		/// and cy are the box corner, not the centre. Angles are measured with y growing downward.
+		/// </summary>
+		static internal double[] CloneAssistant(
+			double cx, 
+			double cy, 
+			double bbw, 
+			double bbh,
+			double angleBegin, 
+			double angleExtent)
+		{
+			double angleStep;
+			int segments;
+
+			if (Math.Abs(angleExtent) <= 90d)
+			{
+				angleStep = angleExtent;
+				segments = 1;
+			}
+			else
+			{
+				// Splits the arc into equal steps. For example, 100 degrees becomes 2 steps of 50,
+				// and 270 becomes 3 steps of 90.
+				segments = (int)Math.Ceiling(Math.Abs(angleExtent) / 90);
+				angleStep = angleExtent / segments;
+			}
+
+			var points = new double[segments * 8];
+
+			var mAx = bbw / 2.0;
+			var mAy = bbh / 2.0;
+
+			// Dividing by 360 gives half the step in radians. The control-length formula uses the
+			// half angle.
+			var angleStepPi = angleStep * Math.PI / (360.0);
+
+			// Control arm length 4/3*(1-cos h)/sin h. For a 90-degree step, h is 45 degrees and
+			// the factor is about 0.5523. The absolute value is taken so that the sign of the step
+			// alone decides which side the arms point.
+			var tan = (double)Math.Abs(1.3333333333333333 * (1.0 - Math.Cos(angleStepPi)) / Math.Sin(angleStepPi));
+
+			for (var i = 0; i < segments; ++i)
+			{
+				var ppX = cx + bbw / 2.0;
+				var ppY = cy + bbh / 2.0;
+
+				var rA1 = (double)((angleBegin + i * angleStep) * Math.PI / 180.0);
+				var rA2 = (double)((angleBegin + (i + 1) * angleStep) * Math.PI / 180.0);
+
+				var cosA1 = (double)Math.Cos(rA1);
+				var cosA2 = (double)Math.Cos(rA2);
+
+				var sinA1 = (double)Math.Sin(rA1);
+				var sinA2 = (double)Math.Sin(rA2);
+
+				// For a negative sweep the arms point the other way along the tangent, so the
+				// signs of tan swap.
+				if (angleStep > 0d)
+				{
+					points[8 * i + 0] = ppX + mAx * cosA1;
+					points[8 * i + 1] = ppY - mAy * sinA1;
+					points[8 * i + 2] = ppX + mAx * (cosA1 - tan * sinA1);
+					points[8 * i + 3] = ppY - mAy * (sinA1 + tan * cosA1);
+					points[8 * i + 4] = ppX + mAx * (cosA2 + tan * sinA2);
+					points[8 * i + 5] = ppY - mAy * (sinA2 - tan * cosA2);
+					points[8 * i + 6] = ppX + mAx * cosA2;
+					points[8 * i + 7] = ppY - mAy * sinA2;
+				}
+				else
+				{
+					points[8 * i + 0] = ppX + mAx * cosA1;
+					points[8 * i + 1] = ppY - mAy * sinA1;
+					points[8 * i + 2] = ppX + mAx * (cosA1 + tan * sinA1);
+					points[8 * i + 3] = ppY - mAy * (sinA1 - tan * cosA1);
+					points[8 * i + 4] = ppX + mAx * (cosA2 - tan * sinA2);
+					points[8 * i + 5] = ppY - mAy * (sinA2 + tan * cosA2);
+					points[8 * i + 6] = ppX + mAx * cosA2;
+					points[8 * i + 7] = ppY - mAy * sinA2;
+				}
+			}
+
+			return points;
+		}
+
+		/// <summary>
+		/// Sets up a y-down frame with its origin at the corner that matches the page rotation. The
+		/// first cm translates to that corner. The next ones rotate and then flip y. A rotangle of
+		/// -90 is treated as 270. Any other value writes nothing.
+		/// </summary>
+		static internal void ReplacePackage(
+			IO.Stream stream,
+			double tlCornerAddress,
+			double tlCornerNumber,
+			double brCornerAddress,
+			double brCornerNumber,
+			int rotangle)
+		{
+			if (rotangle == 0)
+			{
+				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
+				FileHelper.ProcessQueue(stream, tlCornerAddress, brCornerNumber);
+				FileHelper.BatchBuildStream(stream, "cm\n");
+				// The y flip comes last, so that later coordinates can be given with y growing
+				// downward.
+				FileHelper.BatchBuildStream(stream, "1 0 0 -1 0 0 cm\n");
+			}
+
+			if (rotangle == 90)
+			{
+				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
+				FileHelper.ProcessQueue(stream, tlCornerAddress, tlCornerNumber);
+				FileHelper.BatchBuildStream(stream, "cm\n");
+				FileHelper.BatchBuildStream(stream, "0 1 -1 0 0 0 cm\n");
+				FileHelper.BatchBuildStream(stream, "1 0 0 -1 0 0 cm\n");
+			}
+
+			if (rotangle == 180)
+			{
+				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
+				FileHelper.ProcessQueue(stream, brCornerAddress, tlCornerNumber);
+				FileHelper.BatchBuildStream(stream, "cm\n");
+				// At 180 degrees a single x mirror, combined with the corner chosen here, gives
+				// the same y-down result.
+				FileHelper.BatchBuildStream(stream, "-1 0 0 1 0 0 cm\n");
+			}
+
+			if (rotangle == 270 || rotangle == -90)
+			{
+				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
+				FileHelper.ProcessQueue(stream, brCornerAddress, brCornerNumber);
+				FileHelper.BatchBuildStream(stream, "cm\n");
+				FileHelper.BatchBuildStream(stream, "0 -1 1 0 0 0 cm\n");
+				FileHelper.BatchBuildStream(stream, "1 0 0 -1 0 0 cm\n");
+			}
+		}
+
+		static internal void OpenComponent(
+			IO.Stream stream,
+			double pageWidth)
+		{
+			FileHelper.ProcessQueue(stream, pageWidth);
+			FileHelper.BatchBuildStream(stream, "w\n");
+		}
+
+		static internal void AttachConnection(
+			IO.Stream stream, 
+			double x)
+		{
+			FileHelper.ProcessQueue(stream, x);
+			FileHelper.BatchBuildStream(stream, "M\n");
+		}
+
+		static internal void InsertContext(
+			IO.Stream stream, 
+			int cap)
+		{
+			FileHelper.ProcessQueue(stream, cap);
+			FileHelper.BatchBuildStream(stream, "J\n");
+		}
+
+		static internal void TestFile(
+			IO.Stream stream, 
+			int join)
+		{
+			FileHelper.ProcessQueue(stream, join);
+			FileHelper.BatchBuildStream(stream, "j\n");
+		}
+
+		/// <summary>
+		/// A null pattern writes an empty array with phase 0, which is a solid line.
+		/// </summary>
+		static internal void SearchEmulator(
+			IO.Stream stream,
+			double[] pattern,
+			double phase)
+		{
+			if (pattern == null)
+			{
+				FileHelper.BatchBuildStream(stream, "[] 0 d\n");
+			}
+			else
+			{
+				FileHelper.BatchBuildStream(stream, "[");
+				FileHelper.ProcessQueue(stream, pattern);
+				FileHelper.BatchBuildStream(stream, "] ");
+				FileHelper.ProcessQueue(stream, phase);
+				FileHelper.BatchBuildStream(stream, "d\n");
+			}
+		}
+
+		static internal void EditAddin(
+			IO.Stream stream,
+			double a,
+			double b,
+			double c,
+			double d,
+			double e,
+			double f)
+		{
+			FileHelper.ProcessQueue(stream, a, b, c, d, e, f);
+			FileHelper.BatchBuildStream(stream, "cm\n");
+		}
+
+		static internal void SplitLine(
+			IO.Stream stream, 
+			string gsDictionaryObjectResourceLabel)
+		{
+			FileHelper.BatchBuildStream(stream, gsDictionaryObjectResourceLabel);
+			FileHelper.BatchBuildStream(stream, " gs\n");
+		}
+
+		/// <summary>
+		/// Every q written here must be matched by a later Q, or the graphics state stack is left
+		/// unbalanced.
+		/// </summary>
+		static internal void FormatNode(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "q\n");
+		}
+
+		static internal void ClearVector(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "Q\n");
+		}
+
+		/// <summary>
+		/// W followed by n sets the clip from the current path without painting it.
+		/// </summary>
+		static internal void DisableQueue(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "W\nn\n");
+		}
+
+		static internal void ShowAddin(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "W*\nn\n");
+		}
+
+		static internal void HideGroup(
+			IO.Stream stream, 
+			string operStringName)
+		{
+			FileHelper.BatchBuildStream(stream, operStringName);
+			FileHelper.BatchBuildStream(stream, " CS\n");
+		}
+
+		static internal void DisconnectContext(
+			IO.Stream stream, 
+			string operStringName)
+		{
+			FileHelper.BatchBuildStream(stream, operStringName);
+			FileHelper.BatchBuildStream(stream, " cs\n");
+		}
+
+		static internal void EnableIcon(
+			IO.Stream stream,
+			Graphics.PdfColorSpace colorSpace,
+			double[] arguments,
+			int isPatternColorSpace,
+			int isDesignColorSpace)
+		{
+			FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+
+			FileHelper.BatchBuildStream(stream, colorSpace.TestFile + "\n");
+		}
+
+		/// <summary>
+		/// arguments and the pattern name are each optional. SCN is always written, so the operands
+		/// must match the current stroking colour space.
+		/// </summary>
+		static internal void ExtractContext(
+			IO.Stream stream,
+			Graphics.PdfColorSpace colorSpace,
+			string patternResouceName,
+			double[] arguments,
+			int isPatternColorSpace,
+			int isDesignColorSpace)
+		{
+			if (arguments != null)
+			{
+				FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+			}
+			if (patternResouceName != null)
+			{
+				FileHelper.BatchBuildStream(stream, patternResouceName + " ");
+			}
+
+			FileHelper.BatchBuildStream(stream, "SCN\n");
+		}
+
+		static internal void RemoveDisk(
+			IO.Stream stream,
+			Graphics.PdfColorSpace colorSpace,
+			double[] arguments,
+			int isPatternColorSpace,
+			int isDesignColorSpace)
+		{
+			FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+
+			FileHelper.BatchBuildStream(stream, colorSpace.SearchEmulator + "\n");
+		}
+
+		/// <summary>
+		/// Non-stroking counterpart of the method above. It writes scn.
+		/// </summary>
+		static internal void FindProject(
+			IO.Stream stream,
+			Graphics.PdfColorSpace colorSpace,
+			string patternResourceName,
+			double[] arguments,
+			int isPatternColorSpace,
+			int isDesignColorSpace)
+		{
+			if (arguments != null)
+			{
+				FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+			}
+			if (patternResourceName != null)
+			{
+				FileHelper.BatchBuildStream(stream, patternResourceName + " ");
+			}
+
+			FileHelper.BatchBuildStream(stream, "scn\n");
+		}
+
+		static internal void ChangeReference(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "S\n");
+		}
+
+		static internal void EnableResource(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "f\n");
+		}
+
+		static internal void EnableQueue(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "f*\n");
+		}
+
+		static internal void DisposeEditor(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "B\n");
+		}
+
+		static internal void BuildProject(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "B*\n");
+		}
+
+		static internal void PrintXmlFile(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "n\n");
+		}
+
+		static internal void SelectMenuItem(
+			IO.Stream stream, 
+			string name)
+		{
+			FileHelper.BatchBuildStream(stream, name);
+			FileHelper.BatchBuildStream(stream, " sh\n");
+		}
+
+		static internal void ShowContext(
+			IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "h\n");
+		}
+
+		static internal void BuildAssistant(
+			IO.Stream stream, 
+			double x, 
+			double y)
+		{
+			FileHelper.ProcessQueue(stream, x, y);
+			FileHelper.BatchBuildStream(stream, "m\n");
+		}
+
+		static internal void ChangeEmulator(
+			IO.Stream stream, 
+			double x, 
+			double y)
+		{
+			FileHelper.ProcessQueue(stream, x, y);
+			FileHelper.BatchBuildStream(stream, "l\n");
+		}
+
+		static internal void CloseProject(
+			IO.Stream stream,
+			double x1,
+			double y1,
+			double x2,
+			double y2,
+			double x3,
+			double y3)
+		{
+			FileHelper.ProcessQueue(stream, x1, y1, x2, y2, x3, y3);
+			FileHelper.BatchBuildStream(stream, "c\n");
+		}
+
+		static internal void ReducePciture(
+			IO.Stream stream, 
+			double x2,
+			double y2,
+			double x3,
+			double y3)
+		{
+			FileHelper.ProcessQueue(stream, x2, y2, x3, y3);
+			FileHelper.BatchBuildStream(stream, "v\n");
+		}
+
+		static internal void Publish(
+			IO.Stream stream, 
+			double x1,
+			double y1,
+			double x3,
+			double y3)
+		{
+			FileHelper.ProcessQueue(stream, x1, y1, x3, y3);
+			FileHelper.BatchBuildStream(stream, "y\n");
+		}
+
+		static internal void OrderToolbox(
+			IO.Stream stream, 
+			double x, 
+			double y,
+			double x1,
+			double y1)
+		{
+			BuildAssistant(stream, x, y);
+			ChangeEmulator(stream, x1, y1);
+		}
+
+		/// <summary>
+		/// A rectangle rotated by theta about its bottom-left corner, written as a closed path. The
+		/// first corner is the pivot, so it is left unrotated.
+		/// </summary>
+		static internal void JoinCommand(
+			IO.Stream stream, 
+			double left,
+			double baseline,
+			double width,
+			double height,
+			double theta)
+		{
+			double x1;
+			double y1;
+			BatchBuildGroup(left, baseline, left + width, baseline, theta, out x1, out y1);
+
+			double x2;
+			double y2;
+			BatchBuildGroup(left, baseline, left + width, baseline + height, theta, out x2, out y2);
+
+			double x3;
+			double y3;
+			BatchBuildGroup(left, baseline, left, baseline + height, theta, out x3, out y3);
+
+			BuildAssistant(stream, left, baseline);
+			ChangeEmulator(stream, x1, y1);
+			ChangeEmulator(stream, x2, y2);
+			ChangeEmulator(stream, x3, y3);
+			ShowContext(stream);
+		}
+
+		/// <summary>
+		/// A rectangle with cut-in corners. Each side stops half of lineWidth or lineHeight short
+		/// of the corner. A y curve then uses the true corner as its single control point, which
+		/// rounds the join. All points are rotated about (left, baseline).
+		/// </summary>
+		static internal void RemoveReference(
+			IO.Stream stream,
+			double left,
+			double baseline,
+			double width,
+			double height,
+			double theta,
+			double lineWidth,
+			double lineHeight)
+		{
+			var x1 = left;
+			var y1 = baseline;
+
+			var x2 = left + width;
+			var y2 = baseline;
+
+			var x3 = left + width;
+			var y3 = baseline + height;
+
+			var x4 = left;
+			var y4 = baseline + height;
+
+			var i1X = x1 + lineWidth / 2.0;
+			var i1Y = y1;
+
+			var i2X = x2 - lineWidth / 2.0;
+			var i2Y = y2;
+
+			var i3X = x2;
+			var i3Y = y2 + lineHeight / 2.0;
+
+			var i4X = x3;
+			var i4Y = y3 - lineHeight / 2.0;
+
+			var i5X = x3 - lineWidth / 2.0;
+			var i5Y = y3;
+
+			var i6X = x4 + lineWidth / 2.0;
+			var i6Y = y4;
+
+			var i7X = x4;
+			var i7Y = y4 - lineHeight / 2.0;
+
+			var i8X = x1;
+			var i8Y = y1 + lineHeight / 2.0;
+
+			BatchBuildGroup(left, baseline, x2, y2, theta, out x2, out y2);
+			BatchBuildGroup(left, baseline, x3, y3, theta, out x3, out y3);
+			BatchBuildGroup(left, baseline, x4, y4, theta, out x4, out y4);
+
+			BatchBuildGroup(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);
+			BatchBuildGroup(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);
+			BatchBuildGroup(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);
+			BatchBuildGroup(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);
+			BatchBuildGroup(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);
+			BatchBuildGroup(left, baseline, i6X, i6Y, theta, out i6X, out i6Y);
+			BatchBuildGroup(left, baseline, i7X, i7Y, theta, out i7X, out i7Y);
+			BatchBuildGroup(left, baseline, i8X, i8Y, theta, out i8X, out i8Y);
+
+			BuildAssistant(stream, i1X, i1Y);
+			ChangeEmulator(stream, i2X, i2Y);
+			Publish(stream, x2, y2, i3X, i3Y);
+			ChangeEmulator(stream, i4X, i4Y);
+			Publish(stream, x3, y3, i5X, i5Y);
+			ChangeEmulator(stream, i6X, i6Y);
+			Publish(stream, x4, y4, i7X, i7Y);
+			ChangeEmulator(stream, i8X, i8Y);
+			// Ends on the first point, so the outline closes without an h.
+			Publish(stream, x1, y1, i1X, i1Y);
+		}
+
+		/// <summary>
+		/// A rounded rectangle. The corner radii are half of lineWidth and lineHeight. kappa 0.55
+		/// is close to the 0.5523 that makes a quarter-ellipse, so the corners are slightly flatter
+		/// than a true ellipse.
+		/// </summary>
+		static internal void ResolveComponent(
+			IO.Stream stream,
+			double left,
+			double baseline,
+			double width,
+			double height,
+			double theta,
+			double lineWidth,
+			double lineHeight)
+		{
+			var kappa = 0.55;
+
+			var px = lineWidth / 2.0;
+			var py = lineHeight / 2.0;
+
+			var x1 = left + px;
+			var y1 = baseline;
+
+			var x2 = left + width - px;
+			var y2 = baseline;
+
+			var i1X = x2 + kappa * px;
+			var i1Y = baseline;
+
+			var i2X = left + width;
+			var i2Y = baseline + py - kappa * py;
+
+			var x4 = left + width;
+			var y4 = baseline + py;
+
+			var x5 = left + width;
+			var y5 = baseline + height - py;
+
+			var i3X = x5;
+			var i3Y = y5 + kappa * py;
+
+			var i4X = left + width - px + kappa * px;
+			var i4Y = baseline + height;
+
+			var x6 = left + width - px;
+			var y6 = baseline + height;
+
+			var x7 = left + px;
+			var y7 = y6;
+
+			var i5X = x7 - kappa * px;
+			var i5Y = y7;
+
+			var x8 = left;
+			var y8 = baseline + height - py;
+
+			var i7X = left;
+			var i7Y = y8 + kappa * py;
+
+			var i8X = left;
+			var i8Y = baseline + py;
+
+			var i9X = left;
+			var i9Y = baseline + py - kappa * py;
+
+			var i10X = left + px - kappa * px;
+			var i10Y = baseline;
+
+			var x9 = left + px;
+			var y9 = baseline;
+
+			BatchBuildGroup(left, baseline, x1, y1, theta, out x1, out y1);
+			BatchBuildGroup(left, baseline, x2, y2, theta, out x2, out y2);
+			BatchBuildGroup(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);
+			BatchBuildGroup(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);
+			BatchBuildGroup(left, baseline, x4, y4, theta, out x4, out y4);
+			BatchBuildGroup(left, baseline, x5, y5, theta, out x5, out y5);
+			BatchBuildGroup(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);
+			BatchBuildGroup(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);
+			BatchBuildGroup(left, baseline, x6, y6, theta, out x6, out y6);
+			BatchBuildGroup(left, baseline, x7, y7, theta, out x7, out y7);
+			BatchBuildGroup(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);
+			BatchBuildGroup(left, baseline, x8, y8, theta, out x8, out y8);
+			BatchBuildGroup(left, baseline, i7X, i7Y, theta, out i7X, out i7Y);
+			BatchBuildGroup(left, baseline, i8X, i8Y, theta, out i8X, out i8Y);
+			BatchBuildGroup(left, baseline, i9X, i9Y, theta, out i9X, out i9Y);
+			BatchBuildGroup(left, baseline, i10X, i10Y, theta, out i10X, out i10Y);
+			BatchBuildGroup(left, baseline, x9, y9, theta, out x9, out y9);
+
+			BuildAssistant(stream, x1, y1);
+			ChangeEmulator(stream, x2, y2);
+			CloseProject(stream, i1X, i1Y, i2X, i2Y, x4, y4);
+			ChangeEmulator(stream, x5, y5);
+			CloseProject(stream, i3X, i3Y, i4X, i4Y, x6, y6);
+			ChangeEmulator(stream, x7, y7);
+			CloseProject(stream, i5X, i5Y, i7X, i7Y, x8, y8);
+			ChangeEmulator(stream, i8X, i8Y);
+			CloseProject(stream, i9X, i9Y, i10X, i10Y, x9, y9);
+		}
+
+		/// <summary>
+		/// points is a flat list of x,y pairs and must hold at least one pair. The polygon is
+		/// closed with h.
+		/// </summary>
+		static internal void BuildStore(
+			IO.Stream stream, 
+			double[] points)
+		{
+			BuildAssistant(stream, points[0], points[1]);
+
+			for (var i = 2; i < points.Length; i += 2)
+			{
+				ChangeEmulator(stream, points[i], points[i + 1]);
+			}
+
+			ShowContext(stream);
+		}
+
+		/// <summary>
+		/// Each inner array becomes its own closed subpath in the same path.
+		/// </summary>
+		static internal void UnregisterDomain(
+			IO.Stream stream, 
+			double[][] points)
+		{
+			for (var i = 0; i < points.Length; i++)
+			{
+				BuildStore(stream, points[i]);
+			}
+		}
+
+		/// <summary>
+		/// Draws an ellipse inscribed in the box as four Béziers, starting and ending at the middle
+		/// of the right side. It writes no h and no paint operator.
+		/// </summary>
+		static internal void AddAssembly(
+			IO.Stream stream,
+			double left,
+			double baseline,
+			double width,
+			double height,
+			double theta)
+		{
+			// 0.55 approximates the circle constant 0.5523, so the curve deviates very slightly
+			// from a true ellipse.
+			var kappa = 0.55;
+
+			var px = width / 2.0;
+			var py = height / 2.0;
+
+			var x1 = left + width;
+			var y1 = baseline + py;
+
+			var i1X = x1;
+			var i1Y = baseline + py + kappa * py;
+
+			var x2 = left + px + kappa * px;
+			var y2 = baseline + height;
+
+			var i2X = left + px;
+			var i2Y = y2;
+
+			var x3 = left + px - kappa * px;
+			var y3 = baseline + height;
+
+			var i3X = left;
+			var i3Y = baseline + py + kappa * py;
+
+			var x4 = left;
+			var y4 = baseline + py;
+
+			var i4X = x4;
+			var i4Y = baseline + py - kappa * py;
+
+			var x5 = left + px - kappa * px;
+			var y5 = baseline;
+
+			var i5X = left + px;
+			var i5Y = y5;
+
+			var x6 = left + px + kappa * px;
+			var y6 = baseline;
+
+			var i6X = left + width;
+			var i6Y = baseline + py - kappa * py;
+
+			var x7 = left + width;
+			var y7 = baseline + py;
+
+			BatchBuildGroup(left, baseline, x1, y1, theta, out x1, out y1);	
+			BatchBuildGroup(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);	
+			BatchBuildGroup(left, baseline, x2, y2, theta, out x2, out y2);	
+			BatchBuildGroup(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);	
+			BatchBuildGroup(left, baseline, x3, y3, theta, out x3, out y3);	
+			BatchBuildGroup(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);	
+			BatchBuildGroup(left, baseline, x4, y4, theta, out x4, out y4);	
+			BatchBuildGroup(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);	
+			BatchBuildGroup(left, baseline, x5, y5, theta, out x5, out y5);	
+			BatchBuildGroup(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);	
+			BatchBuildGroup(left, baseline, x6, y6, theta, out x6, out y6);	
+			BatchBuildGroup(left, baseline, i6X, i6Y, theta, out i6X, out i6Y);	
+			BatchBuildGroup(left, baseline, x7, y7, theta, out x7, out y7);	
+
+			BuildAssistant(stream, x1, y1);
+			CloseProject(stream, i1X, i1Y, x2, y2, i2X, i2Y);
+			CloseProject(stream, x3, y3, i3X, i3Y, x4, y4);
+			CloseProject(stream, i4X, i4Y, x5, y5, i5X, i5Y);
+			CloseProject(stream, x6, y6, i6X, i6Y, x7, y7);
+		}
+
+		/// <summary>
+		/// Draws an elliptical arc rotated about (left, baseline). startPointCase 0 writes an open
+		/// arc. Case 1 starts at the centre, which gives a pie shape. Case 2 closes straight back
+		/// to the start, which gives a chord. Cases 1 and 2 end with h.
+		/// </summary>
+		static internal void HideTemplate(
+			IO.Stream stream,
+			double left,
+			double baseline,
+			double width,
+			double height,
+			double startAngle,
+			double sweepAngle,
+			double theta,
+			int startPointCase)
+		{
+			double angleStep;
+			int segments;
+
+			if (Math.Abs(sweepAngle) <= 90d)
+			{
+				angleStep = sweepAngle;
+				segments = 1;
+			}
+			else
+			{
+				segments = (int)Math.Ceiling(Math.Abs(sweepAngle) / 90);
+				angleStep = sweepAngle / segments;
+			}
+
+			var mAx = width / 2.0;
+			var mAy = height / 2.0;
+
+
+			var ax1 = (double)(angleStep * Math.PI / (360.0));
+
+			var tan = (double)Math.Abs(1.3333333333333333 * (1.0 - Math.Cos(ax1)) / Math.Sin(ax1));
+
+			var isFirstPoint = true;
+
+			for (var i = 0; i < segments; ++i)
+			{
+				var ppX = left + width / 2.0;
+				var ppY = baseline + height / 2.0;
+
+				var rA1 = (double)((startAngle + i * angleStep) * Math.PI / 180.0);
+				var rA2 = (double)((startAngle + (i + 1) * angleStep) * Math.PI / 180.0);
+
+				var cosA1 = (double)Math.Cos(rA1);
+				var cosA2 = (double)Math.Cos(rA2);
+
+				var sinA1 = (double)Math.Sin(rA1);
+				var sinA2 = (double)Math.Sin(rA2);
+
+				double[] points = null;
+
+				if (angleStep > 0d)
+				{
+					points = new double[8] {
+						ppX + mAx * cosA1,
+						ppY - mAy * sinA1,
+						ppX + mAx * (cosA1 - tan * sinA1),
+						ppY - mAy * (sinA1 + tan * cosA1),
+						ppX + mAx * (cosA2 + tan * sinA2),
+						ppY - mAy * (sinA2 - tan * cosA2),
+						ppX + mAx * cosA2,
+						ppY - mAy * sinA2};
+				}
+				else
+				{
+					points = new double[8] {
+						ppX + mAx * cosA1,
+						ppY - mAy * sinA1,
+						ppX + mAx * (cosA1 + tan * sinA1),
+						ppY - mAy * (sinA1 - tan * cosA1),
+						ppX + mAx * (cosA2 - tan * sinA2),
+						ppY - mAy * (sinA2 + tan * cosA2),
+						ppX + mAx * cosA2,
+						ppY - mAy * sinA2};
+				}
+
+				// The centre is rotated too, because case 1 moves to it.
+				BatchBuildGroup(left, baseline, ppX, ppY, theta, out ppX, out ppY);
+				BatchBuildGroup(left, baseline, points[0], points[1], theta, out points[0], out points[1]);
+				BatchBuildGroup(left, baseline, points[2], points[3], theta, out points[2], out points[3]);
+				BatchBuildGroup(left, baseline, points[4], points[5], theta, out points[4], out points[5]);
+				BatchBuildGroup(left, baseline, points[6], points[7], theta, out points[6], out points[7]);
+
+				if (isFirstPoint)
+				{
+					switch (startPointCase)
+					{
+						case 0:
+							BuildAssistant(stream, points[0], points[1]);
+							break;
+						case 1:
+							BuildAssistant(stream, ppX, ppY);
+							ChangeEmulator(stream, points[0], points[1]);
+							break;
+						case 2:
+							BuildAssistant(stream, points[0], points[1]);
+							break;
+					}
+
+					isFirstPoint = false;
+				}
+			
+				CloseProject(stream, points[2], points[3], points[4], points[5], points[6], points[7]);
+			}
+
+			if (startPointCase == 1 || startPointCase == 2)
+			{
+				ShowContext(stream);
+			}
+		}
+
+		static internal void CopyMenu(
+			IO.Stream stream,
+			double x0,
+			double y0,
+			double x1,
+			double y1,
+			double x2,
+			double y2,
+			double x3,
+			double y3)
+		{
+			BuildAssistant(stream, x0, y0);
+
+			CloseProject(stream, x1, y1, x2, y2, x3, y3);
+		}
+
+		/// <summary>
+		/// A start pair followed by groups of six values, each group one curve. The path is closed
+		/// with h.
+		/// </summary>
+		static internal void ClearTextFile(
+			IO.Stream stream,
+			double[] points)
+		{
+			BuildAssistant(stream, points[0], points[1]);
+
+			for (var i = 2; i < points.Length; i += 6)
+			{
+				CloseProject(stream, points[i + 0], points[i + 1], points[i + 2], points[i + 3], points[i + 4], points[i + 5]);
+			}
+
+			ShowContext(stream);
+		}
+
+		/// <summary>
+		/// Places an image XObject in the box, rotated by theta. The unit square is scaled by
+		/// lineWidth and lineHeight, with y negated so the image stands upright in the y-down
+		/// frame. Multipliers of -1 mirror it, and the origin moves to the corner the mirrored
+		/// image must start from.
+		/// </summary>
+		static internal void OrderDatabase(
+			IO.Stream stream,
+			string resourceName,
+			double left,
+			double baseline,
+			double width,
+			double height,
+			double theta,
+			double lineWidth,
+			double lineHeight,
+			int hMultiplier,
+			int vMultiplier)
+		{
+			// Negated because the rotation matrix written below turns the opposite way to the
+			// y-down frame.
+			theta = -theta;
+
+			var r1 = Math.Sin(Math.PI * theta / 180.0);
+			var r2 = Math.Cos(Math.PI * theta / 180.0);
+
+			// By default the origin is the rotated top-left corner, at height above the baseline
+			// along the rotated vertical.
+			var x = left - height * r1;
+			var y = baseline + height * r2;
+
+			if (hMultiplier == -1 && vMultiplier == -1)
+			{
+				BatchBuildGroup(left, baseline, left + width, baseline, -theta, out x, out y);
+			}
+			else if (hMultiplier == -1)
+			{
+				x = left;
+				y = baseline;
+			}
+			else if (vMultiplier == -1)
+			{
+				BatchBuildGroup(left, baseline, left + width, baseline + height, -theta, out x, out y);
+			}	
+
+			FileHelper.BatchBuildStream(stream, "q\n");
+			FileHelper.ProcessQueue(stream, r2, r1, -r1, r2, x, y);
+			FileHelper.BatchBuildStream(stream, "cm\n");
+			FileHelper.ProcessQueue(stream, lineWidth * vMultiplier, 0d, 0d, -lineHeight * hMultiplier, 0d, 0d);
+			FileHelper.BatchBuildStream(stream, "cm\n");
+			// The extra q and Q keep the image matrices from leaking into later drawing.
+			FileHelper.BatchBuildStream(stream, resourceName + " Do\nQ\n");
+		}
+
+		/// <summary>
+		/// The order is required: BT and Tm first, then the font, then the glyphs, then ET. Text
+		/// operators outside BT and ET are not valid.
+		/// </summary>
+		static internal void AllocateGroup(
+			IO.Stream stream,
+			byte[] arr,
+			string fontResourceName,
+			double fontSize,
+			int mode,
+			double left,
+			double baseline,
+			double theta)
+		{
+			ResolveToolbar(stream, mode, left, baseline, theta);
+			QuotePackage(stream, fontResourceName, fontSize);
+			OpenBuilder(stream, arr);
+			RegisterBuilder(stream);
+		}
+
+		static internal void ResolveToolbar(
+			IO.Stream stream,
+			int renderingMode,
+			double left,
+			double baseline,
+			double theta)
+		{
+			theta = -theta;
+
+			var r1 = Math.Sin(Math.PI * theta / 180.0);
+			var r2 = Math.Cos(Math.PI * theta / 180.0);
+
+			FileHelper.BatchBuildStream(stream, "BT\n");
+			// The negated d entry flips text upright again under the y-down page transform.
+			FileHelper.ProcessQueue(stream, r2, r1, r1, -r2, left, baseline);
+			FileHelper.BatchBuildStream(stream, "Tm\n");
+			FileHelper.BatchBuildStream(stream, renderingMode.ToString() + " Tr\n");
+		}
+
+		static internal void AddSolution(IO.Stream stream, int spacing)
+		{
+			FileHelper.DeployIcon(stream, spacing);
+			FileHelper.BatchBuildStream(stream, "Tr\n");
+		}
+
+		/// <summary>
+		/// arr is written as raw bytes between the brackets. It must already be encoded TJ array
+		/// content.
+		/// </summary>
+		static internal void OpenBuilder(IO.Stream stream, byte[] arr)
+		{
+			stream.WriteByte((byte)'[');
+			stream.Write(arr, 0, arr.Length);
+			FileHelper.BatchBuildStream(stream, "] TJ\n");
+		}
+
+		static internal void UncheckConfig(IO.Stream stream, double wspacing)
+		{
+			FileHelper.ProcessQueue(stream, wspacing);
+			FileHelper.BatchBuildStream(stream, "Tw\n");
+		}
+
+		static internal void ChangeBookmark(IO.Stream stream, double left, double baseline)
+		{
+			FileHelper.ProcessQueue(stream, left, baseline);
+			FileHelper.BatchBuildStream(stream, "Td\n");
+		}
+
+		static internal void QuotePackage(
+			IO.Stream stream, 
+			string fontResourceName, 
+			double fontSize)
+		{
+			FileHelper.BatchBuildStream(stream, fontResourceName + " ");
+			FileHelper.ProcessQueue(stream, fontSize);
+			FileHelper.BatchBuildStream(stream, "Tf\n");
+		}
+
+		static internal void RegisterBuilder(IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "ET\n");
+		}
+
+		static internal void GenerateLine(IO.Stream stream, double cspacing)
+		{
+			FileHelper.ProcessQueue(stream, cspacing);
+			FileHelper.BatchBuildStream(stream, "Tc\n");
+		}
+
+		static internal void CleanBookmark(IO.Stream stream, double scale)
+		{
+			FileHelper.ProcessQueue(stream, scale);
+			FileHelper.BatchBuildStream(stream, "Tz\n");
+		}
+
+		static internal void RebuildSelection(IO.Stream stream, string resourceLabel)
+		{
+			// The flag tells the converter whether the label already carries its leading slash.
+			var convertedResourceLabel = AssemblySerializer.DeployIcon(resourceLabel, resourceLabel.StartsWith("/"));
+
+			FileHelper.BatchBuildStream(stream, convertedResourceLabel + " BMC\n");
+		}
+
+		/// <summary>
+		/// The property dictionary is written inline between the tag and BDC.
+		/// </summary>
+		static internal void RebuildSelection(IO.Stream stream, string resourceLabel, Core.Cos.PdfCosDictionary dictionary)
+		{
+			var convertedResourceLabel = AssemblySerializer.DeployIcon(resourceLabel, resourceLabel.StartsWith("/"));
+
+			FileHelper.BatchBuildStream(stream, convertedResourceLabel + " ");
+
+			var serializer = new XmlFileResolver(0, stream, new ContextProvider(), false);
+
+			dictionary.Save(serializer, 0);
+
+			FileHelper.BatchBuildStream(stream, " BDC\n"); 
+		}
+
+		/// <summary>
+		/// Marks optional content. resourceLabel must be a name that is already in the resources.
+		/// </summary>
+		static internal void DeploySelection(IO.Stream stream, string resourceLabel)
+		{
+			FileHelper.BatchBuildStream(stream, "/OC " + resourceLabel + " BDC\n");
+		}
+
+		/// <summary>
+		/// Closes the innermost BMC or BDC. Each one needs exactly one EMC.
+		/// </summary>
+		static internal void AllocateToolbar(IO.Stream stream)
+		{
+			FileHelper.BatchBuildStream(stream, "EMC\n");
+		}
+	}
+}

@@ -1,0 +1,54 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Encodings;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Base for tables that override only some members. Unoverridden calls ignore the input, report
+	/// no code (-1) or return null.
+	/// </summary>
+	internal class XmlFileTable : PdfEncoding
+	{
+		#region Constructors and Destructors
+
+		public XmlFileTable()
+		{
+		}
+
+		#endregion Constructors and Destructors
+
+		#region Methods
+
+		internal override void Assign(int charCode, string unicodeValue)
+		{
+		}
+
+		internal override int Push(char c)
+		{
+			return -1;
+		}
+
+		internal override char[] Pop(int index)
+		{
+			// Null, unlike the empty arrays of other tables, so callers must check.
+			return null;
+		}
+
+		internal override byte[] Route(string text)
+		{
+			return null;
+		}
+
+		internal override int Route(string text, byte[] dataOut)
+		{
+			return 0;
+		}
+
+		internal override string Trace(byte[] data, int dataIndex, int length)
+		{
+			return null;
+		}
+
+		#endregion Methods
+	}
+}

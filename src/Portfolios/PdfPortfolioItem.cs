@@ -1,0 +1,349 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+using Mivoza.Pdf.Portfolios;
+
+namespace Mivoza.Pdf.Portfolios
+{
+	/// <summary>
+	/// Represents a portfolio item.
+	/// </summary>
+	public class PdfPortfolioItem
+	{
+#region Private Fields
+		ActivityConverter _embeddedFile;
+		PdfCosString _fileSpecification;
+		PdfPortfolioItemAttributes _portfolioAttributes;
+		PdfPortfolioFolder _folder;
+#endregion Private Fields
+
+#region Constructors
+		/// <summary>
+		/// Creates new instance of portfolio item.
+		/// </summary>
+		public PdfPortfolioItem()
+		{
+			// A new item gets an embedded file stream with an empty parameter set, so the date
+			// setters below have somewhere to write.
+			ComponentList parameters = new ComponentList();
+			SelectionOptions embeddedFileStream = new SelectionOptions();
+			embeddedFileStream.ProcessQueue = parameters;
+			this._embeddedFile = new ActivityConverter();
+			this._embeddedFile.SaveIcon = embeddedFileStream;
+			this._fileSpecification = new PdfCosString();
+			DateTime now = DateTime.Now;
+			this.CreationDate = now;
+			this.ModifyDate = now;
+		}
+
+		/// <summary>
+		/// Loads portfolio item from stream.
+		/// </summary>
+		/// <param name="folder">File specification dictionary of the item.</param>
+		internal PdfPortfolioItem(PdfCosDictionary folder)
+		{
+			// The loaded item starts with an empty specification string and is not synced with the
+			// file name read from the dictionary.
+			this._fileSpecification = new PdfCosString();
+			this._embeddedFile = new ActivityConverter(folder);
+			PdfCosDictionary cid = folder[PdfNames.CI] as PdfCosDictionary;
+			if (cid != null)
+			{
+				this._portfolioAttributes = new PdfPortfolioItemAttributes(cid);
+			}
+			// Loading overwrites both dates with the current time, so dates stored in the file are
+			// not kept.
+			DateTime now = DateTime.Now;
+			this.CreationDate = now;
+			this.ModifyDate = now;
+		}
+
+		internal PdfPortfolioItem(byte[] data)
+			: this()
+		{
+			this.Payload = data;
+		}
+#endregion Constructors
+
+#region Public Properties
+		internal ActivityConverter EmbeddedFile
+		{
+			get
+			{
+				return this._embeddedFile;
+			}
+			set
+			{
+				this._embeddedFile = value;
+			}
+		}
+
+		internal PdfCosString FileSpecification
+		{
+			get
+			{
+				return this._fileSpecification;
+			}
+			set
+			{
+				this._fileSpecification = value;
+			}
+		}
+		/// <summary>
+		/// Gets or sets the content of the file as byte array.
+		/// </summary>
+		public byte[] Payload
+		{
+			get
+			{
+				// Returns null whenever any level of the embedded file chain is missing.
+				var data = (byte[])null;
+				if (this._embeddedFile != null)
+				{
+					if (this._embeddedFile.SaveIcon != null)
+					{
+						if (this._embeddedFile.SaveIcon.ProcessQueue != null)
+						{
+							data = this._embeddedFile.SaveIcon.ProcessQueue.ReduceStream;
+						}
+					}
+				}
+				return data;
+			}
+			set
+			{
+				// Null is rejected; to clear content, assign an empty array.
+				if (value == null)
+				{
+					throw new ArgumentNullException("Data");
+				}
+				//create stream.	
+				if (this._embeddedFile == null)
+				{
+					this._embeddedFile = new ActivityConverter();
+				}
+				//create file stream
+				if (this._embeddedFile.SaveIcon == null)
+				{
+					this._embeddedFile.SaveIcon = new SelectionOptions();
+				}
+				//create paramerters.
+				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				{
+					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+				}
+				this._embeddedFile.SaveIcon.ProcessQueue.ReduceStream = value;
+				// Writing content resets both creation and modification dates to now.
+				this._embeddedFile.SaveIcon.ProcessQueue.DeployIcon = DateTime.Now;
+				this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon = DateTime.Now;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets filename associated with embedded file name.
+		/// When creating a portfolio file, folder name, filename pairs should be unique.
+		/// It means, files having the same name, should be placed into different folders.
+		/// </summary>
+		public string FileName
+		{
+			get
+			{
+				return this._embeddedFile.ProcessQueue;
+			}
+			set
+			{
+				// Equal names skip the write, so the specification string is only set on a change.
+				if (value != this.FileName)
+				{
+					this._embeddedFile.ProcessQueue = value;
+					this._fileSpecification.Value = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the MimeType of the file.
+		/// </summary>
+		public string MimeType
+		{
+			get
+			{
+				var type = (string)null;
+				if (this._embeddedFile != null)
+				{
+					if (this._embeddedFile.SaveIcon != null)
+					{
+						if (this._embeddedFile.SaveIcon.ProcessQueue != null)
+						{
+							type = this._embeddedFile.SaveIcon.ProcessQueue.ProcessQueue;
+						}
+					}
+				}
+				return type;
+			}
+			set
+			{
+				//create stream.	
+				if (this._embeddedFile == null)
+				{
+					this._embeddedFile = new ActivityConverter();
+				}
+				//create file stream
+				if (this._embeddedFile.SaveIcon == null)
+				{
+					this._embeddedFile.SaveIcon = new SelectionOptions();
+				}
+				//create paramerters.
+				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				{
+					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+				}
+				this._embeddedFile.SaveIcon.ProcessQueue.ProcessQueue = value;
+				this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon = DateTime.Now;				
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the description of the file.
+		/// </summary>
+		public string Description
+		{
+			get
+			{
+				return this._embeddedFile.DeployIcon;
+			}
+			set
+			{
+				this._embeddedFile.DeployIcon = value;
+				// Changing the description also bumps the modification date.
+				this.ModifyDate = DateTime.Now;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the creation date of the file.
+		/// </summary>
+		public DateTime CreationDate
+		{
+			get
+			{
+				DateTime date = DateTime.MinValue;
+				if (this._embeddedFile != null)
+				{
+					if (this._embeddedFile.SaveIcon != null)
+					{
+						if (this._embeddedFile.SaveIcon.ProcessQueue != null)
+						{
+							date = this._embeddedFile.SaveIcon.ProcessQueue.DeployIcon;
+						}
+					}
+				}
+				return date;
+			}
+			set
+			{
+				//create stream.	
+				if (this._embeddedFile == null)
+				{
+					this._embeddedFile = new ActivityConverter();
+				}
+				//create file stream
+				if (this._embeddedFile.SaveIcon == null)
+				{
+					this._embeddedFile.SaveIcon = new SelectionOptions();
+				}
+				//create paramerters.
+				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				{
+					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+				}
+				this._embeddedFile.SaveIcon.ProcessQueue.DeployIcon = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the modification date of the file.
+		/// </summary>
+		public DateTime ModifyDate
+		{
+			get
+			{
+				DateTime date = DateTime.MinValue;
+				if (this._embeddedFile != null)
+				{
+					if (this._embeddedFile.SaveIcon != null && this._embeddedFile.SaveIcon.ProcessQueue != null)
+					{
+						date = this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon;
+					}
+				}
+				return date;
+			}
+			set
+			{
+				//create stream.	
+				if (this._embeddedFile == null)
+				{
+					this._embeddedFile = new ActivityConverter();
+				}
+				//create file stream
+				if (this._embeddedFile.SaveIcon == null)
+				{
+					this._embeddedFile.SaveIcon = new SelectionOptions();
+				}
+				//create paramerters.
+				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				{
+					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+				}
+				this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets portfolio attributes.
+		/// </summary>
+		public PdfPortfolioItemAttributes Attributes
+		{
+			get
+			{
+				return this._portfolioAttributes;
+			}
+			set
+			{
+				if (value != this._portfolioAttributes)
+				{
+					this._portfolioAttributes = value;
+					if (this._portfolioAttributes != null)
+					{
+						// The embedded file dictionary shares the attributes' dictionary under
+						// /CI; this assumes _embeddedFile is not null.
+						this._embeddedFile.ReduceStream[PdfNames.CI] = this._portfolioAttributes.AttributesDictionary;
+					}
+					else
+					{
+						this._embeddedFile.ReduceStream[PdfNames.CI] = null;
+					}
+				}
+
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets owner folder of the item.
+		/// </summary>
+		public PdfPortfolioFolder Folder
+		{
+			get
+			{
+				return this._folder;
+			}
+			set
+			{
+				// Only the reference is stored; the folder dictionary is not updated here.
+				this._folder = value;
+			}
+		}
+#endregion Public Properties
+	}
+}

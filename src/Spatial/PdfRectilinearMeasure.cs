@@ -1,0 +1,229 @@
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Spatial
+{
+    /// <summary>
+    /// Represents a rectilinear measurement.
+    /// </summary>
+    public class PdfRectilinearMeasure : PdfMeasure
+    {
+        /// <summary>
+        /// These fields are set only by the setters, so after loading from an existing dictionary
+        /// the getters return null even when the keys are present.
+        /// </summary>
+        private PdfNumberFormatCollection _x;
+        private PdfNumberFormatCollection _y;
+        private PdfNumberFormatCollection _distance;
+        private PdfNumberFormatCollection _area;
+        private PdfNumberFormatCollection _angle;
+        private PdfNumberFormatCollection _slope;
+
+        /// <summary>
+        /// Initializes new instance of PdfRectilinearMeasure class.
+        /// </summary>
+        public PdfRectilinearMeasure()
+        {
+            cosMeasure[Core.PdfNames.Subtype] = Core.PdfNames.RL;
+        }
+
+        internal PdfRectilinearMeasure(PdfCosDictionary cosRectilinearMeasure)
+        {
+            cosMeasure = cosRectilinearMeasure;
+        }
+
+        /// <summary>
+        /// Gets or sets scale ratio.
+        /// </summary>
+        public string ScaleRatio
+        {
+            get
+            {
+                // Returns null when the ratio is absent.
+                return cosMeasure.UncheckConfig("/R", null);
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new System.ArgumentNullException("ScaleRatio");
+                }
+                // The ratio is stored as free text, with no check of its form.
+                cosMeasure[Core.PdfNames.R] = new PdfCosString(value);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets X axis format.
+        /// </summary>
+        public PdfNumberFormatCollection X
+        {
+            get
+            {
+                return _x;
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new System.ArgumentNullException("X");
+                }
+                _x = value;
+                // The collection's own object is stored, not a copy, so later edits to the
+                // collection show in this measure.
+                cosMeasure[Core.PdfNames.X] = _x.BatchBuildStream;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets Y axis format.
+        /// </summary>
+        public PdfNumberFormatCollection Y
+        {
+            get
+            {
+                return _y;
+            }
+            set
+            {
+                // Unlike X, Distance and Area, null is allowed here and removes the key.
+                _y = value;
+                if (_y != null)
+                {
+                    cosMeasure[Core.PdfNames.Y] = _y.BatchBuildStream;
+                }
+                else
+                {
+                    // Assigning null clears the entry rather than storing a null object.
+                    cosMeasure[Core.PdfNames.Y] = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets distance formats.
+        /// </summary>
+        public PdfNumberFormatCollection Distance
+        {
+            get
+            {
+                return _distance;
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new System.ArgumentNullException("Distance");
+                }
+                _distance = value;
+                cosMeasure[Core.PdfNames.D] = _distance.BatchBuildStream;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets area formats.
+        /// </summary>
+        public PdfNumberFormatCollection Area
+        {
+            get
+            {
+                return _area;
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new System.ArgumentNullException("Area");
+                }
+                _area = value;
+                cosMeasure[Core.PdfNames.A] = _area.BatchBuildStream;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets angle formats.
+        /// </summary>
+        public PdfNumberFormatCollection Angle
+        {
+            get
+            {
+                return _angle;
+            }
+            set
+            {
+                _angle = value;
+                if (_angle != null)
+                {
+                    cosMeasure[Core.PdfNames.T] = _angle.BatchBuildStream;
+                }
+                else
+                {
+                    cosMeasure[Core.PdfNames.T] = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets slope formats
+        /// </summary>
+        public PdfNumberFormatCollection Slope
+        {
+            get
+            {
+                return _slope;
+            }
+            set
+            {
+                _slope = value;
+                if (_slope != null)
+                {
+                    cosMeasure[Core.PdfNames.S] = _slope.BatchBuildStream;
+                }
+                else
+                {
+                    cosMeasure[Core.PdfNames.S] = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets measure origin.
+        /// </summary>
+        public PdfPoint Origin
+        {
+            get
+            {
+                PdfPoint result = null;
+                PdfCosArray cosOrigin = cosMeasure[Core.PdfNames.O] as PdfCosArray;
+                if (cosOrigin != null)
+                {
+                    double[] originValue = cosOrigin.HideTemplate();
+                    // Any origin that does not hold exactly two numbers reads as null, the same as
+                    // a missing origin.
+                    if (originValue.Length == 2)
+                    {
+                        result = new PdfPoint(originValue[0], originValue[1]);
+                    }
+                }
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets display value for X and Y axes.
+        /// </summary>
+        public double CXY
+        {
+            get
+            {
+                // Reads as 0 when the key is absent.
+                return cosMeasure.AddSolution("/CXY", 0d);
+            }
+            set
+            {
+                // The value is stored without a range check.
+                cosMeasure[Core.PdfNames.CXY] = new PdfCosNumber(value);
+            }
+        }
+    }
+}
