@@ -5,10 +5,10 @@ using System .Collections .Generic ;
 /// <summary>
 /// The font index only matters when the stream is a collection; a single font ignores it.
 /// </summary>
-internal class OptionsType :ViewConverter {private int fontIndex ;
-internal OptionsType (Stream stream ) {
+internal class TrueTypeFontParser :OpenTypeFontParser {private int fontIndex ;
+internal TrueTypeFontParser (Stream stream ) {
 this .previousManager =stream ;
-} internal int DeployImage {get {return fontIndex ;} set {fontIndex =value ;}}
+} internal int ChangeToolbox {get {return fontIndex ;} set {fontIndex =value ;}}
 /// <summary>
 /// If the version is not recognised, the table directory is left unread and the follow-up step
 /// below is skipped.
@@ -110,7 +110,7 @@ public ActivityLayout (){
 internal class FormToken {protected string currentCancel ;
 internal FormToken (string fileName ) {
 this .currentCancel =fileName ;
-} internal QueueTree FreeReference (Stream stream ) {LineProvider reader =new LineProvider (stream );PluginTree header =this .ReadHeader (reader );ActivityLayout metrics =this .ReadExtTextMetrics (reader ,(long )header .extMetricsOffset );
+} internal QueueTree FreeReference (Stream stream ) {BitmapManager reader =new BitmapManager (stream );PluginTree header =this .ReadHeader (reader );ActivityLayout metrics =this .ReadExtTextMetrics (reader ,(long )header .extMetricsOffset );
 // When the file names no font, the name comes from the file name between the last backslash and
 // the last dot. For example, "C:\fonts\Arial.pfm" becomes "Arial".
 string fontName =this .ReadString (reader ,(long )header .driverInfo );int start ,end ;if (fontName ==""){start =this .currentCancel .LastIndexOf ("\\");start =start ==-1 ?0 :start +1 ;end =this .currentCancel .LastIndexOf (".");end =end ==-1 ?this .currentCancel .Length :end ;fontName =this .currentCancel .Substring (start ,end -start );}int [ ]charWidths =this .ReadWidths (reader ,(long )header .extentTable ,header .firstChar ,header .lastChar );
@@ -127,20 +127,20 @@ return fontInfo ;}
 /// The fields are read one after another, so this initializer's order must match the file layout
 /// exactly. Moving a field shifts every value after it.
 /// </summary>
-private PluginTree ReadHeader (PluginContext reader ) {return new PluginTree {version =reader .ViewForm (),size =reader .ExitForm (),copyright =reader .SortOutline (60 ),type =reader .ViewForm (),points =reader .ViewForm (),vertRes =reader .ViewForm (),horizRes =reader .ViewForm (),ascent =reader .ViewForm (),internalLeading =reader .ViewForm (),externalLeading =reader .ViewForm (),italic =(byte )reader .EditEditor (),underline =(byte )reader .EditEditor (),strikeOut =(byte )reader .EditEditor (),weight =reader .ViewForm (),charSet =(byte )reader .EditEditor (),pixWidth =reader .ViewForm (),pixHeight =reader .ViewForm (),pitchAndFamily =(byte )reader .EditEditor (),avgWidth =reader .ViewForm (),maxWidth =reader .ViewForm (),firstChar =(byte )reader .EditEditor (),lastChar =(byte )reader .EditEditor (),defaultChar =(byte )reader .EditEditor (),breakChar =(byte )reader .EditEditor (),widthBytes =reader .ViewForm (),device =reader .ExitForm (),face =reader .ExitForm (),bitsPointer =reader .ExitForm (),bitsOffset =reader .ExitForm (),sizeFields =reader .ViewForm (),extMetricsOffset =reader .ExitForm (),extentTable =reader .ExitForm (),originTable =reader .ExitForm (),pairKernTable =reader .ExitForm (),trackKernTable =reader .ExitForm (),driverInfo =reader .ExitForm ()};}
+private PluginTree ReadHeader (DatabaseAttribute reader ) {return new PluginTree {version =reader .ProcessQueue (),size =reader .SaveIcon (),copyright =reader .ReplaceDeployment (60 ),type =reader .ProcessQueue (),points =reader .ProcessQueue (),vertRes =reader .ProcessQueue (),horizRes =reader .ProcessQueue (),ascent =reader .ProcessQueue (),internalLeading =reader .ProcessQueue (),externalLeading =reader .ProcessQueue (),italic =(byte )reader .ReduceTemplate (),underline =(byte )reader .ReduceTemplate (),strikeOut =(byte )reader .ReduceTemplate (),weight =reader .ProcessQueue (),charSet =(byte )reader .ReduceTemplate (),pixWidth =reader .ProcessQueue (),pixHeight =reader .ProcessQueue (),pitchAndFamily =(byte )reader .ReduceTemplate (),avgWidth =reader .ProcessQueue (),maxWidth =reader .ProcessQueue (),firstChar =(byte )reader .ReduceTemplate (),lastChar =(byte )reader .ReduceTemplate (),defaultChar =(byte )reader .ReduceTemplate (),breakChar =(byte )reader .ReduceTemplate (),widthBytes =reader .ProcessQueue (),device =reader .SaveIcon (),face =reader .SaveIcon (),bitsPointer =reader .SaveIcon (),bitsOffset =reader .SaveIcon (),sizeFields =reader .ProcessQueue (),extMetricsOffset =reader .SaveIcon (),extentTable =reader .SaveIcon (),originTable =reader .SaveIcon (),pairKernTable =reader .SaveIcon (),trackKernTable =reader .SaveIcon (),driverInfo =reader .SaveIcon ()};}
 /// <summary>
 /// The offset is absolute from the start of the stream.
 /// </summary>
-private ActivityLayout ReadExtTextMetrics (PluginContext reader ,long offset ){long position =reader .HidePane .Seek (offset ,SeekOrigin .Begin );return new ActivityLayout {size =reader .ViewForm (),reserved =reader .SortOutline (12 ),capHeight =reader .ViewForm (),xHeight =reader .ViewForm (),lowerCaseAscent =reader .ViewForm (),lowerCaseDescent =reader .ViewForm (),slant =reader .DeletePage (),superScript =reader .DeletePage (),subScript =reader .DeletePage (),superScriptSize =reader .DeletePage (),subScriptSize =reader .DeletePage (),underlineOffset =reader .DeletePage (),underlineWidth =reader .DeletePage ()};}
+private ActivityLayout ReadExtTextMetrics (DatabaseAttribute reader ,long offset ){long position =reader .UpdateDockingPane .Seek (offset ,SeekOrigin .Begin );return new ActivityLayout {size =reader .ProcessQueue (),reserved =reader .ReplaceDeployment (12 ),capHeight =reader .ProcessQueue (),xHeight =reader .ProcessQueue (),lowerCaseAscent =reader .ProcessQueue (),lowerCaseDescent =reader .ProcessQueue (),slant =reader .ReduceStream (),superScript =reader .ReduceStream (),subScript =reader .ReduceStream (),superScriptSize =reader .ReduceStream (),subScriptSize =reader .ReduceStream (),underlineOffset =reader .ReduceStream (),underlineWidth =reader .ReduceStream ()};}
 /// <summary>
 /// Always reads 256 bytes. The name ends at the first zero byte, or uses all 256 if there is none.
 /// </summary>
-private string ReadString (PluginContext reader ,long offset ) {long position =reader .HidePane .Seek (offset ,SeekOrigin .Begin );byte [ ]buffer =reader .SortOutline (256 );int length =0 ;for (;length <256 ;length ++){if (buffer [length ]==0 ){break ;}}
-return ActivatorFactory .GenerateBookmark .ConnectDirectory (buffer ,0 ,length );}
+private string ReadString (DatabaseAttribute reader ,long offset ) {long position =reader .UpdateDockingPane .Seek (offset ,SeekOrigin .Begin );byte [ ]buffer =reader .ReplaceDeployment (256 );int length =0 ;for (;length <256 ;length ++){if (buffer [length ]==0 ){break ;}}
+return PcitureSettings .ReduceAction .PrintBitmap (buffer ,0 ,length );}
 /// <summary>
 /// The count includes both ends of the range. For example, codes 32..255 give 224 widths.
 /// </summary>
-private int [ ]ReadWidths (PluginContext reader ,long offset ,byte firstChar ,byte lastChar ) {int [ ]widths =new int [lastChar -firstChar +1 ] ;reader .HidePane .Seek (offset ,SeekOrigin .Begin );for (int i =0 ;i <widths .Length ;i ++){widths [i ]=reader .ViewForm ();}
+private int [ ]ReadWidths (DatabaseAttribute reader ,long offset ,byte firstChar ,byte lastChar ) {int [ ]widths =new int [lastChar -firstChar +1 ] ;reader .UpdateDockingPane .Seek (offset ,SeekOrigin .Begin );for (int i =0 ;i <widths .Length ;i ++){widths [i ]=reader .ProcessQueue ();}
 return widths ;}
 }
 }

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf
 
 		private PdfContentStreamContainer linkedContainer;
 
-		internal PdfContentStreamContainer EnableQueue
+		internal PdfContentStreamContainer Owner
 		{
 			get { return linkedContainer; }
 			set { linkedContainer = value; }
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets structure tree content item identifier.
 		/// </summary>
-		internal int DisposeEditor
+		internal int StructParentID
 		{
 			// StructParent is checked first. StructParents is read only when StructParent yields
 			// -1, and -1 is returned when neither key gives a value.
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public void MapMarkedContentIdentifierToStructureElement(int markedContentIdentifier, PdfStructureElement structureElement)
 		{
-			// A negative identifier is rejected. This also rules out -1, which DisposeEditor
+			// A negative identifier is rejected. This also rules out -1, which StructParentID
 			// returns to mean no identifier.
 			if (markedContentIdentifier < 0)
 			{

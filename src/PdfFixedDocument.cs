@@ -223,7 +223,7 @@ namespace Mivoza.Pdf
                     {
                         // The search does not stop at the first match, so every matching group
                         // adds a node.
-                        if ((m_optionalContentProperties.OptionalContentGroups[f].CosObject as PdfCosDictionaryContainer).OriginalObjectNumber == cosRef.ObjectNumber)
+                        if ((m_optionalContentProperties.OptionalContentGroups[f].DeployIcon as PdfCosDictionaryContainer).OriginalObjectNumber == cosRef.ObjectNumber)
                         {
                             // thisParent moves to the newest node, so a nested array that follows
                             // becomes that node's children.
@@ -956,7 +956,7 @@ namespace Mivoza.Pdf
                 PdfPageLayout pageLayout = PdfPageLayout.SinglePage;
 
                 // A missing /PageLayout or an unrecognised one reads as SinglePage.
-                string s = m_catalogDictionary.GetValueAsString("/PageLayout", "/SinglePage");
+                string s = m_catalogDictionary.GetKeyValueAsString(PdfNames.PageLayout, "/SinglePage");
 
                 if (s == "/SinglePage")
                 {
@@ -1123,19 +1123,19 @@ namespace Mivoza.Pdf
                             {
                                 // The modified flag is saved and restored so that clearing /Parent
                                 // does not by itself mark the field as changed.
-                                bool jc = fieldDict.modified;
+                                bool jc = fieldDict.JoinCommand;
 
                                 // /Parent is cleared on top-level fields in the /Fields array.
                                 fieldDict[PdfNames.Parent] = null;
 
-                                fieldDict.modified = jc;
+                                fieldDict.JoinCommand = jc;
 
                                 PdfCosDictionary fieldDr = fieldDict[PdfNames.DR] as PdfCosDictionary;
                                 if (fieldDr != null)
                                 {
                                     // Field-level /DR entries are folded into the form's /DR one
                                     // at a time, each merge building on the previous result.
-                                    drDict = Utilities.MergeResourceDictionaries(drDict, fieldDr);
+                                    drDict = AssemblyOptions.SaveIcon(drDict, fieldDr);
                                 }
                             }
                             i++;
@@ -1194,9 +1194,11 @@ namespace Mivoza.Pdf
             // derive from the same id that is written to the file.
             if (securityHandler != null)
             {
-                securityHandler.DocumentId = id;
-                securityHandler.PrepareEncryption();
+                securityHandler.SelectMenuItem = id;
+                securityHandler.FindProject();
             }
+
+            WritePendingFontSubsets();
 
             //save document
             if (docFeat == null)
@@ -1231,8 +1233,8 @@ namespace Mivoza.Pdf
         {
             if (securityHandler != null)
             {
-                securityHandler.DocumentId = id;
-                securityHandler.PrepareEncryption();
+                securityHandler.SelectMenuItem = id;
+                securityHandler.FindProject();
             }
 
             // totalPageCount is 1 for new or fully loaded documents, and the parser's page count
@@ -1270,9 +1272,9 @@ namespace Mivoza.Pdf
             UpdateFileAttachments();
             WriteOptionalContentGroups();
 
-            // With a formatter, BeforeDocumentSave runs twice: once before metadata is copied, and
-            // again after PrepareDocument has adjusted the document.
-            if (m_stream.standardFormatter != null) { m_stream.standardFormatter.BeforeDocumentSave(this); }
+            // With a formatter, ReplaceDeployment runs twice: once before metadata is copied, and
+            // again after UpdateDockingPane has prepared the document.
+            if (m_stream.standardFormatter != null) { m_stream.standardFormatter.ReplaceDeployment(this); }
 
             CopyMetadata();
             RemoveReferenceToPageDictionary();
@@ -1280,9 +1282,11 @@ namespace Mivoza.Pdf
 
             if (m_stream.standardFormatter != null)
             {
-                m_stream.standardFormatter.PrepareDocument(this, true);
-                m_stream.standardFormatter.BeforeDocumentSave(this);
+                m_stream.standardFormatter.UpdateDockingPane(this, true);
+                m_stream.standardFormatter.ReplaceDeployment(this);
             }
+
+            WritePendingFontSubsets();
 
             //save document
 
@@ -1291,6 +1295,26 @@ namespace Mivoza.Pdf
             // Signatures are patched in the underlying output stream, not in the streaming writer
             // wrapper.
             ResolveSignatures(m_stream.realTrueStream);
+        }
+
+        /// <summary>
+        /// Writes the font subsets that are still pending into the fonts of every page, so that
+        /// the font data is complete when the objects are written.
+        /// </summary>
+        private void WritePendingFontSubsets()
+        {
+            if (m_pages != null)
+            {
+                Dictionary<PdfCosDictionary, PdfCosDictionary> processed = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
+                for (int i = 0; i < m_pages.Count; i++)
+                {
+                    PdfCosDictionary resources = m_pages[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                    if (resources != null)
+                    {
+                        AssemblyOptions.DeployIcon(resources, processed);
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -1429,7 +1453,7 @@ namespace Mivoza.Pdf
                             // ByteRangePosition. Shorter text is padded with spaces so that the
                             // whole 34-character slot is rewritten.
                             stream.Seek(byteRangeStreamPos, SeekOrigin.Begin);
-                            byte[] binfleInByteArr = TextEncodings.PdfEncoding.GetBytes(byteRange);
+                            byte[] binfleInByteArr = System.Text.Encoding.ASCII.GetBytes(byteRange);
                             stream.Write(binfleInByteArr, 0, binfleInByteArr.Length);
                         }
 
@@ -1477,12 +1501,12 @@ namespace Mivoza.Pdf
                                 fsigned = newBuffer;
                             }
 
-                            string cmsStr = HexConverter.ToHexString(fsigned);
+                            string cmsStr = BitConverter.ToString(fsigned).Replace("-", "");
                             // The hex value is written over the placeholder that starts at
                             // SignatureOffset, after the byte range has been fixed. The signature
                             // is computed over the final byte range text.
                             long pos = stream.Seek(signatureOffset, SeekOrigin.Begin);
-                            byte[] binfleInByteArr = TextEncodings.PdfEncoding.GetBytes(cmsStr);
+                            byte[] binfleInByteArr = System.Text.Encoding.ASCII.GetBytes(cmsStr);
                             stream.Write(binfleInByteArr, 0, binfleInByteArr.Length);
                         }
                     }
@@ -1593,7 +1617,7 @@ namespace Mivoza.Pdf
 
 
             // clear modified flag
-            pdfFile.PdfCatalog.modified = false;
+            pdfFile.PdfCatalog.JoinCommand = false;
 
             // The count stays 1 unless the document was opened with explicit features, that is,
             // possibly partially loaded.
@@ -1669,7 +1693,7 @@ namespace Mivoza.Pdf
                         {
                             // IsLoading brackets the adds so the collection can tell load-time
                             // additions apart from user additions.
-                            m_pages[i].OptionalContentGroups.IsLoading = true;
+                            m_pages[i].OptionalContentGroups.BatchBuildStream = true;
 
                             foreach (string key in properties.Keys)
                             {
@@ -1689,7 +1713,7 @@ namespace Mivoza.Pdf
                                 }
                             }
 
-                            m_pages[i].OptionalContentGroups.IsLoading = false;
+                            m_pages[i].OptionalContentGroups.BatchBuildStream = false;
                         }
                     }
                 }
@@ -1703,7 +1727,7 @@ namespace Mivoza.Pdf
             int k = 0;
             while (k < this.m_pages.Count)
             {
-                m_pages[k].ResolveAnnotations();
+                m_pages[k].ResolveComponent();
 
                 PdfAnnotationCollection annots = m_pages[k].Annotations;
                 for (int j = 0; j < annots.Count; j++)
@@ -1783,7 +1807,7 @@ namespace Mivoza.Pdf
 
                 // Loading the tree is not a change, so the outlines dictionary is marked
                 // unmodified.
-                outlinesDictionary.modified = false;
+                outlinesDictionary.JoinCommand = false;
             }
             else
             {
@@ -1800,7 +1824,7 @@ namespace Mivoza.Pdf
                 //to differentiate object total count and outline items loaded into collection
                 outlinesDictionary["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
 
-                outlinesDictionary.modified = false;
+                outlinesDictionary.JoinCommand = false;
                 m_catalogDictionary[PdfNames.Outlines] = outlinesDictionary;
             }
         }
@@ -1834,7 +1858,7 @@ namespace Mivoza.Pdf
                 {
                     // Adding a child marks the parent item's dictionary as modified, which is
                     // undone here because loading is not an edit.
-                    parent.ParentItem.CosDictionary.modified = false;
+                    parent.ParentItem.CosDictionary.JoinCommand = false;
                 }
 
                 if (outline.Destination is PdfPageDirectDestination)
@@ -1882,7 +1906,7 @@ namespace Mivoza.Pdf
 
                 outlineItem = nextOutlineItem;
 
-                outline.CosDictionary.modified = false;
+                outline.CosDictionary.JoinCommand = false;
 
                 if (outlineItem != null)
                 {
@@ -2007,7 +2031,7 @@ namespace Mivoza.Pdf
                     {
                         // The page index is looked up by the page dictionary's object number. A
                         // negative value means that object is not in the page tree.
-                        int pageIndex = pdfFile.Parser.GetPageIndex(pageDictionary.ObjectNumber);
+                        int pageIndex = pdfFile.Parser.GetPageIndex(pageDictionary.OriginalObjectNumber);
                         if (pageIndex >= 0)
                         {
                             pageDest.Page = this.m_pages[pageIndex];
@@ -2034,7 +2058,7 @@ namespace Mivoza.Pdf
         {
             // The catalog's modified flag is restored only on the path that removes /OCProperties.
             // The early return keeps the changes made to the properties.
-            bool jc = pdfFile.PdfCatalog.modified;
+            bool jc = pdfFile.PdfCatalog.JoinCommand;
 
             if (m_optionalContentProperties != null)
             {
@@ -2065,17 +2089,17 @@ namespace Mivoza.Pdf
 
                         // Only groups whose state is not AllOn need a usage application entry for
                         // that event.
-                        if (m_optionalContentProperties.OptionalContentGroups[i].VisibilityState != PdfOptionalContentMembershipPolicy.AllOn)
+                        if (m_optionalContentProperties.OptionalContentGroups[i].VisibilityState != PdfOptionalContentGroupVisibilityState.VisibleWhenOn)
                         {
-                            viewArray.Add(m_optionalContentProperties.OptionalContentGroups[i].CosObject);
+                            viewArray.Add(m_optionalContentProperties.OptionalContentGroups[i].DeployIcon);
                         }
-                        if (m_optionalContentProperties.OptionalContentGroups[i].PrintState != PdfOptionalContentMembershipPolicy.AllOn)
+                        if (m_optionalContentProperties.OptionalContentGroups[i].PrintState != PdfOptionalContentGroupPrintState.PrintWhenVisible)
                         {
-                            printArray.Add(m_optionalContentProperties.OptionalContentGroups[i].CosObject);
+                            printArray.Add(m_optionalContentProperties.OptionalContentGroups[i].DeployIcon);
                         }
-                        if (m_optionalContentProperties.OptionalContentGroups[i].ExportState != PdfOptionalContentMembershipPolicy.AllOn)
+                        if (m_optionalContentProperties.OptionalContentGroups[i].ExportState != PdfOptionalContentGroupExportState.ExportWhenVisible)
                         {
-                            exportArray.Add(m_optionalContentProperties.OptionalContentGroups[i].CosObject);
+                            exportArray.Add(m_optionalContentProperties.OptionalContentGroups[i].DeployIcon);
                         }
                     }
 
@@ -2137,7 +2161,7 @@ namespace Mivoza.Pdf
             }
 
             pdfFile.PdfCatalog[PdfNames.OCProperties] = null;
-            pdfFile.PdfCatalog.modified = jc;
+            pdfFile.PdfCatalog.JoinCommand = jc;
         }
         #endregion
 
@@ -2249,7 +2273,7 @@ namespace Mivoza.Pdf
                 // removed before writing so that it never reaches the file.
                 if (outlinesDictionary["/Source:MIVOZA.Pdf"] != null)
                 {
-                    bool jc = pdfFile.PdfCatalog.modified;
+                    bool jc = pdfFile.PdfCatalog.JoinCommand;
 
                     // The outlines dictionary is dropped only when no items were added. The
                     // catalog's modified flag is restored so this cleanup alone is not a change.
@@ -2260,7 +2284,7 @@ namespace Mivoza.Pdf
                     //to differentiate object total count and outline items loaded into collection
                     outlinesDictionary["/Source:MIVOZA.Pdf"] = null;
 
-                    pdfFile.PdfCatalog.modified = jc;
+                    pdfFile.PdfCatalog.JoinCommand = jc;
                 }
             }
         }
@@ -2286,11 +2310,11 @@ namespace Mivoza.Pdf
             // An empty collection removes /PageLabels without marking the catalog as modified.
             if (m_pageLabelingRangeCollection.Count == 0)
             {
-                bool jc = pdfFile.PdfCatalog.modified;
+                bool jc = pdfFile.PdfCatalog.JoinCommand;
 
                 m_catalogDictionary[PdfNames.PageLabels] = null;
 
-                pdfFile.PdfCatalog.modified = jc;
+                pdfFile.PdfCatalog.JoinCommand = jc;
             }
         }
         #endregion
@@ -2333,6 +2357,8 @@ namespace Mivoza.Pdf
         private PdfStructureTree m_structTreeRoot;
 
         private PdfMarkInformation m_markInformation;
+
+        private PdfDocumentSecurityStore documentSecurityStore;
         #endregion
 
         private void InitPageLabels()

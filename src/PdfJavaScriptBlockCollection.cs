@@ -50,7 +50,7 @@ namespace Mivoza.Pdf
 
         #region names tree
 
-        internal PdfCosArray BatchBuildStream
+        internal PdfCosArray NamesArray
         {
             get
             {
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf
         /// names array is reordered along with the list. Repeats passes until one pass makes no
         /// swap.
         /// </summary>
-        internal void DeployIcon()
+        internal void UpdateNamesArray()
         {
             bool sortDone = false;
             while (sortDone == false)

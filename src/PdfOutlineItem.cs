@@ -306,7 +306,7 @@ namespace Mivoza.Pdf
                         {
                             // Named destinations are written as their string; others are written
                             // as their array.
-                            dictionary[PdfNames.Dest] = destination.SaveIcon;
+                            dictionary[PdfNames.Dest] = destination.CosArray;
                         }
                         
                         // Setting a destination clears /A, mirroring the Action setter.

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf
 			this.parentItem = parentItem;
 			suppressCountUpdate = false;
 		}
-		internal PdfOutlineItem ProcessQueue
+		internal PdfOutlineItem ParentItem
 		{
 			get{return parentItem;}
 			set
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf
 				parentItem = value;
 			}
 		}
-		internal PdfFixedDocument DeployIcon
+		internal PdfFixedDocument Document
 		{
 			get{return document;}
 			set
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf
 				document = value;
 			}
 		}
-		internal bool SaveIcon
+		internal bool modified
 		{
 			get{return suppressCountUpdate;}
 			set
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf
 			{
 				// Only top-level items get Parent pointed at the Outlines dictionary, and only
 				// when that dictionary exists.
-				outlinesRoot = document.BuildAssistant.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
+				outlinesRoot = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 				if(outlinesRoot != null)
 				{
 					newItem.SaveIcon[PdfNames.Parent] = outlinesRoot;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf
 			}
 			else
 			{
-				container = document.BuildAssistant.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
+				container = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 			}
 			// The sign of Count is kept: a positive count grows by one and zero or negative
 			// shrinks by one, so 3 becomes 4 and -2 becomes -3.
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf
 			}
 			else
 			{
-				container = document.BuildAssistant.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
+				container = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 			}
 			if(index == 0)
 			{
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf
 			}
 			else
 			{
-				container = document.BuildAssistant.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
+				container = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 			}
 			container[PdfNames.First] = null;
 			container[PdfNames.Last] = null;
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf
 				}
 				else
 				{
-					firstContainer = document.BuildAssistant.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
+					firstContainer = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 				}
 				firstContainer[PdfNames.First] = item.SaveIcon;
 			}
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf
 				}
 				else
 				{
-					lastContainer = document.BuildAssistant.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
+					lastContainer = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 				}
 				lastContainer[PdfNames.Last] = item.SaveIcon;
 			}

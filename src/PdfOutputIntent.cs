@@ -157,7 +157,7 @@ namespace Mivoza.Pdf
 				{
 					// Element 1 of the colour space array is the profile stream, the same slot the
 					// loading constructor fills.
-					dictionary[PdfNames.DestOutputProfile] = profile.FormatNode[1];
+					dictionary[PdfNames.DestOutputProfile] = profile.Array[1];
 				}
 			}
 		}

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf
 				i = i + 1;
 			}
 		}
-		internal PdfCosArray BatchBuildStream
+		internal PdfCosArray CosArray
 		{
 			get{return array;}
 			set

@@ -31,12 +31,19 @@ namespace Mivoza.Pdf
 		private PdfStandardRectangle m_bleedBox;
 		private PdfViewportCollection m_viewports;
 		private PdfOptionalContentGroupCollection m_optionalContentGroups;
+		/// <summary>
+		/// The page dictionary the page was loaded from, kept until the document is saved so that
+		/// loaded destinations can be matched to their page.
+		/// </summary>
+		internal PdfCosDictionary m_pageCosDictionary;
 
 		internal PdfPage(PdfCosDictionaryContainer dictionary, bool isNewPageObject, bool hasAnnotations, bool hasFields)
 			: base(dictionary)
 		{
+			m_pageCosDictionary = dictionary;
+
 			// Boxes and rotation must be read before RemoveReference below, because it passes
-			// CropBox or MediaBox to SetPageRectangle.
+			// CropBox or MediaBox to ClipToPage.
 			OrderToolbox(this.contentStreamContainer);
 
 			if (isNewPageObject)
@@ -72,14 +79,14 @@ namespace Mivoza.Pdf
 
 			PdfCosArray contents = new PdfCosArray();
 			this.contentStreamContainer[PdfNames.Contents] = contents;
-			contents.Add(m_overGraphics.EndContextStream);
-			contents.Add(m_overGraphics.StartContextStream);
-			contents.Add(m_overGraphics.ContentStream);
+			contents.Add(m_overGraphics.OverlayContent);
+			contents.Add(m_overGraphics.ReduceTemplate);
+			contents.Add(m_overGraphics.EndContent);
 
-			// Setting MediaBox before SetPageRectangle makes sure the graphics get a non-null
+			// Setting MediaBox before ClipToPage makes sure the graphics get a non-null
 			// rectangle.
 			this.MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
-			m_overGraphics.SetPageRectangle(m_cropBox != null ? m_cropBox : m_mediaBox);
+			m_overGraphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
 			m_graphics = m_overGraphics;
 
 			m_annotations = new PdfAnnotationCollection(this);
@@ -370,15 +377,15 @@ namespace Mivoza.Pdf
 			FileHelper.BatchBuildStream(startContextStream.InternalStream, " Q\n");
 			contentsArray.Add(startContextStream);
 
-			contentsArray.Insert(0, m_underGraphics.EndContextStream);
-			contentsArray.Insert(1, m_underGraphics.StartContextStream);
-			contentsArray.Insert(2, m_underGraphics.ContentStream);
-			contentsArray.Add(m_graphics.EndContextStream);
-			contentsArray.Add(m_graphics.StartContextStream);
-			contentsArray.Add(m_graphics.ContentStream);
+			contentsArray.Insert(0, m_underGraphics.OverlayContent);
+			contentsArray.Insert(1, m_underGraphics.ReduceTemplate);
+			contentsArray.Insert(2, m_underGraphics.EndContent);
+			contentsArray.Add(m_graphics.OverlayContent);
+			contentsArray.Add(m_graphics.ReduceTemplate);
+			contentsArray.Add(m_graphics.EndContent);
 
-			m_underGraphics.SetPageRectangle(m_cropBox != null ? m_cropBox : m_mediaBox);
-			m_graphics.SetPageRectangle(m_cropBox != null ? m_cropBox : m_mediaBox);
+			m_underGraphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
+			m_graphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
 			m_overGraphics = m_graphics;
 		}
 
@@ -396,7 +403,7 @@ namespace Mivoza.Pdf
 
 				if (annotsArrayRef != null)
 				{
-					annotsArray = m_document.BuildAssistant.ReplacePackage.ChangeBookmark(annotsArrayRef, m_document.BuildAssistant.ReplacePackage.BuildAssistant, true) as PdfCosArray;
+					annotsArray = m_document.pdfFile.Parser.ResolveReference(annotsArrayRef, m_document.pdfFile.Parser.SecurityHandler, true) as PdfCosArray;
 				}
 			}
 
@@ -414,7 +421,7 @@ namespace Mivoza.Pdf
 
 					if (annotRef != null)
 					{
-						annotDict = m_document.BuildAssistant.ReplacePackage.ChangeBookmark(annotRef, m_document.BuildAssistant.ReplacePackage.BuildAssistant, true) as PdfCosDictionary;
+						annotDict = m_document.pdfFile.Parser.ResolveReference(annotRef, m_document.pdfFile.Parser.SecurityHandler, true) as PdfCosDictionary;
 					}
 				}
 
@@ -516,7 +523,7 @@ namespace Mivoza.Pdf
 		/// drawn into one marked appending stream, then every widget is removed and the field
 		/// collection cleared.
 		/// </summary>
-		internal void UnregisterDomain()
+		internal void ApplyStamp()
 		{
 			PdfCosStream appendingStream = null;
 			bool newAppendingStream = true;
@@ -531,7 +538,7 @@ namespace Mivoza.Pdf
 
 					// An existing marked stream is reused, so repeated calls do not pile up extra
 					// streams. If several are present, the last one found wins.
-					if (contentStream != null && contentStream.GetKeyValueAsString(AssemblyEventArgs.dataMap, "") == AssemblyEventArgs.namesInstance.Value)
+					if (contentStream != null && contentStream.GetKeyValueAsString(PdfCustomNames.typeName, "") == PdfCustomNames.formFieldsLayerName.Value)
 					{
 						appendingStream = contentStream;
 						newAppendingStream = false;
@@ -541,7 +548,7 @@ namespace Mivoza.Pdf
 				if (appendingStream == null)
 				{
 					appendingStream = new PdfCosStream();
-					appendingStream[AssemblyEventArgs.dataMap] = AssemblyEventArgs.namesInstance;
+					appendingStream[PdfCustomNames.typeName] = PdfCustomNames.formFieldsLayerName;
 					appendingStream.InternalStream = new PdfBlockStream();
 				}
 
@@ -607,7 +614,7 @@ namespace Mivoza.Pdf
 
 		internal override void RemoveDisk()
 		{
-			WindowScope.ClearVector(m_graphics.StartContextStream.InternalStream);
+			WindowScope.ClearVector(m_graphics.ReduceTemplate.InternalStream);
 		}
 
 		/// <summary>
@@ -616,9 +623,9 @@ namespace Mivoza.Pdf
 		/// </summary>
 		internal override void FindProject()
 		{
-			WindowScope.FormatNode(m_graphics.StartContextStream.InternalStream);
+			WindowScope.FormatNode(m_graphics.ReduceTemplate.InternalStream);
 			PdfStandardRectangle cropOrMedia = m_cropBox != null ? m_cropBox : m_mediaBox;
-			WindowScope.ReplacePackage(m_graphics.StartContextStream.InternalStream, cropOrMedia.LLX, cropOrMedia.LLY, cropOrMedia.URX, cropOrMedia.URY, this.Rotation);
+			WindowScope.ReplacePackage(m_graphics.ReduceTemplate.InternalStream, cropOrMedia.LLX, cropOrMedia.LLY, cropOrMedia.URX, cropOrMedia.URY, this.Rotation);
 		}
 
 		/// <summary>
@@ -651,6 +658,14 @@ namespace Mivoza.Pdf
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Drops the reference to the page dictionary the page was loaded from.
+		/// </summary>
+		internal void RemovePageCos()
+		{
+			m_pageCosDictionary = null;
 		}
 
 		/// <summary>
@@ -753,17 +768,17 @@ namespace Mivoza.Pdf
 				if ((object)m_mediaBox != (object)value)
 				{
 					m_mediaBox = value;
-					this.contentStreamContainer[PdfNames.MediaBox] = m_mediaBox.BatchBuildStream;
+					this.contentStreamContainer[PdfNames.MediaBox] = m_mediaBox.CosArray;
 				}
 
 				// Graphics follow the MediaBox only while no CropBox is set.
 				if (m_cropBox == null)
 				{
 					if (m_underGraphics != null)
-						m_underGraphics.SetPageRectangle(m_mediaBox);
+						m_underGraphics.ClipToPage(m_mediaBox);
 
 					if (m_overGraphics != null)
-						m_overGraphics.SetPageRectangle(m_mediaBox);
+						m_overGraphics.ClipToPage(m_mediaBox);
 				}
 			}
 		}
@@ -798,14 +813,14 @@ namespace Mivoza.Pdf
 				else if ((object)m_cropBox != (object)value)
 				{
 					m_cropBox = value;
-					this.contentStreamContainer[PdfNames.CropBox] = m_cropBox.BatchBuildStream;
+					this.contentStreamContainer[PdfNames.CropBox] = m_cropBox.CosArray;
 				}
 
 				if (m_underGraphics != null)
-					m_underGraphics.SetPageRectangle(m_cropBox != null ? m_cropBox : m_mediaBox);
+					m_underGraphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
 
 				if (m_overGraphics != null)
-					m_overGraphics.SetPageRectangle(m_cropBox != null ? m_cropBox : m_mediaBox);
+					m_overGraphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
 			}
 		}
 
@@ -834,7 +849,7 @@ namespace Mivoza.Pdf
 					if ((object)m_artBox != (object)value)
 					{
 						m_artBox = value;
-						this.contentStreamContainer[PdfNames.ArtBox] = m_artBox.BatchBuildStream;
+						this.contentStreamContainer[PdfNames.ArtBox] = m_artBox.CosArray;
 					}
 				}
 			}
@@ -862,7 +877,7 @@ namespace Mivoza.Pdf
 					if ((object)m_trimBox != (object)value)
 					{
 						m_trimBox = value;
-						this.contentStreamContainer[PdfNames.TrimBox] = m_trimBox.BatchBuildStream;
+						this.contentStreamContainer[PdfNames.TrimBox] = m_trimBox.CosArray;
 					}
 				}
 			}
@@ -891,7 +906,7 @@ namespace Mivoza.Pdf
 					if ((object)m_bleedBox != (object)value)
 					{
 						m_bleedBox = value;
-						this.contentStreamContainer[PdfNames.BleedBox] = m_bleedBox.BatchBuildStream;
+						this.contentStreamContainer[PdfNames.BleedBox] = m_bleedBox.CosArray;
 					}
 				}
 			}
@@ -1051,10 +1066,10 @@ namespace Mivoza.Pdf
 							this.contentStreamContainer[PdfNames.Rotate] = new PdfCosNumber(value);
 
 							if (m_underGraphics != null)
-								m_underGraphics.SetPageRectangle(m_cropBox != null ? m_cropBox : m_mediaBox);
+								m_underGraphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
 
 							if (m_overGraphics != null)
-								m_overGraphics.SetPageRectangle(m_cropBox != null ? m_cropBox : m_mediaBox);
+								m_overGraphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
 						}
 						break;
 
@@ -1175,25 +1190,29 @@ namespace Mivoza.Pdf
 			if (m_document == null)
 				throw new InvalidOperationException("The page must be included in a document before it can be saved.");
 
-			if (m_document.Publish == null)
+			if (m_document.StreamingWriter == null)
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 
 			// Writes the page and every object it depends on, then releases the page's content to
 			// save memory. BeginSave must have been called first.
-			if (m_document.Publish.UpdateDockingPane != null)
-				m_document.Publish.UpdateDockingPane.UpdateDockingPane(m_document, false);
+			if (m_document.StreamingWriter.standardFormatter != null)
+				m_document.StreamingWriter.standardFormatter.UpdateDockingPane(m_document, false);
 
-			Dictionary<PartitionSite, bool> dependentObjectByteSizes = m_document.BuildAssistant.AllocateStream.ExtractEditor(contentStreamContainer);
-			long objectNumber = m_document.Publish.ReduceAction;
+			PdfCosDictionary pageResources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+			if (pageResources != null)
+				AssemblyOptions.DeployIcon(pageResources, new Dictionary<PdfCosDictionary, PdfCosDictionary>());
+
+			Dictionary<PartitionSite, bool> dependentObjectByteSizes = m_document.pdfFile.PdfCatalog.ExtractEditor(contentStreamContainer);
+			long objectNumber = m_document.StreamingWriter.ReduceAction;
 
 			// All object numbers are assigned before anything is written, so references between
 			// the dependent objects resolve to final numbers.
 			foreach (KeyValuePair<PartitionSite, bool> pair in dependentObjectByteSizes)
 			{
-				objectNumber = pair.Key.AssignObjectNumber(m_document.Publish, objectNumber);
+				objectNumber = pair.Key.AssignObjectNumber(m_document.StreamingWriter, objectNumber);
 			}
 
-			m_document.Publish.ReplacePackage(objectNumber - 1L);
+			m_document.StreamingWriter.ReplacePackage(objectNumber - 1L);
 
 			PdfCosName tn = null;
 			PdfCosDictionaryContainer writeableObject = null;
@@ -1217,10 +1236,10 @@ namespace Mivoza.Pdf
 					}
 				}
 
-				pair.Key.Write(m_document.Publish, pair.Key.Number);
+				pair.Key.Write(m_document.StreamingWriter, pair.Key.Number);
 			}
 
-			m_document.Publish.ReduceAction = objectNumber;
+			m_document.StreamingWriter.ReduceAction = objectNumber;
 
 			// After saving, the page keeps only /Parent, /Resources and /Type. Annotations, fields
 			// and graphics are released, so none of them can be used after Save.
@@ -1248,7 +1267,7 @@ namespace Mivoza.Pdf
 			if (m_document == null)
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 
-			if (m_document.Publish == null)
+			if (m_document.StreamingWriter == null)
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 
 			List<PartitionSite> toSave = new List<PartitionSite>();
@@ -1267,7 +1286,7 @@ namespace Mivoza.Pdf
 
 						if (xObject != null)
 						{
-							Dictionary<PartitionSite, bool>.Enumerator referenceEnumerator = m_document.BuildAssistant.AllocateStream.ExtractEditor(xObject).GetEnumerator();
+							Dictionary<PartitionSite, bool>.Enumerator referenceEnumerator = m_document.pdfFile.PdfCatalog.ExtractEditor(xObject).GetEnumerator();
 
 							while (referenceEnumerator.MoveNext())
 							{
@@ -1280,21 +1299,21 @@ namespace Mivoza.Pdf
 			}
 
 			// Numbering is done in a first pass and writing in a second, as in Save.
-			long objectNumber = m_document.Publish.ReduceAction;
+			long objectNumber = m_document.StreamingWriter.ReduceAction;
 
 			for (int i = 0; i < toSave.Count; i++)
 			{
-				objectNumber = toSave[i].AssignObjectNumber(m_document.Publish, objectNumber);
+				objectNumber = toSave[i].AssignObjectNumber(m_document.StreamingWriter, objectNumber);
 			}
 
-			m_document.Publish.ReplacePackage(objectNumber - 1L);
+			m_document.StreamingWriter.ReplacePackage(objectNumber - 1L);
 
 			for (int i = 0; i < toSave.Count; i++)
 			{
-				toSave[i].Write(m_document.Publish, toSave[i].Number);
+				toSave[i].Write(m_document.StreamingWriter, toSave[i].Number);
 			}
 
-			m_document.Publish.ReduceAction = objectNumber;
+			m_document.StreamingWriter.ReduceAction = objectNumber;
 
 			for (int i = 0; i < toSave.Count; i++)
 			{
@@ -1314,12 +1333,12 @@ namespace Mivoza.Pdf
 			if (m_document == null)
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 
-			if (m_document.Publish == null)
+			if (m_document.StreamingWriter == null)
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 
 			// Each filtered stream takes its object number in the first pass and is written in the
 			// second.
-			long objectNumber = m_document.Publish.ReduceAction;
+			long objectNumber = m_document.StreamingWriter.ReduceAction;
 
 			PdfCosArray contentsArray = this.contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
@@ -1331,12 +1350,12 @@ namespace Mivoza.Pdf
 				{
 					if (pdfStream[PdfNames.Filter] != null)
 					{
-						objectNumber = pdfStream.ChangeEmulator(m_document.Publish, objectNumber);
+						objectNumber = pdfStream.ChangeEmulator(m_document.StreamingWriter, objectNumber);
 					}
 				}
 			}
 
-			m_document.Publish.ReplacePackage(objectNumber - 1L);
+			m_document.StreamingWriter.ReplacePackage(objectNumber - 1L);
 
 			for (int i = 0; i < contentsArray.Length; i++)
 			{
@@ -1346,13 +1365,13 @@ namespace Mivoza.Pdf
 				{
 					if (pdfStream[PdfNames.Filter] != null)
 					{
-						pdfStream.Save(m_document.Publish, pdfStream.ReducePciture);
+						pdfStream.Save(m_document.StreamingWriter, pdfStream.ReducePciture);
 						pdfStream.InternalStream = null;
 					}
 				}
 			}
 
-			m_document.Publish.ReduceAction = objectNumber;
+			m_document.StreamingWriter.ReduceAction = objectNumber;
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf
         internal PdfPageCollection(PdfFixedDocument document, bool ignoreRendering, bool reorderDocumentParts, bool page)
         {
             m_document = document;
-            m_internalPageTreeNode = document.BuildAssistant.AllocateStream[PdfNames.Pages] as PdfCosDictionaryContainer;
+            m_internalPageTreeNode = document.pdfFile.PdfCatalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             // Count defaults to 0 when the root node has no "/Count" entry, so an empty tree
             // builds an empty collection.
             int pageCount = m_internalPageTreeNode.OpenBuilder("/Count", 0);
@@ -41,11 +41,11 @@ namespace Mivoza.Pdf
             // When a ReplacePackage exists, its BuildStore length overrides the tree's Count.
             // Without it, a nonzero Count still reads pages from ReplacePackage, so a null
             // ReplacePackage with pages fails here.
-            if (document.BuildAssistant.ReplacePackage != null)
-                pageCount = document.BuildAssistant.ReplacePackage.BuildStore.Count;
+            if (document.pdfFile.Parser != null)
+                pageCount = document.pdfFile.Parser.BuildStore.Count;
             for (int i = 0; i < pageCount; i++)
             {
-                PdfPage page2 = new PdfPage(document.BuildAssistant.ReplacePackage.BuildStore[i] as PdfCosDictionaryContainer, ignoreRendering, reorderDocumentParts, page);
+                PdfPage page2 = new PdfPage(document.pdfFile.Parser.BuildStore[i] as PdfCosDictionaryContainer, ignoreRendering, reorderDocumentParts, page);
                 page2.Document = document;
                 page2.ContentStreamContainer.JoinCommand = false;
                 // The base insert skips the override below, so loaded pages are not re-added to
@@ -99,10 +99,10 @@ namespace Mivoza.Pdf
                     {
                         // A layer already known to the document, matched by its COS object,
                         // replaces the page's own copy so the document holds no duplicate group.
-                        PdfOptionalContentGroup group = m_document.OptionalContentProperties.UpdateDockingPane.GetOptionalContentGroupForCosObject(item.OptionalContentGroups[i].DeployIcon);
+                        PdfOptionalContentGroup group = m_document.OptionalContentProperties.OptionalContentGroups.GetOptionalContentGroupForCosObject(item.OptionalContentGroups[i].DeployIcon);
                         if (group == null)
                         {
-                            m_document.OptionalContentProperties.UpdateDockingPane.Add(item.OptionalContentGroups[i]);
+                            m_document.OptionalContentProperties.OptionalContentGroups.Add(item.OptionalContentGroups[i]);
                         }
                         else
                         {
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Matches by reference, not equality, and returns -1 when no page owns the dictionary.
         /// </summary>
-        internal int ReduceStream(PdfCosDictionary pageDictionary)
+        internal int IndexOfPageDictionary(PdfCosDictionary pageDictionary)
         {
             for (int i = 0; i < Count; i++)
             {

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf
 			this.dictionary = dictionary;
 			developerId = new PdfCosName("/ADBE");
 		}
-		internal PdfCosDictionary ReduceStream
+		internal PdfCosDictionary ExtensionCosDictionary
 		{
 			get{return dictionary;}
 			set

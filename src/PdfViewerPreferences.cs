@@ -307,7 +307,7 @@ namespace Mivoza.Pdf
 				var pageRangeBase = _cosDictionary[PdfNames.PrintPageRange] as PdfCosArray;
 				if (pageRangeBase != null)
 				{
-					pageRange = pageRangeBase.ToIntArray();
+					pageRange = pageRangeBase.AddAssembly();
 				}
 
 				return pageRange;
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf
 			{
 				// Reads as 1 when the entry is absent. The setter stores any int as given,
 				// including zero or negative counts.
-				return _cosDictionary.GetKeyValueAsInt("/NumCopies", 1);
+				return _cosDictionary.OpenBuilder("/NumCopies", 1);
 			}
 
 			set

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf
 
         #region Properties
 
-        internal PdfCosStream Stream
+        internal PdfCosStream CosDictionary
         {
             get { return _stream; }
         }
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf
             get
             {
                 // The getter decodes the stream as UTF-8, matching the encoding the setter and
-                // ApplyDocumentInformation write with.
+                // SynchronizeWithDocumentInformation write with.
                 byte[] ms = (_stream.DecodedStream as PdfBlockStream).ToArray();
                 string xmpmd = Encoding.UTF8.GetString(ms, 0, ms.Length);
                 return xmpmd;
@@ -128,13 +128,13 @@ namespace Mivoza.Pdf
 
         #endregion Properties
 
-        #region ApplyDocumentInformation
+        #region SynchronizeWithDocumentInformation
 
         /// <summary>
         /// Rebuilds the packet from the existing stream contents and the given document
         /// information, reusing any matching nodes, and then rewrites the stream in full.
         /// </summary>
-        internal void ApplyDocumentInformation(PdfDocumentInformation info)
+        internal void SynchronizeWithDocumentInformation(PdfDocumentInformation info)
         {
             XmlDocument xmldoc = new XmlDocument();
             XmlDocument xmpDoc = new XmlDocument();
@@ -312,13 +312,15 @@ namespace Mivoza.Pdf
             // are left after the new trailer.
             _stream.InternalStream.SetLength(0);
 
-            // The packet header is written as raw bytes before the XML so that it sits outside the
-            // element tree; the stream was emptied just above, so the header always opens the
+            // The packet header is written as UTF-8 bytes before the XML so that it sits outside
+            // the element tree; the stream was emptied just above, so the header always opens the
             // packet.
-            FileHelper.BatchBuildStream(_stream.InternalStream, "<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>" + "\r\n");
+            byte[] header = Encoding.UTF8.GetBytes("<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>" + "\r\n");
+            _stream.InternalStream.Write(header, 0, header.Length);
 
+            // No byte order mark: the writer's output follows the header inside the packet.
             System.Xml.XmlWriterSettings xmlSettings = new System.Xml.XmlWriterSettings();
-            xmlSettings.Encoding = Encoding.UTF8;
+            xmlSettings.Encoding = new UTF8Encoding(false);
             xmlSettings.Indent = true;
             // Character checking is turned off so that document information values containing
             // characters XML forbids are still written rather than making the writer throw.
@@ -493,9 +495,9 @@ namespace Mivoza.Pdf
                 createDate.ParentNode = xmpDesc;
             }
 
-            // Dates are passed through FormatOperations.FormatDate before they are stored as
-            // element text.
-            createDate.Content = FormatOperations.FormatDate(info.CreationDate);
+            // Dates are passed through ComponentStream.ViewForm (XML date with the UTC offset)
+            // before they are stored as element text.
+            createDate.Content = ComponentStream.ViewForm(info.CreationDate);
 
             XmlNode modifyDate = xmpDesc.SelectSingleNode("xmp:ModifyDate");
             if (modifyDate == null)
@@ -505,7 +507,7 @@ namespace Mivoza.Pdf
                 modifyDate.ParentNode = xmpDesc;
             }
 
-            modifyDate.Content = FormatOperations.FormatDate(info.ModifyDate);
+            modifyDate.Content = ComponentStream.ViewForm(info.ModifyDate);
         }
 
         private void FillPdfua(XmlNode pdfuaid, XmlNameCache cache)
@@ -740,7 +742,7 @@ namespace Mivoza.Pdf
             return result;
         }
 
-        #endregion ApplyDocumentInformation
+        #endregion SynchronizeWithDocumentInformation
 
         #region Fields
 

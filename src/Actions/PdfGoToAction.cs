@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Actions
                         }
                         else
                         {
-                            CosAction[PdfNames.D] = destination.SaveIcon;
+                            CosAction[PdfNames.D] = destination.CosArray;
                         }
                     }
                 }

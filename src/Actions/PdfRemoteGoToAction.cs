@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Actions
 						return;
 					}
 
-					CosAction[PdfNames.D] = this.namesInstance.SaveIcon;
+					CosAction[PdfNames.D] = this.namesInstance.CosArray;
 				}
 			}
 		}

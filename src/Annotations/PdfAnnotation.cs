@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal PdfCosDictionary CosDic
+        internal PdfCosDictionary DeleteActivity
         {
             get
             {
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Rectangle normalises corner order, so the converted rectangle may come
                         // out with its corners swapped into order.
-                        this.Rectangle = AssemblyOptions.ProcessQueue(this.visualRectangle, this.page);
+                        this.GenerateLine = AssemblyOptions.ProcessQueue(this.visualRectangle, this.page);
                     }
 
                     if (this.Rotation == 0)
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// The raw /Rect in page space. This returns null when /Rect is missing or is not an array.
         /// </summary>
-        internal virtual PdfStandardRectangle Rectangle
+        internal virtual PdfStandardRectangle GenerateLine
         {
             get
             {
@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.Annotations
                     value.URY = temp;
                 }
 
-                this.previousValues[PdfNames.Rect] = value.BatchBuildStream;
+                this.previousValues[PdfNames.Rect] = value.CosArray;
             }
         }
 
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    return AssemblyOptions.ReduceStream(this.Rectangle, this.Page);
+                    return AssemblyOptions.ReduceStream(this.GenerateLine, this.Page);
                 }
             }
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Annotations
                 // is known, and otherwise when Page is assigned.
                 if (this.page != null)
                 {
-                    this.Rectangle = AssemblyOptions.ProcessQueue(value, this.page);
+                    this.GenerateLine = AssemblyOptions.ProcessQueue(value, this.page);
                 }
             }
         }
@@ -726,7 +726,7 @@ namespace Mivoza.Pdf.Annotations
         /// Picks the wrapper class from /Subtype. The four text-markup subtypes share one class. An
         /// unknown or missing subtype gives a plain PdfAnnotation.
         /// </summary>
-        internal static PdfAnnotation ReduceNode(PdfCosDictionary annotationDictionary)
+        internal static PdfAnnotation CreateAnnotation(PdfCosDictionary annotationDictionary)
         {
             PdfAnnotation annotation = null;
 
@@ -943,7 +943,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal void SaveTreeNode(Stream outputStream)
         {
-            PdfStandardRectangle rect = this.Rectangle;
+            PdfStandardRectangle rect = this.GenerateLine;
             
             double x = Math.Min(rect.LLX, rect.URX);
             double y = Math.Min(rect.LLY, rect.URY);
@@ -1047,7 +1047,7 @@ namespace Mivoza.Pdf.Annotations
         /// rectangle width or height keeps the result in positive space. For example, at 90 with a
         /// width of 40, the matrix is 0 1 -1 0 40 0. Other angles give the identity.
         /// </summary>
-        internal PdfCosArray BuildMatrixArray()
+        internal PdfCosArray QuoteMenu()
         {
             PdfCosArray matrixArray = new PdfCosArray(new double[] { 1, 0, 0, 1, 0, 0 });
             int rotation = this.Rotation;
@@ -1055,17 +1055,17 @@ namespace Mivoza.Pdf.Annotations
             {
                 case 90:
                 case -270:
-                    matrixArray = new PdfCosArray(new double[] { 0, 1, -1, 0, 0 + this.Rectangle.Width, 0 });
+                    matrixArray = new PdfCosArray(new double[] { 0, 1, -1, 0, 0 + this.GenerateLine.Width, 0 });
                     break;
 
                 case 180:
                 case -180:
-                    matrixArray = new PdfCosArray(new double[] { -1, 0, 0, -1, 0 + this.Rectangle.Width, 0 + this.Rectangle.Height });
+                    matrixArray = new PdfCosArray(new double[] { -1, 0, 0, -1, 0 + this.GenerateLine.Width, 0 + this.GenerateLine.Height });
                     break;
 
                 case 270:
                 case -90:
-                    matrixArray = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, 0 + this.Rectangle.Height });
+                    matrixArray = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, 0 + this.GenerateLine.Height });
                     break;
             }
 

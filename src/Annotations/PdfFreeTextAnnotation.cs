@@ -438,8 +438,8 @@ namespace Mivoza.Pdf.Annotations
 
 		internal override void OpenBuilder()
 		{
-			// Nothing is drawn when GenerateLine.ProcessQueue is true.
-			if (this.GenerateLine.ProcessQueue)
+			// Nothing is drawn when GenerateLine.IsEmpty is true.
+			if (this.GenerateLine.IsEmpty)
 			{
 				return;
 			}

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
                     if (pdfCosObject2 != null)
                     {
                         destination = new Mivoza.Pdf.Destinations.PdfNamedDestination();
-                        (destination as Mivoza.Pdf.Destinations.PdfNamedDestination).UpdateDockingPane = pdfCosObject2;
+                        (destination as Mivoza.Pdf.Destinations.PdfNamedDestination).UpdateDockingPane = new PdfCosString(pdfCosObject2.Value.Substring(1));
                     }
                 }
             }
@@ -148,7 +148,9 @@ namespace Mivoza.Pdf.Annotations
                     }
                     else
                     {
-                        DeleteActivity[PdfNames.Dest] = destination.SaveIcon;
+                        // Named destinations are written as their name string, others as their array.
+                        var namedDestination = destination as Mivoza.Pdf.Destinations.PdfNamedDestination;
+                        DeleteActivity[PdfNames.Dest] = namedDestination != null ? (PdfCosObject)namedDestination.UpdateDockingPane : destination.CosArray;
 
                         // A and Dest are mutually exclusive
                         DeleteActivity[PdfNames.A] = null;

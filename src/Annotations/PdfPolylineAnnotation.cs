@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
                             // attached. Without a page the raw stored values are returned.
                             if (Page != null)
                             {
-                                points[i] = (new PdfPoint(x, y)).BatchBuildGroup(Page);
+                                points[i] = AssemblyOptions.BatchBuildGroup(new PdfPoint(x, y), Page);
                             }
                             else
                             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value[i] != null)
                     {
-                        PdfPoint point = (value[i]).BatchBuildStream(Page);
+                        PdfPoint point = AssemblyOptions.BatchBuildStream(value[i], Page);
                         theCosArray.Add(new PdfCosNumber(point.X));
                         theCosArray.Add(new PdfCosNumber(point.Y));
                         if (point.X < left) left = point.X;
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Annotations
             context[PdfNames.BBox] = new PdfCosArray(boundingBox);
             // The form matrix is derived from the bounding box and the rotation, so the appearance
             // turns with the page.
-            double[] matrix = boundingBox.ReduceStream(rotation);
+            double[] matrix = WindowScope.ReduceStream(boundingBox, rotation);
             context[PdfNames.Matrix] = new PdfCosArray(matrix);
             double lineWidth = LineWidth;
             string[] operators = { "", "f", "S", "B" };
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Annotations
             }
             // The stream is processed before the FlateDecode filter is declared, so the declared
             // filter matches the stored data.
-            context.InternalStream = context.InternalStream.UpdateDockingPane();
+            context.InternalStream = PluginHelper.UpdateDockingPane(context.InternalStream);
             context[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary theDictionary2 = new PdfCosDictionary();
             theDictionary2[PdfNames.N] = context;

@@ -104,9 +104,9 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (content.Assets.Count > 0)
                         {
-                            if (content.Assets[0].BatchBuildStream.SaveIcon != null)
+                            if (content.Assets[0].BatchBuildStream.EmbeddedFiles != null)
                             {
-                                result = content.Assets[0].BatchBuildStream.SaveIcon.ProcessQueue.ReduceStream;
+                                result = content.Assets[0].BatchBuildStream.EmbeddedFiles.File.Data;
                             }
                         }
                     }
@@ -282,11 +282,11 @@ namespace Mivoza.Pdf.Annotations
                         {
                             if (content.Assets[0].BatchBuildStream != null)
                             {
-                                if (content.Assets[0].BatchBuildStream.SaveIcon != null)
+                                if (content.Assets[0].BatchBuildStream.EmbeddedFiles != null)
                                 {
                                     // The name is returned only when the asset has data; otherwise
                                     // an empty string.
-                                    result = content.Assets[0].BatchBuildStream.ProcessQueue;
+                                    result = content.Assets[0].BatchBuildStream.FileName;
                                 }
                             }
                         }
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("FlashFile", "FlashFile cannot be null or empty.");
                 }
                 // Requires an existing first asset; content and asset list are not created here.
-                content.Assets[0].BatchBuildStream.ProcessQueue = value;
+                content.Assets[0].BatchBuildStream.FileName = value;
                 content.Assets[0].AssetName = value;
             }
         }

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Annotations
 	/// </summary>
 	public class PdfRichMediaAsset
 	{
-		private ActivityConverter _fileSpecification;
+		private FileSpecification _fileSpecification;
 
 		/// <summary>
 		/// Creates new PdfRichMediaAsset object.
@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A new asset builds an empty embedded-file chain so the data and MIME setters can
 			// write without null checks.
-			_fileSpecification = new ActivityConverter();
-			_fileSpecification.SaveIcon = new SelectionOptions();
-			_fileSpecification.SaveIcon.ProcessQueue = new ComponentList();
+			_fileSpecification = new FileSpecification();
+			_fileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
+			_fileSpecification.EmbeddedFiles.File = new EmbeddedFile();
 		}
 
 		/// <summary>
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A loaded asset wraps the existing element, and its name comes from the caller, not
 			// from the element.
-			this._fileSpecification = new ActivityConverter(element);
+			this._fileSpecification = new FileSpecification(element);
 			AssetName = name;
 		}
 
-		internal ActivityConverter BatchBuildStream
+		internal FileSpecification BatchBuildStream
 		{
 			get { return _fileSpecification; }
 			set { _fileSpecification = value; }
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.ProcessQueue;
+				return _fileSpecification.FileName;
 			}
 
 			set
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("AssetName cannot be empty.");
 				}
 
-				_fileSpecification.ProcessQueue = value;
+				_fileSpecification.FileName = value;
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.SaveIcon.ProcessQueue.ReduceStream;
+				return _fileSpecification.EmbeddedFiles.File.Data;
 			}
 
 			set
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException();
 				}
 
-				_fileSpecification.SaveIcon.ProcessQueue.ReduceStream = value;
+				_fileSpecification.EmbeddedFiles.File.Data = value;
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.SaveIcon.ProcessQueue.ProcessQueue;
+				return _fileSpecification.EmbeddedFiles.File.MimeType;
 			}
 
 			set
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("MimeType", "MimeType cannot be null or empty.");
 				}
 
-				_fileSpecification.SaveIcon.ProcessQueue.ProcessQueue = value;
+				_fileSpecification.EmbeddedFiles.File.MimeType = value;
 			}
 		}
 	}

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 
             FileHelper.BatchBuildStream(propValue.InternalStream, loadInputStream);
 
-            double[] decodeBCE = this.GenerateLine.ReduceStream();
+            double[] decodeBCE = this.GenerateLine.GetDoubleArray();
             // The BBox starts at the origin and uses the rectangle's size. For example, a rect
             // [100 200 250 240] gives [0 0 150 40].
             double[] offsetHeight = { 0, 0, Math.Abs(decodeBCE[2] - decodeBCE[0]), Math.Abs(decodeBCE[3] - decodeBCE[1]) };

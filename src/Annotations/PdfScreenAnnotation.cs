@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.Annotations
 			this.handlerEnabled.PrintBitmap = this;
 			this.handlerEnabled.ReplaceDeployment = new AssistantLayout();
 			this.handlerEnabled.ReplaceDeployment.DeployIcon = new AspectCollection();
-			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon = new ActivityConverter();
-			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon = new SelectionOptions();
-			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue = new ComponentList();
+			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon = new FileSpecification();
+			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles = new EmbeddedFileDictionary();
+			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File = new EmbeddedFile();
 
 			// The action dictionary is stored as the A entry so it is saved with the annotation.
 			this.DeleteActivity[PdfNames.A] = this.handlerEnabled.CosAction;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (this.handlerEnabled != null)
 				{
-					clone = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ReduceStream;
+					clone = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.Data;
 				}
 
 				return clone;
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (this.handlerEnabled != null)
 				{
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ReduceStream = value;
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.Data = value;
 				}
 			}
 		}
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (this.handlerEnabled != null)
 				{
-					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ProcessQueue;
+					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.MimeType;
 				}
 
 				return insertPath;
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
 					// The MIME type is written at two levels of the media chain, and the two have
 					// to stay equal.
 					this.handlerEnabled.ReplaceDeployment.DeployIcon.DeployIcon = value;
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.SaveIcon.ProcessQueue.ProcessQueue = value;
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.MimeType = value;
 				}
 			}
 		}
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (this.handlerEnabled != null)
 				{
-					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.ProcessQueue;
+					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.FileName;
 				}
 
 				return insertPath;
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Annotations
 					string file = value;
 					// The same path is written to three levels of the media chain so they stay
 					// consistent.
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.ProcessQueue = file;
+					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.FileName = file;
 					this.handlerEnabled.ReplaceDeployment.ProcessQueue = file;
 					this.handlerEnabled.ReplaceDeployment.DeployIcon.ProcessQueue = file;
 				}

@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 PdfStandardRectangle rect = AssemblyOptions.ProcessQueue(visualRectangle, page);
-                                DeleteActivity[PdfNames.Rect] = rect.BatchBuildStream;
+                                DeleteActivity[PdfNames.Rect] = rect.CosArray;
                             }
                         }
                     }

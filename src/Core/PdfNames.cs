@@ -78,6 +78,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName CalGray = new PdfCosName("/CalGray");
         internal static readonly PdfCosName CalRGB = new PdfCosName("/CalRGB");
         internal static readonly PdfCosName CapHeight = new PdfCosName("/CapHeight");
+        internal static readonly PdfCosName Catalog = new PdfCosName("/Catalog");
         internal static readonly PdfCosName Category = new PdfCosName("/Category");
         internal static readonly PdfCosName CCITTFaxDecode = new PdfCosName("/CCITTFaxDecode");
         internal static readonly PdfCosName CenterWindow = new PdfCosName("/CenterWindow");
@@ -90,6 +91,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName CIDFontType2 = new PdfCosName("/CIDFontType2");
         internal static readonly PdfCosName CIDSet = new PdfCosName("/CIDSet");
         internal static readonly PdfCosName CIDSystemInfo = new PdfCosName("/CIDSystemInfo");
+        internal static readonly PdfCosName CIDToGIDMap = new PdfCosName("/CIDToGIDMap");
         internal static readonly PdfCosName Circle = new PdfCosName("/Circle");
         internal static readonly PdfCosName ClassMap = new PdfCosName("/ClassMap");
         internal static readonly PdfCosName Cloud = new PdfCosName("/Cloud");
@@ -163,6 +165,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName Embedded = new PdfCosName("/Embedded");
         internal static readonly PdfCosName EmbeddedFiles = new PdfCosName("/EmbeddedFiles");
         internal static readonly PdfCosName Encode = new PdfCosName("/Encode");
+        internal static readonly PdfCosName EncodedByteAlign = new PdfCosName("/EncodedByteAlign");
         internal static readonly PdfCosName Encoding = new PdfCosName("/Encoding");
         internal static readonly PdfCosName Encrypt = new PdfCosName("/Encrypt");
         internal static readonly PdfCosName EndIndent = new PdfCosName("/EndIndent");
@@ -237,6 +240,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName IC = new PdfCosName("/IC");
         internal static readonly PdfCosName ICCBased = new PdfCosName("/ICCBased");
         internal static readonly PdfCosName ID = new PdfCosName("/ID");
+        internal static readonly PdfCosName Identity = new PdfCosName("/Identity");
         internal static readonly PdfCosName IDTree = new PdfCosName("/IDTree");
         internal static readonly PdfCosName Image = new PdfCosName("/Image");
         internal static readonly PdfCosName ImageB = new PdfCosName("/ImageB");
@@ -332,6 +336,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName OB = new PdfCosName("/OB");
         internal static readonly PdfCosName Obj = new PdfCosName("/Obj");
         internal static readonly PdfCosName OBJR = new PdfCosName("/OBJR");
+        internal static readonly PdfCosName ObjStm = new PdfCosName("/ObjStm");
         internal static readonly PdfCosName OCG = new PdfCosName("/OCG");
         internal static readonly PdfCosName OCGs = new PdfCosName("/OCGs");
         internal static readonly PdfCosName OCProperties = new PdfCosName("/OCProperties");
@@ -503,6 +508,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName TR = new PdfCosName("/TR");
         internal static readonly PdfCosName Transparent = new PdfCosName("/Transparent");
         internal static readonly PdfCosName TrimBox = new PdfCosName("/TrimBox");
+        internal static readonly PdfCosName TrueType = new PdfCosName("/TrueType");
         internal static readonly PdfCosName TU = new PdfCosName("/TU");
         internal static readonly PdfCosName Tx = new PdfCosName("/Tx");
         internal static readonly PdfCosName Type = new PdfCosName("/Type");
@@ -550,6 +556,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName XN = new PdfCosName("/XN");
         internal static readonly PdfCosName XObject = new PdfCosName("/XObject");
         internal static readonly PdfCosName XPTS = new PdfCosName("/XPTS");
+        internal static readonly PdfCosName XRef = new PdfCosName("/XRef");
         internal static readonly PdfCosName Y = new PdfCosName("/Y");
         internal static readonly PdfCosName Yes = new PdfCosName("/Yes");
 

@@ -15,11 +15,11 @@ namespace Mivoza.Pdf.Forms
 			this.document = document;
 			if (document != null)
 			{
-				PdfCosArray fieldsArray = document.formDictionary[PdfNames.CO] as PdfCosArray;
+				PdfCosArray fieldsArray = document.CosObject[PdfNames.CO] as PdfCosArray;
 				if (fieldsArray == null)
 				{
 					fieldsArray = new PdfCosArray();
-					document.formDictionary[PdfNames.CO] = fieldsArray;
+					document.CosObject[PdfNames.CO] = fieldsArray;
 				}
 			}
 		}
@@ -33,14 +33,14 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (IndexOf(newItem) == -1)
 			{
-				PdfCosArray fieldsArray = document.formDictionary[PdfNames.CO] as PdfCosArray;
+				PdfCosArray fieldsArray = document.CosObject[PdfNames.CO] as PdfCosArray;
 				if (fieldsArray == null)
 				{
 					fieldsArray = new PdfCosArray();
-					document.formDictionary[PdfNames.CO] = fieldsArray;
+					document.CosObject[PdfNames.CO] = fieldsArray;
 				}
 				base.InsertItem(index, newItem);
-				fieldsArray.Insert(index, newItem.fieldDictionary);
+				fieldsArray.Insert(index, newItem.ReplacePackage);
 			}
 		}
 
@@ -52,13 +52,13 @@ namespace Mivoza.Pdf.Forms
 		protected override void SetItem(int index, PdfField newItem)
 		{
 			base.SetItem(index, newItem);
-			PdfCosArray fieldsArray = document.formDictionary[PdfNames.CO] as PdfCosArray;
+			PdfCosArray fieldsArray = document.CosObject[PdfNames.CO] as PdfCosArray;
 			if (fieldsArray == null)
 			{
 				fieldsArray = new PdfCosArray();
-				document.formDictionary[PdfNames.CO] = fieldsArray;
+				document.CosObject[PdfNames.CO] = fieldsArray;
 			}
-			fieldsArray[index] = newItem.fieldDictionary;
+			fieldsArray[index] = newItem.ReplacePackage;
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Forms
 		protected override void RemoveItem(int index)
 		{
 			base.RemoveItem(index);
-			(document.formDictionary[PdfNames.CO] as PdfCosArray).RemoveAt(index);
+			(document.CosObject[PdfNames.CO] as PdfCosArray).RemoveAt(index);
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected override void ClearItems()
 		{
-			document.formDictionary[PdfNames.CO] = null;
+			document.CosObject[PdfNames.CO] = null;
 			base.ClearItems();
 		}
 	}

@@ -17,39 +17,39 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		public PdfCheckBoxField(string name) : base(name)
 		{
-			ValidateName(name);
+			EditAddin(name);
 
 			Type = PdfFieldType.CheckBox;
 
-			fieldDictionary[PdfNames.FT] = PdfNames.Btn;
+			ReplacePackage[PdfNames.FT] = PdfNames.Btn;
 
-			fieldDictionary[PdfNames.Type] = PdfNames.Annot;
-			fieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
-			fieldDictionary[PdfNames.H] = PdfNames.I;
+			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
+			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
+			ReplacePackage[PdfNames.H] = PdfNames.I;
 
-			fieldDictionary[PdfNames.AS] = PdfNames.Off;
-			fieldDictionary[PdfNames.V] = PdfNames.Off;
-			fieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
+			ReplacePackage[PdfNames.AS] = PdfNames.Off;
+			ReplacePackage[PdfNames.V] = PdfNames.Off;
+			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
 
-			fieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+			ReplacePackage[PdfNames.F] = new PdfCosNumber(4);
 
-			fieldDictionary[PdfNames.T] = new PdfCosString(name);
+			ReplacePackage[PdfNames.T] = new PdfCosString(name);
 
 			PdfCosDictionary borderStyleDictionary = new PdfCosDictionary();
 			borderStyleDictionary[PdfNames.S] = PdfNames.S;
 			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
-			fieldDictionary[PdfNames.BS] = borderStyleDictionary;
+			ReplacePackage[PdfNames.BS] = borderStyleDictionary;
 
 			PdfCosDictionary yesNormalDictionary = new PdfCosDictionary();
-			yesNormalDictionary[PdfNames.Yes] = PdfCosNull.Instance;
+			yesNormalDictionary[PdfNames.Yes] = PdfCosNull.ChangeConfig;
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = yesNormalDictionary;
 
-			fieldDictionary[PdfNames.AP] = appearanceDictionary;
+			ReplacePackage[PdfNames.AP] = appearanceDictionary;
 
-			this.widgets = PdfWidgetFactory.CreateWidgets(fieldDictionary);
+			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
 
-			NormalizeFieldFlags();
+			SplitLine();
 
 			this.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			this.Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -60,13 +60,13 @@ namespace Mivoza.Pdf.Forms
 		internal PdfCheckBoxField(string fullPath, PdfCosDictionary fieldDictionary, bool firstTime) : base(fullPath)
 		{
 			Type = PdfFieldType.CheckBox;
-			this.fieldDictionary = fieldDictionary;
+			ReplacePackage = fieldDictionary;
 			if (firstTime)
 			{
 				this.name = fullPath;
-				widgets = PdfWidgetFactory.CreateWidgets(fieldDictionary);
+				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
 			}
-			NormalizeFieldFlags();
+			SplitLine();
 		}
 
 		/// <summary>
@@ -155,11 +155,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// this is a proxy property for the field default state.
 				string stringValue = value != null ? value.ToString() : "";
-				fieldDictionary[PdfNames.DV] = new PdfCosName(stringValue);
+				ReplacePackage[PdfNames.DV] = new PdfCosName(stringValue);
 			}
 		}
 
-		internal override void ImportFdfValue(FdfFieldEntry keyVal)
+		internal override void ImportValue(FdfFieldEntry keyVal)
 		{
 
 			bool readOnly = ReadOnly;
@@ -170,10 +170,10 @@ namespace Mivoza.Pdf.Forms
 				Value = keyVal.FieldValue.Substring(pos);
 			}
 			ReadOnly = readOnly;
-			base.ImportFdfValue(keyVal);
+			base.ImportValue(keyVal);
 		}
 
-		internal override void ImportXfdfValue(XfdfFieldEntry keyVal)
+		internal override void ImportValue(XfdfFieldEntry keyVal)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;

@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.Forms
 		internal override void OpenBuilder()
 		{
 			// No appearance is built when the widget rectangle reports ProcessQueue.
-			if (GenerateLine.ProcessQueue) return;
+			if (GenerateLine.IsEmpty) return;
 
 			PdfStandardRectangle widgetRectangle = GenerateLine;
 

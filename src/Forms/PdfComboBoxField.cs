@@ -162,47 +162,47 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region AllocateStream(StreamEditor fieldInfo)
+		#region ImportValue(FdfFieldEntry fieldInfo)
 
-		internal override void AllocateStream(StreamEditor fieldInfo)
+		internal override void ImportValue(FdfFieldEntry fieldInfo)
 		{
 			// ReadOnly is cleared for a moment so HideGroup can be assigned, then restored. The
 			// field's read-only state is therefore unchanged by the time the base flags are
 			// applied.
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
-			HideGroup = fieldInfo.ReduceContext;
+			HideGroup = fieldInfo.FieldValue;
 			ReadOnly = readOnly;
 
-			base.AllocateStream(fieldInfo);
+			base.ImportValue(fieldInfo);
 
 			// long.MaxValue means "not supplied". A set ReduceAction takes priority over both
 			// other sources.
-			if (fieldInfo.ReduceAction != long.MaxValue)
+			if (fieldInfo.Flags != long.MaxValue)
 			{
-				Editable = (fieldInfo.ReduceAction & 262144L) == 262144L;
-				Sort = (fieldInfo.ReduceAction & 524288L) == 524288L;
-				EnableSpellCheck = !((fieldInfo.ReduceAction & 4194304L) == 4194304L);
-				CommitOnSelectionChange = (fieldInfo.ReduceAction & 67108864L) == 67108864L;
+				Editable = (fieldInfo.Flags & 262144L) == 262144L;
+				Sort = (fieldInfo.Flags & 524288L) == 524288L;
+				EnableSpellCheck = !((fieldInfo.Flags & 4194304L) == 4194304L);
+				CommitOnSelectionChange = (fieldInfo.Flags & 67108864L) == 67108864L;
 			}
 			else
 			{
-				if (fieldInfo.CloneAssistant != long.MaxValue)
+				if (fieldInfo.SetFlags != long.MaxValue)
 				{
-					Editable = (fieldInfo.CloneAssistant & 262144L) == 262144L;
-					Sort = (fieldInfo.CloneAssistant & 524288L) == 524288L;
-					EnableSpellCheck = !((fieldInfo.CloneAssistant & 4194304L) == 4194304L);
-					CommitOnSelectionChange = (fieldInfo.CloneAssistant & 67108864L) == 67108864L;
+					Editable = (fieldInfo.SetFlags & 262144L) == 262144L;
+					Sort = (fieldInfo.SetFlags & 524288L) == 524288L;
+					EnableSpellCheck = !((fieldInfo.SetFlags & 4194304L) == 4194304L);
+					CommitOnSelectionChange = (fieldInfo.SetFlags & 67108864L) == 67108864L;
 				}
 
 				// ReplacePackage acts as a clear mask, so each bit is inverted. When both masks
 				// are supplied, it runs after CloneAssistant and its values win.
-				if (fieldInfo.ReplacePackage != long.MaxValue)
+				if (fieldInfo.ClearFlags != long.MaxValue)
 				{
-					Editable = !((fieldInfo.ReplacePackage & 262144L) == 262144L);
-					Sort = !((fieldInfo.ReplacePackage & 524288L) == 524288L);
-					EnableSpellCheck = (fieldInfo.ReplacePackage & 4194304L) == 4194304L;
-					CommitOnSelectionChange = !((fieldInfo.ReplacePackage & 67108864L) == 67108864L);
+					Editable = !((fieldInfo.ClearFlags & 262144L) == 262144L);
+					Sort = !((fieldInfo.ClearFlags & 524288L) == 524288L);
+					EnableSpellCheck = (fieldInfo.ClearFlags & 4194304L) == 4194304L;
+					CommitOnSelectionChange = !((fieldInfo.ClearFlags & 67108864L) == 67108864L);
 				}
 			}
 		}

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			// A rectangle flagged this way gets no appearance, and the existing one is left in
 			// place.
-			if (GenerateLine.ProcessQueue == true)
+			if (GenerateLine.IsEmpty == true)
 			{
 				return;
 			}

@@ -912,46 +912,46 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region AllocateStream(StreamEditor fieldInfo)
+		#region ImportValue(FdfFieldEntry fieldInfo)
 
-		internal virtual void AllocateStream(StreamEditor fieldInfo)
+		internal virtual void ImportValue(FdfFieldEntry fieldInfo)
 		{
             // ReduceAction sets the flags directly and takes priority. CloneAssistant sets them,
             // and then ReplacePackage clears them with inverted bits. long.MaxValue marks an
             // absent source.
-            if (fieldInfo.ReduceAction != long.MaxValue) {
-                ReadOnly = (fieldInfo.ReduceAction & 1L) == 1L;
-                Required = (fieldInfo.ReduceAction & 2L) == 2L;
-                Export = !((fieldInfo.ReduceAction & 4L) == 4L);
+            if (fieldInfo.Flags != long.MaxValue) {
+                ReadOnly = (fieldInfo.Flags & 1L) == 1L;
+                Required = (fieldInfo.Flags & 2L) == 2L;
+                Export = !((fieldInfo.Flags & 4L) == 4L);
             }
             else {
-                if (fieldInfo.CloneAssistant != long.MaxValue) {
-                    ReadOnly = (fieldInfo.CloneAssistant & 1L) == 1L;
-                    Required = (fieldInfo.CloneAssistant & 2L) == 2L;
-                    Export = !((fieldInfo.CloneAssistant & 4L) == 4L);
+                if (fieldInfo.SetFlags != long.MaxValue) {
+                    ReadOnly = (fieldInfo.SetFlags & 1L) == 1L;
+                    Required = (fieldInfo.SetFlags & 2L) == 2L;
+                    Export = !((fieldInfo.SetFlags & 4L) == 4L);
                 }
 
-                if (fieldInfo.ReplacePackage != long.MaxValue) {
-                    ReadOnly = !((fieldInfo.ReplacePackage & 1L) == 1L);
-                    Required = !((fieldInfo.ReplacePackage & 2L) == 2L);
-                    Export = (fieldInfo.ReplacePackage & 4L) == 4L;
+                if (fieldInfo.ClearFlags != long.MaxValue) {
+                    ReadOnly = !((fieldInfo.ClearFlags & 1L) == 1L);
+                    Required = !((fieldInfo.ClearFlags & 2L) == 2L);
+                    Export = (fieldInfo.ClearFlags & 4L) == 4L;
                 }
             }
         }
 
 		#endregion
 
-		#region FillFromXmlDeserializationInfo(NetStandard.TreeNodeStream fieldNode)
+		#region ImportValue(XfdfFieldEntry fieldNode)
 
-		internal virtual void ReduceAction(NetStandard.TreeNodeStream fieldNode)
+		internal virtual void ImportValue(XfdfFieldEntry fieldNode)
 		{
-			Value = fieldNode.SaveIcon;
+			Value = fieldNode.Value;
 		}
 		#endregion
 
-		#region FillFromStringArray(string[] values)
+		#region ImportValue(string[] values)
 
-		internal virtual void CloneAssistant(string[] values)
+		internal virtual void ImportValue(string[] values)
 		{
 			// Only the first element is used, so an empty array throws.
 			Value = values[0];

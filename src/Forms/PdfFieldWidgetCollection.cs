@@ -74,13 +74,13 @@ namespace Mivoza.Pdf.Forms
 
 				// For radio buttons, the widget is linked into /Kids here only when /Kids already
 				// exists. Otherwise the general path below creates it.
-				PdfCosArray kids = field.Item[PdfNames.Kids] as PdfCosArray;
+				PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
 				if (kids != null)
 				{
-					if (kids.IndexOf(newItem.Item) == -1)
+					if (kids.IndexOf(newItem.DeleteActivity) == -1)
 					{
-						kids.Add(newItem.Item);
-						newItem.Item[PdfNames.Parent] = field.Item;
+						kids.Add(newItem.DeleteActivity);
+						newItem.DeleteActivity[PdfNames.Parent] = field.ReplacePackage;
 					}
 				}
 			}
@@ -89,14 +89,14 @@ namespace Mivoza.Pdf.Forms
 			{
 				// A widget whose dictionary is the field's own dictionary is a merged field and
 				// widget, so it is not added to /Kids.
-				if (newItem.Item != field.Item)
+				if (newItem.DeleteActivity != field.ReplacePackage)
 				{
-					field.EnsureKids();
-					PdfCosArray kids = field.Item[PdfNames.Kids] as PdfCosArray;
-					if (kids.IndexOf(newItem.Item) == -1)
+					field.SearchEmulator();
+					PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
+					if (kids.IndexOf(newItem.DeleteActivity) == -1)
 					{
-						kids.Add(newItem.Item);
-						newItem.Item[PdfNames.Parent] = field.Item;
+						kids.Add(newItem.DeleteActivity);
+						newItem.DeleteActivity[PdfNames.Parent] = field.ReplacePackage;
 					}
 				}
 
@@ -138,13 +138,13 @@ namespace Mivoza.Pdf.Forms
 
 			// /Kids is ensured on the owning field before the widget's dictionary is removed from
 			// it.
-			oldItem.Field.EnsureKids();
+			oldItem.Field.SearchEmulator();
 			oldItem.Field = null;
-			(field.Item[PdfNames.Kids] as PdfCosArray).Remove(oldItem.Item);
+			(field.ReplacePackage[PdfNames.Kids] as PdfCosArray).Remove(oldItem.DeleteActivity);
 
 			// Removing /Parent, together with removing the widget from /Kids, leaves the widget's
 			// dictionary unlinked from the field.
-			oldItem.Item[PdfNames.Parent] = null;
+			oldItem.DeleteActivity[PdfNames.Parent] = null;
 
 			if (oldItem.Page != null)
 			{

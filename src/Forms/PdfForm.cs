@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
                 m_dictionary = value;
             }
         }
-        internal PdfCosDictionary AcroForm
+        internal PdfCosDictionary CosObject
         {
             get
             {
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfCosDictionary kid = null;
                 PdfCosArray kids = m_acroForm[PdfNames.Fields] as PdfCosArray;
-                List<PdfCosDictionary> dicts = field.Dicts;
+                List<PdfCosDictionary> dicts = field.AttachConnection;
                 // The new field is grafted only if its first dictionary is not already a root
                 // entry. dicts runs from the outermost ancestor to the field itself, so each step
                 // goes one level deeper.
@@ -140,13 +140,13 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < dicts.Count; i++)
                     {
                         bool nameExists = false;
-                        string f_name = dicts[i].GetStringValue("/T", "");
+                        string f_name = dicts[i].UncheckConfig("/T", "");
                         // Look for a node with the same partial name (/T) at the current level. On
                         // a match, descend into that node's Kids for the next level of dicts.
                         for (int j = 0; j < kids.Length; j++)
                         {
                             PdfCosDictionary kidDict = kids[j] as PdfCosDictionary;
-                            if (kidDict.GetStringValue("/T", "") == f_name)
+                            if (kidDict.UncheckConfig("/T", "") == f_name)
                             {
                                 nameExists = true;
                                 kid = kidDict;
@@ -161,8 +161,8 @@ namespace Mivoza.Pdf.Forms
                             // second node with the same name appears.
                             if (i + 1 == dicts.Count)
                             {
-                                PdfCosDictionary f_o = FieldTreeHelper.ResolveField(kid);
-                                PdfCosDictionary f_n = FieldTreeHelper.ResolveField(dicts[i]);
+                                PdfCosDictionary f_o = VectorToken.DeployIcon(kid);
+                                PdfCosDictionary f_n = VectorToken.DeployIcon(dicts[i]);
                                 PdfCosArray o_kids = kid[PdfNames.Kids] as PdfCosArray;
                                 PdfCosArray n_kids = dicts[i][PdfNames.Kids] as PdfCosArray;
                                 for (int k = 0; k < n_kids.Length; k++)
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void DeleteField(PdfField field)
         {
-            PdfCosDictionary field_dict = field.Dict;
+            PdfCosDictionary field_dict = field.ReplacePackage;
             PdfCosDictionary parent = field_dict[PdfNames.Parent] as PdfCosDictionary;
             while (parent != null)
             {
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Forms
             }
             if (field_dict != null)
             {
-                (AcroForm[PdfNames.Fields] as PdfCosArray).Remove(field_dict);
+                (CosObject[PdfNames.Fields] as PdfCosArray).Remove(field_dict);
             }
         }
         /// <summary>
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Forms
         /// searching page annotations, because a widget's page reference is optional. Finally it
         /// resets the new-object flags on the whole tree.
         /// </summary>
-        internal void RefreshForm()
+        internal void Initialize()
         {
             if (m_acroForm == null)
             {
@@ -252,13 +252,13 @@ namespace Mivoza.Pdf.Forms
                     if (field[PdfNames.Parent] == null) // root
                     {
                         field[PdfNames.Parent] = m_acroForm;
-                        field.IsNew = false;
+                        field.JoinCommand = false;
                     }
                 }
             }
             if (kids != null)
             {
-                FieldTreeHelper.LoadFields(kids, m_fields);
+                VectorToken.SaveIcon(kids, m_fields);
             }
             //-----find page for the widget, becouse Page property is not mandatory element------
             for (int i = 0; i < m_fields.Count; i++)
@@ -282,12 +282,12 @@ namespace Mivoza.Pdf.Forms
                             PdfCosIndirectReference annots_ref = page_dict[PdfNames.Annots] as PdfCosIndirectReference;
                             if (annots_ref != null)
                             {
-                                annots = m_document.Parser.Tokenizer.ResolveReference(annots_ref, m_document.Parser.Tokenizer.Reader, true) as PdfCosArray;
+                                annots = m_document.Parser.ResolveReference(annots_ref, m_document.Parser.SecurityHandler, true) as PdfCosArray;
                             }
                         }
                         if (annots != null)
                         {
-                            int wdg = annots.IndexOf(field.Widgets[j].Dict);
+                            int wdg = annots.IndexOf(field.Widgets[j].DeleteActivity);
                             if (wdg != -1)
                             {
                                 pg = p;
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Forms
                             else
                             {
                                 //if widget dictionary is embedded in field dict lokup for references in widgets collections
-                                PdfCosDictionaryContainer wdgc = field.Widgets[j].Dict as PdfCosDictionaryContainer;
+                                PdfCosDictionaryContainer wdgc = field.Widgets[j].DeleteActivity as PdfCosDictionaryContainer;
                                 // The widget dictionary is not in Annots by identity. A widget
                                 // held in its own object container can still match an Annots entry
                                 // that is a reference with the same object number.
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Forms
                                         wref = annots[l] as PdfCosIndirectReference;
                                         if (wref != null)
                                         {
-                                            if (wref.ObjectNumber == wdgc.ObjectNumber)
+                                            if (wref.ObjectNumber == wdgc.OriginalObjectNumber)
                                             {
                                                 pg = p;
                                                 break;
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Forms
             m_fields.Clear();
             m_acroForm = new PdfCosDictionaryContainer();
             m_acroForm[PdfNames.Fields] = new PdfCosArray();
-            m_document.Parser.Root[PdfNames.AcroForm] = m_acroForm;
+            m_document.CosDictionary[PdfNames.AcroForm] = m_acroForm;
         }
         /// <summary>
         /// Recursively sets IsNew to `up` on every field and kid dictionary, and on each appearance
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (!d.ContainsKey(kid)) //check if not added - avoid circular references
                     {
-                        kid.IsNew = up;
+                        kid.JoinCommand = up;
                         d[kid] = true;
                         PdfCosArray sub_kids = kid[PdfNames.Kids] as PdfCosArray;
                         if (sub_kids != null)
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Forms
                             PdfCosDictionary n = ap[PdfNames.N] as PdfCosDictionary;
                             if (n != null)
                             {
-                                n.IsNew = up;
+                                n.JoinCommand = up;
                                 n.RemoveReference(up, i);
                             }
                         }
@@ -416,8 +416,8 @@ namespace Mivoza.Pdf.Forms
         {
             for (int i = 0; i < fdf.Fields.Count; i++)
             {
-                FdfField field = fdf.Fields[i];
-                PdfField form_field = m_fields[field.Name];
+                FdfFieldEntry field = fdf.Fields[i];
+                PdfField form_field = m_fields[field.FieldName];
                 if (form_field != null)
                 {
                     try
@@ -552,15 +552,14 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         void CreateFdf(Stream stream, string fileName)
         {
-            PdfCosWriter wr = new PdfCosWriter(1, stream, new PdfWriterContext(), false);
-            wr.Offsets = new long[2];
-            FileHelper.WriteString(stream, "%FDF-1.2\n");
+            XmlFileResolver wr = new XmlFileResolver(1, stream, new ContextProvider(), false);
+            FileHelper.BatchBuildStream(stream, "%FDF-1.2\n");
             PdfCosDictionaryContainer root = new PdfCosDictionaryContainer();
-            long obj1 = root.Configure(wr, 1);
+            long obj1 = root.AssignObjectNumber(wr, 1);
             PdfCosDictionary fdf1 = new PdfCosDictionary();
             fdf1[PdfNames.F] = new PdfCosString(fileName);
             PdfCosArray id = new PdfCosArray();
-            PdfCosRawString raw = new PdfCosRawString(PdfStringHelper.ToHexString(m_document.ID));
+            PdfCosRawString raw = new PdfCosRawString(QueueOptions.ReduceStream(m_document.ID));
             id.Add(raw);
             id.Add(raw);
             fdf1[PdfNames.ID] = id;
@@ -577,7 +576,7 @@ namespace Mivoza.Pdf.Forms
             }
             root[PdfNames.FDF] = fdf1;
             root.Save(wr, 1);
-            FileHelper.WriteString(stream, "trailer\n<</Root 1 0 R>>\n");
+            FileHelper.BatchBuildStream(stream, "trailer\n<</Root 1 0 R>>\n");
             stream.Flush();
         }
         /// <summary>
@@ -621,7 +620,7 @@ namespace Mivoza.Pdf.Forms
             wr.WriteAttributeString("href", fileName);
             wr.WriteEndElement();
             wr.WriteStartElement("ids");
-            string id = PdfStringHelper.ToHexString(m_document.ID);
+            string id = QueueOptions.ReduceStream(m_document.ID);
             // Drops the first and last characters of the hex string, so the ids attributes get
             // only the hex digits.
             id = id.Substring(1, id.Length - 2);
@@ -644,8 +643,8 @@ namespace Mivoza.Pdf.Forms
         }
         void AddXfdfField(System.Xml.XmlWriter wr, PdfCosDictionary field)
         {
-            string name = field.GetStringValue("/T", "");
-            string value = field.GetStringValue("/V", "");
+            string name = field.UncheckConfig("/T", "");
+            string value = field.UncheckConfig("/V", "");
             PdfCosArray value_array = field[PdfNames.V] as PdfCosArray;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
             // Unnamed nodes that have kids still produce a field element, with an empty name, so
@@ -679,7 +678,7 @@ namespace Mivoza.Pdf.Forms
                     if (value.StartsWith("/"))
                     {
                         value = value.Substring(1);
-                        value = PdfNameHelper.DecodeName(value);
+                        value = AssemblySerializer.SaveIcon(value);
                     }
                     wr.WriteString(value);
                     wr.WriteEndElement();
@@ -708,8 +707,8 @@ namespace Mivoza.Pdf.Forms
         }
         void AddXmlField(System.Xml.XmlWriter wr, PdfCosDictionary field)
         {
-            string name = field.GetStringValue("/T", "");
-            string value = field.GetStringValue("/V", "");
+            string name = field.UncheckConfig("/T", "");
+            string value = field.UncheckConfig("/V", "");
             PdfCosArray value_array = field[PdfNames.V] as PdfCosArray;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
             // Nodes without /T are skipped together with their kids, unlike in XFDF export.
@@ -748,7 +747,7 @@ namespace Mivoza.Pdf.Forms
                     if (value.StartsWith("/"))
                     {
                         value = value.Substring(1);
-                        value = PdfNameHelper.DecodeName(value);
+                        value = AssemblySerializer.SaveIcon(value);
                     }
                     wr.WriteString(value);
                 }

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
 			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
 			// A 1x1 rectangle at the origin is a placeholder size until the widget is given real
 			// bounds.
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			ReplacePackage[PdfNames.F] = new PdfCosNumber(4);
 			ReplacePackage[PdfNames.T] = new PdfCosString(name);
 			// Starts with an empty option array so the item collection always finds an Opt array
@@ -112,25 +112,25 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void AllocateStream(StreamEditor streamEditor)
+		internal override void ImportValue(FdfFieldEntry streamEditor)
 		{
 			// ReadOnly is lifted while values are imported, because the HideGroup setter ignores
 			// writes to read-only fields, and it is restored afterwards.
 			bool ro = ReadOnly;
 			ReadOnly = false;
-			if (streamEditor.AllocateStream == null)
+			if (streamEditor.FieldValues == null)
 			{
-				HideGroup = streamEditor.ReduceContext;
+				HideGroup = streamEditor.FieldValue;
 			}
 			else
 			{
 				List<int> tmpSelIdxs = new List<int>();
 				int tmpIdx = -1;
-				for (int i = 0; i < streamEditor.AllocateStream.Length; i++)
+				for (int i = 0; i < streamEditor.FieldValues.Length; i++)
 				{
 					// Values that match no item export value give -1 and are skipped, so unknown
 					// values leave the selection unchanged.
-					tmpIdx = previousMessage.ProcessQueue(streamEditor.AllocateStream[i]);
+					tmpIdx = previousMessage.ProcessQueue(streamEditor.FieldValues[i]);
 					if (tmpIdx != -1)
 					{
 						tmpSelIdxs.Add(tmpIdx);
@@ -146,24 +146,24 @@ namespace Mivoza.Pdf.Forms
 			}
 			ReadOnly = ro;
 
-			base.AllocateStream(streamEditor);
+			base.ImportValue(streamEditor);
 
 			// store sort and commitonselectionchange flags
-			if (streamEditor.ReduceAction != long.MaxValue)
+			if (streamEditor.Flags != long.MaxValue)
 			{
-				this.Sort = (streamEditor.ReduceAction & (1 << 19)) == (1 << 19);
-				this.CommitOnSelectionChange = (streamEditor.ReduceAction & (1 << 26)) == (1 << 26);
+				this.Sort = (streamEditor.Flags & (1 << 19)) == (1 << 19);
+				this.CommitOnSelectionChange = (streamEditor.Flags & (1 << 26)) == (1 << 26);
 				return;
 			}
-			else if (streamEditor.CloneAssistant != long.MaxValue)
+			else if (streamEditor.SetFlags != long.MaxValue)
 			{
-				this.Sort = (streamEditor.ReduceAction & (1 << 19)) == (1 << 19);
-				this.CommitOnSelectionChange = (streamEditor.ReduceAction & (1 << 26)) == (1 << 26);
+				this.Sort = (streamEditor.Flags & (1 << 19)) == (1 << 19);
+				this.CommitOnSelectionChange = (streamEditor.Flags & (1 << 26)) == (1 << 26);
 			}
-			if (streamEditor.ReplacePackage != long.MaxValue)
+			if (streamEditor.ClearFlags != long.MaxValue)
 			{
-				this.Sort = !((streamEditor.ReduceAction & (1 << 19)) == (1 << 19));
-				this.CommitOnSelectionChange = !((streamEditor.ReduceAction & (1 << 26)) == (1 << 26));
+				this.Sort = !((streamEditor.Flags & (1 << 19)) == (1 << 19));
+				this.CommitOnSelectionChange = !((streamEditor.Flags & (1 << 26)) == (1 << 26));
 			}
 		}
 	}

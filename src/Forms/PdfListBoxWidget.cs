@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			// When this test is true, no appearance is built and any previous NormalAppearance is
 			// left in place.
-			if (this.GenerateLine.ProcessQueue)
+			if (this.GenerateLine.IsEmpty)
 			{
 				return;
 			}

@@ -465,21 +465,21 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void ReduceAction(TreeNodeStream treeNodeStream)
+		internal override void ImportValue(XfdfFieldEntry treeNodeStream)
 		{
 			bool ro = ReadOnly;
 			ReadOnly = false;
-			if (treeNodeStream.ReduceTemplate == null)
+			if (treeNodeStream.Values == null)
 			{
-				HideGroup = treeNodeStream.SaveIcon;
+				HideGroup = treeNodeStream.Value;
 			}
 			else
 			{
 				List<int> tmpSelIdxs = new List<int>();
 				int tmpIdx = -1;
-				for (int i = 0; i < treeNodeStream.ReduceTemplate.Length; i++)
+				for (int i = 0; i < treeNodeStream.Values.Length; i++)
 				{
-					tmpIdx = previousMessage.ProcessQueue(treeNodeStream.ReduceTemplate[i]);
+					tmpIdx = previousMessage.ProcessQueue(treeNodeStream.Values[i]);
 					if (tmpIdx != -1)
 					{
 						tmpSelIdxs.Add(tmpIdx);
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Forms
 			ReadOnly = ro;
 		}
 
-		internal override void CloneAssistant(string[] values)
+		internal override void ImportValue(string[] values)
 		{
 			bool ro = ReadOnly;
 			ReadOnly = false;

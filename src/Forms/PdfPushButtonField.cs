@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Forms
 			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
 			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
 			ReplacePackage[PdfNames.H] = PdfNames.I;
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// Annotation flag 4 is the Print flag, so the button is printed.
 			ReplacePackage[PdfNames.F] = new PdfCosNumber(4);
 			ReplacePackage[PdfNames.T] = new PdfCosString(name);

@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			// Drawing is skipped when the widget rectangle reports ProcessQueue, and the previous
 			// normal look is kept.
-			if (GenerateLine.ProcessQueue)
+			if (GenerateLine.IsEmpty)
 			{
 				return;
 			}

@@ -282,52 +282,52 @@ namespace Mivoza.Pdf.Forms
 		}
 
 
-		internal override void AllocateStream(StreamEditor stream)
+		internal override void ImportValue(FdfFieldEntry stream)
 		{
 			// ReadOnly is turned off for a moment so that the imported value can be applied, and
 			// then the earlier setting is restored.
 			var readOnly = ReadOnly;
 			ReadOnly = false;
 
-			if (stream.ReduceContext.Length > 0)
+			if (stream.FieldValue.Length > 0)
 			{
 				// A leading slash in the imported name is removed, so /Yes and Yes choose the same
 				// widget.
-				int index = stream.ReduceContext.StartsWith("/") ? 1 : 0;
-				HideGroup = stream.ReduceContext.Substring(index);
+				int index = stream.FieldValue.StartsWith("/") ? 1 : 0;
+				HideGroup = stream.FieldValue.Substring(index);
 			}
 
 			ReadOnly = readOnly;
 
-			base.AllocateStream(stream);
+			base.ImportValue(stream);
 
 			// A flag value of long.MaxValue means "not given". The first source that is present
 			// decides, except that a later source may override the one checked before it. The last
 			// source sets the flag inverted.
-			if (stream.ReduceAction != long.MaxValue)
+			if (stream.Flags != long.MaxValue)
 			{
-				NoToggleToOff = (stream.ReduceAction & (1L << 14)) == (1L << 14);
+				NoToggleToOff = (stream.Flags & (1L << 14)) == (1L << 14);
 				return;
 			}
 
-			if (stream.CloneAssistant != long.MaxValue)
+			if (stream.SetFlags != long.MaxValue)
 			{
-				NoToggleToOff = (stream.CloneAssistant & (1L << 14)) == (1L << 14);
+				NoToggleToOff = (stream.SetFlags & (1L << 14)) == (1L << 14);
 			}
 
-			if (stream.ReplacePackage != long.MaxValue)
+			if (stream.ClearFlags != long.MaxValue)
 			{
-				NoToggleToOff = !((stream.ReplacePackage & (1L << 14)) == (1L << 14));
+				NoToggleToOff = !((stream.ClearFlags & (1L << 14)) == (1L << 14));
 			}
 		}
 
 
-		internal override void ReduceAction(TreeNodeStream stream)
+		internal override void ImportValue(XfdfFieldEntry stream)
 		{
 			var readOnly = ReadOnly;
 			ReadOnly = false;
 
-			HideGroup = stream.SaveIcon;
+			HideGroup = stream.Value;
 
 			ReadOnly = readOnly;
 		}

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Forms
 			DeleteActivity[PdfNames.Subtype] = PdfNames.Widget;
 			DeleteActivity[PdfNames.H] = PdfNames.I;
 			DeleteActivity[PdfNames.AS] = PdfNames.Off;
-			DeleteActivity[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			DeleteActivity[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 
 			PdfCosDictionary onAppearanceDictionary = new PdfCosDictionary();

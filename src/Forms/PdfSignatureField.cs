@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Forms
 			ReplacePackage[PdfNames.T] = new PdfCosString(name);
 			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
 			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			ReplacePackage[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 
             PdfCosDictionary borderDictionary = new PdfCosDictionary();

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Forms
 			// set necessary non default elements
 			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
 			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			ReplacePackage[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 			ReplacePackage[PdfNames.T] = new PdfCosString(name);
 
@@ -359,55 +359,55 @@ namespace Mivoza.Pdf.Forms
 		/// ReadOnly is lifted while the imported value is written and restored afterwards, so
 		/// import also fills read-only fields.
 		/// </summary>
-		internal override void AllocateStream(StreamEditor reader)
+		internal override void ImportValue(FdfFieldEntry reader)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
-			Value = reader.ReduceContext;
-			Text = reader.ReduceContext;
+			Value = reader.FieldValue;
+			Text = reader.FieldValue;
 			ReadOnly = readOnly;
 
-			base.AllocateStream(reader);
+			base.ImportValue(reader);
 
 			// long.MaxValue marks a flag set as absent. The first flag set present is applied, and
 			// then the method returns. The bits match the properties above, and because of the
 			// exclusion rules the later assignments among Multiline, Password and Comb win.
-			if (reader.ReduceAction != long.MaxValue)
+			if (reader.Flags != long.MaxValue)
 			{
-				Multiline		= (reader.ReduceAction & 0x1000) == 0x1000;
-				Password		= (reader.ReduceAction & 0x2000) == 0x2000;
-				SpellCheck		= !((reader.ReduceAction & 0x400000) == 0x400000);
-				Scroll			= !((reader.ReduceAction & 0x800000) == 0x800000);
-				Comb			= (reader.ReduceAction & 0x1000000) == 0x1000000;
+				Multiline		= (reader.Flags & 0x1000) == 0x1000;
+				Password		= (reader.Flags & 0x2000) == 0x2000;
+				SpellCheck		= !((reader.Flags & 0x400000) == 0x400000);
+				Scroll			= !((reader.Flags & 0x800000) == 0x800000);
+				Comb			= (reader.Flags & 0x1000000) == 0x1000000;
 				return;
 			}
-			if (reader.CloneAssistant != long.MaxValue)
+			if (reader.SetFlags != long.MaxValue)
 			{
-				Multiline		= (reader.CloneAssistant & 0x1000) == 0x1000;
-				Password		= (reader.CloneAssistant & 0x2000) == 0x2000;
-				SpellCheck		= !((reader.CloneAssistant & 0x400000) == 0x400000);
-				Scroll			= !((reader.CloneAssistant & 0x800000) == 0x800000);
-				Comb			= (reader.CloneAssistant & 0x1000000) == 0x1000000;
+				Multiline		= (reader.SetFlags & 0x1000) == 0x1000;
+				Password		= (reader.SetFlags & 0x2000) == 0x2000;
+				SpellCheck		= !((reader.SetFlags & 0x400000) == 0x400000);
+				Scroll			= !((reader.SetFlags & 0x800000) == 0x800000);
+				Comb			= (reader.SetFlags & 0x1000000) == 0x1000000;
 			}
-			if (reader.ReplacePackage != long.MaxValue)
+			if (reader.ClearFlags != long.MaxValue)
 			{
-				Multiline		= !((reader.ReduceAction & 0x1000) == 0x1000);
-				Password		= !((reader.ReduceAction & 0x2000) == 0x2000);
-				SpellCheck		= (reader.ReduceAction & 0x400000) == 0x400000;
-				Scroll			= (reader.ReduceAction & 0x800000) == 0x800000;
-				Comb			= !((reader.ReduceAction & 0x1000000) == 0x1000000);
+				Multiline		= !((reader.ClearFlags & 0x1000) == 0x1000);
+				Password		= !((reader.ClearFlags & 0x2000) == 0x2000);
+				SpellCheck		= (reader.ClearFlags & 0x400000) == 0x400000;
+				Scroll			= (reader.ClearFlags & 0x800000) == 0x800000;
+				Comb			= !((reader.ClearFlags & 0x1000000) == 0x1000000);
 			}
 		}
 
 		/// <summary>
 		/// Export writes the value with ReadOnly lifted in the same way, then restores it.
 		/// </summary>
-		internal override void ReduceAction(TreeNodeStream writer)
+		internal override void ImportValue(XfdfFieldEntry writer)
 		{
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
-			Value = writer.SaveIcon;
-			Text = writer.SaveIcon;
+			Value = writer.Value;
+			Text = writer.Value;
 			ReadOnly = readOnly;
 		}
 	}

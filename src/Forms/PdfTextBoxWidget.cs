@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal override void OpenBuilder()
         {
-            if (GenerateLine.ProcessQueue)
+            if (GenerateLine.IsEmpty)
             {
                 return;
             }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfShading
     {
-        private Core.Cos.PdfCosDictionaryContainer annotImpl;
+        internal Core.Cos.PdfCosDictionaryContainer _shading;
         private PdfColorSpace colorSpaceImpl = null;
 
         /// <summary>
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal PdfShading()
         {
-            annotImpl = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer();
+            _shading = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer();
             this.ColorSpace = new PdfRgbColorSpace();
         }
 
@@ -26,18 +26,18 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal PdfShading(Core.Cos.PdfCosDictionaryContainer cosShading)
         {
-            annotImpl = cosShading;
+            _shading = cosShading;
             Core.Cos.PdfCosObject colorSpaceObj = cosShading[Core.PdfNames.ColorSpace];
             if (colorSpaceObj != null)
             {
                 colorSpaceImpl = PdfColorSpace.CreateFromCosColorSpace(colorSpaceObj);
             }
         }
-        internal Core.Cos.PdfCosDictionaryContainer CosDictionaryContainer
+        internal Core.Cos.PdfCosDictionaryContainer SaveIcon
         {
             get
             {
-                return annotImpl;
+                return _shading;
             }
         }
 
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
                 // The wrapper and the dictionary entry are updated together so reads and the
                 // written dictionary agree.
                 colorSpaceImpl = value;
-                annotImpl["/ColorSpace"] = colorSpaceImpl.CosColorSpace;
+                _shading["/ColorSpace"] = colorSpaceImpl.CosObject;
             }
         }
 
@@ -71,13 +71,13 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // A missing /AntiAlias key reads as false.
-                return annotImpl.GetKeyValueAsBool("/AntiAlias", false);
+                return _shading.GetKeyValueAsBool(Core.PdfNames.AntiAlias, false);
             }
             set
             {
                 // Setting false still writes an explicit boolean entry rather than removing the
                 // key.
-                annotImpl[Core.PdfNames.AntiAlias] = new Core.Cos.PdfCosBoolean(value);
+                _shading[Core.PdfNames.AntiAlias] = new Core.Cos.PdfCosBoolean(value);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
         /// Picks the subclass from /ShadingType; a missing key reads as 0 and falls to the plain
         /// PdfShading, as do types other than 1, 2 and 3.
         /// </summary>
-        internal static PdfShading CreateFromCosDictionary(Core.Cos.PdfCosDictionaryContainer cosShadingDict)
+        internal static PdfShading ReduceTemplate(Core.Cos.PdfCosDictionaryContainer cosShadingDict)
         {
             PdfShading result = null;
             // A fractional type is truncated by the cast, so 2.7 is treated as 2.

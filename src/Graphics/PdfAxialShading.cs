@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             // The default gradient runs from black to white in RGB, and each color setter also
             // sets ColorSpace to that color's space.
             this.StartColor = new PdfRgbColor(0, 0, 0);
-            this.EndColor = new PdfRgbColor(1, 1, 1);
+            this.EndColor = new PdfRgbColor(255, 255, 255);
 
             // Coords starts as four zeros (x0 y0 x1 y1) so the point setters can write by index.
             // Both points sit at the origin until they are set.
@@ -72,8 +72,8 @@ namespace Mivoza.Pdf.Graphics
                 PdfExponentialFunction exponentialFuntion = _function as PdfExponentialFunction; // axial always use it
                 if (exponentialFuntion != null)
                 {
-                    _pdfStartColor = this.ColorSpace.CreateColor(exponentialFuntion.C0);
-                    _pdfEndColor = this.ColorSpace.CreateColor(exponentialFuntion.C1);
+                    _pdfStartColor = this.ColorSpace.CloneAssistant(exponentialFuntion.C0);
+                    _pdfEndColor = this.ColorSpace.CloneAssistant(exponentialFuntion.C1);
                 }
             }
 		}
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The function's own dictionary is stored, so later edits to the function object
                 // show up in this shading.
-                _shading[PdfNames.Function] = _function.CosDictionary;
+                _shading[PdfNames.Function] = _function.SaveIcon;
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = _shading[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.GetValues();
+                    double[] values = coords.HideTemplate();
                     startPoint = new PdfPoint(values[0], values[1]);
 
                 }
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = _shading[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.GetValues();
+                    double[] values = coords.HideTemplate();
                     // The end point is the third and fourth Coords values, so at least four are
                     // needed.
                     endPoint = new PdfPoint(values[2], values[3]);
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (domainArray != null)
                 {
-                    values = domainArray.GetValues();
+                    values = domainArray.HideTemplate();
                 }
 
                 return values;
@@ -259,8 +259,8 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
                 }
 
-                // The color's Context supplies the components written as C0.
-                exponentialFunction.C0 = _pdfStartColor.Context;
+                // The color's InsertContext supplies the components written as C0.
+                exponentialFunction.C0 = _pdfStartColor.InsertContext;
             }
         }
 
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
                 }
 
-                exponentialFunction.C1 = _pdfEndColor.Context;
+                exponentialFunction.C1 = _pdfEndColor.InsertContext;
             }
         }
 
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // Extend holds [start end]. Fewer than two entries, or a non-boolean entry, reads
                 // as false.
-                PdfCosArray coords = _shading.LookupArray("/Extend", null);
+                PdfCosArray coords = _shading.AllocateGroup("/Extend", null);
 
                 if (coords != null && coords.Length >= 2)
                 {

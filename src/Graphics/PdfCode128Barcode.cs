@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Distance between the check sum value and the key it is stored under; it is set each time
-		/// GetDataToEncode encodes data of two or more characters.
+		/// GetDataToEncode encodes data.
 		/// </summary>
 		private int checkSumSymbolOffset;
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				string s = GetDataToEncode(data);
 				int sum = propStoreHeader[startSymbol].SaveIcon;
-				BarcodeSymbol k;
+				SelectionQueue k;
 
 				for (int i = 0; i < s.Length; i++)
 				{
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 		protected override string GetDataToEncode(string originalData)
 		{
 			int checkSum = 0;
-			BarcodeSymbol barcodeSymbol = null;
+			SelectionQueue barcodeSymbol = null;
 			PdfCode128ABarcode code128ABarcode = new PdfCode128ABarcode();
 			PdfCode128BBarcode code128BBarcode = new PdfCode128BBarcode();
 			PdfCode128CBarcode code128CBarcode = new PdfCode128CBarcode();
@@ -178,8 +178,9 @@ namespace Mivoza.Pdf.Graphics
 					barcodeSymbol = code128ABarcode.DetachBuilder[originalData[0]];
 					checkSum = (checkSum + barcodeSymbol.SaveIcon) % 103;
 
-					char cs = code128ABarcode.GetSymbolByValue(checkSum);
-					propStoreHeader[cs] = code128ABarcode.DetachBuilder[cs];
+					char cs = GetFreeSymbolKey((char)checkSum);
+					checkSumSymbolOffset = cs - checkSum;
+					propStoreHeader[cs] = code128ABarcode.DetachBuilder[code128ABarcode.GetSymbolByValue(checkSum)];
 
 					retVal = originalData;
 				}
@@ -195,8 +196,9 @@ namespace Mivoza.Pdf.Graphics
 					barcodeSymbol = code128BBarcode.DetachBuilder[originalData[0]];
 					checkSum = (checkSum + barcodeSymbol.SaveIcon) % 103;
 
-					char cs = code128BBarcode.GetSymbolByValue(checkSum);
-					propStoreHeader[cs] = code128BBarcode.DetachBuilder[cs];
+					char cs = GetFreeSymbolKey((char)checkSum);
+					checkSumSymbolOffset = cs - checkSum;
+					propStoreHeader[cs] = code128BBarcode.DetachBuilder[code128BBarcode.GetSymbolByValue(checkSum)];
 
 					retVal = originalData;
 				}
@@ -536,7 +538,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		private char GetFreeSymbolKey(char symbol)
 		{
-			while (propStoreHeader[symbol] != null)
+			while (propStoreHeader.ContainsKey(symbol))
 				symbol += (char)256;
 
 			return symbol;

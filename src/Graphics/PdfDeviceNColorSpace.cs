@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
 																			 0x64, 0x75, 0x70, // dup  
 																			 0x7D}; // }
 
-			Array.Add(_tintTransform.CosDictionary);
+			Array.Add(_tintTransform.SaveIcon);
 
 			type = PdfColorSpaceType.DeviceN;
 			strokeOperator = "SCN";
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				_tintTransform = value;
-				Array[3] = _tintTransform.CosDictionary;
+				Array[3] = _tintTransform.SaveIcon;
 			}
 		}
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 				_attributes = value;
 				if (_attributes != null)
 				{
-					Array[4] = _attributes.CosDictionary;
+					Array[4] = _attributes.BatchBuildStream;
 				}
 			}
 		}
@@ -163,9 +163,9 @@ namespace Mivoza.Pdf.Graphics
 			get { return _colorantNames.Count; }
 		}
 
-		internal override PdfColorSpaceType GetCompatibleColorSpaceType
+		internal override PdfColorSpaceType AllocateStream
 		{
-			get { return _alternateColorSpace.GetCompatibleColorSpaceType; }
+			get { return _alternateColorSpace.AllocateStream; }
 		}
 
 		/// <summary>
@@ -210,13 +210,13 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override void ConvertToDevice(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
 			double[] alternateColor = _tintTransform.Calculate(color);
-			_alternateColorSpace.ConvertToDevice(alternateColor, 0, device, deviceOffset);
+			_alternateColorSpace.ReduceAction(alternateColor, 0, device, deviceOffset);
 		}
 
-		internal override PdfColor GetCompatibleColor(double[] color)
+		internal override PdfColor CloneAssistant(double[] color)
 		{
 			PdfDeviceNColor devicenColor = new PdfDeviceNColor(this);
 			devicenColor.ColorComponents = new double[this.ColorComponentCount];

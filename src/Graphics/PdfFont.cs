@@ -4,6 +4,7 @@ using System.Globalization;
 
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Fonts;
 using Mivoza.Pdf.Core.Encodings;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.NetStandard;
@@ -454,7 +455,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                         else
                         {
-                            font = new ComponentEditor(fontDictionary);
+                            font = new DialogService(fontDictionary);
                         }
                     }
                 }

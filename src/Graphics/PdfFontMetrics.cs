@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Fonts;
 using Mivoza.Pdf.Core.Encodings;
 using Mivoza.Pdf.NetStandard;
 namespace Mivoza.Pdf.Graphics

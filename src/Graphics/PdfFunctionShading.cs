@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The function's own dictionary is stored, so later edits to the function show up
                 // here.
-                _shading[PdfNames.Function] = _function.CosDictionary;
+                _shading[PdfNames.Function] = _function.SaveIcon;
 			}
 		}
 
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (domainArray != null)
                 {
-                    values = domainArray.GetValues();
+                    values = domainArray.HideTemplate();
                 }
 
                 return values;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (matrixArray != null)
                 {
-                    values = matrixArray.GetValues();
+                    values = matrixArray.HideTemplate();
                 }
 
                 return values;

@@ -1342,7 +1342,7 @@ namespace Mivoza.Pdf.Graphics
 				OutlineAttribute fd = font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
 
 				if (fd != null) 
-					ttf.DisposeEditor = fd.CopyMenu as PaneLoader;
+					ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 				
 				// Records the characters in use on the TrueType font. Every text path does this
 				// before writing the encoded bytes.
@@ -1469,7 +1469,7 @@ namespace Mivoza.Pdf.Graphics
 				OutlineAttribute fd = stringAppearanceOptions.Font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
 
 				if (fd != null) 
-					ttf.DisposeEditor = fd.CopyMenu as PaneLoader;
+					ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 
 				ttf.DisableQueue(s);
 			}
@@ -1726,7 +1726,7 @@ namespace Mivoza.Pdf.Graphics
 			// The first line's height sets the drop from the given top-left point to the first
 			// baseline. It is applied as an extra translation and is also added to y for the link
 			// rectangles.
-			double rectHeight = layout[0].PrintBitmap;
+			double rectHeight = layout[0].MaxLineAscent;
 
 			// make sure fonts are properly initialized
 			// initialize resource dictionary
@@ -1807,28 +1807,28 @@ namespace Mivoza.Pdf.Graphics
 				// bottomRow grows downward through the lines. Space before a paragraph is added
 				// when its first line starts. The first line's height is kept only when that
 				// paragraph begins at line 0, so that the first background reaches up to the top.
-				if (line.ReduceAction) // space before paragraph
+				if (line.NewLine) // space before paragraph
 				{
-					bottomRow += line.ReplacePackage.SpacingBefore;
-					firstLineHeight = (count == 0) ? line.ReplaceDeployment : 0;
+					bottomRow += line.Paragraph.SpacingBefore;
+					firstLineHeight = (count == 0) ? line.MaxLineHeight : 0;
 				}
 
 				// At the end of a paragraph, the space after is added first and then its
 				// background is filled. The background spans from the current bottomRow up to
 				// topRow, plus the first-line height when applicable.
-				if (line.CloneAssistant) // space after paragraph and paragraph background
+				if (line.NewPart) // space after paragraph and paragraph background
 				{
-					bottomRow += line.ReplacePackage.SpacingAfter;
+					bottomRow += line.Paragraph.SpacingAfter;
 
-					if (line.ReplacePackage.BackgroundColor != null)
+					if (line.Paragraph.BackgroundColor != null)
 					{
-						if (line.ReplacePackage.BackgroundColor.Color != null)
+						if (line.Paragraph.BackgroundColor.Color != null)
 						{
 							// make sure brush resource is initialized
-							graphicsState.Peek().CloseProject(currentStream.InternalStream, line.ReplacePackage.BackgroundColor, graphicsContainer);
+							graphicsState.Peek().CloseProject(currentStream.InternalStream, line.Paragraph.BackgroundColor, graphicsContainer);
 
 							// write draw rectangle code
-							WindowScope.JoinCommand(currentStream.InternalStream, 0, bottomRow - line.ReplacePackage.BackgroundBaselineOffset, width, -(bottomRow - topRow + firstLineHeight), 0);
+							WindowScope.JoinCommand(currentStream.InternalStream, 0, bottomRow - line.Paragraph.BackgroundBaselineOffset, width, -(bottomRow - topRow + firstLineHeight), 0);
 							WindowScope.EnableResource(currentStream.InternalStream);
 						}
 					}
@@ -1842,24 +1842,24 @@ namespace Mivoza.Pdf.Graphics
 				// the paragraph's spacing mode: Single uses the line height, Exact uses
 				// LineSpacing, and Multiple uses height times LineSpacing, for example 12 * 1.5 =
 				// 18.
-				if (line.CloneAssistant)
+				if (line.NewPart)
 				{
-					bottomRow += line.ReplaceDeployment;
+					bottomRow += line.MaxLineHeight;
 				}
 				else
 				{
 					// A spacing mode outside these three cases adds nothing, so the following rows
 					// would not move down.
-					switch (line.ReplacePackage.LineSpacingMode)
+					switch (line.Paragraph.LineSpacingMode)
 					{
 						case PdfFormattedParagraphLineSpacing.Single:
-							bottomRow += line.ReplaceDeployment;
+							bottomRow += line.MaxLineHeight;
 							break;
 						case PdfFormattedParagraphLineSpacing.Exact:
-							bottomRow += line.ReplacePackage.LineSpacing;
+							bottomRow += line.Paragraph.LineSpacing;
 							break;
 						case PdfFormattedParagraphLineSpacing.Multiple:
-							bottomRow += line.ReplaceDeployment * line.ReplacePackage.LineSpacing;
+							bottomRow += line.MaxLineHeight * line.Paragraph.LineSpacing;
 							break;
 					}
 				}
@@ -1877,11 +1877,11 @@ namespace Mivoza.Pdf.Graphics
 			for (int count = 0; count < lineCount; count++)
 			{
 				var line = layout[count];
-				blocks = line.UpdateDockingPane;
-				leftPosition = line.OpenComponent;
+				blocks = line.Blocks;
+				leftPosition = line.LineLeftIndent;
 
-				if (line.ReduceAction) // space before paragraph
-					bottomRow += line.ReplacePackage.SpacingBefore;
+				if (line.NewLine) // space before paragraph
+					bottomRow += line.Paragraph.SpacingBefore;
 
 				for (blockIndex = 0; blockIndex < blocks.Count; blockIndex++)
 				{
@@ -1889,8 +1889,8 @@ namespace Mivoza.Pdf.Graphics
 					// Justified lines use the justified block width, except for a paragraph's last
 					// line and for lines where AllocateStream is set. All four passes use this
 					// same choice, so backgrounds, text, decorations and links line up.
-					double lineWidth = (line.ReplacePackage.HorizontalAlign != PdfStringHorizontalAlign.Justified
-						|| line.CloneAssistant || line.AllocateStream)
+					double lineWidth = (line.Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified
+						|| line.NewPart || line.Manual)
 						? block.AllocateStream
 							: block.ReduceAction;
 
@@ -1906,7 +1906,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							graphicsState.Peek().CloseProject(currentStream.InternalStream, block.BackgroundColor, graphicsContainer);
 
-							WindowScope.JoinCommand(currentStream.InternalStream, leftPosition, bottomRow - block.BackgroundBaselineOffset, lineWidth, -line.ReplaceDeployment, 0);
+							WindowScope.JoinCommand(currentStream.InternalStream, leftPosition, bottomRow - block.BackgroundBaselineOffset, lineWidth, -line.MaxLineHeight, 0);
 							WindowScope.EnableResource(currentStream.InternalStream);
 						}
 					}
@@ -1964,25 +1964,25 @@ namespace Mivoza.Pdf.Graphics
 				// which uses the current line.
 				if (count < layout.Count - 1)
 				{
-					if (line.CloneAssistant)
+					if (line.NewPart)
 					{
 						// After a paragraph ends, the advance is the space after plus the next
 						// line's full height, whatever the next paragraph's spacing mode.
-						bottomRow += line.ReplacePackage.SpacingAfter;
-						bottomRow += layout[count + 1].ReplaceDeployment;
+						bottomRow += line.Paragraph.SpacingAfter;
+						bottomRow += layout[count + 1].MaxLineHeight;
 					}
 					else
 					{
-						switch (layout[count + 1].ReplacePackage.LineSpacingMode)
+						switch (layout[count + 1].Paragraph.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
-								bottomRow += layout[count + 1].ReplaceDeployment;
+								bottomRow += layout[count + 1].MaxLineHeight;
 								break;
 							case PdfFormattedParagraphLineSpacing.Exact:
-								bottomRow += layout[count + 1].ReplacePackage.LineSpacing;
+								bottomRow += layout[count + 1].Paragraph.LineSpacing;
 								break;
 							case PdfFormattedParagraphLineSpacing.Multiple:
-								bottomRow += layout[count + 1].ReplaceDeployment * layout[count + 1].ReplacePackage.LineSpacing;
+								bottomRow += layout[count + 1].MaxLineHeight * layout[count + 1].Paragraph.LineSpacing;
 								break;
 						}
 					}
@@ -2008,29 +2008,29 @@ namespace Mivoza.Pdf.Graphics
 			{
 				var line = layout[count];
 
-				if (line.ReduceAction)
+				if (line.NewLine)
 				{
 					// The paragraph element is opened when the paragraph starts, unless its first
 					// block carries the TestFile flag. In that case it is opened after the flagged
 					// block, further down. Each opening pairs with the close at the paragraph's
 					// last line.
-					if (line.UpdateDockingPane.Count <= 0 || !line.UpdateDockingPane[0].TestFile)
+					if (line.Blocks.Count <= 0 || !line.Blocks[0].TestFile)
 					{
-						if (line.ReplacePackage.StructureElement != null)
+						if (line.Paragraph.StructureElement != null)
 						{
-							if (line.ReplacePackage.StructureElement.GenerateMarkedContentSequence)
+							if (line.Paragraph.StructureElement.GenerateMarkedContentSequence)
 							{
-								BeginStructureElement(line.ReplacePackage.StructureElement);
+								BeginStructureElement(line.Paragraph.StructureElement);
 							}
 						}
 					}
 					// Text-space y grows upward, so the space before is applied as a negative
 					// move.
-					WindowScope.ChangeBookmark(currentStream.InternalStream, 0, -line.ReplacePackage.SpacingBefore);
+					WindowScope.ChangeBookmark(currentStream.InternalStream, 0, -line.Paragraph.SpacingBefore);
 				}
 
-				blocks = line.UpdateDockingPane;
-				ha = line.OpenComponent;
+				blocks = line.Blocks;
+				ha = line.LineLeftIndent;
 				// ha tracks the horizontal position within the current line. It must match the
 				// total of all moves, because the move to the next line subtracts it to return to
 				// the left edge.
@@ -2079,7 +2079,7 @@ namespace Mivoza.Pdf.Graphics
 						OutlineAttribute fd = uit.Font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
 
 						if (fd != null) 
-							ttf.DisposeEditor = fd.CopyMenu as PaneLoader;
+							ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 
 						ttf.DisableQueue(dataStat);
 					}
@@ -2089,7 +2089,7 @@ namespace Mivoza.Pdf.Graphics
 					double allocateStream = 0;
 					double leftMargin = Math.Max(uit.FormatNode, uit.EditAddin);
 
-					if (line.ReplacePackage.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.CloneAssistant && !line.AllocateStream)
+					if (line.Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.NewPart && !line.Manual)
 					{
 						allocateStream = uit.ReduceAction;
 						editAddin = uit.Font.SplitLine(dataStat, allocateStream, uit.Font.FormatNode);
@@ -2179,12 +2179,12 @@ namespace Mivoza.Pdf.Graphics
 					// paragraph's last line ends.
 					if (uit.TestFile)
 					{
-						if (line.ReplacePackage.StructureElement != null)
+						if (line.Paragraph.StructureElement != null)
 						{
 							// wrap up line break text inside structure tag
-							if (line.ReplacePackage.StructureElement.GenerateMarkedContentSequence)
+							if (line.Paragraph.StructureElement.GenerateMarkedContentSequence)
 							{
-								BeginStructureElement(line.ReplacePackage.StructureElement);
+								BeginStructureElement(line.Paragraph.StructureElement);
 							}
 						}
 					}
@@ -2192,28 +2192,28 @@ namespace Mivoza.Pdf.Graphics
 
 				if (count < layout.Count - 1)
 				{
-					if (line.CloneAssistant)
+					if (line.NewPart)
 					{
-                        WindowScope.ChangeBookmark(currentStream.InternalStream, 0, -line.ReplacePackage.SpacingAfter);
+                        WindowScope.ChangeBookmark(currentStream.InternalStream, 0, -line.Paragraph.SpacingAfter);
                         // Moves back to the left edge by -ha and down by the next line's height,
                         // after the space after the paragraph. A paragraph's last line always uses
                         // the full height.
-                        WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].ReplaceDeployment);
+                        WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight);
 					}
 					else
 					{
-						switch (layout[count + 1].ReplacePackage.LineSpacingMode)
+						switch (layout[count + 1].Paragraph.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
-								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].ReplaceDeployment);
+								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight);
 								break;
 
 							case PdfFormattedParagraphLineSpacing.Exact:
-								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].ReplacePackage.LineSpacing);
+								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].Paragraph.LineSpacing);
 								break;
 
 							case PdfFormattedParagraphLineSpacing.Multiple:
-								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].ReplaceDeployment * layout[count + 1].ReplacePackage.LineSpacing);
+								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight * layout[count + 1].Paragraph.LineSpacing);
 								break;
 						}
 					}
@@ -2221,11 +2221,11 @@ namespace Mivoza.Pdf.Graphics
 
 				// The paragraph's element is closed after its last line, pairing with the opening
 				// at the start or after a TestFile block.
-				if (line.CloneAssistant)
+				if (line.NewPart)
 				{
-					if (line.ReplacePackage.StructureElement != null)
+					if (line.Paragraph.StructureElement != null)
 					{
-						if (line.ReplacePackage.StructureElement.GenerateMarkedContentSequence)
+						if (line.Paragraph.StructureElement.GenerateMarkedContentSequence)
 						{
 							EndStructureElement();
 						}
@@ -2299,7 +2299,7 @@ namespace Mivoza.Pdf.Graphics
 						OutlineAttribute fd = uit.Font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
 
 						if (fd != null) 
-							ttf.DisposeEditor = fd.CopyMenu as PaneLoader;
+							ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 
 						ttf.DisableQueue(uit.Text);
 					}
@@ -2365,17 +2365,17 @@ namespace Mivoza.Pdf.Graphics
 			for (int count = 0; count < lineCount; count++)
 			{
 				var line = layout[count];
-				blocks = line.UpdateDockingPane;
-				leftPosition = line.OpenComponent;
+				blocks = line.Blocks;
+				leftPosition = line.LineLeftIndent;
 
-				if (line.ReduceAction) // space before paragraph
-					bottomRow += line.ReplacePackage.SpacingBefore;
+				if (line.NewLine) // space before paragraph
+					bottomRow += line.Paragraph.SpacingBefore;
 
 				for (blockIndex = 0; blockIndex < blocks.Count; blockIndex++)
 				{
 					block = (PdfFormattedTextBlock)blocks[blockIndex];
-					double lineWidth = (line.ReplacePackage.HorizontalAlign != PdfStringHorizontalAlign.Justified
-						|| line.CloneAssistant || line.AllocateStream)
+					double lineWidth = (line.Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified
+						|| line.NewPart || line.Manual)
 						? block.AllocateStream
 							: block.ReduceAction;
 
@@ -2485,23 +2485,23 @@ namespace Mivoza.Pdf.Graphics
 
 				if (count < layout.Count - 1)
 				{
-					if (line.CloneAssistant)
+					if (line.NewPart)
 					{
-						bottomRow += line.ReplacePackage.SpacingAfter;
-						bottomRow += layout[count + 1].ReplaceDeployment;
+						bottomRow += line.Paragraph.SpacingAfter;
+						bottomRow += layout[count + 1].MaxLineHeight;
 					}
 					else
 					{
-						switch (layout[count + 1].ReplacePackage.LineSpacingMode)
+						switch (layout[count + 1].Paragraph.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
-								bottomRow += layout[count + 1].ReplaceDeployment;
+								bottomRow += layout[count + 1].MaxLineHeight;
 								break;
 							case PdfFormattedParagraphLineSpacing.Exact:
-								bottomRow += layout[count + 1].ReplacePackage.LineSpacing;
+								bottomRow += layout[count + 1].Paragraph.LineSpacing;
 								break;
 							case PdfFormattedParagraphLineSpacing.Multiple:
-								bottomRow += layout[count + 1].ReplaceDeployment * layout[count + 1].ReplacePackage.LineSpacing;
+								bottomRow += layout[count + 1].MaxLineHeight * layout[count + 1].Paragraph.LineSpacing;
 								break;
 						}
 					}
@@ -2521,12 +2521,12 @@ namespace Mivoza.Pdf.Graphics
 			for (int count = 0; count < lineCount; count++)
 			{
 				var line = layout[count];
-				intoUITArray = line.UpdateDockingPane;
-				ha = line.OpenComponent;
+				intoUITArray = line.Blocks;
+				ha = line.LineLeftIndent;
 
-				if (line.ReduceAction)
+				if (line.NewLine)
 				{
-					va += line.ReplacePackage.SpacingBefore;
+					va += line.Paragraph.SpacingBefore;
 				}
 
 				for (ordinaryPosition = 0; ordinaryPosition < intoUITArray.Count; ordinaryPosition++)
@@ -2534,8 +2534,8 @@ namespace Mivoza.Pdf.Graphics
 					uit = (PdfFormattedTextBlock)intoUITArray[ordinaryPosition];
 
 					double lineWidth;
-					if (line.ReplacePackage.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
-						line.CloneAssistant || line.AllocateStream)
+					if (line.Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
+						line.NewPart || line.Manual)
 					{
 						lineWidth = uit.AllocateStream;
 					}
@@ -2573,7 +2573,7 @@ namespace Mivoza.Pdf.Graphics
 							// The rectangle hangs below the running line top: its bottom is y + va
 							// minus the line height. va grows by the same spacing rules as the
 							// drawing passes.
-							partlink.VisualRectangle = new PdfVisualRectangle(x + ha, y + va - line.ReplaceDeployment, lineWidth, line.ReplaceDeployment);
+							partlink.VisualRectangle = new PdfVisualRectangle(x + ha, y + va - line.MaxLineHeight, lineWidth, line.MaxLineHeight);
 							partlink.Contents = uit.Text;
 
 							// The element is taken from the block first, then the paragraph, then
@@ -2586,9 +2586,9 @@ namespace Mivoza.Pdf.Graphics
 							}
 							else
 							{
-								if (line.ReplacePackage.StructureElement != null)
+								if (line.Paragraph.StructureElement != null)
 								{
-									tag1 = line.ReplacePackage.StructureElement;
+									tag1 = line.Paragraph.StructureElement;
 								}
 								else
 								{
@@ -2669,9 +2669,9 @@ namespace Mivoza.Pdf.Graphics
 										}
 										else
 										{
-											if (line.ReplacePackage.StructureElement != null)
+											if (line.Paragraph.StructureElement != null)
 											{
-												tag1 = line.ReplacePackage.StructureElement;
+												tag1 = line.Paragraph.StructureElement;
 											}
 											else
 											{
@@ -2706,26 +2706,26 @@ namespace Mivoza.Pdf.Graphics
 
 				if (count < layout.Count - 1)
 				{
-					if (line.CloneAssistant)
+					if (line.NewPart)
 					{
-						va += line.ReplacePackage.SpacingAfter;
+						va += line.Paragraph.SpacingAfter;
 
-						va += layout[count + 1].ReplaceDeployment;
+						va += layout[count + 1].MaxLineHeight;
 					}
 					else
 					{
-						switch (layout[count + 1].ReplacePackage.LineSpacingMode)
+						switch (layout[count + 1].Paragraph.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
-								va += layout[count + 1].ReplaceDeployment;
+								va += layout[count + 1].MaxLineHeight;
 								break;
 
 							case PdfFormattedParagraphLineSpacing.Exact:
-								va += layout[count + 1].ReplacePackage.LineSpacing;
+								va += layout[count + 1].Paragraph.LineSpacing;
 								break;
 
 							case PdfFormattedParagraphLineSpacing.Multiple:
-								va += layout[count + 1].ReplaceDeployment * layout[count + 1].ReplacePackage.LineSpacing;
+								va += layout[count + 1].MaxLineHeight * layout[count + 1].Paragraph.LineSpacing;
 								break;
 						}
 					}
@@ -2932,7 +2932,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">The height of the form XObject height to draw.</param>
 		public void DrawFormXObject(PdfFormXObject formXObject, double x, double y, double width, double height)
 		{
-			DrawFormXObject(formXObject, x, y, width, height, 0);
+			DrawFormXObject(formXObject, x, y, width, height, 0d);
 		}
 
 		/// <summary>
@@ -2988,11 +2988,11 @@ namespace Mivoza.Pdf.Graphics
 
 			// svg drawings are rendered before they are used
 			PdfSvgDrawing svgFormXObject = formXObject as PdfSvgDrawing;
-			// An SVG drawing is rendered once before use. The OrderDatabase flag skips rendering
+			// An SVG drawing is rendered once before use. The IsSvgDrawingRendered flag skips rendering
 			// it again.
 			if (svgFormXObject != null)
 			{
-				if (!svgFormXObject.OrderDatabase)
+				if (!svgFormXObject.IsSvgDrawingRendered)
 					svgFormXObject.RenderSvgDrawing();
 			}
 

@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.Graphics
 		/// "/ABCDEF+Arial" gives "Arial", "/Arial" gives "Arial", and no font gives an empty
 		/// string.
 		/// </summary>
-		internal string ReducePciture()
+		internal string SplitWindow()
 		{
 			string name = "";
 			if (fontDictionary != null)

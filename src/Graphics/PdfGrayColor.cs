@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfGrayColor(_g);
 		}
 
-		internal override int AssignTo(double[] color, int index)
+		internal override int AttachConnection(double[] color, int index)
 		{
 			color[index] = _g;
 			return 1;

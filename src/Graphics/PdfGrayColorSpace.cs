@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 			return base.GetHashCode();
 		}
 
-		internal override string CosName
+		internal override string ReplacePackage
 		{
 			get { return "/DeviceGray"; }
 		}
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return 1; }
 		}
 
-		internal override PdfColorSpaceType GetCompatibleColorSpaceType
+		internal override PdfColorSpaceType AllocateStream
 		{
 			get { return PdfColorSpaceType.Gray; }
 		}
@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset] = rgb[rgbOffset + 1] = rgb[rgbOffset + 2] = (byte)(color[colorOffset] * 255 + 0.5);
 		}
 
-		internal override void ConvertToDevice(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
 			device[deviceOffset] = color[colorOffset];
 		}
 
-		internal override PdfColor GetCompatibleColor(double[] color)
+		internal override PdfColor CloneAssistant(double[] color)
 		{
 			if (color == null || color.Length == 0)
 			{

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 			if (_alternateColorSpace == null)
 			{
 				// if alternate color space cannot be used, try to use N
-				int colorComponents = iccProfile.GetIntegerWithDefault("/N", 0);
+				int colorComponents = iccProfile.OpenBuilder("/N", 0);
 				if (colorComponents == 1)
 				{
 					_alternateColorSpace = new PdfGrayColorSpace();
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				PdfCosStream stream = Array[1] as PdfCosStream;
-				return stream.GetIntegerWithDefault("/N", 0);
+				return stream.OpenBuilder("/N", 0);
 			}
 
 			set
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = stream[PdfNames.Range] as PdfCosArray;
 				if (array != null)
 				{
-					range = array.ToDoubleArray();
+					range = array.HideTemplate();
 				}
 				return range;
 			}
@@ -177,9 +177,9 @@ namespace Mivoza.Pdf.Graphics
 			get { return this.ColorComponents; }
 		}
 
-		internal override PdfColorSpaceType GetCompatibleColorSpaceType
+		internal override PdfColorSpaceType AllocateStream
 		{
-			get { return _alternateColorSpace.GetCompatibleColorSpaceType; }
+			get { return _alternateColorSpace.AllocateStream; }
 		}
 
 		/// <summary>
@@ -195,12 +195,12 @@ namespace Mivoza.Pdf.Graphics
 			_alternateColorSpace.ConvertToRgb(color, colorOffset, rgb, rgbOffset);
 		}
 
-		internal override void ConvertToDevice(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
-			_alternateColorSpace.ConvertToDevice(color, colorOffset, device, deviceOffset);
+			_alternateColorSpace.ReduceAction(color, colorOffset, device, deviceOffset);
 		}
 
-		internal override PdfColor GetCompatibleColor(double[] color)
+		internal override PdfColor CloneAssistant(double[] color)
 		{
 			PdfIccColor iccColor = new PdfIccColor(this);
 			iccColor.ColorComponents = new double[ColorComponents];

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfIndexedColor(ColorSpace as PdfIndexedColorSpace) { ColorIndex = this.ColorIndex };
 		}
 
-		internal override int AssignTo(double[] color, int index)
+		internal override int AttachConnection(double[] color, int index)
 		{
 			color[index] = _index;
 			return 1;

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public int ColorCount
 		{
-			get { return Array.GetInteger(2) + 1; }
+			get { return Array.BuildStore(2) + 1; }
 			set
 			{
 				if (value <= 0)
@@ -195,9 +195,9 @@ namespace Mivoza.Pdf.Graphics
 			get { return 1; }
 		}
 
-		internal override PdfColorSpaceType GetCompatibleColorSpaceType
+		internal override PdfColorSpaceType AllocateStream
 		{
-			get { return _baseColorSpace.GetCompatibleColorSpaceType; }
+			get { return _baseColorSpace.AllocateStream; }
 		}
 
 		/// <summary>
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Graphics
 								devicenTemp[j] = (double)devicenTable[i * devicenea + j] / 255;
 							}
 							
-							_baseColorSpace.ConvertToDevice(devicenTemp, 0, _colorTable, i * len);
+							_baseColorSpace.ReduceAction(devicenTemp, 0, _colorTable, i * len);
 						}
 						break;
 					default:
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Graphics
 							{
 								temp[j] = (double)lookupTable[i * baseCS + j] / 255;
 							}
-							_baseColorSpace.ConvertToDevice(temp, 0, _colorTable, i * baseCS);
+							_baseColorSpace.ReduceAction(temp, 0, _colorTable, i * baseCS);
 						}
 						break;
 				}
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override void ConvertToDevice(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
 			int index = (int)(color[colorOffset]);
 			int blockSize = _baseColorSpace.ColorComponentCount;
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColor GetCompatibleColor(double[] color)
+		internal override PdfColor CloneAssistant(double[] color)
 		{
 			PdfIndexedColor indexedColor = new PdfIndexedColor(this);
 			indexedColor.ColorIndex = (int)color[0];

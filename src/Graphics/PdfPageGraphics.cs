@@ -29,6 +29,11 @@ namespace Mivoza.Pdf.Graphics
 			FileHelper.BatchBuildStream(m_endContent.InternalStream, " Q\n");
 		}
 
+		internal PdfPage Page
+		{
+			get { return (PdfPage)graphicsContainer; }
+		}
+
 		internal PdfCosStream OverlayContent
 		{
 			get { return this.m_overlayContent; }
@@ -79,13 +84,13 @@ namespace Mivoza.Pdf.Graphics
 			cosArray.Clear();
 
 			// create a new cos stream whara all graphics from an adding of text or etc will appended
-			m_graphicsContentStream = new PdfCosStream();
+			ReduceTemplate = new PdfCosStream();
 			
-			m_graphicsContentStream.InternalStream = new PdfBlockStream();
+			ReduceTemplate.InternalStream = new PdfBlockStream();
 			
 
-			m_graphicsContentStream.ProcessBitmap = true;
-			cosArray.Add(m_graphicsContentStream);
+			ReduceTemplate.ProcessBitmap = true;
+			cosArray.Add(ReduceTemplate);
 		}
 
 		/// <summary>
@@ -95,23 +100,23 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The current stream is marked Flate and encoded, then sealed. Later drawing goes into
 			// a new stream inserted right after it, so the content order is kept.
-			m_graphicsContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
+			ReduceTemplate[PdfNames.Filter] = PdfNames.FlateDecode;
 			
-			m_graphicsContentStream.InternalStream = PluginHelper.UpdateDockingPane(m_graphicsContentStream.InternalStream);
+			ReduceTemplate.InternalStream = PluginHelper.UpdateDockingPane(ReduceTemplate.InternalStream);
 
 			var cosArray = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];
-			int index = cosArray.IndexOf(m_graphicsContentStream);
+			int index = cosArray.IndexOf(ReduceTemplate);
 
 			// create a new cos stream whara all graphics from an adding of text or etc will appended
-			m_graphicsContentStream = new PdfCosStream();
+			ReduceTemplate = new PdfCosStream();
 			
-			m_graphicsContentStream.InternalStream = new PdfBlockStream();
+			ReduceTemplate.InternalStream = new PdfBlockStream();
 			
 
-			m_graphicsContentStream.ProcessBitmap = true;
+			ReduceTemplate.ProcessBitmap = true;
 			// Throws InvalidCastException if Contents is not an array. If the stream is missing,
 			// IndexOf gives -1 and the new stream is inserted at position 0.
-			cosArray.Insert(index + 1, m_graphicsContentStream);
+			cosArray.Insert(index + 1, ReduceTemplate);
 		}
 
 		/// <summary>
@@ -134,12 +139,12 @@ namespace Mivoza.Pdf.Graphics
 			graphicsState.Push(state);
 
 			// create a new cos stream whara all graphics from an adding of text or etc will appended
-			m_graphicsContentStream = new PdfCosStream();
+			ReduceTemplate = new PdfCosStream();
 			
-			m_graphicsContentStream.InternalStream = new PdfBlockStream();
+			ReduceTemplate.InternalStream = new PdfBlockStream();
 			
 
-			m_graphicsContentStream.ProcessBitmap = true;
+			ReduceTemplate.ProcessBitmap = true;
 
 			// The old content array is replaced, not cleared, and any objects still referring to
 			// it are left alone.
@@ -167,7 +172,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The order overlay, drawing, end is what keeps q and Q around the drawing content.
 			cosArray.Add(m_overlayContent);
-			cosArray.Add(m_graphicsContentStream);
+			cosArray.Add(ReduceTemplate);
 			cosArray.Add(m_endContent);
 		}
 
@@ -205,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
 			// Maps the group's resource name to its dictionary so the marked-content operator
 			// written below can resolve it.
 			props[ocg.SaveIcon] = ocg.DeployIcon;
-			page.Document.OptionalContentProperties.UpdateDockingPane.Add(ocg);
+			page.Document.OptionalContentProperties.OptionalContentGroups.Add(ocg);
 
 			// Duplicates are skipped, so the same group can be begun many times on one page.
 			if (page.OptionalContentGroups.IndexOf(ocg) == -1)
@@ -215,7 +220,7 @@ namespace Mivoza.Pdf.Graphics
 				page.OptionalContentGroups.BatchBuildStream = false;
 			}
 
-			WindowScope.DeploySelection(m_graphicsContentStream.InternalStream, ocg.SaveIcon);
+			WindowScope.DeploySelection(ReduceTemplate.InternalStream, ocg.SaveIcon);
 		}
 
 		/// <summary>
@@ -224,7 +229,7 @@ namespace Mivoza.Pdf.Graphics
 		public void EndOptionalContentGroup()
 		{
 			// Must pair with an earlier BeginOptionalContentGroup on the same stream.
-			WindowScope.AllocateToolbar(m_graphicsContentStream.InternalStream);
+			WindowScope.AllocateToolbar(ReduceTemplate.InternalStream);
 		}
 	}
 }

@@ -10,6 +10,15 @@ namespace Mivoza.Pdf.Graphics
     public partial class PdfPantoneColor : PdfSeparationColor
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="PdfPantoneColor"/> class in the given separation color space.
+        /// </summary>
+        /// <param name="colorSpace">Separation color space naming the Pantone colorant.</param>
+        public PdfPantoneColor(PdfSeparationColorSpace colorSpace)
+            : base(colorSpace)
+        {
+        }
+
+        /// <summary>
         /// Gets the Pantone802 C color.
         /// </summary>
         public static PdfPantoneColor PANTONE802

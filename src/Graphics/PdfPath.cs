@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfPoint ReplaceDeployment
+		internal PdfPoint LastPoint
 		{
 			get
 			{
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfVisualRectangle PrintBitmap
+		internal PdfVisualRectangle PathBounds
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-		internal void AllocateStream(double mediaBoxOffsetLeft, double mediaBoxOffsetBottom)
+		internal void StartRelativeSubpath(double mediaBoxOffsetLeft, double mediaBoxOffsetBottom)
 		{
 			// The current point is moved by the offset and starts a new subpath there.
 			this.subPathEndPoint.X = this.subPathEndPoint.X + mediaBoxOffsetLeft;
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
 
 
         // Appends a straight line segment from the current point to a point given by an offset from the current point.
-        internal void ReduceAction(double addrPositionOffsetX, double addrPositionOffsetY)
+        internal void AddRelativeLineTo(double addrPositionOffsetX, double addrPositionOffsetY)
 		{
 			this.subPathEndPoint.X = this.subPathEndPoint.X + addrPositionOffsetX;
 			this.subPathEndPoint.Y = this.subPathEndPoint.Y + addrPositionOffsetY;
@@ -289,14 +289,14 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-		internal void CloneAssistant(double x1, double y1, double x2, double y2, double x3, double y3)
+		internal void AddRelativeBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 			this.AddBezierTo(subPathEndPoint.X + x1, subPathEndPoint.Y + y1, subPathEndPoint.X + x2, subPathEndPoint.Y + y2, subPathEndPoint.X + x3, subPathEndPoint.Y + y3);
 		}
 
 
 
-		internal void ReplacePackage(double x2, double y2, double x3, double y3)
+		internal void AddShortHandBezierTo(double x2, double y2, double x3, double y3)
 		{
 			// A smooth curve uses the reflected control point of the previous curve; otherwise it
 			// uses the current point.
@@ -320,9 +320,9 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 
-		internal void OpenComponent(double addrPositionOffsetX, double addrPositionOffsetY, double controlPoint2OffsetX, double controlPoint2OffsetY)
+		internal void AddRelativeShortHandBezierTo(double addrPositionOffsetX, double addrPositionOffsetY, double controlPoint2OffsetX, double controlPoint2OffsetY)
 		{
-			this.ReplacePackage(subPathEndPoint.X + addrPositionOffsetX, subPathEndPoint.Y + addrPositionOffsetY, subPathEndPoint.X + controlPoint2OffsetX, subPathEndPoint.Y + controlPoint2OffsetY);
+			this.AddShortHandBezierTo(subPathEndPoint.X + addrPositionOffsetX, subPathEndPoint.Y + addrPositionOffsetY, subPathEndPoint.X + controlPoint2OffsetX, subPathEndPoint.Y + controlPoint2OffsetY);
 		}
 
 
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Graphics
 		/// The quadratic curve with control point (x2, y2) is written as a cubic. Each cubic
 		/// control point lies two thirds of the way from an end point toward (x2, y2).
 		/// </summary>
-		internal void AttachConnection(double x2, double y2, double x3, double y3)
+		internal void AddQuadraticBezierTo(double x2, double y2, double x3, double y3)
 		{
 			double cp1x = (x2 * 2.0D / 3.0D) + (this.subPathEndPoint.X * 1.0D / 3.0D);
 			double cp1y = (y2 * 2.0D / 3.0D) + (this.subPathEndPoint.Y * 1.0D / 3.0D);
@@ -361,29 +361,29 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-		internal void InsertContext(double x1, double y1, double x2, double y2)
+		internal void AddRelativeQuadraticBezierTo(double x1, double y1, double x2, double y2)
 		{
-			this.AttachConnection(this.subPathEndPoint.X + x1, this.subPathEndPoint.Y + y1, this.subPathEndPoint.X + x2, this.subPathEndPoint.Y + y2);
+			this.AddQuadraticBezierTo(this.subPathEndPoint.X + x1, this.subPathEndPoint.Y + y1, this.subPathEndPoint.X + x2, this.subPathEndPoint.Y + y2);
 		}
 
 
 
-		internal void TestFile(double x2, double y2)
+		internal void AddQuadraticTBezierTo(double x2, double y2)
 		{
 			if (this.nextToLastControlPoint != null)
 			{
-				this.AttachConnection(this.nextToLastControlPoint.X, this.nextToLastControlPoint.Y, x2, y2);
+				this.AddQuadraticBezierTo(this.nextToLastControlPoint.X, this.nextToLastControlPoint.Y, x2, y2);
 			}
 			else
 			{
-				this.AttachConnection(this.subPathEndPoint.X, this.subPathEndPoint.Y, x2, y2);
+				this.AddQuadraticBezierTo(this.subPathEndPoint.X, this.subPathEndPoint.Y, x2, y2);
 			}
 		}
 
 
-		internal void SearchEmulator(double x2, double y2)
+		internal void AddRelativeQuadraticTBezierTo(double x2, double y2)
 		{
-			this.TestFile(this.subPathEndPoint.X + x2, this.subPathEndPoint.Y + y2);
+			this.AddQuadraticTBezierTo(this.subPathEndPoint.X + x2, this.subPathEndPoint.Y + y2);
 		}
 
 

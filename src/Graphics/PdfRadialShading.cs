@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The default runs from black to white in RGB, and ColorSpace follows each color set.
             this.StartColor = new PdfRgbColor(0, 0, 0);
-            this.EndColor = new PdfRgbColor(1, 1, 1);
+            this.EndColor = new PdfRgbColor(255, 255, 255);
 
             // Coords holds six numbers: x0 y0 r0 x1 y1 r1. Both circles start at the origin with
             // radius 0.
@@ -69,8 +69,8 @@ namespace Mivoza.Pdf.Graphics
                 PdfExponentialFunction exponentialFunction = _function as PdfExponentialFunction;
                 if (exponentialFunction != null)
                 {
-                    _pdfStartColor = this.ColorSpace.CreateColor(exponentialFunction.C0);
-                    _pdfEndColor = this.ColorSpace.CreateColor(exponentialFunction.C1);
+                    _pdfStartColor = this.ColorSpace.CloneAssistant(exponentialFunction.C0);
+                    _pdfEndColor = this.ColorSpace.CloneAssistant(exponentialFunction.C1);
                 }
             }
 		}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
 
                 _function = value;
                 // The function's dictionary itself is stored, so later edits to it show up here.
-                _shading[PdfNames.Function] = _function.CosDictionary;
+                _shading[PdfNames.Function] = _function.SaveIcon;
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The start center is Coords values 0 and 1, and the result is null when
                     // Coords is absent.
-                    double[] values = coords.GetValues();
+                    double[] values = coords.HideTemplate();
 					startCenter = new PdfPoint(values[0], values[1]);
 
                 }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (coords != null)
                 {
-					double[] values = coords.GetValues();
+					double[] values = coords.HideTemplate();
 					// Radius r0 is value 2, and 0 is returned when Coords is absent.
 					startRadius = values[2];
                 }
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = _shading[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.GetValues();
+                    double[] values = coords.HideTemplate();
 					// The end center is values 3 and 4, so Coords needs at least five entries.
 					endCenter = new PdfPoint(values[3], values[4]);
                 }
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (coords != null)
                 {
-					double[] values = coords.GetValues();
+					double[] values = coords.HideTemplate();
 					// Radius r1 is the sixth value, so Coords needs all six entries.
 					endRadius = values[5];
                 }
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (domainArray != null)
                 {
-                    values = domainArray.GetValues();
+                    values = domainArray.HideTemplate();
                 }
 
                 return values;
@@ -317,9 +317,9 @@ namespace Mivoza.Pdf.Graphics
 					throw new System.ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
 
-				// The color's Context supplies the components written as C0; EndColor writes C1
+				// The color's InsertContext supplies the components written as C0; EndColor writes C1
 				// the same way.
-				exponentialFunction.C0 = _pdfStartColor.Context;
+				exponentialFunction.C0 = _pdfStartColor.InsertContext;
 			}
         }
 
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new System.ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
 
-				exponentialFunction.C1 = _pdfEndColor.Context;
+				exponentialFunction.C1 = _pdfEndColor.InsertContext;
 			}
         }
 

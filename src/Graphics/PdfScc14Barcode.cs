@@ -109,7 +109,15 @@ namespace Mivoza.Pdf.Graphics
 			// true.
 			string checkSumSymbols = new string(GetCheckSumSymbols()[0], 1);
 
-			return start + gs1128 + "01" + data + checkSumSymbols + stop;
+			// FNC1, then the digits packed in pairs, then the modulo 103 check symbol of Code 128.
+			string symbols = gs1128 + GetDataToEncode("01" + data + checkSumSymbols);
+			int sum = propStoreHeader[startSymbol].SaveIcon;
+			for (int i = 0; i < symbols.Length; i++)
+			{
+				sum += propStoreHeader[symbols[i]].SaveIcon * (i + 1);
+			}
+
+			return start + symbols + GetSymbolByValue(sum % 103) + stop;
 		}
 	}
 }

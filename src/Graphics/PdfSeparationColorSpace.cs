@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 			this.tintTransform = new PdfPostScriptFunction() as PdfFunction;
 			this.tintTransform.Domain = new double[] { 0, 1 };
 			this.tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
-			(this.tintTransform as PdfPostScriptFunction).PostScript = "{dup dup dup}";
+			(this.tintTransform as PdfPostScriptFunction).PostScript = System.Text.Encoding.ASCII.GetBytes("{dup dup dup}");
 			CosColorSpaces.Add(this.tintTransform.SaveIcon);
 
 			this.type = PdfColorSpaceType.Separation;

@@ -130,7 +130,15 @@ namespace Mivoza.Pdf.Graphics
             // This indexes the result with no null check, so it throws if enableCheckSum is false.
             string checkSum = new string(GetCheckSumSymbols()[0], 1);
 
-            return startChar + specialChar + "00" + data + checkSum + stopChar;
+            // FNC1, then the digits packed in pairs, then the modulo 103 check symbol of Code 128.
+            string symbols = specialChar + GetDataToEncode("00" + data + checkSum);
+            int sum = propStoreHeader[startSymbol].SaveIcon;
+            for (int i = 0; i < symbols.Length; i++)
+            {
+                sum += propStoreHeader[symbols[i]].SaveIcon * (i + 1);
+            }
+
+            return startChar + symbols + GetSymbolByValue(sum % 103) + stopChar;
         }
     }
 }

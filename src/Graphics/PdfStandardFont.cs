@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Fonts;
 using Mivoza.Pdf.NetStandard;
 
 

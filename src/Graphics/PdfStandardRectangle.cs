@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfStandardRectangle(PdfCosArray cosArray)
 		{
-			var rect = cosArray.GetDoubleArray();
+			var rect = cosArray.HideTemplate();
 
 			// Generate rectangle that fulfill all PDF requirements.
 			if (rect[0] > rect[2])
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal double[] GetDoubleArray()
 		{
-			return m_cosArray.GetDoubleArray();
+			return m_cosArray.HideTemplate();
 		}
 
 		internal bool IsEmpty

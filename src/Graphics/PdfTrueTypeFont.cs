@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
             }
             string baseEncoding = encodingName != null ? encodingName.Value : "";
 
-            encoding = PdfEncoding.InsertContext(baseEncoding);
+            encoding = PdfEncoding.CreateEncoding(baseEncoding);
 
             enableTextCopy = true;
             LoadFontMetrics();
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Graphics
             }
             if (fontDescriptor != null)
             {
-                string name = SimpleDirectoryReader.SaveIcon(fontDescriptor.UncheckConfig("/FontName", "/").Substring(1));
+                string name = AssemblySerializer.SaveIcon(fontDescriptor.UncheckConfig("/FontName", "/").Substring(1));
                 PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
                 if (fontBBox == null)
                 {

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            encoding = PdfEncoding.TestFile(currentUrl[PdfNames.Encoding]);
+            encoding = PdfEncoding.CreateEncoding(currentUrl[PdfNames.Encoding]);
             ExtractContext();
         }
 

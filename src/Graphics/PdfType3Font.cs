@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
                 if (value == null)
                     throw new ArgumentNullException("FontBBox");
 
-                FindProject[PdfNames.FontBBox] = value.BatchBuildStream;
+                FindProject[PdfNames.FontBBox] = value.CosArray;
             }
         }
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            PdfPoint t = FontMatrix.ReduceContext();
+            PdfPoint t = FontMatrix.GetScaleFromMatrix();
             // Widths are in glyph space; the font matrix scale turns them into thousandths of text
             // space, e.g. a width of 500 with a 0.001 scale gives 500.
             return width * t.X * 1000;

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 			long position = stream.Position;
 			FunctionSettings functionSettings = new FunctionSettings(stream, disposeStream);
 			// This handler supplies the bytes when the stream content is written.
-			functionSettings.currentColor += new DeploymentEventArgs(CopyImageData);
+			functionSettings.StreamSaver += new DeploymentEventArgs(CopyImageData);
 			ReduceContext = functionSettings;
 			ReduceContext[PdfNames.Subtype] = PdfNames.Image;
 			ReduceContext[PdfNames.Filter] = PdfNames.DCTDecode;

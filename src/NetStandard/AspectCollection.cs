@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
     class AspectCollection
     {
         PdfCosDictionaryContainer _cosDictionary;
-        ActivityConverter _collection;
+        FileSpecification _collection;
 
         internal AspectCollection()
         {
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
             set { _cosDictionary[PdfNames.CT] = new PdfCosString(value); }
         }
 
-        internal ActivityConverter SaveIcon
+        internal FileSpecification SaveIcon
         {
             get
             {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
                 _collection = value;
                 if (_collection != null)
                 {
-                    _cosDictionary[PdfNames.D] = _collection.ReduceStream;
+                    _cosDictionary[PdfNames.D] = _collection.Dictionary;
                 }
                 else
                 {

@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.NetStandard
                         // value and that token is reprocessed as the next key.
                         case ToolboxEventArgs.currentUrl:
                             {
-                                long referenceObjectNumber = QueueOptions.ProcessQueue(buffer, 0, iLength);
+                                long referenceObjectNumber = (long)QueueOptions.ProcessQueue(buffer, 0, iLength);
 
                                 iLength = m_tokenizer.ReduceContext(buffer, out prevType);
 
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             if (prevType == ToolboxEventArgs.currentUrl)
                                             {
-                                                long referenceGenerationNumber = QueueOptions.ProcessQueue(buffer, 0, iLength);
+                                                long referenceGenerationNumber = (long)QueueOptions.ProcessQueue(buffer, 0, iLength);
 
                                                 iLength = m_tokenizer.ReduceContext(buffer, out prevType);
 

@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// DeviceCollection.
 	/// </summary>
-	internal class DeviceCollection : Collection<FunctionDictionary>
+	internal class DeviceCollection : Collection<Partition>
 	{
 		internal DeviceCollection()
 		{
 		}
 
 		/// <summary>
-		/// Sums ReplaceDeployment over every function in order; an empty collection yields 0.
+		/// Sums MaxLineHeight over every function in order; an empty collection yields 0.
 		/// </summary>
 		internal double BatchBuildGroup
 		{
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				double range = 0;
 				for (int i = 0; i < Count; i++)
-					range += this[i].ReplaceDeployment;
+					range += this[i].MaxLineHeight;
 
 				return range;
 			}

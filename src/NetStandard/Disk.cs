@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard {
             this.currentCancel = currentCancel.currentCancel;
             this.previousManager = currentCancel.previousManager;
             this.activeNode = currentCancel.activeNode;
-            this.namesInstance = currentCancel.HidePane;
+            this.namesInstance = currentCancel.CosObject;
         }
 
         internal long SplitControl {
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard {
             get { return this.activeNode; }
         }
 
-        internal PdfCosObject HidePane {
+        internal PdfCosObject CosObject {
             get { return this.namesInstance; }
             set { this.namesInstance = value; }
         }

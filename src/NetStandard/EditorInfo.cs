@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     class EditorInfo
     {
-        LineTable _sr;
+        TreeNodeToken _sr;
         ConnectionDictionary _lexer;
         PdfSecurityHandler _securityHandler;
         string _headerVersion;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
         Mivoza.Pdf.Core.Cos.PdfCosDictionary _ocprops;
         Mivoza.Pdf.Core.Cos.PdfCosDictionary _acroform;
         Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer _info;
-        MenuItemEventArgs[] _xrefEntries;
+        Disk[] _xrefEntries;
         byte[] _commonBuffer = new byte[1024 * 1024];
         private List<PdfCosObject> _tempPagesList;
         private List<long> _pagesTemp;
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal EditorInfo(Stream nsr)
         {
-            _sr = new LineTable(nsr);
+            _sr = new TreeNodeToken(nsr);
             _lexer = new ConnectionDictionary(_sr);
             _xrefs = new List<PdfCosStream>();
             _tempPagesList = new List<PdfCosObject>();
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (encryptEntryIndRef != null)
             {
-                PdfCosDictionaryContainer encryptDictionary = ChangeBookmark(encryptEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer encryptDictionary = ResolveReference(encryptEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
 
                 if (encryptDictionary != null)
                 {
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (encryptEntryIndRef != null)
             {
-                PdfCosDictionaryContainer encryptDictionary = ChangeBookmark(encryptEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer encryptDictionary = ResolveReference(encryptEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
 
                 if (encryptDictionary != null)
                 {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("Root entry is missing in file trailer.");
             }
 
-            PdfCosDictionaryContainer rootDictionary = ChangeBookmark(rootEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
+            PdfCosDictionaryContainer rootDictionary = ResolveReference(rootEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
 
             if (rootDictionary == null)
             {
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
             _root = new StubQueue(rootDictionary);
             _root.AllocateToolbar = rootDictionary.AllocateToolbar;
             _root.OriginalObjectNumber = rootDictionary.AllocateToolbar;
-            _xrefEntries[rootDictionary.AllocateToolbar].UpdateDockingPane = _root;
+            _xrefEntries[rootDictionary.AllocateToolbar].CosObject = _root;
         }
 
         internal void SearchEmulator()
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (ocpropsEntryIndRef != null)
                 {
-                    _ocprops = ChangeBookmark(ocpropsEntryIndRef, _securityHandler) as PdfCosDictionary;
+                    _ocprops = ResolveReference(ocpropsEntryIndRef, _securityHandler) as PdfCosDictionary;
                 }
             }
 
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (ocdEntryIndRef != null)
                     {
-                        ocdEntry = ChangeBookmark(ocdEntryIndRef, _securityHandler) as PdfCosDictionary;
+                        ocdEntry = ResolveReference(ocdEntryIndRef, _securityHandler) as PdfCosDictionary;
 
                         if (ocdEntry != null)
                         {
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (onEntryIndRef != null)
                         {
-                            onEntry = ChangeBookmark(onEntryIndRef, _securityHandler) as PdfCosArray;
+                            onEntry = ResolveReference(onEntryIndRef, _securityHandler) as PdfCosArray;
 
                             if (onEntry != null)
                             {
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (offEntryIndRef != null)
                         {
-                            offEntry = ChangeBookmark(offEntryIndRef, _securityHandler) as PdfCosArray;
+                            offEntry = ResolveReference(offEntryIndRef, _securityHandler) as PdfCosArray;
 
                             if (offEntry != null)
                             {
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (lockedEntryIndRef != null)
                         {
-                            lockedEntry = ChangeBookmark(lockedEntryIndRef, _securityHandler) as PdfCosArray;
+                            lockedEntry = ResolveReference(lockedEntryIndRef, _securityHandler) as PdfCosArray;
 
                             if (lockedEntry != null)
                             {
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (acroformEntryIndRef != null)
                 {
-                    _acroform = ChangeBookmark(acroformEntryIndRef, _securityHandler) as PdfCosDictionary;
+                    _acroform = ResolveReference(acroformEntryIndRef, _securityHandler) as PdfCosDictionary;
                 }
             }
 
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (drEntryIndRef != null)
                     {
-                        drEntry = ChangeBookmark(drEntryIndRef, _securityHandler) as PdfCosDictionary;
+                        drEntry = ResolveReference(drEntryIndRef, _securityHandler) as PdfCosDictionary;
 
                         if (drEntry != null)
                         {
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (fontEntryIndRef != null)
                         {
-                            fontEntry = ChangeBookmark(fontEntryIndRef, _securityHandler) as PdfCosDictionary;
+                            fontEntry = ResolveReference(fontEntryIndRef, _securityHandler) as PdfCosDictionary;
 
                             if (fontEntry != null)
                             {
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (infoEntryIndRef != null)
             {
-                _info = ChangeBookmark(infoEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
+                _info = ResolveReference(infoEntryIndRef, _securityHandler) as PdfCosDictionaryContainer;
             }
         }
 
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             PdfCosDictionaryContainer pagesDictionary = null;
-            PdfCosObject pagesObject = ChangeBookmark(pagesEntryIndRef, _securityHandler);
+            PdfCosObject pagesObject = ResolveReference(pagesEntryIndRef, _securityHandler);
 
             if ((pagesObject == null) || ((pagesObject.Type != PdfCosObjectType.Dictionary) && (pagesObject.Type != PdfCosObjectType.Cos)))
             {
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesDictionary[PdfNames.Count] != null)
             {
                 if (pagesDictionary[PdfNames.Count].Type == PdfCosObjectType.IndirectReference)
-                    pagesDictionary[PdfNames.Count] = ChangeBookmark(pagesDictionary[PdfNames.Count] as PdfCosIndirectReference, _securityHandler);
+                    pagesDictionary[PdfNames.Count] = ResolveReference(pagesDictionary[PdfNames.Count] as PdfCosIndirectReference, _securityHandler);
             }
             _pagesCount = pagesDictionary.OpenBuilder("/Count", 0);
 
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (kidsIndRef != null)
                 {
-                    kids = ChangeBookmark(kidsIndRef, _securityHandler) as PdfCosArray;
+                    kids = ResolveReference(kidsIndRef, _securityHandler) as PdfCosArray;
                 }
             }
 
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (kidIndRef != null)
                         {
-                            PdfCosObject kid = ChangeBookmark(kidIndRef, _securityHandler);
+                            PdfCosObject kid = ResolveReference(kidIndRef, _securityHandler);
 
                             if (kid != null)
                             {
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (kidsIndRef != null)
                 {
-                    kids = ChangeBookmark(kidsIndRef, _securityHandler) as PdfCosArray;
+                    kids = ResolveReference(kidsIndRef, _securityHandler) as PdfCosArray;
                 }
             }
 
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (parentIndRef != null)
             {
-                pages[PdfNames.Parent] = ChangeBookmark(parentIndRef, _securityHandler);
+                pages[PdfNames.Parent] = ResolveReference(parentIndRef, _securityHandler);
             }
 
             if (kids != null)
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (kidIndRef != null)
                         {
-                            kid = ChangeBookmark(kidIndRef, _securityHandler) as PdfCosDictionary;
+                            kid = ResolveReference(kidIndRef, _securityHandler) as PdfCosDictionary;
                         }
                     }
 
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (parentIndirectReference != null)
                                 {
-                                    nextDictionary = ChangeBookmark(parentIndirectReference, _securityHandler) as PdfCosDictionary;
+                                    nextDictionary = ResolveReference(parentIndirectReference, _securityHandler) as PdfCosDictionary;
                                 }
                             }
 
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (kidsIndRef != null)
                 {
-                    kids = ChangeBookmark(kidsIndRef, _securityHandler) as PdfCosArray;
+                    kids = ResolveReference(kidsIndRef, _securityHandler) as PdfCosArray;
                 }
             }
 
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (kidIndRef != null)
                         {
-                            kid = ChangeBookmark(kidIndRef, _securityHandler) as PdfCosDictionary;
+                            kid = ResolveReference(kidIndRef, _securityHandler) as PdfCosDictionary;
                         }
                     }
 
@@ -560,20 +560,20 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (_xrefEntries[i] != null)
                 {
-                    if (_xrefEntries[i].UpdateDockingPane == null)
+                    if (_xrefEntries[i].CosObject == null)
                     {
-                        switch (_xrefEntries[i].ReduceTemplate)
+                        switch (_xrefEntries[i].EditEditor)
                         {
                             case  'f':
                                 {
-                                    _xrefEntries[i].UpdateDockingPane = PdfCosNull.ChangeConfig;
+                                    _xrefEntries[i].CosObject = PdfCosNull.ChangeConfig;
                                     break;
                                 }
 
                             case 'o':
                                 {
-                                    PdfCosIndirectReference objrecIndRef = new PdfCosIndirectReference((int)_xrefEntries[i].DeployIcon, 0);
-                                    PdfCosStream objrec = ChangeBookmark(objrecIndRef, _securityHandler) as PdfCosStream;
+                                    PdfCosIndirectReference objrecIndRef = new PdfCosIndirectReference((int)_xrefEntries[i].SplitControl, 0);
+                                    PdfCosStream objrec = ResolveReference(objrecIndRef, _securityHandler) as PdfCosStream;
 
                                     if (objrec == null)
                                     {
@@ -585,10 +585,10 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             case 'n':
                                 {
-                                    long n = _sr.Seek(_xrefEntries[i].DeployIcon, SeekOrigin.Begin);
-                                    _xrefEntries[i].UpdateDockingPane = _lexer.ReduceContext(_commonBuffer, true);
+                                    long n = _sr.Seek(_xrefEntries[i].SplitControl, SeekOrigin.Begin);
+                                    _xrefEntries[i].CosObject = _lexer.ReduceContext(_commonBuffer, true);
 
-                                    PdfCosStream stream = _xrefEntries[i].UpdateDockingPane as PdfCosStream;
+                                    PdfCosStream stream = _xrefEntries[i].CosObject as PdfCosStream;
 
                                     if (stream == null)
                                     {
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.NetStandard
                                         continue;
                                     }
 
-                                    PdfCosNumber length = ChangeBookmark(lengthIndRef, _securityHandler) as PdfCosNumber;
+                                    PdfCosNumber length = ResolveReference(lengthIndRef, _securityHandler) as PdfCosNumber;
 
                                     if (length == null)
                                     {
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (namesIndRef != null)
                     {
-                        names = ChangeBookmark(namesIndRef, _securityHandler) as PdfCosDictionary;
+                        names = ResolveReference(namesIndRef, _securityHandler) as PdfCosDictionary;
 
                         if (names != null)
                         {
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (setValue.Type == PdfCosObjectType.IndirectReference)
                 {
-                    setValue = ChangeBookmark(setValue as PdfCosIndirectReference, _securityHandler);
+                    setValue = ResolveReference(setValue as PdfCosIndirectReference, _securityHandler);
                 }
             }
 
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (outlinesEntryIndRef != null)
                 {
-                    outlinesEntry = ChangeBookmark(outlinesEntryIndRef, _securityHandler) as PdfCosDictionary;
+                    outlinesEntry = ResolveReference(outlinesEntryIndRef, _securityHandler) as PdfCosDictionary;
                 }
             }
 
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (namesEntryIndRef != null)
                 {
-                    namesEntry = ChangeBookmark(namesEntryIndRef, _securityHandler) as PdfCosDictionary;
+                    namesEntry = ResolveReference(namesEntryIndRef, _securityHandler) as PdfCosDictionary;
 
                     if (namesEntry != null)
                     {
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (javaScriptEntryIndRef != null)
                     {
-                        javaScriptEntry = ChangeBookmark(javaScriptEntryIndRef, _securityHandler) as PdfCosDictionary;
+                        javaScriptEntry = ResolveReference(javaScriptEntryIndRef, _securityHandler) as PdfCosDictionary;
                     }
                 }
 
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (namesEntryIndRef != null)
                 {
-                    namesEntry = ChangeBookmark(namesEntryIndRef, _securityHandler) as PdfCosDictionary;
+                    namesEntry = ResolveReference(namesEntryIndRef, _securityHandler) as PdfCosDictionary;
 
                     if (namesEntry != null)
                     {
@@ -780,7 +780,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (embeddedFilesEntryIndRef != null)
                     {
-                        embeddedFilesEntry = ChangeBookmark(embeddedFilesEntryIndRef, _securityHandler) as PdfCosDictionary;
+                        embeddedFilesEntry = ResolveReference(embeddedFilesEntryIndRef, _securityHandler) as PdfCosDictionary;
                     }
                 }
 
@@ -802,7 +802,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (namesEntryIndRef != null)
                 {
-                    namesEntry = ChangeBookmark(namesEntryIndRef, _securityHandler) as PdfCosDictionary;
+                    namesEntry = ResolveReference(namesEntryIndRef, _securityHandler) as PdfCosDictionary;
 
                     if (namesEntry != null)
                     {
@@ -821,7 +821,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (destsEntryIndRef != null)
                     {
-                        destsEntry = ChangeBookmark(destsEntryIndRef, _securityHandler) as PdfCosDictionary;
+                        destsEntry = ResolveReference(destsEntryIndRef, _securityHandler) as PdfCosDictionary;
                     }
                 }
 
@@ -876,14 +876,14 @@ namespace Mivoza.Pdf.NetStandard
 
                             long objectNum = contentsIndRef.ObjectNumber;
 
-                            contents = this.ChangeBookmark(contentsIndRef, _securityHandler);
+                            contents = this.ResolveReference(contentsIndRef, _securityHandler);
 
                             if (contents.Type != PdfCosObjectType.Cos)
                             {
                                 continue;
                             }
 
-                            _xrefEntries[objectNum].UpdateDockingPane = null;
+                            _xrefEntries[objectNum].CosObject = null;
 
                             PdfCosArray newContents = new PdfCosArray();
                             newContents.Add(contentsIndRef);
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (resources.Type == PdfCosObjectType.IndirectReference)
                             {
-                                resources = this.ChangeBookmark(resources as PdfCosIndirectReference, _securityHandler);
+                                resources = this.ResolveReference(resources as PdfCosIndirectReference, _securityHandler);
                             }
 
                             if (resources == null)
@@ -915,7 +915,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (fontIndRef != null)
                                 {
-                                    resourcesDictionary[PdfNames.Font] = this.ChangeBookmark(fontIndRef, _securityHandler);
+                                    resourcesDictionary[PdfNames.Font] = this.ResolveReference(fontIndRef, _securityHandler);
                                 }
                             }
 
@@ -924,7 +924,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (xobjectIndRef != null)
                                 {
-                                    resourcesDictionary[PdfNames.XObject] = this.ChangeBookmark(xobjectIndRef, _securityHandler);
+                                    resourcesDictionary[PdfNames.XObject] = this.ResolveReference(xobjectIndRef, _securityHandler);
                                 }
                             }
 
@@ -933,7 +933,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (colorspaceIndRef != null)
                                 {
-                                    resourcesDictionary[PdfNames.ColorSpace] = this.ChangeBookmark(colorspaceIndRef, _securityHandler);
+                                    resourcesDictionary[PdfNames.ColorSpace] = this.ResolveReference(colorspaceIndRef, _securityHandler);
                                 }
                             }
 
@@ -942,7 +942,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (patternIndRef != null)
                                 {
-                                    resourcesDictionary[PdfNames.Pattern] = this.ChangeBookmark(patternIndRef, _securityHandler);
+                                    resourcesDictionary[PdfNames.Pattern] = this.ResolveReference(patternIndRef, _securityHandler);
                                 }
                             }
 
@@ -951,7 +951,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (shadingIndRef != null)
                                 {
-                                    resourcesDictionary[PdfNames.Shading] = this.ChangeBookmark(shadingIndRef, _securityHandler);
+                                    resourcesDictionary[PdfNames.Shading] = this.ResolveReference(shadingIndRef, _securityHandler);
                                 }
                             }
 
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (propertiesIndRef != null)
                                 {
-                                    resourcesDictionary[PdfNames.Properties] = this.ChangeBookmark(propertiesIndRef, _securityHandler);
+                                    resourcesDictionary[PdfNames.Properties] = this.ResolveReference(propertiesIndRef, _securityHandler);
                                 }
                             }
 
@@ -975,7 +975,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (tmpObj.Type == PdfCosObjectType.IndirectReference)
                             {
-                                tmpObj = this.ChangeBookmark(tmpObj as PdfCosIndirectReference, _securityHandler);
+                                tmpObj = this.ResolveReference(tmpObj as PdfCosIndirectReference, _securityHandler);
                                 page[keyName] = tmpObj;
                             }
 
@@ -994,19 +994,19 @@ namespace Mivoza.Pdf.NetStandard
             // Find the input page and save its resources and contents content-streams to a dedicated array.
             // This array will be later attached back to the pages.
             // This is done to resolve "inherited from parent page tree" attributes.
-            MenuItemEventArgs[] backupXrefs = _xrefEntries;
-            MenuItemEventArgs[] tempXrefs;
+            Disk[] backupXrefs = _xrefEntries;
+            Disk[] tempXrefs;
             int i;
 
             if ((resolutionMode == true) && (remove == false))
             {
-                tempXrefs = new MenuItemEventArgs[_xrefEntries.Length];
+                tempXrefs = new Disk[_xrefEntries.Length];
 
                 for (i = 0; i < tempXrefs.Length; i++)
                 {
                     if (_xrefEntries[i] != null)
                     {
-                        tempXrefs[i] = new MenuItemEventArgs(_xrefEntries[i]);
+                        tempXrefs[i] = new Disk(_xrefEntries[i]);
                     }
                 }
 
@@ -1068,14 +1068,14 @@ namespace Mivoza.Pdf.NetStandard
 
                     while (pageTreeNodeOrRootNodeIndRef != null)
                     {
-                        MenuItemEventArgs pageTreeNodeXrefEntry = GetXrefEntry(pageTreeNodeOrRootNodeIndRef.ObjectNumber);
+                        Disk pageTreeNodeXrefEntry = GetXrefEntry(pageTreeNodeOrRootNodeIndRef.ObjectNumber);
 
                         if (pageTreeNodeXrefEntry == null)
                         {
                             break;
                         }
 
-                        PdfCosDictionary parentEntry = pageTreeNodeXrefEntry.UpdateDockingPane as PdfCosDictionary;
+                        PdfCosDictionary parentEntry = pageTreeNodeXrefEntry.CosObject as PdfCosDictionary;
 
                         if (parentEntry == null)
                         {
@@ -1104,19 +1104,19 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (kidIndRef != null)
                             {
-                                MenuItemEventArgs kidXrefEntry = GetXrefEntry(kidIndRef.ObjectNumber);
+                                Disk kidXrefEntry = GetXrefEntry(kidIndRef.ObjectNumber);
 
                                 if (kidXrefEntry == null)
                                 {
                                     break;
                                 }
 
-                                if (kidXrefEntry.UpdateDockingPane == null)
+                                if (kidXrefEntry.CosObject == null)
                                 {
-                                    kidXrefEntry.UpdateDockingPane = ChangeBookmark(kidIndRef, _securityHandler) as PdfCosArray;
+                                    kidXrefEntry.CosObject = ResolveReference(kidIndRef, _securityHandler) as PdfCosArray;
                                 }
 
-                                kids = kidXrefEntry.UpdateDockingPane as PdfCosArray;
+                                kids = kidXrefEntry.CosObject as PdfCosArray;
                             }
                         }
 
@@ -1148,14 +1148,14 @@ namespace Mivoza.Pdf.NetStandard
 
                     while (pageTreeNodeOrRootNodeIndRef != null)
                     {
-                        MenuItemEventArgs pageTreeNodeXrefEntry = GetXrefEntry(pageTreeNodeOrRootNodeIndRef.ObjectNumber);
+                        Disk pageTreeNodeXrefEntry = GetXrefEntry(pageTreeNodeOrRootNodeIndRef.ObjectNumber);
 
                         if (pageTreeNodeXrefEntry == null)
                         {
                             break;
                         }
 
-                        PdfCosDictionary parentEntry = pageTreeNodeXrefEntry.UpdateDockingPane as PdfCosDictionary;
+                        PdfCosDictionary parentEntry = pageTreeNodeXrefEntry.CosObject as PdfCosDictionary;
 
                         if (parentEntry == null)
                         {
@@ -1184,19 +1184,19 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (kidIndRef != null)
                             {
-                                MenuItemEventArgs kidXrefEntry = GetXrefEntry(kidIndRef.ObjectNumber);
+                                Disk kidXrefEntry = GetXrefEntry(kidIndRef.ObjectNumber);
 
                                 if (kidXrefEntry == null)
                                 {
                                     break;
                                 }
 
-                                if (kidXrefEntry.UpdateDockingPane == null)
+                                if (kidXrefEntry.CosObject == null)
                                 {
-                                    kidXrefEntry.UpdateDockingPane = ChangeBookmark(kidIndRef, _securityHandler) as PdfCosNumber;
+                                    kidXrefEntry.CosObject = ResolveReference(kidIndRef, _securityHandler) as PdfCosNumber;
                                 }
 
-                                rotate = kidXrefEntry.UpdateDockingPane as PdfCosNumber;
+                                rotate = kidXrefEntry.CosObject as PdfCosNumber;
                             }
                         }
 
@@ -1228,14 +1228,14 @@ namespace Mivoza.Pdf.NetStandard
 
                     while (pageTreeNodeOrRootNodeIndRef != null)
                     {
-                        MenuItemEventArgs pageTreeNodeXrefEntry = GetXrefEntry(pageTreeNodeOrRootNodeIndRef.ObjectNumber);
+                        Disk pageTreeNodeXrefEntry = GetXrefEntry(pageTreeNodeOrRootNodeIndRef.ObjectNumber);
 
                         if (pageTreeNodeXrefEntry == null)
                         {
                             break;
                         }
 
-                        PdfCosDictionary parentEntry = pageTreeNodeXrefEntry.UpdateDockingPane as PdfCosDictionary;
+                        PdfCosDictionary parentEntry = pageTreeNodeXrefEntry.CosObject as PdfCosDictionary;
 
                         if (parentEntry == null)
                         {
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.NetStandard
             return shrinkedPage;
         }
 
-        internal ConnectionDictionary ShowContext
+        internal ConnectionDictionary Tokenizer
         {
             get
             {
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfSecurityHandler BuildAssistant
+        internal PdfSecurityHandler SecurityHandler
         {
             get
             {
@@ -1327,7 +1327,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal string ChangeEmulator
+        internal string FileVersion
         {
             get
             {
@@ -1351,7 +1351,15 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal StubQueue Publish
+        internal PdfCosDictionary Trailer
+        {
+            get
+            {
+                return _xrefs[0];
+            }
+        }
+
+        internal StubQueue Root
         {
             get
             {
@@ -1359,7 +1367,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionary OrderToolbox
+        internal PdfCosDictionary OptionalContentProperties
         {
             get
             {
@@ -1383,7 +1391,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal MenuItemEventArgs[] ResolveComponent
+        internal Disk[] CrossReferenceEntries
         {
             get
             {
@@ -1399,7 +1407,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int UnregisterDomain
+        internal int TotalPageCount
         {
             get
             {
@@ -1433,9 +1441,9 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (_xrefEntries[i] != null)
                             {
-                                if (_xrefEntries[i].ReduceTemplate == 'n')
+                                if (_xrefEntries[i].EditEditor == 'n')
                                 {
-                                    if ((_xrefEntries[i].DeployIcon < 0) || (_xrefEntries[i].DeployIcon >= _sr.Length))
+                                    if ((_xrefEntries[i].SplitControl < 0) || (_xrefEntries[i].SplitControl >= _sr.Length))
                                     {
                                         result = false;
                                         break;
@@ -1454,13 +1462,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (_xrefEntries == null)
             {
-                _xrefEntries = new MenuItemEventArgs[length];
+                _xrefEntries = new Disk[length];
             }
             else
             {
                 if (length > _xrefEntries.Length)
                 {
-                    MenuItemEventArgs[] newXrefEntries = new MenuItemEventArgs[length];
+                    Disk[] newXrefEntries = new Disk[length];
                     Array.Copy(_xrefEntries, 0, newXrefEntries, 0, _xrefEntries.Length);
                     _xrefEntries = newXrefEntries;
                 }
@@ -1598,7 +1606,7 @@ namespace Mivoza.Pdf.NetStandard
         bool AddSolution(byte[] block)
         {
             byte[] signaturebuf = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
-            int i = _sr.SearchEmulator(block);
+            int i = _sr.AllocateConnection(block);
 
             if (AssemblySerializer.BatchBuildGroup(block, 0, signaturebuf) == -1)
             {
@@ -1668,7 +1676,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (_xrefEntries[i2] == null)
                     {
-                        _xrefEntries[i2] = new MenuItemEventArgs(objOffset, objGenNum, entryType);
+                        _xrefEntries[i2] = new Disk(objOffset, objGenNum, entryType);
                     }
                 }
             }
@@ -1753,6 +1761,14 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                 }
+
+                // A cross-reference stream is never encrypted, so it is kept as read here and not
+                // read again through the security handler.
+                Disk xrefStreamEntry = GetXrefEntry(xrefStream.AllocateToolbar);
+                if ((xrefStreamEntry != null) && (xrefStreamEntry.CosObject == null))
+                {
+                    xrefStreamEntry.CosObject = xrefStream;
+                }
             }
 
             return result;
@@ -1813,14 +1829,14 @@ namespace Mivoza.Pdf.NetStandard
 
                     int column3data = (col3size == 0) ? 0 : c3data;
 
-                    _xrefEntries[i] = new MenuItemEventArgs(column2data, column3data, type);
+                    _xrefEntries[i] = new Disk(column2data, column3data, type);
                 }
             }
 
             return true;
         }
 
-        internal PdfCosObject ChangeBookmark(PdfCosIndirectReference objRef, PdfSecurityHandler securityHandler, bool resolveOdjectsLocation = true)
+        internal PdfCosObject ResolveReference(PdfCosIndirectReference objRef, PdfSecurityHandler securityHandler, bool resolveOdjectsLocation = true)
         {
             PdfCosObject obj = null;
 
@@ -1828,18 +1844,18 @@ namespace Mivoza.Pdf.NetStandard
 
             if ((objectNum > 0) && (objectNum < _xrefEntries.Length))
             {
-                MenuItemEventArgs xrefEntry = _xrefEntries[(int)objectNum];
+                Disk xrefEntry = _xrefEntries[(int)objectNum];
 
                 if (xrefEntry != null)
                 {
-                    obj = xrefEntry.UpdateDockingPane;
+                    obj = xrefEntry.CosObject;
 
                     PdfCosStream stream = obj as PdfCosStream;
                     bool isObjectStream = ((stream != null) && (stream.SplitAssembly)) && resolveOdjectsLocation;
 
                     if ((obj == null) || isObjectStream)
                     {
-                        switch (xrefEntry.ReduceTemplate)
+                        switch (xrefEntry.EditEditor)
                         {
                             case 'f':
                                 {
@@ -1849,12 +1865,12 @@ namespace Mivoza.Pdf.NetStandard
 
                             case 'o':
                                 {
-                                    PdfCosIndirectReference container = new PdfCosIndirectReference((int)xrefEntry.DeployIcon, 0);
-                                    PdfCosStream objrec = ChangeBookmark(container, securityHandler) as PdfCosStream;
+                                    PdfCosIndirectReference container = new PdfCosIndirectReference((int)xrefEntry.SplitControl, 0);
+                                    PdfCosStream objrec = ResolveReference(container, securityHandler) as PdfCosStream;
                                     if (objrec != null)
                                     {
                                         QuotePackage(objrec, (int)objectNum);
-                                        obj = _xrefEntries[objectNum].UpdateDockingPane;
+                                        obj = _xrefEntries[objectNum].CosObject;
                                         PdfCosDictionary objcontentdict = obj as PdfCosDictionary;
 
                                         if (objcontentdict != null)
@@ -1862,7 +1878,7 @@ namespace Mivoza.Pdf.NetStandard
                                             PdfCosDictionaryContainer container1 = new PdfCosDictionaryContainer(objcontentdict);
                                             container1.AllocateToolbar = objectNum;
                                             container1.OriginalObjectNumber = objectNum;
-                                            _xrefEntries[objectNum].UpdateDockingPane = container1;
+                                            _xrefEntries[objectNum].CosObject = container1;
                                             obj = container1;
                                         }
                                     }
@@ -1872,7 +1888,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             case 'n':
                                 {
-                                    long n = _sr.Seek(xrefEntry.DeployIcon, SeekOrigin.Begin);
+                                    long n = _sr.Seek(xrefEntry.SplitControl, SeekOrigin.Begin);
                                     obj = _lexer.ReduceContext(_commonBuffer, resolveOdjectsLocation);
 
                                     bool loadStreamData = ((obj is PdfCosStream) && ((obj as PdfCosStream).ReduceNode > 0) && ((obj as PdfCosStream).InternalStream == null)) && resolveOdjectsLocation;
@@ -1885,7 +1901,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                         if (lengthIndRef1 != null)
                                         {
-                                            PdfCosNumber length = ChangeBookmark(lengthIndRef1, securityHandler) as PdfCosNumber;
+                                            PdfCosNumber length = ResolveReference(lengthIndRef1, securityHandler) as PdfCosNumber;
 
                                             if (length != null)
                                             {
@@ -1899,7 +1915,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                         }
 
-                        xrefEntry.UpdateDockingPane = obj;
+                        xrefEntry.CosObject = obj;
                     }
                 }
             }
@@ -1947,11 +1963,11 @@ namespace Mivoza.Pdf.NetStandard
                 objrecstr.Seek(recfirst + recOffsets[i], SeekOrigin.Begin);
 
                 PdfCosObject obj = lobjstmlxr.PrintBitmap(_commonBuffer, recObjNums[i]);
-                if ((_xrefEntries[recObjNums[i]] != null) && (_xrefEntries[recObjNums[i]].ReduceTemplate == 'o'))
+                if ((_xrefEntries[recObjNums[i]] != null) && (_xrefEntries[recObjNums[i]].EditEditor == 'o'))
                 {
-                    if (_xrefEntries[recObjNums[i]].DeployIcon == objrec.AllocateToolbar)
+                    if (_xrefEntries[recObjNums[i]].SplitControl == objrec.AllocateToolbar)
                     {
-                        _xrefEntries[recObjNums[i]].UpdateDockingPane = obj;
+                        _xrefEntries[recObjNums[i]].CosObject = obj;
                     }
                 }
             }
@@ -1963,21 +1979,21 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (_xrefEntries[i] != null)
                 {
-                    if (_xrefEntries[i].UpdateDockingPane != null)
+                    if (_xrefEntries[i].CosObject != null)
                     {
-                        switch (_xrefEntries[i].UpdateDockingPane.Type)
+                        switch (_xrefEntries[i].CosObject.Type)
                         {
                             case PdfCosObjectType.Cos:
                             case PdfCosObjectType.Dictionary:
                                 {
-                                    GenerateLine(_xrefEntries[i].UpdateDockingPane as PdfCosDictionary);
+                                    GenerateLine(_xrefEntries[i].CosObject as PdfCosDictionary);
 
                                     break;
                                 }
 
                             case PdfCosObjectType.Array:
                                 {
-                                    CleanBookmark(_xrefEntries[i].UpdateDockingPane as PdfCosArray);
+                                    CleanBookmark(_xrefEntries[i].CosObject as PdfCosArray);
 
                                     break;
                                 }
@@ -1995,7 +2011,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.IndirectReference:
                         {
-                            PdfCosObject obj = ChangeBookmark(context[keyName] as PdfCosIndirectReference, _securityHandler);
+                            PdfCosObject obj = ResolveReference(context[keyName] as PdfCosIndirectReference, _securityHandler);
 
                             if (obj == null)
                             {
@@ -2030,7 +2046,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.IndirectReference:
                         {
-                            PdfCosObject obj = ChangeBookmark(tempArray[i] as PdfCosIndirectReference, _securityHandler);
+                            PdfCosObject obj = ResolveReference(tempArray[i] as PdfCosIndirectReference, _securityHandler);
 
                             if (obj == null)
                             {
@@ -2057,7 +2073,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int RebuildSelection(long matchedKidNode)
+        internal int GetPageIndex(long matchedKidNode)
         {
             return _pagesTemp.IndexOf(matchedKidNode);
         }
@@ -2093,7 +2109,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (kidsIndRef != null)
                     {
-                        kids = ChangeBookmark(kidsIndRef, _securityHandler) as PdfCosArray;
+                        kids = ResolveReference(kidsIndRef, _securityHandler) as PdfCosArray;
                     }
                 }
                 if (kids == null)
@@ -2108,7 +2124,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (resultIndRef != null)
                         {
-                            result = ChangeBookmark(resultIndRef, _securityHandler) as PdfCosDictionary;
+                            result = ResolveReference(resultIndRef, _securityHandler) as PdfCosDictionary;
                         }
                     }
 
@@ -2159,7 +2175,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosObjectType objectType = obj.Type;
                                 if (objectType == PdfCosObjectType.IndirectReference)
                                 {
-                                    obj = this.ChangeBookmark(obj as PdfCosIndirectReference, _securityHandler);
+                                    obj = this.ResolveReference(obj as PdfCosIndirectReference, _securityHandler);
                                     if (obj != null)
                                     {
                                         PdfCosObject s = dsr[keys[i]];
@@ -2197,7 +2213,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosObjectType objectType = obj.Type;
                                 if (objectType == PdfCosObjectType.IndirectReference)
                                 {
-                                    obj = this.ChangeBookmark(obj as PdfCosIndirectReference, _securityHandler);
+                                    obj = this.ResolveReference(obj as PdfCosIndirectReference, _securityHandler);
                                     if (obj != null)
                                     {
                                         if (obj.Type == PdfCosObjectType.Cos)
@@ -2396,10 +2412,10 @@ namespace Mivoza.Pdf.NetStandard
                 objectNumber = ee[0];
                 objectType = ee[1];
                 inUseInstanceLocation = ee[2];
-                _xrefEntries[objectNumber] = new MenuItemEventArgs(inUseInstanceLocation, (int)objectType, 'n');
+                _xrefEntries[objectNumber] = new Disk(inUseInstanceLocation, (int)objectType, 'n');
             }
 
-            _xrefEntries[0] = new MenuItemEventArgs(0, 65536, 'f');
+            _xrefEntries[0] = new Disk(0, 65536, 'f');
 
             return true;
         }
@@ -2510,16 +2526,16 @@ namespace Mivoza.Pdf.NetStandard
 
             if (rootIndirectReference != null)
             {
-                MenuItemEventArgs rootXrefEntry = GetXrefEntry(rootIndirectReference.ObjectNumber);
+                Disk rootXrefEntry = GetXrefEntry(rootIndirectReference.ObjectNumber);
 
                 if (rootXrefEntry != null)
                 {
-                    _root = new StubQueue(rootXrefEntry.UpdateDockingPane as PdfCosDictionary);
+                    _root = new StubQueue(rootXrefEntry.CosObject as PdfCosDictionary);
                 }
             }
         }
 
-        private MenuItemEventArgs GetXrefEntry(long objectNumber)
+        private Disk GetXrefEntry(long objectNumber)
         {
             if ((_xrefEntries == null) || (objectNumber < 0) || (objectNumber >= _xrefEntries.Length))
             {

@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			BitmapManager reader = new BitmapManager(stream);
 			ProjectInfo header = ReadHeader(reader);
-			VectorLayout extMetrics = ReadExtendedMetrics(reader, header.generatorCount);
-			string fullname = ReadFontName(reader, header.nameToken);
+			VectorLayout extMetrics = ReadExtendedMetrics(reader, (long)header.generatorCount);
+			string fullname = ReadFontName(reader, (long)header.nameToken);
 
 			int startIndex;
 			int endIndex;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Widths cover the character codes from the first to the last character in the header,
 			// one value per code.
-			int[] widths = ReadCharWidths(reader, header.optionsCache, header.optionsHandle, header.syncObjectCount);
+			int[] widths = ReadCharWidths(reader, (long)header.optionsCache, header.optionsHandle, header.syncObjectCount);
 
 			ControlProvider fontMetrics = new ControlProvider
 			{

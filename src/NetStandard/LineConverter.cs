@@ -3,21 +3,21 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class LineConverter
+	internal class XfdfDocument
 	{
 		string m_href;
 		string m_pdfFile;
-		ToolboxProvider m_fields;
+		XfdfFieldCollection m_fields;
 		/// <summary>
 		/// Starts true, so IsXMLFile changes nothing unless it has been set false.
 		/// </summary>
 		bool m_formsPresent = true;
 
-		internal LineConverter()
+		internal XfdfDocument()
 		{
 			m_href = "";
 		}
-		internal LineConverter(Stream source)
+		internal XfdfDocument(Stream source)
 		{
 			m_href = "";
 			LoadContent(source);
@@ -25,16 +25,16 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal string PdfFile { get => m_href; set => m_href = value; }
 		internal string PdfFileName => m_pdfFile;
-		internal ToolboxProvider Fields => m_fields;
+		internal XfdfFieldCollection Fields => m_fields;
 
-		internal static LineConverter Load(Stream stream)
+		internal static XfdfDocument Load(Stream stream)
 		{
 			return Load("", stream);
 		}
 
-		internal static LineConverter Load(string baseFileName, Stream sourceStream)
+		internal static XfdfDocument Load(string baseFileName, Stream sourceStream)
 		{
-			var result = new LineConverter();
+			var result = new XfdfDocument();
 
 			try
 			{

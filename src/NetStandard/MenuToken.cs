@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 				char[] uniValues = null;
 				for (int i = 0; i < 256; i++)
 				{
-					uniValues = baseEncoding.Pop(i);
+					uniValues = baseEncoding.UpdateDockingPane(i);
 					_charMap[i] = new string(uniValues);
 					_charUsage[i] = 1;
 				}
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
 			return -1;
 		}
 
-		internal override char[] Pop(int index)
+		internal override char[] UpdateDockingPane(int index)
 		{
 			string uniValue = "";
 			if (_charMap.ContainsKey(index))
@@ -128,17 +128,17 @@ namespace Mivoza.Pdf.NetStandard
 			return uniValue.ToCharArray();
 		}
 
-		internal override byte[] Route(string text)
+		internal override byte[] ReplaceDeployment(string text)
 		{
 			return null;
 		}
 
-		internal override int Route(string text, byte[] dataOut)
+		internal override int ReplaceDeployment(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal override string Trace(byte[] data, int dataIndex, int length)
+		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

@@ -640,12 +640,12 @@ namespace Mivoza.Pdf.NetStandard
             this.height = height;
         }
 
-        internal int getHeight()
+        internal int DeployIcon()
         {
             return height;
         }
 
-        internal int getWidth()
+        internal int SaveIcon()
         {
             return width;
         }
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.NetStandard
             return bytes[y][x];
         }
 
-        internal sbyte[][] GetArray()
+        internal sbyte[][] UpdateDockingPane()
         {
             return bytes;
         }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 			return -1;
 		}
 
-		internal override char[] Pop(int index)
+		internal override char[] UpdateDockingPane(int index)
 		{
 			string uniValue = "";
 			// Unknown codes decode to an empty array, not null, so callers can append without
@@ -51,17 +51,17 @@ namespace Mivoza.Pdf.NetStandard
 			return uniValue.ToCharArray();
 		}
 
-		internal override byte[] Route(string text)
+		internal override byte[] ReplaceDeployment(string text)
 		{
 			return null;
 		}
 
-		internal override int Route(string text, byte[] dataOut)
+		internal override int ReplaceDeployment(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal override string Trace(byte[] data, int dataIndex, int length)
+		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

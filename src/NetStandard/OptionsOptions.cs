@@ -3,14 +3,14 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// One XML form field; Fields holds child fields before flattening and stays null for leaves.
 	/// </summary>
-	internal class OptionsOptions
+	internal class XfdfFieldEntry
 	{
 		string m_name;
 		string m_value;
-		ToolboxProvider m_fields;
+		XfdfFieldCollection m_fields;
 		string[] m_values;
 
-		internal OptionsOptions(string name, string value, string[] values)
+		internal XfdfFieldEntry(string name, string value, string[] values)
 		{
 			m_name = name;
 			m_value = value;
@@ -20,6 +20,6 @@ namespace Mivoza.Pdf.NetStandard
 		internal string Name { get => m_name; set => m_name = value; }
 		internal string Value { get => m_value; set => m_value = value; }
 		internal string[] Values { get => m_values; set => m_values = value; }
-		internal ToolboxProvider Fields {  get => m_fields; set => m_fields = value; }
+		internal XfdfFieldCollection Fields {  get => m_fields; set => m_fields = value; }
 	}
 }

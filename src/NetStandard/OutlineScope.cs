@@ -18,7 +18,7 @@ internal class OutlineScope
         
         private DialogOptions mode;
 
-        private SelectionSettings level = null;
+        private SelectionSettings level;
         private byte[]  workBuffer ;
         private Stream  baseStream;
 

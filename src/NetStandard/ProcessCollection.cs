@@ -171,11 +171,22 @@ namespace Mivoza.Pdf.NetStandard
             switch (m_ColorType)
             {
                 case 0:
-                    pdfStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                    break;
-
                 case 2:
-                    pdfStream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+                    pdfStream[PdfNames.ColorSpace] = m_ColorType == 0 ? PdfNames.DeviceGray : PdfNames.DeviceRGB;
+                    // tRNS holds the one transparent colour, a 16-bit sample a component; it
+                    // becomes a colour key mask.
+                    if (m_TransparencyColor != null)
+                    {
+                        var key = m_TransparencyColor.ToArray();
+                        var mask = new PdfCosArray();
+                        for (int i = 0; i + 1 < key.Length; i += 2)
+                        {
+                            int sample = (key[i] << 8) | key[i + 1];
+                            mask.Add(new PdfCosNumber(sample));
+                            mask.Add(new PdfCosNumber(sample));
+                        }
+                        pdfStream[PdfNames.Mask] = mask;
+                    }
                     break;
 
                 case 3:
@@ -194,50 +205,19 @@ namespace Mivoza.Pdf.NetStandard
                         decodedTransparencyData = new PdfBlockStream();
                         var transparencyColor = m_TransparencyColor.ToArray();
 
-                        switch (m_BitsPerComponent)
+                        // Rows start on a byte boundary; each index takes m_BitsPerComponent bits,
+                        // high bits first. Indexes past the tRNS entries are opaque.
+                        int rowLength = (m_Width*m_BitsPerComponent + 7)/8;
+                        byte[] row = new byte[rowLength];
+                        for (int y = 0; y < m_Height; y++)
                         {
-                            case 4:
-                                for (int i = 0; i < m_Width*m_Height; i += 2)
-                                {
-                                    int data = m_ImageData.ReadByte();
-
-                                    int index = (data >> 4) & 15;
-                                    if (index >= 0 && index < transparencyColor.Length)
-                                    {
-                                        decodedTransparencyData.WriteByte(transparencyColor[index]);
-                                    }
-                                    else
-                                    {
-                                        decodedTransparencyData.WriteByte(255);
-                                    }
-
-                                    index = data & 15;
-                                    if (index >= 0 && index < transparencyColor.Length)
-                                    {
-                                        decodedTransparencyData.WriteByte(transparencyColor[index]);
-                                    }
-                                    else
-                                    {
-                                        decodedTransparencyData.WriteByte(255);
-                                    }
-                                }
-                                break;
-
-                            case 8:
-                                for (int i = 0; i < m_Width*m_Height; i++)
-                                {
-                                    int data = m_ImageData.ReadByte();
-
-                                    if (data >= 0 && data < transparencyColor.Length)
-                                    {
-                                        decodedTransparencyData.WriteByte(transparencyColor[data]);
-                                    }
-                                    else
-                                    {
-                                        decodedTransparencyData.WriteByte(255);
-                                    }
-                                }
-                                break;
+                            m_ImageData.Read(row, 0, rowLength);
+                            for (int x = 0; x < m_Width; x++)
+                            {
+                                int bit = x*m_BitsPerComponent;
+                                int index = (row[bit >> 3] >> (8 - m_BitsPerComponent - (bit & 7))) & ((1 << m_BitsPerComponent) - 1);
+                                decodedTransparencyData.WriteByte(index < transparencyColor.Length ? transparencyColor[index] : (byte) 255);
+                            }
                         }
 
                         decodedTransparencyData.Position = 0;
@@ -329,8 +309,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (m_BitsPerComponent == 16)
                         {
                             byte alphaMSB = transparencyData[i*(bytesPerPixel + 1)*16/8 + bytesPerPixel*16/8];
-                            byte alphaLSB = transparencyData[i*(bytesPerPixel + 1)*16/8 + bytesPerPixel*16/8 + 1];
-                            alpha = (byte) ((alphaMSB + alphaLSB)/2);
+                            alpha = alphaMSB;
                         }
 
                         output.WriteByte(alpha);

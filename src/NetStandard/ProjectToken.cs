@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	internal class ProjectToken
 	{
 		Mivoza.Pdf.Core.Xml.XmlDocument m_xmlDoc;
-		ToolboxProvider m_fields;
+		XfdfFieldCollection m_fields;
 		string m_pdfFile;
 
 		internal ProjectToken(Mivoza.Pdf.Core.Xml.XmlDocument xmlDoc)
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 			m_xmlDoc = xmlDoc;
 		}
 
-		internal ToolboxProvider Fields => m_fields;
+		internal XfdfFieldCollection Fields => m_fields;
 		internal string PdfFile => m_pdfFile;
 
 		internal void Load()
@@ -43,16 +43,16 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads the nested tree first, then flattens it into dotted leaf names.
 		/// </summary>
-		private ToolboxProvider LoadFields(List<XmlNode> fields)
+		private XfdfFieldCollection LoadFields(List<XmlNode> fields)
 		{
 			var fields2 = this.ReadFields(fields);
 			fields2 = this.FlattenFields(fields2);
 			return fields2;
 		}
 
-		private ToolboxProvider ReadFields(List<XmlNode> fieldNodes)
+		private XfdfFieldCollection ReadFields(List<XmlNode> fieldNodes)
 		{
-			var result = new ToolboxProvider(null);
+			var result = new XfdfFieldCollection(null);
 
 			var nameAttribute = new XmlName("name");
 			for (int i = 0; i < fieldNodes.Count; i++)
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 				// children.
 				if (fieldName.Length > 0)
 				{
-					var field = new OptionsOptions(fieldName, fieldValue, null);
+					var field = new XfdfFieldEntry(fieldName, fieldValue, null);
 					result.Add(field);
 					var childFields = fieldNode.SelectNodes(new string[1] { "field" });
 					// A field with child field elements takes no value of its own.
@@ -103,9 +103,9 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		private ToolboxProvider FlattenFields(ToolboxProvider fields)
+		private XfdfFieldCollection FlattenFields(XfdfFieldCollection fields)
 		{
-			ToolboxProvider result = new ToolboxProvider(null);
+			XfdfFieldCollection result = new XfdfFieldCollection(null);
 			for (int i = 0; i < fields.Count; i++)
 			{
 				ProcessField(result, fields[i].Name, fields[i]);
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// A field with children is replaced by its leaves, for example "a" with child "b" becomes
 		/// "a.b"; a field with an empty child list is kept as a leaf.
 		/// </summary>
-		private void ProcessField(ToolboxProvider fields, string baseFieldName, OptionsOptions field)
+		private void ProcessField(XfdfFieldCollection fields, string baseFieldName, XfdfFieldEntry field)
 		{
 			if (field.Fields != null)
 			{
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			var newField = new OptionsOptions(baseFieldName, field.Value, field.Values);
+			var newField = new XfdfFieldEntry(baseFieldName, field.Value, field.Values);
 			fields.Add(newField);
 		}
 	}

@@ -1,26 +1,25 @@
 using System.IO;
 using Mivoza.Pdf.Core.Cos;
-using System.Security.Cryptography;
 using Mivoza.Pdf.Core;
+using JBig2Decoder.NETStandard;
 
 namespace Mivoza.Pdf.NetStandard{
+    /// <summary>
+    /// JBIG2Decode filter; the JBIG2 decoding itself is done by the JBig2Decoder.NETStandard package.
+    /// </summary>
     internal class QueueResolver
     {
-        private ConfigFactory globalContext;
+        private byte[] globals;
 
         internal QueueResolver(PdfCosDictionary decodeParms)
         {
-            this.globalContext = null;
+            this.globals = null;
             if (decodeParms != null)
             {
                 PdfCosStream stream = decodeParms[PdfNames.JBIG2Globals] as PdfCosStream;
                 if (stream != null)
                 {
-                    byte[] globals = (stream.DecodedStream as PdfBlockStream).ToArray();
-
-                    this.globalContext = PageOptions.BatchBuildGroup(PcitureType.currentUrl, null);
-
-                    PageOptions.ProcessQueue(this.globalContext, globals);
+                    this.globals = (stream.DecodedStream as PdfBlockStream).ToArray();
                 }
             }
         }
@@ -31,21 +30,22 @@ namespace Mivoza.Pdf.NetStandard{
 
             int bytesRead = source.Read(input, 0, input.Length);
 
-            ConfigFactory context = PageOptions.BatchBuildGroup(PcitureType.currentUrl, this.globalContext);
-
-            int result = PageOptions.ProcessQueue(context, input);
-
-            int size = ResourceSet.ReduceAction(context);
-
-            ClientConverter encoded = ResourceSet.OpenComponent(context);
-
-            // invert the bits.
-            for (int i = 0; i < encoded.windowDisposed.Length; i++)
+            JBIG2StreamDecoder decoder = new JBIG2StreamDecoder();
+            if (this.globals != null)
             {
-                encoded.windowDisposed[i] = (byte)(encoded.windowDisposed[i] ^ 0xFF);
+                decoder.SetGlobalData(this.globals);
             }
 
-            output.Write(encoded.windowDisposed, 0, encoded.windowDisposed.Length);
+            int width, height;
+            byte[] encoded = decoder.DecodeJBIG2(input, out width, out height);
+
+            // invert the bits.
+            for (int i = 0; i < encoded.Length; i++)
+            {
+                encoded[i] = (byte)(encoded[i] ^ 0xFF);
+            }
+
+            output.Write(encoded, 0, encoded.Length);
         }
     }
 }

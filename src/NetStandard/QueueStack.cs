@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
@@ -26,7 +29,6 @@ namespace Mivoza.Pdf.NetStandard
         private const byte nextGenerator = 10;
         private const byte optionsHandle = 11;
         private const byte syncObjectCount = 12;
-        private FileContext dataSet;
         private int rootGenerator;
         private int rootWindow;
         private int userDataCollection;
@@ -62,6 +64,47 @@ namespace Mivoza.Pdf.NetStandard
             // example, a width of 10 gives (10 + 7) / 8 = 2 bytes, and a width of 8 gives exactly
             // 1. The width must not be negative.
             this.lastCaption = (dataMap + 7) / 8;
+        }
+
+        /// <summary>
+        /// Decodes the fax strips (Group 4, or Modified Huffman with byte-aligned rows) into rows
+        /// of lastCaption bytes, 1 bits for black runs.
+        /// </summary>
+        internal PdfBlockStream OrderToolbox()
+        {
+            PdfCosDictionary parameters = new PdfCosDictionary();
+            parameters[PdfNames.Columns] = new PdfCosNumber(currentUrl);
+            parameters[PdfNames.K] = new PdfCosNumber(dataDisposed == EditorDesigner.windowDisposed ? -1 : 0);
+            parameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+            if (dataDisposed == EditorDesigner.dataMap)
+            {
+                parameters[PdfNames.EncodedByteAlign] = new PdfCosBoolean(true);
+            }
+
+            PdfBlockStream output = new PdfBlockStream();
+            int rowsLeft = this.dataMap;
+            for (int i = 0; i < windowDisposed.Count && rowsLeft > 0; i++)
+            {
+                int rows = addressPosition > 0 ? System.Math.Min(addressPosition, rowsLeft) : rowsLeft;
+                parameters[PdfNames.Rows] = new PdfCosNumber(rows);
+                byte[] strip = windowDisposed[i];
+                // Fill order 2 stores the first pixel in the lowest bit of each byte.
+                if (namesInstance == 2)
+                {
+                    strip = (byte[])strip.Clone();
+                    for (int j = 0; j < strip.Length; j++)
+                    {
+                        int b = strip[j];
+                        b = ((b & 0xF0) >> 4) | ((b & 0x0F) << 4);
+                        b = ((b & 0xCC) >> 2) | ((b & 0x33) << 2);
+                        strip[j] = (byte)(((b & 0xAA) >> 1) | ((b & 0x55) << 1));
+                    }
+                }
+                new StreamSet(parameters).SortBuilder(new MemoryStream(strip), output);
+                rowsLeft -= rows;
+            }
+            output.Position = 0;
+            return output;
         }
     }
 }

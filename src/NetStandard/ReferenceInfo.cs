@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// The prohibited and direction checks must run after normalisation, because
 			// normalising can produce characters the raw text did not contain.
-			addressResult = new StringBuilder(ComponentContext.ReplaceDeployment(addressResult.ToString()));
+			addressResult = new StringBuilder(addressResult.ToString().Normalize(NormalizationForm.FormKC));
 
 			// Entries in these tables are either one character or an inclusive start/end pair;
 			// entries of any other length are ignored.

@@ -8,7 +8,7 @@ using Mivoza.Pdf.PdfFunctions;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ServerService
+	internal class SVGConverter
 	{
 		/// <summary>
 		/// Finds the element whose id matches the reference in the given attribute, searching only
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// returned node is modified: the referrer's "mask" and "transform" attributes are copied
 		/// onto it, overwriting its own, and the change persists in the shared tree.
 		/// </summary>
-		internal static XmlNode BatchBuildAddin(XmlNode currentCancel, XmlName previousManager)
+		internal static XmlNode GetElementById(XmlNode currentCancel, XmlName previousManager)
 		{
 			XmlNode clipPath = null;
 			XmlName idName = new XmlName("id");
@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Finds an element by name and id, both as a direct child of each ancestor and inside that
 		/// ancestor's "defs". The attribute value is resolved through the inherited style lookup
-		/// (AllocateDomain), so it may come from a parent, an inline style or the stylesheet.
+		/// (GetStyleAttributeValue), so it may come from a parent, an inline style or the stylesheet.
 		/// </summary>
 		internal static XmlNode FreeReference(XmlNode currentCancel, XmlName previousManager, string activeNode)
 		{
 			XmlNode clipPath = null;
 			XmlName idName = new XmlName("id");
 
-			string clipID = AllocateDomain(currentCancel, previousManager);
+			string clipID = GetStyleAttributeValue(currentCancel, previousManager);
 
 			if (!String.IsNullOrEmpty(clipID))
 			{
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Same search as FreeReference, but fixed to "clipPath" elements and reading the reference
 		/// only from the element's own attribute, with no inheritance.
 		/// </summary>
-		internal static XmlNode BatchBuildTextFile(XmlNode currentCancel, XmlName previousManager)
+		internal static XmlNode GetClipPathElement(XmlNode currentCancel, XmlName previousManager)
 		{
 			XmlNode clipPath = null;
 			XmlName idName = new XmlName("id");
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// mask when the element references a mask whose first child is an image. Remote "http"
 		/// references, other data encodings and other formats are ignored, and null is returned.
 		/// </summary>
-		internal static PdfImage DeletePage(XmlNode currentCancel, XmlName previousManager, string activeNode)
+		internal static PdfImage CreateImg(XmlNode currentCancel, XmlName previousManager, string activeNode)
 		{
 			PdfImage img = null;
 			XmlName nameid = new XmlName("id");
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				XmlNode maskNode;
 
-				maskNode = ServerService.FreeReference(currentCancel, new XmlName("mask"), "mask");
+				maskNode = SVGConverter.FreeReference(currentCancel, new XmlName("mask"), "mask");
 
 				if (maskNode != null)
 				{
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// Mask images are resolved with the same attribute name and base path
 							// as the main image, and recursion can nest masks further.
-							PdfImage pm = DeletePage(maskNode.ChildNodes[0], previousManager, activeNode);
+							PdfImage pm = CreateImg(maskNode.ChildNodes[0], previousManager, activeNode);
 
 							if (pm != null)
 							{
@@ -444,10 +444,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static PdfColor EditEditor(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
-			double x1 = ReduceReference(currentCancel, new XmlName("x1"), 0);
-			double y1 = ReduceReference(currentCancel, new XmlName("y1"), 0);
-			double x2 = ReduceReference(currentCancel, new XmlName("x2"), 1);
-			double y2 = ReduceReference(currentCancel, new XmlName("y2"), 1);
+			double x1 = GetAttributeValue(currentCancel, new XmlName("x1"), 0);
+			double y1 = GetAttributeValue(currentCancel, new XmlName("y1"), 0);
+			double x2 = GetAttributeValue(currentCancel, new XmlName("x2"), 1);
+			double y2 = GetAttributeValue(currentCancel, new XmlName("y2"), 1);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -481,11 +481,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static PdfColor HidePane(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
-			double cx = ReduceReference(currentCancel, new XmlName("cx"), 0);
-			double cy = ReduceReference(currentCancel, new XmlName("cy"), 0);
-			double r = ReduceReference(currentCancel, new XmlName("r"), .5);
-			double fx = ReduceReference(currentCancel, new XmlName("fx"), 1);
-			double fy = ReduceReference(currentCancel, new XmlName("fy"), 1);
+			double cx = GetAttributeValue(currentCancel, new XmlName("cx"), 0);
+			double cy = GetAttributeValue(currentCancel, new XmlName("cy"), 0);
+			double r = GetAttributeValue(currentCancel, new XmlName("r"), .5);
+			double fx = GetAttributeValue(currentCancel, new XmlName("fx"), 1);
+			double fy = GetAttributeValue(currentCancel, new XmlName("fy"), 1);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
 			for (int j = 0; j < currentCancel.ChildNodes.Count; j++)
 			{
 				XmlNode stop = currentCancel.ChildNodes[j];
-				double curOffset = ReduceReference(stop, new XmlName("offset"), 0, out isPerc);
+				double curOffset = GetAttributeValue(stop, new XmlName("offset"), 0, out isPerc);
 
 				// Percentage offsets are brought into 0..1, so "50%" becomes 0.5.
 				if (isPerc)
@@ -564,8 +564,8 @@ namespace Mivoza.Pdf.NetStandard
 				exFunc.Exponent = 1;
 				exFunc.Domain = new double[] { 0, 1 };
 
-				exFunc.C0 = stopColor[0].AllocateDomain;
-				exFunc.C1 = stopColor[1].AllocateDomain;
+				exFunc.C0 = stopColor[0].InsertContext;
+				exFunc.C1 = stopColor[1].InsertContext;
 
 				finalFunc = exFunc;
 			}
@@ -583,8 +583,8 @@ namespace Mivoza.Pdf.NetStandard
 					exFunc.Exponent = 1;
 					exFunc.Domain = new double[] { 0, 1 };
 
-					exFunc.C0 = stopColor[j].AllocateDomain;
-					exFunc.C1 = stopColor[j + 1].AllocateDomain;
+					exFunc.C0 = stopColor[j].InsertContext;
+					exFunc.C1 = stopColor[j + 1].InsertContext;
 
 					func.Functions.Add(exFunc);
 
@@ -610,39 +610,39 @@ namespace Mivoza.Pdf.NetStandard
 		/// is null when the stroke is absent, "none" or has zero width. A brush is null when the
 		/// fill is "none" or fill-opacity is 0. Other opacity values are read but not applied.
 		/// </summary>
-		internal static void ConnectDirectory(XmlNode currentCancel, XmlName previousManager, XmlName activeNode, PdfVisualRectangle namesInstance, out PdfPen outputInstance, out PdfBrush containerMap)
+		internal static void GetPenBrush(XmlNode currentCancel, XmlName previousManager, XmlName activeNode, PdfVisualRectangle namesInstance, out PdfPen outputInstance, out PdfBrush containerMap)
 		{
 			PdfColor stroke = null;
 
-			string strokeVal = AllocateDomain(currentCancel, previousManager);
+			string strokeVal = GetStyleAttributeValue(currentCancel, previousManager);
 			if (strokeVal.StartsWith("url"))
 				stroke = ExitForm(currentCancel, previousManager, namesInstance, null);
 			else
 				stroke = UnregisterServer(strokeVal, null);
 
-			string lwVal = AllocateDomain(currentCancel, new XmlName("stroke-width"));
+			string lwVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-width"));
 			double lw = 1;
 			if (lwVal.Length > 0)
-				lw = GenerateBookmark(lwVal, lw);
+				lw = GetAttributeValue(lwVal, lw);
 
-			string lcVal = AllocateDomain(currentCancel, new XmlName("stroke-linecap"));
+			string lcVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-linecap"));
 			PdfLineCap lc = PdfLineCap.Flat;
 
 			if (lcVal.Length > 0)
 				lc = ResolveProcess(lcVal, lc);
 
-			string ljVal = AllocateDomain(currentCancel, new XmlName("stroke-linejoin"));
+			string ljVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-linejoin"));
 			PdfLineJoin lj = PdfLineJoin.Miter;
 
 			if (ljVal.Length > 0)
 				lj = ChangeVector(ljVal, lj);
 
-			string lpOffVal = AllocateDomain(currentCancel, new XmlName("stroke-dashoffset"));
+			string lpOffVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-dashoffset"));
 			double lpOff = 0;
 			if (lpOffVal.Length > 0)
 				double.TryParse(lpOffVal, NumberStyles.Float, CultureInfo.InvariantCulture, out lpOff);
 
-			string lpDashVal = AllocateDomain(currentCancel, new XmlName("stroke-dasharray"));
+			string lpDashVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-dasharray"));
 			double[] lpDash = null;
 
 			if (lpDashVal.Length > 0)
@@ -668,13 +668,13 @@ namespace Mivoza.Pdf.NetStandard
 			// is created.
 			PdfColor fill = PdfRgbColor.Black;
 
-			string fillVal = AllocateDomain(currentCancel, activeNode);
+			string fillVal = GetStyleAttributeValue(currentCancel, activeNode);
 			if (fillVal.StartsWith("url"))
 				fill = ExitForm(currentCancel, activeNode, namesInstance, null);
 			else
 				fill = UnregisterServer(fillVal, PdfRgbColor.Black);
 
-			string fillOpacity = AllocateDomain(currentCancel, new XmlName("fill-opacity"));
+			string fillOpacity = GetStyleAttributeValue(currentCancel, new XmlName("fill-opacity"));
 			double fOpaInt = 1.0f;
 
 			if (fillOpacity.Length > 0)
@@ -742,11 +742,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// The default argument is not used: the parsed value falls back to 0, not to
 		/// previousManager.
 		/// </summary>
-		internal static double GenerateBookmark(string currentCancel, double previousManager)
+		internal static double GetAttributeValue(string currentCancel, double previousManager)
 		{
 			bool unused;
 
-			return GenerateBookmark(currentCancel, 0, out unused);
+			return GetAttributeOpacityValue(currentCancel, 0, out unused);
 		}
 
 		/// <summary>
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// the flag; the number itself is not divided. When parsing fails, TryParse sets result to
 		/// 0, so the default passed in is lost.
 		/// </summary>
-		internal static double GenerateBookmark(string currentCancel, double previousManager, out bool activeNode)
+		internal static double GetAttributeOpacityValue(string currentCancel, double previousManager, out bool activeNode)
 		{
 			activeNode = false;
 			double result = previousManager;
@@ -797,25 +797,25 @@ namespace Mivoza.Pdf.NetStandard
 			return result * mult;
 		}
 
-		internal static double ReduceReference(XmlNode currentCancel, XmlName previousManager, double activeNode)
+		internal static double GetAttributeValue(XmlNode currentCancel, XmlName previousManager, double activeNode)
 		{
 			bool unused;
 
-			return ReduceReference(currentCancel, previousManager, activeNode, out unused);
+			return GetAttributeValue(currentCancel, previousManager, activeNode, out unused);
 		}
 
 		/// <summary>
 		/// Returns the default only when the attribute is missing; a value that is present but
 		/// unparseable gives 0.
 		/// </summary>
-		internal static double ReduceReference(XmlNode currentCancel, XmlName previousManager, double activeNode, out bool namesInstance)
+		internal static double GetAttributeValue(XmlNode currentCancel, XmlName previousManager, double activeNode, out bool namesInstance)
 		{
 			namesInstance = false;
 
 			double result = activeNode;
 			string val = null;
 			if (currentCancel.Attributes.TryGetValue(previousManager, out val))
-				result = GenerateBookmark(val, activeNode, out namesInstance);
+				result = GetAttributeOpacityValue(val, activeNode, out namesInstance);
 
 			return result;
 		}
@@ -1367,7 +1367,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// "matrix" with fewer than six numbers throws, and a missing argument list in translate,
 		/// rotate or scale also throws. Returns null only when the attribute is absent.
 		/// </summary>
-		internal static PdfMatrix ChangeOutline(XmlNode currentCancel, XmlName previousManager)
+		internal static PdfMatrix GetTransform(XmlNode currentCancel, XmlName previousManager)
 		{
 			PdfMatrix result = null;
 			string val = null;
@@ -1443,7 +1443,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// rule, then the element-name rule. The first value set is kept. Returns "" when nothing
 		/// matches, so callers can check Length without a null test.
 		/// </summary>
-		internal static string AllocateDomain(XmlNode currentCancel, XmlName previousManager)
+		internal static string GetStyleAttributeValue(XmlNode currentCancel, XmlName previousManager)
 		{
 			string val = "";
 			Dictionary<string, string> resMap = new Dictionary<string, string>();
@@ -1516,7 +1516,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// in degrees, sweep extent in degrees]. Radii are returned after any enlargement, so
 		/// callers must use result[0] and result[1] rather than their own radii.
 		/// </summary>
-		internal static double[] AllocateConnection(PdfPoint currentCancel, PdfPoint previousManager, double activeNode, double namesInstance, double outputInstance, bool containerMap, bool keywordsToken)
+		internal static double[] GetCoords(PdfPoint currentCancel, PdfPoint previousManager, double activeNode, double namesInstance, double outputInstance, bool containerMap, bool keywordsToken)
 		{
 			double[] result = new double[6];
 

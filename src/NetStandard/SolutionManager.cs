@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
             else
             {
                 FunctionSettings webHelpFile = new FunctionSettings(this.namesInstance.UpdateDockingPane, windowDisposed && this.syncObjectID == null);
-                webHelpFile.currentColor += new DeploymentEventArgs(this.EnableQueue);
+                webHelpFile.StreamSaver += new DeploymentEventArgs(this.EnableQueue);
                 stream = webHelpFile;
             }
             stream[PdfNames.Subtype] = PdfNames.Image;
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.NetStandard
                             LineContext testDefinition = new LineContext((PdfCosDictionary)null);
                             for (int bf = 0; bf < this.currentColor.Count; bf++)
                             {
-                                testDefinition.ReplaceDeployment(null, false);
+                                testDefinition.Initialize(null, false);
                                 PdfBlockStream imageStream = testDefinition.AllocateStream(new MemoryStream(this.currentColor[bf]));
                                 if (dataMap == 2)
                                 {
@@ -647,13 +647,13 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     ccittParameters2[PdfNames.Rows] = new PdfCosNumber((double)this.lastCaption[BitmapScope.firstSession].UpdateDockingPane);
                                 }
-                                PartitionSettings g3FParser = new PartitionSettings(ccittParameters2);
+                                StreamSet g3FParser = new StreamSet(ccittParameters2);
                                 for (int ed = 0; ed < this.currentColor.Count; ed++)
                                 {
                                     PdfBlockStream faxedData = new PdfBlockStream();
-                                    g3FParser.RemoveReference(new PdfMemoryStream(this.currentColor[ed]), faxedData);
+                                    g3FParser.SortBuilder(new PdfMemoryStream(this.currentColor[ed]), faxedData);
                                     faxedData.WriteTo(pdfBlockStream);
-                                    g3FParser.SelectMenuItem();
+                                    g3FParser.OrderImage();
                                 }
                                 ccittParameters2[PdfNames.Rows] = null;
                             }
@@ -674,7 +674,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (this.currentUrl)
                 {
                     FunctionSettings alphaSettings = new FunctionSettings(this.namesInstance.UpdateDockingPane, windowDisposed);
-                    alphaSettings.currentColor += new DeploymentEventArgs(this.DisposeEditor);
+                    alphaSettings.StreamSaver += new DeploymentEventArgs(this.DisposeEditor);
                     alphaStream = alphaSettings;
                 }
                 else
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int j = 0; j < this.firstTimer.Length; j++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
-                            ServerResolver dataStream = new ServerResolver(currentUrl, this.reasonCollection[j]);
+                            PdfSubStream dataStream = new PdfSubStream(currentUrl, this.reasonCollection[j]);
                             num2 = dataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -802,7 +802,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int l = 0; l < this.firstTimer.Length; l++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
-                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[l]);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -909,10 +909,10 @@ namespace Mivoza.Pdf.NetStandard
                             rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
                             rgbCompression = 0;
                             compression = 0;
-                            instance.ReplaceDeployment(null, true);
+                            instance.Initialize(null, true);
                             instance.ReduceContext();
                             currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
-                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[l]);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -988,13 +988,13 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         PdfBlockStream pdfBlockStream = new PdfBlockStream();
                         PdfBlockStream fileChannel = new PdfBlockStream();
-                        PartitionSettings g3FParser = new PartitionSettings(ccittParameters);
+                        StreamSet g3FParser = new StreamSet(ccittParameters);
                         for (int m5 = 0; m5 < this.firstTimer.Length; m5++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[m5]), SeekOrigin.Begin);
-                            ServerResolver mergeChunkStream = new ServerResolver(currentUrl, this.reasonCollection[m5]);
+                            PdfSubStream mergeChunkStream = new PdfSubStream(currentUrl, this.reasonCollection[m5]);
                             pdfBlockStream.SetLength(0L, false);
-                            g3FParser.RemoveReference(mergeChunkStream, fileChannel);
+                            g3FParser.SortBuilder(mergeChunkStream, fileChannel);
                             fileChannel.WriteTo(pdfBlockStream);
                         }
                         pdfBlockStream.Position = 0L;
@@ -1032,7 +1032,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int j = 0; j < this.firstTimer.Length; j++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
-                            ServerResolver dataStream = new ServerResolver(currentUrl, this.reasonCollection[j]);
+                            PdfSubStream dataStream = new PdfSubStream(currentUrl, this.reasonCollection[j]);
                             num2 = dataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int l = 0; l < this.firstTimer.Length; l++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
-                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[l]);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -1135,10 +1135,10 @@ namespace Mivoza.Pdf.NetStandard
                             rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
                             rgbCompression = 0;
                             compression = 0;
-                            instance.ReplaceDeployment(null, true);
+                            instance.Initialize(null, true);
                             instance.ReduceContext();
                             currentUrl.Seek((long)((ulong)this.firstTimer[num3]), SeekOrigin.Begin);
-                            ServerResolver lbDataStream = new ServerResolver(currentUrl, this.reasonCollection[num3]);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[num3]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {

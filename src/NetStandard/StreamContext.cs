@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 			return _uniMappings.IndexOf(c);
 		}
 
-		internal override char[] Pop(int index)
+		internal override char[] UpdateDockingPane(int index)
 		{
 			// A code not in the table gives -1 and the indexer throws.
 			int num = Array.IndexOf(_uniUsed, (byte)index);
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 				};
 		}
 
-		internal override byte[] Route(string text)
+		internal override byte[] ReplaceDeployment(string text)
 		{
 			if (text == null)
 			{
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 			return array;
 		}
 
-		internal override int Route(string text, byte[] dataOut)
+		internal override int ReplaceDeployment(string text, byte[] dataOut)
 		{
 			if (string.IsNullOrEmpty(text))
 			{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
 			return num;
 		}
 
-		internal override string Trace(byte[] data, int dataIndex, int length)
+		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
 		{
 			if (data == null)
 			{

@@ -43,26 +43,26 @@ namespace Mivoza.Pdf.NetStandard
 			return -1;
 		}
 
-		internal override char[] Pop(int index)
+		internal override char[] UpdateDockingPane(int index)
 		{
 			// The code is taken as the character itself, so 0x4E2D decodes to the single char
 			// U+4E2D.
 			return new char[] { (char)index };
 		}
 
-		internal override byte[] Route(string text)
+		internal override byte[] ReplaceDeployment(string text)
 		{
 			byte[] dataOut = null;
 			if (text != null)
 			{
 				// Two output bytes per UTF-16 unit: a 3-char string needs 6 bytes.
 				dataOut = new byte[text.Length * 2];
-				int num = Route(text, dataOut);
+				int num = ReplaceDeployment(text, dataOut);
 			}
 			return dataOut;
 		}
 
-		internal override int Route(string text, byte[] dataOut)
+		internal override int ReplaceDeployment(string text, byte[] dataOut)
 		{
 			int num = 0;
 			if (text != null)
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 			return num;
 		}
 
-		internal override string Trace(byte[] data, int dataIndex, int length)
+		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

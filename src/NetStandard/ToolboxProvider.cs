@@ -5,8 +5,8 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// List of form fields read from XML; the converter argument is not used.
 	/// </summary>
-	internal sealed class ToolboxProvider : System.Collections.Generic.List<OptionsOptions>
+	internal sealed class XfdfFieldCollection : System.Collections.Generic.List<XfdfFieldEntry>
 	{
-		internal ToolboxProvider(LineConverter converter) : base() { }
+		internal XfdfFieldCollection(XfdfDocument converter) : base() { }
 	}
 }

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			var transformMatrix = new Graphics.PdfMatrix(matrix);
 
-			return transformMatrix.ReplaceDeployment();
+			return transformMatrix.GetAngle();
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
 			Graphics.PdfPoint[] points)
 		{
 			// Any intersection point at all counts as overlap.
-			var intersectPoints = rect.DeployIcon(points);
+			var intersectPoints = rect.RectFromPoints(points);
 
 			return intersectPoints.Length != 0;
 		}

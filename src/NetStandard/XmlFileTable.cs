@@ -28,23 +28,23 @@ namespace Mivoza.Pdf.NetStandard
 			return -1;
 		}
 
-		internal override char[] Pop(int index)
+		internal override char[] UpdateDockingPane(int index)
 		{
 			// Null, unlike the empty arrays of other tables, so callers must check.
 			return null;
 		}
 
-		internal override byte[] Route(string text)
+		internal override byte[] ReplaceDeployment(string text)
 		{
 			return null;
 		}
 
-		internal override int Route(string text, byte[] dataOut)
+		internal override int ReplaceDeployment(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal override string Trace(byte[] data, int dataIndex, int length)
+		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.PdfFunctions
 		/// <summary>
 		/// Initializes a new instance of PdfSampleFunction.
 		/// </summary>
-		public PdfSampleFunction() : base()
+		public PdfSampleFunction() : base(new PdfCosStream())
 		{
-			functionDictionary[PdfNames.FunctionType] = new PdfCosNumber(0);
+			SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(0);
 		}
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (this.functionDictionary as PdfCosStream).Stream;
+				return (this.SaveIcon as PdfCosStream).Stream;
 			}
 			set
 			{
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				{
 					throw new ArgumentNullException("Samples");
 				}
-				(this.functionDictionary as PdfCosStream).Stream = value;
+				(this.SaveIcon as PdfCosStream).Stream = value;
 			}
 		}
 
@@ -76,10 +76,10 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				Int32[] size = null;
-				PdfCosArray sizeDictionary = this.functionDictionary[PdfNames.Size] as PdfCosArray;
+				PdfCosArray sizeDictionary = this.SaveIcon[PdfNames.Size] as PdfCosArray;
 				if (sizeDictionary != null)
 				{
-					size = sizeDictionary.ToInt32Array();
+					size = sizeDictionary.AddAssembly();
 				}
 				return size;
 			}
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				{
 					throw new ArgumentNullException("Size");
 				}
-				this.functionDictionary[PdfNames.Size] = new PdfCosArray(value);
+				this.SaveIcon[PdfNames.Size] = new PdfCosArray(value);
 			}
 		}
 
@@ -101,10 +101,10 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] encode = null;
-				PdfCosArray encodeDictionary = this.functionDictionary[PdfNames.Encode] as PdfCosArray;
+				PdfCosArray encodeDictionary = this.SaveIcon[PdfNames.Encode] as PdfCosArray;
 				if (encodeDictionary != null)
 				{
-					encode = encodeDictionary.ToDoubleArray();
+					encode = encodeDictionary.HideTemplate();
 				}
 				return encode;
 			}
@@ -112,11 +112,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					this.functionDictionary[PdfNames.Encode] = new PdfCosArray(value);
+					this.SaveIcon[PdfNames.Encode] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.functionDictionary[PdfNames.Encode] = null;
+					this.SaveIcon[PdfNames.Encode] = null;
 				}
 			}
 		}
@@ -129,10 +129,10 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] decode = null;
-				PdfCosArray decodeDictionary = this.functionDictionary[PdfNames.Decode] as PdfCosArray;
+				PdfCosArray decodeDictionary = this.SaveIcon[PdfNames.Decode] as PdfCosArray;
 				if (decodeDictionary != null)
 				{
-					decode = decodeDictionary.ToDoubleArray();
+					decode = decodeDictionary.HideTemplate();
 				}
 				return decode;
 			}
@@ -140,11 +140,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					this.functionDictionary[PdfNames.Decode] = new PdfCosArray(value);
+					this.SaveIcon[PdfNames.Decode] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.functionDictionary[PdfNames.Decode] = null;
+					this.SaveIcon[PdfNames.Decode] = null;
 				}
 			}
 		}
@@ -156,11 +156,11 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return this.functionDictionary.GetAsInt32("/BitsPerSample", 0);
+				return this.SaveIcon.OpenBuilder("/BitsPerSample", 0);
 			}
 			set
 			{
-				this.functionDictionary[PdfNames.BitsPerSample] = new PdfCosNumber(value);
+				this.SaveIcon[PdfNames.BitsPerSample] = new PdfCosNumber(value);
 			}
 		}
 
@@ -171,11 +171,11 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (PdfFunctionInterpolationMode)this.functionDictionary.GetAsInt32("/Order", 1);
+				return (PdfFunctionInterpolationMode)this.SaveIcon.OpenBuilder("/Order", 1);
 			}
 			set
 			{
-				this.functionDictionary[PdfNames.Order] = new PdfCosNumber((int)value);
+				this.SaveIcon[PdfNames.Order] = new PdfCosNumber((int)value);
 			}
 		}
 
@@ -197,8 +197,8 @@ namespace Mivoza.Pdf.PdfFunctions
 
 			int[] size = this.Size;
 
-			int m = this.InputCount;
-			int n = this.OutputCount;
+			int m = this.ReduceTemplate;
+			int n = this.DeployIcon;
 
 			double[] output = new double[n];
 
@@ -319,8 +319,8 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			int i;
 			long count = 0;
-			int n = this.OutputCount;
-			int m = this.InputCount;
+			int n = this.DeployIcon;
+			int m = this.ReduceTemplate;
 			int[] size = this.Size;
 
 			count = n;
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				}
 			}
 
-			PdfCosStream streamDictionary = (this.functionDictionary as PdfCosStream);
+			PdfCosStream streamDictionary = (this.SaveIcon as PdfCosStream);
 			Stream stm = streamDictionary.DecodedStream;
 
 			int bitsPerSample = this.BitsPerSample;

@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.PdfFunctions
         /// </summary>
         internal PdfStitchingFunction(PdfCosDictionary dictionary) : base(dictionary)
         {
-            PdfCosArray functionsArray = this.functionDictionary[PdfNames.Functions] as PdfCosArray;
+            PdfCosArray functionsArray = this.SaveIcon[PdfNames.Functions] as PdfCosArray;
 
             if (functionsArray == null)
             {
                 functionsArray = new PdfCosArray();
-                this.functionDictionary[PdfNames.Functions] = functionsArray;
+                this.SaveIcon[PdfNames.Functions] = functionsArray;
             }
 
             this.functions = new PdfFunctionCollection(functionsArray);
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.PdfFunctions
         public PdfStitchingFunction() : base()
         {
             PdfCosArray functionsArray = new PdfCosArray();
-            this.functionDictionary[PdfNames.Functions] = functionsArray;
+            this.SaveIcon[PdfNames.Functions] = functionsArray;
             this.functions = new PdfFunctionCollection(functionsArray);
-            this.functionDictionary[PdfNames.FunctionType] = new PdfCosNumber(3);
+            this.SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(3);
         }
 
         /// <summary>
@@ -62,10 +62,10 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] bounds = null;
-                PdfCosArray boundsDictionary = this.functionDictionary[PdfNames.Bounds] as PdfCosArray;
+                PdfCosArray boundsDictionary = this.SaveIcon[PdfNames.Bounds] as PdfCosArray;
                 if (boundsDictionary != null)
                 {
-                    bounds = boundsDictionary.ToDoubleArray();
+                    bounds = boundsDictionary.HideTemplate();
                 }
                 return bounds;
             }
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     throw new ArgumentNullException("Bounds");
                 }
-                this.functionDictionary[PdfNames.Bounds] = new PdfCosArray(value);
+                this.SaveIcon[PdfNames.Bounds] = new PdfCosArray(value);
             }
         }
 
@@ -87,10 +87,10 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] encode = null;
-                PdfCosArray encodeDictionary = this.functionDictionary[PdfNames.Encode] as PdfCosArray;
+                PdfCosArray encodeDictionary = this.SaveIcon[PdfNames.Encode] as PdfCosArray;
                 if (encodeDictionary != null)
                 {
-                    encode = encodeDictionary.ToDoubleArray();
+                    encode = encodeDictionary.HideTemplate();
                 }
                 return encode;
             }
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     throw new ArgumentNullException("Encode");
                 }
-                this.functionDictionary[PdfNames.Encode] = new PdfCosArray(value);
+                this.SaveIcon[PdfNames.Encode] = new PdfCosArray(value);
             }
         }
 

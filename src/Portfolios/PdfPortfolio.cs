@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Portfolios {
             // Any Version value outside 1.0 to 1.7, or no value at all, is reported as Unknown.
             get {
                 PdfVersion retVal = PdfVersion.Unknown;
-                string ver = BuildAssistant.AllocateStream.UncheckConfig("/Version", "");
+                string ver = pdfFile.PdfCatalog.UncheckConfig("/Version", "");
                 switch (ver) {
                     case "/1.0":
                         retVal = PdfVersion.Version10;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Portfolios {
                         verName = "/1.7";
                         break;
                 }
-                BuildAssistant.AllocateStream[PdfNames.Version] = new PdfCosName(verName);
+                pdfFile.PdfCatalog[PdfNames.Version] = new PdfCosName(verName);
             }
         }
 
@@ -150,22 +150,22 @@ namespace Mivoza.Pdf.Portfolios {
                 if (versionExtension != value) {
                     versionExtension = value;
                     if (versionExtension != null) {
-                        COSDictionary extd = BuildAssistant.AllocateStream[PdfNames.Extensions] as COSDictionary;
+                        COSDictionary extd = pdfFile.PdfCatalog[PdfNames.Extensions] as COSDictionary;
                         if (extd == null) {
                             extd = new PdfCosDictionary();
-                            BuildAssistant.AllocateStream[PdfNames.Extensions] = extd;
+                            pdfFile.PdfCatalog[PdfNames.Extensions] = extd;
                         }
                         // An existing ADBE entry has only its level and base version replaced, so
                         // its other keys are kept.
                         COSDictionary adbe = extd[PdfNames.ADBE] as COSDictionary;
                         if (adbe == null) {
-                            extd[PdfNames.ADBE] = versionExtension.ReduceStream;
+                            extd[PdfNames.ADBE] = versionExtension.ExtensionCosDictionary;
                         } else {
-                            adbe[PdfNames.ExtensionLevel] = versionExtension.ReduceStream[PdfNames.ExtensionLevel];
-                            adbe[PdfNames.BaseVersion] = versionExtension.ReduceStream[PdfNames.BaseVersion];
+                            adbe[PdfNames.ExtensionLevel] = versionExtension.ExtensionCosDictionary[PdfNames.ExtensionLevel];
+                            adbe[PdfNames.BaseVersion] = versionExtension.ExtensionCosDictionary[PdfNames.BaseVersion];
                         }
                     } else {
-                        COSDictionary extCos = BuildAssistant.AllocateStream[PdfNames.Extensions] as COSDictionary;
+                        COSDictionary extCos = pdfFile.PdfCatalog[PdfNames.Extensions] as COSDictionary;
                         if (extCos != null) {
                             COSDictionary adbeCos = extCos[PdfNames.ADBE] as COSDictionary;
                             if (adbeCos != null) {
@@ -260,10 +260,10 @@ namespace Mivoza.Pdf.Portfolios {
             }
             if (items != null) {
                 if (items.Count > 0) {
-                    COSDictionary namesCos = BuildAssistant.AllocateStream[PdfNames.Names] as COSDictionary;
+                    COSDictionary namesCos = pdfFile.PdfCatalog[PdfNames.Names] as COSDictionary;
                     if (namesCos == null) {
                         namesCos = new PdfCosDictionary();
-                        BuildAssistant.AllocateStream[PdfNames.Names] = namesCos;
+                        pdfFile.PdfCatalog[PdfNames.Names] = namesCos;
                     }
 
                     COSDictionary embeddedFilesCos = namesCos[PdfNames.EmbeddedFiles] as COSDictionary;
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Portfolios {
             // Attachment names and the collection must be written into the catalog before the file
             // is serialized.
             UpdateFileAttachments();
-            pdfFile.SearchEmulator(stream, id, securityHandler, enableObjectCompression);
+            pdfFile.Save(stream, id, securityHandler, enableObjectCompression);
         }
 
         /// <summary>
@@ -335,12 +335,12 @@ namespace Mivoza.Pdf.Portfolios {
             version.PdfVersion = Mivoza.Pdf.PdfVersion.Version17;
             this.VersionExtension = version;
             // Viewers open with the attachments panel shown.
-            file.AllocateStream[PdfNames.PageMode] = PdfNames.UseAttachments;
-            file.AllocateStream[PdfNames.Perms] = null;
+            file.PdfCatalog[PdfNames.PageMode] = PdfNames.UseAttachments;
+            file.PdfCatalog[PdfNames.Perms] = null;
             // Pages are checked before the collection is loaded.
             EnsurePages();
             LoadCollection();
-            pdfFile.ReplacePackage = null;
+            pdfFile.Parser = null;
         }
 
         /// <summary>
@@ -348,11 +348,11 @@ namespace Mivoza.Pdf.Portfolios {
         /// empty page is added.
         /// </summary>
         void EnsurePages() {
-            COSDictionary pagesCos = pdfFile.AllocateStream[PdfNames.Pages] as COSDictionary;
+            COSDictionary pagesCos = pdfFile.PdfCatalog[PdfNames.Pages] as COSDictionary;
             if (pagesCos == null) {
                 pagesCos = new PdfCosDictionaryContainer();
                 pagesCos[PdfNames.Type] = PdfNames.Pages;
-                pdfFile.AllocateStream[PdfNames.Pages] = pagesCos;
+                pdfFile.PdfCatalog[PdfNames.Pages] = pagesCos;
             }
             if (pagesCos.OpenBuilder("/Count", 0) == 0) {
                 pagesCos[PdfNames.Count] = new PdfCosNumber(1);
@@ -369,8 +369,8 @@ namespace Mivoza.Pdf.Portfolios {
         }
 
         void LoadCollection() {
-            this.items = new PdfPortfolioItemCollection(pdfFile.AllocateStream);
-            COSDictionary collectionCos = pdfFile.AllocateStream[PdfNames.Collection] as COSDictionary;
+            this.items = new PdfPortfolioItemCollection(pdfFile.PdfCatalog);
+            COSDictionary collectionCos = pdfFile.PdfCatalog[PdfNames.Collection] as COSDictionary;
             if (collectionCos != null) {
                 collection = new DiskInvoker(collectionCos);
                 // The startup file is stored by name under D. Items are matched by their name key,
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Portfolios {
                 // attached to the catalog.
                 collection = new DiskInvoker();
                 collection.ReduceTemplate = PdfPortfolioDisplayMode.Details;
-                pdfFile.AllocateStream[PdfNames.Collection] = collection.SaveIcon;
+                pdfFile.PdfCatalog[PdfNames.Collection] = collection.SaveIcon;
             }
         }
         #endregion Methods

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Utilities
         {
             PdfFile file = new PdfFile(input, inputPassword, null);
             // Reading the Pages entry forces the document to load before it is written back out.
-            _ = file.AllocateStream[PdfNames.Pages];
+            _ = file.PdfCatalog[PdfNames.Pages];
             // A fresh random 16-byte identifier for the output file. The security handler receives
             // the same bytes, since PDF encryption keys depend on the file identifier.
             byte[] guid = new byte[16];
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Utilities
                 securityHandler.SelectMenuItem = guid;
                 securityHandler.FindProject();
             }
-            file.SearchEmulator(output, guid, securityHandler, enableObjectCompression);
+            file.Save(output, guid, securityHandler, enableObjectCompression);
         }
 
         /// <summary>

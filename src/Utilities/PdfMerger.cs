@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Utilities
             PdfCosDictionary names = BuildNamesDictionary();
             if (names.CleanBookmark.Count > 0)
             {
-                mainFile.AllocateStream[PdfNames.Names] = names;
+                mainFile.PdfCatalog[PdfNames.Names] = names;
             }
 
             // imitate Save process from document
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Utilities
                 securityHandler.FindProject();
             }
 
-            mainFile.SearchEmulator(output, elementId, securityHandler, enableObjectCompression);
+            mainFile.Save(output, elementId, securityHandler, enableObjectCompression);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Utilities
 
                 // The original page tree root is wrapped in a new root so that later files' roots
                 // can sit beside it as sibling kids, without renumbering or copying their pages.
-                PdfCosDictionary pages = mainFile.AllocateStream[PdfNames.Pages] as PdfCosDictionary;
+                PdfCosDictionary pages = mainFile.PdfCatalog[PdfNames.Pages] as PdfCosDictionary;
                 var newPages = new PdfCosDictionaryContainer();
 
                 newPages[PdfNames.Type] = PdfNames.Pages;
@@ -141,11 +141,11 @@ namespace Mivoza.Pdf.Utilities
                 // inconsistent once it is no longer the top node.
                 pages[PdfNames.Parent] = newPages;
 
-                mainFile.AllocateStream[PdfNames.Pages] = newPages;
+                mainFile.PdfCatalog[PdfNames.Pages] = newPages;
 
                 // Only the name trees are collected from the first file. Its outlines, layers and
                 // form are kept because the catalog itself is reused.
-                var names = mainFile.AllocateStream[PdfNames.Names] as PdfCosDictionary;
+                var names = mainFile.PdfCatalog[PdfNames.Names] as PdfCosDictionary;
                 this.AppendNameTree(destsNameTree, names, PdfNames.Dests);
                 this.AppendNameTree(javaScriptNameTree, names, PdfNames.JavaScript);
                 this.AppendNameTree(embeddedFilesNameTree, names, PdfNames.EmbeddedFiles);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Utilities
 
             AppendOptionalContent(mainFile, appendedFile);
 
-            PdfCosDictionary names2 = appendedFile.AllocateStream[PdfNames.Names] as PdfCosDictionary;
+            PdfCosDictionary names2 = appendedFile.PdfCatalog[PdfNames.Names] as PdfCosDictionary;
             this.AppendNameTree(destsNameTree, names2, PdfNames.Dests);
             this.AppendNameTree(javaScriptNameTree, names2, PdfNames.JavaScript);
             this.AppendNameTree(embeddedFilesNameTree, names2, PdfNames.EmbeddedFiles);
@@ -204,8 +204,8 @@ namespace Mivoza.Pdf.Utilities
 
         private void AppendPages(PdfFile target, PdfFile source)
         {
-            PdfCosDictionary pages1 = target.AllocateStream[PdfNames.Pages] as PdfCosDictionary;
-            PdfCosDictionary pages2 = source.AllocateStream[PdfNames.Pages] as PdfCosDictionary;
+            PdfCosDictionary pages1 = target.PdfCatalog[PdfNames.Pages] as PdfCosDictionary;
+            PdfCosDictionary pages2 = source.PdfCatalog[PdfNames.Pages] as PdfCosDictionary;
 
             // Each root's Count covers all pages beneath it, so the new total is the sum. For
             // example, 3 pages plus 5 pages gives 8. Missing counts are read as 0.
@@ -224,14 +224,14 @@ namespace Mivoza.Pdf.Utilities
 
         private void AppendOutlines(PdfFile target, PdfFile source)
         {
-            PdfCosDictionary outline1 = target.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
-            PdfCosDictionary outline2 = source.AllocateStream[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary outline1 = target.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary outline2 = source.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 
             // If the target has no outline, the source outline (possibly null) is taken over
             // unchanged.
             if (outline1 == null)
             {
-                target.AllocateStream[PdfNames.Outlines] = outline2;
+                target.PdfCatalog[PdfNames.Outlines] = outline2;
                 return;
             }
 
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Utilities
                 PdfCosDictionary lastOutline1 = outline1[PdfNames.Last] as PdfCosDictionary;
                 // A target outline without a Last item is treated as empty and is replaced by the
                 // source outline.
-                if (lastOutline1 == null) { target.AllocateStream[PdfNames.Outlines] = outline2; return; }
+                if (lastOutline1 == null) { target.PdfCatalog[PdfNames.Outlines] = outline2; return; }
 
                 PdfCosDictionary firstOutline2 = outline2[PdfNames.First] as PdfCosDictionary;
                 if (firstOutline2 != null)
@@ -272,15 +272,15 @@ namespace Mivoza.Pdf.Utilities
 
         private void AppendOptionalContent(PdfFile target, PdfFile source)
         {
-            PdfCosDictionary ek1 = target.AllocateStream[PdfNames.OCProperties] as PdfCosDictionary;
-            PdfCosDictionary ek2 = source.AllocateStream[PdfNames.OCProperties] as PdfCosDictionary;
+            PdfCosDictionary ek1 = target.PdfCatalog[PdfNames.OCProperties] as PdfCosDictionary;
+            PdfCosDictionary ek2 = source.PdfCatalog[PdfNames.OCProperties] as PdfCosDictionary;
 
             // A source without layer properties leaves the target as it is.
             if (ek2 != null)
             {
                 if (ek1 == null)
                 {
-                    target.AllocateStream[PdfNames.OCProperties] = ek2;
+                    target.PdfCatalog[PdfNames.OCProperties] = ek2;
                     return;
                 }
 
@@ -466,14 +466,14 @@ namespace Mivoza.Pdf.Utilities
         /// </summary>
         private void AppendAcroForm(PdfFile target, PdfFile source)
         {
-            PdfCosDictionary acroForm1 = target.AllocateStream[PdfNames.AcroForm] as PdfCosDictionary;
-            PdfCosDictionary acroForm2 = source.AllocateStream[PdfNames.AcroForm] as PdfCosDictionary;
+            PdfCosDictionary acroForm1 = target.PdfCatalog[PdfNames.AcroForm] as PdfCosDictionary;
+            PdfCosDictionary acroForm2 = source.PdfCatalog[PdfNames.AcroForm] as PdfCosDictionary;
 
             if (acroForm2 != null)
             {
                 if (acroForm1 == null)
                 {
-                    target.AllocateStream[PdfNames.AcroForm] = acroForm2;
+                    target.PdfCatalog[PdfNames.AcroForm] = acroForm2;
                     return;
                 }
 

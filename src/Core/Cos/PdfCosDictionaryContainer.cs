@@ -188,11 +188,11 @@ namespace Mivoza.Pdf.Core.Cos
 			// Records the object's byte offset under its number before writing any of it.
 			saveContext.AllocateStream[number] = saveContext.PrintBitmap.Position;
 			Mivoza.Pdf.NetStandard.FileHelper.DeployIcon(saveContext.PrintBitmap, number);
-			saveContext.PrintBitmap.Write(PdfCosObject.rootWindow, 0, PdfCosObject.userDataCollection);
+			saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 
 			base.Save(saveContext, number);
 
-			saveContext.PrintBitmap.Write(PdfCosObject.versionInitialized, 0, PdfCosObject.filterEnabled);
+			saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosIndirectReference() : base()
         {
-            m_Type = PdfCosObjectType.IndirectReference;
+            rootUserData = PdfCosObjectType.IndirectReference;
         }
 
         /// <summary>

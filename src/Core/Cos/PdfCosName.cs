@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosName() : base()
         {
-            m_Type = PdfCosObjectType.Name;
+            rootUserData = PdfCosObjectType.Name;
         }
 
         public PdfCosName(string value) : this()

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosNull() : base()
         {
-            m_Type = PdfCosObjectType.Null;
+            rootUserData = PdfCosObjectType.Null;
         }
 
         /// <summary>

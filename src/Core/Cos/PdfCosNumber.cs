@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosNumber() : base()
         {
-            m_Type = PdfCosObjectType.Number;
+            rootUserData = PdfCosObjectType.Number;
         }
 
         public PdfCosNumber(double value) : this()

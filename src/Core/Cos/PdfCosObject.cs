@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Core.Cos
 {
     public abstract class PdfCosObject
     {
-        internal PdfCosObjectType m_Type;
+        internal PdfCosObjectType rootUserData;
 
         public PdfCosObject()
         {
@@ -15,16 +15,16 @@ namespace Mivoza.Pdf.Core.Cos
         /// Shared marker bytes and their lengths, so callers can compute an object's size without
         /// writing it.
         /// </summary>
-        internal static byte[] d_Object = System.Text.Encoding.UTF8.GetBytes("0 obj\n");
-        internal static int DataObjectStart = d_Object.Length;
-        internal static byte[] d_ObjectEnd = System.Text.Encoding.UTF8.GetBytes("\nendobj\r\n");
-        internal static int DataObjectEnd = d_ObjectEnd.Length;
-        internal static byte[] s_Start = System.Text.Encoding.UTF8.GetBytes("\nstream\n");
-        internal static int StreamStart = s_Start.Length;
-        internal static byte[] s_End = System.Text.Encoding.UTF8.GetBytes("\nendstream");
-        internal static int StreamEnd = s_End.Length;
+        internal static byte[] ObjBuf = System.Text.Encoding.UTF8.GetBytes("0 obj\n");
+        internal static int ObjBufLength = ObjBuf.Length;
+        internal static byte[] EndObjBuf = System.Text.Encoding.UTF8.GetBytes("\nendobj\r\n");
+        internal static int EndObjBufLength = EndObjBuf.Length;
+        internal static byte[] StreamNoLengthBuf = System.Text.Encoding.UTF8.GetBytes("\nstream\n");
+        internal static int StreamNoLengthBufLength = StreamNoLengthBuf.Length;
+        internal static byte[] EndStreamBuf = System.Text.Encoding.UTF8.GetBytes("\nendstream");
+        internal static int EndStreamBufLength = EndStreamBuf.Length;
 
-        public PdfCosObjectType Type => m_Type;
+        public PdfCosObjectType Type => rootUserData;
 
         internal virtual void Save(XmlFileResolver saveContext, long objectNumber)
         {

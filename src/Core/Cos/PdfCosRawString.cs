@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal PdfCosRawString() : base()
         {
-            m_Type = PdfCosObjectType.String;
+            rootUserData = PdfCosObjectType.String;
         }
 
         internal PdfCosRawString(string value) : this()

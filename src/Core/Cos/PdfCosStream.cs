@@ -264,17 +264,17 @@ namespace Mivoza.Pdf.Core.Cos
             // the offset points at the object header.
             saveContext.AllocateStream[this.ReducePciture] = saveContext.PrintBitmap.Position;
             FileHelper.DeployIcon(saveContext.PrintBitmap, new long[] { this.ReducePciture });
-            saveContext.PrintBitmap.Write(PdfCosObject.rootWindow, 0, PdfCosObject.userDataCollection);
+            saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
             this.RebuildSelection(saveContext, this.ReducePciture);
             // The stream keyword block and data are written only when there is data; otherwise
             // only the dictionary and closing bytes follow.
             if (dataStream != null)
             {
-                saveContext.PrintBitmap.Write(PdfCosObject.versionLength, 0, PdfCosObject.cancelCollection);
+                saveContext.PrintBitmap.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
                 dataStream.WriteTo(saveContext.PrintBitmap);
-                saveContext.PrintBitmap.Write(PdfCosObject.generatorCount, 0, PdfCosObject.optionsCache);
+                saveContext.PrintBitmap.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
             }
-            saveContext.PrintBitmap.Write(PdfCosObject.versionInitialized, 0, PdfCosObject.filterEnabled);
+            saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
         }
         #endregion
     }

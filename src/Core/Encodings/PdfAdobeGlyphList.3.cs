@@ -8,12 +8,6 @@ namespace Mivoza.Pdf.Core.Encodings
 {
 	public partial class PdfAdobeGlyphList
 	{
-		#region Fields
-
-		private static Dictionary<string, char> _glyphCodes;
-
-		#endregion Fields
-
 		#region Constructors and Destructors
 
 		public PdfAdobeGlyphList()
@@ -28,7 +22,7 @@ namespace Mivoza.Pdf.Core.Encodings
 		{
 			get
 			{
-				return _glyphCodes;
+				return currentUrl;
 			}
 		}
 
@@ -46,7 +40,7 @@ namespace Mivoza.Pdf.Core.Encodings
 				charName = charName.Substring(0, num);
 			}
 			char index = '\0';
-			if (_glyphCodes.TryGetValue(charName, out index))
+			if (currentUrl.TryGetValue(charName, out index))
 			{
 				return index;
 			}

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Encodings
 				data[index++] = (byte)readByte;
 			}
 			// The byte just before the line feed is left out of the name.
-			encoding.SearchEmulator = PcitureSettings.Identity.Trace(data, 0, index > 0 ? index - 1 : 0);
+			encoding.SearchEmulator = PcitureSettings.ReduceAction.PrintBitmap(data, 0, index > 0 ? index - 1 : 0);
 			int charCode = 0;
 			int uniValue = 0;
 			// A read that returns fewer than 4 bytes ends the table. A trailing partial record is
@@ -145,31 +145,31 @@ namespace Mivoza.Pdf.Core.Encodings
 			return -1;
 		}
 
-		internal virtual char[] Pop(int index)
+		internal virtual char[] UpdateDockingPane(int index)
 		{
 			return null;
 		}
 
-		internal virtual byte[] Route(string text)
+		internal virtual byte[] ReplaceDeployment(string text)
 		{
 			return null;
 		}
 
-		internal virtual int Route(string text, byte[] dataOut)
+		internal virtual int ReplaceDeployment(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal string Trace(byte[] data)
+		internal string PrintBitmap(byte[] data)
 		{
 			if (data == null)
 			{
 				return null;
 			}
-			return Trace(data, 0, data.Length);
+			return PrintBitmap(data, 0, data.Length);
 		}
 
-		internal virtual string Trace(byte[] data, int dataIndex, int length)
+		internal virtual string PrintBitmap(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

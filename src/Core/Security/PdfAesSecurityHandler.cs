@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Core.Security
 
             byte[] permissions = new byte[16];
             
-            long permBits = (long)this.ChangeEmulator;
+            long permBits = (int)this.ChangeEmulator;
             
              for (int i = 0; i < 8; i++)
             {

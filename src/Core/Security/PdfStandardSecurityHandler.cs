@@ -59,7 +59,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         set
         {
             encryptMetadata = value;
-            if (encryptMetadata && keySize < 128)
+            if (!encryptMetadata && keySize < 128)
             {
                 keySize = 128;
             }

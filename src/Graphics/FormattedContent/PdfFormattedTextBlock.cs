@@ -158,11 +158,6 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		}
 
-		internal override double ReduceAction
-		{
-			get { return this.m_backgroundBaselineOffset; }
-			set { this.m_backgroundBaselineOffset = value; }
-		}
 
 		internal override bool CloneAssistant
 		{

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void Write(Stream stream)
+		internal override void OrderToolbar(Stream stream)
 		{
 			// Order matters: the first control point, then the second, then the end point, as PDF
 			// expects.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				x3,
 				y3
 			});
-			base.Write(stream);
+			base.OrderToolbar(stream);
 		}
 	}
 }

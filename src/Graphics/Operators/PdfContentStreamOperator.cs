@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// Subclasses write their operands first, each followed by a space, and then call this
 		/// method to append the operator.
 		/// </summary>
-		internal virtual void Write(Stream stream)
+		internal virtual void OrderToolbar(Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, opCodes[type]);
 		}
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			return (PdfContentStreamOperatorType)value;
 		}
 
-		internal static string GetOpCode(PdfContentStreamOperatorType operatorType)
+		internal static string GetOperatorName(PdfContentStreamOperatorType operatorType)
 		{
 			return opCodes[operatorType];
 		}

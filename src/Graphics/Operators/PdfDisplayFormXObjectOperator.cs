@@ -111,14 +111,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// Writes the operator, and its operands to the specified stream.
 		/// </summary>
 		/// <param name="stream">The destination stream.</param>
-		internal override void Write(Stream stream)
+		internal override void OrderToolbar(Stream stream)
 		{
 			// With no name set, nothing is written, not even the operator.
 			if (formXObjectID != null)
 			{
 				FileHelper.BatchBuildStream(stream, formXObjectID.Value);
 				stream.WriteByte(32);
-				base.Write(stream);
+				base.OrderToolbar(stream);
 			}
 		}
 	}

@@ -48,14 +48,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void Write(Stream stream)
+		internal override void OrderToolbar(Stream stream)
 		{
 			FileHelper.ProcessQueue(stream, new double[2]
 			{
 				x,
 				y
 			});
-			base.Write(stream);
+			base.OrderToolbar(stream);
 		}
 	}
 }

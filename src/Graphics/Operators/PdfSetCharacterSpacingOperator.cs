@@ -33,13 +33,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void Write(Stream stream)
+		internal override void OrderToolbar(Stream stream)
 		{
 			FileHelper.ProcessQueue(stream, new double[1]
 			{
 				characterSpacing
 			});
-			base.Write(stream);
+			base.OrderToolbar(stream);
 		}
 	}
 }

@@ -54,11 +54,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (this.colorComponents != null)
             {
-                this.colorComponents.ProcessQueue(stream);
+                FileHelper.ProcessQueue(stream, this.colorComponents);
             }
             if (this.patternID != null)
             {
-                stream.BatchBuildStream(this.patternID.Value);
+                FileHelper.BatchBuildStream(stream, this.patternID.Value);
                 // Byte 32 is a space, keeping the name apart from the operator keyword written by
                 // the base class.
                 stream.WriteByte(32);

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (this.colorSpaceID != null)
             {
-                stream.BatchBuildStream(this.colorSpaceID.Value);
+                FileHelper.BatchBuildStream(stream, this.colorSpaceID.Value);
                 stream.WriteByte(32);
                 base.OrderToolbar(stream);
                 // Registration needs a changed colour space and a Context. The constructor sets

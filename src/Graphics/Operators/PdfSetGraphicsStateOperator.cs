@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (this.graphicsStateID != null)
             {
-                stream.BatchBuildStream(this.graphicsStateID.Value);
+                FileHelper.BatchBuildStream(stream, this.graphicsStateID.Value);
                 // The space separates the name from the operator keyword.
                 stream.WriteByte(32);
                 base.OrderToolbar(stream);

@@ -52,14 +52,14 @@ namespace Mivoza.Pdf.Graphics.Operators
             stream.WriteByte(91);
             if (this.dashArray != null)
             {
-                this.dashArray.ProcessQueue(stream);
+                FileHelper.ProcessQueue(stream, this.dashArray);
             }
             stream.WriteByte(93);
             stream.WriteByte(32);
-            new double[]
+            FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.dashPhase
-			}.ProcessQueue(stream);
+			});
             base.OrderToolbar(stream);
         }
 	}

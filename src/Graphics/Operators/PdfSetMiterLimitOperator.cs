@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void OrderToolbar(Stream stream)
         {
-            new double[]
+            FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.miterLimit
-			}.ProcessQueue(stream);
+			});
             base.OrderToolbar(stream);
 		}
 	}

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (this.renderingIntent != null)
             {
-                stream.BatchBuildStream(this.renderingIntent.Value);
+                FileHelper.BatchBuildStream(stream, this.renderingIntent.Value);
                 stream.WriteByte(32);
                 base.OrderToolbar(stream);
             }

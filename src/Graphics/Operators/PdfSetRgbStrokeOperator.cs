@@ -67,12 +67,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void OrderToolbar(Stream stream)
         {
-            new double[]
+            FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.red,
 				this.green,
 				this.blue
-			}.ProcessQueue(stream);
+			});
             base.OrderToolbar(stream);
 		}
 	}

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (this.shadingID != null)
             {
-                stream.BatchBuildStream(this.shadingID.Value);
+                FileHelper.BatchBuildStream(stream, this.shadingID.Value);
                 stream.WriteByte(32);
                 base.OrderToolbar(stream);
             }

@@ -52,11 +52,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if ((this.colorComponents != null))
             {
-                this.colorComponents.ProcessQueue(stream);
+                FileHelper.ProcessQueue(stream, this.colorComponents);
             }
             if ((this.patternID != null))
             {
-                stream.BatchBuildStream(this.patternID.Value);
+                FileHelper.BatchBuildStream(stream, this.patternID.Value);
                 stream.WriteByte(32);
             }
             base.OrderToolbar(stream);

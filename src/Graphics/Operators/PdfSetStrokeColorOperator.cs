@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void OrderToolbar(Stream stream)
         {
-            this.colorComponents.ProcessQueue(stream);
+            FileHelper.ProcessQueue(stream, this.colorComponents);
             base.OrderToolbar(stream);
         }
 	}

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if ((this.colorSpaceID != null))
             {
-                stream.BatchBuildStream(this.colorSpaceID.Value);
+                FileHelper.BatchBuildStream(stream, this.colorSpaceID.Value);
                 stream.WriteByte(32);
                 base.OrderToolbar(stream);
                 // A missing Resources or ColorSpace dictionary is created on demand, and an

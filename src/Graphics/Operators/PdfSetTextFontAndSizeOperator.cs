@@ -85,12 +85,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (this.fontID != null)
             {
-                stream.BatchBuildStream(this.fontID.Value);
+                FileHelper.BatchBuildStream(stream, this.fontID.Value);
                 stream.WriteByte(32);
-                new double[]
+                FileHelper.ProcessQueue(stream, new double[]
 				{
 					this.fontSize
-				}.ProcessQueue(stream);
+				});
                 base.OrderToolbar(stream);
                 // Needs both a changed font and a Context. Missing Resources or Font dictionaries
                 // are created, and a font already stored under this name is replaced.

@@ -35,10 +35,10 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void OrderToolbar(Stream stream)
         {
-            new double[]
+            FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.horizontalScaling
-			}.ProcessQueue(stream);
+			});
             base.OrderToolbar(stream);
 		}
 	}

@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.Graphics.Operators
 		}
         internal override void OrderToolbar(Stream stream)
         {
-            new double[]
+            FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.textLeading
-			}.ProcessQueue(stream);
+			});
             base.OrderToolbar(stream);
 		}
 	}

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void OrderToolbar(Stream stream)
         {
-			new double[]
+			FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.m11,
 				this.m12,
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				this.m22,
 				this.dx,
 				this.dy
-			}.ProcessQueue(stream);
+			});
             base.OrderToolbar(stream);
 		}
 	}

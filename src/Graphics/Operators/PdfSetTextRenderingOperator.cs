@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void OrderToolbar(Stream stream)
         {
-            stream.DeployIcon(new long[]
+            FileHelper.DeployIcon(stream, new long[]
 			{
 				this.textRendering
 			});

@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void OrderToolbar(Stream stream)
         {
-            new double[]
+            FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.textRise
-			}.ProcessQueue(stream);
+			});
             base.OrderToolbar(stream);
 		}
 	}

@@ -132,28 +132,28 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 
         #region CosProperties
 
-        internal PdfCosDictionary ReduceTemplate 
+        internal PdfCosDictionary CosDictionary 
         {
             get { return _cosOptionalContentPropertiesDictionary; }
             set { _cosOptionalContentPropertiesDictionary = value; }
         }
 
-        internal PdfOptionalContentGroupList UpdateDockingPane
+        internal PdfOptionalContentGroupList OptionalContentGroups
         {
             get { return _ocgs; }
         }
 
-        internal PdfOptionalContentGroupList ReplaceDeployment
+        internal PdfOptionalContentGroupList OnGroups
         {
             get { return _ocgOn; }
         }
 
-        internal PdfOptionalContentGroupList PrintBitmap
+        internal PdfOptionalContentGroupList OffGroups
         {
             get { return _ocgOff; }
         }
 
-        internal PdfOptionalContentGroupList ReduceContext
+        internal PdfOptionalContentGroupList LockedGroups
         {
             get { return _ocgsLocked; }
         }

@@ -213,10 +213,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfCosArray pdfBBox = new PdfCosArray(new double[] { 0, 0, svgWidth, svgHeight });
 				// The bounding box is set to the computed size, replacing the 1x1 size given to
 				// the base constructor.
-				_cosDictionary[PdfNames.BBox] = pdfBBox;
+				contentStreamContainer[PdfNames.BBox] = pdfBBox;
 
-				this.Graphics.XObjectTemplate.InternalStream = new PdfBlockStream();
-				SVGPdfExtension.DrawRectangle( this.Graphics.XObjectTemplate.InternalStream, 0, 0, svgWidth, svgHeight, 0);
+				this.Graphics.ReduceTemplate.InternalStream = new PdfBlockStream();
+				WindowScope.ReplacePackage(this.Graphics.ReduceTemplate.InternalStream, 0, 0, svgWidth, svgHeight, 0);
 
 				PdfGraphics g = Graphics;
 				PdfSize targetSize = new PdfSize(svgWidth, svgHeight);
@@ -1405,7 +1405,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 						// s2[2], s2[3] is the origin. They are rotated by theta and moved back.
 						// The three transforms must run in this order, or the arc turns about the
 						// wrong pivot.
-						double[] s3 = SVGPdfExtension.ArcToBezier(x, y, center_x, center_y, tulkintaRx, tulkintaRy);
+						double[] s3 = WindowScope.CloneAssistant(x, y, center_x, center_y, tulkintaRx, tulkintaRy);
 						PdfMatrix m1 = new PdfMatrix();
 						m1.Translate(-s2[2], -s2[3]);
 						m1.TransformPoints(s3);

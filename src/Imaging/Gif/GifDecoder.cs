@@ -108,6 +108,15 @@ namespace Mivoza.Pdf.Imaging.Gif
                                 break;
                         }
 
+                        // The data sub-blocks of the other extensions are skipped.
+                        if (identifier != 0xF9)
+                        {
+                            for (int size = input.ReadByte(); size > 0; size = input.ReadByte())
+                            {
+                                input.Read(m_SignatureBuffer, 0, size);
+                            }
+                        }
+
                         break;
 
                     case -1:

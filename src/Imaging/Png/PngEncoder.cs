@@ -74,14 +74,14 @@ namespace Mivoza.Pdf.Imaging.Png
                 output.Write(data, 0, data.Length);
             }
 
-            var crc32Helper = new OutlineDictionary();
-            crc32Helper.ReduceContext(typeBytes, 0, typeBytes.Length);
+            var crc32Helper = new AspectQueue();
+            crc32Helper.ResolveProcess(typeBytes, 0, typeBytes.Length);
             if (data != null)
             {
-                crc32Helper.ReduceContext(data, 0, data.Length);
+                crc32Helper.ResolveProcess(data, 0, data.Length);
             }
 
-            int crc32Value = crc32Helper.UpdateDockingPane;
+            int crc32Value = crc32Helper.HidePane;
 
             output.WriteByte((byte) ((crc32Value >> 24) & 0xff));
             output.WriteByte((byte) ((crc32Value >> 16) & 0xff));
@@ -119,19 +119,19 @@ namespace Mivoza.Pdf.Imaging.Png
 
             dataStream.WriteTo(output);
 
-            var crc32Helper = new OutlineDictionary();
-            crc32Helper.ReduceContext(typeBytes, 0, typeBytes.Length);
+            var crc32Helper = new AspectQueue();
+            crc32Helper.ResolveProcess(typeBytes, 0, typeBytes.Length);
 
             dataStream.Position = 0;
 
             int readedLength = dataStream.Read(buffer, 0, buffer.Length);
             while (readedLength > 0)
             {
-                crc32Helper.ReduceContext(buffer, 0, readedLength);
+                crc32Helper.ResolveProcess(buffer, 0, readedLength);
                 readedLength = dataStream.Read(buffer, 0, buffer.Length);
             }
 
-            int crc32Value = crc32Helper.UpdateDockingPane;
+            int crc32Value = crc32Helper.HidePane;
 
             output.WriteByte((byte) ((crc32Value >> 24) & 0xff));
             output.WriteByte((byte) ((crc32Value >> 16) & 0xff));

@@ -1,0 +1,177 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Destinations
+{
+    /// <summary>
+    /// The named destinations of a document.
+    /// </summary>
+    public class PdfNamedDestinationCollection : Collection<PdfNamedDestination>
+    {
+        /// <summary>
+        /// Flat names array: entry 2*i is the name and 2*i+1 the destination array of item i.
+        /// </summary>
+        private PdfCosArray namesArray;
+
+        /// <summary>
+        /// Initializes an empty collection.
+        /// </summary>
+        public PdfNamedDestinationCollection()
+        {
+            namesArray = new PdfCosArray();
+        }
+
+        /// <summary>
+        /// Reads the /Dests name tree of the catalog's /Names dictionary and the older /Dests
+        /// dictionary of the catalog. With copyDestinations the destination arrays are copied, so
+        /// that changing them does not change the file they come from.
+        /// </summary>
+        internal PdfNamedDestinationCollection(PdfCosDictionary catalog, bool copyDestinations)
+            : this()
+        {
+            PdfCosDictionary namesDictionary = catalog[PdfNames.Names] as PdfCosDictionary;
+            if (namesDictionary != null)
+            {
+                PdfCosDictionary root = namesDictionary[PdfNames.Dests] as PdfCosDictionary;
+                if (root != null)
+                {
+                    CollectNames(root, copyDestinations);
+                }
+            }
+
+            PdfCosDictionary dests = catalog[PdfNames.Dests] as PdfCosDictionary;
+            if (dests != null)
+            {
+                foreach (string key in dests.Keys)
+                {
+                    AddLoaded(new PdfCosString(key.Substring(1)), dests[key], copyDestinations);
+                }
+            }
+        }
+
+        private void CollectNames(PdfCosDictionary node, bool copyDestinations)
+        {
+            // Nodes are compared by reference, so a tree whose /Kids point back is walked once.
+            List<PdfCosDictionary> visited = new List<PdfCosDictionary>();
+            Stack<PdfCosDictionary> pending = new Stack<PdfCosDictionary>();
+            pending.Push(node);
+
+            while (pending.Count > 0)
+            {
+                PdfCosDictionary current = pending.Pop();
+                if (current == null || visited.Exists(v => ReferenceEquals(v, current)))
+                {
+                    continue;
+                }
+                visited.Add(current);
+
+                PdfCosArray names = current[PdfNames.Names] as PdfCosArray;
+                if (names != null)
+                {
+                    for (int i = 0; i + 1 < names.Length; i += 2)
+                    {
+                        PdfCosString name = names[i] as PdfCosString;
+                        if (name != null)
+                        {
+                            AddLoaded(name, names[i + 1], copyDestinations);
+                        }
+                    }
+                }
+
+                PdfCosArray kids = current[PdfNames.Kids] as PdfCosArray;
+                if (kids != null)
+                {
+                    for (int i = kids.Length - 1; i >= 0; i--)
+                    {
+                        pending.Push(kids[i] as PdfCosDictionary);
+                    }
+                }
+            }
+        }
+
+        private void AddLoaded(PdfCosString name, PdfCosObject value, bool copyDestinations)
+        {
+            // A destination is an array, or a dictionary whose /D entry is the array.
+            PdfCosArray array = value as PdfCosArray;
+            PdfCosDictionary dictionary = value as PdfCosDictionary;
+            if (array == null && dictionary != null)
+            {
+                array = dictionary[PdfNames.D] as PdfCosArray;
+            }
+            if (array == null || array.Length == 0)
+            {
+                return;
+            }
+
+            if (copyDestinations)
+            {
+                PdfCosArray copy = new PdfCosArray();
+                for (int i = 0; i < array.Length; i++)
+                {
+                    copy.Add(array[i]);
+                }
+                array = copy;
+            }
+
+            PdfNamedDestination namedDestination = new PdfNamedDestination();
+            namedDestination.UpdateDockingPane = name;
+            if (array[0] is PdfCosNumber)
+            {
+                namedDestination.Destination = new PdfPageNumberDestination(array);
+            }
+            else
+            {
+                namedDestination.Destination = new PdfPageDirectDestination(array);
+            }
+            base.InsertItem(Count, namedDestination);
+        }
+
+        /// <summary>
+        /// The flat names array written as the /Names entry of the /Dests name tree.
+        /// </summary>
+        internal PdfCosArray NamesArray
+        {
+            get { return namesArray; }
+        }
+
+        /// <summary>
+        /// Rebuilds the names array from the collection, sorted by name as a name tree requires.
+        /// Entries without a destination are left out.
+        /// </summary>
+        internal void UpdateNamesArray()
+        {
+            List<PdfNamedDestination> sorted = new List<PdfNamedDestination>(this);
+            sorted.Sort((a, b) => string.CompareOrdinal(a.Name, b.Name));
+
+            namesArray.Clear();
+            for (int i = 0; i < sorted.Count; i++)
+            {
+                if (sorted[i].Destination != null && sorted[i].Destination.CosArray != null)
+                {
+                    namesArray.Add(sorted[i].UpdateDockingPane);
+                    namesArray.Add(sorted[i].Destination.CosArray);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the named destination with the given name, null if there is none.
+        /// </summary>
+        public PdfNamedDestination this[string name]
+        {
+            get
+            {
+                for (int i = 0; i < Count; i++)
+                {
+                    if (this[i].Name == name)
+                    {
+                        return this[i];
+                    }
+                }
+                return null;
+            }
+        }
+    }
+}

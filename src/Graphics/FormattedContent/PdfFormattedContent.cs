@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.LogicalStructure;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics.FormattedContent
+{
+	/// <summary>
+	/// Rich text made of paragraphs, laid out in lines when it is drawn.
+	/// </summary>
+	public class PdfFormattedContent
+	{
+		private PdfFormattedParagraphCollection paragraphs;
+		private DeviceCollection lines;
+		private double layoutWidth;
+
+		/// <summary>
+		/// Creates an empty formatted content.
+		/// </summary>
+		public PdfFormattedContent()
+		{
+			this.paragraphs = new PdfFormattedParagraphCollection();
+		}
+
+		/// <summary>
+		/// Creates a formatted content with copies of the paragraphs of the given content.
+		/// </summary>
+		/// <param name="source">Content to copy.</param>
+		public PdfFormattedContent(PdfFormattedContent source)
+			: this()
+		{
+			if (source == null)
+				throw new ArgumentNullException("source");
+
+			for (int i = 0; i < source.paragraphs.Count; i++)
+				this.paragraphs.Add(new PdfFormattedParagraph(source.paragraphs[i]));
+			this.StructureElement = source.StructureElement;
+		}
+
+		/// <summary>
+		/// Gets the paragraphs of the content.
+		/// </summary>
+		public PdfFormattedParagraphCollection Paragraphs
+		{
+			get { return this.paragraphs; }
+		}
+
+		/// <summary>
+		/// Gets or sets the structure element the content belongs to.
+		/// </summary>
+		public PdfStructureElement StructureElement { get; set; }
+
+		/// <summary>
+		/// Width of the last layout.
+		/// </summary>
+		internal double ReduceTemplate
+		{
+			get { return this.layoutWidth; }
+		}
+
+		/// <summary>
+		/// Breaks the paragraphs into lines that fit the width.
+		/// </summary>
+		internal DeviceCollection ReduceContext(double width)
+		{
+			this.layoutWidth = width;
+			this.lines = new DeviceCollection();
+
+			for (int p = 0; p < this.paragraphs.Count; p++)
+			{
+				PdfFormattedParagraph paragraph = this.paragraphs[p];
+				Partition line = this.StartLine(paragraph, true);
+				List<TextFileLoader> words = paragraph.ReduceAction;
+
+				for (int w = 0; w < words.Count; w++)
+				{
+					List<PdfFormattedTextBlock> blocks = words[w].ShowAddin;
+					double wordWidth = 0;
+					for (int b = 0; b < blocks.Count; b++)
+					{
+						string text = b == blocks.Count - 1 ? blocks[b].Text.TrimEnd(' ', '\n') : blocks[b].Text;
+						wordWidth += blocks[b].Font == null ? 0 : blocks[b].Font.ShowAddin(text);
+					}
+
+					bool hasText = line.Blocks.Count > (line.NewLine && paragraph.Bullet != null ? 1 : 0);
+					if (hasText && line.Width + wordWidth > this.Available(line, width) + 0.001)
+					{
+						this.EndLine(line, width);
+						line = this.StartLine(paragraph, false);
+					}
+
+					for (int b = 0; b < blocks.Count; b++)
+						line.Blocks.Add(blocks[b]);
+
+					PdfFormattedTextBlock last = blocks[blocks.Count - 1];
+					if (last.Text.EndsWith("\n"))
+					{
+						// A manual line break ends the line; the break itself is not drawn.
+						last.Text = last.Text.TrimEnd('\n');
+						line.Manual = true;
+						this.EndLine(line, width);
+						line = this.StartLine(paragraph, false);
+					}
+				}
+
+				line.NewPart = true;
+				this.EndLine(line, width);
+			}
+
+			return this.lines;
+		}
+
+		/// <summary>
+		/// Number of lines of the last layout that fit the height.
+		/// </summary>
+		internal int AllocateStream(double height)
+		{
+			int count = 0;
+			double total = 0;
+			for (int i = 0; i < this.lines.Count; i++)
+			{
+				Partition line = this.lines[i];
+				double step = line.MaxLineHeight;
+				if (i > 0 && !this.lines[i - 1].NewPart)
+				{
+					if (line.Paragraph.LineSpacingMode == PdfFormattedParagraphLineSpacing.Exact)
+						step = line.Paragraph.LineSpacing;
+					else if (line.Paragraph.LineSpacingMode == PdfFormattedParagraphLineSpacing.Multiple)
+						step = line.MaxLineHeight * line.Paragraph.LineSpacing;
+				}
+				if (line.NewLine)
+					step += line.Paragraph.SpacingBefore;
+				if (i > 0 && this.lines[i - 1].NewPart)
+					step += this.lines[i - 1].Paragraph.SpacingAfter;
+
+				total += step;
+				if (total > height + 0.001)
+					break;
+				count++;
+			}
+			return count;
+		}
+
+		private Partition StartLine(PdfFormattedParagraph paragraph, bool first)
+		{
+			Partition line = new Partition();
+			line.Paragraph = paragraph;
+			line.NewLine = first;
+			if (first && paragraph.Bullet != null)
+				line.Blocks.Add(paragraph.Bullet);
+			return line;
+		}
+
+		/// <summary>
+		/// Width left for the blocks of a line after indents and bullet.
+		/// </summary>
+		private double Available(Partition line, double width)
+		{
+			PdfFormattedParagraph paragraph = line.Paragraph;
+			double available = width - paragraph.LeftIndentation - paragraph.RightIndentation;
+			if (line.NewLine)
+			{
+				if (paragraph.FirstLineIndent > 0)
+					available -= paragraph.FirstLineIndent;
+			}
+			else
+			{
+				if (paragraph.Bullet != null)
+					available -= paragraph.Bullet.AllocateStream;
+				if (paragraph.FirstLineIndent < 0)
+					available += paragraph.FirstLineIndent;
+			}
+			return available;
+		}
+
+		/// <summary>
+		/// Drops the trailing spaces of the line, joins blocks of the same style, places the line
+		/// and spreads the free width over the spaces of a justified line.
+		/// </summary>
+		private void EndLine(Partition line, double width)
+		{
+			if (line.Blocks.Count > 0)
+			{
+				PdfFormattedTextBlock last = line.Blocks[line.Blocks.Count - 1] as PdfFormattedTextBlock;
+				if (last != null && !last.TestFile)
+					last.Text = last.Text.TrimEnd(' ');
+			}
+
+			line.UnifyConsecutiveBlocks();
+			line.LineWidth = this.Available(line, width);
+			line.LineLeftIndent = Partition.GetLeftIndent(line, width);
+
+			int spaces = 0;
+			for (int i = 0; i < line.Blocks.Count; i++)
+			{
+				PdfFormattedTextBlock block = line.Blocks[i] as PdfFormattedTextBlock;
+				if (block != null)
+					spaces += block.Text.Split(' ').Length - 1;
+			}
+			double extra = line.LineWidth - line.Width;
+			for (int i = 0; i < line.Blocks.Count; i++)
+			{
+				PdfFormattedBlock block = line.Blocks[i];
+				PdfFormattedTextBlock textBlock = block as PdfFormattedTextBlock;
+				double blockSpaces = textBlock != null ? textBlock.Text.Split(' ').Length - 1 : 0;
+				block.ReduceAction = block.AllocateStream + (spaces > 0 ? extra * blockSpaces / spaces : 0);
+			}
+
+			this.lines.Add(line);
+		}
+	}
+}

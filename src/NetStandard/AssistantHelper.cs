@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Imaging.Tiff;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Reads the header and the image file directories of a TIFF file (or of the TIFF structure
+    /// inside an EXIF block), one frame for each directory.
+    /// </summary>
+    internal class AssistantHelper
+    {
+        private List<SolutionManager> frames = new List<SolutionManager>();
+
+        internal AssistantHelper()
+        {
+        }
+
+        /// <summary>
+        /// Gets the frames read, in file order.
+        /// </summary>
+        internal List<SolutionManager> BatchBuildStream
+        {
+            get { return frames; }
+        }
+
+        /// <summary>
+        /// Reads every frame of a TIFF file with its image data.
+        /// </summary>
+        internal void ReduceStream(Stream stream)
+        {
+            ReduceStream(stream, 0L, true, true);
+        }
+
+        /// <summary>
+        /// Reads the frames of the TIFF structure that starts at position. readData loads the
+        /// strips or tiles of each frame now; otherwise the frames read them from the stream when
+        /// the image is written. readColorMap reads the palettes.
+        /// </summary>
+        internal void ReduceStream(Stream stream, long position, bool readData, bool readColorMap)
+        {
+            stream.Seek(position, SeekOrigin.Begin);
+            int b0 = stream.ReadByte();
+            int b1 = stream.ReadByte();
+            if ((b0 != 'I' || b1 != 'I') && (b0 != 'M' || b1 != 'M'))
+            {
+                throw new TiffDecodeException("Invalid TIFF header.");
+            }
+            DatabaseAttribute reader = new DatabaseAttribute(stream, b0 == 'M');
+            if (reader.ProcessQueue() != 42)
+            {
+                throw new TiffDecodeException("Invalid TIFF header.");
+            }
+
+            long offset = reader.SaveIcon();
+            HashSet<long> visited = new HashSet<long>();
+            // A directory offset of zero ends the chain; one seen before would loop.
+            while (offset != 0 && position + offset < stream.Length && visited.Add(offset))
+            {
+                stream.Seek(position + offset, SeekOrigin.Begin);
+                SolutionManager frame = new SolutionManager(reader, !readData);
+                int count = reader.ProcessQueue();
+                for (int i = 0; i < count; i++)
+                {
+                    ReferenceAttribute entry = new ReferenceAttribute();
+                    entry.SaveIcon = (BitmapScope)reader.ProcessQueue();
+                    entry.ReduceTemplate = (ComponentAttribute)reader.ProcessQueue();
+                    entry.PrintBitmap = (int)reader.SaveIcon();
+                    long valuePosition = stream.Position;
+                    int size = GetTypeSize((int)entry.ReduceTemplate) * entry.PrintBitmap;
+                    if (size > 4 || size == 0)
+                    {
+                        entry.UpdateDockingPane = reader.SaveIcon();
+                        if (entry.ReduceTemplate == ComponentAttribute.windowDisposed)
+                        {
+                            // A rational is numerator over denominator.
+                            stream.Seek(position + entry.UpdateDockingPane, SeekOrigin.Begin);
+                            uint numerator = reader.SaveIcon();
+                            uint denominator = reader.SaveIcon();
+                            entry.ReplaceDeployment = denominator == 0 ? 0 : (double)numerator / denominator;
+                        }
+                    }
+                    else if (entry.PrintBitmap > 1)
+                    {
+                        // Several values held in the entry itself are read from where they are.
+                        entry.UpdateDockingPane = (uint)valuePosition;
+                    }
+                    else if (entry.ReduceTemplate == ComponentAttribute.dataMap)
+                    {
+                        entry.UpdateDockingPane = reader.ProcessQueue();
+                    }
+                    else if (entry.ReduceTemplate == ComponentAttribute.addressPosition)
+                    {
+                        entry.UpdateDockingPane = reader.SaveIcon();
+                    }
+                    else
+                    {
+                        entry.UpdateDockingPane = (uint)reader.ReduceTemplate();
+                    }
+                    frame.ReduceAction[entry.SaveIcon] = entry;
+                    stream.Seek(valuePosition + 4, SeekOrigin.Begin);
+                }
+                offset = reader.SaveIcon();
+                frames.Add(frame);
+            }
+
+            // Each pass runs over all frames once the whole chain is read.
+            foreach (SolutionManager frame in frames)
+            {
+                frame.ExtractContext();
+                frame.RemoveDisk();
+                if (readData)
+                {
+                    frame.DisableQueue();
+                }
+                if (readColorMap)
+                {
+                    frame.EnableIcon();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Size in bytes of one value of a TIFF field type; 0 for unknown types.
+        /// </summary>
+        private static int GetTypeSize(int type)
+        {
+            switch (type)
+            {
+                case 1:
+                case 2:
+                case 6:
+                case 7:
+                    return 1;
+                case 3:
+                case 8:
+                    return 2;
+                case 4:
+                case 9:
+                case 11:
+                    return 4;
+                case 5:
+                case 10:
+                case 12:
+                    return 8;
+                default:
+                    return 0;
+            }
+        }
+    }
+}

@@ -1,0 +1,66 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// String table and working state of the LZW decoder.
+	/// </summary>
+	internal class DiskScope
+	{
+		private DomainSet[] entries;
+		private byte[] output;
+
+		internal DiskScope()
+		{
+			this.entries = new DomainSet[4096];
+			for (int i = 0; i < this.entries.Length; i++)
+				this.entries[i] = new DomainSet();
+			this.output = new byte[4097];
+		}
+
+		/// <summary>True once the end of data has been met.</summary>
+		internal bool PrintBitmap { get; set; }
+
+		/// <summary>The EarlyChange parameter.</summary>
+		internal int ReduceContext { get; set; }
+
+		/// <summary>Code width in bits.</summary>
+		internal int AllocateStream { get; set; }
+
+		/// <summary>Current code.</summary>
+		internal int ReduceAction { get; set; }
+
+		/// <summary>Previous code, -1 after a clear.</summary>
+		internal int CloneAssistant { get; set; }
+
+		/// <summary>Next free table entry.</summary>
+		internal int ReplacePackage { get; set; }
+
+		/// <summary>The string table.</summary>
+		internal DomainSet[] OpenComponent
+		{
+			get { return this.entries; }
+		}
+
+		/// <summary>Bytes of the string being written out.</summary>
+		internal byte[] AttachConnection
+		{
+			get { return this.output; }
+		}
+
+		/// <summary>Next byte of AttachConnection to write.</summary>
+		internal int InsertContext { get; set; }
+
+		/// <summary>Length of the string in AttachConnection.</summary>
+		internal int TestFile { get; set; }
+	}
+
+	/// <summary>
+	/// One LZW table entry: its last byte, its first byte, its length and the code of its prefix.
+	/// </summary>
+	internal class DomainSet
+	{
+		internal byte ReduceTemplate;
+		internal byte UpdateDockingPane;
+		internal ushort SaveIcon;
+		internal int DeployIcon;
+	}
+}

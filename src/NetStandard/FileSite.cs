@@ -1,0 +1,237 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Results of a FileSite step.
+	/// </summary>
+	internal enum SelectionCriteria
+	{
+		/// <summary>Progress was made.</summary>
+		reasonCollection = 0,
+		/// <summary>The end of the compressed data was reached.</summary>
+		namesInstance = 1,
+		/// <summary>The data is not valid compressed data.</summary>
+		currentUrl = -3,
+		/// <summary>No progress was possible.</summary>
+		addressPosition = -5
+	}
+
+	/// <summary>
+	/// zlib (RFC 1950) compressor and decompressor working on caller buffers: input is taken from
+	/// currentUrl at dataMap (addressPosition bytes available), output is put into namesInstance at
+	/// lastCaption (firstTimer bytes of room). The deflate data itself is handled by DeflateStream;
+	/// this class adds the zlib header and the Adler-32 trailer.
+	/// </summary>
+	internal class FileSite
+	{
+		internal byte[] currentUrl;
+		internal int dataMap;
+		internal int addressPosition;
+		internal byte[] namesInstance;
+		internal int lastCaption;
+		internal int firstTimer;
+		internal ResourceService addressToken;
+
+		private DeflateStream deflater;
+		private MemoryStream pending;
+		private int pendingPosition;
+		private Adler32 adler32 = new Adler32();
+		private long adler = 1L;
+		private bool finished;
+
+		private InputFeeder feeder;
+		private int headerLength;
+		private byte[] header = new byte[6];
+		private int trailerLength;
+
+		/// <summary>
+		/// Starts decompression; with zlibHeader false the data is raw deflate data.
+		/// </summary>
+		internal void OpenComponent(bool zlibHeader)
+		{
+			this.feeder = new InputFeeder(this);
+			this.deflater = new DeflateStream(this.feeder, CompressionMode.Decompress, true);
+			this.headerLength = zlibHeader ? 0 : -1;
+			this.finished = false;
+		}
+
+		/// <summary>
+		/// Starts compression, writing the zlib header first when zlibHeader is set.
+		/// </summary>
+		internal void SearchEmulator(SelectionSettings level, bool zlibHeader)
+		{
+			this.pending = new MemoryStream();
+			if (zlibHeader)
+			{
+				this.pending.WriteByte(0x78);
+				this.pending.WriteByte(0x9C);
+			}
+			this.deflater = new DeflateStream(this.pending, CompressionLevel.Optimal, true);
+			this.adler = 1L;
+			this.finished = false;
+		}
+
+		/// <summary>
+		/// Compresses all available input; with OutlineEditor.namesInstance the data is finished and
+		/// the Adler-32 trailer written. Returns namesInstance once everything has been handed out.
+		/// </summary>
+		internal int AttachConnection(OutlineEditor flush)
+		{
+			if (this.addressPosition > 0)
+			{
+				this.adler = this.adler32.Update(this.adler, this.currentUrl, this.dataMap, this.addressPosition);
+				this.deflater.Write(this.currentUrl, this.dataMap, this.addressPosition);
+				this.dataMap += this.addressPosition;
+				this.addressPosition = 0;
+			}
+
+			if (flush == OutlineEditor.namesInstance && !this.finished)
+			{
+				this.deflater.Dispose();
+				this.pending.WriteByte((byte)(this.adler >> 24));
+				this.pending.WriteByte((byte)(this.adler >> 16));
+				this.pending.WriteByte((byte)(this.adler >> 8));
+				this.pending.WriteByte((byte)this.adler);
+				this.finished = true;
+			}
+
+			int count = (int)Math.Min(this.firstTimer, this.pending.Length - this.pendingPosition);
+			if (count > 0)
+			{
+				Buffer.BlockCopy(this.pending.GetBuffer(), this.pendingPosition, this.namesInstance, this.lastCaption, count);
+				this.pendingPosition += count;
+				this.lastCaption += count;
+				this.firstTimer -= count;
+			}
+			if (this.pendingPosition == this.pending.Length && !this.finished)
+			{
+				this.pending.SetLength(0);
+				this.pendingPosition = 0;
+			}
+
+			return (this.finished && this.pendingPosition == this.pending.Length) ? (int)SelectionCriteria.namesInstance : (int)SelectionCriteria.reasonCollection;
+		}
+
+		/// <summary>
+		/// Decompresses available input into the output room. Returns namesInstance at the end of
+		/// the compressed data (input after it is left unread), currentUrl for data that is not
+		/// valid.
+		/// </summary>
+		internal int SplitLine(OutlineEditor flush)
+		{
+			if (this.finished)
+				return (int)SelectionCriteria.namesInstance;
+
+			// The two header bytes (six with a preset dictionary id) are skipped.
+			while (this.headerLength >= 0 && this.headerLength < 2 && this.addressPosition > 0)
+			{
+				this.header[this.headerLength++] = this.currentUrl[this.dataMap++];
+				this.addressPosition--;
+				if (this.headerLength == 2 && (((this.header[0] << 8) | this.header[1]) % 31 != 0 || (this.header[0] & 0x0F) != 8))
+					return (int)SelectionCriteria.currentUrl;
+			}
+			if (this.headerLength == 2 && (this.header[1] & 0x20) != 0)
+			{
+				while (this.headerLength < 6 && this.addressPosition > 0)
+				{
+					this.headerLength++;
+					this.dataMap++;
+					this.addressPosition--;
+				}
+				if (this.headerLength < 6)
+					return (int)SelectionCriteria.reasonCollection;
+			}
+			else if (this.headerLength >= 0 && this.headerLength < 2)
+			{
+				return (int)SelectionCriteria.reasonCollection;
+			}
+
+			try
+			{
+				while (this.firstTimer > 0)
+				{
+					int read = this.deflater.Read(this.namesInstance, this.lastCaption, this.firstTimer);
+					if (read > 0)
+					{
+						this.lastCaption += read;
+						this.firstTimer -= read;
+						continue;
+					}
+					// Nothing came out although input is left (or none is to come): the deflate
+					// data has ended.
+					if (this.addressPosition > 0 || flush == OutlineEditor.namesInstance)
+						this.finished = true;
+					break;
+				}
+			}
+			catch (InvalidDataException)
+			{
+				return (int)SelectionCriteria.currentUrl;
+			}
+
+			if (this.finished)
+			{
+				// The Adler-32 trailer that follows zlib data is read too.
+				while (this.headerLength >= 0 && this.trailerLength < 4 && this.addressPosition > 0)
+				{
+					this.trailerLength++;
+					this.dataMap++;
+					this.addressPosition--;
+				}
+				return (int)SelectionCriteria.namesInstance;
+			}
+			return (int)SelectionCriteria.reasonCollection;
+		}
+
+		/// <summary>
+		/// Ends decompression.
+		/// </summary>
+		internal void FormatNode()
+		{
+			this.deflater.Dispose();
+		}
+
+		/// <summary>
+		/// Ends compression.
+		/// </summary>
+		internal void InsertContext()
+		{
+			if (!this.finished)
+				this.deflater.Dispose();
+		}
+
+		// Hands the codec's input to DeflateStream one byte a read, so no byte past the end of the
+		// deflate data is taken from the caller.
+		private class InputFeeder : Stream
+		{
+			private FileSite codec;
+
+			internal InputFeeder(FileSite codec)
+			{
+				this.codec = codec;
+			}
+
+			public override int Read(byte[] buffer, int offset, int count)
+			{
+				if (this.codec.addressPosition == 0 || count == 0)
+					return 0;
+				buffer[offset] = this.codec.currentUrl[this.codec.dataMap++];
+				this.codec.addressPosition--;
+				return 1;
+			}
+
+			public override bool CanRead { get { return true; } }
+			public override bool CanSeek { get { return false; } }
+			public override bool CanWrite { get { return false; } }
+			public override long Length { get { throw new NotSupportedException(); } }
+			public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+			public override void Flush() { }
+			public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+			public override void SetLength(long value) { throw new NotSupportedException(); }
+			public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
+		}
+	}
+}

@@ -1,0 +1,76 @@
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Reads the size and the number of components of a JPEG 2000 image from its header, either
+    /// a JP2 file (image header box) or a bare codestream (SIZ marker segment).
+    /// </summary>
+    internal class GroupService
+    {
+        internal GroupService()
+        {
+        }
+
+        internal void ProcessQueue(Stream stream, out int width, out int height, out int components)
+        {
+            DatabaseAttribute reader = new DatabaseAttribute(stream, true);
+            width = height = components = 0;
+            if (reader.ProcessQueue() == 0xFF4F)
+            {
+                // SOC is followed by SIZ: Lsiz, Rsiz, Xsiz, Ysiz, XOsiz, YOsiz, four tile fields
+                // and Csiz.
+                if (reader.ProcessQueue() != 0xFF51)
+                {
+                    throw new InvalidDataException("Missing SIZ marker in JPEG 2000 codestream.");
+                }
+                reader.ReplaceDeployment(4);
+                uint xsiz = reader.SaveIcon();
+                uint ysiz = reader.SaveIcon();
+                width = (int)(xsiz - reader.SaveIcon());
+                height = (int)(ysiz - reader.SaveIcon());
+                reader.ReplaceDeployment(16);
+                components = reader.ProcessQueue();
+                return;
+            }
+
+            // JP2: a sequence of boxes (length, type); the header superbox holds the image header.
+            stream.Seek(-2, SeekOrigin.Current);
+            long end = stream.Length;
+            while (stream.Position + 8 <= end)
+            {
+                long start = stream.Position;
+                long length = reader.SaveIcon();
+                uint type = reader.SaveIcon();
+                if (length == 1)
+                {
+                    length = ((long)reader.SaveIcon() << 32) | reader.SaveIcon();
+                }
+                else if (length == 0)
+                {
+                    length = end - start;
+                }
+                if (type == 0x6A703268)
+                {
+                    // 'jp2h': its boxes are read in turn.
+                    end = start + length;
+                    continue;
+                }
+                if (type == 0x69686472)
+                {
+                    // 'ihdr': height, width, number of components.
+                    height = (int)reader.SaveIcon();
+                    width = (int)reader.SaveIcon();
+                    components = reader.ProcessQueue();
+                    return;
+                }
+                if (length < 8)
+                {
+                    break;
+                }
+                stream.Seek(start + length, SeekOrigin.Begin);
+            }
+            throw new InvalidDataException("Missing image header in JPEG 2000 file.");
+        }
+    }
+}
