@@ -84,8 +84,8 @@ namespace Mivoza.Pdf
         /// </summary>
         public DateTime CreationDate
         {
-            get { return ComponentStream.ExitForm(GetText("/CreationDate")); }
-            set { dictionary[PdfNames.CreationDate] = new PdfCosString(ComponentStream.SplitControl(value)); }
+            get { return QueueOptions.ReduceTemplate(GetText("/CreationDate")); }
+            set { dictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value)); }
         }
 
         /// <summary>
@@ -93,8 +93,8 @@ namespace Mivoza.Pdf
         /// </summary>
         public DateTime ModifyDate
         {
-            get { return ComponentStream.ExitForm(GetText("/ModDate")); }
-            set { dictionary[PdfNames.ModDate] = new PdfCosString(ComponentStream.SplitControl(value)); }
+            get { return QueueOptions.ReduceTemplate(GetText("/ModDate")); }
+            set { dictionary[PdfNames.ModDate] = new PdfCosString(QueueOptions.SaveIcon(value)); }
         }
 
         private string GetText(string key)

@@ -69,12 +69,13 @@ namespace Mivoza.Pdf
 
             WriteHeader(stream);
 
-            List<PartitionSite> objects = CollectObjects(context, encrypt);
+            List<PartitionSite> objects = CollectObjects(context);
             long nextNumber = 1;
             foreach (PartitionSite cosObject in objects)
             {
                 nextNumber = cosObject.AssignObjectNumber(context, nextNumber);
             }
+            nextNumber = WriteEncryptionDictionary(context, encrypt, nextNumber);
 
             if (!enableObjectCompression)
             {
@@ -96,8 +97,11 @@ namespace Mivoza.Pdf
 
             foreach (PartitionSite cosObject in objects)
             {
+                // Signature dictionaries stay out: a signature records the offsets of its own
+                // dictionary in the file while it is written.
                 PdfCosDictionaryContainer dictionary = cosObject as PdfCosDictionaryContainer;
-                if (dictionary != null && !(dictionary is PdfCosStream) && dictionary != encrypt)
+                string type = dictionary != null ? dictionary.UncheckConfig("/Type", "") : "";
+                if (dictionary != null && !(dictionary is PdfCosStream) && type != "/Sig" && type != "/DocTimeStamp")
                 {
                     offsets.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} ", dictionary.Number, bodies.Position);
                     dictionary.RebuildSelection(bodyContext, dictionary.Number);
@@ -196,12 +200,13 @@ namespace Mivoza.Pdf
         {
             PdfCosDictionaryContainer encrypt = writer.SecurityHandler != null ? writer.SecurityHandler.RemoveDisk() : null;
 
-            List<PartitionSite> objects = CollectObjects(writer, encrypt);
+            List<PartitionSite> objects = CollectObjects(writer);
             long nextNumber = writer.ReduceAction;
             foreach (PartitionSite cosObject in objects)
             {
                 nextNumber = cosObject.AssignObjectNumber(writer, nextNumber);
             }
+            nextNumber = WriteEncryptionDictionary(writer, encrypt, nextNumber);
             foreach (PartitionSite cosObject in objects)
             {
                 cosObject.Write(writer, cosObject.Number);
@@ -225,9 +230,9 @@ namespace Mivoza.Pdf
 
         /// <summary>
         /// The objects to write, in the order met: everything reachable from the catalog, then the
-        /// information and encryption dictionaries.
+        /// information dictionary.
         /// </summary>
-        private List<PartitionSite> CollectObjects(XmlFileResolver context, PdfCosDictionaryContainer encrypt)
+        private List<PartitionSite> CollectObjects(XmlFileResolver context)
         {
             List<PartitionSite> objects = new List<PartitionSite>(PdfCatalog.EditCondition(context));
 
@@ -236,12 +241,22 @@ namespace Mivoza.Pdf
             {
                 objects.Add(info);
             }
-            if (encrypt != null && encrypt.ProcessObject(context))
-            {
-                objects.Add(encrypt);
-            }
-
             return objects;
+        }
+
+        /// <summary>
+        /// Numbers and writes the encryption dictionary, which is itself never encrypted.
+        /// </summary>
+        private long WriteEncryptionDictionary(XmlFileResolver context, PdfCosDictionaryContainer encrypt, long nextNumber)
+        {
+            if (encrypt != null)
+            {
+                nextNumber = encrypt.AssignObjectNumber(context, nextNumber);
+                XmlFileResolver plainContext = NewContext(context.PrintBitmap, null);
+                encrypt.Write(plainContext, encrypt.Number);
+                context.AllocateStream[encrypt.Number] = plainContext.AllocateStream[encrypt.Number];
+            }
+            return nextNumber;
         }
 
         /// <summary>

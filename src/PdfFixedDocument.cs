@@ -1017,7 +1017,7 @@ namespace Mivoza.Pdf
                     m_catalogDictionary[PdfNames.StructTreeRoot] = m_structTreeRoot.CosDictionary;
                     // The tree is bound to this document so that structure elements can resolve
                     // pages.
-                    m_structTreeRoot.PdfFile = this;
+                    m_structTreeRoot.OwnerDocument = this;
                 }
                 else
                 {
@@ -1041,7 +1041,7 @@ namespace Mivoza.Pdf
 
                 if (m_markInformation != null)
                 {
-                    m_catalogDictionary[PdfNames.MarkInfo] = m_markInformation.CosDictionary;
+                    m_catalogDictionary[PdfNames.MarkInfo] = m_markInformation.BatchBuildStream;
                 }
                 else
                 {
@@ -1158,7 +1158,7 @@ namespace Mivoza.Pdf
             // The structure tree is prepared first so that later steps write a consistent catalog.
             if (m_structTreeRoot != null)
             {
-                m_structTreeRoot.PrepareForSave();
+                m_structTreeRoot.BuildParentTree();
             }
 
             MergeFormResources();
@@ -1426,8 +1426,8 @@ namespace Mivoza.Pdf
                     {
                         PdfBaseDigitalSignature signature = signatureField.Signature;
 
-                        long signatureOffset = signature.SignatureOffset;
-                        long signatureEnd = signature.SignatureEnd;
+                        long signatureOffset = signature.ByteRange1;
+                        long signatureEnd = signature.ByteRange2;
                         // The byte range covers everything except the signature value. For
                         // example, with the file ending at 10000, signatureOffset 500 and
                         // signatureEnd 8700, the range is "[0 500 8700 1300]": bytes 0..499 and
@@ -1435,7 +1435,7 @@ namespace Mivoza.Pdf
                         long byteRangeLength = streamPosOrig - signatureEnd;
 
 
-                        long byteRangeStreamPos = signature.ByteRangePosition;
+                        long byteRangeStreamPos = signature.ByteRange0;
 
                         // An offset of zero means no signature placeholder was written to this
                         // stream, so the byte range slot is left untouched.
@@ -1450,7 +1450,7 @@ namespace Mivoza.Pdf
                                 byteRange = byteRange.PadRight(34, ' ');
 
                             // The byte range text overwrites the reserved slot in place at
-                            // ByteRangePosition. Shorter text is padded with spaces so that the
+                            // ByteRange0. Shorter text is padded with spaces so that the
                             // whole 34-character slot is rewritten.
                             stream.Seek(byteRangeStreamPos, SeekOrigin.Begin);
                             byte[] binfleInByteArr = System.Text.Encoding.ASCII.GetBytes(byteRange);
@@ -1486,22 +1486,22 @@ namespace Mivoza.Pdf
                         // signatureEnd..end, out of the already written stream.
                         PdfByteRangeStream cosIF = new PdfByteRangeStream(stream, new long[] { 0, signatureOffset, signatureEnd, byteRangeLength });
 
-                        byte[] fsigned = signature.ComputeSignatureBytes(cosIF);
+                        byte[] fsigned = signature.GetSignatureBytes(new PdfSignerInfo(cosIF));
 
                         if (fsigned != null)
                         {
                             //pad to the reserved signature size
-                            if (fsigned.Length < signature.SignatureSize)
+                            if (fsigned.Length < signature.GetSignatureReserveSize())
                             {
                                 // The value is zero-padded to the reserved size so that the hex
                                 // text fills the whole placeholder. Each byte becomes two hex
-                                // digits, so a SignatureSize of 8192 writes 16384 characters.
-                                byte[] newBuffer = new byte[signature.SignatureSize];
+                                // digits, so a reserve size of 8192 writes 16384 characters.
+                                byte[] newBuffer = new byte[signature.GetSignatureReserveSize()];
                                 Array.Copy(fsigned, newBuffer, fsigned.Length);
                                 fsigned = newBuffer;
                             }
 
-                            string cmsStr = BitConverter.ToString(fsigned).Replace("-", "");
+                            string cmsStr = QueueOptions.ReduceStream(fsigned);
                             // The hex value is written over the placeholder that starts at
                             // SignatureOffset, after the byte range has been fixed. The signature
                             // is computed over the final byte range text.

@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Annotations
             for (int i = 0; i < contentsArray.Length; i++)
             {
                 PdfCosStream candidateStream = contentsArray[i] as PdfCosStream;
-                if (candidateStream.GetKeyValueAsString(AssemblyEventArgs.dataMap, string.Empty) == AssemblyEventArgs.windowDisposed.Value)
+                if (candidateStream.GetKeyValueAsString(PdfCustomNames.typeName, string.Empty) == PdfCustomNames.annotationsLayerName.Value)
                 {
                     pageContentStream = candidateStream;
                     createContent = false;
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Annotations
             if (pageContentStream == null)
             {
                 pageContentStream = new PdfCosStream();
-                pageContentStream[AssemblyEventArgs.dataMap] = AssemblyEventArgs.windowDisposed;
+                pageContentStream[PdfCustomNames.typeName] = PdfCustomNames.annotationsLayerName;
                 // A new stream is added to the page only after drawing, and only when no marked
                 // stream already exists.
                 pageContentStream.InternalStream = new PdfBlockStream();

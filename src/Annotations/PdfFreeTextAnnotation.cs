@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					if (unicodeText || ttFont.RemoveDisk.AllocateStream(usageText) == false)
+					if (unicodeText || ttFont.RemoveDisk.ContainsAllChars(usageText) == false)
 					{
 						font = ttFont.ShowContext();
 					}

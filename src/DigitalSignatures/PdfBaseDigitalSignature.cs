@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
         #region Properties
 
-		internal CosDictionary Dictionary
+		internal CosDictionary CosDictionary
 		{
 			get { return _dictionary; }
 			set { _dictionary = value; }
@@ -90,12 +90,12 @@ namespace Mivoza.Pdf.DigitalSignatures
 				String date = _dictionary.GetKeyValueAsString(PdfNames.M, null);
 				// A missing date gives DateTime.MinValue, the same value the setter turns into the
 				// current time.
-				return date != null ? date.FromPdfDateString() : DateTime.MinValue;
+				return date != null ? QueueOptions.ReduceTemplate(date) : DateTime.MinValue;
             }
             set
             {
 				// DateTime.MinValue stands for the current time.
-				String date = (value == DateTime.MinValue ? DateTime.Now : value).ToPdfDateString();
+				String date = QueueOptions.SaveIcon(value == DateTime.MinValue ? DateTime.Now : value);
 				_dictionary[PdfNames.M] = new PdfCosString(date);
             }
         }

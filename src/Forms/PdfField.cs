@@ -326,13 +326,13 @@ namespace Mivoza.Pdf.Forms
 					if (Form.Fields[value] != null)
 					{
 						Form.Fields.ReduceTemplate(this);
-						for (int i = 0; i < Form.PrintBitmap.Pages.Count; i++)
+						for (int i = 0; i < Form.Document.Pages.Count; i++)
 						{
-							Form.PrintBitmap.Pages[i].Fields.ReduceTemplate(this);
+							Form.Document.Pages[i].Fields.ReduceTemplate(this);
 						}
 					}
 
-					Form.AllocateStream(this);
+					Form.DeleteField(this);
 				}
 
 				ReplacePackage[PdfNames.T] = new PdfCosString(value);
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Forms
 				fieldCosDictionary = VectorToken.ReduceTemplate(cosDictionary);
 				if (Form != null)
 				{
-					Form.ReduceContext(this, value);
+					Form.AddField(this, value);
 				}
 
 				name = value;
@@ -701,6 +701,18 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected internal virtual void CreateAppearance()
 		{
+		}
+
+		#endregion
+
+		#region UpdateValue()
+
+		/// <summary>
+		/// Writes the value shown by the widgets back into the field dictionary.
+		/// </summary>
+		internal void UpdateValue()
+		{
+			SetFieldValue(GetFieldValue());
 		}
 
 		#endregion

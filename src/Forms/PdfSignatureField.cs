@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					ReplacePackage[PdfNames.V] = signature.ReduceTemplate;
+					ReplacePackage[PdfNames.V] = signature.CosDictionary;
 				}
 
 				CreateAppearance();

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
 			string line3 = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : "Location: " + SignatureField.Signature.Location;
 			string line4 = "";
 
-			PdfCosString modDate = SignatureField.Signature.ReduceTemplate[PdfNames.M] as PdfCosString;
+			PdfCosString modDate = SignatureField.Signature.CosDictionary[PdfNames.M] as PdfCosString;
 			if (modDate != null)
 			{
 				line4 = string.Format(CultureInfo.InvariantCulture, "{0}", QueueOptions.ReduceTemplate(modDate.Value));

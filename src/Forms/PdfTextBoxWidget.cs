@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Forms
                             break;
                         }
                     }
-                    if (chnFlag_ || (!trueType_.RemoveDisk.AllocateStream(txt_)))
+                    if (chnFlag_ || (!trueType_.RemoveDisk.ContainsAllChars(txt_)))
                     {
                         fontTemp_ = trueType_.ShowContext();
                         fontTemp_.DisableQueue(txt_);
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Forms
             }
             FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, cosstrTemp_);
             FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "\n");
-            bool isXFA_ = (Field.Form != null) && (Field.Form.ReplaceDeployment[PdfNames.XFA] != null);
+            bool isXFA_ = (Field.Form != null) && (Field.Form.CosObject[PdfNames.XFA] != null);
             System.Collections.Generic.List<string> textlist_ = null;
             double textheight_ = 0.0;
             double lineSpaceFactor_ = 1.2f;

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			set
 			{
 				// Assigning null clears the BBox entry.
-				CosDictionary[PdfNames.BBox] = value != null ? value.BatchBuildStream : null;
+				CosDictionary[PdfNames.BBox] = value != null ? value.CosArray : null;
 			}
 		}
 	}

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.BackgroundColor] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.ToDoubleArray();
+                    double[] numbers = val.HideTemplate();
                     // Scales each 0..1 component to 0..255, rounding half up by adding 0.5 before
                     // the cast truncates. For example, 0.5 gives 128.0, which becomes 128, and 0.2
                     // gives 51.5, which becomes 51.
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 return res;
             }
             // A null colour stores null under the key instead of writing an array.
-            set { CosDictionary[PdfNames.BackgroundColor] = value == null ? null : new PdfCosArray(value.RgbComponents); }
+            set { CosDictionary[PdfNames.BackgroundColor] = value == null ? null : new PdfCosArray(value.InsertContext); }
         }
 
         public PdfRgbColor BorderColor
@@ -132,12 +132,12 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.BorderColor] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.ToDoubleArray();
+                    double[] numbers = val.HideTemplate();
                     res = new PdfRgbColor((byte)(255 * numbers[0] + 0.5), (byte)(255 * numbers[1] + 0.5), (byte)(255 * numbers[2] + 0.5));
                 }
                 return res;
             }
-            set { CosDictionary[PdfNames.BorderColor] = value == null ? null : new PdfCosArray(value.RgbComponents); }
+            set { CosDictionary[PdfNames.BorderColor] = value == null ? null : new PdfCosArray(value.InsertContext); }
         }
 
         public PdfStandardLayoutBorderStyle BorderStyle
@@ -190,12 +190,12 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.Color] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.ToDoubleArray();
+                    double[] numbers = val.HideTemplate();
                     res = new PdfRgbColor((byte)(255 * numbers[0] + 0.5), (byte)(255 * numbers[1] + 0.5), (byte)(255 * numbers[2] + 0.5));
                 }
                 return res;
             }
-            set { CosDictionary[PdfNames.Color] = value == null ? null : new PdfCosArray(value.RgbComponents); }
+            set { CosDictionary[PdfNames.Color] = value == null ? null : new PdfCosArray(value.InsertContext); }
         }
 
         public double SpaceBefore
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.BBox] as PdfCosArray;
                 if (val != null && val.Length == 4)
                 {
-                    res = new PdfStandardRectangle(val.ToDoubleArray());
+                    res = new PdfStandardRectangle(val.HideTemplate());
                 }
                 return res;
             }
@@ -498,12 +498,12 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.TextDecorationColor] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.ToDoubleArray();
+                    double[] numbers = val.HideTemplate();
                     res = new PdfRgbColor((byte)(255 * numbers[0] + 0.5), (byte)(255 * numbers[1] + 0.5), (byte)(255 * numbers[2] + 0.5));
                 }
                 return res;
             }
-            set { CosDictionary[PdfNames.TextDecorationColor] = value == null ? null : new PdfCosArray(value.RgbComponents); }
+            set { CosDictionary[PdfNames.TextDecorationColor] = value == null ? null : new PdfCosArray(value.InsertContext); }
         }
        
         public double TextDecorationThickness
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     PdfCosArray val1 = CosDictionary[PdfNames.ColumnWidths] as PdfCosArray;
                     if (val1 != null)
                     {
-                        res = val1.ToDoubleArray();
+                        res = val1.HideTemplate();
                     }
                 }
                 return res;

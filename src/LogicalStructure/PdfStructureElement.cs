@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.LogicalStructure
             
             // The element is registered against its dictionary before its children are built, so
             // lookups made while building descendants can find it.
-            document.OrderToolbox[dictionary] = this;
+            document.StructureElementCache[dictionary] = this;
 
             PdfCosDictionary pageDictionary = dictionary[PdfNames.Pg] as PdfCosDictionary;
 
             // Pg is resolved to a page only if it matches a page in the document; otherwise Page
             // stays null.
-            int pageIndex = document.Pages.ReduceStream(pageDictionary);
+            int pageIndex = document.Pages.IndexOfPageDictionary(pageDictionary);
             if (pageIndex != -1)
             {
                 page = document.Pages[pageIndex];
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     PdfStructureElementContentCollection childCollection = value as PdfStructureElementContentCollection;
                     if (childCollection != null)
                     {
-                        childCollection.TestFile = this;
+                        childCollection.ParentElement = this;
                         for (int i = 0; i < childCollection.Count; i++)
                         {
                             child = childCollection[i] as PdfStructureElement;

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     if (structureElement != null)
                     {
                         this.treeDictionary[PdfNames.K] = structureElement.CosDictionary;
-                        structureElement.ReplacePackage = this.treeDictionary;
+                        structureElement.NodeMap = this.treeDictionary;
                     }
                     else
                     {
@@ -140,10 +140,10 @@ namespace Mivoza.Pdf.LogicalStructure
                         if (seElCol != null)
                         {
                             this.treeDictionary[PdfNames.K] = seElCol.InsertContext;
-                            seElCol.ReplacePackage = this.treeDictionary;
+                            seElCol.NodeMap = this.treeDictionary;
                             for (int i = 0; i < seElCol.Count; i++)
                             {
-                                seElCol[i].ReplacePackage = this.treeDictionary;
+                                seElCol[i].NodeMap = this.treeDictionary;
                             }
                         }
                     }
@@ -293,12 +293,12 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         private void MapContentReferences(PdfCosDictionary dictionary, ref int nextKey)
         {
-            PdfCosArray annotsArray = dictionary[AssemblyEventArgs.currentUrl] as PdfCosArray;
+            PdfCosArray annotsArray = dictionary[PdfCustomNames.structureElementsName] as PdfCosArray;
             if (annotsArray != null)
             {
                 // The collected array is removed from the dictionary once it has been read, so it
                 // is not written out with the page.
-                dictionary[AssemblyEventArgs.currentUrl] = null;
+                dictionary[PdfCustomNames.structureElementsName] = null;
                 int structId = -1;
                 // An existing StructParents key is reused so entries merge with those already in
                 // the parent tree.

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionary efDictionary = dictionary[PdfNames.EF] as PdfCosDictionary;
             if (efDictionary != null)
             {
-                embeddedFiles = new SelectionOptions(efDictionary);
+                embeddedFiles = new EmbeddedFileDictionary(efDictionary);
             }
 
         }
@@ -92,8 +92,8 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private SelectionOptions embeddedFiles;
-        internal SelectionOptions SaveIcon
+        private EmbeddedFileDictionary embeddedFiles;
+        internal EmbeddedFileDictionary SaveIcon
         {
             get
             {
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // The wrapper and the /EF entry are replaced together so the field and the
                     // dictionary never disagree.
-                    dictionary[PdfNames.EF] = embeddedFiles.ReduceStream;
+                    dictionary[PdfNames.EF] = embeddedFiles.Dictionary;
                 }
                 else
                 {

@@ -221,11 +221,11 @@ namespace Mivoza.Pdf.NetStandard
                     if (innerFont != null)
                     {
                         // Only fonts carrying this entry still have subset data left to write.
-                        OutlineAttribute outlineAttribute = innerFont[AssemblyEventArgs.addressPosition] as OutlineAttribute;
+                        OutlineAttribute outlineAttribute = innerFont[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
                         if (outlineAttribute != null)
                         {
-                            PaneLoader fontSubset = outlineAttribute.CopyMenu as PaneLoader;
+                            OpenTypeFontParser fontSubset = outlineAttribute.CopyMenu as OpenTypeFontParser;
 
                             // Identity-H fonts get a generated ToUnicode map, so that their text
                             // can be extracted.
@@ -253,16 +253,15 @@ namespace Mivoza.Pdf.NetStandard
 
                             PdfCosDictionary fontDescriptor = innerFont[PdfNames.FontDescriptor] as PdfCosDictionary;
                             // Composite fonts keep the descriptor on the first descendant font.
-                            // innerFont is then switched to that descendant.
                             if (fontDescriptor == null)
                             {
                                 PdfCosArray arrDescendantFonts = innerFont[PdfNames.DescendantFonts] as PdfCosArray;
                                 if (arrDescendantFonts != null)
                                 {
-                                    innerFont = arrDescendantFonts[0] as PdfCosDictionary;
+                                    PdfCosDictionary descendantFont = arrDescendantFonts[0] as PdfCosDictionary;
 
-                                    if (innerFont != null)
-                                        fontDescriptor = innerFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+                                    if (descendantFont != null)
+                                        fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
                                 }
                             }
 
@@ -293,10 +292,8 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
 
-                            // Clearing the entry marks the font as finished. However, when a
-                            // descendant font was found, this clears the descendant rather than
-                            // the top-level font.
-                            innerFont[AssemblyEventArgs.addressPosition] = null;
+                            // Clearing the entry marks the font as finished.
+                            innerFont[PdfCustomNames.trueTypeParserName] = null;
                         }
                     }
                 }

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return (stream.DecodedStream as PdfBlockStream).ChangeOutline();
+				return (stream.DecodedStream as PdfBlockStream).ToArray();
 			}
 
 			set
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The bytes are stored through a new stream, and /Filter is set to FlateDecode so
                 // readers decode it as compressed data.
-                stream.InternalStream = PartitionContext.EditEditor(new System.IO.MemoryStream(value));
+                stream.InternalStream = PluginHelper.UpdateDockingPane(new System.IO.MemoryStream(value));
                 stream[PdfNames.Filter] = PdfNames.FlateDecode;
                 // /DL holds the decoded length, meaning the raw byte count before compression.
                 stream[PdfNames.DL] = new PdfCosNumber(value.Length);
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
                 // Returns "" when there is no /Subtype. Otherwise the leading slash of the name is
                 // removed before the value is converted back.
-                string subtype = stream.FreeDirectory("/Subtype", "");
+                string subtype = stream.UncheckConfig("/Subtype", "");
                 if (subtype.Length > 0)
                 {
                     subtype = StubStack.SplitControl(subtype.Substring(1));
@@ -123,10 +123,10 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
                 if (paramsObject != null)
                 {
-                    string encodedDate = paramsObject.FreeDirectory("/CreationDate", "");
+                    string encodedDate = paramsObject.UncheckConfig("/CreationDate", "");
                     if (encodedDate != "")
                     {
-                        creationDate = ComponentStream.ExitForm(encodedDate);
+                        creationDate = QueueOptions.ReduceTemplate(encodedDate);
                     }
                 }
                 return creationDate;
@@ -141,9 +141,8 @@ namespace Mivoza.Pdf.NetStandard
                     stream[PdfNames.Params] = paramsObject;
                 }
 
-                // The date is written as a PDF string in the form produced by
-                // ComponentStream.SplitControl.
-                paramsObject[PdfNames.CreationDate] = new PdfCosString(ComponentStream.SplitControl(value));
+                // The date is written as a PDF date string.
+                paramsObject[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value));
             }
 		}
 
@@ -159,10 +158,10 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
                 if (paramsObject != null)
                 {
-                    string encodedDate = paramsObject.FreeDirectory("/ModDate", "");
+                    string encodedDate = paramsObject.UncheckConfig("/ModDate", "");
                     if (encodedDate != "")
                     {
-                        modDate = ComponentStream.ExitForm(encodedDate);
+                        modDate = QueueOptions.ReduceTemplate(encodedDate);
                     }
                 }
                 return modDate;
@@ -177,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
                     stream[PdfNames.Params] = paramsObject;
                 }
 
-                paramsObject[PdfNames.ModDate] = new PdfCosString(ComponentStream.SplitControl(value));
+                paramsObject[PdfNames.ModDate] = new PdfCosString(QueueOptions.SaveIcon(value));
             }
 		}
 

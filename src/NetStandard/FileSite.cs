@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// zlib (RFC 1950) compressor and decompressor working on caller buffers: input is taken from
 	/// currentUrl at dataMap (addressPosition bytes available), output is put into namesInstance at
 	/// lastCaption (firstTimer bytes of room). The deflate data itself is handled by DeflateStream;
-	/// this class adds the zlib header and the Adler-32 trailer.
+	/// this class writes the zlib header and the Adler-32 trailer and skips them on reading.
 	/// </summary>
 	internal class FileSite
 	{
@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.NetStandard
 		private Adler32 adler32 = new Adler32();
 		private long adler = 1L;
 		private bool finished;
+		private bool written;
 
 		private InputFeeder feeder;
 		private int headerLength;
 		private byte[] header = new byte[6];
-		private int trailerLength;
 
 		/// <summary>
 		/// Starts decompression; with zlibHeader false the data is raw deflate data.
@@ -55,6 +55,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.feeder = new InputFeeder(this);
 			this.deflater = new DeflateStream(this.feeder, CompressionMode.Decompress, true);
 			this.headerLength = zlibHeader ? 0 : -1;
+			this.adler = 1L;
 			this.finished = false;
 		}
 
@@ -84,6 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				this.adler = this.adler32.Update(this.adler, this.currentUrl, this.dataMap, this.addressPosition);
 				this.deflater.Write(this.currentUrl, this.dataMap, this.addressPosition);
+				this.written = true;
 				this.dataMap += this.addressPosition;
 				this.addressPosition = 0;
 			}
@@ -91,6 +93,12 @@ namespace Mivoza.Pdf.NetStandard
 			if (flush == OutlineEditor.namesInstance && !this.finished)
 			{
 				this.deflater.Dispose();
+				if (!this.written)
+				{
+					// DeflateStream writes nothing for no data; an empty final block is needed.
+					this.pending.WriteByte(0x03);
+					this.pending.WriteByte(0x00);
+				}
 				this.pending.WriteByte((byte)(this.adler >> 24));
 				this.pending.WriteByte((byte)(this.adler >> 16));
 				this.pending.WriteByte((byte)(this.adler >> 8));
@@ -153,16 +161,18 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				while (this.firstTimer > 0)
 				{
+					this.feeder.Starved = false;
 					int read = this.deflater.Read(this.namesInstance, this.lastCaption, this.firstTimer);
 					if (read > 0)
 					{
+						if (this.headerLength >= 0)
+							this.adler = this.adler32.Update(this.adler, this.namesInstance, this.lastCaption, read);
 						this.lastCaption += read;
 						this.firstTimer -= read;
 						continue;
 					}
-					// Nothing came out although input is left (or none is to come): the deflate
-					// data has ended.
-					if (this.addressPosition > 0 || flush == OutlineEditor.namesInstance)
+					// Nothing came out though input was not lacking: the deflate data has ended.
+					if (!this.feeder.Starved || flush == OutlineEditor.namesInstance)
 						this.finished = true;
 					break;
 				}
@@ -174,16 +184,31 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (this.finished)
 			{
-				// The Adler-32 trailer that follows zlib data is read too.
-				while (this.headerLength >= 0 && this.trailerLength < 4 && this.addressPosition > 0)
-				{
-					this.trailerLength++;
-					this.dataMap++;
-					this.addressPosition--;
-				}
+				this.SkipTrailer();
 				return (int)SelectionCriteria.namesInstance;
 			}
 			return (int)SelectionCriteria.reasonCollection;
+		}
+
+		// DeflateStream may have taken input past the end of the deflate data. Where zlib data
+		// ends, its Adler-32 trailer follows, so the input is set back to just after the trailer
+		// found in the last piece handed over.
+		private void SkipTrailer()
+		{
+			if (this.headerLength < 0 || this.feeder.LastBuffer != this.currentUrl)
+				return;
+
+			int end = this.dataMap + this.addressPosition;
+			for (int i = this.feeder.LastStart; i + 4 <= end; i++)
+			{
+				if (this.currentUrl[i] == (byte)(this.adler >> 24) && this.currentUrl[i + 1] == (byte)(this.adler >> 16) &&
+					this.currentUrl[i + 2] == (byte)(this.adler >> 8) && this.currentUrl[i + 3] == (byte)this.adler)
+				{
+					this.dataMap = i + 4;
+					this.addressPosition = end - this.dataMap;
+					return;
+				}
+			}
 		}
 
 		/// <summary>
@@ -203,8 +228,7 @@ namespace Mivoza.Pdf.NetStandard
 				this.deflater.Dispose();
 		}
 
-		// Hands the codec's input to DeflateStream one byte a read, so no byte past the end of the
-		// deflate data is taken from the caller.
+		// Hands the codec's input to DeflateStream, noting where the last piece came from.
 		private class InputFeeder : Stream
 		{
 			private FileSite codec;
@@ -214,13 +238,27 @@ namespace Mivoza.Pdf.NetStandard
 				this.codec = codec;
 			}
 
+			// Set when DeflateStream asked for input and there was none.
+			internal bool Starved { get; set; }
+
+			internal byte[] LastBuffer { get; private set; }
+
+			internal int LastStart { get; private set; }
+
 			public override int Read(byte[] buffer, int offset, int count)
 			{
-				if (this.codec.addressPosition == 0 || count == 0)
+				count = System.Math.Min(count, this.codec.addressPosition);
+				if (count <= 0)
+				{
+					this.Starved = true;
 					return 0;
-				buffer[offset] = this.codec.currentUrl[this.codec.dataMap++];
-				this.codec.addressPosition--;
-				return 1;
+				}
+				this.LastBuffer = this.codec.currentUrl;
+				this.LastStart = this.codec.dataMap;
+				Buffer.BlockCopy(this.codec.currentUrl, this.codec.dataMap, buffer, offset, count);
+				this.codec.dataMap += count;
+				this.codec.addressPosition -= count;
+				return count;
 			}
 
 			public override bool CanRead { get { return true; } }

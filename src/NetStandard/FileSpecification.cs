@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
                 // /UF is read first. /F is the fallback, and "" is returned if neither key is
                 // present.
-                string fileName = dictionary.FreeDirectory("/UF", null);
+                string fileName = dictionary.UncheckConfig("/UF", null);
                 if (fileName == null)
                 {
-                    fileName = dictionary.FreeDirectory("/F", "");
+                    fileName = dictionary.UncheckConfig("/F", "");
                 }
 
                 return fileName;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-                return dictionary.FreeDirectory("/Desc", "");
+                return dictionary.UncheckConfig("/Desc", "");
             }
 
             set

@@ -2,7 +2,6 @@ using Mivoza.Pdf.Core;
 using System.ComponentModel;
 using System.IO;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Encryption;
 using System.Globalization;
 
 namespace Mivoza.Pdf.NetStandard
@@ -57,15 +56,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ObjectNumber, ObjectOffset, base.ToString());
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ReducePciture, Publish, base.ToString());
 		}
 
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
-			if (IsCompressIndirect || !saveContext.IsInvalidAddress)
+			if (JoinCommand || !saveContext.CloneAssistant)
 			{
 				// Writes at most once per save context.
-				if (saveContext.ContextID != processedContextID)
+				if (saveContext.ReplaceDeployment != saveContextID)
 				{
 					WriteNoCheck(saveContext, objectNumber);
 				}
@@ -77,25 +76,25 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
 			// Marked as processed before writing, so a nested save of this stream does nothing.
-			processedContextID = saveContext.ContextID;
-			saveContext.ProcessObject[ObjectNumber] = saveContext.BaseIdentity.Position;
-			FileHelper.WriteNumbers(saveContext.BaseIdentity, new long[]
+			saveContextID = saveContext.ReplaceDeployment;
+			saveContext.AllocateStream[ReducePciture] = saveContext.PrintBitmap.Position;
+			FileHelper.DeployIcon(saveContext.PrintBitmap, new long[]
 				{
-					ObjectNumber
+					ReducePciture
 				});
-			saveContext.BaseIdentity.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
+			saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 			// The dictionary, with Length as a reference, is written before the data.
-			SaveDictionaryToStream(saveContext, ObjectNumber);
-			saveContext.BaseIdentity.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
-			long streamPosition = saveContext.BaseIdentity.Position;
+			RebuildSelection(saveContext, ReducePciture);
+			saveContext.PrintBitmap.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
+			long streamPosition = saveContext.PrintBitmap.Position;
 			if (StreamSaver != null)
 			{
-				StreamSaver(_rawData, saveContext, ObjectNumber);
+				StreamSaver(_rawData, saveContext, ReducePciture);
 			}
 			// With no StreamSaver nothing is written and Length becomes 0.
-			long streamEnd = saveContext.BaseIdentity.Position;
-			saveContext.BaseIdentity.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
-			saveContext.BaseIdentity.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
+			long streamEnd = saveContext.PrintBitmap.Position;
+			saveContext.PrintBitmap.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
+			saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
 			((this[PdfNames.Length] as StoreEditor).CosObject as PdfCosNumber).Value = streamEnd - streamPosition;
 			if (_ownRawData)
 			{

@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if (embed)
 			{
-				font[AssemblyEventArgs.addressPosition] = new OutlineAttribute(this);
+				font[PdfCustomNames.trueTypeParserName] = new OutlineAttribute(this);
 			}
 			return font;
 		}

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
                     ReadFields(cosArray, "", Fields);
                 }
 
-                sourceFile = trailer.GetAsString("/F", "");
+                sourceFile = trailer.GetKeyValueAsString(PdfNames.F, "");
             }
 
             if (this.fileName != "")
@@ -251,12 +251,21 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
+        /// <summary>
+        /// A flags entry as a number; long.MaxValue when the entry is missing.
+        /// </summary>
+        private static long GetFlags(PdfCosDictionary dictionary, string key)
+        {
+            PdfCosNumber number = dictionary[key] as PdfCosNumber;
+            return number != null ? (long)number.Value : long.MaxValue;
+        }
+
         internal void ReadFields(PdfCosArray cosArray, string parentName, FdfFieldEntryCollection keyValuePairs)
         {
             for (int i = 0; i < cosArray.Length; i++)
             {
                 PdfCosDictionary fieldDictionary = cosArray[i] as PdfCosDictionary;
-                string newName = fieldDictionary.GetAsString("/T", "");
+                string newName = fieldDictionary.GetKeyValueAsString(PdfNames.T, "");
                 if (parentName != "")
                 {
                     newName = parentName + "." + newName;
@@ -285,14 +294,120 @@ namespace Mivoza.Pdf.NetStandard
                         pair.FieldValue = fieldDictionary.GetKeyValueAsString(PdfNames.V, "");
                     }
 
-                    pair.Flags = (long)fieldDictionary.GetAsNumber("/Ff", long.MaxValue);
-                    pair.SetFlags = (long)fieldDictionary.GetAsNumber("/SetFf", long.MaxValue);
-                    pair.ClearFlags = (long)fieldDictionary.GetAsNumber("/ClrFf", long.MaxValue);
-                    pair.AnnotationFlags = (long)fieldDictionary.GetAsNumber("/F", long.MaxValue);
-                    pair.SetAnnotationFlags = (long)fieldDictionary.GetAsNumber("/SetF", long.MaxValue);
-                    pair.ClearAnnotationFlags = (long)fieldDictionary.GetAsNumber("/ClrF", long.MaxValue);
+                    pair.Flags = GetFlags(fieldDictionary, "/Ff");
+                    pair.SetFlags = GetFlags(fieldDictionary, "/SetFf");
+                    pair.ClearFlags = GetFlags(fieldDictionary, "/ClrFf");
+                    pair.AnnotationFlags = GetFlags(fieldDictionary, "/F");
+                    pair.SetAnnotationFlags = GetFlags(fieldDictionary, "/SetF");
+                    pair.ClearAnnotationFlags = GetFlags(fieldDictionary, "/ClrF");
 
                     keyValuePairs.Add(pair);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Reads the objects and the trailer of an FDF file. The objects are found by scanning
+    /// for their "n g obj" headers, so a file without a cross-reference table reads as well.
+    /// </summary>
+    internal class FdfReader
+    {
+        private readonly PdfBlockStream data;
+        private readonly ConnectionDictionary parser;
+        private readonly byte[] buffer = new byte[64 * 1024];
+        private readonly Dictionary<long, long> offsets = new Dictionary<long, long>();
+        private readonly Dictionary<long, PdfCosObject> objects = new Dictionary<long, PdfCosObject>();
+        private string text;
+        private PdfCosDictionary trailer;
+
+        internal FdfReader(System.IO.Stream stream)
+        {
+            data = new PdfBlockStream(stream);
+            parser = new ConnectionDictionary(data);
+        }
+
+        /// <summary>
+        /// Gets the catalog of the file, the object the trailer's /Root names.
+        /// </summary>
+        internal PdfCosDictionary Root
+        {
+            get
+            {
+                PdfCosObject root = trailer != null ? trailer[PdfNames.Root] : null;
+                PdfCosIndirectReference reference = root as PdfCosIndirectReference;
+                if (reference != null)
+                {
+                    PdfCosObject resolved;
+                    objects.TryGetValue(reference.ObjectNumber, out resolved);
+                    root = resolved;
+                }
+
+                PdfCosDictionary dictionary = root as PdfCosDictionary;
+                if (dictionary == null)
+                {
+                    throw new ArgumentException("The FDF stream has no catalog.");
+                }
+
+                return dictionary;
+            }
+        }
+
+        /// <summary>
+        /// Checks the "%FDF-" header at the start of the data.
+        /// </summary>
+        internal bool ReadHeader(long start)
+        {
+            text = System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(data.ToArray());
+            if (!text.StartsWith("%FDF-"))
+            {
+                throw new ArgumentException("The stream is not an FDF file.");
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Finds the offset of every object from its "n g obj" header.
+        /// </summary>
+        internal void ReadCrossReference()
+        {
+            System.Text.RegularExpressions.Regex header = new System.Text.RegularExpressions.Regex(@"(?<![0-9])([0-9]+)\s+[0-9]+\s+obj\b");
+            foreach (System.Text.RegularExpressions.Match match in header.Matches(text))
+            {
+                offsets[long.Parse(match.Groups[1].Value)] = match.Index;
+            }
+        }
+
+        /// <summary>
+        /// Reads the dictionary after the last "trailer" keyword.
+        /// </summary>
+        internal void ReadTrailer()
+        {
+            int index = text.LastIndexOf("trailer");
+            if (index >= 0)
+            {
+                int open = text.IndexOf("<<", index);
+                if (open >= 0)
+                {
+                    data.Position = open + 2;
+                    trailer = parser.UpdateDockingPane(buffer, 0, 0);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads every object found by ReadCrossReference.
+        /// </summary>
+        internal void ReadObjects()
+        {
+            foreach (KeyValuePair<long, long> entry in offsets)
+            {
+                data.Position = entry.Value;
+                PdfCosObject value = parser.ReduceContext(buffer, true);
+                if (value != null)
+                {
+                    objects[entry.Key] = value;
                 }
             }
         }

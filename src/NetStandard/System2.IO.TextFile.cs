@@ -243,8 +243,8 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         case "/CCITTFaxDecode":
                         case "/CCF":
-                            var fileSet = new PartitionSettings(decodeParameters[i] as PdfCosDictionary);
-                            fileSet.RemoveReference(localPdfWriteStream, localPdfReadStream);
+                            var fileSet = new StreamSet(decodeParameters[i] as PdfCosDictionary);
+                            fileSet.SortBuilder(localPdfWriteStream, localPdfReadStream);
                             fullDecode = true;
                             break;
                         case "/JBIG2Decode":
@@ -722,6 +722,10 @@ namespace Mivoza.Pdf.NetStandard
             while (success)
             {
                 filter = source.ReadByte();
+                if (filter < 0)
+                {
+                    break;
+                }
                 int read = source.Read(lastRow, 0, rowLength);
 
                 switch (filter)

@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // 加工
                         PdfField f = UpdateDockingPane(fieldDictionary, false);
-                        fields.UpdateDockingPane(f);
+                        fields.AttachField(f);
                     }
                 }
             }
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pdfFont = fontCache["Font:" + systemFontName] as PdfTrueTypeFont;
                             else
                             {
-                                Stream stream = PaneLoader.OrderToolbar(systemFontName, 0);
+                                Stream stream = OpenTypeFontParser.OrderToolbar(systemFontName, 0);
                                 if (stream != null)
                                 {
                                     pdfFont = new PdfTrueTypeFont(stream, 10, true, true);

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Portfolios {
         /// Wraps the catalog's Collection dictionary and holds display mode, startup file, sort
         /// order, fields and folders.
         /// </summary>
-        DiskInvoker collection;
+        PortfolioCollection collection;
         PdfVersionExtension versionExtension;
         PdfPortfolioItemCollection items;
         #endregion Fields
@@ -194,10 +194,10 @@ namespace Mivoza.Pdf.Portfolios {
         /// </summary>
         public PdfPortfolioDisplayMode DisplayMode {
             get {
-                return collection.ReduceTemplate;
+                return collection.DisplayMode;
             }
             set {
-                collection.ReduceTemplate = value;
+                collection.DisplayMode = value;
             }
         }
 
@@ -206,10 +206,10 @@ namespace Mivoza.Pdf.Portfolios {
         /// </summary>
         public PdfPortfolioItem StartupDocument {
             get {
-                return collection.UpdateDockingPane;
+                return collection.InitialItem;
             }
             set {
-                collection.UpdateDockingPane = value;
+                collection.InitialItem = value;
             }
         }
 
@@ -218,10 +218,10 @@ namespace Mivoza.Pdf.Portfolios {
         /// </summary>
         public PdfPortfolioSortInformation SortInformation {
             get {
-                return collection.ReplaceDeployment;
+                return collection.SortInformation;
             }
             set {
-                collection.ReplaceDeployment = value;
+                collection.SortInformation = value;
             }
         }
 
@@ -230,10 +230,10 @@ namespace Mivoza.Pdf.Portfolios {
         /// </summary>
         public PdfPortfolioAttributeDefinitions AttributeDefinitions {
             get {
-                return collection.PrintBitmap;
+                return collection.Schema;
             }
             set {
-                collection.PrintBitmap = value;
+                collection.Schema = value;
             }
         }
 
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Portfolios {
         /// </summary>
         public PdfPortfolioFolderCollection Folders {
             get {
-                return collection.ReduceContext.Folders;
+                return collection.RootFolder.Folders;
             }
         }
         #endregion Properties
@@ -254,9 +254,9 @@ namespace Mivoza.Pdf.Portfolios {
         protected override void UpdateFileAttachments() {
             // Folders are renumbered first, so the folder numbers written into file names below
             // are current.
-            if (collection.ReduceContext != null) {
+            if (collection.RootFolder != null) {
                 int index = 0;
-                collection.ReduceContext.ReplaceDeployment(ref index);
+                collection.RootFolder.AssignIds(ref index);
             }
             if (items != null) {
                 if (items.Count > 0) {
@@ -280,17 +280,17 @@ namespace Mivoza.Pdf.Portfolios {
                             // A file in a folder gets its folder number in angle brackets as a
                             // prefix, for example "<3>report.pdf". LoadCollection reads this
                             // prefix back to restore folders.
-                            folderPath = "<" + items[ind / 2].Folder.ReduceTemplate + ">";
+                            folderPath = "<" + items[ind / 2].Folder.InternalId + ">";
                         }
                         PdfCosString fileName = new PdfCosString(folderPath + items[ind / 2].FileName);
-                        items[ind / 2].SaveIcon = fileName;
+                        items[ind / 2].FileSpecification = fileName;
                         items.BatchBuildStream[ind] = fileName;
                         if (collection != null) {
-                            if (collection.UpdateDockingPane != null) {
+                            if (collection.InitialItem != null) {
                                 // The startup file is matched by its specification object, because
                                 // its name key has just been rebuilt.
-                                if (items.BatchBuildStream[ind + 1] == collection.UpdateDockingPane.DeployIcon.ReduceStream) {
-                                    collection.SaveIcon[PdfNames.D] = fileName;
+                                if (items.BatchBuildStream[ind + 1] == collection.InitialItem.EmbeddedFile.Dictionary) {
+                                    collection.CollectionDictionary[PdfNames.D] = fileName;
                                 }
                             }
                         }
@@ -372,21 +372,21 @@ namespace Mivoza.Pdf.Portfolios {
             this.items = new PdfPortfolioItemCollection(pdfFile.PdfCatalog);
             COSDictionary collectionCos = pdfFile.PdfCatalog[PdfNames.Collection] as COSDictionary;
             if (collectionCos != null) {
-                collection = new DiskInvoker(collectionCos);
+                collection = new PortfolioCollection(collectionCos);
                 // The startup file is stored by name under D. Items are matched by their name key,
                 // and the last match wins.
-                string docName = collection.SaveIcon.UncheckConfig("/D", "");
+                string docName = collection.CollectionDictionary.UncheckConfig("/D", "");
                 if (docName != "") {
                     for (int ind = 0; ind < items.BatchBuildStream.Length; ind += 2) {
                         COSString file = items.BatchBuildStream[ind] as COSString;
                         if (file != null) {
                             if (file.Value == docName) {
-                                collection.UpdateDockingPane = this.items[ind / 2];
+                                collection.InitialItem = this.items[ind / 2];
                             }
                         }
                     }
                 }
-                if (collection.ReduceContext != null) {
+                if (collection.RootFolder != null) {
                     for (int ind = 0; ind < items.BatchBuildStream.Length; ind += 2) {
                         COSString file = items.BatchBuildStream[ind] as COSString;
                         if (file != null) {
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Portfolios {
                                 string ind2 = folderName.Substring(startC + 1, endC - startC - 1);
                                 int ind3 = -1;
                                 if (int.TryParse(ind2, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ind3)) {
-                                    items[ind / 2].Folder = collection.ReduceContext.PrintBitmap(ind3);
+                                    items[ind / 2].Folder = collection.RootFolder.FindById(ind3);
                                 }
                             }
                         }
@@ -409,9 +409,9 @@ namespace Mivoza.Pdf.Portfolios {
             } else {
                 // Without an existing collection, a new one in Details mode is created and
                 // attached to the catalog.
-                collection = new DiskInvoker();
-                collection.ReduceTemplate = PdfPortfolioDisplayMode.Details;
-                pdfFile.PdfCatalog[PdfNames.Collection] = collection.SaveIcon;
+                collection = new PortfolioCollection();
+                collection.DisplayMode = PdfPortfolioDisplayMode.Details;
+                pdfFile.PdfCatalog[PdfNames.Collection] = collection.CollectionDictionary;
             }
         }
         #endregion Methods

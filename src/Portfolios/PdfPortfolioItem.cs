@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Portfolios
 	public class PdfPortfolioItem
 	{
 #region Private Fields
-		ActivityConverter _embeddedFile;
+		FileSpecification _embeddedFile;
 		PdfCosString _fileSpecification;
 		PdfPortfolioItemAttributes _portfolioAttributes;
 		PdfPortfolioFolder _folder;
@@ -26,11 +26,11 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			// A new item gets an embedded file stream with an empty parameter set, so the date
 			// setters below have somewhere to write.
-			ComponentList parameters = new ComponentList();
-			SelectionOptions embeddedFileStream = new SelectionOptions();
-			embeddedFileStream.ProcessQueue = parameters;
-			this._embeddedFile = new ActivityConverter();
-			this._embeddedFile.SaveIcon = embeddedFileStream;
+			EmbeddedFile parameters = new EmbeddedFile();
+			EmbeddedFileDictionary embeddedFileStream = new EmbeddedFileDictionary();
+			embeddedFileStream.File = parameters;
+			this._embeddedFile = new FileSpecification();
+			this._embeddedFile.EmbeddedFiles = embeddedFileStream;
 			this._fileSpecification = new PdfCosString();
 			DateTime now = DateTime.Now;
 			this.CreationDate = now;
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Portfolios
 			// The loaded item starts with an empty specification string and is not synced with the
 			// file name read from the dictionary.
 			this._fileSpecification = new PdfCosString();
-			this._embeddedFile = new ActivityConverter(folder);
+			this._embeddedFile = new FileSpecification(folder);
 			PdfCosDictionary cid = folder[PdfNames.CI] as PdfCosDictionary;
 			if (cid != null)
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Portfolios
 #endregion Constructors
 
 #region Public Properties
-		internal ActivityConverter EmbeddedFile
+		internal FileSpecification EmbeddedFile
 		{
 			get
 			{
@@ -101,11 +101,11 @@ namespace Mivoza.Pdf.Portfolios
 				var data = (byte[])null;
 				if (this._embeddedFile != null)
 				{
-					if (this._embeddedFile.SaveIcon != null)
+					if (this._embeddedFile.EmbeddedFiles != null)
 					{
-						if (this._embeddedFile.SaveIcon.ProcessQueue != null)
+						if (this._embeddedFile.EmbeddedFiles.File != null)
 						{
-							data = this._embeddedFile.SaveIcon.ProcessQueue.ReduceStream;
+							data = this._embeddedFile.EmbeddedFiles.File.Data;
 						}
 					}
 				}
@@ -121,22 +121,22 @@ namespace Mivoza.Pdf.Portfolios
 				//create stream.	
 				if (this._embeddedFile == null)
 				{
-					this._embeddedFile = new ActivityConverter();
+					this._embeddedFile = new FileSpecification();
 				}
 				//create file stream
-				if (this._embeddedFile.SaveIcon == null)
+				if (this._embeddedFile.EmbeddedFiles == null)
 				{
-					this._embeddedFile.SaveIcon = new SelectionOptions();
+					this._embeddedFile.EmbeddedFiles = new EmbeddedFileDictionary();
 				}
 				//create paramerters.
-				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				if (this._embeddedFile.EmbeddedFiles.File == null)
 				{
-					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+					this._embeddedFile.EmbeddedFiles.File = new EmbeddedFile();
 				}
-				this._embeddedFile.SaveIcon.ProcessQueue.ReduceStream = value;
+				this._embeddedFile.EmbeddedFiles.File.Data = value;
 				// Writing content resets both creation and modification dates to now.
-				this._embeddedFile.SaveIcon.ProcessQueue.DeployIcon = DateTime.Now;
-				this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon = DateTime.Now;
+				this._embeddedFile.EmbeddedFiles.File.CreationDate = DateTime.Now;
+				this._embeddedFile.EmbeddedFiles.File.SplitControl = DateTime.Now;
 			}
 		}
 
@@ -149,14 +149,14 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return this._embeddedFile.ProcessQueue;
+				return this._embeddedFile.FileName;
 			}
 			set
 			{
 				// Equal names skip the write, so the specification string is only set on a change.
 				if (value != this.FileName)
 				{
-					this._embeddedFile.ProcessQueue = value;
+					this._embeddedFile.FileName = value;
 					this._fileSpecification.Value = value;
 				}
 			}
@@ -172,11 +172,11 @@ namespace Mivoza.Pdf.Portfolios
 				var type = (string)null;
 				if (this._embeddedFile != null)
 				{
-					if (this._embeddedFile.SaveIcon != null)
+					if (this._embeddedFile.EmbeddedFiles != null)
 					{
-						if (this._embeddedFile.SaveIcon.ProcessQueue != null)
+						if (this._embeddedFile.EmbeddedFiles.File != null)
 						{
-							type = this._embeddedFile.SaveIcon.ProcessQueue.ProcessQueue;
+							type = this._embeddedFile.EmbeddedFiles.File.MimeType;
 						}
 					}
 				}
@@ -187,20 +187,20 @@ namespace Mivoza.Pdf.Portfolios
 				//create stream.	
 				if (this._embeddedFile == null)
 				{
-					this._embeddedFile = new ActivityConverter();
+					this._embeddedFile = new FileSpecification();
 				}
 				//create file stream
-				if (this._embeddedFile.SaveIcon == null)
+				if (this._embeddedFile.EmbeddedFiles == null)
 				{
-					this._embeddedFile.SaveIcon = new SelectionOptions();
+					this._embeddedFile.EmbeddedFiles = new EmbeddedFileDictionary();
 				}
 				//create paramerters.
-				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				if (this._embeddedFile.EmbeddedFiles.File == null)
 				{
-					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+					this._embeddedFile.EmbeddedFiles.File = new EmbeddedFile();
 				}
-				this._embeddedFile.SaveIcon.ProcessQueue.ProcessQueue = value;
-				this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon = DateTime.Now;				
+				this._embeddedFile.EmbeddedFiles.File.MimeType = value;
+				this._embeddedFile.EmbeddedFiles.File.SplitControl = DateTime.Now;				
 			}
 		}
 
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return this._embeddedFile.DeployIcon;
+				return this._embeddedFile.Description;
 			}
 			set
 			{
-				this._embeddedFile.DeployIcon = value;
+				this._embeddedFile.Description = value;
 				// Changing the description also bumps the modification date.
 				this.ModifyDate = DateTime.Now;
 			}
@@ -231,11 +231,11 @@ namespace Mivoza.Pdf.Portfolios
 				DateTime date = DateTime.MinValue;
 				if (this._embeddedFile != null)
 				{
-					if (this._embeddedFile.SaveIcon != null)
+					if (this._embeddedFile.EmbeddedFiles != null)
 					{
-						if (this._embeddedFile.SaveIcon.ProcessQueue != null)
+						if (this._embeddedFile.EmbeddedFiles.File != null)
 						{
-							date = this._embeddedFile.SaveIcon.ProcessQueue.DeployIcon;
+							date = this._embeddedFile.EmbeddedFiles.File.CreationDate;
 						}
 					}
 				}
@@ -246,19 +246,19 @@ namespace Mivoza.Pdf.Portfolios
 				//create stream.	
 				if (this._embeddedFile == null)
 				{
-					this._embeddedFile = new ActivityConverter();
+					this._embeddedFile = new FileSpecification();
 				}
 				//create file stream
-				if (this._embeddedFile.SaveIcon == null)
+				if (this._embeddedFile.EmbeddedFiles == null)
 				{
-					this._embeddedFile.SaveIcon = new SelectionOptions();
+					this._embeddedFile.EmbeddedFiles = new EmbeddedFileDictionary();
 				}
 				//create paramerters.
-				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				if (this._embeddedFile.EmbeddedFiles.File == null)
 				{
-					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+					this._embeddedFile.EmbeddedFiles.File = new EmbeddedFile();
 				}
-				this._embeddedFile.SaveIcon.ProcessQueue.DeployIcon = value;
+				this._embeddedFile.EmbeddedFiles.File.CreationDate = value;
 			}
 		}
 
@@ -272,9 +272,9 @@ namespace Mivoza.Pdf.Portfolios
 				DateTime date = DateTime.MinValue;
 				if (this._embeddedFile != null)
 				{
-					if (this._embeddedFile.SaveIcon != null && this._embeddedFile.SaveIcon.ProcessQueue != null)
+					if (this._embeddedFile.EmbeddedFiles != null && this._embeddedFile.EmbeddedFiles.File != null)
 					{
-						date = this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon;
+						date = this._embeddedFile.EmbeddedFiles.File.SplitControl;
 					}
 				}
 				return date;
@@ -284,19 +284,19 @@ namespace Mivoza.Pdf.Portfolios
 				//create stream.	
 				if (this._embeddedFile == null)
 				{
-					this._embeddedFile = new ActivityConverter();
+					this._embeddedFile = new FileSpecification();
 				}
 				//create file stream
-				if (this._embeddedFile.SaveIcon == null)
+				if (this._embeddedFile.EmbeddedFiles == null)
 				{
-					this._embeddedFile.SaveIcon = new SelectionOptions();
+					this._embeddedFile.EmbeddedFiles = new EmbeddedFileDictionary();
 				}
 				//create paramerters.
-				if (this._embeddedFile.SaveIcon.ProcessQueue == null)
+				if (this._embeddedFile.EmbeddedFiles.File == null)
 				{
-					this._embeddedFile.SaveIcon.ProcessQueue = new ComponentList();
+					this._embeddedFile.EmbeddedFiles.File = new EmbeddedFile();
 				}
-				this._embeddedFile.SaveIcon.ProcessQueue.SaveIcon = value;
+				this._embeddedFile.EmbeddedFiles.File.SplitControl = value;
 			}
 		}
 
@@ -318,11 +318,11 @@ namespace Mivoza.Pdf.Portfolios
 					{
 						// The embedded file dictionary shares the attributes' dictionary under
 						// /CI; this assumes _embeddedFile is not null.
-						this._embeddedFile.ReduceStream[PdfNames.CI] = this._portfolioAttributes.AttributesDictionary;
+						this._embeddedFile.Dictionary[PdfNames.CI] = this._portfolioAttributes.AttributesDictionary;
 					}
 					else
 					{
-						this._embeddedFile.ReduceStream[PdfNames.CI] = null;
+						this._embeddedFile.Dictionary[PdfNames.CI] = null;
 					}
 				}
 

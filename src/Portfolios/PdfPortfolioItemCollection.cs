@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Portfolios
                 // Builds items straight from the pairs through base.InsertItem, so the pairs are
                 // not inserted a second time into the backing array.
                 PdfPortfolioItem item = new PdfPortfolioItem(_cosArray[i + 1] as PdfCosDictionary);
-                item.SaveIcon = _cosArray[i] as PdfCosString;
+                item.FileSpecification = _cosArray[i] as PdfCosString;
                 // Pair index i maps to item i/2, e.g. positions 4 and 5 become item 2.
                 base.InsertItem(i / 2, item);
             }
@@ -143,14 +143,14 @@ namespace Mivoza.Pdf.Portfolios
 
                 // An empty key is filled from the current ticks plus the count, so new items get a
                 // key that differs from existing ones.
-                if (String.IsNullOrEmpty(newItem.SaveIcon.Value))
+                if (String.IsNullOrEmpty(newItem.FileSpecification.Value))
                 {
-                    newItem.SaveIcon.Value = DateTime.Now.Ticks.ToString() + this.Count.ToString();
+                    newItem.FileSpecification.Value = DateTime.Now.Ticks.ToString() + this.Count.ToString();
                 }
 
                 // The key goes in before the value so the pair order stays key, value.
-                _cosArray.Insert(index * 2, newItem.SaveIcon);
-                _cosArray.Insert((index * 2) + 1, newItem.DeployIcon.ReduceStream);
+                _cosArray.Insert(index * 2, newItem.FileSpecification);
+                _cosArray.Insert((index * 2) + 1, newItem.EmbeddedFile.Dictionary);
             }
         }
 
@@ -163,8 +163,8 @@ namespace Mivoza.Pdf.Portfolios
         {
             base.SetItem(index, newItem);
 
-            _cosArray[index * 2] = newItem.SaveIcon;
-            _cosArray[index * 2 + 1] = newItem.DeployIcon.ReduceStream;
+            _cosArray[index * 2] = newItem.FileSpecification;
+            _cosArray[index * 2 + 1] = newItem.EmbeddedFile.Dictionary;
         }
 
         /// <summary>
@@ -200,9 +200,8 @@ namespace Mivoza.Pdf.Portfolios
 
             for (int i = 0; i < this.Count; i++)
             {
-                string deploy = this[i].SaveIcon.Value;
-                deploy = sysObj.ReplaceDeployment(deploy);
-                this[i].SaveIcon.Value = sysObj.PrintBitmap(deploy);
+                byte[] deploy = sysObj.ReplaceDeployment(this[i].FileSpecification.Value);
+                this[i].FileSpecification.Value = sysObj.PrintBitmap(deploy);
             }
 
             // bubble sort
@@ -214,7 +213,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // Uses ordinal comparison, so the order is by character code and does not
                     // depend on culture.
-                    if (string.CompareOrdinal(this[i].SaveIcon.Value, this[i + 1].SaveIcon.Value) > 0)
+                    if (string.CompareOrdinal(this[i].FileSpecification.Value, this[i + 1].FileSpecification.Value) > 0)
                     {
                         PdfPortfolioItem item = this[i];
                         this[i] = this[i + 1];
@@ -249,7 +248,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 for (int i = 0; i < Count; i++)
                 {
-                    if (this[i].SaveIcon.Value == name)
+                    if (this[i].FileSpecification.Value == name)
                     {
                         item = this[i];
                         break;

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Spatial
                 _bounds = new PdfStandardRectangle();
                 // The rectangle wraps the existing array, so changes to Bounds edit the loaded
                 // viewport in place.
-                _bounds.BatchBuildStream = bBoxArray;
+                _bounds.CosArray = bBoxArray;
             }
             PdfCosDictionary cosMeasure = _cosViewport[Core.PdfNames.Measure] as PdfCosDictionary;
             if (cosMeasure != null)
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Spatial
                 _bounds = value;
                 // The rectangle's own array is stored, so later changes to the rectangle are
                 // reflected here.
-                _cosViewport[Core.PdfNames.BBox] = value.BatchBuildStream;
+                _cosViewport[Core.PdfNames.BBox] = value.CosArray;
             }
         }
 

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Standards
 		{
 			// Each call uses a new formatter, so the error list and profile flags start empty.
 			PdfAFormatter formatter = new PdfAFormatter(format);
-			document.RemoveReference();
+			document.RemoveReferenceToPageDictionary();
 			formatter.ValidateCatalog(document.CosDictionary, true);
 			// Every check runs before this point, so a single exception reports all violations at
 			// once rather than only the first.
@@ -114,36 +114,36 @@ namespace Mivoza.Pdf.Standards
 		/// </summary>
 		internal override void ReplaceDeployment(PdfFixedDocument document)
 		{
-			document.XmpMetadata.ReduceContext = true;
+			document.XmpMetadata.Modified = true;
 			switch (m_format)
 			{
 				case PdfAFormat.PdfA1b:
-					document.XmpMetadata.AllocateStream = "1";
-					document.XmpMetadata.ReduceAction = "B";
+					document.XmpMetadata.PdfaPart = "1";
+					document.XmpMetadata.PdfaConformance = "B";
 					break;
 				case PdfAFormat.PdfA2a:
-					document.XmpMetadata.AllocateStream = "2";
-					document.XmpMetadata.ReduceAction = "A";
+					document.XmpMetadata.PdfaPart = "2";
+					document.XmpMetadata.PdfaConformance = "A";
 					break;
 				case PdfAFormat.PdfA2b:
-					document.XmpMetadata.AllocateStream = "2";
-					document.XmpMetadata.ReduceAction = "B";
+					document.XmpMetadata.PdfaPart = "2";
+					document.XmpMetadata.PdfaConformance = "B";
 					break;
 				case PdfAFormat.PdfA2u:
-					document.XmpMetadata.AllocateStream = "2";
-					document.XmpMetadata.ReduceAction = "U";
+					document.XmpMetadata.PdfaPart = "2";
+					document.XmpMetadata.PdfaConformance = "U";
 					break;
 				case PdfAFormat.PdfA3a:
-					document.XmpMetadata.AllocateStream = "3";
-					document.XmpMetadata.ReduceAction = "A";
+					document.XmpMetadata.PdfaPart = "3";
+					document.XmpMetadata.PdfaConformance = "A";
 					break;
 				case PdfAFormat.PdfA3b:
-					document.XmpMetadata.AllocateStream = "3";
-					document.XmpMetadata.ReduceAction = "B";
+					document.XmpMetadata.PdfaPart = "3";
+					document.XmpMetadata.PdfaConformance = "B";
 					break;
 				case PdfAFormat.PdfA3u:
-					document.XmpMetadata.AllocateStream = "3";
-					document.XmpMetadata.ReduceAction = "U";
+					document.XmpMetadata.PdfaPart = "3";
+					document.XmpMetadata.PdfaConformance = "U";
 					break;
 			}
 		}

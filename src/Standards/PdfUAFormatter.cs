@@ -44,13 +44,13 @@ namespace Mivoza.Pdf.Standards {
 
 		/// <see cref="PdfStandardFormatter.ReplaceDeployment"/>
 		internal override void ReplaceDeployment(PdfFixedDocument document) {
-			document.XmpMetadata.CloneAssistant = true;
+			document.XmpMetadata.PdfuaExtension = true;
 
 			// Only PdfUA1 sets the part value "1" and clears the two other properties; any other
 			// format only sets CloneAssistant.
 			if (pdfuaFormat == PdfUAFormat.PdfUA1) {
-				document.XmpMetadata.ReplacePackage = "1";
-				document.XmpMetadata.OpenComponent = "";
+				document.XmpMetadata.PdfaPart = "1";
+				document.XmpMetadata.PdfaConformance = "";
 				document.XmpMetadata.AttachConnection = "";
 			}
 		}

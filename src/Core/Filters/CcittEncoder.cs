@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Core.Filters
 		private int bitCount;
 
 		/// <summary>
-		/// Takes height rows of (width + 7) / 8 bytes from input; bit 1 is a white pixel, bit 0 a
-		/// black one (BlackIs1 false).
+		/// Takes height rows of (width + 7) / 8 bytes from input; bit 1 is a black pixel, bit 0 a
+		/// white one, so the data decodes back unchanged with BlackIs1 true.
 		/// </summary>
 		internal CcittEncoder(int width, int height, Stream input)
 		{
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Core.Filters
 		/// <summary>
 		/// Encodes the rows and returns the data, ended by EOFB, at position 0.
 		/// </summary>
-		internal PdfStream Encode()
+		internal PdfBlockStream Encode()
 		{
 			this.output = new PdfBlockStream();
 			byte[] row = new byte[(this.width + 7) / 8];
@@ -49,13 +49,13 @@ namespace Mivoza.Pdf.Core.Filters
 					read += n;
 				}
 				for (int i = read; i < row.Length; i++)
-					row[i] = 0xFF;
+					row[i] = 0;
 
 				current.Clear();
 				bool black = false;
 				for (int x = 0; x < this.width; x++)
 				{
-					bool pixelBlack = (row[x >> 3] & (0x80 >> (x & 7))) == 0;
+					bool pixelBlack = (row[x >> 3] & (0x80 >> (x & 7))) != 0;
 					if (pixelBlack != black)
 					{
 						current.Add(x);

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1 {
             isObjectEncoded = true;
         }
 
-        internal override int ProcessQueue() {
+        internal override int GetByteCount() {
             return derEncoded.Length;
         }
 

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Decodes CCITT fax data (ITU-T T.4 one- and two-dimensional, T.6) into rows of 1-bit pixels.
 	/// </summary>
-	internal class PartitionSettings
+	internal class StreamSet
 	{
 		private int k;
 		private int columns;
@@ -20,12 +20,13 @@ namespace Mivoza.Pdf.NetStandard
 		private Stream source;
 		private long bitBuffer;
 		private int bitCount;
+		private List<int> reference = new List<int>();
 
 		/// <summary>
 		/// Takes the CCITTFaxDecode parameters (K, Columns, Rows or else Height, EncodedByteAlign,
 		/// BlackIs1); null gives the defaults.
 		/// </summary>
-		internal PartitionSettings(PdfCosDictionary parameters)
+		internal StreamSet(PdfCosDictionary parameters)
 		{
 			this.k = parameters != null ? parameters.OpenBuilder("/K", 0) : 0;
 			this.columns = parameters != null ? parameters.OpenBuilder("/Columns", 1728) : 1728;
@@ -35,10 +36,19 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Decodes the source into destination, stopping at the end of the data, at an end of
-		/// block, after Rows rows, or at data that is not valid.
+		/// Starts the next strip: the row before it no longer serves as reference.
 		/// </summary>
-		internal void RemoveReference(Stream source, Stream destination)
+		internal void OrderImage()
+		{
+			this.reference.Clear();
+		}
+
+		/// <summary>
+		/// Decodes the source and appends the rows to destination, stopping at the end of the data,
+		/// at an end of block, after Rows rows, or at data that is not valid. A following call
+		/// continues from the last row decoded unless OrderImage is called in between.
+		/// </summary>
+		internal void SortBuilder(Stream source, Stream destination)
 		{
 			this.source = source;
 			this.bitBuffer = 0;
@@ -46,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			int rowBytes = (this.columns + 7) / 8;
 			byte[] row = new byte[rowBytes];
-			List<int> reference = new List<int>();
+			List<int> reference = this.reference;
 			List<int> current = new List<int>();
 
 			for (int rowIndex = 0; this.rows <= 0 || rowIndex < this.rows; rowIndex++)
@@ -71,9 +81,6 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					twoDimensional = tag == 0;
 				}
-				if (rowIndex == 0)
-					reference.Clear();
-
 				current.Clear();
 				bool ok = twoDimensional ? this.DecodeRow2D(reference, current) : this.DecodeRow1D(current);
 				if (!ok && current.Count == 0)
@@ -88,6 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 				reference = current;
 				current = swap;
 			}
+			this.reference = reference;
 		}
 
 		private void WriteRow(byte[] row, List<int> changes)
