@@ -76,5 +76,13 @@ namespace Mivoza.Pdf.Core
 		{
 			FileHelper.BatchBuildGroup(this, components, start, count, stroke);
 		}
+
+		/// <summary>
+		/// Returns a Flate (zlib) compressed copy of the whole stream.
+		/// </summary>
+		internal PdfStream UpdateDockingPane()
+		{
+			return PluginHelper.UpdateDockingPane(this);
+		}
 	}
 }

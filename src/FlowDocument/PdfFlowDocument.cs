@@ -690,10 +690,10 @@ namespace Mivoza.Pdf.FlowDocument
 
             // The number text reuses the formatting of the first block of the first paragraph, so
             // CleanBookmark needs at least one paragraph with a text block first.
-            PdfFormattedTextBlock numberingTextBlock = new PdfFormattedTextBlock(heading.CleanBookmark.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
+            PdfFormattedTextBlock numberingTextBlock = new PdfFormattedTextBlock(heading.FormattedContent.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
             numberingTextBlock.Text = heading.UnregisterDomain + " ";
 
-            heading.CleanBookmark.Paragraphs[0].Blocks.Insert(0, numberingTextBlock);
+            heading.FormattedContent.Paragraphs[0].Blocks.Insert(0, numberingTextBlock);
 
         }
 
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (headingContentList[i].Level <= tocSettings.MaxHeadingLevelForContentsPage || tocSettings.MaxHeadingLevelForContentsPage == 0)
                     {
-                        PdfFormattedTextBlock heading = new PdfFormattedTextBlock(headingContentList[i].CleanBookmark.ToString(), tocSettings.ContentsTextFont);
+                        PdfFormattedTextBlock heading = new PdfFormattedTextBlock(headingContentList[i].FormattedContent.ToString(), tocSettings.ContentsTextFont);
                         heading.TextColor = tocSettings.ContentsTextColor;
 
                         // Page numbers in this first pass are only used to measure the entries.
@@ -891,7 +891,7 @@ namespace Mivoza.Pdf.FlowDocument
                         PdfGoToAction link = new PdfGoToAction();
                         link.Destination = linkTarger;
 
-                        PdfFormattedTextBlock heading = new PdfFormattedTextBlock(headingContentList[i].CleanBookmark.ToString(), tocSettings.ContentsTextFont);
+                        PdfFormattedTextBlock heading = new PdfFormattedTextBlock(headingContentList[i].FormattedContent.ToString(), tocSettings.ContentsTextFont);
                         heading.TextColor = tocSettings.ContentsTextColor;
                         heading.Action = link;
                         heading.StructureElement = linkStructureElement;

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Copy constructor rebuilding the text from CleanBookmark; the number chain array is
 		/// shared with the source, not copied.
 		/// </summary>
-		internal PdfFlowHeadingContent(PdfFlowHeadingContent source) : base(new PdfFormattedContent(source.CleanBookmark))
+		internal PdfFlowHeadingContent(PdfFlowHeadingContent source) : base(new PdfFormattedContent(source.FormattedContent))
 		{
 			_headingLevel = source._headingLevel;
 			_autoNumber = source._autoNumber;

@@ -223,6 +223,16 @@ namespace Mivoza.Pdf.FlowDocument
                 _isBorderOveriden = value;
             }
         }
+        /// <summary>
+        /// Gets or sets a value indicating that this cell is the empty part of a cell that was split
+        /// across rows, so the cell goes on in the next part.
+        /// </summary>
+        internal bool IsRowSpaned
+        {
+            get;
+            set;
+        }
+
         internal bool IsAcroFormFieldExported
         {
             get
@@ -358,7 +368,7 @@ namespace Mivoza.Pdf.FlowDocument
         }
         internal int BuildAssistant()
         {
-            return this._row.Table.RegisterBuilder(this);
+            return this._row.Table.FindCellCol(this);
         }
         internal PdfPen ChangeEmulator()
         {

@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.FlowDocument
                 this._content[i].Publish();
                 int value = this._content[i].OrderToolbox(curX, curY, contentWidth, contentHeight, bounds, ref singleContentHeight);
 
-                if (this._content[i].ResolveComponent() == PdfFlowContentType.TableCell)
+                if (this._content[i] is PdfFlowTableContent)
                 {
                     PdfGraphicAlign itemHorizontalAlign = this.HorizontalAlign;
                     switch (itemHorizontalAlign)

@@ -318,9 +318,9 @@ namespace Mivoza.Pdf.FlowDocument
                 stringCell.Content = defaultCell.Content;
                 stringCell.Font = defaultCell.Font;
                 stringCell.HorizontalAlign = defaultCell.HorizontalAlign;
-                stringCell.EnableQueue = defaultCell.EnableQueue;
+                stringCell.IsHorizontalAlignOverriden = defaultCell.IsHorizontalAlignOverriden;
                 stringCell.VerticalAlign = defaultCell.VerticalAlign;
-                stringCell.DisposeEditor = defaultCell.DisposeEditor;
+                stringCell.IsVerticalAlignOverriden = defaultCell.IsVerticalAlignOverriden;
                 stringCell.InnerMargins = new PdfFlowContentMargins(defaultCell.InnerMargins);
                 stringCell.Multiline = defaultCell.Multiline;
 
@@ -362,13 +362,13 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 cell.Borders = new PdfFlowContentBorders();
                 cell.Borders.Top = _defaultCell.Borders.Top;
-                cell.Borders.UpdateDockingPane = _defaultCell.Borders.UpdateDockingPane;
+                cell.Borders.IsTopBorderOverriden = _defaultCell.Borders.IsTopBorderOverriden;
                 cell.Borders.Bottom = _defaultCell.Borders.Bottom;
-                cell.Borders.PrintBitmap = _defaultCell.Borders.PrintBitmap;
+                cell.Borders.IsBottomBorderOverriden = _defaultCell.Borders.IsBottomBorderOverriden;
                 cell.Borders.Left = _defaultCell.Borders.Left;
-                cell.Borders.ReduceContext = _defaultCell.Borders.ReduceContext;
+                cell.Borders.IsLeftBorderOverriden = _defaultCell.Borders.IsLeftBorderOverriden;
                 cell.Borders.Right = _defaultCell.Borders.Right;
-                cell.Borders.ReplaceDeployment = _defaultCell.Borders.ReplaceDeployment;
+                cell.Borders.IsRightBorderOverriden = _defaultCell.Borders.IsRightBorderOverriden;
             }
 
             return cell;
@@ -443,10 +443,10 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
                 // Rows are copied from _layoutData, so rows split during layout are included; row
-                // copies are taken with SaveIcon.
+                // copies are taken with CreateForMeasure.
                 for (int i = 0; i <= _lastFittedRow; i++)
                 {
-                    table1.Rows.Add(_layoutData[i].SaveIcon());
+                    table1.Rows.Add(_layoutData[i].CreateForMeasure());
                 }
 
                 PdfFlowTableContent table2 = new PdfFlowTableContent(_columns);
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int i = (_lastFittedRow + 1); i < _layoutData.Count; i++)
                 {
-                    table2.Rows.Add(_layoutData[i].SaveIcon());
+                    table2.Rows.Add(_layoutData[i].CreateForMeasure());
                 }
 
                 splitedContent[0] = table1;
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.FlowDocument
                         // An unsplittable first row on a continuation page, or after three failed
                         // attempts, can never fit, so an exception is thrown instead of returning
                         // -1 forever.
-                        if (!_layoutData[r].ReduceTemplate || !_layoutData[r].EnableRowSplit)
+                        if (!_layoutData[r].HasDynamicCells || !_layoutData[r].EnableRowSplit)
                         {
                             if (_headerRowCount > 0 || _splitFails > 2)
                             {
@@ -1196,10 +1196,10 @@ namespace Mivoza.Pdf.FlowDocument
 
                     PdfFlowTableCell[] mcv = spanData.Cell.FindProject(spanData.Width, splitCellWidth);
 
-                    // If the cell cannot be divided, or its top piece reports PrintXmlFile, the
+                    // If the cell cannot be divided, or its top piece reports IsRowSpaned, the
                     // span is kept whole when no row was split. After a row split, the whole cell
                     // goes into the top piece instead.
-                    if (mcv[0] == null || mcv[0].PrintXmlFile)
+                    if (mcv[0] == null || mcv[0].IsRowSpaned)
                     {
                         if (!wasSplit)
                         {
@@ -1321,7 +1321,7 @@ namespace Mivoza.Pdf.FlowDocument
                     }
                     else
                     {
-                        PdfFlowTableRow mrr = _layoutData[spanData.Row].SaveIcon();
+                        PdfFlowTableRow mrr = _layoutData[spanData.Row].CreateForMeasure();
                         int mrrpos = _layoutData[spanData.Row].Cells.IndexOf(spanData.Cell);
                         _layoutData[spanData.Row] = mrr;
                         mrr.Cells[mrrpos] = topSpanData.Cell;
@@ -1471,8 +1471,8 @@ namespace Mivoza.Pdf.FlowDocument
                     if (splitCell[0] != null)
                     {
                         // The row counts as split only when some cell produced a top piece without
-                        // PrintXmlFile.
-                        splitRow = splitRow || !splitCell[0].PrintXmlFile;
+                        // IsRowSpaned.
+                        splitRow = splitRow || !splitCell[0].IsRowSpaned;
                     }
 
                     if (sd != null)
@@ -1505,7 +1505,7 @@ namespace Mivoza.Pdf.FlowDocument
                             if (row1.Cells[i].Borders.Bottom != null)
                             {
                                 row1.Cells[i].Borders.Bottom = null;
-                                row1.Cells[i].Borders.PrintBitmap = false;
+                                row1.Cells[i].Borders.IsBottomBorderOverriden = false;
                             }
                         }
                     }
@@ -1520,7 +1520,7 @@ namespace Mivoza.Pdf.FlowDocument
                             if (row2.Cells[i].Borders.Top != null)
                             {
                                 row2.Cells[i].Borders.Top = null;
-                                row2.Cells[i].Borders.UpdateDockingPane = false;
+                                row2.Cells[i].Borders.IsTopBorderOverriden = false;
                             }
                         }
                     }
@@ -1559,7 +1559,7 @@ namespace Mivoza.Pdf.FlowDocument
             // inside a single Table element that is reused across split parts.
             for (int i = 0; i < _headerRows.Rows.Count; i++)
             {
-                _headerRows.Rows[i].UpdateDockingPane(structureElement);
+                _headerRows.Rows[i].AppendStructureElement(structureElement);
 
                 for (int j = 0; j < _headerRows.Rows[i].Cells.Count; j++)
                 {
@@ -1572,7 +1572,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             for (int i = 0; i < _tableRows.Count; i++)
             {
-                _tableRows[i].UpdateDockingPane(structureElement);
+                _tableRows[i].AppendStructureElement(structureElement);
 
                 for (int j = 0; j < _tableRows[i].Cells.Count; j++)
                 {

@@ -63,17 +63,17 @@ namespace Mivoza.Pdf.FlowDocument
       // changing the source.
       this.InnerMargins = new PdfFlowContentMargins(source.InnerMargins);
 
-      // Without borders on the source, UseResizeTableCell keeps its default value.
+      // Without borders on the source, IsBorderOverriden keeps its default value.
       if (source.Borders != null)
       {
         this.Borders = new PdfFlowContentBorders(source.Borders);
-        this.UseResizeTableCell = source.UseResizeTableCell;
+        this.IsBorderOverriden = source.IsBorderOverriden;
       }
 
       this.HorizontalAlign = source.HorizontalAlign;
-      this.IsSelected = false;
+      this.IsHorizontalAlignOverriden = false;
       this.VerticalAlign = source.VerticalAlign;
-      this.IsDrawn = false;
+      this.IsVerticalAlignOverriden = false;
       // The draw size is not copied, so the first measure of the copy computes it again.
       _currentSize = new PdfSize();
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// A form XObject cell has fixed content, so its height depends only on the width.
     /// </summary>
-    internal override bool HasDynamicContent
+    internal override bool DisconnectContext
     {
       get
       {
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.FlowDocument
       }
     }
 
-    internal override PdfFlowTableCell CreateForMeasure()
+    internal override PdfFlowTableCell EnableIcon()
     {
       return new PdfFlowTableFormXObjectCell(this);
     }
@@ -218,9 +218,9 @@ namespace Mivoza.Pdf.FlowDocument
     /// Copy that keeps the formatting but drops the content, so it draws only its background and
     /// borders.
     /// </summary>
-    internal override PdfFlowTableCell CreateSimple()
+    internal override PdfFlowTableCell ExtractContext()
     {
-      PdfFlowTableFormXObjectCell cell = CreateForMeasure() as PdfFlowTableFormXObjectCell;
+      PdfFlowTableFormXObjectCell cell = EnableIcon() as PdfFlowTableFormXObjectCell;
       cell._content = null;
 
       return cell;
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// cellHeight. Only half of each border width is counted, because the border stroke is centred
     /// on the cell edge.
     /// </summary>
-    internal override double MeasureContent(double width)
+    internal override double RemoveDisk(double width)
     {
       //measure content starts
       if (widthForCellHeight != width)
@@ -240,16 +240,16 @@ namespace Mivoza.Pdf.FlowDocument
         widthForCellHeight = width;
         cellHeight = 0.0;
 
-        PdfPen leftBorder = GetLeftBorderPen();
+        PdfPen leftBorder = Publish();
         double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-        PdfPen topBorder = GetTopBorderPen();
+        PdfPen topBorder = ChangeEmulator();
         double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-        PdfPen rightBorder = GetRightBorderPen();
+        PdfPen rightBorder = CloseProject();
         double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-        PdfPen bottomBorder = GetBottomBorderPen();
+        PdfPen bottomBorder = ReducePciture();
         double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
 
@@ -270,14 +270,14 @@ namespace Mivoza.Pdf.FlowDocument
     /// the whole cell fits in the given height, and to the second part otherwise. The empty part is
     /// marked as row-spanned.
     /// </summary>
-    internal override PdfFlowTableCell[] SplitToFit(double width, double height)
+    internal override PdfFlowTableCell[] FindProject(double width, double height)
     {
       PdfFlowTableFormXObjectCell leftCell = null;
       PdfFlowTableFormXObjectCell rightCell = this;
 
       // A cell exactly as tall as the space is not treated as fitting and moves its content to the
       // second part.
-      if (MeasureContent(width) < height)
+      if (RemoveDisk(width) < height)
       {
         leftCell = new PdfFlowTableFormXObjectCell(this);
         // The margin on the split edge is removed from both parts so no gap appears at the page
@@ -328,23 +328,23 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// Draws the background, then the borders, then the content, so the content paints over both.
     /// </summary>
-    internal override void DrawCell(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
+    internal override void ChangeReference(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
     {
-      DrawBackground(graphics, rowIndex, left, top, width, height);
+      SelectMenuItem(graphics, rowIndex, left, top, width, height);
 
-      PdfPen leftBorder = GetLeftBorderPen();
+      PdfPen leftBorder = Publish();
       double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-      PdfPen topBorder = GetTopBorderPen();
+      PdfPen topBorder = ChangeEmulator();
       double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-      PdfPen rightBorder = GetRightBorderPen();
+      PdfPen rightBorder = CloseProject();
       double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-      PdfPen bottomBorder = GetBottomBorderPen();
+      PdfPen bottomBorder = ReducePciture();
       double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
-      DrawBorders(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
+      ShowContext(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
 
       //draw form XObject
 
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         //alignment first
 
-        switch (GetHorizontalAlign(rowIndex))
+        switch (JoinCommand(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        switch (GetVerticalAlign(rowIndex))
+        switch (RemoveReference(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
           // The BBox attribute is added only when the graphics target is a page. It converts the
           // visual rectangle to standard PDF coordinates.
-          PdfPage page = (graphics.Document as PdfPage);
+          PdfPage page = (graphics.SaveIcon as PdfPage);
 
           if (page != null)
           {

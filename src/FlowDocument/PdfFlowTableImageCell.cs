@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.FlowDocument
       if (source.Borders != null)
       {
         this.Borders = new PdfFlowContentBorders(source.Borders);
-        this.UseResizeTableCell = source.UseResizeTableCell;
+        this.IsBorderOverriden = source.IsBorderOverriden;
       }
 
       this.HorizontalAlign = source.HorizontalAlign;
-      this.IsSelected = false;
+      this.IsHorizontalAlignOverriden = false;
       this.VerticalAlign = source.VerticalAlign;
-      this.IsDrawn = false;
+      this.IsVerticalAlignOverriden = false;
       // The computed draw size is carried over to the copy.
       _currentSize = new PdfSize(source._currentSize.Width, source._currentSize.Height);
 
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// An image cell has fixed content, so its height depends only on the width.
     /// </summary>
-    internal override bool HasDynamicContent
+    internal override bool DisconnectContext
     {
       get
       {
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.FlowDocument
       }
     }
 
-    internal override PdfFlowTableCell CreateForMeasure()
+    internal override PdfFlowTableCell EnableIcon()
     {
       return new PdfFlowTableImageCell(this);
     }
@@ -213,9 +213,9 @@ namespace Mivoza.Pdf.FlowDocument
     /// Copy that keeps the formatting but drops the image, so it draws only its background and
     /// borders.
     /// </summary>
-    internal override PdfFlowTableCell CreateSimple()
+    internal override PdfFlowTableCell ExtractContext()
     {
-      PdfFlowTableImageCell cell = CreateForMeasure() as PdfFlowTableImageCell;
+      PdfFlowTableImageCell cell = EnableIcon() as PdfFlowTableImageCell;
       cell._content = null;
 
       return cell;
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// The result is cached per width. Border half-widths are counted because strokes are centred
     /// on the cell edges.
     /// </summary>
-    internal override double MeasureContent(double width)
+    internal override double RemoveDisk(double width)
     {
       //measure content starts
       if (widthForCellHeight != width)
@@ -234,16 +234,16 @@ namespace Mivoza.Pdf.FlowDocument
         widthForCellHeight = width;
         cellHeight = 0.0;
 
-        PdfPen leftBorder = GetLeftBorderPen();
+        PdfPen leftBorder = Publish();
         double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-        PdfPen topBorder = GetTopBorderPen();
+        PdfPen topBorder = ChangeEmulator();
         double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-        PdfPen rightBorder = GetRightBorderPen();
+        PdfPen rightBorder = CloseProject();
         double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-        PdfPen bottomBorder = GetBottomBorderPen();
+        PdfPen bottomBorder = ReducePciture();
         double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
 
@@ -264,12 +264,12 @@ namespace Mivoza.Pdf.FlowDocument
     /// the whole cell fits strictly inside the given height. Otherwise the first part is left empty
     /// and marked as row-spanned.
     /// </summary>
-    internal override PdfFlowTableCell[] SplitToFit(double width, double height)
+    internal override PdfFlowTableCell[] FindProject(double width, double height)
     {
       PdfFlowTableImageCell leftCell = null;
       PdfFlowTableImageCell rightCell = this;
 
-      if (MeasureContent(width) < height)
+      if (RemoveDisk(width) < height)
       {
         leftCell = new PdfFlowTableImageCell(this);
         // Clearing the margin on the split edge avoids a gap at the page break.
@@ -318,23 +318,23 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// Draws the background, borders and image in that order, so the image paints on top.
     /// </summary>
-    internal override void DrawCell(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
+    internal override void ChangeReference(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
     {
-      DrawBackground(graphics, rowIndex, left, top, width, height);
+      SelectMenuItem(graphics, rowIndex, left, top, width, height);
 
-      PdfPen leftBorder = GetLeftBorderPen();
+      PdfPen leftBorder = Publish();
       double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-      PdfPen topBorder = GetTopBorderPen();
+      PdfPen topBorder = ChangeEmulator();
       double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-      PdfPen rightBorder = GetRightBorderPen();
+      PdfPen rightBorder = CloseProject();
       double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-      PdfPen bottomBorder = GetBottomBorderPen();
+      PdfPen bottomBorder = ReducePciture();
       double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
-      DrawBorders(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
+      ShowContext(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
 
       //draw image
 
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         //alignment first
 
-        switch (GetHorizontalAlign(rowIndex))
+        switch (JoinCommand(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        switch (GetVerticalAlign(rowIndex))
+        switch (RemoveReference(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.FlowDocument
         if (structElem != null)
         {
           // The BBox attribute is added only when drawing onto a page.
-          PdfPage page = (graphics.Document as PdfPage);
+          PdfPage page = (graphics.SaveIcon as PdfPage);
 
           if (page != null)
           {

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
           if (_cells[i] != null)
           {
-            hasDynamicContent = hasDynamicContent || _cells[i].HasDynamicContent;
+            hasDynamicContent = hasDynamicContent || _cells[i].DisconnectContext;
           }
         }
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.FlowDocument
         // Null cells are kept as nulls so that column positions stay the same.
         if (_cells[i] != null)
         {
-          row.Cells.Add(_cells[i].CreateForMeasure());
+          row.Cells.Add(_cells[i].EnableIcon());
         }
         else
         {

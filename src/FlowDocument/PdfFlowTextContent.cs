@@ -76,10 +76,10 @@ namespace Mivoza.Pdf.FlowDocument
 				// r[0] is the content box, r[1] the box inside the outer margins, and r[2] the
 				// whole area; DoLayout fills all three.
 				PdfVisualRectangle[] r = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-				this.Reset();
+				this.Publish();
 				// The huge height makes sure all content fits in one pass, so r[2].Height gives
 				// the full height.
-				this.DoLayout(0, 0, width, 999999999, r, ref newHeight);
+				this.OrderToolbox(0, 0, width, 999999999, r, ref newHeight);
 				// _layoutCount is reset so the next real layout counts as a first pass and applies
 				// top margins again.
 				_layoutCount = 0;
@@ -88,14 +88,14 @@ namespace Mivoza.Pdf.FlowDocument
 			return contentHeight;
 		}
 
-		internal override PdfFlowContent[] Split(Double width, Double height)
+		internal override PdfFlowContent[] ReducePciture(Double width, Double height)
 		{
 			PdfFlowContent[] result = new PdfFlowContent[2];
 
 			double newHeight = 0;
 			PdfVisualRectangle[] r = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-			this.Reset();
-			int doLayoutResult = this.DoLayout(0, 0, width, height, r, ref newHeight);
+			this.Publish();
+			int doLayoutResult = this.OrderToolbox(0, 0, width, height, r, ref newHeight);
 			_layoutCount = 0;
 			// DoLayout returns 1 when everything fits, 0 for a partial fit and -1 when nothing
 			// fits.
@@ -140,12 +140,12 @@ namespace Mivoza.Pdf.FlowDocument
 			return result;
 		}
 
-		internal override void Reset()
+		internal override void Publish()
 		{
 			_layoutCount = 0;
 		}
 
-		internal override int DoLayout(double x, double y, double width, double height, PdfVisualRectangle[] r, ref double newHeight)
+		internal override int OrderToolbox(double x, double y, double width, double height, PdfVisualRectangle[] r, ref double newHeight)
 		{
 			// Only the first pass after Reset applies the top margins; later passes are
 			// continuations on new pages and start at y.
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return _layoutResult;
 		}
 
-		internal override void Draw(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] r)
+		internal override void JoinCommand(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] r)
         {
 			this.OnBeforeContentDraw((graphics as PdfPageGraphics).Page as PdfPage, r);
 
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.FlowDocument
 			this.OnAfterContentDraw((graphics as PdfPageGraphics).Page as PdfPage, r);
 		}
 
-		internal override void GenerateStructureElements(PdfStructureElement parent)
+		internal override void RemoveReference(PdfStructureElement parent)
 		{
 			if (StructureElement == null)
 			{

@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
                             PdfCosIndirectReference annots_ref = page_dict[PdfNames.Annots] as PdfCosIndirectReference;
                             if (annots_ref != null)
                             {
-                                annots = m_document.Parser.ResolveReference(annots_ref, m_document.Parser.SecurityHandler, true) as PdfCosArray;
+                                annots = m_document.pdfFile.Parser.ResolveReference(annots_ref, m_document.pdfFile.Parser.SecurityHandler, true) as PdfCosArray;
                             }
                         }
                         if (annots != null)

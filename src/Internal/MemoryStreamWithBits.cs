@@ -2,6 +2,7 @@ namespace Mivoza.Pdf.Internal
 {
 	using System;
 	using System.IO;
+	using System.Numerics;
 	using System.Text;
 
 	/// <summary>
@@ -81,7 +82,7 @@ namespace Mivoza.Pdf.Internal
 			try
 			{
 				msb = new MemoryStreamWithBits();
-				BigInteger nCopy = new BigInteger(n);
+				BigInteger nCopy = n;
 				// Zero has no significant bits, so it is written as a single 0 bit rather than an
 				// empty stream.
 				if (nCopy == (BigInteger)0)
@@ -105,7 +106,7 @@ namespace Mivoza.Pdf.Internal
 				{
 					// Each shift pair isolates one bit of n from the most significant down, so the
 					// stream holds n in big-endian bit order.
-					byte bit = (byte)((n << i) >> (bitCount - 1)).IntValue();
+					byte bit = (byte)(int)(((n << i) >> (bitCount - 1)) & 0xFF);
 					if (msb.Write(bit))
 					{
 						continue;

@@ -1,6 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Encryption;
 using System.ComponentModel;
 
 namespace Mivoza.Pdf.NetStandard
@@ -29,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal StoreEditor(PdfCosObject cosObject)
 		{
-			_type = PdfCosObjectType.CosContainer;
+			rootUserData = PdfCosObjectType.CosContainer;
 			_cosObject = cosObject;
 		}
 
@@ -94,9 +93,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal long AssignNumber(XmlFileResolver saveContext, long objectNumber)
 		{
-			if (saveContext.ContextID != _saveContextIDCheck)
+			if (saveContext.ReplaceDeployment != _saveContextIDCheck)
 			{
-				_saveContextIDCheck = saveContext.ContextID;
+				_saveContextIDCheck = saveContext.ReplaceDeployment;
 				_objectNumber = objectNumber;
 				objectNumber++;
 			}
@@ -109,8 +108,8 @@ namespace Mivoza.Pdf.NetStandard
 		public bool ProcessObject(object saveContext)
 		{
 			XmlFileResolver ctx = saveContext as XmlFileResolver;
-			bool nextProcessed = _processedContextID != ctx.ContextID;
-			_processedContextID = ctx.ContextID;
+			bool nextProcessed = _processedContextID != ctx.ReplaceDeployment;
+			_processedContextID = ctx.ReplaceDeployment;
 			return nextProcessed;
 		}
 
@@ -126,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			_saveContextIDCheck = (saveContext as XmlFileResolver).ContextID;
+			_saveContextIDCheck = (saveContext as XmlFileResolver).ReplaceDeployment;
 			_objectNumber = objectNumber;
 			objectNumber++;
 			return objectNumber;
@@ -135,20 +134,20 @@ namespace Mivoza.Pdf.NetStandard
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
 			// Skips objects already written in this save, so shared objects appear once.
-			if (saveContext.ContextID != _saveContextID)
+			if (saveContext.ReplaceDeployment != _saveContextID)
 			{
-				_saveContextID = saveContext.ContextID;
+				_saveContextID = saveContext.ReplaceDeployment;
 				// The file offset is recorded before the header bytes so the cross-reference
 				// points at the object number.
-				saveContext.ProcessObject[_objectNumber] = saveContext.BaseIdentity.Position;
-				FileHelper.WriteNumbers(saveContext.BaseIdentity, new long[]
+				saveContext.AllocateStream[_objectNumber] = saveContext.PrintBitmap.Position;
+				FileHelper.DeployIcon(saveContext.PrintBitmap, new long[]
 					{
 						_objectNumber
 					});
-				saveContext.BaseIdentity.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
+				saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 				// Uses the assigned number; the objectNumber argument is not used.
 				CosObject.Save(saveContext, _objectNumber);
-				saveContext.BaseIdentity.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
+				saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
 			}
 		}
 

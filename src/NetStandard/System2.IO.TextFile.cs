@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
             var resultStream = source;
             if (((filters != null) && (filters.Length > 0)))
             {
-                PdfBlockStream localPdfWriteStream = source as PdfBlockStream;
+                PdfBlockStream localPdfWriteStream = source as PdfBlockStream ?? new PdfBlockStream(source);
                 var localPdfReadStream = new PdfBlockStream();
                 bool decodeRequired = true;
                 bool fullDecode = false;
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                     }
                 }
-                if ((localPdfWriteStream == source) && !fullDecode)
+                if (!fullDecode)
                 {
                     resultStream = localPdfWriteStream;
                 }
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (((filters == null) || (filters.Length == 0)))
             {
-                resultStream = source as PdfBlockStream;
+                resultStream = source as PdfBlockStream ?? new PdfBlockStream(source);
             }
             if (((resultStream != null) && (filters != null)))
             {

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Stubs
 
         private byte[] Answer(byte[] requestBytes)
         {
-            Rfc3161TimestampRequest request = Rfc3161TimestampRequest.Decode(requestBytes, out _);
+            Rfc3161TimestampRequest.TryDecode(requestBytes, out Rfc3161TimestampRequest request, out _);
             Rfc3161TimestampTokenInfo info = new Rfc3161TimestampTokenInfo(
                 new Oid("1.3.6.1.4.1.0.1"),
                 request.HashAlgorithmId,
@@ -87,6 +87,16 @@ namespace Mivoza.Pdf.Stubs
             SignedCms signedCms = new SignedCms(new ContentInfo(new Oid("1.2.840.113549.1.9.16.1.4"), info.Encode()));
             CmsSigner signer = new CmsSigner(SubjectIdentifierType.IssuerAndSerialNumber, certificate);
             signer.SignedAttributes.Add(new Pkcs9SigningTime(DateTime.UtcNow));
+            // A token names its signing certificate (ESS signing-certificate-v2, SHA-256 hash).
+            AsnWriter essCertId = new AsnWriter(AsnEncodingRules.DER);
+            using (essCertId.PushSequence())
+            using (essCertId.PushSequence())
+            using (essCertId.PushSequence())
+            {
+                essCertId.WriteOctetString(SHA256.HashData(certificate.RawData));
+            }
+
+            signer.SignedAttributes.Add(new AsnEncodedData(new Oid("1.2.840.113549.1.9.16.2.47"), essCertId.Encode()));
             signer.IncludeOption = request.RequestSignerCertificate ? X509IncludeOption.EndCertOnly : X509IncludeOption.None;
             signedCms.ComputeSignature(signer);
 

@@ -184,10 +184,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     return null;
                 }
-                // This cast assumes InternalStream is a PdfBlockStream; any other PdfStream type
-                // makes bs null here.
-                PdfBlockStream bs = InternalStream as PdfBlockStream;
-                return bs.ToArray();
+                return InternalStream.ToArray();
             }
             set
             {
