@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Content
                     {
                         // The visual bounds are converted with the page before parsing, so the
                         // parser receives the region in the coordinates it works in.
-                        context.ReduceStream.AttachConnection.ProcessQueue = AssemblyOptions.ProcessQueue(context.ReduceStream.AttachConnection.VisualExtractionBounds, m_page);
+                        context.ReduceStream.AttachConnection.ExtractionBounds = AssemblyOptions.ProcessQueue(context.ReduceStream.AttachConnection.VisualExtractionBounds, m_page);
                     }
                 }
 
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Content
                         }
                     }
 
-                    fragment.ReduceContext();
+                    fragment.UpdateCorners();
                 }
             }
 
@@ -826,9 +826,9 @@ namespace Mivoza.Pdf.Content
                     // fragment. This is how a single result can hold several fragments.
                     if (fragment_start_index >= fragments[fragmentIndex].Glyphs.Count)
                     {
-                        // PrintBitmap(start, count) takes the matched glyph range from the
+                        // SubFragment(start, count) takes the matched glyph range from the
                         // fragment.
-                        PdfTextFragment tmp = fragments[fragmentIndex].PrintBitmap(onceStartIndex, fragment_start_index - onceStartIndex);
+                        PdfTextFragment tmp = fragments[fragmentIndex].SubFragment(onceStartIndex, fragment_start_index - onceStartIndex);
                         newFragments.Add(tmp);
                         fragmentIndex++;
                         onceStartIndex = 0;
@@ -840,7 +840,7 @@ namespace Mivoza.Pdf.Content
                 // boundary, the piece was already added above and the two indices are equal.
                 if (onceStartIndex != fragment_start_index)
                 {
-                    PdfTextFragment fragment = fragments[fragmentIndex].PrintBitmap(onceStartIndex, fragment_start_index - onceStartIndex);
+                    PdfTextFragment fragment = fragments[fragmentIndex].SubFragment(onceStartIndex, fragment_start_index - onceStartIndex);
                     newFragments.Add(fragment);
                 }
 

@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Content
                         operatorStartIndex = operatorEndIndex;
                         operatorEndIndex = stream.Position;
 
-                        PdfContentStreamOperatorType op = PdfContentStreamOperator.EditCondition(workBuffer, retValueln);
+                        PdfContentStreamOperatorType op = PdfContentStreamOperator.GetOperatorType(workBuffer, retValueln);
 
                         // Handlers receive the live shared array and list, which are cleared right
                         // after this call; a handler that needs the values later must copy them.

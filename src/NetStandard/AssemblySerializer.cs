@@ -11,8 +11,9 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		/// <summary>
 		/// Escapes the text of a name: each byte of its UTF-8 form that is not a regular character
-		/// (outside ! to ~, a delimiter or #) is written as #XX. With hasSlash set the text starts
-		/// with the name's slash, which is kept. For example "A B" gives "A#20B".
+		/// (outside ! to ~, a delimiter or #) is written as #XX; a # already followed by two hex
+		/// digits is kept, so escaped text stays as it is. With hasSlash set the text starts with the
+		/// name's slash, which is kept. For example "A B" and "A#20B" both give "A#20B".
 		/// </summary>
 		internal static string DeployIcon(string name, bool hasSlash = false)
 		{
@@ -28,12 +29,18 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < bytes.Length; i++)
 			{
 				byte b = bytes[i];
-				if (b < 0x21 || b > 0x7E || b == '#' || "()<>[]{}/%".IndexOf((char)b) >= 0)
+				bool escaped = b == '#' && i + 2 < bytes.Length && IsHexDigit(bytes[i + 1]) && IsHexDigit(bytes[i + 2]);
+				if (b < 0x21 || b > 0x7E || (b == '#' && !escaped) || "()<>[]{}/%".IndexOf((char)b) >= 0)
 					builder.Append('#').Append(b.ToString("X2", CultureInfo.InvariantCulture));
 				else
 					builder.Append((char)b);
 			}
 			return builder.ToString();
+		}
+
+		private static bool IsHexDigit(byte b)
+		{
+			return (b >= '0' && b <= '9') || (b >= 'A' && b <= 'F') || (b >= 'a' && b <= 'f');
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Fonts;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;

@@ -46,12 +46,11 @@ namespace Mivoza.Pdf.Standards {
 		internal override void ReplaceDeployment(PdfFixedDocument document) {
 			document.XmpMetadata.PdfuaExtension = true;
 
-			// Only PdfUA1 sets the part value "1" and clears the two other properties; any other
-			// format only sets CloneAssistant.
+			// Only PdfUA1 sets the part value "1" (written as pdfuaid:part) and clears the conformance;
+			// any other format only sets PdfuaExtension.
 			if (pdfuaFormat == PdfUAFormat.PdfUA1) {
 				document.XmpMetadata.PdfaPart = "1";
 				document.XmpMetadata.PdfaConformance = "";
-				document.XmpMetadata.AttachConnection = "";
 			}
 		}
 

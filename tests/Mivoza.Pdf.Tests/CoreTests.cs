@@ -60,6 +60,14 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void EscapedNameIsWrittenAsItStands()
+        {
+            MemoryStream output = new MemoryStream();
+            new PdfCosName("/Arial#20Bold#").Save(new XmlFileResolver(1, output, new ContextProvider(), false), 0);
+            Assert.Equal("/Arial#20Bold#23", Encoding.ASCII.GetString(output.ToArray()));
+        }
+
+        [Fact]
         public void TextOutsidePdfDocEncodingIsWrittenAsUtf16()
         {
             MemoryStream output = new MemoryStream();
