@@ -476,11 +476,11 @@ namespace Mivoza.Pdf
 				throw new System.ArgumentNullException("structureElement");
 			}
 
-			PdfCosArray resource = contentStreamContainer[AssemblyEventArgs.currentUrl] as PdfCosArray;
+			PdfCosArray resource = contentStreamContainer[PdfCustomNames.structureElementsName] as PdfCosArray;
 			if (resource == null)
 			{
 				resource = new PdfCosArray();
-				contentStreamContainer[AssemblyEventArgs.currentUrl] = resource;
+				contentStreamContainer[PdfCustomNames.structureElementsName] = resource;
 			}
 
 			// The number and the dictionary are added as adjacent items, so the array always holds

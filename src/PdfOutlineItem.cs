@@ -5,9 +5,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Actions;
-using Mivoza.Pdf.Descriptors;
 using Mivoza.Pdf.Destinations;
-using Mivoza.Pdf.InteractiveForms;
 
 namespace Mivoza.Pdf
 {

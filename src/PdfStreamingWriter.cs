@@ -1,7 +1,6 @@
 using System.IO;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.NetStandard;
-using Mivoza.Pdf.Standards;
 
 namespace Mivoza.Pdf
 {
@@ -9,17 +8,12 @@ namespace Mivoza.Pdf
     /// Save context of a streaming save: pages write their objects through it as they are done,
     /// and the document writes the rest when the save ends.
     /// </summary>
-    internal class PdfStreamingWriter : XmlFileResolver
+    internal partial class PdfStreamingWriter : XmlFileResolver
     {
         /// <summary>
         /// The stream the document is written to.
         /// </summary>
         internal Stream realTrueStream;
-
-        /// <summary>
-        /// The standard the document is saved in, null for none.
-        /// </summary>
-        internal PdfStandardFormatter standardFormatter;
 
         private long nextObjectNumber = 1;
 

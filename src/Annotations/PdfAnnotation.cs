@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (value != this.ModifiedDate)
                 {
-                    this.previousValues[PdfNames.ModDate] = new PdfCosString(QueueOptions.SaveIcon(value));
+                    this.previousValues[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(value));
                 }
             }
         }

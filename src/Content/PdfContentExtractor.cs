@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Content
         /// <returns>A <see cref="PdfContentStreamOperatorCollection"/> containing the operators found within page content streams.</returns>
         public PdfContentStreamOperatorCollection ExtractContentStreamOperators()
         {
-            ServerLayout sde = new ServerLayout();
+            FormXObjectOperatorCollector sde = new FormXObjectOperatorCollector();
 
             PdfPageTransformer ptran = new PdfPageTransformer(m_page);
 
@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.Content
             // collected operators are returned.
             ptran.ApplyTransform(sde);
 
-            return sde.SearchEmulator;
+            return sde.Operators;
         }
 
         /// <summary>

@@ -114,11 +114,11 @@ namespace Mivoza.Pdf.FlowDocument
 				if (part1 != null)
 				{
 					// make last paragraph of part1 spacingAfter = 0 if needed
-					if (part1.LayoutParagraphs[part1.LayoutParagraphs.Count - 1].AddSpacingAfter)
+					if (part1.Paragraphs[part1.Paragraphs.Count - 1].SpacingAfter != 0)
 					{
 						// Space after the last paragraph before a page break is dropped so it
 						// doesn't add empty space at the bottom.
-						part1.LayoutParagraphs[part1.LayoutParagraphs.Count - 1].Format.SpacingAfter = 0;
+						part1.Paragraphs[part1.Paragraphs.Count - 1].SpacingAfter = 0;
 					}
 
 					result[0] = new PdfFlowTextContent(part1);
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.FlowDocument
 			r[1].Width = w1;
 
 			double h1 = height;
-			formattedContent.Wrap(w1 - InnerMargins.Left - InnerMargins.Right);
+			formattedContent.ReduceContext(w1 - InnerMargins.Left - InnerMargins.Right);
 			r[0].Width = w1 - InnerMargins.Left - InnerMargins.Right;
 
 			double h2 = h1;

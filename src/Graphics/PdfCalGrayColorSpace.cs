@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Fonts;
 
 namespace Mivoza.Pdf.Graphics
 {

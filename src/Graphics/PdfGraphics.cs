@@ -1339,7 +1339,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The font dictionary entry, when present, is given to the TrueType font before
 				// the used characters are recorded.
-				OutlineAttribute fd = font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
+				OutlineAttribute fd = font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 				if (fd != null) 
 					ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
@@ -1466,7 +1466,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfTrueTypeFont ttf = stringAppearanceOptions.Font as PdfTrueTypeFont;
 			if (ttf != null)
 			{
-				OutlineAttribute fd = stringAppearanceOptions.Font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
+				OutlineAttribute fd = stringAppearanceOptions.Font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 				if (fd != null) 
 					ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
@@ -2076,7 +2076,7 @@ namespace Mivoza.Pdf.Graphics
 					PdfTrueTypeFont ttf = uit.Font as PdfTrueTypeFont;
 					if (ttf != null)
 					{
-						OutlineAttribute fd = uit.Font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
+						OutlineAttribute fd = uit.Font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 						if (fd != null) 
 							ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
@@ -2296,7 +2296,7 @@ namespace Mivoza.Pdf.Graphics
 					PdfTrueTypeFont ttf = uit.Font as PdfTrueTypeFont;
 					if (ttf != null)
 					{
-						OutlineAttribute fd = uit.Font.FindProject[AssemblyEventArgs.addressPosition] as OutlineAttribute;
+						OutlineAttribute fd = uit.Font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 						if (fd != null) 
 							ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;

@@ -37,32 +37,32 @@ namespace Mivoza.Pdf.NetStandard
 			return string.Format (CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", (object)Uncheck, (object)GenerateTextFile, (object)base.ToString ());
 		}
 		
-		internal override void Save (SolutionConverter saveContext, long objectNumber)
+		internal override void Save (XmlFileResolver saveContext, long objectNumber)
 		{
-			if (this.BatchBuildDialog || !saveContext.ReduceReference) {
+			if (this.BatchBuildDialog || !saveContext.CloneAssistant) {
 				// The context ID makes the body be written at most once per save pass, even if
 				// Save is reached again through several references.
-				if (saveContext.SortOutline != this.saveContextID) {
-					this.saveContextID = saveContext.SortOutline;
+				if (saveContext.ReplaceDeployment != this.saveContextID) {
+					this.saveContextID = saveContext.ReplaceDeployment;
 					// Record where the object starts before anything is written, so the
 					// cross-reference entry points at the object header.
-					saveContext.ChangeVector [this.Uncheck] = saveContext.ConnectDirectory.Position;
-					ConfigEventArgs.SplitControl (saveContext.ConnectDirectory, new long [] {
+					saveContext.AllocateStream [this.Uncheck] = saveContext.PrintBitmap.Position;
+					FileHelper.DeployIcon (saveContext.PrintBitmap, new long [] {
 						this.Uncheck
 					});
-					ConfigEventArgs.FreeReference (saveContext.ConnectDirectory, "0 obj\n");
+					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "0 obj\n");
 					this.AttachActivity (saveContext, this.Uncheck);
-					ConfigEventArgs.FreeReference (saveContext.ConnectDirectory, "\nstream\n");
+					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nstream\n");
 					// Length counts only the callback's bytes. The "\nstream\n" before and
 					// "\nendstream" after lie outside contentStart and contentEnd.
-					long contentStart = saveContext.ConnectDirectory.Position;
+					long contentStart = saveContext.PrintBitmap.Position;
 					// With no callback the stream body is empty and Length becomes 0.
 					if (this.childHandler != null) {
 						this.childHandler (this.containerMap, saveContext, this.Uncheck);
 					}
-					long contentEnd = saveContext.ConnectDirectory.Position;
-					ConfigEventArgs.FreeReference (saveContext.ConnectDirectory, "\nendstream");
-					ConfigEventArgs.FreeReference (saveContext.ConnectDirectory, "\nendobj\n");
+					long contentEnd = saveContext.PrintBitmap.Position;
+					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nendstream");
+					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nendobj\n");
 					((this [PdfNames.Length] as ReferenceAttribute).DisableSolution as PdfCosNumber).Value = contentEnd - contentStart;
 					// The source stream is disposed only when this object was told it owns it.
 					if (this.keywordsToken) {

@@ -432,67 +432,67 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (containerMap == 0)
 			{
-				ConfigEventArgs.FreeReference(currentCancel, "1 0 0 1 ");
-				ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, outputInstance });
-				ConfigEventArgs.FreeReference(currentCancel, "cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
+				FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, outputInstance });
+				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 				// After this flip, later drawing in this class can use Y pointing down. That
 				// matches the subtracted Y in the arc and rotation code.
-				ConfigEventArgs.FreeReference(currentCancel, "1 0 0 -1 0 0 cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "1 0 0 -1 0 0 cm\n");
 			}
 			if (containerMap == 90)
 			{
-				ConfigEventArgs.FreeReference(currentCancel, "1 0 0 1 ");
-				ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode });
-				ConfigEventArgs.FreeReference(currentCancel, "cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
+				FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
-				ConfigEventArgs.FreeReference(currentCancel, "0 1 -1 0 0 0 cm\n");
-				ConfigEventArgs.FreeReference(currentCancel, "1 0 0 -1 0 0 cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "0 1 -1 0 0 0 cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "1 0 0 -1 0 0 cm\n");
 			}
 			if (containerMap == 180)
 			{
-				ConfigEventArgs.FreeReference(currentCancel, "1 0 0 1 ");
-				ConfigEventArgs.ViewForm(currentCancel, new double[] { namesInstance, activeNode });
-				ConfigEventArgs.FreeReference(currentCancel, "cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
+				FileHelper.ProcessQueue(currentCancel, new double[] { namesInstance, activeNode });
+				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 				// At 180 degrees the Y flip is absent and only X is mirrored. Together with the
 				// translation, this gives the combined effect of a half turn and the flip.
-				ConfigEventArgs.FreeReference(currentCancel, "-1 0 0 1 0 0 cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "-1 0 0 1 0 0 cm\n");
 			}
 			if ((containerMap == 270) || (containerMap == -90))
 			{
-				ConfigEventArgs.FreeReference(currentCancel, "1 0 0 1 ");
-				ConfigEventArgs.ViewForm(currentCancel, new double[] { namesInstance, outputInstance });
-				ConfigEventArgs.FreeReference(currentCancel, "cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
+				FileHelper.ProcessQueue(currentCancel, new double[] { namesInstance, outputInstance });
+				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
-				ConfigEventArgs.FreeReference(currentCancel, "0 -1 1 0 0 0 cm\n");
-				ConfigEventArgs.FreeReference(currentCancel, "1 0 0 -1 0 0 cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "0 -1 1 0 0 0 cm\n");
+				FileHelper.BatchBuildStream(currentCancel, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 
 		internal static void EnableOutline(Stream currentCancel, double previousManager)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "w\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "w\n");
 		}
 
 		internal static void UnregisterServer(Stream currentCancel, double previousManager)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "M\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "M\n");
 		}
 
 		internal static void TestEditor(Stream currentCancel, int previousManager)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "J\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "J\n");
 
 		}
 
 		internal static void ChangeOutline(Stream currentCancel, int previousManager)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "j\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "j\n");
 
 		}
 
@@ -504,15 +504,15 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (previousManager == null)
 			{
-				ConfigEventArgs.FreeReference(currentCancel, "[] 0 d\n");
+				FileHelper.BatchBuildStream(currentCancel, "[] 0 d\n");
 				return;
 			}
 
-			ConfigEventArgs.FreeReference(currentCancel, "[");
-			ConfigEventArgs.ViewForm(currentCancel, previousManager);
-			ConfigEventArgs.FreeReference(currentCancel, "] ");
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { activeNode });
-			ConfigEventArgs.FreeReference(currentCancel, "d\n");
+			FileHelper.BatchBuildStream(currentCancel, "[");
+			FileHelper.ProcessQueue(currentCancel, previousManager);
+			FileHelper.BatchBuildStream(currentCancel, "] ");
+			FileHelper.ProcessQueue(currentCancel, new double[] { activeNode });
+			FileHelper.BatchBuildStream(currentCancel, "d\n");
 		}
 
 		/// <summary>
@@ -522,14 +522,14 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void AllocateConnection(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													   double outputInstance, double containerMap, double keywordsToken)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
-			ConfigEventArgs.FreeReference(currentCancel, "cm\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
+			FileHelper.BatchBuildStream(currentCancel, "cm\n");
 		}
 
 		internal static void BuildDomain(Stream currentCancel, string previousManager)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, previousManager);
-			ConfigEventArgs.FreeReference(currentCancel, " gs\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager);
+			FileHelper.BatchBuildStream(currentCancel, " gs\n");
 
 		}
 
@@ -539,12 +539,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void DisconnectBookmark(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "q\n");
+			FileHelper.BatchBuildStream(currentCancel, "q\n");
 		}
 
 		internal static void OpenPath(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "Q\n");
+			FileHelper.BatchBuildStream(currentCancel, "Q\n");
 		}
 
 		/// <summary>
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void UnregisterProcess(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "W\nn\n");
+			FileHelper.BatchBuildStream(currentCancel, "W\nn\n");
 		}
 
 		/// <summary>
@@ -562,20 +562,20 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ToggleStore(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "W*\nn\n");
+			FileHelper.BatchBuildStream(currentCancel, "W*\nn\n");
 		}
 
 		internal static void TestAddin(Stream currentCancel, string previousManager)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, previousManager);
-			ConfigEventArgs.FreeReference(currentCancel, " CS\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager);
+			FileHelper.BatchBuildStream(currentCancel, " CS\n");
 
 		}
 
 		internal static void OrderStub(Stream currentCancel, string previousManager)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, previousManager);
-			ConfigEventArgs.FreeReference(currentCancel, " cs\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager);
+			FileHelper.BatchBuildStream(currentCancel, " cs\n");
 
 		}
 
@@ -587,8 +587,8 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void ClearBitmap(Stream currentCancel, PdfColorSpace previousManager, double[] activeNode, int namesInstance,
 														 int outputInstance)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, activeNode, namesInstance, outputInstance);
-			ConfigEventArgs.FreeReference(currentCancel, previousManager.AllocateConnection + "\n");
+			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
+			FileHelper.BatchBuildStream(currentCancel, previousManager.AllocateConnection + "\n");
 		}
 
 		/// <summary>
@@ -600,22 +600,22 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (namesInstance != null)
 			{
-				ConfigEventArgs.ViewForm(currentCancel, namesInstance, outputInstance, containerMap);
+				FileHelper.ProcessQueue(currentCancel, namesInstance, outputInstance, containerMap);
 			}
 
 			if (activeNode != null)
 			{
-				ConfigEventArgs.FreeReference(currentCancel, activeNode + " ");
+				FileHelper.BatchBuildStream(currentCancel, activeNode + " ");
 			}
 
-			ConfigEventArgs.FreeReference(currentCancel, "SCN\n");
+			FileHelper.BatchBuildStream(currentCancel, "SCN\n");
 		}
 
 
 		internal static void EditOptions(Stream currentCancel, PdfColorSpace previousManager, double[] activeNode, int namesInstance, int outputInstance)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, activeNode, namesInstance, outputInstance);
-			ConfigEventArgs.FreeReference(currentCancel, previousManager.BuildDomain + "\n");
+			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
+			FileHelper.BatchBuildStream(currentCancel, previousManager.BuildDomain + "\n");
 		}
 
 		/// <summary>
@@ -626,92 +626,92 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (namesInstance != null)
 			{
-				ConfigEventArgs.ViewForm(currentCancel, namesInstance, outputInstance, containerMap);
+				FileHelper.ProcessQueue(currentCancel, namesInstance, outputInstance, containerMap);
 			}
 
 			if (activeNode != null)
 			{
-				ConfigEventArgs.FreeReference(currentCancel, activeNode + " ");
+				FileHelper.BatchBuildStream(currentCancel, activeNode + " ");
 			}
 
-			ConfigEventArgs.FreeReference(currentCancel, "scn\n");
+			FileHelper.BatchBuildStream(currentCancel, "scn\n");
 		}
 
 		internal static void SelectToolbar(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "S\n");
+			FileHelper.BatchBuildStream(currentCancel, "S\n");
 		}
 
 		internal static void DisposeActivity(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "f\n");
+			FileHelper.BatchBuildStream(currentCancel, "f\n");
 		}
 
 		internal static void CheckPlugin(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "f*\n");
+			FileHelper.BatchBuildStream(currentCancel, "f*\n");
 		}
 
 		internal static void DisableSolution(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "B\n");
+			FileHelper.BatchBuildStream(currentCancel, "B\n");
 		}
 
 		internal static void Uncheck(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "B*\n");
+			FileHelper.BatchBuildStream(currentCancel, "B*\n");
 		}
 
 		internal static void GenerateTextFile(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "n\n");
+			FileHelper.BatchBuildStream(currentCancel, "n\n");
 		}
 
 		internal static void RemoveIcon(Stream currentCancel, string previousManager)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, previousManager);
-			ConfigEventArgs.FreeReference(currentCancel, " sh\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager);
+			FileHelper.BatchBuildStream(currentCancel, " sh\n");
 		}
 
 		internal static void BatchBuildDialog(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "h\n");
+			FileHelper.BatchBuildStream(currentCancel, "h\n");
 		}
 
 		internal static void OrderImage(Stream currentCancel, double previousManager, double activeNode)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode });
-			ConfigEventArgs.FreeReference(currentCancel, "m\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+			FileHelper.BatchBuildStream(currentCancel, "m\n");
 
 		}
 
 		internal static void ViewBuilder(Stream currentCancel, double previousManager, double activeNode)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode });
-			ConfigEventArgs.FreeReference(currentCancel, "l\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+			FileHelper.BatchBuildStream(currentCancel, "l\n");
 
 		}
 
 		internal static void ListPartition(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													  double outputInstance, double containerMap, double keywordsToken)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
-			ConfigEventArgs.FreeReference(currentCancel, "c\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
+			FileHelper.BatchBuildStream(currentCancel, "c\n");
 		}
 
 		internal static void ExitAspect(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													  double outputInstance)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
-			ConfigEventArgs.FreeReference(currentCancel, "v\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
+			FileHelper.BatchBuildStream(currentCancel, "v\n");
 
 		}
 
 		internal static void RebuildIcon(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													  double outputInstance)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
-			ConfigEventArgs.FreeReference(currentCancel, "y\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
+			FileHelper.BatchBuildStream(currentCancel, "y\n");
 		}
 
 		/// <summary>
@@ -1226,16 +1226,16 @@ namespace Mivoza.Pdf.NetStandard
 
 
 
-			ConfigEventArgs.FreeReference(currentCancel, "q\n");
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { cosinus, sinus, -sinus, cosinus, xRight, yRight });
-			ConfigEventArgs.FreeReference(currentCancel, "cm\n");
+			FileHelper.BatchBuildStream(currentCancel, "q\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { cosinus, sinus, -sinus, cosinus, xRight, yRight });
+			FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 			// A -1 flag mirrors that axis. The height is negated once more so that an unmirrored
 			// image is upright in the flipped-Y space.
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { childHandler * nextId, 0, 0, -nodeCount * captionInitialized, 0, 0 });
-			ConfigEventArgs.FreeReference(currentCancel, "cm\n");// Воссоздание масштаба
+			FileHelper.ProcessQueue(currentCancel, new double[] { childHandler * nextId, 0, 0, -nodeCount * captionInitialized, 0, 0 });
+			FileHelper.BatchBuildStream(currentCancel, "cm\n");// Воссоздание масштаба
 
-			ConfigEventArgs.FreeReference(currentCancel, previousManager + " Do\nQ\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager + " Do\nQ\n");
 		}
 
 		/// <summary>
@@ -1263,18 +1263,18 @@ namespace Mivoza.Pdf.NetStandard
 			double cosinus = Math.Cos(Math.PI * outputInstance / 180.0);
 
 
-			ConfigEventArgs.FreeReference(currentCancel, "BT\n");
+			FileHelper.BatchBuildStream(currentCancel, "BT\n");
 			// The fourth entry is -cos, which flips the text's Y axis back so that glyphs are
 			// upright under the flipped page matrix.
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { cosinus, sinus, sinus, -cosinus, activeNode, namesInstance });
-			ConfigEventArgs.FreeReference(currentCancel, "Tm\n");
-			ConfigEventArgs.FreeReference(currentCancel, previousManager.ToString() + " Tr\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { cosinus, sinus, sinus, -cosinus, activeNode, namesInstance });
+			FileHelper.BatchBuildStream(currentCancel, "Tm\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager.ToString() + " Tr\n");
 		}
 
 		internal static void ExtractDisk(Stream currentCancel, int previousManager)
 		{
-			ConfigEventArgs.SplitControl(currentCancel, new long[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "Tr\n");
+			FileHelper.DeployIcon(currentCancel, new long[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "Tr\n");
 
 		}
 
@@ -1288,46 +1288,46 @@ namespace Mivoza.Pdf.NetStandard
 
 			currentCancel.Write(previousManager, 0, previousManager.Length);
 
-			ConfigEventArgs.FreeReference(currentCancel, "] TJ\n");
+			FileHelper.BatchBuildStream(currentCancel, "] TJ\n");
 		}
 
 		internal static void OrderPath(Stream currentCancel, double previousManager)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "Tw\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "Tw\n");
 		}
 
 		internal static void RemoveDockingPane(Stream currentCancel, double previousManager, double activeNode)
 		{
 
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager, activeNode });
-			ConfigEventArgs.FreeReference(currentCancel, "Td\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+			FileHelper.BatchBuildStream(currentCancel, "Td\n");
 
 		}
 
 		internal static void ResolveForm(Stream currentCancel, string previousManager, double activeNode)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, previousManager + " ");
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { activeNode });
-			ConfigEventArgs.FreeReference(currentCancel, "Tf\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager + " ");
+			FileHelper.ProcessQueue(currentCancel, new double[] { activeNode });
+			FileHelper.BatchBuildStream(currentCancel, "Tf\n");
 		}
 
 		internal static void TogglePciture(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "ET\n");
+			FileHelper.BatchBuildStream(currentCancel, "ET\n");
 		}
 
 		internal static void JoinNetwork(Stream currentCancel, double previousManager)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "Tc\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "Tc\n");
 
 		}
 
 		internal static void JoinDockingPane(Stream currentCancel, double previousManager)
 		{
-			ConfigEventArgs.ViewForm(currentCancel, new double[] { previousManager });
-			ConfigEventArgs.FreeReference(currentCancel, "Tz\n");
+			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.BatchBuildStream(currentCancel, "Tz\n");
 		}
 
 		/// <summary>
@@ -1338,7 +1338,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string value = StubStack.ViewForm(previousManager, previousManager.StartsWith("/"));
 
-			ConfigEventArgs.FreeReference(currentCancel, value + " BMC\n");
+			FileHelper.BatchBuildStream(currentCancel, value + " BMC\n");
 		}
 
 		/// <summary>
@@ -1349,11 +1349,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string value = StubStack.ViewForm(previousManager, previousManager.StartsWith("/"));
 
-			ConfigEventArgs.FreeReference(currentCancel, value + " ");
-			SolutionConverter tempContext = new SolutionConverter(0, currentCancel, new DomainEventArgs(), false);
+			FileHelper.BatchBuildStream(currentCancel, value + " ");
+			XmlFileResolver tempContext = new XmlFileResolver(0, currentCancel, new ContextProvider(), false);
 			activeNode.Save(tempContext, 0L);
 
-			ConfigEventArgs.FreeReference(currentCancel, " BDC\n");
+			FileHelper.BatchBuildStream(currentCancel, " BDC\n");
 		}
 
 		/// <summary>
@@ -1362,12 +1362,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void DeleteFile(Stream currentCancel, string previousManager)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "/OC " + previousManager + " BDC\n");
+			FileHelper.BatchBuildStream(currentCancel, "/OC " + previousManager + " BDC\n");
 		}
 
 		internal static void SortActivator(Stream currentCancel)
 		{
-			ConfigEventArgs.FreeReference(currentCancel, "EMC\n");
+			FileHelper.BatchBuildStream(currentCancel, "EMC\n");
 		}
 	}
 

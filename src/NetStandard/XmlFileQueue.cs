@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
                         // unchanged because it still names the same XObject.
                         this.RedactImage(this.graphicsState.Peek(), this.context as StreamScope, xobject);
                         //zkopíruji do výsledného streamu originální obsah operátoru
-                        ConfigEventArgs.FreeReference(this.outputStream, operand.Value + " Do\n");
+                        FileHelper.BatchBuildStream(this.outputStream, operand.Value + " Do\n");
                     }
                     else if (xobjectSubtype == "/Form")
                     {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
                         // the invoking Do operator stays the same.
                         this.RedactForm(this.graphicsState.Peek(), this.context as StreamScope, xobject);
                         //zkopíruji do výsledného streamu originální obsah operátoru
-                        ConfigEventArgs.FreeReference(this.outputStream, operand.Value + " Do\n");
+                        FileHelper.BatchBuildStream(this.outputStream, operand.Value + " Do\n");
                     }
                 }
             }
@@ -140,9 +140,9 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The edited pieces are saved as an array and closed with TJ, so a removed run
                 // becomes a negative kerning number that keeps the following glyphs in place.
-                SolutionConverter writer = new SolutionConverter(0, this.outputStream, new DomainEventArgs(), false);
+                XmlFileResolver writer = new XmlFileResolver(0, this.outputStream, new ContextProvider(), false);
                 editedText.Save(writer, 0);
-                ConfigEventArgs.FreeReference(this.outputStream, "TJ\n");
+                FileHelper.BatchBuildStream(this.outputStream, "TJ\n");
             }
             else
             {
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Starts the rebuilt TJ array on a new line so it does not run into the bytes of the
             // preceding operator.
-            ConfigEventArgs.FreeReference(this.outputStream, "\n");
+            FileHelper.BatchBuildStream(this.outputStream, "\n");
             PdfCosArray editedTextArray = new PdfCosArray();
             // Holds the most recent number in the array and is passed to RedactText as the x
             // reference for the next string. Example: in [(a) -250 (b)], the string (b) is
@@ -207,9 +207,9 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            SolutionConverter writer = new SolutionConverter(0, this.outputStream, new DomainEventArgs(), false);
+            XmlFileResolver writer = new XmlFileResolver(0, this.outputStream, new ContextProvider(), false);
             editedTextArray.Save(writer, 0);
-            ConfigEventArgs.FreeReference(this.outputStream, "TJ\n");
+            FileHelper.BatchBuildStream(this.outputStream, "TJ\n");
         }
 
         /// <summary>

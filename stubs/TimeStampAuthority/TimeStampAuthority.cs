@@ -119,16 +119,4 @@ namespace Mivoza.Pdf.Stubs
             listener.Close();
         }
     }
-
-    internal static class Program
-    {
-        private static void Main()
-        {
-            using (TimeStampAuthority authority = new TimeStampAuthority())
-            {
-                Console.WriteLine(authority.Url);
-                Console.ReadLine();
-            }
-        }
-    }
 }

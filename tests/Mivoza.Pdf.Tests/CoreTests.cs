@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -163,6 +164,24 @@ namespace Mivoza.Pdf.Tests
             byte[] encoded = new CcittEncoder(width, height, new MemoryStream(image)).Encode().ToArray();
 
             Assert.Equal(image, Decode(encoded, PdfNames.CCITTFaxDecode, parameters));
+        }
+
+        [Fact]
+        public void Jbig2GenericRegionDecodes()
+        {
+            // A 37 x 23 page holding one arithmetic coded generic region (template 0, typical
+            // prediction on); the same data decodes to the same pixels with jbig2dec.
+            byte[] data = Convert.FromBase64String(
+                "AAAAADAAAQAAABMAAAAlAAAAFwAAAAAAAAAAAAAAAAAAASYAAQAAAG4AAAAlAAAAFwAAAAAAAAAAAAgD//3/Av7+/lDs1wiuhip/EXHTCZapTdZzVhVx02uDJVJnFVVPq3UHn3LJiv9kxJIgNNiIXIrdeR0ylgX8dfmqp05EJ6mcKVMgbQH2ZlFOIUQbYyhfjIezEQf/rAAAAAIxAAEAAAAA");
+            byte[] black = Convert.FromBase64String(
+                "gQOMSDgkSpUiQEbVDlQ4QChCAhBYMGLDoOOOOOOI444444jjjjjjiOOOOOOIapUKFDigAAAUQJo1YMHAQhCEIQhCEIQhCEIQhCEIQhCEIQjChwsUKKAAIQBAGDBhzYAAFICAADCAABJQgcoEyBAkSJMjwA==");
+
+            byte[] decoded = Decode(data, new PdfCosName("/JBIG2Decode"));
+
+            // JBIG2 marks black with 1, the decoded PDF data with 0.
+            for (int i = 0; i < black.Length; i++)
+                black[i] ^= 0xFF;
+            Assert.Equal(black, decoded);
         }
 
         [Fact]

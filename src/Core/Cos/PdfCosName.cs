@@ -70,9 +70,7 @@ namespace Mivoza.Pdf.Core.Cos
                 return false;
             }
 
-            // Ordinal match is not ensured: CompareTo uses the current culture, while GetHashCode
-            // hashes the exact characters.
-            return value.CompareTo(name.Value) == 0;
+            return string.Equals(value, name.Value, StringComparison.Ordinal);
         }
 
         public override int GetHashCode() => value.GetHashCode();

@@ -115,8 +115,17 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// </summary>
 		internal int AllocateStream(double height)
 		{
+			double consumedHeight;
+			return this.Layout(height, out consumedHeight);
+		}
+
+		/// <summary>
+		/// Number of lines of the last layout that fit the height, and the height they take.
+		/// </summary>
+		internal int Layout(double height, out double consumedHeight)
+		{
 			int count = 0;
-			double total = 0;
+			consumedHeight = 0;
 			for (int i = 0; i < this.lines.Count; i++)
 			{
 				Partition line = this.lines[i];
@@ -133,12 +142,94 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				if (i > 0 && this.lines[i - 1].NewPart)
 					step += this.lines[i - 1].Paragraph.SpacingAfter;
 
-				total += step;
-				if (total > height + 0.001)
+				if (consumedHeight + step > height + 0.001)
 					break;
+				consumedHeight += step;
 				count++;
 			}
 			return count;
+		}
+
+		/// <summary>
+		/// Height of all the lines of the last layout.
+		/// </summary>
+		internal double Height
+		{
+			get
+			{
+				double height;
+				this.Layout(double.MaxValue, out height);
+				return height;
+			}
+		}
+
+		/// <summary>
+		/// Whether the layout is kept when the content is handed on (content made by SplitByBox).
+		/// </summary>
+		internal bool DoNotReset { get; set; }
+
+		/// <summary>
+		/// Drops the last layout.
+		/// </summary>
+		internal void ClearWordWrapState()
+		{
+			this.lines = null;
+		}
+
+		/// <summary>
+		/// Moves the lines that fit the box into a new content and keeps the rest in this one. A
+		/// paragraph cut by the box goes on in this content without its bullet, first line indent
+		/// and space before. Returns null when no line fits.
+		/// </summary>
+		internal PdfFormattedContent SplitByBox(double width, double height, bool wrap)
+		{
+			if (wrap || this.lines == null)
+				this.ReduceContext(width);
+			int count = this.AllocateStream(height);
+			if (count == 0)
+				return null;
+
+			PdfFormattedContent part = new PdfFormattedContent();
+			part.StructureElement = this.StructureElement;
+			PdfFormattedParagraphCollection rest = new PdfFormattedParagraphCollection();
+			PdfFormattedParagraph current = null;
+			for (int i = 0; i < this.lines.Count; i++)
+			{
+				Partition line = this.lines[i];
+				if (line.NewLine || i == count)
+				{
+					current = new PdfFormattedParagraph(line.Paragraph);
+					current.Blocks.Clear();
+					if (!line.NewLine)
+					{
+						current.Bullet = null;
+						current.FirstLineIndent = 0;
+						current.SpacingBefore = 0;
+					}
+					if (i < count)
+						part.Paragraphs.Add(current);
+					else
+						rest.Add(current);
+				}
+				for (int b = 0; b < line.Blocks.Count; b++)
+				{
+					if (!line.Blocks[b].TestFile)
+						current.Blocks.Add(line.Blocks[b]);
+				}
+				// The break the layout took off the end of the line is put back, so the text
+				// breaks the same way when it is laid out again.
+				PdfFormattedTextBlock last = current.Blocks.Count > 0 ? current.Blocks[current.Blocks.Count - 1] as PdfFormattedTextBlock : null;
+				if (last != null && !line.NewPart && i != count - 1)
+					last.Text = last.Text + (line.Manual ? "\n" : " ");
+			}
+
+			this.paragraphs.Clear();
+			for (int i = 0; i < rest.Count; i++)
+				this.paragraphs.Add(rest[i]);
+			this.lines = null;
+			this.DoNotReset = true;
+			part.DoNotReset = true;
+			return part;
 		}
 
 		private Partition StartLine(PdfFormattedParagraph paragraph, bool first)
