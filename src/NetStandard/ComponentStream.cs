@@ -4,28 +4,28 @@ namespace Mivoza.Pdf.NetStandard {
     using System.Globalization;
     using System.Text;
 
-    internal class ComponentStream {
-        public ComponentStream() {
+    internal class QueueOptions {
+        public QueueOptions() {
         }
 
         /// <summary>
         /// Null in gives null out.
         /// </summary>
-        internal static byte[] BatchBuildAddin(string currentCancel) {
+        internal static byte[] BatchBuildGroup(string currentCancel) {
             byte[] data = null;
 
             if (currentCancel != null) {
                 // Text this check accepts is written as UTF-16 big-endian after an FE FF
                 // byte-order mark, so "ab" takes 2*2+2 = 6 bytes. Anything else goes through the
                 // library's single-byte encoding.
-                if (PdfEncoding.BuildDomain(currentCancel)) {
+                if (PdfEncoding.IsAnyMissingChars(currentCancel)) {
                     data = new byte[currentCancel.Length * 2 + 2];
                     data[0] = 0xfe;
                     data[1] = 0xff;
                     Encoding.BigEndianUnicode.GetBytes(currentCancel, 0, currentCancel.Length, data, 2);
                 }
                 else {
-                    data = ActivatorFactory.GenerateBookmark.SortOutline(currentCancel);
+                    data = PcitureSettings.ReduceAction.ReplaceDeployment(currentCancel);
                 }
             }
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Decodes a byte range as a text string. Null input or a non-positive length returns "".
         /// </summary>
-        internal static string FreeReference(byte[] currentCancel, int previousManager, int activeNode) {
+        internal static string BatchBuildStream(byte[] currentCancel, int previousManager, int activeNode) {
             if (currentCancel != null) {
                 if (activeNode > 0) {
                     if (currentCancel.Length >= previousManager + activeNode) {
@@ -54,10 +54,10 @@ namespace Mivoza.Pdf.NetStandard {
 
                         // Bytes with no UTF-16 mark fall back to the library's single-byte
                         // decoding.
-                        return ActivatorFactory.GenerateBookmark.ConnectDirectory(currentCancel, previousManager, activeNode);
+                        return PcitureSettings.ReduceAction.PrintBitmap(currentCancel, previousManager, activeNode);
                     }
 
-                    return ActivatorFactory.GenerateBookmark.ConnectDirectory(currentCancel, previousManager, activeNode);
+                    return PcitureSettings.ReduceAction.PrintBitmap(currentCancel, previousManager, activeNode);
                 }
             }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Writes the bytes as an uppercase hex string in angle brackets, so {0x0A, 0xFF} gives
         /// "&lt;0AFF&gt;" and null gives "&lt;&gt;".
         /// </summary>
-        internal static string BatchBuildTextFile(byte[] currentCancel) {
+        internal static string ReduceStream(byte[] currentCancel) {
             StringBuilder hexSB = new StringBuilder();
             hexSB.Append("<");
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// '.' gives 0.5, then 2.5, then 12.5, then -12.5. Whitespace and any other bytes are
         /// skipped.
         /// </summary>
-        internal static double DeletePage(byte[] currentCancel, int previousManager, int activeNode) {
+        internal static double ProcessQueue(byte[] currentCancel, int previousManager, int activeNode) {
             double value = 0;
             double divisor = 1;
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Writes a PDF date as "D:" followed by the date and time and an offset in the HH'mm'
         /// form. MinValue stands for the current time.
         /// </summary>
-        internal static string SplitControl(DateTime currentCancel) {
+        internal static string SaveIcon(DateTime currentCancel) {
             if (currentCancel == DateTime.MinValue) {
                 currentCancel = DateTime.Now;
             }
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Parses a PDF date and converts it to local time. Empty input, null input or any parse
         /// failure returns DateTime.MinValue.
         /// </summary>
-        internal static DateTime ExitForm(string currentCancel) {
+        internal static DateTime ReduceTemplate(string currentCancel) {
             DateTime value = DateTime.MinValue;
 
             if (currentCancel != "") {

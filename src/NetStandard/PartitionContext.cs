@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        if (StubStack.BatchBuildTextFile(data))
+                        if (AssemblySerializer.ReduceStream(data))
                         {
                             continue;
                         }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    if (StubStack.BatchBuildTextFile(data))
+                    if (AssemblySerializer.ReduceStream(data))
                     {
                         continue;
                     }

@@ -552,9 +552,21 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (!this.currentUrl)
                         {
+                            // Horizontal differencing (predictor 2) is undone as for LZW strips.
+                            PdfCosDictionary deflateParms = new PdfCosDictionary();
+                            deflateParms[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
+                            deflateParms[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                            deflateParms[PdfNames.Columns] = stream[PdfNames.Width];
+                            deflateParms[PdfNames.Predictor] = new PdfCosNumber(2.0);
                             for (int ec = 0; ec < this.currentColor.Count; ec++)
                             {
                                 PdfBlockStream fileChannel = PluginHelper.ReduceTemplate(new MemoryStream(this.currentColor[ec]));
+                                if (dataMap == 2)
+                                {
+                                    PdfBlockStream unpredicted = new PdfBlockStream();
+                                    PluginHelper.ReplaceDeployment(fileChannel, deflateParms, unpredicted);
+                                    fileChannel = unpredicted;
+                                }
                                 if (this.syncObjectID != null)
                                 {
                                     fileChannel = this.EnableResource(fileChannel, addressPosition, alphaData);
