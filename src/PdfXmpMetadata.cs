@@ -495,9 +495,9 @@ namespace Mivoza.Pdf
                 createDate.ParentNode = xmpDesc;
             }
 
-            // Dates are passed through ComponentStream.ViewForm (XML date with the UTC offset)
+            // Dates are passed through QueueOptions.ViewForm (XML date with the UTC offset)
             // before they are stored as element text.
-            createDate.Content = ComponentStream.ViewForm(info.CreationDate);
+            createDate.Content = QueueOptions.ViewForm(info.CreationDate);
 
             XmlNode modifyDate = xmpDesc.SelectSingleNode("xmp:ModifyDate");
             if (modifyDate == null)
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf
                 modifyDate.ParentNode = xmpDesc;
             }
 
-            modifyDate.Content = ComponentStream.ViewForm(info.ModifyDate);
+            modifyDate.Content = QueueOptions.ViewForm(info.ModifyDate);
         }
 
         private void FillPdfua(XmlNode pdfuaid, XmlNameCache cache)

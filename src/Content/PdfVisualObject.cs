@@ -121,11 +121,11 @@ namespace Mivoza.Pdf.Content
                         // The parent-tree key comes from the owning container's StructParentID,
                         // and -1 means the container has no entry.
                         int contentItemID = owner.StructParentID;
-                        Mivoza.Pdf.NetStandard.PdfResourceDictionary parentTree = structureTree.ParentTree;
+                        Mivoza.Pdf.NetStandard.SelectionTree parentTree = structureTree.ParentTree;
 
                         if (parentTree != null && contentItemID != -1)
                         {
-                            PdfCosObject structParents = parentTree.GetItem(contentItemID);
+                            PdfCosObject structParents = parentTree.DeployIcon(contentItemID);
                             var cosMarkedContentDictionary = structParents as PdfCosDictionary;
                             var cosStructParentArray = structParents as PdfCosArray;
 
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Content
                             {
                                 // The map key is the marked-content dictionary itself. TryGetValue
                                 // leaves the field null when there is no match.
-                                page.Document.StructureElementMap.TryGetValue(cosMarkedContentDictionary, out m_StructureElement);
+                                page.Document.StructureElementCache.TryGetValue(cosMarkedContentDictionary, out m_StructureElement);
                             }
                         }
                     }

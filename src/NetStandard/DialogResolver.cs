@@ -101,13 +101,13 @@ namespace Mivoza.Pdf.NetStandard
 				// Inline image data is skipped byte by byte up to an EI that is preceded by
 				// whitespace, '>' or '~' and followed by whitespace, so image bytes are not parsed
 				// as operators. A CR LF after ID counts as one separator.
-				PdfCosDictionary imageDictionary = versionLength.UpdateDockingPane(workBuffer, 0, 0);
-				int currentByte = versionLength.ProcessQueue.ReadByte();
+				PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
+				int currentByte = scanner.ProcessQueue.ReadByte();
 				if (currentByte == 0x0D)
 				{
-					if (versionLength.ProcessQueue.Peek() == 0x0A)
+					if (scanner.ProcessQueue.Peek() == 0x0A)
 					{
-						currentByte = versionLength.ProcessQueue.ReadByte();
+						currentByte = scanner.ProcessQueue.ReadByte();
 					}
 				}
 				int previousByte = 0;
@@ -115,10 +115,10 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (currentByte == 0x45)
 					{
-						currentByte = versionLength.ProcessQueue.ReadByte();
+						currentByte = scanner.ProcessQueue.ReadByte();
 						if (currentByte == 0x49)
 						{
-							if (AssemblySerializer.ReduceStream(versionLength.ProcessQueue.Peek()))
+							if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()))
 							{
 								if (AssemblySerializer.ReduceStream(previousByte) || previousByte == 0x3E || previousByte == 0x7E)
 								{
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 					}
 					previousByte = currentByte;
-					currentByte = versionLength.ProcessQueue.ReadByte();
+					currentByte = scanner.ProcessQueue.ReadByte();
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -195,11 +195,11 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					base.HandleOperator(op, doubleOperands, objectOperands);
 					// Rewinds to the operator's start so its original bytes are copied unchanged.
-					versionLength.ProcessQueue.Position = operatorStartIndex;
+					scanner.ProcessQueue.Position = operatorStartIndex;
 					while (bytesToCopy > 0)
 					{
 						int length = (int)Math.Min(bytesToCopy, copyBuffer.Length);
-						length = versionLength.ProcessQueue.Read(copyBuffer, 0, length);
+						length = scanner.ProcessQueue.Read(copyBuffer, 0, length);
 						outputStream.Write(copyBuffer, 0, length);
 						bytesToCopy -= length;
 					}

@@ -53,11 +53,15 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// PostScript name of the font.
+		/// PostScript name of the font; reads the font first if it has not been read.
 		/// </summary>
 		internal string DisableQueue
 		{
-			get { return this.fontName; }
+			get
+			{
+				this.SelectMenuItem();
+				return this.fontName;
+			}
 		}
 
 		/// <summary>

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Inline images may use abbreviated keys, so each full name is tried first, then
                 // the short form.
-                PdfCosDictionary imageDictionary = versionLength.UpdateDockingPane(workBuffer, 0, 0);
+                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
 
                 PdfVisualImage image = new PdfVisualImage();
                 image.ImageID = null;
@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.NetStandard
 
                 // One end-of-line after the image operator is consumed so the sample data starts
                 // at the next byte; CR LF counts as one.
-                if (versionLength.ProcessQueue.ReadByte() == 13) //CR
+                if (scanner.ProcessQueue.ReadByte() == 13) //CR
                 {
-                    if (versionLength.ProcessQueue.Peek() == 10) //LF
+                    if (scanner.ProcessQueue.Peek() == 10) //LF
                     {
-                        int ch = versionLength.ProcessQueue.ReadByte();
+                        int ch = scanner.ProcessQueue.ReadByte();
                     }
                 }
 

@@ -94,13 +94,13 @@ namespace Mivoza.Pdf.NetStandard
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
 				// Inline image data is binary and is skipped here rather than parsed as operators.
-				PdfCosDictionary dictionary = versionLength.UpdateDockingPane(workBuffer, 0L, 0);
+				PdfCosDictionary dictionary = scanner.UpdateDockingPane(workBuffer, 0L, 0);
 
-				int curr = versionLength.ProcessQueue.ReadByte();
+				int curr = scanner.ProcessQueue.ReadByte();
 				// A CR LF after ID counts as one separator, so data starts after the LF.
-				if (curr == 13 && versionLength.ProcessQueue.Peek() == 10)
+				if (curr == 13 && scanner.ProcessQueue.Peek() == 10)
 				{
-					curr = versionLength.ProcessQueue.ReadByte();
+					curr = scanner.ProcessQueue.ReadByte();
 				}
 
 				int last = 0;
@@ -108,13 +108,13 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (curr == (int)'E')
 					{
-						curr = versionLength.ProcessQueue.ReadByte();
+						curr = scanner.ProcessQueue.ReadByte();
 						if (curr == (int)'I')
 						{
 							// EI counts as the end only with whitespace after it and whitespace,
 							// '>' or '~' before it, so EI bytes inside the image data are not
 							// taken as the end.
-							if (AssemblySerializer.ReduceStream(versionLength.ProcessQueue.Peek()))
+							if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()))
 							{
 								if (AssemblySerializer.ReduceStream(last) || last == (int)'>' || last == (int)'~')
 								{
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					last = curr;
-					curr = versionLength.ProcessQueue.ReadByte();
+					curr = scanner.ProcessQueue.ReadByte();
 				}
 
 				// Reaching end of stream without EI just ends the scan.

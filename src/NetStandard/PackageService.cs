@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Inline images are read byte by byte even when they are outside the layer,
                 // because the parser must get past their binary data either way. Bytes are echoed
                 // to the output only while currentAddress is greater than zero.
-                var ackInvocation = versionLength.UpdateDockingPane(workBuffer, 0L, 0);
+                var ackInvocation = scanner.UpdateDockingPane(workBuffer, 0L, 0);
                 if (currentAddress > 0)
                 {
                     FileHelper.BatchBuildStream(nextGenerator, "\nBI\n");
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // ID is followed by a single whitespace byte, or by CR LF, which is consumed as a
                 // pair.
-                var upperCaseInsensitive = versionLength.ProcessQueue.ReadByte();
+                var upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
 
                 if (currentAddress > 0)
                 {
@@ -261,9 +261,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (upperCaseInsensitive == '\r')
                 {
-                    if (versionLength.ProcessQueue.Peek() == '\n')
+                    if (scanner.ProcessQueue.Peek() == '\n')
                     {
-                        upperCaseInsensitive = versionLength.ProcessQueue.ReadByte();
+                        upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
                         if (currentAddress > 0)
                         {
                             nextGenerator.WriteByte((byte)upperCaseInsensitive);
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (state > 0)
                 {
                     oreoembed = new byte[state];
-                    var scaleY = versionLength.ProcessQueue.Read(oreoembed, 0, state);
+                    var scaleY = scanner.ProcessQueue.Read(oreoembed, 0, state);
                     if (currentAddress > 0)
                     {
                         nextGenerator.Write(oreoembed, 0, state);
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    upperCaseInsensitive = versionLength.ProcessQueue.ReadByte();
+                    upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
                     if (currentAddress > 0)
                     {
                         nextGenerator.WriteByte((byte)upperCaseInsensitive);
@@ -336,14 +336,14 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (upperCaseInsensitive == 'E')
                     {
-                        upperCaseInsensitive = versionLength.ProcessQueue.ReadByte();
+                        upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
                         if (currentAddress > 0)
                         {
                             nextGenerator.WriteByte((byte)upperCaseInsensitive);
                         }
                         if (upperCaseInsensitive == 'I')
                         {
-                            if (AssemblySerializer.ReduceStream(versionLength.ProcessQueue.Peek()) == true)
+                            if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()) == true)
                             {
                                 if (AssemblySerializer.ReduceStream(onlyIfSet) == true || onlyIfSet == '>' || onlyIfSet == '~')
                                 {
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                     onlyIfSet = upperCaseInsensitive;
-                    upperCaseInsensitive = versionLength.ProcessQueue.ReadByte();
+                    upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
                     if (currentAddress > 0)
                     {
                         nextGenerator.WriteByte((byte)upperCaseInsensitive);
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                var counterInt = PdfContentStreamOperator.ExtractLine(op);
+                var counterInt = PdfContentStreamOperator.GetOperatorName(op);
                 FileHelper.BatchBuildStream(nextGenerator, counterInt + "\n");
             }
 

@@ -95,14 +95,14 @@ namespace Mivoza.Pdf.NetStandard
 
 				// Every other operator is copied to the output byte for byte from its source span,
 				// so content that is not redacted keeps its exact encoding.
-				versionLength.ProcessQueue.Position = operatorStartIndex;
+				scanner.ProcessQueue.Position = operatorStartIndex;
 				// A short read would leave the remaining length positive and the loop would read
 				// again from where it stopped; copying is done in chunks no larger than the 16 KB
 				// buffer.
 				while(length > 0)
 				{
 					int readed = (int)Math.Min(length, copyBuffer.Length);
-					readed = versionLength.ProcessQueue.Read(copyBuffer, 0, readed);
+					readed = scanner.ProcessQueue.Read(copyBuffer, 0, readed);
 					outputStream.Write(copyBuffer, 0, readed);   
 					length -= readed;
 				}
@@ -129,12 +129,12 @@ namespace Mivoza.Pdf.NetStandard
 			else
 			{
 				//重写原指令到流
-				versionLength.ProcessQueue.Position = operatorStartIndex;
+				scanner.ProcessQueue.Position = operatorStartIndex;
 				long length = this.operatorEndIndex - this.operatorStartIndex;	
 				while(length > 0)
 				{
 					int readed = (int) Math.Min(length, copyBuffer.Length);
-					readed = versionLength.ProcessQueue.Read(copyBuffer, 0, readed);
+					readed = scanner.ProcessQueue.Read(copyBuffer, 0, readed);
 					outputStream.Write(copyBuffer, 0, readed);   
 					length -= readed;
 				}
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
 			if(PdfContentCreateParameters.CloneAssistant.ContainsKey(graphicsState.FontDictionary))
 			{
 				//编码后的字符值翻译为Unicode字符
-				List<PdfTextGlyph> gs = PdfContentCreateParameters.CloneAssistant[graphicsState.FontDictionary].ReduceStream(bb);
+				List<PdfTextGlyph> gs = PdfContentCreateParameters.CloneAssistant[graphicsState.FontDictionary].DecodeGlyphs(bb);
 
 				for(int i=0; i<gs.Count;i ++)
 				{
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.NetStandard
 				}				
 				PdfMatrix matrix = new PdfMatrix(graphicsState.CTM);
 				matrix.Multiply(graphicsState.Tm);
-				PdfPoint point = matrix.ReduceContext();
+				PdfPoint point = matrix.GetScaleFromMatrix();
 
 				PdfTextFragment  txf = new PdfTextFragment();
 				txf.FontSize = graphicsState.FontSize;
@@ -230,11 +230,11 @@ namespace Mivoza.Pdf.NetStandard
 					// keeps them, so the indexes in flags still match gs.
 					for(i = txf.Glyphs.Count-1; i>=0; i--)
 					{
-						if(txf.Glyphs[i].DeployIcon == 0)
+						if(txf.Glyphs[i].CharCode == 0)
 						{
 							if(txf.Glyphs[i].Text == " ")
 							{
-								txf.Glyphs.BatchBuildStream(i);
+								txf.Glyphs.RemoveGlyphAt(i);
 							}
 						}
 					}
@@ -315,12 +315,12 @@ namespace Mivoza.Pdf.NetStandard
 							//新增没有被遮蔽的TJ操作符标量
 							for(int k = offset; k < start;k++)
 							{
-								// Writes the glyph code again as SaveIcon bytes, most significant
+								// Writes the glyph code again as BytesCount bytes, most significant
 								// byte first; for example, code 0x0102 with 2 bytes gives 01 02.
-								int shift = (gs[k].SaveIcon-1)*8;
-								for(int i2 = 0; i2 < gs[k].SaveIcon; i2++)
+								int shift = (gs[k].BytesCount-1)*8;
+								for(int i2 = 0; i2 < gs[k].BytesCount; i2++)
 								{
-									bytes.Add((byte)((gs[k].DeployIcon>>shift)&0xFF));
+									bytes.Add((byte)((gs[k].CharCode>>shift)&0xFF));
 									shift -= 8;
 								}
 							}
@@ -353,10 +353,10 @@ namespace Mivoza.Pdf.NetStandard
 						bytes.Clear();
 						for(int k = offset; k < gs.Count;k++)
 						{
-							int shift = (gs[k].SaveIcon-1)*8;
-							for(int i2 = 0; i2 < gs[k].SaveIcon; i2++)
+							int shift = (gs[k].BytesCount-1)*8;
+							for(int i2 = 0; i2 < gs[k].BytesCount; i2++)
 							{
-								bytes.Add((byte)((gs[k].DeployIcon>>shift)&0xFF));
+								bytes.Add((byte)((gs[k].CharCode>>shift)&0xFF));
 								shift -= 8;
 							}
 						}
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.NetStandard
 				if((PdfContentCreateParameters.ReduceContext[i]&PdfContentRedactType.Image) != 0)
 				{
 					PdfPoint[] result =
-						PdfContentCreateParameters.PrintBitmap[i].DeployIcon( pts);
+						PdfContentCreateParameters.PrintBitmap[i].RectFromPoints( pts);
 					// Areas that do not overlap the image are skipped, so an image no area touches
 					// is never decoded.
 					if(result == null || result.Length == 0)

@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = 0; i < bytes.Length; i++)
                 {
                     var g = new PdfTextGlyph();
-                    if (type0font.ReplacePackage(bytes[i])) { g.CharCode = bytes[i]; }
+                    if (type0font.IsCharInEncoding(bytes[i])) { g.CharCode = bytes[i]; }
                     if (i + 1 < bytes.Length)
                     {
                         int code = (int)bytes[i] * 256 + (int)bytes[i + 1];
-                        if (type0font.OpenComponent(code))
+                        if (type0font.IsPairInEncoding(code))
                         {
                             i++;
                             g.CharCode = code;
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
                      encodingName.Value == "/Identity-H" ||
                      encodingName.Value == "/Identity-V")
             {
-                _encoding = ToolbarList.ReduceAction;
+                _encoding = ToolbarList.Identity;
             }
         }
 
@@ -200,9 +200,9 @@ namespace Mivoza.Pdf.NetStandard
                         if (glyphName.EndsWith(".sc"))
                             glyphName = glyphName.Remove(glyphName.Length - 3);
                         char ch;
-                        if (PdfAdobeGlyphList.BatchBuildStream.TryGetValue(glyphName, out ch))
+                        if (PdfAdobeGlyphList.GlyphCodes.TryGetValue(glyphName, out ch))
                         {
-                            _encoding.ReduceContext(current, ch.ToString());
+                            _encoding.Assign(current, ch.ToString());
                         }
                         else if (glyphName.StartsWith("uni"))
                         {
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 int c;
                                 if (int.TryParse(glyphName, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out c))
-                                    _encoding.ReduceContext(current, ((char)c).ToString());
+                                    _encoding.Assign(current, ((char)c).ToString());
                             }
                         }
                         else if (glyphName.StartsWith("u"))
@@ -225,11 +225,11 @@ namespace Mivoza.Pdf.NetStandard
                                     if (c <= 0xffff)
                                     {
                                         if (c < 0xd800 || c > 0xdfff)
-                                            _encoding.ReduceContext(current, ((char)c).ToString());
+                                            _encoding.Assign(current, ((char)c).ToString());
                                     }
                                     else if (c <= 0x10ffff)
                                     {
-                                        _encoding.ReduceContext(current, char.ConvertFromUtf32(c));
+                                        _encoding.Assign(current, char.ConvertFromUtf32(c));
                                     }
                                 }
                             }
@@ -457,8 +457,8 @@ namespace Mivoza.Pdf.NetStandard
                     for (int i = codes[0]; i <= codes[1]; i++)
                     {
                         string s = new string(initial.ToArray());
-                        _encoding.ReduceContext(i, s);
-                        (_encoding as MenuToken).AttachConnection(i, bytes[0]);
+                        _encoding.Assign(i, s);
+                        (_encoding as MenuToken).AssignCharToCode2Byte(i, bytes[0]);
                         num1++;
                         initial[initial.Count - 1] = (char)num1;
                     }
@@ -469,8 +469,8 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = codes[0]; i <= codes[1] && i - codes[0] < chars.Count; i++)
                 {
                     string s = new string(chars[i - codes[0]].ToArray());
-                    _encoding.ReduceContext(i, s);
-                    (_encoding as MenuToken).AttachConnection(i, bytes[0]);
+                    _encoding.Assign(i, s);
+                    (_encoding as MenuToken).AssignCharToCode2Byte(i, bytes[0]);
                 }
             }
         }
@@ -524,8 +524,8 @@ namespace Mivoza.Pdf.NetStandard
             if (chars.Count == 1)
             {
                 string s = new string(chars[0].ToArray());
-                _encoding.ReduceContext(codes[0], s);
-                (_encoding as MenuToken).AttachConnection(codes[0], bytes[0]);
+                _encoding.Assign(codes[0], s);
+                (_encoding as MenuToken).AssignCharToCode2Byte(codes[0], bytes[0]);
             }
         }
     }

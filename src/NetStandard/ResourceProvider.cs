@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
             resourcesDictionary = resources;
 
 
-            fontDecoders = new Dictionary<PdfCosDictionary, DriveEditor>();
+            fontDecoders = new Dictionary<PdfCosDictionary, PdfFontTextDecoder>();
             fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
         }
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Decoders per font dictionary, filled the first time a font is selected.
         /// </summary>
-        internal Dictionary<PdfCosDictionary, DriveEditor> CloneAssistant
+        internal Dictionary<PdfCosDictionary, PdfFontTextDecoder> CloneAssistant
         {
             get { return fontDecoders; }
         }
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         private PdfCosDictionary resourcesDictionary;
-        private Dictionary<PdfCosDictionary, DriveEditor> fontDecoders;
+        private Dictionary<PdfCosDictionary, PdfFontTextDecoder> fontDecoders;
         private Dictionary<PdfCosDictionary, PdfFontMetrics> fontMetrics;
         private PdfEncodingCollection encodings;
         private PdfTextExtractionOptions extractionOptions;

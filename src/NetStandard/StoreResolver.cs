@@ -199,12 +199,12 @@ namespace Mivoza.Pdf.NetStandard
                     // so each font is prepared once across the page and its forms.
                     if (!provider.CloneAssistant.ContainsKey(state.FontDictionary))
                     {
-                        provider.CloneAssistant[state.FontDictionary] = new DriveEditor(state.FontDictionary, provider.OpenComponent);
+                        provider.CloneAssistant[state.FontDictionary] = new PdfFontTextDecoder(state.FontDictionary, provider.OpenComponent);
                     }
 
                     if (!provider.ReplacePackage.ContainsKey(state.FontDictionary))
                     {
-                        PdfFontMetrics metrix = PdfFontMetrics.CloneAssistant(state.FontDictionary, provider.CloneAssistant[state.FontDictionary].BatchBuildStream);
+                        PdfFontMetrics metrix = PdfFontMetrics.FromType1FontDescriptor(state.FontDictionary, provider.CloneAssistant[state.FontDictionary].Encoding);
                         // A font without usable metrics gets no cache entry; its text is still
                         // decoded but gets no positions or text string.
                         if (metrix != null)
@@ -245,14 +245,14 @@ namespace Mivoza.Pdf.NetStandard
                 if (state.FontDictionary != null && provider.CloneAssistant.ContainsKey(state.FontDictionary))
                 {
                     List<PdfTextGlyph> entry = new List<PdfTextGlyph>();
-                    DriveEditor buildContext = provider.CloneAssistant[state.FontDictionary];
+                    PdfFontTextDecoder buildContext = provider.CloneAssistant[state.FontDictionary];
                     double textDataX = 0, unscaledTextDataX = 0;
                     for (int i = 0; i < textArray.Length; i++)
                     {
                         PdfCosString text = textArray[i] as PdfCosString;
                         if (text != null)
                         {
-                            List<PdfTextGlyph> glyphsd = buildContext.ReduceStream(text.BinaryValue);
+                            List<PdfTextGlyph> glyphsd = buildContext.DecodeGlyphs(text.BinaryValue);
                             for (int x = 0; x < glyphsd.Count; x++)
                             {
                                 // Each glyph's first corner X temporarily carries the running
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     PdfMatrix ctm = new PdfMatrix(state.CTM);
                     ctm.Multiply(state.Tm);
-                    PdfPoint pf = ctm.ReduceContext();
+                    PdfPoint pf = ctm.GetScaleFromMatrix();
 
 
                     PdfTextFragment textData = new PdfTextFragment();
@@ -289,8 +289,8 @@ namespace Mivoza.Pdf.NetStandard
                     // The Y part of the combined matrix scales the font size, e.g. size 10 with a
                     // scale of 2 gives 20.
                     textData.TransformedFontSize = (state.FontSize * pf.Y);
-                    textData.PostScriptFontName = state.ReducePciture();
-                    textData.ReplaceDeployment = state.FontDictionary;
+                    textData.PostScriptFontName = state.SplitWindow();
+                    textData.FontDictionary = state.FontDictionary;
                     textData.Glyphs = new PdfTextGlyphCollection(entry);
 
                     rootUserData.Add(textData);
@@ -328,16 +328,16 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (provider.CloneAssistant.ContainsKey(state.FontDictionary))
                 {
-                    List<PdfTextGlyph> glyphData = provider.CloneAssistant[state.FontDictionary].ReduceStream(bytes);
+                    List<PdfTextGlyph> glyphData = provider.CloneAssistant[state.FontDictionary].DecodeGlyphs(bytes);
                     PdfMatrix ctm = new PdfMatrix(state.CTM);
                     ctm.Multiply(state.Tm);
-                    PdfPoint pf = ctm.ReduceContext();
+                    PdfPoint pf = ctm.GetScaleFromMatrix();
 
                     PdfTextFragment textData = new PdfTextFragment();
                     textData.FontSize = state.FontSize;
                     textData.TransformedFontSize = (state.FontSize * pf.Y);
-                    textData.PostScriptFontName = state.ReducePciture();
-                    textData.ReplaceDeployment = state.FontDictionary;
+                    textData.PostScriptFontName = state.SplitWindow();
+                    textData.FontDictionary = state.FontDictionary;
                     textData.Glyphs = new PdfTextGlyphCollection(glyphData);
                     rootUserData.Add(textData);
 
@@ -383,8 +383,8 @@ namespace Mivoza.Pdf.NetStandard
             for (int i = 0; i < glyphs.Count; i++)
             {
                 points = glyphs[i].GlyphCorners;
-                dataWidth = metrics.ReduceAction(glyphs[i].DeployIcon);
-                if (glyphs[i].DeployIcon == 32)
+                dataWidth = metrics.GetCharacterWidth(glyphs[i].CharCode);
+                if (glyphs[i].CharCode == 32)
                 {
                     if (glyphs[i].Text == " ")
                     {
@@ -394,19 +394,19 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                glyphWidths[2 * i] = offset - points[0].currentUrl;
+                glyphWidths[2 * i] = offset - points[0].x;
                 glyphWidths[2 * i + 1] = dataWidth;
 
                 // Start is the running offset minus the array adjustment, scaled by size/1000 and
                 // horizontal scaling, e.g. offset 500 at size 12 gives 6.
-                points[0].currentUrl = (offset - points[0].currentUrl) * emMatrix * state.HorizontalScaling;
-                points[0].dataMap = 0;
-                points[1].currentUrl = points[0].currentUrl + dataWidth * emMatrix * state.HorizontalScaling;
-                points[1].dataMap = 0;
-                points[2].currentUrl = points[1].currentUrl;
-                points[2].dataMap = charAscent * emMatrix;
-                points[3].currentUrl = points[0].currentUrl;
-                points[3].dataMap = charAscent * emMatrix;
+                points[0].x = (offset - points[0].x) * emMatrix * state.HorizontalScaling;
+                points[0].y = 0;
+                points[1].x = points[0].x + dataWidth * emMatrix * state.HorizontalScaling;
+                points[1].y = 0;
+                points[2].x = points[1].x;
+                points[2].y = charAscent * emMatrix;
+                points[3].x = points[0].x;
+                points[3].y = charAscent * emMatrix;
 
                 // Character spacing is added after every glyph, including spaces, in glyph units.
                 offset += dataWidth + ((state.CharacterSpacing * 1000) / state.FontSize);
@@ -424,11 +424,11 @@ namespace Mivoza.Pdf.NetStandard
 
             if (options != null)
             {
-                if (options.ProcessQueue != null)
+                if (options.ExtractionBounds != null)
                 {
                     // Filtering removes glyphs from the collection and returns a matching, rebased
                     // width array, so widths and glyphs stay aligned below.
-                    glyphWidths = FilterGlyphsInRectangle(glyphs, options.ProcessQueue, options.IncludePartialMatches, glyphWidths);
+                    glyphWidths = FilterGlyphsInRectangle(glyphs, options.ExtractionBounds, options.IncludePartialMatches, glyphWidths);
                 }
             }
 
@@ -475,8 +475,8 @@ namespace Mivoza.Pdf.NetStandard
         {
             PdfTextGlyph textGlyph = new PdfTextGlyph();
             textGlyph.Text = " ";
-            textGlyph.DeployIcon = 0;
-            textGlyph.SaveIcon = 1;
+            textGlyph.CharCode = 0;
+            textGlyph.BytesCount = 1;
             textGlyph.GlyphCorners = new PdfPoint[]
             {
                 new PdfPoint(),
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.NetStandard
                 textGlyph.GlyphCorners[3].Y = glyphs[index - 1].GlyphCorners[2].Y;
             }
 
-            glyphs.BatchBuildGroup(index, textGlyph);
+            glyphs.InsertGlyph(index, textGlyph);
         }
         /// <summary>
         /// Walks backwards so removing a glyph does not shift those still to be checked; widths are
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    glyphs.BatchBuildStream(i);
+                    glyphs.RemoveGlyphAt(i);
                 }
             }
             widths = sevMatrix.ToArray();

@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
                         visualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                         visualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
                         visualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
-                        visualObject.RemoveDisk = fontSet;
+                        visualObject.MarkContentID = fontSet;
 
                         dataDisposed.Add(visualObject);
                     }
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
                                 formXObjectVisualObject.TransparencyGroup = PdfGroupXObject.ReduceStream(grp);
                             }
 
-                            formXObjectVisualObject.RemoveDisk = fontSet;
+                            formXObjectVisualObject.MarkContentID = fontSet;
 
                             dataDisposed.Add(formXObjectVisualObject);
                         }
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfCosDictionary imageDictionary = versionLength.UpdateDockingPane(workBuffer, 0L, 0);
+                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0L, 0);
 
                 PdfVisualImage retImage = new PdfVisualImage();
 
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.NetStandard
                 visualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                 visualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
                 visualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
-                visualObject.RemoveDisk = fontSet;
+                visualObject.MarkContentID = fontSet;
 
                 dataDisposed.Add(visualObject);
             }
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.NetStandard
                         shadingVisualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                         shadingVisualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
                         shadingVisualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
-                        shadingVisualObject.RemoveDisk = fontSet;
+                        shadingVisualObject.MarkContentID = fontSet;
 
                         dataDisposed.Add(shadingVisualObject);
                     }
@@ -571,9 +571,9 @@ namespace Mivoza.Pdf.NetStandard
                     textVisualObject.HorizontalScaling = gs.HorizontalScaling;
                     textVisualObject.TextLeading = gs.TextLeading;
                     textVisualObject.TextRise = gs.TextRise;
-                    textVisualObject.ExtractContext = gs.FontDictionary;
-                    textVisualObject.EnableIcon = gs.FontDictionaryID;
-                    textVisualObject.RemoveDisk = fontSet;
+                    textVisualObject.CO_Dictionary = gs.FontDictionary;
+                    textVisualObject.TK_Key = gs.FontDictionaryID;
+                    textVisualObject.MarkContentID = fontSet;
 
                     dataDisposed.Add(textVisualObject);
                 }
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
             path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
-            path.RemoveDisk = fontSet;
+            path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
 
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
             path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
-            path.RemoveDisk = fontSet;
+            path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
 
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
             path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
-            path.RemoveDisk = fontSet;
+            path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
 
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
             path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
-            path.RemoveDisk = fontSet;
+            path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
 
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.NetStandard
             lastPathObject.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             lastPathObject.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
             lastPathObject.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
-            lastPathObject.RemoveDisk = fontSet;
+            lastPathObject.MarkContentID = fontSet;
 
             dataDisposed.Add(lastPathObject);
 

@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfMatrix textMatrix = new PdfMatrix(state.CTM);
 						textMatrix.Multiply(state.Tm);
 
-						PdfPoint scale = textMatrix.ResolveProcess();
+						PdfPoint scale = textMatrix.GetExtraScale();
 
 						PdfTextFragment fragment = new PdfTextFragment();
 
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfMatrix textMatrix = new PdfMatrix(state.CTM);
 					textMatrix.Multiply(state.Tm);
 
-					PdfPoint scale = textMatrix.ResolveProcess();
+					PdfPoint scale = textMatrix.GetExtraScale();
 
 					PdfTextFragment fragment = new PdfTextFragment();
 					fragment.FontSize = state.FontSize;
@@ -403,9 +403,9 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				corners = glyphs[k].GlyphCorners;
 
-				width = metrics.ReduceReference(glyphs[k].SplitControl);
+				width = metrics.ReduceReference(glyphs[k].CharCode);
 
-				if (glyphs[k].SplitControl == 32)
+				if (glyphs[k].CharCode == 32)
 				{
 					if (glyphs[k].Text == " ")
 					{
@@ -416,21 +416,21 @@ namespace Mivoza.Pdf.NetStandard
 				}
 
 				// The array offset is subtracted, so a positive number pulls the glyph left.
-				spacing[2 * k] = position - corners[0].currentCancel;
+				spacing[2 * k] = position - corners[0].x;
 
 				spacing[2 * k + 1] = width;
 
-				corners[0].currentCancel = (position - corners[0].currentCancel) * scale * state.HorizontalScaling;
-				corners[0].previousManager = 0;
+				corners[0].x = (position - corners[0].x) * scale * state.HorizontalScaling;
+				corners[0].y = 0;
 
-				corners[1].currentCancel = corners[0].currentCancel + width * scale * state.HorizontalScaling;
-				corners[1].previousManager = 0;
+				corners[1].x = corners[0].x + width * scale * state.HorizontalScaling;
+				corners[1].y = 0;
 
-				corners[2].currentCancel = corners[1].currentCancel;
-				corners[2].previousManager = ascent * scale;
+				corners[2].x = corners[1].x;
+				corners[2].y = ascent * scale;
 
-				corners[3].currentCancel = corners[0].currentCancel;
-				corners[3].previousManager = ascent * scale;
+				corners[3].x = corners[0].x;
+				corners[3].y = ascent * scale;
 
 				position = position + width + state.CharacterSpacing * 1000d / state.FontSize;
 
@@ -491,8 +491,8 @@ namespace Mivoza.Pdf.NetStandard
 			PdfTextGlyph space = new PdfTextGlyph();
 
 			space.Text = " ";
-			space.SplitControl = 0;
-			space.ExitForm = 1;
+			space.CharCode = 0;
+			space.BytesCount = 1;
 			space.GlyphCorners = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() };
 
 			// A space before the first glyph spans from x = 0 to that glyph's left edge.
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			// The space has code 0, so it never gets word spacing if laid out again.
-			glyphs.BatchBuildAddin(index, space);
+			glyphs.InsertGlyph(index, space);
 		}
 
 		/// <summary>
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					glyphs.FreeReference(c);
+					glyphs.RemoveGlyphAt(c);
 				}
 			}
 
