@@ -264,12 +264,12 @@ namespace Mivoza.Pdf.NetStandard
                     for (int i = textFragment.Glyphs.Count - 1; i >= 0; i--)
                     {
                         //pokud se jedná o mezeru
-                        if (textFragment.Glyphs[i].SplitControl == 0)
+                        if (textFragment.Glyphs[i].CharCode == 0)
                         {
                             //pokud je mezera jediný charakter
                             if (textFragment.Glyphs[i].Text == " ")
                             {
-                                textFragment.Glyphs.FreeReference(i);
+                                textFragment.Glyphs.RemoveGlyphAt(i);
                             }
                         }
                     }
@@ -332,12 +332,12 @@ namespace Mivoza.Pdf.NetStandard
                             editedBytes.Clear();
                             for (int j = editedIndex; j < removedIndex; j++)
                             {
-                                // Writes the character code big-endian, using ExitForm bytes.
-                                // Example: ExitForm 2 and code 0x0102 give the bytes 01 02.
-                                int codeShiftRight = (encodedGlyphs[j].ExitForm - 1) * 8;
-                                for (int k = 0; k < encodedGlyphs[j].ExitForm; k++)
+                                // Writes the character code big-endian, using BytesCount bytes.
+                                // Example: BytesCount 2 and code 0x0102 give the bytes 01 02.
+                                int codeShiftRight = (encodedGlyphs[j].BytesCount - 1) * 8;
+                                for (int k = 0; k < encodedGlyphs[j].BytesCount; k++)
                                 {
-                                    editedBytes.Add((byte)((encodedGlyphs[j].SplitControl >> codeShiftRight) & 0xFF));
+                                    editedBytes.Add((byte)((encodedGlyphs[j].CharCode >> codeShiftRight) & 0xFF));
                                     codeShiftRight -= 8;
                                 }
                             }
@@ -376,10 +376,10 @@ namespace Mivoza.Pdf.NetStandard
                         // text ends with removed glyphs.
                         for (int j = editedIndex; j < encodedGlyphs.Count; j++)
                         {
-                            int codeShiftRight = (encodedGlyphs[j].ExitForm - 1) * 8;
-                            for (int k = 0; k < encodedGlyphs[j].ExitForm; k++)
+                            int codeShiftRight = (encodedGlyphs[j].BytesCount - 1) * 8;
+                            for (int k = 0; k < encodedGlyphs[j].BytesCount; k++)
                             {
-                                editedBytes.Add((byte)((encodedGlyphs[j].SplitControl >> codeShiftRight) & 0xFF));
+                                editedBytes.Add((byte)((encodedGlyphs[j].CharCode >> codeShiftRight) & 0xFF));
                                 codeShiftRight -= 8;
                             }
                         }

@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Transforms
 					indexedColorSpace.BaseColorSpace.AllocateStream != PdfColorSpaceType.Cmyk)
 				{
 					indexedColorSpace.Init();
-					double[] rgbColorTable = indexedColorSpace.DisableQueue;
+					double[] rgbColorTable = indexedColorSpace.ColorTableDouble;
 					// The colour table has three values per entry. For example, 768 values give
 					// 256 entries and a 1024-byte CMYK table.
 					int cmykColorsCount = rgbColorTable.Length / 3;

@@ -123,9 +123,9 @@ namespace Mivoza.Pdf.Transforms
 
 							ReplaceImageField(this, args);
 
-							// Without SaveIcon the original operator and resource entry stay as
+							// Without Replace the original operator and resource entry stay as
 							// they were, whatever the handler set.
-							if (args.SaveIcon)
+							if (args.Replace)
 							{
 								if (args.NewImage != null)
 								{
