@@ -32,7 +32,12 @@ namespace Mivoza.Pdf
                     }
                 }
 
-                pages[i] = new PdfPage(pageDictionaries[i] as PdfCosDictionaryContainer, false, true, false);
+                pages[i] = new PdfPage(pageDictionaries[i] as PdfCosDictionaryContainer, false, true, true);
+                if (withResources)
+                {
+                    // The annotations are resolved with the page, so they load without the file.
+                    pages[i].ResolveComponent();
+                }
             }
 
             return pages;
@@ -43,7 +48,8 @@ namespace Mivoza.Pdf
         /// </summary>
         internal PdfOutlineItemCollection ExtractOutlines()
         {
-            PdfOutlineItemCollection outlines = new PdfOutlineItemCollection(null);
+            // The items hang under a stand-in root item until they are inserted into a document.
+            PdfOutlineItemCollection outlines = new PdfOutlineItemCollection(new PdfOutlineItem());
             PdfCosDictionary outlinesDictionary = this.parser.ExtractContext();
 
             if (outlinesDictionary != null)
@@ -56,17 +62,25 @@ namespace Mivoza.Pdf
 
         private void ExtractOutlines(PdfCosDictionary item, PdfOutlineItemCollection outlines, int depth)
         {
+            // The /Count entries of the file are kept while its items are added.
+            outlines.modified = true;
+
             // The count and the depth stop /Next and /First chains that loop back.
             for (int count = 0; item != null && count < this.parser.CrossReferenceEntries.Length && depth < 64; count++)
             {
                 ToPageNumberDestination(item);
 
+                // Adding an item relinks its /Next and /First, so they are read first.
+                PdfCosDictionary next = item[PdfNames.Next] as PdfCosDictionary;
+                PdfCosDictionary first = item[PdfNames.First] as PdfCosDictionary;
                 PdfOutlineItem outline = new PdfOutlineItem(item);
                 outlines.Add(outline);
-                ExtractOutlines(item[PdfNames.First] as PdfCosDictionary, outline.Items, depth + 1);
+                ExtractOutlines(first, outline.Items, depth + 1);
 
-                item = item[PdfNames.Next] as PdfCosDictionary;
+                item = next;
             }
+
+            outlines.modified = false;
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf
         /// </summary>
         /// <param name="stream">Stream that contains the PDF file.</param>
         /// <param name="password">User or owner password, null when the file is not encrypted.</param>
-        /// <param name="documentFeatures">The parts of the document to load.</param>
+        /// <param name="documentFeatures">The parts of the document to load; the file itself is read whole and the document builds the enabled parts from it.</param>
         internal PdfFile(Stream stream, string password, PdfDocumentFeatures documentFeatures)
         {
             this.parser = Open(stream, password);

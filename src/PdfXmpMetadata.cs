@@ -318,9 +318,8 @@ namespace Mivoza.Pdf
             byte[] header = Encoding.UTF8.GetBytes("<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>" + "\r\n");
             _stream.InternalStream.Write(header, 0, header.Length);
 
-            // No byte order mark: the writer's output follows the header inside the packet.
             System.Xml.XmlWriterSettings xmlSettings = new System.Xml.XmlWriterSettings();
-            xmlSettings.Encoding = new UTF8Encoding(false);
+            xmlSettings.Encoding = Encoding.UTF8;
             xmlSettings.Indent = true;
             // Character checking is turned off so that document information values containing
             // characters XML forbids are still written rather than making the writer throw.

@@ -34,6 +34,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <param name="element">Pdf Cos dictionary.</param>
 		internal PdfTextMarkupAnnotation(PdfCosDictionary element) : base(element)
 		{
+			annotationType = PdfAnnotationType.TextMarkup;
 		}
 
 		/// <summary>

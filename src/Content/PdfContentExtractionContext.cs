@@ -1,15 +1,9 @@
 using Mivoza.Pdf.Content;
-using Mivoza.Pdf.Content.Resources;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.CrossReference;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.Graphics.ColorSpace;
-using Mivoza.Pdf.Graphics.Functions;
-using Mivoza.Pdf.Graphics.Patterns;
-using Mivoza.Pdf.Graphics.Shadings;
 using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Content

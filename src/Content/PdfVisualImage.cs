@@ -5,7 +5,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Imaging;
-using Mivoza.Pdf.Imaging.Jpeg;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Imaging.Png;
 using Mivoza.Pdf.Imaging.Tiff;

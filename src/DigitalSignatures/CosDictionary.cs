@@ -65,6 +65,8 @@ namespace Mivoza.Pdf.DigitalSignatures
 				this.owner = owner;
 				this.byteRange = byteRange;
 				this.length = length;
+				// A leaf value: the object walk of the writer does not descend into it.
+				rootUserData = PdfCosObjectType.String;
 			}
 
 			internal override void Save(XmlFileResolver saveContext, long objectNumber)

@@ -63,8 +63,8 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		public PdfField Field
 		{
-			get { return field; }
-			internal set { field = value; }
+			get { return this.field; }
+			internal set { this.field = value; }
 		}
 
 		/// <summary>

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Initializes a new instance of the PdfCode128Barcode class.
 		/// </summary>
 		/// <param name="data">The value to encode.</param>
-		public PdfCode128Barcode(string data)
+		public PdfCode128Barcode(string data) : this()
 		{
 			Data = data;
 		}

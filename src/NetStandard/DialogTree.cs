@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            foundPages = pagesDict.GenerateResource("/Count", 0);
+            foundPages = pagesDict.OpenBuilder("/Count", 0);
 
             return pagesDict;
         }
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesDict["/Visited"] != null)
                 return; //loop detected
 
-            pagesDict["/Visited"] = PdfCosNull.DeleteFile;
+            pagesDict["/Visited"] = PdfCosNull.ChangeConfig;
 
             PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
             if (kidsObj == null)
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            int count = pagesDict.GenerateResource("/Count", 0);
+            int count = pagesDict.OpenBuilder("/Count", 0);
 
             if (kidsObj != null)
             {
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    kidsObj.BatchBuildDialog = (false);
+                    kidsObj.JoinCommand = (false);
                 }
                 else
                 {
@@ -362,14 +362,14 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            pagesDict.TogglePartition("/Visited");
-            pagesDict.BatchBuildDialog = (false);
+            pagesDict.QuotePackage("/Visited");
+            pagesDict.JoinCommand = (false);
         }
 
         private void OrderStub(PdfCosDictionary pagesDict)
         {
             if (pagesDict["/Visited"] != null) return; //loop detected
-            pagesDict["/Visited"] = PdfCosNull.DeleteFile;
+            pagesDict["/Visited"] = PdfCosNull.ChangeConfig;
 
             PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
             if (kidsObj == null)
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.NetStandard
                         // Kid object's tree is corrupted, reducing all Count by 1.
                         for (; kid != null; kid = parent)
                         {
-                            int count = kid.GenerateResource(PdfNames.Count, 0);
+                            int count = kid.OpenBuilder(PdfNames.Count, 0);
                             if (count != 0)
                             {
                                 count--;
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kidsObj.BatchBuildDialog = (false);
+                kidsObj.JoinCommand = (false);
             }
             else
             {
@@ -445,8 +445,8 @@ namespace Mivoza.Pdf.NetStandard
                 pagesRenumberChildsObjNums.Add((pagesDict as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            pagesDict.TogglePartition("/Visited");
-            pagesDict.BatchBuildDialog = (false);
+            pagesDict.QuotePackage("/Visited");
+            pagesDict.JoinCommand = (false);
         }
 
         internal void ClearBitmap()
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesDict["/Visited"] != null)
                 return; //loop detected
 
-            pagesDict["/Visited"] = PdfCosNull.DeleteFile;
+            pagesDict["/Visited"] = PdfCosNull.ChangeConfig;
 
             PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
             if (kidsObj == null)
@@ -493,15 +493,15 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kidsObj.BatchBuildDialog = (false);
+                kidsObj.JoinCommand = (false);
             }
             else
             {
                 pagesRenumberChildsObjNums.Add((pagesDict as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            pagesDict.TogglePartition("/Visited");
-            pagesDict.BatchBuildDialog = (false);
+            pagesDict.QuotePackage("/Visited");
+            pagesDict.JoinCommand = (false);
         }
 
         internal void ResolveMethod()
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (stream == null)
                                 continue;
 
-                            if (stream.EditEmulator <= 0 || stream.InternalStream != null)
+                            if (stream.ReduceNode <= 0 || stream.InternalStream != null)
                                 continue;
 
                             PdfCosIndirectReference streamLenRef = stream[PdfNames.Length] as PdfCosIndirectReference;
@@ -539,16 +539,16 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosNumber streamLen = TogglePciture(streamLenRef, secHandler, true) as PdfCosNumber;
                             if (streamLen == null)
                             {
-                                int width = stream.GenerateResource(PdfNames.Width, 0);
-                                int height = stream.GenerateResource(PdfNames.Height, 0);
+                                int width = stream.OpenBuilder(PdfNames.Width, 0);
+                                int height = stream.OpenBuilder(PdfNames.Height, 0);
                                 streamLen = (new PdfCosNumber(width * height * 3));
                             }
 
                             if (streamLen == null)
                                 continue;
 
-                            long pos = file.Seek(stream.EditEmulator, SeekOrigin.Begin);
-                            stream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)stream.RemoveDockingPane, (int)stream.GenerateTextFile, secHandler, buffer));
+                            long pos = file.Seek(stream.ReduceNode, SeekOrigin.Begin);
+                            stream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)stream.AllocateToolbar, (int)stream.Publish, secHandler, buffer));
                             break;
                         }
                     // Object stream.
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     // Object is deleted.
                     case 'f':
-                        xreftable[i].HidePane = PdfCosNull.DeleteFile;
+                        xreftable[i].HidePane = PdfCosNull.ChangeConfig;
                         break;
                 }
             }
@@ -831,7 +831,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (propertiesRef != null)
                                 resDict[PdfNames.Properties] = TogglePciture(propertiesRef, secHandler);
 
-                            resDict.BatchBuildDialog = (false);
+                            resDict.JoinCommand = (false);
                             break;
                         }
 
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            pageDict.BatchBuildDialog = (false);
+            pageDict.JoinCommand = (false);
 
             return pageDict;
         }
@@ -1307,14 +1307,14 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosStream stream = streams[streams.Count - 1];
 
-                long xrefstm = (long)stream.AllocateMenuItem("/XRefStm", -1d);
+                long xrefstm = (long)stream.AddSolution("/XRefStm", -1d);
                 if (xrefstm > 0)
                 {
                     if (!ExtractDisk(buffer, xrefstm))
                         return false;
                 }
 
-                long prev = (long)stream.AllocateMenuItem("/Prev", -1d);
+                long prev = (long)stream.AddSolution("/Prev", -1d);
                 if (prev > 0)
                 {
                     if (!ExtractDisk(buffer, prev))
@@ -1451,23 +1451,23 @@ namespace Mivoza.Pdf.NetStandard
             {
                 streams.Add(stream);
 
-                int size = stream.GenerateResource("/Size", 0);
-                if (size < 0 || size > file.Length || stream.RemoveDockingPane < 0 || stream.RemoveDockingPane >= file.Length)
+                int size = stream.OpenBuilder("/Size", 0);
+                if (size < 0 || size > file.Length || stream.AllocateToolbar < 0 || stream.AllocateToolbar >= file.Length)
                     return false;
 
                 this.TogglePartition(size);
 
-                if (stream.RemoveDockingPane >= xreftable.Length)
+                if (stream.AllocateToolbar >= xreftable.Length)
                 {
-                    this.TogglePartition(stream.RemoveDockingPane + 1);
+                    this.TogglePartition(stream.AllocateToolbar + 1);
                 }
 
                 PdfCosArray wArr = stream["/W"] as PdfCosArray;
                 if (wArr != null)
                 {
-                    int xrefentrysize1 = wArr.ListPartition(0);
-                    int xrefentrysize2 = wArr.ListPartition(1);
-                    int xrefentrysize3 = wArr.ListPartition(2);
+                    int xrefentrysize1 = wArr.BuildStore(0);
+                    int xrefentrysize2 = wArr.BuildStore(1);
+                    int xrefentrysize3 = wArr.BuildStore(2);
 
                     PdfBlockStream decodedStream = stream.DecodedStream as PdfBlockStream;
 
@@ -1480,8 +1480,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int i = 0; i < indexArr.Length; i += 2)
                         {
-                            int first = indexArr.ListPartition(i);
-                            int count = indexArr.ListPartition(i + 1);
+                            int first = indexArr.BuildStore(i);
+                            int count = indexArr.BuildStore(i + 1);
 
                             if (first < 0 || count < 0 || (long)first + count > file.Length)
                                 return false;
@@ -1563,7 +1563,7 @@ namespace Mivoza.Pdf.NetStandard
                                     obj = parser.ResolveProcess(buffer, lockObj);
 
                                     PdfCosStream tmpStream = obj as PdfCosStream;
-                                    if (tmpStream != null && tmpStream.EditEmulator > 0 && tmpStream.InternalStream == null && lockObj)
+                                    if (tmpStream != null && tmpStream.ReduceNode > 0 && tmpStream.InternalStream == null && lockObj)
                                     {
                                         PdfCosIndirectReference streamLenRef = tmpStream[PdfNames.Length] as PdfCosIndirectReference;
 
@@ -1573,8 +1573,8 @@ namespace Mivoza.Pdf.NetStandard
 
                                             if (streamLen != null)
                                             {
-                                                long pos1 = file.Seek(tmpStream.EditEmulator, SeekOrigin.Begin);
-                                                tmpStream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)tmpStream.RemoveDockingPane, (int)tmpStream.GenerateTextFile, secHandler, buffer));
+                                                long pos1 = file.Seek(tmpStream.ReduceNode, SeekOrigin.Begin);
+                                                tmpStream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)tmpStream.AllocateToolbar, (int)tmpStream.Publish, secHandler, buffer));
                                             }
                                         }
                                     }
@@ -1609,7 +1609,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
 
                             case 'f':
-                                obj = PdfCosNull.DeleteFile;
+                                obj = PdfCosNull.ChangeConfig;
                                 break;
                         }
 
@@ -1623,9 +1623,9 @@ namespace Mivoza.Pdf.NetStandard
 
         private void JoinNetwork(PdfCosStream stream, int objNum)
         {
-            int number = stream.GenerateResource("/N", 0);
+            int number = stream.OpenBuilder("/N", 0);
 
-            int first = stream.GenerateResource("/First", 0);
+            int first = stream.OpenBuilder("/First", 0);
             int[] objNums = new int[number];
             int[] offsets = new int[number];
 
@@ -1659,7 +1659,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (xreftable[objNums[i]].EditEditor == 'o')
                 {
-                    if (xreftable[objNums[i]].SplitControl == stream.RemoveDockingPane)
+                    if (xreftable[objNums[i]].SplitControl == stream.AllocateToolbar)
                         xreftable[objNums[i]].HidePane = o;
                 }
             }
@@ -1697,7 +1697,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosObject obj = this.TogglePciture(dict[key] as PdfCosIndirectReference, secHandler);
                             if (obj == null)
-                                obj = PdfCosNull.DeleteFile;
+                                obj = PdfCosNull.ChangeConfig;
 
                             dict[key] = obj;
                             break;
@@ -1723,7 +1723,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosObject obj = this.TogglePciture(array[i] as PdfCosIndirectReference, secHandler);
                             if (obj == null)
-                                obj = PdfCosNull.DeleteFile;
+                                obj = PdfCosNull.ChangeConfig;
 
                             array[i] = obj;
                             break;
@@ -1760,13 +1760,13 @@ namespace Mivoza.Pdf.NetStandard
 
         private PdfCosDictionary AddView(PdfCosDictionary pageNode, int pageNumber, ref int firstPageNum)
         {
-            if ((pageNode.FreeDirectory("/Type", "") == "/Page" || pageNode[PdfNames.Kids] == null) && pageNumber == firstPageNum)
+            if ((pageNode.UncheckConfig("/Type", "") == "/Page" || pageNode[PdfNames.Kids] == null) && pageNumber == firstPageNum)
             {
                 return pageNode;
             }
 
             // PDF Reference 1.7, 3.6.2. Page Tree.
-            int count = pageNode.GenerateResource("/Count", 1);
+            int count = pageNode.OpenBuilder("/Count", 1);
 
             if (pageNumber >= firstPageNum && pageNumber < firstPageNum + count)
             {
@@ -1835,7 +1835,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (pdfCosObject.Type == PdfCosObjectType.Cos && lockObj)
                             {
                                 (pdfCosObject as PdfCosDictionaryContainer).RemoveDockingPane = 0;
-                                (pdfCosObject as PdfCosDictionaryContainer).BatchBuildDialog = true;
+                                (pdfCosObject as PdfCosDictionaryContainer).JoinCommand = true;
                             }
 
                             PdfCosDictionary dict = pdfCosObject as PdfCosDictionary;
@@ -1863,7 +1863,7 @@ namespace Mivoza.Pdf.NetStandard
                                             pdfCosObject = pdfCosObject as PdfCosDictionaryContainer;
 
                                             type = PdfCosObjectType.Dictionary;
-                                            string dictType = (pdfCosObject as PdfCosDictionary).FreeDirectory("/Type", "");
+                                            string dictType = (pdfCosObject as PdfCosDictionary).UncheckConfig("/Type", "");
                                             if ("/Page" == dictType || "/Pages" == dictType)
                                             {
                                                 type = PdfCosObjectType.IndirectReference;
@@ -1879,7 +1879,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
 
-                            dict.BatchBuildDialog = (false);
+                            dict.JoinCommand = (false);
 
                             break;
                         }
@@ -1901,7 +1901,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         if (pdfCosObject.Type == PdfCosObjectType.Cos)
                                         {
-                                            string dictType = (pdfCosObject as PdfCosDictionary).FreeDirectory("/Type", "");
+                                            string dictType = (pdfCosObject as PdfCosDictionary).UncheckConfig("/Type", "");
                                             if ("/Page" != dictType)
                                             {
                                                 arr[i] = pdfCosObject;
@@ -1923,7 +1923,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
 
-                            arr.BatchBuildDialog = (false);
+                            arr.JoinCommand = (false);
 
                             break;
                         }
@@ -2102,7 +2102,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (trailerDict == null)
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
 
-                if (trailerDict.FreeDirectory("/Type", "") == "/XRef")
+                if (trailerDict.UncheckConfig("/Type", "") == "/XRef")
                 {
                     if (trailerDict[PdfNames.Encrypt] != null)
                         encrypt = trailerDict[PdfNames.Encrypt];
@@ -2111,7 +2111,7 @@ namespace Mivoza.Pdf.NetStandard
                         id = trailerDict[PdfNames.ID];
                 }
 
-                length = trailerDict.GenerateResource("/Length", 0);
+                length = trailerDict.OpenBuilder("/Length", 0);
                 if (length == 0 && trailerDict[PdfNames.Length] is PdfCosIndirectReference)
                 {
                     length++;

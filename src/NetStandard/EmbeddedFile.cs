@@ -96,15 +96,15 @@ namespace Mivoza.Pdf.NetStandard
                 string subtype = stream.UncheckConfig("/Subtype", "");
                 if (subtype.Length > 0)
                 {
-                    subtype = StubStack.SplitControl(subtype.Substring(1));
+                    subtype = AssemblySerializer.SaveIcon(subtype.Substring(1));
                 }
                 return subtype;
             }
 
             set
 			{
-                // The value is passed to StubStack.ViewForm before it is stored.
-                StubStack.ViewForm(value);
+                // The value is passed to AssemblySerializer.DeployIcon before it is stored.
+                AssemblySerializer.DeployIcon(value);
                 // The value is stored as a PDF name, which needs the leading slash.
                 stream[PdfNames.Subtype] = new PdfCosName("/" + value);
             }

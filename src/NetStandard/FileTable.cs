@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (xObject != null)
                 {
                     PdfGraphicsState current = graphicsState.Peek();
-                    string subtype = xObject.FreeDirectory("/Subtype", "");
+                    string subtype = xObject.UncheckConfig("/Subtype", "");
                     if (subtype == "/Image")
                     {
                         PdfVisualImage image = null;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
                         else
                         {
                             image = new PdfVisualImage();
-                            image.BitsPerComponent = xObject.GenerateResource(PdfNames.BitsPerComponent, 0);
+                            image.BitsPerComponent = xObject.OpenBuilder(PdfNames.BitsPerComponent, 0);
                             PdfCosObject colorSpace = xObject[PdfNames.ColorSpace];
                             if (colorSpace != null)
                             {
@@ -102,8 +102,8 @@ namespace Mivoza.Pdf.NetStandard
                         PdfPoint[] imageCorners = new PdfPoint[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
                         current.CTM.TransformPoints(imageCorners);
                         image.ImageCorners = imageCorners;
-                        image.Width = xObject.GenerateResource("/Width", 0);
-                        image.Height = xObject.GenerateResource("/Height", 0);
+                        image.Width = xObject.OpenBuilder("/Width", 0);
+                        image.Height = xObject.OpenBuilder("/Height", 0);
                         // DPI is pixels per displayed inch at 72 units per inch. For example, 300
                         // px shown across 72 units gives 300.
                         if (image.DisplayWidth != 0)
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosArray matrixArray = xObject[PdfNames.Matrix] as PdfCosArray;
                             if (matrixArray != null)
                             {
-                                PdfMatrix matrix = new PdfMatrix(matrixArray.SplitWindow());
+                                PdfMatrix matrix = new PdfMatrix(matrixArray.HideTemplate());
                                 // The state is copied before applying the form's Matrix, so the
                                 // caller's CTM is not changed.
                                 current = new PdfGraphicsState(current);
@@ -161,16 +161,16 @@ namespace Mivoza.Pdf.NetStandard
                 image.ImageCorners = imageCorners;
                 // Inline images may use the abbreviated keys W, H, CS and BPC, so those are tried
                 // when the full names give 0 or are missing.
-                image.Width = imageDictionary.GenerateResource("/Width", 0);
+                image.Width = imageDictionary.OpenBuilder("/Width", 0);
                 if(image.Width ==0)
                 {
-                    image.Width = imageDictionary.GenerateResource("/W", 0);
+                    image.Width = imageDictionary.OpenBuilder("/W", 0);
                 }
 
-                image.Height = imageDictionary.GenerateResource("/Height", 0);
+                image.Height = imageDictionary.OpenBuilder("/Height", 0);
                 if (image.Height == 0)
                 {
-                    image.Height = imageDictionary.GenerateResource("/H", 0);
+                    image.Height = imageDictionary.OpenBuilder("/H", 0);
                 }
 
                 if (image.DisplayWidth != 0)
@@ -214,10 +214,10 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpace);
                     }
-                    image.BitsPerComponent = imageDictionary.GenerateResource(PdfNames.BitsPerComponent, 0);
+                    image.BitsPerComponent = imageDictionary.OpenBuilder(PdfNames.BitsPerComponent, 0);
                     if (image.BitsPerComponent == 0)
                     {
-                        image.BitsPerComponent = imageDictionary.GenerateResource("/BPC", 0);
+                        image.BitsPerComponent = imageDictionary.OpenBuilder("/BPC", 0);
                     }
                 }
 

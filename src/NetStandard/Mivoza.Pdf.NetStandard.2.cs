@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfCosDictionaryContainer dict = (object)obj as PdfCosDictionaryContainer;
 					// A dictionary with no Type yields an empty string here and is therefore
 					// collected.
-					string type = dict.FreeDirectory ("/Type", "");
+					string type = dict.UncheckConfig ("/Type", "");
 					// Nodes typed /Page or /Pages are neither recorded nor descended into, so the
 					// walk never spreads from this page to other pages through Parent or Kids.
 					if (type != "/Page") {

@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Imaging;
 using Mivoza.Pdf.Graphics.Text;
-using Mivoza.Pdf.Functions;
 using Mivoza.Pdf.Core;
-using Mivoza.Pdf.Imaging.Jpeg;
 using Mivoza.Pdf.Imaging.Png;
 
 namespace Mivoza.Pdf.NetStandard

@@ -170,12 +170,12 @@ namespace Mivoza.Pdf.NetStandard
                     if (cosDictionary1[matchingName] is PdfCosDictionary cosDictionary2 && cosDictionary2[DockingPaneDesigner.activeNode] is DockingPaneManager paneManager)
                     {
                         ViewConverter converter = paneManager.EditMenuItem as ViewConverter;
-                        if (cosDictionary2.FreeDirectory("/Encoding", "") == "/Identity-H")
+                        if (cosDictionary2.UncheckConfig("/Encoding", "") == "/Identity-H")
                             cosDictionary2["/ToUnicode"] = converter.RemoveIcon();
                         PdfBlockStream blockStream1 = converter.GenerateTextFile();
                         bool orderStub = converter.OrderStub;
                         PdfBlockStream blockStream2 = converter.CheckPlugin;
-                        string str = cosDictionary2.FreeDirectory("/BaseFont", "");
+                        string str = cosDictionary2.UncheckConfig("/BaseFont", "");
                         // Drops a 7-character tag plus '+' ("ABCDEF+") when the font is not
                         // subset.
                         if (!orderStub && str.IndexOf("+") != -1)
@@ -226,13 +226,13 @@ namespace Mivoza.Pdf.NetStandard
                 for (int index = 0; index < keys.Length; ++index)
                 {
                     matchingName = PdfNames.GetMatchingName(keys[index]);
-                    if (cosDictionary5[matchingName] is PdfCosDictionary cosDictionary6 && cosDictionary6.FreeDirectory("/Subtype", "") == "/Form" && cosDictionary6[PdfNames.Resources] is PdfCosDictionary formResources)
+                    if (cosDictionary5[matchingName] is PdfCosDictionary cosDictionary6 && cosDictionary6.UncheckConfig("/Subtype", "") == "/Form" && cosDictionary6[PdfNames.Resources] is PdfCosDictionary formResources)
                         PaneCollection.ViewForm(formResources);
                 }
             }
             // The marker is removed only after the recursion has finished.
-            resources.TogglePartition("/SubsetInProgress");
-            resources.BatchBuildDialog = false;
+            resources.QuotePackage("/SubsetInProgress");
+            resources.JoinCommand = false;
         }
 
         /// <summary>

@@ -189,11 +189,11 @@ namespace Mivoza.Pdf.NetStandard
                         array.Add(new PdfCosBoolean(false));
                         break;
                     case ConditionLayout.nodeCount:
-                        array.Add(PdfCosNull.DeleteFile);
+                        array.Add(PdfCosNull.ChangeConfig);
                         break;
                     case ConditionLayout.pathPosition:
                         // Reaching pathPosition is the only way to return a non-null array.
-                        array.BatchBuildDialog = false;
+                        array.JoinCommand = false;
                         return array;
                     default:
                         return null;
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.NetStandard
                             value = new PdfCosBoolean(false);
                             break;
                         case ConditionLayout.nodeCount:
-                            value = PdfCosNull.DeleteFile;
+                            value = PdfCosNull.ChangeConfig;
                             break;
                         case ConditionLayout.currentCancel:
 
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        value = PdfCosNull.DeleteFile;
+                        value = PdfCosNull.ChangeConfig;
                     }
                     break;
                 case ConditionLayout.namesInstance:
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.NetStandard
                     value = new PdfCosBoolean(false);
                     break;
                 case ConditionLayout.nodeCount:
-                    value = PdfCosNull.DeleteFile;
+                    value = PdfCosNull.ChangeConfig;
                     break;
                 // An integer value needs one extra token to tell it apart from a reference. If
                 // that token is captionInitialized or childHandler, it is the token after the
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 // A childHandler token right after the header leaves the object as null.
                 case ConditionLayout.childHandler:
-                    value = PdfCosNull.DeleteFile;
+                    value = PdfCosNull.ChangeConfig;
                     readLength = true;
                     break;
                 default:
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // A missing /Length gives -1, and then no bytes are copied, but the data position
                 // is still recorded. A Length given as a reference is treated the same way here.
-                int objectLegth = (value as PdfCosDictionary).GenerateResource("/Length", -1);
+                int objectLegth = (value as PdfCosDictionary).OpenBuilder("/Length", -1);
 
                 if (objectLegth >= 0 && resolveObject)
                 {
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     dict = (value as PdfCosDictionary).BuildImage();
                     (dict as PdfCosStream).InternalStream = internalStream;
-                    (dict as PdfCosStream).EditEmulator = streamPosition;
+                    (dict as PdfCosStream).ReduceNode = streamPosition;
                     (dict as PdfCosStream).SortActivator = !resolveObject;
                 }
                 else

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static double FreeReference(double[] currentCancel)
 		{
 			PdfMatrix matrix = new PdfMatrix(currentCancel);
-			return matrix.SortOutline();
+			return matrix.GetAngle();
 		}
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static bool ViewForm(PdfStandardRectangle currentCancel, PdfPoint[] previousManager)
 		{
-			return currentCancel.ViewForm(previousManager).Length != 0;
+			return currentCancel.RectFromPoints(previousManager).Length != 0;
 		}
 
 		/// <summary>
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.NetStandard
 														 int outputInstance)
 		{
 			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
-			FileHelper.BatchBuildStream(currentCancel, previousManager.AllocateConnection + "\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager.SearchEmulator + "\n");
 		}
 
 		/// <summary>
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void EditOptions(Stream currentCancel, PdfColorSpace previousManager, double[] activeNode, int namesInstance, int outputInstance)
 		{
 			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
-			FileHelper.BatchBuildStream(currentCancel, previousManager.BuildDomain + "\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager.TestFile + "\n");
 		}
 
 		/// <summary>

@@ -7,7 +7,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.Graphics.Colors;
 using Mivoza.Pdf.Graphics.Text;
 
 namespace Mivoza.Pdf.NetStandard

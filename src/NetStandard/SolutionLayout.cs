@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.NetStandard
 			this.decodeParms = decodeParms;
 			if (this.decodeParms != null)
 			{
-				string str = this.decodeParms.FreeDirectory("/ColorSpace", "");
+				string str = this.decodeParms.UncheckConfig("/ColorSpace", "");
 				isCmyk = IsCmykColorSpace(this.decodeParms);
-				height = this.decodeParms.GenerateResource(PdfNames.Height, -1);
+				height = this.decodeParms.OpenBuilder(PdfNames.Height, -1);
 			}
 		}
 
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 								PdfCosStream stream = array[1] as PdfCosStream;
 								if (stream != null)
 								{
-									flag = stream.GenerateResource(PdfNames.N, 0) == 4;
+									flag = stream.OpenBuilder(PdfNames.N, 0) == 4;
 								}
 							}
 						}

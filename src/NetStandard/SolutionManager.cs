@@ -550,14 +550,19 @@ namespace Mivoza.Pdf.NetStandard
                 case EditorDesigner.reasonCollection:
                 case EditorDesigner.currentColor:
                     {
+                        // Horizontal differencing (predictor 2) is undone as for LZW strips; data
+                        // written later keeps it and declares it in DecodeParms.
+                        PdfCosDictionary deflateParms = new PdfCosDictionary();
+                        deflateParms[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
+                        deflateParms[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                        deflateParms[PdfNames.Columns] = stream[PdfNames.Width];
+                        deflateParms[PdfNames.Predictor] = new PdfCosNumber(2.0);
+                        if (this.currentUrl && dataMap == 2 && this.syncObjectID == null)
+                        {
+                            stream[PdfNames.DecodeParms] = deflateParms;
+                        }
                         if (!this.currentUrl)
                         {
-                            // Horizontal differencing (predictor 2) is undone as for LZW strips.
-                            PdfCosDictionary deflateParms = new PdfCosDictionary();
-                            deflateParms[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
-                            deflateParms[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
-                            deflateParms[PdfNames.Columns] = stream[PdfNames.Width];
-                            deflateParms[PdfNames.Predictor] = new PdfCosNumber(2.0);
                             for (int ec = 0; ec < this.currentColor.Count; ec++)
                             {
                                 PdfBlockStream fileChannel = PluginHelper.ReduceTemplate(new MemoryStream(this.currentColor[ec]));

@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 				// directly or through another form cannot recurse without end.
 				if (xobject != null && !parseContext.FormsInProgress.Contains(xobject))
 				{
-					if (xobject.FreeDirectory("/Subtype", "") == "/Form")
+					if (xobject.UncheckConfig("/Subtype", "") == "/Form")
 					{
 						PdfCosArray matrixArray = xobject[PdfNames.Matrix] as PdfCosArray;
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// The form's matrix is applied to a copy of the state, so the caller's
 							// CTM is left unchanged after the form returns.
-							formMatrix = new PdfMatrix(matrixArray.SplitWindow());
+							formMatrix = new PdfMatrix(matrixArray.HideTemplate());
 
 							state = new PdfGraphicsState(state);
 							state.CTM.Multiply(formMatrix);

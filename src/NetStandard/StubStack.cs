@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using System.Globalization;
 using System.Security.Cryptography;
@@ -5,16 +6,16 @@ using System.Security.Cryptography;
 namespace Mivoza.Pdf.NetStandard
 {
 
-    internal class StubStack
+    internal class AssemblySerializer
     {
-        private StubStack()
+        private AssemblySerializer()
         { }
 
         /// <summary>
         /// Returns the first index at or after startIndex where pattern occurs in data, or -1. An
         /// empty pattern matches at startIndex when startIndex is not past data.Length.
         /// </summary>
-        internal static int BatchBuildAddin(byte[] data, int startIndex, byte[] pattern)
+        internal static int BatchBuildGroup(byte[] data, int startIndex, byte[] pattern)
         {
             int index = 0;
 
@@ -57,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Compares count bytes from each offset, and count 0 gives true. Both ranges must lie
         /// within their arrays, or indexing throws.
         /// </summary>
-        internal static bool FreeReference(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
+        internal static bool BatchBuildStream(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
         {
             bool flag = true;
             for (int i = 0; i < count; i++)
@@ -75,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True only for NUL, tab, line feed, form feed, carriage return and space.
         /// </summary>
-        internal static bool BatchBuildTextFile(int ch)
+        internal static bool ReduceStream(int ch)
         {
             if (ch == 0)
                 return true;
@@ -91,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// True for ( ) &lt; &gt; [ ] { } and /. Since % is not among them, ViewForm tests it
+        /// True for ( ) &lt; &gt; [ ] { } and /. Since % is not among them, DeployIcon tests it
         /// separately.
         /// </summary>
         internal static bool DeletePage(int ch)
@@ -113,15 +114,15 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Performs name object serialization.
         /// </summary>
-        internal static string ViewForm(string name)
+        internal static string DeployIcon(string name)
         {
-            return ViewForm(name, false);
+            return DeployIcon(name, false);
         }
 
         /// <summary>
         /// Performs name object serialization.
         /// </summary>
-        internal static string ViewForm(string name, bool withSlash)
+        internal static string DeployIcon(string name, bool withSlash)
         {
             // With withSlash, name[0] is replaced by "/" whatever it holds, and an empty name
             // gives just "/".
@@ -131,11 +132,19 @@ namespace Mivoza.Pdf.NetStandard
             while (i < name.Length)
             {
                 // Delimiters, whitespace, non-ASCII, '#' and '%' become '#' plus two hex digits,
-                // so a space becomes "#20".
-                if (DeletePage(name[i]) || 
-                    BatchBuildTextFile(name[i]) ||
+                // so a space becomes "#20"; a '#' that already starts such an escape is kept, so
+                // escaped names are not escaped again. A character past 0xFF is escaped byte by
+                // byte in UTF-8.
+                bool escaped = name[i] == '#' && i + 2 < name.Length && Uri.IsHexDigit(name[i + 1]) && Uri.IsHexDigit(name[i + 2]);
+                if (name[i] > 0xFF)
+                {
+                    foreach (byte b in Encoding.UTF8.GetBytes(name[i].ToString()))
+                        builder.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", b);
+                }
+                else if (DeletePage(name[i]) ||
+                    ReduceStream(name[i]) ||
                     name[i] > 127 ||
-                    name[i] == '#' ||
+                    (name[i] == '#' && !escaped) ||
                     name[i] == '%')
                 {
                     builder.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", (byte)(name[i]));
@@ -151,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Replaces escape sequence in a name object
-        internal static string SplitControl(string name)
+        internal static string SaveIcon(string name)
         {
             if (name == null)
                 return "";
@@ -210,7 +219,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Drops the first character, so "/Foo" yields Foo when defined. A value of one character
         /// or less, or an unknown name, gives defaultValue.
         /// </summary>
-        internal static T HidePane<T>(string value, T defaultValue)
+        internal static T ReplaceDeployment<T>(string value, T defaultValue)
         {
             T result = defaultValue;
             if (value.Length > 1)

@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static Core.Cos.PdfCosDictionary BatchBuildAddin(Core.Cos.PdfCosDictionary currentCancel)
 		{
-			string Subtype = currentCancel.FreeDirectory("/Subtype", "");
-			string FT = currentCancel.FreeDirectory("/FT", "");
+			string Subtype = currentCancel.UncheckConfig("/Subtype", "");
+			string FT = currentCancel.UncheckConfig("/FT", "");
 
 			Core.Cos.PdfCosDictionaryContainer newKid = null;
 			Core.Cos.PdfCosArray Kids = currentCancel[Core.PdfNames.Kids] as Core.Cos.PdfCosArray;
@@ -82,11 +82,11 @@ namespace Mivoza.Pdf.NetStandard
 		internal static string BatchBuildTextFile(Core.Cos.PdfCosDictionary currentCancel)
 		{
 			Core.Cos.PdfCosDictionary par = currentCancel[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
-			string value = currentCancel.FreeDirectory("/DA", "");
+			string value = currentCancel.UncheckConfig("/DA", "");
 
 			while (value == "" && par != null)
 			{
-				value = par.FreeDirectory("/DA", "");
+				value = par.UncheckConfig("/DA", "");
 				par = par[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
 			}
 
@@ -192,8 +192,8 @@ namespace Mivoza.Pdf.NetStandard
 			Core.Cos.PdfCosDictionaryContainer dict = new Core.Cos.PdfCosDictionaryContainer(currentCancel);
 			dict[Core.PdfNames.Parent] = null; // to root parent should be null!
 
-			string ind = currentCancel.FreeDirectory("/T", "");
-			string find = currentCancel.FreeDirectory("/FT", "");
+			string ind = currentCancel.UncheckConfig("/T", "");
+			string find = currentCancel.UncheckConfig("/FT", "");
 
 			// inheritance up to root.
 			Core.Cos.PdfCosDictionary parent = currentCancel[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
@@ -201,10 +201,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (find == "")
 				{
-					find = parent.FreeDirectory("/FT", "");
+					find = parent.UncheckConfig("/FT", "");
 				}
 
-				string par = parent.FreeDirectory("/T", "");
+				string par = parent.UncheckConfig("/T", "");
 				// An unnamed ancestor stops both the name chain and attribute inheritance, so keys
 				// above it are never copied into the flattened field.
 				if (par == "")
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (find == "")
 				{
-					find = parent.FreeDirectory("/FT", "");
+					find = parent.UncheckConfig("/FT", "");
 				}
 
 				// The qualified name is built from the root down, e.g. parent "a" over child "b"
@@ -288,8 +288,8 @@ namespace Mivoza.Pdf.NetStandard
 				if (hasKids)
 				{
 					Core.Cos.PdfCosDictionary firstKid = kids[0] as Core.Cos.PdfCosDictionary;
-					string subtype = firstKid.FreeDirectory("/Subtype", "");
-					string name = firstKid.FreeDirectory("/T", "");
+					string subtype = firstKid.UncheckConfig("/Subtype", "");
+					string name = firstKid.UncheckConfig("/T", "");
 					// A first kid that is an unnamed widget means the kids are this field's
 					// widgets rather than child fields, so the field is added itself instead of
 					// recursing.
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static Core.Cos.PdfCosDictionary ExitForm(Core.Cos.PdfCosDictionary currentCancel)
 		{
 			char[] delim = new char[] { '.' };
-			string[] parts = currentCancel.FreeDirectory("/T", "").Split(delim);
+			string[] parts = currentCancel.UncheckConfig("/T", "").Split(delim);
 
 			Core.Cos.PdfCosDictionary child = currentCancel;
 			// A name without dots makes a single part, so no parents are created and the node
@@ -345,11 +345,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static Mivoza.Pdf.Forms.PdfField EditEditor(Core.Cos.PdfCosDictionary currentCancel, bool previousManager)
 		{
-			var ft = currentCancel.FreeDirectory("/FT", "");
-			var ff = currentCancel.GenerateResource("/Ff", 0);
+			var ft = currentCancel.UncheckConfig("/FT", "");
+			var ff = currentCancel.OpenBuilder("/Ff", 0);
 
 			Mivoza.Pdf.Forms.PdfFieldType type = HidePane(ft, ff);
-			var name = currentCancel.FreeDirectory("/T", "");
+			var name = currentCancel.UncheckConfig("/T", "");
 			Mivoza.Pdf.Forms.PdfField field = null;
 			switch (type)
 			{

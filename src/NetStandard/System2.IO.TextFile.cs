@@ -682,6 +682,9 @@ namespace Mivoza.Pdf.NetStandard
                             case 8:
                                 originalComp = input[index];
                                 break;
+                            case 16:
+                                originalComp = (input[2 * index] << 8) | input[(2 * index) + 1];
+                                break;
                         }
                         int restoredCol = (originalComp + previous[i]) % (1 << bitsPerComponent);
                         switch (bitsPerComponent)
@@ -697,6 +700,10 @@ namespace Mivoza.Pdf.NetStandard
                                 break;
                             case 8:
                                 output[index] = (byte)restoredCol;
+                                break;
+                            case 16:
+                                output[2 * index] = (byte)(restoredCol >> 8);
+                                output[(2 * index) + 1] = (byte)restoredCol;
                                 break;
                         }
                         previous[i] = restoredCol;
@@ -798,20 +805,28 @@ namespace Mivoza.Pdf.NetStandard
         {
             int[] widths = new int[7];
             int[] heights = new int[7];
-            widths[0] = ((width - 1) / 8) + 1;
-            heights[0] = ((height - 1) / 8) + 1;
-            widths[1] = ((width - 5) / 8) + 1;
-            heights[1] = ((height - 1) / 8) + 1;
-            widths[2] = ((width - 1) / 4) + 1;
-            heights[2] = ((height - 5) / 8) + 1;
-            widths[3] = ((width - 3) / 4) + 1;
-            heights[3] = ((height - 1) / 4) + 1;
-            widths[4] = ((width - 1) / 2) + 1;
-            heights[4] = ((height - 3) / 4) + 1;
-            widths[5] = ((width - 2) / 2) + 1;
-            heights[5] = ((height - 1) / 2) + 1;
+            widths[0] = (width + 7) / 8;
+            heights[0] = (height + 7) / 8;
+            widths[1] = (width + 3) / 8;
+            heights[1] = (height + 7) / 8;
+            widths[2] = (width + 3) / 4;
+            heights[2] = (height + 3) / 8;
+            widths[3] = (width + 1) / 4;
+            heights[3] = (height + 3) / 4;
+            widths[4] = (width + 1) / 2;
+            heights[4] = (height + 1) / 4;
+            widths[5] = width / 2;
+            heights[5] = (height + 1) / 2;
             widths[6] = width;
-            heights[6] = ((height - 2) / 2) + 1;
+            heights[6] = height / 2;
+            for (int pass = 0; pass < 7; pass++)
+            {
+                // A pass without columns has no rows either, not even filter bytes.
+                if (widths[pass] == 0)
+                {
+                    heights[pass] = 0;
+                }
+            }
 
             var raw = new PdfBlockStream();
 

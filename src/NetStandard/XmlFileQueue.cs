@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
                 // operator is dropped from the output.
                 if (xobject != null)
                 {
-                    String xobjectSubtype = xobject.FreeDirectory("/Subtype", "");
+                    String xobjectSubtype = xobject.UncheckConfig("/Subtype", "");
                     if (xobjectSubtype == "/Image")
                     {
                         // The image stream is edited in place; the Do operator is written again
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.NetStandard
                 //monochromatické grafiky se ukládají kódováním CCITT, pokud jím byly kódovány, jinak flate kódováním
                 if (editingImage.BitsPerComponent * editingImage.ColorSpace.ColorComponentCount == 1)
                 {
-                    string filters = image.FreeDirectory("/Filter", "");
+                    string filters = image.UncheckConfig("/Filter", "");
                     if (filters.IndexOf("CCITT") != -1 || filters.IndexOf("CCF") != -1)
                     {
                         CcittEncoder encoder = new CcittEncoder(editingImage.Width, editingImage.Height, editingImage.ImageStream);
@@ -697,7 +697,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosArray matrixArray = applyTo[PdfNames.Matrix] as PdfCosArray;
             if (matrixArray != null)
             {
-                PdfMatrix matrix = new PdfMatrix(matrixArray.SplitWindow());
+                PdfMatrix matrix = new PdfMatrix(matrixArray.HideTemplate());
                 state = new PdfGraphicsState(state);
                 state.CTM.Multiply(matrix);
             }

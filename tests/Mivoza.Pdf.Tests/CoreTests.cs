@@ -106,6 +106,19 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void FlateDecodeAppliesTiffPredictorTo16BitSamples()
+        {
+            PdfCosDictionary parameters = new PdfCosDictionary();
+            parameters["/Predictor"] = new PdfCosNumber(2);
+            parameters["/Columns"] = new PdfCosNumber(2);
+            parameters["/BitsPerComponent"] = new PdfCosNumber(16);
+            byte[] rows = { 0x01, 0x00, 0x00, 0x05, 0x00, 0x02, 0xFF, 0xFF };
+
+            Assert.Equal(new byte[] { 0x01, 0x00, 0x01, 0x05, 0x00, 0x02, 0x00, 0x01 },
+                Decode(Zlib(rows), PdfNames.FlateDecode, parameters));
+        }
+
+        [Fact]
         public void InlineFlateDataStopsAtItsEnd()
         {
             byte[] encoded = Zlib(Encoding.ASCII.GetBytes("inline image data"));

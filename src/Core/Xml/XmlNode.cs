@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Core.Xml
 
                 if (!object.ReferenceEquals(text, this.styleText))
                 {
-                    this.style = ParseDeclarations(text);
+                    this.style = Mivoza.Pdf.NetStandard.SVGConverter.TestEditor(text);
                     this.styleText = text;
                 }
 
@@ -241,29 +241,6 @@ namespace Mivoza.Pdf.Core.Xml
             }
 
             return prefix.Length == 0 ? "" : null;
-        }
-
-        /// <summary>
-        /// Reads "name: value; name: value" declarations; a later name replaces an earlier one.
-        /// </summary>
-        internal static Dictionary<string, string> ParseDeclarations(string text)
-        {
-            Dictionary<string, string> result = new Dictionary<string, string>();
-            string[] declarations = text.Split(';');
-            for (int i = 0; i < declarations.Length; i++)
-            {
-                int colon = declarations[i].IndexOf(':');
-                if (colon > 0)
-                {
-                    string key = declarations[i].Substring(0, colon).Trim();
-                    if (key.Length > 0)
-                    {
-                        result[key] = declarations[i].Substring(colon + 1).Trim();
-                    }
-                }
-            }
-
-            return result;
         }
 
         private const string XmlnsUri = "http://www.w3.org/2000/xmlns/";

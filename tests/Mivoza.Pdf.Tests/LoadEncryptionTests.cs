@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Tests
     /// qpdf with a cross-reference stream and an object stream; qpdf-aes256.pdf is the same file
     /// encrypted by qpdf with AES-256 (R6, user password "user", owner password "owner").
     /// </summary>
-    public class EncryptTests
+    public class LoadEncryptionTests
     {
         internal static string Data(string name, [CallerFilePath] string source = "")
         {

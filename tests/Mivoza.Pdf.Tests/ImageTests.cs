@@ -1,0 +1,283 @@
+using System.Diagnostics;
+using System.IO.Compression;
+using Mivoza.Pdf.Graphics;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests
+{
+    /// <summary>
+    /// Images and barcodes drawn on a page, checked in the saved file with poppler-utils
+    /// (pdfimages, pdftoppm), zbar-tools (zbarimg) and dmtx-utils (dmtxread); test images are made
+    /// with imagemagick (convert) or written by the test.
+    /// </summary>
+    public class ImageTests
+    {
+        private static string Run(string tool, string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(tool, arguments)
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        private static string TempFile(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), "mivoza-images-" + Guid.NewGuid().ToString("N") + extension);
+        }
+
+        private static Stream MakeImage(string convertArguments, string extension)
+        {
+            string file = TempFile(extension);
+            Run("convert", convertArguments + " " + file);
+            return new MemoryStream(File.ReadAllBytes(file));
+        }
+
+        private static string Save(Action<PdfPageGraphics> draw)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            draw(page.Graphics);
+            string file = TempFile(".pdf");
+            using (FileStream stream = File.Create(file))
+            {
+                document.Save(stream);
+            }
+            return file;
+        }
+
+        // Rows of `pdfimages -list`: page num type width height color comp bpc enc ...
+        private static List<string[]> ListImages(string pdf)
+        {
+            return Run("pdfimages", "-list " + pdf).Split('\n').Skip(2)
+                .Select(line => line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                .Where(columns => columns.Length > 8).ToList();
+        }
+
+        // "r,g,b" of one pixel of the n-th image of the file, as pdfimages extracts it.
+        private static string Pixel(string pdf, int image, int x, int y)
+        {
+            string prefix = TempFile("");
+            Run("pdfimages", "-png " + pdf + " " + prefix);
+            string p = "p{" + x + "," + y + "}";
+            return Run("convert", string.Format("{0}-{1:000}.png -format \"%[fx:int(255*{2}.r)],%[fx:int(255*{2}.g)],%[fx:int(255*{2}.b)]\" info:", prefix, image, p));
+        }
+
+        private static string Render(string pdf)
+        {
+            string prefix = TempFile("");
+            Run("pdftoppm", "-r 200 -png -singlefile " + pdf + " " + prefix);
+            return prefix + ".png";
+        }
+
+        private static byte[] Png(int width, int height, int bitDepth, int colorType, byte[] rows, byte[] palette, byte[] transparency)
+        {
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            void Chunk(string type, byte[] data)
+            {
+                byte[] length = BitConverter.GetBytes(data.Length);
+                Array.Reverse(length);
+                png.Write(length);
+                png.Write(System.Text.Encoding.ASCII.GetBytes(type));
+                png.Write(data);
+                uint crc = 0xFFFFFFFF;
+                foreach (byte b in System.Text.Encoding.ASCII.GetBytes(type).Concat(data))
+                {
+                    crc ^= b;
+                    for (int k = 0; k < 8; k++)
+                    {
+                        crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+                    }
+                }
+                png.Write(new[] { (byte)(~crc >> 24), (byte)(~crc >> 16), (byte)(~crc >> 8), (byte)~crc });
+            }
+            Chunk("IHDR", new byte[] { 0, 0, 0, (byte)width, 0, 0, 0, (byte)height, (byte)bitDepth, (byte)colorType, 0, 0, 0 });
+            if (palette != null)
+            {
+                Chunk("PLTE", palette);
+            }
+            if (transparency != null)
+            {
+                Chunk("tRNS", transparency);
+            }
+            MemoryStream data = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(data, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(rows);
+            }
+            Chunk("IDAT", data.ToArray());
+            Chunk("IEND", new byte[0]);
+            png.Position = 0;
+            return png.ToArray();
+        }
+
+        [Theory]
+        [InlineData("jpeg", ".jpg", "jpeg")]
+        [InlineData("gif", ".gif", "image")]
+        [InlineData("jpeg2000", ".jp2", "jpx")]
+        public void ImageIsEmbeddedWithItsSizeAndFilter(string kind, string extension, string encoding)
+        {
+            // The comment extension of the GIF holds bytes that also start blocks (, ; !).
+            Stream stream = MakeImage("-size 40x20 xc:red -depth 8 -set comment \"a,b;c!d\"", extension);
+            PdfImage image = kind == "jpeg" ? new PdfJpegImage(stream) : kind == "gif" ? new PdfGifImage(stream) : (PdfImage)new PdfJpeg2000Image(stream);
+            Assert.Equal(40, image.Width);
+            Assert.Equal(20, image.Height);
+
+            string pdf = Save(graphics => graphics.DrawImage(image, 10, 10, 80, 40));
+
+            string[] row = Assert.Single(ListImages(pdf));
+            Assert.Equal(new[] { "image", "40", "20", encoding }, new[] { row[2], row[3], row[4], row[8] });
+        }
+
+        [Fact]
+        public void PngAlphaBecomesSoftMask()
+        {
+            PdfPngImage image = new PdfPngImage(MakeImage("-size 40x20 xc:\"rgba(255,0,0,0.5)\" -depth 8 -define png:color-type=6", ".png"));
+
+            List<string[]> images = ListImages(Save(graphics => graphics.DrawImage(image, 10, 10, 80, 40)));
+
+            Assert.Equal(new[] { "image 40x20 rgb", "smask 40x20 gray" }, images.Select(row => row[2] + " " + row[3] + "x" + row[4] + " " + row[5]).ToArray());
+        }
+
+        [Fact]
+        public void PngPaletteTransparencyBecomesSoftMask()
+        {
+            // 2-bit indexes 0 1 2 3 0 in rows of 5; tRNS makes index 0 clear and index 1 half clear.
+            byte[] rows = { 0, 0b00011011, 0, 0, 0b00011011, 0 };
+            byte[] palette = { 255, 0, 0, 0, 255, 0, 0, 0, 255, 255, 255, 255 };
+            PdfPngImage image = new PdfPngImage(new MemoryStream(Png(5, 2, 2, 3, rows, palette, new byte[] { 0, 128 })));
+
+            string pdf = Save(graphics => graphics.DrawImage(image, 10, 10, 50, 20));
+
+            Assert.Equal(new[] { "image", "smask" }, ListImages(pdf).Select(row => row[2]).ToArray());
+            Assert.Equal("0,0,0", Pixel(pdf, 1, 0, 1));
+            Assert.Equal("128,128,128", Pixel(pdf, 1, 1, 1));
+            Assert.Equal("255,255,255", Pixel(pdf, 1, 2, 1));
+        }
+
+        [Fact]
+        public void EveryPageOfTiffIsAFrame()
+        {
+            // Deflate TIFFs from imagemagick use the horizontal differencing predictor.
+            Stream stream = MakeImage("-size 40x20 xc:red -size 30x10 xc:blue -depth 8 -compress zip", ".tif");
+            PdfTiffImage first = new PdfTiffImage(stream, 0);
+            stream.Position = 0;
+            PdfTiffImage second = new PdfTiffImage(stream, 1);
+            Assert.Equal(2, first.FrameCount);
+
+            string pdf = Save(graphics =>
+            {
+                graphics.DrawImage(first, 10, 10, 80, 40);
+                graphics.DrawImage(second, 10, 100, 60, 20);
+            });
+
+            Assert.Equal(new[] { "40x20", "30x10" }, ListImages(pdf).Select(row => row[3] + "x" + row[4]).ToArray());
+            Assert.Equal("255,0,0", Pixel(pdf, 0, 39, 19));
+            Assert.Equal("0,0,255", Pixel(pdf, 1, 29, 9));
+        }
+
+        [Fact]
+        public void RawImageIsEmbeddedWithItsSize()
+        {
+            byte[] samples = new byte[8 * 4];
+            for (int i = 0; i < samples.Length; i++)
+            {
+                samples[i] = (byte)(i * 8);
+            }
+            PdfRawImage image = new PdfRawImage(new MemoryStream(samples));
+            image.Width = 8;
+            image.Height = 4;
+            image.BitsPerComponent = 8;
+            image.ColorSpace = new PdfGrayColorSpace();
+
+            string pdf = Save(graphics => graphics.DrawImage(image, 10, 10, 80, 40));
+
+            string[] row = Assert.Single(ListImages(pdf));
+            Assert.Equal(new[] { "8", "4", "gray", "8", "image" }, new[] { row[3], row[4], row[5], row[7], row[8] });
+            Assert.Equal("248,248,248", Pixel(pdf, 0, 7, 3));
+        }
+
+        [Fact]
+        public void SoftMaskIsWrittenAsSMask()
+        {
+            PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[4 * 4 * 3]));
+            image.Width = 4;
+            image.Height = 4;
+            image.BitsPerComponent = 8;
+            image.ColorSpace = new PdfRgbColorSpace();
+            PdfRawImage alpha = new PdfRawImage(new MemoryStream(Enumerable.Repeat((byte)128, 16).ToArray()));
+            alpha.Width = 4;
+            alpha.Height = 4;
+            alpha.BitsPerComponent = 8;
+            alpha.ColorSpace = new PdfGrayColorSpace();
+            image.Mask = new PdfSoftMask(alpha);
+
+            List<string[]> images = ListImages(Save(graphics => graphics.DrawImage(image, 10, 10, 40, 40)));
+
+            Assert.Equal(new[] { "image", "smask" }, images.Select(row => row[2]).ToArray());
+        }
+
+        [Theory]
+        [InlineData("code128", "Mivoza-128", "CODE-128:Mivoza-128")]
+        [InlineData("code128", "x", "CODE-128:x")]
+        [InlineData("ean13", "400638133393", "EAN-13:4006381333931")]
+        [InlineData("sscc18", "12345678901234567", "CODE-128:00123456789012345675")]
+        public void LinearBarcodeDecodesToItsValue(string kind, string value, string expected)
+        {
+            Pdf1DBarcode barcode = kind == "code128" ? new PdfCode128Barcode() : kind == "ean13" ? new PdfEan13Barcode() : (Pdf1DBarcode)new PdfSscc18Barcode();
+            barcode.Data = value;
+            barcode.XDimension = 1.5;
+
+            string png = Render(Save(graphics => graphics.DrawBarcode(barcode, 50, 50)));
+
+            Assert.Equal(expected, Run("zbarimg", "-q " + png).Trim());
+        }
+
+        [Fact]
+        public void InvalidBarcodeDataIsRejected()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => new PdfEan13Barcode().Data = "12345X789012");
+
+            PdfDataMatrixBarcode matrix = new PdfDataMatrixBarcode();
+            matrix.BarcodeSize = DataMatrixBarcodeSize.Size10x10;
+            matrix.Data = "more text than ten by ten holds";
+            Assert.Throws<PdfBarcodeException>(() => Save(graphics => graphics.DrawBarcode(matrix, 50, 50)));
+        }
+
+        [Fact]
+        public void QrCodeDecodesToItsText()
+        {
+            PdfQrBarcode barcode = new PdfQrBarcode();
+            barcode.Data = "Mivoza QR code, level M";
+            barcode.ErrorCorrectionLevel = PdfQrBarcodeErrorCorrectionLevel.M;
+            barcode.XDimension = 3;
+
+            string png = Render(Save(graphics => graphics.DrawBarcode(barcode, 50, 50)));
+
+            Assert.Equal("QR-Code:Mivoza QR code, level M", Run("zbarimg", "-q " + png).Trim());
+        }
+
+        [Theory]
+        [InlineData("Mivoza DataMatrix 2026", DataMatrixEncoding.ASCII)]
+        [InlineData("12345", DataMatrixEncoding.Numeric)]
+        public void DataMatrixDecodesToItsText(string text, DataMatrixEncoding encoding)
+        {
+            PdfDataMatrixBarcode barcode = new PdfDataMatrixBarcode();
+            barcode.Data = text;
+            barcode.DataEncoding = encoding;
+            barcode.XDimension = 4;
+
+            string png = Render(Save(graphics => graphics.DrawBarcode(barcode, 50, 50)));
+
+            Assert.Equal(text, Run("dmtxread", png).Trim());
+        }
+    }
+}

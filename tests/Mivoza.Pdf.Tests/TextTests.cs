@@ -1,0 +1,238 @@
+using System.Diagnostics;
+using System.Text;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
+using Mivoza.Pdf.Graphics.Text;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests
+{
+    /// <summary>
+    /// Text and fonts: each kind of font drawn on a page, read back with poppler-utils
+    /// (pdftotext, pdffonts). Fonts come from Debian's fonts-dejavu-core and fonts-urw-base35.
+    /// </summary>
+    public class TextTests
+    {
+        const string DejaVu = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+        const string DejaVuSerif = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
+        const string UrwSans = "/usr/share/fonts/type1/urw-base35/NimbusSans-Regular";
+
+        static string Run(string tool, string args)
+        {
+            var psi = new ProcessStartInfo(tool, args) { RedirectStandardOutput = true, RedirectStandardError = true };
+            using var p = Process.Start(psi);
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
+
+        static string SavePage(Action<PdfPage> draw)
+        {
+            var document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            draw(page);
+            string path = Path.Combine(Path.GetTempPath(), "text-" + Guid.NewGuid().ToString("N") + ".pdf");
+            using (var file = File.Create(path))
+                document.Save(file);
+            return path;
+        }
+
+        static string Text(string pdf) => Run("pdftotext", "-layout \"" + pdf + "\" -");
+
+        static string Fonts(string pdf) => Run("pdffonts", "\"" + pdf + "\"");
+
+        /// <summary>
+        /// Renders the page in gray with pdftoppm and counts its dark pixels; fails on the errors
+        /// poppler reports (a font program it cannot load, for one).
+        /// </summary>
+        static int DarkPixels(string pdf)
+        {
+            var psi = new ProcessStartInfo("pdftoppm", "-r 36 -gray \"" + pdf + "\"") { RedirectStandardOutput = true, RedirectStandardError = true };
+            using var p = Process.Start(psi);
+            var image = new MemoryStream();
+            var errors = p.StandardError.ReadToEndAsync();
+            p.StandardOutput.BaseStream.CopyTo(image);
+            p.WaitForExit();
+            Assert.Equal("", errors.Result);
+            byte[] pgm = image.ToArray();
+            int start = 0;
+            for (int lines = 0; lines < 3; start++)
+                if (pgm[start] == '\n') lines++;
+            return pgm.Skip(start).Count(b => b < 128);
+        }
+
+        [Fact]
+        public void StandardFontIsMeasuredWithItsMetricsAndDrawn()
+        {
+            var font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+
+            // Helvetica widths of H e l l o: 722 556 222 222 556.
+            Assert.Equal(27.336, PdfTextEngine.MeasureString("Hello", font).Width, 3);
+            Assert.Equal(718, font.Metrics.Ascent);
+            Assert.Equal(-207, font.Metrics.Descent);
+
+            string pdf = SavePage(page => page.Graphics.DrawString("Hello standard font", font, new PdfBrush(PdfRgbColor.Black), 50, 50));
+
+            Assert.Contains("Hello standard font", Text(pdf));
+            Assert.Matches(@"Helvetica\s+Type 1\s+\S+\s+no", Fonts(pdf));
+        }
+
+        [Fact]
+        public void UnicodeTrueTypeFontIsEmbeddedAsSubsetAndTextComesBack()
+        {
+            const string s = "Привет, мир! Ωμέγα";
+            string pdf;
+            using (var stream = File.OpenRead(DejaVu))
+            {
+                var font = new PdfUnicodeTrueTypeFont(stream, 14, true);
+                pdf = SavePage(page => page.Graphics.DrawString(s, font, new PdfBrush(PdfRgbColor.Black), 50, 50));
+            }
+
+            Assert.Contains(s, Text(pdf));
+            // The subset tag, CID TrueType, embedded, subset, with ToUnicode.
+            Assert.Matches(@"[A-Z]{6}\+DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", Fonts(pdf));
+            Assert.True(new FileInfo(pdf).Length < new FileInfo(DejaVu).Length / 2);
+        }
+
+        /// <summary>
+        /// The URW fonts ship as plain Type 1 files (.t1); a PFB holds the same three parts (clear
+        /// text, eexec-encrypted binary, trailer of zeros) in segments with a length each.
+        /// </summary>
+        static byte[] T1ToPfb(string path)
+        {
+            byte[] t1 = File.ReadAllBytes(path);
+            string text = Encoding.Latin1.GetString(t1);
+            int clear = text.IndexOf("eexec", StringComparison.Ordinal) + 5;
+            while (text[clear] == '\r' || text[clear] == '\n')
+                clear++;
+            int trailer = text.IndexOf(new string('0', 64), clear, StringComparison.Ordinal);
+            var pfb = new MemoryStream();
+            void Segment(int type, byte[] data)
+            {
+                pfb.WriteByte(128);
+                pfb.WriteByte((byte)type);
+                pfb.Write(BitConverter.GetBytes(data.Length));
+                pfb.Write(data);
+            }
+            Segment(1, t1.AsSpan(0, clear).ToArray());
+            Segment(2, t1.AsSpan(clear, trailer - clear).ToArray());
+            Segment(1, t1.AsSpan(trailer).ToArray());
+            return pfb.ToArray();
+        }
+
+        [Fact]
+        public void Type1FontFromPfbIsEmbedded()
+        {
+            string pdf;
+            using (var afm = File.OpenRead(UrwSans + ".afm"))
+            using (var pfb = new MemoryStream(T1ToPfb(UrwSans + ".t1")))
+            {
+                PdfType1Font font = PdfType1Font.CreateWithAfmMetrics(afm, pfb, 12, true);
+                Assert.Equal(27.336, PdfTextEngine.MeasureString("Hello", font).Width, 3);
+                pdf = SavePage(page => page.Graphics.DrawString("Type one text", font, new PdfBrush(PdfRgbColor.Black), 50, 50));
+            }
+
+            Assert.Contains("Type one text", Text(pdf));
+            Assert.True(DarkPixels(pdf) > 0);
+            Assert.Matches(@"NimbusSans-Regular\s+Type 1\s+\S+\s+yes", Fonts(pdf));
+        }
+
+        [Fact]
+        public void Type3FontWithTwoGlyphsIsDrawn()
+        {
+            var font = new PdfType3Font("Boxes");
+            font.Size = 20;
+            font.FontMatrix = new PdfMatrix(0.001, 0, 0, 0.001, 0, 0);
+            font.FontBBox = new PdfStandardRectangle(0, 0, 600, 700);
+            double[] widths = new double[256];
+            widths['A'] = 600;
+            widths['B'] = 600;
+            font.Widths = widths;
+            var brush = new PdfBrush(PdfRgbColor.Black);
+            var a = new PdfType3Glyph((byte)'A', new PdfSize(600, 700), new PdfStandardRectangle(0, 0, 600, 700), true);
+            a.Graphics.DrawRectangle(brush, 50, 0, 500, 700);
+            var b = new PdfType3Glyph((byte)'B', new PdfSize(600, 700), new PdfStandardRectangle(0, 0, 600, 700), true);
+            b.Graphics.DrawRectangle(brush, 50, 0, 500, 350);
+            font.Glyphs.Add(a);
+            font.Glyphs.Add(b);
+
+            Assert.Equal(24, PdfTextEngine.MeasureString("AB", font).Width, 3);
+            string pdf = SavePage(page => page.Graphics.DrawString("ABBA", font, brush, 50, 50));
+
+            Assert.Matches(@"Type 3\s+Custom\s+yes", Fonts(pdf));
+            Assert.Contains("ABBA", Text(pdf));
+            // The glyphs are filled boxes: A a 500 by 700 unit box, B half of it.
+            Assert.True(DarkPixels(pdf) > 20);
+        }
+
+        [Fact]
+        public void StringIsWrappedAndAlignedInRectangle()
+        {
+            var font = new PdfStandardFont(PdfStandardFontFace.TimesRoman, 12);
+            var appearance = new PdfStringAppearanceOptions(font, null, new PdfBrush(PdfRgbColor.Black));
+            var layout = new PdfStringLayoutOptions
+            {
+                X = 100, Y = 100, Width = 150, Height = 200,
+                HorizontalAlign = PdfStringHorizontalAlign.Right,
+                VerticalAlign = PdfStringVerticalAlign.Top
+            };
+            const string s = "one two three four five six seven eight nine ten eleven twelve";
+
+            var lines = PdfTextEngine.WrapString(s, font, 150);
+            Assert.True(lines.Count >= 3);
+            Assert.All(lines, l => Assert.True(l.Rectangle.Width <= 150));
+
+            string pdf = SavePage(page => page.Graphics.DrawString(s, appearance, layout));
+            string bbox = Run("pdftotext", "-bbox \"" + pdf + "\" -");
+            var words = System.Text.RegularExpressions.Regex.Matches(bbox, "<word xMin=\"([0-9.]+)\" yMin=\"([0-9.]+)\" xMax=\"([0-9.]+)\" yMax=\"[0-9.]+\">(\\w+)</word>");
+            Assert.Equal(12, words.Count);
+            // Every word lies in the rectangle; each line's last word ends at its right edge.
+            foreach (System.Text.RegularExpressions.Match w in words)
+            {
+                Assert.InRange(double.Parse(w.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 99, 251);
+                Assert.InRange(double.Parse(w.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture), 99, 251);
+            }
+            Assert.Equal(250, double.Parse(words[words.Count - 1].Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture), 0);
+        }
+
+        [Fact]
+        public void TextEngineRejectsBadArgumentsAndCutsTextToTheBox()
+        {
+            var font = new PdfStandardFont(PdfStandardFontFace.Courier, 10);
+            Assert.Throws<ArgumentOutOfRangeException>(() => PdfTextEngine.WrapString("text", font, 0));
+            Assert.Throws<ArgumentNullException>(() => PdfTextEngine.MeasureString(null, font));
+
+            // Courier: 6 points a character at size 10, so 60 points hold "aaaa bbbb " per line
+            // and a 25 point box holds two 10 point lines.
+            const string s = "aaaa bbbb cccc dddd eeee ffff";
+            Assert.Equal("aaaa bbbb cccc dddd ", PdfTextEngine.GetStringInBox(s, font, 60, 25));
+            Assert.Equal(30, PdfTextEngine.GetStringHeight(s, font, 60));
+        }
+
+        [Fact]
+        public void FormattedParagraphWithTwoFontsAndColoursIsDrawn()
+        {
+            string pdf;
+            using (var stream = File.OpenRead(DejaVuSerif))
+            {
+                var serif = new PdfUnicodeTrueTypeFont(stream, 12, true);
+                var first = new PdfFormattedTextBlock("Plain Helvetica words ", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12));
+                first.TextColor = new PdfBrush(PdfRgbColor.Red);
+                var second = new PdfFormattedTextBlock("then serif words in blue", serif);
+                second.TextColor = new PdfBrush(PdfRgbColor.Blue);
+                var content = new PdfFormattedContent();
+                content.Paragraphs.Add(new PdfFormattedParagraph(first, second));
+
+                pdf = SavePage(page => page.Graphics.DrawFormattedContent(content, 50, 50, 400, 300));
+            }
+
+            string text = Text(pdf);
+            Assert.Contains("Plain Helvetica words", text);
+            Assert.Contains("serif words in blue", text);
+            string fonts = Fonts(pdf);
+            Assert.Contains("Helvetica", fonts);
+            Assert.Contains("DejaVuSerif", fonts);
+        }
+    }
+}

@@ -1,0 +1,178 @@
+using System.Diagnostics;
+using System.Text;
+using Mivoza.Pdf.Graphics.Svg;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests
+{
+    public class XmlTests
+    {
+        const string Shapes =
+            "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='200'>" +
+            "<defs><clipPath id='c'><rect x='160' y='160' width='20' height='20'/></clipPath></defs>" +
+            "<rect x='10' y='10' width='60' height='40' fill='#ff0000'/>" +
+            "<circle cx='150' cy='40' r='25' fill='#0000ff'/>" +
+            "<path d='M 10 120 L 70 120 L 40 180 Z' fill='#00ff00'/>" +
+            "<g transform='translate(100,100)'><rect x='10' y='10' width='40' height='40' style='fill:#ffff00'/></g>" +
+            "<rect x='150' y='150' width='50' height='50' fill='#ff00ff' clip-path='url(#c)'/>" +
+            "</svg>";
+
+        static PdfSvgDrawing Svg(string text)
+        {
+            return new PdfSvgDrawing(new MemoryStream(Encoding.UTF8.GetBytes(text)));
+        }
+
+        // Renders page 1 at 72 dpi (1 point = 1 pixel) and returns a pixel reader.
+        static Func<int, int, (int R, int G, int B)> Render(byte[] pdf)
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllBytes(Path.Combine(dir, "a.pdf"), pdf);
+            Process p = Process.Start(new ProcessStartInfo("pdftoppm", "-r 72 -f 1 -l 1 -singlefile a.pdf out") { WorkingDirectory = dir });
+            p.WaitForExit();
+            byte[] ppm = File.ReadAllBytes(Path.Combine(dir, "out.ppm"));
+            Directory.Delete(dir, true);
+            // P6 header: magic, width, height, maxval, each followed by one white-space byte.
+            int pos = 0;
+            string[] fields = new string[4];
+            for (int i = 0; i < 4; i++)
+            {
+                int start = pos;
+                while (!char.IsWhiteSpace((char)ppm[pos])) pos++;
+                fields[i] = Encoding.ASCII.GetString(ppm, start, pos - start);
+                pos++;
+            }
+            int width = int.Parse(fields[1]);
+            int offset = pos;
+            return (x, y) =>
+            {
+                int k = offset + 3 * (y * width + x);
+                return (ppm[k], ppm[k + 1], ppm[k + 2]);
+            };
+        }
+
+        [Fact]
+        public void SvgShapesAreDrawnInPlace()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfSvgDrawing svg = Svg(Shapes);
+            svg.RenderSvgDrawing();
+            page.Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            var pixel = Render(output.ToArray());
+            Assert.Equal((255, 0, 0), pixel(40, 30));       // rect
+            Assert.Equal((0, 0, 255), pixel(150, 40));      // circle
+            Assert.Equal((0, 255, 0), pixel(40, 130));      // path
+            Assert.Equal((255, 255, 0), pixel(130, 130));   // group transform + style attribute
+            Assert.Equal((255, 0, 255), pixel(170, 170));   // inside the clip path
+            Assert.Equal((255, 255, 255), pixel(155, 155)); // clipped away
+            Assert.Equal((255, 255, 255), pixel(100, 70));  // background
+        }
+
+        [Fact]
+        public void SvgPaintComesFromParentsAndStyleSheetAndViewBoxScales()
+        {
+            // The viewBox is drawn at twice its size; the first rectangle takes the group's fill,
+            // the second its class rule, the third the element rule of the style sheet.
+            string text =
+                "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100' viewBox='0 0 100 50'>" +
+                "<style>/* rules */ .blue { fill: #0000ff } circle { fill: #00ff00 }</style>" +
+                "<g fill='#ff0000'><rect x='0' y='0' width='20' height='20'/><rect class='blue' x='30' y='0' width='20' height='20'/></g>" +
+                "<circle cx='80' cy='10' r='10'/>" +
+                "</svg>";
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfSvgDrawing svg = Svg(text);
+            page.Graphics.DrawFormXObject(svg, 0, 0, 200, 100);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            var pixel = Render(output.ToArray());
+            Assert.Equal((255, 0, 0), pixel(30, 30));
+            Assert.Equal((0, 0, 255), pixel(90, 30));
+            Assert.Equal((0, 255, 0), pixel(160, 20));
+            Assert.Equal((255, 255, 255), pixel(50, 60));
+        }
+
+        [Fact]
+        public void XmpTitleAndAuthorAreReadBackAfterLoading()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "Quarterly <report>";
+            document.DocumentInformation.Author = "Ann Example";
+            document.XmpMetadata = new PdfXmpMetadata();
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal("Quarterly <report>", XmpValue(loaded, "//dc:title/rdf:Alt/rdf:li"));
+            Assert.Equal("Ann Example", XmpValue(loaded, "//dc:creator/rdf:Seq/rdf:li"));
+        }
+
+        [Fact]
+        public void XmpPacketIsReusedAndUpdatedOnTheNextSave()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "First";
+            document.XmpMetadata = new PdfXmpMetadata();
+            document.XmpMetadata.Metadata =
+                "<x:xmpmeta xmlns:x='adobe:ns:meta/'><rdf:RDF xmlns:rdf='http://www.w3.org/1999/02/22-rdf-syntax-ns#'>" +
+                "<rdf:Description rdf:about='' xmlns:dc='http://purl.org/dc/elements/1.1/'><dc:rights>Kept</dc:rights></rdf:Description>" +
+                "</rdf:RDF></x:xmpmeta>";
+            MemoryStream first = new MemoryStream();
+            document.Save(first);
+
+            // The packet the library wrote is read again when the loaded document is saved.
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(first.ToArray()));
+            loaded.DocumentInformation.Title = "Second";
+            MemoryStream second = new MemoryStream();
+            loaded.Save(second);
+
+            PdfFixedDocument reloaded = new PdfFixedDocument(new MemoryStream(second.ToArray()));
+            Assert.Equal("Second", XmpValue(reloaded, "//dc:title/rdf:Alt/rdf:li"));
+            Assert.Equal("Kept", XmpValue(reloaded, "//dc:rights"));
+            Assert.Equal(1, XmpCount(reloaded, "//dc:title"));
+        }
+
+        static System.Xml.XmlNodeList XmpNodes(PdfFixedDocument document, string path)
+        {
+            string text = document.XmpMetadata.Metadata;
+            System.Xml.XmlDocument xmp = new System.Xml.XmlDocument();
+            xmp.LoadXml(text);
+            var ns = new System.Xml.XmlNamespaceManager(xmp.NameTable);
+            ns.AddNamespace("dc", "http://purl.org/dc/elements/1.1/");
+            ns.AddNamespace("rdf", "http://www.w3.org/1999/02/22-rdf-syntax-ns#");
+            return xmp.SelectNodes(path, ns);
+        }
+
+        static string XmpValue(PdfFixedDocument document, string path)
+        {
+            return XmpNodes(document, path)[0].InnerText;
+        }
+
+        static int XmpCount(PdfFixedDocument document, string path)
+        {
+            return XmpNodes(document, path).Count;
+        }
+
+        [Fact]
+        public void SvgWithoutUsableSizeOrSvgRootIsHandledAsTheCodeSays()
+        {
+            // Width and height that give no positive size, and no viewBox: nothing is drawn and
+            // the form keeps its 1x1 size.
+            PdfSvgDrawing svg = Svg("<svg width='-5' height='abc'><rect width='10' height='10'/></svg>");
+            svg.RenderSvgDrawing();
+            Assert.Equal(1, svg.Width);
+            Assert.Equal(1, svg.Height);
+
+            // A root element other than svg is rejected.
+            Assert.Throws<ArgumentException>(() => Svg("<html/>"));
+        }
+    }
+}
