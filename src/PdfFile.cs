@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -23,7 +24,8 @@ namespace Mivoza.Pdf
         private static int lastSaveContextId;
 
         /// <summary>
-        /// Creates a new, empty file: a catalog with an empty page tree.
+        /// Creates a new, empty file: a catalog with an empty page tree, and an information
+        /// dictionary.
         /// </summary>
         public PdfFile()
         {
@@ -37,7 +39,11 @@ namespace Mivoza.Pdf
             pages[PdfNames.Count] = new PdfCosNumber(0);
             PdfCatalog[PdfNames.Pages] = pages;
 
+            // A new file gets an information dictionary that tells when it was created.
+            PdfCosDictionaryContainer info = new PdfCosDictionaryContainer();
+            info[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
             Trailer = new PdfCosDictionary();
+            Trailer[PdfNames.Info] = info;
         }
 
         /// <summary>

@@ -309,8 +309,10 @@ namespace Mivoza.Pdf
 
 
             // The stream is truncated before writing so that no bytes of the longer earlier packet
-            // are left after the new trailer.
+            // are left after the new trailer. As in the Metadata setter, the filter entry goes:
+            // the packet is written as plain UTF-8.
             _stream.InternalStream.SetLength(0);
+            _stream[PdfNames.Filter] = null;
 
             // The packet header is written as UTF-8 bytes before the XML so that it sits outside
             // the element tree; the stream was emptied just above, so the header always opens the

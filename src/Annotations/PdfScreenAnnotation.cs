@@ -54,6 +54,8 @@ namespace Mivoza.Pdf.Annotations
                 internal PdfScreenAnnotation(PdfCosDictionary currentUrl)
                                 : base(currentUrl)
 		{
+			this.annotationType = PdfAnnotationType.Screen;
+
 			// When the dictionary has no A entry, handlerEnabled stays null. The media getters
 			// then return their defaults and the setters do nothing.
 			PdfCosDictionary jsObject = currentUrl[PdfNames.A] as PdfCosDictionary;

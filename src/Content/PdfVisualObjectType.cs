@@ -1,19 +1,14 @@
 namespace Mivoza.Pdf.Content
 {
 	/// <summary>
-	/// Specifies the kind of a visual object on a page.
+	/// Specifies the kind of a visual object on a page. A path object keeps the default value, Path.
 	/// </summary>
 	public enum PdfVisualObjectType
 	{
 		/// <summary>
-		/// An image.
+		/// A path.
 		/// </summary>
-		Image,
-
-		/// <summary>
-		/// A form XObject.
-		/// </summary>
-		FormXObject,
+		Path = 0,
 
 		/// <summary>
 		/// A piece of text.
@@ -21,13 +16,18 @@ namespace Mivoza.Pdf.Content
 		Text,
 
 		/// <summary>
-		/// A path.
+		/// An image.
 		/// </summary>
-		Path,
+		Image,
 
 		/// <summary>
 		/// A shading.
 		/// </summary>
-		Shading
+		Shading,
+
+		/// <summary>
+		/// A form XObject.
+		/// </summary>
+		FormXObject
 	}
 }

@@ -25,6 +25,26 @@ namespace Mivoza.Pdf.Forms
 		}
 
 		/// <summary>
+		/// Lists the fields that the /CO array of a loaded form names, without changing the array.
+		/// </summary>
+		internal void Load(PdfFieldCollection fields)
+		{
+			base.ClearItems();
+			PdfCosArray fieldsArray = document.CosObject[PdfNames.CO] as PdfCosArray;
+			for (int i = 0; fieldsArray != null && i < fieldsArray.Length; i++)
+			{
+				for (int j = 0; j < fields.Count; j++)
+				{
+					if (fields[j].ReplacePackage == fieldsArray[i])
+					{
+						base.InsertItem(Count, fields[j]);
+						break;
+					}
+				}
+			}
+		}
+
+		/// <summary>
 		/// Inserts a field as a calculated field at the specified index.
 		/// </summary>
 		/// <param name="index">The index at which the field should be inserted.</param>

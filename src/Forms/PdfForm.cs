@@ -260,6 +260,8 @@ namespace Mivoza.Pdf.Forms
             {
                 VectorToken.SaveIcon(kids, m_fields);
             }
+            // The calculated fields are the loaded fields that /CO names, in its order.
+            m_calculatedFields.Load(m_fields);
             //-----find page for the widget, becouse Page property is not mandatory element------
             for (int i = 0; i < m_fields.Count; i++)
             {

@@ -26,6 +26,14 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
+        /// Gets whether numbers are read most significant byte first.
+        /// </summary>
+        internal bool BigEndian
+        {
+            get { return bigEndian; }
+        }
+
+        /// <summary>
         /// Reads one byte; -1 at the end of the stream.
         /// </summary>
         internal int ReduceTemplate()

@@ -531,14 +531,15 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 for (int il = 0; il < this.currentColor.Count; il++)
                                 {
-                                    this.EnableResource(new MemoryStream(this.currentColor[il]), addressPosition, alphaData).WriteTo(pdfBlockStream);
+                                    this.EnableResource(new MemoryStream(this.SwapSamples(this.currentColor[il])), addressPosition, alphaData).WriteTo(pdfBlockStream);
                                 }
                             }
                             else
                             {
                                 for (int im = 0; im < this.currentColor.Count; im++)
                                 {
-                                    pdfBlockStream.Write(this.currentColor[im], 0, this.currentColor[im].Length);
+                                    byte[] strip = this.SwapSamples(this.currentColor[im]);
+                                    pdfBlockStream.Write(strip, 0, strip.Length);
                                 }
                             }
                             pdfBlockStream.Position = 0L;
@@ -565,7 +566,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             for (int ec = 0; ec < this.currentColor.Count; ec++)
                             {
-                                PdfBlockStream fileChannel = PluginHelper.ReduceTemplate(new MemoryStream(this.currentColor[ec]));
+                                PdfBlockStream fileChannel = new PdfBlockStream(new MemoryStream(this.SwapSamples(PluginHelper.ReduceTemplate(new MemoryStream(this.currentColor[ec])).ToArray())));
                                 if (dataMap == 2)
                                 {
                                     PdfBlockStream unpredicted = new PdfBlockStream();
@@ -598,7 +599,7 @@ namespace Mivoza.Pdf.NetStandard
                             for (int bf = 0; bf < this.currentColor.Count; bf++)
                             {
                                 testDefinition.Initialize(null, false);
-                                PdfBlockStream imageStream = testDefinition.AllocateStream(new MemoryStream(this.currentColor[bf]));
+                                PdfBlockStream imageStream = new PdfBlockStream(new MemoryStream(this.SwapSamples(testDefinition.AllocateStream(new MemoryStream(this.currentColor[bf])).ToArray())));
                                 if (dataMap == 2)
                                 {
                                     PdfBlockStream pdfBlockStream2 = new PdfBlockStream();
@@ -711,6 +712,25 @@ namespace Mivoza.Pdf.NetStandard
                 stream[PdfNames.SMask] = alphaStream;
             }
             return stream;
+        }
+
+        /// <summary>
+        /// 16-bit samples of a little-endian file, swapped into the big-endian order PDF reads;
+        /// other data is returned as it is.
+        /// </summary>
+        private byte[] SwapSamples(byte[] data)
+        {
+            if (this.pathID == null || this.pathID[0] != 16 || this.namesInstance.BigEndian)
+            {
+                return data;
+            }
+            byte[] swapped = new byte[data.Length];
+            for (int i = 0; i + 1 < data.Length; i += 2)
+            {
+                swapped[i] = data[i + 1];
+                swapped[i + 1] = data[i];
+            }
+            return swapped;
         }
 
         private PdfBlockStream EnableResource(Stream enableContext, DriveOptions dataMap, Stream addressPosition)

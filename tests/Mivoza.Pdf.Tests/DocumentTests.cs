@@ -173,5 +173,37 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("2", Run("qpdf", "--show-npages {pdf}", pdf).Trim());
             Assert.Contains("Page 2", Run("pdftotext", "{pdf} -", pdf));
         }
+
+        [Fact]
+        public void StreamingSaveWritesEachPageAsItIsDone()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            PdfBrush brush = new PdfBrush(new PdfRgbColor(0, 0, 0));
+
+            PdfPage early = document.Pages.Add();
+            Assert.Throws<InvalidOperationException>(() => early.Save());
+
+            using (MemoryStream stream = new MemoryStream())
+            {
+                document.BeginSave(stream);
+                early.Graphics.DrawString("Streamed 1", font, brush, 72, 72);
+                early.Save();
+                long afterFirstPage = stream.Length;
+                Assert.Contains("Streamed 1", Encoding.Latin1.GetString(stream.ToArray()));
+
+                PdfPage second = document.Pages.Add();
+                second.Graphics.DrawString("Streamed 2", font, brush, 72, 72);
+                second.Save();
+                Assert.True(stream.Length > afterFirstPage);
+                document.EndSave();
+
+                byte[] pdf = stream.ToArray();
+                Run("qpdf", "--check {pdf}", pdf);
+                string text = Run("pdftotext", "{pdf} -", pdf);
+                Assert.Contains("Streamed 1", text);
+                Assert.Contains("Streamed 2", text);
+            }
+        }
     }
 }

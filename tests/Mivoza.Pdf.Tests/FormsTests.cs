@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Tests
                 new PdfSquareAnnotation(), new PdfCircleAnnotation(), new PdfPolygonAnnotation(), new PdfPolylineAnnotation(),
                 new PdfInkAnnotation(), new PdfTextMarkupAnnotation(), new PdfRubberStampAnnotation(),
                 new PdfFileAttachmentAnnotation("a.txt", Encoding.ASCII.GetBytes("attached")), new PdfSoundAnnotation(),
-                new PdfRedactionAnnotation(),
+                new PdfRedactionAnnotation(), new PdfScreenAnnotation(), new PdfRichMediaAnnotation(), new Pdf3DAnnotation(),
             };
             for (int i = 0; i < annotations.Length; i++)
             {
@@ -247,6 +247,28 @@ namespace Mivoza.Pdf.Tests
             cms.Decode(contents);
             cms.CheckSignature(true);
             Assert.Equal(certificate.Thumbprint, cms.SignerInfos[0].Certificate.Thumbprint);
+        }
+
+        [Fact]
+        public void CertifiedDocumentKeepsItsPermissionsAndLoadsItsSigner()
+        {
+            using RSA key = RSA.Create(2048);
+            CertificateRequest request = new CertificateRequest("CN=Forms Test Certifier", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfSignatureField field = new PdfSignatureField("certification");
+            page.Fields.Add(field);
+            field.Signature = new PdfDigitalSignature { Certificate = certificate };
+            document.CertifyDocument(field, PdfDigitalSignatureAllowedChanges.FillingForms);
+
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream);
+
+            Assert.Matches(@"/TransformMethod\s*/DocMDP", Encoding.ASCII.GetString(stream.ToArray()));
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(stream.ToArray()));
+            PdfComputedDigitalSignature signature = Assert.IsType<PdfComputedDigitalSignature>(((PdfSignatureField)loaded.Form.Fields["certification"]).Signature);
+            Assert.Equal(certificate.Thumbprint, signature.Certificate.Thumbprint);
         }
 
         [Fact]

@@ -123,11 +123,12 @@ namespace Mivoza.Pdf.Tests
         [InlineData("jpeg", ".jpg", "jpeg")]
         [InlineData("gif", ".gif", "image")]
         [InlineData("jpeg2000", ".jp2", "jpx")]
+        [InlineData("xljpeg", ".jpg", "jpeg")]
         public void ImageIsEmbeddedWithItsSizeAndFilter(string kind, string extension, string encoding)
         {
             // The comment extension of the GIF holds bytes that also start blocks (, ; !).
             Stream stream = MakeImage("-size 40x20 xc:red -depth 8 -set comment \"a,b;c!d\"", extension);
-            PdfImage image = kind == "jpeg" ? new PdfJpegImage(stream) : kind == "gif" ? new PdfGifImage(stream) : (PdfImage)new PdfJpeg2000Image(stream);
+            PdfImage image = kind == "jpeg" ? new PdfJpegImage(stream) : kind == "gif" ? new PdfGifImage(stream) : kind == "xljpeg" ? new PdfXLJpegImage(stream) : (PdfImage)new PdfJpeg2000Image(stream);
             Assert.Equal(40, image.Width);
             Assert.Equal(20, image.Height);
 
@@ -172,16 +173,20 @@ namespace Mivoza.Pdf.Tests
             stream.Position = 0;
             PdfTiffImage second = new PdfTiffImage(stream, 1);
             Assert.Equal(2, first.FrameCount);
+            // The XL image reads its strips from the stream only when the file is saved.
+            PdfXLTiffImage large = new PdfXLTiffImage(stream, 1, false);
 
             string pdf = Save(graphics =>
             {
                 graphics.DrawImage(first, 10, 10, 80, 40);
                 graphics.DrawImage(second, 10, 100, 60, 20);
+                graphics.DrawImage(large, 10, 200, 60, 20);
             });
 
-            Assert.Equal(new[] { "40x20", "30x10" }, ListImages(pdf).Select(row => row[3] + "x" + row[4]).ToArray());
+            Assert.Equal(new[] { "40x20", "30x10", "30x10" }, ListImages(pdf).Select(row => row[3] + "x" + row[4]).ToArray());
             Assert.Equal("255,0,0", Pixel(pdf, 0, 39, 19));
             Assert.Equal("0,0,255", Pixel(pdf, 1, 29, 9));
+            Assert.Equal("0,0,255", Pixel(pdf, 2, 29, 9));
         }
 
         [Fact]

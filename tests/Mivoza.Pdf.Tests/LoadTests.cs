@@ -1,121 +1,178 @@
+using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Mivoza.Pdf.Core.Cos;
+using System.Text.RegularExpressions;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
-using Mivoza.Pdf.NetStandard;
+using Mivoza.Pdf.Utilities;
 using Xunit;
 
 namespace Mivoza.Pdf.Tests
 {
-    /// <summary>
-    /// Reading existing files. The test data: qpdf-objstm.pdf has two pages (300 x 200, text
-    /// "First page" and "Second page"), two outline items and /Info Title "Load test", written by
-    /// qpdf with a cross-reference stream, an object stream and Flate; qpdf-aes256.pdf is the same
-    /// file encrypted by qpdf with AES-256 (R6, user password "user", owner password "owner").
-    /// </summary>
     public class LoadTests
     {
+        // Two pages (300 x 200, the second rotated), two outline items, a link on page 1 to page 2,
+        // and /Info Title "Load test": written by qpdf with a cross-reference stream and an object
+        // stream. The second file is the same, encrypted by qpdf with AES-256 (R6, user "user",
+        // owner "owner").
         private static string Data(string name, [CallerFilePath] string source = "")
         {
             return Path.Combine(Path.GetDirectoryName(source), "Data", "load", name);
         }
 
-        /// <summary>
-        /// Opens and loads a file the way PdfFile does.
-        /// </summary>
-        private static EditorInfo Load(byte[] pdf, string password = null)
+        private static MemoryStream Open(string name)
         {
-            EditorInfo parser = new EditorInfo(new MemoryStream(pdf));
-            if (!parser.HideTemplate())
+            return new MemoryStream(File.ReadAllBytes(Data(name)));
+        }
+
+        private static byte[] Save(PdfFixedDocument document)
+        {
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            return output.ToArray();
+        }
+
+        private static void QpdfCheck(byte[] pdf, string password = null)
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, pdf);
+            ProcessStartInfo start = new ProcessStartInfo("qpdf") { RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add("--check");
+            if (password != null)
             {
-                parser.ConnectCondition(0);
+                start.ArgumentList.Add("--password=" + password);
             }
-            parser.AttachConnection(password);
-            parser.TestFile();
-            parser.ClearVector();
-            parser.FormatNode();
-            parser.SplitLine();
-            parser.DisconnectContext();
-            parser.RegisterBuilder();
-            return parser;
+            start.ArgumentList.Add(path);
+            using (Process qpdf = Process.Start(start))
+            {
+                string output = qpdf.StandardOutput.ReadToEnd() + qpdf.StandardError.ReadToEnd();
+                qpdf.WaitForExit();
+                File.Delete(path);
+                Assert.True(qpdf.ExitCode == 0, output);
+            }
         }
 
-        private static string Text(PdfCosObject value)
+        private static void AssertQpdfFile(PdfFixedDocument document)
         {
-            return Encoding.ASCII.GetString(((PdfCosString)value).BinaryValue);
-        }
-
-        private static void AssertQpdfFile(EditorInfo parser)
-        {
-            Assert.Equal(2, parser.TotalPageCount);
-            Assert.Equal("Load test", Text(parser.RemoveReference["/Title"]));
-            PdfCosStream contents = (PdfCosStream)((PdfCosDictionary)parser.BuildStore[1])["/Contents"];
-            Assert.Contains("(Second page) Tj", Encoding.ASCII.GetString(contents.DecodedStream.ToArray()));
-
-            PdfCosDictionary outline = (PdfCosDictionary)((PdfCosDictionary)parser.Root["/Outlines"])["/First"];
-            Assert.Equal("Chapter One", Text(outline["/Title"]));
-            Assert.Equal("Chapter Two", Text(((PdfCosDictionary)outline["/Next"])["/Title"]));
-            // Indirect references are replaced by the objects: the destination is the page itself.
-            Assert.Same(parser.BuildStore[0], ((PdfCosArray)outline["/Dest"])[0]);
+            Assert.Equal(2, document.Pages.Count);
+            Assert.Equal(300, document.Pages[0].Width);
+            Assert.Equal(90, document.Pages[1].Rotation);
+            Assert.Equal("Load test", document.DocumentInformation.Title);
+            Assert.Equal(new[] { "Chapter One", "Chapter Two" }, document.Outline.Select(o => o.Title));
         }
 
         [Fact]
-        public void ReadsFileWithCrossReferenceAndObjectStreams()
+        public void LoadsFileOfAnotherProducer()
         {
-            AssertQpdfFile(Load(File.ReadAllBytes(Data("qpdf-objstm.pdf"))));
+            AssertQpdfFile(new PdfFixedDocument(Open("qpdf-objstm.pdf")));
         }
 
-        private const string Original =
-            "%PDF-1.4\n" +
-            "1 0 obj << /Type /Catalog /Pages 2 0 R >> endobj\n" +
-            "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 400 300] >> endobj\n" +
-            "3 0 obj << /Type /Page /Parent 2 0 R >> endobj\n" +
-            "4 0 obj << /Title (Old) >> endobj\n";
+        [Fact]
+        public void LoadsFileTheLibrarySaved()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation { Title = "Saved here" };
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Save(document)));
+
+            Assert.Equal(document.Pages.Count, loaded.Pages.Count);
+            Assert.Equal(612, loaded.Pages[1].Width);
+            Assert.Equal("Saved here", loaded.DocumentInformation.Title);
+        }
+
+        [Fact]
+        public void ModifiedFileSavesAndLoadsAgain()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Open("qpdf-objstm.pdf"));
+            document.DocumentInformation.Title = "Edited";
+            document.Pages.Add();
+            byte[] saved = Save(document);
+
+            QpdfCheck(saved);
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(saved));
+            Assert.Equal(3, loaded.Pages.Count);
+            Assert.Equal("Edited", loaded.DocumentInformation.Title);
+            Assert.Equal(2, loaded.Outline.Count);
+        }
 
         [Fact]
         public void NewestIncrementalUpdateWins()
         {
-            StringBuilder file = new StringBuilder(Original);
-            int[] offsets = { 9, Original.IndexOf("2 0 obj"), Original.IndexOf("3 0 obj"), Original.IndexOf("4 0 obj") };
-            int xref = file.Length;
-            file.Append("xref\n0 5\n0000000000 65535 f \n");
-            foreach (int offset in offsets)
-            {
-                file.Append(offset.ToString("D10") + " 00000 n \n");
-            }
-            file.Append("trailer << /Size 5 /Root 1 0 R /Info 4 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
-            int update = file.Length;
-            file.Append("4 0 obj << /Title (New) >> endobj\n");
-            int xref2 = file.Length;
-            file.Append("xref\n4 1\n" + update.ToString("D10") + " 00000 n \n");
-            file.Append("trailer << /Size 5 /Root 1 0 R /Info 4 0 R /Prev " + xref + " >>\nstartxref\n" + xref2 + "\n%%EOF\n");
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation { Title = "Old" };
+            string original = Encoding.Latin1.GetString(Save(document));
 
-            EditorInfo parser = Load(Encoding.ASCII.GetBytes(file.ToString()));
+            // An update section that gives the /Info object a new title.
+            int info = int.Parse(Regex.Match(original, @"/Info (\d+) 0 R").Groups[1].Value);
+            string root = Regex.Match(original, @"/Root (\d+ \d+ R)").Groups[1].Value;
+            int size = int.Parse(Regex.Match(original, @"/Size (\d+)").Groups[1].Value);
+            string previous = Regex.Match(original, @"startxref\s+(\d+)", RegexOptions.RightToLeft).Groups[1].Value;
+            StringBuilder update = new StringBuilder(original);
+            int offset = update.Length;
+            update.Append(info + " 0 obj\n<< /Title (New) >>\nendobj\n");
+            int xref = update.Length;
+            update.Append("xref\n" + info + " 1\n" + offset.ToString("D10") + " 00000 n \n");
+            update.Append("trailer\n<< /Size " + size + " /Root " + root + " /Info " + info + " 0 R /Prev " + previous + " >>\n");
+            update.Append("startxref\n" + xref + "\n%%EOF\n");
 
-            Assert.Equal("New", Text(parser.RemoveReference["/Title"]));
-            Assert.Equal(1, parser.TotalPageCount);
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(update.ToString())));
+            Assert.Equal("New", loaded.DocumentInformation.Title);
         }
 
         [Fact]
-        public void FileWithoutCrossReferenceIsRebuiltFromItsObjects()
+        public void FileWithBrokenCrossReferenceIsRebuilt()
         {
-            string file = Original + "trailer << /Root 1 0 R /Info 4 0 R /Size 5 >>\n%%EOF\n";
+            // No cross-reference section at all: the objects are found by scanning the file.
+            string text = "%PDF-1.4\n1 0 obj << /Type /Catalog /Pages 2 0 R >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n" +
+                "3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 400 300] >> endobj\n" +
+                "4 0 obj << /Title (Scanned) >> endobj\ntrailer << /Root 1 0 R /Info 4 0 R /Size 5 >>\n%%EOF\n";
 
-            EditorInfo parser = Load(Encoding.ASCII.GetBytes(file));
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(text)));
 
-            Assert.Equal(1, parser.TotalPageCount);
-            Assert.Equal("Old", Text(parser.RemoveReference["/Title"]));
+            Assert.Equal(400, Assert.Single(loaded.Pages).Width);
+            Assert.Equal("Scanned", loaded.DocumentInformation.Title);
         }
 
         [Fact]
-        public void FileEncryptedByAnotherProducerOpensWithUserAndOwnerPassword()
+        public void MergedFileHasPagesAndOutlinesOfBoth()
         {
-            byte[] encrypted = File.ReadAllBytes(Data("qpdf-aes256.pdf"));
+            MemoryStream output = new MemoryStream();
+            PdfMerger.MergeFiles(output, Open("qpdf-objstm.pdf"), Open("qpdf-objstm.pdf"));
 
-            AssertQpdfFile(Load(encrypted, "user"));
-            AssertQpdfFile(Load(encrypted, "owner"));
-            Assert.Throws<PdfInvalidPasswordException>(() => Load(encrypted, "wrong"));
+            QpdfCheck(output.ToArray());
+            PdfFixedDocument merged = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(4, merged.Pages.Count);
+            Assert.Equal(new[] { "Chapter One", "Chapter Two", "Chapter One", "Chapter Two" }, merged.Outline.Select(o => o.Title));
+            Assert.Equal(90, merged.Pages[3].Rotation);
+        }
+
+        [Fact]
+        public void InsertedFileLandsAtIndexWithLinksAndOutlinesFixed()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.Pages.Add();
+
+            document.InsertFile(1, 0, Open("qpdf-objstm.pdf"));
+
+            Assert.Equal(4, document.Pages.Count);
+            Assert.Equal(300, document.Pages[1].Width);
+            Assert.Equal(90, document.Pages[2].Rotation);
+            Assert.NotEqual(300, document.Pages[3].Width);
+            Assert.Equal("Chapter Two", document.Outline[1].Title);
+            // The link on the first inserted page and the second outline item go to the second
+            // inserted page.
+            Assert.Same(document.Pages[2], ((Destinations.PdfPageDirectDestination)document.Outline[1].Destination).Page);
+            Annotations.PdfLinkAnnotation link = (Annotations.PdfLinkAnnotation)document.Pages[1].Annotations[0];
+            Assert.Same(document.Pages[2], ((Destinations.PdfPageDirectDestination)link.Destination).Page);
+
+            byte[] saved = Save(document);
+            QpdfCheck(saved);
+            Assert.Equal(4, new PdfFixedDocument(new MemoryStream(saved)).Pages.Count);
         }
 
         public static IEnumerable<object[]> Handlers()
@@ -129,31 +186,32 @@ namespace Mivoza.Pdf.Tests
 
         [Theory]
         [MemberData(nameof(Handlers))]
-        public void EncryptedDataOpensWithUserAndOwnerPassword(PdfStandardSecurityHandler handler)
+        public void EncryptedFileOpensWithUserAndOwnerPassword(PdfStandardSecurityHandler handler)
         {
-            byte[] id = Encoding.ASCII.GetBytes("0123456789abcdef");
             handler.UserPassword = "user";
             handler.OwnerPassword = "owner";
-            handler.SelectMenuItem = id;
-            handler.FindProject();
-            byte[] text = Encoding.ASCII.GetBytes("BT /F1 12 Tf (Secret) Tj ET");
-            byte[] encryptedString = handler.DisableQueue(text, 7, 0);
-            Stream encryptedStream = handler.DisableQueue(new MemoryStream(text), 8, 0);
-            encryptedStream.Position = 0;
-            byte[] streamBytes = new byte[encryptedStream.Length];
-            encryptedStream.Read(streamBytes, 0, streamBytes.Length);
-            PdfCosDictionaryContainer encrypt = handler.RemoveDisk();
+            MemoryStream output = new MemoryStream();
+            PdfEncryptor.EncryptFile(Open("qpdf-objstm.pdf"), output, handler);
+            byte[] encrypted = output.ToArray();
 
-            foreach (string password in new[] { "user", "owner" })
-            {
-                PdfSecurityHandler reader = PdfStandardSecurityHandler.ResolveComponent(encrypt, id, password);
-                Assert.Equal(text, reader.ShowAddin(encryptedString, 7, 0));
-                Stream decrypted = reader.ShowAddin(new MemoryStream(streamBytes), 8, 0);
-                decrypted.Position = 0;
-                Assert.Equal(text, new BinaryReader(decrypted).ReadBytes(text.Length + 16));
-            }
-            Assert.NotEqual(text, encryptedString);
-            Assert.Throws<PdfInvalidPasswordException>(() => PdfStandardSecurityHandler.ResolveComponent(encrypt, id, "wrong"));
+            QpdfCheck(encrypted, "user");
+            QpdfCheck(encrypted, "owner");
+            AssertQpdfFile(new PdfFixedDocument(new MemoryStream(encrypted), "user"));
+            AssertQpdfFile(new PdfFixedDocument(new MemoryStream(encrypted), "owner"));
+            Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(new MemoryStream(encrypted), "wrong"));
+        }
+
+        [Fact]
+        public void FileEncryptedByAnotherProducerOpensAndDecrypts()
+        {
+            AssertQpdfFile(new PdfFixedDocument(Open("qpdf-aes256.pdf"), "user"));
+            AssertQpdfFile(new PdfFixedDocument(Open("qpdf-aes256.pdf"), "owner"));
+            Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(Open("qpdf-aes256.pdf"), "wrong"));
+
+            MemoryStream output = new MemoryStream();
+            PdfEncryptor.DecryptFile(Open("qpdf-aes256.pdf"), "owner", output);
+            QpdfCheck(output.ToArray());
+            AssertQpdfFile(new PdfFixedDocument(new MemoryStream(output.ToArray())));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Tests
     /// Text and fonts: each kind of font drawn on a page, read back with poppler-utils
     /// (pdftotext, pdffonts). Fonts come from Debian's fonts-dejavu-core and fonts-urw-base35.
     /// </summary>
-    public class TextTests
+    public class TextTests : IDisposable
     {
         const string DejaVu = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
         const string DejaVuSerif = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
@@ -27,12 +27,21 @@ namespace Mivoza.Pdf.Tests
             return output;
         }
 
-        static string SavePage(Action<PdfPage> draw)
+        readonly List<string> files = new List<string>();
+
+        public void Dispose()
+        {
+            foreach (string file in files)
+                File.Delete(file);
+        }
+
+        string SavePage(Action<PdfPage> draw)
         {
             var document = new PdfFixedDocument();
             PdfPage page = document.Pages.Add();
             draw(page);
             string path = Path.Combine(Path.GetTempPath(), "text-" + Guid.NewGuid().ToString("N") + ".pdf");
+            files.Add(path);
             using (var file = File.Create(path))
                 document.Save(file);
             return path;
@@ -93,6 +102,22 @@ namespace Mivoza.Pdf.Tests
             // The subset tag, CID TrueType, embedded, subset, with ToUnicode.
             Assert.Matches(@"[A-Z]{6}\+DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", Fonts(pdf));
             Assert.True(new FileInfo(pdf).Length < new FileInfo(DejaVu).Length / 2);
+        }
+
+        [Fact]
+        public void SubsetKeepsTheComponentsOfCompositeGlyphs()
+        {
+            // In DejaVuSans ž and Ё are composite glyphs (z + caron, Е + dieresis) whose parts are
+            // not drawn themselves: a subset without the parts would draw nothing.
+            string pdf;
+            using (var stream = File.OpenRead(DejaVu))
+            {
+                var font = new PdfUnicodeTrueTypeFont(stream, 40, true);
+                pdf = SavePage(page => page.Graphics.DrawString("žЁ", font, new PdfBrush(PdfRgbColor.Black), 50, 50));
+            }
+
+            Assert.Contains("žЁ", Text(pdf));
+            Assert.True(DarkPixels(pdf) > 20);
         }
 
         /// <summary>
@@ -233,6 +258,19 @@ namespace Mivoza.Pdf.Tests
             string fonts = Fonts(pdf);
             Assert.Contains("Helvetica", fonts);
             Assert.Contains("DejaVuSerif", fonts);
+        }
+
+        [Fact]
+        public void FormattedContentDrawnWithoutWidthIsNotWrapped()
+        {
+            // The 3 argument overload passes width 0: unrestricted, lines break at "\n" only.
+            var content = new PdfFormattedContent();
+            content.Paragraphs.Add(new PdfFormattedParagraph("a rather long first line of words that is not wrapped\nsecond line", new PdfStandardFont(PdfStandardFontFace.Helvetica, 10)));
+            string pdf = SavePage(page => page.Graphics.DrawFormattedContent(content, 20, 20));
+
+            string[] lines = Text(pdf).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            Assert.Equal("a rather long first line of words that is not wrapped", lines[0]);
+            Assert.Equal("second line", lines[1]);
         }
     }
 }

@@ -120,11 +120,19 @@ namespace Mivoza.Pdf.Tests
             document.Pages.Add();
             document.DocumentInformation = new PdfDocumentInformation();
             document.DocumentInformation.Title = "First";
-            document.XmpMetadata = new PdfXmpMetadata();
-            document.XmpMetadata.Metadata =
+            // An earlier packet, Flate-compressed as other producers store it.
+            byte[] packet = Encoding.UTF8.GetBytes(
                 "<x:xmpmeta xmlns:x='adobe:ns:meta/'><rdf:RDF xmlns:rdf='http://www.w3.org/1999/02/22-rdf-syntax-ns#'>" +
                 "<rdf:Description rdf:about='' xmlns:dc='http://purl.org/dc/elements/1.1/'><dc:rights>Kept</dc:rights></rdf:Description>" +
-                "</rdf:RDF></x:xmpmeta>";
+                "</rdf:RDF></x:xmpmeta>");
+            MemoryStream compressed = new MemoryStream();
+            using (var zlib = new System.IO.Compression.ZLibStream(compressed, System.IO.Compression.CompressionLevel.Optimal, true))
+            {
+                zlib.Write(packet, 0, packet.Length);
+            }
+            document.XmpMetadata = new PdfXmpMetadata();
+            document.XmpMetadata.CosDictionary[Mivoza.Pdf.Core.PdfNames.Filter] = Mivoza.Pdf.Core.PdfNames.FlateDecode;
+            document.XmpMetadata.CosDictionary.Stream = compressed.ToArray();
             MemoryStream first = new MemoryStream();
             document.Save(first);
 

@@ -44,11 +44,6 @@ namespace Mivoza.Pdf.Core.Xml
             return this.value.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return this.value;
-        }
-
         private string value;
         private string prefix;
         private string localName;

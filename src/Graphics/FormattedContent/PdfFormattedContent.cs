@@ -59,10 +59,22 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		}
 
 		/// <summary>
-		/// Breaks the paragraphs into lines that fit the width.
+		/// Breaks the paragraphs into lines that fit the width. A width of 0 keeps the width of the
+		/// last layout, or, with none, leaves the width unrestricted: lines break only at manual
+		/// breaks and the width is that of the widest line.
 		/// </summary>
 		internal DeviceCollection ReduceContext(double width)
 		{
+			if (width <= 0)
+			{
+				width = this.layoutWidth;
+				if (width <= 0)
+				{
+					DeviceCollection unrestricted = this.ReduceContext(double.MaxValue);
+					for (int i = 0; i < unrestricted.Count; i++)
+						width = Math.Max(width, unrestricted[i].Width - this.Available(unrestricted[i], 0));
+				}
+			}
 			this.layoutWidth = width;
 			this.lines = new DeviceCollection();
 
@@ -174,6 +186,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		internal void ClearWordWrapState()
 		{
 			this.lines = null;
+			this.layoutWidth = 0;
 		}
 
 		/// <summary>
@@ -191,6 +204,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 			PdfFormattedContent part = new PdfFormattedContent();
 			part.StructureElement = this.StructureElement;
+			part.layoutWidth = this.layoutWidth;
 			PdfFormattedParagraphCollection rest = new PdfFormattedParagraphCollection();
 			PdfFormattedParagraph current = null;
 			for (int i = 0; i < this.lines.Count; i++)
