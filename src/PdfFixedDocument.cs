@@ -1301,7 +1301,7 @@ namespace Mivoza.Pdf
         /// Writes the font subsets that are still pending into the fonts of every page, so that
         /// the font data is complete when the objects are written.
         /// </summary>
-        private void WritePendingFontSubsets()
+        internal void WritePendingFontSubsets()
         {
             if (m_pages != null)
             {

@@ -74,8 +74,10 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="op">Operator to add to content stream.</param>
 		public void AddOperator(PdfContentStreamOperator op)
 		{
-			// The operator serializes itself into the same stream the other methods write to.
+			// The operator serializes itself into the same stream the other methods write to, and
+			// ends without a separator, so one is written after it like the other methods do.
 			op.OrderToolbar(this.graphics.ReduceTemplate.InternalStream);
+			FileHelper.BatchBuildStream(this.graphics.ReduceTemplate.InternalStream, " ");
 		}
 
 		/// <summary>

@@ -103,16 +103,16 @@ namespace Mivoza.Pdf.Graphics
             // As this is code128C we need to pre-pend the start characters
             string startChar = new string((char)240, 1);
 
-            // Calculate the checksum and add it to the end of the data.
-            char[] checksum = this.GetCheckSumSymbols();
-
-            // Build the full string for encode.
-            string barcodeText = this.GetDataForChecksum();
-
             // Both the data and its check digit go through the set C encoding, and a further Code
-            // 128 checksum symbol follows them.
-            barcodeText = beginBar + startChar + this.GetDataToEncode(barcodeText) + checksum[0].ToString() + endBar;
-            return barcodeText;
+            // 128 checksum symbol follows them; it counts the leading character too.
+            string symbols = startChar + this.GetDataToEncode(this.GetDataForChecksum());
+            int sum = this.propStoreHeader[this.startSymbol].SaveIcon;
+            for (int i = 0; i < symbols.Length; i++)
+            {
+                sum += this.propStoreHeader[symbols[i]].SaveIcon * (i + 1);
+            }
+
+            return beginBar + symbols + this.GetSymbolByValue(sum % 103) + endBar;
         }
     }
 }

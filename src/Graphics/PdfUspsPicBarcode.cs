@@ -106,13 +106,16 @@ namespace Mivoza.Pdf.Graphics
 
             string specialChar = new string('\u00F0', 1);
 
-            char[] checkSumSymbols = GetCheckSumSymbols();
+            // FNC1, then the digits packed in pairs, then the modulo 103 check symbol of Code 128,
+            // which counts FNC1 too.
+            string symbols = specialChar + GetDataToEncode(GetDataForChecksum());
+            int sum = propStoreHeader[startSymbol].SaveIcon;
+            for (int i = 0; i < symbols.Length; i++)
+            {
+                sum += propStoreHeader[symbols[i]].SaveIcon * (i + 1);
+            }
 
-            string fd = GetDataForChecksum();
-
-            fd = startChar + specialChar + GetDataToEncode(fd) + checkSumSymbols[0] + stopChar;
-
-            return fd;
+            return startChar + symbols + GetSymbolByValue(sum % 103) + stopChar;
         }
     }
 }

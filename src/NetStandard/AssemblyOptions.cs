@@ -232,6 +232,13 @@ namespace Mivoza.Pdf.NetStandard
                             if (innerFont.UncheckConfig("/Encoding", "") == "/Identity-H")
                                 innerFont["/ToUnicode"] = fontSubset.BuildProject();
 
+                            // A font that is not embedded needs no more than its ToUnicode map.
+                            if (!fontSubset.Embedded)
+                            {
+                                innerFont[PdfCustomNames.trueTypeParserName] = null;
+                                continue;
+                            }
+
                             PdfBlockStream fontData = fontSubset.DisposeEditor();
                             bool isSubset = fontSubset.ShowAddin;
                             PdfBlockStream cidSet = fontSubset.ChangeReference;

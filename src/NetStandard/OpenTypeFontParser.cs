@@ -36,6 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 		private string fontName;
 
 		private bool subset = true;
+		private bool embedded;
 		private bool composite;
 		private SortedDictionary<int, bool> usedGlyphs = new SortedDictionary<int, bool>();
 		private SortedDictionary<int, string> glyphText = new SortedDictionary<int, string>();
@@ -79,6 +80,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get { return this.subset; }
 			set { this.subset = value; }
+		}
+
+		/// <summary>
+		/// Whether the font program is embedded.
+		/// </summary>
+		internal bool Embedded
+		{
+			get { return this.embedded; }
 		}
 
 		/// <summary>
@@ -531,13 +540,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Builds the font dictionary: a Type0 font with Identity-H encoding and a CIDFontType2
 		/// descendant when unicode is set, else a simple TrueType font in WinAnsiEncoding. An
-		/// embedded font carries this parser, so that the font program is written when the
-		/// document is saved.
+		/// embedded or unicode font carries this parser, so that the font program and the
+		/// ToUnicode map are written when the document is saved.
 		/// </summary>
 		internal PdfCosDictionary PrintXmlFile(bool embed, bool unicode)
 		{
 			this.SelectMenuItem();
 			this.composite = unicode;
+			this.embedded = embed;
 			string baseFont = "/" + this.fontName;
 			if (embed && this.subset)
 			{
@@ -612,7 +622,7 @@ namespace Mivoza.Pdf.NetStandard
 				font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 				font[PdfNames.FontDescriptor] = descriptor;
 			}
-			if (embed)
+			if (embed || unicode)
 			{
 				font[PdfCustomNames.trueTypeParserName] = new OutlineAttribute(this);
 			}

@@ -799,9 +799,9 @@ namespace Mivoza.Pdf.NetStandard
 			double baseline,
 			double width,
 			double height,
-			double theta,
 			double lineWidth,
-			double lineHeight)
+			double lineHeight,
+			double theta)
 		{
 			var x1 = left;
 			var y1 = baseline;
@@ -875,9 +875,9 @@ namespace Mivoza.Pdf.NetStandard
 			double baseline,
 			double width,
 			double height,
-			double theta,
 			double lineWidth,
-			double lineHeight)
+			double lineHeight,
+			double theta)
 		{
 			var kappa = 0.55;
 

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Standards
 		{
 			// Each call uses a new formatter, so the error list and profile flags start empty.
 			PdfAFormatter formatter = new PdfAFormatter(format);
-			document.RemoveReferenceToPageDictionary();
+			document.WritePendingFontSubsets();
 			formatter.ValidateCatalog(document.CosDictionary, true);
 			// Every check runs before this point, so a single exception reports all violations at
 			// once rather than only the first.

@@ -105,6 +105,20 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void UnicodeTrueTypeFontNotEmbeddedStillMapsItsTextToUnicode()
+        {
+            string pdf;
+            using (var stream = File.OpenRead(DejaVu))
+            {
+                var font = new PdfUnicodeTrueTypeFont(stream, 14, false);
+                pdf = SavePage(page => page.Graphics.DrawString("Ωμέγα", font, new PdfBrush(PdfRgbColor.Black), 50, 50));
+            }
+
+            Assert.Contains("Ωμέγα", Text(pdf));
+            Assert.Matches(@"DejaVuSans\s+CID TrueType\s+Identity-H\s+no\s+no\s+yes", Fonts(pdf));
+        }
+
+        [Fact]
         public void SubsetKeepsTheComponentsOfCompositeGlyphs()
         {
             // In DejaVuSans ž and Ё are composite glyphs (z + caron, Е + dieresis) whose parts are
@@ -271,6 +285,24 @@ namespace Mivoza.Pdf.Tests
             string[] lines = Text(pdf).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             Assert.Equal("a rather long first line of words that is not wrapped", lines[0]);
             Assert.Equal("second line", lines[1]);
+        }
+
+        [Fact]
+        public void BulletStaysApartFromTextOfTheSameStyle()
+        {
+            var font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 11);
+            var brush = new PdfBrush(PdfRgbColor.Black);
+            var bullet = new PdfFormattedTextBlock("- ", font) { TextColor = brush };
+            var paragraph = new PdfFormattedParagraph(new PdfFormattedTextBlock("Text in the bullet's font and brush that wraps onto more lines than one.", font) { TextColor = brush });
+            paragraph.Bullet = bullet;
+            var content = new PdfFormattedContent();
+            content.Paragraphs.Add(paragraph);
+            string pdf = SavePage(page => page.Graphics.DrawFormattedContent(content, 50, 50, 200, 200));
+
+            // Joined to the text, the bullet would make every later line as wide as the first.
+            Assert.Equal("- ", bullet.Text);
+            string[] lines = Text(pdf).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            Assert.Equal(new[] { "- Text in the bullet's font and brush that", "wraps onto more lines than one." }, lines);
         }
     }
 }

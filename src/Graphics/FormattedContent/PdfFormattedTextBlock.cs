@@ -364,8 +364,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				result = result && this.m_superscript.Count == 0 && this.m_subscript.Count == 0 && otherTextBlock.m_superscript.Count == 0 && otherTextBlock.m_subscript.Count == 0;
 			}
 
-			// A ReferenceService block is never replaceable, whatever the style comparison found.
-			if (block is ReferenceService)
+			// A ReferenceService block is never replaceable, whatever the style comparison found,
+			// and a paragraph's bullet is never joined with the text after it.
+			if (block is ReferenceService || this.TestFile)
 				result = false;
 			return result;
 		}

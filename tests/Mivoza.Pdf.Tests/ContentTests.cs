@@ -1,0 +1,163 @@
+using System.Diagnostics;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Redaction;
+using Mivoza.Pdf.Transforms;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests
+{
+    public class ContentTests
+    {
+        // A page with two lines of text, a red rectangle and a 2 x 1 RGB image (red, blue), saved and loaded.
+        private static PdfFixedDocument MakeLoadedPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            PdfBrush black = new PdfBrush(new PdfRgbColor(0, 0, 0));
+            page.Graphics.DrawString("First line of text", font, black, 72, 72);
+            page.Graphics.DrawString("Secret number 4711", font, black, 72, 100);
+            page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(255, 0, 0)), 72, 200, 100, 50);
+            PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[] { 255, 0, 0, 0, 0, 255 }));
+            image.Width = 2;
+            image.Height = 1;
+            image.BitsPerComponent = 8;
+            image.ColorSpace = new PdfRgbColorSpace();
+            page.Graphics.DrawImage(image, 300, 300, 100, 50);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            saved.Position = 0;
+            return new PdfFixedDocument(saved);
+        }
+
+        private static string QpdfFile([System.Runtime.CompilerServices.CallerFilePath] string source = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(source), "Data", "load", "qpdf-objstm.pdf");
+        }
+
+        private static string SaveAndRun(PdfFixedDocument document, string tool, string arguments)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".pdf");
+            document.Save(path);
+            ProcessStartInfo info = new ProcessStartInfo(tool, arguments.Replace("{0}", path)) { RedirectStandardOutput = true };
+            using Process process = Process.Start(info);
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            File.Delete(path);
+            return output;
+        }
+
+        [Fact]
+        public void TextComesBackInOrderWithPositionsWordsAndSearchHits()
+        {
+            PdfContentExtractor extractor = new PdfContentExtractor(MakeLoadedPage().Pages[0]);
+
+            string text = extractor.ExtractText();
+            Assert.True(text.IndexOf("First line of text") < text.IndexOf("Secret number 4711"));
+
+            PdfTextFragmentCollection fragments = extractor.ExtractTextFragments();
+            Assert.Equal("First line of text", fragments[0].Text);
+            Assert.Equal(72, fragments[0].FragmentCorners[0].X, 1);
+
+            Assert.Contains(extractor.ExtractWords(), w => w.Text == "4711");
+
+            Assert.Single(extractor.SearchText("secret number"));
+            Assert.Empty(extractor.SearchText("secret number", PdfTextSearchOptions.CaseSensitiveSearch));
+            Assert.Single(extractor.SearchText(@"\d{4}", PdfTextSearchOptions.RegExSearch));
+        }
+
+        [Fact]
+        public void TextOfAFileFromAnotherProducerComesBack()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(QpdfFile())));
+
+            PdfTextFragment fragment = Assert.Single(new PdfContentExtractor(document.Pages[1]).ExtractTextFragments());
+            Assert.Equal("Second page", fragment.Text);
+        }
+
+        [Fact]
+        public void VisualObjectsAndImagesComeBack()
+        {
+            PdfContentExtractor extractor = new PdfContentExtractor(MakeLoadedPage().Pages[0]);
+
+            PdfVisualObjectCollection objects = extractor.ExtractVisualObjects(false);
+            Assert.Contains(objects, o => o.Type == PdfVisualObjectType.Path);
+            Assert.Contains(objects, o => o.Type == PdfVisualObjectType.Text);
+            Assert.Contains(objects, o => o.Type == PdfVisualObjectType.Image);
+
+            PdfVisualImage image = Assert.Single(extractor.ExtractImages(true));
+            Assert.Equal(2, image.Width);
+            MemoryStream raw = new MemoryStream();
+            image.Save(raw, PdfVisualImageSaveFormat.Raw);
+            Assert.Equal(new byte[] { 255, 0, 0, 0, 0, 255 }, raw.ToArray());
+            MemoryStream png = new MemoryStream();
+            image.Save(png, PdfVisualImageSaveFormat.Png);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.ToArray().Take(4).ToArray());
+        }
+
+        [Fact]
+        public void RedactionRemovesOnlyTheTextUnderTheRectangle()
+        {
+            PdfFixedDocument document = MakeLoadedPage();
+            PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(60, 88, 300, 16));
+            redactor.ApplyRedaction();
+
+            string text = SaveAndRun(document, "pdftotext", "{0} -");
+            Assert.DoesNotContain("4711", text);
+            Assert.Contains("First line of text", text);
+        }
+
+        [Fact]
+        public void GrayTransformLeavesNoRgbColour()
+        {
+            PdfFixedDocument document = MakeLoadedPage();
+            new PdfPageTransformer(document.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
+
+            PdfContentExtractor extractor = new PdfContentExtractor(document.Pages[0]);
+            PdfContentStreamOperatorTypes(extractor, out bool rgb);
+            Assert.False(rgb);
+            Assert.Contains("First line of text", SaveAndRun(document, "pdftotext", "{0} -"));
+        }
+
+        private static void PdfContentStreamOperatorTypes(PdfContentExtractor extractor, out bool rgb)
+        {
+            rgb = extractor.ExtractContentStreamOperators().Any(o => o.Type == Graphics.Operators.PdfContentStreamOperatorType.SetRgbFill || o.Type == Graphics.Operators.PdfContentStreamOperatorType.SetRgbStroke);
+        }
+
+        [Fact]
+        public void ReplacingAnImageSwapsIt()
+        {
+            PdfFixedDocument document = MakeLoadedPage();
+            PdfRawImage gray = new PdfRawImage(new MemoryStream(new byte[] { 128 }));
+            gray.Width = 1;
+            gray.Height = 1;
+            gray.BitsPerComponent = 8;
+            gray.ColorSpace = new PdfGrayColorSpace();
+            PdfReplaceImageTransform transform = new PdfReplaceImageTransform();
+            transform.ReplaceImage += (sender, e) => { e.Replace = true; e.NewImage = gray; e.NewImageID = new Core.Cos.PdfCosName("/Replaced"); };
+            new PdfPageTransformer(document.Pages[0]).ApplyTransform(transform);
+
+            PdfVisualImage image = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(1, image.Width);
+            Assert.Equal("/Replaced", image.ImageID);
+        }
+
+        [Fact]
+        public void BatesNumbersAreStampedOnEveryPageInOrder()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.Pages.Add();
+            PdfBatesNumberProvider provider = new PdfBatesNumberProvider { StartNumber = 7, NumberOfDigits = 4, Prefix = "ACME-" };
+            PdfBatesNumber.WriteBatesNumber(document, provider, new PdfBatesNumberAppearance());
+
+            Assert.Equal("ACME-0007", PdfBatesNumber.ReadBatesNumber(document.Pages[0]));
+            Assert.Equal("ACME-0008", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
+            string text = SaveAndRun(document, "pdftotext", "{0} -");
+            Assert.True(text.IndexOf("ACME-0007") >= 0 && text.IndexOf("ACME-0007") < text.IndexOf("ACME-0008"));
+        }
+    }
+}

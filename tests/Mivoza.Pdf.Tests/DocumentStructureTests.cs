@@ -1,0 +1,174 @@
+using System.Diagnostics;
+using System.Text;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.LogicalStructure;
+using Mivoza.Pdf.Portfolios;
+using Mivoza.Pdf.Spatial;
+using Mivoza.Pdf.Standards;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests
+{
+    // Tagged PDF, PDF/A, portfolios, measurement and the streaming writer.
+    public class DocumentStructureTests
+    {
+        private static readonly PdfBrush Black = new PdfBrush(new PdfRgbColor(0, 0, 0));
+
+        // Runs qpdf on the bytes: --check, or with QDF output the uncompressed file text.
+        private static string Qpdf(byte[] pdf, bool check)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "structure-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(path, pdf);
+            ProcessStartInfo info = new ProcessStartInfo("qpdf", check ? "--check " + path : "--qdf --object-streams=disable " + path + " -") { RedirectStandardOutput = true };
+            using Process process = Process.Start(info);
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            File.Delete(path);
+            Assert.Equal(0, process.ExitCode);
+            return output;
+        }
+
+        private static byte[] Save(PdfFixedDocument document)
+        {
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream);
+            return stream.ToArray();
+        }
+
+        [Fact]
+        public void TaggedDocumentTiesParagraphAndFigureToTheirMarkedContent()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.StructureTree = new PdfStructureTree();
+            PdfStructureElement root = new PdfStructureElement("Document");
+            document.StructureTree.StructureElements = root;
+            PdfPage page = document.Pages.Add();
+            PdfStructureElement paragraph = new PdfStructureElement("P");
+            root.AppendChild(paragraph);
+            page.Graphics.DrawString("Tagged paragraph", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), Black, 72, 72, paragraph);
+            PdfStructureElement figure = new PdfStructureElement("Figure");
+            figure.AlternateDescription = "A square";
+            root.AppendChild(figure);
+            page.Graphics.BeginStructureElement(figure);
+            page.Graphics.DrawRectangle(new PdfPen(new PdfRgbColor(0, 0, 0), 1), 72, 100, 50, 50);
+            page.Graphics.EndStructureElement();
+
+            string qdf = Qpdf(Save(document), false);
+            Assert.Contains("/StructTreeRoot", qdf);
+            Assert.Contains("/P <</MCID 0 >> BDC", qdf);
+            Assert.Contains("/Figure <</MCID 1 >> BDC", qdf);
+            Assert.Contains("/Alt (A square)", qdf);
+            Assert.Contains("/ParentTree", qdf);
+        }
+
+        private static PdfFixedDocument PdfADocument()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            using (FileStream font = File.OpenRead("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf"))
+            {
+                page.Graphics.DrawString("Archived text", new PdfUnicodeTrueTypeFont(font, 12, true), Black, 72, 72);
+            }
+            document.XmpMetadata = new PdfXmpMetadata();
+            PdfIccColorSpace profile = new PdfIccColorSpace();
+            profile.IccProfile = File.ReadAllBytes("/usr/share/color/icc/sRGB.icc");
+            profile.AlternateColorSpace = new PdfRgbColorSpace();
+            PdfOutputIntent intent = new PdfOutputIntent();
+            intent.Type = PdfOutputIntentType.PdfA1;
+            intent.DestinationOutputProfile = profile;
+            document.OutputIntents = new PdfOutputIntentCollection();
+            document.OutputIntents.Add(intent);
+            return document;
+        }
+
+        [Theory]
+        [InlineData(PdfAFormat.PdfA1b, "1")]
+        [InlineData(PdfAFormat.PdfA2b, "2")]
+        public void PdfAWritesXmpIdentificationAndOutputIntent(PdfAFormat format, string part)
+        {
+            MemoryStream output = new MemoryStream();
+            PdfAFormatter.Save(PdfADocument(), output, format);
+
+            Qpdf(output.ToArray(), true);
+            string qdf = Qpdf(output.ToArray(), false);
+            Assert.Contains("<pdfaid:part>" + part + "</pdfaid:part>", qdf);
+            Assert.Contains("<pdfaid:conformance>B</pdfaid:conformance>", qdf);
+            Assert.Contains("/S /GTS_PDFA1", qdf);
+            Assert.Contains("/FontFile2", qdf);
+        }
+
+        [Fact]
+        public void PdfAReportsWhatItForbidsInsteadOfSaving()
+        {
+            PdfFixedDocument document = PdfADocument();
+            document.Pages[0].Graphics.DrawString("Not embedded", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), Black, 72, 100);
+            MemoryStream output = new MemoryStream();
+
+            PdfAAggregateException error = Assert.Throws<PdfAAggregateException>(() => PdfAFormatter.Save(document, output, PdfAFormat.PdfA1b));
+            Assert.Contains(error.InnerExceptions, e => e.ErrorCode == PdfAError.StandardPdfFontIsNotAllowed);
+            Assert.Equal(0, output.Length);
+        }
+
+        [Fact]
+        public void PortfolioWithAFolderAndTwoFilesLoadsBack()
+        {
+            PdfPortfolio portfolio = new PdfPortfolio();
+            PdfPortfolioFolder folder = new PdfPortfolioFolder("Reports");
+            portfolio.Folders.Add(folder);
+            PdfPortfolioItem first = new PdfPortfolioItem { FileName = "first.txt", Payload = Encoding.ASCII.GetBytes("first file") };
+            first.Folder = folder;
+            portfolio.Items.Add(first);
+            portfolio.Items.Add(new PdfPortfolioItem { FileName = "second.txt", Payload = Encoding.ASCII.GetBytes("second file") });
+            MemoryStream saved = new MemoryStream();
+            portfolio.Save(saved);
+            Qpdf(saved.ToArray(), true);
+
+            saved.Position = 0;
+            PdfPortfolio loaded = new PdfPortfolio(saved);
+            Assert.Equal(2, loaded.Items.Count);
+            Assert.Equal("Reports", Assert.Single(loaded.Folders).Name);
+            PdfPortfolioItem item = loaded.Items.Single(i => i.FileName == "first.txt");
+            Assert.Equal("first file", Encoding.ASCII.GetString(item.Payload));
+            Assert.Equal("Reports", item.Folder.Name);
+        }
+
+        [Fact]
+        public void ViewportWithARectilinearMeasureIsWritten()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfViewport viewport = new PdfViewport();
+            viewport.Name = "Plan";
+            viewport.Bounds = new PdfStandardRectangle(0, 0, 300, 300);
+            viewport.Measure = new PdfRectilinearMeasure { ScaleRatio = "1 in = 10 ft" };
+            page.Viewports = new PdfViewportCollection();
+            page.Viewports.Add(viewport);
+
+            string qdf = Qpdf(Save(document), false);
+            Assert.Contains("/VP [", qdf);
+            Assert.Contains("/Subtype /RL", qdf);
+            Assert.Contains("/R (1 in = 10 ft)", qdf);
+        }
+
+        [Fact]
+        public void StreamedDocumentLoadsBackWhole()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            MemoryStream output = new MemoryStream();
+            document.BeginSave(output);
+            for (int i = 1; i <= 3; i++)
+            {
+                PdfPage page = document.Pages.Add();
+                page.Graphics.DrawString("Streamed page " + i, new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), Black, 72, 72);
+                page.SaveGraphics();
+            }
+            document.EndSave();
+
+            Qpdf(output.ToArray(), true);
+            output.Position = 0;
+            PdfFixedDocument loaded = new PdfFixedDocument(output);
+            Assert.Equal(3, loaded.Pages.Count);
+            Assert.Contains("Streamed page 3", new Content.PdfContentExtractor(loaded.Pages[2]).ExtractText());
+        }
+    }
+}
