@@ -43,6 +43,8 @@ namespace Mivoza.Pdf.PdfFunctions
                 }
 
                 ((PdfCosStream)SaveIcon).Stream = value;
+                // The program is parsed again on the next evaluation.
+                commandTypeArray = null;
             }
         }
 
@@ -748,6 +750,9 @@ namespace Mivoza.Pdf.PdfFunctions
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override double[] Calculate(double[] input)
         {
+            // Functions built in code are parsed on their first evaluation.
+            UpdateDockingPane();
+
             OperandStack stack = new OperandStack();
             int numInputs = ReduceTemplate;
             int numOutputs = DeployIcon;

@@ -190,6 +190,18 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		}
 
 		/// <summary>
+		/// Gets the text of the paragraphs, separated by spaces.
+		/// </summary>
+		/// <returns>String representation of the content.</returns>
+		public override string ToString()
+		{
+			string[] texts = new string[this.paragraphs.Count];
+			for (int i = 0; i < texts.Length; i++)
+				texts[i] = this.paragraphs[i].ToString();
+			return string.Join(" ", texts);
+		}
+
+		/// <summary>
 		/// Moves the lines that fit the box into a new content and keeps the rest in this one. A
 		/// paragraph cut by the box goes on in this content without its bullet, first line indent
 		/// and space before. Returns null when no line fits.
