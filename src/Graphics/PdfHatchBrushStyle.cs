@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Graphics
 		Cross,
 		/// <summary>Two diagonal lines that cross.</summary>
 		DiagonalCross,
-		/// <summary>Diagonal lines from upper left to lower right.</summary>
+		/// <summary>Diagonal lines rising from the lower left to the upper right.</summary>
 		ForwardDiagonal,
-		/// <summary>Diagonal lines from lower left to upper right.</summary>
+		/// <summary>Diagonal lines falling from the upper left to the lower right.</summary>
 		BackwardDiagonal,
 		/// <summary>Horizontal lines.</summary>
 		Horizontal,

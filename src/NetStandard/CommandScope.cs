@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 			set { widths = value; }
 		}
 		
-		internal override int ReduceReference(int code)
+		internal override int GetCharacterWidth(int code)
 		{
 			int width = 0;
 

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
                 sMask[PdfNames.Filter] = PdfNames.FlateDecode;
                 sMask[PdfNames.Subtype] = PdfNames.Image;
                 sMask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                sMask.InternalStream = PartitionContext.EditEditor(buffer);
+                sMask.InternalStream = PluginHelper.UpdateDockingPane(buffer);
                 // /Length has to match the compressed bytes, so it is set only after
                 // InternalStream has been replaced.
                 sMask[PdfNames.Length] = new PdfCosNumber(sMask.Stream.Length);
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The decoded mask is compressed again and stored back, so /Length is refreshed
                 // too.
-                sMask.InternalStream = PartitionContext.EditEditor(stream);
+                sMask.InternalStream = PluginHelper.UpdateDockingPane(stream);
                 sMask[PdfNames.Length] = new PdfCosNumber(sMask.Stream.Length);
             }
         }

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class RegistryLayout
     {
         PdfCosDictionaryContainer container;
-        EmulatorSerializer data;
+        FileSpecification data;
 
         #region Metody
 
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Get or set the object stored in /D entry. Set null to remove the entry.
         /// </summary>
-        internal EmulatorSerializer ExitForm
+        internal FileSpecification ExitForm
         {
             get
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.data = value;
                 if (this.data != null)
                 {
-                    this.container[PdfNames.D] = this.data.DeletePage;
+                    this.container[PdfNames.D] = this.data.Dictionary;
                 }
                 else
                 {

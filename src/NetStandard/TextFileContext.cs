@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
 			set { defaultWidth = value; }
 		}
 		
-		internal override int ReduceReference(int code)
+		internal override int GetCharacterWidth(int code)
 		{
 			double width = 0;
 

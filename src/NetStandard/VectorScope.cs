@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Needs the signature passed to the first constructor; an instance built from a
             // dictionary has none here.
-            int expectedLength = m_DigitalSignature.ProcessQueue();
+            int expectedLength = m_DigitalSignature.GetSignatureReserveSize();
             XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
             // A zero-filled buffer of the expected length, so the later signature value fits in
             // the same span without shifting any offsets.

@@ -133,6 +133,13 @@ namespace Mivoza.Pdf.Tests
             namedTarget.Page = document.Pages[1];
             named.Destination = namedTarget;
             document.NamedDestinations.Add(named);
+            // Added after "second", but a name tree lists its keys sorted.
+            PdfNamedDestination first = new PdfNamedDestination();
+            first.Name = "first";
+            PdfPageDirectDestination firstTarget = new PdfPageDirectDestination();
+            firstTarget.Page = document.Pages[0];
+            first.Destination = firstTarget;
+            document.NamedDestinations.Add(first);
 
             document.JavaScriptBlocks.Add(new PdfJavaScriptBlock("app.alert('hello');") { Name = "hello" });
             document.FileAttachments.Add(new PdfDocumentFileAttachment("note.txt", Encoding.ASCII.GetBytes("attached text")));
@@ -153,7 +160,7 @@ namespace Mivoza.Pdf.Tests
             // The outline's destination is the second page object with its position.
             string secondPage = Regex.Match(qdf, @"%% Page 2\n%% Original object ID: \d+ 0\n(\d+) 0 obj").Groups[1].Value;
             Assert.Matches(@"/Dest \[\s*" + secondPage + @" 0 R\s*/XYZ\s*null\s*700\s*null\s*\]", qdf);
-            Assert.Contains("(second)", qdf);
+            Assert.True(qdf.IndexOf("(first)") >= 0 && qdf.IndexOf("(first)") < qdf.IndexOf("(second)"));
             Assert.Contains("app.alert('hello');", qdf);
             Assert.Contains("(note.txt)", qdf);
             Assert.Contains("attached text", qdf);

@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Tests
         /// <summary>
         /// The bytes the /ByteRange covers, and the /Contents value without its zero padding.
         /// </summary>
-        internal static (byte[] Signed, byte[] Contents) SignedPartsOf(byte[] pdf)
+        private static (byte[] Signed, byte[] Contents) SignedPartsOf(byte[] pdf)
         {
             Match byteRange = Regex.Match(Encoding.ASCII.GetString(pdf), @"/ByteRange\s*\[\s*0\s+(\d+)\s+(\d+)\s+(\d+)\s*\]");
             Assert.True(byteRange.Success);
@@ -247,6 +247,24 @@ namespace Mivoza.Pdf.Tests
             cms.Decode(contents);
             cms.CheckSignature(true);
             Assert.Equal(certificate.Thumbprint, cms.SignerInfos[0].Certificate.Thumbprint);
+        }
+
+        [Fact]
+        public void DocumentTimeStampFromTheLoopbackAuthorityVerifies()
+        {
+            using Stubs.TimeStampAuthority authority = new Stubs.TimeStampAuthority();
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfSignatureField field = new PdfSignatureField("timestamp");
+            page.Fields.Add(field);
+            field.Signature = new PdfDocumentTimeStamp(authority.Url);
+
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream);
+
+            (byte[] signed, byte[] contents) = SignedPartsOf(stream.ToArray());
+            Assert.True(Rfc3161TimestampToken.TryDecode(contents, out Rfc3161TimestampToken token, out _));
+            Assert.True(token.VerifySignatureForData(signed, out _));
         }
 
         [Fact]
