@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.sortInformation = value;
                     if (this.sortInformation != null)
                     {
-                        this.collectionDictionary[PdfNames.Sort] = this.sortInformation.FreeReference;
+                        this.collectionDictionary[PdfNames.Sort] = this.sortInformation.BatchBuildStream;
                     }
                     else
                     {
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.attributeDefinitions = value;
                     if (this.attributeDefinitions != null)
                     {
-                        this.collectionDictionary[PdfNames.Schema] = this.attributeDefinitions.DeletePage;
+                        this.collectionDictionary[PdfNames.Schema] = this.attributeDefinitions.SchemaDictionary;
                     }
                     else
                     {
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.folders = value;
                     if (this.folders != null)
                     {
-                        this.collectionDictionary[PdfNames.Folders] = this.folders.ExitForm;
+                        this.collectionDictionary[PdfNames.Folders] = this.folders.FolderDictionary;
                     }
                     else
                     {

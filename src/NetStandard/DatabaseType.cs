@@ -123,15 +123,15 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfCosDictionary imageDictionary = childCategory.HidePane(workBuffer, 0, 0);
+                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
 
                 // Skips the single whitespace byte after ID, treating CR LF as one.
-                int current = childCategory.ViewForm.ReadByte();
+                int current = scanner.ProcessQueue.ReadByte();
                 if (current == (int)'\r')
                 {
-                    if (childCategory.ViewForm.Peek() == '\n')
+                    if (scanner.ProcessQueue.Peek() == '\n')
                     {
-                        current = childCategory.ViewForm.ReadByte();
+                        current = scanner.ProcessQueue.ReadByte();
                     }
                 }
 
@@ -141,13 +141,13 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (current == 'E')
                     {
-                        current = childCategory.ViewForm.ReadByte();
+                        current = scanner.ProcessQueue.ReadByte();
                         if (current == 'I')
                         {
                             // EI ends the data only when it is followed by a delimiter and
                             // preceded by whitespace, '>' or '~'. This way, image bytes that
                             // merely contain "EI" do not end the image early.
-                            if (AssemblySerializer.ReduceStream(childCategory.ViewForm.Peek()))
+                            if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()))
                             {
                                 if (AssemblySerializer.ReduceStream(previous) || previous == 62/*>*/ || previous == 126/*~*/)
                                 {
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                     previous = current;
-                    nextByte = childCategory.ViewForm.ReadByte();
+                    nextByte = scanner.ProcessQueue.ReadByte();
                 }
             }
             else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -228,11 +228,11 @@ namespace Mivoza.Pdf.NetStandard
                 if (op != PdfContentStreamOperatorType.EndMarkedContent || batesStartIndex < 0)
                 {
                     base.HandleOperator(op, doubleOperands, objectOperands);
-                    childCategory.ViewForm.Position = this.operatorStartIndex;
+                    scanner.ProcessQueue.Position = this.operatorStartIndex;
                     while (remaining > 0)
                     {
                         int count = (int)System.Math.Min(remaining, copyBuffer.Length);
-                        count = childCategory.ViewForm.Read(copyBuffer, 0, count);
+                        count = scanner.ProcessQueue.Read(copyBuffer, 0, count);
                         outputStream.Write(copyBuffer, 0, count);
                         remaining -= count;
                     }

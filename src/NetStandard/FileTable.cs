@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard
                                 image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpace);
                             }
                             image.IsImageMask = xObject.GetKeyValueAsBool(PdfNames.ImageMask, false);
-                            image.TestEditor = xObject;
+                            image.OpenComponent = xObject;
                         }
                         image.ImageID = xObjectName.Value;
                         // The corners of the unit square are mapped through the CTM to give the
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfCosDictionary imageDictionary = childCategory.HidePane(workBuffer, 0, 0);
+                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
                 PdfVisualImage image = new PdfVisualImage();
                 image.ImageID = null;
                 PdfPoint[] imageCorners = new PdfPoint[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
@@ -183,12 +183,12 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // Skips the single whitespace byte after ID, treating CR LF as one.
-                int current = childCategory.ViewForm.ReadByte();
+                int current = scanner.ProcessQueue.ReadByte();
                 if (current == (int)'\r')
                 {
-                    if (childCategory.ViewForm.Peek() == '\n')
+                    if (scanner.ProcessQueue.Peek() == '\n')
                     {
-                        current = childCategory.ViewForm.ReadByte();
+                        current = scanner.ProcessQueue.ReadByte();
                     }
                 }
 

@@ -39,19 +39,19 @@ namespace Mivoza.Pdf.NetStandard
         {
             #region Image Descriptor
 
-            LineProvider reader = new LineProvider(stream);
-            left = reader.ViewForm();
-            top = reader.ViewForm();
+            BitmapManager reader = new BitmapManager(stream);
+            left = reader.ProcessQueue();
+            top = reader.ProcessQueue();
 
-            width = reader.ViewForm();
-            height = reader.ViewForm();
+            width = reader.ProcessQueue();
+            height = reader.ProcessQueue();
 
             if (width < 0 || height < 0 || (long)width * height > int.MaxValue)
             {
                 return false;
             }
 
-            byte packedFields = (byte)reader.EditEditor();
+            byte packedFields = (byte)reader.ReduceTemplate();
 
             bool hasGlobalColorTable = (packedFields & 0x80) == 0x80;
             int globalTableSize = 1 << ((packedFields & 0x7) + 1);

@@ -4,27 +4,27 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class LineType {
 		private Stream output;
-		private XmlFile deflater;
+		private OutlineScope deflater;
 		private byte[] buffer = new byte[0x4000];
 
 		internal LineType(Stream output) {
 			this.output = output;
-			deflater = new XmlFile(output, ControlContext.currentCancel, TemplateDesigner.nodeCount);
+			deflater = new OutlineScope(output, DialogOptions.currentUrl, SelectionSettings.currentColor);
 		}
 		internal void ViewForm(Stream input)
 		{
 			int num = input.Read(buffer, 0, buffer.Length);
 			while (num > 0)
 			{
-				int num2 = deflater.GenerateBookmark(buffer, 0, num);
+				int num2 = deflater.AllocateStream(buffer, 0, num);
 				num = input.Read(buffer, 0, buffer.Length);
 			}
 		}
 
 		internal void SplitControl()
 		{
-			deflater.ReduceReference();
-			deflater.EnableOutline();
+			deflater.ReduceAction();
+			deflater.CloneAssistant();
 			output.Position = 0L;
 		}
 	}

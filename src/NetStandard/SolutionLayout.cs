@@ -68,9 +68,9 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		internal void EditEditor(Stream input, PdfStream output, bool firstOption, bool secondOption)
 		{
-			XmlFileCollection decoder = new XmlFileCollection(input);
-			decoder.BuildImage(this.isCmyk, this.height);
-			decoder.ExtractDisk(output, firstOption);
+			WindowResolver decoder = new WindowResolver(input);
+			decoder.OrderDatabase(this.isCmyk, this.height);
+			decoder.AllocateGroup(output, firstOption);
 		}
 	}
 }

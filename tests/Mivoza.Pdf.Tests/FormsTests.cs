@@ -31,6 +31,7 @@ namespace Mivoza.Pdf.Tests
             page.Fields.Add(name);
             name.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 50, 200, 20);
             name.Text = "Ada Lovelace";
+            document.Form.CalculatedFields.Add(name);
 
             PdfCheckBoxField agree = new PdfCheckBoxField("agree");
             page.Fields.Add(agree);
@@ -171,6 +172,7 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(0, ((PdfListBoxField)form.Fields["fruit"]).SelectedIndex);
             Assert.IsType<PdfPushButtonField>(form.Fields["go"]);
             Assert.IsType<PdfSignatureField>(form.Fields["signature"]);
+            Assert.Same(form.Fields["name"], Assert.Single(form.CalculatedFields));
         }
 
         [Theory]
