@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private PdfCosDictionary resources;
 
-		private Dictionary<PdfCosDictionary, EmulatorCollection> fontDecoders;
+		private Dictionary<PdfCosDictionary, PdfFontTextDecoder> fontDecoders;
 
 		private Dictionary<PdfCosDictionary, PdfFontMetrics> fontMetrics;
 
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.resources = resources;
 			this.formsInProgress = new HashSet<PdfCosStream>();
-			this.fontDecoders = new Dictionary<PdfCosDictionary, EmulatorCollection>();
+			this.fontDecoders = new Dictionary<PdfCosDictionary, PdfFontTextDecoder>();
 			this.fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
 		}
 
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 			set { this.resources = value; }
 		}
 
-		internal Dictionary<PdfCosDictionary, EmulatorCollection> EnableOutline
+		internal Dictionary<PdfCosDictionary, PdfFontTextDecoder> EnableOutline
 		{
 			get { return this.fontDecoders; }
 		}

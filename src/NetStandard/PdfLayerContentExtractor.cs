@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool m_textOutput;
 
-        private PdfCosWriter m_layerContentWriter;
+        private XmlFileResolver m_layerContentWriter;
 
         private PdfBlockStream m_layerContentStream;
 
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
             this.m_layerContentStream = new PdfBlockStream();
             // This writer serialises the COS operands and the inline image dictionary into the
             // layer stream.
-            this.m_layerContentWriter = new PdfCosWriter(0, this.m_layerContentStream, new PdfCosWriterOptions(), false);
+            this.m_layerContentWriter = new XmlFileResolver(0, this.m_layerContentStream, new ContextProvider(), false);
             this.m_layerNameFilterDepth = 0;
             this.m_textOutput = false;
             this.m_layerXObjects = new PdfCosDictionary();
@@ -290,25 +290,25 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The inline image dictionary is read from the lexer up to ID, and the image bytes
                 // follow after that.
-                PdfCosDictionary imageDictionary = this.m_lexer.ParseInlineImageDictionary(this.m_buffer, 0L, 0);
+                PdfCosDictionary imageDictionary = this.scanner.UpdateDockingPane(this.workBuffer, 0L, 0);
                 if (this.m_layerNameFilterDepth > 0)
                 {
-                    PdfLexer.WriteString(this.m_layerContentStream, "\nBI\n");
-                    imageDictionary.WriteTo(this.m_layerContentWriter, 0L);
-                    PdfLexer.WriteString(this.m_layerContentStream, "\nID");
+                    FileHelper.BatchBuildStream(this.m_layerContentStream, "\nBI\n");
+                    imageDictionary.Save(this.m_layerContentWriter, 0L);
+                    FileHelper.BatchBuildStream(this.m_layerContentStream, "\nID");
                 }
 
                 //read white space
-                int c = this.m_lexer.StreamReader.ReadByte();
+                int c = this.scanner.ProcessQueue.ReadByte();
                 if (this.m_layerNameFilterDepth > 0)
                     this.m_layerContentStream.WriteByte((byte)c);
 
                 // A CR followed by LF is consumed as one separator after ID.
                 if (c == 13)
                 {
-                    if (this.m_lexer.StreamReader.Peek() == 10)
+                    if (this.scanner.ProcessQueue.Peek() == 10)
                     {
-                        c = this.m_lexer.StreamReader.ReadByte();
+                        c = this.scanner.ProcessQueue.ReadByte();
                         if (this.m_layerNameFilterDepth > 0)
                             this.m_layerContentStream.WriteByte((byte)c);
                     }
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.NetStandard
                     long remaining = expectedLength;
                     while (remaining > 0)
                     {
-                        int readBytes = this.m_lexer.StreamReader.Read(buffer, 0, (int)Math.Min(remaining, (long)buffer.Length));
+                        int readBytes = this.scanner.ProcessQueue.Read(buffer, 0, (int)Math.Min(remaining, (long)buffer.Length));
                         // Reading stops early at the end of the stream, even if fewer bytes
                         // arrived than expected.
                         if (readBytes <= 0)
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     //in all other cases just read byte by byte
                     //expecting to find EI operator
-                    c = this.m_lexer.StreamReader.ReadByte();
+                    c = this.scanner.ProcessQueue.ReadByte();
                     if (this.m_layerNameFilterDepth > 0)
                         this.m_layerContentStream.WriteByte((byte)c);
                 }
@@ -387,18 +387,18 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (c == 69) // assume 'E' begin of EI operator
                     {
-                        c = this.m_lexer.StreamReader.ReadByte();
+                        c = this.scanner.ProcessQueue.ReadByte();
                         if (this.m_layerNameFilterDepth > 0)
                             this.m_layerContentStream.WriteByte((byte)c);
 
                         if (c == 73)// assume 'I' of EI operator
                         {
                             // peek next character
-                            if (PdfSyntax.IsWhiteSpace(this.m_lexer.StreamReader.Peek()))
+                            if (AssemblySerializer.ReduceStream(this.scanner.ProcessQueue.Peek()))
                             {
                                 // the previous character may not be whitespace
                                 // or also it may be delimiter
-                                if (PdfSyntax.IsWhiteSpace(previousChar) || 
+                                if (AssemblySerializer.ReduceStream(previousChar) || 
                                     previousChar == 62 || previousChar == 126)
                                 {
                                     // The whitespace after EI is peeked but not consumed, so a
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     // previousChar lets the EI test check the byte just before E.
                     previousChar = c;
-                    c = this.m_lexer.StreamReader.ReadByte();
+                    c = this.scanner.ProcessQueue.ReadByte();
                     if (this.m_layerNameFilterDepth > 0)
                         this.m_layerContentStream.WriteByte((byte)c);
                 }
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (this.m_layerNameFilterDepth == 0)
                         {
                             //restore state
-                            PdfLexer.WriteString(this.m_layerContentStream, "\n");
+                            FileHelper.BatchBuildStream(this.m_layerContentStream, "\n");
 
                             //count saved graphic state
                             int count = this.graphicsState.Count;
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.NetStandard
                             for (int i = 0; i < count - 1; ++i)
                             {
                                 this.RestoreGraphicsState(this.m_layerContentStream, graphicsStack[i]);
-                                PdfLexer.WriteString(this.m_layerContentStream, "q\n");
+                                FileHelper.BatchBuildStream(this.m_layerContentStream, "q\n");
                             }
 
                             // Pushing in list order rebuilds the stack exactly as it was before,
@@ -558,23 +558,23 @@ namespace Mivoza.Pdf.NetStandard
                                 // BT resets the text matrix, so when the layer begins inside a
                                 // text object, Tf, Tr and Tm are replayed to continue the text at
                                 // the same position.
-                                PdfLexer.WriteString(this.m_layerContentStream, "BT\n");
+                                FileHelper.BatchBuildStream(this.m_layerContentStream, "BT\n");
 
                                 //Tf
                                 if (!string.IsNullOrEmpty(state.FontDictionaryID))
                                 {
-                                    PdfLexer.WriteString(this.m_layerContentStream, state.FontDictionaryID + " ");
-                                    PdfLexer.WriteDoubles(this.m_layerContentStream, new double[] { state.FontSize });
-                                    PdfLexer.WriteString(this.m_layerContentStream, "Tf\n");
+                                    FileHelper.BatchBuildStream(this.m_layerContentStream, state.FontDictionaryID + " ");
+                                    FileHelper.ProcessQueue(this.m_layerContentStream, new double[] { state.FontSize });
+                                    FileHelper.BatchBuildStream(this.m_layerContentStream, "Tf\n");
                                 }
 
                                 //Tr
-                                PdfLexer.WriteIntegers(this.m_layerContentStream, new long[] { (int)state.TextRenderingMode });
-                                PdfLexer.WriteString(this.m_layerContentStream, "Tr\n");
+                                FileHelper.DeployIcon(this.m_layerContentStream, new long[] { (int)state.TextRenderingMode });
+                                FileHelper.BatchBuildStream(this.m_layerContentStream, "Tr\n");
 
                                 //Tm
-                                PdfLexer.WriteDoubles(this.m_layerContentStream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
-                                PdfLexer.WriteString(this.m_layerContentStream, "Tm\n");
+                                FileHelper.ProcessQueue(this.m_layerContentStream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
+                                FileHelper.BatchBuildStream(this.m_layerContentStream, "Tm\n");
                             }
                         }
                     }
@@ -610,15 +610,15 @@ namespace Mivoza.Pdf.NetStandard
                     //restore text state
                     if (m_textOutput == true)
                     {
-                        PdfLexer.WriteString(this.m_layerContentStream, "ET\n");
+                        FileHelper.BatchBuildStream(this.m_layerContentStream, "ET\n");
                     }
 
-                    PdfLexer.WriteString(this.m_layerContentStream, "\nEMC\n");
+                    FileHelper.BatchBuildStream(this.m_layerContentStream, "\nEMC\n");
                     // Writes one Q per saved level above the base state, which matches the count -
                     // 1 q operators written on entry as long as the stack depth is the same.
                     for (int i = 0; i < this.graphicsState.Count - 1; i++)
                     {
-                        PdfLexer.WriteString(this.m_layerContentStream, "Q\n");
+                        FileHelper.BatchBuildStream(this.m_layerContentStream, "Q\n");
                     }
                 }
 
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.NetStandard
                     // doubleOperands[0] holds the count of numeric operands, and the values start
                     // at index 1.
                     if (doubleOperands[0] > 0)
-                        PdfLexer.WriteDoubles(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        FileHelper.ProcessQueue(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
 
                     for (int i = 0; i < objectOperands.Count; ++i)
                     {
@@ -659,11 +659,11 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     if (doubleOperands[0] > 0)
-                        PdfLexer.WriteDoubles(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        FileHelper.ProcessQueue(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
                 }
 
                 string pdfOperator = Mivoza.Pdf.Graphics.Operators.PdfContentStreamOperator.GetOperatorName(op);
-                PdfLexer.WriteString(this.m_layerContentStream, pdfOperator + "\n");
+                FileHelper.BatchBuildStream(this.m_layerContentStream, pdfOperator + "\n");
             }
         }
 
@@ -673,14 +673,14 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private void RestoreGraphicsState(Stream currentStream, PdfGraphicsState graphicsState)
         {
-            PdfContentWriter.WriteMatrix(currentStream, graphicsState.CTM.M11, graphicsState.CTM.M12, graphicsState.CTM.M21, graphicsState.CTM.M22, graphicsState.CTM.TX, graphicsState.CTM.TY);
+            WindowScope.EditAddin(currentStream, graphicsState.CTM.M11, graphicsState.CTM.M12, graphicsState.CTM.M21, graphicsState.CTM.M22, graphicsState.CTM.TX, graphicsState.CTM.TY);
 
-            PdfContentWriter.WriteLineCap(currentStream, (int)graphicsState.LineCap);
-            PdfContentWriter.WriteLineJoin(currentStream, (int)graphicsState.LineJoin);
-            PdfContentWriter.WriteLineWidth(currentStream, graphicsState.LineWidth);
-            PdfContentWriter.WriteMiterLimit(currentStream, graphicsState.MiterLimit);
+            WindowScope.InsertContext(currentStream, (int)graphicsState.LineCap);
+            WindowScope.TestFile(currentStream, (int)graphicsState.LineJoin);
+            WindowScope.OpenComponent(currentStream, graphicsState.LineWidth);
+            WindowScope.AttachConnection(currentStream, graphicsState.MiterLimit);
 
-            PdfContentWriter.WriteColorSpaceStroke(currentStream, graphicsState.StrokeColorSpaceID);
+            WindowScope.HideGroup(currentStream, graphicsState.StrokeColorSpaceID);
 
             // Pattern colour is recognised either by the space name or by the resolved colour
             // space type, and it is written with its pattern name.
@@ -688,44 +688,44 @@ namespace Mivoza.Pdf.NetStandard
                 (graphicsState.StrokeColorSpace != null &&
                  graphicsState.StrokeColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                PdfContentWriter.WritePatternStroke(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokePatternColorID, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
+                WindowScope.ExtractContext(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokePatternColorID, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
             }
             else
             {
-                PdfContentWriter.WriteColorStroke(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
+                WindowScope.EnableIcon(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
             }
 
-            PdfContentWriter.WriteColorSpaceFill(currentStream, graphicsState.FillColorSpaceID);
+            WindowScope.DisconnectContext(currentStream, graphicsState.FillColorSpaceID);
 
             if (graphicsState.FillColorSpaceID == "/Pattern" ||
                 (graphicsState.FillColorSpace != null &&
                  graphicsState.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                PdfContentWriter.WritePatternFill(currentStream, graphicsState.FillColorSpace, graphicsState.FillPatternColorID, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
+                WindowScope.FindProject(currentStream, graphicsState.FillColorSpace, graphicsState.FillPatternColorID, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
             }
             else
             {
-                PdfContentWriter.WriteColorFill(currentStream, graphicsState.FillColorSpace, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
+                WindowScope.RemoveDisk(currentStream, graphicsState.FillColorSpace, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
             }
 
-            PdfContentWriter.WriteDashPattern(currentStream, graphicsState.DashPattern, graphicsState.DashPhase);
+            WindowScope.SearchEmulator(currentStream, graphicsState.DashPattern, graphicsState.DashPhase);
 
             //text state
-            PdfLexer.WriteString(currentStream, "BT\n");
+            FileHelper.BatchBuildStream(currentStream, "BT\n");
 
             if (!string.IsNullOrEmpty(graphicsState.FontDictionaryID))
             {
-                PdfLexer.WriteString(currentStream, graphicsState.FontDictionaryID + " ");
-                PdfLexer.WriteDoubles(currentStream, new double[] { graphicsState.FontSize });
-                PdfLexer.WriteString(currentStream, "Tf\n");
+                FileHelper.BatchBuildStream(currentStream, graphicsState.FontDictionaryID + " ");
+                FileHelper.ProcessQueue(currentStream, new double[] { graphicsState.FontSize });
+                FileHelper.BatchBuildStream(currentStream, "Tf\n");
             }
 
-            PdfLexer.WriteIntegers(currentStream, new long[] { (int)graphicsState.TextRenderingMode });
-            PdfLexer.WriteString(currentStream, "Tr\n");
+            FileHelper.DeployIcon(currentStream, new long[] { (int)graphicsState.TextRenderingMode });
+            FileHelper.BatchBuildStream(currentStream, "Tr\n");
 
-            PdfLexer.WriteDoubles(currentStream, new double[] { graphicsState.Tm.M11, graphicsState.Tm.M12, graphicsState.Tm.M21, graphicsState.Tm.M22, graphicsState.Tm.TX, graphicsState.Tm.TY });
-            PdfLexer.WriteString(currentStream, "Tm\n");
-            PdfLexer.WriteString(currentStream, "ET\n");
+            FileHelper.ProcessQueue(currentStream, new double[] { graphicsState.Tm.M11, graphicsState.Tm.M12, graphicsState.Tm.M21, graphicsState.Tm.M22, graphicsState.Tm.TX, graphicsState.Tm.TY });
+            FileHelper.BatchBuildStream(currentStream, "Tm\n");
+            FileHelper.BatchBuildStream(currentStream, "ET\n");
         }
     }
 }

@@ -50,15 +50,15 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosNumber colorsNumber = new PdfCosNumber(3);
             dictionary[PdfNames.Colors] = colorsNumber;
 
-            ConfigFactory reader = new ConfigFactory(stream);
+            PartitionDictionary reader = new PartitionDictionary(stream);
             int chunkSize = buffer.Length;
             int interlaceMethod = 0;
             bool continueReading = true;
 
             while (continueReading)
             {
-                int length = reader.SplitControl();
-                int chunkType = reader.SplitControl();
+                int length = reader.DeployIcon();
+                int chunkType = reader.DeployIcon();
 
                 if (chunkType == 0)
                 {
@@ -78,15 +78,15 @@ namespace Mivoza.Pdf.NetStandard
 
                             #region IHDR - Image header
 
-                            width = reader.SplitControl();
+                            width = reader.DeployIcon();
                             dictionary[PdfNames.Columns] = new PdfCosNumber(width);
 
-                            height = reader.SplitControl();
+                            height = reader.DeployIcon();
 
-                            bitsPerComponent = reader.EditEditor();
+                            bitsPerComponent = reader.ReduceTemplate();
                             dictionary[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerComponent);
 
-                            colorType = reader.EditEditor();
+                            colorType = reader.ReduceTemplate();
                             switch (colorType)
                             {
                                 case 0:
@@ -112,9 +112,9 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                             }
 
-                            int compressionMethod = reader.EditEditor();
-                            int filterMethod = reader.EditEditor();
-                            interlaceMethod = reader.EditEditor();
+                            int compressionMethod = reader.ReduceTemplate();
+                            int filterMethod = reader.ReduceTemplate();
+                            interlaceMethod = reader.ReduceTemplate();
 
                             break;
 
@@ -191,18 +191,18 @@ namespace Mivoza.Pdf.NetStandard
             }
             imageData.Position = 0;
 
-            PdfBlockStream uncompressedImageData = PartitionContext.ExitForm(imageData);
+            PdfBlockStream uncompressedImageData = PluginHelper.ReduceTemplate(imageData);
             imageData.SetLength(0, false);
 
             if (interlaceMethod == 0)
             {
-                PartitionContext.HidePane(uncompressedImageData, dictionary, imageData);
+                PluginHelper.ReplaceDeployment(uncompressedImageData, dictionary, imageData);
                 return;
             }
 
             int bytesArrowLength = (bitsPerComponent * (int)colorsNumber.Value + 7) / 8;
 
-            PdfBlockStream defiltered = PartitionContext.ResolveProcess(uncompressedImageData, width,
+            PdfBlockStream defiltered = PluginHelper.AllocateStream(uncompressedImageData, width,
                 height, bytesArrowLength, imageData);
         }
 
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.NetStandard
                         #region Indexed image
 
                         PdfCosStream lookupTableStream = new PdfCosStream();
-                        lookupTableStream.InternalStream = PartitionContext.EditEditor(palette);
+                        lookupTableStream.InternalStream = PluginHelper.UpdateDockingPane(palette);
                         lookupTableStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
                         PdfCosArray indexedArray = new PdfCosArray();
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (transparency != null)
                         {
                             alphaChannelData = new PdfBlockStream();
-                            byte[] lookupTable = transparency.ChangeOutline();
+                            byte[] lookupTable = transparency.ToArray();
 
                             switch (bitsPerComponent)
                             {
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            imageStream.InternalStream = PartitionContext.EditEditor(imageData);
+            imageStream.InternalStream = PluginHelper.UpdateDockingPane(imageData);
 
             if (alphaChannelData != null)
             {
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.NetStandard
                     smaskStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     smaskStream[PdfNames.Subtype] = PdfNames.Image;
                     smaskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                    smaskStream.InternalStream = PartitionContext.EditEditor(alphaChannelData);
+                    smaskStream.InternalStream = PluginHelper.UpdateDockingPane(alphaChannelData);
                     imageStream[PdfNames.SMask] = smaskStream;
                 }
             }

@@ -144,7 +144,11 @@ namespace Mivoza.Pdf.NetStandard
             m_ImageData.Position = 0;
             var decodedDataStream = PluginHelper.ReduceTemplate(m_ImageData);
             m_ImageData.SetLength(0, false);
-            if (interlaceMethod != 0)
+            if (interlaceMethod != 0 && m_BitsPerComponent * (int) colors.Value < 8)
+            {
+                DeinterlaceBits(decodedDataStream);
+            }
+            else if (interlaceMethod != 0)
             {
                 int bytesPerRow = (m_BitsPerComponent * (int) colors.Value + 7)/8;
                 PluginHelper.AllocateStream(decodedDataStream, m_Width, m_Height, bytesPerRow, m_ImageData);
@@ -258,6 +262,53 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             return pdfStream;
+        }
+
+        /// <summary>
+        /// Adam7 for pixels of 1, 2 or 4 bits: each pass is unfiltered a byte at a time and its
+        /// pixels are put in place in rows that start on a byte boundary.
+        /// </summary>
+        private void DeinterlaceBits(Stream input)
+        {
+            int bits = m_BitsPerComponent;
+            int rowLength = (m_Width*bits + 7)/8;
+            byte[] image = new byte[rowLength*m_Height];
+            int[] passes = {0, 0, 8, 8, 4, 0, 8, 8, 0, 4, 4, 8, 2, 0, 4, 4, 0, 2, 2, 4, 1, 0, 2, 2, 0, 1, 1, 2};
+            for (int pass = 0; pass < 28; pass += 4)
+            {
+                int width = (m_Width - passes[pass] + passes[pass + 2] - 1)/passes[pass + 2];
+                int height = (m_Height - passes[pass + 1] + passes[pass + 3] - 1)/passes[pass + 3];
+                if (width <= 0 || height <= 0)
+                {
+                    continue;
+                }
+                int passLength = (width*bits + 7)/8;
+                byte[] previous = new byte[passLength];
+                byte[] row = new byte[passLength];
+                for (int y = 0; y < height; y++)
+                {
+                    int filter = input.ReadByte();
+                    input.Read(row, 0, passLength);
+                    for (int i = 0; i < passLength; i++)
+                    {
+                        int left = i > 0 ? row[i - 1] : 0;
+                        int up = previous[i];
+                        int upLeft = i > 0 ? previous[i - 1] : 0;
+                        int paeth = left + up - upLeft;
+                        int nearest = System.Math.Abs(paeth - left) <= System.Math.Abs(paeth - up) && System.Math.Abs(paeth - left) <= System.Math.Abs(paeth - upLeft) ? left : System.Math.Abs(paeth - up) <= System.Math.Abs(paeth - upLeft) ? up : upLeft;
+                        row[i] = (byte)(row[i] + (filter == 1 ? left : filter == 2 ? up : filter == 3 ? (left + up)/2 : filter == 4 ? nearest : 0));
+                    }
+                    int targetY = passes[pass + 1] + y*passes[pass + 3];
+                    for (int x = 0; x < width; x++)
+                    {
+                        int value = (row[x*bits >> 3] >> (8 - bits - (x*bits & 7))) & ((1 << bits) - 1);
+                        int target = (passes[pass] + x*passes[pass + 2])*bits;
+                        image[targetY*rowLength + (target >> 3)] |= (byte)(value << (8 - bits - (target & 7)));
+                    }
+                    System.Array.Copy(row, previous, passLength);
+                }
+            }
+            m_ImageData.Write(image, 0, image.Length);
         }
 
         private static void ReadChunkData(Stream input, byte[] buffer, int chunkLength, PdfBlockStream output)

@@ -1,0 +1,382 @@
+using System.Diagnostics;
+using System.Text;
+using System.Text.RegularExpressions;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.OptionalContent;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.PdfFunctions;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests
+{
+	/// <summary>
+	/// Vector graphics: each job draws on a page, saves it, then reads the content stream back
+	/// (qpdf, uncompressed) and renders it (pdftoppm at 72 dpi, so one pixel is one point and
+	/// pixel rows grow downward like the page graphics' coordinates).
+	/// </summary>
+	public class GraphicsTests
+	{
+		private sealed class Saved
+		{
+			public string Text;
+			public int Width;
+			public int Height;
+			public byte[] Rgb;
+
+			public (int R, int G, int B) Pixel(int x, int y)
+			{
+				int i = (y * Width + x) * 3;
+				return (Rgb[i], Rgb[i + 1], Rgb[i + 2]);
+			}
+		}
+
+		private static Saved Save(PdfFixedDocument document)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "graphics-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			try
+			{
+				string pdf = Path.Combine(dir, "a.pdf");
+				using (FileStream stream = File.Create(pdf))
+					document.Save(stream);
+
+				Assert.Equal(0, Run("qpdf", "--check \"" + pdf + "\""));
+				string plain = Path.Combine(dir, "plain.pdf");
+				Assert.Equal(0, Run("qpdf", "--stream-data=uncompress --object-streams=disable \"" + pdf + "\" \"" + plain + "\""));
+				Assert.Equal(0, Run("pdftoppm", "-r 72 -singlefile \"" + pdf + "\" \"" + Path.Combine(dir, "p") + "\""));
+
+				Saved saved = new Saved { Text = Encoding.Latin1.GetString(File.ReadAllBytes(plain)) };
+				ReadPpm(File.ReadAllBytes(Path.Combine(dir, "p.ppm")), saved);
+				return saved;
+			}
+			finally
+			{
+				Directory.Delete(dir, true);
+			}
+		}
+
+		private static int Run(string tool, string arguments)
+		{
+			using (Process process = Process.Start(new ProcessStartInfo(tool, arguments) { RedirectStandardOutput = true, RedirectStandardError = true }))
+			{
+				process.StandardOutput.ReadToEnd();
+				process.StandardError.ReadToEnd();
+				process.WaitForExit();
+				return process.ExitCode;
+			}
+		}
+
+		// P6 header: magic, width, height, maxval, each followed by one whitespace byte.
+		private static void ReadPpm(byte[] data, Saved saved)
+		{
+			int pos = 0;
+			string[] fields = new string[4];
+			for (int f = 0; f < 4; f++)
+			{
+				while (char.IsWhiteSpace((char)data[pos])) pos++;
+				int start = pos;
+				while (!char.IsWhiteSpace((char)data[pos])) pos++;
+				fields[f] = Encoding.ASCII.GetString(data, start, pos - start);
+			}
+			pos++;
+			saved.Width = int.Parse(fields[1]);
+			saved.Height = int.Parse(fields[2]);
+			saved.Rgb = data.AsSpan(pos).ToArray();
+		}
+
+		private static void AssertColor((int R, int G, int B) expected, (int R, int G, int B) actual, int tolerance = 24)
+		{
+			Assert.True(Math.Abs(expected.R - actual.R) <= tolerance && Math.Abs(expected.G - actual.G) <= tolerance && Math.Abs(expected.B - actual.B) <= tolerance,
+				"expected " + expected + " but was " + actual);
+		}
+
+		private static readonly (int, int, int) White = (255, 255, 255);
+
+		[Fact]
+		public void FilledAndStrokedPathUsesDashCapAndJoin()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfPen pen = new PdfPen(new PdfRgbColor(255, 0, 0), 4) { DashPattern = new double[] { 6, 3 }, LineCap = PdfLineCap.Round, LineJoin = PdfLineJoin.Bevel };
+			PdfPath path = new PdfPath();
+			path.StartSubpath(20, 20);
+			path.AddLineTo(220, 20);
+			path.AddLineTo(120, 200);
+			path.CloseSubpath();
+			page.Graphics.DrawPath(pen, new PdfBrush(new PdfRgbColor(0, 0, 255)), path);
+
+			Saved saved = Save(document);
+			Assert.Matches(@"\[6 3 \] 0 d\s+", saved.Text);
+			Assert.Matches(@"1 J\s+2 j", saved.Text);
+			Assert.Matches(@"20 20 m\s+220 20 l\s+120 200 l\s+h\s+B\s", saved.Text);
+			AssertColor((0, 0, 255), saved.Pixel(120, 80));
+			AssertColor((255, 0, 0), saved.Pixel(120, 20));
+		}
+
+		[Fact]
+		public void ColorsOfEveryColorSpaceAreWrittenAndPainted()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfIccColorSpace icc = new PdfIccColorSpace();
+			icc.IccProfile = new byte[128];
+			PdfIndexedColorSpace indexed = new PdfIndexedColorSpace();
+			indexed.ColorCount = 2;
+			indexed.ColorTable = new byte[] { 255, 0, 0, 0, 128, 0 };
+			PdfSeparationColorSpace separation = new PdfSeparationColorSpace();
+			separation.Colorant = "Spot";
+			PdfDeviceNColorSpace deviceN = new PdfDeviceNColorSpace();
+			deviceN.ColorantNames.Add("Spot1");
+			PdfColor[] colors =
+			{
+				new PdfGrayColor(0.5),
+				new PdfRgbColor(0, 200, 0),
+				new PdfCmykColor(0, 1, 1, 0),
+				new PdfLabColor(new PdfLabColorSpace()) { L = 50, A = 0, B = 0 },
+				new PdfIccColor(icc) { ColorComponents = new double[] { 0, 0, 1 } },
+				new PdfIndexedColor(indexed) { ColorIndex = 1 },
+				new PdfSeparationColor(separation) { Tint = 1 },
+				new PdfDeviceNColor(deviceN) { ColorComponents = new double[] { 1 } },
+				new PdfCalRgbColor(new PdfCalRgbColorSpace()) { Red = 1, Green = 1, Blue = 0 },
+				new PdfCalGrayColor(new PdfCalGrayColorSpace()) { Gray = 0 },
+			};
+			for (int i = 0; i < colors.Length; i++)
+				page.Graphics.DrawRectangle(new PdfBrush(colors[i]), 10 + i * 50, 20, 40, 40);
+
+			Saved saved = Save(document);
+			foreach (string family in new[] { "/Lab", "/ICCBased", "/Indexed", "/Separation", "/DeviceN", "/CalRGB", "/CalGray" })
+				Assert.Contains(family, saved.Text);
+			Assert.Matches(@"/DeviceCMYK cs\s+0 1 1 0 sc", saved.Text);
+			Assert.Matches(@"/CS\d+ cs\s+1 scn", saved.Text);
+			(int, int, int)[] expected = { (128, 128, 128), (0, 200, 0), (237, 28, 36), (119, 119, 119), (0, 0, 255), (0, 128, 0), (0, 0, 0), (0, 0, 0), (255, 255, 0), (0, 0, 0) };
+			for (int i = 0; i < expected.Length; i++)
+				AssertColor(expected[i], saved.Pixel(30 + i * 50, 40), 48);
+		}
+
+		[Fact]
+		public void TransformAppliesUntilTheStateIsRestored()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfBrush orange = new PdfBrush(new PdfRgbColor(255, 128, 0));
+			page.Graphics.SaveGraphicsState();
+			page.Graphics.TranslateTransform(300, 100);
+			page.Graphics.RotateTransform(45);
+			page.Graphics.DrawRectangle(orange, 0, 0, 40, 40);
+			page.Graphics.RestoreGraphicsState();
+			page.Graphics.DrawRectangle(orange, 0, 0, 20, 20);
+
+			Saved saved = Save(document);
+			Assert.Matches(@"q\s+1 0 0 1 300 100 cm\s+0\.7071\d* -0\.7071\d* 0\.7071\d* 0\.7071\d* 0 0 cm", saved.Text);
+			AssertColor((255, 128, 0), saved.Pixel(328, 100));
+			AssertColor(White, saved.Pixel(335, 135));
+			AssertColor((255, 128, 0), saved.Pixel(10, 10));
+			Assert.Throws<InvalidOperationException>(() => page.Graphics.RestoreGraphicsState());
+		}
+
+		[Fact]
+		public void ClipLimitsPaintingToThePath()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfPath clip = new PdfPath();
+			clip.AddEllipse(100, 100, 100, 100);
+			page.Graphics.SaveGraphicsState();
+			page.Graphics.SetClip(clip, PdfFillMode.EvenOdd);
+			page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 128, 128)), 80, 80, 140, 140);
+			page.Graphics.RestoreGraphicsState();
+
+			Saved saved = Save(document);
+			Assert.Matches(@"W\*\s+n\s", saved.Text);
+			AssertColor((0, 128, 128), saved.Pixel(150, 150));
+			AssertColor(White, saved.Pixel(105, 105));
+		}
+
+		[Fact]
+		public void TransparencyWithBlendModeGoesThroughAnExtendedGraphicState()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 0, 255)), 20, 20, 100, 100);
+			page.Graphics.SetExtendedGraphicState(new PdfExtendedGraphicState { FillAlpha = 0.5, BlendMode = PdfBlendMode.Multiply });
+			page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(255, 255, 0)), 70, 20, 100, 100);
+
+			Saved saved = Save(document);
+			Assert.Matches(@"/GS\d+ gs", saved.Text);
+			Assert.Matches(@"/BM /Multiply", saved.Text);
+			AssertColor((0, 0, 128), saved.Pixel(100, 70));
+			AssertColor((255, 255, 128), saved.Pixel(150, 70));
+		}
+
+		[Fact]
+		public void HatchBrushAndTilingPatternFillWithTheirCells()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfHatchBrush hatch = new PdfHatchBrush(PdfHatchBrushStyle.CheckerBoard) { HatchColor = new PdfPen(new PdfRgbColor(0, 0, 255), 1) };
+			page.Graphics.DrawRectangle(hatch, 0, 0, 200, 200);
+			PdfColoredTilingPattern tile = new PdfColoredTilingPattern(10, 10);
+			tile.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 160, 0)), 0, 0, 5, 10);
+			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(tile))), 300, 0, 100, 100);
+
+			Saved saved = Save(document);
+			Assert.Matches(@"/Pattern cs\s+/PAT\d+ scn", saved.Text);
+			Assert.Matches(@"/PatternType 1", saved.Text);
+			int blue = 0, green = 0, white = 0;
+			for (int x = 0; x < 200; x++)
+			{
+				var p = saved.Pixel(x, 100);
+				if (p == (0, 0, 255)) blue++;
+				if (p == (255, 255, 255)) white++;
+				var q = saved.Pixel(300 + x / 2, 50);
+				if (q == (0, 160, 0)) green++;
+			}
+			Assert.InRange(blue, 60, 140);
+			Assert.InRange(white, 60, 140);
+			Assert.InRange(green, 60, 140);
+		}
+
+		[Fact]
+		public void AxialAndRadialShadingsPaintTheirGradients()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfAxialShading axial = new PdfAxialShading { StartColor = new PdfRgbColor(255, 0, 0), EndColor = new PdfRgbColor(0, 0, 255), StartPoint = new PdfPoint(0, 0), EndPoint = new PdfPoint(200, 0) };
+			PdfPath left = new PdfPath();
+			left.AddRectangle(0, 0, 200, 100);
+			page.Graphics.SaveGraphicsState();
+			page.Graphics.SetClip(left);
+			page.Graphics.DrawShading(axial);
+			page.Graphics.RestoreGraphicsState();
+			PdfRadialShading radial = new PdfRadialShading { StartColor = new PdfRgbColor(255, 255, 0), EndColor = new PdfRgbColor(0, 128, 0), StartCircleCenter = new PdfPoint(350, 50), StartCircleRadius = 0, EndCircleCenter = new PdfPoint(350, 50), EndCircleRadius = 50 };
+			PdfPath right = new PdfPath();
+			right.AddRectangle(300, 0, 100, 100);
+			page.Graphics.SaveGraphicsState();
+			page.Graphics.SetClip(right);
+			page.Graphics.DrawShading(radial);
+			page.Graphics.RestoreGraphicsState();
+
+			Saved saved = Save(document);
+			Assert.Matches(@"/SH\d+ sh", saved.Text);
+			Assert.Matches(@"/ShadingType 2", saved.Text);
+			Assert.Matches(@"/ShadingType 3", saved.Text);
+			AssertColor((255, 0, 0), saved.Pixel(2, 50), 16);
+			AssertColor((128, 0, 128), saved.Pixel(100, 50), 16);
+			AssertColor((0, 0, 255), saved.Pixel(198, 50), 16);
+			AssertColor((255, 255, 0), saved.Pixel(350, 50), 16);
+			AssertColor((0, 128, 0), saved.Pixel(350, 99), 24);
+		}
+
+		[Fact]
+		public void ContentInALayerIsMarkedAndListedInOptionalContentProperties()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			document.OptionalContentProperties = new PdfOptionalContentProperties();
+			PdfPage page = document.Pages.Add();
+			PdfOptionalContentGroup layer = new PdfOptionalContentGroup { Name = "Layer A" };
+			page.Graphics.BeginOptionalContentGroup(layer);
+			page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(128, 0, 128)), 20, 20, 100, 60);
+			page.Graphics.EndOptionalContentGroup();
+
+			Saved saved = Save(document);
+			Assert.Matches(@"/OCProperties", saved.Text);
+			Assert.Matches(@"/Type /OCG", saved.Text);
+			Assert.Matches(@"\(Layer A\)", saved.Text);
+			Assert.Matches(@"/OC /OCG_[0-9a-f]+ BDC[^Q]*\sf\s+EMC", saved.Text);
+			AssertColor((128, 0, 128), saved.Pixel(70, 50));
+		}
+
+		[Fact]
+		public void BrushesAcceptOnlyTheirKindOfColor()
+		{
+			PdfPatternColor pattern = new PdfPatternColor(new PdfPatternColorSpace(new PdfColoredTilingPattern(5, 5)));
+			Assert.Throws<ArgumentException>(() => new PdfBrush(pattern));
+			Assert.Throws<ArgumentException>(() => new PdfPatternBrush(pattern) { Color = new PdfRgbColor() });
+		}
+
+		[Fact]
+		public void UncoloredTilingPatternIsPaintedWithThePaintColor()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfUncoloredTilingPattern stencil = new PdfUncoloredTilingPattern(10, 10);
+			stencil.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 5, 10);
+			PdfPatternBrush brush = new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(stencil)));
+			Assert.Throws<ArgumentException>(() => page.Graphics.DrawRectangle(brush, 0, 0, 100, 100));
+
+			brush.UncoloredPatternPaintColor = new PdfRgbColor(255, 0, 0);
+			page.Graphics.DrawRectangle(brush, 0, 0, 100, 100);
+
+			Saved saved = Save(document);
+			Assert.Matches(@"/CS\d+ cs\s+1 0 0 /PAT\d+ scn", saved.Text);
+			Assert.Matches(@"/PaintType 2", saved.Text);
+			int red = 0;
+			for (int x = 0; x < 100; x++)
+				if (saved.Pixel(x, 50) == (255, 0, 0))
+					red++;
+			Assert.InRange(red, 30, 70);
+		}
+
+		[Fact]
+		public void FunctionsEvaluateStitchedSampledAndPostScriptParts()
+		{
+			PdfStitchingFunction stitching = new PdfStitchingFunction();
+			stitching.Domain = new double[] { 0, 1 };
+			stitching.Functions.Add(new PdfExponentialFunction(new double[] { 1, 0, 0 }, new double[] { 0, 1, 0 }, 1) { Domain = new double[] { 0, 1 } });
+			stitching.Functions.Add(new PdfExponentialFunction(new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }, 1) { Domain = new double[] { 0, 1 } });
+			stitching.Bounds = new double[] { 0.5 };
+			stitching.Encode = new double[] { 0, 1, 0, 1 };
+			Assert.Equal(new double[] { 0.5, 0.5, 0 }, stitching.Calculate(new double[] { 0.25 }));
+			Assert.Equal(new double[] { 0, 0.5, 0.5 }, stitching.Calculate(new double[] { 0.75 }));
+
+			PdfSampleFunction sampled = new PdfSampleFunction(new[] { 2 }, 8, PdfFunctionInterpolationMode.Linear, null, null, new byte[] { 0, 0, 0, 255, 0, 255 });
+			sampled.Domain = new double[] { 0, 1 };
+			sampled.Range = new double[] { 0, 1, 0, 1, 0, 1 };
+			Assert.Equal(new double[] { 0.5, 0, 0.5 }, sampled.Calculate(new double[] { 0.5 }));
+
+			PdfPostScriptFunction program = new PdfPostScriptFunction(Encoding.ASCII.GetBytes("{2 mul 1 exch sub}")) { Domain = new double[] { 0, 1 }, Range = new double[] { 0, 1 } };
+			Assert.Equal(new double[] { 0.5 }, program.Calculate(new double[] { 0.25 }));
+			PdfRgbColor spot = new PdfSeparationColor(new PdfSeparationColorSpace()) { Tint = 0.5 }.ToRgbColor();
+			Assert.Equal(new PdfCmykColor(0.5, 0.5, 0.5, 0.5).ToRgbColor(), spot);
+		}
+
+		[Fact]
+		public void OperatorObjectsAddedToTheContentStreamStayApart()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfContentStream content = new PdfContentStream(page.Graphics);
+			content.AddOperator(new PdfSetLineWidthOperator(3));
+			content.AddOperator(new PdfSetRgbStrokeOperator(1, 0, 0));
+			content.AddOperator(new PdfMoveToOperator(10, 100));
+			content.AddOperator(new PdfLineToOperator(200, 100));
+			content.AddOperator(new PdfContentStreamOperator(PdfContentStreamOperatorType.Stroke));
+
+			Saved saved = Save(document);
+			Assert.Contains("3 w 1 0 0 RG 10 100 m 200 100 l S ", saved.Text);
+			AssertColor((255, 0, 0), saved.Pixel(100, 100));
+		}
+
+		[Fact]
+		public void RoundRectanglesStayUprightWithRoundedCorners()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfBrush blue = new PdfBrush(new PdfRgbColor(0, 0, 255));
+			page.Graphics.DrawRoundRectangle(blue, 20, 20, 120, 60, 40, 40);
+			PdfPath path = new PdfPath();
+			path.AddRoundRectangle(200, 20, 120, 60, 40, 40);
+			page.Graphics.DrawPath(blue, path);
+
+			Saved saved = Save(document);
+			foreach (int left in new[] { 20, 200 })
+			{
+				AssertColor((0, 0, 255), saved.Pixel(left + 60, 50));
+				AssertColor((0, 0, 255), saved.Pixel(left + 2, 50));
+				AssertColor((0, 0, 255), saved.Pixel(left + 118, 50));
+				AssertColor(White, saved.Pixel(left + 2, 22));
+				AssertColor(White, saved.Pixel(left + 117, 77));
+			}
+		}
+	}
+}
