@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Zpracovává operátory obsahu a sestavuje redigovaný datový proud.
     /// </summary>
-    internal class XmlFileQueue : MenuItemConverter
+    internal class XmlFileQueue : GroupFactory
     {
         private PdfContentStreamOperatorType lastOperator;
         private byte[] copyBuffer;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <param name="manager">Kontext zajišťující redigování</param>
         /// <param name="text">Řetězec textu.</param>
         /// <param name="_operator">Operátor obsahující daný řetězec.</param>
-        protected internal override void TogglePciture(PdfGraphicsState state, DeviceEventArgs manager, PdfCosString text, PdfContentStreamOperatorType _operator)
+        protected internal override void QuotePackage(PdfGraphicsState state, ResourceProvider manager, PdfCosString text, PdfContentStreamOperatorType _operator)
         {
             // A null result means no glyph fell inside a text redaction area; an offset of 0 is
             // passed because a lone string has no preceding TJ adjustment.
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        image.InternalStream = PartitionContext.EditEditor(editingImage.ImageStream);
+                        image.InternalStream = PluginHelper.UpdateDockingPane(editingImage.ImageStream);
                         image[PdfNames.Filter] = PdfNames.FlateDecode;
                         // The old DecodeParms would describe the previous filter, so it is
                         // removed.
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    image.InternalStream = PartitionContext.EditEditor(editingImage.ImageStream);
+                    image.InternalStream = PluginHelper.UpdateDockingPane(editingImage.ImageStream);
                     image[PdfNames.Filter] = PdfNames.FlateDecode;
                     image[PdfNames.DecodeParms] = null;
                 }
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.NetStandard
             // The rebuilt content is always Flate encoded, whatever the form's original filter
             // was.
             applyTo[PdfNames.Filter] = PdfNames.FlateDecode;
-            applyTo.InternalStream = PartitionContext.EditEditor(redactSequenceHandler.SortActivator);
+            applyTo.InternalStream = PluginHelper.UpdateDockingPane(redactSequenceHandler.SortActivator);
         }
     }
 }

@@ -164,6 +164,27 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("255,255,255", Pixel(pdf, 1, 2, 1));
         }
 
+        [Theory]
+        [InlineData(2)]
+        [InlineData(8)]
+        public void InterlacedPngDecodesLikeAPlainOne(int bitDepth)
+        {
+            string arguments = "-size 13x7 gradient:black-white -colorspace gray -depth " + bitDepth + " -define png:bit-depth=" + bitDepth + " -define png:color-type=0";
+            PdfPngImage interlaced = new PdfPngImage(MakeImage(arguments + " -interlace PNG", ".png"));
+            PdfPngImage plain = new PdfPngImage(MakeImage(arguments, ".png"));
+
+            string pdf = Save(graphics =>
+            {
+                graphics.DrawImage(interlaced, 10, 10, 130, 70);
+                graphics.DrawImage(plain, 10, 100, 130, 70);
+            });
+
+            foreach (int[] point in new[] { new[] { 0, 0 }, new[] { 5, 3 }, new[] { 12, 6 }, new[] { 7, 1 } })
+            {
+                Assert.Equal(Pixel(pdf, 1, point[0], point[1]), Pixel(pdf, 0, point[0], point[1]));
+            }
+        }
+
         [Fact]
         public void EveryPageOfTiffIsAFrame()
         {
