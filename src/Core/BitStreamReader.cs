@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// Starts reading the specified stream from its current position.
 		/// </summary>
-		internal void ProcessQueue(Stream input)
+		internal virtual void ProcessQueue(Stream input)
 		{
 			this.input = input;
 			this.bitBuffer = 0;
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// Reads the next count bits, or returns -1 when no bit is left.
 		/// </summary>
-		internal int ReadBits(int count)
+		internal virtual int ReadBits(int count)
 		{
 			while (this.bitCount < count)
 			{

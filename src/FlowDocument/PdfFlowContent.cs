@@ -152,6 +152,15 @@ namespace Mivoza.Pdf.FlowDocument
 		}
 
 		/// <summary>
+		/// Hands the draw event handlers of the source content on to this copy of it.
+		/// </summary>
+		internal void CopyDrawEvents(PdfFlowContent source)
+		{
+			BeforeDraw = source.BeforeDraw;
+			AfterDraw = source.AfterDraw;
+		}
+
+		/// <summary>
 		/// Raises <see cref="BeforeDraw"/>.
 		/// </summary>
 		protected void OnBeforeContentDraw(PdfPage page, PdfVisualRectangle[] bounds)

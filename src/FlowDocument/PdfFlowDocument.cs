@@ -1092,7 +1092,7 @@ namespace Mivoza.Pdf.FlowDocument
                                 destination.Page = currentPage;
                                 destination.ZoomMode = PdfDestinationZoomMode.XYZ;
                                 destination.Left = 0;
-                                destination.Top = currentMarginTop;
+                                destination.Top = currentPage.Height - currentMarginTop;
                                 destination.Zoom = 0;
 
                                 PdfNamedDestination namedDestination = new PdfNamedDestination();
@@ -1118,7 +1118,7 @@ namespace Mivoza.Pdf.FlowDocument
                             destination.Page = currentPage;
                             destination.ZoomMode = PdfDestinationZoomMode.XYZ;
                             destination.Left = 0;
-                            destination.Top = currentMarginTop;
+                            destination.Top = currentPage.Height - currentMarginTop;
                             destination.Zoom = 0;
 
                             PdfNamedDestination namedDestination = new PdfNamedDestination();

@@ -42,6 +42,7 @@ namespace Mivoza.Pdf.FlowDocument
 			_autoNumber = source._autoNumber;
 			_currentHeadingChain = source._currentHeadingChain;
 			DestinationName = source.DestinationName;
+			CopyDrawEvents(source);
 			_assignedText = source._assignedText;
 			_parentRenderForPages = source._parentRenderForPages;
 			_handoverPage = source._handoverPage;

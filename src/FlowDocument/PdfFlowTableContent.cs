@@ -596,13 +596,10 @@ namespace Mivoza.Pdf.FlowDocument
                         // An unsplittable first row on a continuation page, or after three failed
                         // attempts, can never fit, so an exception is thrown instead of returning
                         // -1 forever.
-                        if (!_layoutData[r].HasDynamicCells || !_layoutData[r].EnableRowSplit)
+                        if (((!_layoutData[r].HasDynamicCells || !_layoutData[r].EnableRowSplit) && _headerRowCount > 0) || _splitFails > 2)
                         {
-                            if (_headerRowCount > 0 || _splitFails > 2)
-                            {
-                                // exception - a row cannot be fitted
-                                throw new PdfInvalidFlowLayoutException("Table layout cannot be performed because a row cannot be fitted in the available space.");  
-                            }
+                            // exception - a row cannot be fitted
+                            throw new PdfInvalidFlowLayoutException("Table layout cannot be performed because a row cannot be fitted in the available space.");  
                         }
                     }
 
@@ -657,7 +654,7 @@ namespace Mivoza.Pdf.FlowDocument
             top += contentHeight;
 
             // Not all required height can be fitted at all
-            if (r == 0 && _layoutData.Count > 0)
+            if (r == _firstNonFittedRow && _layoutData.Count > 0)
             {
                 _splitFails++;
                 return -1;

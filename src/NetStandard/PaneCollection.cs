@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfStandardRectangle pdfStandardRectangle = page.CropBox;
             if (pdfStandardRectangle == null)
                 pdfStandardRectangle = page.MediaBox;
-            PdfPoint pdfPoint = new PdfPoint(point.currentCancel, point.previousManager);
+            PdfPoint pdfPoint = new PdfPoint(point.X, point.Y);
             PaneCollection.BatchBuildAddin(pdfPoint, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.URX, pdfStandardRectangle.URY, page.Rotation);
             return pdfPoint;
         }
@@ -34,38 +34,38 @@ namespace Mivoza.Pdf.NetStandard
             switch (rotation)
             {
                 case -270:
-                    num1 = point.previousManager - bottom;
-                    num2 = point.currentCancel - left;
+                    num1 = point.Y - bottom;
+                    num2 = point.X - left;
                     break;
                 case -180:
-                    num1 = right - point.currentCancel;
-                    num2 = point.previousManager - bottom;
+                    num1 = right - point.X;
+                    num2 = point.Y - bottom;
                     break;
                 case -90:
-                    num1 = top - point.previousManager;
-                    num2 = right - point.currentCancel;
+                    num1 = top - point.Y;
+                    num2 = right - point.X;
                     break;
                 case 0:
                     // With no rotation, screen Y is measured down from the top edge. For top 792,
                     // page Y 700 becomes 92.
-                    num1 = point.currentCancel - left;
-                    num2 = top - point.previousManager;
+                    num1 = point.X - left;
+                    num2 = top - point.Y;
                     break;
                 case 90:
-                    num1 = point.previousManager - bottom;
-                    num2 = point.currentCancel - left;
+                    num1 = point.Y - bottom;
+                    num2 = point.X - left;
                     break;
                 case 180:
-                    num1 = right - point.currentCancel;
-                    num2 = point.previousManager - bottom;
+                    num1 = right - point.X;
+                    num2 = point.Y - bottom;
                     break;
                 case 270:
-                    num1 = top - point.previousManager;
-                    num2 = right - point.currentCancel;
+                    num1 = top - point.Y;
+                    num2 = right - point.X;
                     break;
             }
-            point.currentCancel = num1;
-            point.previousManager = num2;
+            point.X = num1;
+            point.Y = num2;
         }
 
         internal static PdfPoint FreeReference(PdfPoint point, PdfPage page)
@@ -167,14 +167,14 @@ namespace Mivoza.Pdf.NetStandard
                 foreach (string key in cosDictionary1.Keys)
                 {
                     PdfCosName matchingName = PdfNames.GetMatchingName(key);
-                    if (cosDictionary1[matchingName] is PdfCosDictionary cosDictionary2 && cosDictionary2[DockingPaneDesigner.activeNode] is DockingPaneManager paneManager)
+                    if (cosDictionary1[matchingName] is PdfCosDictionary cosDictionary2 && cosDictionary2[PdfCustomNames.trueTypeParserName] is OutlineAttribute paneManager)
                     {
-                        ViewConverter converter = paneManager.EditMenuItem as ViewConverter;
+                        OpenTypeFontParser converter = paneManager.CopyMenu as OpenTypeFontParser;
                         if (cosDictionary2.UncheckConfig("/Encoding", "") == "/Identity-H")
-                            cosDictionary2["/ToUnicode"] = converter.RemoveIcon();
-                        PdfBlockStream blockStream1 = converter.GenerateTextFile();
-                        bool orderStub = converter.OrderStub;
-                        PdfBlockStream blockStream2 = converter.CheckPlugin;
+                            cosDictionary2["/ToUnicode"] = converter.BuildProject();
+                        PdfBlockStream blockStream1 = converter.DisposeEditor();
+                        bool orderStub = converter.ShowAddin;
+                        PdfBlockStream blockStream2 = converter.ChangeReference;
                         string str = cosDictionary2.UncheckConfig("/BaseFont", "");
                         // Drops a 7-character tag plus '+' ("ABCDEF+") when the font is not
                         // subset.
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             cosDictionary3[PdfNames.FontName] = new PdfCosName(str);
                             PdfCosStream pdfCosStream1 = new PdfCosStream();
-                            pdfCosStream1.InternalStream = PartitionContext.EditEditor(blockStream1);
+                            pdfCosStream1.InternalStream = PluginHelper.UpdateDockingPane(blockStream1);
                             pdfCosStream1[PdfNames.Filter] = PdfNames.FlateDecode;
                             // /Length1 records the uncompressed font-program size that the font
                             // file needs.
@@ -208,14 +208,14 @@ namespace Mivoza.Pdf.NetStandard
                             if (blockStream2 != null)
                             {
                                 PdfCosStream pdfCosStream2 = new PdfCosStream();
-                                pdfCosStream2.InternalStream = PartitionContext.EditEditor(blockStream2);
+                                pdfCosStream2.InternalStream = PluginHelper.UpdateDockingPane(blockStream2);
                                 pdfCosStream2[PdfNames.Filter] = PdfNames.FlateDecode;
                                 cosDictionary3[PdfNames.CIDSet] = pdfCosStream2;
                             }
                         }
                         // Clearing the entry marks this font as embedded, so a later pass skips
                         // it.
-                        cosDictionary2[DockingPaneDesigner.activeNode] = null;
+                        cosDictionary2[PdfCustomNames.trueTypeParserName] = null;
                     }
                 }
             }

@@ -163,6 +163,7 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.parentValues) && this.lastCaption.ContainsKey(BitmapScope.currentKeywords))
             {
                 this.ShowAddin();
+                this.JoinTiles();
                 return;
             }
             if (this.lastCaption.ContainsKey(BitmapScope.timer) && this.lastCaption.ContainsKey(BitmapScope.nextGenerator))
@@ -329,6 +330,74 @@ namespace Mivoza.Pdf.NetStandard
                     this.currentColor.Add(text);
                 }
             }
+        }
+
+        /// <summary>
+        /// Puts the tiles read by ShowAddin together, row by row, into one uncompressed strip and
+        /// marks the frame uncompressed; tiles of other compressions are left as they are.
+        /// </summary>
+        private void JoinTiles()
+        {
+            int compression = this.lastCaption.ContainsKey(BitmapScope.lastCaption) ? (int)this.lastCaption[BitmapScope.lastCaption].UpdateDockingPane : 1;
+            int tileWidth = this.FormatNode;
+            int tileHeight = this.ClearVector;
+            if (this.pathID == null || tileWidth <= 0 || tileHeight <= 0 || this.previousMessage.Count == 0 ||
+                (compression != 1 && compression != 5 && compression != 8 && compression != 32946))
+            {
+                return;
+            }
+            int bits = 0;
+            foreach (uint sampleBits in this.pathID)
+            {
+                bits += (int)sampleBits;
+            }
+            int tileRow = (tileWidth * bits + 7) / 8;
+            int row = (this.TestFile * bits + 7) / 8;
+            int across = (this.TestFile + tileWidth - 1) / tileWidth;
+            byte[] image = new byte[row * this.SearchEmulator];
+            PdfCosDictionary predictor = null;
+            if (this.lastCaption.ContainsKey(BitmapScope.handlerEnabled) && this.lastCaption[BitmapScope.handlerEnabled].UpdateDockingPane == 2)
+            {
+                predictor = new PdfCosDictionary();
+                predictor[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
+                predictor[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                predictor[PdfNames.Columns] = new PdfCosNumber((double)tileWidth);
+                predictor[PdfNames.Predictor] = new PdfCosNumber(2.0);
+            }
+            for (int t = 0; t < this.previousMessage.Count; t++)
+            {
+                Stream tile = new MemoryStream(this.previousMessage[t]);
+                if (compression == 5)
+                {
+                    tile = new LineContext((PdfCosDictionary)null).AllocateStream(tile);
+                }
+                else if (compression != 1)
+                {
+                    tile = PluginHelper.ReduceTemplate(tile);
+                }
+                if (predictor != null)
+                {
+                    PdfBlockStream unpredicted = new PdfBlockStream();
+                    PluginHelper.ReplaceDeployment(tile, predictor, unpredicted);
+                    tile = unpredicted;
+                }
+                byte[] data = new byte[tileRow * tileHeight];
+                tile.Read(data, 0, data.Length);
+                // Tiles run left to right, then top to bottom; the parts past the image edges are
+                // dropped.
+                int x = (t % across) * tileRow;
+                int top = (t / across) * tileHeight;
+                for (int y = 0; y < tileHeight && top + y < this.SearchEmulator && x < row; y++)
+                {
+                    Array.Copy(data, y * tileRow, image, (top + y) * row + x, Math.Min(tileRow, row - x));
+                }
+            }
+            this.currentColor.Add(image);
+            if (this.lastCaption.ContainsKey(BitmapScope.lastCaption))
+            {
+                this.lastCaption[BitmapScope.lastCaption].UpdateDockingPane = 1;
+            }
+            this.lastCaption.Remove(BitmapScope.handlerEnabled);
         }
 
         private bool FitsInStream(long offset, long length)

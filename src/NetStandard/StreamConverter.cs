@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
 							state.CTM.Multiply(formMatrix);
 						}
 
-						MenuItemConverter formParser = new MenuItemConverter(state);
+						StreamConverter formParser = new StreamConverter(state);
 
 						// The form's resources temporarily point back to the caller's, and the
 						// shared context switches to the form for the length of the nested parse.
@@ -196,12 +196,12 @@ namespace Mivoza.Pdf.NetStandard
 					// through the context, so each font is built once.
 					if (!parseContext.EnableOutline.ContainsKey(state.FontDictionary))
 					{
-						parseContext.EnableOutline[state.FontDictionary] = new EmulatorCollection(state.FontDictionary, parseContext.TestEditor);
+						parseContext.EnableOutline[state.FontDictionary] = new PdfFontTextDecoder(state.FontDictionary, parseContext.TestEditor);
 					}
 
 					if (!parseContext.UnregisterServer.ContainsKey(state.FontDictionary))
 					{
-						PdfFontMetrics metrics = PdfFontMetrics.EnableOutline(state.FontDictionary, parseContext.EnableOutline[state.FontDictionary].FreeReference);
+						PdfFontMetrics metrics = PdfFontMetrics.FromType1FontDescriptor(state.FontDictionary, parseContext.EnableOutline[state.FontDictionary].Encoding);
 
 						// Fonts without metrics still get a decoder; their fragments are kept but
 						// receive no positions or text.
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-						EmulatorCollection decoder = parseContext.EnableOutline[state.FontDictionary];
+						PdfFontTextDecoder decoder = parseContext.EnableOutline[state.FontDictionary];
 
 						double offset = 0;
 
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.NetStandard
 							PdfCosString textItem = textArray[i] as PdfCosString;
 							if (textItem != null)
 							{
-								List<PdfTextGlyph> decodedGlyphs = decoder.BatchBuildTextFile(textItem.BinaryValue);
+								List<PdfTextGlyph> decodedGlyphs = decoder.DecodeGlyphs(textItem.BinaryValue);
 
 								for (int j = 0; j < decodedGlyphs.Count; j++)
 								{
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard
 						fragment.TransformedFontSize = state.FontSize * scale.Y;
 
 						fragment.PostScriptFontName = state.SplitWindow();
-						fragment.ConnectDirectory = state.FontDictionary;
+						fragment.FontDictionary = state.FontDictionary;
 						fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 
 						this.firstUserData.Add(fragment);
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (parseContext.EnableOutline.ContainsKey(state.FontDictionary))
 				{
-					List<PdfTextGlyph> glyphs = parseContext.EnableOutline[state.FontDictionary].BatchBuildTextFile(textBytes);
+					List<PdfTextGlyph> glyphs = parseContext.EnableOutline[state.FontDictionary].DecodeGlyphs(textBytes);
 
 					PdfMatrix textMatrix = new PdfMatrix(state.CTM);
 					textMatrix.Multiply(state.Tm);
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.NetStandard
 					fragment.FontSize = state.FontSize;
 					fragment.TransformedFontSize = state.FontSize * scale.Y;
 					fragment.PostScriptFontName = state.SplitWindow();
-					fragment.ConnectDirectory = state.FontDictionary;
+					fragment.FontDictionary = state.FontDictionary;
 					fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 
 					this.firstUserData.Add(fragment);
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				corners = glyphs[k].GlyphCorners;
 
-				width = metrics.ReduceReference(glyphs[k].CharCode);
+				width = metrics.GetCharacterWidth(glyphs[k].CharCode);
 
 				if (glyphs[k].CharCode == 32)
 				{
@@ -451,9 +451,9 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (options != null)
 			{
-				if (options.ViewForm != null)
+				if (options.ExtractionBounds != null)
 				{
-					spacing = FilterGlyphsByArea(glyphs, options.ViewForm, options.IncludePartialMatches, spacing);
+					spacing = FilterGlyphsByArea(glyphs, options.ExtractionBounds, options.IncludePartialMatches, spacing);
 				}
 			}
 

@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
 						Core.Cos.PdfCosDictionary Font = DR[Core.PdfNames.Font] as Core.Cos.PdfCosDictionary;
 						if (Font != null)
 						{
-							resFont = Font.ResolvePane(resNames[i], null);
+							resFont = Font.ResolveToolbar(resNames[i], null);
 						}
 					}
 
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
 						// inherit from parent.
 						if (dict[key] == null)
 						{
-							dict[key] = parent[key].SelectToolbar();
+							dict[key] = parent[key].ShowContext();
 						}
 						else
 						{
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.NetStandard
 								Core.Cos.PdfCosDictionary parentActions = parent[Core.PdfNames.AA] as Core.Cos.PdfCosDictionary;
 								foreach (string action in parentActions.Keys)
 								{
-									actions[action] = parentActions[action].SelectToolbar();
+									actions[action] = parentActions[action].ShowContext();
 								}
 
 								if (actions.Count > 0)
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.NetStandard
 				else
 				{
 					Mivoza.Pdf.Forms.PdfField editor = EditEditor(field, false);
-					previousManager.HidePane(editor);
+					previousManager.AttachField(editor);
 				}
 			}
 		}
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.NetStandard
 								}
 								else
 								{
-									Stream fontStream = ViewConverter.OrderDialog(fontFile, 0);
+									Stream fontStream = OpenTypeFontParser.OrderToolbar(fontFile, 0);
 									// When the font file cannot be loaded, the original font is
 									// kept.
 									if (fontStream != null)
@@ -484,16 +484,16 @@ namespace Mivoza.Pdf.NetStandard
 							else
 							{
 								Graphics.PdfTrueTypeFont actual = currentCancel as Graphics.PdfTrueTypeFont;
-								if (actual != null && actual.BuildDomain)
+								if (actual != null && actual.SearchEmulator)
 								{
-									if (activeNode.ContainsKey("Font:" + actual.CheckPlugin))
+									if (activeNode.ContainsKey("Font:" + actual.ChangeReference))
 									{
-										resultFont = activeNode["Font:" + actual.CheckPlugin] as Graphics.PdfTrueTypeFont;
+										resultFont = activeNode["Font:" + actual.ChangeReference] as Graphics.PdfTrueTypeFont;
 									}
 									else
 									{
-										resultFont = actual.ViewBuilder();
-										activeNode["Font:" + actual.CheckPlugin] = resultFont;
+										resultFont = actual.ShowContext();
+										activeNode["Font:" + actual.ChangeReference] = resultFont;
 									}
 								}
 							}
@@ -503,17 +503,17 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// Asian text keeps its font when that font already has a StoreQueue;
 							// otherwise a shared CJK font of the same size is used.
-							if (currentCancel.SelectToolbar == null
-								|| !(currentCancel.SelectToolbar is StoreQueue))
+							if (currentCancel.RemoveDisk == null
+								|| !(currentCancel.RemoveDisk is ToolbarList))
 							{
 								string fontKey = "Font:HanyangSystemsGothicMedium";
 								if (activeNode.ContainsKey(fontKey))
 								{
-									resultFont = activeNode[fontKey] as IconEventArgs;
+									resultFont = activeNode[fontKey] as DialogService;
 								}
 								else
 								{
-									resultFont = new IconEventArgs(OutlineEventArgs.nextOptions, currentCancel.Size);
+									resultFont = new DialogService(PathOptions.syncObjectID, currentCancel.Size);
 									activeNode[fontKey] = resultFont;
 								}
 							}
@@ -521,17 +521,17 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case ChineseFont:
 						{
-							if (currentCancel.SelectToolbar == null
-								|| !(currentCancel.SelectToolbar is StoreQueue))
+							if (currentCancel.RemoveDisk == null
+								|| !(currentCancel.RemoveDisk is ToolbarList))
 							{
 								string fontKey = "Font:SinoTypeSongLight";
 								if (activeNode.ContainsKey(fontKey))
 								{
-									resultFont = activeNode[fontKey] as IconEventArgs;
+									resultFont = activeNode[fontKey] as DialogService;
 								}
 								else
 								{
-									resultFont = new IconEventArgs(OutlineEventArgs.childCategory, currentCancel.Size);
+									resultFont = new DialogService(PathOptions.versionLength, currentCancel.Size);
 									activeNode[fontKey] = resultFont;
 								}
 							}
@@ -539,17 +539,17 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case JapaneseFont:
 						{
-							if (currentCancel.SelectToolbar == null
-								|| !(currentCancel.SelectToolbar is StoreQueue))
+							if (currentCancel.RemoveDisk == null
+								|| !(currentCancel.RemoveDisk is ToolbarList))
 							{
 								string fontKey = "Font:KozMinProVIRegular";
 								if (activeNode.ContainsKey(fontKey))
 								{
-									resultFont = activeNode[fontKey] as IconEventArgs;
+									resultFont = activeNode[fontKey] as DialogService;
 								}
 								else
 								{
-									resultFont = new IconEventArgs(OutlineEventArgs.nodeCount, currentCancel.Size);
+									resultFont = new DialogService(PathOptions.currentColor, currentCancel.Size);
 									activeNode[fontKey] = resultFont;
 								}
 							}

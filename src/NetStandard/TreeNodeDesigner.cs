@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Throws on null input, then rejects unassigned code points, removes listed characters,
-        /// maps listed characters to a space, runs the string through ConnectDirectory, and rejects
+        /// maps listed characters to a space, applies NFKC normalization, and rejects
         /// prohibited or mixed-direction results. Returns the prepared string.
         /// </summary>
         internal static string BatchBuildAddin(string password)
@@ -23,21 +23,21 @@ namespace Mivoza.Pdf.NetStandard
 
             // ContainsAny() checks if passwordSb contains any
             // unassigned code points.
-            if (ContainsAny(passwordSb, SelectionQueue.currentCancel))
+            if (ContainsAny(passwordSb, AssistantInvoker.currentUrl))
                 throw new ArgumentException(
                     "Password contains unassigned codepoints.");
 
-            // Removal runs before the space mapping and before ConnectDirectory, so removed
+            // Removal runs before the space mapping and before normalization, so removed
             // characters never reach the prohibited-character check below.
             RemoveAll(
-                passwordSb, SelectionQueue.previousManager);
+                passwordSb, AssistantInvoker.dataMap);
 
             // Each character found in childHandler becomes U+0020 in place. Length does not
             // change, so the index stays valid.
             for (int i = 0; i < passwordSb.Length; i++)
             {
                 if (Array.IndexOf(
-                    SelectionQueue.childHandler, passwordSb[i]) != -1)
+                    AssistantInvoker.reasonCollection, passwordSb[i]) != -1)
                 {
                     passwordSb[i] = (char)0x0020;
                 }
@@ -47,38 +47,38 @@ namespace Mivoza.Pdf.NetStandard
             // call produces are checked as well.
             passwordSb =
                 new StringBuilder(
-                    DialogResolver.ConnectDirectory(passwordSb.ToString()));
+                    passwordSb.ToString().Normalize(NormalizationForm.FormKC));
 
             // Checks to see whether our string passwordSb contains
             // Prohibited_Characters after its stored characters have been
             // mapped.
             if ((ContainsAny(
-                passwordSb, SelectionQueue.childHandler) ||
+                passwordSb, AssistantInvoker.reasonCollection) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.nodeCount) ||
+                    passwordSb, AssistantInvoker.currentColor) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.captionInitialized) ||
+                    passwordSb, AssistantInvoker.previousMessage) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.nextId) ||
+                    passwordSb, AssistantInvoker.optionsList) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.messageList) ||
+                    passwordSb, AssistantInvoker.pathID) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.nextOptions) ||
+                    passwordSb, AssistantInvoker.syncObjectID) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.propStoreEnabled) ||
+                    passwordSb, AssistantInvoker.nextUserData) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.previousFilter) ||
+                    passwordSb, AssistantInvoker.addressToken) ||
                 ContainsAny(
-                    passwordSb, SelectionQueue.variableCollection)))
+                    passwordSb, AssistantInvoker.timer)))
                 throw new ArgumentException(
                     "Password contains prohibited characters.");
 
             // Both direction flags come from the string after mapping, not from the caller's
             // input.
             bool rtlFound = ContainsAny(
-                passwordSb, SelectionQueue.rootHandler);
+                passwordSb, AssistantInvoker.currentAddress);
             bool ltrFound = ContainsAny(
-                passwordSb, SelectionQueue.previousOutput);
+                passwordSb, AssistantInvoker.previousValues);
 
             if (rtlFound && ltrFound)
                 throw new ArgumentException(
@@ -97,10 +97,10 @@ namespace Mivoza.Pdf.NetStandard
                 // character was found. An empty string cannot reach this point, because rtlFound
                 // would be false.
                 if (!IsInTable(
-                        passwordSb[0], SelectionQueue.rootHandler) ||
+                        passwordSb[0], AssistantInvoker.currentAddress) ||
                     !IsInTable(
                         passwordSb[passwordSb.Length - 1],
-                        SelectionQueue.rootHandler))
+                        AssistantInvoker.currentAddress))
                     throw new ArgumentException(
                         "Password contains an invalid combination or LTR " +
                         "and RTL characters.");

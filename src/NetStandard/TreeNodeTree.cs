@@ -2,31 +2,31 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class TreeNodeTree : PaneLoader
+    internal class TreeNodeTree : OpenTypeFontParser
     {
         private int fontIndex;
 
         internal TreeNodeTree(Stream currentUrl)
         {
-            dataMap = currentUrl;
+            previousManager = currentUrl;
         }
 
         internal int ChangeToolbox { get => fontIndex; set => fontIndex = value; }
 
-        override protected void SplitLine()
+        override protected void OpenPath()
         {
             bool flag = true;
-            if (dataMap != null)
+            if (previousManager != null)
             {
-                addressPosition = new BinaryReader(dataMap);
+                activeNode = new BinaryReader(previousManager);
                 uint tag = 1953658213u;
                 uint tag2 = 1330926671u;
                 uint num = 1953784678u;
-                uint num2 = CleanBookmark(addressPosition);
+                uint num2 = DeleteFile(activeNode);
                 if (num2 == num)
                 {
-                    uint num3 = CleanBookmark(addressPosition);
-                    uint tag3 = CleanBookmark(addressPosition);
+                    uint num3 = DeleteFile(activeNode);
+                    uint tag3 = DeleteFile(activeNode);
                     if (fontIndex < 0 || fontIndex >= tag3)
                     {
                         throw new System.ArgumentOutOfRangeException("fontIndex", "Font index cannot be less than zero or greater than number of fonts in the collection.");
@@ -34,30 +34,30 @@ namespace Mivoza.Pdf.NetStandard
                     uint[] array = new uint[tag3];
                     for (int i = 0; i < tag3; i++)
                     {
-                        array[i] = CleanBookmark(addressPosition);
+                        array[i] = DeleteFile(activeNode);
                     }
-                    long num4 = addressPosition.BaseStream.Seek(array[fontIndex], SeekOrigin.Begin);
-                    num2 = CleanBookmark(addressPosition);
+                    long num4 = activeNode.BaseStream.Seek(array[fontIndex], SeekOrigin.Begin);
+                    num2 = DeleteFile(activeNode);
                 }
 
-                lastCaption = new Graphics.Fonts.TrueType.OffsetTable();
-                lastCaption.SfntVersion = (float)num2 / 65536f;
-                if (lastCaption.SfntVersion == 1.0 || num2 == tag || num2 == tag2)
+                containerMap = new Graphics.Fonts.TrueType.OffsetTable();
+                containerMap.SfntVersion = (float)num2 / 65536f;
+                if (containerMap.SfntVersion == 1.0 || num2 == tag || num2 == tag2)
                 {
 
-                    lastCaption.NumTables = AllocateToolbar(addressPosition);
-                    lastCaption.SearchRange = AllocateToolbar(addressPosition);
-                    lastCaption.EntryRange = AllocateToolbar(addressPosition);
-                    lastCaption.RangeShift = AllocateToolbar(addressPosition);
-                    currentColor = new System.Collections.Generic.Dictionary<string, Graphics.Fonts.TrueType.DirectoryEntry>();
-                    for (int j = 0; j < lastCaption.NumTables; j++)
+                    containerMap.NumTables = BuildProcess(activeNode);
+                    containerMap.SearchRange = BuildProcess(activeNode);
+                    containerMap.EntryRange = BuildProcess(activeNode);
+                    containerMap.RangeShift = BuildProcess(activeNode);
+                    nodeCount = new System.Collections.Generic.Dictionary<string, Graphics.Fonts.TrueType.DirectoryEntry>();
+                    for (int j = 0; j < containerMap.NumTables; j++)
                     {
                         Graphics.Fonts.TrueType.DirectoryEntry directoryEntry = new Graphics.Fonts.TrueType.DirectoryEntry();
-                        directoryEntry.Tag = CleanBookmark(addressPosition);
-                        directoryEntry.CheckSum = CleanBookmark(addressPosition);
-                        directoryEntry.Offset = CleanBookmark(addressPosition);
-                        directoryEntry.Length = CleanBookmark(addressPosition);
-                        HideGroup[directoryEntry.TagName] = directoryEntry;
+                        directoryEntry.Tag = DeleteFile(activeNode);
+                        directoryEntry.CheckSum = DeleteFile(activeNode);
+                        directoryEntry.Offset = DeleteFile(activeNode);
+                        directoryEntry.Length = DeleteFile(activeNode);
+                        ClearBitmap[directoryEntry.TagName] = directoryEntry;
                     }
                 }
                 else
@@ -68,18 +68,18 @@ namespace Mivoza.Pdf.NetStandard
 
             if (flag)
             {
-                ReducePciture();
-                addressPosition = null;
+                SplitWindow();
+                activeNode = null;
             }
 
         }
 
-        override protected Graphics.Fonts.TrueType.DirectoryEntry FormatNode(string currentUrl)
+        override protected Graphics.Fonts.TrueType.DirectoryEntry UnregisterProcess(string currentUrl)
         {
             Graphics.Fonts.TrueType.DirectoryEntry directoryEntry = null;
-            if (HideGroup.ContainsKey(currentUrl))
+            if (ClearBitmap.ContainsKey(currentUrl))
             {
-                directoryEntry = HideGroup[currentUrl];
+                directoryEntry = ClearBitmap[currentUrl];
             }
 
             return directoryEntry;

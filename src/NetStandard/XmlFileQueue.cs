@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // TJ arrays are rebuilt element by element, so the original operator bytes are not
                 // copied for this operator.
-                this.RedactTextArray(this.graphicsState.Peek(), this.context as DeviceEventArgs, objectOperands[0] as PdfCosArray);
+                this.RedactTextArray(this.graphicsState.Peek(), this.context as ProcessEditor, objectOperands[0] as PdfCosArray);
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
-                PdfCosDictionary resources = (this.context as DeviceEventArgs).ReduceReference;
+                PdfCosDictionary resources = (this.context as ProcessEditor).ReduceAction;
                 PdfCosName operand = objectOperands[0] as PdfCosName;
                 PdfCosStream xobject = this.FindXObjectInResources(resources, operand);
                 // An XObject name that does not resolve in the resources writes nothing, so the Do
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // The image stream is edited in place; the Do operator is written again
                         // unchanged because it still names the same XObject.
-                        this.RedactImage(this.graphicsState.Peek(), this.context as StreamScope, xobject);
+                        this.RedactImage(this.graphicsState.Peek(), this.context as ProcessEditor, xobject);
                         //zkopíruji do výsledného streamu originální obsah operátoru
                         FileHelper.BatchBuildStream(this.outputStream, operand.Value + " Do\n");
                     }
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // The form's own content stream is redacted recursively and re-encoded;
                         // the invoking Do operator stays the same.
-                        this.RedactForm(this.graphicsState.Peek(), this.context as StreamScope, xobject);
+                        this.RedactForm(this.graphicsState.Peek(), this.context as ProcessEditor, xobject);
                         //zkopíruji do výsledného streamu originální obsah operátoru
                         FileHelper.BatchBuildStream(this.outputStream, operand.Value + " Do\n");
                     }
@@ -109,13 +109,13 @@ namespace Mivoza.Pdf.NetStandard
                 // Rewind to the operator start and copy its exact bytes in chunks of at most
                 // copyBuffer.Length, so operators that are not redacted keep their original
                 // formatting.
-                this.childCategory.ViewForm.Position = this.operatorStartIndex;
+                this.scanner.ProcessQueue.Position = this.operatorStartIndex;
                 while (length > 0)
                 {
                     int read = (int)Math.Min(length, this.copyBuffer.Length);
                     // Read may return fewer bytes than requested; only the bytes actually read are
                     // written and subtracted from the remaining length.
-                    read = this.childCategory.ViewForm.Read(this.copyBuffer, 0, read);
+                    read = this.scanner.ProcessQueue.Read(this.copyBuffer, 0, read);
                     this.outputStream.Write(this.copyBuffer, 0, read);
                     length -= read;
                 }
@@ -147,12 +147,12 @@ namespace Mivoza.Pdf.NetStandard
             else
             {
                 //jestliže se neodstranil žádný znak, tak pouze zkopíruji obsah operátoru, aby odpovídal originálnímu obsahu
-                this.childCategory.ViewForm.Position = this.operatorStartIndex;
+                this.scanner.ProcessQueue.Position = this.operatorStartIndex;
                 long length = this.operatorEndIndex - this.operatorStartIndex;
                 while (length > 0)
                 {
                     int read = (int)Math.Min(length, this.copyBuffer.Length);
-                    read = this.childCategory.ViewForm.Read(this.copyBuffer, 0, read);
+                    read = this.scanner.ProcessQueue.Read(this.copyBuffer, 0, read);
                     this.outputStream.Write(this.copyBuffer, 0, read);
                     length -= read;
                 }
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <param name="state">Aktuální grafický stav.</param>
         /// <param name="manager">Kontext zajišťující redigování</param>
         /// <param name="text">Pole textu.</param>
-        private void RedactTextArray(PdfGraphicsState state, DeviceEventArgs manager, PdfCosArray text)
+        private void RedactTextArray(PdfGraphicsState state, ResourceProvider manager, PdfCosArray text)
         {
             // Starts the rebuilt TJ array on a new line so it does not run into the bytes of the
             // preceding operator.
@@ -220,19 +220,19 @@ namespace Mivoza.Pdf.NetStandard
         /// <param name="text">Řetězec textu.</param>
         /// <param name="indentDx">Referenční souřadnice x.</param>
         /// <returns>Vrací pole editovaného textu pro nahrazení stávajícího textu.</returns>
-        private PdfCosArray RedactText(PdfGraphicsState state, DeviceEventArgs manager, PdfCosString text, double indentDx)
+        private PdfCosArray RedactText(PdfGraphicsState state, ResourceProvider manager, PdfCosString text, double indentDx)
         {
             // Stays null unless at least one glyph is removed, and the caller relies on this to
             // copy the original bytes.
             PdfCosArray editedText = null;
             byte[] bytesText = text.BinaryValue;
-            StreamScope streamManager = manager as StreamScope;
+            ProcessEditor streamManager = manager as ProcessEditor;
             //pokud existuje definice fontu pro daný font kreslený v textu
-            if (manager.EnableOutline.ContainsKey(state.FontDictionary))
+            if (manager.CloneAssistant.ContainsKey(state.FontDictionary))
             {
                 //operace s textem
                 //rozdělí data na jednotlivé znaky a zároveň zjistí jejich rozměry
-                System.Collections.Generic.List<PdfTextGlyph> encodedGlyphs = manager.EnableOutline[state.FontDictionary].BatchBuildTextFile(bytesText);
+                System.Collections.Generic.List<PdfTextGlyph> encodedGlyphs = manager.CloneAssistant[state.FontDictionary].DecodeGlyphs(bytesText);
                 for (int i = 0; i < encodedGlyphs.Count; i++)
                 {
                     // Overwrites the x of the first corner of every glyph with the array offset
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 PdfMatrix graphicsStateTransform = new PdfMatrix(state.CTM);
                 graphicsStateTransform.Multiply(state.Tm);
-                PdfPoint scale = graphicsStateTransform.ResolveProcess();
+                PdfPoint scale = graphicsStateTransform.GetScaleFromMatrix();
                 //vlastní text
                 PdfTextFragment textFragment = new PdfTextFragment();
                 textFragment.FontSize = state.FontSize;
@@ -253,11 +253,11 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Without metrics the glyph positions cannot be computed, so the text is left as
                 // it is.
-                if (manager.UnregisterServer.ContainsKey(state.FontDictionary))
+                if (manager.ReplacePackage.ContainsKey(state.FontDictionary))
                 {
-                    PdfFontMetrics fontMetrics = manager.UnregisterServer[state.FontDictionary];
+                    PdfFontMetrics fontMetrics = manager.ReplacePackage[state.FontDictionary];
                     //zjištění pozice glyfů vykreslovaného textu
-                    this.FreeProject(textFragment, state, fontMetrics, null);
+                    this.DisableEditor(textFragment, state, fontMetrics, null);
                     // Goes from the end so that removing an item does not shift indices that have
                     // not been visited yet. This removes only glyphs from textFragment.Glyphs, not
                     // from encodedGlyphs.
@@ -281,14 +281,14 @@ namespace Mivoza.Pdf.NetStandard
                     for (int n = 0; n < encodedGlyphs.Count; n++)
                     {
                         //glyf se odstraní, pokud zasahuje do některé z textových redigovaných oblastí
-                        for (int i = 0; i < streamManager.ResolveProcess.Count; i++)
+                        for (int i = 0; i < streamManager.PrintBitmap.Count; i++)
                         {
                             // Only areas marked for text are tested. The flag in GenerateBookmark
                             // chooses which of the two geometry tests applies to the area.
-                            if ((streamManager.ChangeVector[i] & PdfContentRedactType.Text) != 0)
+                            if ((streamManager.ReduceContext[i] & PdfContentRedactType.Text) != 0)
                             {
-                                if (streamManager.GenerateBookmark[i] && ServerDictionary.ViewForm(streamManager.ResolveProcess[i], encodedGlyphs[n].GlyphCorners) ||
-                                    !streamManager.GenerateBookmark[i] && ServerDictionary.DeletePage(streamManager.ResolveProcess[i], encodedGlyphs[n].GlyphCorners))
+                                if (streamManager.AllocateStream[i] && ServerDictionary.ViewForm(streamManager.PrintBitmap[i], encodedGlyphs[n].GlyphCorners) ||
+                                    !streamManager.AllocateStream[i] && ServerDictionary.DeletePage(streamManager.PrintBitmap[i], encodedGlyphs[n].GlyphCorners))
                                 {
                                     if (removedGlyfsIndexses.Count == 0)
                                     {
@@ -401,17 +401,17 @@ namespace Mivoza.Pdf.NetStandard
         /// <param name="state">Aktuální grafický stav.</param>
         /// <param name="manager">Kontext zajišťující redigování</param>
         /// <param name="image">Obrázek.</param>
-        private void RedactImage(PdfGraphicsState state, StreamScope manager, PdfCosStream image)
+        private void RedactImage(PdfGraphicsState state, ProcessEditor manager, PdfCosStream image)
         {
             //používá se k určení, jestli je potřeba editovat bitmapu obrázku, když se pole ploch nepřekrývají s bitmapou, tak se nemusí editovat
             PdfPoint[] bitmapCorners = new PdfPoint[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
             state.CTM.TransformPoints(bitmapCorners);
             PdfVisualImage editingImage = null;
-            for (int i = 0; i < manager.ResolveProcess.Count; i++)
+            for (int i = 0; i < manager.PrintBitmap.Count; i++)
             {
-                if ((manager.ChangeVector[i] & PdfContentRedactType.Image) != 0)
+                if ((manager.ReduceContext[i] & PdfContentRedactType.Image) != 0)
                 {
-                    PdfPoint[] intersections = manager.ResolveProcess[i].ViewForm(bitmapCorners);
+                    PdfPoint[] intersections = manager.PrintBitmap[i].RectFromPoints(bitmapCorners);
                     if (intersections != null && intersections.Length > 0)
                     {
                         // Maps the clipped polygon back into unit image space so it can be scaled
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (editingImage == null)
                         {
                             //otevření grafiky
-                            editingImage = PdfImageDecoder.BatchBuildAddin(image, true);
+                            editingImage = PdfImageDecoder.BatchBuildGroup(image, true);
                             //pro jpeg2000 většinou nelze provádět redigování
                             if (editingImage.ImageFormat == PdfVisualImageFormat.Jpeg2000)
                             {
@@ -472,11 +472,11 @@ namespace Mivoza.Pdf.NetStandard
                             // the whole image.
                             if (minX == 0 && maxX == editingImage.Width - 1 && minY == 0 && maxY == editingImage.Height - 1)
                             {
-                                editingImage.AllocateConnection();
+                                editingImage.TestFile();
                             }
                             else
                             {
-                                editingImage.BuildDomain(minX, minY, maxX, maxY);
+                                editingImage.SearchEmulator(minX, minY, maxX, maxY);
                             }
                         }
                         else
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // Rows that no edge touched are left unchanged.
                                 if (bits[j] != null)
                                 {
-                                    editingImage.DisconnectBookmark(bits[j][0], bits[j][1], j + minY);
+                                    editingImage.EditAddin(bits[j][0], bits[j][1], j + minY);
                                 }
                             }
                         }
@@ -690,7 +690,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <param name="state">Aktuální grafický stav.</param>
         /// <param name="manager">Kontext zajišťující redigování</param>
         /// <param name="applyTo">Formulářový XObject.</param>
-        private void RedactForm(PdfGraphicsState state, StreamScope manager, PdfCosStream applyTo)
+        private void RedactForm(PdfGraphicsState state, ProcessEditor manager, PdfCosStream applyTo)
         {
             // The form's /Matrix is applied to a copy of the state so that the caller's CTM is not
             // changed.
@@ -703,12 +703,12 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             XmlFileQueue redactSequenceHandler = new XmlFileQueue(state);
-            StreamScope streamManager = new StreamScope(applyTo);
+            ProcessEditor streamManager = new ProcessEditor(applyTo);
 
             // The form is redacted with the same areas, types and flags as the enclosing content.
-            streamManager.ResolveProcess.AddRange(manager.ResolveProcess);
-            streamManager.ChangeVector.AddRange(manager.ChangeVector);
-            streamManager.GenerateBookmark.AddRange(manager.GenerateBookmark);
+            streamManager.PrintBitmap.AddRange(manager.PrintBitmap);
+            streamManager.ReduceContext.AddRange(manager.ReduceContext);
+            streamManager.AllocateStream.AddRange(manager.AllocateStream);
             redactSequenceHandler.Context = streamManager;
             // Output goes to a fresh stream so that the form's content does not mix with the
             // page's output.

@@ -211,6 +211,31 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void TiledAndLargeTiffDecodeLikeAStrippedOne()
+        {
+            string arguments = "-size 40x37 radial-gradient:red-blue -depth 8 -compress lzw";
+            PdfTiffImage tiled = new PdfTiffImage(MakeImage(arguments + " -define tiff:tile-geometry=16x16", ".tif"));
+            Stream strips = MakeImage(arguments, ".tif");
+            PdfTiffImage stripped = new PdfTiffImage(strips);
+            strips.Position = 0;
+            // The XL image decodes the LZW strips while the file is saved.
+            PdfXLTiffImage large = new PdfXLTiffImage(strips);
+
+            string pdf = Save(graphics =>
+            {
+                graphics.DrawImage(tiled, 10, 10, 80, 74);
+                graphics.DrawImage(stripped, 10, 100, 80, 74);
+                graphics.DrawImage(large, 10, 200, 80, 74);
+            });
+
+            foreach (int[] point in new[] { new[] { 0, 0 }, new[] { 20, 18 }, new[] { 30, 10 }, new[] { 10, 30 }, new[] { 25, 22 } })
+            {
+                Assert.Equal(Pixel(pdf, 1, point[0], point[1]), Pixel(pdf, 0, point[0], point[1]));
+                Assert.Equal(Pixel(pdf, 1, point[0], point[1]), Pixel(pdf, 2, point[0], point[1]));
+            }
+        }
+
+        [Fact]
         public void RawImageIsEmbeddedWithItsSize()
         {
             byte[] samples = new byte[8 * 4];

@@ -1,22 +1,30 @@
+using System.IO;
+
 namespace Mivoza.Pdf.Core.Cryptography
 {
 	/// <summary>
-	/// Bit reader for data packed least significant bit first.
+	/// Bit reader for data that comes in pieces (LZW data read a buffer at a time): the bits left
+	/// at the end of one piece are kept for the next one, and a value is never padded past the end.
 	/// </summary>
 	internal class RegistryCollection : BitStreamReader
 	{
-		protected override void AddByte(int b)
+		internal override void ProcessQueue(Stream input)
 		{
-			this.bitBuffer |= b << this.bitCount;
-			this.bitCount += 8;
+			this.input = input;
 		}
 
-		protected override int TakeBits(int count)
+		internal override int ReadBits(int count)
 		{
-			int value = this.bitBuffer & ((1 << count) - 1);
-			this.bitBuffer >>= count;
-			this.bitCount -= count;
-			return value;
+			while (this.bitCount < count)
+			{
+				int b = this.input.ReadByte();
+				if (b < 0)
+				{
+					return -1;
+				}
+				this.AddByte(b);
+			}
+			return this.TakeBits(count);
 		}
 	}
 }
