@@ -248,8 +248,8 @@ namespace Mivoza.Pdf.FlowDocument
                         default:
                             break;
                     }
-                    bounds[0].Left = curX + this._content[i].OuterMargins.Left;
-                    bounds[1].Left = curX + this._content[i].OuterMargins.Left + this._content[i].InnerMargins.Left;
+                    bounds[0].Left = curX + this._content[i].OuterMargins.Left + this._content[i].InnerMargins.Left;
+                    bounds[1].Left = curX + this._content[i].OuterMargins.Left;
                     bounds[2].Left = curX;
                 }
 

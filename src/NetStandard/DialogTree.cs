@@ -1370,7 +1370,7 @@ namespace Mivoza.Pdf.NetStandard
             if (AssemblySerializer.BatchBuildGroup(buffer, 0, buff4) == -1)
                 return false;
 
-            ConditionLayout ret;
+            ToolboxEventArgs ret;
             int number;
 
             while (true)
@@ -1381,12 +1381,12 @@ namespace Mivoza.Pdf.NetStandard
                     break;
 
                 number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret != ConditionLayout.nodeCount)
+                if (ret != ToolboxEventArgs.currentColor)
                     return false;
                 long num = (int)ComponentStream.DeletePage(buffer, 0, number);
 
                 number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret != ConditionLayout.nodeCount)
+                if (ret != ToolboxEventArgs.currentColor)
                     return false;
                 int count = (int)ComponentStream.DeletePage(buffer, 0, number);
 
@@ -1398,12 +1398,12 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = (int)num; i < num + count; i++)
                 {
                     number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                    if (ret != ConditionLayout.nodeCount)
+                    if (ret != ToolboxEventArgs.currentColor)
                         return false;
                     long objOffset = (long)ComponentStream.DeletePage(buffer, 0, number);
 
                     number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                    if (ret != ConditionLayout.nodeCount)
+                    if (ret != ToolboxEventArgs.currentColor)
                         return false;
                     int objGen = (int)ComponentStream.DeletePage(buffer, 0, number);
 
@@ -1424,11 +1424,11 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-            if (ret != ConditionLayout.containerMap)
+            if (ret != ToolboxEventArgs.lastCaption)
                 return false;
 
             number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-            if (ret != ConditionLayout.rootHandler)
+            if (ret != ToolboxEventArgs.currentAddress)
                 return false;
 
             PdfCosDictionary dict = parser.HidePane(buffer, 0, 0);
@@ -1632,17 +1632,17 @@ namespace Mivoza.Pdf.NetStandard
             PdfBlockStream decodedStream = stream.DecodedStream as PdfBlockStream;
 
             PcitureFactory tmpParser = new PcitureFactory(decodedStream);
-            ConditionLayout ret = ConditionLayout.nodeCount;
+            ToolboxEventArgs ret = ToolboxEventArgs.currentColor;
             for (int i = 0; i < number; i++)
             {
                 int num = tmpParser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret == ConditionLayout.nodeCount)
+                if (ret == ToolboxEventArgs.currentColor)
                 {
                     objNums[i] = (int)ComponentStream.DeletePage(buffer, 0, num);
                 }
 
                 num = tmpParser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret == ConditionLayout.nodeCount)
+                if (ret == ToolboxEventArgs.currentColor)
                 {
                     offsets[i] = (int)ComponentStream.DeletePage(buffer, 0, num);
                 }
@@ -1968,12 +1968,12 @@ namespace Mivoza.Pdf.NetStandard
             List<long[]> newEntries = new List<long[]>();
 
             int number;
-            ConditionLayout ret;
+            ToolboxEventArgs ret;
             do
             {
                 trailerOffset = file.Position;
                 number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret == ConditionLayout.nodeCount)
+                if (ret == ToolboxEventArgs.currentColor)
                 {
                     buf = newObjOffset;
                     newObjNum = newObjGen;
@@ -1981,7 +1981,7 @@ namespace Mivoza.Pdf.NetStandard
                     newObjGen = (int)ComponentStream.DeletePage(buffer, 0, number);
                 }
 
-                if (ret == ConditionLayout.keywordsToken)
+                if (ret == ToolboxEventArgs.firstTimer)
                 {
                     long[] newEntry = new long[3];
 
@@ -2032,7 +2032,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                if (ret == ConditionLayout.rootHandler)
+                if (ret == ToolboxEventArgs.currentAddress)
                 {
                     PdfCosDictionary trailerDict = parser.HidePane(buffer, 0, 0);
 
@@ -2063,12 +2063,12 @@ namespace Mivoza.Pdf.NetStandard
                     streams.Insert(0, xrefStm);
                 }
 
-                if (ret == ConditionLayout.variableCollection)
+                if (ret == ToolboxEventArgs.timer)
                 {
                     file.ReadByte();
                 }
             }
-            while (ret != ConditionLayout.previousFilter);
+            while (ret != ToolboxEventArgs.addressToken);
 
             this.TogglePartition(newObjCount + 1);
 
@@ -2093,10 +2093,10 @@ namespace Mivoza.Pdf.NetStandard
             long pos = 0;
             PdfCosDictionary trailerDict = null;
 
-            ConditionLayout ret;
+            ToolboxEventArgs ret;
 
             int number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-            if (ret == ConditionLayout.rootHandler)
+            if (ret == ToolboxEventArgs.currentAddress)
             {
                 trailerDict = parser.HidePane(buffer, 0, 0);
                 if (trailerDict == null)
@@ -2118,13 +2118,13 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            while (ret != ConditionLayout.captionInitialized && ret != ConditionLayout.childHandler &&
-                ret != ConditionLayout.variableCollection && ret != ConditionLayout.previousFilter)
+            while (ret != ToolboxEventArgs.previousMessage && ret != ToolboxEventArgs.reasonCollection &&
+                ret != ToolboxEventArgs.timer && ret != ToolboxEventArgs.addressToken)
             {
                 number = parser.SplitControl.ConnectDirectory(buffer, out ret);
             }
 
-            if (ret == ConditionLayout.captionInitialized)
+            if (ret == ToolboxEventArgs.previousMessage)
             {
                 int b = file.ReadByte();
                 if (b == 13)
@@ -2141,7 +2141,7 @@ namespace Mivoza.Pdf.NetStandard
                     file.Position = pos + length;
 
                     number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                    if (ret != ConditionLayout.nextId)
+                    if (ret != ToolboxEventArgs.optionsList)
                     {
                         file.Position = pos;
 

@@ -4,8 +4,8 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class EntrySettings
     {
-        MenuItemOptions options;
-        BookmarkLayout layout;
+        BitmapScope options;
+        ComponentAttribute layout;
         UInt32 code;
         double value;
         int index;
@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal MenuItemOptions Options
+        internal BitmapScope Options
         {
             get { return options; }
             set { options = value; }
         }
 
-        internal BookmarkLayout Layout
+        internal ComponentAttribute Layout
         {
             get { return layout; }
             set { layout = value; }

@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.NetStandard
         {
             this.inputStream = stream;
             tokenizer = new ProcessSettings(stream);
-            // The handler starts as a DomainEventArgs instance and is replaced through
+            // The handler starts as a ContextProvider instance and is replaced through
             // SecurityHandler once the document's encryption settings are known. Every later
             // string and stream read uses whichever handler is set at that moment.
-            securityHandler = new DomainEventArgs();
+            securityHandler = new ContextProvider();
         }
 
         internal PdfStream Stream
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
             while (true)
             {
 
-                ConditionLayout token;
+                ToolboxEventArgs token;
 
                 int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                 if (tokenLength < 0)
@@ -95,8 +95,8 @@ namespace Mivoza.Pdf.NetStandard
                     // Any token other than an integer or activeNode means the held integers were
                     // plain numbers, so they are added in their original order before the new
                     // token is handled.
-                    case ConditionLayout.currentCancel:
-                    case ConditionLayout.activeNode:
+                    case ToolboxEventArgs.currentUrl:
+                    case ToolboxEventArgs.addressPosition:
                         break;
                     default:
                         if (stage > 0)
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
                 // A third integer in a row means the oldest one cannot belong to a reference. It
                 // is added as a number and the second moves up to objNumber. For example, 1 2 3
                 // activeNode gives the number 1 and then a reference to object 2, generation 3.
-                if (token == ConditionLayout.currentCancel && stage == 2)
+                if (token == ToolboxEventArgs.currentUrl && stage == 2)
                 {
                     array.Add(new PdfCosNumber((double)objNumber));
                     objNumber = genNumber;
@@ -123,20 +123,20 @@ namespace Mivoza.Pdf.NetStandard
 
                 switch (token)
                 {
-                    case ConditionLayout.currentCancel:
+                    case ToolboxEventArgs.currentUrl:
                         // Held integers are kept as int, so a value outside the int range is
                         // truncated before it is added as a number or used in a reference.
                         if (stage == 0)
                         {
-                            objNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                            objNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
                         }
                         if (stage == 1)
                         {
-                            genNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                            genNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
                         }
                         stage++;
                         break;
-                    case ConditionLayout.activeNode:
+                    case ToolboxEventArgs.addressPosition:
                         // activeNode is only valid straight after exactly two integers; anything
                         // else fails the whole array.
                         if (stage != 2)
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
                         array.Add(new PdfCosIndirectReference(objNumber, genNumber));
                         stage = 0;
                         break;
-                    case ConditionLayout.versionLength:
+                    case ToolboxEventArgs.firstSession:
                         PdfCosArray nestedArray = this.ParseArray(tokenBuffer, parentObjectNumber, parentGenerationNumber);
                         if (nestedArray == null)
                         {
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         array.Add(nestedArray);
                         break;
-                    case ConditionLayout.rootHandler:
+                    case ToolboxEventArgs.currentAddress:
                         PdfCosDictionary dictionary = this.ParseDictionary(tokenBuffer, parentObjectNumber, parentGenerationNumber);
                         if (dictionary == null)
                         {
@@ -160,38 +160,38 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         array.Add(dictionary);
                         break;
-                    case ConditionLayout.parentName:
-                        array.Add(PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength)));
+                    case ToolboxEventArgs.dataSet:
+                        array.Add(PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength)));
                         break;
-                    case ConditionLayout.previousManager:
-                        array.Add(new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength)));
+                    case ToolboxEventArgs.dataMap:
+                        array.Add(new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength)));
                         break;
-                    case ConditionLayout.childOutput:
+                    case ToolboxEventArgs.rootGenerator:
                         byte[] literalBuffer = new byte[tokenLength];
                         System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
                         // Strings are decrypted with the numbers of the indirect object that
                         // contains them, not with the position of the array.
-                        literalBuffer = securityHandler.OrderStub(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                        literalBuffer = securityHandler.ShowAddin(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
                         // When decryption yields nothing, the element is kept as an empty string
                         // so the array length and later indexes do not change.
                         if (literalBuffer == null)
                         {
                             literalBuffer = new byte[0];
                         }
-                        PdfCosString literalEscapedValue = new PdfCosString(ComponentStream.FreeReference(literalBuffer, 0, literalBuffer.Length));
+                        PdfCosString literalEscapedValue = new PdfCosString(QueueOptions.BatchBuildStream(literalBuffer, 0, literalBuffer.Length));
                         literalEscapedValue.BinaryValue = literalBuffer;
                         array.Add(literalEscapedValue);
                         break;
-                    case ConditionLayout.namesInstance:
+                    case ToolboxEventArgs.windowDisposed:
                         array.Add(new PdfCosBoolean(true));
                         break;
-                    case ConditionLayout.outputInstance:
+                    case ToolboxEventArgs.namesInstance:
                         array.Add(new PdfCosBoolean(false));
                         break;
-                    case ConditionLayout.nodeCount:
+                    case ToolboxEventArgs.currentColor:
                         array.Add(PdfCosNull.ChangeConfig);
                         break;
-                    case ConditionLayout.pathPosition:
+                    case ToolboxEventArgs.nextGenerator:
                         // Reaching pathPosition is the only way to return a non-null array.
                         array.JoinCommand = false;
                         return array;
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
             while (true)
             {
 
-                ConditionLayout token;
+                ToolboxEventArgs token;
 
                 int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                 if (tokenLength < 0)
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     repeatDictionary = false;
 
-                    if (token == ConditionLayout.previousOutput)
+                    if (token == ToolboxEventArgs.previousValues)
                     {
                         return dictionaryContent;
                     }
@@ -255,18 +255,18 @@ namespace Mivoza.Pdf.NetStandard
                     // The ID token also ends the content, so it can be read where it follows a
                     // dictionary with no closing token. The caller continues from the tokenizer's
                     // position after ID.
-                    if (token == ConditionLayout.propStoreEnabled && tokenLength == 2 &&
+                    if (token == ToolboxEventArgs.nextUserData && tokenLength == 2 &&
                             tokenBuffer[0] == 73 && tokenBuffer[1] == 68) // ID token
                     {
                         return dictionaryContent;
                     }
 
-                    if (token != ConditionLayout.parentName)
+                    if (token != ToolboxEventArgs.dataSet)
                         return null;
 
                     // keyname stores the key without its slash; the slash is added back when the
                     // name object is looked up.
-                    keyname = ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength);
+                    keyname = PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength);
 
                     tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                     if (tokenLength < 0)
@@ -276,32 +276,32 @@ namespace Mivoza.Pdf.NetStandard
 
                     switch (token)
                     {
-                        case ConditionLayout.versionLength:
+                        case ToolboxEventArgs.firstSession:
                             value = ParseArray(tokenBuffer, parentObjectNumber, parentGenerationNumber);
                             if (value == null)
                                 return null;
                             break;
-                        case ConditionLayout.rootHandler:
+                        case ToolboxEventArgs.currentAddress:
                             value = ParseDictionary(tokenBuffer, parentObjectNumber, parentGenerationNumber);
                             if (value == null)
                                 return null;
                             break;
-                        case ConditionLayout.parentName:
-                            value = PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength));
+                        case ToolboxEventArgs.dataSet:
+                            value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength));
                             break;
-                        case ConditionLayout.previousManager:
-                            value = new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength));
+                        case ToolboxEventArgs.dataMap:
+                            value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));
                             break;
-                        case ConditionLayout.childOutput:
+                        case ToolboxEventArgs.rootGenerator:
                             byte[] literalBuffer = new byte[tokenLength];
                             System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
-                            literalBuffer = securityHandler.OrderStub(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                            literalBuffer = securityHandler.ShowAddin(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
                             // A failed decryption leaves an empty PdfCosString here, unlike the
                             // array path, which stores an empty binary value, and the top-level
                             // path, which stores a null object.
                             if (literalBuffer != null)
                             {
-                                value = new PdfCosString(ComponentStream.FreeReference(literalBuffer, 0, literalBuffer.Length));
+                                value = new PdfCosString(QueueOptions.BatchBuildStream(literalBuffer, 0, literalBuffer.Length));
                                 (value as PdfCosString).BinaryValue = literalBuffer;
                             }
                             else
@@ -309,21 +309,21 @@ namespace Mivoza.Pdf.NetStandard
                                 value = new PdfCosString();
                             }
                             break;
-                        case ConditionLayout.namesInstance:
+                        case ToolboxEventArgs.windowDisposed:
                             value = new PdfCosBoolean(true);
                             break;
-                        case ConditionLayout.outputInstance:
+                        case ToolboxEventArgs.namesInstance:
                             value = new PdfCosBoolean(false);
                             break;
-                        case ConditionLayout.nodeCount:
+                        case ToolboxEventArgs.currentColor:
                             value = PdfCosNull.ChangeConfig;
                             break;
-                        case ConditionLayout.currentCancel:
+                        case ToolboxEventArgs.currentUrl:
 
                             // One integer of look-ahead decides between a plain number and a
                             // reference. A second integer must be followed by activeNode,
                             // otherwise the whole dictionary fails.
-                            long obj = (long)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                            long obj = (long)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
 
                             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                             if (tokenLength < 0)
@@ -332,8 +332,8 @@ namespace Mivoza.Pdf.NetStandard
                             // An integer followed by an end token, a name or ID is a numeric
                             // value. It is stored at once under the current key, and the token
                             // read ahead is processed again through the repeat loop.
-                            if (token == ConditionLayout.previousOutput || token == ConditionLayout.parentName ||
-                                (token == ConditionLayout.propStoreEnabled && tokenLength == 2 &&
+                            if (token == ToolboxEventArgs.previousValues || token == ToolboxEventArgs.dataSet ||
+                                (token == ToolboxEventArgs.nextUserData && tokenLength == 2 &&
                                  tokenBuffer[0] == 73 && tokenBuffer[1] == 68)) // ID token
                             {
                                 PdfCosName numberKey = PdfNames.GetMatchingName("/" + keyname);
@@ -342,16 +342,16 @@ namespace Mivoza.Pdf.NetStandard
                                 continue;
                             }
 
-                            if (token != ConditionLayout.currentCancel)
+                            if (token != ToolboxEventArgs.currentUrl)
                                 return null;
 
-                            long gen = (long)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                            long gen = (long)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
 
                             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                             if (tokenLength < 0)
                                 return null;
 
-                            if (token != ConditionLayout.activeNode)
+                            if (token != ToolboxEventArgs.addressPosition)
                                 return null;
 
                             value = new PdfCosIndirectReference((int)obj, (int)gen);
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfCosObject value = null;
 
-            ConditionLayout token;
+            ToolboxEventArgs token;
 
             int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
             if (tokenLength < 0)
@@ -398,40 +398,40 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Both integer and real tokens become numbers here; no reference look-ahead is
                 // done at this level.
-                case ConditionLayout.currentCancel:
-                case ConditionLayout.previousManager:
-                    value = new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength));
+                case ToolboxEventArgs.currentUrl:
+                case ToolboxEventArgs.dataMap:
+                    value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));
                     break;
-                case ConditionLayout.namesInstance:
+                case ToolboxEventArgs.windowDisposed:
                     value = new PdfCosBoolean(true);
                     break;
-                case ConditionLayout.outputInstance:
+                case ToolboxEventArgs.namesInstance:
                     value = new PdfCosBoolean(false);
                     break;
-                case ConditionLayout.nodeCount:
+                case ToolboxEventArgs.currentColor:
                     value = new PdfCosNull();
                     break;
-                case ConditionLayout.rootHandler:
+                case ToolboxEventArgs.currentAddress:
                     Dictionary<PdfCosName, PdfCosObject> dictionaryContent = ParseDictionaryContent(tokenBuffer, 0, 0);
                     if (dictionaryContent == null)
                         return null;
                     PdfCosDictionaryContainer container = new PdfCosDictionaryContainer(dictionaryContent);
                     // Dictionaries record the given objectNumber so they can be related to their
                     // source object later.
-                    container.RemoveDockingPane = objectNumber;
+                    container.AllocateToolbar = objectNumber;
                     container.OriginalObjectNumber = objectNumber;
                     value = container;
                     break;
-                case ConditionLayout.versionLength:
+                case ToolboxEventArgs.firstSession:
                     value = ParseArray(tokenBuffer, 0, 0);
                     if (value == null)
                         return null;
                     break;
-                case ConditionLayout.parentName:
-                    value = PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength));
+                case ToolboxEventArgs.dataSet:
+                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength));
                     break;
-                case ConditionLayout.childOutput:
-                    value = new PdfCosString(ComponentStream.FreeReference(tokenBuffer, 0, tokenLength));
+                case ToolboxEventArgs.rootGenerator:
+                    value = new PdfCosString(QueueOptions.BatchBuildStream(tokenBuffer, 0, tokenLength));
                     break;
                 default:
                     return null;
@@ -456,28 +456,28 @@ namespace Mivoza.Pdf.NetStandard
             long streamPosition = 0;
             PdfBlockStream internalStream = null;
 
-            ConditionLayout token;
+            ToolboxEventArgs token;
 
             int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
-            if (token != ConditionLayout.currentCancel)
+            if (token != ToolboxEventArgs.currentUrl)
                 return null;
             // The object and generation numbers read here are used as decryption input for every
             // string and stream inside this object.
-            parentObjectNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+            parentObjectNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
 
             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
-            if (token != ConditionLayout.currentCancel)
+            if (token != ToolboxEventArgs.currentUrl)
                 return null;
-            parentGenerationNumber = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+            parentGenerationNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
 
             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
-            if (token != ConditionLayout.keywordsToken)
+            if (token != ToolboxEventArgs.firstTimer)
                 return null;
 
             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
@@ -488,29 +488,29 @@ namespace Mivoza.Pdf.NetStandard
 
             switch (token)
             {
-                case ConditionLayout.versionLength:
+                case ToolboxEventArgs.firstSession:
                     value = ParseArray(tokenBuffer, parentObjectNumber, parentGenerationNumber);
                     if (value == null)
                         return null;
                     break;
-                case ConditionLayout.rootHandler:
+                case ToolboxEventArgs.currentAddress:
                     value = ParseDictionary(tokenBuffer, parentObjectNumber, parentGenerationNumber);
                     if (value == null)
                         return null;
                     break;
-                case ConditionLayout.parentName:
-                    value = PdfNames.GetMatchingName("/" + ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, tokenLength));
+                case ToolboxEventArgs.dataSet:
+                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength));
                     break;
-                case ConditionLayout.previousManager:
-                    value = new PdfCosNumber(ComponentStream.DeletePage(tokenBuffer, 0, tokenLength));
+                case ToolboxEventArgs.dataMap:
+                    value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));
                     break;
-                case ConditionLayout.childOutput:
+                case ToolboxEventArgs.rootGenerator:
                     byte[] literalBuffer = new byte[tokenLength];
                     System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
-                    literalBuffer = securityHandler.OrderStub(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                    literalBuffer = securityHandler.ShowAddin(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
                     if (literalBuffer != null)
                     {
-                        value = new PdfCosString(ComponentStream.FreeReference(literalBuffer, 0, literalBuffer.Length));
+                        value = new PdfCosString(QueueOptions.BatchBuildStream(literalBuffer, 0, literalBuffer.Length));
                         (value as PdfCosString).BinaryValue = literalBuffer;
                     }
                     else
@@ -518,49 +518,49 @@ namespace Mivoza.Pdf.NetStandard
                         value = PdfCosNull.ChangeConfig;
                     }
                     break;
-                case ConditionLayout.namesInstance:
+                case ToolboxEventArgs.windowDisposed:
                     value = new PdfCosBoolean(true);
                     break;
-                case ConditionLayout.outputInstance:
+                case ToolboxEventArgs.namesInstance:
                     value = new PdfCosBoolean(false);
                     break;
-                case ConditionLayout.nodeCount:
+                case ToolboxEventArgs.currentColor:
                     value = PdfCosNull.ChangeConfig;
                     break;
                 // An integer value needs one extra token to tell it apart from a reference. If
                 // that token is captionInitialized or childHandler, it is the token after the
                 // value, so readLength stops a second read that would skip it.
-                case ConditionLayout.currentCancel:
+                case ToolboxEventArgs.currentUrl:
 
-                    int length = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                    int length = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
 
                     tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                     if (tokenLength < 0)
                         return null;
-                    if (token == ConditionLayout.captionInitialized || token == ConditionLayout.childHandler)
+                    if (token == ToolboxEventArgs.previousMessage || token == ToolboxEventArgs.reasonCollection)
                     {
                         value = new PdfCosNumber((double)length);
                         readLength = true;
                         break;
                     }
-                    else if (token != ConditionLayout.currentCancel)
+                    else if (token != ToolboxEventArgs.currentUrl)
                     {
                         return null;
                     }
 
-                    int gen = (int)ComponentStream.DeletePage(tokenBuffer, 0, tokenLength);
+                    int gen = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
 
                     tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                     if (tokenLength < 0)
                         return null;
-                    if (token != ConditionLayout.activeNode)
+                    if (token != ToolboxEventArgs.addressPosition)
                         return null;
 
                     value = new PdfCosIndirectReference(length, gen);
 
                     break;
                 // A childHandler token right after the header leaves the object as null.
-                case ConditionLayout.childHandler:
+                case ToolboxEventArgs.reasonCollection:
                     value = PdfCosNull.ChangeConfig;
                     readLength = true;
                     break;
@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.NetStandard
             // After the stream keyword, the parser skips spaces and then either a single CR or a
             // CR followed by LF, so the recorded position is the first data byte. A lone LF is not
             // skipped.
-            if (token == ConditionLayout.captionInitialized)
+            if (token == ToolboxEventArgs.previousMessage)
             {
                 int ch = this.inputStream.ReadByte();
                 while (ch == 32)
@@ -605,7 +605,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
             }
-            else if (token == ConditionLayout.childHandler)
+            else if (token == ToolboxEventArgs.reasonCollection)
             {
 
                 streamPosition = 0;
@@ -622,20 +622,20 @@ namespace Mivoza.Pdf.NetStandard
                 // offset is kept so the data can be read later when resolveObject is false.
                 if (streamPosition > 0)
                 {
-                    dict = (value as PdfCosDictionary).BuildImage();
+                    dict = (value as PdfCosDictionary).GenerateLine();
                     (dict as PdfCosStream).InternalStream = internalStream;
                     (dict as PdfCosStream).ReduceNode = streamPosition;
-                    (dict as PdfCosStream).SortActivator = !resolveObject;
+                    (dict as PdfCosStream).SplitAssembly = !resolveObject;
                 }
                 else
                 {
-                    dict = (value as PdfCosDictionary).OpenBuilder();
+                    dict = (value as PdfCosDictionary).RegisterBuilder();
                 }
                 // The object number and generation are stamped on every top-level dictionary or
                 // stream, whether or not it has stream data.
-                dict.RemoveDockingPane = parentObjectNumber;
+                dict.AllocateToolbar = parentObjectNumber;
                 dict.OriginalObjectNumber = parentObjectNumber;
-                dict.GenerateTextFile = parentGenerationNumber;
+                dict.Publish = parentGenerationNumber;
                 value = dict;
             }
 
@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.NetStandard
             } while (streamLength > 0 && numberOfBytesToRead == numberOfBytesRead);
             // The copy is rewound before it is passed on, so the handler reads it from the start.
             tempStream.Position = 0;
-            tempStream = handler.OrderStub((Stream)tempStream, objectNumber, generationNumber) as PdfBlockStream;
+            tempStream = handler.ShowAddin((Stream)tempStream, objectNumber, generationNumber) as PdfBlockStream;
             return tempStream;
         }
     }

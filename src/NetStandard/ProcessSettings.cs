@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         /// For example, "true" gives namesInstance and "trueX" falls through. A zero length or an
         /// unmatched word gives propStoreEnabled.
         /// </summary>
-        internal static ConditionLayout DeletePage(
+        internal static ToolboxEventArgs DeletePage(
             byte[] buffer, int length)
         {
             if (length > 0)
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (((length == 1) &&
                             (buffer[0] == (byte)'R')))
                         {
-                            return ConditionLayout.activeNode;
+                            return ToolboxEventArgs.addressPosition;
                         }
                     }
                     break;
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[2] == (byte)'u') &&
                             (buffer[3] == (byte)'e'))))
                         {
-                            return ConditionLayout.namesInstance;
+                            return ToolboxEventArgs.windowDisposed;
                         }
                         if (((length == 7) &&
                             ((buffer[0] == (byte)'t') &&
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[5] == (byte)'e') &&
                             (buffer[6] == (byte)'r'))))
                         {
-                            return ConditionLayout.containerMap;
+                            return ToolboxEventArgs.lastCaption;
                         }
                     }
                     break;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[3] == (byte)'s') &&
                             (buffer[4] == (byte)'e'))))
                         {
-                            return ConditionLayout.outputInstance;
+                            return ToolboxEventArgs.namesInstance;
                         }
                     }
                     break;
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[2] == (byte)'l') &&
                             (buffer[3] == (byte)'l'))))
                         {
-                            return ConditionLayout.nodeCount;
+                            return ToolboxEventArgs.currentColor;
                         }
                     }
                     break;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[1] == (byte)'b') &&
                             (buffer[2] == (byte)'j'))))
                         {
-                            return ConditionLayout.keywordsToken;
+                            return ToolboxEventArgs.firstTimer;
                         }
                     }
                     break;
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[4] == (byte)'b') &&
                             (buffer[5] == (byte)'j'))))
                         {
-                            return ConditionLayout.childHandler;
+                            return ToolboxEventArgs.reasonCollection;
                         }
                         if (((length == 9) &&
                             ((buffer[0] == (byte)'e') &&
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[7] == (byte)'a') &&
                             (buffer[8] == (byte)'m'))))
                         {
-                            return ConditionLayout.nextId;
+                            return ToolboxEventArgs.optionsList;
                         }
                     }
                     break;
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[4] == (byte)'a') &&
                             (buffer[5] == (byte)'m'))))
                         {
-                            return ConditionLayout.captionInitialized;
+                            return ToolboxEventArgs.previousMessage;
                         }
                         if (((length == 9) &&
                             ((buffer[0] == (byte)'s') &&
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[7] == (byte)'e') &&
                             (buffer[8] == (byte)'f'))))
                         {
-                            return ConditionLayout.messageList;
+                            return ToolboxEventArgs.pathID;
                         }
                     }
                     break;
@@ -187,14 +187,14 @@ namespace Mivoza.Pdf.NetStandard
                             (buffer[2] == (byte)'e') &&
                             (buffer[3] == (byte)'f'))))
                         {
-                            return ConditionLayout.nextOptions;
+                            return ToolboxEventArgs.syncObjectID;
                         }
                     }
                     break;
                 }
             }
 
-            return ConditionLayout.propStoreEnabled;
+            return ToolboxEventArgs.nextUserData;
         }
 
         /// <summary>
@@ -242,12 +242,12 @@ namespace Mivoza.Pdf.NetStandard
         /// '.' was read. The result is never more than buffer.Length bytes.
         /// </summary>
         internal int ExitForm(byte[] buffer,
-            out ConditionLayout tokenType)
+            out ToolboxEventArgs tokenType)
         {
             int count = 0;
             int c;
 
-            tokenType = ConditionLayout.currentCancel;
+            tokenType = ToolboxEventArgs.currentUrl;
 
             bool proc_decimal = false;
             bool proc_fract = false;
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (c == '.')
                 {
                     buffer[count++] = (byte)c;
-                    tokenType = ConditionLayout.previousManager;
+                    tokenType = ToolboxEventArgs.dataMap;
                     proc_decimal = true;
                 }
                 else if (c == '+' || c == '-' ||
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             buffer[count++] = (byte)c;
                             tokenType =
-                                ConditionLayout.previousManager;
+                                ToolboxEventArgs.dataMap;
                             proc_decimal = true;
                             fraction = true;
                         }
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.NetStandard
         /// length. tokenType tells how to read the bytes. End of stream gives previousFilter.
         /// </summary>
         internal int ConnectDirectory(byte[] buffer,
-            out ConditionLayout tokenType)
+            out ToolboxEventArgs tokenType)
         {
             int startPosition = 0;
             int c = 0;
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.NetStandard
                 switch (c)
                 {
                     case -1:
-                        tokenType = ConditionLayout.previousFilter;
+                        tokenType = ToolboxEventArgs.addressToken;
                         return startPosition;
 
                     case 0x00: // null
@@ -692,20 +692,20 @@ namespace Mivoza.Pdf.NetStandard
                     case '/':
                         startPosition = EditEditor(buffer);
                         tokenType =
-                            ConditionLayout.parentName;
+                            ToolboxEventArgs.dataSet;
                         return startPosition;
 
                     case '(':
                         startPosition = HidePane(buffer);
                         tokenType =
-                            ConditionLayout.childOutput;
+                            ToolboxEventArgs.rootGenerator;
                         return startPosition;
 
                     // A ')' or a single '>' outside any string ends the loop and returns -1 with
                     // variableCollection.
                     case ')':
                         tokenType =
-                            ConditionLayout.variableCollection;
+                            ToolboxEventArgs.timer;
                         c2 = false;
                         continue;
 
@@ -717,14 +717,14 @@ namespace Mivoza.Pdf.NetStandard
                         if (c == '<')
                         {
                             tokenType =
-                                ConditionLayout.rootHandler;
+                                ToolboxEventArgs.currentAddress;
                         }
                         else
                         {
                             stream.Seek(-1, System.IO.SeekOrigin.Current);
                             startPosition = SortOutline(buffer);
                             tokenType =
-                                ConditionLayout.childOutput;
+                                ToolboxEventArgs.rootGenerator;
                         }
                         return startPosition;
 
@@ -734,35 +734,35 @@ namespace Mivoza.Pdf.NetStandard
                         if (c == '>')
                         {
                             tokenType =
-                                ConditionLayout.previousOutput;
+                                ToolboxEventArgs.previousValues;
                             return startPosition;
                         }
                         else
                         {
                             tokenType =
-                                ConditionLayout.variableCollection;
+                                ToolboxEventArgs.timer;
                             c2 = false;
                             continue;
                         }
 
                     case '[':
                         tokenType =
-                            ConditionLayout.versionLength;
+                            ToolboxEventArgs.firstSession;
                         return startPosition;
 
                     case ']':
                         tokenType =
-                            ConditionLayout.pathPosition;
+                            ToolboxEventArgs.nextGenerator;
                         return startPosition;
 
                     case '{':
                         tokenType =
-                            ConditionLayout.windowID;
+                            ToolboxEventArgs.optionsHandle;
                         return startPosition;
 
                     case '}':
                         tokenType =
-                            ConditionLayout.captionInstance;
+                            ToolboxEventArgs.syncObjectCount;
                         return startPosition;
 
                     case '+':
@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            tokenType = ConditionLayout.variableCollection;
+            tokenType = ToolboxEventArgs.timer;
             return -1;
         }
     }

@@ -167,6 +167,37 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void CompositeCellCentersANestedTableWithItsCellsInsideItsMargins()
+        {
+            PdfFlowDocument document = new PdfFlowDocument();
+            PdfFlowTableContent table = new PdfFlowTableContent(2);
+            PdfFlowTableContent nested = new PdfFlowTableContent(new[] { new PdfFlowTableColumn(80), new PdfFlowTableColumn(80) });
+            nested.InnerMargins = new PdfFlowContentMargins(10);
+            nested.Background = new PdfBrush(new PdfRgbColor(255, 220, 150));
+            nested.Rows.Add(new PdfFlowTableRow("n1", "n2"));
+            PdfVisualRectangle background = null;
+            List<double> cellLefts = new List<double>();
+            nested.BeforeDraw += (sender, e) => background = e.ContentInnerBounds;
+            nested.BeforeCellDraw += (sender, e) => cellLefts.Add(e.CellBounds.Left);
+            PdfFlowTableCompositeCell composite = new PdfFlowTableCompositeCell() { HorizontalAlign = PdfGraphicAlign.Center };
+            composite.Content.Add(Text("Composite text"));
+            composite.Content.Add(nested);
+            PdfFlowTableRow row = new PdfFlowTableRow();
+            row.Cells.Add(new PdfFlowTableStringCell("composite"));
+            row.Cells.Add(composite);
+            table.Rows.Add(row);
+            document.AddContent(table);
+            string path = Save(document);
+
+            AssertInOrder(PageText(path, 1), "composite", "Composite text", "n1", "n2");
+            // The second column spans 306 to 576; the 180 wide nested table is centered in it and
+            // its cells start inside its 10 point margins.
+            Assert.Equal(351, background.Left, 3);
+            Assert.Equal(180, background.Width, 3);
+            Assert.Equal(new[] { 361.0, 441.0 }, cellLefts);
+        }
+
+        [Fact]
         public void HeadersAndFootersShowThePageNumber()
         {
             PdfFlowDocument document = new PdfFlowDocument();
