@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void ChangeOutline(string password)
         {
-            secHandler = new DomainEventArgs();
+            secHandler = new ContextProvider();
 
             PdfCosIndirectReference encryptRef = streams[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptRef != null)
@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.NetStandard
                         id = (idArr[0] as PdfCosString).BinaryValue;
                     }
 
-                    secHandler = PdfStandardSecurityHandler.ResolvePane(encryptDict, id, password);
-                    parser.ExitForm = (secHandler);
+                    secHandler = PdfStandardSecurityHandler.ResolveComponent(encryptDict, id, password);
+                    parser.SecurityHandler = (secHandler);
                 }
             }
         }
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             bool opened = true;
 
-            secHandler = new DomainEventArgs();
+            secHandler = new ContextProvider();
 
             PdfCosIndirectReference encryptRef = streams[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptRef != null)
@@ -89,16 +89,16 @@ namespace Mivoza.Pdf.NetStandard
                     byte[] fileEncKey;
                     byte[] permsKey;
 
-                    secHandler = PdfStandardSecurityHandler.AllocateMenuItem(encryptDict, id, paswordUser, out oKey, out uKey, out encKey, out fileEncKey, out permsKey);
+                    secHandler = PdfStandardSecurityHandler.BuildStore(encryptDict, id, paswordUser, out oKey, out uKey, out encKey, out fileEncKey, out permsKey);
 
                     switch (encryption)
                     {
                         case 1:
-                            opened = (secHandler as PdfStandardSecurityHandler).CloneView(oKey, uKey);
+                            opened = (secHandler as PdfStandardSecurityHandler).JoinCommand(oKey, uKey);
                             break;
 
                         case 2:
-                            opened = (secHandler as PdfStandardSecurityHandler).SortBuilder(oKey, uKey);
+                            opened = (secHandler as PdfStandardSecurityHandler).RemoveReference(oKey, uKey);
                             break;
                     }
                 }
@@ -122,10 +122,10 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             trailer = new OutlineConverter(rootObj);
-            trailer.RemoveDockingPane = rootObj.RemoveDockingPane;
-            trailer.OriginalObjectNumber = rootObj.RemoveDockingPane;
+            trailer.AllocateToolbar = rootObj.AllocateToolbar;
+            trailer.OriginalObjectNumber = rootObj.AllocateToolbar;
 
-            xreftable[rootObj.RemoveDockingPane].HidePane = trailer;
+            xreftable[rootObj.AllocateToolbar].CosObject = trailer;
         }
 
         internal void BuildDomain()
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesObj.Type == PdfCosObjectType.Dictionary)
             {
                 pagesDict = new PdfCosDictionaryContainer(pagesObj as PdfCosDictionary);
-                pagesDict.RemoveDockingPane = pagesRef.ObjectNumber;
+                pagesDict.AllocateToolbar = pagesRef.ObjectNumber;
                 pagesDict.OriginalObjectNumber = pagesRef.ObjectNumber;
             }
             else
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     continue;
                 }
-                if (xreftable[i].HidePane != null)
+                if (xreftable[i].CosObject != null)
                 {
                     continue;
                 }
@@ -523,9 +523,9 @@ namespace Mivoza.Pdf.NetStandard
                     case 'n':
                         {
                             file.Seek(xreftable[i].SplitControl, SeekOrigin.Begin);
-                            xreftable[i].HidePane = parser.ResolveProcess(buffer, true);
+                            xreftable[i].CosObject = parser.ResolveProcess(buffer, true);
 
-                            PdfCosStream stream = xreftable[i].HidePane as PdfCosStream;
+                            PdfCosStream stream = xreftable[i].CosObject as PdfCosStream;
                             if (stream == null)
                                 continue;
 
@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.NetStandard
                                 continue;
 
                             long pos = file.Seek(stream.ReduceNode, SeekOrigin.Begin);
-                            stream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)stream.AllocateToolbar, (int)stream.Publish, secHandler, buffer));
+                            stream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)stream.AllocateToolbar, (int)stream.Publish, secHandler, buffer));
                             break;
                         }
                     // Object stream.
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     // Object is deleted.
                     case 'f':
-                        xreftable[i].HidePane = PdfCosNull.ChangeConfig;
+                        xreftable[i].CosObject = PdfCosNull.ChangeConfig;
                         break;
                 }
             }
@@ -786,7 +786,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (contentsObj.Type != PdfCosObjectType.Cos)
                                 continue;
 
-                            xreftable[streamNum].HidePane = null;
+                            xreftable[streamNum].CosObject = null;
 
                             PdfCosArray contentsArr = new PdfCosArray();
                             contentsArr.Add(streamRef);
@@ -880,7 +880,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     long objNum = (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber;
 
-                    pageDict = PartitionTable.BatchBuildAddin(pageDict) as PdfCosDictionary;
+                    pageDict = PageDictionaryCloner.ClonePage(pageDict);
 
                     (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber = objNum;
 
@@ -931,7 +931,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (disk == null)
                             break;
 
-                        PdfCosDictionary parentDict = disk.HidePane as PdfCosDictionary;
+                        PdfCosDictionary parentDict = disk.CosObject as PdfCosDictionary;
                         if (parentDict == null)
                             break;
 
@@ -959,12 +959,12 @@ namespace Mivoza.Pdf.NetStandard
                                 if (disk == null)
                                     break;
 
-                                if (disk.HidePane == null)
+                                if (disk.CosObject == null)
                                 {
-                                    disk.HidePane = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
+                                    disk.CosObject = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
                                 }
 
-                                result = disk.HidePane as PdfCosArray;
+                                result = disk.CosObject as PdfCosArray;
                             }
                         }
 
@@ -997,7 +997,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (disk == null)
                             break;
 
-                        PdfCosDictionary parentDict = disk.HidePane as PdfCosDictionary;
+                        PdfCosDictionary parentDict = disk.CosObject as PdfCosDictionary;
                         if (parentDict == null)
                             break;
 
@@ -1025,12 +1025,12 @@ namespace Mivoza.Pdf.NetStandard
                                 if (disk == null)
                                     break;
 
-                                if (disk.HidePane == null)
+                                if (disk.CosObject == null)
                                 {
-                                    disk.HidePane = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
+                                    disk.CosObject = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
                                 }
 
-                                rotate = disk.HidePane as PdfCosNumber;
+                                rotate = disk.CosObject as PdfCosNumber;
                             }
                         }
 
@@ -1063,7 +1063,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (disk == null)
                             break;
 
-                        PdfCosDictionary parentDict = disk.HidePane as PdfCosDictionary;
+                        PdfCosDictionary parentDict = disk.CosObject as PdfCosDictionary;
                         if (parentDict == null)
                             break;
 
@@ -1258,7 +1258,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (headerOffset >= 0)
             {
-                pdfversion = ActivatorFactory.GenerateBookmark.ConnectDirectory(buffer, headerOffset + 5, 3);
+                pdfversion = PcitureSettings.ReduceAction.PrintBitmap(buffer, headerOffset + 5, 3);
             }
 
             return headerOffset >= 0;
@@ -1292,7 +1292,7 @@ namespace Mivoza.Pdf.NetStandard
                         while (buffer[i] >= (byte)'0' && buffer[i] <= (byte)'9' && i < read)
                             i++;
 
-                        startxref = (long)ComponentStream.DeletePage(buffer, start, i - start);
+                        startxref = (long)QueueOptions.ProcessQueue(buffer, start, i - start);
                         break;
                     }
                 }
@@ -1375,20 +1375,20 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                parser.SplitControl.ViewForm();
+                parser.TokenizerInternal.ViewForm();
                 int peek = file.Peek();
                 if (peek < (byte)'0' || peek > (byte)'9')
                     break;
 
-                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret != ToolboxEventArgs.currentColor)
+                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                if (ret != ToolboxEventArgs.currentUrl)
                     return false;
-                long num = (int)ComponentStream.DeletePage(buffer, 0, number);
+                long num = (int)QueueOptions.ProcessQueue(buffer, 0, number);
 
-                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret != ToolboxEventArgs.currentColor)
+                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                if (ret != ToolboxEventArgs.currentUrl)
                     return false;
-                int count = (int)ComponentStream.DeletePage(buffer, 0, number);
+                int count = (int)QueueOptions.ProcessQueue(buffer, 0, number);
 
                 if (num < 0 || count < 0 || num + count > file.Length)
                     return false;
@@ -1397,17 +1397,17 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i = (int)num; i < num + count; i++)
                 {
-                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                    if (ret != ToolboxEventArgs.currentColor)
+                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                    if (ret != ToolboxEventArgs.currentUrl)
                         return false;
-                    long objOffset = (long)ComponentStream.DeletePage(buffer, 0, number);
+                    long objOffset = (long)QueueOptions.ProcessQueue(buffer, 0, number);
 
-                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                    if (ret != ToolboxEventArgs.currentColor)
+                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                    if (ret != ToolboxEventArgs.currentUrl)
                         return false;
-                    int objGen = (int)ComponentStream.DeletePage(buffer, 0, number);
+                    int objGen = (int)QueueOptions.ProcessQueue(buffer, 0, number);
 
-                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                     char objFreeOrUsed = (char)buffer[0];
 
                     // Creating dummy object for 0 object number.
@@ -1423,19 +1423,19 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+            number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
             if (ret != ToolboxEventArgs.lastCaption)
                 return false;
 
-            number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+            number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
             if (ret != ToolboxEventArgs.currentAddress)
                 return false;
 
-            PdfCosDictionary dict = parser.HidePane(buffer, 0, 0);
+            PdfCosDictionary dict = parser.ParseDictionary(buffer, 0, 0);
             if (dict == null)
                 return false;
 
-            PdfCosStream stream = dict.BuildImage();
+            PdfCosStream stream = dict.GenerateLine();
             streams.Add(stream);
 
             return true;
@@ -1549,9 +1549,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (xreftableEntry != null)
                 {
-                    obj = xreftableEntry.HidePane;
+                    obj = xreftableEntry.CosObject;
                     PdfCosStream stream = obj as PdfCosStream;
-                    bool alloc = (stream != null && stream.SortActivator) && lockObj;
+                    bool alloc = (stream != null && stream.SplitAssembly) && lockObj;
 
                     if (obj == null || alloc)
                     {
@@ -1574,7 +1574,7 @@ namespace Mivoza.Pdf.NetStandard
                                             if (streamLen != null)
                                             {
                                                 long pos1 = file.Seek(tmpStream.ReduceNode, SeekOrigin.Begin);
-                                                tmpStream.InternalStream = (parser.ChangeVector((int)streamLen.Value, (int)tmpStream.AllocateToolbar, (int)tmpStream.Publish, secHandler, buffer));
+                                                tmpStream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)tmpStream.AllocateToolbar, (int)tmpStream.Publish, secHandler, buffer));
                                             }
                                         }
                                     }
@@ -1590,17 +1590,17 @@ namespace Mivoza.Pdf.NetStandard
                                     if (objStm != null)
                                     {
                                         JoinNetwork(objStm, (int)objNum);
-                                        obj = xreftable[objNum].HidePane;
+                                        obj = xreftable[objNum].CosObject;
 
                                         PdfCosDictionary dict = obj as PdfCosDictionary;
                                         if (dict != null)
                                         {
                                             // It's just an Dictionary. Relocating it.
                                             PdfCosDictionaryContainer newDict = new PdfCosDictionaryContainer(dict);
-                                            newDict.RemoveDockingPane = objNum;
+                                            newDict.AllocateToolbar = objNum;
                                             newDict.OriginalObjectNumber = objNum;
 
-                                            xreftable[objNum].HidePane = newDict;
+                                            xreftable[objNum].CosObject = newDict;
                                             obj = newDict;
                                         }
                                     }
@@ -1613,7 +1613,7 @@ namespace Mivoza.Pdf.NetStandard
                                 break;
                         }
 
-                        xreftableEntry.HidePane = obj;
+                        xreftableEntry.CosObject = obj;
                     }
                 }
             }
@@ -1635,16 +1635,16 @@ namespace Mivoza.Pdf.NetStandard
             ToolboxEventArgs ret = ToolboxEventArgs.currentColor;
             for (int i = 0; i < number; i++)
             {
-                int num = tmpParser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret == ToolboxEventArgs.currentColor)
+                int num = tmpParser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                if (ret == ToolboxEventArgs.currentUrl)
                 {
-                    objNums[i] = (int)ComponentStream.DeletePage(buffer, 0, num);
+                    objNums[i] = (int)QueueOptions.ProcessQueue(buffer, 0, num);
                 }
 
-                num = tmpParser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret == ToolboxEventArgs.currentColor)
+                num = tmpParser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                if (ret == ToolboxEventArgs.currentUrl)
                 {
-                    offsets[i] = (int)ComponentStream.DeletePage(buffer, 0, num);
+                    offsets[i] = (int)QueueOptions.ProcessQueue(buffer, 0, num);
                 }
             }
 
@@ -1655,12 +1655,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 long pos = decodedStream.Seek(first + offsets[i], SeekOrigin.Begin);
 
-                PdfCosObject o = tmpParser.ConnectDirectory(buffer, objNums[i]);
+                PdfCosObject o = tmpParser.ParseObject(buffer, objNums[i]);
 
                 if (xreftable[objNums[i]].EditEditor == 'o')
                 {
                     if (xreftable[objNums[i]].SplitControl == stream.AllocateToolbar)
-                        xreftable[objNums[i]].HidePane = o;
+                        xreftable[objNums[i]].CosObject = o;
                 }
             }
         }
@@ -1669,17 +1669,17 @@ namespace Mivoza.Pdf.NetStandard
         {
             for (int i = 0; i < xreftable.Length; i++)
             {
-                if (xreftable[i] != null && xreftable[i].HidePane != null)
+                if (xreftable[i] != null && xreftable[i].CosObject != null)
                 {
-                    PdfCosObjectType type = xreftable[i].HidePane.Type;
+                    PdfCosObjectType type = xreftable[i].CosObject.Type;
                     switch (type)
                     {
                         case PdfCosObjectType.Cos:
                         case PdfCosObjectType.Dictionary:
-                            ViewBookmark(xreftable[i].HidePane as PdfCosDictionary);
+                            ViewBookmark(xreftable[i].CosObject as PdfCosDictionary);
                             break;
                         case PdfCosObjectType.Array:
-                            DeleteFile(xreftable[i].HidePane as PdfCosArray);
+                            DeleteFile(xreftable[i].CosObject as PdfCosArray);
                             break;
                     }
                 }
@@ -1834,7 +1834,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (pdfCosObject.Type == PdfCosObjectType.Cos && lockObj)
                             {
-                                (pdfCosObject as PdfCosDictionaryContainer).RemoveDockingPane = 0;
+                                (pdfCosObject as PdfCosDictionaryContainer).AllocateToolbar = 0;
                                 (pdfCosObject as PdfCosDictionaryContainer).JoinCommand = true;
                             }
 
@@ -1972,13 +1972,13 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 trailerOffset = file.Position;
-                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
-                if (ret == ToolboxEventArgs.currentColor)
+                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                if (ret == ToolboxEventArgs.currentUrl)
                 {
                     buf = newObjOffset;
                     newObjNum = newObjGen;
                     newObjOffset = trailerOffset;
-                    newObjGen = (int)ComponentStream.DeletePage(buffer, 0, number);
+                    newObjGen = (int)QueueOptions.ProcessQueue(buffer, 0, number);
                 }
 
                 if (ret == ToolboxEventArgs.firstTimer)
@@ -2034,7 +2034,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (ret == ToolboxEventArgs.currentAddress)
                 {
-                    PdfCosDictionary trailerDict = parser.HidePane(buffer, 0, 0);
+                    PdfCosDictionary trailerDict = parser.ParseDictionary(buffer, 0, 0);
 
                     if (trailerDict[PdfNames.Encrypt] != null)
                         encrypt = trailerDict[PdfNames.Encrypt];
@@ -2095,10 +2095,10 @@ namespace Mivoza.Pdf.NetStandard
 
             ToolboxEventArgs ret;
 
-            int number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+            int number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
             if (ret == ToolboxEventArgs.currentAddress)
             {
-                trailerDict = parser.HidePane(buffer, 0, 0);
+                trailerDict = parser.ParseDictionary(buffer, 0, 0);
                 if (trailerDict == null)
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
 
@@ -2121,7 +2121,7 @@ namespace Mivoza.Pdf.NetStandard
             while (ret != ToolboxEventArgs.previousMessage && ret != ToolboxEventArgs.reasonCollection &&
                 ret != ToolboxEventArgs.timer && ret != ToolboxEventArgs.addressToken)
             {
-                number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
             }
 
             if (ret == ToolboxEventArgs.previousMessage)
@@ -2140,7 +2140,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     file.Position = pos + length;
 
-                    number = parser.SplitControl.ConnectDirectory(buffer, out ret);
+                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                     if (ret != ToolboxEventArgs.optionsList)
                     {
                         file.Position = pos;
@@ -2180,7 +2180,7 @@ namespace Mivoza.Pdf.NetStandard
             if (rootRef != null)
             {
                 Disk disk = xreftable[rootRef.ObjectNumber];
-                trailer = new OutlineConverter(disk.HidePane as PdfCosDictionary);
+                trailer = new OutlineConverter(disk.CosObject as PdfCosDictionary);
             }
         }
     }

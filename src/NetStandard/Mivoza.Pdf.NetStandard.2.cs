@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal PartitionQueue (Stream stream, bool disposeStream) {
 			containerMap = stream;
 			keywordsToken = disposeStream;
-			ReferenceAttribute lengthReference = new ReferenceAttribute (new PdfCosNumber ());
+			StoreEditor lengthReference = new StoreEditor (new PdfCosNumber ());
 			this [PdfNames.Length] = lengthReference;
 		}
 		
@@ -29,41 +29,41 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 		
-		internal AssemblyConverter childHandler;
+		internal DeploymentEventArgs childHandler;
 		
 		public override string ToString ()
 		{
 			// Content is shown as "..." and is not read, so the source stream is left untouched.
-			return string.Format (CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", (object)Uncheck, (object)GenerateTextFile, (object)base.ToString ());
+			return string.Format (CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", (object)ReducePciture, (object)Publish, (object)base.ToString ());
 		}
 		
 		internal override void Save (XmlFileResolver saveContext, long objectNumber)
 		{
-			if (this.BatchBuildDialog || !saveContext.CloneAssistant) {
+			if (this.JoinCommand || !saveContext.CloneAssistant) {
 				// The context ID makes the body be written at most once per save pass, even if
 				// Save is reached again through several references.
 				if (saveContext.ReplaceDeployment != this.saveContextID) {
 					this.saveContextID = saveContext.ReplaceDeployment;
 					// Record where the object starts before anything is written, so the
 					// cross-reference entry points at the object header.
-					saveContext.AllocateStream [this.Uncheck] = saveContext.PrintBitmap.Position;
+					saveContext.AllocateStream [this.ReducePciture] = saveContext.PrintBitmap.Position;
 					FileHelper.DeployIcon (saveContext.PrintBitmap, new long [] {
-						this.Uncheck
+						this.ReducePciture
 					});
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "0 obj\n");
-					this.AttachActivity (saveContext, this.Uncheck);
+					this.RebuildSelection (saveContext, this.ReducePciture);
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nstream\n");
 					// Length counts only the callback's bytes. The "\nstream\n" before and
 					// "\nendstream" after lie outside contentStart and contentEnd.
 					long contentStart = saveContext.PrintBitmap.Position;
 					// With no callback the stream body is empty and Length becomes 0.
 					if (this.childHandler != null) {
-						this.childHandler (this.containerMap, saveContext, this.Uncheck);
+						this.childHandler (this.containerMap, saveContext, this.ReducePciture);
 					}
 					long contentEnd = saveContext.PrintBitmap.Position;
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nendstream");
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nendobj\n");
-					((this [PdfNames.Length] as ReferenceAttribute).DisableSolution as PdfCosNumber).Value = contentEnd - contentStart;
+					((this [PdfNames.Length] as StoreEditor).CosObject as PdfCosNumber).Value = contentEnd - contentStart;
 					// The source stream is disposed only when this object was told it owns it.
 					if (this.keywordsToken) {
 						this.containerMap.Dispose ();
@@ -83,16 +83,16 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 		
-		internal Dictionary<XmlFileLoader,bool> JoinDockingPane ()
+		internal Dictionary<PartitionSite,bool> JoinDockingPane ()
 		{
 			Stack<PdfCosObject> stack = new Stack<PdfCosObject> ();
 			stack.Push (this);
-			Dictionary<XmlFileLoader,bool> dictionary = new Dictionary<XmlFileLoader,bool> ();
+			Dictionary<PartitionSite,bool> dictionary = new Dictionary<PartitionSite,bool> ();
 			while (stack.Count > 0) {
 				PdfCosObject obj = stack.Pop ();
 				switch (obj.Type) {
 				case PdfCosObjectType.CosContainer:
-					ReferenceAttribute reference = (object)obj as ReferenceAttribute;
+					StoreEditor reference = (object)obj as StoreEditor;
 					// Indirect references are recorded but not followed, so objects reached only
 					// through them are not collected.
 					if (!dictionary.ContainsKey (reference)) {
@@ -169,19 +169,19 @@ namespace Mivoza.Pdf.NetStandard
 			return dictionary;
 		}
 		
-		internal Dictionary<XmlFileLoader,bool> ViewBookmark (PdfCosDictionary page)
+		internal Dictionary<PartitionSite,bool> ViewBookmark (PdfCosDictionary page)
 		{
 			Stack<PdfCosObject> stack = new Stack<PdfCosObject> ();
 			stack.Push (page);
 			// Clear the page's Type so the start page is not mistaken for a page-tree node and
 			// skipped by the /Page check below; it is set back to /Page before returning.
 			page [PdfNames.Type] = null;
-			Dictionary<XmlFileLoader,bool> dictionary = new Dictionary<XmlFileLoader,bool> ();
+			Dictionary<PartitionSite,bool> dictionary = new Dictionary<PartitionSite,bool> ();
 			while (stack.Count > 0) {
 				PdfCosObject obj = stack.Pop ();
 				switch (obj.Type) {
 				case PdfCosObjectType.CosContainer:
-					ReferenceAttribute reference = (object)obj as ReferenceAttribute;
+					StoreEditor reference = (object)obj as StoreEditor;
 					if (!dictionary.ContainsKey (reference)) {
 						dictionary [reference] = true;
 					}

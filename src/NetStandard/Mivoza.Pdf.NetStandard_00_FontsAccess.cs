@@ -23,58 +23,58 @@ namespace Mivoza.Pdf.NetStandard
     internal List<PdfTextGlyph> BatchBuildTextFile(byte[] data)
   {
   List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
-    if (encoding is WindowService)
+    if (encoding is StreamContext)
     {
       for (int x = 0; x < data.Length; ++x)
       {
         PdfTextGlyph glyph = new PdfTextGlyph();
-        glyph.SplitControl = data[x];
-        glyph.Text = new string(encoding.HidePane(data[x]));
+        glyph.CharCode = data[x];
+        glyph.Text = new string(encoding.UpdateDockingPane(data[x]));
       glyphs.Add(glyph);
       }
     }
-    else if (encoding is ActivatorEditor)
+    else if (encoding is NetworkSet)
     {
       for (int x = 0; x < data.Length; ++x)
       {
         PdfTextGlyph glyph = new PdfTextGlyph();
         if (data[x] < 128 || x + 1 >= data.Length)
         {
-        glyph.SplitControl = data[x];
-        glyph.Text = new string(encoding.HidePane(data[x]));
+        glyph.CharCode = data[x];
+        glyph.Text = new string(encoding.UpdateDockingPane(data[x]));
         }
         else
         {
-        glyph.SplitControl = data[x] * 256 + data[x + 1];
-        glyph.ExitForm = 2;
-        glyph.Text = new string(encoding.HidePane(glyph.SplitControl));
+        glyph.CharCode = data[x] * 256 + data[x + 1];
+        glyph.BytesCount = 2;
+        glyph.Text = new string(encoding.UpdateDockingPane(glyph.CharCode));
         ++x;
         }
       glyphs.Add(glyph);
       }
     }
-    else if (encoding is TextFileInfo)
+    else if (encoding is MenuToken)
     {
-      TextFileInfo unicodeEncoding = (TextFileInfo)encoding;
+      MenuToken unicodeEncoding = (MenuToken)encoding;
       for (int x = 0; x < data.Length; ++x)
       {
         PdfTextGlyph glyph = new PdfTextGlyph();
-        if (unicodeEncoding.EnableOutline(data[x]))
+        if (unicodeEncoding.IsCharInEncoding(data[x]))
         {
-        glyph.SplitControl = data[x];
+        glyph.CharCode = data[x];
         }
       int twoByteCode;
         if (x + 1 < data.Length)
         {
         twoByteCode = data[x] * 256 + data[x + 1];
-        if (unicodeEncoding.UnregisterServer(twoByteCode))
+        if (unicodeEncoding.IsPairInEncoding(twoByteCode))
         {
             ++x;
-            glyph.SplitControl = twoByteCode;
-            glyph.ExitForm = 2;
+            glyph.CharCode = twoByteCode;
+            glyph.BytesCount = 2;
         }
         }
-      char[] text = encoding.HidePane(glyph.SplitControl);
+      char[] text = encoding.UpdateDockingPane(glyph.CharCode);
       if (text != null)
       {
         glyph.Text = new string(text);
@@ -82,14 +82,14 @@ namespace Mivoza.Pdf.NetStandard
       glyphs.Add(glyph);
       }
     }
-    else if (encoding is DiskStream || encoding is StoreQueue)
+    else if (encoding is XmlFileTable || encoding is ToolbarList)
     {
       for (int x = 0; x < data.Length / 2; ++x)
       {
         PdfTextGlyph glyph = new PdfTextGlyph();
-        glyph.ExitForm = 2;
-        glyph.SplitControl = data[2 * x] * 256 + data[2 * x + 1];
-        glyph.Text = new string(encoding.HidePane(glyph.SplitControl));
+        glyph.BytesCount = 2;
+        glyph.CharCode = data[2 * x] * 256 + data[2 * x + 1];
+        glyph.Text = new string(encoding.UpdateDockingPane(glyph.CharCode));
       glyphs.Add(glyph);
       }
     }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
       for (int x = 0; x < data.Length; ++x)
       {
         PdfTextGlyph glyph = new PdfTextGlyph();
-        glyph.SplitControl = data[x];
+        glyph.CharCode = data[x];
         glyph.Text = ((char)data[x]).ToString();
       glyphs.Add(glyph);
       }
@@ -120,7 +120,7 @@ private PdfEncoding CreateEncoding(PdfCosDictionary fontDictionary, PdfEncodingC
     {
     for (int i = 0; i < customEncodings.Count; ++i)
     {
-      if (encodingName.Value == customEncodings[i].AllocateConnection)
+      if (encodingName.Value == customEncodings[i].SearchEmulator)
       {
         this.encoding = customEncodings[i];
       break;
@@ -144,7 +144,7 @@ private PdfEncoding CreateEncoding(PdfCosDictionary fontDictionary, PdfEncodingC
   PdfCosStream toUnicode = fontDictionary[PdfNames.ToUnicode] as PdfCosStream;
     if (!isWinAnsi && toUnicode != null)
     {
-    this.encoding = new TextFileInfo(this.encoding as WindowService);
+    this.encoding = new MenuToken(this.encoding as StreamContext);
     LoadToUnicode(toUnicode);
     }
   return this.encoding;
@@ -154,15 +154,15 @@ private void SetNamedEncoding(PdfCosName name, bool createInstance)
 {
 if (name.Value == "/StandardEncoding" || name.Value == "/AdobeStandardEncoding" || name.Value == "/WinAnsiEncoding")
 {
-this.encoding = createInstance ? (PdfEncoding)new FileStack() : (PdfEncoding)ActivatorFactory.GenerateBookmark;
+this.encoding = createInstance ? (PdfEncoding)new StoreInvoker() : (PdfEncoding)PcitureSettings.ReduceAction;
 }
 else if (name.Value == "/PdfDocEncoding")
 {
-this.encoding = createInstance ? (PdfEncoding)new OptionsFactory() : (PdfEncoding)OptionsFactory.GenerateBookmark;
+this.encoding = createInstance ? (PdfEncoding)new ActivatorContext() : (PdfEncoding)ActivatorContext.ReduceAction;
 }
 else if (name.Value == "/MacRomanEncoding")
 {
-this.encoding = createInstance ? (PdfEncoding)new XmlFileList() : (PdfEncoding)XmlFileList.GenerateBookmark;
+this.encoding = createInstance ? (PdfEncoding)new XmlFileContext() : (PdfEncoding)XmlFileContext.ReduceAction;
 }
 else if (name.Value == "/UniGB-UCS2-H" || name.Value == "/UniGB-UCS2-V" || name.Value == "/UniGB-UTF16-H" || name.Value == "/UniGB-UTF16-V" ||
 name.Value == "/UniCNS-UCS2-H" || name.Value == "/UniCNS-UCS2-V" || name.Value == "/UniCNS-UTF16-H" || name.Value == "/UniCNS-UTF16-V" ||
@@ -170,7 +170,7 @@ name.Value == "/UniJIS-UCS2-H" || name.Value == "/UniJIS-UCS2-V" || name.Value =
 name.Value == "/UniKS-UCS2-H" || name.Value == "/UniKS-UCS2-V" || name.Value == "/UniKS-UTF16-H" || name.Value == "/UniKS-UTF16-V" ||
 name.Value == "/Identity-H" || name.Value == "/Identity-V")
 {
-this.encoding = StoreQueue.GenerateBookmark;
+this.encoding = ToolbarList.Identity;
 }
 }
 
@@ -197,9 +197,9 @@ if (name.EndsWith(".sc"))
   name = name.Remove(name.Length - 3);
 }
 char unicode;
-if (PdfAdobeGlyphList.FreeReference.TryGetValue(name, out unicode))
+if (PdfAdobeGlyphList.GlyphCodes.TryGetValue(name, out unicode))
 {
-this.encoding.ResolveProcess(code, unicode.ToString());
+this.encoding.Assign(code, unicode.ToString());
 }
 else if (name.StartsWith("uni"))
 {
@@ -209,7 +209,7 @@ else if (name.StartsWith("uni"))
   int uniValue = 0;
   if (int.TryParse(name, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out uniValue))
   {
-  this.encoding.ResolveProcess(code, ((char)uniValue).ToString());
+  this.encoding.Assign(code, ((char)uniValue).ToString());
   }
   }
 }
@@ -225,12 +225,12 @@ else if (name.StartsWith("u"))
   {
   if ((codePoint < 55296 || codePoint > 57343))
   {
-  this.encoding.ResolveProcess(code, ((char)codePoint).ToString());
+  this.encoding.Assign(code, ((char)codePoint).ToString());
   }
   }
   else if (codePoint <= 1114111)
   {
-  this.encoding.ResolveProcess(code, char.ConvertFromUtf32(codePoint));
+  this.encoding.Assign(code, char.ConvertFromUtf32(codePoint));
   }
   }
   }
@@ -263,8 +263,8 @@ int tokenCount = 0;
 PcitureFactory reader = new PcitureFactory(stream);
 while (!done)
 {
-ConditionLayout tokenType;
-length = reader.SplitControl.ConnectDirectory(tokenBuffer, out tokenType);
+ToolboxEventArgs tokenType;
+length = reader.TokenizerInternal.ConnectDirectory(tokenBuffer, out tokenType);
 if (length < 0)
 {
 done = true;
@@ -272,20 +272,20 @@ return;
 }
 switch (tokenType)
 {
-case ConditionLayout.nextId:
-case ConditionLayout.previousFilter:
+case ToolboxEventArgs.optionsList:
+case ToolboxEventArgs.addressToken:
 done = true;
 break;
-case ConditionLayout.versionLength:
-while (tokenType != ConditionLayout.pathPosition && tokenType != ConditionLayout.nextId && tokenType != ConditionLayout.previousFilter)
+case ToolboxEventArgs.firstSession:
+while (tokenType != ToolboxEventArgs.nextGenerator && tokenType != ToolboxEventArgs.optionsList && tokenType != ToolboxEventArgs.addressToken)
 {
-  if (tokenType == ConditionLayout.versionLength)
+  if (tokenType == ToolboxEventArgs.firstSession)
   {
   EnsureCapacity(ref entryBuffer, entryLength + length);
   System.Array.Copy(tokenBuffer, 0, entryBuffer, entryLength, length);
   entryLength += length;
   }
-  else if (tokenType == ConditionLayout.childOutput)
+  else if (tokenType == ToolboxEventArgs.rootGenerator)
   {
   EnsureCapacity(ref entryBuffer, entryLength + 2 * length + 2);
   entryBuffer[entryLength++] = 0x3c;
@@ -296,13 +296,13 @@ while (tokenType != ConditionLayout.pathPosition && tokenType != ConditionLayout
   }
   entryBuffer[entryLength++] = 0x3e;
   }
-  length = reader.SplitControl.ConnectDirectory(tokenBuffer, out tokenType);
+  length = reader.TokenizerInternal.ConnectDirectory(tokenBuffer, out tokenType);
   if (length < 0)
   {
   break;
   }
 }
-if (tokenType == ConditionLayout.pathPosition && length >= 0)
+if (tokenType == ToolboxEventArgs.nextGenerator && length >= 0)
   {
   EnsureCapacity(ref entryBuffer, entryLength + length);
   System.Array.Copy(tokenBuffer, 0, entryBuffer, entryLength, length);
@@ -319,7 +319,7 @@ else
   done = true;
   }
 break;
-case ConditionLayout.childOutput:
+case ToolboxEventArgs.rootGenerator:
 EnsureCapacity(ref entryBuffer, entryLength + 2 * length + 2);
 entryBuffer[entryLength++] = 0x3c;
 for (int a = 0; a < length; ++a)
@@ -353,8 +353,8 @@ tokenCount = 0;
 entryLength = 0;
 }
 break;
-case ConditionLayout.propStoreEnabled:
-string keyword = ActivatorFactory.GenerateBookmark.ConnectDirectory(tokenBuffer, 0, length);
+case ToolboxEventArgs.nextUserData:
+string keyword = PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, length);
 if (keyword == "beginbfchar")
 {
   inChar = true;
@@ -458,8 +458,8 @@ int lastChar = first[first.Count - 1];
 for (int code = rangeBounds[0]; code <= rangeBounds[1]; ++code)
 {
 string text = new string(first.ToArray());
-this.encoding.ResolveProcess(code, text);
-(this.encoding as TextFileInfo).TestEditor(code, boundLengths[0]);
+this.encoding.Assign(code, text);
+(this.encoding as MenuToken).AssignCharToCode2Byte(code, boundLengths[0]);
 ++lastChar;
 first[first.Count - 1] = (char)lastChar;
 }
@@ -470,8 +470,8 @@ else
 for (int code = rangeBounds[0]; code <= rangeBounds[1] && code - rangeBounds[0] < destinations.Count; ++code)
 {
 string text = new string(destinations[code - rangeBounds[0]].ToArray());
-this.encoding.ResolveProcess(code, text);
-(this.encoding as TextFileInfo).TestEditor(code, boundLengths[0]);
+this.encoding.Assign(code, text);
+(this.encoding as MenuToken).AssignCharToCode2Byte(code, boundLengths[0]);
 }
 }
 }
@@ -528,8 +528,8 @@ digitCount = 0;
 if (destinations.Count == 1)
 {
 string text = new string(destinations[0].ToArray());
-this.encoding.ResolveProcess(sourceCodes[0], text);
-(this.encoding as TextFileInfo).TestEditor(sourceCodes[0], sourceLengths[0]);
+this.encoding.Assign(sourceCodes[0], text);
+(this.encoding as MenuToken).AssignCharToCode2Byte(sourceCodes[0], sourceLengths[0]);
 }
 }
 }
@@ -593,14 +593,14 @@ internal PdfScreenAnnotation ConnectDirectory
 {
   set
   {
-    CosAction[PdfNames.AN] = value.ProcessTextFile;
+    CosAction[PdfNames.AN] = value.DeleteActivity;
   }
 }
 internal int ResolveProcess
 {
   get
   {
-    return CosAction.GenerateResource("/OP", 0);
+    return CosAction.OpenBuilder("/OP", 0);
   }
   set
   {

@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                // Expected raw data length, used when the size can be worked out. For example, W
+                // Expected raw data length, used when the size can be worked out and the data has no filter. For example, W
                 // 10, H 4, BPC 8 and /RGB give 10*4*3 = 120 bytes. At BPC 1, rows are padded to
                 // whole bytes, so W 10 and H 4 give 2*4 = 8 bytes. Any other combination leaves
                 // the value at 0 and falls back to scanning for EI.
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.NetStandard
                 var bitsPerComponent = ackInvocation.OpenBuilder("/BPC", 0);
 
                 var filter = ackInvocation.UncheckConfig("/CS", "/Mask");
-                if (width != 0 && height != 0 && bitsPerComponent != 0)
+                if (width != 0 && height != 0 && bitsPerComponent != 0 && ackInvocation[PdfNames.F] == null && ackInvocation[PdfNames.Filter] == null)
                 {
                     if (bitsPerComponent == 8)
                     {

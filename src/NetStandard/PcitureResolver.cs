@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Collects every key and value pair from the whole tree, depth first, into a flat Names
-        /// array on the root; pairs whose value is not a dictionary are dropped.
+        /// array on the root.
         /// </summary>
         internal void ReduceAction()
         {
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.NetStandard
                 for (int index = 0; index < count; index++)
                 {
                     PdfCosString keyString = values[2 * index] as PdfCosString;
-                    PdfCosDictionary valueString = values[2 * index + 1] as PdfCosDictionary;
+                    PdfCosObject valueString = values[2 * index + 1];
                     if (keyString != null && valueString != null)
                     {
                         names.Add(keyString);
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
         internal bool ReplacePackage()
         {
             // Requires a Names array on the root, such as one built by ReduceAction.
-            return (this.nameTreeDictionary[PdfNames.Names] as PdfCosArray).Length > 0;
+            return (this.nameTreeDictionary[PdfNames.Names] as PdfCosArray).Length == 0;
         }
 
         /// <summary>

@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case KoreanFont:
 						{
-							// Asian text keeps its font when that font already has a StoreQueue;
+							// Asian text keeps its font when that font already has a ToolbarList;
 							// otherwise a shared CJK font of the same size is used.
 							if (currentCancel.RemoveDisk == null
 								|| !(currentCancel.RemoveDisk is ToolbarList))
