@@ -107,11 +107,11 @@ namespace Mivoza.Pdf
             int m;
             for (m = 0; m < namedDestinations.Count; m++)
             {
-                // Page-number destinations are shifted by the insertion point. For example, source
-                // page 2 inserted at pageIndex 5 becomes page 7.
+                // Page-number destinations become direct destinations to the page shifted by the
+                // insertion point. For example, source page 2 inserted at pageIndex 5 becomes page 7.
                 PdfPageNumberDestination pndest = namedDestinations[m].Destination as PdfPageNumberDestination;
                 if (pndest != null)
-                    pndest.PageNumber += pageIndex;
+                    namedDestinations[m].Destination = new PdfPageDirectDestination(pndest.CosArray) { Page = m_pages[pndest.PageNumber + pageIndex] };
             }
 
             //go through pages and fix links and go to actions

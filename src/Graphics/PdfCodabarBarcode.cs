@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
 			//A
 			propStoreHeader['A'] = new Mivoza.Pdf.NetStandard.SelectionQueue('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
 			//B
-			propStoreHeader['B'] = new Mivoza.Pdf.NetStandard.SelectionQueue('B', 0, new byte[] { 1, 1, 1, 2, 1, 2, 2 });
+			propStoreHeader['B'] = new Mivoza.Pdf.NetStandard.SelectionQueue('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
 
 #pragma warning restore 0618
 		}

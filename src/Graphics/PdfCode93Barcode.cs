@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Values 43 to 46 are shift symbols reachable only as check characters; they are keyed
 			// by characters outside the allowed set so they cannot come from data.
-			this.propStoreHeader['û'] = new SelectionQueue('û', 43, new byte[] { 1, 2, 1, 2, 2, 0 });
+			this.propStoreHeader['û'] = new SelectionQueue('û', 43, new byte[] { 1, 2, 1, 2, 2, 1 });
 			this.propStoreHeader['ü'] = new SelectionQueue('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
 			this.propStoreHeader['ý'] = new SelectionQueue('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
 			this.propStoreHeader['þ'] = new SelectionQueue('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });

@@ -159,6 +159,17 @@ namespace Mivoza.Pdf.NetStandard
 		private PdfBeginImageDataOperator ReadInlineImage()
 		{
 			PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
+			// Abbreviated keys are written in full, as the image code reads the full keys.
+			string[] keys = { "/CS", "/ColorSpace", "/W", "/Width", "/H", "/Height", "/BPC", "/BitsPerComponent", "/D", "/Decode", "/IM", "/ImageMask", "/DP", "/DecodeParms", "/F", "/Filter", "/I", "/Interpolate" };
+			for (int i = 0; i < keys.Length; i += 2)
+			{
+				if (imageDictionary[keys[i]] != null && imageDictionary[keys[i + 1]] == null)
+				{
+					imageDictionary[keys[i + 1]] = imageDictionary[keys[i]];
+					imageDictionary[keys[i]] = null;
+				}
+			}
+
 			PdfStream stream = scanner.ProcessQueue;
 			int first = stream.ReadByte();
 			if (first == '\r' && stream.Peek() == '\n')

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Spatial {
 		}
 
 		/// <summary>
-		/// Only /GEO subtypes produce an object; any other or missing subtype returns null.
+		/// /GEO and /RL subtypes produce an object; any other or missing subtype returns null.
 		/// </summary>
 		internal static PdfMeasure ReplaceDeployment(PdfCosDictionary cosDictionary) {
 			PdfMeasure measure = null;
@@ -36,6 +36,9 @@ namespace Mivoza.Pdf.Spatial {
 			if (subtype != null) {
 				if (subtype.Value == "/GEO") {
 					measure = new PdfGeospatialMeasure(cosDictionary);
+				}
+				else if (subtype.Value == "/RL") {
+					measure = new PdfRectilinearMeasure(cosDictionary);
 				}
 			}
 

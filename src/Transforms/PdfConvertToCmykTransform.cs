@@ -320,6 +320,8 @@ namespace Mivoza.Pdf.Transforms
 						var transformedImage = ConvertImageToCmyk(imageStream, colorSpace, false);
 						op.ImageData = (transformedImage.DecodedStream as PdfBlockStream).ToArray();
 						op.ImageDictionary[PdfNames.ColorSpace] = transformedImage[PdfNames.ColorSpace];
+						op.ImageDictionary[PdfNames.Filter] = null;
+						op.ImageDictionary[PdfNames.DecodeParms] = null;
 					}
 				}
 			}

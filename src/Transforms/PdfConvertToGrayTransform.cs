@@ -329,9 +329,11 @@ namespace Mivoza.Pdf.Transforms
                             PdfCosStream newImageStream = ConvertImageStreamToGray(imageStream, colorSpace, false);
 
                             beginImageDataOperator.ImageData = (newImageStream.DecodedStream as PdfBlockStream).ToArray();
-                            // The color space entry is replaced together with the data, so the
-                            // inline dictionary describes the new bytes.
+                            // The color space entry is replaced together with the data, and the
+                            // filter dropped, so the inline dictionary describes the new bytes.
                             beginImageDataOperator.ImageDictionary[PdfNames.ColorSpace] = newImageStream[PdfNames.ColorSpace];
+                            beginImageDataOperator.ImageDictionary[PdfNames.Filter] = null;
+                            beginImageDataOperator.ImageDictionary[PdfNames.DecodeParms] = null;
                         }
                     }
                 }

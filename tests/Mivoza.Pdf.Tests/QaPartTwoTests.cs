@@ -3,6 +3,8 @@ using System.Text;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Redaction;
+using Mivoza.Pdf.Spatial;
+using Mivoza.Pdf.Transforms;
 using Xunit;
 
 namespace Mivoza.Pdf.Tests
@@ -92,6 +94,21 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void GrayTransformConvertsACompressedInlineImage()
+        {
+            PdfFixedDocument document = InlineImagePage();
+            new PdfPageTransformer(document.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
+
+            PdfContentExtractor extractor = new PdfContentExtractor(SaveAndLoad(document).Pages[0]);
+            PdfVisualImage image = Assert.Single(extractor.ExtractImages(true));
+            Assert.Equal(PdfColorSpaceType.Gray, image.ColorSpace.Type);
+            MemoryStream raw = new MemoryStream();
+            image.Save(raw, PdfVisualImageSaveFormat.Raw);
+            Assert.Equal(Enumerable.Repeat((byte)54, 16), raw.ToArray());
+            Assert.Contains("Secret text", extractor.ExtractText());
+        }
+
+        [Fact]
         public void OptionalContentGroupWithACompressedInlineImageKeepsTheContentAfterIt()
         {
             PdfPageOptionalContent layer = new PdfContentExtractor(InlineImagePage().Pages[0]).ExtractOptionalContentGroup("Layer1");
@@ -102,6 +119,18 @@ namespace Mivoza.Pdf.Tests
             string text = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractText();
             Assert.Contains("Layer text", text);
             Assert.DoesNotContain("Secret", text);
+        }
+
+        [Fact]
+        public void RectilinearMeasureOfAViewportIsReadBack()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Viewports = new PdfViewportCollection();
+            page.Viewports.Add(new PdfViewport { Name = "Plan", Bounds = new PdfStandardRectangle(0, 0, 300, 300), Measure = new PdfRectilinearMeasure { ScaleRatio = "1 in = 10 ft" } });
+
+            PdfViewport viewport = Assert.Single(SaveAndLoad(document).Pages[0].Viewports);
+            Assert.Equal("1 in = 10 ft", Assert.IsType<PdfRectilinearMeasure>(viewport.Measure).ScaleRatio);
         }
     }
 }

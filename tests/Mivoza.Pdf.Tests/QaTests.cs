@@ -1,5 +1,7 @@
+using System.Diagnostics;
 using System.Text;
 using Mivoza.Pdf.Destinations;
+using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Utilities;
 using Xunit;
 
@@ -31,6 +33,50 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(new[] { "a-dest", "b-dest" }, merged.NamedDestinations.Select(d => d.Name).OrderBy(n => n));
             Assert.Equal(new[] { "a-js", "b-js" }, merged.JavaScriptBlocks.Select(j => j.Name).OrderBy(n => n));
             Assert.Equal(new[] { "a.txt", "b.txt" }, merged.FileAttachments.Select(f => f.FileName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void InsertedOutlineToANamedDestinationGoesToTheInsertedPage()
+        {
+            PdfFixedDocument source = new PdfFixedDocument();
+            source.Pages.Add();
+            PdfPage target = source.Pages.Add();
+            source.NamedDestinations.Add(new PdfNamedDestination { Name = "second", Destination = new PdfPageDirectDestination { Page = target } });
+            source.Outline.Add(new PdfOutlineItem { Title = "Second", Destination = new PdfNamedDestination { Name = "second" } });
+            MemoryStream input = new MemoryStream();
+            source.Save(input);
+            input.Position = 0;
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.InsertFile(1, 0, input);
+
+            PdfPageDirectDestination destination = Assert.IsType<PdfPageDirectDestination>(document.Outline[0].Destination);
+            Assert.Same(document.Pages[2], destination.Page);
+        }
+
+        [Theory]
+        // The C check symbol of CODEAK0 is the ($) shift symbol (value 43).
+        [InlineData("code93", "CODEAK0", "CODE-93:CODEAK0")]
+        [InlineData("codabar", "31117013206375", "Codabar:A31117013206375B")]
+        public void LinearBarcodeWithShiftOrStopSymbolDecodes(string kind, string value, string expected)
+        {
+            Pdf1DBarcode barcode = kind == "code93" ? new PdfCode93Barcode() : new PdfCodabarBarcode();
+            barcode.Data = value;
+            barcode.XDimension = 2;
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawBarcode(barcode, 40, 40);
+            string pdf = Path.Combine(Path.GetTempPath(), "mivoza-qa-" + Guid.NewGuid().ToString("N"));
+            document.Save(pdf + ".pdf");
+
+            Process.Start("pdftoppm", "-r 200 -png -singlefile " + pdf + ".pdf " + pdf).WaitForExit();
+            ProcessStartInfo zbar = new ProcessStartInfo("zbarimg", "-q -Scodabar.enable " + pdf + ".png") { RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process process = Process.Start(zbar))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(expected, output.Trim());
+            }
         }
     }
 }
