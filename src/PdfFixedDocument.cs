@@ -1608,6 +1608,19 @@ namespace Mivoza.Pdf
             ResolveOptionalContentProperties();
             ResolveDocumentInformation();
 
+            // A tagged file keeps its mark information and structure tree.
+            PdfCosDictionary markInfoDict = m_catalogDictionary[PdfNames.MarkInfo] as PdfCosDictionary;
+            if (markInfoDict != null)
+            {
+                m_markInformation = new PdfMarkInformation(markInfoDict);
+            }
+            PdfCosDictionary structTreeDict = m_catalogDictionary[PdfNames.StructTreeRoot] as PdfCosDictionary;
+            if (structTreeDict != null)
+            {
+                m_structTreeRoot = new PdfStructureTree(structTreeDict, this);
+                m_structTreeRoot.OwnerDocument = this;
+            }
+
             PdfCosDictionary dssDict = pdfFile.PdfCatalog[PdfNames.DSS] as PdfCosDictionary;
 
             if (dssDict != null)

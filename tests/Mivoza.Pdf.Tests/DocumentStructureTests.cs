@@ -53,12 +53,17 @@ namespace Mivoza.Pdf.Tests
             page.Graphics.DrawRectangle(new PdfPen(new PdfRgbColor(0, 0, 0), 1), 72, 100, 50, 50);
             page.Graphics.EndStructureElement();
 
-            string qdf = Qpdf(Save(document), false);
+            byte[] saved = Save(document);
+            string qdf = Qpdf(saved, false);
             Assert.Contains("/StructTreeRoot", qdf);
             Assert.Contains("/P <</MCID 0 >> BDC", qdf);
             Assert.Contains("/Figure <</MCID 1 >> BDC", qdf);
             Assert.Contains("/Alt (A square)", qdf);
             Assert.Contains("/ParentTree", qdf);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(saved));
+            PdfStructureElement loadedRoot = Assert.IsType<PdfStructureElement>(loaded.StructureTree.StructureElements);
+            Assert.Equal("Document", loadedRoot.Type);
         }
 
         private static PdfFixedDocument PdfADocument()
