@@ -453,25 +453,13 @@ namespace Mivoza.Pdf
 
         private void SetPdfSpecificProperties(XmlNode pdfDesc, XmlNameCache cache, PdfDocumentInformation info)
         {
-            XmlNode keywords = pdfDesc.SelectSingleNode("pdf:Keywords");
-            if (keywords == null)
-            {
-                keywords = new XmlNode(cache.GetName("pdf:Keywords"));
-                pdfDesc.ChildNodes.Add(keywords);
-                keywords.ParentNode = pdfDesc;
-            }
+            XmlNode keywords = FindOrCreateNode(pdfDesc, "pdf:Keywords", cache);
 
             // The pdf:Keywords element keeps the raw keyword string, while dc:subject above holds
             // the split form.
             keywords.Content = info.Keywords;
 
-            XmlNode producer = pdfDesc.SelectSingleNode("pdf:Producer");
-            if (producer == null)
-            {
-                producer = new XmlNode(cache.GetName("pdf:Producer"));
-                pdfDesc.ChildNodes.Add(producer);
-                producer.ParentNode = pdfDesc;
-            }
+            XmlNode producer = FindOrCreateNode(pdfDesc, "pdf:Producer", cache);
 
             producer.Content = info.Producer;
         }
@@ -559,6 +547,12 @@ namespace Mivoza.Pdf
             XmlNode result = node.SelectSingleNode(name);
             if (result == null)
             {
+                // A property written as an attribute (the RDF short form) is replaced by the
+                // element, so the property is not given twice.
+                if (node.Attributes != null)
+                {
+                    node.Attributes.Remove(cache.GetName(name));
+                }
                 result = new XmlNode(cache.GetName(name));
                 node.ChildNodes.Add(result);
                 result.ParentNode = node;

@@ -124,6 +124,7 @@ namespace Mivoza.Pdf.Tests
             byte[] packet = Encoding.UTF8.GetBytes(
                 "<x:xmpmeta xmlns:x='adobe:ns:meta/'><rdf:RDF xmlns:rdf='http://www.w3.org/1999/02/22-rdf-syntax-ns#'>" +
                 "<rdf:Description rdf:about='' xmlns:dc='http://purl.org/dc/elements/1.1/'><dc:rights>Kept</dc:rights></rdf:Description>" +
+                "<rdf:Description rdf:about='' xmlns:pdf='http://ns.adobe.com/pdf/1.3/' pdf:Producer='Other tool'/>" +
                 "</rdf:RDF></x:xmpmeta>");
             MemoryStream compressed = new MemoryStream();
             using (var zlib = new System.IO.Compression.ZLibStream(compressed, System.IO.Compression.CompressionLevel.Optimal, true))
@@ -146,6 +147,9 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("Second", XmpValue(reloaded, "//dc:title/rdf:Alt/rdf:li"));
             Assert.Equal("Kept", XmpValue(reloaded, "//dc:rights"));
             Assert.Equal(1, XmpCount(reloaded, "//dc:title"));
+            // A property given in the short attribute form is written once, as an element.
+            Assert.Equal(0, XmpCount(reloaded, "//@pdf:Producer"));
+            Assert.Equal(1, XmpCount(reloaded, "//pdf:Producer"));
         }
 
         static System.Xml.XmlNodeList XmpNodes(PdfFixedDocument document, string path)
@@ -156,6 +160,7 @@ namespace Mivoza.Pdf.Tests
             var ns = new System.Xml.XmlNamespaceManager(xmp.NameTable);
             ns.AddNamespace("dc", "http://purl.org/dc/elements/1.1/");
             ns.AddNamespace("rdf", "http://www.w3.org/1999/02/22-rdf-syntax-ns#");
+            ns.AddNamespace("pdf", "http://ns.adobe.com/pdf/1.3/");
             return xmp.SelectNodes(path, ns);
         }
 
