@@ -39,13 +39,25 @@ namespace Mivoza.Pdf.NetStandard{
             int width, height;
             byte[] encoded = decoder.DecodeJBIG2(input, out width, out height);
 
-            // invert the bits.
-            for (int i = 0; i < encoded.Length; i++)
+            // the package gives 3 bytes (RGB) a pixel; pack them to 1 bit a pixel, 0 for black.
+            int stride = (width + 7) / 8;
+            byte[] packed = new byte[stride * height];
+            for (int i = 0; i < packed.Length; i++)
             {
-                encoded[i] = (byte)(encoded[i] ^ 0xFF);
+                packed[i] = 0xFF;
+            }
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    if (encoded[(y * width + x) * 3] == 0)
+                    {
+                        packed[y * stride + x / 8] &= (byte)~(0x80 >> (x % 8));
+                    }
+                }
             }
 
-            output.Write(encoded, 0, encoded.Length);
+            output.Write(packed, 0, packed.Length);
         }
     }
 }
