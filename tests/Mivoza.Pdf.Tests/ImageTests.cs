@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO.Compression;
+using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Graphics;
 using Xunit;
 
@@ -274,6 +275,24 @@ namespace Mivoza.Pdf.Tests
             List<string[]> images = ListImages(Save(graphics => graphics.DrawImage(image, 10, 10, 40, 40)));
 
             Assert.Equal(new[] { "image", "smask" }, images.Select(row => row[2]).ToArray());
+        }
+
+        [Fact]
+        public void Jpeg2000ImageIsExtractedWithItsPixels()
+        {
+            string source = TempFile(".png");
+            Run("convert", "-size 6x4 xc:red -fill blue -draw \"point 1,1\" -fill \"rgb(10,200,30)\" -draw \"point 4,2\" -depth 8 " + source);
+            PdfJpeg2000Image image = new PdfJpeg2000Image(MakeImage(source, ".jp2"));
+            PdfFixedDocument document = new PdfFixedDocument(File.OpenRead(Save(graphics => graphics.DrawImage(image, 10, 10, 60, 40))));
+
+            PdfVisualImage extracted = new PdfContentExtractor(document.Pages[0]).ExtractImages(true)[0];
+            string png = TempFile(".png");
+            using (FileStream stream = File.Create(png))
+            {
+                extracted.Save(stream, PdfVisualImageSaveFormat.Png);
+            }
+
+            Assert.Equal(Run("convert", source + " -depth 8 txt:-"), Run("convert", png + " -depth 8 txt:-"));
         }
 
         [Theory]
