@@ -135,10 +135,16 @@ namespace Mivoza.Pdf.Annotations
                 {
                     content.Assets[0] = new PdfRichMediaAsset("FlashData", value);
                 }
-                // Each assignment appends another configuration and instance; only the first one
-                // is linked to the new asset.
-                content.Configurations.Add(new PdfRichMediaConfiguration());
-                content.Configurations[0].Instances.Add(new PdfRichMediaInstance());
+                // The first configuration and its first instance are created only when missing and
+                // are linked to the new asset.
+                if (content.Configurations.Count == 0)
+                {
+                    content.Configurations.Add(new PdfRichMediaConfiguration());
+                }
+                if (content.Configurations[0].Instances.Count == 0)
+                {
+                    content.Configurations[0].Instances.Add(new PdfRichMediaInstance());
+                }
                 content.Configurations[0].Instances[0].Asset = content.Assets[0];
             }
         }

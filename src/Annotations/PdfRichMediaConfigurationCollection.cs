@@ -42,8 +42,7 @@ namespace Mivoza.Pdf.Annotations
 		protected override void InsertItem(int index, PdfRichMediaConfiguration newItem)
 		{
 			// The same configuration object is never added twice, and a duplicate is ignored
-			// silently. The element is always appended to the end of the array, whatever the
-			// index.
+			// silently. The element goes to the same index in the array.
 			if (IndexOf(newItem) == -1)
 			{
 				PdfCosArray configurationArray = _owner.ProcessQueue[PdfNames.Configurations] as PdfCosArray;
@@ -54,7 +53,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				base.InsertItem(index, newItem);
-				configurationArray.Add(newItem.ReduceStream);
+				configurationArray.Insert(index, newItem.ReduceStream);
 			}
 		}
 

@@ -42,8 +42,7 @@ namespace Mivoza.Pdf.Annotations
 
 		protected override void InsertItem(int index, PdfRichMediaInstance newItem)
 		{
-			// Duplicates are ignored silently, and new elements are always appended to the end of
-			// the array whatever the index.
+			// Duplicates are ignored silently; the element goes to the same index in the array.
 			if (IndexOf(newItem) == -1)
 			{
 				PdfCosArray instanceArray = _owner.ReduceStream[PdfNames.Instances] as PdfCosArray;
@@ -54,7 +53,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				base.InsertItem(index, newItem);
-				instanceArray.Add(newItem.ProcessQueue);
+				instanceArray.Insert(index, newItem.ProcessQueue);
 			}
 		}
 
