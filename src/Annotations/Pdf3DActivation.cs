@@ -159,8 +159,8 @@ namespace Mivoza.Pdf.Annotations
 
     public bool ShowUserInterface
     {
-      // A missing /NP reads as true, while the constructor writes false for new objects.
-      get => BatchBuildStream.ChangeBookmark("/NP", true );
+      // A missing /NP reads as false, the PDF default, which the constructor also writes.
+      get => BatchBuildStream.ChangeBookmark("/NP", false );
       set => BatchBuildStream[PdfNames.NP] = new PdfCosBoolean( value );
     }
   }

@@ -19,11 +19,7 @@ namespace Mivoza.Pdf.Annotations
       BatchBuildStream[PdfNames.Type] = PdfNames._3DBG;
       BatchBuildStream[PdfNames.CS] = PdfNames.DeviceRGB;
       BatchBuildStream[PdfNames.EA] = new PdfCosBoolean( false );
-      // The default array holds four entries with the colour space name first, so Color reads null
-      // until a 3-element colour is set.
-      PdfCosArray element = new PdfCosArray(new double[] { 1, 1, 1 });
-      element.Insert(0, PdfNames.DeviceRGB);
-      BatchBuildStream[PdfNames.C] = element;
+      BatchBuildStream[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
     }
 
     internal Pdf3DBackground(PdfCosDictionary currentUrl) => BatchBuildStream = currentUrl;
