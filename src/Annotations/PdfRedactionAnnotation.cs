@@ -54,11 +54,15 @@ namespace Mivoza.Pdf.Annotations
                                 (byte)((255.0 * array[0]) + 0.5), (byte)((255.0 * array[0]) + 0.5));
                             break;
                         case 3:
-                        // For four components only the first three are read as RGB; no CMYK
-                        // conversion is done.
-                        case 4:
                             pdfRgbColor = new PdfRgbColor((byte)((255.0 * array[0]) + 0.5),
                                 (byte)((255.0 * array[1]) + 0.5), (byte)((255.0 * array[2]) + 0.5));
+                            break;
+                        // Four components are CMYK and are converted to RGB.
+                        case 4:
+                            double r = 0, g = 0, b = 0;
+                            PdfColorUtility.ConvertCmykToRgb(array, 0, ref r, ref g, ref b);
+                            pdfRgbColor = new PdfRgbColor((byte)((255.0 * r) + 0.5),
+                                (byte)((255.0 * g) + 0.5), (byte)((255.0 * b) + 0.5));
                             break;
                     }
                 }
@@ -174,8 +178,8 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 fontSet = value;
-                // Unlike the colour setters this does not rebuild, so the R and D streams keep the
-                // old overlay until something else triggers a rebuild.
+                // Like the colour setters this rebuilds, so the R and D streams show the new
+                // overlay.
                 if (fontSet != null)
                 {
                     DeleteActivity[PdfNames.RO] = fontSet.ContentStreamContainer;
@@ -184,6 +188,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     DeleteActivity[PdfNames.RO] = null;
                 }
+                OpenBuilder();
             }
         }
 
