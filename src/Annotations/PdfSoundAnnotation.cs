@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// Only standard names regenerate the appearance; any other name is stored
 					// encoded and keeps the current appearance.
-					if (PdfTextAnnotationName.BatchBuildGroup(value) == true)
+					if (PdfSoundAnnotationName.IsDefault(value) == true)
 					{
 						DeleteActivity[PdfNames.Name] = new PdfCosName("/" + value);
 						OpenBuilder();
