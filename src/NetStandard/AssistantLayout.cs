@@ -22,6 +22,17 @@ namespace Mivoza.Pdf.NetStandard
         internal AssistantLayout(PdfCosDictionaryContainer cosDictionary)
         {
             _cosDictionary = cosDictionary;
+            // A loaded rendition wraps its /C media clip and the clip's /D file specification, the
+            // way a new rendition writes them.
+            if (cosDictionary[PdfNames.C] is PdfCosDictionaryContainer clip)
+            {
+                _collection = new AspectCollection();
+                _collection.ReduceStream = clip;
+                if (clip[PdfNames.D] is PdfCosDictionary file)
+                {
+                    _collection.SaveIcon = new FileSpecification(file);
+                }
+            }
         }
 
         internal PdfCosDictionaryContainer ReduceStream
