@@ -1,0 +1,98 @@
+using System.Diagnostics;
+using System.Text;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Graphics;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests
+{
+    public class AnnotationTests
+    {
+        private static string SaveText(PdfFixedDocument document)
+        {
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream);
+            return Encoding.Latin1.GetString(stream.ToArray());
+        }
+
+        private static PdfFixedDocument Load(string text)
+        {
+            return new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(text)));
+        }
+
+        [Fact]
+        public void RichMediaCollectionsAndFlashPayloadKeepListAndArrayInStep()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRichMediaAnnotation media = new PdfRichMediaAnnotation();
+            document.Pages.Add().Annotations.Add(media);
+            media.VisualRectangle = new PdfVisualRectangle(10, 10, 100, 100);
+            media.FlashPayload = new byte[] { 1, 2, 3 };
+            media.FlashPayload = new byte[] { 4, 5, 6 };
+            PdfRichMediaContent content = media.RichMediaContent;
+            Assert.Single(content.Configurations);
+            Assert.Single(content.Configurations[0].Instances);
+
+            content.Configurations.Insert(0, new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.ThreeD });
+            content.Configurations[1].Instances.Insert(0, new PdfRichMediaInstance { MediaType = PdfRichMediaType.ThreeD });
+
+            PdfRichMediaContent loaded = ((PdfRichMediaAnnotation)Load(SaveText(document)).Pages[0].Annotations[0]).RichMediaContent;
+            Assert.Equal(new[] { PdfRichMediaType.ThreeD, PdfRichMediaType.Flash }, loaded.Configurations.Select(c => c.MediaType));
+            Assert.Equal(new[] { PdfRichMediaType.ThreeD, PdfRichMediaType.Flash }, loaded.Configurations[1].Instances.Select(i => i.MediaType));
+        }
+
+        [Fact]
+        public void LoadedAnnotationsReadBackTheirValues()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            Pdf3DAnnotation model = new Pdf3DAnnotation { Activation = new Pdf3DActivation(), Stream = new Pdf3DStream() };
+            page.Annotations.Add(model);
+            Pdf3DView view = new Pdf3DView { Background = new Pdf3DBackground() };
+            model.Stream.Views.Add(view);
+            page.Annotations.Add(new PdfRedactionAnnotation());
+            PdfScreenAnnotation screen = new PdfScreenAnnotation();
+            page.Annotations.Add(screen);
+            screen.MoviePayload = new byte[] { 1, 2, 3 };
+            screen.MimeType = "video/mp4";
+            screen.MovieFile = "clip.mp4";
+
+            // A file from elsewhere: the activation has no /NP and the redaction overlay colour is CMYK red.
+            string text = SaveText(document).Replace("/NP false", "/XX false").Replace("/IC [0  0  0  ]", "/IC [0 1 1 0  ]");
+            Assert.Contains("/XX false", text);
+            Assert.Contains("/IC [0 1 1 0  ]", text);
+            Assert.DoesNotContain("/DeviceRGB 1", text);
+            Assert.Equal(255, view.Background.Color.G);
+
+            PdfPage loaded = Load(text).Pages[0];
+            Assert.False(((Pdf3DAnnotation)loaded.Annotations[0]).Activation.ShowUserInterface);
+            PdfRgbColor overlay = ((PdfRedactionAnnotation)loaded.Annotations[1]).OverlayInteriorColor;
+            Assert.True(overlay.R > 200 && overlay.G < 60 && overlay.B < 60);
+            PdfScreenAnnotation loadedScreen = (PdfScreenAnnotation)loaded.Annotations[2];
+            Assert.Equal("video/mp4", loadedScreen.MimeType);
+            Assert.Equal(new byte[] { 1, 2, 3 }, loadedScreen.MoviePayload);
+            Assert.Equal("clip.mp4", loadedScreen.MovieFile);
+        }
+
+        [Fact]
+        public void RedactionOverlayAppearanceIsRebuilt()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRedactionAnnotation redaction = new PdfRedactionAnnotation();
+            document.Pages.Add().Annotations.Add(redaction);
+            redaction.VisualRectangle = new PdfVisualRectangle(50, 50, 100, 40);
+            PdfFormXObject overlay = new PdfFormXObject(50, 20);
+            overlay.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(255, 0, 0)), 0, 0, 50, 20);
+            redaction.OverlayAppearance = overlay;
+
+            string path = Path.Combine(Path.GetTempPath(), "redaction-" + Guid.NewGuid().ToString("N") + ".pdf");
+            document.Save(path);
+            ProcessStartInfo info = new ProcessStartInfo("qpdf", "--qdf --object-streams=disable " + path + " -") { RedirectStandardOutput = true };
+            using Process process = Process.Start(info);
+            string qdf = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            File.Delete(path);
+            Assert.Contains("/OverlayAppearance Do", qdf);
+        }
+    }
+}
