@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.Annotations
     public class Pdf3DViewCollection : Collection<Pdf3DView>
     {
         /// <summary>
-        /// Entries that are not dictionaries are skipped. Each view is added through Add, so it
-        /// passes through InsertItem.
+        /// Entries that are not dictionaries are skipped. Each view goes straight into the list: its
+        /// dictionary is already in the array.
         /// </summary>
         internal Pdf3DViewCollection(PdfCosArray array)
         {
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
                 if (pdf3DViewDictionary != null)
                 {
                     var pdf3DView = new Pdf3DView(pdf3DViewDictionary);
-                    this.Add(pdf3DView);
+                    base.InsertItem(Count, pdf3DView);
                 }
             }
         }

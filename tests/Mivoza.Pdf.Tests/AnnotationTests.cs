@@ -66,6 +66,7 @@ namespace Mivoza.Pdf.Tests
 
             PdfPage loaded = Load(text).Pages[0];
             Assert.False(((Pdf3DAnnotation)loaded.Annotations[0]).Activation.ShowUserInterface);
+            Assert.Equal(255, ((Pdf3DAnnotation)loaded.Annotations[0]).Stream.Views[0].Background.Color.G);
             PdfRgbColor overlay = ((PdfRedactionAnnotation)loaded.Annotations[1]).OverlayInteriorColor;
             Assert.True(overlay.R > 200 && overlay.G < 60 && overlay.B < 60);
             PdfScreenAnnotation loadedScreen = (PdfScreenAnnotation)loaded.Annotations[2];
