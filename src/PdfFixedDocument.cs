@@ -1279,14 +1279,13 @@ namespace Mivoza.Pdf
             CopyMetadata();
             RemoveReferenceToPageDictionary();
             WriteSharedDictEntriesForSigCreation();
+            WritePendingFontSubsets();
 
             if (m_stream.standardFormatter != null)
             {
                 m_stream.standardFormatter.UpdateDockingPane(this, true);
                 m_stream.standardFormatter.ReplaceDeployment(this);
             }
-
-            WritePendingFontSubsets();
 
             //save document
 
@@ -1298,21 +1297,16 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// Writes the font subsets that are still pending into the fonts of every page, so that
-        /// the font data is complete when the objects are written.
+        /// Writes the font subsets that are still pending into the fonts of every page and of its
+        /// annotations' appearances, so that the font data is complete when the objects are written.
         /// </summary>
         internal void WritePendingFontSubsets()
         {
             if (m_pages != null)
             {
-                Dictionary<PdfCosDictionary, PdfCosDictionary> processed = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
                 for (int i = 0; i < m_pages.Count; i++)
                 {
-                    PdfCosDictionary resources = m_pages[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
-                    if (resources != null)
-                    {
-                        AssemblyOptions.DeployIcon(resources, processed);
-                    }
+                    m_pages[i].AddAssembly();
                 }
             }
         }

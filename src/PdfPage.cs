@@ -1198,10 +1198,6 @@ namespace Mivoza.Pdf
 			if (m_document.StreamingWriter.standardFormatter != null)
 				m_document.StreamingWriter.standardFormatter.UpdateDockingPane(m_document, false);
 
-			PdfCosDictionary pageResources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
-			if (pageResources != null)
-				AssemblyOptions.DeployIcon(pageResources, new Dictionary<PdfCosDictionary, PdfCosDictionary>());
-
 			Dictionary<PartitionSite, bool> dependentObjectByteSizes = m_document.pdfFile.PdfCatalog.ExtractEditor(contentStreamContainer);
 			long objectNumber = m_document.StreamingWriter.ReduceAction;
 

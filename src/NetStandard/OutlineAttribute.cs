@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Represents a PDF COS null object.
 	/// </summary>
-	internal class OutlineAttribute : PdfCosObject
+	internal class OutlineAttribute : PdfCosNull
 	{
 		private object value;
 
@@ -21,11 +21,6 @@ namespace Mivoza.Pdf.NetStandard
 		public virtual string BuildAssistant()
 		{
 			return "null";
-		}
-
-		internal override void Save(XmlFileResolver saveContext, long objectNumber)
-		{
-			FileHelper.BatchBuildStream(saveContext.PrintBitmap, "null");
 		}
 	}
 }

@@ -1,9 +1,12 @@
 using System.Diagnostics;
 using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Standards;
 using Xunit;
 
 namespace Mivoza.Pdf.Tests
@@ -303,6 +306,78 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("- ", bullet.Text);
             string[] lines = Text(pdf).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             Assert.Equal(new[] { "- Text in the bullet's font and brush that", "wraps onto more lines than one." }, lines);
+        }
+
+        [Fact]
+        public void TrueTypeFontInFieldAndFreeTextAppearancesIsEmbedded()
+        {
+            string pdf;
+            using (var stream = File.OpenRead(DejaVu))
+            using (var other = File.OpenRead(DejaVu))
+            {
+                pdf = SavePage(page =>
+                {
+                    var field = new PdfTextBoxField("name");
+                    page.Fields.Add(field);
+                    field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 50, 250, 24);
+                    field.Widgets[0].Font = new PdfUnicodeTrueTypeFont(stream, 12, true);
+                    field.Text = "Ωμέγα 42";
+                    var note = new PdfFreeTextAnnotation();
+                    page.Annotations.Add(note);
+                    note.VisualRectangle = new PdfVisualRectangle(50, 120, 250, 40);
+                    note.Font = new PdfUnicodeTrueTypeFont(other, 12, true);
+                    note.Contents = "Привет 7";
+                });
+            }
+
+            string text = Text(pdf);
+            Assert.Contains("Ωμέγα 42", text);
+            Assert.Contains("Привет 7", text);
+            // The field's font is embedded whole (text typed later may need any glyph), the free
+            // text's font as a subset.
+            Assert.Matches(@"\sDejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+no\s+yes", Fonts(pdf));
+            Assert.Matches(@"[A-Z]{6}\+DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", Fonts(pdf));
+            Assert.True(DarkPixels(pdf) > 20);
+            var loaded = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(pdf)));
+            Assert.Equal("Ωμέγα 42", ((PdfTextBoxField)loaded.Form.Fields["name"]).Text);
+            Assert.Equal("Привет 7", loaded.Pages[0].Annotations.OfType<PdfFreeTextAnnotation>().Single().Contents);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PagesSavedOneAtATimeKeepGlyphsFirstUsedOnLaterPages(bool pdfA)
+        {
+            var document = new PdfFixedDocument();
+            string pdf = Path.Combine(Path.GetTempPath(), "text-" + Guid.NewGuid().ToString("N") + ".pdf");
+            files.Add(pdf);
+            using (var stream = File.OpenRead(DejaVu))
+            using (var file = File.Create(pdf))
+            {
+                var font = new PdfUnicodeTrueTypeFont(stream, 24, true);
+                if (pdfA)
+                {
+                    document.XmpMetadata = new PdfXmpMetadata();
+                    var profile = new PdfIccColorSpace { IccProfile = File.ReadAllBytes("/usr/share/color/icc/sRGB.icc"), AlternateColorSpace = new PdfRgbColorSpace() };
+                    document.OutputIntents = new PdfOutputIntentCollection { new PdfOutputIntent { Type = PdfOutputIntentType.PdfA1, DestinationOutputProfile = profile } };
+                    document.BeginSave(file, new PdfAFormatter(PdfAFormat.PdfA2b));
+                }
+                else
+                    document.BeginSave(file);
+                for (int i = 1; i <= 4; i++)
+                {
+                    PdfPage page = document.Pages.Add();
+                    page.Graphics.DrawString("Streamed page " + i + " of 4", font, new PdfBrush(PdfRgbColor.Black), 50, 50);
+                    page.Save();
+                }
+                document.EndSave();
+            }
+
+            // Every digit is drawn: the subset is made at EndSave from the glyphs of every page.
+            string[] pages = Text(pdf).Split('\f');
+            for (int i = 1; i <= 4; i++)
+                Assert.Contains("Streamed page " + i + " of 4", pages[i - 1]);
+            Assert.Matches(@"[A-Z]{6}\+DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", Fonts(pdf));
         }
     }
 }
