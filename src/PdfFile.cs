@@ -207,6 +207,11 @@ namespace Mivoza.Pdf
             PdfCosDictionaryContainer encrypt = writer.SecurityHandler != null ? writer.SecurityHandler.RemoveDisk() : null;
 
             List<PartitionSite> objects = CollectObjects(writer);
+            // Then the fonts of saved pages that the catalog does not reach (one used only in a
+            // released annotation's appearance); their holder itself is not written.
+            LinkedList<PartitionSite> pendingFonts = writer.pendingFontResources.EditCondition(writer);
+            pendingFonts.RemoveFirst();
+            objects.AddRange(pendingFonts);
             long nextNumber = writer.ReduceAction;
             foreach (PartitionSite cosObject in objects)
             {

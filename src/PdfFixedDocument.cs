@@ -1280,6 +1280,7 @@ namespace Mivoza.Pdf
             RemoveReferenceToPageDictionary();
             WriteSharedDictEntriesForSigCreation();
             WritePendingFontSubsets();
+            AssemblyOptions.DeployIcon(m_stream.pendingFontResources, new Dictionary<PdfCosDictionary, PdfCosDictionary>());
 
             if (m_stream.standardFormatter != null)
             {

@@ -1223,12 +1223,16 @@ namespace Mivoza.Pdf
 
 					if (tn != null)
 					{
-						// Fonts and font descriptors are numbered but not written here.
+						// Fonts and font descriptors are numbered but not written here; the fonts
+						// are kept for EndSave, as the annotations that may use them are released.
 						if (tn.Value == "/FontDescriptor")
 							continue;
 
 						if (tn.Value == "/Font")
+						{
+							m_document.StreamingWriter.pendingFonts["/F" + pair.Key.Number] = writeableObject;
 							continue;
+						}
 					}
 				}
 

@@ -1,4 +1,6 @@
 using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.NetStandard;
 
@@ -17,12 +19,22 @@ namespace Mivoza.Pdf
 
         private long nextObjectNumber = 1;
 
+        /// <summary>
+        /// The fonts that saved pages numbered but did not write, under their numbers, held as the
+        /// /Font entry of pendingFontResources: EndSave finishes their subsets and writes them, even
+        /// a font used only in the appearance of an annotation the page has released.
+        /// </summary>
+        internal PdfCosDictionary pendingFonts = new PdfCosDictionary();
+
+        internal StubQueue pendingFontResources = new StubQueue();
+
         internal PdfStreamingWriter(int contextId, Stream stream, PdfSecurityHandler securityHandler)
             : base(contextId, stream, securityHandler ?? new ContextProvider(), false)
         {
             realTrueStream = stream;
             SecurityHandler = securityHandler;
             Start = stream.Position;
+            pendingFontResources[PdfNames.Font] = pendingFonts;
         }
 
         /// <summary>

@@ -379,5 +379,32 @@ namespace Mivoza.Pdf.Tests
                 Assert.Contains("Streamed page " + i + " of 4", pages[i - 1]);
             Assert.Matches(@"[A-Z]{6}\+DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", Fonts(pdf));
         }
+
+        [Fact]
+        public void StreamedPageKeepsTheFontOfAFreeTextAnnotation()
+        {
+            var document = new PdfFixedDocument();
+            string pdf = Path.Combine(Path.GetTempPath(), "text-" + Guid.NewGuid().ToString("N") + ".pdf");
+            files.Add(pdf);
+            using (var stream = File.OpenRead(DejaVu))
+            using (var file = File.Create(pdf))
+            {
+                document.BeginSave(file);
+                PdfPage page = document.Pages.Add();
+                var note = new PdfFreeTextAnnotation();
+                page.Annotations.Add(note);
+                note.VisualRectangle = new PdfVisualRectangle(50, 50, 250, 40);
+                note.Font = new PdfUnicodeTrueTypeFont(stream, 12, true);
+                note.Contents = "Привет 7";
+                page.Save();
+                document.EndSave();
+            }
+
+            // The font, used only in the released annotation's appearance, is written and embedded.
+            Assert.Contains("No syntax or stream encoding errors", Run("qpdf", "--check \"" + pdf + "\""));
+            Assert.Contains("Привет 7", Text(pdf));
+            Assert.Matches(@"[A-Z]{6}\+DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", Fonts(pdf));
+            Assert.True(DarkPixels(pdf) > 20);
+        }
     }
 }
