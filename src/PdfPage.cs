@@ -1208,6 +1208,9 @@ namespace Mivoza.Pdf
 				objectNumber = pair.Key.AssignObjectNumber(m_document.StreamingWriter, objectNumber);
 			}
 
+			// The page tree is written at EndSave, but the page refers to it now.
+			objectNumber = ((PartitionSite)contentStreamContainer[PdfNames.Parent]).AssignObjectNumber(m_document.StreamingWriter, objectNumber);
+
 			m_document.StreamingWriter.ReplacePackage(objectNumber - 1L);
 
 			PdfCosName tn = null;

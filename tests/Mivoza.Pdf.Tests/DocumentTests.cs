@@ -206,6 +206,7 @@ namespace Mivoza.Pdf.Tests
                 document.EndSave();
 
                 byte[] pdf = stream.ToArray();
+                Assert.DoesNotContain("/Parent 0 0 R", Encoding.Latin1.GetString(pdf));
                 Run("qpdf", "--check {pdf}", pdf);
                 string text = Run("pdftotext", "{pdf} -", pdf);
                 Assert.Contains("Streamed 1", text);
