@@ -64,10 +64,14 @@ namespace Mivoza.Pdf.Content
                 cosProperties[PdfNames.Contents] = new PdfCosString(pageBatesNumber);
 
                 // Wrapping the text in an Artifact marked-content section with Subtype BatesN is
-                // what lets the read and remove routines find it again.
+                // what lets the read and remove routines find it again. The section is kept in its
+                // own graphics state, so once it is removed later drawing does not rely on a colour
+                // set inside it.
+                document.Pages[offset].Graphics.SaveGraphicsState();
                 document.Pages[offset].Graphics.BeginMarkedContent("/Artifact", cosProperties);
                 document.Pages[offset].Graphics.DrawString(pageBatesNumber, drawingOptions, layoutOptions);
                 document.Pages[offset].Graphics.EndMarkedContent();
+                document.Pages[offset].Graphics.RestoreGraphicsState();
 
                 PdfCosDictionary pieceInfo = document.Pages[offset].CosDictionary[PdfNames.PieceInfo] as PdfCosDictionary;
                 if (pieceInfo == null)
@@ -182,13 +186,15 @@ namespace Mivoza.Pdf.Content
                             item[PdfNames.Filter] = PdfNames.FlateDecode;
                             item.InternalStream = PluginHelper.UpdateDockingPane(parser.OutputStream);
                             // Removes the buffered run at its start index, then inserts the merged
-                            // stream there; offset is not adjusted afterwards.
+                            // stream there; offset goes back to that slot, so the stream that ended
+                            // the run is parsed next.
                             for (; minInd > 0; minInd--)
                             {
                                 contentArray.RemoveAt(units);
                             }
 
                             contentArray.Insert(units, item);
+                            offset = units;
                             units = -1;
                             stream.SetLength(0);
                         }
@@ -205,7 +211,11 @@ namespace Mivoza.Pdf.Content
                             }
                             else
                             {
+                                // Left at its end after a line break, so drawing on the page
+                                // graphics, whose stream this may be, goes on after the kept content.
                                 item.InternalStream = parser.OutputStream;
+                                item.InternalStream.Position = item.InternalStream.Length;
+                                FileHelper.BatchBuildStream(item.InternalStream, "\n");
                             }
                         }
                     }

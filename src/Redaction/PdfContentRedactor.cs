@@ -242,7 +242,6 @@ namespace Mivoza.Pdf.Redaction {
                             parser.DeploySelection = new PdfBlockStream();
                             parser.ParseContent(buffer, true, true);
                             parser.DeploySelection.Position = 0;
-                            // The stream that ended the run is not parsed in this pass.
                             cs = new PdfCosStream();
                             cs[PdfNames.Filter] = PdfNames.FlateDecode;
                             cs.InternalStream = PluginHelper.UpdateDockingPane(parser.DeploySelection);
@@ -252,7 +251,10 @@ namespace Mivoza.Pdf.Redaction {
                                 contents.RemoveAt(firstIndex);
                             }
                             contents.Insert(firstIndex, cs);
-                            // The buffer and start index are reset so the next run starts fresh.
+                            // The index goes back to the merged slot, so the stream that ended the
+                            // run is parsed next; the buffer and start index are reset so the next
+                            // run starts fresh.
+                            index = firstIndex;
                             firstIndex = -1;
                             buffer.SetLength(0);
                         } else {
@@ -262,7 +264,11 @@ namespace Mivoza.Pdf.Redaction {
                             if (cs[PdfNames.Filter] != null) {
                                 cs.InternalStream = PluginHelper.UpdateDockingPane(parser.DeploySelection);
                             } else {
+                                // Left at its end after a line break, so drawing on the page
+                                // graphics, whose stream this may be, goes on after the kept content.
                                 cs.InternalStream = parser.DeploySelection;
+                                cs.InternalStream.Position = cs.InternalStream.Length;
+                                FileHelper.BatchBuildStream(cs.InternalStream, "\n");
                             }
                         }
                     }

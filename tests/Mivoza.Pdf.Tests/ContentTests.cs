@@ -48,6 +48,17 @@ namespace Mivoza.Pdf.Tests
             return output;
         }
 
+        // Renders the page at 72 dpi (one pixel a point) and gives the colour at each point as "r,g,b".
+        private static string[] Colours(PdfFixedDocument document, params int[] xy)
+        {
+            string prefix = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
+            SaveAndRun(document, "pdftoppm", "-r 72 -singlefile {0} " + prefix);
+            byte[] ppm = File.ReadAllBytes(prefix + ".ppm");
+            File.Delete(prefix + ".ppm");
+            int start = ppm.Length - 612 * 792 * 3;
+            return Enumerable.Range(0, xy.Length / 2).Select(i => string.Join(",", ppm.Skip(start + (xy[2 * i + 1] * 612 + xy[2 * i]) * 3).Take(3))).ToArray();
+        }
+
         [Fact]
         public void TextComesBackInOrderWithPositionsWordsAndSearchHits()
         {
@@ -111,6 +122,22 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void TwoRedactionsInARowRemoveLoadedAndLaterDrawnTextUnderTheirBoxes()
+        {
+            PdfFixedDocument document = MakeLoadedPage();
+            document.Pages[0].Graphics.DrawString("Drawn later 0815", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 72, 150);
+            PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
+            redactor.RedactArea(new PdfVisualRectangle(60, 88, 300, 16), new PdfRgbColor(0, 255, 0));
+            redactor.RedactArea(new PdfVisualRectangle(60, 138, 300, 16), new PdfRgbColor(0, 0, 255));
+
+            string text = SaveAndRun(document, "pdftotext", "{0} -");
+            Assert.DoesNotContain("4711", text);
+            Assert.DoesNotContain("0815", text);
+            Assert.Contains("First line of text", text);
+            Assert.Equal(new[] { "0,255,0", "0,0,255" }, Colours(document, 200, 96, 200, 146));
+        }
+
+        [Fact]
         public void GrayTransformLeavesNoRgbColour()
         {
             PdfFixedDocument document = MakeLoadedPage();
@@ -158,6 +185,19 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("ACME-0008", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
             string text = SaveAndRun(document, "pdftotext", "{0} -");
             Assert.True(text.IndexOf("ACME-0007") >= 0 && text.IndexOf("ACME-0007") < text.IndexOf("ACME-0008"));
+        }
+
+        [Fact]
+        public void BatesNumberWrittenOnALoadedPageIsRemovedAndLaterDrawingKeepsItsColour()
+        {
+            PdfFixedDocument document = MakeLoadedPage();
+            PdfBatesNumber.WriteBatesNumber(document, new PdfBatesNumberProvider { Prefix = "ACME-" }, new PdfBatesNumberAppearance());
+            PdfBatesNumber.RemoveBatesNumber(document.Pages[0]);
+            document.Pages[0].Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 0, 255)), 72, 400, 50, 50);
+
+            Assert.Equal("", PdfBatesNumber.ReadBatesNumber(document.Pages[0]));
+            Assert.DoesNotContain("ACME", SaveAndRun(document, "pdftotext", "{0} -"));
+            Assert.Equal("0,0,255", Colours(document, 100, 425)[0]);
         }
     }
 }
