@@ -416,6 +416,11 @@ namespace Mivoza.Pdf.Transforms
 			else
 			{
 				PdfVisualImage imageInfo = PdfImageDecoder.BatchBuildGroup(image, true);
+				// Only 8-bit samples are converted; an image at any other depth is left as it is.
+				if (imageInfo.BitsPerComponent != 8)
+				{
+					return image;
+				}
 				image = CreateCmykImage(imageInfo, compress);
 				// The new stream does not carry the old entries, so the soft mask must be set
 				// again here.
@@ -447,8 +452,8 @@ namespace Mivoza.Pdf.Transforms
 
 			int colorComponents = info.ColorSpace.ColorComponentCount;
 
-			// Samples are converted only at 8 bits per component. At any other depth the stream
-			// stays empty while the dictionary still describes the full size.
+			// Samples are converted only at 8 bits per component; the caller leaves images at any
+			// other depth unconverted.
 			if (info.BitsPerComponent == 8)
 			{
 				double[] components = new double[colorComponents];

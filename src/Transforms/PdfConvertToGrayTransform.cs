@@ -388,7 +388,8 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Gives back a stream whose image paints in gray. An indexed image keeps its index data:
         /// only its color table is rewritten, and the same inputStream object is returned. Any
-        /// other color space is decoded and rebuilt as an 8-bit DeviceGray image.
+        /// other color space at 8 bits per component is decoded and rebuilt as an 8-bit DeviceGray
+        /// image; at any other depth inputStream is returned unchanged.
         /// </summary>
         private PdfCosStream ConvertImageStreamToGray(PdfCosStream inputStream, PdfColorSpace inputColorSpace, bool saveAsResourceCommand)
         {
@@ -425,14 +426,18 @@ namespace Mivoza.Pdf.Transforms
             else
             {
                 PdfVisualImage intermediateImage = PdfImageDecoder.BatchBuildGroup(inputStream, true);
-                inputStream = CreateGrayImageStream(intermediateImage, saveAsResourceCommand);
+                // Only 8-bit samples are converted; an image at any other depth is left as it is.
+                if (intermediateImage.BitsPerComponent == 8)
+                {
+                    inputStream = CreateGrayImageStream(intermediateImage, saveAsResourceCommand);
+                }
             }
 
             return inputStream;
         }
 
         /// <summary>
-        /// Only 8 bits per component is converted. Width, height and an 8-bit DeviceGray color
+        /// Only called for 8 bits per component. Width, height and an 8-bit DeviceGray color
         /// space are always written to the new dictionary. When saveAsResourceCommand is true, the
         /// data is routed through UpdateDockingPane and tagged FlateDecode. When it is false, the
         /// raw bytes are kept, as inline image data is copied out directly.

@@ -40,11 +40,17 @@ namespace Mivoza.Pdf.Tests
         {
             string path = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".pdf");
             document.Save(path);
-            ProcessStartInfo info = new ProcessStartInfo(tool, arguments.Replace("{0}", path)) { RedirectStandardOutput = true };
+            string output = Run(tool, arguments.Replace("{0}", path));
+            File.Delete(path);
+            return output;
+        }
+
+        private static string Run(string tool, string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(tool, arguments) { RedirectStandardOutput = true };
             using Process process = Process.Start(info);
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            File.Delete(path);
             return output;
         }
 
@@ -147,6 +153,39 @@ namespace Mivoza.Pdf.Tests
             PdfContentStreamOperatorTypes(extractor, out bool rgb);
             Assert.False(rgb);
             Assert.Contains("First line of text", SaveAndRun(document, "pdftotext", "{0} -"));
+        }
+
+        [Fact]
+        public void TransformsLeaveImagesNotAt8BitsAndA1BitImageSavesAsAReadableTiff()
+        {
+            foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToGrayTransform(), new PdfConvertToCmykTransform() })
+            {
+                PdfFixedDocument document = new PdfFixedDocument();
+                PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[] { 0xF0, 0x00, 0x0F, 0x00 }));
+                image.Width = 2;
+                image.Height = 1;
+                image.BitsPerComponent = 4;
+                image.ColorSpace = new PdfRgbColorSpace();
+                document.Pages.Add().Graphics.DrawImage(image, 100, 100, 200, 100);
+                new PdfPageTransformer(document.Pages[0]).ApplyTransform(transform);
+                Assert.Equal(new[] { "255,0,0", "0,0,255" }, Colours(document, 150, 150, 250, 150));
+            }
+
+            PdfFixedDocument bilevel = new PdfFixedDocument();
+            PdfRawImage checks = new PdfRawImage(new MemoryStream(new byte[] { 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55 }));
+            checks.Width = 8;
+            checks.Height = 8;
+            checks.BitsPerComponent = 1;
+            checks.ColorSpace = new PdfGrayColorSpace();
+            bilevel.Pages.Add().Graphics.DrawImage(checks, 100, 100, 80, 80);
+            PdfVisualImage visual = Assert.Single(new PdfContentExtractor(bilevel.Pages[0]).ExtractImages(true));
+            string tiff = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".tif");
+            using (FileStream file = File.Create(tiff))
+            {
+                visual.Save(file, PdfVisualImageSaveFormat.TiffZipCompressed);
+            }
+            Assert.Equal("0.5", Run("convert", tiff + " -format %[fx:mean] info:"));
+            File.Delete(tiff);
         }
 
         private static void PdfContentStreamOperatorTypes(PdfContentExtractor extractor, out bool rgb)

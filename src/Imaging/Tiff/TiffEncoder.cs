@@ -133,11 +133,12 @@ namespace Mivoza.Pdf.Imaging.Tiff
 				break;
 			case 0:
 			case 1:
-				// Bilevel gray images are tagged with compression 4, while the data is still
-				// written with the chosen compressionType.
+				// Bilevel gray images hold CCITT data and are tagged with compression 4, so the
+				// data is written as it is, without the chosen compressionType.
 				if (bitsPerComponent == 1)
 				{
 					WriteTag(binaryWriter, 259, 3, 4);
+					compressionType = EditorDesigner.currentUrl;
 				}
 				else
 				{
