@@ -186,11 +186,10 @@ namespace Mivoza.Pdf.Spatial {
 
 		public bool DisplayMeasureUnitAsPrefix {
 			get {
-				return cosNumberFormat.ChangeBookmark("/O", false);
+				// /O is the name /P (prefix) or /S (suffix, the default).
+				return cosNumberFormat.UncheckConfig("/O", "/S") == "/P";
 			}
 			set {
-				// Stored as the name /P or /S, while the getter reads /O as a boolean with default
-				// false.
 				cosNumberFormat[PdfNames.O] = value ? PdfNames.P : PdfNames.S;
 			}
 		}

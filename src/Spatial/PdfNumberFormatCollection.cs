@@ -20,9 +20,9 @@ namespace Mivoza.Pdf.Spatial {
 				if (formatD != null) {
 					PdfNumberFormat format = new PdfNumberFormat(formatD);
 					// Calls base.InsertItem so the existing array is not modified while loading;
-					// non-dictionary elements are skipped, so list indexes can differ from array
-					// indexes.
-					base.InsertItem(i, format);
+					// non-dictionary elements are skipped, and each format goes at the end of the
+					// list.
+					base.InsertItem(Count, format);
 				}
 			}
 		}
@@ -34,15 +34,16 @@ namespace Mivoza.Pdf.Spatial {
 		}
 
 		protected override void InsertItem(int index, PdfNumberFormat numberFormat) {
-			base.InsertItem(index, numberFormat);
-			// A dictionary already in the array is not inserted twice.
+			// A dictionary already in the array is not inserted twice, to the list or the array.
 			if (cosArray.IndexOf(numberFormat.BatchBuildStream) == -1) {
+				base.InsertItem(index, numberFormat);
 				cosArray.Insert(index, numberFormat.BatchBuildStream);
 			}
 		}
 
 		protected override void SetItem(int index, PdfNumberFormat viewport) {
-			// Only the list is updated; the array keeps the old dictionary.
+			// The old dictionary is replaced in the array as well.
+			cosArray[cosArray.IndexOf(this[index].BatchBuildStream)] = viewport.BatchBuildStream;
 			base.SetItem(index, viewport);
 		}
 

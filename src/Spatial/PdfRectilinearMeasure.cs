@@ -9,8 +9,7 @@ namespace Mivoza.Pdf.Spatial
     public class PdfRectilinearMeasure : PdfMeasure
     {
         /// <summary>
-        /// These fields are set only by the setters, so after loading from an existing dictionary
-        /// the getters return null even when the keys are present.
+        /// Set by the setters, or by the loading constructor from the arrays the dictionary holds.
         /// </summary>
         private PdfNumberFormatCollection _x;
         private PdfNumberFormatCollection _y;
@@ -30,6 +29,18 @@ namespace Mivoza.Pdf.Spatial
         internal PdfRectilinearMeasure(PdfCosDictionary cosRectilinearMeasure)
         {
             cosMeasure = cosRectilinearMeasure;
+            _x = LoadFormats(Core.PdfNames.X);
+            _y = LoadFormats(Core.PdfNames.Y);
+            _distance = LoadFormats(Core.PdfNames.D);
+            _area = LoadFormats(Core.PdfNames.A);
+            _angle = LoadFormats(Core.PdfNames.T);
+            _slope = LoadFormats(Core.PdfNames.S);
+        }
+
+        private PdfNumberFormatCollection LoadFormats(PdfCosName key)
+        {
+            PdfCosArray cosFormats = cosMeasure[key] as PdfCosArray;
+            return cosFormats != null ? new PdfNumberFormatCollection(cosFormats) : null;
         }
 
         /// <summary>

@@ -21,9 +21,8 @@ namespace Mivoza.Pdf.Spatial
         internal PdfViewportCollection(PdfCosArray cosViewports)
         {
             _cosViewports = cosViewports;
-            // The index of each entry that is not a dictionary is skipped, so later viewports are
-            // inserted at the next free place in the list while keeping their indexes in the
-            // source array.
+            // Entries that are not dictionaries are skipped; each viewport goes at the end of the
+            // list.
             for (int i = 0; i < cosViewports.Length; i++)
             {
                 PdfCosDictionary aCosViewport = cosViewports[i] as PdfCosDictionary;
@@ -32,7 +31,7 @@ namespace Mivoza.Pdf.Spatial
                     PdfViewport aViewport = new PdfViewport(aCosViewport);
                     // The base method is called directly because the array already holds these
                     // dictionaries and must not gain copies.
-                    base.InsertItem(i, aViewport);
+                    base.InsertItem(Count, aViewport);
                 }
             }
         }
@@ -52,11 +51,11 @@ namespace Mivoza.Pdf.Spatial
         /// <param name="newViewport">The object to insert.</param>
         protected override void InsertItem(int index, PdfViewport newViewport)
         {
-            base.InsertItem(index, newViewport);
             // The identity check stops a dictionary already in the array from being added twice;
-            // with a duplicate, the array position no longer matches the list index.
+            // the duplicate is left out of the list too, so list and array positions match.
             if (_cosViewports.IndexOf(newViewport.DeployIcon) == -1)
             {
+                base.InsertItem(index, newViewport);
                 _cosViewports.Insert(index, newViewport.DeployIcon);
             }
         }
@@ -68,7 +67,8 @@ namespace Mivoza.Pdf.Spatial
         /// <param name="viewport">New viewport.</param>
         protected override void SetItem(int index, PdfViewport viewport)
         {
-            // Only the list is updated; the array keeps the old viewport's dictionary.
+            // The old viewport's dictionary is replaced in the array as well.
+            _cosViewports[_cosViewports.IndexOf(this[index].DeployIcon)] = viewport.DeployIcon;
             base.SetItem(index, viewport);
         }
 

@@ -132,5 +132,31 @@ namespace Mivoza.Pdf.Tests
             PdfViewport viewport = Assert.Single(SaveAndLoad(document).Pages[0].Viewports);
             Assert.Equal("1 in = 10 ft", Assert.IsType<PdfRectilinearMeasure>(viewport.Measure).ScaleRatio);
         }
+
+        [Fact]
+        public void ViewportAndNumberFormatListsMatchTheFileAndALoadedMeasureKeepsItsFormats()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Viewports = new PdfViewportCollection();
+            PdfViewport first = new PdfViewport { Name = "A", Bounds = new PdfStandardRectangle(0, 0, 100, 100) };
+            page.Viewports.Add(first);
+            page.Viewports.Add(first);
+            page.Viewports.Add(new PdfViewport { Name = "B", Bounds = new PdfStandardRectangle(0, 0, 200, 200) });
+            PdfViewport replacement = new PdfViewport { Name = "C", Bounds = new PdfStandardRectangle(0, 0, 300, 300) };
+            page.Viewports[1] = replacement;
+            PdfNumberFormat feet = new PdfNumberFormat { MeasureUnit = "ft", ConversionFactor = 10, DisplayMeasureUnitAsPrefix = true };
+            PdfNumberFormatCollection formats = new PdfNumberFormatCollection { feet, feet, new PdfNumberFormat { MeasureUnit = "in", ConversionFactor = 12 } };
+            formats[1] = new PdfNumberFormat { MeasureUnit = "yd", ConversionFactor = 3 };
+            replacement.Measure = new PdfRectilinearMeasure { ScaleRatio = "1 in = 10 ft", X = formats, Distance = formats, Area = formats };
+            Assert.True(feet.DisplayMeasureUnitAsPrefix);
+
+            PdfViewportCollection loaded = SaveAndLoad(document).Pages[0].Viewports;
+            Assert.Equal(new[] { "A", "C" }, loaded.Select(v => v.Name));
+            PdfRectilinearMeasure measure = Assert.IsType<PdfRectilinearMeasure>(loaded[1].Measure);
+            Assert.Equal(new[] { "ft", "yd" }, measure.X.Select(f => f.MeasureUnit));
+            Assert.Equal(2, measure.Distance.Count);
+            Assert.True(measure.X[0].DisplayMeasureUnitAsPrefix);
+        }
     }
 }
