@@ -396,9 +396,13 @@ namespace Mivoza.Pdf
             descriptionLi.Attributes[cache.GetName("xml:lang")] = "x-default";
             descriptionLi.Content = info.Subject;
 
-            // dc:subject is touched only when keywords are present. With empty keywords, a subject
-            // bag already in the packet is left as loaded.
-            if (info.Keywords.Length > 0)
+            // dc:subject is written only when keywords are present. With empty keywords, a subject
+            // bag already in the packet is removed.
+            if (info.Keywords.Length == 0)
+            {
+                dc.ChildNodes.Remove(dc.SelectSingleNode("dc:subject"));
+            }
+            else
             {
                 XmlNode subject = dc.SelectSingleNode("dc:subject");
                 if (subject == null)

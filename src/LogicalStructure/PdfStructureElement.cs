@@ -40,6 +40,8 @@ namespace Mivoza.Pdf.LogicalStructure
         internal PdfStructureElement(PdfCosDictionary dictionary, PdfFixedDocument document)
         {
             this.dictionary = dictionary;
+            // As for a new element, content drawn under a loaded one gets marked content.
+            generateMarkedContentSequence = true;
             
             // The element is registered against its dictionary before its children are built, so
             // lookups made while building descendants can find it.
@@ -443,8 +445,8 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             get
             {
-                // Kept only on this object and never written to the dictionary, so an element
-                // loaded from a file starts with false.
+                // Kept only on this object and never written to the dictionary; new and loaded
+                // elements start with true.
                 return generateMarkedContentSequence;
             }
             set

@@ -45,11 +45,12 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Inserts in ordinal key order; an existing equal key is not replaced, so duplicates can
-        /// accumulate.
+        /// Inserts in ordinal key order; an existing equal key is removed first, so a key holds one
+        /// value.
         /// </summary>
         internal void ReduceStream(string key, PdfCosObject value)
         {
+            ProcessQueue(key);
             if (this.nameTreeDictionary[PdfNames.Names] != null)
             {
                 ReduceTemplate(this.nameTreeDictionary[PdfNames.Names] as PdfCosArray, key, value);

@@ -288,23 +288,31 @@ namespace Mivoza.Pdf.Standards
 			if (pages != null)
 			{
 				// Counts every entry in /Kids, including entries that are not dictionaries, so
-				// indexes in error messages follow the array slot. Only direct children of the
-				// root /Pages node are visited; nested page tree nodes are not walked.
+				// indexes in error messages follow the page order. Nested page tree nodes (those
+				// with /Kids) are walked in place and not counted themselves.
 				int position = 0;
 
-				PdfCosArray kids = pages[PdfNames.Kids] as PdfCosArray;
-
-				if (kids != null)
+				void ValidateKids(PdfCosArray kids)
 				{
 					for (int i = 0; i < kids.Length; i++)
 					{
 						var page = kids[i] as PdfCosDictionary;
+						if (page != null && page[PdfNames.Kids] is PdfCosArray nodeKids)
+						{
+							ValidateKids(nodeKids);
+							continue;
+						}
 						if (page != null)
 						{
 							ValidatePage(page, position, checkTrueTypeEmbedding, format, formatName);
 						}
 						position++;
 					}
+				}
+
+				if (pages[PdfNames.Kids] is PdfCosArray rootKids)
+				{
+					ValidateKids(rootKids);
 				}
 			}
 		}

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Text;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.LogicalStructure;
 using Mivoza.Pdf.Portfolios;
 using Mivoza.Pdf.Spatial;
@@ -174,6 +175,69 @@ namespace Mivoza.Pdf.Tests
             PdfFixedDocument loaded = new PdfFixedDocument(output);
             Assert.Equal(3, loaded.Pages.Count);
             Assert.Contains("Streamed page 3", new Content.PdfContentExtractor(loaded.Pages[2]).ExtractText());
+        }
+
+        [Fact]
+        public void ContentUnderALoadedElementIsMarkedAndAnIdSetTwiceKeepsOnePair()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.StructureTree = new PdfStructureTree();
+            PdfStructureElement root = new PdfStructureElement("Document");
+            document.StructureTree.StructureElements = root;
+            document.Pages.Add().Graphics.DrawString("Tagged", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), Black, 72, 72, root);
+            document.StructureTree.IdentifierMap = new PdfIdMap();
+            document.StructureTree.IdentifierMap["id1"] = new PdfStructureElement("P");
+            document.StructureTree.IdentifierMap["id1"] = root;
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Save(document)));
+            PdfFormattedParagraph paragraph = new PdfFormattedParagraph("Formatted", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12));
+            paragraph.StructureElement = (PdfStructureElement)loaded.StructureTree.StructureElements;
+            PdfFormattedContent content = new PdfFormattedContent();
+            content.Paragraphs.Add(paragraph);
+            loaded.Pages[0].Graphics.DrawFormattedContent(content, 72, 200, 300, 100);
+
+            string qdf = Qpdf(Save(loaded), false);
+            Assert.Equal(2, qdf.Split("/Document <</MCID").Length - 1);
+            Assert.Matches(@"/Names \[\s*\(id1\)\s*\d+ 0 R\s*\]", qdf);
+        }
+
+        [Fact]
+        public void EmptyKeywordsRemoveTheXmpSubjectOfALoadedFile()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.XmpMetadata = new PdfXmpMetadata();
+            document.DocumentInformation.Keywords = "alpha, beta";
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Save(document)));
+            loaded.DocumentInformation.Keywords = "";
+
+            Assert.DoesNotContain("alpha", Qpdf(Save(loaded), false));
+        }
+
+        [Fact]
+        public void PdfAChecksThePagesUnderANestedPageTreeNode()
+        {
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Pages /Parent 2 0 R /Kids [4 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 3 0 R /MediaBox [0 0 612 792] /Contents 5 0 R /Resources << /Font << /F1 6 0 R >> >> >>",
+                "<< /Length 42 >>\nstream\nBT /F1 12 Tf 72 700 Td (Nested page) Tj ET\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+            };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            StringBuilder xref = new StringBuilder("xref\n0 7\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Length; i++)
+            {
+                xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
+                pdf.Append(i + 1 + " 0 obj\n" + objects[i] + "\nendobj\n");
+            }
+            pdf.Append(xref + "trailer\n<< /Size 7 /Root 1 0 R >>\nstartxref\n" + pdf.Length + "\n%%EOF\n");
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+
+            PdfAAggregateException error = Assert.Throws<PdfAAggregateException>(() => PdfAFormatter.Save(document, new MemoryStream(), PdfAFormat.PdfA1b));
+            Assert.Contains(error.InnerExceptions, e => e.ErrorCode == PdfAError.StandardPdfFontIsNotAllowed);
         }
     }
 }
