@@ -40,12 +40,29 @@ namespace Mivoza.Pdf.Tests
         {
             string path = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".pdf");
             document.Save(path);
-            ProcessStartInfo info = new ProcessStartInfo(tool, arguments.Replace("{0}", path)) { RedirectStandardOutput = true };
+            string output = Run(tool, arguments.Replace("{0}", path));
+            File.Delete(path);
+            return output;
+        }
+
+        private static string Run(string tool, string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(tool, arguments) { RedirectStandardOutput = true };
             using Process process = Process.Start(info);
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            File.Delete(path);
             return output;
+        }
+
+        // Renders the page at 72 dpi (one pixel a point) and gives the colour at each point as "r,g,b".
+        private static string[] Colours(PdfFixedDocument document, params int[] xy)
+        {
+            string prefix = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
+            SaveAndRun(document, "pdftoppm", "-r 72 -singlefile {0} " + prefix);
+            byte[] ppm = File.ReadAllBytes(prefix + ".ppm");
+            File.Delete(prefix + ".ppm");
+            int start = ppm.Length - 612 * 792 * 3;
+            return Enumerable.Range(0, xy.Length / 2).Select(i => string.Join(",", ppm.Skip(start + (xy[2 * i + 1] * 612 + xy[2 * i]) * 3).Take(3))).ToArray();
         }
 
         [Fact]
@@ -111,6 +128,22 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void TwoRedactionsInARowRemoveLoadedAndLaterDrawnTextUnderTheirBoxes()
+        {
+            PdfFixedDocument document = MakeLoadedPage();
+            document.Pages[0].Graphics.DrawString("Drawn later 0815", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 72, 150);
+            PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
+            redactor.RedactArea(new PdfVisualRectangle(60, 88, 300, 16), new PdfRgbColor(0, 255, 0));
+            redactor.RedactArea(new PdfVisualRectangle(60, 138, 300, 16), new PdfRgbColor(0, 0, 255));
+
+            string text = SaveAndRun(document, "pdftotext", "{0} -");
+            Assert.DoesNotContain("4711", text);
+            Assert.DoesNotContain("0815", text);
+            Assert.Contains("First line of text", text);
+            Assert.Equal(new[] { "0,255,0", "0,0,255" }, Colours(document, 200, 96, 200, 146));
+        }
+
+        [Fact]
         public void GrayTransformLeavesNoRgbColour()
         {
             PdfFixedDocument document = MakeLoadedPage();
@@ -120,6 +153,39 @@ namespace Mivoza.Pdf.Tests
             PdfContentStreamOperatorTypes(extractor, out bool rgb);
             Assert.False(rgb);
             Assert.Contains("First line of text", SaveAndRun(document, "pdftotext", "{0} -"));
+        }
+
+        [Fact]
+        public void TransformsLeaveImagesNotAt8BitsAndA1BitImageSavesAsAReadableTiff()
+        {
+            foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToGrayTransform(), new PdfConvertToCmykTransform() })
+            {
+                PdfFixedDocument document = new PdfFixedDocument();
+                PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[] { 0xF0, 0x00, 0x0F, 0x00 }));
+                image.Width = 2;
+                image.Height = 1;
+                image.BitsPerComponent = 4;
+                image.ColorSpace = new PdfRgbColorSpace();
+                document.Pages.Add().Graphics.DrawImage(image, 100, 100, 200, 100);
+                new PdfPageTransformer(document.Pages[0]).ApplyTransform(transform);
+                Assert.Equal(new[] { "255,0,0", "0,0,255" }, Colours(document, 150, 150, 250, 150));
+            }
+
+            PdfFixedDocument bilevel = new PdfFixedDocument();
+            PdfRawImage checks = new PdfRawImage(new MemoryStream(new byte[] { 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55 }));
+            checks.Width = 8;
+            checks.Height = 8;
+            checks.BitsPerComponent = 1;
+            checks.ColorSpace = new PdfGrayColorSpace();
+            bilevel.Pages.Add().Graphics.DrawImage(checks, 100, 100, 80, 80);
+            PdfVisualImage visual = Assert.Single(new PdfContentExtractor(bilevel.Pages[0]).ExtractImages(true));
+            string tiff = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".tif");
+            using (FileStream file = File.Create(tiff))
+            {
+                visual.Save(file, PdfVisualImageSaveFormat.TiffZipCompressed);
+            }
+            Assert.Equal("0.5", Run("convert", tiff + " -format %[fx:mean] info:"));
+            File.Delete(tiff);
         }
 
         private static void PdfContentStreamOperatorTypes(PdfContentExtractor extractor, out bool rgb)
@@ -158,6 +224,19 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("ACME-0008", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
             string text = SaveAndRun(document, "pdftotext", "{0} -");
             Assert.True(text.IndexOf("ACME-0007") >= 0 && text.IndexOf("ACME-0007") < text.IndexOf("ACME-0008"));
+        }
+
+        [Fact]
+        public void BatesNumberWrittenOnALoadedPageIsRemovedAndLaterDrawingKeepsItsColour()
+        {
+            PdfFixedDocument document = MakeLoadedPage();
+            PdfBatesNumber.WriteBatesNumber(document, new PdfBatesNumberProvider { Prefix = "ACME-" }, new PdfBatesNumberAppearance());
+            PdfBatesNumber.RemoveBatesNumber(document.Pages[0]);
+            document.Pages[0].Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 0, 255)), 72, 400, 50, 50);
+
+            Assert.Equal("", PdfBatesNumber.ReadBatesNumber(document.Pages[0]));
+            Assert.DoesNotContain("ACME", SaveAndRun(document, "pdftotext", "{0} -"));
+            Assert.Equal("0,0,255", Colours(document, 100, 425)[0]);
         }
     }
 }
