@@ -1663,9 +1663,6 @@ namespace Mivoza.Pdf
         #region ResolveFileAttachments
         private void ResolveFileAttachments()
         {
-            // On load, the catalog's /AF entry is replaced with an empty array whenever
-            // attachments are enabled.
-            pdfFile.PdfCatalog["/AF"] = new PdfCosArray();
             m_fileAttachments = new PdfDocumentFileAttachmentCollection(pdfFile.PdfCatalog);
         }
         #endregion

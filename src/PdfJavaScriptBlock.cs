@@ -36,12 +36,12 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// The parameterless constructor runs first, so this.dictionary is a new container and only
-        /// /JS is taken from the passed dictionary; its other entries are not carried over.
+        /// Wraps the passed dictionary, so its other entries (/Next, /Type) are kept.
         /// </summary>
         internal PdfJavaScriptBlock(PdfCosDictionary dictionary)
             : this()
         {
+            this.dictionary = dictionary;
             PdfCosObject jsObject = dictionary[PdfNames.JS];
             if (jsObject == null)
             {
@@ -141,6 +141,11 @@ namespace Mivoza.Pdf
                 {
                     stream = PluginHelper.UpdateDockingPane(stream);
                     jsStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                }
+                else
+                {
+                    jsStream[PdfNames.Filter] = null;
+                    jsStream[PdfNames.DecodeParms] = null;
                 }
 
                 jsStream.InternalStream = stream;

@@ -118,20 +118,20 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// Replacement writes into Kids at the same index, so it assumes the root's Kids lists
-        /// pages in collection order (a flat tree). The old page is not detached and its Document
-        /// stays set.
+        /// The new page takes the old page's place in the Kids of the old page's own parent, so
+        /// nested page trees stay valid and no Count changes. The old page is detached.
         /// </summary>
         protected override void SetItem(int index, PdfPage item)
         {
             if (item.Document != null)
                 throw new InvalidOperationException("Page already belongs to a document.");
+            var old = this[index];
             base.SetItem(index, item);
-            var kids = m_internalPageTreeNode[PdfNames.Kids] as PdfCosArray;
-            kids[index] = item.ContentStreamContainer;
-            item.ContentStreamContainer[PdfNames.Parent] = m_internalPageTreeNode;
-            m_internalPageTreeNode[PdfNames.Count] = new PdfCosNumber(kids.Length);
-            item.Document = m_document;
+            var parent = old.ContentStreamContainer[PdfNames.Parent] as PdfCosDictionary;
+            var kids = parent[PdfNames.Kids] as PdfCosArray;
+            kids[kids.IndexOf(old.ContentStreamContainer)] = item.ContentStreamContainer;
+            item.ContentStreamContainer[PdfNames.Parent] = parent;
+            old.Document = null;
         }
 
         protected override void RemoveItem(int index)

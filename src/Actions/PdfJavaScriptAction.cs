@@ -102,9 +102,10 @@ namespace Mivoza.Pdf.Actions
 				{
 					// create PdfBlockStream.
 					stream.InternalStream = new PdfBlockStream();
-					// Short scripts replace the stream body uncompressed; a Filter entry left by
-					// an earlier long script is not removed here.
+					// Short scripts replace the stream body uncompressed, without a filter.
 					stream.InternalStream.Write(buffer, 0, buffer.Length);
+					stream[PdfNames.Filter] = null;
+					stream[PdfNames.DecodeParms] = null;
 				}
 			}
 		}

@@ -52,11 +52,6 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				this._portfolioAttributes = new PdfPortfolioItemAttributes(cid);
 			}
-			// Loading overwrites both dates with the current time, so dates stored in the file are
-			// not kept.
-			DateTime now = DateTime.Now;
-			this.CreationDate = now;
-			this.ModifyDate = now;
 		}
 
 		internal PdfPortfolioItem(byte[] data)
