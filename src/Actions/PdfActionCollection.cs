@@ -28,13 +28,12 @@ namespace Mivoza.Pdf.Actions
             for (int i = 0; i < cosArray.Length; ++i)
             {
                 PdfCosDictionary cosPdfAction = cosArray[i] as PdfCosDictionary;
-                // Non-dictionary entries are skipped, but the loop index is still used as the
-                // insert position, which can be past the end of the list.
+                // Non-dictionary entries are skipped; each action goes to the end of the list.
                 if (cosPdfAction != null)
                 {
                     // An action of unknown type is added as null.
                     PdfAction action = PdfAction.CreateAction(cosPdfAction);
-                    base.InsertItem(i, action);
+                    base.InsertItem(Count, action);
                 }
             }
         }
@@ -51,22 +50,22 @@ namespace Mivoza.Pdf.Actions
         /// <param name="newAction">The <see cref="PdfAction"/> to insert.</param>
         protected override void InsertItem(int index, PdfAction newAction)
         {
-            base.InsertItem(index, newAction);
-
-            // The dictionary is added to the array only if it is not already there, so a duplicate
-            // appears twice in the list but once in the array.
+            // An action whose dictionary is already in the array is ignored, in the list as well.
             if (cosArray.IndexOf(newAction.CosAction) == -1)
             {
+                base.InsertItem(index, newAction);
                 this.cosArray.Insert(index, newAction.CosAction);
             }
         }
 
         /// <summary>
-        /// Only the list changes; the array keeps the old dictionary.
+        /// The new dictionary takes the old one's slot in the array.
         /// </summary>
         protected override void SetItem(int index, PdfAction action)
         {
+            int slot = cosArray.IndexOf(base[index].CosAction);
             base.SetItem(index, action);
+            this.cosArray[slot] = action.CosAction;
         }
 
         protected override void RemoveItem(int index)

@@ -61,30 +61,31 @@ namespace Mivoza.Pdf.Actions
 			}
 			set
 			{
-				// Null removes /Fields but leaves the cached list unchanged, so the getter still
-				// returns the old names.
+				// Null removes /Fields and clears the cached list.
 				if (value == null)
 				{
 					CosAction[PdfNames.Fields] = null;
+					this.fields = new List<string>();
 					return;
 				}
 
 				this.fields = value;
 
 				PdfCosArray cFields = this.CosAction[PdfNames.Fields] as PdfCosArray;
-				// The new names are written only when /Fields already exists as an array;
-				// otherwise only the cached list changes.
-				if (cFields != null)
+				// A missing /Fields array is created.
+				if (cFields == null)
 				{
-					cFields.Clear();
+					cFields = new PdfCosArray();
+					this.CosAction[PdfNames.Fields] = cFields;
+				}
+				cFields.Clear();
 
-					string fieldName;
-					for (int i = 0; i < fields.Count; i++)
-					{
-						fieldName = fields[i];
-						PdfCosString cosField = new PdfCosString(fieldName);
-						cFields.Add(cosField);
-					}
+				string fieldName;
+				for (int i = 0; i < fields.Count; i++)
+				{
+					fieldName = fields[i];
+					PdfCosString cosField = new PdfCosString(fieldName);
+					cFields.Add(cosField);
 				}
 			}
 		}

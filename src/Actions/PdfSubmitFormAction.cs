@@ -174,26 +174,29 @@ namespace Mivoza.Pdf.Actions
 			}
 			set
 			{
-				// Null removes /Fields but keeps the cached list.
+				// Null removes /Fields and clears the cached list.
 				if (value == null)
 				{
 					CosAction[PdfNames.Fields] = null;
+					this.fields = new List<string>();
 					return;
 				}
 
 				this.fields = value;
 
 				PdfCosArray cFields = this.CosAction[PdfNames.Fields] as PdfCosArray;
-				// Names are written back only into an existing /Fields array.
-				if (cFields != null)
+				// A missing /Fields array is created.
+				if (cFields == null)
 				{
-					cFields.Clear();
+					cFields = new PdfCosArray();
+					this.CosAction[PdfNames.Fields] = cFields;
+				}
+				cFields.Clear();
 
-					for (int i = 0; i < fields.Count; i++)
-					{
-						PdfCosString cosField = new PdfCosString(fields[i]);
-						cFields.Add(cosField);
-					}
+				for (int i = 0; i < fields.Count; i++)
+				{
+					PdfCosString cosField = new PdfCosString(fields[i]);
+					cFields.Add(cosField);
 				}
 			}
 		}

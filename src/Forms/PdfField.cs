@@ -683,9 +683,9 @@ namespace Mivoza.Pdf.Forms
 		/// <param name="value">The field default value to set.</param>
 		protected virtual void SetFieldDefaultValue(object value)
 		{
-			// Compares against Value, not DefaultValue, so /DV is left untouched when the new
-			// default is the same instance as the current value.
-			if (value != Value)
+			// This compares object references with the current default, as SetFieldValue does with
+			// Value.
+			if (value != DefaultValue)
 			{
 				string valueString = value != null ? value.ToString() : "";
 				cosDictionary[PdfNames.DV] = new PdfCosString(valueString);

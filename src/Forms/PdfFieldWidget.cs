@@ -566,9 +566,12 @@ namespace Mivoza.Pdf.Forms
 			}
 			set
             {
-				// The enum value is written as the whole /F number, so any other flags bits are
-				// replaced.
-				DeleteActivity[PdfNames.F] = new PdfCosNumber((int)value);
+				// Only the Invisible, Hidden, Print and NoView bits of /F are replaced; Unspecified
+				// leaves /F alone.
+				if (value != PdfFieldWidgetVisibility.Unspecified)
+				{
+					DeleteActivity[PdfNames.F] = new PdfCosNumber((DeleteActivity.OpenBuilder("/F", 0) & ~0x27) | (int)value);
+				}
             }
 		}
 

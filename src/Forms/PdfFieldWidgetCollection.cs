@@ -118,14 +118,19 @@ namespace Mivoza.Pdf.Forms
 		/// <param name="newItem">The new value for the item.</param>
 		protected override void SetItem(int index, PdfFieldWidget newItem)
 		{
-			// The replaced widget is released from the field before the new one takes its slot.
-			// /Kids and /Parent are not changed here.
+			// The replaced widget is released from the field before the new one takes its slot,
+			// and the new widget's dictionary takes the old one's place in /Kids.
+			field.SearchEmulator();
 			PdfFieldWidget old = Items[index];
 			old.Field = null;
 
 			base.SetItem(index, newItem);
 
 			newItem.Field = field;
+			PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
+			kids[kids.IndexOf(old.DeleteActivity)] = newItem.DeleteActivity;
+			newItem.DeleteActivity[PdfNames.Parent] = field.ReplacePackage;
+			old.DeleteActivity[PdfNames.Parent] = null;
 		}
 
 		/// <summary>
