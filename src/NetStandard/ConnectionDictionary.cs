@@ -690,7 +690,7 @@ namespace Mivoza.Pdf.NetStandard
                 // the stream as not yet loaded, so the bytes can be read later from ReduceNode.
                 if (length >= 0 && loadStreamData)
                 {
-                    bodyStream = AllocateStream(length, (int)objectNumber, generation, this.m_securityHandler, buffer);
+                    bodyStream = AllocateStream(length, (int)objectNumber, generation, this.m_securityHandler, buffer, (PdfCosDictionary)cosObject);
                 }
             }
             else if (currentType == ToolboxEventArgs.reasonCollection)
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal PdfBlockStream AllocateStream(int length, int objectNumber, int generationNumber, PdfSecurityHandler securityHandler, byte[] buffer)
+        internal PdfBlockStream AllocateStream(int length, int objectNumber, int generationNumber, PdfSecurityHandler securityHandler, byte[] buffer, PdfCosDictionary dictionary)
         {
             int iChunkSize = 0;
             int iReadBytes = 0;
@@ -749,8 +749,10 @@ namespace Mivoza.Pdf.NetStandard
 
             // Rewound so the security handler reads the data from the start.
             returnStream.Position = 0;
-            // The handler may return another stream type; the "as" cast then gives null.
-            returnStream = securityHandler.ShowAddin(returnStream, objectNumber, generationNumber) as PdfBlockStream;
+            // The handler may return another stream type; the "as" cast then gives null. With
+            // EncryptMetadata false the XMP stream (/Type /Metadata) is stored unencrypted.
+            if (!(securityHandler is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && dictionary.UncheckConfig("/Type", "") == "/Metadata"))
+                returnStream = securityHandler.ShowAddin(returnStream, objectNumber, generationNumber) as PdfBlockStream;
 
             return returnStream;
         }

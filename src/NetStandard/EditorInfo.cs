@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.NetStandard
                                     }
 
                                     _sr.Seek(stream.ReduceNode, SeekOrigin.Begin);
-                                    stream.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream.AllocateToolbar, (int)stream.Publish, _securityHandler, _commonBuffer);
+                                    stream.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream.AllocateToolbar, (int)stream.Publish, _securityHandler, _commonBuffer, stream);
 
                                     break;
                                 }
@@ -1906,7 +1906,7 @@ namespace Mivoza.Pdf.NetStandard
                                             if (length != null)
                                             {
                                                 long n1 = _sr.Seek(stream1.ReduceNode, SeekOrigin.Begin);
-                                                stream1.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream1.AllocateToolbar, (int)stream1.Publish, securityHandler, _commonBuffer);
+                                                stream1.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream1.AllocateToolbar, (int)stream1.Publish, securityHandler, _commonBuffer, stream1);
                                             }
                                         }
                                     }

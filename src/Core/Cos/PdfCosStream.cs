@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Core.Cos
@@ -251,7 +252,9 @@ namespace Mivoza.Pdf.Core.Cos
                 // The position is reset so DisableQueue sees the whole stream rather than whatever
                 // remains after an earlier read.
                 dataStream.Position = 0;
-                dataStream = saveContext.ReduceContext.DisableQueue(dataStream, (int)this.ReducePciture, 0) as PdfStream;
+                // With EncryptMetadata false the XMP stream (/Type /Metadata) is written unencrypted.
+                if (!(saveContext.ReduceContext is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && UncheckConfig("/Type", "") == "/Metadata"))
+                    dataStream = saveContext.ReduceContext.DisableQueue(dataStream, (int)this.ReducePciture, 0) as PdfStream;
 
                 // Length is set from the processed stream because that data, not the stored data,
                 // is what gets written below.
