@@ -292,6 +292,90 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void CollectionsKeepTheirListAndArrayInStep()
+        {
+            // A nested page tree: page 1 at the root, pages 2 and 3 in an intermediate node; the
+            // open action's /Next starts with a non-dictionary entry.
+            string text = "%PDF-1.4\n1 0 obj << /Type /Catalog /Pages 2 0 R /OpenAction << /S /Named /N /NextPage /Next [0 << /S /Named /N /PrevPage >>] >> >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R 4 0 R] /Count 3 >> endobj\n3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 100 100] >> endobj\n" +
+                "4 0 obj << /Type /Pages /Parent 2 0 R /Kids [5 0 R 6 0 R] /Count 2 >> endobj\n" +
+                "5 0 obj << /Type /Page /Parent 4 0 R /MediaBox [0 0 200 200] >> endobj\n6 0 obj << /Type /Page /Parent 4 0 R /MediaBox [0 0 300 300] >> endobj\n" +
+                "trailer << /Root 1 0 R /Size 7 >>\n%%EOF\n";
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(text)));
+            Assert.Single(document.OpenAction.Actions);
+            PdfPage old = document.Pages[1];
+            document.Pages[1] = new PdfPage { Width = 500, Height = 500 };
+            new PdfFixedDocument().Pages.Add(old);
+
+            PdfTextBoxField field = new PdfTextBoxField("t");
+            document.Pages[0].Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(10, 10, 50, 20);
+            PdfTextBoxWidget widget = new PdfTextBoxWidget { VisualRectangle = new PdfVisualRectangle(30, 10, 50, 20) };
+            document.Pages[0].Annotations.Remove(field.Widgets[0]);
+            field.Widgets[0] = widget;
+            document.Pages[0].Annotations.Add(widget);
+
+            PdfUriAction uri = new PdfUriAction("https://example.org/");
+            uri.Actions = new PdfActionCollection();
+            PdfResetFormAction reset = new PdfResetFormAction();
+            uri.Actions.Add(reset);
+            uri.Actions.Add(reset);
+            Assert.Single(uri.Actions);
+            uri.Actions[0] = new PdfNamedAction { NamedAction = PdfActionName.LastPage };
+            document.Pages[0].Annotations.Add(new PdfLinkAnnotation { VisualRectangle = new PdfVisualRectangle(10, 50, 50, 20), Action = uri });
+
+            PdfFixedDocument loaded = SaveAndLoad(document);
+            Assert.Equal(new double[] { 100, 500, 300 }, loaded.Pages.Select(p => p.Width));
+            Assert.Equal(30, Assert.Single(loaded.Form.Fields["t"].Widgets).VisualRectangle.Left);
+            PdfAction next = Assert.Single(((PdfLinkAnnotation)loaded.Pages[0].Annotations[1]).Action.Actions);
+            Assert.Equal(PdfActionName.LastPage, Assert.IsType<PdfNamedAction>(next).NamedAction);
+        }
+
+        [Fact]
+        public void FormActionFieldListsAreWrittenAndCleared()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfSubmitFormAction submit = new PdfSubmitFormAction { Url = "https://example.org/", Fields = new List<string> { "a", "b" } };
+            PdfResetFormAction reset = new PdfResetFormAction { Fields = new List<string> { "c" } };
+            submit.Actions = new PdfActionCollection { reset };
+            document.Pages.Add().Annotations.Add(new PdfLinkAnnotation { VisualRectangle = new PdfVisualRectangle(10, 10, 50, 20), Action = submit });
+
+            PdfSubmitFormAction loaded = (PdfSubmitFormAction)((PdfLinkAnnotation)SaveAndLoad(document).Pages[0].Annotations[0]).Action;
+            Assert.Equal(new[] { "a", "b" }, loaded.Fields);
+            Assert.Equal(new[] { "c" }, ((PdfResetFormAction)loaded.Actions[0]).Fields);
+
+            submit.Fields = null;
+            reset.Fields = null;
+            Assert.Empty(submit.Fields);
+            Assert.Empty(reset.Fields);
+        }
+
+        [Fact]
+        public void FieldDefaultAndWidgetFlagsAreKept()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfTextBoxField same = new PdfTextBoxField("same");
+            page.Fields.Add(same);
+            same.Value = "a";
+            same.DefaultValue = "a";
+            PdfTextBoxField hidden = new PdfTextBoxField("hidden");
+            page.Fields.Add(hidden);
+            hidden.Widgets[0].Locked = true;
+            hidden.Widgets[0].Visibility = PdfFieldWidgetVisibility.Hidden;
+            PdfTextBoxField printed = new PdfTextBoxField("printed");
+            page.Fields.Add(printed);
+            printed.Widgets[0].Print = true;
+            printed.Widgets[0].Visibility = PdfFieldWidgetVisibility.Unspecified;
+
+            PdfForm form = SaveAndLoad(document).Form;
+            Assert.Equal("a", form.Fields["same"].DefaultValue);
+            Assert.True(form.Fields["hidden"].Widgets[0].Locked);
+            Assert.Equal(PdfFieldWidgetVisibility.Hidden, form.Fields["hidden"].Widgets[0].Visibility);
+            Assert.Equal(PdfFieldWidgetVisibility.Visible, form.Fields["printed"].Widgets[0].Visibility);
+        }
+
+        [Fact]
         public void ValueOutsideTheOptionsClearsTheSelectionUnlessTheFieldIsEditable()
         {
             PdfComboBoxField colour = new PdfComboBoxField("colour");

@@ -201,6 +201,97 @@ namespace Mivoza.Pdf.Tests
             Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(new MemoryStream(encrypted), "wrong"));
         }
 
+        private static PdfFixedDocument LoadText(string body, int size)
+        {
+            string text = "%PDF-1.7\n" + body + "trailer << /Root 1 0 R /Size " + size + " >>\n%%EOF\n";
+            return new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(text)));
+        }
+
+        [Fact]
+        public void LoadedValuesAreKeptOnSaving()
+        {
+            PdfFixedDocument withAf = LoadText("1 0 obj << /Type /Catalog /Pages 2 0 R /AF [4 0 R] >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 400 300] >> endobj\n" +
+                "4 0 obj << /Type /Filespec /F (a.txt) /AFRelationship /Data >> endobj\n", 5);
+            Assert.Matches(@"/AF \[\s*\d+ 0 R", Encoding.Latin1.GetString(Save(withAf)));
+
+            Portfolios.PdfPortfolio portfolio = new Portfolios.PdfPortfolio();
+            portfolio.Items.Add(new Portfolios.PdfPortfolioItem { FileName = "a.txt", Payload = new byte[] { 1, 2, 3 } });
+            portfolio.Items[0].CreationDate = new DateTime(2020, 1, 2, 3, 4, 5);
+            portfolio.Items[0].ModifyDate = new DateTime(2021, 1, 2, 3, 4, 5);
+            MemoryStream output = new MemoryStream();
+            portfolio.Save(output);
+            Portfolios.PdfPortfolioItem loaded = new Portfolios.PdfPortfolio(new MemoryStream(output.ToArray())).Items[0];
+            Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), loaded.CreationDate);
+            Assert.Equal(new DateTime(2021, 1, 2, 3, 4, 5), loaded.ModifyDate);
+        }
+
+        [Fact]
+        public void ScriptsKeepTheirKeysAndShortScriptsReadBack()
+        {
+            PdfFixedDocument document = LoadText("1 0 obj << /Type /Catalog /Pages 2 0 R /Names << /JavaScript << /Names [(b) 4 0 R (a) 5 0 R] >> >> >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 400 300] >> endobj\n" +
+                "4 0 obj << /S /JavaScript /JS (app.alert\\(1\\);) /Next 6 0 R >> endobj\n5 0 obj << /S /JavaScript /JS (app.alert\\(2\\);) >> endobj\n" +
+                "6 0 obj << /S /JavaScript /JS (app.alert\\(3\\);) >> endobj\n", 7);
+            PdfJavaScriptBlock block = new PdfJavaScriptBlock(new string('x', 100)) { Name = "c" };
+            block.SourceCode = "app.beep(0);";
+            document.JavaScriptBlocks.Add(block);
+            Actions.PdfJavaScriptAction action = new Actions.PdfJavaScriptAction { Script = new string('y', 100) };
+            action.Script = "app.beep(1);";
+            document.OpenAction = action;
+            byte[] saved = Save(document);
+
+            Assert.Contains("/Next", Encoding.Latin1.GetString(saved));
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(saved));
+            Assert.Equal("app.beep(0);", loaded.JavaScriptBlocks["c"].SourceCode);
+            Assert.Equal("app.beep(1);", ((Actions.PdfJavaScriptAction)loaded.OpenAction).Script);
+        }
+
+        public static IEnumerable<object[]> MetadataHandlers()
+        {
+            yield return new object[] { new PdfRc4SecurityHandler { KeySize = 128, EncryptMetadata = false } };
+            yield return new object[] { new PdfAesSecurityHandler { KeySize = 128, EncryptMetadata = false } };
+            yield return new object[] { new PdfAesSecurityHandler { KeySize = 256, EncryptMetadata = false } };
+        }
+
+        private static PdfFixedDocument DocumentWithXmp()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation { Title = "Plain title" };
+            document.XmpMetadata = new PdfXmpMetadata();
+            return document;
+        }
+
+        [Theory]
+        [MemberData(nameof(MetadataHandlers))]
+        public void MetadataStaysUnencryptedWhenEncryptMetadataIsFalse(PdfStandardSecurityHandler handler)
+        {
+            handler.UserPassword = "user";
+            MemoryStream output = new MemoryStream();
+            DocumentWithXmp().Save(output, handler);
+            byte[] encrypted = output.ToArray();
+
+            QpdfCheck(encrypted, "user");
+            Assert.Contains("Plain title", Encoding.Latin1.GetString(encrypted));
+            Assert.Contains("Plain title", new PdfFixedDocument(new MemoryStream(encrypted), "user").XmpMetadata.Metadata);
+
+            // The same kind of file written by qpdf reads back.
+            string plain = Path.GetTempFileName(), byQpdf = Path.GetTempFileName();
+            File.WriteAllBytes(plain, Save(DocumentWithXmp()));
+            List<string> arguments = new List<string> { "--allow-weak-crypto", "--encrypt", "user", "owner", handler.KeySize.ToString(), "--cleartext-metadata" };
+            if (handler.KeySize == 128)
+            {
+                arguments.Add(handler is PdfAesSecurityHandler ? "--use-aes=y" : "--use-aes=n");
+            }
+            arguments.AddRange(new[] { "--", plain, byQpdf });
+            Process.Start("qpdf", arguments).WaitForExit();
+            byte[] qpdfFile = File.ReadAllBytes(byQpdf);
+            File.Delete(plain);
+            File.Delete(byQpdf);
+            Assert.Contains("Plain title", new PdfFixedDocument(new MemoryStream(qpdfFile), "user").XmpMetadata.Metadata);
+        }
+
         [Fact]
         public void FileEncryptedByAnotherProducerOpensAndDecrypts()
         {
