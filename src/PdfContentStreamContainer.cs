@@ -343,7 +343,31 @@ namespace Mivoza.Pdf
 				}
 				xObject[xObjectName] = pattern.ReduceStream;
 			}
+
+			// Pattern space is this container's default space, so the pattern gets the y-down frame
+			// the graphics start in; a tiling cell, itself drawn y-down in its box, is flipped back
+			// first so that it stands upright with its corner at the origin.
+			PdfMatrix frame = this.PatternFrame;
+			if (pattern is PdfTilingPattern)
+				frame.Multiply(new PdfMatrix(1, 0, 0, -1, 0, ((PdfTilingPattern)pattern).Height));
+			pattern.ReduceStream["/Matrix"] = new PdfCosArray(new double[] { frame.M11, frame.M12, frame.M21, frame.M22, frame.TX, frame.TY });
 			return xObjectName;
+		}
+
+		/// <summary>
+		/// The y-down frame the graphics of a form, glyph or pattern cell start in: the top-left
+		/// corner of its BBox.
+		/// </summary>
+		internal virtual PdfMatrix PatternFrame
+		{
+			get
+			{
+				PdfCosArray box = contentStreamContainer[PdfNames.BBox] as PdfCosArray;
+				if (box == null)
+					return new PdfMatrix();
+				PdfStandardRectangle rectangle = new PdfStandardRectangle(box);
+				return new PdfMatrix(1, 0, 0, -1, rectangle.LLX, rectangle.URY);
+			}
 		}
 
 		/// <summary>

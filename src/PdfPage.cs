@@ -629,6 +629,25 @@ namespace Mivoza.Pdf
 		}
 
 		/// <summary>
+		/// The frame FindProject writes, as a matrix: the y-down corner of the visible page for the
+		/// rotation.
+		/// </summary>
+		internal override PdfMatrix PatternFrame
+		{
+			get
+			{
+				PdfStandardRectangle box = m_cropBox != null ? m_cropBox : m_mediaBox;
+				switch (this.Rotation)
+				{
+					case 90: return new PdfMatrix(0, 1, 1, 0, box.LLX, box.LLY);
+					case 180: return new PdfMatrix(-1, 0, 0, 1, box.URX, box.LLY);
+					case 270: return new PdfMatrix(0, -1, -1, 0, box.URX, box.URY);
+					default: return new PdfMatrix(1, 0, 0, -1, box.LLX, box.URY);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Removes image XObjects from the resources, recursing into the resources of nested
 		/// XObjects, so a saved page no longer holds their data.
 		/// </summary>

@@ -439,15 +439,15 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Defaults run from (0,0) to (1,1), a diagonal. In objectBoundingBox units they are mapped
-		/// into the rectangle. Example: Left 10, Width 100 and x2 = 1 give x2 = 110.
+		/// Defaults run from (0,0) to (1,0), horizontal as in SVG. In objectBoundingBox units they are
+		/// mapped into the rectangle. Example: Left 10, Width 100 and x2 = 1 give x2 = 110.
 		/// </summary>
 		private static PdfColor EditEditor(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
 			double x1 = GetAttributeValue(currentCancel, new XmlName("x1"), 0);
 			double y1 = GetAttributeValue(currentCancel, new XmlName("y1"), 0);
 			double x2 = GetAttributeValue(currentCancel, new XmlName("x2"), 1);
-			double y2 = GetAttributeValue(currentCancel, new XmlName("y2"), 1);
+			double y2 = GetAttributeValue(currentCancel, new XmlName("y2"), 0);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -475,17 +475,17 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// In objectBoundingBox mode the radius is offset by Left, and fx is scaled from Top and
-		/// Height, while fy is left in unit space. Focus defaults are (1,1) and the start circle
-		/// has radius 0 at the focus.
+		/// In objectBoundingBox mode the centre, focus and radius (by Width) are mapped into the
+		/// rectangle. The centre defaults to the middle, the focus to the centre, and the start
+		/// circle has radius 0 at the focus.
 		/// </summary>
 		private static PdfColor HidePane(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
-			double cx = GetAttributeValue(currentCancel, new XmlName("cx"), 0);
-			double cy = GetAttributeValue(currentCancel, new XmlName("cy"), 0);
+			double cx = GetAttributeValue(currentCancel, new XmlName("cx"), .5);
+			double cy = GetAttributeValue(currentCancel, new XmlName("cy"), .5);
 			double r = GetAttributeValue(currentCancel, new XmlName("r"), .5);
-			double fx = GetAttributeValue(currentCancel, new XmlName("fx"), 1);
-			double fy = GetAttributeValue(currentCancel, new XmlName("fy"), 1);
+			double fx = GetAttributeValue(currentCancel, new XmlName("fx"), cx);
+			double fy = GetAttributeValue(currentCancel, new XmlName("fy"), cy);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -495,8 +495,9 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				cx = previousManager.Left + previousManager.Width * cx;
 				cy = previousManager.Top + previousManager.Height * cy;
-				r = previousManager.Left + previousManager.Width * r;
-				fx = previousManager.Top + previousManager.Height * fx;
+				r = previousManager.Width * r;
+				fx = previousManager.Left + previousManager.Width * fx;
+				fy = previousManager.Top + previousManager.Height * fy;
 			}
 
 			PdfFunction func = SortOutline(currentCancel);

@@ -268,6 +268,27 @@ namespace Mivoza.Pdf.Tests
 		}
 
 		[Fact]
+		public void ShadingAndTilingPatternsLieInThePageCoordinates()
+		{
+			// A vertical gradient brush runs top to bottom over its rectangle; a tiling cell starts
+			// at the page's top-left corner, upright.
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfAxialShading axial = new PdfAxialShading { StartColor = new PdfRgbColor(255, 0, 0), EndColor = new PdfRgbColor(0, 0, 255), StartPoint = new PdfPoint(0, 100), EndPoint = new PdfPoint(0, 300) };
+			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(axial)))), 0, 100, 100, 200);
+			PdfColoredTilingPattern tile = new PdfColoredTilingPattern(20, 20);
+			tile.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 160, 0)), 0, 0, 20, 5);
+			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(tile))), 200, 100, 100, 200);
+
+			Saved saved = Save(document);
+			AssertColor((255, 0, 0), saved.Pixel(50, 101));
+			AssertColor((128, 0, 128), saved.Pixel(50, 200));
+			AssertColor((0, 0, 255), saved.Pixel(50, 298));
+			AssertColor((0, 160, 0), saved.Pixel(250, 102));
+			AssertColor(White, saved.Pixel(250, 110));
+		}
+
+		[Fact]
 		public void ContentInALayerIsMarkedAndListedInOptionalContentProperties()
 		{
 			PdfFixedDocument document = new PdfFixedDocument();

@@ -97,6 +97,34 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void SvgGradientsRunAsTheSvgDescribes()
+        {
+            // Vertical linear, linear with the default y2 (horizontal), radial in objectBoundingBox
+            // units with the default centre and focus.
+            string stops = "<stop offset='0' stop-color='#ff0000'/><stop offset='1' stop-color='#0000ff'/>";
+            string text =
+                "<svg xmlns='http://www.w3.org/2000/svg' width='400' height='200'><defs>" +
+                "<linearGradient id='v' x2='0' y2='1'>" + stops + "</linearGradient><linearGradient id='h'>" + stops + "</linearGradient>" +
+                "<radialGradient id='r'>" + stops + "</radialGradient></defs>" +
+                "<rect width='100' height='200' fill='url(#v)'/><rect x='120' width='100' height='200' fill='url(#h)'/>" +
+                "<rect x='240' y='50' width='100' height='100' fill='url(#r)'/></svg>";
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfSvgDrawing svg = Svg(text);
+            svg.RenderSvgDrawing();
+            document.Pages.Add().Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            var pixel = Render(output.ToArray());
+            var top = pixel(50, 2); var bottom = pixel(50, 197);
+            Assert.True(top.R > 230 && bottom.B > 230, "vertical " + top + " " + bottom);
+            var left = pixel(122, 100); var right = pixel(217, 100);
+            Assert.True(left.R > 230 && right.B > 230 && pixel(170, 5) == pixel(170, 195), "horizontal " + left + " " + right);
+            var centre = pixel(290, 100); var edge = pixel(290, 52);
+            Assert.True(centre.R > 240 && edge.B > 220 && pixel(242, 52).B > 240, "radial " + centre + " " + edge);
+        }
+
+        [Fact]
         public void XmpTitleAndAuthorAreReadBackAfterLoading()
         {
             PdfFixedDocument document = new PdfFixedDocument();
