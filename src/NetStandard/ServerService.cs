@@ -251,11 +251,10 @@ namespace Mivoza.Pdf.NetStandard
 					if (inBase && File.Exists(name))
 					{
 						MemoryStream src = new MemoryStream(File.ReadAllBytes(name));
-						// The extension check is case-sensitive, so ".PNG" or ".JPG" files are
-						// read but produce no image.
-						if (name.EndsWith(".png"))
+						// The extension is compared ignoring case, so ".PNG" and ".JPG" files work too.
+						if (name.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
 							img = new PdfPngImage(src);
-						if (name.EndsWith(".jpg") || name.EndsWith(".jpeg"))
+						if (name.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || name.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase))
 							img = new PdfJpegImage(src);
 					}
 				}
@@ -649,9 +648,9 @@ namespace Mivoza.Pdf.NetStandard
 			if (lpDashVal.Length > 0)
 			{
 				List<double> dashList = new List<double>(8);
-				// Dash entries are separated by commas only; entries that do not parse, such as
-				// space-separated lists, are dropped.
-				string[] dashItems = lpDashVal.Split(new char[] { ',' });
+				// Dash entries are separated by commas and/or white space; entries that do not
+				// parse are dropped.
+				string[] dashItems = lpDashVal.Split(new char[] { ',', ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 				double dashIt = 0;
 
 				for (int j = 0; j < dashItems.Length; j++)
@@ -753,8 +752,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Parses a number with an optional unit and returns it in points (1/72 inch). Example:
 		/// "2.54cm" gives 72. The units px, pt and em are taken as 1:1. A trailing "%" only sets
-		/// the flag; the number itself is not divided. When parsing fails, TryParse sets result to
-		/// 0, so the default passed in is lost.
+		/// the flag; the number itself is not divided. When parsing fails, the default passed in
+		/// is returned.
 		/// </summary>
 		internal static double GetAttributeOpacityValue(string currentCancel, double previousManager, out bool activeNode)
 		{
@@ -795,7 +794,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			bool parseSuccess = double.TryParse(currentCancel, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
 
-			return result * mult;
+			return parseSuccess ? result * mult : previousManager;
 		}
 
 		internal static double GetAttributeValue(XmlNode currentCancel, XmlName previousManager, double activeNode)
@@ -806,8 +805,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Returns the default only when the attribute is missing; a value that is present but
-		/// unparseable gives 0.
+		/// Returns the default when the attribute is missing or does not parse.
 		/// </summary>
 		internal static double GetAttributeValue(XmlNode currentCancel, XmlName previousManager, double activeNode, out bool namesInstance)
 		{

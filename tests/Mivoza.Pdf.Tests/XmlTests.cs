@@ -125,6 +125,38 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void SvgAttributesInTheirOtherValidFormsAreRead()
+        {
+            // Dash array with spaces, an unparseable fill-opacity (default 1), polyline points with
+            // spaces only, a zero-radius relative arc, an image file with an upper-case extension.
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            string png = Path.Combine(dir, "R.PNG");
+            Process.Start("convert", "-size 20x20 xc:#ff0000 " + png).WaitForExit();
+            string text =
+                "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='300' height='100'>" +
+                "<line x1='0' y1='40' x2='200' y2='40' stroke='#000000' stroke-width='4' stroke-dasharray='10 10'/>" +
+                "<path d='M 0 60 h 100 v 40 h -100 z' fill='#0000ff' fill-opacity='bad'/>" +
+                "<polyline points='120 60 200 60 200 100 120 100' fill='#00ff00'/>" +
+                "<path d='M 220 60 a 0 0 0 0 1 80 0 l 0 40 l -80 0 z' fill='#ff00ff'/>" +
+                "<image width='20' height='20' xlink:href='" + png + "'/></svg>";
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfSvgDrawing svg = Svg(text);
+            svg.RenderSvgDrawing();
+            document.Pages.Add().Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            Directory.Delete(dir, true);
+
+            var pixel = Render(output.ToArray());
+            int black = Enumerable.Range(0, 200).Count(x => pixel(x, 40) == (0, 0, 0));
+            Assert.InRange(black, 80, 120);
+            Assert.Equal((0, 0, 255), pixel(50, 80));
+            Assert.Equal((0, 255, 0), pixel(160, 80));
+            Assert.Equal((255, 0, 255), pixel(260, 80));
+            Assert.Equal((255, 0, 0), pixel(10, 10));
+        }
+
+        [Fact]
         public void XmpTitleAndAuthorAreReadBackAfterLoading()
         {
             PdfFixedDocument document = new PdfFixedDocument();

@@ -905,20 +905,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
 				points = domElement.Attributes[_nameCache.GetName("points")];
 			}
-			// The points are split on whitespace, and each token is read as "x,y". A token without
-			// a comma is taken as x with y 0. So "10 20" gives two points, (10,0) and (20,0).
-			string[] arr = points.Split(new Char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+			// The numbers are split on white space and commas and taken in pairs, so "10,20 30,40"
+			// and "10 20 30 40" give the same two points; an odd last number is dropped.
+			string[] arr = points.Split(new Char[] { ' ', '\t', '\n', '\r', ',' }, StringSplitOptions.RemoveEmptyEntries);
 			bool firstMove = true;
-			for (int i = 0; i < arr.Length; i++)
+			for (int i = 0; i + 1 < arr.Length; i += 2)
 			{
-				string[] xy = arr[i].Split(new Char[] { ',' });
 				double x = 0;
-				double.TryParse(xy[0], NumberStyles.Float, NumberFormatInfo.InvariantInfo, out x);
+				double.TryParse(arr[i], NumberStyles.Float, NumberFormatInfo.InvariantInfo, out x);
 				double y = 0;
-				if (xy.Length > 1)
-				{
-					bool boo = double.TryParse(xy[1], NumberStyles.Float, NumberFormatInfo.InvariantInfo, out y);
-				}
+				double.TryParse(arr[i + 1], NumberStyles.Float, NumberFormatInfo.InvariantInfo, out y);
 				if (firstMove)
 				{
 					path.StartSubpath(x, y);
@@ -1376,11 +1372,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 						double x = arr[7 * i + 5];
 						double y = arr[7 * i + 6];
 
-						// A zero radius degenerates the arc into a straight line to the end point.
-						// The end point is added as given, even for the relative 'a' form.
+						// A zero radius degenerates the arc into a straight line to the end point,
+						// shifted by the current point for the relative 'a' form.
 						if (rx == 0 || ry == 0)
 						{
-							p.AddLineTo(x, y);
+							if (command == 'a')
+								p.AddLineTo(p.LastPoint.X + x, p.LastPoint.Y + y);
+							else
+								p.AddLineTo(x, y);
 							continue;
 						}
 
