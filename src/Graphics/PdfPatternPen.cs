@@ -3,8 +3,7 @@ using System;
 namespace Mivoza.Pdf.Graphics
 {
 	/// <summary>
-	/// A pen whose Color must always be a non-null PdfPatternColor. The uncolored paint color is
-	/// not copied by the copy constructor.
+	/// A pen whose Color must always be a non-null PdfPatternColor.
 	/// </summary>
 	public class PdfPatternPen : PdfPen
 	{
@@ -27,6 +26,7 @@ namespace Mivoza.Pdf.Graphics
 		public PdfPatternPen(PdfPatternPen pen)
 			: base(pen)
 		{
+			this.m_uncoloredPaintColor = pen.m_uncoloredPaintColor;
 		}
 
 		/// <summary>

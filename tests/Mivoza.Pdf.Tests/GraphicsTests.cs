@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Text.RegularExpressions;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.OptionalContent;
 using Mivoza.Pdf.Graphics.Operators;
 using Mivoza.Pdf.PdfFunctions;
@@ -286,6 +287,25 @@ namespace Mivoza.Pdf.Tests
 			AssertColor((0, 0, 255), saved.Pixel(50, 298));
 			AssertColor((0, 160, 0), saved.Pixel(250, 102));
 			AssertColor(White, saved.Pixel(250, 110));
+		}
+
+		[Fact]
+		public void CopiesOfAPatternPenAndAParagraphKeepTheirPaint()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfUncoloredTilingPattern stencil = new PdfUncoloredTilingPattern(10, 10);
+			stencil.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 10, 10);
+			PdfPatternPen pen = new PdfPatternPen(new PdfPatternColor(new PdfPatternColorSpace(stencil)), 10) { UncoloredPatternPaintColor = new PdfRgbColor(255, 0, 0) };
+			page.Graphics.DrawLine(new PdfPatternPen(pen), 20, 20, 200, 20);
+			PdfFormattedParagraph paragraph = new PdfFormattedParagraph(new PdfFormattedTextBlock("Hello", new PdfStandardFont(PdfStandardFontFace.Helvetica, 20))) { BackgroundColor = new PdfBrush(new PdfRgbColor(255, 255, 0)) };
+			PdfFormattedContent content = new PdfFormattedContent();
+			content.Paragraphs.Add(new PdfFormattedParagraph(paragraph));
+			page.Graphics.DrawFormattedContent(content, 20, 50, 300, 100);
+
+			Saved saved = Save(document);
+			AssertColor((255, 0, 0), saved.Pixel(100, 20));
+			AssertColor((255, 255, 0), saved.Pixel(250, 55));
 		}
 
 		[Fact]

@@ -81,9 +81,10 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			m_leftIndent = source.m_leftIndent;
 			m_rightIndent = source.m_rightIndent;
 			m_bullet = source.m_bullet;
+			m_backgroundColor = source.m_backgroundColor;
+			m_backgroundBaselineOffset = source.m_backgroundBaselineOffset;
 
-			// Only non-null blocks are carried over; the source's structure element, background
-			// brush and background offset are not copied.
+			// Only non-null blocks are carried over; the source's structure element is not copied.
 			for (int i = 0; i < source.Blocks.Count; i++)
 			{
 				if (source.Blocks[i] != null)
