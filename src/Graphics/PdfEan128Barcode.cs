@@ -940,9 +940,9 @@ namespace Mivoza.Pdf.Graphics
             string text = ((startSymbol != 0 && showStartStopCharacters) ? new string(startSymbol, 1) : "");
             string empty = string.Empty;
             empty = ((stopSymbol != 0 && showStartStopCharacters) ? new string(stopSymbol, 1) : "");
-            // Unlike GetBarcodeText, this takes element 0 with no null check, so a null checksum
-            // result throws here.
-            string text2 = new string(GetCheckSumSymbols()[0], 1);
+            // As in GetBarcodeText, a null checksum result (enableCheckSum false) adds nothing.
+            char[] checkSumSymbols = GetCheckSumSymbols();
+            string text2 = checkSumSymbols != null ? new string(checkSumSymbols[0], 1) : "";
             // The checksum is added to the data before GetDataToEncode runs, so it ends up after
             // the AI and data: 'ð' + AI + data + checksum.
             return text + GetDataToEncode(data + text2) + empty;

@@ -127,8 +127,9 @@ namespace Mivoza.Pdf.Graphics
             string specialChar = new string('\u00F0', 1);
 
 
-            // This indexes the result with no null check, so it throws if enableCheckSum is false.
-            string checkSum = new string(GetCheckSumSymbols()[0], 1);
+            // With enableCheckSum false there is no check digit.
+            char[] checkSumSymbols = GetCheckSumSymbols();
+            string checkSum = checkSumSymbols != null ? new string(checkSumSymbols[0], 1) : "";
 
             // FNC1, then the digits packed in pairs, then the modulo 103 check symbol of Code 128.
             string symbols = specialChar + GetDataToEncode("00" + data + checkSum);

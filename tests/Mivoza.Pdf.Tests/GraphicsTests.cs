@@ -309,6 +309,19 @@ namespace Mivoza.Pdf.Tests
 		}
 
 		[Fact]
+		public void GS1BarcodesWithoutCheckSumAreDrawn()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			page.Graphics.DrawBarcode(new PdfSscc18Barcode { Data = "12345678901234567", EnableCheckSum = false }, 20, 20);
+			page.Graphics.DrawBarcode(new PdfEan128Barcode { Data = "12345678", ApplicationIdentifier = "10", EnableCheckSum = false }, 20, 120);
+
+			Saved saved = Save(document);
+			Assert.Contains(Enumerable.Range(20, 100), x => saved.Pixel(x, 40) == (0, 0, 0));
+			Assert.Contains(Enumerable.Range(20, 100), x => saved.Pixel(x, 140) == (0, 0, 0));
+		}
+
+		[Fact]
 		public void ContentInALayerIsMarkedAndListedInOptionalContentProperties()
 		{
 			PdfFixedDocument document = new PdfFixedDocument();
