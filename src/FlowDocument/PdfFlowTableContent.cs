@@ -867,13 +867,13 @@ namespace Mivoza.Pdf.FlowDocument
 
                             if ((rower - r) > 1 || (cowe - mtcCol) > 1)
                             {
+                                overlapFound = false;
                                 for (int i = r; i < rower; i++)
                                 {
                                     for (int j = mtcCol; j < cowe; j++)
                                     {
-                                        // A span that overlaps an earlier one is ignored.
-                                        // overlapFound is never reset, so every later span in the
-                                        // table is ignored too.
+                                        // A span that overlaps an earlier one is ignored; later
+                                        // spans are checked on their own.
                                         if (_flagData[i][j] != 0) // overlap!
                                         {
                                             overlapFound = true;

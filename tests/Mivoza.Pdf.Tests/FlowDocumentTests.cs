@@ -167,6 +167,28 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void TableSpanAfterAnOverlappingSpanStillSpans()
+        {
+            // d's ColSpan overlaps b's RowSpan and is dropped; f's ColSpan still takes the row.
+            PdfFlowTableContent table = new PdfFlowTableContent(3);
+            PdfFlowTableRow first = new PdfFlowTableRow("a", "b", "c");
+            first.Cells[1].RowSpan = 2;
+            PdfFlowTableRow second = new PdfFlowTableRow("d", "e");
+            second.Cells[0].ColSpan = 2;
+            PdfFlowTableRow third = new PdfFlowTableRow("f");
+            third.Cells[0].ColSpan = 3;
+            third.Cells[0].Background = new PdfBrush(new PdfRgbColor(255, 0, 0));
+            table.Rows.Add(first);
+            table.Rows.Add(second);
+            table.Rows.Add(third);
+            PdfFlowDocument document = new PdfFlowDocument();
+            document.AddContent(table);
+            string path = Save(document);
+
+            Assert.Equal((255, 0, 0), Pixel(path, 1, 500, 61));
+        }
+
+        [Fact]
         public void CompositeCellCentersANestedTableWithItsCellsInsideItsMargins()
         {
             PdfFlowDocument document = new PdfFlowDocument();
