@@ -208,10 +208,8 @@ namespace Mivoza.Pdf.NetStandard
 
                     currentHeight = currentHeight + lineHeight;
 
-                    // Line spacing adjustment is applied from the third line onward, because
-                    // lineHeight is only updated after line index 1.
-                    if (i > 0)
-                        lineHeight = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                    // Line spacing adjustment is applied from the second line onward.
+                    lineHeight = appearance.Font.TestFile + layout.LineSpacingAdjustment;
                 }
             }
 

@@ -55,6 +55,28 @@ namespace Mivoza.Pdf.Tests
             Assert.Same(document.Pages[2], destination.Page);
         }
 
+        [Fact]
+        public void TopAlignedStringKeepsOnlyTheLinesThatFitWithTheirSpacing()
+        {
+            // 10 pt lines (about 11.5 high) with 10 points more from the second line on: the
+            // third would end at about 54, past the 45 point box.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfStringAppearanceOptions appearance = new PdfStringAppearanceOptions(new PdfStandardFont(PdfStandardFontFace.Helvetica, 10), null, new PdfBrush(new PdfRgbColor()));
+            PdfStringLayoutOptions layout = new PdfStringLayoutOptions { X = 50, Y = 50, Width = 200, Height = 45, VerticalAlign = PdfStringVerticalAlign.Top, LineSpacingAdjustment = 10 };
+            document.Pages.Add().Graphics.DrawString("Line one\nLine two\nLine three", appearance, layout);
+            string pdf = Path.Combine(Path.GetTempPath(), "mivoza-qa-" + Guid.NewGuid().ToString("N") + ".pdf");
+            document.Save(pdf);
+
+            ProcessStartInfo info = new ProcessStartInfo("pdftotext", pdf + " -") { RedirectStandardOutput = true };
+            using (Process process = Process.Start(info))
+            {
+                string text = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Contains("Line two", text);
+                Assert.DoesNotContain("Line three", text);
+            }
+        }
+
         [Theory]
         // The C check symbol of CODEAK0 is the ($) shift symbol (value 43).
         [InlineData("code93", "CODEAK0", "CODE-93:CODEAK0")]
