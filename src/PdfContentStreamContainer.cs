@@ -304,9 +304,9 @@ namespace Mivoza.Pdf
 
 		/// <summary>
 		/// Registers the pattern under a unique /PATn name, reusing the name if this object is
-		/// already present.
+		/// already present. ctm is the transform the graphics added to the frame, if known.
 		/// </summary>
-		internal string BuildAssistant(PdfPattern pattern)
+		internal string BuildAssistant(PdfPattern pattern, PdfMatrix ctm = null)
 		{
 			PdfCosDictionary cosResource = this.CloseProject();
 			if (cosResource == null)
@@ -345,9 +345,12 @@ namespace Mivoza.Pdf
 			}
 
 			// Pattern space is this container's default space, so the pattern gets the y-down frame
-			// the graphics start in; a tiling cell, itself drawn y-down in its box, is flipped back
-			// first so that it stands upright with its corner at the origin.
+			// the graphics start in and the transform drawn with; a tiling cell, itself drawn y-down
+			// in its box, is flipped back first so that it stands upright with its corner at the
+			// origin. A pattern used under several transforms keeps the last.
 			PdfMatrix frame = this.PatternFrame;
+			if (ctm != null)
+				frame.Multiply(ctm);
 			if (pattern is PdfTilingPattern)
 				frame.Multiply(new PdfMatrix(1, 0, 0, -1, 0, ((PdfTilingPattern)pattern).Height));
 			pattern.ReduceStream["/Matrix"] = new PdfCosArray(new double[] { frame.M11, frame.M12, frame.M21, frame.M22, frame.TX, frame.TY });

@@ -2858,6 +2858,8 @@ namespace Mivoza.Pdf.Graphics
 		public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
 		{
             WindowScope.EditAddin(currentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+			// Kept in the state (saved and restored with it) so that patterns follow the transform.
+			UpdateDockingPane.CTM.Multiply(new PdfMatrix(m11, m12, m21, m22, tx, ty));
 		}
 
 		/// <summary>

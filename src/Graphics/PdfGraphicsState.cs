@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.Graphics
 						// is used.
 						colorSpaceName = "/Pattern";
 					}
-					patternName = container.BuildAssistant(pdfPattern);
+					patternName = container.BuildAssistant(pdfPattern, ctm);
 				}
 				else
 				{
@@ -726,7 +726,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					colorSpaceName = "/Pattern";
 				}
-				patternName = container.BuildAssistant(pdfPattern);
+				patternName = container.BuildAssistant(pdfPattern, ctm);
 			}
 			else
 			{

@@ -271,12 +271,15 @@ namespace Mivoza.Pdf.Tests
 		[Fact]
 		public void ShadingAndTilingPatternsLieInThePageCoordinates()
 		{
-			// A vertical gradient brush runs top to bottom over its rectangle; a tiling cell starts
-			// at the page's top-left corner, upright.
+			// A vertical gradient brush runs top to bottom over its rectangle, moved down 100 by a
+			// transform; a tiling cell starts at the page's top-left corner, upright.
 			PdfFixedDocument document = new PdfFixedDocument();
 			PdfPage page = document.Pages.Add();
-			PdfAxialShading axial = new PdfAxialShading { StartColor = new PdfRgbColor(255, 0, 0), EndColor = new PdfRgbColor(0, 0, 255), StartPoint = new PdfPoint(0, 100), EndPoint = new PdfPoint(0, 300) };
-			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(axial)))), 0, 100, 100, 200);
+			PdfAxialShading axial = new PdfAxialShading { StartColor = new PdfRgbColor(255, 0, 0), EndColor = new PdfRgbColor(0, 0, 255), StartPoint = new PdfPoint(0, 0), EndPoint = new PdfPoint(0, 200) };
+			page.Graphics.SaveGraphicsState();
+			page.Graphics.TranslateTransform(0, 100);
+			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(axial)))), 0, 0, 100, 200);
+			page.Graphics.RestoreGraphicsState();
 			PdfColoredTilingPattern tile = new PdfColoredTilingPattern(20, 20);
 			tile.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 160, 0)), 0, 0, 20, 5);
 			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(tile))), 200, 100, 100, 200);
