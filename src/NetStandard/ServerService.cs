@@ -251,11 +251,10 @@ namespace Mivoza.Pdf.NetStandard
 					if (inBase && File.Exists(name))
 					{
 						MemoryStream src = new MemoryStream(File.ReadAllBytes(name));
-						// The extension check is case-sensitive, so ".PNG" or ".JPG" files are
-						// read but produce no image.
-						if (name.EndsWith(".png"))
+						// The extension is compared ignoring case, so ".PNG" and ".JPG" files work too.
+						if (name.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
 							img = new PdfPngImage(src);
-						if (name.EndsWith(".jpg") || name.EndsWith(".jpeg"))
+						if (name.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || name.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase))
 							img = new PdfJpegImage(src);
 					}
 				}
@@ -439,15 +438,15 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Defaults run from (0,0) to (1,1), a diagonal. In objectBoundingBox units they are mapped
-		/// into the rectangle. Example: Left 10, Width 100 and x2 = 1 give x2 = 110.
+		/// Defaults run from (0,0) to (1,0), horizontal as in SVG. In objectBoundingBox units they are
+		/// mapped into the rectangle. Example: Left 10, Width 100 and x2 = 1 give x2 = 110.
 		/// </summary>
 		private static PdfColor EditEditor(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
 			double x1 = GetAttributeValue(currentCancel, new XmlName("x1"), 0);
 			double y1 = GetAttributeValue(currentCancel, new XmlName("y1"), 0);
 			double x2 = GetAttributeValue(currentCancel, new XmlName("x2"), 1);
-			double y2 = GetAttributeValue(currentCancel, new XmlName("y2"), 1);
+			double y2 = GetAttributeValue(currentCancel, new XmlName("y2"), 0);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -475,17 +474,17 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// In objectBoundingBox mode the radius is offset by Left, and fx is scaled from Top and
-		/// Height, while fy is left in unit space. Focus defaults are (1,1) and the start circle
-		/// has radius 0 at the focus.
+		/// In objectBoundingBox mode the centre, focus and radius (by Width) are mapped into the
+		/// rectangle. The centre defaults to the middle, the focus to the centre, and the start
+		/// circle has radius 0 at the focus.
 		/// </summary>
 		private static PdfColor HidePane(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
-			double cx = GetAttributeValue(currentCancel, new XmlName("cx"), 0);
-			double cy = GetAttributeValue(currentCancel, new XmlName("cy"), 0);
+			double cx = GetAttributeValue(currentCancel, new XmlName("cx"), .5);
+			double cy = GetAttributeValue(currentCancel, new XmlName("cy"), .5);
 			double r = GetAttributeValue(currentCancel, new XmlName("r"), .5);
-			double fx = GetAttributeValue(currentCancel, new XmlName("fx"), 1);
-			double fy = GetAttributeValue(currentCancel, new XmlName("fy"), 1);
+			double fx = GetAttributeValue(currentCancel, new XmlName("fx"), cx);
+			double fy = GetAttributeValue(currentCancel, new XmlName("fy"), cy);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -495,8 +494,9 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				cx = previousManager.Left + previousManager.Width * cx;
 				cy = previousManager.Top + previousManager.Height * cy;
-				r = previousManager.Left + previousManager.Width * r;
-				fx = previousManager.Top + previousManager.Height * fx;
+				r = previousManager.Width * r;
+				fx = previousManager.Left + previousManager.Width * fx;
+				fy = previousManager.Top + previousManager.Height * fy;
 			}
 
 			PdfFunction func = SortOutline(currentCancel);
@@ -648,9 +648,9 @@ namespace Mivoza.Pdf.NetStandard
 			if (lpDashVal.Length > 0)
 			{
 				List<double> dashList = new List<double>(8);
-				// Dash entries are separated by commas only; entries that do not parse, such as
-				// space-separated lists, are dropped.
-				string[] dashItems = lpDashVal.Split(new char[] { ',' });
+				// Dash entries are separated by commas and/or white space; entries that do not
+				// parse are dropped.
+				string[] dashItems = lpDashVal.Split(new char[] { ',', ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 				double dashIt = 0;
 
 				for (int j = 0; j < dashItems.Length; j++)
@@ -752,8 +752,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Parses a number with an optional unit and returns it in points (1/72 inch). Example:
 		/// "2.54cm" gives 72. The units px, pt and em are taken as 1:1. A trailing "%" only sets
-		/// the flag; the number itself is not divided. When parsing fails, TryParse sets result to
-		/// 0, so the default passed in is lost.
+		/// the flag; the number itself is not divided. When parsing fails, the default passed in
+		/// is returned.
 		/// </summary>
 		internal static double GetAttributeOpacityValue(string currentCancel, double previousManager, out bool activeNode)
 		{
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			bool parseSuccess = double.TryParse(currentCancel, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
 
-			return result * mult;
+			return parseSuccess ? result * mult : previousManager;
 		}
 
 		internal static double GetAttributeValue(XmlNode currentCancel, XmlName previousManager, double activeNode)
@@ -805,8 +805,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Returns the default only when the attribute is missing; a value that is present but
-		/// unparseable gives 0.
+		/// Returns the default when the attribute is missing or does not parse.
 		/// </summary>
 		internal static double GetAttributeValue(XmlNode currentCancel, XmlName previousManager, double activeNode, out bool namesInstance)
 		{

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Text.RegularExpressions;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.OptionalContent;
 using Mivoza.Pdf.Graphics.Operators;
 using Mivoza.Pdf.PdfFunctions;
@@ -265,6 +266,62 @@ namespace Mivoza.Pdf.Tests
 			AssertColor((0, 0, 255), saved.Pixel(198, 50), 16);
 			AssertColor((255, 255, 0), saved.Pixel(350, 50), 16);
 			AssertColor((0, 128, 0), saved.Pixel(350, 99), 24);
+		}
+
+		[Fact]
+		public void ShadingAndTilingPatternsLieInThePageCoordinates()
+		{
+			// A vertical gradient brush runs top to bottom over its rectangle, moved down 100 by a
+			// transform; a tiling cell starts at the page's top-left corner, upright.
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfAxialShading axial = new PdfAxialShading { StartColor = new PdfRgbColor(255, 0, 0), EndColor = new PdfRgbColor(0, 0, 255), StartPoint = new PdfPoint(0, 0), EndPoint = new PdfPoint(0, 200) };
+			page.Graphics.SaveGraphicsState();
+			page.Graphics.TranslateTransform(0, 100);
+			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(axial)))), 0, 0, 100, 200);
+			page.Graphics.RestoreGraphicsState();
+			PdfColoredTilingPattern tile = new PdfColoredTilingPattern(20, 20);
+			tile.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 160, 0)), 0, 0, 20, 5);
+			page.Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(tile))), 200, 100, 100, 200);
+
+			Saved saved = Save(document);
+			AssertColor((255, 0, 0), saved.Pixel(50, 101));
+			AssertColor((128, 0, 128), saved.Pixel(50, 200));
+			AssertColor((0, 0, 255), saved.Pixel(50, 298));
+			AssertColor((0, 160, 0), saved.Pixel(250, 102));
+			AssertColor(White, saved.Pixel(250, 110));
+		}
+
+		[Fact]
+		public void CopiesOfAPatternPenAndAParagraphKeepTheirPaint()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			PdfUncoloredTilingPattern stencil = new PdfUncoloredTilingPattern(10, 10);
+			stencil.Graphics.DrawRectangle(new PdfBrush(new PdfGrayColor(0)), 0, 0, 10, 10);
+			PdfPatternPen pen = new PdfPatternPen(new PdfPatternColor(new PdfPatternColorSpace(stencil)), 10) { UncoloredPatternPaintColor = new PdfRgbColor(255, 0, 0) };
+			page.Graphics.DrawLine(new PdfPatternPen(pen), 20, 20, 200, 20);
+			PdfFormattedParagraph paragraph = new PdfFormattedParagraph(new PdfFormattedTextBlock("Hello", new PdfStandardFont(PdfStandardFontFace.Helvetica, 20))) { BackgroundColor = new PdfBrush(new PdfRgbColor(255, 255, 0)) };
+			PdfFormattedContent content = new PdfFormattedContent();
+			content.Paragraphs.Add(new PdfFormattedParagraph(paragraph));
+			page.Graphics.DrawFormattedContent(content, 20, 50, 300, 100);
+
+			Saved saved = Save(document);
+			AssertColor((255, 0, 0), saved.Pixel(100, 20));
+			AssertColor((255, 255, 0), saved.Pixel(250, 55));
+		}
+
+		[Fact]
+		public void GS1BarcodesWithoutCheckSumAreDrawn()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			page.Graphics.DrawBarcode(new PdfSscc18Barcode { Data = "12345678901234567", EnableCheckSum = false }, 20, 20);
+			page.Graphics.DrawBarcode(new PdfEan128Barcode { Data = "12345678", ApplicationIdentifier = "10", EnableCheckSum = false }, 20, 120);
+
+			Saved saved = Save(document);
+			Assert.Contains(Enumerable.Range(20, 100), x => saved.Pixel(x, 40) == (0, 0, 0));
+			Assert.Contains(Enumerable.Range(20, 100), x => saved.Pixel(x, 140) == (0, 0, 0));
 		}
 
 		[Fact]

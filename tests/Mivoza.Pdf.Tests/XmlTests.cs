@@ -97,6 +97,66 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void SvgGradientsRunAsTheSvgDescribes()
+        {
+            // Vertical linear, linear with the default y2 (horizontal), radial in objectBoundingBox
+            // units with the default centre and focus.
+            string stops = "<stop offset='0' stop-color='#ff0000'/><stop offset='1' stop-color='#0000ff'/>";
+            string text =
+                "<svg xmlns='http://www.w3.org/2000/svg' width='400' height='200'><defs>" +
+                "<linearGradient id='v' x2='0' y2='1'>" + stops + "</linearGradient><linearGradient id='h'>" + stops + "</linearGradient>" +
+                "<radialGradient id='r'>" + stops + "</radialGradient></defs>" +
+                "<rect width='100' height='200' fill='url(#v)'/><rect x='120' width='100' height='200' fill='url(#h)'/>" +
+                "<rect x='240' y='50' width='100' height='100' fill='url(#r)'/></svg>";
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfSvgDrawing svg = Svg(text);
+            svg.RenderSvgDrawing();
+            document.Pages.Add().Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            var pixel = Render(output.ToArray());
+            var top = pixel(50, 2); var bottom = pixel(50, 197);
+            Assert.True(top.R > 230 && bottom.B > 230, "vertical " + top + " " + bottom);
+            var left = pixel(122, 100); var right = pixel(217, 100);
+            Assert.True(left.R > 230 && right.B > 230 && pixel(170, 5) == pixel(170, 195), "horizontal " + left + " " + right);
+            var centre = pixel(290, 100); var edge = pixel(290, 52);
+            Assert.True(centre.R > 240 && edge.B > 220 && pixel(242, 52).B > 240, "radial " + centre + " " + edge);
+        }
+
+        [Fact]
+        public void SvgAttributesInTheirOtherValidFormsAreRead()
+        {
+            // Dash array with spaces, an unparseable fill-opacity (default 1), polyline points with
+            // spaces only, a zero-radius relative arc, an image file with an upper-case extension.
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            string png = Path.Combine(dir, "R.PNG");
+            Process.Start("convert", "-size 20x20 xc:#ff0000 " + png).WaitForExit();
+            string text =
+                "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='300' height='100'>" +
+                "<line x1='0' y1='40' x2='200' y2='40' stroke='#000000' stroke-width='4' stroke-dasharray='10 10'/>" +
+                "<path d='M 0 60 h 100 v 40 h -100 z' fill='#0000ff' fill-opacity='bad'/>" +
+                "<polyline points='120 60 200 60 200 100 120 100' fill='#00ff00'/>" +
+                "<path d='M 220 60 a 0 0 0 0 1 80 0 l 0 40 l -80 0 z' fill='#ff00ff'/>" +
+                "<image width='20' height='20' xlink:href='" + png + "'/></svg>";
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfSvgDrawing svg = Svg(text);
+            svg.RenderSvgDrawing();
+            document.Pages.Add().Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            Directory.Delete(dir, true);
+
+            var pixel = Render(output.ToArray());
+            int black = Enumerable.Range(0, 200).Count(x => pixel(x, 40) == (0, 0, 0));
+            Assert.InRange(black, 80, 120);
+            Assert.Equal((0, 0, 255), pixel(50, 80));
+            Assert.Equal((0, 255, 0), pixel(160, 80));
+            Assert.Equal((255, 0, 255), pixel(260, 80));
+            Assert.Equal((255, 0, 0), pixel(10, 10));
+        }
+
+        [Fact]
         public void XmpTitleAndAuthorAreReadBackAfterLoading()
         {
             PdfFixedDocument document = new PdfFixedDocument();
