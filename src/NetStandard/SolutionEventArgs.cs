@@ -249,8 +249,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         currentStartY = currentStartY + multiLineHeight;
 
-                        if (i > 0)
-                            lineHeight = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                        lineHeight = appearance.Font.TestFile + layout.LineSpacingAdjustment;
                     }
                 }
             }

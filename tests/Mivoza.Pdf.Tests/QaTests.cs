@@ -55,14 +55,17 @@ namespace Mivoza.Pdf.Tests
             Assert.Same(document.Pages[2], destination.Page);
         }
 
-        [Fact]
-        public void TopAlignedStringKeepsOnlyTheLinesThatFitWithTheirSpacing()
+        [Theory]
+        [InlineData(PdfStringVerticalAlign.Top, 45)]
+        [InlineData(PdfStringVerticalAlign.Middle, 40)]
+        public void AlignedStringKeepsOnlyTheLinesThatFitWithTheirSpacing(PdfStringVerticalAlign align, double height)
         {
-            // 10 pt lines (about 11.5 high) with 10 points more from the second line on: the
-            // third would end at about 54, past the 45 point box.
+            // 10 pt lines (about 11.5 high) with 10 points more from the second line on: at the
+            // top the third would end at about 54, past the 45 point box; in the middle of a 40
+            // point box the first starts above it and the third would end below it.
             PdfFixedDocument document = new PdfFixedDocument();
             PdfStringAppearanceOptions appearance = new PdfStringAppearanceOptions(new PdfStandardFont(PdfStandardFontFace.Helvetica, 10), null, new PdfBrush(new PdfRgbColor()));
-            PdfStringLayoutOptions layout = new PdfStringLayoutOptions { X = 50, Y = 50, Width = 200, Height = 45, VerticalAlign = PdfStringVerticalAlign.Top, LineSpacingAdjustment = 10 };
+            PdfStringLayoutOptions layout = new PdfStringLayoutOptions { X = 50, Y = 50, Width = 200, Height = height, VerticalAlign = align, LineSpacingAdjustment = 10 };
             document.Pages.Add().Graphics.DrawString("Line one\nLine two\nLine three", appearance, layout);
             string pdf = Path.Combine(Path.GetTempPath(), "mivoza-qa-" + Guid.NewGuid().ToString("N") + ".pdf");
             document.Save(pdf);
