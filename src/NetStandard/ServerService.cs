@@ -438,15 +438,25 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
+		/// A gradient coordinate; a percentage is brought into 0..1, as stop offsets are.
+		/// </summary>
+		private static double GetGradientValue(XmlNode gradient, string name, double defaultValue)
+		{
+			bool isPerc;
+			double value = GetAttributeValue(gradient, new XmlName(name), defaultValue, out isPerc);
+			return isPerc ? value / 100 : value;
+		}
+
+		/// <summary>
 		/// Defaults run from (0,0) to (1,0), horizontal as in SVG. In objectBoundingBox units they are
 		/// mapped into the rectangle. Example: Left 10, Width 100 and x2 = 1 give x2 = 110.
 		/// </summary>
 		private static PdfColor EditEditor(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
-			double x1 = GetAttributeValue(currentCancel, new XmlName("x1"), 0);
-			double y1 = GetAttributeValue(currentCancel, new XmlName("y1"), 0);
-			double x2 = GetAttributeValue(currentCancel, new XmlName("x2"), 1);
-			double y2 = GetAttributeValue(currentCancel, new XmlName("y2"), 0);
+			double x1 = GetGradientValue(currentCancel, "x1", 0);
+			double y1 = GetGradientValue(currentCancel, "y1", 0);
+			double x2 = GetGradientValue(currentCancel, "x2", 1);
+			double y2 = GetGradientValue(currentCancel, "y2", 0);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -480,11 +490,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static PdfColor HidePane(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
-			double cx = GetAttributeValue(currentCancel, new XmlName("cx"), .5);
-			double cy = GetAttributeValue(currentCancel, new XmlName("cy"), .5);
-			double r = GetAttributeValue(currentCancel, new XmlName("r"), .5);
-			double fx = GetAttributeValue(currentCancel, new XmlName("fx"), cx);
-			double fy = GetAttributeValue(currentCancel, new XmlName("fy"), cy);
+			double cx = GetGradientValue(currentCancel, "cx", .5);
+			double cy = GetGradientValue(currentCancel, "cy", .5);
+			double r = GetGradientValue(currentCancel, "r", .5);
+			double fx = GetGradientValue(currentCancel, "fx", cx);
+			double fy = GetGradientValue(currentCancel, "fy", cy);
 
 			string gradUnit = "objectBoundingBox";
 			if (!currentCancel.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradUnit))
@@ -746,7 +756,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			bool unused;
 
-			return GetAttributeOpacityValue(currentCancel, 0, out unused);
+			return GetAttributeOpacityValue(currentCancel, previousManager, out unused);
 		}
 
 		/// <summary>

@@ -99,12 +99,12 @@ namespace Mivoza.Pdf.Tests
         [Fact]
         public void SvgGradientsRunAsTheSvgDescribes()
         {
-            // Vertical linear, linear with the default y2 (horizontal), radial in objectBoundingBox
-            // units with the default centre and focus.
+            // Vertical linear (y2 as a percentage), linear with the default y2 (horizontal), radial
+            // in objectBoundingBox units with the default centre and focus.
             string stops = "<stop offset='0' stop-color='#ff0000'/><stop offset='1' stop-color='#0000ff'/>";
             string text =
                 "<svg xmlns='http://www.w3.org/2000/svg' width='400' height='200'><defs>" +
-                "<linearGradient id='v' x2='0' y2='1'>" + stops + "</linearGradient><linearGradient id='h'>" + stops + "</linearGradient>" +
+                "<linearGradient id='v' x2='0' y2='100%'>" + stops + "</linearGradient><linearGradient id='h'>" + stops + "</linearGradient>" +
                 "<radialGradient id='r'>" + stops + "</radialGradient></defs>" +
                 "<rect width='100' height='200' fill='url(#v)'/><rect x='120' width='100' height='200' fill='url(#h)'/>" +
                 "<rect x='240' y='50' width='100' height='100' fill='url(#r)'/></svg>";
@@ -127,8 +127,9 @@ namespace Mivoza.Pdf.Tests
         [Fact]
         public void SvgAttributesInTheirOtherValidFormsAreRead()
         {
-            // Dash array with spaces, an unparseable fill-opacity (default 1), polyline points with
-            // spaces only, a zero-radius relative arc, an image file with an upper-case extension.
+            // Dash array with spaces, an unparseable fill-opacity and stroke-width (default 1),
+            // polyline points with spaces only, a zero-radius relative arc, an image file with an
+            // upper-case extension.
             string dir = Directory.CreateTempSubdirectory().FullName;
             string png = Path.Combine(dir, "R.PNG");
             Process.Start("convert", "-size 20x20 xc:#ff0000 " + png).WaitForExit();
@@ -138,6 +139,7 @@ namespace Mivoza.Pdf.Tests
                 "<path d='M 0 60 h 100 v 40 h -100 z' fill='#0000ff' fill-opacity='bad'/>" +
                 "<polyline points='120 60 200 60 200 100 120 100' fill='#00ff00'/>" +
                 "<path d='M 220 60 a 0 0 0 0 1 80 0 l 0 40 l -80 0 z' fill='#ff00ff'/>" +
+                "<line x1='220' y1='30' x2='300' y2='30' stroke='#000000' stroke-width='bad'/>" +
                 "<image width='20' height='20' xlink:href='" + png + "'/></svg>";
             PdfFixedDocument document = new PdfFixedDocument();
             PdfSvgDrawing svg = Svg(text);
@@ -153,6 +155,7 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal((0, 0, 255), pixel(50, 80));
             Assert.Equal((0, 255, 0), pixel(160, 80));
             Assert.Equal((255, 0, 255), pixel(260, 80));
+            Assert.True(Math.Min(pixel(260, 29).R, pixel(260, 30).R) < 128);
             Assert.Equal((255, 0, 0), pixel(10, 10));
         }
 
