@@ -1614,6 +1614,14 @@ namespace Mivoza.Pdf
             {
                 m_structTreeRoot = new PdfStructureTree(structTreeDict, this);
                 m_structTreeRoot.OwnerDocument = this;
+                // New marked content on a loaded page takes the MCIDs after those its parent tree
+                // entry already holds, so the two never share an identifier.
+                for (int i = 0; m_pages != null && m_structTreeRoot.ParentTree != null && i < m_pages.Count; i++)
+                {
+                    PdfCosArray marked = m_structTreeRoot.ParentTree.DeployIcon(m_pages[i].StructParentID) as PdfCosArray;
+                    if (marked != null && m_pages[i].Graphics != null)
+                        m_pages[i].Graphics.DeployIcon = marked.Length;
+                }
             }
 
             PdfCosDictionary dssDict = pdfFile.PdfCatalog[PdfNames.DSS] as PdfCosDictionary;

@@ -314,9 +314,12 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
 
                 PdfCosArray newAnnotsArray = this.parentTree.DeployIcon(structId) as PdfCosArray;
+                // An array already in the tree is filled in place; only a new one is added, so
+                // the key is not listed twice.
                 if (newAnnotsArray == null)
                 {
                     newAnnotsArray = new PdfCosArray();
+                    this.parentTree.ReduceStream(structId, newAnnotsArray);
                 }
 
                 // The array holds pairs of index and object, so it is read two at a time; an odd
@@ -326,8 +329,6 @@ namespace Mivoza.Pdf.LogicalStructure
                     PdfCosNumber index = annotsArray[i] as PdfCosNumber;
                     newAnnotsArray.UnregisterDomain((int)index.Value, annotsArray[i + 1], true);
                 }
-
-                this.parentTree.ReduceStream(structId, newAnnotsArray);
             }
 
             PdfCosDictionary resDict = dictionary[PdfNames.Resources] as PdfCosDictionary;

@@ -198,6 +198,8 @@ namespace Mivoza.Pdf.Tests
 
             string qdf = Qpdf(Save(loaded), false);
             Assert.Equal(2, qdf.Split("/Document <</MCID").Length - 1);
+            Assert.Contains("/Document <</MCID 1 >> BDC", qdf);
+            Assert.Matches(@"/Nums \[\s*0\s*\[\s*(\d+) 0 R\s*\1 0 R\s*\]\s*\]", qdf);
             Assert.Matches(@"/Names \[\s*\(id1\)\s*\d+ 0 R\s*\]", qdf);
         }
 
