@@ -22,6 +22,18 @@ namespace Mivoza.Pdf.Tests
             return new PdfSvgDrawing(new MemoryStream(Encoding.UTF8.GetBytes(text)));
         }
 
+        // Draws the SVG at its own size on a new page and renders it.
+        static Func<int, int, (int R, int G, int B)> RenderSvg(string text)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfSvgDrawing svg = Svg(text);
+            svg.RenderSvgDrawing();
+            document.Pages.Add().Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            return Render(output.ToArray());
+        }
+
         // Renders page 1 at 72 dpi (1 point = 1 pixel) and returns a pixel reader.
         static Func<int, int, (int R, int G, int B)> Render(byte[] pdf)
         {
@@ -53,15 +65,7 @@ namespace Mivoza.Pdf.Tests
         [Fact]
         public void SvgShapesAreDrawnInPlace()
         {
-            PdfFixedDocument document = new PdfFixedDocument();
-            PdfPage page = document.Pages.Add();
-            PdfSvgDrawing svg = Svg(Shapes);
-            svg.RenderSvgDrawing();
-            page.Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
-            MemoryStream output = new MemoryStream();
-            document.Save(output);
-
-            var pixel = Render(output.ToArray());
+            var pixel = RenderSvg(Shapes);
             Assert.Equal((255, 0, 0), pixel(40, 30));       // rect
             Assert.Equal((0, 0, 255), pixel(150, 40));      // circle
             Assert.Equal((0, 255, 0), pixel(40, 130));      // path
@@ -108,14 +112,7 @@ namespace Mivoza.Pdf.Tests
                 "<radialGradient id='r'>" + stops + "</radialGradient></defs>" +
                 "<rect width='100' height='200' fill='url(#v)'/><rect x='120' width='100' height='200' fill='url(#h)'/>" +
                 "<rect x='240' y='50' width='100' height='100' fill='url(#r)'/></svg>";
-            PdfFixedDocument document = new PdfFixedDocument();
-            PdfSvgDrawing svg = Svg(text);
-            svg.RenderSvgDrawing();
-            document.Pages.Add().Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
-            MemoryStream output = new MemoryStream();
-            document.Save(output);
-
-            var pixel = Render(output.ToArray());
+            var pixel = RenderSvg(text);
             var top = pixel(50, 2); var bottom = pixel(50, 197);
             Assert.True(top.R > 230 && bottom.B > 230, "vertical " + top + " " + bottom);
             var left = pixel(122, 100); var right = pixel(217, 100);
@@ -141,15 +138,8 @@ namespace Mivoza.Pdf.Tests
                 "<path d='M 220 60 a 0 0 0 0 1 80 0 l 0 40 l -80 0 z' fill='#ff00ff'/>" +
                 "<line x1='220' y1='30' x2='300' y2='30' stroke='#000000' stroke-width='bad'/>" +
                 "<image width='20' height='20' xlink:href='" + png + "'/></svg>";
-            PdfFixedDocument document = new PdfFixedDocument();
-            PdfSvgDrawing svg = Svg(text);
-            svg.RenderSvgDrawing();
-            document.Pages.Add().Graphics.DrawFormXObject(svg, 0, 0, svg.Width, svg.Height);
-            MemoryStream output = new MemoryStream();
-            document.Save(output);
+            var pixel = RenderSvg(text);
             Directory.Delete(dir, true);
-
-            var pixel = Render(output.ToArray());
             int black = Enumerable.Range(0, 200).Count(x => pixel(x, 40) == (0, 0, 0));
             Assert.InRange(black, 80, 120);
             Assert.Equal((0, 0, 255), pixel(50, 80));
