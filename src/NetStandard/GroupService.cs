@@ -4,7 +4,8 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Reads the size and the number of components of a JPEG 2000 image from its header, either
-    /// a JP2 file (image header box) or a bare codestream (SIZ marker segment).
+    /// a JP2 file (image header box, less the opacity channels of the channel definition box) or a
+    /// bare codestream (SIZ marker segment).
     /// </summary>
     internal class GroupService
     {
@@ -62,13 +63,31 @@ namespace Mivoza.Pdf.NetStandard
                     height = (int)reader.SaveIcon();
                     width = (int)reader.SaveIcon();
                     components = reader.ProcessQueue();
-                    return;
+                }
+                else if (type == 0x63646566)
+                {
+                    // 'cdef': channels of opacity (type 1, or 2 premultiplied) are no colour
+                    // components.
+                    for (int n = reader.ProcessQueue(); n > 0; n--)
+                    {
+                        reader.ReplaceDeployment(2);
+                        int kind = reader.ProcessQueue();
+                        reader.ReplaceDeployment(2);
+                        if (kind == 1 || kind == 2)
+                        {
+                            components--;
+                        }
+                    }
                 }
                 if (length < 8)
                 {
                     break;
                 }
                 stream.Seek(start + length, SeekOrigin.Begin);
+            }
+            if (components > 0)
+            {
+                return;
             }
             throw new InvalidDataException("Missing image header in JPEG 2000 file.");
         }

@@ -277,11 +277,15 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(new[] { "image", "smask" }, images.Select(row => row[2]).ToArray());
         }
 
-        [Fact]
-        public void Jpeg2000ImageIsExtractedWithItsPixels()
+        // A transparent source gives a JP2 file with an alpha channel besides the colour ones.
+        [Theory]
+        [InlineData("red", "blue", "rgb(10,200,30)")]
+        [InlineData("none", "blue", "rgb(10,200,30)")]
+        [InlineData("none", "gray40", "gray80")]
+        public void Jpeg2000ImageIsExtractedWithItsPixels(string background, string fill, string fill2)
         {
             string source = TempFile(".png");
-            Run("convert", "-size 6x4 xc:red -fill blue -draw \"point 1,1\" -fill \"rgb(10,200,30)\" -draw \"point 4,2\" -depth 8 " + source);
+            Run("convert", "-size 6x4 xc:" + background + " -fill " + fill + " -draw \"point 1,1\" -fill \"" + fill2 + "\" -draw \"point 4,2\" -depth 8 " + source);
             PdfJpeg2000Image image = new PdfJpeg2000Image(MakeImage(source, ".jp2"));
             PdfFixedDocument document = new PdfFixedDocument(File.OpenRead(Save(graphics => graphics.DrawImage(image, 10, 10, 60, 40))));
 
@@ -292,7 +296,7 @@ namespace Mivoza.Pdf.Tests
                 extracted.Save(stream, PdfVisualImageSaveFormat.Png);
             }
 
-            Assert.Equal(Run("convert", source + " -depth 8 txt:-"), Run("convert", png + " -depth 8 txt:-"));
+            Assert.Equal(Run("convert", source + " -alpha off -depth 8 txt:-"), Run("convert", png + " -depth 8 txt:-"));
         }
 
         [Theory]
