@@ -1,15 +1,14 @@
 using System;
 using System.IO;
 using OpenJpeg;
-using OpenJpeg.Internal;
 
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// JPXDecode filter; the JPEG 2000 decoding itself is done by OpenJpeg of the
 	/// PdfPig.Filters.Jpx.OpenJpeg package (the codec of the first commit belongs to another product
-	/// and is kept out). The decoded colour samples are written interleaved, 8 bits each, and the
-	/// image width and height are given back to the caller.
+	/// and is kept out). The decoded samples are written interleaved, 8 bits each, and the image
+	/// width and height are given back to the caller.
 	/// </summary>
 	internal class TextFileSet
 	{
@@ -31,17 +30,14 @@ namespace Mivoza.Pdf.NetStandard
 
 			width = image.Width;
 			height = image.Height;
-			// Opacity channels (of the channel definition box) are left out: PDF takes the colour
-			// components only.
-			ImageComp[] components = Array.FindAll(image.Components, component => !component.IsAlpha);
-			int count = components.Length;
+			int count = image.NumberOfComponents;
 			byte[] row = new byte[width * count];
 			for (int y = 0; y < height; y++)
 			{
 				for (int c = 0; c < count; c++)
 				{
-					int[] data = components[c].Data;
-					int max = (1 << components[c].Prec) - 1;
+					int[] data = image.Components[c].Data;
+					int max = (1 << image.Components[c].Prec) - 1;
 					for (int x = 0; x < width; x++)
 					{
 						row[x * count + c] = (byte)(data[y * width + x] * 255 / max);

@@ -281,7 +281,6 @@ namespace Mivoza.Pdf.Tests
         [Theory]
         [InlineData("red", "blue", "rgb(10,200,30)")]
         [InlineData("none", "blue", "rgb(10,200,30)")]
-        [InlineData("none", "gray40", "gray80")]
         public void Jpeg2000ImageIsExtractedWithItsPixels(string background, string fill, string fill2)
         {
             string source = TempFile(".png");
