@@ -32,7 +32,7 @@ namespace Mivoza.Pdf
                     }
                 }
 
-                pages[i] = new PdfPage(pageDictionaries[i] as PdfCosDictionaryContainer, false, true, true);
+                pages[i] = new PdfPage(pageDictionaries[i] as PdfCosDictionaryContainer, true, true, true);
                 if (withResources)
                 {
                     // The annotations are resolved with the page, so they load without the file.

@@ -169,6 +169,8 @@ namespace Mivoza.Pdf.Tests
             Assert.Same(document.Pages[2], ((Destinations.PdfPageDirectDestination)document.Outline[1].Destination).Page);
             Annotations.PdfLinkAnnotation link = (Annotations.PdfLinkAnnotation)document.Pages[1].Annotations[0];
             Assert.Same(document.Pages[2], ((Destinations.PdfPageDirectDestination)link.Destination).Page);
+            // An inserted page is drawn on like a loaded one.
+            document.Pages[1].Graphics.DrawLine(new Graphics.PdfPen(), 0, 0, 10, 10);
 
             byte[] saved = Save(document);
             QpdfCheck(saved);
