@@ -429,7 +429,10 @@ namespace Mivoza.Pdf.Transforms
                 // Only 8-bit samples are converted; an image at any other depth is left as it is.
                 if (intermediateImage.BitsPerComponent == 8)
                 {
+                    // The new stream does not carry the old entries, so the soft mask is set again.
+                    PdfCosObject smask = inputStream[PdfNames.SMask];
                     inputStream = CreateGrayImageStream(intermediateImage, saveAsResourceCommand);
+                    inputStream[PdfNames.SMask] = smask;
                 }
             }
 

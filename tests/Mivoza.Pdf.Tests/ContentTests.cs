@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void TransformsLeaveImagesNotAt8BitsAndA1BitImageSavesAsAReadableTiff()
+        public void TransformsKeepSoftMasksLeaveImagesNotAt8BitsAndA1BitImageSavesAsAReadableTiff()
         {
             foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToGrayTransform(), new PdfConvertToCmykTransform() })
             {
@@ -167,8 +167,12 @@ namespace Mivoza.Pdf.Tests
                 image.BitsPerComponent = 4;
                 image.ColorSpace = new PdfRgbColorSpace();
                 document.Pages.Add().Graphics.DrawImage(image, 100, 100, 200, 100);
+                // A black 8-bit image under a soft mask that hides it.
+                PdfRawImage hidden = new PdfRawImage(new MemoryStream(new byte[3])) { Width = 1, Height = 1, BitsPerComponent = 8, ColorSpace = new PdfRgbColorSpace() };
+                hidden.Mask = new PdfSoftMask(new PdfRawImage(new MemoryStream(new byte[1])) { Width = 1, Height = 1, BitsPerComponent = 8, ColorSpace = new PdfGrayColorSpace() });
+                document.Pages[0].Graphics.DrawImage(hidden, 100, 300, 100, 100);
                 new PdfPageTransformer(document.Pages[0]).ApplyTransform(transform);
-                Assert.Equal(new[] { "255,0,0", "0,0,255" }, Colours(document, 150, 150, 250, 150));
+                Assert.Equal(new[] { "255,0,0", "0,0,255", "255,255,255" }, Colours(document, 150, 150, 250, 150, 150, 350));
             }
 
             PdfFixedDocument bilevel = new PdfFixedDocument();
