@@ -441,6 +441,7 @@ namespace Mivoza.Pdf.NetStandard{
             }
 
             this.manager.windowDisposed = this.manager.addressPosition;
+            this.manager.SaveIcon();
             return true;
         }
 

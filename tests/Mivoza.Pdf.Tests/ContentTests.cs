@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void TransformsKeepSoftMasksLeaveImagesNotAt8BitsAndA1BitImageSavesAsAReadableTiff()
+        public void TransformsKeepSoftMasksLeaveImagesNotAt8BitsAndTiffSavesAreReadable()
         {
             foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToGrayTransform(), new PdfConvertToCmykTransform() })
             {
@@ -175,21 +175,25 @@ namespace Mivoza.Pdf.Tests
                 Assert.Equal(new[] { "255,0,0", "0,0,255", "255,255,255" }, Colours(document, 150, 150, 250, 150, 150, 350));
             }
 
-            PdfFixedDocument bilevel = new PdfFixedDocument();
-            PdfRawImage checks = new PdfRawImage(new MemoryStream(new byte[] { 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55 }));
-            checks.Width = 8;
-            checks.Height = 8;
-            checks.BitsPerComponent = 1;
-            checks.ColorSpace = new PdfGrayColorSpace();
-            bilevel.Pages.Add().Graphics.DrawImage(checks, 100, 100, 80, 80);
-            PdfVisualImage visual = Assert.Single(new PdfContentExtractor(bilevel.Pages[0]).ExtractImages(true));
-            string tiff = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".tif");
-            using (FileStream file = File.Create(tiff))
+            // A 1-bit image (CCITT data) and an 8-bit one (LZW) each save as a readable TIFF.
+            string MeanOfTiff(PdfRawImage image, PdfVisualImageSaveFormat format)
             {
-                visual.Save(file, PdfVisualImageSaveFormat.TiffZipCompressed);
+                PdfFixedDocument source = new PdfFixedDocument();
+                source.Pages.Add().Graphics.DrawImage(image, 100, 100, 80, 80);
+                PdfVisualImage visual = Assert.Single(new PdfContentExtractor(source.Pages[0]).ExtractImages(true));
+                string tiff = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".tif");
+                using (FileStream file = File.Create(tiff))
+                {
+                    visual.Save(file, format);
+                }
+                string mean = Run("convert", tiff + " -format %[fx:mean] info:");
+                File.Delete(tiff);
+                return mean;
             }
-            Assert.Equal("0.5", Run("convert", tiff + " -format %[fx:mean] info:"));
-            File.Delete(tiff);
+            PdfRawImage checks = new PdfRawImage(new MemoryStream(new byte[] { 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55, 0xAA, 0x55 })) { Width = 8, Height = 8, BitsPerComponent = 1, ColorSpace = new PdfGrayColorSpace() };
+            Assert.Equal("0.5", MeanOfTiff(checks, PdfVisualImageSaveFormat.TiffZipCompressed));
+            PdfRawImage halves = new PdfRawImage(new MemoryStream(new byte[] { 0, 255 })) { Width = 2, Height = 1, BitsPerComponent = 8, ColorSpace = new PdfGrayColorSpace() };
+            Assert.Equal("0.5", MeanOfTiff(halves, PdfVisualImageSaveFormat.TiffLzwCompressed));
         }
 
         private static void PdfContentStreamOperatorTypes(PdfContentExtractor extractor, out bool rgb)
