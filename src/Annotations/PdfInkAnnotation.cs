@@ -378,14 +378,14 @@ override void OpenBuilder()
                 case 270:
                     width = rect.Height;
                     height = rect.Width;
-                    // With width and height swapped, scalex is Width/Height and scaley is
-                    // Height/Width. For a 100 x 50 rectangle that gives scalex 2 and scaley 0.5.
-                    double scalex = rect.Width / width;
-                    double scaley = rect.Height / height;
-
-                    FileHelper.ProcessQueue(stream.InternalStream, new double[] { scaley, 0, 0, scalex });
-                    FileHelper.BatchBuildStream(stream.InternalStream, "0 0 cm\n");
                     break;
+            }
+            // The points are in page space, so on a turned annotation the content first undoes
+            // the form Matrix (the turn back, about the rectangle) and the points land where they are.
+            if (endAngle != 0)
+            {
+                FileHelper.ProcessQueue(stream.InternalStream, WindowScope.ReduceStream(new double[] { 0, 0, rect.Width, rect.Height }, 360 - endAngle));
+                FileHelper.BatchBuildStream(stream.InternalStream, "cm\n");
             }
             double[] BBox = new double[] { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(BBox);

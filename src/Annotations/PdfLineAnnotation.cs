@@ -524,12 +524,13 @@ namespace Mivoza.Pdf.Annotations
 			{
 				w = rect.Height;
 				h = rect.Width;
-
-				double scaleX = rect.Width / w;
-				double scaleY = rect.Height / h;
-
-				FileHelper.ProcessQueue(appearanceStream.InternalStream, new double[]{scaleY, 0, 0, scaleX});
-				FileHelper.BatchBuildStream(appearanceStream.InternalStream, "0 0 cm\n");
+			}
+			// The points are in page space, so on a turned annotation the content first undoes
+			// the form Matrix (the turn back, about the rectangle) and the points land where they are.
+			if (rotation != 0)
+			{
+				FileHelper.ProcessQueue(appearanceStream.InternalStream, WindowScope.ReduceStream(new double[] { 0, 0, rect.Width, rect.Height }, 360 - rotation));
+				FileHelper.BatchBuildStream(appearanceStream.InternalStream, "cm\n");
 			}
 
 			double[] bbox = { 0, 0, w, h };

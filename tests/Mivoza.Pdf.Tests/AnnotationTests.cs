@@ -95,5 +95,30 @@ namespace Mivoza.Pdf.Tests
             File.Delete(path);
             Assert.Contains("/OverlayAppearance Do", qdf);
         }
+
+        [Fact]
+        public void LineAnnotationOnATurnedPageIsDrawnWhereItsPointsAre()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Rotation = 90;
+            PdfLineAnnotation line = new PdfLineAnnotation();
+            page.Annotations.Add(line);
+            line.StartPoint = new PdfPoint(100, 300);
+            line.EndPoint = new PdfPoint(300, 400);
+            line.LineColor = new PdfRgbColor(0, 0, 0);
+            line.LineWidth = 6;
+
+            // Rendered at 72 dpi in gray: the turned page is 792 x 612, one byte a pixel, top-left first.
+            string path = Path.Combine(Path.GetTempPath(), "turned-" + Guid.NewGuid().ToString("N"));
+            document.Save(path + ".pdf");
+            Process.Start("pdftoppm", "-r 72 -gray -singlefile " + path + ".pdf " + path).WaitForExit();
+            byte[] pgm = File.ReadAllBytes(path + ".pgm");
+            File.Delete(path + ".pdf");
+            File.Delete(path + ".pgm");
+            int start = pgm.Length - 792 * 612;
+            Assert.True(pgm[start + 325 * 792 + 150] < 100);
+            Assert.True(pgm[start + 380 * 792 + 150] > 200);
+        }
     }
 }
