@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf
 {
@@ -20,40 +21,12 @@ namespace Mivoza.Pdf
             PdfCosDictionary namesDictionary = catalog[PdfNames.Names] as PdfCosDictionary;
             PdfCosDictionary root = namesDictionary != null ? namesDictionary[PdfNames.EmbeddedFiles] as PdfCosDictionary : null;
 
-            // Nodes are compared by reference, so a tree whose /Kids point back is walked once.
-            List<PdfCosDictionary> visited = new List<PdfCosDictionary>();
-            Stack<PdfCosDictionary> pending = new Stack<PdfCosDictionary>();
-            pending.Push(root);
-            while (pending.Count > 0)
+            foreach (KeyValuePair<PdfCosString, PdfCosObject> pair in PcitureResolver.EnumeratePairs(root))
             {
-                PdfCosDictionary current = pending.Pop();
-                if (current == null || visited.Exists(v => ReferenceEquals(v, current)))
+                PdfCosDictionary fileSpecification = pair.Value as PdfCosDictionary;
+                if (fileSpecification != null)
                 {
-                    continue;
-                }
-                visited.Add(current);
-
-                PdfCosArray names = current[PdfNames.Names] as PdfCosArray;
-                if (names != null)
-                {
-                    for (int i = 0; i + 1 < names.Length; i += 2)
-                    {
-                        PdfCosString name = names[i] as PdfCosString;
-                        PdfCosDictionary fileSpecification = names[i + 1] as PdfCosDictionary;
-                        if (name != null && fileSpecification != null)
-                        {
-                            base.InsertItem(Count, new PdfDocumentFileAttachment(name, fileSpecification));
-                        }
-                    }
-                }
-
-                PdfCosArray kids = current[PdfNames.Kids] as PdfCosArray;
-                if (kids != null)
-                {
-                    for (int i = kids.Length - 1; i >= 0; i--)
-                    {
-                        pending.Push(kids[i] as PdfCosDictionary);
-                    }
+                    base.InsertItem(Count, new PdfDocumentFileAttachment(pair.Key, fileSpecification));
                 }
             }
         }

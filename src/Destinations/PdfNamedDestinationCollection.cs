@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Destinations
 {
@@ -35,9 +36,9 @@ namespace Mivoza.Pdf.Destinations
             if (namesDictionary != null)
             {
                 PdfCosDictionary root = namesDictionary[PdfNames.Dests] as PdfCosDictionary;
-                if (root != null)
+                foreach (KeyValuePair<PdfCosString, PdfCosObject> pair in PcitureResolver.EnumeratePairs(root))
                 {
-                    CollectNames(root, copyDestinations);
+                    AddLoaded(pair.Key, pair.Value, copyDestinations);
                 }
             }
 
@@ -47,46 +48,6 @@ namespace Mivoza.Pdf.Destinations
                 foreach (string key in dests.Keys)
                 {
                     AddLoaded(new PdfCosString(key.Substring(1)), dests[key], copyDestinations);
-                }
-            }
-        }
-
-        private void CollectNames(PdfCosDictionary node, bool copyDestinations)
-        {
-            // Nodes are compared by reference, so a tree whose /Kids point back is walked once.
-            List<PdfCosDictionary> visited = new List<PdfCosDictionary>();
-            Stack<PdfCosDictionary> pending = new Stack<PdfCosDictionary>();
-            pending.Push(node);
-
-            while (pending.Count > 0)
-            {
-                PdfCosDictionary current = pending.Pop();
-                if (current == null || visited.Exists(v => ReferenceEquals(v, current)))
-                {
-                    continue;
-                }
-                visited.Add(current);
-
-                PdfCosArray names = current[PdfNames.Names] as PdfCosArray;
-                if (names != null)
-                {
-                    for (int i = 0; i + 1 < names.Length; i += 2)
-                    {
-                        PdfCosString name = names[i] as PdfCosString;
-                        if (name != null)
-                        {
-                            AddLoaded(name, names[i + 1], copyDestinations);
-                        }
-                    }
-                }
-
-                PdfCosArray kids = current[PdfNames.Kids] as PdfCosArray;
-                if (kids != null)
-                {
-                    for (int i = kids.Length - 1; i >= 0; i--)
-                    {
-                        pending.Push(kids[i] as PdfCosDictionary);
-                    }
                 }
             }
         }

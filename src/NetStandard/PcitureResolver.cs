@@ -36,6 +36,48 @@ namespace Mivoza.Pdf.NetStandard
             this.nameTreeDictionary = nameTreeDictionary;
         }
 
+        /// <summary>
+        /// The key and value pairs of a loaded name tree, in key order of its leaves. Nodes are
+        /// compared by reference, so a tree whose /Kids point back is walked once.
+        /// </summary>
+        internal static IEnumerable<KeyValuePair<PdfCosString, PdfCosObject>> EnumeratePairs(PdfCosDictionary root)
+        {
+            List<PdfCosDictionary> visited = new List<PdfCosDictionary>();
+            Stack<PdfCosDictionary> pending = new Stack<PdfCosDictionary>();
+            pending.Push(root);
+            while (pending.Count > 0)
+            {
+                PdfCosDictionary current = pending.Pop();
+                if (current == null || visited.Exists(v => ReferenceEquals(v, current)))
+                {
+                    continue;
+                }
+                visited.Add(current);
+
+                PdfCosArray names = current[PdfNames.Names] as PdfCosArray;
+                if (names != null)
+                {
+                    for (int i = 0; i + 1 < names.Length; i += 2)
+                    {
+                        PdfCosString name = names[i] as PdfCosString;
+                        if (name != null)
+                        {
+                            yield return new KeyValuePair<PdfCosString, PdfCosObject>(name, names[i + 1]);
+                        }
+                    }
+                }
+
+                PdfCosArray kids = current[PdfNames.Kids] as PdfCosArray;
+                if (kids != null)
+                {
+                    for (int i = kids.Length - 1; i >= 0; i--)
+                    {
+                        pending.Push(kids[i] as PdfCosDictionary);
+                    }
+                }
+            }
+        }
+
         internal PdfCosDictionary BatchBuildStream
         {
             get
