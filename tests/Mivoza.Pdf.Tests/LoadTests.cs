@@ -150,6 +150,29 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(90, merged.Pages[3].Rotation);
         }
 
+        private static MemoryStream DocumentWithNames(string tag)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            document.NamedDestinations.Add(new Destinations.PdfNamedDestination { Name = tag + "-dest", Destination = new Destinations.PdfPageDirectDestination { Page = page } });
+            document.JavaScriptBlocks.Add(new PdfJavaScriptBlock("app.alert('" + tag + "');") { Name = tag + "-js" });
+            document.FileAttachments.Add(new PdfDocumentFileAttachment(tag + ".txt", Encoding.ASCII.GetBytes(tag)));
+            return new MemoryStream(Save(document));
+        }
+
+        [Fact]
+        public void MergedFileKeepsNamedDestinationsScriptsAndAttachmentsOfBoth()
+        {
+            MemoryStream output = new MemoryStream();
+            PdfMerger.MergeFiles(output, DocumentWithNames("a"), DocumentWithNames("b"));
+
+            PdfFixedDocument merged = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(2, merged.Pages.Count);
+            Assert.Equal(new[] { "a-dest", "b-dest" }, merged.NamedDestinations.Select(d => d.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "a-js", "b-js" }, merged.JavaScriptBlocks.Select(j => j.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "a.txt", "b.txt" }, merged.FileAttachments.Select(f => f.FileName).OrderBy(n => n));
+        }
+
         [Fact]
         public void InsertedFileLandsAtIndexWithLinksAndOutlinesFixed()
         {
@@ -175,6 +198,23 @@ namespace Mivoza.Pdf.Tests
             byte[] saved = Save(document);
             QpdfCheck(saved);
             Assert.Equal(4, new PdfFixedDocument(new MemoryStream(saved)).Pages.Count);
+        }
+
+        [Fact]
+        public void InsertedOutlineToANamedDestinationGoesToTheInsertedPage()
+        {
+            PdfFixedDocument source = new PdfFixedDocument();
+            source.Pages.Add();
+            PdfPage target = source.Pages.Add();
+            source.NamedDestinations.Add(new Destinations.PdfNamedDestination { Name = "second", Destination = new Destinations.PdfPageDirectDestination { Page = target } });
+            source.Outline.Add(new PdfOutlineItem { Title = "Second", Destination = new Destinations.PdfNamedDestination { Name = "second" } });
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.InsertFile(1, 0, new MemoryStream(Save(source)));
+
+            Destinations.PdfPageDirectDestination destination = Assert.IsType<Destinations.PdfPageDirectDestination>(document.Outline[0].Destination);
+            Assert.Same(document.Pages[2], destination.Page);
         }
 
         public static IEnumerable<object[]> Handlers()
