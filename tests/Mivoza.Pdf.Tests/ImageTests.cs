@@ -314,6 +314,21 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(expected, Run("zbarimg", "-q " + png).Trim());
         }
 
+        [Theory]
+        // The C check symbol of CODEAK0 is the ($) shift symbol (value 43).
+        [InlineData("code93", "CODEAK0", "CODE-93:CODEAK0")]
+        [InlineData("codabar", "31117013206375", "Codabar:A31117013206375B")]
+        public void LinearBarcodeWithShiftOrStopSymbolDecodes(string kind, string value, string expected)
+        {
+            Pdf1DBarcode barcode = kind == "code93" ? new PdfCode93Barcode() : new PdfCodabarBarcode();
+            barcode.Data = value;
+            barcode.XDimension = 2;
+
+            string png = Render(Save(graphics => graphics.DrawBarcode(barcode, 40, 40)));
+
+            Assert.Equal(expected, Run("zbarimg", "-q -Scodabar.enable " + png).Trim());
+        }
+
         [Fact]
         public void InvalidBarcodeDataIsRejected()
         {

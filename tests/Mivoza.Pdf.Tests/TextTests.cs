@@ -252,6 +252,23 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(30, PdfTextEngine.GetStringHeight(s, font, 60));
         }
 
+        [Theory]
+        [InlineData(PdfStringVerticalAlign.Top, 45)]
+        [InlineData(PdfStringVerticalAlign.Middle, 40)]
+        public void AlignedStringKeepsOnlyTheLinesThatFitWithTheirSpacing(PdfStringVerticalAlign align, double height)
+        {
+            // 10 pt lines (about 11.5 high) with 10 points more from the second line on: at the
+            // top the third would end at about 54, past the 45 point box; in the middle of a 40
+            // point box the first starts above it and the third would end below it.
+            var appearance = new PdfStringAppearanceOptions(new PdfStandardFont(PdfStandardFontFace.Helvetica, 10), null, new PdfBrush(new PdfRgbColor()));
+            var layout = new PdfStringLayoutOptions { X = 50, Y = 50, Width = 200, Height = height, VerticalAlign = align, LineSpacingAdjustment = 10 };
+            string pdf = SavePage(page => page.Graphics.DrawString("Line one\nLine two\nLine three", appearance, layout));
+
+            string text = Text(pdf);
+            Assert.Contains("Line two", text);
+            Assert.DoesNotContain("Line three", text);
+        }
+
         [Fact]
         public void FormattedParagraphWithTwoFontsAndColoursIsDrawn()
         {
