@@ -157,6 +157,45 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void RectilinearMeasureOfAViewportIsReadBack()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Viewports = new PdfViewportCollection();
+            page.Viewports.Add(new PdfViewport { Name = "Plan", Bounds = new PdfStandardRectangle(0, 0, 300, 300), Measure = new PdfRectilinearMeasure { ScaleRatio = "1 in = 10 ft" } });
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Save(document)));
+            PdfViewport viewport = Assert.Single(loaded.Pages[0].Viewports);
+            Assert.Equal("1 in = 10 ft", Assert.IsType<PdfRectilinearMeasure>(viewport.Measure).ScaleRatio);
+        }
+
+        [Fact]
+        public void ViewportAndNumberFormatListsMatchTheFileAndALoadedMeasureKeepsItsFormats()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Viewports = new PdfViewportCollection();
+            PdfViewport first = new PdfViewport { Name = "A", Bounds = new PdfStandardRectangle(0, 0, 100, 100) };
+            page.Viewports.Add(first);
+            page.Viewports.Add(first);
+            page.Viewports.Add(new PdfViewport { Name = "B", Bounds = new PdfStandardRectangle(0, 0, 200, 200) });
+            PdfViewport replacement = new PdfViewport { Name = "C", Bounds = new PdfStandardRectangle(0, 0, 300, 300) };
+            page.Viewports[1] = replacement;
+            PdfNumberFormat feet = new PdfNumberFormat { MeasureUnit = "ft", ConversionFactor = 10, DisplayMeasureUnitAsPrefix = true };
+            PdfNumberFormatCollection formats = new PdfNumberFormatCollection { feet, feet, new PdfNumberFormat { MeasureUnit = "in", ConversionFactor = 12 } };
+            formats[1] = new PdfNumberFormat { MeasureUnit = "yd", ConversionFactor = 3 };
+            replacement.Measure = new PdfRectilinearMeasure { ScaleRatio = "1 in = 10 ft", X = formats, Distance = formats, Area = formats };
+            Assert.True(feet.DisplayMeasureUnitAsPrefix);
+
+            PdfViewportCollection loaded = new PdfFixedDocument(new MemoryStream(Save(document))).Pages[0].Viewports;
+            Assert.Equal(new[] { "A", "C" }, loaded.Select(v => v.Name));
+            PdfRectilinearMeasure measure = Assert.IsType<PdfRectilinearMeasure>(loaded[1].Measure);
+            Assert.Equal(new[] { "ft", "yd" }, measure.X.Select(f => f.MeasureUnit));
+            Assert.Equal(2, measure.Distance.Count);
+            Assert.True(measure.X[0].DisplayMeasureUnitAsPrefix);
+        }
+
+        [Fact]
         public void StreamedDocumentLoadsBackWhole()
         {
             PdfFixedDocument document = new PdfFixedDocument();
