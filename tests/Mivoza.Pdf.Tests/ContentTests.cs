@@ -27,10 +27,7 @@ namespace Mivoza.Pdf.Tests
             image.BitsPerComponent = 8;
             image.ColorSpace = new PdfRgbColorSpace();
             page.Graphics.DrawImage(image, 300, 300, 100, 50);
-            MemoryStream saved = new MemoryStream();
-            document.Save(saved);
-            saved.Position = 0;
-            return new PdfFixedDocument(saved);
+            return SaveAndLoad(document);
         }
 
         // One page whose content, as Ghostscript writes it, holds a Flate-compressed inline image
