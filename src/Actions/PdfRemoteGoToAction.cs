@@ -105,9 +105,14 @@ namespace Mivoza.Pdf.Actions
 				}
 				else
 				{
-					// Without a file specification dictionary only a direct /UF entry is read, not
+					// Without a file specification dictionary a direct /UF entry is read first, then
 					// a direct /F.
 					filename = this.CosAction.GetKeyValueAsString(PdfNames.UF, "");
+
+					if (filename == "")
+					{
+						filename = this.CosAction.GetKeyValueAsString(PdfNames.F, "");
+					}
 				}
 
 				return filename;
