@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations
         if (pdfCosArray[index] is PdfCosDictionary crossSectionDictionary)
         {
           Pdf3DCrossSection newItem = new Pdf3DCrossSection(crossSectionDictionary);
-          Add(newItem);
+          Items.Add(newItem);
         }
       }
     }
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
       if (!(currentUrl.AllocateGroup("/SA", null) is PdfCosArray pdfCosArray))
       {
         pdfCosArray = new PdfCosArray();
-        currentUrl[PdfNames.Saturation] = pdfCosArray;
+        currentUrl[PdfNames.SA] = pdfCosArray;
       }
       // Adding an item whose dictionary is already in the array is silently ignored, so duplicates
       // never enter either side.
