@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Annotations
                     if (pdfNodeDictionary != null)
                     {
                         Pdf3DNode node = new Pdf3DNode(pdfNodeDictionary);
-                        this.Add(node);
+                        base.InsertItem(this.Count, node);
                     }
                 }
             }
