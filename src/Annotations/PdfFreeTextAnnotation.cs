@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Annotations
 				// Splitting on '/' strips the slash from the font name, so it is added back below.
 				// The loop has no break, so the Tf found last in the loop, which is the first in
 				// the string, is the one that remains.
-				string[] tokens = content.Split(new char[] { ' ', '/' }, StringSplitOptions.RemoveEmptyEntries);
+				string[] tokens = content.Split(new char[] { ' ', '/', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 				for (int i = tokens.Length - 1; i >= 0; i--)
 				{
 					if (tokens[i] == "Tf")
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Annotations
 			string fontContent = this.FormatDefaultAppearance(this.Font, this.TextColor);
 			this.DeleteActivity[PdfNames.DA] = new PdfCosString(fontContent);
 
-			string usageText = this.Contents;
+			string usageText = this.Contents ?? "";
 			PdfFont font = this.appearanceFont;
 			if (font == null)
 			{
