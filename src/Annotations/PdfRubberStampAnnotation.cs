@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 
             // A single space keeps the text form non-empty when no name is set; the label is drawn
             // in upper case.
-            string name = this.StampName ?? " ";
+            string name = string.IsNullOrEmpty(this.StampName) ? " " : this.StampName;
             name = name.ToUpper();
 
             PdfStandardFont currentBaseUrl = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
@@ -290,9 +290,12 @@ namespace Mivoza.Pdf.Annotations
 					this.DeleteActivity[PdfNames.C] = null;
 				}
 
-				// The appearance is rebuilt even for custom stamp names, unlike the Opacity and
+				// The appearance is rebuilt only for standard stamp names, like the Opacity and
 				// rectangle setters.
-				this.OpenBuilder();
+				if (PdfRubberStampAnnotationName.BatchBuildGroup(this.StampName))
+				{
+					this.OpenBuilder();
+				}
 			}
 		}
 
