@@ -103,6 +103,8 @@ namespace BitMiracle.Jpeg2k
       
       bool structures_init (OpenjpegCodec codec, J2kOpenOptions options, int thread_count)
       {
+        if (codec_reader_ != null)
+          codec_reader_.Dispose ();
         this.codec_reader_ = CoreCodec.CreateDecompressor (codec);
         
         codec_reader_.SetInfoHandler (delegate { }, null);
