@@ -691,8 +691,8 @@ internal enum JpegMarker
     App15 = 239,
     Jpg0 = 240,
     Jpg8 = 248,
-    Com = 253,
-    Jpg13 = 254,
+    Com = 254,
+    Jpg13 = 253,
     Tem = 1,
     Reserved = 256
 }
