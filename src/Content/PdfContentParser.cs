@@ -924,7 +924,7 @@ namespace Mivoza.Pdf.Content
             if (nextByte == 13 || nextByte == 10 || nextByte == 32)
             {
                 scanner.ProcessQueue.ReadByte();
-                if (scanner.ProcessQueue.Peek() == 10)
+                if (nextByte == 13 && scanner.ProcessQueue.Peek() == 10)
                 {
                     nextByte = scanner.ProcessQueue.ReadByte();
                 }
