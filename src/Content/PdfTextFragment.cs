@@ -170,6 +170,8 @@ namespace Mivoza.Pdf.Content
             var fragment = new PdfTextFragment();
             fragment.PostScriptFontName = _postScriptFontName;
             fragment.FontSize = _fontSize;
+            fragment.TransformedFontSize = _transformedFontSize;
+            fragment.FontDictionary = _fontDictionary;
             fragment.Pen = _strokePen;
             fragment.Brush = _fillBrush;
             List<PdfTextGlyph> list = new List<PdfTextGlyph>();
