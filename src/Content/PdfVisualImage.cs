@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Content
             {
                 return;
             }
-            int bitsPerPixel = m_bitsPerComponent * m_colorSpace.ColorComponentCount;
+            int bitsPerPixel = m_bitsPerComponent * (m_colorSpace != null ? m_colorSpace.ColorComponentCount : 1);
             PdfMemoryStream imageBuffer = m_extractedImage as PdfMemoryStream;
             if (imageBuffer != null)
             {
@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.Content
             // Keeps bits from the run start to the byte end, then trims to n bits; brn 2 and n 3
             // gives 00111000, inverted to clear those bits.
             int mask = 0xFF >> brn;
-            mask <<= (8 - (brn + n));
+            mask &= 0xFF << (8 - (brn + n));
             mask = ~mask;
             ms.Buffer[pos] = (byte)(test & mask);
             pos++;
