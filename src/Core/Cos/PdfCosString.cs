@@ -198,8 +198,10 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override PdfCosObject ShowContext()
         {
-            // The copy carries only the text value; any rawData is not carried over.
-            return new PdfCosString(this.value);
+            // The copy carries both the text value and any rawData.
+            PdfCosString copy = new PdfCosString(this.value);
+            copy.rawData = this.rawData == null ? null : (byte[])this.rawData.Clone();
+            return copy;
         }
 
         #endregion
