@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Core.Encodings
 							PdfCosNumber pdfCosNumber = pdfCosArray[i] as PdfCosNumber;
 							if (pdfCosNumber != null)
 							{
-								// A number sets the code that the names after it are assigned to.
+								// A number sets the code of the first name after it; later names take the following codes.
 								encodingOffset = (int)pdfCosNumber.Value;
 							}
 							PdfCosName pdfCosName2 = pdfCosArray[i] as PdfCosName;
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Core.Encodings
 							{
 								// Glyph codes above 0xFFFF are truncated by the char cast.
 								char c = (char)PdfAdobeGlyphList.LookupGlyphCode(pdfCosName2.Value.Substring(1));
-								result.Assign(encodingOffset, c.ToString());
+								result.Assign(encodingOffset++, c.ToString());
 							}
 						}
 					}
