@@ -831,6 +831,8 @@ namespace Mivoza.Pdf.FlowDocument
 
                 Stack<PdfStructureElement> tocStack = new Stack<PdfStructureElement>();
                 tocStack.Push(overallTOC);
+                Stack<int> tocLevels = new Stack<int>();
+                tocLevels.Push(int.MinValue);
 
                 tableOfContents = new PdfFormattedContent();
 
@@ -842,16 +844,17 @@ namespace Mivoza.Pdf.FlowDocument
 
                         if (documentDefaults.EnableAutomaticTagging)
                         {
-                            // When the level goes up, for example from 3 back to 1, one nested TOC
-                            // element is popped per level of difference. This makes the next TOCI
-                            // attach to the matching outer TOC.
+                            // When the level goes up, for example from 3 back to 1, every nested TOC
+                            // element opened for a heading at the same or a deeper level is popped.
+                            // This makes the next TOCI attach to the matching outer TOC.
                             if (i > 0)
                             {
                                 if (headingContentList[i].Level < headingContentList[i - 1].Level)
                                 {
-                                    for (int k = headingContentList[i - 1].Level - headingContentList[i].Level; k > 0; k--)
+                                    while (tocLevels.Peek() >= headingContentList[i].Level)
                                     {
                                         PdfStructureElement tocElement = tocStack.Pop();
+                                        tocLevels.Pop();
                                     }
                                 }
                             }
@@ -880,6 +883,7 @@ namespace Mivoza.Pdf.FlowDocument
                                     PdfStructureElement nextLevelElement = new PdfStructureElement("TOC");
 
                                     tocStack.Push(nextLevelElement);
+                                    tocLevels.Push(headingContentList[i].Level);
                                     TOCItem.AppendChild(nextLevelElement);
                                 }
                             }
