@@ -38,11 +38,13 @@ namespace Mivoza.Pdf.FlowDocument
 
 			set
 			{
-				// Setting the main header also overwrites the even-page and first-page headers, so
-				// assign MainHeader before any specific header or the specific one is lost.
+				// Setting the main header also updates the even-page and first-page headers that still
+				// follow it; a specific header assigned separately is kept.
+				if (ReferenceEquals(_evenPagesHeader, _mainHeader))
+					_evenPagesHeader = value;
+				if (ReferenceEquals(_firstPageHeader, _mainHeader))
+					_firstPageHeader = value;
 				_mainHeader = value;
-				_evenPagesHeader = value;
-				_firstPageHeader = value;
 			}
 		}
 
@@ -102,11 +104,13 @@ namespace Mivoza.Pdf.FlowDocument
 
 			set
 			{
-				// Same order rule as MainHeader: set MainFooter first, then EvenPagesFooter or
-				// FirstPageFooter.
+				// Same rule as MainHeader: EvenPagesFooter or FirstPageFooter that still follow
+				// MainFooter are updated; ones assigned separately are kept.
+				if (ReferenceEquals(_evenPagesFooter, _mainFooter))
+					_evenPagesFooter = value;
+				if (ReferenceEquals(_firstPageFooter, _mainFooter))
+					_firstPageFooter = value;
 				_mainFooter = value;
-				_evenPagesFooter = value;
-				_firstPageFooter = value;
 			}
 		}
 
