@@ -430,6 +430,16 @@ namespace Mivoza.Pdf.FlowDocument
                 table1.Background = Background;
                 table1.Border = _borderPen;
                 table1.MinRowHeight = MinRowHeight;
+                table1._beforeCellDraw = _beforeCellDraw;
+                table1._afterCellDraw = _afterCellDraw;
+
+                if (_headerRows != null)
+                {
+                    for (int i = 0; i < _headerRows.Rows.Count; i++)
+                    {
+                        table1.HeaderRows.Add(_headerRows.Rows[i].CreateForMeasure());
+                    }
+                }
 
                 if (OuterMargins != null)
                 {
@@ -454,6 +464,16 @@ namespace Mivoza.Pdf.FlowDocument
                 table2.Background = Background;
                 table2.Border = _borderPen;
                 table2.MinRowHeight = MinRowHeight;
+                table2._beforeCellDraw = _beforeCellDraw;
+                table2._afterCellDraw = _afterCellDraw;
+
+                if (_headerRows != null)
+                {
+                    for (int i = 0; i < _headerRows.Rows.Count; i++)
+                    {
+                        table2.HeaderRows.Add(_headerRows.Rows[i].CreateForMeasure());
+                    }
+                }
 
                 if (OuterMargins != null)
                 {
@@ -915,7 +935,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Calculates table column widths to be used for subsequent content layout.
         /// </summary>
         /// <param name="tableWidth">Width available for the table columns.</param>
-        /// <returns>Sum of the calculated fixed and relative column widths.</returns>
+        /// <returns>Sum of the calculated column widths.</returns>
         private Double CalculateTableColumnWidths(Double tableWidth)
         {
             // Fixed columns take their Width as points. Relative columns take a percentage of
@@ -973,9 +993,11 @@ namespace Mivoza.Pdf.FlowDocument
                         _calculatedColumnWidths[c] = restDist;
                     }
                 }
+
+                varWidthSum += restDist * varWidthCnt;
             }
 
-            // The returned sum does not include the widths given to zero-width columns.
+            // The returned sum includes the widths given to zero-width columns.
             return varWidthSum;
         }
 
@@ -1408,22 +1430,24 @@ namespace Mivoza.Pdf.FlowDocument
             int cellPosition = cell.Row.Cells.IndexOf(cell);
 
             int colPosition = -1;
+            int colIndex = -1;
             for (int i = 0; i < _columns.Length; i++)
             {
                 if (_flagData[rowIndex][i] == 2 || _flagData[rowIndex][i] == 0)
                 {
                     colPosition++;
-                }
-                if (colPosition == cellPosition)
-                {
-                    break;
+                    if (colPosition == cellPosition)
+                    {
+                        colIndex = i;
+                        break;
+                    }
                 }
             }
             if (colPosition != cellPosition)
             {
-                colPosition = -1;
+                colIndex = -1;
             }
-            return colPosition;
+            return colIndex;
         }
 
         internal PdfFlowTableRow[] SplitRow(PdfFlowTableRow row, Double height)
