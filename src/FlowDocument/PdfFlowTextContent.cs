@@ -123,8 +123,15 @@ namespace Mivoza.Pdf.FlowDocument
 
 					result[0] = new PdfFlowTextContent(part1);
 					result[0].StructureElement = StructureElement;
+					// Like a split table, the parts drop the margins at the join.
+					result[0].OuterMargins = new PdfFlowContentMargins(OuterMargins) { Bottom = 0.0 };
+					result[0].InnerMargins = new PdfFlowContentMargins(InnerMargins) { Bottom = 0.0 };
+					result[0].Background = Background;
 					result[1] = new PdfFlowTextContent(formattedContent2);
 					result[1].StructureElement = StructureElement;
+					result[1].OuterMargins = new PdfFlowContentMargins(OuterMargins) { Top = 0.0 };
+					result[1].InnerMargins = new PdfFlowContentMargins(InnerMargins) { Top = 0.0 };
+					result[1].Background = Background;
 				}
 				else
 				{
