@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.Forms
 			}
 			set
 			{
-				// The check reads the current export value, not the incoming one.
-				if (exportValue == null || exportValue.Length == 0) throw new ArgumentException("ExportValue cannot be null or an empty string for a check widget.");
+				// The incoming value is checked, so an empty export value is refused.
+				if (value == null || value.Length == 0) throw new ArgumentException("ExportValue cannot be null or an empty string for a check widget.");
 
                 if (m_currentOption == -1)
                 {
