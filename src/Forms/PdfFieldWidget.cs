@@ -708,9 +708,8 @@ namespace Mivoza.Pdf.Forms
 			string daStream = VectorToken.ReduceStream(DeleteActivity);
 			if (daStream != "")
 			{
-				// Splits only on spaces, unlike the TextColor getter, so a newline inside /DA
-				// keeps tokens joined.
-				string[] words = daStream.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				// Splits on spaces and line breaks, like the TextColor getter.
+				string[] words = daStream.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 				for (int i = words.Length - 1; i >= 0; i--)
 				{
 					if (words[i] == "Tf")
