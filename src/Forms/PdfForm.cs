@@ -716,12 +716,13 @@ namespace Mivoza.Pdf.Forms
             // Nodes without /T are skipped together with their kids, unlike in XFDF export.
             if (name != "")
             {
-                // An XML element name cannot start with a digit. Such names are written as a
-                // "field" element with the real name in xfdf:original, which ImportXml reads back.
-                if (char.IsDigit(name[0])) //node cannot start with digit, in this case write using attribute element name
+                // Names that are not valid XML element names, such as those starting with a digit,
+                // are written as a "field" element with the real name in xfdf:original, which
+                // ImportXml reads back.
+                if (char.IsDigit(name[0]) || !IsXmlNCName(name)) //node name not valid in XML, in this case write using attribute element name
                 {
                     wr.WriteStartElement("field");
-                    wr.WriteAttributeString("xfdf:original", name);
+                    wr.WriteAttributeString("xfdf", "original", "http://ns.adobe.com/xfdf/", name);
                 }
                 else
                 {
@@ -755,6 +756,21 @@ namespace Mivoza.Pdf.Forms
                 }
                 wr.WriteEndElement();
             }
+        }
+        private static bool IsXmlNCName(string name)
+        {
+            if (!System.Xml.XmlConvert.IsStartNCNameChar(name[0]))
+            {
+                return false;
+            }
+            for (int i = 1; i < name.Length; i++)
+            {
+                if (!System.Xml.XmlConvert.IsNCNameChar(name[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
         /// <summary>
         /// Stamps every page, then discards the whole AcroForm, so no fields remain afterwards.
