@@ -197,6 +197,11 @@ namespace Mivoza.Pdf.Forms
 						selectedIndexes = null;
 					}
 				}
+				else
+				{
+					selectedIndex = -1;
+					selectedIndexes = null;
+				}
 
 				ReplacePackage[PdfNames.I] = idxArr;
 				ReplacePackage[PdfNames.V] = valueArr;
@@ -284,13 +289,13 @@ namespace Mivoza.Pdf.Forms
 						{
 							// Text outside the list is kept only when the field is editable; the
 							// selection is cleared in either case.
+							SelectedIndexCore = -1;
+
 							if (edit)
 							{
 								isUnlistedValue = true;
 								base.SetFieldValue(value);
 							}
-
-							SelectedIndexCore = -1;
 						}
 					}
 				}
@@ -419,8 +424,8 @@ namespace Mivoza.Pdf.Forms
 				{
 					if (previousMessage[i].Value == tmpStrV)
 					{
-						selectedIndex = i;
-						continue;
+						selIdxsTmp.Add(i);
+						break;
 					}
 				}
 				else
