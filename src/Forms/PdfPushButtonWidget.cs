@@ -421,6 +421,11 @@ namespace Mivoza.Pdf.Forms
 				if (iconStream != null)
 				{
 					icon = new PdfFormXObject(iconStream);
+
+					if (iconSize == null || (iconSize.Height == 0 && iconSize.Width == 0))
+					{
+						iconSize = new PdfSize(icon.Width, icon.Height);
+					}
 				}
 			}
 		}
@@ -462,8 +467,8 @@ namespace Mivoza.Pdf.Forms
 
 		/// <summary>
 		/// This draws the background and border first and then clips to the inner area, so that the
-		/// caption and icon cannot paint over the border. It returns early, without closing the
-		/// graphics, when there is no font or no caption.
+		/// caption and icon cannot paint over the border. When there is no font or no caption,
+		/// only the icon is drawn, centred, before the graphics are closed.
 		/// </summary>
 		void DrawAppearance(PdfAnnotationAppearance buttonAppearance, string appearanceState)
 		{
@@ -483,6 +488,12 @@ namespace Mivoza.Pdf.Forms
 
 			if (Font == null || string.IsNullOrEmpty(caption))
 			{
+				if (icon != null && iconSize.Width > 0 && iconSize.Height > 0 && IconLayout != PdfPushButtonIconLayout.NoIcon)
+				{
+					buttonAppearance.Graphics.DrawFormXObject(icon, (width - iconSize.Width) / 2, (height - iconSize.Height) / 2, iconSize.Width, iconSize.Height);
+				}
+
+				buttonAppearance.Graphics.CompressAndClose();
 				return;
 			}
 
@@ -647,7 +658,7 @@ namespace Mivoza.Pdf.Forms
 
 			}
 
-			// In the IconOnly layout the text object is opened with BT but gets no Td, Tj or ET.
+			// In the IconOnly layout the text object is opened with BT but gets no Td or Tj.
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
 				FileHelper.ProcessQueue(buttonAppearance.Graphics.ReduceTemplate.InternalStream, new double[] { textX, textY });
@@ -658,9 +669,9 @@ namespace Mivoza.Pdf.Forms
 				buttonAppearance.Graphics.ReduceTemplate.InternalStream.Write(encodedCaption, 0, encodedCaption.Length);
 
 				FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, " Tj\n");
-
-				FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, "ET\n");
 			}
+
+			FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, "ET\n");
 
 			buttonAppearance.Graphics.CompressAndClose();
 		}
