@@ -104,8 +104,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         protected override void SetItem(int index, PdfOptionalContentGroup newItem)
         {
             base.SetItem(index, newItem);
-            // Setting, removing and clearing assume the list and the COS array are aligned index
-            // for index.
+            // Setting assumes the list and the COS array are aligned index for index.
             _cosOCGArray[index] = newItem.DeployIcon;
         }
 
@@ -115,8 +114,13 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         /// <param name="index">The zero-based index of the item to remove.</param>
         protected override void RemoveItem(int index)
         {
+            var item = this[index];
             base.RemoveItem(index);
-            _cosOCGArray.RemoveAt(index);
+            var cosIndex = _cosOCGArray.IndexOf(item.DeployIcon);
+            if (cosIndex != -1)
+            {
+                _cosOCGArray.RemoveAt(cosIndex);
+            }
         }
 
         /// <summary>
@@ -131,8 +135,8 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         #endregion
 
         /// <summary>
-        /// Finds a group by locating its dictionary's index in the COS array. It returns null when
-        /// the dictionary is not listed.
+        /// Finds the group whose dictionary this is. It returns null when the dictionary is not
+        /// listed in the COS array.
         /// </summary>
         internal PdfOptionalContentGroup GetOptionalContentGroupForCosObject(PdfCosObject cosOCG)
         {
@@ -141,9 +145,9 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             var index = _cosOCGArray.IndexOf(cosOCG);
             if (index != -1)
             {
-                // This relies on the OCGs array and the list sharing indexes, which holds when the
-                // list was built from that array with every entry a dictionary.
-                ocg = this[index];
+                // The group is matched by its dictionary, so the OCGs array and the list need not
+                // share indexes.
+                ocg = this.FirstOrDefault(g => Equals(g.DeployIcon, cosOCG));
             }
 
             return ocg;
