@@ -150,11 +150,11 @@ namespace Mivoza.Pdf.Graphics
             double[] whitePoint = this.WhitePoint;
 
             // Gray scales the white point XYZ; Gamma and BlackPoint are not applied here.
-            double A = whitePoint[0] * color[0];
+            double A = whitePoint[0] * color[colorOffset];
 
-            double B = whitePoint[1] * color[0];
+            double B = whitePoint[1] * color[colorOffset];
 
-            double C = whitePoint[2] * color[0];
+            double C = whitePoint[2] * color[colorOffset];
 
             double[] X = new double[3];
 
@@ -186,12 +186,11 @@ namespace Mivoza.Pdf.Graphics
  	    {
             double[] whitePoint = this.WhitePoint;
 
-            // Reads rgb[0] rather than rgb[rgbPoint].
-            double A = whitePoint[0] * rgb[0];
+            double A = whitePoint[0] * rgb[rgbPoint];
 
-            double B = whitePoint[1] * rgb[0];
+            double B = whitePoint[1] * rgb[rgbPoint];
 
-            double C = whitePoint[2] * rgb[0];
+            double C = whitePoint[2] * rgb[rgbPoint];
 
             double[] X = new double[3];
 
