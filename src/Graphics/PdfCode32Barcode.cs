@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
             // fits in an int.
             int data = int.Parse(originalData);
             // This loop converts the number to base 32, taking the least significant digit first.
-            // For zero it never runs and the result is just "0".
+            // For zero it never runs and the result is all padding zeros.
             while (data != 0)
             {
                 int rem = data % 32;
@@ -161,8 +161,9 @@ namespace Mivoza.Pdf.Graphics
                 // example, 100 is 3*32 + 4, which gives "34".
                 originalDataBuilder = originalDataBuilder.Insert(0, handlerEnabled[rem]);
             }
-            // A "0" is always prefixed to the converted digits. For example, 100 encodes as "034".
-            return "0" + originalDataBuilder.ToString();
+            // The converted digits are padded with leading "0" characters to a fixed six. For
+            // example, 100 encodes as "000034".
+            return originalDataBuilder.ToString().PadLeft(6, '0');
         }
 
         /// <summary>
