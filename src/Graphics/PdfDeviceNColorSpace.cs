@@ -178,6 +178,13 @@ namespace Mivoza.Pdf.Graphics
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
 		{
+			if (colorOffset != 0)
+			{
+				double[] components = new double[ColorComponentCount];
+				System.Array.Copy(color, colorOffset, components, 0, components.Length);
+				color = components;
+			}
+
 			if (color.Length > 1)
 			{
 				// If color length is greater than one there are more parameters than one - convert whole row.
@@ -212,6 +219,13 @@ namespace Mivoza.Pdf.Graphics
 
 		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
+			if (colorOffset != 0)
+			{
+				double[] components = new double[ColorComponentCount];
+				System.Array.Copy(color, colorOffset, components, 0, components.Length);
+				color = components;
+			}
+
 			double[] alternateColor = _tintTransform.Calculate(color);
 			_alternateColorSpace.ReduceAction(alternateColor, 0, device, deviceOffset);
 		}
