@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 				case PdfImageOrientation.BottomLeft:
-					this.graphics.DrawImage(image, 0.0D, 0.0D, w, h, 0.0D, PdfFlipDirection.HorizontalFlip);
+					this.graphics.DrawImage(image, w, h, w, h, 180, PdfFlipDirection.HorizontalFlip);
 					break;
 
 
