@@ -1393,9 +1393,8 @@ namespace Mivoza.Pdf.Graphics
 				// otherwise a third. Example: an "i" width of 2.4 in a proportional font gives
 				// 0.8, drawn with a 0.6 pen.
 				double thicknkess = emSize == mSize ? emSize / 10 : emSize / 3;
-				// The color comes from the brush. The underline and strikethrough therefore need a
-				// non-null brush even when only a pen was given.
-				PdfPen linePen = new PdfPen(brush.Color, thicknkess * 0.75);
+				// The color comes from the brush, or from the pen when no brush was given.
+				PdfPen linePen = new PdfPen(brush != null ? brush.Color : pen.Color, thicknkess * 0.75);
 
 				if (font.Underline)
 				{
@@ -1612,7 +1611,7 @@ namespace Mivoza.Pdf.Graphics
                     double MSize = stringAppearanceOptions.Font.ShowAddin("m");
                     double thicknkess = emSize == MSize ? emSize / 10 : emSize / 3;
                     // In this path the pen uses the full thickness, not 0.75 as elsewhere.
-                    PdfPen linePen = new PdfPen(stringAppearanceOptions.Brush.Color, thicknkess);
+                    PdfPen linePen = new PdfPen(stringAppearanceOptions.Brush != null ? stringAppearanceOptions.Brush.Color : stringAppearanceOptions.Pen.Color, thicknkess);
                     for (int index = 0; index < underlineStrikethroughParameters.Count; index += 3)
                     {
                         if (stringAppearanceOptions.Font.Underline)
@@ -2343,7 +2342,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 
 					// move to the position of the next superscript or subscript
-                    WindowScope.ChangeBookmark(currentStream.InternalStream, allocateStream, 0);
+                    WindowScope.ChangeBookmark(currentStream.InternalStream, allocateStream + spacebehind, 0);
 
 					nr1 += allocateStream + spacebehind; // Record the current starting position
 				}
