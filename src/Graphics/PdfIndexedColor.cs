@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
 			set
 			{
 				PdfIndexedColorSpace indexedColorSpace = ColorSpace as PdfIndexedColorSpace;
-				if (_index < 0 || _index >= indexedColorSpace.ColorCount)
+				if (value < 0 || value >= indexedColorSpace.ColorCount)
 				{
 					throw new ArgumentOutOfRangeException("ColorIndex", "ColorIndex cannot be less than 0 or greater than number of colors defined in the colorspace.");
 				}
