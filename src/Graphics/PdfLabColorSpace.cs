@@ -178,10 +178,10 @@ namespace Mivoza.Pdf.Graphics
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
 		{
-			// Components are read from index 0; colorOffset is not applied to the input array.
-			double l = color[0];
-			double a = color[1];
-			double b = color[2];
+			// Components are read starting at colorOffset in the input array.
+			double l = color[colorOffset];
+			double a = color[colorOffset + 1];
+			double b = color[colorOffset + 2];
 			double P = (l + 16) / 116;
 			double Q = (P + a / 500);
 			double R = (P - b / 200);
@@ -212,9 +212,9 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal override void ReduceAction(double[] color, int colorOffset, double[] rgb, int rgbOffset)
 		{
-			var l = color[0];
-			var a = color[1];
-			var b = color[2];
+			var l = color[colorOffset];
+			var a = color[colorOffset + 1];
+			var b = color[colorOffset + 2];
 			double P = (l + 16) / 116;
 			double Q = (P + a / 500);
 			double R = (P - b / 200);
