@@ -65,10 +65,14 @@ namespace Mivoza.Pdf.Graphics
 					}
 				}
 
-				// A remainder of 0 yields '0' rather than 11.
+				// A remainder of 0 yields '0' rather than 11; a remainder of 1 yields the two digits "10".
 				if (sum % 11 == 0)
 				{
 					result[0] = '0';
+				}
+				else if (sum % 11 == 1)
+				{
+					return new char[] { '1', '0' };
 				}
 				else
 				{
