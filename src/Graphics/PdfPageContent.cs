@@ -101,12 +101,17 @@ namespace Mivoza.Pdf.Graphics
 
                 contentStreamContainer[PdfNames.Filter] = PdfNames.FlateDecode;
             }
-            else
+            else if (contents.Length == 1)
             {
                 // With exactly one stream its raw bytes and filter are reused, so no decode and
-                // re-encode takes place. An empty contents array fails here.
+                // re-encode takes place.
                 contentStreamContainer.InternalStream = (contents[0] as PdfCosStream).InternalStream;
                 contentStreamContainer[PdfNames.Filter] = (contents[0] as PdfCosStream)[PdfNames.Filter];
+            }
+            else
+            {
+                // An empty contents array gives an empty form.
+                contentStreamContainer.InternalStream = new PdfBlockStream();
             }
 
             // Resources.
@@ -152,8 +157,9 @@ namespace Mivoza.Pdf.Graphics
                     matrix = new double[6] { 1.0D, 0.0D, 0.0D, 1.0D, -llx, -lly };
                     break;
 
-                // 90.
+                // 90 and -270.
                 case 90:
+                case -270:
                     contentStreamContainer["/XFSPDF:SourceWidth"] = new PdfCosNumber(Math.Abs(ury - lly));
                     contentStreamContainer["/XFSPDF:SourceHeight"] = new PdfCosNumber(Math.Abs(urx - llx));
                     // A quarter turn swaps the axes. For box [0 0 612 792], (x, y) maps to (y, 612
@@ -161,8 +167,9 @@ namespace Mivoza.Pdf.Graphics
                     matrix = new double[6] { 0.0D, -1.0D, 1.0D, 0.0D, -lly, urx };
                     break;
 
-                // 180.
+                // 180 and -180.
                 case 180:
+                case -180:
                     contentStreamContainer["/XFSPDF:SourceWidth"] = new PdfCosNumber(Math.Abs(urx - llx));
                     contentStreamContainer["/XFSPDF:SourceHeight"] = new PdfCosNumber(Math.Abs(ury - lly));
                     matrix = new double[6] { -1.0D, 0.0D, 0.0D, -1.0D, urx, ury };
