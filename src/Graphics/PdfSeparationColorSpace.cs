@@ -180,11 +180,11 @@ namespace Mivoza.Pdf.Graphics
 		public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
 		{
 			byte[] cachedRgb;
-			// The cache key is the first element of color, the tint. A cache hit skips the
+			// The cache key is the element of color at colorOffset, the tint. A cache hit skips the
 			// function entirely.
-			if (this.rgbValues.ContainsKey(color[0]))
+			if (this.rgbValues.ContainsKey(color[colorOffset]))
 			{
-				cachedRgb = this.rgbValues[color[0]];
+				cachedRgb = this.rgbValues[color[colorOffset]];
 				rgb[rgbOffset] = cachedRgb[0];
 				rgb[rgbOffset + 1] = cachedRgb[1];
 				rgb[rgbOffset + 2] = cachedRgb[2];
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			byte[] newRgb = new byte[3];
-			double[] alternateColor = this.tintTransform.Calculate(color);
+			double[] alternateColor = this.tintTransform.Calculate(new double[] { color[colorOffset] });
 			// The alternate space writes straight into the caller's buffer. The bytes are then
 			// copied into a separate array for the cache, so later writes to rgb cannot change a
 			// cached entry.
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Graphics
 			newRgb[1] = rgb[rgbOffset + 1];
 			newRgb[2] = rgb[rgbOffset + 2];
 
-			this.rgbValues[color[0]] = newRgb;
+			this.rgbValues[color[colorOffset]] = newRgb;
 		}
 		#endregion
 
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The tint is first run through the function to give alternate-space components, which
 			// the alternate space then reduces into destination.
-			double[] alternateColorSource = this.tintTransform.Calculate(source);
+			double[] alternateColorSource = this.tintTransform.Calculate(new double[] { source[sourceOffset] });
 			this.alternateColorSpace.ReduceAction(alternateColorSource, 0, destination, destinationOffset);
 		}
 
