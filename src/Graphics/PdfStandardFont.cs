@@ -502,6 +502,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontFaceIndex < 100)
             {
+                cidStandardFont = null;
                 dict = new PdfCosDictionaryContainer();
                 dict[PdfNames.Type] = PdfNames.Font;
                 dict[PdfNames.Subtype] = PdfNames.Type1;
