@@ -49,18 +49,18 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (value != activeFrame)
 				{
-					activeFrame = value;
+					int frameIndex = value;
 					// Indexes are clamped to the valid range instead of throwing, so reading
 					// ActiveFrame back may differ from the value set.
-					if (activeFrame > tiffDecoder.BatchBuildStream.Count - 1)
+					if (frameIndex > tiffDecoder.BatchBuildStream.Count - 1)
 					{
-						activeFrame = tiffDecoder.BatchBuildStream.Count - 1;
+						frameIndex = tiffDecoder.BatchBuildStream.Count - 1;
 					}
-					if (activeFrame < 0)
+					if (frameIndex < 0)
 					{
-						activeFrame = 0;
+						frameIndex = 0;
 					}
-					SolutionManager solutionManager = tiffDecoder.BatchBuildStream[activeFrame];
+					SolutionManager solutionManager = tiffDecoder.BatchBuildStream[frameIndex];
 					// Frames using one of these compression modes throw and leave the previous
 					// frame selected.
 					if (solutionManager.ReduceAction.ContainsKey(BitmapScope.lastCaption))
@@ -80,6 +80,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 					// Passing false means the source stream is not disposed along with this frame.
 					ReduceContext = solutionManager.FindProject(false);
+					activeFrame = frameIndex;
 					base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ReduceContext[PdfNames.ColorSpace]);
 				}
 			}
