@@ -91,6 +91,8 @@ namespace Mivoza.Pdf.Graphics
             fontMetrics = font.fontMetrics;
             encoding = font.RemoveDisk;
             enableTextCopy = font.enableTextCopy;
+            glyphWidths = font.glyphWidths;
+            fontName = font.fontName;
         }
 
         internal PdfTrueTypeFont(Stream stream, int faceIndex, double size, bool firstFlag, bool secondFlag)
@@ -174,10 +176,10 @@ namespace Mivoza.Pdf.Graphics
                     fontDescriptor =
                      ((PdfCosDictionary)((PdfCosArray)FindProject[PdfNames.DescendantFonts])[0])[PdfNames.FontDescriptor] as PdfCosDictionary;
                 }
-                ascent = fontDescriptor.AddSolution("/Ascent", -1.0);
+                ascent = fontDescriptor?.AddSolution("/Ascent", -1.0) ?? -1.0;
                 if (ascent < 0)
                 {
-                    ascent = fontDescriptor.AddSolution("/CapHeight", -1.0);
+                    ascent = fontDescriptor?.AddSolution("/CapHeight", -1.0) ?? -1.0;
                     if (ascent < 0)
                     {
                         ascent = 750.0;
@@ -619,7 +621,7 @@ namespace Mivoza.Pdf.Graphics
                     // width 200, measured 180, 4 spaces and size 10, the result is 1000*20/4/10 =
                     // 500. It is written as a negative TJ adjustment, which widens the gap.
                     double spacing = 1000.0 * (width - ShowAddin(text)) / spaceCount / Size;
-                    wordSpacing = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", spacing);
+                    wordSpacing = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -spacing);
                 }
 
                 StringBuilder builder = new StringBuilder("<");
