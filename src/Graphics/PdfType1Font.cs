@@ -162,10 +162,10 @@ namespace Mivoza.Pdf.Graphics
             {
                 double num = 750.0;
                 PdfCosDictionary pdfCosDictionary = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
-                num = pdfCosDictionary.AddSolution("/CapHeight", -1.0);
+                num = pdfCosDictionary?.AddSolution("/CapHeight", -1.0) ?? -1.0;
                 if (num < 0.0)
                 {
-                    num = pdfCosDictionary.AddSolution("/Ascent", -1.0);
+                    num = pdfCosDictionary?.AddSolution("/Ascent", -1.0) ?? -1.0;
                     if (num < 0.0)
                     {
                         num = 750.0;
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Graphics
         {
             byte[] array = PcitureSettings.ReduceAction.ReplaceDeployment(currentUrl.ToString());
             double result = 0.0;
-            if (array[0] < fontWidths.Length)
+            if (fontWidths != null && array[0] < fontWidths.Length)
             {
                 result = fontWidths[array[0]];
             }
