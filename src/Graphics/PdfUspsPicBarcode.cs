@@ -48,9 +48,9 @@ namespace Mivoza.Pdf.Graphics
         {
             string data = this.GetDataForChecksum();
 
-            // Spacing of the text follows the prefix: groups of four for 91, otherwise 3, 5, and
-            // then fours.
-            if (data.StartsWith("91"))
+            // Spacing of the text follows the prefix: groups of four for 91 or a 21-digit number,
+            // otherwise 3, 5, and then fours.
+            if (data.StartsWith("91") || data.Length == 22)
             {
                 return data.Substring(0, 4) + " " + data.Substring(4, 4) + " " + data.Substring(8, 4) + " " + data.Substring(12, 4) + " " + data.Substring(16, 4) + " " + data.Substring(20);
             }
