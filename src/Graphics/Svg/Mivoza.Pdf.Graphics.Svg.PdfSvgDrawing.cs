@@ -147,6 +147,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private XmlNameCache _nameCache;
 		private bool _isSvgDrawingRendered;
 		private Dictionary<XmlNode, bool> _disabledClasses;
+		private HashSet<XmlNode> _renderingElements = new HashSet<XmlNode>();
 		private string _svgDrawingDocumentDirectory    ;
 		private PdfFont _defaultRegularFont;
 		private PdfFont _defaultBoldFont;
@@ -187,23 +188,23 @@ namespace Mivoza.Pdf.Graphics.Svg
 			if (svgWidth <= 0)
 			{
 				// With no usable width, the drawing width comes from the viewBox. It is the third
-				// viewBox number minus the first. For example, "10 10 110 60" gives 100.
-				svgWidth = viewboxWidth - viewboxOffsetX;
+				// viewBox number. For example, "10 10 100 50" gives 100.
+				svgWidth = viewboxWidth;
 			}
 			else if (percentWidth)
 			{
 				// A percentage width is taken of the viewBox extent. For example, 50% with a
 				// viewBox extent of 200 gives 100.
-				svgWidth = svgWidth * (viewboxWidth - viewboxOffsetX) / 100;
+				svgWidth = svgWidth * viewboxWidth / 100;
 			}
 
 			if (svgHeight <= 0)
 			{
-				svgHeight = viewboxHeight - viewboxOffsetY;
+				svgHeight = viewboxHeight;
 			}
 			else if (percentHeight)
 			{
-				svgHeight = svgHeight * (viewboxHeight - viewboxOffsetY) / 100;
+				svgHeight = svgHeight * viewboxHeight / 100;
 			}
 
 			// When neither the attributes nor the viewBox give a positive size, nothing is drawn
@@ -221,19 +222,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfGraphics g = Graphics;
 				PdfSize targetSize = new PdfSize(svgWidth, svgHeight);
 
-				if (viewboxWidth - viewboxOffsetX > 0 && viewboxHeight - viewboxOffsetY > 0)
+				if (viewboxWidth > 0 && viewboxHeight > 0)
 				{
 					// A uniform scale is used, taking the smaller factor so the whole viewBox
 					// fits. For example, a size of 200x100 with viewBox "0 0 100 100" gives min(2,
 					// 1) = 1.
-					double scale = Math.Min(svgWidth / (viewboxWidth - viewboxOffsetX), svgHeight / (viewboxHeight - viewboxOffsetY));
+					double scale = Math.Min(svgWidth / viewboxWidth, svgHeight / viewboxHeight);
 					Graphics.ScaleTransform(scale, scale);
 					// The children are drawn into a nested form sized to the viewBox, so their
 					// coordinates stay in viewBox units. targetSize becomes the base for
 					// percentage values in the children.
-					PdfFormXObject xo = new PdfFormXObject(viewboxWidth - viewboxOffsetX, viewboxHeight - viewboxOffsetY);
+					PdfFormXObject xo = new PdfFormXObject(viewboxWidth, viewboxHeight);
 					Graphics.DrawFormXObject(xo, 0, 0, xo.Width, xo.Height);
 					g = xo.Graphics;
+					// The viewBox origin is moved to the form's origin.
+					g.TranslateTransform(-viewboxOffsetX, -viewboxOffsetY);
 					targetSize = new PdfSize(xo.Width, xo.Height);
 				}
 
@@ -268,7 +271,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				domElement = SVGConverter.GetElementById(domElement, _nameCache.GetName("xlink:href"));
 			}
 
-			if (domElement != null)
+			if (domElement != null && _renderingElements.Add(domElement))
 			{
 				// Open, Start and Close must stay paired. Open may save the graphics state, Start
 				// draws, the children render inside that state, and Close restores it.
@@ -283,6 +286,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 
 				CloseElement(g, domElement);
+				_renderingElements.Remove(domElement);
 			}
 		}
 
@@ -508,10 +512,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 				boo = double.TryParse(elements[2], NumberStyles.Float, NumberFormatInfo.InvariantInfo, out viewBoxW);
 				double viewBoxH = 0;
 				boo = double.TryParse(elements[3], NumberStyles.Float, NumberFormatInfo.InvariantInfo, out viewBoxH);
-				if (viewBoxW - offsetX > 0 && viewBoxH - offsetY > 0)
+				if (viewBoxW > 0 && viewBoxH > 0)
 				{
-					double viewBoxWidth = viewBoxW - offsetX;
-					double viewBoxHeight = viewBoxH - offsetY;
+					double viewBoxWidth = viewBoxW;
+					double viewBoxHeight = viewBoxH;
 					bool graphicsScaled = true;
 					string align = "";
 					bool hasPreserveAspectRatio = domElement.Attributes.TryGetValue(_nameCache.GetName("preserveAspectRatio"), out align);
@@ -707,8 +711,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 					// example, a 200x100 viewport over a 100x100 viewBox scales x by 2 and y by 1.
 					if (graphicsScaled)
 					{
-						g.ScaleTransform(w / (viewBoxW - offsetX), h / (viewBoxH - offsetY));
+						g.ScaleTransform(w / viewBoxW, h / viewBoxH);
 					}
+					// The viewBox origin is moved to the viewport's origin.
+					g.TranslateTransform(-offsetX, -offsetY);
 				}
 			}
 
