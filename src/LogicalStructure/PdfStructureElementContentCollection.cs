@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 {
                     // Calls base.InsertItem directly so loading does not insert the existing
                     // entries into the array a second time.
-                    base.InsertItem(i, cosItem);
+                    base.InsertItem(this.Count, cosItem);
                 }
             }
         }
