@@ -66,11 +66,16 @@ namespace Mivoza.Pdf.LogicalStructure
             }
 
             // Parent tree, ID tree, role map and class map are each optional; a missing or
-            // non-dictionary entry leaves the member null.
+            // non-dictionary entry leaves the member null, except the parent tree, which starts empty.
             PdfCosDictionary parentTreeDictionary = dictionary[PdfNames.ParentTree] as PdfCosDictionary;
             if (parentTreeDictionary != null)
             {
                 this.parentTree = new SelectionTree(parentTreeDictionary);
+            }
+            else
+            {
+                this.parentTree = new SelectionTree();
+                this.treeDictionary[PdfNames.ParentTree] = this.parentTree.BatchBuildStream;
             }
 
             PdfCosDictionary idTreeDictionary = dictionary[PdfNames.IDTree] as PdfCosDictionary;
