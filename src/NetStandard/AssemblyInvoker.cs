@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard {
 				Register(0x72657364, "DefaultDisplayResolutionBox");
 				Register(0x66747970, "FileTypeBox");
 				Register(0x69686472, "ImageHeaderBox");
-				Register(0x64703269, "IntellectualPropertyBox");
+				Register(0x6A703269, "IntellectualPropertyBox");
 				Register(0x6A703268, "Jp2HeaderBox");
 				Register(0x6A502020, "Jp2SignatureBox");
 				Register(0x70636c72, "PaletteBox");
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard {
 				Register(0x75726C20, "UrlBox");
 				Register(0x75756964, "UuidBox");
 				Register(0x75696E66, "UuidInfoBox");
-				Register(0x75637374, "UuidListBox");
+				Register(0x756C7374, "UuidListBox");
 				Register(0x786D6C20, "XmlBox");
 			}
 
