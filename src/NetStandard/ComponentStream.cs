@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.NetStandard {
                         // The sign applies to both parts, so -05'30' gives -5 hours and -30
                         // minutes. Subtracting them yields UTC, which ToLocalTime then converts.
                         int hours = sign * Int32.Parse(timeZoneString.Substring(0, 2));
-                        int minutes = sign * Int32.Parse(timeZoneString.Substring(2, 2));
+                        int minutes = timeZoneString.Length > 2 ? sign * Int32.Parse(timeZoneString.Substring(2, 2)) : 0;
 
                         value = value.AddHours(-hours);
                         value = value.AddMinutes(-minutes);
