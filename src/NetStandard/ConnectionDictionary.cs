@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case ToolboxEventArgs.currentAddress:
                         {
-                            PdfCosDictionary dictionary = UpdateDockingPane(buffer, objectNumber, generationNumber);
+                            PdfCosDictionary dictionary = ReplaceDeployment(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
 
                             if (dictionary == null)
                             {
@@ -208,6 +208,8 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
+        // A dictionary that fails to parse comes back empty, so content-stream and recovery readers
+        // go on; the readers in this class check ReplaceDeployment instead, so the failure fails them.
         internal PdfCosDictionary UpdateDockingPane(byte[] buffer, long objectNumber, int generationNumber)
         {
             return new PdfCosDictionary(ReplaceDeployment(buffer, objectNumber, generationNumber));
@@ -278,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             break;
                         case ToolboxEventArgs.currentAddress:
-                            value = UpdateDockingPane(buffer, objectNumber, generationNumber);
+                            value = ReplaceDeployment(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
 
                             if (value == null)
                             {
@@ -550,7 +552,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case ToolboxEventArgs.currentAddress:
                     {
-                        cosObject = UpdateDockingPane(buffer, objectNumber, generation);
+                        cosObject = ReplaceDeployment(buffer, objectNumber, generation) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
 
                         if (cosObject == null)
                         {
