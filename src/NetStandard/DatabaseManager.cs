@@ -47,6 +47,8 @@ namespace Mivoza.Pdf.NetStandard
                     // opacity value.
                     if (stream.Peek() != 0)
                         stream.WriteByte(value);
+                    else
+                        stream.WriteByte(0);
                 }
 
                 // The decoded mask is compressed again and stored back, so /Length is refreshed
