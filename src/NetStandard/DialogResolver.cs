@@ -19,6 +19,8 @@ namespace Mivoza.Pdf.NetStandard
 		private int batesNestingLevel;
 		private long batesStartIndex;
 		private List<string> batesNumbers;
+		// Form XObjects currently being parsed along this chain of nested parsers.
+		private HashSet<PdfCosStream> formsInProgress = new HashSet<PdfCosStream>();
 		internal DialogResolver()
 		{
 			this.batesNumbers = new List<string>();
@@ -79,9 +81,11 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosStream xObject = this.FindXObjectInResources(this.context as PdfCosDictionary, name);
 				if (xObject != null)
 				{
-					if (xObject.UncheckConfig("/Subtype", "") == "/Form")
+					if (xObject.UncheckConfig("/Subtype", "") == "/Form" && !formsInProgress.Contains(xObject))
 					{
 						DialogResolver formParser = new DialogResolver();
+						formParser.formsInProgress = formsInProgress;
+						formsInProgress.Add(xObject);
 						// Parent is set temporarily so resource lookups in the form can reach the
 						// page's resources, then cleared.
 						xObject[PdfNames.Parent] = context as PdfCosDictionary;
@@ -89,6 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 						formParser.RemoveMode = removeMode;
 						formParser.ParseContent(xObject.DecodedStream, false, true);
 						xObject[PdfNames.Parent] = null;
+						formsInProgress.Remove(xObject);
 						for (int offset = 0; offset < formParser.BatesNumbers.Count; offset++)
 						{
 							batesNumbers.Add(formParser.BatesNumbers[offset]);
