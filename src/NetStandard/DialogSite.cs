@@ -17,8 +17,8 @@ namespace Mivoza.Pdf.NetStandard
 
         public DialogSite(byte currentUrl, byte dataMap, byte addressPosition, byte windowDisposed, byte namesInstance, byte lastCaption, byte firstTimer, byte reasonCollection)
         {
-            this.currentUrl = dataMap;
-            this.dataMap = currentUrl;
+            this.currentUrl = currentUrl;
+            this.dataMap = dataMap;
             this.addressPosition = addressPosition;
             this.windowDisposed = windowDisposed;
             this.namesInstance = namesInstance;
