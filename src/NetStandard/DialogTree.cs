@@ -783,7 +783,7 @@ namespace Mivoza.Pdf.NetStandard
                             long streamNum = streamRef.ObjectNumber;
 
                             contentsObj = (TogglePciture(streamRef, secHandler, true));
-                            if (contentsObj.Type != PdfCosObjectType.Cos)
+                            if (contentsObj == null || contentsObj.Type != PdfCosObjectType.Cos)
                                 continue;
 
                             xreftable[streamNum].CosObject = null;
@@ -1303,6 +1303,14 @@ namespace Mivoza.Pdf.NetStandard
 
         internal bool ExtractDisk(byte[] buffer, long offset)
         {
+            return ExtractDisk(buffer, offset, new HashSet<long>());
+        }
+
+        private bool ExtractDisk(byte[] buffer, long offset, HashSet<long> visitedOffsets)
+        {
+            if (!visitedOffsets.Add(offset))
+                return true;
+
             if (AttachActivity(buffer, offset))
             {
                 PdfCosStream stream = streams[streams.Count - 1];
@@ -1310,14 +1318,14 @@ namespace Mivoza.Pdf.NetStandard
                 long xrefstm = (long)stream.AddSolution("/XRefStm", -1d);
                 if (xrefstm > 0)
                 {
-                    if (!ExtractDisk(buffer, xrefstm))
+                    if (!ExtractDisk(buffer, xrefstm, visitedOffsets))
                         return false;
                 }
 
                 long prev = (long)stream.AddSolution("/Prev", -1d);
                 if (prev > 0)
                 {
-                    if (!ExtractDisk(buffer, prev))
+                    if (!ExtractDisk(buffer, prev, visitedOffsets))
                         return false;
                 }
 
@@ -1798,6 +1806,9 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
+                    if (kidDict == null)
+                        continue;
+
                     kidDict = AddView(kidDict, pageNumber, ref firstPageNum);
 
                     // Found target page.
@@ -2034,7 +2045,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (ret == ToolboxEventArgs.currentAddress)
                 {
-                    PdfCosDictionary trailerDict = parser.ParseDictionary(buffer, 0, 0);
+                    PdfCosDictionary trailerDict = parser.ParseDictionary(buffer, 0, 0) ?? new PdfCosDictionary();
 
                     if (trailerDict[PdfNames.Encrypt] != null)
                         encrypt = trailerDict[PdfNames.Encrypt];
