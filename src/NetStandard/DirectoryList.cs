@@ -13,6 +13,8 @@ namespace Mivoza.Pdf.NetStandard
     {
         private List<PageContext> directories;
 
+        private long currentBaseOffset;
+
         internal DirectoryList()
         {
             directories = new List<PageContext>(); 
@@ -38,6 +40,8 @@ namespace Mivoza.Pdf.NetStandard
         internal void BatchBuildTextFile(Stream stream, long baseOffset, bool loadData, bool completeEntries)
         {                                                              
             PluginContext reader = null;
+
+            currentBaseOffset = baseOffset;
 
             int marker1 = stream.ReadByte();
             int marker2 = stream.ReadByte();
@@ -194,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
                 // The stream position is saved and restored, so the next directory entry is still
                 // read in sequence.
                 long currentPosition = reader.HidePane.Position;
-                long actualPosition = reader.HidePane.Seek(valueOffset, SeekOrigin.Begin);
+                long actualPosition = reader.HidePane.Seek(currentBaseOffset + valueOffset, SeekOrigin.Begin);
 
                 uint length = reader.ExitForm();
                 uint count = reader.ExitForm();
