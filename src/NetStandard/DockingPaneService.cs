@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					// A leaf's limits are its first key and its last key; the last key is at
 					// Length - 2 because values are interleaved.
-					currentNames[PdfNames.Limits] = new PdfCosArray(namesBalance[0], namesBalance[namesBalance.Length - 2]);
+					currentNames[PdfNames.Limits] = new PdfCosArray(new PdfCosString((namesBalance[0] as PdfCosString).Value), new PdfCosString((namesBalance[namesBalance.Length - 2] as PdfCosString).Value));
 					result.Add(currentNames);
 					currentNames = null;
 					if(index < count)
@@ -386,6 +386,10 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if(currentNames != null)
 			{
+				if(result.Count > 0)
+				{
+					currentNames[PdfNames.Limits] = new PdfCosArray(new PdfCosString((namesBalance[0] as PdfCosString).Value), new PdfCosString((namesBalance[namesBalance.Length - 2] as PdfCosString).Value));
+				}
 				result.Add(currentNames);
 			}
 			
