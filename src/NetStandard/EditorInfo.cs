@@ -27,6 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         private List<PdfCosObject> _tempPagesList;
         private List<long> _pagesTemp;
         private int _pagesCount = 0;
+        private HashSet<long> _xrefChain = new HashSet<long>();
 
 
         internal EditorInfo(Stream nsr)
@@ -539,7 +540,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (kid != null)
                     {
                         kids[i] = kid;
-                        this.ShowAddin(kid as PdfCosDictionaryContainer);
+                        this.HideGroup(kid as PdfCosDictionaryContainer);
                     }
                 }
 
@@ -1265,6 +1266,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (kidIndRef != null)
                             {
                                 context[PdfNames.Resources] = kidIndRef;
+                                break;
                             }
                         }
 
@@ -1553,7 +1555,15 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
 
-                    if (!AllocateGroup(block, prev))
+                    if (!_xrefChain.Add(prev))
+                    {
+                        return false;
+                    }
+
+                    bool prevResult = AllocateGroup(block, prev);
+                    _xrefChain.Remove(prev);
+
+                    if (!prevResult)
                     {
                         return false;
                     }
