@@ -151,7 +151,8 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case PartitionService.containerMap:
 						if (currentCancel.outputInstance == currentCancel.containerMap) return 0;
-						break;
+						currentCancel.outputInstance = currentCancel.containerMap;
+						return 0;
 				}
 			}
 
