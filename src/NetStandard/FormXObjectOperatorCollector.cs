@@ -44,16 +44,22 @@ namespace Mivoza.Pdf.NetStandard
 
             Setup();
 
-            // Only a /Contents array is parsed. A single stream or a missing entry adds no
+            // A /Contents array or a single stream is parsed. A missing entry adds no
             // operators.
-            PdfCosArray contentsObject = context.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
-            if (contentsObject != null)
+            object contentsEntry = context.ContentStreamContainer[PdfNames.Contents];
+            PdfCosArray contentsObject = contentsEntry as PdfCosArray;
+            PdfCosStream singleContentStream = contentsEntry as PdfCosStream;
+            if (contentsObject != null || singleContentStream != null)
             {
                 Deployment operatorParser = new Deployment(this);
                 operatorParser.Context = base.context;
                 // The streams are parsed in array order into one parser. Non-stream entries are
                 // skipped.
-                for (int i = 0; i < contentsObject.Length; ++i)
+                if (singleContentStream != null)
+                {
+                    operatorParser.ParseContent(singleContentStream.DecodedStream, false, false);
+                }
+                for (int i = 0; contentsObject != null && i < contentsObject.Length; ++i)
                 {
                     PdfCosStream contentStreamObject = contentsObject[i] as PdfCosStream;
                     if (contentStreamObject != null)
@@ -61,8 +67,8 @@ namespace Mivoza.Pdf.NetStandard
                         operatorParser.ParseContent(contentStreamObject.DecodedStream, false, false);
                     }
                 }
-                // HandleEndParsing is called once, after the last stream, and only when an array
-                // was present.
+                // HandleEndParsing is called once, after the last stream, and only when contents
+                // were present.
                 operatorParser.HandleEndParsing();
             }
             // CleanUp runs even when nothing was parsed.
