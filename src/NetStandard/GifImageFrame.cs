@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     first_char = suffix[code];
 
-                    if (available > 4096)
+                    if (available >= 4096)
                     {
                         break;
                     }
