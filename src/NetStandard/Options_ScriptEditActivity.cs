@@ -203,25 +203,25 @@ namespace Mivoza.Pdf.NetStandard
                     switch (text2)
                     {
                         case "XHeight":
-                            controlProvider.EnableResource = double.Parse(array[1]);
+                            controlProvider.EnableResource = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "CapHeight":
-                            controlProvider.ChangeReference = double.Parse(array[1]);
+                            controlProvider.ChangeReference = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "Ascender":
-                            controlProvider.EnableQueue = double.Parse(array[1]);
+                            controlProvider.EnableQueue = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "Descender":
-                            controlProvider.DisposeEditor = double.Parse(array[1]);
+                            controlProvider.DisposeEditor = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "UnderlinePosition":
-                            controlProvider.ExtractContext = double.Parse(array[1]);
+                            controlProvider.ExtractContext = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "UnderlineThickness":
-                            controlProvider.RemoveDisk = double.Parse(array[1]);
+                            controlProvider.RemoveDisk = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "ItalicAngle":
-                            controlProvider.ShowAddin = double.Parse(array[1]);
+                            controlProvider.ShowAddin = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "FontName":
                             controlProvider.SplitLine = array[1];
@@ -238,10 +238,10 @@ namespace Mivoza.Pdf.NetStandard
                         case "FontBBox":
                             controlProvider.EnableIcon = new double[4]
                             {
-                            double.Parse(array[1]),
-                            double.Parse(array[2]),
-                            double.Parse(array[3]),
-                            double.Parse(array[4])
+                            double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture),
+                            double.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture),
+                            double.Parse(array[3], System.Globalization.CultureInfo.InvariantCulture),
+                            double.Parse(array[4], System.Globalization.CultureInfo.InvariantCulture)
                             };
                             break;
                         case "EncodingScheme":
@@ -257,10 +257,10 @@ namespace Mivoza.Pdf.NetStandard
                             flag = true;
                             break;
                         case "StdHW":
-                            controlProvider.BuildProject = double.Parse(array[1]);
+                            controlProvider.BuildProject = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "StdVW":
-                            controlProvider.PrintXmlFile = double.Parse(array[1]);
+                            controlProvider.PrintXmlFile = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                     }
                 }
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else if (text3 == "WX")
                     {
-                        controlProvider.SelectMenuItem[num2] = double.Parse(array[i + 1]);
+                        controlProvider.SelectMenuItem[num2] = double.Parse(array[i + 1], System.Globalization.CultureInfo.InvariantCulture);
                         flag3 = true;
                     }
 
