@@ -105,7 +105,10 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
             {
-                graphicsState.Pop();
+                if (graphicsState.Count > 1)
+                {
+                    graphicsState.Pop();
+                }
             }
             else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
             {
@@ -141,8 +144,8 @@ namespace Mivoza.Pdf.NetStandard
             else if (op == PdfContentStreamOperatorType.BeginText)
             {
                 previousValues = true;
-                // BT resets the text matrix to the current transformation matrix.
-                dataMap.Tm = new PdfMatrix(dataMap.CTM);
+                // BT resets the text matrix to the identity matrix.
+                dataMap.Tm = new PdfMatrix();
             }
             else if (op == PdfContentStreamOperatorType.EndText)
             {
