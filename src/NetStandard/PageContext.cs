@@ -34,6 +34,8 @@ namespace Mivoza.Pdf.NetStandard
 
 		private byte[] nextId;
 
+		private bool hasTransparentAlpha;
+
 		internal PageContext(PluginContext currentCancel, bool previousManager)
 		{
 			this.outputInstance = currentCancel;
@@ -514,6 +516,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			var smask_stream = this.nextOptions != null ? new Core.PdfBlockStream() : null;
+			this.hasTransparentAlpha = false;
 
 			Core.PdfBlockStream image_stream = new Core.PdfBlockStream();
 			switch (currentCancel)
@@ -672,6 +675,9 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 			}
 
+			if (smask_stream != null && !this.hasTransparentAlpha)
+				smask_stream.SetLength(0);
+
 			if (smask_stream != null && smask_stream.Length > 0 || this.currentCancel && this.nextOptions != null)
 			{
 				Core.Cos.PdfCosStream smask_dictionary = null;
@@ -736,8 +742,8 @@ namespace Mivoza.Pdf.NetStandard
 				resultStream.Write(outputBuffer, 0, outputBuffer.Length);
 			}
 
-			if (!hasTransparent)
-				activeNode.SetLength(0);
+			if (hasTransparent)
+				this.hasTransparentAlpha = true;
 
 			return resultStream;
 		}
@@ -1034,7 +1040,7 @@ namespace Mivoza.Pdf.NetStandard
 			var inputBuffer = new byte[1048576];
 			var outputBuffer = new byte[1048576];
 			int outputCount = 0;
-			var compressedBuffer = new byte[90000];
+			var compressedBuffer = new byte[5242880];
 
 			var memStream = new MemoryStream(compressedBuffer);
 			var lzwCompress = new XmlFile(memStream, ControlContext.currentCancel, TemplateDesigner.nodeCount);
