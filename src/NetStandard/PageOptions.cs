@@ -190,7 +190,8 @@ namespace Mivoza.Pdf.NetStandard {
 							return 0;
 						}
 
-						break;
+						decoder.namesInstance = decoder.lastCaption;
+						return 0;
 					}
 				default: {
 						continue;
