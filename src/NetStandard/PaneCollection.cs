@@ -146,9 +146,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             PdfPoint pdfPoint1 = PaneCollection.FreeReference(new PdfPoint(rectangle.Left, rectangle.Top), page);
             PdfPoint pdfPoint2 = PaneCollection.FreeReference(new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
-            // The corners are passed through as mapped, so after a rotation LL and UR may come out
-            // reversed.
-            return new PdfStandardRectangle(pdfPoint1.X, pdfPoint1.Y, pdfPoint2.X, pdfPoint2.Y);
+            // The mapped corners can come out reversed, so LL and UR are rebuilt from the min and
+            // max of the two.
+            return new PdfStandardRectangle(Math.Min(pdfPoint1.X, pdfPoint2.X), Math.Min(pdfPoint1.Y, pdfPoint2.Y), Math.Max(pdfPoint1.X, pdfPoint2.X), Math.Max(pdfPoint1.Y, pdfPoint2.Y));
         }
 
         /// <summary>
