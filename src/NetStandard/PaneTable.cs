@@ -262,8 +262,8 @@ namespace Mivoza.Pdf.NetStandard
         {
             XmlNode response = null;
             XmlName cIdName = new XmlName("id");
-            String styleName = null;
-            if (currentUrl.Attributes.TryGetValue(dataMap, out styleName))
+            String styleName = SearchEmulator(currentUrl, dataMap);
+            if (!String.IsNullOrEmpty(styleName))
             {
                 if (styleName.StartsWith("url("))
                 {
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.NetStandard
             Double x1 = ReplacePackage(currentUrl, new XmlName("x1"), 0.0);
             Double y1 = ReplacePackage(currentUrl, new XmlName("y1"), 0.0);
             Double x2 = ReplacePackage(currentUrl, new XmlName("x2"), 1.0);
-            Double y2 = ReplacePackage(currentUrl, new XmlName("y2"), 1.0);
+            Double y2 = ReplacePackage(currentUrl, new XmlName("y2"), 0.0);
             String units = "objectBoundingBox";
             if (!currentUrl.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
             {
@@ -389,11 +389,11 @@ namespace Mivoza.Pdf.NetStandard
         }
         private static PdfColor ReplaceDeployment(XmlNode currentUrl, PdfVisualRectangle dataMap)
         {
-            Double cx = ReplacePackage(currentUrl, new XmlName("cx"), 0.0);
-            Double cy = ReplacePackage(currentUrl, new XmlName("cy"), 0.0);
+            Double cx = ReplacePackage(currentUrl, new XmlName("cx"), 0.5);
+            Double cy = ReplacePackage(currentUrl, new XmlName("cy"), 0.5);
             Double r = ReplacePackage(currentUrl, new XmlName("r"), 0.5);
-            Double fx = ReplacePackage(currentUrl, new XmlName("fx"), 1.0);
-            Double fy = ReplacePackage(currentUrl, new XmlName("fy"), 1.0);
+            Double fx = ReplacePackage(currentUrl, new XmlName("fx"), cx);
+            Double fy = ReplacePackage(currentUrl, new XmlName("fy"), cy);
             String units = "objectBoundingBox";
             if (!currentUrl.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
             {
@@ -403,8 +403,9 @@ namespace Mivoza.Pdf.NetStandard
             {
                 cx = dataMap.Left + dataMap.Width * cx;
                 cy = dataMap.Top + dataMap.Height * cy;
-                r = dataMap.Left + dataMap.Width * r;
-                fx = dataMap.Top + dataMap.Height * fx;
+                r = dataMap.Width * r;
+                fx = dataMap.Left + dataMap.Width * fx;
+                fy = dataMap.Top + dataMap.Height * fy;
             }
             var colorchain = PrintBitmap(currentUrl);
             return new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(new PdfRadialShading()
