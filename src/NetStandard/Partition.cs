@@ -105,6 +105,8 @@ namespace Mivoza.Pdf.NetStandard
 					lineLeftIndent -= line.Paragraph.FirstLineIndent;
 			}
 
+			paragraphWidth -= lineLeftIndent - line.Paragraph.LeftIndentation - bulletWidth;
+
 			// Example: paragraphWidth 200 and line width 120 shift a centered line by 40 and a
 			// right-aligned line by 80.
 			if (line.Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Center)
