@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     default:
                         continuation = false;
-                        break;
+                        continue;
                 }
 
                 output.Write(dest, 0, bytesPerLine);
