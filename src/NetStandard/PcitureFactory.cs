@@ -209,7 +209,10 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal PdfCosDictionary ParseDictionary(byte[] tokenBuffer, long parentObjectNumber, int parentGenerationNumber)
         {
-            return new PdfCosDictionary(ParseDictionaryContent(tokenBuffer, parentObjectNumber, parentGenerationNumber));
+            Dictionary<PdfCosName, PdfCosObject> content = ParseDictionaryContent(tokenBuffer, parentObjectNumber, parentGenerationNumber);
+            if (content == null)
+                return null;
+            return new PdfCosDictionary(content);
         }
 
         /// <summary>
