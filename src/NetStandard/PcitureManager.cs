@@ -78,6 +78,11 @@ namespace Mivoza.Pdf.NetStandard
                 graphics.DrawRectangle(null, bg, x + width / 2 - padding / 2, y, padding, fsize, 0.0);
                 loptions.Y = y;
             }
+            if (style == PdfStringVerticalAlign.Middle)
+            {
+                graphics.DrawRectangle(null, bg, x + width / 2 - padding / 2, y + height / 2 - fsize / 2, padding, fsize, 0.0);
+                loptions.Y = y + height / 2;
+            }
             if (style == PdfStringVerticalAlign.Bottom)
             {
                 graphics.DrawRectangle(null, bg, x + width / 2 - padding / 2, y + height - fsize, padding, fsize, 0.0);
