@@ -288,12 +288,12 @@ namespace Mivoza.Pdf.NetStandard
                 // array as changed.
                 if (string.CompareOrdinal(key, limitStart) < 0)
                 {
-                    (limits[0] as PdfCosString).Value = key;
+                    limits[0] = new PdfCosString(key);
                     limits.JoinCommand = true;
                 }
                 if (string.CompareOrdinal(key, limitEnd) > 0)
                 {
-                    (limits[1] as PdfCosString).Value = key;
+                    limits[1] = new PdfCosString(key);
                     limits.JoinCommand = true;
                 }
             }
@@ -448,6 +448,10 @@ namespace Mivoza.Pdf.NetStandard
             }
             if (nameTreeDictionary != null)
             {
+                if (kidList.Count > 0)
+                {
+                    nameTreeDictionary[PdfNames.Limits] = new PdfCosArray(new PdfCosObject[] { nameBundle[0], nameBundle[nameBundle.Length - 2] });
+                }
                 kidList.Add(nameTreeDictionary);
             }
             // Each level's limits come from the first child's lower limit and the last child's
