@@ -187,6 +187,8 @@ namespace Mivoza.Pdf.NetStandard
             if (baseEncodingName == null)
                 baseEncodingName = PdfNames.WinAnsiEncoding;
             LoadNamedEncoding(baseEncodingName, true);
+            if (_encoding == null)
+                LoadNamedEncoding(PdfNames.WinAnsiEncoding, true);
             PdfCosArray arrayDifferences = encodingDictionary[PdfNames.Differences] as PdfCosArray;
             if (arrayDifferences != null)
             {
