@@ -178,9 +178,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 this.m_textOutput = true;
 
-                // Each BT starts the text matrix from a copy of the current transformation matrix,
-                // so later text moves do not change CTM.
-                state.Tm = new PdfMatrix(state.CTM);
+                // Each BT starts the text matrix from identity; the CTM is written apart as cm.
+                state.Tm = new PdfMatrix();
             }
 
             else if (op == PdfContentStreamOperatorType.EndText)
@@ -322,11 +321,11 @@ namespace Mivoza.Pdf.NetStandard
                 // When /CS is absent, "/Mask" is used, which the 1-bit case treats like a
                 // single-component image.
                 string colorSpace = imageDictionary.UncheckConfig("/CS", "/Mask");
-                // A byte length is computed only for the known combinations; every other image is
-                // scanned for EI. For example, an 8-bit /RGB image of 10 by 3 gives 10*3*3 = 90
-                // bytes. A 1-bit image 10 wide and 3 high gives (10+7)/8 = 2 bytes per row, so 6
-                // bytes.
-                if (width > 0 && height > 0 && bitsPerComponent != 0)
+                // A byte length is computed only for the known combinations without a filter; every
+                // other image is scanned for EI. For example, an 8-bit /RGB image of 10 by 3 gives
+                // 10*3*3 = 90 bytes. A 1-bit image 10 wide and 3 high gives (10+7)/8 = 2 bytes per
+                // row, so 6 bytes.
+                if (width > 0 && height > 0 && bitsPerComponent != 0 && imageDictionary[PdfNames.F] == null && imageDictionary[PdfNames.Filter] == null)
                 {
                     if (bitsPerComponent == 8 && colorSpace != null)
                     {
