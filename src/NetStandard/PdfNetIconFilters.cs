@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int i = 0; i < data.Length; i++)
             {
-                if (data[i] < 127)
+                if (data[i] < 128)
                 {
                     bool packed = false;
                     if (data[i] >= 48 && data[i] <= 57 && i + 1 < data.Length &&
