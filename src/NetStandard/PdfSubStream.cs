@@ -35,9 +35,9 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (value != Position)
 				{
-					// Only positions strictly before length are accepted; anything else is ignored
+					// Only positions up to and including length are accepted; anything else is ignored
 					// without moving the base stream.
-					if (value < length)
+					if (value <= length)
 					{
 						position = value;
 						baseStream.Seek(startOffset + position, SeekOrigin.Begin);
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
 					Position += offset;
 					break;
 				case SeekOrigin.End:
-					Position = length - offset;
+					Position = length + offset;
 					break;
 			}
 			return Position;
