@@ -258,7 +258,8 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         #region 4 bits per component
 
-                                        for (int i = 0; i < (width * height); i += 2)
+                                        for (int y = 0; y < height; y++)
+                                        for (int i = 0; i < width; i += 2)
                                         {
                                             int packedIndices = imageData.ReadByte();
 
@@ -270,6 +271,11 @@ namespace Mivoza.Pdf.NetStandard
                                             else
                                             {
                                                 alphaChannelData.WriteByte(255);
+                                            }
+
+                                            if (i + 1 >= width)
+                                            {
+                                                continue;
                                             }
 
                                             index = packedIndices & 0xf;
@@ -393,7 +399,7 @@ namespace Mivoza.Pdf.NetStandard
                             byte higherBitAlpha = sourceBuffer[i * (numComponents + 1) * 16 / 8 + numComponents * 16 / 8];
                             byte lowerBitAlpha = sourceBuffer[i * (numComponents + 1) * 16 / 8 + (numComponents * 16 / 8) + 1];
 
-                            alpha = (byte)((higherBitAlpha + lowerBitAlpha) / 2);
+                            alpha = higherBitAlpha;
                         }
 
                         alphaChannel.WriteByte(alpha);
