@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.NetStandard
 			// Reads only up to the end of the current range; for ranges {0,100,150,50} at position
 			// 90 with count 30, 10 bytes come from here and 20 from offset 150.
 			int bytesRemaining = (int)Math.Min((m_ranges[2 * m_currentRange] + m_ranges[2 * m_currentRange + 1]) - m_stream.Position, count);
-			int readResult = m_stream.Read(buffer, offset, bytesRemaining);
-			offset = offset + bytesRemaining;
-			int bytesRead = bytesRemaining;
+			int readResult = ReadFully(buffer, offset, bytesRemaining);
+			offset = offset + readResult;
+			int bytesRead = readResult;
 			// A read asking for more than is left moves to the next range and fills the rest of
 			// the buffer from it, so one call can span both ranges.
 			if (bytesRemaining < count)
@@ -66,8 +66,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					m_stream.Position = m_ranges[2 * m_currentRange];
 					bytesRemaining = (int)Math.Min((m_ranges[2 * m_currentRange] + m_ranges[2 * m_currentRange + 1]) - m_stream.Position, count - bytesRemaining);
-					m_stream.Read(buffer, offset, bytesRemaining);
-					bytesRead += bytesRemaining;
+					bytesRead += ReadFully(buffer, offset, bytesRemaining);
 				}
 			}
 
@@ -80,10 +79,23 @@ namespace Mivoza.Pdf.NetStandard
 			// beginning of the stream.
 			var bytes = new byte[m_ranges[1] + m_ranges[3]];
 			var newPos = m_stream.Seek(0L, SeekOrigin.Begin);
-			int readResult = m_stream.Read(bytes, 0, (int)m_ranges[1]);
+			int readResult = ReadFully(bytes, 0, (int)m_ranges[1]);
 			var newPos2 = m_stream.Seek(m_ranges[2], SeekOrigin.Begin);
-			int readResult2 = m_stream.Read(bytes, (int)m_ranges[1], (int)m_ranges[3]);
+			int readResult2 = ReadFully(bytes, (int)m_ranges[1], (int)m_ranges[3]);
 			return bytes;
+		}
+
+		private int ReadFully(byte[] buffer, int offset, int count)
+		{
+			int total = 0;
+			while (total < count)
+			{
+				int n = m_stream.Read(buffer, offset + total, count - total);
+				if (n <= 0)
+					break;
+				total += n;
+			}
+			return total;
 		}
 
 	}
