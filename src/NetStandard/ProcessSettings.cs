@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal int HidePane(byte[] buffer)
         {
-            int start = 0, limit = 0;
+            int start = 0, limit = buffer.Length;
             int level = 1;
             int octal = 0;
             int c = 0;
@@ -570,6 +570,19 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
+            // A string longer than the buffer is cut there; its rest, up to the matching ')', is
+            // skipped so it is not read as tokens.
+            while (level > 0 && c != -1)
+            {
+                c = stream.ReadByte();
+                if (c == '\\')
+                    c = stream.ReadByte();
+                else if (c == '(')
+                    ++level;
+                else if (c == ')')
+                    --level;
+            }
+
             return limit;
         }
 
@@ -580,7 +593,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal int SortOutline(byte[] buffer)
         {
-            int start = 0, limit = 0;
+            int start = 0, limit = -1;
             bool cur = false;
             int tmp = 0;
 
@@ -649,6 +662,17 @@ namespace Mivoza.Pdf.NetStandard
                         // Signals completion
                         break;
                 }
+            }
+
+            // A string longer than the buffer is cut there; its rest, up to '>', is skipped.
+            if (limit < 0)
+            {
+                limit = buffer.Length;
+                int c;
+                do
+                {
+                    c = stream.ReadByte();
+                } while ((c != '>') && (c != -1));
             }
 
             return limit;
