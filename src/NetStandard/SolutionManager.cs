@@ -588,6 +588,7 @@ namespace Mivoza.Pdf.NetStandard
             if (this.syncObjectID != null)
             {
                 alphaData = new PdfBlockStream();
+                this.alphaNonOpaque = false;
             }
             PdfBlockStream pdfBlockStream = new PdfBlockStream();
             switch (currentUrl)
@@ -755,7 +756,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     }
             }
-            if (alphaData != null && alphaData.Length > 0L || (this.currentUrl && this.syncObjectID != null))
+            if (alphaData != null && alphaData.Length > 0L && this.alphaNonOpaque || (this.currentUrl && this.syncObjectID != null))
             {
                 PdfCosStream alphaStream = null;
                 if (this.currentUrl)
@@ -835,9 +836,9 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 rgbStream.Write(buffer2, 0, buffer2.Length);
             }
-            if (!removeNonOpaquePixels)
+            if (removeNonOpaquePixels)
             {
-                addressPosition.SetLength(0L);
+                this.alphaNonOpaque = true;
             }
             return rgbStream;
         }
@@ -994,7 +995,7 @@ namespace Mivoza.Pdf.NetStandard
                         int[] rgbPredictionBytes = new int[4];
                         int rgbCompression = 0;
                         int compression = 0;
-                        int bytesPerSample = 0;
+                        int bytesPerSample = 1;
                         DriveOptions driveOptions = this.addressPosition;
                         if (driveOptions == DriveOptions.addressPosition)
                         {
@@ -1126,7 +1127,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] array = new byte[1048576];
             byte[] buffer = new byte[1048576];
             int num = 0;
-            byte[] dataBufferMemory = new byte[90000];
+            byte[] dataBufferMemory = new byte[5242880];
             MemoryStream stream = new MemoryStream(dataBufferMemory);
             OutlineScope targetStream = new OutlineScope(stream, DialogOptions.currentUrl, SelectionSettings.currentColor);
             int num2 = 0;
@@ -1319,5 +1320,7 @@ namespace Mivoza.Pdf.NetStandard
         private uint[] pathID;
 
         private uint[] syncObjectID;
+
+        private bool alphaNonOpaque;
     }
 }
