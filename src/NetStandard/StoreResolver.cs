@@ -66,7 +66,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The popped state is discarded; the next operator reads the restored one from the
                 // top of the stack.
-                PdfGraphicsState gsTemp = graphicsState.Pop();
+                if (graphicsState.Count > 1)
+                {
+                    PdfGraphicsState gsTemp = graphicsState.Pop();
+                }
             }
             else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
             {
@@ -307,7 +310,7 @@ namespace Mivoza.Pdf.NetStandard
                     // unit.
                     if (unscaledTextDataX != 0)
                     {
-                        state.Tlm.Translate(-unscaledTextDataX * state.FontSize / 1000d, 0);
+                        state.Tlm.Translate(-unscaledTextDataX * state.FontSize / 1000d * state.HorizontalScaling, 0);
                     }
                 }
 
@@ -420,7 +423,7 @@ namespace Mivoza.Pdf.NetStandard
                 // spacing is left out.
                 offsetX = glyphWidths[glyphWidths.Length - 2] + glyphWidths[glyphWidths.Length - 1];
             }
-            state.Tlm.Translate(offsetX * emMatrix, 0);
+            state.Tlm.Translate(offsetX * emMatrix * state.HorizontalScaling, 0);
 
             if (options != null)
             {
