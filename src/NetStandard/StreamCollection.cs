@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             manager = new GroupFactory(currentUrl);
             nameToken = new List<PdfPathItem>();
             fontSet = addressPosition;
-            outputToken = 0;
+            outputToken = addressPosition != -1 ? 1 : 0;
             currentFilter = dataMap;
         }
 
@@ -108,7 +108,10 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
             {
-                PdfGraphicsState ret = graphicsState.Pop();
+                if (graphicsState.Count > 1)
+                {
+                    PdfGraphicsState ret = graphicsState.Pop();
+                }
             }
             else if (op == PdfContentStreamOperatorType.SetGraphicsState)
             {
