@@ -29,9 +29,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override void Assign(int charCode, string unicodeValue)
 		{
-			// Codes not present in _uniUsed are ignored.
+			// Codes not present in _uniUsed are ignored, as are values that are not a single char.
 			int num = Array.IndexOf(_uniUsed, (byte)charCode);
-			if (num != -1)
+			if (num != -1 && unicodeValue != null && unicodeValue.Length == 1)
 			{
 				string str = _uniMappings.Substring(0, num);
 				string str2 = _uniMappings.Substring(num + 1);
