@@ -59,7 +59,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// The popped state is discarded; later operators read whatever state is now on
 				// top.
-				PdfGraphicsState restoredState = graphicsState.Pop();
+				if (graphicsState.Count > 1)
+				{
+					PdfGraphicsState restoredState = graphicsState.Pop();
+				}
 			}
 			else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
 			{
@@ -316,7 +319,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// Numbers in the array move the next text left, hence the minus: a
 							// trailing 250 at size 12 moves it back by 3 units.
-							state.Tlm.Translate(-(adjustment * state.FontSize / 1000d), 0);
+							state.Tlm.Translate(-(adjustment * state.FontSize / 1000d) * state.HorizontalScaling, 0);
 						}
 					}
 				}
@@ -447,7 +450,7 @@ namespace Mivoza.Pdf.NetStandard
 				advance = spacing[spacing.Length - 2] + spacing[spacing.Length - 1];
 			}
 
-			state.Tlm.Translate(advance * scale, 0);
+			state.Tlm.Translate(advance * scale * state.HorizontalScaling, 0);
 
 			if (options != null)
 			{
