@@ -421,13 +421,13 @@ namespace Mivoza.Pdf.NetStandard
         internal int ReplaceDeployment(byte[] currentUrl)
         {
             int bufferPosition = 0;
-            int i = 0;
+            int i = -1;
             int parenthesisCount = 1;
             int code = 0;
             int currentByte;
 
             // Other writes here are not bounds-checked, so a string that fills the buffer stops
-            // the loop without recording a length, and the method returns 0.
+            // the loop without recording a length, and the method returns the buffer length.
             while (bufferPosition < currentUrl.Length)
             {
                 currentByte = this.currentUrl.ReadByte();
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                 } // switch
             } // while
-            return i;
+            return (i < 0) ? bufferPosition : i;
         }
 
         /// <summary>
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
         internal int PrintBitmap(byte[] currentUrl)
         {
             int bufferPosition = 0;
-            int i = 0;
+            int i = -1;
             bool odd = false;
             int value = 0;
             int currentByte;
@@ -631,6 +631,15 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                 } // switch
             } // while
+
+            if (i < 0)
+            {
+                i = bufferPosition;
+                do
+                {
+                    currentByte = this.currentUrl.ReadByte();
+                } while ((currentByte != '>') && (currentByte != -1));
+            }
 
             return i;
         }
