@@ -34,10 +34,12 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			// This replaces any existing /Kids array, so earlier kids are no longer reachable from
-			// this dictionary.
-			Kids = new Core.Cos.PdfCosArray();
-			currentCancel[Core.PdfNames.Kids] = Kids;
+			// Any existing /Kids array is kept and the new kid is appended to it.
+			if (Kids == null)
+			{
+				Kids = new Core.Cos.PdfCosArray();
+				currentCancel[Core.PdfNames.Kids] = Kids;
+			}
 
 			newKid = new Core.Cos.PdfCosDictionaryContainer();
 			newKid[Core.PdfNames.Type] = Core.PdfNames.Annot;
@@ -233,18 +235,22 @@ namespace Mivoza.Pdf.NetStandard
 						else
 						{
 							// Once the field already holds a key, only the /AA entry is merged;
-							// parent actions overwrite same-named actions of the child, and other
-							// keys keep the child's value.
+							// the child's actions and other keys keep the child's value.
 							if (key == "/AA" || parent[Core.PdfNames.AA] != null)
 							{
 								// extend action on this level by actions from parent
 								Core.Cos.PdfCosDictionary actions = dict[Core.PdfNames.AA] as Core.Cos.PdfCosDictionary;
-								if (actions == null) actions = new Core.Cos.PdfCosDictionary();
+								Core.Cos.PdfCosDictionary own = actions;
+								actions = new Core.Cos.PdfCosDictionary();
+								if (own != null)
+									foreach (string action in own.Keys)
+										actions[action] = own[action];
 
 								Core.Cos.PdfCosDictionary parentActions = parent[Core.PdfNames.AA] as Core.Cos.PdfCosDictionary;
 								foreach (string action in parentActions.Keys)
 								{
-									actions[action] = parentActions[action].ShowContext();
+									if (actions[action] == null)
+										actions[action] = parentActions[action].ShowContext();
 								}
 
 								if (actions.Count > 0)
@@ -464,9 +470,10 @@ namespace Mivoza.Pdf.NetStandard
 										break;
 								}
 
-								if (activeNode.ContainsKey("Font:" + fontFile))
+								string fileKey = "Font:" + fontFile + ":" + currentCancel.Size;
+								if (activeNode.ContainsKey(fileKey))
 								{
-									resultFont = activeNode["Font:" + fontFile] as Graphics.PdfTrueTypeFont;
+									resultFont = activeNode[fileKey] as Graphics.PdfTrueTypeFont;
 								}
 								else
 								{
@@ -477,7 +484,7 @@ namespace Mivoza.Pdf.NetStandard
 									{
 										resultFont = new Graphics.PdfTrueTypeFont(fontStream, 10, true, true);
 										resultFont.Size = currentCancel.Size;
-										activeNode["Font:" + fontFile] = resultFont;
+										activeNode[fileKey] = resultFont;
 									}
 								}
 							}
@@ -506,7 +513,7 @@ namespace Mivoza.Pdf.NetStandard
 							if (currentCancel.RemoveDisk == null
 								|| !(currentCancel.RemoveDisk is ToolbarList))
 							{
-								string fontKey = "Font:HanyangSystemsGothicMedium";
+								string fontKey = "Font:HanyangSystemsGothicMedium:" + currentCancel.Size;
 								if (activeNode.ContainsKey(fontKey))
 								{
 									resultFont = activeNode[fontKey] as DialogService;
@@ -524,7 +531,7 @@ namespace Mivoza.Pdf.NetStandard
 							if (currentCancel.RemoveDisk == null
 								|| !(currentCancel.RemoveDisk is ToolbarList))
 							{
-								string fontKey = "Font:SinoTypeSongLight";
+								string fontKey = "Font:SinoTypeSongLight:" + currentCancel.Size;
 								if (activeNode.ContainsKey(fontKey))
 								{
 									resultFont = activeNode[fontKey] as DialogService;
@@ -542,7 +549,7 @@ namespace Mivoza.Pdf.NetStandard
 							if (currentCancel.RemoveDisk == null
 								|| !(currentCancel.RemoveDisk is ToolbarList))
 							{
-								string fontKey = "Font:KozMinProVIRegular";
+								string fontKey = "Font:KozMinProVIRegular:" + currentCancel.Size;
 								if (activeNode.ContainsKey(fontKey))
 								{
 									resultFont = activeNode[fontKey] as DialogService;
