@@ -52,8 +52,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     byte b = stream.Peek();
 
-                    if (b != 0)
-                        stream.WriteByte(value);
+                    stream.WriteByte(b != 0 ? value : b);
                 }
 
                 smask.InternalStream = PluginHelper.UpdateDockingPane(stream);
