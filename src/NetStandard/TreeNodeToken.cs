@@ -168,13 +168,18 @@ namespace Mivoza.Pdf.NetStandard {
 
             while (index < currentCancel.Length && ch != -1) {
                 ch = this.ReadByte();
+
+                if (ch == -1) {
+                    break;
+                }
+
                 currentCancel[index] = (byte)ch;
                 index++;
 
                 if (ch == '\r') {
                     ch = this.Peek();
 
-                    if (ch == '\n') {
+                    if (ch == '\n' && index < currentCancel.Length) {
                         ch = this.ReadByte();
                         currentCancel[index] = (byte)ch;
                         index++;
