@@ -39,9 +39,12 @@ namespace Mivoza.Pdf.NetStandard
                     }
                }
             }
-            // Any existing /Kids array is replaced, so earlier kids are dropped from the field.
-            kids = new PdfCosArray();
-            field[PdfNames.Kids] = kids;
+            // Any existing /Kids array is kept and the new widget is appended to it.
+            if (kids == null)
+            {
+                kids = new PdfCosArray();
+                field[PdfNames.Kids] = kids;
+            }
             widget = new PdfCosDictionaryContainer();
             widget[PdfNames.Type] = PdfNames.Annot;
             widget[PdfNames.Subtype] = PdfNames.Widget;
@@ -220,13 +223,23 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 aa = new PdfCosDictionary();
                             }
+                            else
+                            {
+                                // A dictionary's ShowContext returns the same object, so the
+                                // entries are copied to leave the source field's /AA untouched.
+                                PdfCosDictionary own = aa;
+                                aa = new PdfCosDictionary();
+                                foreach (string name in own.Keys)
+                                    aa[name] = own[name];
+                            }
 
                             PdfCosDictionary formsAA = parentField[PdfNames.AA] as PdfCosDictionary;
                             // formsAA is assumed to be a dictionary here; a non-dictionary /AA on
                             // the parent with key "/AA" already on the child would fail.
                             foreach (string name in formsAA.Keys)
                             {
-                                aa[name] = formsAA[name].ShowContext();
+                                if (aa[name] == null)
+                                    aa[name] = formsAA[name].ShowContext();
                             }
                             if (aa.Count > 0)
                                 new_info[PdfNames.AA] = aa;
@@ -416,23 +429,23 @@ namespace Mivoza.Pdf.NetStandard
                                     systemFontName = "Times New Roman";
                                     break;
                             }
-                            // Cached fonts are keyed "Font:" plus the face name, so every field
-                            // drawn with the same standard face shares one TrueType instance per
-                            // fontCache.
-                            if (fontCache.ContainsKey("Font:" + systemFontName))
-                                pdfFont = fontCache["Font:" + systemFontName] as PdfTrueTypeFont;
+                            // Cached fonts are keyed "Font:" plus the face name and size, so every
+                            // field drawn with the same standard face and size shares one TrueType
+                            // instance per fontCache.
+                            string fontCacheKey = "Font:" + systemFontName + ":" + font.Size;
+                            if (fontCache.ContainsKey(fontCacheKey))
+                                pdfFont = fontCache[fontCacheKey] as PdfTrueTypeFont;
                             else
                             {
                                 Stream stream = OpenTypeFontParser.OrderToolbar(systemFontName, 0);
                                 if (stream != null)
                                 {
                                     pdfFont = new PdfTrueTypeFont(stream, 10, true, true);
-                                    // The cached instance keeps the size of the first font that
-                                    // created it; later callers with another size receive that
-                                    // same object unchanged.
+                                    // The cached instance keeps the size of the font that
+                                    // created it; only callers with that same size receive it.
                                     pdfFont.Size = font.Size;
                                     stream = null;
-                                    fontCache["Font:" + systemFontName] = pdfFont;
+                                    fontCache[fontCacheKey] = pdfFont;
                                 }
                             }
                         }
@@ -458,12 +471,12 @@ namespace Mivoza.Pdf.NetStandard
                             pdfFont = font;
                         else
                         {
-                            if (fontCache.ContainsKey("Font:SinoTypeSongLight"))
-                                pdfFont = fontCache["Font:SinoTypeSongLight"] as DialogService;
+                            if (fontCache.ContainsKey("Font:SinoTypeSongLight:" + font.Size))
+                                pdfFont = fontCache["Font:SinoTypeSongLight:" + font.Size] as DialogService;
                             else
                             {
                                 pdfFont = new DialogService(PathOptions.versionLength, font.Size);
-                                fontCache["Font:SinoTypeSongLight"] = pdfFont;
+                                fontCache["Font:SinoTypeSongLight:" + font.Size] = pdfFont;
                             }
                         }
                         break;
@@ -472,12 +485,12 @@ namespace Mivoza.Pdf.NetStandard
                             pdfFont = font;
                         else
                         {
-                            if (fontCache.ContainsKey("Font:KozMinProVIRegular"))
-                                pdfFont = fontCache["Font:KozMinProVIRegular"] as DialogService;
+                            if (fontCache.ContainsKey("Font:KozMinProVIRegular:" + font.Size))
+                                pdfFont = fontCache["Font:KozMinProVIRegular:" + font.Size] as DialogService;
                             else
                             {
                                 pdfFont = new DialogService(PathOptions.currentColor, font.Size);
-                                fontCache["Font:KozMinProVIRegular"] = pdfFont;
+                                fontCache["Font:KozMinProVIRegular:" + font.Size] = pdfFont;
                             }
                         }
                         break;
@@ -486,12 +499,12 @@ namespace Mivoza.Pdf.NetStandard
                             pdfFont = font;
                         else
                         {
-                            if (fontCache.ContainsKey("Font:HanyangSystemsGothicMedium"))
-                                pdfFont = fontCache["Font:HanyangSystemsGothicMedium"] as DialogService;
+                            if (fontCache.ContainsKey("Font:HanyangSystemsGothicMedium:" + font.Size))
+                                pdfFont = fontCache["Font:HanyangSystemsGothicMedium:" + font.Size] as DialogService;
                             else
                             {
                                 pdfFont = new DialogService(PathOptions.syncObjectID, font.Size);
-                                fontCache["Font:HanyangSystemsGothicMedium"] = pdfFont;
+                                fontCache["Font:HanyangSystemsGothicMedium:" + font.Size] = pdfFont;
                             }
                         }
                         break;
