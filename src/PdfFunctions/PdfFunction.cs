@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				co = new double[n];
 			double[] c1 = this.C1;
 			if (c1 == null)
-				c1 = new double[n];
+				c1 = Enumerable.Repeat(1.0, n).ToArray();
 			double[] r = this.Range;
 			if (r == null)
 			{
