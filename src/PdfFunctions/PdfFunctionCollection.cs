@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 if (cosFunction != null)
                 {
                     PdfFunction currentFunction = PdfFunction.CreateFromCosFunction(cosFunction);
-                    base.InsertItem(i, currentFunction);
+                    base.InsertItem(Count, currentFunction);
                 }
             }
         }
