@@ -332,6 +332,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     case ToolboxEventArgs.optionsHandle:
                         pass = commandTypeArray.Count;
+                        loopCount = -1;
                         commandTypeArray.Add(new Instruction());
                         commandTypeArray.Add(new Instruction());
                         commandTypeArray.Add(new Instruction());
@@ -549,7 +550,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                 stack.Push(Math.Cos(num * Math.PI / 180.0));
                                 break;
                             case "cvi":
-                                stack.Push(stack.Pop());
+                                stack.Push((int)stack.Pop());
                                 break;
                             case "cvr":
                                 stack.Push(stack.Pop());
@@ -720,7 +721,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                     Execute(stack, (int)commandTypeArray[i + 2].Value);
                                 }
 
-                                i = (int)commandTypeArray[i + 2].Value + 1;
+                                i = (int)commandTypeArray[i + 3].Value - 1;
                                 break;
                             case "ifelse":
                                 expression = stack.PopBoolean();
@@ -734,7 +735,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                     Execute(stack, (int)commandTypeArray[i + 1].Value);
                                 }
 
-                                i = (int)commandTypeArray[i + 2].Value + 1;
+                                i = (int)commandTypeArray[i + 3].Value - 1;
                                 break;
                             case "return":
                                 return;
