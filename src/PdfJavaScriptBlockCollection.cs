@@ -161,9 +161,19 @@ namespace Mivoza.Pdf
         /// <param name="newItem"></param>
         protected override void SetItem(int index, PdfJavaScriptBlock newItem)
         {
+            PdfCosString key = newItem.ProcessQueue;
+            if (string.IsNullOrEmpty(newItem.Name))
+            {
+                // An unnamed block keeps the key it already has in the list, or gets a new one.
+                int oldIndex = this.IndexOf(newItem);
+                key = oldIndex != -1
+                    ? namesArray[oldIndex * 2] as PdfCosString
+                    : new PdfCosString(DateTime.Now.Ticks.ToString() + Count.ToString());
+            }
+
             base.SetItem(index, newItem);
 
-            namesArray[index * 2] = newItem.ProcessQueue;
+            namesArray[index * 2] = key;
             namesArray[index * 2 + 1] = newItem.ReduceStream;
         }
 
@@ -204,7 +214,7 @@ namespace Mivoza.Pdf
                 sortDone = true;
                 for (int index = 0; index < Count - 1; index++)
                 {
-                    if (this[index].Name.CompareTo(this[index + 1].Name) > 0)
+                    if (string.Compare(this[index].Name, this[index + 1].Name) > 0)
                     {
                         PdfJavaScriptBlock jsTemp = this[index];
                         this[index] = this[index + 1];
