@@ -1276,7 +1276,8 @@ namespace Mivoza.Pdf
 			this.contentStreamContainer[PdfNames.Parent] = parent;
 			this.contentStreamContainer[PdfNames.Resources] = resources;
 			this.contentStreamContainer[PdfNames.Type] = PdfNames.Page;
-			HideTemplate(resources);
+			if (resources != null)
+				HideTemplate(resources);
 		}
 
 		/// <summary>
