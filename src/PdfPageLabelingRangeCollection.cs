@@ -63,6 +63,19 @@ namespace Mivoza.Pdf
 				pageLabels = new PdfCosDictionaryContainer();
 				this.catalog[PdfNames.PageLabels] = pageLabels;
 			}
+			// A tree with Kids is rewritten as a single Nums array so list index i maps to Nums[2i].
+			if(pageLabels != null && pageLabels[PdfNames.Kids] is PdfCosArray)
+			{
+				PdfCosArray flat = new PdfCosArray();
+				for(int k = 0; k < Count; k = k + 1)
+				{
+					flat.Insert(2 * k, new PdfCosNumber((double)this[k].DocumentPageNumber));
+					flat.Insert(2 * k + 1, this[k].ReduceStream);
+				}
+				pageLabels = new PdfCosDictionaryContainer();
+				pageLabels[PdfNames.Nums] = flat;
+				this.catalog[PdfNames.PageLabels] = pageLabels;
+			}
 			if(pageLabels != null)
 			{
 				nums = pageLabels[PdfNames.Nums] as PdfCosArray;
@@ -80,8 +93,8 @@ namespace Mivoza.Pdf
 			{
 				throw new System.ArgumentNullException("PageLabelingRange");
 			}
-			base.InsertItem (index, newItem);
 			PdfCosArray nums = GetNumsArray(true);
+			base.InsertItem (index, newItem);
 			nums.Insert(2 * index, new PdfCosNumber((double)newItem.DocumentPageNumber));
 			nums.Insert(2 * index + 1, newItem.ReduceStream);
 		}
@@ -100,8 +113,8 @@ namespace Mivoza.Pdf
 		{
 			// Both removals use the same slot because the first one shifts the value into it;
 			// index 1 removes Nums[2] and then Nums[2] again.
-			base.RemoveItem (index);
 			PdfCosArray nums = GetNumsArray(false);
+			base.RemoveItem (index);
 			if(nums != null)
 			{
 				nums.RemoveAt(2 * index);
