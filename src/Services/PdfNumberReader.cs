@@ -64,12 +64,11 @@ namespace Mivoza.Pdf.Services
         }
 
         /// <summary>
-        /// 16.16 fixed point, but read through an unsigned value, so negative values come out as
-        /// large positive numbers.
+        /// 16.16 fixed point, read through a signed value, so negative values keep their sign.
         /// </summary>
         public static double ReadFixed(Stream stream, byte[] buffer)
         {
-            return ReadUInt(stream, buffer) / 65536f;
+            return ReadInt(stream, buffer) / 65536f;
         }
 
         public static ushort ReadUShort(Stream stream, byte[] buffer)
