@@ -96,7 +96,8 @@ namespace Mivoza.Pdf.Transforms
 				}
 				else if (colorSpaceID.Value == "/DeviceRGB" ||
 						colorSpaceID.Value == "/DeviceCMYK" ||
-						colorSpaceID.Value == "/DeviceGray")
+						colorSpaceID.Value == "/DeviceGray" ||
+						colorSpaceID.Value == "/Pattern")
 				{
 					colorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceID);
 				}
