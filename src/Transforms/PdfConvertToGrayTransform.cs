@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Transforms
                 {
                     currentColorSpace = colorSpaceList[colorSpaceID];
                 }
-                else if ((colorSpaceID.Value == "/DeviceRGB") || (colorSpaceID.Value == "/DeviceCMYK") || (colorSpaceID.Value == "/DeviceGray"))
+                else if ((colorSpaceID.Value == "/DeviceRGB") || (colorSpaceID.Value == "/DeviceCMYK") || (colorSpaceID.Value == "/DeviceGray") || (colorSpaceID.Value == "/Pattern"))
                 {
                     currentColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceID);
                 }
@@ -329,6 +329,9 @@ namespace Mivoza.Pdf.Transforms
                             PdfCosStream newImageStream = ConvertImageStreamToGray(imageStream, colorSpace, false);
 
                             beginImageDataOperator.ImageData = (newImageStream.DecodedStream as PdfBlockStream).ToArray();
+                            // The decode array follows the new image, as the gray samples are
+                            // already decoded.
+                            beginImageDataOperator.ImageDictionary[PdfNames.Decode] = newImageStream[PdfNames.Decode];
                             // The color space entry is replaced together with the data, and the
                             // filter dropped, so the inline dictionary describes the new bytes.
                             beginImageDataOperator.ImageDictionary[PdfNames.ColorSpace] = newImageStream[PdfNames.ColorSpace];
