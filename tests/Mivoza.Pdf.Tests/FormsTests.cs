@@ -175,6 +175,32 @@ namespace Mivoza.Pdf.Tests
             Assert.Same(form.Fields["name"], Assert.Single(form.CalculatedFields));
         }
 
+        [Fact]
+        public void ListSelectionFollowsClearingUnlistedTextAndTheLoadedValue()
+        {
+            PdfListBoxField fruit = new PdfListBoxField("fruit");
+            fruit.Items.Add(new PdfListItem("Apple", "apple"));
+            fruit.SelectedIndex = 0;
+            fruit.SelectedIndexes = null;
+            Assert.Equal(-1, fruit.SelectedIndex);
+
+            PdfComboBoxField colour = new PdfComboBoxField("colour");
+            colour.Items.Add(new PdfListItem("Red", "red"));
+            colour.Editable = true;
+            colour.SelectedIndex = 0;
+            colour.Value = "green";
+            Assert.Equal("green", colour.Value);
+
+            // Two options share the export value of /V, and there is no /I.
+            string text = "%PDF-1.4\n1 0 obj << /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R] >> >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 200 200] /Annots [4 0 R] >> endobj\n" +
+                "4 0 obj << /FT /Ch /Ff 131072 /T (c) /Opt [[(x) (One)] [(x) (Two)]] /V (x) /Type /Annot /Subtype /Widget /Rect [0 0 100 20] /P 3 0 R >> endobj\n" +
+                "trailer << /Root 1 0 R /Size 5 >>\n%%EOF\n";
+            PdfComboBoxField loaded = (PdfComboBoxField)new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(text))).Form.Fields["c"];
+            Assert.Equal(0, loaded.SelectedIndex);
+            Assert.Equal(new[] { 0 }, loaded.SelectedIndexes);
+        }
+
         [Theory]
         [InlineData(PdfFormDataFormat.FDF)]
         [InlineData(PdfFormDataFormat.XFDF)]
@@ -197,6 +223,27 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void FieldNamesThatAreNotXmlNamesGoThroughXmlData()
+        {
+            string[] names = { "1st", "first name" };
+            PdfPage filled = new PdfFixedDocument().Pages.Add();
+            PdfPage blank = new PdfFixedDocument().Pages.Add();
+            foreach (string fieldName in names)
+            {
+                PdfTextBoxField field = new PdfTextBoxField(fieldName);
+                filled.Fields.Add(field);
+                field.Text = "value of " + fieldName;
+                blank.Fields.Add(new PdfTextBoxField(fieldName));
+            }
+
+            MemoryStream data = new MemoryStream();
+            filled.Document.Form.ExportData(data, PdfFormDataFormat.XML, "form.pdf");
+            blank.Document.Form.ImportData(new MemoryStream(data.ToArray()), PdfFormDataFormat.XML);
+
+            Assert.Equal(names.Select(n => "value of " + n), names.Select(n => ((PdfTextBoxField)blank.Document.Form.Fields[n]).Text));
+        }
+
+        [Fact]
         public void FlatteningMovesTheAppearancesIntoThePageContent()
         {
             PdfFixedDocument document = FilledForm();
@@ -209,6 +256,33 @@ namespace Mivoza.Pdf.Tests
             MemoryStream saved = new MemoryStream();
             loaded.Save(saved);
             Assert.Contains(" Do", Encoding.ASCII.GetString(saved.ToArray()));
+        }
+
+        [Fact]
+        public void ButtonIconIsDrawnWithoutACaptionAndAfterLoading()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPushButtonField button = new PdfPushButtonField("go");
+            document.Pages.Add().Fields.Add(button);
+            PdfPushButtonWidget widget = (PdfPushButtonWidget)button.Widgets[0];
+            widget.VisualRectangle = new PdfVisualRectangle(50, 50, 100, 100);
+            PdfFormXObject icon = new PdfFormXObject(40, 40);
+            icon.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(255, 0, 0)), 0, 0, 40, 40);
+            widget.IconLayout = PdfPushButtonIconLayout.IconTop;
+            widget.Icon = icon;
+
+            PdfFixedDocument loaded = SaveAndLoad(document);
+            ((PdfPushButtonWidget)loaded.Form.Fields["go"].Widgets[0]).Caption = "Go";
+
+            foreach (PdfFixedDocument pdf in new[] { document, loaded })
+            {
+                string path = Path.Combine(Path.GetTempPath(), "button-" + Guid.NewGuid().ToString("N"));
+                using (FileStream stream = File.Create(path + ".pdf"))
+                    pdf.Save(stream);
+                System.Diagnostics.Process.Start("pdftoppm", "-r 72 -x 99 -y 99 -W 1 -H 1 -singlefile " + path + ".pdf " + path).WaitForExit();
+                byte[] pixel = File.ReadAllBytes(path + ".ppm");
+                Assert.Equal(new byte[] { 255, 0, 0 }, pixel.Skip(pixel.Length - 3).ToArray());
+            }
         }
 
         /// <summary>
