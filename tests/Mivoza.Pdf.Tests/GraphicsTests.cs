@@ -325,6 +325,21 @@ namespace Mivoza.Pdf.Tests
 		}
 
 		[Fact]
+		public void PlanetDigitsHaveThreeTallBarsEach()
+		{
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			page.Graphics.DrawBarcode(new PdfPlanetBarcode("123456789012") { XDimension = 3, BarcodeTextPosition = PdfBarcodeTextPosition.None }, 20, 20);
+
+			Saved saved = Save(document);
+			int[] rows = Enumerable.Range(0, 150).Where(y => Enumerable.Range(0, 500).Any(x => saved.Pixel(x, y) == (0, 0, 0))).ToArray();
+			int Bars(int y) => Enumerable.Range(1, 499).Count(x => saved.Pixel(x, y) == (0, 0, 0) && saved.Pixel(x - 1, y) != (0, 0, 0));
+			// Twelve digits and the check digit, five bars each, between two tall frame bars.
+			Assert.Equal(2 + 13 * 5, Bars(rows.Last()));
+			Assert.Equal(2 + 13 * 3, Bars(rows.First()));
+		}
+
+		[Fact]
 		public void ContentInALayerIsMarkedAndListedInOptionalContentProperties()
 		{
 			PdfFixedDocument document = new PdfFixedDocument();

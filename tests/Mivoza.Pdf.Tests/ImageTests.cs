@@ -329,6 +329,40 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(expected, Run("zbarimg", "-q -Scodabar.enable " + png).Trim());
         }
 
+        // Code 32 writes the eight digits and their check digit as one number in six base-32
+        // characters; zbarimg reads those characters as Code 39.
+        [Theory]
+        [InlineData("12345678")]
+        [InlineData("00000100")]
+        public void Code32BarcodeDecodesToSixBase32Characters(string value)
+        {
+            int check = 0;
+            for (int i = 0; i < 8; i++)
+            {
+                int digit = (value[i] - '0') * (i % 2 + 1);
+                check += digit / 10 + digit % 10;
+            }
+            long number = long.Parse(value + (check % 10));
+            string expected = "";
+            for (int i = 0; i < 6; i++, number /= 32)
+            {
+                expected = "0123456789BCDFGHJKLMNPQRSTUVWXYZ"[(int)(number % 32)] + expected;
+            }
+
+            string png = Render(Save(graphics => graphics.DrawBarcode(new PdfCode32Barcode(value) { XDimension = 1.5 }, 50, 50)));
+
+            Assert.Equal("CODE-39:" + expected, Run("zbarimg", "-q " + png).Trim());
+        }
+
+        [Fact]
+        public void MsiPlesseyCheckValueTenIsWrittenAsTwoDigits()
+        {
+            // 6 * 2 = 12, 12 % 11 = 1, so the check value is 11 - 1 = 10.
+            string pdf = Save(graphics => graphics.DrawBarcode(new PdfMsiPlesseyBarcode("6") { ShowCheckSum = true }, 50, 50));
+
+            Assert.Equal("610", Run("pdftotext", pdf + " -").Trim());
+        }
+
         [Fact]
         public void InvalidBarcodeDataIsRejected()
         {
