@@ -91,6 +91,17 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void UnderlinedTextDrawnWithOnlyAPenIsDrawn()
+        {
+            var font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 24) { Underline = true };
+            var appearance = new PdfStringAppearanceOptions(font, new PdfPen(PdfRgbColor.Black, 0.5), null);
+
+            string pdf = SavePage(page => page.Graphics.DrawString("Outlined", appearance, new PdfStringLayoutOptions { X = 50, Y = 50 }));
+
+            Assert.Contains("Outlined", Text(pdf));
+        }
+
+        [Fact]
         public void UnicodeTrueTypeFontIsEmbeddedAsSubsetAndTextComesBack()
         {
             const string s = "Привет, мир! Ωμέγα";
