@@ -96,9 +96,14 @@ namespace Mivoza.Pdf.Tests
             var font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 24) { Underline = true };
             var appearance = new PdfStringAppearanceOptions(font, new PdfPen(PdfRgbColor.Black, 0.5), null);
 
-            string pdf = SavePage(page => page.Graphics.DrawString("Outlined", appearance, new PdfStringLayoutOptions { X = 50, Y = 50 }));
+            string pdf = SavePage(page =>
+            {
+                page.Graphics.DrawString("Outlined", appearance, new PdfStringLayoutOptions { X = 50, Y = 50 });
+                page.Graphics.DrawString("Wrapped", appearance, new PdfStringLayoutOptions { X = 50, Y = 150, Width = 200 });
+            });
 
             Assert.Contains("Outlined", Text(pdf));
+            Assert.Contains("Wrapped", Text(pdf));
         }
 
         [Fact]
