@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
             if (spaceCount > 0)
             {
                 offset = 1000 * (width - this.ShowAddin(text)) / spaceCount / this.Size;
-                spacing = string.Format(CultureInfo.InvariantCulture, ")-{0:0.######}( ", offset);
+                spacing = string.Format(CultureInfo.InvariantCulture, "){0:0.######}( ", -offset);
                 text = text.Replace(" ", spacing);
             }
 
