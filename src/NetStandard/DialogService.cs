@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard
             if (spaceCount > 0)
             {
                 double offset = 1000 * (width - this.ShowAddin(text)) / spaceCount / this.Size;
-                spacing = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", offset);
+                spacing = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -offset);
             }
 
             var sb = new StringBuilder("<");
