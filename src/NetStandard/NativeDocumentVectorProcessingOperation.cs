@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 				BatchBuildTextFile(0x72657364, "DefaultDisplayResolutionBox");
 				BatchBuildTextFile(0x66747970, "FileTypeBox");
 				BatchBuildTextFile(0x69686472, "ImageHeaderBox");
-				BatchBuildTextFile(0x64703269, "IntellectualPropertyBox");
+				BatchBuildTextFile(0x6A703269, "IntellectualPropertyBox");
 				BatchBuildTextFile(0x6A703268, "Jp2HeaderBox");
 				BatchBuildTextFile(0x6A502020, "Jp2SignatureBox");
 				BatchBuildTextFile(0x70636C72, "PaletteBox");
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 				BatchBuildTextFile(0x75726C20, "UrlBox");
 				BatchBuildTextFile(0x75756964, "UuidBox");
 				BatchBuildTextFile(0x75696E66, "UuidInfoBox");
-				BatchBuildTextFile(0x75637374, "UuidListBox");
+				BatchBuildTextFile(0x756C7374, "UuidListBox");
 				BatchBuildTextFile(0x786D6C20, "XmlBox");
 			}
 			internal static string FreeReference(int index) { return (System.String)PageService.SolutionHelper.currentCancel[index]; }
