@@ -101,6 +101,18 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void SvgViewBoxWithAnOffsetShowsItsOwnArea()
+        {
+            // The viewBox "50 50 100 50" is 100 x 50 units from (50, 50), drawn at twice its size.
+            var pixel = RenderSvg(
+                "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100' viewBox='50 50 100 50'>" +
+                "<rect x='50' y='50' width='20' height='20' fill='#ff0000'/><rect x='130' y='80' width='20' height='20' fill='#0000ff'/></svg>");
+            Assert.Equal((255, 0, 0), pixel(20, 20));
+            Assert.Equal((0, 0, 255), pixel(180, 80));
+            Assert.Equal((255, 255, 255), pixel(100, 50));
+        }
+
+        [Fact]
         public void SvgGradientsRunAsTheSvgDescribes()
         {
             // Vertical linear (y2 as a percentage), linear with the default y2 (horizontal), radial
