@@ -314,6 +314,16 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(expected, Run("zbarimg", "-q " + png).Trim());
         }
 
+        [Fact]
+        public void UspsPicBarcodeOfTwentyOneDigitsWithoutThe91PrefixIsDrawn()
+        {
+            PdfUspsPicBarcode barcode = new PdfUspsPicBarcode { Data = "123456789012345678901", XDimension = 1.5 };
+
+            string png = Render(Save(graphics => graphics.DrawBarcode(barcode, 50, 50)));
+
+            Assert.Equal("CODE-128:1234567890123456789017", Run("zbarimg", "-q " + png).Trim());
+        }
+
         [Theory]
         // The C check symbol of CODEAK0 is the ($) shift symbol (value 43).
         [InlineData("code93", "CODEAK0", "CODE-93:CODEAK0")]
