@@ -269,6 +269,21 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void DateWithAnOffsetOfHoursOnlyIsReadAsThatTime()
+        {
+            // "+05" and "+05'00'" are the same offset: 12:00 there is 07:00 UTC.
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes("%PDF-1.7\n" +
+                "1 0 obj << /Type /Catalog /Pages 2 0 R >> endobj\n2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n" +
+                "3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 400 300] >> endobj\n" +
+                "4 0 obj << /CreationDate (D:20230101120000+05'00') /ModDate (D:20230101120000+05) >> endobj\n" +
+                "trailer << /Root 1 0 R /Info 4 0 R /Size 5 >>\n%%EOF\n")));
+
+            DateTime expected = new DateTime(2023, 1, 1, 7, 0, 0, DateTimeKind.Utc).ToLocalTime();
+            Assert.Equal(expected, document.DocumentInformation.CreationDate);
+            Assert.Equal(expected, document.DocumentInformation.ModifyDate);
+        }
+
+        [Fact]
         public void ScriptsKeepTheirKeysAndShortScriptsReadBack()
         {
             PdfFixedDocument document = LoadText("1 0 obj << /Type /Catalog /Pages 2 0 R /Names << /JavaScript << /Names [(b) 4 0 R (a) 5 0 R] >> >> >> endobj\n" +
