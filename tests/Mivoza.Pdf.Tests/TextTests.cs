@@ -107,6 +107,17 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void StandardFontSwitchedFromACjkFaceTakesTheMetricsAndTextOfTheNewFace()
+        {
+            var font = new PdfStandardFont(PdfStandardFontFace.HeiseiMinchoW3, 12);
+            font.FontFace = PdfStandardFontFace.Helvetica;
+
+            Assert.Equal(27.336, PdfTextEngine.MeasureString("Hello", font).Width, 3);
+            string pdf = SavePage(page => page.Graphics.DrawString("Hello switched font", font, new PdfBrush(PdfRgbColor.Black), 50, 50));
+            Assert.Contains("Hello switched font", Text(pdf));
+        }
+
+        [Fact]
         public void UnicodeTrueTypeFontIsEmbeddedAsSubsetAndTextComesBack()
         {
             const string s = "Привет, мир! Ωμέγα";
