@@ -413,6 +413,19 @@ namespace Mivoza.Pdf.Tests
 		}
 
 		[Fact]
+		public void PostScriptConditionalsAndTheDefaultC1Evaluate()
+		{
+			// An ifelse followed by an if in the same procedure; each runs only its chosen branch.
+			PdfPostScriptFunction program = new PdfPostScriptFunction(Encoding.ASCII.GetBytes("{0.5 lt {0.2} {0.75} ifelse dup 0.5 gt {pop 1} if}")) { Domain = new double[] { 0, 1 }, Range = new double[] { 0, 1 } };
+			Assert.Equal(new double[] { 0.2 }, program.Calculate(new double[] { 0.25 }));
+			Assert.Equal(new double[] { 1 }, program.Calculate(new double[] { 0.75 }));
+
+			// Without C1 the function runs from C0 towards 1.
+			PdfExponentialFunction exponential = new PdfExponentialFunction(new double[] { 0 }, null, 1) { Domain = new double[] { 0, 1 } };
+			Assert.Equal(new double[] { 0.5 }, exponential.Calculate(new double[] { 0.5 }));
+		}
+
+		[Fact]
 		public void OperatorObjectsAddedToTheContentStreamStayApart()
 		{
 			PdfFixedDocument document = new PdfFixedDocument();
