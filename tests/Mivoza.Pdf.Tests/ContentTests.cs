@@ -304,6 +304,20 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("0.5", MeanOfTiff(halves, PdfVisualImageSaveFormat.TiffLzwCompressed));
         }
 
+        [Fact]
+        public void TransformsLeaveAPatternFillPainted()
+        {
+            foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToGrayTransform(), new PdfConvertToCmykTransform() })
+            {
+                PdfFixedDocument document = new PdfFixedDocument();
+                PdfColoredTilingPattern tile = new PdfColoredTilingPattern(10, 10);
+                tile.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(0, 160, 0)), 0, 0, 10, 10);
+                document.Pages.Add().Graphics.DrawRectangle(new PdfPatternBrush(new PdfPatternColor(new PdfPatternColorSpace(tile))), 100, 100, 100, 100);
+                new PdfPageTransformer(document.Pages[0]).ApplyTransform(transform);
+                Assert.Equal(new[] { "0,160,0" }, Colours(document, 150, 150));
+            }
+        }
+
         private static void PdfContentStreamOperatorTypes(PdfContentExtractor extractor, out bool rgb)
         {
             rgb = extractor.ExtractContentStreamOperators().Any(o => o.Type == Graphics.Operators.PdfContentStreamOperatorType.SetRgbFill || o.Type == Graphics.Operators.PdfContentStreamOperatorType.SetRgbStroke);
