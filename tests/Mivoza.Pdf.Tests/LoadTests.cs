@@ -284,6 +284,19 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void PageLabelsHeldInKidsCanBeRemoved()
+        {
+            PdfFixedDocument document = LoadText("1 0 obj << /Type /Catalog /Pages 2 0 R /PageLabels << /Kids [<< /Nums [0 << /S /r >>] >> << /Nums [1 << /S /D >>] >>] >> >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R 4 0 R] /Count 2 >> endobj\n3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 400 300] >> endobj\n" +
+                "4 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 400 300] >> endobj\n", 5);
+            Assert.Equal(2, document.PageLabelingRanges.Count);
+            document.PageLabelingRanges.RemoveAt(0);
+
+            PdfPageLabelingRange range = Assert.Single(new PdfFixedDocument(new MemoryStream(Save(document))).PageLabelingRanges);
+            Assert.Equal(1, range.DocumentPageNumber);
+        }
+
+        [Fact]
         public void ScriptsKeepTheirKeysAndShortScriptsReadBack()
         {
             PdfFixedDocument document = LoadText("1 0 obj << /Type /Catalog /Pages 2 0 R /Names << /JavaScript << /Names [(b) 4 0 R (a) 5 0 R] >> >> >> endobj\n" +
