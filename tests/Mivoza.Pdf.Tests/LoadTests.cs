@@ -317,6 +317,21 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("app.beep(1);", ((Actions.PdfJavaScriptAction)loaded.OpenAction).Script);
         }
 
+        [Fact]
+        public void AnUnnamedScriptSetInPlaceGetsAKey()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.JavaScriptBlocks.Add(new PdfJavaScriptBlock("app.beep(0);") { Name = "b" });
+            document.JavaScriptBlocks[0] = new PdfJavaScriptBlock("app.beep(1);");
+            document.JavaScriptBlocks.Add(new PdfJavaScriptBlock("app.beep(2);") { Name = "a" });
+
+            PdfJavaScriptBlockCollection loaded = new PdfFixedDocument(new MemoryStream(Save(document))).JavaScriptBlocks;
+            Assert.Equal(2, loaded.Count);
+            Assert.All(loaded, b => Assert.NotEmpty(b.Name));
+            Assert.Equal(new[] { "app.beep(1);", "app.beep(2);" }, loaded.Select(b => b.SourceCode).OrderBy(s => s));
+        }
+
         public static IEnumerable<object[]> MetadataHandlers()
         {
             yield return new object[] { new PdfRc4SecurityHandler { KeySize = 128, EncryptMetadata = false } };
