@@ -333,9 +333,9 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			XmlNode grad = null;
 			XmlName idName = new XmlName("id");
-			string gradID = null;
+			string gradID = GetStyleAttributeValue(currentCancel, previousManager);
 
-			if (currentCancel.Attributes.TryGetValue(previousManager, out gradID))
+			if (!string.IsNullOrEmpty(gradID))
 			{
 				if (gradID.StartsWith("url("))
 					gradID = gradID.Substring(4, gradID.Length - 5);
