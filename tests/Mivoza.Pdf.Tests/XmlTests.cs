@@ -134,6 +134,21 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void SvgGradientNamedInAStyleOrByAParentIsPainted()
+        {
+            string text =
+                "<svg xmlns='http://www.w3.org/2000/svg' width='200' height='100'><defs><linearGradient id='h'>" +
+                "<stop offset='0' stop-color='#ff0000'/><stop offset='1' stop-color='#0000ff'/></linearGradient></defs>" +
+                "<rect width='100' height='100' style='fill:url(#h)'/><g fill='url(#h)'><rect x='100' width='100' height='100'/></g></svg>";
+            var pixel = RenderSvg(text);
+            foreach (int x in new[] { 0, 100 })
+            {
+                var left = pixel(x + 5, 50); var right = pixel(x + 95, 50);
+                Assert.True(left.R > 230 && left.B < 30 && right.B > 230 && right.R < 30, x + ": " + left + " " + right);
+            }
+        }
+
+        [Fact]
         public void SvgAttributesInTheirOtherValidFormsAreRead()
         {
             // Dash array with spaces, an unparseable fill-opacity and stroke-width (default 1),
