@@ -217,6 +217,28 @@ namespace Mivoza.Pdf.Tests
             Assert.Same(document.Pages[2], destination.Page);
         }
 
+        [Fact]
+        public void AppendedPageTakesTheResourcesOfItsNearestPageTreeNode()
+        {
+            // The page has no /Resources: its parent node refers to some (Courier), the root
+            // node holds others (Times-Roman).
+            string content = "BT /F1 12 Tf 50 250 Td (Nearest) Tj ET";
+            string text = "%PDF-1.4\n1 0 obj << /Type /Catalog /Pages 2 0 R >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 /Resources << /Font << /F1 << /Type /Font /Subtype /Type1 /BaseFont /Times-Roman >> >> >> >> endobj\n" +
+                "3 0 obj << /Type /Pages /Parent 2 0 R /Kids [4 0 R] /Count 1 /Resources 6 0 R >> endobj\n" +
+                "4 0 obj << /Type /Page /Parent 3 0 R /MediaBox [0 0 400 300] /Contents 5 0 R >> endobj\n" +
+                "5 0 obj << /Length " + content.Length + " >> stream\n" + content + "\nendstream endobj\n" +
+                "6 0 obj << /Font << /F1 << /Type /Font /Subtype /Type1 /BaseFont /Courier >> >> >> endobj\n" +
+                "trailer << /Root 1 0 R /Size 7 >>\n%%EOF\n";
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.AppendFile(new MemoryStream(Encoding.ASCII.GetBytes(text)));
+
+            string saved = Encoding.ASCII.GetString(Save(document));
+            Assert.Contains("/BaseFont /Courier", saved);
+            Assert.DoesNotContain("Times-Roman", saved);
+        }
+
         public static IEnumerable<object[]> Handlers()
         {
             yield return new object[] { new PdfRc4SecurityHandler { KeySize = 40 } };
