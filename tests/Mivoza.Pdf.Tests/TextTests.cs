@@ -353,6 +353,21 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void RightAlignedFirstLineWithAnIndentEndsAtTheRightEdge()
+        {
+            var paragraph = new PdfFormattedParagraph("Indented", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12));
+            paragraph.HorizontalAlign = PdfStringHorizontalAlign.Right;
+            paragraph.FirstLineIndent = 40;
+            var content = new PdfFormattedContent();
+            content.Paragraphs.Add(paragraph);
+            string pdf = SavePage(page => page.Graphics.DrawFormattedContent(content, 50, 50, 200, 100));
+
+            string bbox = Run("pdftotext", "-bbox \"" + pdf + "\" -");
+            var word = System.Text.RegularExpressions.Regex.Match(bbox, "xMax=\"([0-9.]+)\"[^>]*>Indented<");
+            Assert.Equal(250, double.Parse(word.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 0);
+        }
+
+        [Fact]
         public void TrueTypeFontInFieldAndFreeTextAppearancesIsEmbedded()
         {
             string pdf;
