@@ -264,6 +264,28 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void OptionalContentGroupOpenedInsideMovedTextKeepsItsPlace()
+        {
+            // The layer starts inside a text object drawn under a cm; the file has no xref, so it is rebuilt.
+            string content = "q 1 0 0 1 0 -300 cm BT /F1 12 Tf 72 700 Td /OC /L1 BDC (Layer text) Tj EMC ET Q";
+            string file = "%PDF-1.5\n1 0 obj << /Type /Catalog /Pages 2 0 R /OCProperties << /OCGs [5 0 R] /D << /ON [5 0 R] >> >> >> endobj\n" +
+                "2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n" +
+                "3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /Font << /F1 6 0 R >> /Properties << /L1 5 0 R >> >> >> endobj\n" +
+                "4 0 obj << /Length " + content.Length + " >> stream\n" + content + "\nendstream endobj\n" +
+                "5 0 obj << /Type /OCG /Name (Layer1) >> endobj\n6 0 obj << /Type /Font /Subtype /Type1 /BaseFont /Helvetica >> endobj\n" +
+                "trailer << /Root 1 0 R /Size 7 >>\n%%EOF\n";
+            PdfFixedDocument source = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(file)));
+            PdfPageOptionalContent layer = new PdfContentExtractor(source.Pages[0]).ExtractOptionalContentGroup("Layer1");
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawFormXObject(layer, 0, 0, page.Width, page.Height);
+
+            PdfTextFragment fragment = Assert.Single(new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractTextFragments());
+            PdfTextFragment original = Assert.Single(new PdfContentExtractor(source.Pages[0]).ExtractTextFragments());
+            Assert.Equal(original.FragmentCorners[0].Y, fragment.FragmentCorners[0].Y, 1);
+        }
+
+        [Fact]
         public void TransformsKeepSoftMasksLeaveImagesNotAt8BitsAndTiffSavesAreReadable()
         {
             foreach (PdfPageTransform transform in new PdfPageTransform[] { new PdfConvertToGrayTransform(), new PdfConvertToCmykTransform() })
