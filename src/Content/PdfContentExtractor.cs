@@ -56,14 +56,21 @@ namespace Mivoza.Pdf.Content
 			}
 		}
 
+		// A single content stream is taken as an array of one.
+		private PdfCosArray ContentStreams()
+		{
+			PdfCosObject contents = m_page.ContentStreamContainer[PdfNames.Contents];
+			return contents is PdfCosStream ? new PdfCosArray(contents) : contents as PdfCosArray;
+		}
+
 		/// <summary>
 		/// Parses all page content streams.
 		/// </summary>
 		internal void ParseContent()
 		{
-			// Only a Contents array is parsed. Each stream in it is parsed in turn, and
+			// A Contents array or single stream is parsed. Each stream is parsed in turn, and
 			// end-of-parse handling runs once after the last one.
-			PdfCosArray contentStreams = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			PdfCosArray contentStreams = ContentStreams();
 
 			if (contentStreams != null)
 			{
@@ -119,10 +126,10 @@ namespace Mivoza.Pdf.Content
                 throw new ArgumentNullException("context");
             }
 
-		    // An empty collection is returned when the page's Contents entry is not an array.
+		    // An empty collection is returned when the page's Contents entry is neither an array nor a stream.
 		    PdfVisualObjectCollection retValue = new PdfVisualObjectCollection(new List<PdfVisualObject>());
 
-            PdfCosArray contentStreams = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            PdfCosArray contentStreams = ContentStreams();
 
             if (contentStreams != null)
             {
@@ -267,7 +274,7 @@ namespace Mivoza.Pdf.Content
 		{
 			PdfVisualImageCollection retValue = new PdfVisualImageCollection(new List<PdfVisualImage>());
 
-			PdfCosArray contentStreams = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			PdfCosArray contentStreams = ContentStreams();
 
 			if (contentStreams != null)
 			{
@@ -316,11 +323,11 @@ namespace Mivoza.Pdf.Content
 		/// <remarks>Only content streams are parsed. Images that reside as stream annotations are not parsed.</remarks>
 		public PdfPageOptionalContent ExtractOptionalContentGroup(string ocgName)
 		{
-			// The result stays null when the page has no Contents array or when nothing was
+			// The result stays null when the page has no Contents array or stream or when nothing was
 			// collected for the group.
 			PdfPageOptionalContent retValue = null;
 
-			PdfCosArray contentStreams = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			PdfCosArray contentStreams = ContentStreams();
 
 			if (contentStreams != null)
 			{
@@ -411,7 +418,7 @@ namespace Mivoza.Pdf.Content
         {
             PdfTextFragmentCollection retValue = new PdfTextFragmentCollection(new List<PdfTextFragment>());
 
-            PdfCosArray contentStreams = m_page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            PdfCosArray contentStreams = ContentStreams();
 
             if (contentStreams != null)
             {
