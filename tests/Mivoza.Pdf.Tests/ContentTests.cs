@@ -158,6 +158,15 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void TextOfAPageLoadedWithoutPageGraphicsComesBack()
+        {
+            // Without page graphics the page keeps its single content stream.
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(QpdfFile())), null, new PdfDocumentFeatures { EnablePageGraphics = false });
+
+            Assert.Contains("Second page", new PdfContentExtractor(document.Pages[1]).ExtractText());
+        }
+
+        [Fact]
         public void VisualObjectsAndImagesComeBack()
         {
             PdfContentExtractor extractor = new PdfContentExtractor(MakeLoadedPage().Pages[0]);
