@@ -157,6 +157,48 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("Second page", fragment.Text);
         }
 
+        // A one-page file with the given content stream and Helvetica as /F1 with the given /Encoding.
+        private static PdfFixedDocument RawTextPage(string content, string encoding)
+        {
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding " + encoding + " >>",
+            };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<int> offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 6\n0000000000 65535 f \n");
+            offsets.ForEach(o => pdf.Append(o.ToString("D10") + " 00000 n \n"));
+            pdf.Append("trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
+            return new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+        }
+
+        [Fact]
+        public void TextAndVisualObjectsComeBackPastAnUnbalancedRestore()
+        {
+            PdfContentExtractor extractor = new PdfContentExtractor(RawTextPage("Q BT /F1 12 Tf 72 700 Td (First line) Tj ET", "/WinAnsiEncoding").Pages[0]);
+
+            Assert.Contains("First line", extractor.ExtractText());
+            Assert.Contains(extractor.ExtractVisualObjects(false), o => o is PdfTextVisualObject);
+        }
+
+        [Fact]
+        public void TextOfAFontWithMacExpertBaseEncodingAndDifferencesComesBack()
+        {
+            PdfFixedDocument document = RawTextPage("BT /F1 12 Tf 72 700 Td (Fab) Tj ET", "<< /BaseEncoding /MacExpertEncoding /Differences [70 /G] >>");
+
+            Assert.Contains("Gab", new PdfContentExtractor(document.Pages[0]).ExtractText());
+        }
+
         [Fact]
         public void TextOfAPageLoadedWithoutPageGraphicsComesBack()
         {

@@ -212,6 +212,19 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void TiffAlphaOfOnlyTheFirstStripBecomesSoftMask()
+        {
+            // Two strips of 10 rows: half clear red, then opaque red.
+            PdfTiffImage image = new PdfTiffImage(MakeImage("-size 40x10 xc:\"rgba(255,0,0,0.5)\" -size 40x10 xc:red -append -depth 8 -define tiff:rows-per-strip=10 -compress zip", ".tif"));
+
+            string pdf = Save(graphics => graphics.DrawImage(image, 10, 10, 80, 40));
+
+            Assert.Equal(new[] { "image", "smask" }, ListImages(pdf).Select(row => row[2]).ToArray());
+            Assert.Equal("128,128,128", Pixel(pdf, 1, 0, 0));
+            Assert.Equal("255,255,255", Pixel(pdf, 1, 39, 19));
+        }
+
+        [Fact]
         public void TiledAndLargeTiffDecodeLikeAStrippedOne()
         {
             string arguments = "-size 40x37 radial-gradient:red-blue -depth 8 -compress lzw";
@@ -234,6 +247,23 @@ namespace Mivoza.Pdf.Tests
                 Assert.Equal(Pixel(pdf, 1, point[0], point[1]), Pixel(pdf, 0, point[0], point[1]));
                 Assert.Equal(Pixel(pdf, 1, point[0], point[1]), Pixel(pdf, 2, point[0], point[1]));
             }
+        }
+
+        [Fact]
+        public void LargeGrayLzwTiffWithPredictorDecodesLikeAPlainOne()
+        {
+            Stream stream = MakeImage("-size 40x20 gradient:black-white -colorspace gray -depth 8 -compress lzw -define tiff:predictor=2", ".tif");
+            PdfTiffImage plain = new PdfTiffImage(stream);
+            stream.Position = 0;
+            PdfXLTiffImage large = new PdfXLTiffImage(stream);
+
+            string pdf = Save(graphics =>
+            {
+                graphics.DrawImage(plain, 10, 10, 80, 40);
+                graphics.DrawImage(large, 10, 100, 80, 40);
+            });
+
+            Assert.Equal(Pixel(pdf, 0, 20, 10), Pixel(pdf, 1, 20, 10));
         }
 
         [Fact]

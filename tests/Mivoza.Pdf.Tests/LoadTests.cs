@@ -174,6 +174,28 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void MergedFileWithMoreNamedDestinationsThanOneLeafHoldsKeepsThemAll()
+        {
+            // The merged name tree is split into leaves of 32 names, so 40 names need two leaves.
+            MemoryStream[] inputs = new MemoryStream[2];
+            for (int d = 0; d < 2; d++)
+            {
+                PdfFixedDocument document = new PdfFixedDocument();
+                PdfPage page = document.Pages.Add();
+                for (int i = 0; i < 20; i++)
+                {
+                    document.NamedDestinations.Add(new Destinations.PdfNamedDestination { Name = "d" + d + "-" + i.ToString("D2"), Destination = new Destinations.PdfPageDirectDestination { Page = page } });
+                }
+                inputs[d] = new MemoryStream(Save(document));
+            }
+            MemoryStream output = new MemoryStream();
+            PdfMerger.MergeFiles(output, inputs);
+
+            PdfFixedDocument merged = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(40, merged.NamedDestinations.Select(n => n.Name).Distinct().Count());
+        }
+
+        [Fact]
         public void InsertedFileLandsAtIndexWithLinksAndOutlinesFixed()
         {
             PdfFixedDocument document = new PdfFixedDocument();
