@@ -192,6 +192,16 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void TextAfterHorizontallyScaledTextStartsWhereItIsDrawn()
+        {
+            // At 50% scaling A (667 units) takes 3.335 and the 1000 adjustment 5 points.
+            PdfFixedDocument document = RawTextPage("BT /F1 10 Tf 50 Tz 72 700 Td (A) Tj [(A) -1000] TJ (B) Tj ET", "/WinAnsiEncoding");
+
+            PdfTextFragmentCollection fragments = new PdfContentExtractor(document.Pages[0]).ExtractTextFragments();
+            Assert.Equal(new[] { 72, 75.335, 83.67 }, Enumerable.Range(0, 3).Select(i => Math.Round(fragments[i].FragmentCorners[0].X, 3)));
+        }
+
+        [Fact]
         public void TextOfAFontWithMacExpertBaseEncodingAndDifferencesComesBack()
         {
             PdfFixedDocument document = RawTextPage("BT /F1 12 Tf 72 700 Td (Fab) Tj ET", "<< /BaseEncoding /MacExpertEncoding /Differences [70 /G] >>");
