@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
             MemoryStream stream = new MemoryStream();
             for (int i = 0; i < data.Length; i++)
             {
-                if (data[i] < 127)
+                if (data[i] < 128)
                 {
                     bool increment = false;
                     if (data[i] >= 0x30 && data[i] <= 0x39)
