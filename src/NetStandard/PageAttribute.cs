@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.NetStandard
 			if(img != null)
 			{
 				//如果是单色图像则尝试使用CCITT编码
-				if(img.BitsPerComponent * img.ColorSpace.ColorComponentCount == 1)
+				if(img.BitsPerComponent * (img.ColorSpace != null ? img.ColorSpace.ColorComponentCount : 1) == 1)
 				{
 					string filter =  xObjectStream.UncheckConfig("/Filter","");
 					if(filter.IndexOf("CCITT")!= -1 ||
