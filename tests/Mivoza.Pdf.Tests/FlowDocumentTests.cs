@@ -167,6 +167,45 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void ContentSplitInACompositeCellKeepsTheTableHeaderAndCellEventsAndTheTextMargins()
+        {
+            PdfFlowDocument document = new PdfFlowDocument();
+            PdfFlowTableContent nested = new PdfFlowTableContent(2);
+            nested.HeaderRows.Add(new PdfFlowTableRow("Name", "Value"));
+            for (int r = 0; r < 80; r++)
+            {
+                nested.Rows.Add(new PdfFlowTableRow("row" + r, "val" + r));
+            }
+            int cellsDrawn = 0;
+            nested.BeforeCellDraw += (sender, e) => cellsDrawn++;
+            PdfFlowTextContent text = LongText(80);
+            text.OuterMargins = new PdfFlowContentMargins(60, 0, 0, 0);
+            text.Background = new PdfBrush(new PdfRgbColor(255, 0, 0));
+            PdfFlowTableContent table = new PdfFlowTableContent(2);
+            foreach (PdfFlowContent content in new PdfFlowContent[] { nested, text })
+            {
+                PdfFlowTableCompositeCell composite = new PdfFlowTableCompositeCell();
+                composite.Content.Add(content);
+                PdfFlowTableRow row = new PdfFlowTableRow();
+                row.Cells.Add(new PdfFlowTableStringCell("composite"));
+                row.Cells.Add(composite);
+                table.Rows.Add(row);
+            }
+            document.AddContent(table);
+            string path = Save(document);
+
+            // The nested table goes on over the next page under its header row again, and every
+            // body cell raises its draw event.
+            AssertInOrder(PageText(path, 1), "Name", "Value", "row0 ");
+            AssertInOrder(PageText(path, 2), "Name", "Value", "row79");
+            Assert.Equal(160, cellsDrawn);
+            // The text goes on over the next pages with its left margin and its background.
+            int last = PageCount(path);
+            Assert.Equal((255, 0, 0), Pixel(path, last, 380, 50));
+            Assert.Equal((255, 255, 255), Pixel(path, last, 350, 50));
+        }
+
+        [Fact]
         public void TableSpanAfterAnOverlappingSpanStillSpans()
         {
             // d's ColSpan overlaps b's RowSpan and is dropped; f's ColSpan still takes the row.
@@ -254,6 +293,23 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void EvenPagesHeaderSetBeforeTheMainHeaderIsKept()
+        {
+            PdfFlowDocument document = new PdfFlowDocument();
+            PdfFlowDocumentHeader even = new PdfFlowDocumentHeader() { TopMargin = 15 };
+            even.Content.Add(Text("Even header"));
+            document.HeadersFooters.EvenPagesHeader = even;
+            PdfFlowDocumentHeader main = new PdfFlowDocumentHeader() { TopMargin = 15 };
+            main.Content.Add(Text("Main header"));
+            document.HeadersFooters.MainHeader = main;
+            document.AddContent(LongText(80));
+            string path = Save(document);
+
+            Assert.Equal("Main header", PageText(path, 1).Split('\n')[0].Trim());
+            Assert.Equal("Even header", PageText(path, 2).Split('\n')[0].Trim());
+        }
+
+        [Fact]
         public void TableOfContentsListsTheHeadingsWithTheirPagesAndLinksAndBuildsTheOutline()
         {
             PdfFlowDocument document = new PdfFlowDocument();
@@ -292,6 +348,19 @@ namespace Mivoza.Pdf.Tests
             // Each entry links its title and its page number to the heading.
             PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(path)));
             Assert.Equal(6, saved.Pages[0].Annotations.Count(a => a.Type == PdfAnnotationType.Link));
+        }
+
+        [Fact]
+        public void TaggedTableOfContentsTakesAHeadingThatSkipsALevel()
+        {
+            PdfFlowDocument document = new PdfFlowDocument(new PdfFlowDocumentDefaults() { EnableAutomaticTagging = true });
+            document.AddContent(Heading("Design", 1));
+            document.AddContent(Heading("Bolts", 3));
+            document.AddContent(Heading("Tests", 1));
+            document.GenerateTableOfContents(new PdfFlowDocumentTOCSettings() { GenerateContentsPage = true, ContentsTitle = Text("Contents") });
+            string path = Save(document);
+
+            AssertInOrder(PageText(path, 1), "Contents", "1. Design", "1.1.1. Bolts", "2. Tests");
         }
 
         [Fact]
