@@ -239,6 +239,25 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void InlineImageWhoseDataStartsWithALineFeedComesBackWhole()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfContentStream content = new PdfContentStream(document.Pages.Add().Graphics);
+            content.WriteBytes(Encoding.ASCII.GetBytes("q 100 0 0 50 100 500 cm "));
+            content.BeginInlineImage();
+            content.WriteBytes(Encoding.ASCII.GetBytes("/W 2 /H 1 /BPC 8 /CS /G "));
+            content.BeginInlineImageData();
+            content.WriteBytes(new byte[] { 10, 200, (byte)' ' });
+            content.EndInlineImage();
+            content.WriteBytes(Encoding.ASCII.GetBytes("Q "));
+
+            PdfVisualObjectCollection objects = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractVisualObjects(true);
+            MemoryStream raw = new MemoryStream();
+            ((PdfImageVisualObject)Assert.Single(objects)).Image.Save(raw, PdfVisualImageSaveFormat.Raw);
+            Assert.Equal(new byte[] { 10, 200 }, raw.ToArray());
+        }
+
+        [Fact]
         public void RedactionRemovesOnlyTheTextUnderTheRectangle()
         {
             PdfFixedDocument document = MakeLoadedPage();
@@ -250,6 +269,39 @@ namespace Mivoza.Pdf.Tests
             string text = SaveAndRun(document, "pdftotext", "{0} -");
             Assert.DoesNotContain("4711", text);
             Assert.Contains("First line of text", text);
+        }
+
+        [Fact]
+        public void RedactionClearsOnlyThePixelsOfOneBitImagesUnderTheRectangle()
+        {
+            // A white 16 x 1 gray image and, below it, a 16 x 1 stencil mask, both one bit a pixel
+            // and 10 points a pixel.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            foreach (bool mask in new[] { false, true })
+            {
+                PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[] { 0xFF, 0xFF }));
+                image.Width = 16;
+                image.Height = 1;
+                image.BitsPerComponent = 1;
+                if (mask)
+                {
+                    image.CosDictionary["/ImageMask"] = Core.Cos.PdfCosBoolean.True;
+                }
+                else
+                {
+                    image.ColorSpace = new PdfGrayColorSpace();
+                }
+                page.Graphics.DrawImage(image, 0, mask ? 120 : 100, 160, 10);
+            }
+            document = SaveAndLoad(document);
+            PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(30, 95, 20, 40), null, PdfContentRedactType.Image);
+            redactor.ApplyRedaction();
+
+            // Pixels 3 to 5 are cleared; pixel 2, in the same byte, keeps its white.
+            Assert.Equal(new[] { "255,255,255", "0,0,0", "0,0,0", "255,255,255" }, Colours(document, 25, 105, 35, 105, 55, 105, 65, 105));
         }
 
         [Fact]
