@@ -76,6 +76,22 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void CrossSectionsAndNodesOfA3DViewAreReadBack()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            Pdf3DAnnotation model = new Pdf3DAnnotation { Activation = new Pdf3DActivation(), Stream = new Pdf3DStream() };
+            document.Pages.Add().Annotations.Add(model);
+            Pdf3DView view = new Pdf3DView();
+            model.Stream.Views.Add(view);
+            view.CrossSections.Add(new Pdf3DCrossSection { Opacity = 0.25 });
+            view.Nodes.Add(new Pdf3DNode { Name = "Wheel" });
+
+            Pdf3DView loaded = ((Pdf3DAnnotation)Load(SaveText(document)).Pages[0].Annotations[0]).Stream.Views[0];
+            Assert.Equal(0.25, Assert.Single(loaded.CrossSections).Opacity);
+            Assert.Equal("Wheel", Assert.Single(loaded.Nodes).Name);
+        }
+
+        [Fact]
         public void RedactionOverlayAppearanceIsRebuilt()
         {
             PdfFixedDocument document = new PdfFixedDocument();
