@@ -64,7 +64,10 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
             {
-                graphicsState.Pop();
+                if (graphicsState.Count > 1)
+                {
+                    graphicsState.Pop();
+                }
             }
             else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
             {
