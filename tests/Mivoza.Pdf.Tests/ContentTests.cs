@@ -189,6 +189,7 @@ namespace Mivoza.Pdf.Tests
 
             Assert.Contains("First line", extractor.ExtractText());
             Assert.Contains(extractor.ExtractVisualObjects(false), o => o is PdfTextVisualObject);
+            Assert.Empty(extractor.ExtractImages(false));
         }
 
         [Fact]
