@@ -205,16 +205,6 @@ namespace Mivoza.Pdf.NetStandard
                     image.DpiY = image.Height * 72 / image.DisplayHeight;
                 }
 
-                // One end-of-line after the image operator is consumed so the sample data starts
-                // at the next byte; CR LF counts as one.
-                if (scanner.ProcessQueue.ReadByte() == 13) //CR
-                {
-                    if (scanner.ProcessQueue.Peek() == 10) //LF
-                    {
-                        int ch = scanner.ProcessQueue.ReadByte();
-                    }
-                }
-
                 PdfVisualImage img = HandleInlineImage(new PdfContentStreamContainer(context as PdfCosDictionaryContainer), imageDictionary, preserveImageStreams);
                 if (img != null)
                 {
