@@ -252,10 +252,13 @@ namespace Mivoza.Pdf.Tests
             content.EndInlineImage();
             content.WriteBytes(Encoding.ASCII.GetBytes("Q "));
 
-            PdfVisualObjectCollection objects = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractVisualObjects(true);
-            MemoryStream raw = new MemoryStream();
-            ((PdfImageVisualObject)Assert.Single(objects)).Image.Save(raw, PdfVisualImageSaveFormat.Raw);
-            Assert.Equal(new byte[] { 10, 200 }, raw.ToArray());
+            PdfContentExtractor extractor = new PdfContentExtractor(SaveAndLoad(document).Pages[0]);
+            foreach (PdfVisualImage image in new[] { ((PdfImageVisualObject)Assert.Single(extractor.ExtractVisualObjects(true))).Image, Assert.Single(extractor.ExtractImages(true)) })
+            {
+                MemoryStream raw = new MemoryStream();
+                image.Save(raw, PdfVisualImageSaveFormat.Raw);
+                Assert.Equal(new byte[] { 10, 200 }, raw.ToArray());
+            }
         }
 
         [Fact]
