@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf
 
 			PdfCosDictionary resources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 			PdfCosObject parent = this.contentStreamContainer[PdfNames.Parent];
-			this.contentStreamContainer.SelectMenuItem();
+			this.contentStreamContainer.ClearContent();
 			this.contentStreamContainer[PdfNames.Parent] = parent;
 			this.contentStreamContainer[PdfNames.Resources] = resources;
 			this.contentStreamContainer[PdfNames.Type] = PdfNames.Page;

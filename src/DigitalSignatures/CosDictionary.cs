@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 				this.byteRange = byteRange;
 				this.length = length;
 				// A leaf value: the object walk of the writer does not descend into it.
-				rootUserData = PdfCosObjectType.String;
+				cosObjectType = PdfCosObjectType.String;
 			}
 
 			internal override void Save(XmlFileResolver saveContext, long objectNumber)

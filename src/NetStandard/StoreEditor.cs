@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal StoreEditor(PdfCosObject cosObject)
 		{
-			rootUserData = PdfCosObjectType.CosContainer;
+			cosObjectType = PdfCosObjectType.CosContainer;
 			_cosObject = cosObject;
 		}
 

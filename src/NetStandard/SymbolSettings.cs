@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.NetStandard
 						// inherit from parent.
 						if (dict[key] == null)
 						{
-							dict[key] = parent[key].ShowContext();
+							dict[key] = parent[key].DeepClone();
 						}
 						else
 						{
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.NetStandard
 								foreach (string action in parentActions.Keys)
 								{
 									if (actions[action] == null)
-										actions[action] = parentActions[action].ShowContext();
+										actions[action] = parentActions[action].DeepClone();
 								}
 
 								if (actions.Count > 0)

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             foreach (string key in dictionary.Keys)
             {
-                this[key] = dictionary[key].ShowContext();
+                this[key] = dictionary[key].DeepClone();
             }
 
             if (dictionary[PdfNames.Contents] is PdfCosString stringObject)

@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // Only entries missing on the child are copied, so the closest
                             // ancestor's value wins.
-                            new_info[key] = parentField[key].ShowContext();
+                            new_info[key] = parentField[key].DeepClone();
                         }
                         else if (key == "/AA" || parentField[PdfNames.AA] != null)
                         {
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.NetStandard
                             foreach (string name in formsAA.Keys)
                             {
                                 if (aa[name] == null)
-                                    aa[name] = formsAA[name].ShowContext();
+                                    aa[name] = formsAA[name].DeepClone();
                             }
                             if (aa.Count > 0)
                                 new_info[PdfNames.AA] = aa;

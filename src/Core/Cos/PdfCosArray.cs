@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Core.Cos
 			// this array.
 			this.items = items;
 			this.isModified = true;
-			this.rootUserData = PdfCosObjectType.Array;
+			this.cosObjectType = PdfCosObjectType.Array;
 		}
 
 		/// <summary>
@@ -373,23 +373,23 @@ namespace Mivoza.Pdf.Core.Cos
 			FileHelper.BatchBuildStream(saveContext.PrintBitmap, "]");
 		}
 
-		internal override void SelectMenuItem()
+		internal override void ClearContent()
 		{
 			for (int i = 0; i < items.Count; i++)
 			{
-				items[i].SelectMenuItem();
+				items[i].ClearContent();
 			}
 			// Each child is released before the list is emptied.
 			items.Clear();
 		}
 
-		internal override PdfCosObject ShowContext()
+		internal override PdfCosObject DeepClone()
 		{
 			PdfCosArray result = new PdfCosArray();
 			for (int i = 0; i < items.Count; i++)
 			{
 				// A deep copy: each child is cloned through its own ShowContext.
-				result.Add(items[i].ShowContext());
+				result.Add(items[i].DeepClone());
 			}
 
 			return result;

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Core.Cos
 	{
 		private byte[] value;
 
-		public PdfCosBinaryString() { this.rootUserData = PdfCosObjectType.String; }
+		public PdfCosBinaryString() { this.cosObjectType = PdfCosObjectType.String; }
 		public PdfCosBinaryString(byte[] value) : this() { this.value = value; }
 
 		/// <summary>
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return false;
 		}
 
-		internal override PdfCosObject ShowContext()
+		internal override PdfCosObject DeepClone()
 		{
 			// Shares the same byte array, so a change to its bytes shows in both objects.
 			return new PdfCosBinaryString(this.value);

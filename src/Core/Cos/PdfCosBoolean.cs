@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core.Cos
 		private static PdfCosBoolean trueInstance = new PdfCosBoolean(true);
 		private static PdfCosBoolean falseInstance = new PdfCosBoolean(false);
 
-		public PdfCosBoolean() { this.rootUserData = PdfCosObjectType.Bool; }
+		public PdfCosBoolean() { this.cosObjectType = PdfCosObjectType.Bool; }
 		public PdfCosBoolean(bool value) : this() { this.value = value; }
 
 		/// <summary>
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return (boolean.Value == this.Value);
 		}
 
-		internal override PdfCosObject ShowContext()
+		internal override PdfCosObject DeepClone()
 		{
 			return new PdfCosBoolean(this.value);
 		}

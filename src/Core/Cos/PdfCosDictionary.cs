@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			this.items = new Dictionary<PdfCosName, PdfCosObject>();
 			this.isModified = true;
-			this.rootUserData = PdfCosObjectType.Dictionary;
+			this.cosObjectType = PdfCosObjectType.Dictionary;
 		}
 
 		internal PdfCosDictionary(params PdfCosObject[] items) : this()
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Core.Cos
 			// Wraps a dictionary that already exists, such as one just parsed, so it starts
 			// unmodified and shares that instance.
 			this.isModified = false;
-			this.rootUserData = PdfCosObjectType.Dictionary;
+			this.cosObjectType = PdfCosObjectType.Dictionary;
 		}
 
 		public PdfCosObject this[string key]

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosDictionaryContainer()
 		{
 			this.existingNumber = 0;
-			this.rootUserData = PdfCosObjectType.Cos;
+			this.cosObjectType = PdfCosObjectType.Cos;
 		}
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> items) : base(items)
 		{
 			this.existingNumber = 0;
-			this.rootUserData = PdfCosObjectType.Cos;
+			this.cosObjectType = PdfCosObjectType.Cos;
 		}
 
 		/// <summary>
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal PdfCosDictionaryContainer(params PdfCosObject[] items) : base(items)
 		{
 			this.existingNumber = 0;
-			this.rootUserData = PdfCosObjectType.Cos;
+			this.cosObjectType = PdfCosObjectType.Cos;
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public PdfCosDictionaryContainer(PdfCosDictionary dictionary)
 		{
 			this.existingNumber = 0;
-			this.rootUserData = PdfCosObjectType.Cos;
+			this.cosObjectType = PdfCosObjectType.Cos;
 			
 			foreach (string key in dictionary.Keys)
 				this[key] = dictionary[key];
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Core.Cos
 			internal set{ this.originalObjectNumber = value; }
 		}
 
-		internal override void SelectMenuItem()
+		internal override void ClearContent()
 		{
 			this.CleanBookmark.Clear();
 		}

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosIndirectReference() : base()
         {
-            rootUserData = PdfCosObjectType.IndirectReference;
+            cosObjectType = PdfCosObjectType.IndirectReference;
         }
 
         /// <summary>

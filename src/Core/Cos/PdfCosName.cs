@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosName() : base()
         {
-            rootUserData = PdfCosObjectType.Name;
+            cosObjectType = PdfCosObjectType.Name;
         }
 
         public PdfCosName(string value) : this()
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Core.Cos
             return name.Value == Value;
         }
 
-        internal override PdfCosObject ShowContext() => new PdfCosName(value);
+        internal override PdfCosObject DeepClone() => new PdfCosName(value);
 
         public override bool Equals(object obj)
         {

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosNull() : base()
         {
-            rootUserData = PdfCosObjectType.Null;
+            cosObjectType = PdfCosObjectType.Null;
         }
 
         /// <summary>

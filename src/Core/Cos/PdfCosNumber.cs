@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosNumber() : base()
         {
-            rootUserData = PdfCosObjectType.Number;
+            cosObjectType = PdfCosObjectType.Number;
         }
 
         public PdfCosNumber(double value) : this()
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core.Cos
             return number.Value == Value;
         }
 
-        internal override PdfCosObject ShowContext() => new PdfCosNumber(m_Value);
+        internal override PdfCosObject DeepClone() => new PdfCosNumber(m_Value);
 
         public override bool Equals(object obj)
         {

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Core.Cos
 {
     public abstract class PdfCosObject
     {
-        internal PdfCosObjectType rootUserData;
+        internal PdfCosObjectType cosObjectType;
 
         public PdfCosObject()
         {
@@ -24,14 +24,14 @@ namespace Mivoza.Pdf.Core.Cos
         internal static byte[] EndStreamBuf = System.Text.Encoding.UTF8.GetBytes("\nendstream");
         internal static int EndStreamBufLength = EndStreamBuf.Length;
 
-        public PdfCosObjectType Type => rootUserData;
+        public PdfCosObjectType Type => cosObjectType;
 
         internal virtual void Save(XmlFileResolver saveContext, long objectNumber)
         {
 
         }
 
-        internal virtual void SelectMenuItem()
+        internal virtual void ClearContent()
         {
 
         }
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// By default returns the same instance; value types override it to return a copy.
         /// </summary>
-        internal virtual PdfCosObject ShowContext() => this;
+        internal virtual PdfCosObject DeepClone() => this;
 
         /// <summary>
         /// By default nothing matches, so subclasses must override it to take part in matching.

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal PdfCosRawString() : base()
         {
-            rootUserData = PdfCosObjectType.String;
+            cosObjectType = PdfCosObjectType.String;
         }
 
         internal PdfCosRawString(string value) : this()

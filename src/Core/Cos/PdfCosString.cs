@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Core.Cos
         public PdfCosString() : 
             base()
         {
-            this.rootUserData = PdfCosObjectType.String;
+            this.cosObjectType = PdfCosObjectType.String;
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Core.Cos
             return stringObject.Value == this.Value;
         }
 
-        internal override PdfCosObject ShowContext()
+        internal override PdfCosObject DeepClone()
         {
             // The copy carries both the text value and any rawData.
             PdfCosString copy = new PdfCosString(this.value);
