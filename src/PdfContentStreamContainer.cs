@@ -62,10 +62,10 @@ namespace Mivoza.Pdf
 			get
 			{
 				int markedContentIdentifier = -1;
-				markedContentIdentifier = contentStreamContainer.OpenBuilder(PdfNames.StructParent, -1);
+				markedContentIdentifier = contentStreamContainer.GetKeyValueAsInt(PdfNames.StructParent, -1);
 				if (markedContentIdentifier == -1)
 				{
-					markedContentIdentifier = contentStreamContainer.OpenBuilder(PdfNames.StructParents, -1);
+					markedContentIdentifier = contentStreamContainer.GetKeyValueAsInt(PdfNames.StructParents, -1);
 				}
 				return markedContentIdentifier;
 			}
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf
 			string xObjectName = "";
 			// Reference equality: registering the same dictionary instance again returns the name
 			// it already has, so no duplicate entry is created.
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.CleanBookmark)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
 				if (pair.Value == xObjectDictionary)
 				{
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf
 			}
 
 			string xObjectName = "";
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.CleanBookmark)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
 				if (pair.Value == colorSpace.EditAddin)
 				{
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf
 			}
 
 			string xObjectName = "";
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.CleanBookmark)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
 				if (pair.Value == font.FindProject)
 				{
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf
 			}
 
 			string xObjectName = "";
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.CleanBookmark)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
 				if (pair.Value == graphicState.BatchBuildStream)
 				{
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf
 			}
 
 			string xObjectName = "";
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.CleanBookmark)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
 				if (pair.Value == pattern.ReduceStream)
 				{
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf
 			}
 
 			string xObjectName = "";
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.CleanBookmark)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
 				if (pair.Value == shading.SaveIcon)
 				{

@@ -106,11 +106,11 @@ namespace Mivoza.Pdf
                 // Signature dictionaries stay out: a signature records the offsets of its own
                 // dictionary in the file while it is written.
                 PdfCosDictionaryContainer dictionary = cosObject as PdfCosDictionaryContainer;
-                string type = dictionary != null ? dictionary.UncheckConfig("/Type", "") : "";
+                string type = dictionary != null ? dictionary.GetKeyValueAsString("/Type", "") : "";
                 if (dictionary != null && !(dictionary is PdfCosStream) && type != "/Sig" && type != "/DocTimeStamp")
                 {
                     offsets.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} ", dictionary.Number, bodies.Position);
-                    dictionary.RebuildSelection(bodyContext, dictionary.Number);
+                    dictionary.WriteDictionary(bodyContext, dictionary.Number);
                     bodies.WriteByte((byte)'\n');
                     streamIndexes[dictionary.Number] = streamIndexes.Count;
                 }

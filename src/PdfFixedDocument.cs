@@ -1123,12 +1123,12 @@ namespace Mivoza.Pdf
                             {
                                 // The modified flag is saved and restored so that clearing /Parent
                                 // does not by itself mark the field as changed.
-                                bool jc = fieldDict.JoinCommand;
+                                bool jc = fieldDict.IsModified;
 
                                 // /Parent is cleared on top-level fields in the /Fields array.
                                 fieldDict[PdfNames.Parent] = null;
 
-                                fieldDict.JoinCommand = jc;
+                                fieldDict.IsModified = jc;
 
                                 PdfCosDictionary fieldDr = fieldDict[PdfNames.DR] as PdfCosDictionary;
                                 if (fieldDr != null)
@@ -1633,7 +1633,7 @@ namespace Mivoza.Pdf
 
 
             // clear modified flag
-            pdfFile.PdfCatalog.JoinCommand = false;
+            pdfFile.PdfCatalog.IsModified = false;
 
             // The count stays 1 unless the document was opened with explicit features, that is,
             // possibly partially loaded.
@@ -1820,7 +1820,7 @@ namespace Mivoza.Pdf
 
                 // Loading the tree is not a change, so the outlines dictionary is marked
                 // unmodified.
-                outlinesDictionary.JoinCommand = false;
+                outlinesDictionary.IsModified = false;
             }
             else
             {
@@ -1837,7 +1837,7 @@ namespace Mivoza.Pdf
                 //to differentiate object total count and outline items loaded into collection
                 outlinesDictionary["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
 
-                outlinesDictionary.JoinCommand = false;
+                outlinesDictionary.IsModified = false;
                 m_catalogDictionary[PdfNames.Outlines] = outlinesDictionary;
             }
         }
@@ -1871,7 +1871,7 @@ namespace Mivoza.Pdf
                 {
                     // Adding a child marks the parent item's dictionary as modified, which is
                     // undone here because loading is not an edit.
-                    parent.ParentItem.CosDictionary.JoinCommand = false;
+                    parent.ParentItem.CosDictionary.IsModified = false;
                 }
 
                 if (outline.Destination is PdfPageDirectDestination)
@@ -1919,7 +1919,7 @@ namespace Mivoza.Pdf
 
                 outlineItem = nextOutlineItem;
 
-                outline.CosDictionary.JoinCommand = false;
+                outline.CosDictionary.IsModified = false;
 
                 if (outlineItem != null)
                 {
@@ -2071,7 +2071,7 @@ namespace Mivoza.Pdf
         {
             // The catalog's modified flag is restored only on the path that removes /OCProperties.
             // The early return keeps the changes made to the properties.
-            bool jc = pdfFile.PdfCatalog.JoinCommand;
+            bool jc = pdfFile.PdfCatalog.IsModified;
 
             if (m_optionalContentProperties != null)
             {
@@ -2174,7 +2174,7 @@ namespace Mivoza.Pdf
             }
 
             pdfFile.PdfCatalog[PdfNames.OCProperties] = null;
-            pdfFile.PdfCatalog.JoinCommand = jc;
+            pdfFile.PdfCatalog.IsModified = jc;
         }
         #endregion
 
@@ -2286,7 +2286,7 @@ namespace Mivoza.Pdf
                 // removed before writing so that it never reaches the file.
                 if (outlinesDictionary["/Source:MIVOZA.Pdf"] != null)
                 {
-                    bool jc = pdfFile.PdfCatalog.JoinCommand;
+                    bool jc = pdfFile.PdfCatalog.IsModified;
 
                     // The outlines dictionary is dropped only when no items were added. The
                     // catalog's modified flag is restored so this cleanup alone is not a change.
@@ -2297,7 +2297,7 @@ namespace Mivoza.Pdf
                     //to differentiate object total count and outline items loaded into collection
                     outlinesDictionary["/Source:MIVOZA.Pdf"] = null;
 
-                    pdfFile.PdfCatalog.JoinCommand = jc;
+                    pdfFile.PdfCatalog.IsModified = jc;
                 }
             }
         }
@@ -2323,11 +2323,11 @@ namespace Mivoza.Pdf
             // An empty collection removes /PageLabels without marking the catalog as modified.
             if (m_pageLabelingRangeCollection.Count == 0)
             {
-                bool jc = pdfFile.PdfCatalog.JoinCommand;
+                bool jc = pdfFile.PdfCatalog.IsModified;
 
                 m_catalogDictionary[PdfNames.PageLabels] = null;
 
-                pdfFile.PdfCatalog.JoinCommand = jc;
+                pdfFile.PdfCatalog.IsModified = jc;
             }
         }
         #endregion

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return dictionary.UncheckConfig("/Title", null);
+                return dictionary.GetKeyValueAsString("/Title", null);
             }
 
             set
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                int f = dictionary.OpenBuilder("/F", 0);
+                int f = dictionary.GetKeyValueAsInt("/F", 0);
                 // Only values 0..3 are kept; anything larger reads as 0.
                 if (f > 3)
                 {
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return dictionary.OpenBuilder("/Count", 0);
+                return dictionary.GetKeyValueAsInt("/Count", 0);
             }
 
             set

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf
 			if(suppressCountUpdate == false)
 			{
 				// A missing Count reads as 0, so the first insert writes -1.
-				int count = container.OpenBuilder("/Count",0);
+				int count = container.GetKeyValueAsInt("/Count",0);
 				if(count > 0)
 				{
 					count = count + 1;
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf
 			}
 			// Mirror of the insert rule: the count moves one step toward zero whichever sign it
 			// has.
-			int count = container.OpenBuilder("/Count", 0);
+			int count = container.GetKeyValueAsInt("/Count", 0);
 			if(count > 0)
 			{
 				count = count - 1;
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf
 				{
 					item.SaveIcon[PdfNames.Next] = Items[1].SaveIcon;
 					Items[1].SaveIcon[PdfNames.Prev] = item.SaveIcon;
-					Items[1].SaveIcon.JoinCommand = false;
+					Items[1].SaveIcon.IsModified = false;
 				}
 				else
 				{
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf
 				{
 					item.SaveIcon[PdfNames.Prev] = Items[index - 1].SaveIcon;
 					Items[index - 1].SaveIcon[PdfNames.Next] = item.SaveIcon;
-					Items[index - 1].SaveIcon.JoinCommand = false;
+					Items[index - 1].SaveIcon.IsModified = false;
 				}
 				else
 				{
@@ -263,10 +263,10 @@ namespace Mivoza.Pdf
 				{
 					item.SaveIcon[PdfNames.Prev] = Items[index - 1].SaveIcon;
 					Items[index - 1].SaveIcon[PdfNames.Next] = item.SaveIcon;
-					Items[index - 1].SaveIcon.JoinCommand = false;
+					Items[index - 1].SaveIcon.IsModified = false;
 					item.SaveIcon[PdfNames.Next] = Items[index + 1].SaveIcon;
 					Items[index + 1].SaveIcon[PdfNames.Prev] = item.SaveIcon;
-					Items[index + 1].SaveIcon.JoinCommand = false;
+					Items[index + 1].SaveIcon.IsModified = false;
 				}
 			}
 		}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf
 			{
 				PdfOutputIntentType type = PdfOutputIntentType.Unknown;
 				// Subtypes other than the two below read back as Unknown.
-				string subtype = dictionary.UncheckConfig("/S", "");
+				string subtype = dictionary.GetKeyValueAsString("/S", "");
 				switch(subtype)
 				{
 					case "/GTS_PDFX":
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf
 		}
 		public string OutputCondition
 		{
-			get{return dictionary.UncheckConfig("/OutputCondition", null);}
+			get{return dictionary.GetKeyValueAsString("/OutputCondition", null);}
 			set
 			{
 				if(value == null)
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf
 		}
 		public string OutputConditionIdentifier
 		{
-			get{return dictionary.UncheckConfig("/OutputConditionIdentifier", null);}
+			get{return dictionary.GetKeyValueAsString("/OutputConditionIdentifier", null);}
 			set
 			{
 				if(string.IsNullOrEmpty(value))
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf
 		}
 		public string RegistryName
 		{
-			get{return dictionary.UncheckConfig("/RegistryName", null);}
+			get{return dictionary.GetKeyValueAsString("/RegistryName", null);}
 			set
 			{
 				if(value == null)
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf
 		}
 		public string Info
 		{
-			get{return dictionary.UncheckConfig("/Info", null);}
+			get{return dictionary.GetKeyValueAsString("/Info", null);}
 			set
 			{
 				if(value == null)

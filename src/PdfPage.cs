@@ -487,7 +487,7 @@ namespace Mivoza.Pdf
 
 					m_annotations.Add(annotation);
 					// Cleared once the dictionary is represented by an annotation object.
-					annotDict.JoinCommand = false;
+					annotDict.IsModified = false;
 				}
 			}
 		}
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf
 			m_fields.ProcessQueue = true;
 			for (int i = 0; i < m_annotations.Count; i++)
 			{
-				if (m_annotations[i].DeleteActivity.UncheckConfig("/Subtype", "") == "/Widget")
+				if (m_annotations[i].DeleteActivity.GetKeyValueAsString("/Subtype", "") == "/Widget")
 				{
 					PdfCosDictionary fieldDictionary = VectorToken.DeployIcon(m_annotations[i].DeleteActivity);
 
@@ -826,7 +826,7 @@ namespace Mivoza.Pdf
 				// A null value removes /CropBox, and the graphics fall back to the MediaBox.
 				if (value == null)
 				{
-					this.contentStreamContainer.QuotePackage("/CropBox");
+					this.contentStreamContainer.RemoveKey("/CropBox");
 					m_cropBox = value;
 				}
 				else if ((object)m_cropBox != (object)value)
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf
 				// graphics depend on this box.
 				if (value == null)
 				{
-					this.contentStreamContainer.QuotePackage("/ArtBox");
+					this.contentStreamContainer.RemoveKey("/ArtBox");
 					m_artBox = value;
 					return;
 				}
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.contentStreamContainer.QuotePackage("/TrimBox");
+					this.contentStreamContainer.RemoveKey("/TrimBox");
 					m_trimBox = value;
 					return;
 				}
@@ -916,7 +916,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.contentStreamContainer.QuotePackage("/BleedBox");
+					this.contentStreamContainer.RemoveKey("/BleedBox");
 					m_bleedBox = value;
 					return;
 				}

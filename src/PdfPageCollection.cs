@@ -28,7 +28,7 @@ namespace Mivoza.Pdf
             m_internalPageTreeNode = document.pdfFile.PdfCatalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             // Count defaults to 0 when the root node has no "/Count" entry, so an empty tree
             // builds an empty collection.
-            int pageCount = m_internalPageTreeNode.OpenBuilder("/Count", 0);
+            int pageCount = m_internalPageTreeNode.GetKeyValueAsInt("/Count", 0);
             PdfCosArray kids = m_internalPageTreeNode[PdfNames.Kids] as PdfCosArray;
             // A root without a Kids array gets an empty one and a Count of 0, so later inserts can
             // always cast Kids to an array.
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf
             {
                 PdfPage page2 = new PdfPage(document.pdfFile.Parser.BuildStore[i] as PdfCosDictionaryContainer, ignoreRendering, reorderDocumentParts, page);
                 page2.Document = document;
-                page2.ContentStreamContainer.JoinCommand = false;
+                page2.ContentStreamContainer.IsModified = false;
                 // The base insert skips the override below, so loaded pages are not re-added to
                 // Kids or re-counted, and their form fields and layers are not merged.
                 base.InsertItem(i, page2);

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf
 		public int LabelPageNumber
 		{
 			// An absent St reads as 1.
-			get{return dictionary.OpenBuilder("/St", 1);}
+			get{return dictionary.GetKeyValueAsInt("/St", 1);}
 			set
 			{
 				dictionary[PdfNames.St] = new PdfCosNumber(value);
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf
 		}
 		public string Prefix
 		{
-			get{return dictionary.UncheckConfig("/P", "");}
+			get{return dictionary.GetKeyValueAsString("/P", "");}
 			set
 			{
 				dictionary[PdfNames.P] = new PdfCosString(value);
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf
 			{
 				PdfPageLabelNumberStyle style = PdfPageLabelNumberStyle.None;
 				// An absent or unrecognised S reads as None.
-				string str = dictionary.UncheckConfig("/S", "");
+				string str = dictionary.GetKeyValueAsString("/S", "");
 				switch (str)
 				{
 					case "/D":

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf
 		}
 		public int Level
 		{
-			get{return dictionary.OpenBuilder("/ExtensionLevel", 0);}
+			get{return dictionary.GetKeyValueAsInt("/ExtensionLevel", 0);}
 			set
 			{
 				// Negative levels are stored as 0.
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf
 			{
 				PdfVersion version = PdfVersion.Unknown;
 				// Names outside 1.0 to 1.7 read as Unknown.
-				string d = dictionary.UncheckConfig("/BaseVersion", "");
+				string d = dictionary.GetKeyValueAsString("/BaseVersion", "");
 				switch (d)
 				{
 					case "/1.0":

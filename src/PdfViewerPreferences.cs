@@ -342,7 +342,7 @@ namespace Mivoza.Pdf
 			{
 				// Reads as 1 when the entry is absent. The setter stores any int as given,
 				// including zero or negative counts.
-				return _cosDictionary.OpenBuilder("/NumCopies", 1);
+				return _cosDictionary.GetKeyValueAsInt("/NumCopies", 1);
 			}
 
 			set

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Actions
             {
                 // The S values are compared including the leading slash; an unknown type or a null
                 // dictionary gives null.
-                var actionType = cosAction.UncheckConfig("/S", "");
+                var actionType = cosAction.GetKeyValueAsString("/S", "");
 
                 if (actionType == "/GoTo")
                 {

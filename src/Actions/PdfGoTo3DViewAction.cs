@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Actions
         public int ViewIndex
         {
             // Returns -1 when V is missing or is not a number.
-            get { return this.CosAction.OpenBuilder("/V", -1); }
+            get { return this.CosAction.GetKeyValueAsInt("/V", -1); }
             set
             {
                 // Negative values remove V.
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Actions
 
         public string ViewName
         {
-            get { return this.CosAction.UncheckConfig("/V", ""); }
+            get { return this.CosAction.GetKeyValueAsString("/V", ""); }
             set
             {
                 if (value != null)

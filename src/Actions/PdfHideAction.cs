@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Actions
 
         public string FieldName
         {
-            get { return this.CosAction.UncheckConfig("/T", ""); }
+            get { return this.CosAction.GetKeyValueAsString("/T", ""); }
             set
             {
                 this.CosAction[PdfNames.T] = new PdfCosString(value);
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Actions
         public bool Hide
         {
             // H defaults to true when it is missing.
-            get { return this.CosAction.ChangeBookmark("/H", true); }
+            get { return this.CosAction.GetKeyValueAsBool("/H", true); }
             set { this.CosAction[PdfNames.H] = new PdfCosBoolean(value); }
         }
     }

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Actions
 			if (stream == null)
 			{
 				stream = new PdfCosStream();
-				string script = CosAction.UncheckConfig("/JS", "");
+				string script = CosAction.GetKeyValueAsString("/JS", "");
 				if (script != "")
 				{
 					// The script is stored as UTF-16 big-endian with a leading byte order mark, so

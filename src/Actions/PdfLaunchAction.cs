@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Actions
 				PdfCosDictionary winDic = this.CosAction[PdfNames.Win] as PdfCosDictionary;
 				if (winDic != null)
 				{
-					fileName = winDic.UncheckConfig("/F", "");
+					fileName = winDic.GetKeyValueAsString("/F", "");
 				}
 
 				if (fileName == "")
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Actions
 					PdfCosDictionary fDic = this.CosAction[PdfNames.F] as PdfCosDictionary;
 					if (fDic != null)
 					{
-						fileName = fDic.UncheckConfig("/F", "");
+						fileName = fDic.GetKeyValueAsString("/F", "");
 					}
 					else
 					{
-						fileName = CosAction.UncheckConfig("/F", "");
+						fileName = CosAction.GetKeyValueAsString("/F", "");
 					}
 				}
 
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Actions
 				if (winDic != null)
 				{
 					// Parameters live only in /Win; without it the getter returns an empty string.
-					parameters = winDic.UncheckConfig("/P", "");
+					parameters = winDic.GetKeyValueAsString("/P", "");
 				}
 
 				return parameters;
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Actions
 			get
 			{
 				// A missing /NewWindow entry reads as false.
-				return CosAction.ChangeBookmark("/NewWindow", false);
+				return CosAction.GetKeyValueAsBool("/NewWindow", false);
 			}
 			set
 			{

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Actions
 				// Missing or unrecognised /N names fall back to FirstPage.
 				PdfActionName name = PdfActionName.FirstPage;
 
-				string namedAction = CosAction.UncheckConfig("/N", "");
+				string namedAction = CosAction.GetKeyValueAsString("/N", "");
 
 				if (namedAction == "/FirstPage")
 				{

@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return CosAction.ChangeBookmark("/NewWindow", false);
+				return CosAction.GetKeyValueAsBool("/NewWindow", false);
 			}
 			set
 			{

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Actions
 
 			// Only string entries of /Fields are kept; other kinds, such as references to field
 			// dictionaries, are skipped.
-			PdfCosArray reFields = dictionary.AllocateGroup("/Fields", null);
+			PdfCosArray reFields = dictionary.GetKeyValueAsArray("/Fields", null);
 			
 			if (reFields != null)
 			{
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Actions
 			{
 				// Bit 1 of /Flags means the listed fields are excluded, so the property is true
 				// when that bit is clear.
-				return ((CosAction.OpenBuilder("/Flags", 0) & 1) != 1);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 1) != 1);
 			}
 			set
 			{

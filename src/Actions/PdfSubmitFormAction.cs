@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Actions
 			this.fields = new List<string>();
 
 			// Only string entries of /Fields are read; other kinds are skipped.
-			PdfCosArray subFields = dictionary.AllocateGroup("/Fields", null);
+			PdfCosArray subFields = dictionary.GetKeyValueAsArray("/Fields", null);
 
 			if (subFields != null)
 			{
@@ -66,11 +66,11 @@ namespace Mivoza.Pdf.Actions
 				{
 					// A URL file specification dictionary is preferred; otherwise /F is read as a
 					// plain string.
-					url = urlDic.UncheckConfig("/F", "");
+					url = urlDic.GetKeyValueAsString("/F", "");
 				}
 				else
 				{
-					url = this.CosAction.UncheckConfig("/F", "");
+					url = this.CosAction.GetKeyValueAsString("/F", "");
 				}
 
 				return url;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Actions
 			{
 				PdfSubmitDataFormat result = PdfSubmitDataFormat.FDF;
 
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				// Format bits are tested in priority order: 0x100 PDF, then 0x20 XFDF, then 0x4
 				// HTML; none set means FDF.
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Actions
 			{
 				// Starts from the current flags so unrelated bits survive; the three format bits
 				// are made mutually exclusive.
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				switch (value)
 				{
@@ -209,11 +209,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 1) != 1);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 1) != 1);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -237,11 +237,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 2) == 2);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 2) == 2);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -263,11 +263,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 8) == 8);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 8) == 8);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -289,11 +289,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 0x10) == 0x10);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 0x10) == 0x10);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -315,11 +315,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 0x40) == 0x40);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 0x40) == 0x40);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -341,11 +341,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 0x80) == 0x80);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 0x80) == 0x80);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -367,11 +367,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 0x200) == 0x200);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 0x200) == 0x200);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -393,11 +393,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 0x400) == 0x400);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 0x400) == 0x400);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{
@@ -419,11 +419,11 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return ((CosAction.OpenBuilder("/Flags", 0) & 0x2000) == 0x2000);
+				return ((CosAction.GetKeyValueAsInt("/Flags", 0) & 0x2000) == 0x2000);
 			}
 			set
 			{
-				int flag = CosAction.OpenBuilder("/Flags", 0);
+				int flag = CosAction.GetKeyValueAsInt("/Flags", 0);
 
 				if (value)
 				{

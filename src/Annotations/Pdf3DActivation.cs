@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
         // An unknown or missing /A value reads back as ExplicitActivation, the same result as
         // "/XA".
         var activationMode = Pdf3DActivationMode.ExplicitActivation;
-        string str = BatchBuildStream.UncheckConfig("/A", "" );
+        string str = BatchBuildStream.GetKeyValueAsString("/A", "" );
         switch(str)
         {
         case "/PO":
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing /AIS counts as "/L"; any value other than "/L", including an unknown one,
         // reads as Instantiated.
-        var str = BatchBuildStream.UncheckConfig("/AIS", "/L" );
+        var str = BatchBuildStream.GetKeyValueAsString("/AIS", "/L" );
         return str != "/L" ? Pdf3DActivationState.Instantiated : Pdf3DActivationState.Live;
       }
       set
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing or unrecognised /D, including "/XD", falls through to ExplicitDeactivation.
         var deactivationMode = Pdf3DDeactivationMode.ExplicitDeactivation;
-        var str = BatchBuildStream.UncheckConfig("/D", "" );
+        var str = BatchBuildStream.GetKeyValueAsString("/D", "" );
         switch(str)
         {
         case "/PC":
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Annotations
         // A missing or unknown /DIS reads as Uninstantiated, matching the "/U" the setter writes
         // by default.
         var deactivationState = Pdf3DDeactivationState.Uninstantiated;
-        string str = BatchBuildStream.UncheckConfig("/DIS", "" );
+        string str = BatchBuildStream.GetKeyValueAsString("/DIS", "" );
         switch(str)
         {
         case "/L":
@@ -153,14 +153,14 @@ namespace Mivoza.Pdf.Annotations
     public bool ShowToolbar
     {
       // A missing /TB reads as true.
-      get => BatchBuildStream.ChangeBookmark("/TB", true );
+      get => BatchBuildStream.GetKeyValueAsBool("/TB", true );
       set => BatchBuildStream[PdfNames.TB] = new PdfCosBoolean( value );
     }
 
     public bool ShowUserInterface
     {
       // A missing /NP reads as false, the PDF default, which the constructor also writes.
-      get => BatchBuildStream.ChangeBookmark("/NP", false );
+      get => BatchBuildStream.GetKeyValueAsBool("/NP", false );
       set => BatchBuildStream[PdfNames.NP] = new PdfCosBoolean( value );
     }
   }

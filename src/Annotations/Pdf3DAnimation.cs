@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         var style = Pdf3DAnimationStyle.None;
-        switch(BatchBuildStream.UncheckConfig("/Subtype", "/None" ))
+        switch(BatchBuildStream.GetKeyValueAsString("/Subtype", "/None" ))
         {
         case "/None":
           style = Pdf3DAnimationStyle.None;
@@ -55,13 +55,13 @@ namespace Mivoza.Pdf.Annotations
     public int PlayCount
     {
       // A missing /PC reads as 0.
-      get => BatchBuildStream.OpenBuilder("/PC", 0 );
+      get => BatchBuildStream.GetKeyValueAsInt("/PC", 0 );
       set => BatchBuildStream[PdfNames.PC] = new PdfCosNumber( value );
     }
 
     public double TimeMultiplier
     {
-      get => BatchBuildStream.AddSolution("/TM", 1.0 );
+      get => BatchBuildStream.GetKeyValueAsNumber("/TM", 1.0 );
       set
       {
         // Zero or negative multipliers are replaced by 1.0 rather than rejected, e.g. -2 is stored

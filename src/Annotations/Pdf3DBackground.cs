@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
     public bool Extend
     {
       // A missing /EA reads as false.
-      get => BatchBuildStream.ChangeBookmark("/EA", false );
+      get => BatchBuildStream.GetKeyValueAsBool("/EA", false );
       set => BatchBuildStream[PdfNames.EA] = new PdfCosBoolean( value );
     }
   }

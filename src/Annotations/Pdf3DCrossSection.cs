@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
     public double Opacity
     {
       // A missing /PO reads as 0.5, the constructor default.
-      get => BatchBuildStream.AddSolution("/PO", 0.5 );
+      get => BatchBuildStream.GetKeyValueAsNumber("/PO", 0.5 );
       set
       {
         // Clamped into 0..1, e.g. 1.4 is stored as 1.0.
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Annotations
 
     public bool VisibleIntersection
     {
-      get => BatchBuildStream.ChangeBookmark("/IV", false );
+      get => BatchBuildStream.GetKeyValueAsBool("/IV", false );
       set => BatchBuildStream[PdfNames.IV] = new PdfCosBoolean( value );
     }
 

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
       this.currentUrl = currentUrl;
       // Non-dictionary entries in /SA are skipped, so list indexes may then differ from array
       // indexes.
-      if (!(currentUrl.AllocateGroup("/SA", null) is PdfCosArray pdfCosArray))
+      if (!(currentUrl.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
         return;
       for (var index = 0; index < pdfCosArray.Length; ++index)
       {
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
 
     protected override void InsertItem(int index, Pdf3DCrossSection newItem)
     {
-      if (!(currentUrl.AllocateGroup("/SA", null) is PdfCosArray pdfCosArray))
+      if (!(currentUrl.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
       {
         pdfCosArray = new PdfCosArray();
         currentUrl[PdfNames.SA] = pdfCosArray;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 
     protected override void SetItem(int index, Pdf3DCrossSection newItem)
     {
-      if (!(currentUrl.AllocateGroup("/SA", null) is PdfCosArray pdfCosArray))
+      if (!(currentUrl.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
       {
         pdfCosArray = new PdfCosArray();
         currentUrl[PdfNames.SA] = pdfCosArray;

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
       get {
         // A missing or unknown /Subtype reads as Artwork.
         var style = Pdf3DLightingStyle.Artwork;
-        string str = currentUrl.UncheckConfig("/Subtype", "/Artwork" );
+        string str = currentUrl.GetKeyValueAsString("/Subtype", "/Artwork" );
         switch(str)
         {
         case "/Artwork":

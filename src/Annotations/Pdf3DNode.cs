@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 
     public string Name
     {
-      get => (string) BatchBuildStream.UncheckConfig("/N", null);
+      get => (string) BatchBuildStream.GetKeyValueAsString("/N", null);
       set
       {
         // Null or empty names are rejected because a node is identified by its name.
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
 
     public double Opacity
     {
-      get => BatchBuildStream.AddSolution("/O", 1.0 );
+      get => BatchBuildStream.GetKeyValueAsNumber("/O", 1.0 );
       set
       {
         // Clamped into 0..1, so a value of 100 is stored as 1.0.
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
     public bool Visible
     {
       // A missing /V reads as true.
-      get => BatchBuildStream.ChangeBookmark("/V", true );
+      get => BatchBuildStream.GetKeyValueAsBool("/V", true );
       set => BatchBuildStream[PdfNames.V] = new PdfCosBoolean( value );
     }
 

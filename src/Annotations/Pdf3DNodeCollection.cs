@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The array may be absent; the collection then starts empty and the array is only
             // created on the first insert.
-            PdfCosArray nodes = pdfDictionary.AllocateGroup("/NA", null);
+            PdfCosArray nodes = pdfDictionary.GetKeyValueAsArray("/NA", null);
 
             if (nodes != null)
             {
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The array is looked up again on every call because Clear or the last Remove sets
             // "/NA" to null.
-            PdfCosArray nodes = pdfCosDictionary.AllocateGroup("/NA", null);
+            PdfCosArray nodes = pdfCosDictionary.GetKeyValueAsArray("/NA", null);
 
             if (nodes == null)
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         protected override void SetItem(int index, Pdf3DNode newItem)
         {
-            PdfCosArray nodes = pdfCosDictionary.AllocateGroup("/NA", null);
+            PdfCosArray nodes = pdfCosDictionary.GetKeyValueAsArray("/NA", null);
 
             if (nodes == null)
             {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
 
             base.RemoveItem(index);
 
-            PdfCosArray nodes = pdfCosDictionary.AllocateGroup("/NA", null);
+            PdfCosArray nodes = pdfCosDictionary.GetKeyValueAsArray("/NA", null);
 
             if (nodes != null)
             {

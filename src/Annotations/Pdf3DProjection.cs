@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing "/Subtype" is read as "/O", so an unset type reports Orthographic even
                 // though the constructor writes "/P".
-                string value = pdfCosDictionary.UncheckConfig("/Subtype", "/O");
+                string value = pdfCosDictionary.GetKeyValueAsString("/Subtype", "/O");
                 if (value == "/O")
                 {
                     return Pdf3DProjectionType.Orthographic;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Any value other than "/ANF", including unknown ones, is reported as
                 // ExplicitNearFar.
-                string value = pdfCosDictionary.UncheckConfig("/CS", "/ANF");
+                string value = pdfCosDictionary.GetKeyValueAsString("/CS", "/ANF");
                 if (value == "/ANF")
                 {
                     return Pdf3DProjectionClippingStyle.AutomaticNearFar;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
             get 
             { 
                 // A missing "/F" reads as 0; the same holds for "/N".
-                return pdfCosDictionary.AddSolution("/F", 0);
+                return pdfCosDictionary.GetKeyValueAsNumber("/F", 0);
             }
 
             set { pdfCosDictionary[PdfNames.F] = new PdfCosNumber(value); }
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get 
             { 
-                return pdfCosDictionary.AddSolution("/N", 0);
+                return pdfCosDictionary.GetKeyValueAsNumber("/N", 0);
             }
 
             set { pdfCosDictionary[PdfNames.N] = new PdfCosNumber(value); }
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get 
             {
-                return pdfCosDictionary.AddSolution("/FOV", 0);
+                return pdfCosDictionary.GetKeyValueAsNumber("/FOV", 0);
             }
 
             set
@@ -149,10 +149,10 @@ namespace Mivoza.Pdf.Annotations
                 // stored scale unreadable until it is set again.
                 if (Type == Pdf3DProjectionType.Orthographic)
                 {
-                    return pdfCosDictionary.AddSolution("/OS", 0);
+                    return pdfCosDictionary.GetKeyValueAsNumber("/OS", 0);
                 }
 
-                return pdfCosDictionary.AddSolution("/PS", 0);
+                return pdfCosDictionary.GetKeyValueAsNumber("/PS", 0);
             }
 
             set
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations
                 Pdf3DProjectionOrthoScaleStrategy strategy = Pdf3DProjectionOrthoScaleStrategy.Absolute;
 
                 // A missing or unrecognised "/OB" reads as Absolute.
-                string value = pdfCosDictionary.UncheckConfig("/OB", "");
+                string value = pdfCosDictionary.GetKeyValueAsString("/OB", "");
 
                 if (value == "/W")
                 {

@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // A missing "/Subtype" reads as Solid, and unrecognised names also fall back to
                 // Solid.
-                string value = pdfCosDictionary.UncheckConfig("/Subtype", "/Solid");
+                string value = pdfCosDictionary.GetKeyValueAsString("/Subtype", "/Solid");
 
                 if (value == "/Solid")
                 {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // A missing "/O" reads as 0.5, matching the constructor default.
-                return pdfCosDictionary.AddSolution("/O", 0.5);
+                return pdfCosDictionary.GetKeyValueAsNumber("/O", 0.5);
             }
 
             set
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return pdfCosDictionary.AddSolution("/CV", 45);
+                return pdfCosDictionary.GetKeyValueAsNumber("/CV", 45);
             }
 
             set

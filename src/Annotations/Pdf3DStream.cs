@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // Reads -1 when "/DV" is missing or not a number.
-                return pdfCosDictionary.OpenBuilder("/DV", -1);
+                return pdfCosDictionary.GetKeyValueAsInt("/DV", -1);
             }
 
             set
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
         public string DefaultViewName
         {
             // Reads null when "/DV" is missing.
-            get { return pdfCosDictionary.UncheckConfig("/DV", null); }
+            get { return pdfCosDictionary.GetKeyValueAsString("/DV", null); }
 
             set
             {

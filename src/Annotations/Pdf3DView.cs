@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return dictionary.UncheckConfig("/XN", null);
+                return dictionary.GetKeyValueAsString("/XN", null);
             }
             set
             {
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return dictionary.UncheckConfig("/IN", null);
+                return dictionary.GetKeyValueAsString("/IN", null);
             }
             set
             {
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return dictionary.UncheckConfig("/U3DPath", null);
+                return dictionary.GetKeyValueAsString("/U3DPath", null);
             }
             set
             {
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return dictionary.AddSolution("/CO", default(double));
+                return dictionary.GetKeyValueAsNumber("/CO", default(double));
             }
             set
             {
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // Falls back to false when the NR entry is absent.
-                return dictionary.ChangeBookmark("/NR", false);
+                return dictionary.GetKeyValueAsBool("/NR", false);
             }
             set
             {

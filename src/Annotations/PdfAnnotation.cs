@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Negative stored rotations are accepted on read and mapped into 0-359. For
                 // example, -90 is returned as 270.
-                int rotation = this.previousValues.OpenBuilder("/Rotate", 0);
+                int rotation = this.previousValues.GetKeyValueAsInt("/Rotate", 0);
                 if (rotation < 0)
                 {
                     rotation = 360 + rotation;
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public virtual string Contents
         {
-            get { return this.previousValues.UncheckConfig("/Contents", string.Empty); }
+            get { return this.previousValues.GetKeyValueAsString("/Contents", string.Empty); }
             set
             {
                 // The dictionary is written only when the value changes, so reading and writing
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing CreationDate comes back as an empty string and is parsed by
                 // ReduceTemplate.
-                return QueueOptions.ReduceTemplate(this.previousValues.UncheckConfig("/CreationDate", string.Empty));
+                return QueueOptions.ReduceTemplate(this.previousValues.GetKeyValueAsString("/CreationDate", string.Empty));
             }
 
             set
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return QueueOptions.ReduceTemplate(this.previousValues.UncheckConfig("/M", string.Empty));
+                return QueueOptions.ReduceTemplate(this.previousValues.GetKeyValueAsString("/M", string.Empty));
             }
 
             set
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Annotations
                     this.appearance = new PdfAnnotationAppearance(apNormal);
                     // The loaded stream is wrapped in an appearance object, so later rotation
                     // changes can rewrite its Matrix.
-                    apNormal.JoinCommand = false;
+                    apNormal.IsModified = false;
                 }
             }
         }

@@ -166,7 +166,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
 
         if (dictionary != null)
         {
-          result = dictionary.AddSolution("/W", 1);
+          result = dictionary.GetKeyValueAsNumber("/W", 1);
         }
 
         return result;

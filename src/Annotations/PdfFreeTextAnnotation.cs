@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations
 				if (bsDict != null)
 				{
 					// When the border dictionary has no /W, the width is 1.
-					result = bsDict.AddSolution("/W", 1.0);
+					result = bsDict.GetKeyValueAsNumber("/W", 1.0);
 				}
 
 				return result;

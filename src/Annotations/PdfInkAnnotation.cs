@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary bs = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
-                    result = bs.AddSolution("/W", 1);
+                    result = bs.GetKeyValueAsNumber("/W", 1);
                 }
                 return result;
             }

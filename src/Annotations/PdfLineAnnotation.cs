@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Annotations
 				if (borderStyle != null)
 				{
 					// With no border style dictionary, or no W entry in it, the width is 1.
-					width = borderStyle.AddSolution("/W", 1);
+					width = borderStyle.GetKeyValueAsNumber("/W", 1);
 				}
 				return width;
 			}
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfLineEndSymbol symbol = PdfLineEndSymbol.None;
 				// With no LE array, both symbols read as None. An unrecognised name also reads as
 				// None.
-				PdfCosArray lineEndings = DeleteActivity.AllocateGroup("/LE", null);
+				PdfCosArray lineEndings = DeleteActivity.GetKeyValueAsArray("/LE", null);
 				if (lineEndings != null)
 				{
 					string name = (lineEndings[0] as PdfCosName).Value;
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol symbol = PdfLineEndSymbol.None;
-				PdfCosArray lineEndings = DeleteActivity.AllocateGroup("/LE", null);
+				PdfCosArray lineEndings = DeleteActivity.GetKeyValueAsArray("/LE", null);
 				if (lineEndings != null)
 				{
 					string name = (lineEndings[1] as PdfCosName).Value;

@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
                 // A missing /H, or a value other than /I, /O or /P, reads back as None.
                 PdfLinkAnnotationHighlightStyle result = PdfLinkAnnotationHighlightStyle.None;
 
-                switch (DeleteActivity.UncheckConfig("/H", ""))
+                switch (DeleteActivity.GetKeyValueAsString("/H", ""))
                 {
                     case "/I":
                         result = PdfLinkAnnotationHighlightStyle.Invert;
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary bs = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
-                    result = bs.AddSolution("/W", 1.0);
+                    result = bs.GetKeyValueAsNumber("/W", 1.0);
                 }
                 return result;
             }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // A stored /CA outside 0..1 is clamped on read. A missing /CA means fully opaque.
-                double result = DeleteActivity.AddSolution("/CA", 1.0);
+                double result = DeleteActivity.GetKeyValueAsNumber("/CA", 1.0);
                 if (result > 1.0)
                 {
                     result = 1.0;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return DeleteActivity.UncheckConfig("/T", "");
+                return DeleteActivity.GetKeyValueAsString("/T", "");
             }
 
             set
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return DeleteActivity.UncheckConfig("/Subj", "");
+                return DeleteActivity.GetKeyValueAsString("/Subj", "");
             }
 
             set

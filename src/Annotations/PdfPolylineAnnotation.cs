@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Annotations
                 if (theDictionary != null)
                 {
                     // A border style dictionary without a width keeps the default width of 1.
-                    lineWidth = theDictionary.AddSolution("/W", 1);
+                    lineWidth = theDictionary.GetKeyValueAsNumber("/W", 1);
                 }
                 return lineWidth;
             }

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Annotations
                 if (DeleteActivity[PdfNames.BS] is PdfCosDictionary pdfCosDictionary)
                 {
                     // A missing /W means 1.0, and so does a missing /BS dictionary.
-                    num = pdfCosDictionary.AddSolution("/W", 1.0);
+                    num = pdfCosDictionary.GetKeyValueAsNumber("/W", 1.0);
                 }
                 return num;
             }

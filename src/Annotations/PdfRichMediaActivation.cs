@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfRichMediaActivationCondition activationCondition = PdfRichMediaActivationCondition.ExplicitActivation;
 
 				// A missing or unknown /Condition reads as ExplicitActivation.
-				string activationConditionName = _element.UncheckConfig("/Condition", "/XA");
+				string activationConditionName = _element.GetKeyValueAsString("/Condition", "/XA");
 
 				switch (activationConditionName)
 				{

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfRichMediaDeactivationCondition deactivationCondition = PdfRichMediaDeactivationCondition.ExplicitDeactivation;
 
 				// A missing or unknown /Condition reads as ExplicitDeactivation.
-				string deactivationConditionName = _element.UncheckConfig("/Condition", "/XD");
+				string deactivationConditionName = _element.GetKeyValueAsString("/Condition", "/XD");
 
 				switch (deactivationConditionName)
 				{

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string Variables
         {
-            get { return this.cosDictionary.UncheckConfig("/FlashVars", ""); }
+            get { return this.cosDictionary.GetKeyValueAsString("/FlashVars", ""); }
             // Null is stored as an empty string, so the getter never returns null for a value set
             // here.
             set { this.cosDictionary[PdfNames.FlashVars] = new PdfCosString(value ?? ""); }

@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 			{
                 // The stored name is a PDF name such as /Draft. The leading slash is removed
                 // before it is decoded.
-                return AssemblySerializer.SaveIcon(this.DeleteActivity.UncheckConfig("/Name", "/").Substring(1));
+                return AssemblySerializer.SaveIcon(this.DeleteActivity.GetKeyValueAsString("/Name", "/").Substring(1));
 			}
 
 			set

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns an empty string when there is no T entry.
-				return this.DeleteActivity.UncheckConfig("/T", "");
+				return this.DeleteActivity.GetKeyValueAsString("/T", "");
 			}
 
 			set

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// UncheckConfig returns the name with its leading slash, so Substring(1) drops it; the
 				// default "/" gives an empty string.
-				string name = DeleteActivity.UncheckConfig("/Name", "/").Substring(1);
+				string name = DeleteActivity.GetKeyValueAsString("/Name", "/").Substring(1);
 				return AssemblySerializer.SaveIcon(name);
 			}
 			set
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
                 // A missing /R reads as 0.
-                return _soundStream.AddSolution("/R", 0);
+                return _soundStream.GetKeyValueAsNumber("/R", 0);
 			}
 			set
 			{
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
                 // A missing /C reads as 0, a value the setter would reject.
-                return _soundStream.OpenBuilder("/C", 0);
+                return _soundStream.GetKeyValueAsInt("/C", 0);
 			}
 			set
 			{
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-                return _soundStream.OpenBuilder("/B", 0);
+                return _soundStream.GetKeyValueAsInt("/B", 0);
 			}
 			set
 			{
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing or unknown /E reads as Raw.
 				PdfSoundAnnotationDataEncoding value = PdfSoundAnnotationDataEncoding.Raw;
-				string encodingName = _soundStream.UncheckConfig("/E", "");
+				string encodingName = _soundStream.GetKeyValueAsString("/E", "");
 				switch (encodingName)
 				{
 					case "/Raw":

@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary borderStyleDictionary = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyleDictionary != null)
 				{
-					value = borderStyleDictionary.AddSolution("/W", 1);
+					value = borderStyleDictionary.GetKeyValueAsNumber("/W", 1);
 				}
 
 				return value;

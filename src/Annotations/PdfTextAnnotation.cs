@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
                 // The state model is read first, only to choose the default when the state name is
                 // missing or unknown: "Review" gives None and "Marked" gives Unmarked. A
                 // recognised state name always overrides it.
-                var stateModel = DeleteActivity.UncheckConfig("/StateModel", "");
+                var stateModel = DeleteActivity.GetKeyValueAsString("/StateModel", "");
                 if (stateModel == "Review")
                 {
                     state = PdfTextAnnotationState.None;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     state = PdfTextAnnotationState.Unmarked;
                 }
-                var stateName = DeleteActivity.UncheckConfig("/State", "");
+                var stateName = DeleteActivity.GetKeyValueAsString("/State", "");
                 if (stateName == "NoState")
                 {
                     state = PdfTextAnnotationState.NoState;
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The stored name has a leading slash, which Substring(1) removes; when the entry is
             // missing, the default "/" yields an empty string before conversion.
-            get => AssemblySerializer.SaveIcon(DeleteActivity.UncheckConfig("/Name", "/").Substring(1));
+            get => AssemblySerializer.SaveIcon(DeleteActivity.GetKeyValueAsString("/Name", "/").Substring(1));
             set
             {
                 // A null or empty name is rejected, because the stored name is built by prefixing
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Annotations
         public bool Open 
         {
             // When the entry is absent the note is treated as closed.
-            get => DeleteActivity.ChangeBookmark("/Open", false); 
+            get => DeleteActivity.GetKeyValueAsBool("/Open", false); 
             set => DeleteActivity[PdfNames.Open] = new PdfCosBoolean(value); 
         }
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// A missing subtype reads as an empty string. It matches no branch below, so the
 				// getter reports Highlight.
-				string type = DeleteActivity.UncheckConfig("/Subtype", "");
+				string type = DeleteActivity.GetKeyValueAsString("/Subtype", "");
 
 				if (type == "/Highlight")
 				{

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Content
                     {
                         // Entries are matched by the Private marker rather than by key, so records
                         // under any key name are removed.
-                        if (subDictionary.UncheckConfig("/Private", "") == "/BatesN")
+                        if (subDictionary.GetKeyValueAsString("/Private", "") == "/BatesN")
                         {
                             pieceInfo[propertyName] = null;
                         }
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Content
                         PdfCosDictionary xObject = subDictionary[propertyName] as PdfCosDictionary;
                         if (xObject != null)
                         {
-                            if (xObject.UncheckConfig("/Subtype", "") == "/Form")
+                            if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
                             {
                                 RemoveBatesPieceInfo(xObject);
                             }

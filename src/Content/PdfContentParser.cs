@@ -933,7 +933,7 @@ namespace Mivoza.Pdf.Content
             // Inline images use abbreviated keys; each block below moves the abbreviated value to
             // the full key only when the full key is absent, so a full key already present always
             // wins.
-            PdfCosStream inlineImageStream = imageDictionary.GenerateLine();
+            PdfCosStream inlineImageStream = imageDictionary.ToStream();
 
             if (inlineImageStream[PdfNames.ColorSpace] == null)
             {
@@ -1053,9 +1053,9 @@ namespace Mivoza.Pdf.Content
                     // 10, height 4, 1 bit per component gives rows of (10 + 7) / 8 = 2 bytes, so 8
                     // bytes are skipped; width 10 with 8 bits and 3 components gives rows of 30
                     // bytes and 120 in total.
-                    int width = inlineImageStream.OpenBuilder(PdfNames.Width, 0);
-                    int height = inlineImageStream.OpenBuilder(PdfNames.Height, 0);
-                    int bitsPerComponent = inlineImageStream.OpenBuilder(PdfNames.BitsPerComponent, 0);
+                    int width = inlineImageStream.GetKeyValueAsInt(PdfNames.Width, 0);
+                    int height = inlineImageStream.GetKeyValueAsInt(PdfNames.Height, 0);
+                    int bitsPerComponent = inlineImageStream.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
 
                     int colorComponents = 1;
 

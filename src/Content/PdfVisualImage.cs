@@ -343,14 +343,14 @@ namespace Mivoza.Pdf.Content
                 // An image mask with ImageMask true gets photometric value 0 instead of 1.
                 if (m_baseStream[PdfNames.ImageMask] != null)
                 {
-                    photometricInterpretation = (short)(m_baseStream.ChangeBookmark("/ImageMask", false) ? 0 : 1);
+                    photometricInterpretation = (short)(m_baseStream.GetKeyValueAsBool("/ImageMask", false) ? 0 : 1);
                 }
                 else
                 {
                     PdfCosDictionary decodeParameters = m_baseStream[PdfNames.DecodeParms] as PdfCosDictionary;
                     if (decodeParameters != null)
                     {
-                        photometricInterpretation = (short)(decodeParameters.ChangeBookmark("/BlackIs1", false) ? 0 : 1);
+                        photometricInterpretation = (short)(decodeParameters.GetKeyValueAsBool("/BlackIs1", false) ? 0 : 1);
                     }
                 }
                 TiffEncoder tiffEncoder = new TiffEncoder(m_width, m_height, ccittEncodeResult)

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return DeleteActivity.UncheckConfig("/AS", "/Off");
+                return DeleteActivity.GetKeyValueAsString("/AS", "/Off");
             }
             set
             {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Forms
 
                     // /V on the widget is rewritten only when the widget already has one.
                     // Otherwise the value lives on the field dictionary.
-                    if (DeleteActivity.UncheckConfig("/V", "") != "")
+                    if (DeleteActivity.GetKeyValueAsString("/V", "") != "")
                     {
                         DeleteActivity[PdfNames.V] = new PdfCosName(value);
                     }
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Forms
 
 				if (nameDictionary != null)
 				{
-				    string checkStyleValue = nameDictionary.UncheckConfig("/CA", "");
+				    string checkStyleValue = nameDictionary.GetKeyValueAsString("/CA", "");
 
 				    switch (checkStyleValue)
 				    {
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Forms
                         if (normalAppearanceDictionary != null)
                         {
                             var value1 = normalAppearanceDictionary[oldName];
-                            normalAppearanceDictionary.QuotePackage(oldName);
+                            normalAppearanceDictionary.RemoveKey(oldName);
                             normalAppearanceDictionary["/" + AssemblySerializer.DeployIcon(exportValue)] = value1;
                         }
                     }
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Forms
 				// its parent. The parent must exist here, or the writes below fail.
 				PdfCosDictionary buttonField = Field.ReplacePackage;
 
-				if (buttonField.UncheckConfig("/T", "") == "")
+				if (buttonField.GetKeyValueAsString("/T", "") == "")
 				{
 				    buttonField = buttonField[PdfNames.Parent] as PdfCosDictionary;
 				}
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Forms
 						{
 						    // /V is cleared only when it names this widget's state. A value set by
 						    // another widget is left alone.
-						    if (buttonField.UncheckConfig("/V", "") == checkWidget.SelectionAP)
+						    if (buttonField.GetKeyValueAsString("/V", "") == checkWidget.SelectionAP)
 						    {
 						        buttonField[PdfNames.V] = PdfNames.Off;
 						    }
@@ -550,11 +550,11 @@ namespace Mivoza.Pdf.Forms
 
 					if (appearanceStateDictionary != null)
 					{
-					    appearanceStateDictionary.QuotePackage(streamName);
+					    appearanceStateDictionary.RemoveKey(streamName);
 
 						if (appearanceStateDictionary.Count == 0)
 						{
-						    appearanceDictionary.QuotePackage(appearanceType);
+						    appearanceDictionary.RemoveKey(appearanceType);
 						}
 					}
 				}
@@ -587,7 +587,7 @@ namespace Mivoza.Pdf.Forms
 							if (iconStream != null)
 							{
 								m_normalOffAppearance = new PdfAnnotationAppearance(iconStream);
-								m_normalOffAppearance.ContentStreamContainer.JoinCommand = false;
+								m_normalOffAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 						else
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.Forms
 							if (iconStream != null)
 							{
 								appearance = new PdfAnnotationAppearance(iconStream);
-								appearance.ContentStreamContainer.JoinCommand = false;
+								appearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 					}
@@ -616,7 +616,7 @@ namespace Mivoza.Pdf.Forms
 							if (iconStream != null)
 							{
 								m_rolloverOffAppearance = new PdfAnnotationAppearance(iconStream);
-								m_rolloverOffAppearance.ContentStreamContainer.JoinCommand = false;
+								m_rolloverOffAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 						else
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Forms
 							if (iconStream != null)
 							{
 								m_rolloverOnAppearance = new PdfAnnotationAppearance(iconStream);
-								m_rolloverOnAppearance.ContentStreamContainer.JoinCommand = false;
+								m_rolloverOnAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 					}
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Forms
 							if (iconStream != null)
 							{
 								m_downOffAppearance = new PdfAnnotationAppearance(iconStream);
-								m_downOffAppearance.ContentStreamContainer.JoinCommand = false;
+								m_downOffAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 						else
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.Forms
 							if (iconStream != null)
 							{
 								m_downOnAppearance = new PdfAnnotationAppearance(iconStream);
-								m_downOnAppearance.ContentStreamContainer.JoinCommand = false;
+								m_downOnAppearance.ContentStreamContainer.IsModified = false;
 							}
 						}
 					}

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Forms
 				// "a.b".
 				while (true)
 				{
-					string name = node.UncheckConfig("/T", "");
+					string name = node.GetKeyValueAsString("/T", "");
 					// The nodeChanged check ensures the starting node is never skipped for having
 					// an empty name.
 					if (name == "" && nodeChanged == false) // Field name is empty, stop travering since we have reached the parent with no name.
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Defaults to 0 when /Ff is missing.
-				return cosDictionary.OpenBuilder("/Ff", 0);
+				return cosDictionary.GetKeyValueAsInt("/Ff", 0);
 			}
 
 			set
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return cosDictionary.UncheckConfig("/TU", null);
+				return cosDictionary.GetKeyValueAsString("/TU", null);
 			}
 
 			set
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return cosDictionary.UncheckConfig("/TM", null);
+				return cosDictionary.GetKeyValueAsString("/TM", null);
 			}
 
 			set
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Forms
 		/// <returns>The field value.</returns>
 		protected virtual object GetFieldValue()
 		{
-			return cosDictionary.UncheckConfig("/V", "");
+			return cosDictionary.GetKeyValueAsString("/V", "");
 		}
 
 		#endregion
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Forms
 		/// <returns>The field default value.</returns>
 		protected virtual object GetFieldDefaultValue()
 		{
-			return cosDictionary.UncheckConfig("/DV", "");
+			return cosDictionary.GetKeyValueAsString("/DV", "");
 		}
 
 		#endregion
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.Forms
 			// Applies only when the field dictionary is itself the widget. The replacement
 			// dictionary is written into the same slot of the page's /Annots array, so the page
 			// keeps referencing it.
-			if (cosDictionary.UncheckConfig("/Subtype", "") == "/Widget")
+			if (cosDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 			{
 				int position = -1;
 
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			PdfFieldWidget pdfW;
 
-			if (cosDictionary.UncheckConfig("/Subtype", "") == "/Widget")
+			if (cosDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 			{
 				pdfW = CreateWidget(cosDictionary);
 				widgets.Add(pdfW);

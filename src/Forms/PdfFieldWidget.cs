@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
 				if (mk != null)
 				{
-					PdfCosArray bc = mk.AllocateGroup("/BC", null);
+					PdfCosArray bc = mk.GetKeyValueAsArray("/BC", null);
 					if (bc != null)
 					{
 						double[] components = bc.HideTemplate();
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// A missing /BS or /W means a width of 1.0, the same default the constructor
 					// writes.
-					width = bs.AddSolution("/W", 1.0);
+					width = bs.GetKeyValueAsNumber("/W", 1.0);
 				}
 
 				return width;
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
 				if (mk != null)
 				{
-					PdfCosArray bg = mk.AllocateGroup("/BG", null);
+					PdfCosArray bg = mk.GetKeyValueAsArray("/BG", null);
 					if (bg != null)
 					{
 						double[] components = bg.HideTemplate();
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
 				if (mk != null)
 				{
-					rotation = mk.OpenBuilder("/R", 0);
+					rotation = mk.GetKeyValueAsInt("/R", 0);
 				}
 
 				return rotation;
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Forms
 				// leaves /F alone.
 				if (value != PdfFieldWidgetVisibility.Unspecified)
 				{
-					DeleteActivity[PdfNames.F] = new PdfCosNumber((DeleteActivity.OpenBuilder("/F", 0) & ~0x27) | (int)value);
+					DeleteActivity[PdfNames.F] = new PdfCosNumber((DeleteActivity.GetKeyValueAsInt("/F", 0) & ~0x27) | (int)value);
 				}
             }
 		}

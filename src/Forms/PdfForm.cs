@@ -140,13 +140,13 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < dicts.Count; i++)
                     {
                         bool nameExists = false;
-                        string f_name = dicts[i].UncheckConfig("/T", "");
+                        string f_name = dicts[i].GetKeyValueAsString("/T", "");
                         // Look for a node with the same partial name (/T) at the current level. On
                         // a match, descend into that node's Kids for the next level of dicts.
                         for (int j = 0; j < kids.Length; j++)
                         {
                             PdfCosDictionary kidDict = kids[j] as PdfCosDictionary;
-                            if (kidDict.UncheckConfig("/T", "") == f_name)
+                            if (kidDict.GetKeyValueAsString("/T", "") == f_name)
                             {
                                 nameExists = true;
                                 kid = kidDict;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Forms
                     if (field[PdfNames.Parent] == null) // root
                     {
                         field[PdfNames.Parent] = m_acroForm;
-                        field.JoinCommand = false;
+                        field.IsModified = false;
                     }
                 }
             }
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (!d.ContainsKey(kid)) //check if not added - avoid circular references
                     {
-                        kid.JoinCommand = up;
+                        kid.IsModified = up;
                         d[kid] = true;
                         PdfCosArray sub_kids = kid[PdfNames.Kids] as PdfCosArray;
                         if (sub_kids != null)
@@ -378,12 +378,12 @@ namespace Mivoza.Pdf.Forms
                         PdfCosDictionary ap = kid[PdfNames.AP] as PdfCosDictionary;
                         if (ap != null)
                         {
-                            ap.RemoveReference(up, i);
+                            ap.SetModifiedRecursively(up, i);
                             PdfCosDictionary n = ap[PdfNames.N] as PdfCosDictionary;
                             if (n != null)
                             {
-                                n.JoinCommand = up;
-                                n.RemoveReference(up, i);
+                                n.IsModified = up;
+                                n.SetModifiedRecursively(up, i);
                             }
                         }
                     }
@@ -645,8 +645,8 @@ namespace Mivoza.Pdf.Forms
         }
         void AddXfdfField(System.Xml.XmlWriter wr, PdfCosDictionary field)
         {
-            string name = field.UncheckConfig("/T", "");
-            string value = field.UncheckConfig("/V", "");
+            string name = field.GetKeyValueAsString("/T", "");
+            string value = field.GetKeyValueAsString("/V", "");
             PdfCosArray value_array = field[PdfNames.V] as PdfCosArray;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
             // Unnamed nodes that have kids still produce a field element, with an empty name, so
@@ -709,8 +709,8 @@ namespace Mivoza.Pdf.Forms
         }
         void AddXmlField(System.Xml.XmlWriter wr, PdfCosDictionary field)
         {
-            string name = field.UncheckConfig("/T", "");
-            string value = field.UncheckConfig("/V", "");
+            string name = field.GetKeyValueAsString("/T", "");
+            string value = field.GetKeyValueAsString("/V", "");
             PdfCosArray value_array = field[PdfNames.V] as PdfCosArray;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
             // Nodes without /T are skipped together with their kids, unlike in XFDF export.

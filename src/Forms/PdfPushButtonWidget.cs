@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Forms
 				PdfPushButtonHighlightMode mode = PdfPushButtonHighlightMode.None;
 
 				// A missing or unknown /H value reads back as None.
-				string highlight = DeleteActivity.UncheckConfig("/H", "");
+				string highlight = DeleteActivity.GetKeyValueAsString("/H", "");
 
 				if (highlight == "/I")
 				{
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Forms
 
 				if (dictionary != null)
 				{
-					caption = dictionary.UncheckConfig("/CA", "");
+					caption = dictionary.GetKeyValueAsString("/CA", "");
 				}
 
 				return caption;
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Forms
 				if (dictionary != null)
 				{
 					// A missing /TP entry reads as 0, which is cast to the layout enum.
-					mode = (PdfPushButtonIconLayout)dictionary.OpenBuilder("/TP", 0);
+					mode = (PdfPushButtonIconLayout)dictionary.GetKeyValueAsInt("/TP", 0);
 				}
 
 				return mode;
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// A missing /Q entry reads back as 1.
-				return (PdfStringHorizontalAlign)DeleteActivity.OpenBuilder("/Q", 1);
+				return (PdfStringHorizontalAlign)DeleteActivity.GetKeyValueAsInt("/Q", 1);
 			}
 			set
 			{

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				PdfSignatureLockType retValue = PdfSignatureLockType.All;
 				// A missing or unrecognised Action value reads as All.
-				string sR = signatureLockDictionary.UncheckConfig("/Action", "/All");
+				string sR = signatureLockDictionary.GetKeyValueAsString("/Action", "/All");
 				
 				if (sR == "/All")
 				{

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ReplacePackage.UncheckConfig("/V", null);
+				return ReplacePackage.GetKeyValueAsString("/V", null);
 			}
 			set
 			{
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ReplacePackage.OpenBuilder("/MaxLen", 0);
+				return ReplacePackage.GetKeyValueAsInt("/MaxLen", 0);
 			}
 			set
 			{

@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 PdfCosDictionary dictionaryParent = DeleteActivity[PdfNames.Parent] as PdfCosDictionary;
-                int value = DeleteActivity.OpenBuilder(PdfNames.Q, -1);
+                int value = DeleteActivity.GetKeyValueAsInt(PdfNames.Q, -1);
                 while (value == -1 && dictionaryParent != null)
                 {
-                    value = dictionaryParent.OpenBuilder(PdfNames.Q, -1);
+                    value = dictionaryParent.GetKeyValueAsInt(PdfNames.Q, -1);
                     dictionaryParent = dictionaryParent[PdfNames.Parent] as PdfCosDictionary;
 
                 }

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
 		public bool DefaultForPrinting
         {
             // Falls back to false when the entry is missing.
-            get { return dictionary.ChangeBookmark("/DefaultForPrinting", false); }
+            get { return dictionary.GetKeyValueAsBool("/DefaultForPrinting", false); }
             set { dictionary[PdfNames.DefaultForPrinting] = new PdfCosBoolean(value); }
         }
     }

@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // Extend holds [start end]. Fewer than two entries, or a non-boolean entry, reads
                 // as false.
-                PdfCosArray coords = _shading.AllocateGroup("/Extend", null);
+                PdfCosArray coords = _shading.GetKeyValueAsArray("/Extend", null);
 
                 if (coords != null && coords.Length >= 2)
                 {

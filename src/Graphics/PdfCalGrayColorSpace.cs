@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // Gamma comes back as 1 when the key is missing.
-                return (_colorSpace[1] as PdfCosDictionary).AddSolution("/Gamma", 1d);
+                return (_colorSpace[1] as PdfCosDictionary).GetKeyValueAsNumber("/Gamma", 1d);
             }
             set
             {

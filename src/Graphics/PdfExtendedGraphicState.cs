@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Absent key reads as false, the PDF default for stroke overprint.
-				return this.dictionary.ChangeBookmark("/OP", false);
+				return this.dictionary.GetKeyValueAsBool("/OP", false);
 			}
 			set
 			{
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// The lowercase key is the fill counterpart of /OP; absent reads as false.
-				return this.dictionary.ChangeBookmark("/op", false);
+				return this.dictionary.GetKeyValueAsBool("/op", false);
 			}
 			set
 			{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Absent key reads as 0; the setter stores any int without range checks.
-				return this.dictionary.OpenBuilder("/OPM", 0);
+				return this.dictionary.GetKeyValueAsInt("/OPM", 0);
 			}
 			set
 			{
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfBlendMode blendMode = PdfBlendMode.None;
 				// An absent entry and any unrecognised name both yield PdfBlendMode.None.
-				string mode = this.dictionary.UncheckConfig("/BM", "/None");
+				string mode = this.dictionary.GetKeyValueAsString("/BM", "/None");
 				if (mode == "/Normal")
 				{
 					blendMode = PdfBlendMode.Normal;
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Absent key reads as 1, fully opaque.
-				return this.dictionary.AddSolution("/CA", 1);
+				return this.dictionary.GetKeyValueAsNumber("/CA", 1);
 			}
 			set
 			{
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Lowercase /ca is the fill alpha; absent reads as 1.
-				return this.dictionary.AddSolution("/ca", 1);
+				return this.dictionary.GetKeyValueAsNumber("/ca", 1);
 			}
 			set
 			{

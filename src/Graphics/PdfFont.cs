@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal string EnableResource
         {
-            get { return this.fontCosDictionary.UncheckConfig("/BaseFont", ""); }
+            get { return this.fontCosDictionary.GetKeyValueAsString("/BaseFont", ""); }
         }
 
         internal abstract double InsertContext
@@ -402,8 +402,8 @@ namespace Mivoza.Pdf.Graphics
         {
             PdfFont font = null;
 
-            string fontType = fontDictionary.UncheckConfig(@"/Subtype", "");
-            string baseFontName = fontDictionary.UncheckConfig("/BaseFont", "");
+            string fontType = fontDictionary.GetKeyValueAsString(@"/Subtype", "");
+            string baseFontName = fontDictionary.GetKeyValueAsString("/BaseFont", "");
             if (fontType == @"/Type1")
             {
                 if (fontDictionary[PdfNames.FontDescriptor] is PdfCosDictionary)
@@ -445,10 +445,10 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    PdfCosArray descendants = fontDictionary.AllocateGroup("/DescendantFonts", null);
+                    PdfCosArray descendants = fontDictionary.GetKeyValueAsArray("/DescendantFonts", null);
                     if (descendants != null)
                     {
-                        fontType = (descendants[0] as PdfCosDictionary).UncheckConfig(@"/Subtype", "");
+                        fontType = (descendants[0] as PdfCosDictionary).GetKeyValueAsString(@"/Subtype", "");
                         if (fontType == @"/CIDFontType2")
                         {
                             font = new PdfTrueTypeFont(fontDictionary, false);

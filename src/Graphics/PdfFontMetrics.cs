@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Graphics
         {
             PdfFontMetrics fontMetrics = null;
 
-            string baseFont = font.UncheckConfig("/BaseFont", "");
+            string baseFont = font.GetKeyValueAsString("/BaseFont", "");
             if (font.GetKeyValueAsString(PdfNames.Subtype, "") == "/Type3")
             {
                 double ascent = 750;
@@ -235,8 +235,8 @@ namespace Mivoza.Pdf.Graphics
 
                 }
 
-                int firstChar = font.OpenBuilder("/FirstChar", 0);
-                int lastChar = font.OpenBuilder("/LastChar", 255);
+                int firstChar = font.GetKeyValueAsInt("/FirstChar", 0);
+                int lastChar = font.GetKeyValueAsInt("/LastChar", 255);
 
                 for (int i = 0; i < fontMetricsInstance.Widths.Length; i++)
                 {
@@ -323,9 +323,9 @@ namespace Mivoza.Pdf.Graphics
                     else
                     {
 
-                        double ascent = fontDescriptor.AddSolution("/Ascent", 750);
-                        double descent = fontDescriptor.AddSolution("/Descent", -250);
-                        double capHeight = fontDescriptor.AddSolution("/CapHeight", 750);
+                        double ascent = fontDescriptor.GetKeyValueAsNumber("/Ascent", 750);
+                        double descent = fontDescriptor.GetKeyValueAsNumber("/Descent", -250);
+                        double capHeight = fontDescriptor.GetKeyValueAsNumber("/CapHeight", 750);
                         Type1FontMetrics fontMetricsInstance = new Type1FontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
 
                         fontMetricsInstance.Widths = new int[256];
@@ -339,8 +339,8 @@ namespace Mivoza.Pdf.Graphics
                         }
 
 
-                        int firstChar = font.OpenBuilder("/FirstChar", 0);
-                        int lastChar = font.OpenBuilder("/LastChar", 255);
+                        int firstChar = font.GetKeyValueAsInt("/FirstChar", 0);
+                        int lastChar = font.GetKeyValueAsInt("/LastChar", 255);
 
                         for (int i = 0; i < fontMetricsInstance.Widths.Length; i++)
                         {
@@ -372,12 +372,12 @@ namespace Mivoza.Pdf.Graphics
 
                         fontDescriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
 
-                        double ascent = fontDescriptor.AddSolution("/Ascent", 750);
-                        double descent = fontDescriptor.AddSolution("/Descent", -250);
-                        double capHeight = fontDescriptor.AddSolution("/CapHeight", 750);
+                        double ascent = fontDescriptor.GetKeyValueAsNumber("/Ascent", 750);
+                        double descent = fontDescriptor.GetKeyValueAsNumber("/Descent", -250);
+                        double capHeight = fontDescriptor.GetKeyValueAsNumber("/CapHeight", 750);
                         CidFontMetrics fontMetricsInstance = new CidFontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
 
-                        fontMetricsInstance.DefaultWidth = cidFont.AddSolution("/DW", 1000);
+                        fontMetricsInstance.DefaultWidth = cidFont.GetKeyValueAsNumber("/DW", 1000);
 
                         PdfCosArray widths = cidFont[PdfNames.W] as PdfCosArray;
                         if (widths != null)

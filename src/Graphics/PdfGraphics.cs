@@ -1152,8 +1152,8 @@ namespace Mivoza.Pdf.Graphics
 			// The source width and height are read from the mask dictionary, with 0 when an entry
 			// is absent. A missing /Height makes the ratio infinite, and a missing /Width makes it
 			// zero.
-			double sourceWidth = maskStream.AddSolution("/Width", 0);
-			double sourceHeight = maskStream.AddSolution("/Height", 0);
+			double sourceWidth = maskStream.GetKeyValueAsNumber("/Width", 0);
+			double sourceHeight = maskStream.GetKeyValueAsNumber("/Height", 0);
 
 			PdfSize actualSize = new PdfSize(width, height);
 
@@ -3129,7 +3129,7 @@ namespace Mivoza.Pdf.Graphics
 			// A caller-supplied MCID in the properties is used unchanged, and the counter does not
 			// move. Only when no MCID is present, read as -1, is the next counter value taken.
 			// Supplying the same number twice therefore gives duplicate identifiers.
-			int mcid = properties.OpenBuilder(PdfNames.MCID, -1);
+			int mcid = properties.GetKeyValueAsInt(PdfNames.MCID, -1);
 			if (mcid == -1)
 			{
 				// Post-increment: the current value is used and the counter is advanced for the

@@ -759,7 +759,7 @@ namespace Mivoza.Pdf.Graphics
 			string name = "";
 			if (fontDictionary != null)
 			{
-				name = fontDictionary.UncheckConfig("/BaseFont", "");
+				name = fontDictionary.GetKeyValueAsString("/BaseFont", "");
 				int startIndex = name.IndexOf("+");
 				// A name with a "+" keeps its leading slash only if the slash comes after the
 				// plus.

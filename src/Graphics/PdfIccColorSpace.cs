@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 			if (_alternateColorSpace == null)
 			{
 				// if alternate color space cannot be used, try to use N
-				int colorComponents = iccProfile.OpenBuilder("/N", 0);
+				int colorComponents = iccProfile.GetKeyValueAsInt("/N", 0);
 				if (colorComponents == 1)
 				{
 					_alternateColorSpace = new PdfGrayColorSpace();
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				PdfCosStream stream = Array[1] as PdfCosStream;
-				return stream.OpenBuilder("/N", 0);
+				return stream.GetKeyValueAsInt("/N", 0);
 			}
 
 			set

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
         public virtual int Width
         {
             // Falls back to 0 when the entry is missing; the setter here does nothing.
-            get { return baseStream.OpenBuilder("/Width", 0); }
+            get { return baseStream.GetKeyValueAsInt("/Width", 0); }
             set { }
         }
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public virtual int Height
         {
-            get { return baseStream.OpenBuilder("/Height", 0); }
+            get { return baseStream.GetKeyValueAsInt("/Height", 0); }
             set { }
         }
 
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
         public bool Interpolate
         {
-            get { return baseStream.ChangeBookmark("/Interpolate", false); }
+            get { return baseStream.GetKeyValueAsBool("/Interpolate", false); }
             set { baseStream[PdfNames.Interpolate] = new PdfCosBoolean(value); }
         }
 
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
         public int BitsPerComponent
         {
-            get { return this.ReduceContext.OpenBuilder("/BitsPerComponent", 0); }
+            get { return this.ReduceContext.GetKeyValueAsInt("/BitsPerComponent", 0); }
             set
             {
                 // Only 1, 2, 4, 8 or 16 bits per component are accepted.

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.OpenBuilder("/Width", 0);
+				return ReduceContext.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.OpenBuilder("/Height", 0);
+				return ReduceContext.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
             llmatrix[3] = ury;
 
             // Rotate.
-            int rotate = cosPage.OpenBuilder("/Rotate", 0);
+            int rotate = cosPage.GetKeyValueAsInt("/Rotate", 0);
             // The remainder keeps its sign, so -90 stays -90 while 450 becomes 90. Values that are
             // not multiples of 90 match no case and leave matrix null.
             rotate %= 360;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The stored source size is read instead of the box, so a 90 degree page reports
                 // its width and height swapped. It returns 0 when the entry is absent.
-                return this.contentStreamContainer.AddSolution("/XFSPDF:SourceWidth", 0.0D);
+                return this.contentStreamContainer.GetKeyValueAsNumber("/XFSPDF:SourceWidth", 0.0D);
             }
         }
 
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.contentStreamContainer.AddSolution("/XFSPDF:SourceHeight", 0.0D);
+                return this.contentStreamContainer.GetKeyValueAsNumber("/XFSPDF:SourceHeight", 0.0D);
             }
         }
     }

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.OpenBuilder("/Width", 0);
+				return ReduceContext.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.OpenBuilder("/Height", 0);
+				return ReduceContext.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{

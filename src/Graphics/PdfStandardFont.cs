@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
         {
             FindProject = dict;
 
-            string baseFont = dict.UncheckConfig("/BaseFont", null);
+            string baseFont = dict.GetKeyValueAsString("/BaseFont", null);
 
             if (baseFont == "/Helvetica")
             {

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // Without an embedded font file to read, the name comes from /BaseFont with
                     // the leading slash removed and any subset tag before '+' removed.
-                    fontName = fontDictionary.UncheckConfig("/BaseFont", "/").Substring(1);
+                    fontName = fontDictionary.GetKeyValueAsString("/BaseFont", "/").Substring(1);
                     int i = fontName.IndexOf("+");
                     if (i != -1)
                     {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
                     fontParser.ShowAddin = subsetFont;
                     if (!subsetFont)
                     {
-                        string baseFont = FindProject.UncheckConfig("/BaseFont", "");
+                        string baseFont = FindProject.GetKeyValueAsString("/BaseFont", "");
                         int i = baseFont.IndexOf("+");
                         if (i >= 0)
                         {
@@ -176,10 +176,10 @@ namespace Mivoza.Pdf.Graphics
                     fontDescriptor =
                      ((PdfCosDictionary)((PdfCosArray)FindProject[PdfNames.DescendantFonts])[0])[PdfNames.FontDescriptor] as PdfCosDictionary;
                 }
-                ascent = fontDescriptor?.AddSolution("/Ascent", -1.0) ?? -1.0;
+                ascent = fontDescriptor?.GetKeyValueAsNumber("/Ascent", -1.0) ?? -1.0;
                 if (ascent < 0)
                 {
-                    ascent = fontDescriptor?.AddSolution("/CapHeight", -1.0) ?? -1.0;
+                    ascent = fontDescriptor?.GetKeyValueAsNumber("/CapHeight", -1.0) ?? -1.0;
                     if (ascent < 0)
                     {
                         ascent = 750.0;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (FindProject.UncheckConfig("/Subtype", "") == "/TrueType");
+                return (FindProject.GetKeyValueAsString("/Subtype", "") == "/TrueType");
             }
         }
 
@@ -260,22 +260,22 @@ namespace Mivoza.Pdf.Graphics
             }
             if (fontDescriptor != null)
             {
-                string name = AssemblySerializer.SaveIcon(fontDescriptor.UncheckConfig("/FontName", "/").Substring(1));
+                string name = AssemblySerializer.SaveIcon(fontDescriptor.GetKeyValueAsString("/FontName", "/").Substring(1));
                 PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
                 if (fontBBox == null)
                 {
                     // A missing /FontBBox is taken as four zeros.
                     fontBBox = new PdfCosArray(new double[4]);
                 }
-                double ascent = fontDescriptor.AddSolution("/Ascent", 0);
-                double descent = fontDescriptor.AddSolution("/Descent", 0);
-                double leading = fontDescriptor.AddSolution("/Leading", 0);
-                double capHeight = fontDescriptor.AddSolution("/CapHeight", 0);
-                double xHeight = fontDescriptor.AddSolution("/XHeight", 0);
-                double stemV = fontDescriptor.AddSolution("/StemV", 0);
-                double stemH = fontDescriptor.AddSolution("/StemH", 0);
-                double avgWidth = fontDescriptor.AddSolution("/AvgWidth", 0);
-                double maxWidth = fontDescriptor.AddSolution("/MaxWidth", 0);
+                double ascent = fontDescriptor.GetKeyValueAsNumber("/Ascent", 0);
+                double descent = fontDescriptor.GetKeyValueAsNumber("/Descent", 0);
+                double leading = fontDescriptor.GetKeyValueAsNumber("/Leading", 0);
+                double capHeight = fontDescriptor.GetKeyValueAsNumber("/CapHeight", 0);
+                double xHeight = fontDescriptor.GetKeyValueAsNumber("/XHeight", 0);
+                double stemV = fontDescriptor.GetKeyValueAsNumber("/StemV", 0);
+                double stemH = fontDescriptor.GetKeyValueAsNumber("/StemH", 0);
+                double avgWidth = fontDescriptor.GetKeyValueAsNumber("/AvgWidth", 0);
+                double maxWidth = fontDescriptor.GetKeyValueAsNumber("/MaxWidth", 0);
                 fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.HideTemplate());
             }
         }
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Graphics
                 // Each /Widths entry covers exactly one code, counted up from /FirstChar, so it
                 // becomes a range whose first and last code are the same. With /FirstChar 32 and
                 // three widths, the triples are (32,32,w0), (33,33,w1), (34,34,w2).
-                int code = FindProject.OpenBuilder("/FirstChar", 0);
+                int code = FindProject.GetKeyValueAsInt("/FirstChar", 0);
                 for (int i = 0; i < widths.Length; i++)
                 {
                     double width = widths.GetElementAsNumber(i);

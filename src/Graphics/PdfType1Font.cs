@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Graphics
             if (currentUrl[PdfNames.Widths] is PdfCosArray pdfCosArray)
             {
                 double[] dataMap = pdfCosArray.HideTemplate();
-                int num = currentUrl.OpenBuilder("/FirstChar", 0);
-                int num2 = currentUrl.OpenBuilder("/LastChar", 255);
+                int num = currentUrl.GetKeyValueAsInt("/FirstChar", 0);
+                int num2 = currentUrl.GetKeyValueAsInt("/LastChar", 255);
                 fontWidths = new double[256];
                 for (int i = System.Math.Max(num, 0); i <= num2 && i < fontWidths.Length; i++)
                 {
@@ -136,22 +136,22 @@ namespace Mivoza.Pdf.Graphics
         {
             if (FindProject[PdfNames.FontDescriptor] is PdfCosDictionary pdfCosDictionary)
             {
-                string familyName = AssemblySerializer.SaveIcon(pdfCosDictionary.UncheckConfig("/FontName", "/").Substring(1));
+                string familyName = AssemblySerializer.SaveIcon(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
                 PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (pdfCosArray == null)
                 {
                     pdfCosArray = new PdfCosArray(new double[4]);
                 }
 
-                double ascent = pdfCosDictionary.AddSolution("/Ascent", 0.0);
-                double descent = pdfCosDictionary.AddSolution("/Descent", 0.0);
-                double leading = pdfCosDictionary.AddSolution("/Leading", 0.0);
-                double capHeight = pdfCosDictionary.AddSolution("/CapHeight", 0.0);
-                double xHeight = pdfCosDictionary.AddSolution("/XHeight", 0.0);
-                double stemV = pdfCosDictionary.AddSolution("/StemV", 0.0);
-                double stemH = pdfCosDictionary.AddSolution("/StemH", 0.0);
-                double averageWidth = pdfCosDictionary.AddSolution("/AvgWidth", 0.0);
-                double maximumWidth = pdfCosDictionary.AddSolution("/MaxWidth", 0.0);
+                double ascent = pdfCosDictionary.GetKeyValueAsNumber("/Ascent", 0.0);
+                double descent = pdfCosDictionary.GetKeyValueAsNumber("/Descent", 0.0);
+                double leading = pdfCosDictionary.GetKeyValueAsNumber("/Leading", 0.0);
+                double capHeight = pdfCosDictionary.GetKeyValueAsNumber("/CapHeight", 0.0);
+                double xHeight = pdfCosDictionary.GetKeyValueAsNumber("/XHeight", 0.0);
+                double stemV = pdfCosDictionary.GetKeyValueAsNumber("/StemV", 0.0);
+                double stemH = pdfCosDictionary.GetKeyValueAsNumber("/StemH", 0.0);
+                double averageWidth = pdfCosDictionary.GetKeyValueAsNumber("/AvgWidth", 0.0);
+                double maximumWidth = pdfCosDictionary.GetKeyValueAsNumber("/MaxWidth", 0.0);
                 fontMetrics = new PdfFontMetrics(familyName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maximumWidth, pdfCosArray.HideTemplate());
             }
         }
@@ -162,10 +162,10 @@ namespace Mivoza.Pdf.Graphics
             {
                 double num = 750.0;
                 PdfCosDictionary pdfCosDictionary = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
-                num = pdfCosDictionary?.AddSolution("/CapHeight", -1.0) ?? -1.0;
+                num = pdfCosDictionary?.GetKeyValueAsNumber("/CapHeight", -1.0) ?? -1.0;
                 if (num < 0.0)
                 {
-                    num = pdfCosDictionary?.AddSolution("/Ascent", -1.0) ?? -1.0;
+                    num = pdfCosDictionary?.GetKeyValueAsNumber("/Ascent", -1.0) ?? -1.0;
                     if (num < 0.0)
                     {
                         num = 750.0;

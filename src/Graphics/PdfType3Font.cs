@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 		public byte FirstChar
         {
             // Falls back to 0 when the entry is missing.
-            get { return (byte)FindProject.OpenBuilder(PdfNames.FirstChar, 0); }
+            get { return (byte)FindProject.GetKeyValueAsInt(PdfNames.FirstChar, 0); }
             set { FindProject[PdfNames.FirstChar] = new PdfCosNumber(value); }
         }
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public byte LastChar
         {
-            get { return (byte)FindProject.OpenBuilder(PdfNames.LastChar, 0xFF); }
+            get { return (byte)FindProject.GetKeyValueAsInt(PdfNames.LastChar, 0xFF); }
             set { FindProject[PdfNames.LastChar] = new PdfCosNumber(value); }
         }
 

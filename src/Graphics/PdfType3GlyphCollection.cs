@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
             base.RemoveItem(index);
 
             string glyphName = String.Format("/{0:x02}", glyph.CopyMenu);
-            charProcs.QuotePackage(glyphName);
+            charProcs.RemoveKey(glyphName);
         }
 
         protected override void ClearItems()
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
             base.ClearItems();
 
             // Clears every CharProcs entry, including ones not added through this collection.
-            charProcs.CleanBookmark.Clear();
+            charProcs.BackingDictionary.Clear();
         }
 	}
 }

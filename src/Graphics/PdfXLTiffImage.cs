@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.OpenBuilder("/Width", 0);
+				return ReduceContext.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.OpenBuilder("/Height", 0);
+				return ReduceContext.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{

@@ -26,9 +26,9 @@ namespace Mivoza.Pdf.Imaging
     [EditorBrowsable(EditorBrowsableState.Never)]
     public static PdfVisualImage Decode(PdfCosStream imageObject, bool forceJpegDecoding, bool decodeMask, PdfImageDecoderContext context)
     {
-      var unitColumn = imageObject.OpenBuilder(PdfNames.Width, 0);
-      var destHeight = imageObject.OpenBuilder(PdfNames.Height, 0);
-      var execution = imageObject.OpenBuilder(PdfNames.BitsPerComponent, 8);
+      var unitColumn = imageObject.GetKeyValueAsInt(PdfNames.Width, 0);
+      var destHeight = imageObject.GetKeyValueAsInt(PdfNames.Height, 0);
+      var execution = imageObject.GetKeyValueAsInt(PdfNames.BitsPerComponent, 8);
       int multipleUnevaluatedPage = 1;
       bool releasedownToEnd = imageObject.GetKeyValueAsBool(PdfNames.ImageMask, false);
 
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Imaging
           }
           if (puncturedBesideWindow != null)
           {
-            if (imageObject.UncheckConfig("/Filter", "").IndexOf("/JPX") != -1)
+            if (imageObject.GetKeyValueAsString("/Filter", "").IndexOf("/JPX") != -1)
             {
               if (colorspace == null)
               {
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Imaging
                     thumb.Position = 0;
                     puncturedBesideWindow = thumb;
 
-                    if (imageObject.OpenBuilder("/SMaskInData", 0) != 1)
+                    if (imageObject.GetKeyValueAsInt("/SMaskInData", 0) != 1)
                     {
                       columnCommit = null;
                     }
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Imaging
 
     private static bool UpdateDockingPane(PdfCosStream currentUrl)
     {
-      int effectiveUpdateTrace = currentUrl.OpenBuilder(PdfNames.BitsPerComponent, 0);
+      int effectiveUpdateTrace = currentUrl.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
       string typeDockingPane = currentUrl.GetKeyValueAsString(PdfNames.ColorSpace, "");
       var removeWindows = currentUrl[PdfNames.Filter] as PdfCosArray;
       var disposeValue = currentUrl[PdfNames.Decode] as PdfCosArray;

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.LogicalStructure
             // Uses the same normalisation as CreateMapping so the key matches.
             name = AssemblySerializer.DeployIcon(name, true);
 
-            _cosDictionary.QuotePackage(name);
+            _cosDictionary.RemoveKey(name);
         }
 
         /// <summary>

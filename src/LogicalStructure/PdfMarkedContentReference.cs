@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public int Identifier
         {
             // A missing MCID reads as 0.
-            get { return _cosDictionary.OpenBuilder(PdfNames.MCID, 0); }
+            get { return _cosDictionary.GetKeyValueAsInt(PdfNames.MCID, 0); }
             set { _cosDictionary[PdfNames.MCID] = new PdfCosNumber(value); }
         }
 

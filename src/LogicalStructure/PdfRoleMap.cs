@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					throw new ArgumentNullException("structureType cannot be null.");
 
 				// Keys are stored with a leading slash, so the lookup adds one before searching.
-				string structType = roleMapDictionary.UncheckConfig("/" + structureType, null);
+				string structType = roleMapDictionary.GetKeyValueAsString("/" + structureType, null);
 
 				if (structType != null)
 				{

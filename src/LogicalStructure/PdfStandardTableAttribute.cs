@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // A missing span reads back as 0.
-                return CosDictionary.OpenBuilder(PdfNames.RowSpan, 0);
+                return CosDictionary.GetKeyValueAsInt(PdfNames.RowSpan, 0);
             }
             set
             {
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             get
             {
-                return CosDictionary.OpenBuilder(PdfNames.ColSpan, 0);
+                return CosDictionary.GetKeyValueAsInt(PdfNames.ColSpan, 0);
             }
             set
             {

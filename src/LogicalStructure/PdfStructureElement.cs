@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             get
             {
-                return dictionary.OpenBuilder(PdfNames.R, 0);
+                return dictionary.GetKeyValueAsInt(PdfNames.R, 0);
             }
             set
             {

@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             get
             {
-                return this.treeDictionary.OpenBuilder(PdfNames.ParentTreeNextKey, 0);
+                return this.treeDictionary.GetKeyValueAsInt(PdfNames.ParentTreeNextKey, 0);
             }
             set
             {
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
                 else
                 {
-                    structId = dictionary.OpenBuilder(PdfNames.StructParents, 0);
+                    structId = dictionary.GetKeyValueAsInt(PdfNames.StructParents, 0);
                 }
 
                 PdfCosArray newAnnotsArray = this.parentTree.DeployIcon(structId) as PdfCosArray;

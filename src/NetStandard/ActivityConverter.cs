@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // /UF is preferred over /F; when neither is present the result is an empty string,
                 // never null.
-                string fileName = dictionary.UncheckConfig("/UF", null);
+                string fileName = dictionary.GetKeyValueAsString("/UF", null);
                 if (fileName == null)
                 {
-                    fileName = dictionary.UncheckConfig("/F", "");
+                    fileName = dictionary.GetKeyValueAsString("/F", "");
                 }
 
                 return fileName;
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return dictionary.UncheckConfig("/Desc", "");
+                return dictionary.GetKeyValueAsString("/Desc", "");
             }
 
             set

@@ -28,13 +28,13 @@ namespace Mivoza.Pdf.NetStandard
 
         internal string ProcessQueue
         {
-            get { return _cosDictionary.UncheckConfig("/N", ""); }
+            get { return _cosDictionary.GetKeyValueAsString("/N", ""); }
             set { _cosDictionary[PdfNames.N] = new PdfCosString(value); }
         }
 
         public string DeployIcon
         {
-            get { return _cosDictionary.UncheckConfig("/CT", ""); }
+            get { return _cosDictionary.GetKeyValueAsString("/CT", ""); }
             set { _cosDictionary[PdfNames.CT] = new PdfCosString(value); }
         }
 

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfPortfolioDisplayMode display = PdfPortfolioDisplayMode.Details;
                 // /D is the default view, and unknown names also resolve to Details.
-                string viewName = this.collectionDictionary.UncheckConfig("/View", "/D");
+                string viewName = this.collectionDictionary.GetKeyValueAsString("/View", "/D");
                 if (viewName != null)
                 {
                     switch (viewName)

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
                 state = new ActionInvoker();
 
             state.ResolveProcess = false;
-            state.ChangeVector = parameters != null ? parameters.OpenBuilder("/EarlyChange", 1) : 1;
+            state.ChangeVector = parameters != null ? parameters.GetKeyValueAsInt("/EarlyChange", 1) : 1;
             int i;
 
             for (i = 0; i < 256; i++)

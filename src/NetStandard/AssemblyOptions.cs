@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             // Identity-H fonts get a generated ToUnicode map, so that their text
                             // can be extracted.
-                            if (innerFont.UncheckConfig("/Encoding", "") == "/Identity-H")
+                            if (innerFont.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
                                 innerFont["/ToUnicode"] = fontSubset.BuildProject();
 
                             // A font that is not embedded needs no more than its ToUnicode map.
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.NetStandard
                             bool isSubset = fontSubset.ShowAddin;
                             PdfBlockStream cidSet = fontSubset.ChangeReference;
 
-                            string fontNameStr = innerFont.UncheckConfig("/BaseFont", "");
+                            string fontNameStr = innerFont.GetKeyValueAsString("/BaseFont", "");
 
                             if (false == isSubset)
                             {
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary innerInnerResources = innerResources[keyName] as PdfCosDictionary;
 
                     if (innerInnerResources != null)
-                        if ("/Form" == innerInnerResources.UncheckConfig("/Subtype", ""))
+                        if ("/Form" == innerInnerResources.GetKeyValueAsString("/Subtype", ""))
                         {
                             PdfCosDictionary fileResources = innerInnerResources[PdfNames.Resources] as PdfCosDictionary;
 

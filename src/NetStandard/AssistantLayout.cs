@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal string ProcessQueue
         {
-            get { return _cosDictionary.UncheckConfig("/N", ""); }
+            get { return _cosDictionary.GetKeyValueAsString("/N", ""); }
             set
             {
                 if (value != null)
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (be != null)
                     {
-                        value = be.ChangeBookmark("/C", false);
+                        value = be.GetKeyValueAsBool("/C", false);
                     }
                 }
 
@@ -149,14 +149,14 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (d != null)
                         {
-                            string s = d.UncheckConfig("/S", "");
+                            string s = d.GetKeyValueAsString("/S", "");
 
                             if (s == "/T")
                             {
                                 PdfCosDictionary t = d[PdfNames.T] as PdfCosDictionary;
                                 if (t != null)
                                 {
-                                    value = t.AddSolution("/V", -1);
+                                    value = t.GetKeyValueAsNumber("/V", -1);
                                 }
                             }
                             else if (s == "/F")
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.NetStandard
                         d = null;
 
                         //clear all
-                        be.QuotePackage("/D");
+                        be.RemoveKey("/D");
                     }
 
                     if (d != null)

@@ -686,7 +686,7 @@ namespace Mivoza.Pdf.NetStandard
                 // The cast assumes the object read before the stream keyword was a dictionary; any
                 // other value reaching here throws InvalidCastException. A /Length that is missing
                 // or given as an indirect reference yields -1 here, and then no data is loaded.
-                int length = ((PdfCosDictionary)cosObject).OpenBuilder("/Length", -1);
+                int length = ((PdfCosDictionary)cosObject).GetKeyValueAsInt("/Length", -1);
 
                 // With loadStreamData false only the offset is recorded and SplitAssembly marks
                 // the stream as not yet loaded, so the bytes can be read later from ReduceNode.
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (streamOffset > 0)
                 {
                     //---this is a stream
-                    container = ((PdfCosDictionary)cosObject).GenerateLine();
+                    container = ((PdfCosDictionary)cosObject).ToStream();
                     ((PdfCosStream)container).InternalStream = bodyStream;
                     ((PdfCosStream)container).ReduceNode = streamOffset;
                     ((PdfCosStream)container).SplitAssembly = !loadStreamData;
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     //---this is a dictionary
-                    container = ((PdfCosDictionary)cosObject).RegisterBuilder();
+                    container = ((PdfCosDictionary)cosObject).ToContainer();
                 }
 
                 container.AllocateToolbar = objectNumber;
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.NetStandard
             returnStream.Position = 0;
             // The handler may return another stream type; the "as" cast then gives null. With
             // EncryptMetadata false the XMP stream (/Type /Metadata) is stored unencrypted.
-            if (!(securityHandler is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && dictionary.UncheckConfig("/Type", "") == "/Metadata"))
+            if (!(securityHandler is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && dictionary.GetKeyValueAsString("/Type", "") == "/Metadata"))
                 returnStream = securityHandler.ShowAddin(returnStream, objectNumber, generationNumber) as PdfBlockStream;
 
             return returnStream;

@@ -11,8 +11,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void BatchBuildAddin(PdfCosStream image, double opacity)
         {
-            int width = image.OpenBuilder("/Width", 0);
-            int height = image.OpenBuilder("/Height", 0);
+            int width = image.GetKeyValueAsInt("/Width", 0);
+            int height = image.GetKeyValueAsInt("/Height", 0);
             PdfCosStream sMask = image[PdfNames.SMask] as PdfCosStream;
             PdfBlockStream buffer;
             int i;

@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosStream xObject = FindXObjectInResources(context as PdfCosDictionary, xObjectName);
                 if (xObject != null)
                 {
-                    string subtype = xObject.UncheckConfig("/Subtype", "");
+                    string subtype = xObject.GetKeyValueAsString("/Subtype", "");
                     // Add returns false for a form already on the stack, which stops recursion.
                     // The finally block removes it again, so the same form drawn twice in sequence
                     // is still parsed both times.
@@ -167,9 +167,9 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary properties = objectOperands[1] as PdfCosDictionary;
                     if (properties != null)
                     {
-                        if (properties.UncheckConfig("/Subtype", "") == "/BatesN")
+                        if (properties.GetKeyValueAsString("/Subtype", "") == "/BatesN")
                         {
-                            string batesText = properties.UncheckConfig("/Contents", "");
+                            string batesText = properties.GetKeyValueAsString("/Contents", "");
                             // Empty Contents are not collected.
                             if (batesText != "")
                             {
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary properties = objectOperands[1] as PdfCosDictionary;
                     if (properties != null)
                     {
-                        if (properties.UncheckConfig("/Subtype", "") == "/BatesN")
+                        if (properties.GetKeyValueAsString("/Subtype", "") == "/BatesN")
                         {
                             batesDepth = batesDepth + 1;
                             batesStartIndex = this.operatorStartIndex;

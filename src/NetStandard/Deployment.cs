@@ -122,11 +122,11 @@ namespace Mivoza.Pdf.NetStandard
 					return new PdfSetTextHorizontalScalingOperator(d[1]);
 				case PdfContentStreamOperatorType.DisplayXObject:
 					PdfCosStream xObject = container != null ? FindXObjectInResources(container.ContentStreamContainer, name) : null;
-					if (xObject != null && xObject.UncheckConfig("/Subtype", "") == "/Image")
+					if (xObject != null && xObject.GetKeyValueAsString("/Subtype", "") == "/Image")
 					{
 						return new PdfDisplayImageXObjectOperator(name, xObject);
 					}
-					if (xObject != null && xObject.UncheckConfig("/Subtype", "") == "/Form")
+					if (xObject != null && xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
 					{
 						transform.displayedForms.Add(xObject);
 						return new PdfDisplayFormXObjectOperator(name);

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosStream xObject = this.FindXObjectInResources(this.context as PdfCosDictionary, name);
 				if (xObject != null)
 				{
-					if (xObject.UncheckConfig("/Subtype", "") == "/Form" && !formsInProgress.Contains(xObject))
+					if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form" && !formsInProgress.Contains(xObject))
 					{
 						DialogResolver formParser = new DialogResolver();
 						formParser.formsInProgress = formsInProgress;
@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.NetStandard
 				if (objectOperands.Count > 1)
 				{
 					PdfCosDictionary dictionary = objectOperands[1] as PdfCosDictionary;
-					if (dictionary != null && dictionary.UncheckConfig("/Subtype", "") == "/BatesN")
+					if (dictionary != null && dictionary.GetKeyValueAsString("/Subtype", "") == "/BatesN")
 					{
-						string batesNumber = dictionary.UncheckConfig("/Contents", "");
+						string batesNumber = dictionary.GetKeyValueAsString("/Contents", "");
 						// Markers with empty Contents are ignored.
 						if (batesNumber != "")
 						{
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfCosDictionary dictionary = objectOperands[1] as PdfCosDictionary;
 					if (dictionary != null)
 					{
-						if (dictionary.UncheckConfig("/Subtype", "") == "/BatesN")
+						if (dictionary.GetKeyValueAsString("/Subtype", "") == "/BatesN")
 						{
 							batesNestingLevel++;
 							batesStartIndex = this.operatorStartIndex;

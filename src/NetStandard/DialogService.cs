@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
                 as PdfCosDictionary)[PdfNames.FontDescriptor]
                 as PdfCosDictionary);
 
-            string fontName = AssemblySerializer.SaveIcon(descriptor.UncheckConfig(@"/FontName", "/").Substring(1));
+            string fontName = AssemblySerializer.SaveIcon(descriptor.GetKeyValueAsString(@"/FontName", "/").Substring(1));
 
             PdfCosArray fontBBox = descriptor[PdfNames.FontBBox] as PdfCosArray;
             if (fontBBox == null)
@@ -151,15 +151,15 @@ namespace Mivoza.Pdf.NetStandard
             if (fontBBox == null)
                 fontBBox = new PdfCosArray(new double[] { 0, 0, 1000, 1000 });
 
-            double ascent = descriptor.AddSolution("/Ascent", 0);
-            double descent = descriptor.AddSolution("/Descent", 0);
-            double leading = descriptor.AddSolution("/Leading", 0);
-            double capHeight = descriptor.AddSolution("/CapHeight", 0);
-            double xHeight = descriptor.AddSolution("/XHeight", 0);
-            double stemV = descriptor.AddSolution("/StemV", 0);
-            double stemH = descriptor.AddSolution("/StemH", 0);
-            double avgWidth = descriptor.AddSolution("/AvgWidth", 0);
-            double maxWidth = descriptor.AddSolution("/MaxWidth", 0);
+            double ascent = descriptor.GetKeyValueAsNumber("/Ascent", 0);
+            double descent = descriptor.GetKeyValueAsNumber("/Descent", 0);
+            double leading = descriptor.GetKeyValueAsNumber("/Leading", 0);
+            double capHeight = descriptor.GetKeyValueAsNumber("/CapHeight", 0);
+            double xHeight = descriptor.GetKeyValueAsNumber("/XHeight", 0);
+            double stemV = descriptor.GetKeyValueAsNumber("/StemV", 0);
+            double stemH = descriptor.GetKeyValueAsNumber("/StemH", 0);
+            double avgWidth = descriptor.GetKeyValueAsNumber("/AvgWidth", 0);
+            double maxWidth = descriptor.GetKeyValueAsNumber("/MaxWidth", 0);
 
 
             this.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.HideTemplate());

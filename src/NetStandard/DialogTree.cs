@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            foundPages = pagesDict.OpenBuilder("/Count", 0);
+            foundPages = pagesDict.GetKeyValueAsInt("/Count", 0);
 
             return pagesDict;
         }
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            int count = pagesDict.OpenBuilder("/Count", 0);
+            int count = pagesDict.GetKeyValueAsInt("/Count", 0);
 
             if (kidsObj != null)
             {
@@ -362,8 +362,8 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            pagesDict.QuotePackage("/Visited");
-            pagesDict.JoinCommand = (false);
+            pagesDict.RemoveKey("/Visited");
+            pagesDict.IsModified = (false);
         }
 
         private void OrderStub(PdfCosDictionary pagesDict)
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.NetStandard
                         // Kid object's tree is corrupted, reducing all Count by 1.
                         for (; kid != null; kid = parent)
                         {
-                            int count = kid.OpenBuilder(PdfNames.Count, 0);
+                            int count = kid.GetKeyValueAsInt(PdfNames.Count, 0);
                             if (count != 0)
                             {
                                 count--;
@@ -445,8 +445,8 @@ namespace Mivoza.Pdf.NetStandard
                 pagesRenumberChildsObjNums.Add((pagesDict as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            pagesDict.QuotePackage("/Visited");
-            pagesDict.JoinCommand = (false);
+            pagesDict.RemoveKey("/Visited");
+            pagesDict.IsModified = (false);
         }
 
         internal void ClearBitmap()
@@ -500,8 +500,8 @@ namespace Mivoza.Pdf.NetStandard
                 pagesRenumberChildsObjNums.Add((pagesDict as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            pagesDict.QuotePackage("/Visited");
-            pagesDict.JoinCommand = (false);
+            pagesDict.RemoveKey("/Visited");
+            pagesDict.IsModified = (false);
         }
 
         internal void ResolveMethod()
@@ -539,8 +539,8 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosNumber streamLen = TogglePciture(streamLenRef, secHandler, true) as PdfCosNumber;
                             if (streamLen == null)
                             {
-                                int width = stream.OpenBuilder(PdfNames.Width, 0);
-                                int height = stream.OpenBuilder(PdfNames.Height, 0);
+                                int width = stream.GetKeyValueAsInt(PdfNames.Width, 0);
+                                int height = stream.GetKeyValueAsInt(PdfNames.Height, 0);
                                 streamLen = (new PdfCosNumber(width * height * 3));
                             }
 
@@ -831,7 +831,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (propertiesRef != null)
                                 resDict[PdfNames.Properties] = TogglePciture(propertiesRef, secHandler);
 
-                            resDict.JoinCommand = (false);
+                            resDict.IsModified = (false);
                             break;
                         }
 
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            pageDict.JoinCommand = (false);
+            pageDict.IsModified = (false);
 
             return pageDict;
         }
@@ -1315,14 +1315,14 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosStream stream = streams[streams.Count - 1];
 
-                long xrefstm = (long)stream.AddSolution("/XRefStm", -1d);
+                long xrefstm = (long)stream.GetKeyValueAsNumber("/XRefStm", -1d);
                 if (xrefstm > 0)
                 {
                     if (!ExtractDisk(buffer, xrefstm, visitedOffsets))
                         return false;
                 }
 
-                long prev = (long)stream.AddSolution("/Prev", -1d);
+                long prev = (long)stream.GetKeyValueAsNumber("/Prev", -1d);
                 if (prev > 0)
                 {
                     if (!ExtractDisk(buffer, prev, visitedOffsets))
@@ -1443,7 +1443,7 @@ namespace Mivoza.Pdf.NetStandard
             if (dict == null)
                 return false;
 
-            PdfCosStream stream = dict.GenerateLine();
+            PdfCosStream stream = dict.ToStream();
             streams.Add(stream);
 
             return true;
@@ -1459,7 +1459,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 streams.Add(stream);
 
-                int size = stream.OpenBuilder("/Size", 0);
+                int size = stream.GetKeyValueAsInt("/Size", 0);
                 if (size < 0 || size > file.Length || stream.AllocateToolbar < 0 || stream.AllocateToolbar >= file.Length)
                     return false;
 
@@ -1631,9 +1631,9 @@ namespace Mivoza.Pdf.NetStandard
 
         private void JoinNetwork(PdfCosStream stream, int objNum)
         {
-            int number = stream.OpenBuilder("/N", 0);
+            int number = stream.GetKeyValueAsInt("/N", 0);
 
-            int first = stream.OpenBuilder("/First", 0);
+            int first = stream.GetKeyValueAsInt("/First", 0);
             int[] objNums = new int[number];
             int[] offsets = new int[number];
 
@@ -1768,13 +1768,13 @@ namespace Mivoza.Pdf.NetStandard
 
         private PdfCosDictionary AddView(PdfCosDictionary pageNode, int pageNumber, ref int firstPageNum)
         {
-            if ((pageNode.UncheckConfig("/Type", "") == "/Page" || pageNode[PdfNames.Kids] == null) && pageNumber == firstPageNum)
+            if ((pageNode.GetKeyValueAsString("/Type", "") == "/Page" || pageNode[PdfNames.Kids] == null) && pageNumber == firstPageNum)
             {
                 return pageNode;
             }
 
             // PDF Reference 1.7, 3.6.2. Page Tree.
-            int count = pageNode.OpenBuilder("/Count", 1);
+            int count = pageNode.GetKeyValueAsInt("/Count", 1);
 
             if (pageNumber >= firstPageNum && pageNumber < firstPageNum + count)
             {
@@ -1846,7 +1846,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (pdfCosObject.Type == PdfCosObjectType.Cos && lockObj)
                             {
                                 (pdfCosObject as PdfCosDictionaryContainer).AllocateToolbar = 0;
-                                (pdfCosObject as PdfCosDictionaryContainer).JoinCommand = true;
+                                (pdfCosObject as PdfCosDictionaryContainer).IsModified = true;
                             }
 
                             PdfCosDictionary dict = pdfCosObject as PdfCosDictionary;
@@ -1874,7 +1874,7 @@ namespace Mivoza.Pdf.NetStandard
                                             pdfCosObject = pdfCosObject as PdfCosDictionaryContainer;
 
                                             type = PdfCosObjectType.Dictionary;
-                                            string dictType = (pdfCosObject as PdfCosDictionary).UncheckConfig("/Type", "");
+                                            string dictType = (pdfCosObject as PdfCosDictionary).GetKeyValueAsString("/Type", "");
                                             if ("/Page" == dictType || "/Pages" == dictType)
                                             {
                                                 type = PdfCosObjectType.IndirectReference;
@@ -1890,7 +1890,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
 
-                            dict.JoinCommand = (false);
+                            dict.IsModified = (false);
 
                             break;
                         }
@@ -1912,7 +1912,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         if (pdfCosObject.Type == PdfCosObjectType.Cos)
                                         {
-                                            string dictType = (pdfCosObject as PdfCosDictionary).UncheckConfig("/Type", "");
+                                            string dictType = (pdfCosObject as PdfCosDictionary).GetKeyValueAsString("/Type", "");
                                             if ("/Page" != dictType)
                                             {
                                                 arr[i] = pdfCosObject;
@@ -2113,7 +2113,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (trailerDict == null)
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
 
-                if (trailerDict.UncheckConfig("/Type", "") == "/XRef")
+                if (trailerDict.GetKeyValueAsString("/Type", "") == "/XRef")
                 {
                     if (trailerDict[PdfNames.Encrypt] != null)
                         encrypt = trailerDict[PdfNames.Encrypt];
@@ -2122,7 +2122,7 @@ namespace Mivoza.Pdf.NetStandard
                         id = trailerDict[PdfNames.ID];
                 }
 
-                length = trailerDict.OpenBuilder("/Length", 0);
+                length = trailerDict.GetKeyValueAsInt("/Length", 0);
                 if (length == 0 && trailerDict[PdfNames.Length] is PdfCosIndirectReference)
                 {
                     length++;

@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (pagesDictionary[PdfNames.Count].Type == PdfCosObjectType.IndirectReference)
                     pagesDictionary[PdfNames.Count] = ResolveReference(pagesDictionary[PdfNames.Count] as PdfCosIndirectReference, _securityHandler);
             }
-            _pagesCount = pagesDictionary.OpenBuilder("/Count", 0);
+            _pagesCount = pagesDictionary.GetKeyValueAsInt("/Count", 0);
 
             return pagesDictionary;
         }
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            int count = pages.OpenBuilder("/Count", 0);
+            int count = pages.GetKeyValueAsInt("/Count", 0);
 
             if (kids != null)
             {
@@ -390,8 +390,8 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            pages.QuotePackage("/Visited");
-            pages.JoinCommand = false;
+            pages.RemoveKey("/Visited");
+            pages.IsModified = false;
         }
 
         void ShowAddin(PdfCosDictionary pages)
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.NetStandard
                         while (parentDictionary != null)
                         {
                             // Update amount of children
-                            int count = parentDictionary.OpenBuilder(PdfNames.Count, 0);
+                            int count = parentDictionary.GetKeyValueAsInt(PdfNames.Count, 0);
 
                             if (count != 0)
                             {
@@ -489,8 +489,8 @@ namespace Mivoza.Pdf.NetStandard
                 _pagesTemp.Add((pages as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            pages.QuotePackage("/Visited");
-            pages.JoinCommand = false;
+            pages.RemoveKey("/Visited");
+            pages.IsModified = false;
         }
 
         internal void HideGroup()
@@ -551,8 +551,8 @@ namespace Mivoza.Pdf.NetStandard
                 _pagesTemp.Add((pages as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            pages.QuotePackage("/Visited");
-            pages.JoinCommand = false;
+            pages.RemoveKey("/Visited");
+            pages.IsModified = false;
         }
 
         internal void DisconnectContext()
@@ -617,8 +617,8 @@ namespace Mivoza.Pdf.NetStandard
 
                                     if (length == null)
                                     {
-                                        int wth = stream.OpenBuilder(PdfNames.Width, 0);
-                                        int hgt = stream.OpenBuilder(PdfNames.Height, 0);
+                                        int wth = stream.GetKeyValueAsInt(PdfNames.Width, 0);
+                                        int hgt = stream.GetKeyValueAsInt(PdfNames.Height, 0);
                                         length = new PdfCosNumber(wth * hgt * 3);
                                     }
 
@@ -965,7 +965,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
 
-                            resourcesDictionary.JoinCommand = false;
+                            resourcesDictionary.IsModified = false;
 
                             break;
                         }
@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            page.JoinCommand = false;
+            page.IsModified = false;
 
             return page;
         }
@@ -1537,7 +1537,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosStream xrefStream = _xrefs[_xrefs.Count - 1];
 
-                long xRefStmPos = (long)xrefStream.AddSolution("/XRefStm", -1);
+                long xRefStmPos = (long)xrefStream.GetKeyValueAsNumber("/XRefStm", -1);
                 if (xRefStmPos > 0)
                 {
                     if (!AllocateGroup(block, xRefStmPos))
@@ -1546,7 +1546,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                long prev = (long)xrefStream.AddSolution("/Prev", -1);
+                long prev = (long)xrefStream.GetKeyValueAsNumber("/Prev", -1);
 
                 if (prev > 0)
                 {
@@ -1709,7 +1709,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return false;
             }
-            PdfCosStream streamTemp = trailer.GenerateLine();
+            PdfCosStream streamTemp = trailer.ToStream();
 
             _xrefs.Add(streamTemp);
 
@@ -1726,7 +1726,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 _xrefs.Add(xrefStream);
 
-                int size = xrefStream.OpenBuilder("/Size", 0);
+                int size = xrefStream.GetKeyValueAsInt("/Size", 0);
 
                 if (size < 0)
                 {
@@ -1935,8 +1935,8 @@ namespace Mivoza.Pdf.NetStandard
 
         void QuotePackage(PdfCosStream objrec, int objectNum)
         {
-            int reclen = objrec.OpenBuilder("/N", 0);
-            int recfirst = objrec.OpenBuilder("/First", 0);
+            int reclen = objrec.GetKeyValueAsInt("/N", 0);
+            int recfirst = objrec.GetKeyValueAsInt("/First", 0);
 
             if ((reclen < 0) || (reclen > _xrefEntries.Length))
             {
@@ -2103,11 +2103,11 @@ namespace Mivoza.Pdf.NetStandard
 
         PdfCosDictionary DeploySelection(PdfCosDictionary context, int pageNumber, ref int toIgnore)
         {
-            if (((context.UncheckConfig("/Type", string.Empty) == "/Page") || (context[PdfNames.Kids] == null)) && (pageNumber == toIgnore))
+            if (((context.GetKeyValueAsString("/Type", string.Empty) == "/Page") || (context[PdfNames.Kids] == null)) && (pageNumber == toIgnore))
             {
                 return context;
             }
-            int count = context.OpenBuilder("/Count", 1);
+            int count = context.GetKeyValueAsInt("/Count", 1);
 
             if (pageNumber >= toIgnore && pageNumber < (toIgnore + count))
             {
@@ -2172,7 +2172,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (toRemove)
                                 {
                                     (obj as PdfCosDictionaryContainer).AllocateToolbar = 0;
-                                    (obj as PdfCosDictionaryContainer).JoinCommand = true;
+                                    (obj as PdfCosDictionaryContainer).IsModified = true;
                                 }
 
                             }
@@ -2195,7 +2195,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             obj = obj as PdfCosDictionaryContainer;
                                             objectType = PdfCosObjectType.Dictionary;
-                                            string ds = (obj as PdfCosDictionary).UncheckConfig("/Type", string.Empty);
+                                            string ds = (obj as PdfCosDictionary).GetKeyValueAsString("/Type", string.Empty);
                                             if (ds == "/Page" || ds == "/Pages")
                                             {
                                                 objectType = PdfCosObjectType.IndirectReference;
@@ -2210,7 +2210,7 @@ namespace Mivoza.Pdf.NetStandard
                                     toCheck.Push(obj);
                                 }
                             }
-                            dsr.JoinCommand = false;
+                            dsr.IsModified = false;
                         }
                         break;
                     case PdfCosObjectType.Array:
@@ -2228,7 +2228,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         if (obj.Type == PdfCosObjectType.Cos)
                                         {
-                                            string ds = (obj as PdfCosDictionary).UncheckConfig("/Type", string.Empty);
+                                            string ds = (obj as PdfCosDictionary).GetKeyValueAsString("/Type", string.Empty);
                                             if (ds != "/Page")
                                             {
                                                 arr[i] = obj;
@@ -2447,7 +2447,7 @@ namespace Mivoza.Pdf.NetStandard
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
                 }
 
-                if (trailer.UncheckConfig("/Type", string.Empty) == "/XRef")
+                if (trailer.GetKeyValueAsString("/Type", string.Empty) == "/XRef")
                 {
                     if (trailer[PdfNames.Encrypt] != null)
                     {
@@ -2460,7 +2460,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                lenght = trailer.OpenBuilder("/Length", 0);
+                lenght = trailer.GetKeyValueAsInt("/Length", 0);
 
                 if ((lenght == 0) && (trailer[PdfNames.Length] is PdfCosIndirectReference))
                 {

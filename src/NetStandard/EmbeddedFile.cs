@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
                 // Returns "" when there is no /Subtype. Otherwise the leading slash of the name is
                 // removed before the value is converted back.
-                string subtype = stream.UncheckConfig("/Subtype", "");
+                string subtype = stream.GetKeyValueAsString("/Subtype", "");
                 if (subtype.Length > 0)
                 {
                     subtype = AssemblySerializer.SaveIcon(subtype.Substring(1));
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
                 if (paramsObject != null)
                 {
-                    string encodedDate = paramsObject.UncheckConfig("/CreationDate", "");
+                    string encodedDate = paramsObject.GetKeyValueAsString("/CreationDate", "");
                     if (encodedDate != "")
                     {
                         creationDate = QueueOptions.ReduceTemplate(encodedDate);
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary paramsObject = stream[PdfNames.Params] as PdfCosDictionary;
                 if (paramsObject != null)
                 {
-                    string encodedDate = paramsObject.UncheckConfig("/ModDate", "");
+                    string encodedDate = paramsObject.GetKeyValueAsString("/ModDate", "");
                     if (encodedDate != "")
                     {
                         modDate = QueueOptions.ReduceTemplate(encodedDate);

@@ -600,7 +600,7 @@ internal int ResolveProcess
 {
   get
   {
-    return CosAction.OpenBuilder("/OP", 0);
+    return CosAction.GetKeyValueAsInt("/OP", 0);
   }
   set
   {

@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
                 // /UF is read first. /F is the fallback, and "" is returned if neither key is
                 // present.
-                string fileName = dictionary.UncheckConfig("/UF", null);
+                string fileName = dictionary.GetKeyValueAsString("/UF", null);
                 if (fileName == null)
                 {
-                    fileName = dictionary.UncheckConfig("/F", "");
+                    fileName = dictionary.GetKeyValueAsString("/F", "");
                 }
 
                 return fileName;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-                return dictionary.UncheckConfig("/Desc", "");
+                return dictionary.GetKeyValueAsString("/Desc", "");
             }
 
             set

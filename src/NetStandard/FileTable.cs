@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (xObject != null)
                 {
                     PdfGraphicsState current = graphicsState.Peek();
-                    string subtype = xObject.UncheckConfig("/Subtype", "");
+                    string subtype = xObject.GetKeyValueAsString("/Subtype", "");
                     if (subtype == "/Image")
                     {
                         PdfVisualImage image = null;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
                         else
                         {
                             image = new PdfVisualImage();
-                            image.BitsPerComponent = xObject.OpenBuilder(PdfNames.BitsPerComponent, 0);
+                            image.BitsPerComponent = xObject.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
                             PdfCosObject colorSpace = xObject[PdfNames.ColorSpace];
                             if (colorSpace != null)
                             {
@@ -102,8 +102,8 @@ namespace Mivoza.Pdf.NetStandard
                         PdfPoint[] imageCorners = new PdfPoint[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
                         current.CTM.TransformPoints(imageCorners);
                         image.ImageCorners = imageCorners;
-                        image.Width = xObject.OpenBuilder("/Width", 0);
-                        image.Height = xObject.OpenBuilder("/Height", 0);
+                        image.Width = xObject.GetKeyValueAsInt("/Width", 0);
+                        image.Height = xObject.GetKeyValueAsInt("/Height", 0);
                         // DPI is pixels per displayed inch at 72 units per inch. For example, 300
                         // px shown across 72 units gives 300.
                         if (image.DisplayWidth != 0)
@@ -161,16 +161,16 @@ namespace Mivoza.Pdf.NetStandard
                 image.ImageCorners = imageCorners;
                 // Inline images may use the abbreviated keys W, H, CS and BPC, so those are tried
                 // when the full names give 0 or are missing.
-                image.Width = imageDictionary.OpenBuilder("/Width", 0);
+                image.Width = imageDictionary.GetKeyValueAsInt("/Width", 0);
                 if(image.Width ==0)
                 {
-                    image.Width = imageDictionary.OpenBuilder("/W", 0);
+                    image.Width = imageDictionary.GetKeyValueAsInt("/W", 0);
                 }
 
-                image.Height = imageDictionary.OpenBuilder("/Height", 0);
+                image.Height = imageDictionary.GetKeyValueAsInt("/Height", 0);
                 if (image.Height == 0)
                 {
-                    image.Height = imageDictionary.OpenBuilder("/H", 0);
+                    image.Height = imageDictionary.GetKeyValueAsInt("/H", 0);
                 }
 
                 if (image.DisplayWidth != 0)
@@ -214,10 +214,10 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpace);
                     }
-                    image.BitsPerComponent = imageDictionary.OpenBuilder(PdfNames.BitsPerComponent, 0);
+                    image.BitsPerComponent = imageDictionary.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
                     if (image.BitsPerComponent == 0)
                     {
-                        image.BitsPerComponent = imageDictionary.OpenBuilder("/BPC", 0);
+                        image.BitsPerComponent = imageDictionary.GetKeyValueAsInt("/BPC", 0);
                     }
                 }
 

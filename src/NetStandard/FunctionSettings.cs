@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
-			if (JoinCommand || !saveContext.CloneAssistant)
+			if (IsModified || !saveContext.CloneAssistant)
 			{
 				// Writes at most once per save context.
 				if (saveContext.ReplaceDeployment != saveContextID)
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 				});
 			saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 			// The dictionary, with Length as a reference, is written before the data.
-			RebuildSelection(saveContext, ReducePciture);
+			WriteDictionary(saveContext, ReducePciture);
 			saveContext.PrintBitmap.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
 			long streamPosition = saveContext.PrintBitmap.Position;
 			if (StreamSaver != null)

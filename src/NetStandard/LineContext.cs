@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 
             _table.PrintBitmap = false;
             // EarlyChange defaults to 1 when there are no parameters or the key is absent.
-            _table.ReduceContext = (parms == null ? 1 : parms.OpenBuilder("/EarlyChange", 1));
+            _table.ReduceContext = (parms == null ? 1 : parms.GetKeyValueAsInt("/EarlyChange", 1));
 
             // Literal entries are one byte long and have no parent, which ends the back walk.
             for (var i = 0; i < 256; i++)

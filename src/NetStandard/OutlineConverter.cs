@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 		
 		internal override void Save (XmlFileResolver saveContext, long objectNumber)
 		{
-			if (this.JoinCommand || !saveContext.CloneAssistant) {
+			if (this.IsModified || !saveContext.CloneAssistant) {
 				// The context ID makes the body be written at most once per save pass, even if
 				// Save is reached again through several references.
 				if (saveContext.ReplaceDeployment != this.saveContextID) {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 						this.ReducePciture
 					});
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "0 obj\n");
-					this.RebuildSelection (saveContext, this.ReducePciture);
+					this.WriteDictionary (saveContext, this.ReducePciture);
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nstream\n");
 					// Length counts only the callback's bytes. The "\nstream\n" before and
 					// "\nendstream" after lie outside contentStart and contentEnd.
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfCosDictionaryContainer dict = (object)obj as PdfCosDictionaryContainer;
 					// A dictionary with no Type yields an empty string here and is therefore
 					// collected.
-					string type = dict.UncheckConfig ("/Type", "");
+					string type = dict.GetKeyValueAsString ("/Type", "");
 					// Nodes typed /Page or /Pages are neither recorded nor descended into, so the
 					// walk never spreads from this page to other pages through Parent or Kids.
 					if (type != "/Page") {

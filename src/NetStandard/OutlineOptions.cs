@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (xObject != null)
                 {
                     PdfGraphicsState state = graphicsState.Peek();
-                    string subType = xObject.UncheckConfig("/Subtype", "");
+                    string subType = xObject.GetKeyValueAsString("/Subtype", "");
                     if (subType == "/Image")
                     {
                         PdfVisualImage image = null;
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
                         else
                         {
                             image = new PdfVisualImage();
-                            image.BitsPerComponent = xObject.OpenBuilder(PdfNames.BitsPerComponent, 0);
+                            image.BitsPerComponent = xObject.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
                             PdfCosObject colorSpaceItem = xObject[PdfNames.ColorSpace];
                             if (colorSpaceItem != null)
                             {
@@ -120,8 +120,8 @@ namespace Mivoza.Pdf.NetStandard
                         image.ImageCorners = coords;
 
                         // Width and Height are set after ImageCorners, since DPI uses both.
-                        image.Width = xObject.OpenBuilder("/Width", 0);
-                        image.Height = xObject.OpenBuilder("/Height", 0);
+                        image.Width = xObject.GetKeyValueAsInt("/Width", 0);
+                        image.Height = xObject.GetKeyValueAsInt("/Height", 0);
 
                         if (image.DisplayWidth != 0.0)
                         {
@@ -183,16 +183,16 @@ namespace Mivoza.Pdf.NetStandard
                 graphicsState.Peek().CTM.TransformPoints(coords);
                 image.ImageCorners = coords;
 
-                image.Width = imageDictionary.OpenBuilder("/Width", 0);
+                image.Width = imageDictionary.GetKeyValueAsInt("/Width", 0);
                 if (image.Width == 0)
                 {
-                    image.Width = imageDictionary.OpenBuilder("/W", 0);
+                    image.Width = imageDictionary.GetKeyValueAsInt("/W", 0);
                 }
 
-                image.Height = imageDictionary.OpenBuilder("/Height", 0);
+                image.Height = imageDictionary.GetKeyValueAsInt("/Height", 0);
                 if (image.Height == 0)
                 {
-                    image.Height = imageDictionary.OpenBuilder("/H", 0);
+                    image.Height = imageDictionary.GetKeyValueAsInt("/H", 0);
                 }
 
                 if (image.DisplayWidth != 0.0)
@@ -223,10 +223,10 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceItem);
                     }
-                    image.BitsPerComponent = imageDictionary.OpenBuilder(PdfNames.BitsPerComponent, 0);
+                    image.BitsPerComponent = imageDictionary.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
                     if (image.BitsPerComponent == 0)
                     {
-                        image.BitsPerComponent = imageDictionary.OpenBuilder("/BPC", 0);
+                        image.BitsPerComponent = imageDictionary.GetKeyValueAsInt("/BPC", 0);
                     }
                 }
 

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfCosName imId = objectOperands[0] as PdfCosName;
 				PdfCosStream xobjectStream = FindXObjectInResources(Context as PdfCosDictionary, imId);
-				if (xobjectStream != null && (xobjectStream.UncheckConfig("/Subtype", "") == "/Form"))
+				if (xobjectStream != null && (xobjectStream.GetKeyValueAsString("/Subtype", "") == "/Form"))
 				{
 					// Add fails when the form is already being parsed higher up the chain.
 					if (!formsInProgress.Add(xobjectStream))

@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (currentAddress > 0)
                 {
                     FileHelper.BatchBuildStream(nextGenerator, "\nBI\n");
-                    ackInvocation.DeploySelection(firstSession, 0L);
+                    ackInvocation.WriteEntries(firstSession, 0L);
                     FileHelper.BatchBuildStream(nextGenerator, "\nID");
                 }
 
@@ -280,11 +280,11 @@ namespace Mivoza.Pdf.NetStandard
                 // the value at 0 and falls back to scanning for EI.
                 var state = 0;
 
-                var width = ackInvocation.OpenBuilder(PdfNames.W, 0);
-                var height = ackInvocation.OpenBuilder(PdfNames.H, 0);
-                var bitsPerComponent = ackInvocation.OpenBuilder("/BPC", 0);
+                var width = ackInvocation.GetKeyValueAsInt(PdfNames.W, 0);
+                var height = ackInvocation.GetKeyValueAsInt(PdfNames.H, 0);
+                var bitsPerComponent = ackInvocation.GetKeyValueAsInt("/BPC", 0);
 
-                var filter = ackInvocation.UncheckConfig("/CS", "/Mask");
+                var filter = ackInvocation.GetKeyValueAsString("/CS", "/Mask");
                 if (width != 0 && height != 0 && bitsPerComponent != 0 && ackInvocation[PdfNames.F] == null && ackInvocation[PdfNames.Filter] == null)
                 {
                     if (bitsPerComponent == 8)
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 if (cosTagProperty.Value == "/OC" && syncConfig != null)
                 {
-                    if (syncConfig.UncheckConfig("/Name", "") == timer)
+                    if (syncConfig.GetKeyValueAsString("/Name", "") == timer)
                     {
                         inCondition = true;
 

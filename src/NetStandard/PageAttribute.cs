@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosStream xobj = FindXObjectInResources(resource, name);
 				if( xobj != null )
 				{
-					string subType = xobj.UncheckConfig("/Subtype", "");
+					string subType = xobj.GetKeyValueAsString("/Subtype", "");
 					if(subType == "/Image")
 					{						 
 						RedactImage(graphicsState.Peek(),this.context as ProcessEditor,xobj);
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.NetStandard
 				//如果是单色图像则尝试使用CCITT编码
 				if(img.BitsPerComponent * (img.ColorSpace != null ? img.ColorSpace.ColorComponentCount : 1) == 1)
 				{
-					string filter =  xObjectStream.UncheckConfig("/Filter","");
+					string filter =  xObjectStream.GetKeyValueAsString("/Filter","");
 					if(filter.IndexOf("CCITT")!= -1 ||
 						filter.IndexOf("CCF") != -1)
 					{

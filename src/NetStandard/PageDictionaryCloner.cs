@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The copy keeps the container kind of the source dictionary.
 			PdfCosDictionary result = source is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
 
-			foreach(KeyValuePair<PdfCosName, PdfCosObject> kvp in source.CleanBookmark)
+			foreach(KeyValuePair<PdfCosName, PdfCosObject> kvp in source.BackingDictionary)
 			{
 				// Values are shared, not copied. Only the key/value table is new.
 				result[kvp.Key] = kvp.Value;

@@ -170,12 +170,12 @@ namespace Mivoza.Pdf.NetStandard
                     if (cosDictionary1[matchingName] is PdfCosDictionary cosDictionary2 && cosDictionary2[PdfCustomNames.trueTypeParserName] is OutlineAttribute paneManager)
                     {
                         OpenTypeFontParser converter = paneManager.CopyMenu as OpenTypeFontParser;
-                        if (cosDictionary2.UncheckConfig("/Encoding", "") == "/Identity-H")
+                        if (cosDictionary2.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
                             cosDictionary2["/ToUnicode"] = converter.BuildProject();
                         PdfBlockStream blockStream1 = converter.DisposeEditor();
                         bool orderStub = converter.ShowAddin;
                         PdfBlockStream blockStream2 = converter.ChangeReference;
-                        string str = cosDictionary2.UncheckConfig("/BaseFont", "");
+                        string str = cosDictionary2.GetKeyValueAsString("/BaseFont", "");
                         // Drops a 7-character tag plus '+' ("ABCDEF+") when the font is not
                         // subset.
                         if (!orderStub && str.IndexOf("+") != -1)
@@ -226,13 +226,13 @@ namespace Mivoza.Pdf.NetStandard
                 for (int index = 0; index < keys.Length; ++index)
                 {
                     matchingName = PdfNames.GetMatchingName(keys[index]);
-                    if (cosDictionary5[matchingName] is PdfCosDictionary cosDictionary6 && cosDictionary6.UncheckConfig("/Subtype", "") == "/Form" && cosDictionary6[PdfNames.Resources] is PdfCosDictionary formResources)
+                    if (cosDictionary5[matchingName] is PdfCosDictionary cosDictionary6 && cosDictionary6.GetKeyValueAsString("/Subtype", "") == "/Form" && cosDictionary6[PdfNames.Resources] is PdfCosDictionary formResources)
                         PaneCollection.ViewForm(formResources);
                 }
             }
             // The marker is removed only after the recursion has finished.
-            resources.QuotePackage("/SubsetInProgress");
-            resources.JoinCommand = false;
+            resources.RemoveKey("/SubsetInProgress");
+            resources.IsModified = false;
         }
 
         /// <summary>

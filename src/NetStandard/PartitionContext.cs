@@ -526,10 +526,10 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void HidePane(Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)
         {
-            int predict = decodeParms.OpenBuilder("/Predictor", 0);
-            int color = decodeParms.OpenBuilder("/BitsPerComponent", 8);
-            int componentsCount = decodeParms.OpenBuilder("/Colors", 1);
-            int width = decodeParms.OpenBuilder("/Columns", 1);
+            int predict = decodeParms.GetKeyValueAsInt("/Predictor", 0);
+            int color = decodeParms.GetKeyValueAsInt("/BitsPerComponent", 8);
+            int componentsCount = decodeParms.GetKeyValueAsInt("/Colors", 1);
+            int width = decodeParms.GetKeyValueAsInt("/Columns", 1);
 
             long bitsPerPixel = (long)color * componentsCount;
             bool validLayout = (color > 0) && (componentsCount > 0) && (width > 0) &&

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal int ReduceContext
 		{
-			get { return CosAction.OpenBuilder("/OP", 0); }
+			get { return CosAction.GetKeyValueAsInt("/OP", 0); }
 			set { CosAction[PdfNames.OP] = new PdfCosNumber(value); }
 		}
 	}

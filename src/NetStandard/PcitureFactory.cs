@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // A missing /Length gives -1, and then no bytes are copied, but the data position
                 // is still recorded. A Length given as a reference is treated the same way here.
-                int objectLegth = (value as PdfCosDictionary).OpenBuilder("/Length", -1);
+                int objectLegth = (value as PdfCosDictionary).GetKeyValueAsInt("/Length", -1);
 
                 if (objectLegth >= 0 && resolveObject)
                 {
@@ -625,14 +625,14 @@ namespace Mivoza.Pdf.NetStandard
                 // offset is kept so the data can be read later when resolveObject is false.
                 if (streamPosition > 0)
                 {
-                    dict = (value as PdfCosDictionary).GenerateLine();
+                    dict = (value as PdfCosDictionary).ToStream();
                     (dict as PdfCosStream).InternalStream = internalStream;
                     (dict as PdfCosStream).ReduceNode = streamPosition;
                     (dict as PdfCosStream).SplitAssembly = !resolveObject;
                 }
                 else
                 {
-                    dict = (value as PdfCosDictionary).RegisterBuilder();
+                    dict = (value as PdfCosDictionary).ToContainer();
                 }
                 // The object number and generation are stamped on every top-level dictionary or
                 // stream, whether or not it has stream data.

@@ -315,12 +315,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 //calculate expected image data length
                 long expectedLength = 0;
-                int width = imageDictionary.OpenBuilder(PdfNames.W, 0);
-                int height = imageDictionary.OpenBuilder(PdfNames.H, 0);
-                int bitsPerComponent = imageDictionary.OpenBuilder("/BPC", 0);
+                int width = imageDictionary.GetKeyValueAsInt(PdfNames.W, 0);
+                int height = imageDictionary.GetKeyValueAsInt(PdfNames.H, 0);
+                int bitsPerComponent = imageDictionary.GetKeyValueAsInt("/BPC", 0);
                 // When /CS is absent, "/Mask" is used, which the 1-bit case treats like a
                 // single-component image.
-                string colorSpace = imageDictionary.UncheckConfig("/CS", "/Mask");
+                string colorSpace = imageDictionary.GetKeyValueAsString("/CS", "/Mask");
                 // A byte length is computed only for the known combinations without a filter; every
                 // other image is scanned for EI. For example, an 8-bit /RGB image of 10 by 3 gives
                 // 10*3*3 = 90 bytes. A 1-bit image 10 wide and 3 high gives (10+7)/8 = 2 bytes per
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (tag.Value == "/OC" && propertyList != null)
                 {
                     // A property list without /Name compares as an empty string.
-                    if (propertyList.UncheckConfig("/Name", "") == this.m_layerNameFilter)
+                    if (propertyList.GetKeyValueAsString("/Name", "") == this.m_layerNameFilter)
                     {
                         showLayer = true;
                         // On the first entry into the layer, the saved-state stack is replayed so

@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.NetStandard
             this.imageDictionary = imageDictionary;
             if ((this.imageDictionary != null))
             {
-                string colorSpace = this.imageDictionary.UncheckConfig("/ColorSpace", "");
+                string colorSpace = this.imageDictionary.GetKeyValueAsString("/ColorSpace", "");
                 this.isCmyk = this.IsCmykColorSpace(this.imageDictionary);
-                this.height = this.imageDictionary.OpenBuilder(PdfNames.Height, -1);
+                this.height = this.imageDictionary.GetKeyValueAsInt(PdfNames.Height, -1);
             }
             return;
         }
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosStream stream = (colorSpaceArray[1] as PdfCosStream);
                                 if ((stream != null))
                                 {
-                                    result = (stream.OpenBuilder(PdfNames.N, 0) == 4);
+                                    result = (stream.GetKeyValueAsInt(PdfNames.N, 0) == 4);
                                 }
                             }
                         }
@@ -601,10 +601,10 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void ReplaceDeployment(Stream source, PdfCosDictionary decodeParameters, PdfBlockStream destination)
         {
-            int predictor = decodeParameters.OpenBuilder("/Predictor", 0);
-            int bitsPerComponent = decodeParameters.OpenBuilder("/BitsPerComponent", 8);
-            int colors = decodeParameters.OpenBuilder("/Colors", 1);
-            int columns = decodeParameters.OpenBuilder("/Columns", 1);
+            int predictor = decodeParameters.GetKeyValueAsInt("/Predictor", 0);
+            int bitsPerComponent = decodeParameters.GetKeyValueAsInt("/BitsPerComponent", 8);
+            int colors = decodeParameters.GetKeyValueAsInt("/Colors", 1);
+            int columns = decodeParameters.GetKeyValueAsInt("/Columns", 1);
 
             int bytesPerRow = ((bitsPerComponent * colors * columns) + 7) / 8;
             int bytesPerPixel = ((bitsPerComponent * colors) + 7) / 8;

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfPortfolioDisplayMode localMode = PdfPortfolioDisplayMode.Details;
 				// A missing /View counts as Details; an unknown value also falls back to Details.
-				string mode = this._portfolioDictionary.UncheckConfig("/View", "/D");
+				string mode = this._portfolioDictionary.GetKeyValueAsString("/View", "/D");
 				switch (mode)
 				{
 					case "/D":

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
         internal string ViewForm
         {
             // A missing /N or /CT entry reads as an empty string.
-            get { return this.container.UncheckConfig("/N", ""); }
+            get { return this.container.GetKeyValueAsString("/N", ""); }
             set { this.container[PdfNames.N] = new PdfCosString(value); }
         }
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         public string SplitControl
         {
-            get { return this.container.UncheckConfig("/CT", ""); }
+            get { return this.container.GetKeyValueAsString("/CT", ""); }
             set { this.container[PdfNames.CT] = new PdfCosString(value); }
         }
 

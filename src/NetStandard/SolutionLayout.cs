@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.NetStandard
 			this.decodeParms = decodeParms;
 			if (this.decodeParms != null)
 			{
-				string str = this.decodeParms.UncheckConfig("/ColorSpace", "");
+				string str = this.decodeParms.GetKeyValueAsString("/ColorSpace", "");
 				isCmyk = IsCmykColorSpace(this.decodeParms);
-				height = this.decodeParms.OpenBuilder(PdfNames.Height, -1);
+				height = this.decodeParms.GetKeyValueAsInt(PdfNames.Height, -1);
 			}
 		}
 
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 								PdfCosStream stream = array[1] as PdfCosStream;
 								if (stream != null)
 								{
-									flag = stream.OpenBuilder(PdfNames.N, 0) == 4;
+									flag = stream.GetKeyValueAsInt(PdfNames.N, 0) == 4;
 								}
 							}
 						}

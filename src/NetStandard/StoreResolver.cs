@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
                 // reference cycles.
                 if (xobject != null && !activeForms.Contains(xobject))
                 {
-                    if (xobject.UncheckConfig("/Subtype", "") == "/Form")
+                    if (xobject.GetKeyValueAsString("/Subtype", "") == "/Form")
                     {
                         PdfCosArray matrix = xobject[PdfNames.Matrix] as PdfCosArray;
                         if (matrix != null)

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (markedContent != null)
                 {
-                    int mcid = markedContent.OpenBuilder(PdfNames.MCID, -1);
+                    int mcid = markedContent.GetKeyValueAsInt(PdfNames.MCID, -1);
                     if (mcid != -1 && fontSet == -1)
                     {
                         fontSet = mcid;
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (cosStream != null)
                 {
-                    string subType = cosStream.UncheckConfig("/Subtype", String.Empty);
+                    string subType = cosStream.GetKeyValueAsString("/Subtype", String.Empty);
 
                     if (subType == "/Image")
                     {
@@ -238,8 +238,8 @@ namespace Mivoza.Pdf.NetStandard
                         PdfPoint[] corners = new[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
                         gs.CTM.TransformPoints(corners);
                         image.ImageCorners = corners;
-                        image.Width = cosStream.OpenBuilder(PdfNames.Width, 0);
-                        image.Height = cosStream.OpenBuilder(PdfNames.Height, 0);
+                        image.Width = cosStream.GetKeyValueAsInt(PdfNames.Width, 0);
+                        image.Height = cosStream.GetKeyValueAsInt(PdfNames.Height, 0);
 
                         if (image.DisplayWidth != 0)
                         {
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.NetStandard
                             image.DpiY = (image.Height * 72) / image.DisplayHeight;
                         }
 
-                        image.BitsPerComponent = cosStream.OpenBuilder(PdfNames.BitsPerComponent, 0);
+                        image.BitsPerComponent = cosStream.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
 
                         if (cosStream[PdfNames.ColorSpace] != null)
                         {
@@ -368,18 +368,18 @@ namespace Mivoza.Pdf.NetStandard
                 PdfPoint[] corners = new[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
                 gs.CTM.TransformPoints(corners);
                 retImage.ImageCorners = corners;
-                retImage.Width = imageDictionary.OpenBuilder("/Width", 0);
+                retImage.Width = imageDictionary.GetKeyValueAsInt("/Width", 0);
 
                 if (retImage.Width == 0)
                 {
-                    retImage.Width = imageDictionary.OpenBuilder("/W", 0);
+                    retImage.Width = imageDictionary.GetKeyValueAsInt("/W", 0);
                 }
 
-                retImage.Height = imageDictionary.OpenBuilder("/Height", 0);
+                retImage.Height = imageDictionary.GetKeyValueAsInt("/Height", 0);
 
                 if (retImage.Height == 0)
                 {
-                    retImage.Height = imageDictionary.OpenBuilder("/H", 0);
+                    retImage.Height = imageDictionary.GetKeyValueAsInt("/H", 0);
                 }
 
                 if (retImage.DisplayWidth != 0)

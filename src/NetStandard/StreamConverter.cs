@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 				// directly or through another form cannot recurse without end.
 				if (xobject != null && !parseContext.FormsInProgress.Contains(xobject))
 				{
-					if (xobject.UncheckConfig("/Subtype", "") == "/Form")
+					if (xobject.GetKeyValueAsString("/Subtype", "") == "/Form")
 					{
 						PdfCosArray matrixArray = xobject[PdfNames.Matrix] as PdfCosArray;
 

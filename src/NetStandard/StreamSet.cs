@@ -28,11 +28,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal StreamSet(PdfCosDictionary parameters)
 		{
-			this.k = parameters != null ? parameters.OpenBuilder("/K", 0) : 0;
-			this.columns = parameters != null ? parameters.OpenBuilder("/Columns", 1728) : 1728;
-			this.rows = parameters != null ? parameters.OpenBuilder("/Rows", parameters.OpenBuilder("/Height", 0)) : 0;
-			this.byteAlign = parameters != null && parameters.ChangeBookmark("/EncodedByteAlign", false);
-			this.blackIs1 = parameters != null && parameters.ChangeBookmark("/BlackIs1", false);
+			this.k = parameters != null ? parameters.GetKeyValueAsInt("/K", 0) : 0;
+			this.columns = parameters != null ? parameters.GetKeyValueAsInt("/Columns", 1728) : 1728;
+			this.rows = parameters != null ? parameters.GetKeyValueAsInt("/Rows", parameters.GetKeyValueAsInt("/Height", 0)) : 0;
+			this.byteAlign = parameters != null && parameters.GetKeyValueAsBool("/EncodedByteAlign", false);
+			this.blackIs1 = parameters != null && parameters.GetKeyValueAsBool("/BlackIs1", false);
 		}
 
 		/// <summary>

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			m_sourcePDF = root.UncheckConfig("/F", "");
+			m_sourcePDF = root.GetKeyValueAsString("/F", "");
 
 			// The stream is disposed only when a file name was given; the overload taking only a
 			// stream leaves it open for the caller.
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < kidsArray.Length; i++)
 			{
 				var fieldDict = kidsArray[i] as PdfCosDictionary;
-				var fieldName = fieldDict.UncheckConfig("/T", "");
+				var fieldName = fieldDict.GetKeyValueAsString("/T", "");
 				if (baseFieldName != "")
 					fieldName = baseFieldName + "." + fieldName;
 				var kids = fieldDict[PdfNames.Kids] as PdfCosArray;
@@ -119,15 +119,15 @@ namespace Mivoza.Pdf.NetStandard
 						formField.Value = fieldDict.GetKeyValueAsString(PdfNames.V, "");
 
 					//load bit flags
-					formField.FieldFlags = (long)fieldDict.AddSolution("/Ff", 9.223372036854776e+18);
+					formField.FieldFlags = (long)fieldDict.GetKeyValueAsNumber("/Ff", 9.223372036854776e+18);
 					//update bit flags
-					formField.FieldFlagsSet = (long)fieldDict.AddSolution("/SetFf", 9.223372036854776e+18);
+					formField.FieldFlagsSet = (long)fieldDict.GetKeyValueAsNumber("/SetFf", 9.223372036854776e+18);
 					//clear bit flags
-					formField.FieldFlagsClear = (long)fieldDict.AddSolution("/ClrFf", 9.223372036854776e+18);
+					formField.FieldFlagsClear = (long)fieldDict.GetKeyValueAsNumber("/ClrFf", 9.223372036854776e+18);
 
-					formField.Flags = (long)fieldDict.AddSolution("/F", 9.223372036854776e+18);
-					formField.FlagsSet = (long)fieldDict.AddSolution("/SetF", 9.223372036854776e+18);
-					formField.FlagsClear = (long)fieldDict.AddSolution("/ClrF", 9.223372036854776e+18);
+					formField.Flags = (long)fieldDict.GetKeyValueAsNumber("/F", 9.223372036854776e+18);
+					formField.FlagsSet = (long)fieldDict.GetKeyValueAsNumber("/SetF", 9.223372036854776e+18);
+					formField.FlagsClear = (long)fieldDict.GetKeyValueAsNumber("/ClrF", 9.223372036854776e+18);
 					fields.Add(formField);
 				}
 			}

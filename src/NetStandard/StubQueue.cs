@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             revisionList.AddLast(container as PartitionSite);
 
-                            foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in container.CleanBookmark)
+                            foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in container.BackingDictionary)
                             {
                                 currentObject = kv.Value;
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
                     case PdfCosObjectType.Dictionary:
                         PdfCosDictionary dictionary = currentObject as PdfCosDictionary;
 
-                        foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in dictionary.CleanBookmark)
+                        foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in dictionary.BackingDictionary)
                         {
                             currentObject = kv.Value;
 
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionaryContainer dictionaryContainer = currentObject as PdfCosDictionaryContainer;
                         // A missing /Type gives the empty string, which matches neither case, so
                         // the walk goes on.
-                        var type = dictionaryContainer.UncheckConfig("/Type", "");
+                        var type = dictionaryContainer.GetKeyValueAsString("/Type", "");
                         switch (type)
                         {
                             case "/Page":

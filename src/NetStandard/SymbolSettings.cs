@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static Core.Cos.PdfCosDictionary BatchBuildAddin(Core.Cos.PdfCosDictionary currentCancel)
 		{
-			string Subtype = currentCancel.UncheckConfig("/Subtype", "");
-			string FT = currentCancel.UncheckConfig("/FT", "");
+			string Subtype = currentCancel.GetKeyValueAsString("/Subtype", "");
+			string FT = currentCancel.GetKeyValueAsString("/FT", "");
 
 			Core.Cos.PdfCosDictionaryContainer newKid = null;
 			Core.Cos.PdfCosArray Kids = currentCancel[Core.PdfNames.Kids] as Core.Cos.PdfCosArray;
@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.NetStandard
 		internal static string BatchBuildTextFile(Core.Cos.PdfCosDictionary currentCancel)
 		{
 			Core.Cos.PdfCosDictionary par = currentCancel[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
-			string value = currentCancel.UncheckConfig("/DA", "");
+			string value = currentCancel.GetKeyValueAsString("/DA", "");
 
 			while (value == "" && par != null)
 			{
-				value = par.UncheckConfig("/DA", "");
+				value = par.GetKeyValueAsString("/DA", "");
 				par = par[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
 			}
 
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
 						Core.Cos.PdfCosDictionary Font = DR[Core.PdfNames.Font] as Core.Cos.PdfCosDictionary;
 						if (Font != null)
 						{
-							resFont = Font.ResolveToolbar(resNames[i], null);
+							resFont = Font.GetKeyValueAsDictionary(resNames[i], null);
 						}
 					}
 
@@ -194,8 +194,8 @@ namespace Mivoza.Pdf.NetStandard
 			Core.Cos.PdfCosDictionaryContainer dict = new Core.Cos.PdfCosDictionaryContainer(currentCancel);
 			dict[Core.PdfNames.Parent] = null; // to root parent should be null!
 
-			string ind = currentCancel.UncheckConfig("/T", "");
-			string find = currentCancel.UncheckConfig("/FT", "");
+			string ind = currentCancel.GetKeyValueAsString("/T", "");
+			string find = currentCancel.GetKeyValueAsString("/FT", "");
 
 			// inheritance up to root.
 			Core.Cos.PdfCosDictionary parent = currentCancel[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
@@ -203,10 +203,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (find == "")
 				{
-					find = parent.UncheckConfig("/FT", "");
+					find = parent.GetKeyValueAsString("/FT", "");
 				}
 
-				string par = parent.UncheckConfig("/T", "");
+				string par = parent.GetKeyValueAsString("/T", "");
 				// An unnamed ancestor stops both the name chain and attribute inheritance, so keys
 				// above it are never copied into the flattened field.
 				if (par == "")
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (find == "")
 				{
-					find = parent.UncheckConfig("/FT", "");
+					find = parent.GetKeyValueAsString("/FT", "");
 				}
 
 				// The qualified name is built from the root down, e.g. parent "a" over child "b"
@@ -294,8 +294,8 @@ namespace Mivoza.Pdf.NetStandard
 				if (hasKids)
 				{
 					Core.Cos.PdfCosDictionary firstKid = kids[0] as Core.Cos.PdfCosDictionary;
-					string subtype = firstKid.UncheckConfig("/Subtype", "");
-					string name = firstKid.UncheckConfig("/T", "");
+					string subtype = firstKid.GetKeyValueAsString("/Subtype", "");
+					string name = firstKid.GetKeyValueAsString("/T", "");
 					// A first kid that is an unnamed widget means the kids are this field's
 					// widgets rather than child fields, so the field is added itself instead of
 					// recursing.
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static Core.Cos.PdfCosDictionary ExitForm(Core.Cos.PdfCosDictionary currentCancel)
 		{
 			char[] delim = new char[] { '.' };
-			string[] parts = currentCancel.UncheckConfig("/T", "").Split(delim);
+			string[] parts = currentCancel.GetKeyValueAsString("/T", "").Split(delim);
 
 			Core.Cos.PdfCosDictionary child = currentCancel;
 			// A name without dots makes a single part, so no parents are created and the node
@@ -351,11 +351,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static Mivoza.Pdf.Forms.PdfField EditEditor(Core.Cos.PdfCosDictionary currentCancel, bool previousManager)
 		{
-			var ft = currentCancel.UncheckConfig("/FT", "");
-			var ff = currentCancel.OpenBuilder("/Ff", 0);
+			var ft = currentCancel.GetKeyValueAsString("/FT", "");
+			var ff = currentCancel.GetKeyValueAsInt("/Ff", 0);
 
 			Mivoza.Pdf.Forms.PdfFieldType type = HidePane(ft, ff);
-			var name = currentCancel.UncheckConfig("/T", "");
+			var name = currentCancel.GetKeyValueAsString("/T", "");
 			Mivoza.Pdf.Forms.PdfField field = null;
 			switch (type)
 			{

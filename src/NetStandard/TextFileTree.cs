@@ -11,8 +11,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static void BatchBuildGroup(Mivoza.Pdf.Core.Cos.PdfCosStream imageStream, double opacity)
         {
-            int width = imageStream.OpenBuilder("/Width", 0);
-            int height = imageStream.OpenBuilder("/Height", 0);
+            int width = imageStream.GetKeyValueAsInt("/Width", 0);
+            int height = imageStream.GetKeyValueAsInt("/Height", 0);
 
             var smask = imageStream[PdfNames.SMask] as Mivoza.Pdf.Core.Cos.PdfCosStream;
 

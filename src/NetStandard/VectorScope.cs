@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
             FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 obj\n");
             FileHelper.BatchBuildStream(saveContext.PrintBitmap, "<<\n");
 
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in CleanBookmark)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in BackingDictionary)
             {
                 if (kv.Value is PdfCosDictionaryContainer container)
                 {

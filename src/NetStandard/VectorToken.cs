@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.NetStandard
         // 静态方法区
         internal static PdfCosDictionary BatchBuildGroup(PdfCosDictionary field)
         {
-            string subType = field.UncheckConfig("/Subtype", "");
-            string ft = field.UncheckConfig("/FT", "");
+            string subType = field.GetKeyValueAsString("/Subtype", "");
+            string ft = field.GetKeyValueAsString("/FT", "");
 
             PdfCosDictionaryContainer widget = null;
             PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
@@ -79,12 +79,12 @@ namespace Mivoza.Pdf.NetStandard
         internal static string ReduceStream(PdfCosDictionary field)
         {
             PdfCosDictionary parentField = field[PdfNames.Parent] as PdfCosDictionary;
-            string da = field.UncheckConfig("/DA", "");
+            string da = field.GetKeyValueAsString("/DA", "");
             // /DA is inheritable; the nearest ancestor's value is used, and an empty string means
             // none was found.
             while (da == "" && parentField != null)
             {
-                da = parentField.UncheckConfig("/DA", "");
+                da = parentField.GetKeyValueAsString("/DA", "");
                 parentField = parentField[PdfNames.Parent] as PdfCosDictionary;
             }
             return da;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosDictionary fonts = dr[PdfNames.Font] as PdfCosDictionary;
 
                             if (fonts != null)
-                                font = fonts.ResolveToolbar(fontDictNames[i], null) as PdfCosDictionary;
+                                font = fonts.GetKeyValueAsDictionary(fontDictNames[i], null) as PdfCosDictionary;
                         }
                         if (font != null)
                             break;
@@ -181,8 +181,8 @@ namespace Mivoza.Pdf.NetStandard
 
             new_info[PdfNames.Parent] = null;
 
-            string fieldName = field.UncheckConfig("/T", "");
-            string ft = field.UncheckConfig("/FT", "");
+            string fieldName = field.GetKeyValueAsString("/T", "");
+            string ft = field.GetKeyValueAsString("/FT", "");
 
             PdfCosDictionary parentField = field[PdfNames.Parent] as PdfCosDictionary;
             while (parentField != null)
@@ -190,9 +190,9 @@ namespace Mivoza.Pdf.NetStandard
                 // Field type is inherited from the nearest ancestor that has one; the child's own
                 // /FT wins.
                 if (ft == "")
-                    ft = parentField.UncheckConfig("/FT", "");
+                    ft = parentField.GetKeyValueAsString("/FT", "");
 
-                string part = parentField.UncheckConfig("/T", "");
+                string part = parentField.GetKeyValueAsString("/T", "");
                 // An ancestor without /T ends the name and stops inheritance, so entries above it
                 // are not merged.
                 if (part == "")
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 if (ft == "")
-                    ft = parentField.UncheckConfig("/FT", "");
+                    ft = parentField.GetKeyValueAsString("/FT", "");
                 // Names are built from the leaf up, e.g. parts "form", "addr", "city" give
                 // "form.addr.city".
                 fieldName = fieldName != "" ? part + "." + fieldName : part;
@@ -274,8 +274,8 @@ namespace Mivoza.Pdf.NetStandard
                         // Only the first kid decides: a widget without /T means the kids are
                         // widgets of this field, so the field itself is terminal.
                         PdfCosDictionary item = kids[0] as PdfCosDictionary;
-                        string subType = item.UncheckConfig("/Subtype", "");
-                        string fieldName = item.UncheckConfig("/T", "");
+                        string subType = item.GetKeyValueAsString("/Subtype", "");
+                        string fieldName = item.GetKeyValueAsString("/T", "");
                         if (subType == "/Widget")
                         {
                             if (fieldName.Length == 0)
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // A name without dots yields a single part and the field is returned unchanged apart
             // from /T.
-            string[] parts = field.UncheckConfig("/T", "").Split(new char[] { '.' });
+            string[] parts = field.GetKeyValueAsString("/T", "").Split(new char[] { '.' });
             PdfCosDictionary parent = field;
             field[PdfNames.T] = new PdfCosString(parts[parts.Length - 1]);
             // Builds parents from the innermost outward; "a.b.c" leaves the field titled "c" under
@@ -323,10 +323,10 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static PdfField UpdateDockingPane(PdfCosDictionary fieldDictionary, bool flag)
         {
-            string ft = fieldDictionary.UncheckConfig("/FT", "");
-            int ff = fieldDictionary.OpenBuilder("/Ff", 0);
+            string ft = fieldDictionary.GetKeyValueAsString("/FT", "");
+            int ff = fieldDictionary.GetKeyValueAsInt("/Ff", 0);
             PdfFieldType type = GetFieldType(ft, ff);
-            string fieldName = fieldDictionary.UncheckConfig("/T", "");
+            string fieldName = fieldDictionary.GetKeyValueAsString("/T", "");
             // A field without /T gets a random GUID name, so it differs on each load.
             if (fieldName == "")
             {

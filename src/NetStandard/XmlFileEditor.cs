@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             // Values are shared, not deep-copied; only the key set is new, so changing a shared
             // value shows in both dictionaries.
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> aKeyValue in cosDictionary.CleanBookmark)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> aKeyValue in cosDictionary.BackingDictionary)
             {   
                 // The copy keeps the container type of the source.
                 aPageClone[aKeyValue.Key] = aKeyValue.Value;

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
                 // operator is dropped from the output.
                 if (xobject != null)
                 {
-                    String xobjectSubtype = xobject.UncheckConfig("/Subtype", "");
+                    String xobjectSubtype = xobject.GetKeyValueAsString("/Subtype", "");
                     if (xobjectSubtype == "/Image")
                     {
                         // The image stream is edited in place; the Do operator is written again
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.NetStandard
                 //monochromatické grafiky se ukládají kódováním CCITT, pokud jím byly kódovány, jinak flate kódováním
                 if (editingImage.BitsPerComponent * editingImage.ColorSpace.ColorComponentCount == 1)
                 {
-                    string filters = image.UncheckConfig("/Filter", "");
+                    string filters = image.GetKeyValueAsString("/Filter", "");
                     if (filters.IndexOf("CCITT") != -1 || filters.IndexOf("CCF") != -1)
                     {
                         CcittEncoder encoder = new CcittEncoder(editingImage.Width, editingImage.Height, editingImage.ImageStream);

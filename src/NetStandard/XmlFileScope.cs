@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
             get
             {
                 // A missing /N entry reads as an empty string.
-                return renditionDictionary.UncheckConfig("/N", "");
+                return renditionDictionary.GetKeyValueAsString("/N", "");
             }
 
             set
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary behaviorDictionary = playerDictionary[PdfNames.BE] as PdfCosDictionary;
                     if (behaviorDictionary != null)
                     {
-                        showControls = behaviorDictionary.ChangeBookmark("/C", false); 
+                        showControls = behaviorDictionary.GetKeyValueAsBool("/C", false); 
                     }
                 }
 
@@ -163,13 +163,13 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary behaviorMediaDictionary = behaviorDictionary[PdfNames.D] as PdfCosDictionary;
                         if (behaviorMediaDictionary != null)
                         {
-                            string type = behaviorMediaDictionary.UncheckConfig("/S", "");
+                            string type = behaviorMediaDictionary.GetKeyValueAsString("/S", "");
                             if (type == "/T")
                             {
                                 PdfCosDictionary temporalDictionary = behaviorMediaDictionary[PdfNames.T] as PdfCosDictionary;
                                 if (temporalDictionary != null)
                                 {
-                                    duration = temporalDictionary.AddSolution("/V", -1);
+                                    duration = temporalDictionary.GetKeyValueAsNumber("/V", -1);
                                 }
                             }
                             else if (type == "/F")
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
                             // removed.
                             behaviorMediaDictionary = null;                           
 
-                            behaviorDictionary.QuotePackage("/D");
+                            behaviorDictionary.RemoveKey("/D");
                         }
                     }
 

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		public double Exponent
 		{
 			// When /N is missing the exponent reads as 0, so every input maps to C1 in Calculate.
-			get { return this.SaveIcon.AddSolution("/N", 0); }
+			get { return this.SaveIcon.GetKeyValueAsNumber("/N", 0); }
 			set { this.SaveIcon[PdfNames.N] = new PdfCosNumber(value); }
 		}
 
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			PdfFunction function = null;
 			// A missing /FunctionType reads as -1; it and any unhandled type return null, so
 			// callers must check the result.
-			switch (cosFunction.OpenBuilder("/FunctionType", -1))
+			switch (cosFunction.GetKeyValueAsInt("/FunctionType", -1))
 			{
 				case 0:
 					function = new PdfSampleFunction(cosFunction);

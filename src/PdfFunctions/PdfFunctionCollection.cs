@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     if (cosFunctionDictionary != null)
                     {
-                        cosFunction = cosFunctionDictionary.RegisterBuilder();
+                        cosFunction = cosFunctionDictionary.ToContainer();
                     }
                 }
 

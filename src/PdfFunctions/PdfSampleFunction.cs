@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return this.SaveIcon.OpenBuilder("/BitsPerSample", 0);
+				return this.SaveIcon.GetKeyValueAsInt("/BitsPerSample", 0);
 			}
 			set
 			{
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (PdfFunctionInterpolationMode)this.SaveIcon.OpenBuilder("/Order", 1);
+				return (PdfFunctionInterpolationMode)this.SaveIcon.GetKeyValueAsInt("/Order", 1);
 			}
 			set
 			{

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Portfolios {
             // Any Version value outside 1.0 to 1.7, or no value at all, is reported as Unknown.
             get {
                 PdfVersion retVal = PdfVersion.Unknown;
-                string ver = pdfFile.PdfCatalog.UncheckConfig("/Version", "");
+                string ver = pdfFile.PdfCatalog.GetKeyValueAsString("/Version", "");
                 switch (ver) {
                     case "/1.0":
                         retVal = PdfVersion.Version10;
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Portfolios {
                 pagesCos[PdfNames.Type] = PdfNames.Pages;
                 pdfFile.PdfCatalog[PdfNames.Pages] = pagesCos;
             }
-            if (pagesCos.OpenBuilder("/Count", 0) == 0) {
+            if (pagesCos.GetKeyValueAsInt("/Count", 0) == 0) {
                 pagesCos[PdfNames.Count] = new PdfCosNumber(1);
                 PdfCosArray kidsCos = new PdfCosArray();
                 pagesCos[PdfNames.Kids] = kidsCos;
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Portfolios {
                 collection = new PortfolioCollection(collectionCos);
                 // The startup file is stored by name under D. Items are matched by their name key,
                 // and the last match wins.
-                string docName = collection.CollectionDictionary.UncheckConfig("/D", "");
+                string docName = collection.CollectionDictionary.GetKeyValueAsString("/D", "");
                 if (docName != "") {
                     for (int ind = 0; ind < items.BatchBuildStream.Length; ind += 2) {
                         COSString file = items.BatchBuildStream[ind] as COSString;

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Portfolios {
                 PdfPortfolioAttributeDefinitionType retVal = PdfPortfolioAttributeDefinitionType.NoType;
                 // A missing Subtype gives NoType. An unknown name gives -1 from IndexOf, which is
                 // cast to the enum.
-                string subtype = entry.UncheckConfig("/Subtype", null);
+                string subtype = entry.GetKeyValueAsString("/Subtype", null);
                 if (subtype != null) {
                     retVal = (PdfPortfolioAttributeDefinitionType)Array.IndexOf(subtypeNames, subtype);
                 }
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Portfolios {
         /// </summary>
         public string Name {
             get {
-                return entry.UncheckConfig("/N", null);
+                return entry.GetKeyValueAsString("/N", null);
             }
             set {
                 // An empty name is rejected, with ArgumentNullException used for that case too.
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Portfolios {
         public int Order {
             get {
                 // A missing O entry reads as 0.
-                return entry.OpenBuilder("/O", 0);
+                return entry.GetKeyValueAsInt("/O", 0);
             }
             set {
                 entry[PdfNames.O] = new PdfCosNumber(value);
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Portfolios {
         public bool Visible {
             get {
                 // A missing V or E entry reads as true.
-                return entry.ChangeBookmark("/V", true);
+                return entry.GetKeyValueAsBool("/V", true);
             }
             set {
                 entry[PdfNames.V] = new PdfCosBoolean(value);
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Portfolios {
         /// </summary>
         public bool Editable {
             get {
-                return entry.ChangeBookmark("/E", true);
+                return entry.GetKeyValueAsBool("/E", true);
             }
             set {
                 entry[PdfNames.E] = new PdfCosBoolean(value);

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Portfolios
 					}
 					// Removal from the COS dictionary runs even when the map had no entry, so a
 					// key present only in the PDF is also dropped.
-					this._schemaDictionary.QuotePackage(key);
+					this._schemaDictionary.RemoveKey(key);
 				}
 			}
 		}

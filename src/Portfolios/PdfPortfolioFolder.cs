@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Portfolios
 			get
 			{
 				// Returns -1 when /ID is absent; GetMaxId relies on this as "no id".
-				return this._folderDictionary.OpenBuilder("/ID", -1);
+				return this._folderDictionary.GetKeyValueAsInt("/ID", -1);
 			}
 			set
 			{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return this._folderDictionary.UncheckConfig("/Name", "");
+				return this._folderDictionary.GetKeyValueAsString("/Name", "");
 			}
 			set
 			{
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return this._folderDictionary.UncheckConfig("/Desc", "");
+				return this._folderDictionary.GetKeyValueAsString("/Desc", "");
 			}
 			set
 			{
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				DateTime dt = DateTime.MinValue;
 				// An absent date reads as DateTime.MinValue rather than throwing.
-				string localDate = this._folderDictionary.UncheckConfig("/CreationDate", "");
+				string localDate = this._folderDictionary.GetKeyValueAsString("/CreationDate", "");
 				if (localDate != "")
 				{
 					dt = QueueOptions.ReduceTemplate(localDate);
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Portfolios
 			get
 			{
 				DateTime dt = DateTime.MinValue;
-				string localDate = this._folderDictionary.UncheckConfig("/ModDate", "");
+				string localDate = this._folderDictionary.GetKeyValueAsString("/ModDate", "");
 				if (localDate != "")
 				{
 					dt = QueueOptions.ReduceTemplate(localDate);

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Portfolios
 				else
 				{
 					// Null removes the entry instead of storing a null value.
-					this._attributesDictionary.QuotePackage(attributeKey);					
+					this._attributesDictionary.RemoveKey(attributeKey);					
 				}
 			}
 		}

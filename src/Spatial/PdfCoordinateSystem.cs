@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Spatial {
 		public int EPSG {
 			get {
 				// Returns 0 when no EPSG entry exists.
-				return cosCoodinateSystem.OpenBuilder("/EPSG", 0);
+				return cosCoodinateSystem.GetKeyValueAsInt("/EPSG", 0);
 			}
 			set {
 				cosCoodinateSystem[PdfNames.EPSG] = new PdfCosNumber(value);
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public string WellKnownText {
 			get {
-				return cosCoodinateSystem.UncheckConfig("/WKT", null);
+				return cosCoodinateSystem.GetKeyValueAsString("/WKT", null);
 			}
 			set {
 				if (value != null) {

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public string MeasureUnit {
 			get {
-				return cosNumberFormat.UncheckConfig("/U", null);
+				return cosNumberFormat.GetKeyValueAsString("/U", null);
 			}
 			set {
 				if (value == null) {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Spatial {
 		public double ConversionFactor {
 			get {
 				// Returns 0 when no conversion factor is stored.
-				return cosNumberFormat.AddSolution("/C", 0);
+				return cosNumberFormat.GetKeyValueAsNumber("/C", 0);
 			}
 			set {
 				cosNumberFormat[PdfNames.C] = new PdfCosNumber(value);
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Spatial {
 				PdfFractionDisplay fractionDisplay = PdfFractionDisplay.Decimal;
 				// A missing /F entry reads as /D, so Decimal is the default; unknown names also
 				// give Decimal.
-				string fractionN = cosNumberFormat.UncheckConfig("/F", "/D");
+				string fractionN = cosNumberFormat.GetKeyValueAsString("/F", "/D");
 				switch (fractionN) {
 					case "/F": {
 							fractionDisplay = PdfFractionDisplay.Fraction;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Spatial {
 		/// </summary>
 		public int Precision {
 			get {
-				return cosNumberFormat.OpenBuilder("/D", -1);
+				return cosNumberFormat.GetKeyValueAsInt("/D", -1);
 			}
 			set {
 				//restrictions based on real implementation
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public int Denominator {
 			get {
-				return cosNumberFormat.OpenBuilder("/D", -1);
+				return cosNumberFormat.GetKeyValueAsInt("/D", -1);
 			}
 			set {
 				//restrictions based on real implementation
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public bool ReduceFraction {
 			get {
-				return cosNumberFormat.ChangeBookmark("/FD", false);
+				return cosNumberFormat.GetKeyValueAsBool("/FD", false);
 			}
 			set {
 				cosNumberFormat[PdfNames.FD] = value ? PdfCosBoolean.True : PdfCosBoolean.False;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public string ThousandsSeparator {
 			get {
-				return cosNumberFormat.UncheckConfig("/RT", null);
+				return cosNumberFormat.GetKeyValueAsString("/RT", null);
 			}
 			set {
 				if (value != null) {
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public string DecimalSeparator {
 			get {
-				return cosNumberFormat.UncheckConfig("/RD", null);
+				return cosNumberFormat.GetKeyValueAsString("/RD", null);
 			}
 			set {
 				if (value != null) {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public string Prefix {
 			get {
-				return cosNumberFormat.UncheckConfig("/PS", null);
+				return cosNumberFormat.GetKeyValueAsString("/PS", null);
 			}
 			set {
 				if (value != null) {
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Spatial {
 
 		public string Suffix {
 			get {
-				return cosNumberFormat.UncheckConfig("/SS", null);
+				return cosNumberFormat.GetKeyValueAsString("/SS", null);
 			}
 			set {
 				if (value != null) {
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Spatial {
 		public bool DisplayMeasureUnitAsPrefix {
 			get {
 				// /O is the name /P (prefix) or /S (suffix, the default).
-				return cosNumberFormat.UncheckConfig("/O", "/S") == "/P";
+				return cosNumberFormat.GetKeyValueAsString("/O", "/S") == "/P";
 			}
 			set {
 				cosNumberFormat[PdfNames.O] = value ? PdfNames.P : PdfNames.S;

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Spatial
             get
             {
                 // Returns null when the ratio is absent.
-                return cosMeasure.UncheckConfig("/R", null);
+                return cosMeasure.GetKeyValueAsString("/R", null);
             }
             set
             {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Spatial
             get
             {
                 // Reads as 0 when the key is absent.
-                return cosMeasure.AddSolution("/CXY", 0d);
+                return cosMeasure.GetKeyValueAsNumber("/CXY", 0d);
             }
             set
             {

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return _cosViewport.UncheckConfig("/Name", null);
+                return _cosViewport.GetKeyValueAsString("/Name", null);
             }
             set
             {

@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Standards
 
 			if (openAction != null)
 			{
-				string actionType = openAction.UncheckConfig("/S", "");
+				string actionType = openAction.GetKeyValueAsString("/S", "");
 				if (IsActionTypeUnsupported(actionType))
 				{
 					m_aggregatedExceptions.Add(new PdfAException(PdfAError.DocumentOpenActionTypeIsNotAllowed,
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Standards
 
 			if (acroForm != null)
 			{
-				if (acroForm.ChangeBookmark("/NeedAppearances", false))
+				if (acroForm.GetKeyValueAsBool("/NeedAppearances", false))
 				{
 					m_aggregatedExceptions.Add(new PdfAException(PdfAError.DocumentAcroFormNeedAppearancesKeyIsNotAllowed,
 					                                             $"Document: The /NeedAppearances key in document's AcroForm cannot be set to true in a {formatName} document."));
@@ -257,13 +257,13 @@ namespace Mivoza.Pdf.Standards
 					{
 						// Only output intents of subtype /GTS_PDFA1 are looked at; intents of
 						// other subtypes never set a profile flag.
-						if (outputIntentDictionary.UncheckConfig("/S", "") == "/GTS_PDFA1")
+						if (outputIntentDictionary.GetKeyValueAsString("/S", "") == "/GTS_PDFA1")
 						{
 							PdfCosStream outputProfile = outputIntentDictionary[PdfNames.DestOutputProfile] as PdfCosStream;
 							if (outputProfile != null)
 							{
 								// A missing /N reads as 0, which sets neither flag.
-								int profileComponentsCount = outputProfile.OpenBuilder("/N", 0);
+								int profileComponentsCount = outputProfile.GetKeyValueAsInt("/N", 0);
 
 								if (profileComponentsCount == 3)
 								{
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Standards
 		{
 			// A missing or non-array /Annots yields null, and then the page has no annotation
 			// checks.
-			PdfCosArray annotationsArray = page.AllocateGroup("/Annots", null);
+			PdfCosArray annotationsArray = page.GetKeyValueAsArray("/Annots", null);
 
 			if (annotationsArray != null)
 			{
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Standards
 				{
 					PdfCosDictionary annotationDictionary = annotationsArray[i] as PdfCosDictionary;
 
-					string annotationSubtype = annotationDictionary.UncheckConfig("/Subtype", "");
+					string annotationSubtype = annotationDictionary.GetKeyValueAsString("/Subtype", "");
 
 					// Every annotation gets the general checks. Widgets also get the form field
 					// checks below.
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Standards
 		private void ValidateAnnotation(PdfCosDictionary annotation, int pageIndex, int annotationIndex, bool checkTrueTypeEmbedding,
 		                                PdfAFormat format, string formatName)
 		{
-			string annotationSubtype = annotation.UncheckConfig("/Subtype", "");
+			string annotationSubtype = annotation.GetKeyValueAsString("/Subtype", "");
 
 			// Any subtype outside this list is rejected, and that includes an annotation with no
 			// /Subtype at all, which reads as an empty string.
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Standards
 
 			if (actionDictionary != null)
 			{
-				fileExt = actionDictionary.UncheckConfig("/S", "");
+				fileExt = actionDictionary.GetKeyValueAsString("/S", "");
 
 				if (IsActionTypeUnsupported(fileExt))
 				{
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Standards
 			if (format == PdfAFormat.PdfA1b)
 			{
 				// A missing /CA counts as 1, fully opaque, so it passes.
-				if (annotation.AddSolution("/CA", 1d) < 1)
+				if (annotation.GetKeyValueAsNumber("/CA", 1d) < 1)
 				{
 					m_aggregatedExceptions.Add(new PdfAException(PdfAError.AnnotationOpacityIsNotAllowed,
 					                                             $"Page {pageIndex} Annotation {annotationIndex}: Annotation opacity cannot be less than 1 in a {formatName} document."));
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Standards
 			}
 			else 
 			{
-				int flags = annotation.OpenBuilder("/F", 0);
+				int flags = annotation.GetKeyValueAsInt("/F", 0);
 
 				// Bit 1 is Invisible and bit 2 is Hidden; either one is an error. Bit 3, Print,
 				// must be set. For example, /F 4 passes, while /F 6 fails as hidden.
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Standards
 					ValidateXObjectTransparency(xObject, location + " " + xObjectKey, formatName);
 				}
 
-				string xObjectSubtype = xObject.UncheckConfig("/Subtype", "");
+				string xObjectSubtype = xObject.GetKeyValueAsString("/Subtype", "");
 
 				if (xObjectSubtype == "/Image")
 				{
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Standards
 		private void ValidateXObjectTransparency(PdfCosStream xObject, string location, string formatName)
 		{
 			// A missing /SMask reads as /None, so only a present, non-/None value is reported.
-			if (xObject.UncheckConfig("/SMask", "/None") != "/None")
+			if (xObject.GetKeyValueAsString("/SMask", "/None") != "/None")
 			{
 				m_aggregatedExceptions.Add(new PdfAException(PdfAError.XObjectSoftMaskIsNotAllowed,
 				                                             $"{location} XObject Resource: XObject softmask is not allowed in a {formatName} document."));
@@ -783,7 +783,7 @@ namespace Mivoza.Pdf.Standards
 
 			if (groupDictionary != null)
 			{
-				if (groupDictionary.UncheckConfig("/S", "") == "/Transparency")
+				if (groupDictionary.GetKeyValueAsString("/S", "") == "/Transparency")
 				{
 					m_aggregatedExceptions.Add(new PdfAException(PdfAError.XObjectTransparencyGroupIsNotAllowed,
 					                                             $"{location} XObject Resource: XObject transparency group is not allowed in a {formatName} document."));
@@ -805,7 +805,7 @@ namespace Mivoza.Pdf.Standards
 				                                             $"{location} XObject Resource: /OPI key in image XObject is not allowed in a {formatName} document."));
 			}
 
-			if (image.ChangeBookmark("/Interpolate", false))
+			if (image.GetKeyValueAsBool("/Interpolate", false))
 			{
 				m_aggregatedExceptions.Add(new PdfAException(PdfAError.ImageInterpolateKeyIsNotAllowed,
 				                                             $"{location} XObject Resource: /Interpolate key in image XObject is not allowed in a {formatName} document."));
@@ -813,7 +813,7 @@ namespace Mivoza.Pdf.Standards
 
 			// A missing /Intent counts as /RelativeColorimetric, which is one of the four allowed
 			// values.
-			string intent = image.UncheckConfig("/Intent", "/RelativeColorimetric");
+			string intent = image.GetKeyValueAsString("/Intent", "/RelativeColorimetric");
 
 			if (intent != "/RelativeColorimetric" &&
 				intent != "/AbsoluteColorimetric" &&
@@ -901,7 +901,7 @@ namespace Mivoza.Pdf.Standards
 
 			// The subtype is read from the descendant font when the code above replaced the font
 			// variable.
-			string fontSubtype = font.UncheckConfig("/Subtype", "");
+			string fontSubtype = font.GetKeyValueAsString("/Subtype", "");
 
 			if (fontSubtype == "/Type1" && !fontFile3IsPresent && !fontFileIsPresent)
 			{
@@ -947,13 +947,13 @@ namespace Mivoza.Pdf.Standards
 
 			// A /TR2 of /Default is allowed; any other value, or a missing key read as /Default,
 			// is handled accordingly.
-			if (extGState.UncheckConfig("/TR2", "/Default") != "/Default")
+			if (extGState.GetKeyValueAsString("/TR2", "/Default") != "/Default")
 			{
 				m_aggregatedExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateTR2KeyIsNotAllowed,
 				                                             $"{location} Extended Graphic State Resource: /TR2 key with a value other than \"Default\" is not allowed in an extended graphic state in a {formatName} document."));
 			}
 
-			string intentValue = extGState.UncheckConfig("/RI", "/RelativeColorimetric");
+			string intentValue = extGState.GetKeyValueAsString("/RI", "/RelativeColorimetric");
 
 			if (intentValue != "/RelativeColorimetric" &&
 				intentValue != "/AbsoluteColorimetric" &&
@@ -968,13 +968,13 @@ namespace Mivoza.Pdf.Standards
 			// be exactly 1; missing keys count as 1.
 			if (format == PdfAFormat.PdfA1b)
 			{
-				if (extGState.UncheckConfig("/SMask", "/None") != "/None")
+				if (extGState.GetKeyValueAsString("/SMask", "/None") != "/None")
 				{
 					m_aggregatedExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateSoftMaskIsNotAllowed,
 					                                             $"{location} Extended Graphic State Resource: Softmask is not allowed in an extended graphic state in a {formatName} document."));
 				}
 
-				string blendMode = extGState.UncheckConfig("/BM", "/Normal");
+				string blendMode = extGState.GetKeyValueAsString("/BM", "/Normal");
 
 				if (blendMode != "/Normal" && blendMode != "/Compatible")
 				{
@@ -982,7 +982,7 @@ namespace Mivoza.Pdf.Standards
 					                                             $"{location} Extended Graphic State Resource: Blend mode \"{blendMode}\" is not allowed in an extended graphic state in a {formatName} document."));
 				}
 
-				double strokeAlpha = extGState.AddSolution("/CA", 1d);
+				double strokeAlpha = extGState.GetKeyValueAsNumber("/CA", 1d);
 
 				if (strokeAlpha < 1 || strokeAlpha > 1)
 				{
@@ -991,7 +991,7 @@ namespace Mivoza.Pdf.Standards
 				}
 
 				// The variable is reused here for the fill alpha, /ca.
-				strokeAlpha = extGState.AddSolution("/ca", 1d);
+				strokeAlpha = extGState.GetKeyValueAsNumber("/ca", 1d);
 
 				if (strokeAlpha < 1 || strokeAlpha > 1)
 				{
@@ -1013,7 +1013,7 @@ namespace Mivoza.Pdf.Standards
 
 			foreach (string colorSpaceResourceKey in colorSpaces.Keys)
 			{
-				PdfCosArray colorSpaceArray = colorSpaces.AllocateGroup(colorSpaceResourceKey, null);
+				PdfCosArray colorSpaceArray = colorSpaces.GetKeyValueAsArray(colorSpaceResourceKey, null);
 
 				if (colorSpaceArray != null)
 				{
@@ -1094,7 +1094,7 @@ namespace Mivoza.Pdf.Standards
 				// A missing /PatternType counts as 1, a tiling pattern, and its resources are
 				// checked the same way a page's are. Type 2, a shading pattern, has its ExtGState
 				// and shading checked instead. Other values are skipped.
-				int patternType = patternResourceDictionary.OpenBuilder("/PatternType", 1);
+				int patternType = patternResourceDictionary.GetKeyValueAsInt("/PatternType", 1);
 
 				switch (patternType)
 				{

@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Transforms
 					// temporary stream so the shared image conversion can run on them.
 					if (colorSpace.Type != PdfColorSpaceType.Gray && op.ImageData != null)
 					{
-						PdfCosStream imageStream = new PdfCosStream(op.ImageDictionary.CleanBookmark);
+						PdfCosStream imageStream = new PdfCosStream(op.ImageDictionary.BackingDictionary);
 						imageStream.InternalStream = new PdfBlockStream();
 						imageStream.InternalStream.Write(op.ImageData, 0, op.ImageData.Length);
 

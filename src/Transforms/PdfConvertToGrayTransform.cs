@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Transforms
                         // content stream.
                         if (beginImageDataOperator.ImageData != null)
                         {
-                            PdfCosStream imageStream = new PdfCosStream(beginImageDataOperator.ImageDictionary.CleanBookmark);
+                            PdfCosStream imageStream = new PdfCosStream(beginImageDataOperator.ImageDictionary.BackingDictionary);
                             imageStream.InternalStream = new PdfBlockStream();
                             imageStream.InternalStream.Write(beginImageDataOperator.ImageData, 0, beginImageDataOperator.ImageData.Length);
 

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Utilities
             // The combined name trees replace the first file's Names entry only when at least one
             // tree has content.
             PdfCosDictionary names = BuildNamesDictionary();
-            if (names.CleanBookmark.Count > 0)
+            if (names.BackingDictionary.Count > 0)
             {
                 mainFile.PdfCatalog[PdfNames.Names] = names;
             }
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Utilities
                 newPages[PdfNames.Type] = PdfNames.Pages;
                 // The new root starts with the first file's page count. A missing Count is read as
                 // 0.
-                newPages[PdfNames.Count] = new PdfCosNumber(pages.OpenBuilder(PdfNames.Count, 0));
+                newPages[PdfNames.Count] = new PdfCosNumber(pages.GetKeyValueAsInt(PdfNames.Count, 0));
 
                 PdfCosArray kids = new PdfCosArray();
                 kids.Add(pages);
@@ -209,8 +209,8 @@ namespace Mivoza.Pdf.Utilities
 
             // Each root's Count covers all pages beneath it, so the new total is the sum. For
             // example, 3 pages plus 5 pages gives 8. Missing counts are read as 0.
-            int pageCount1 = pages1.OpenBuilder(PdfNames.Count, 0);
-            int pageCount2 = pages2.OpenBuilder(PdfNames.Count, 0);
+            int pageCount1 = pages1.GetKeyValueAsInt(PdfNames.Count, 0);
+            int pageCount2 = pages2.GetKeyValueAsInt(PdfNames.Count, 0);
 
             pageCount1 += pageCount2;
 
@@ -246,8 +246,8 @@ namespace Mivoza.Pdf.Utilities
                 if (firstOutline2 != null)
                 {
                     // Top-level Count values are added together. For example, 4 and 2 give 6.
-                    int c1 = outline1.OpenBuilder(PdfNames.Count, 0);
-                    int c2 = outline2.OpenBuilder(PdfNames.Count, 0);
+                    int c1 = outline1.GetKeyValueAsInt(PdfNames.Count, 0);
+                    int c2 = outline2.GetKeyValueAsInt(PdfNames.Count, 0);
 
                     c1 += c2;
                     outline1[PdfNames.Count] = new PdfCosNumber(c1);

@@ -98,8 +98,8 @@ namespace Mivoza.Pdf.Core.Cos
 					// dictionary does not mark the array that refers to it.
 					if (dictionary != null && dictionary.Type == PdfCosObjectType.Dictionary)
 					{
-						if (dictionary.JoinCommand)
-							return dictionary.JoinCommand;
+						if (dictionary.IsModified)
+							return dictionary.IsModified;
 					}
 					else
 					{
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				PdfCosDictionary dictionary = this.items[i] as PdfCosDictionary;
 				if (dictionary != null)
-					dictionary.RemoveReference(value, message);
+					dictionary.SetModifiedRecursively(value, message);
 				else
 				{
 					PdfCosArray array = this.items[i] as PdfCosArray;

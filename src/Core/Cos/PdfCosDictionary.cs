@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Core.Cos
 				throw new ArgumentException("Dictionary key must start with /.");
 		}
 
-		internal byte[] OrderDatabase(string key, byte[] defaultValue)
+		internal byte[] GetKeyValueAsBytes(string key, byte[] defaultValue)
 		{
 			PdfCosString cosString = this[key] as PdfCosString;
 			if (cosString != null)
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		internal PdfCosArray AllocateGroup(string key, PdfCosArray defaultValue)
+		internal PdfCosArray GetKeyValueAsArray(string key, PdfCosArray defaultValue)
 		{
 			PdfCosArray cosArray = this[key] as PdfCosArray;
 			if(cosArray != null)
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		internal PdfCosDictionaryContainer ResolveToolbar(string key, PdfCosDictionaryContainer defaultValue)
+		internal PdfCosDictionaryContainer GetKeyValueAsDictionary(string key, PdfCosDictionaryContainer defaultValue)
 		{
 			PdfCosDictionaryContainer dictionary = this[key] as PdfCosDictionaryContainer;
 			if (dictionary != null)
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		internal double AddSolution(string key, double defaultValue)
+		internal double GetKeyValueAsNumber(string key, double defaultValue)
 		{
 			PdfCosNumber cosNumber = this[key] as PdfCosNumber;
 			if (cosNumber != null)
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		internal int OpenBuilder(string key, int defaultValue)
+		internal int GetKeyValueAsInt(string key, int defaultValue)
 		{
 			PdfCosNumber cosNumber = this[key] as PdfCosNumber;
 			if (cosNumber != null)
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 		
-		internal int OpenBuilder(PdfCosName key, int defaultValue)
+		internal int GetKeyValueAsInt(PdfCosName key, int defaultValue)
 		{
 			PdfCosNumber cosNumber = this[key] as PdfCosNumber;
 			if (cosNumber != null)
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		internal string UncheckConfig(string key, string defaultValue)
+		internal string GetKeyValueAsString(string key, string defaultValue)
 		{
 			PdfCosObject value = this[key];
 			if(value != null)
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return defaultValue;
 		}
 
-		internal bool ChangeBookmark(string key, bool defaultValue)
+		internal bool GetKeyValueAsBool(string key, bool defaultValue)
 		{
 			PdfCosBoolean cosBoolean = this[key] as PdfCosBoolean;
 			if (cosBoolean != null)
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Removes element with the specified key from the dictionary.
 		/// </summary>
 		/// <param name="key">The key of the element to remove.</param>
-		internal void QuotePackage(string key)
+		internal void RemoveKey(string key)
 		{
 			this.ValidateKey(key);
 			PdfCosName cosName = PdfNames.GetMatchingName(key);
@@ -220,13 +220,13 @@ namespace Mivoza.Pdf.Core.Cos
 			this.isModified = true;
 		}
 
-		internal PdfCosDictionaryContainer RegisterBuilder()
+		internal PdfCosDictionaryContainer ToContainer()
 		{
 			// The new container shares this dictionary's items, so changes to either show in both.
 			return new PdfCosDictionaryContainer(this.items);
 		}
 
-		internal PdfCosStream GenerateLine()
+		internal PdfCosStream ToStream()
 		{
 			return new PdfCosStream(this.items);
 		}
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Gets boolean value indicating that object or any of its nested objects was modified.
 		/// </summary>
-		internal bool JoinCommand
+		internal bool IsModified
 		{
 			get
 			{
@@ -248,8 +248,8 @@ namespace Mivoza.Pdf.Core.Cos
 					// their own save check.
 					if (dictionary != null && dictionary.Type == PdfCosObjectType.Dictionary)
 					{
-						if (dictionary.JoinCommand)
-							return dictionary.JoinCommand;
+						if (dictionary.IsModified)
+							return dictionary.IsModified;
 					}
 					else
 					{
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// The live backing dictionary, not a copy.
 		/// </summary>
-		internal Dictionary<PdfCosName, PdfCosObject> CleanBookmark
+		internal Dictionary<PdfCosName, PdfCosObject> BackingDictionary
 		{
 			get { return this.items; }
 		}
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return builder.ToString();
 		}
 
-		internal void RemoveReference(bool value, int message)
+		internal void SetModifiedRecursively(bool value, int message)
 		{
 			if (this.lastUpdateId == message)
 				return;
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
 				PdfCosDictionary dictionary = pair.Value as PdfCosDictionary;
 				if (dictionary != null)
-					dictionary.RemoveReference(value, message);
+					dictionary.SetModifiedRecursively(value, message);
 				else
 				{
 					PdfCosArray array = pair.Value as PdfCosArray;
@@ -382,17 +382,17 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
-			this.RebuildSelection(saveContext, objectNumber);
+			this.WriteDictionary(saveContext, objectNumber);
 		}
 
-		internal void RebuildSelection(XmlFileResolver docSource, long objectNumber)
+		internal void WriteDictionary(XmlFileResolver docSource, long objectNumber)
 		{
 			FileHelper.BatchBuildStream(docSource.PrintBitmap, "<<");
-			DeploySelection(docSource, objectNumber);
+			WriteEntries(docSource, objectNumber);
 			FileHelper.BatchBuildStream(docSource.PrintBitmap, ">>");
 		}
 
-		internal void DeploySelection(XmlFileResolver docSource, long objectNumber)
+		internal void WriteEntries(XmlFileResolver docSource, long objectNumber)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in this.items)
 			{

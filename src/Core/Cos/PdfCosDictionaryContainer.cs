@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// Copying keys through the indexer marks the container modified, so the flag is
 			// cleared afterwards.
-			this.JoinCommand = false;
+			this.IsModified = false;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void ClearContent()
 		{
-			this.CleanBookmark.Clear();
+			this.BackingDictionary.Clear();
 		}
 
 		internal virtual long ChangeEmulator(XmlFileResolver saveContext, long objectNumber)
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// When CloneAssistant is set, only modified objects are written; otherwise every
 			// object is. In both cases each object is written at most once per pass.
-			if (this.JoinCommand == true || saveContext.CloneAssistant == false)
+			if (this.IsModified == true || saveContext.CloneAssistant == false)
 				if (this.saveContextID != saveContext.ReplaceDeployment)
 					this.WriteNoCheck(saveContext, objectNumber);
 		}

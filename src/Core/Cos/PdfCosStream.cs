@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Writing is skipped when the context was already saved with this object, which
             // prevents the same stream being emitted twice in one save.
-            if (JoinCommand || !saveContext.CloneAssistant)
+            if (IsModified || !saveContext.CloneAssistant)
             {
                 if (saveContext.ReplaceDeployment != this.saveContextID)
                 {
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Core.Cos
                 // remains after an earlier read.
                 dataStream.Position = 0;
                 // With EncryptMetadata false the XMP stream (/Type /Metadata) is written unencrypted.
-                if (!(saveContext.ReduceContext is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && UncheckConfig("/Type", "") == "/Metadata"))
+                if (!(saveContext.ReduceContext is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && GetKeyValueAsString("/Type", "") == "/Metadata"))
                     dataStream = saveContext.ReduceContext.DisableQueue(dataStream, (int)this.ReducePciture, 0) as PdfStream;
 
                 // Length is set from the processed stream because that data, not the stored data,
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Core.Cos
             saveContext.AllocateStream[this.ReducePciture] = saveContext.PrintBitmap.Position;
             FileHelper.DeployIcon(saveContext.PrintBitmap, new long[] { this.ReducePciture });
             saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
-            this.RebuildSelection(saveContext, this.ReducePciture);
+            this.WriteDictionary(saveContext, this.ReducePciture);
             // The stream keyword block and data are written only when there is data; otherwise
             // only the dictionary and closing bytes follow.
             if (dataStream != null)

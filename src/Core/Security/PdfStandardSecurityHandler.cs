@@ -747,12 +747,12 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
 
     internal static PdfStandardSecurityHandler BuildStore(PdfCosDictionaryContainer encryptDictionary, byte[] fileID, string password, out byte[] userValue, out byte[] ownerValue, out byte[] userEncryptionKey, out byte[] ownerEncryptionKey, out byte[] permissionsValue)
     {
-        if (encryptDictionary.UncheckConfig("/Filter", "") != "/Standard")
+        if (encryptDictionary.GetKeyValueAsString("/Filter", "") != "/Standard")
         {
             throw new Mivoza.Pdf.Core.Exceptions.PdfEncryptionException("Unknown encryption filter.");
         }
-        int version = encryptDictionary.OpenBuilder("/V", -1);
-        int revision = encryptDictionary.OpenBuilder("/R", -1);
+        int version = encryptDictionary.GetKeyValueAsInt("/V", -1);
+        int revision = encryptDictionary.GetKeyValueAsInt("/R", -1);
         if (version != 1 || revision != 2)
         {
             if (version != 1 || revision != 3)
@@ -775,24 +775,24 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
                 }
             }
         }
-        long permissions = (long)encryptDictionary.AddSolution("/P", -1d);
-        int length = encryptDictionary.OpenBuilder("/Length", -1);
-        userValue = encryptDictionary.OrderDatabase("/U", null);
+        long permissions = (long)encryptDictionary.GetKeyValueAsNumber("/P", -1d);
+        int length = encryptDictionary.GetKeyValueAsInt("/Length", -1);
+        userValue = encryptDictionary.GetKeyValueAsBytes("/U", null);
         if (userValue == null)
         {
             throw new Mivoza.Pdf.Core.Exceptions.PdfEncryptionException("/U key is mising.");
         }
-        ownerValue = encryptDictionary.OrderDatabase("/O", null);
-        userEncryptionKey = encryptDictionary.OrderDatabase("/UE", null);
-        ownerEncryptionKey = encryptDictionary.OrderDatabase("/OE", null);
-        permissionsValue = encryptDictionary.OrderDatabase("/Perms", null);
+        ownerValue = encryptDictionary.GetKeyValueAsBytes("/O", null);
+        userEncryptionKey = encryptDictionary.GetKeyValueAsBytes("/UE", null);
+        ownerEncryptionKey = encryptDictionary.GetKeyValueAsBytes("/OE", null);
+        permissionsValue = encryptDictionary.GetKeyValueAsBytes("/Perms", null);
         PdfStandardSecurityHandler pdfStandardSecurityHandler = null;
         if ((version == 4 && revision == 4) || (version == 5 && revision == 6) || (version == 5 && revision == 5))
         {
-            string streamFilterName = encryptDictionary.UncheckConfig("/StmF", "");
+            string streamFilterName = encryptDictionary.GetKeyValueAsString("/StmF", "");
             if (encryptDictionary[PdfNames.CF] is PdfCosDictionary cryptFilters && cryptFilters[streamFilterName] is PdfCosDictionary streamFilter)
             {
-                switch (streamFilter.UncheckConfig("/CFM", ""))
+                switch (streamFilter.GetKeyValueAsString("/CFM", ""))
                 {
                     case "/AESV3":
                     case "/AESV2":
@@ -811,7 +811,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             {
                 throw new Mivoza.Pdf.Core.Exceptions.PdfEncryptionException("Unknown encryption filter.");
             }
-            pdfStandardSecurityHandler.EncryptMetadata = encryptDictionary.ChangeBookmark("/EncryptMetadata", true);
+            pdfStandardSecurityHandler.EncryptMetadata = encryptDictionary.GetKeyValueAsBool("/EncryptMetadata", true);
         }
         else
         {

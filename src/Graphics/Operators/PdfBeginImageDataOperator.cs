@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                 var fileResolver = new XmlFileResolver(0, contentStream, new ContextProvider(), false);
 
-                foreach (var parameter in _cosDictionary.CleanBookmark)
+                foreach (var parameter in _cosDictionary.BackingDictionary)
                 {
                     FileHelper.BatchBuildStream(contentStream, parameter.Key.Value);
                     contentStream.WriteByte((byte)0x20);

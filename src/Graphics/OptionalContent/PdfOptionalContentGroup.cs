@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         public string Name
         {
             // Reads the /Name entry and returns null when it is absent.
-            get { return _cosOptionalContentGroup.UncheckConfig("/Name", null); }
+            get { return _cosOptionalContentGroup.GetKeyValueAsString("/Name", null); }
             set
             {
                 // Empty names are rejected as well as null ones, because a group needs a visible
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     var pdfView = pdfUsage[PdfNames.View] as PdfCosDictionary;
                     if (pdfView != null)
                     {
-                        var viewState = pdfView.UncheckConfig("/ViewState", "");
+                        var viewState = pdfView.GetKeyValueAsString("/ViewState", "");
 
                         if (viewState == "/ON")
                         {
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     var pdfPrint = pdfUsage[PdfNames.Print] as PdfCosDictionary;
                     if (pdfPrint != null)
                     {
-                        var printState = pdfPrint.UncheckConfig("/PrintState", "");
+                        var printState = pdfPrint.GetKeyValueAsString("/PrintState", "");
 
                         if (printState == "/ON")
                         {
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     var pdfPrint = pdfUsage[PdfNames.Export] as PdfCosDictionary;
                     if (pdfPrint != null)
                     {
-                        var printState = pdfPrint.UncheckConfig("/ExportState", "");
+                        var printState = pdfPrint.GetKeyValueAsString("/ExportState", "");
 
                         if (printState == "/ON")
                         {
