@@ -186,7 +186,7 @@ namespace Mivoza.Pdf
                 {
                     if (colorArray.Length == 3)
                     {
-                        double[] colorComponents = colorArray.HideTemplate();
+                        double[] colorComponents = colorArray.ToDoubleArray();
                         // Components 0..1 are scaled to bytes and rounded, for example 0.5 gives
                         // 128. An array that is missing or not three long reads as black.
                         return new PdfRgbColor((byte)(255 * colorComponents[0] + 0.5), (byte)(255 * colorComponents[1] + 0.5), (byte)(255 * colorComponents[2] + 0.5));

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf
 				// Stopping at Length - 1 ignores an odd trailing key that has no value.
 				for(int j = 0; j < nums.Length - 1; j = j + 2)
 				{
-					int pageNumber = nums.BuildStore(j);
+					int pageNumber = nums.GetElementAsInt(j);
 					PdfPageLabelingRange range = new PdfPageLabelingRange(nums[j + 1] as PdfCosDictionary);
 					range.DocumentPageNumber = pageNumber;
 					base.InsertItem(Count, range);

@@ -307,7 +307,7 @@ namespace Mivoza.Pdf
 				var pageRangeBase = _cosDictionary[PdfNames.PrintPageRange] as PdfCosArray;
 				if (pageRangeBase != null)
 				{
-					pageRange = pageRangeBase.AddAssembly();
+					pageRange = pageRangeBase.ToIntArray();
 				}
 
 				return pageRange;

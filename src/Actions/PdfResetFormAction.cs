@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
 
 				for (int i = 0; i < reFields.Length; i++)
 				{
-					cosField = reFields.ResolveComponent(i) as PdfCosString;
+					cosField = reFields.GetElement(i) as PdfCosString;
 
 					if (cosField != null)
 					{

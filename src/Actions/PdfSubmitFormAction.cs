@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Actions
 
 				for (int i = 0; i < subFields.Length; i++)
 				{
-					cosField = subFields.ResolveComponent(i) as PdfCosString;
+					cosField = subFields.GetElement(i) as PdfCosString;
 
 					if (cosField != null)
 					{

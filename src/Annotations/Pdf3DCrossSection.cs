@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
       {
         double[] numArray = null;
         if (BatchBuildStream[PdfNames.C] is PdfCosArray pdfCosArray)
-          numArray = pdfCosArray.HideTemplate();
+          numArray = pdfCosArray.ToDoubleArray();
         return numArray;
       }
       set
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
           objArray = new object[pdfCosArray.Length];
           for (var index = 0; index < objArray.Length; ++index)
           {
-            if (pdfCosArray.ResolveComponent(index) is PdfCosNull)
+            if (pdfCosArray.GetElement(index) is PdfCosNull)
               objArray[index] = null;
             else
               objArray[index] = pdfCosArray.GetElementAsNumber(index);

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
       {
         double[] numArray = null;
         if (BatchBuildStream[PdfNames.M] is PdfCosArray pdfCosArray)
-          numArray = pdfCosArray.HideTemplate();
+          numArray = pdfCosArray.ToDoubleArray();
         return numArray;
       }
       set

@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
                 var cameraToWorldMatrixArray = dictionary[PdfNames.C2W] as PdfCosArray;
                 if (cameraToWorldMatrixArray != null)
                 {
-                    result = cameraToWorldMatrixArray.HideTemplate();
+                    result = cameraToWorldMatrixArray.ToDoubleArray();
                 }
 
                 return result;

@@ -963,7 +963,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // The bounding box is transformed by the form's own Matrix before scaling,
                         // so a rotated appearance still fills the rectangle.
-                        matrix = matrixArray.HideTemplate();                           
+                        matrix = matrixArray.ToDoubleArray();                           
                         appearanceMatrix = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
                     }
 
@@ -976,7 +976,7 @@ namespace Mivoza.Pdf.Annotations
                         appearanceStream[PdfNames.BBox] = bboxArray;
                     }
 
-                    double[] bbox = bboxArray.HideTemplate();
+                    double[] bbox = bboxArray.ToDoubleArray();
                     bbox = appearanceMatrix.TransformRectangle(bbox[0], bbox[1], bbox[2], bbox[3]);
                     // Scale maps the transformed box onto the rectangle. For example, a box of
                     // 0,0,200,100 drawn into a rectangle at 10,20 sized 100x50 gives a scale of

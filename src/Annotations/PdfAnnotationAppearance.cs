@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
 
             set
             {
-                double[] bboxArray = (this.ContentStreamContainer[PdfNames.BBox] as PdfCosArray).HideTemplate();
+                double[] bboxArray = (this.ContentStreamContainer[PdfNames.BBox] as PdfCosArray).ToDoubleArray();
                 double[] matrix = null;
 
                 switch (value)

@@ -51,7 +51,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
         var array = this.DeleteActivity[PdfNames.IC] as PdfCosArray;
         if (array != null)
         {
-          double[] values = array.HideTemplate();
+          double[] values = array.ToDoubleArray();
           // Only 1, 3 or 4 components map to Gray, RGB or CMYK. Any other count yields null.
           switch (values.Length)
           {
@@ -111,7 +111,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
         var array = this.DeleteActivity[PdfNames.C] as PdfCosArray;
         if (array != null)
         {
-          double[] values = array.HideTemplate();
+          double[] values = array.ToDoubleArray();
           switch (values.Length)
           {
             case 1:

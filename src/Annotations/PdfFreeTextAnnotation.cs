@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
 				if (cArray != null)
 				{
 					// An array of any length other than 1, 3 or 4 gives a null colour.
-					double[] cArr = cArray.HideTemplate();
+					double[] cArr = cArray.ToDoubleArray();
 					switch (cArr.Length)
 					{
 						case 1:
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Annotations
 					PdfCosArray cArray = bsDict[PdfNames.BC] as PdfCosArray;
 					if (cArray != null)
 					{
-						double[] cArr = cArray.HideTemplate();
+						double[] cArr = cArray.ToDoubleArray();
 						switch (cArr.Length)
 						{
 							case 1:

@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray c = this.DeleteActivity[PdfNames.C] as PdfCosArray;
                 if (c != null)
                 {
-                    double[] color = c.HideTemplate();
+                    double[] color = c.ToDoubleArray();
                     // A colour array of any other length, such as an empty one, gives a null
                     // colour.
                     switch (color.Length)
@@ -417,7 +417,7 @@ override void OpenBuilder()
                         {
                             if (line.Length > 0)
                             {
-                                double[] realValues = line.HideTemplate();
+                                double[] realValues = line.ToDoubleArray();
                                 // A single pair gives only a moveto with no stroke. A stroke (S)
                                 // is issued only once a line has at least two points, that is four
                                 // numbers. A trailing odd number is skipped by the pair loop only

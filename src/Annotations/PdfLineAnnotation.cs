@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray iC = DeleteActivity[PdfNames.IC] as PdfCosArray;
 				if (iC != null)
 				{
-					double[] colorValues = iC.HideTemplate();
+					double[] colorValues = iC.ToDoubleArray();
 					switch (colorValues.Length)
 					{
 						case 1:
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray pdfCosArray = DeleteActivity[PdfNames.C] as PdfCosArray;
 				if (pdfCosArray != null)
 				{
-					double[] colorValues = pdfCosArray.HideTemplate();
+					double[] colorValues = pdfCosArray.ToDoubleArray();
 					switch (colorValues.Length)
 					{
 						case 1:

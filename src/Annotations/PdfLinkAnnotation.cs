@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The number of components selects the color space: 1 is gray, 3 is RGB and 4
                     // is CMYK. Any other count returns null, as does a missing /C.
-                    double[] arrayValues = c.HideTemplate();
+                    double[] arrayValues = c.ToDoubleArray();
                     switch (arrayValues.Length)
                     {
                         case 1:

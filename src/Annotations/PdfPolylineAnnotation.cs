@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Annotations
                 var theCosArray = DeleteActivity[PdfNames.IC] as PdfCosArray;
                 if (theCosArray != null)
                 {
-                    var numbers = theCosArray.HideTemplate();
+                    var numbers = theCosArray.ToDoubleArray();
                     // Arrays with any component count other than 1, 3 or 4 yield a null colour.
                     if (numbers.Length == 1)
                     {
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
                 var theCosArray = DeleteActivity[PdfNames.C] as PdfCosArray;
                 if (theCosArray != null)
                 {
-                    var numbers = theCosArray.HideTemplate();
+                    var numbers = theCosArray.ToDoubleArray();
                     if (numbers.Length == 1)
                     {
                         color = new PdfGrayColor(numbers[0]);
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (theCosArray.Length > 0)
                 {
-                    double[] numbers = theCosArray.HideTemplate();
+                    double[] numbers = theCosArray.ToDoubleArray();
                     if (numbers.Length > 1)
                     {
                         // Vertices are stored in page space, but the form's bounding box starts at

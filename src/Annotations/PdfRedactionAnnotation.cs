@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfRgbColor pdfRgbColor = null;
                 if (DeleteActivity[PdfNames.IC] is PdfCosArray pdfCosArray)
                 {
-                    double[] array = pdfCosArray.HideTemplate();
+                    double[] array = pdfCosArray.ToDoubleArray();
                     switch (array.Length)
                     {
                         // A single component is treated as gray and copied to all three channels;
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor pdfColor = null;
                 if (DeleteActivity[PdfNames.C] is PdfCosArray pdfCosArray)
                 {
-                    double[] array = pdfCosArray.HideTemplate();
+                    double[] array = pdfCosArray.ToDoubleArray();
                     switch (array.Length)
                     {
                         case 1:

@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (jsObject != null)
 				{
-					double[] modifyModuleName = jsObject.HideTemplate();
+					double[] modifyModuleName = jsObject.ToDoubleArray();
 
 					// The number of components decides the color type: 1 is gray, 3 is RGB, 4 is
 					// CMYK. Any other count gives null.

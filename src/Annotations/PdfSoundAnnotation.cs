@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = DeleteActivity[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] colorComponents = colorArray.HideTemplate();
+					double[] colorComponents = colorArray.ToDoubleArray();
 					switch (colorComponents.Length)
 					{
 						case 1:
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray outlineColorArray = DeleteActivity["/XFPDF:OC"] as PdfCosArray;
 				if (outlineColorArray != null)
 				{
-					double[] colorComponents = outlineColorArray.HideTemplate();
+					double[] colorComponents = outlineColorArray.ToDoubleArray();
 					switch (colorComponents.Length)
 					{
 						case 1:

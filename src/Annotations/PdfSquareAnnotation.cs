@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = DeleteActivity[PdfNames.IC] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] colorComponents = colorArray.HideTemplate();
+					double[] colorComponents = colorArray.ToDoubleArray();
 					switch (colorComponents.Length)
 					{
 						case 1:
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = DeleteActivity[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] colorComponents = colorArray.HideTemplate();
+					double[] colorComponents = colorArray.ToDoubleArray();
 					switch (colorComponents.Length)
 					{
 						case 1:

@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray c = DeleteActivity[PdfNames.C] as PdfCosArray;
                 if (c != null)
                 {
-                    var components = c.HideTemplate();
+                    var components = c.ToDoubleArray();
                     // The component count decides the colour space: 1 is gray, 3 is RGB and 4 is
                     // CMYK. Any other count returns null.
                     switch (components.Length)
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray outlineColor = DeleteActivity["/XFPDF:OC"] as PdfCosArray;
                 if (outlineColor != null)
                 {
-                    var components = outlineColor.HideTemplate();
+                    var components = outlineColor.ToDoubleArray();
                     switch (components.Length)
                     {
                         case 1:

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray c = DeleteActivity[PdfNames.C] as PdfCosArray;
 				if (c != null)
 				{
-					double[] components = c.HideTemplate();
+					double[] components = c.ToDoubleArray();
 
 					// Only 1, 3 or 4 components map to gray, RGB or CMYK. Any other length returns
 					// null, and then no mark is drawn.

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Forms
 					PdfCosArray bc = mk.GetKeyValueAsArray("/BC", null);
 					if (bc != null)
 					{
-						double[] components = bc.HideTemplate();
+						double[] components = bc.ToDoubleArray();
 
 						// The number of components picks the colour space: 1 is gray, 3 is RGB, 4
 						// is CMYK. Any other count gives null.
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Forms
 					PdfCosArray bg = mk.GetKeyValueAsArray("/BG", null);
 					if (bg != null)
 					{
-						double[] components = bg.HideTemplate();
+						double[] components = bg.ToDoubleArray();
 
 						switch (components.Length)
 						{

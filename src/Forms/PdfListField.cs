@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Forms
 			if (idxObjArr != null)
 			{
 				auto = false;
-				idxArr.AddRange(idxObjArr.AddAssembly());
+				idxArr.AddRange(idxObjArr.ToIntArray());
 			}
 
 			if (idxArr.Count != valueArr.Count)
@@ -360,18 +360,18 @@ namespace Mivoza.Pdf.Forms
 					// option can be in array format
 					PdfListItem tmpLI = null;
 
-					PdfCosArray tmpOpt = optObj.ResolveComponent(i) as PdfCosArray;
+					PdfCosArray tmpOpt = optObj.GetElement(i) as PdfCosArray;
 					if (tmpOpt != null)
 					{
 						string exportVal = null;
 						string dispVal = null;
-						PdfCosString tmpOStr = tmpOpt.ResolveComponent(0) as PdfCosString;
+						PdfCosString tmpOStr = tmpOpt.GetElement(0) as PdfCosString;
 						if (tmpOStr != null)
 						{
 							exportVal = tmpOStr.Value;
 						}
 
-						tmpOStr = tmpOpt.ResolveComponent(1) as PdfCosString;
+						tmpOStr = tmpOpt.GetElement(1) as PdfCosString;
 						if (tmpOStr != null)
 						{
 							dispVal = tmpOStr.Value;
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Forms
 					else
 					{
 						// Or in string format
-						PdfCosString tmpOStr = optObj.ResolveComponent(i) as PdfCosString;
+						PdfCosString tmpOStr = optObj.GetElement(i) as PdfCosString;
 						if (tmpOStr != null)
 						{
 							tmpLI = new PdfListItem(tmpOStr.Value, tmpOStr.Value);

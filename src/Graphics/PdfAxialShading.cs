@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = _shading[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.HideTemplate();
+                    double[] values = coords.ToDoubleArray();
                     startPoint = new PdfPoint(values[0], values[1]);
 
                 }
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = _shading[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.HideTemplate();
+                    double[] values = coords.ToDoubleArray();
                     // The end point is the third and fourth Coords values, so at least four are
                     // needed.
                     endPoint = new PdfPoint(values[2], values[3]);
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (domainArray != null)
                 {
-                    values = domainArray.HideTemplate();
+                    values = domainArray.ToDoubleArray();
                 }
 
                 return values;

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (whitePointArray != null)
                 {
-                    values = whitePointArray.HideTemplate();
+                    values = whitePointArray.ToDoubleArray();
                 }
 
                 return values;
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (blackPointArray != null)
                 {
-                    values = blackPointArray.HideTemplate();
+                    values = blackPointArray.ToDoubleArray();
                 }
 
                 return values;

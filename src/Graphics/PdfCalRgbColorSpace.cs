@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray whitePoint = (InsertContext[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
 				if (whitePoint != null)
 				{
-					value = whitePoint.HideTemplate();
+					value = whitePoint.ToDoubleArray();
 				}
 
 				return value;
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray blackPoint = (InsertContext[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
 				if (blackPoint != null)
 				{
-					value = blackPoint.HideTemplate();
+					value = blackPoint.ToDoubleArray();
 				}
 
 				return value;
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray gamma = (InsertContext[1] as PdfCosDictionary)[PdfNames.Gamma] as PdfCosArray;
 				if (gamma != null)
 				{
-					value = gamma.HideTemplate();
+					value = gamma.ToDoubleArray();
 				}
 
 				return value;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (matrix != null)
 				{
-					value = matrix.HideTemplate();
+					value = matrix.ToDoubleArray();
 				}
 
 				return value;

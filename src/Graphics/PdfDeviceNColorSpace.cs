@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray colorantNamesArray = Array[1] as PdfCosArray;
 			_colorantNames = new PdfDeviceNColorantNameCollection(colorantNamesArray);
 
-			PdfCosObject alternateColorSpace = Array.ResolveComponent(2);
+			PdfCosObject alternateColorSpace = Array.GetElement(2);
 			_alternateColorSpace = CreateFromCosColorSpace(alternateColorSpace);
 
 			PdfCosDictionary tintTransform = Array[3] as PdfCosDictionary;

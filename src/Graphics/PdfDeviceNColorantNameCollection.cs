@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Entries that are not names are skipped, so indices here can differ from the
 				// backing array when it holds other objects.
-				PdfCosName name = colorantsArray.ResolveComponent(i) as PdfCosName;
+				PdfCosName name = colorantsArray.GetElement(i) as PdfCosName;
 				if (name != null)
 				{
 					string colorName = AssemblySerializer.SaveIcon(name.Value.Substring(1));

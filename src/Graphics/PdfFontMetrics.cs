@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Graphics
                 if (fontBBox != null && fontBBox.Length == 4)
                 {
 
-                    double[] bbox = fontBBox.HideTemplate();
+                    double[] bbox = fontBBox.ToDoubleArray();
 
                     double maxYValue = Math.Abs(bbox[3] - bbox[1]) * verticalScale * 1000;
 
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Graphics
                 if (widthsArray != null)
                 {
                     widths = new int[widthsArray.Length];
-                    double[] items = widthsArray.HideTemplate();
+                    double[] items = widthsArray.ToDoubleArray();
 
                     for (int i = 0; i < widths.Length; i++)
                     {
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Graphics
                         PdfCosArray widthsArray = font[PdfNames.Widths] as PdfCosArray;
                         if (widthsArray != null)
                         {
-                            widths = widthsArray.AddAssembly();
+                            widths = widthsArray.ToIntArray();
                         }
 
 
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Graphics
                                         PdfCosArray w = widths[i + 1] as PdfCosArray;
                                         if (w != null)
                                         {
-                                            double[] items = w.HideTemplate();
+                                            double[] items = w.ToDoubleArray();
 
                                             for (int j = 0; j < items.Length; j++)
                                             {

@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Graphics
 					// same as a missing matrix.
 					if (matrix.Length == 6)
 					{
-						rval = new PdfMatrix(matrix.HideTemplate());
+						rval = new PdfMatrix(matrix.ToDoubleArray());
 					}
 				}
 

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (domainArray != null)
                 {
-                    values = domainArray.HideTemplate();
+                    values = domainArray.ToDoubleArray();
                 }
 
                 return values;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (matrixArray != null)
                 {
-                    values = matrixArray.HideTemplate();
+                    values = matrixArray.ToDoubleArray();
                 }
 
                 return values;

@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = stream[PdfNames.Range] as PdfCosArray;
 				if (array != null)
 				{
-					range = array.HideTemplate();
+					range = array.ToDoubleArray();
 				}
 				return range;
 			}

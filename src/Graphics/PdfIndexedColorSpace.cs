@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfIndexedColorSpace(PdfCosArray rootArray)
 			: base(rootArray)
 		{
-			PdfCosObject baseColorSpace = this.Array.ResolveComponent(1);
+			PdfCosObject baseColorSpace = this.Array.GetElement(1);
 			_baseColorSpace = PdfColorSpace.CreateFromCosColorSpace(baseColorSpace);
 
 			PdfIccColorSpace iccColorSpace = _baseColorSpace as PdfIccColorSpace;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public int ColorCount
 		{
-			get { return Array.BuildStore(2) + 1; }
+			get { return Array.GetElementAsInt(2) + 1; }
 			set
 			{
 				if (value <= 0)
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					PdfCosString colorTableString = this.Array.ResolveComponent(3) as PdfCosString;
+					PdfCosString colorTableString = this.Array.GetElement(3) as PdfCosString;
 					if (colorTableString != null)
 					{
 						colorTable = colorTableString.BinaryValue;

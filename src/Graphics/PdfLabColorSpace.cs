@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = (ShowAddin[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
 				if (array != null)
 				{
-					values = array.HideTemplate();
+					values = array.ToDoubleArray();
 				}
 				return values;
 			}
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = (ShowAddin[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
 				if (array != null)
 				{
-					values = array.HideTemplate();
+					values = array.ToDoubleArray();
 				}
 				return values;
 			}
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = (ShowAddin[1] as PdfCosDictionary)[PdfNames.Range] as PdfCosArray;
 				if (array != null)
 				{
-					values = array.HideTemplate();
+					values = array.ToDoubleArray();
 				}
 				return values;
 			}

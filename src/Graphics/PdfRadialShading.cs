@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The start center is Coords values 0 and 1, and the result is null when
                     // Coords is absent.
-                    double[] values = coords.HideTemplate();
+                    double[] values = coords.ToDoubleArray();
 					startCenter = new PdfPoint(values[0], values[1]);
 
                 }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (coords != null)
                 {
-					double[] values = coords.HideTemplate();
+					double[] values = coords.ToDoubleArray();
 					// Radius r0 is value 2, and 0 is returned when Coords is absent.
 					startRadius = values[2];
                 }
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray coords = _shading[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.HideTemplate();
+                    double[] values = coords.ToDoubleArray();
 					// The end center is values 3 and 4, so Coords needs at least five entries.
 					endCenter = new PdfPoint(values[3], values[4]);
                 }
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (coords != null)
                 {
-					double[] values = coords.HideTemplate();
+					double[] values = coords.ToDoubleArray();
 					// Radius r1 is the sixth value, so Coords needs all six entries.
 					endRadius = values[5];
                 }
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (domainArray != null)
                 {
-                    values = domainArray.HideTemplate();
+                    values = domainArray.ToDoubleArray();
                 }
 
                 return values;

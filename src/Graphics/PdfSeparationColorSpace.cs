@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The array layout is [/Separation, colorant name, alternate space, tint transform].
 			// Entry 2 is resolved because it may be an indirect reference.
-			PdfCosObject alternateColorSpaceCos = this.CosColorSpaces.ResolveComponent(2);
+			PdfCosObject alternateColorSpaceCos = this.CosColorSpaces.GetElement(2);
 			this.alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(alternateColorSpaceCos);
 
 			// If entry 3 is not a dictionary, tintTransform stays null.

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfStandardRectangle(PdfCosArray cosArray)
 		{
-			var rect = cosArray.HideTemplate();
+			var rect = cosArray.ToDoubleArray();
 
 			// Generate rectangle that fulfill all PDF requirements.
 			if (rect[0] > rect[2])
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal double[] GetDoubleArray()
 		{
-			return m_cosArray.HideTemplate();
+			return m_cosArray.ToDoubleArray();
 		}
 
 		internal bool IsEmpty

@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Graphics
                 double stemH = fontDescriptor.GetKeyValueAsNumber("/StemH", 0);
                 double avgWidth = fontDescriptor.GetKeyValueAsNumber("/AvgWidth", 0);
                 double maxWidth = fontDescriptor.GetKeyValueAsNumber("/MaxWidth", 0);
-                fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.HideTemplate());
+                fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.ToDoubleArray());
             }
         }
 
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Graphics
                         for (int x = 0; x < widths.Length; x++)
                         {
                             double first = widths.GetElementAsNumber(x);
-                            PdfCosNumber last = widths.ResolveComponent(x + 1) as PdfCosNumber;
+                            PdfCosNumber last = widths.GetElement(x + 1) as PdfCosNumber;
                             if (last != null)
                             {
                                 double lastValue = last.Value;

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
             FindProject = currentUrl;
             if (currentUrl[PdfNames.Widths] is PdfCosArray pdfCosArray)
             {
-                double[] dataMap = pdfCosArray.HideTemplate();
+                double[] dataMap = pdfCosArray.ToDoubleArray();
                 int num = currentUrl.GetKeyValueAsInt("/FirstChar", 0);
                 int num2 = currentUrl.GetKeyValueAsInt("/LastChar", 255);
                 fontWidths = new double[256];
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics
                 double stemH = pdfCosDictionary.GetKeyValueAsNumber("/StemH", 0.0);
                 double averageWidth = pdfCosDictionary.GetKeyValueAsNumber("/AvgWidth", 0.0);
                 double maximumWidth = pdfCosDictionary.GetKeyValueAsNumber("/MaxWidth", 0.0);
-                fontMetrics = new PdfFontMetrics(familyName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maximumWidth, pdfCosArray.HideTemplate());
+                fontMetrics = new PdfFontMetrics(familyName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maximumWidth, pdfCosArray.ToDoubleArray());
             }
         }
 

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 
                 PdfCosArray widthsArray = FindProject[PdfNames.Widths] as PdfCosArray;
                 if (widthsArray != null)
-                    widths = widthsArray.HideTemplate();
+                    widths = widthsArray.ToDoubleArray();
 
                 return widths;
             }
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // Arrays with fewer than six numbers give null.
                     if (fontMatrixArray.Length >= 6)
-                        fontMatrix = new PdfMatrix(fontMatrixArray.HideTemplate());
+                        fontMatrix = new PdfMatrix(fontMatrixArray.ToDoubleArray());
                 }
 
                 return fontMatrix;

@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Imaging
       PdfCosArray cosArray = currentUrl[PdfNames.Decode] as PdfCosArray;
       if (cosArray != null)
       {
-        var pdfArray = cosArray.HideTemplate();
+        var pdfArray = cosArray.ToDoubleArray();
         int pdfLength = System.Math.Min(addressPosition * 2, pdfArray.Length);
         for (int i = 0; i < pdfLength; i++)
         {
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Imaging
       PdfCosArray disposedThread = currentUrl[PdfNames.Mask] as PdfCosArray;
       if (disposedThread != null)
       {
-        int[] optionPassword = disposedThread.AddAssembly();
+        int[] optionPassword = disposedThread.ToIntArray();
         int sizeAddNetwork = System.Math.Min(optionPassword.Length, dataMap * 2);
         refreshIndexDuring = new int[dataMap * 2];
         for (int i = 0; i < sizeAddNetwork; i++)

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					// as null.
 					if (cDash.Length == 4)
 					{
-						rect = new PdfStandardRectangle(cDash.HideTemplate());
+						rect = new PdfStandardRectangle(cDash.ToDoubleArray());
 					}
 				}
 

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.BackgroundColor] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.HideTemplate();
+                    double[] numbers = val.ToDoubleArray();
                     // Scales each 0..1 component to 0..255, rounding half up by adding 0.5 before
                     // the cast truncates. For example, 0.5 gives 128.0, which becomes 128, and 0.2
                     // gives 51.5, which becomes 51.
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.BorderColor] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.HideTemplate();
+                    double[] numbers = val.ToDoubleArray();
                     res = new PdfRgbColor((byte)(255 * numbers[0] + 0.5), (byte)(255 * numbers[1] + 0.5), (byte)(255 * numbers[2] + 0.5));
                 }
                 return res;
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.Color] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.HideTemplate();
+                    double[] numbers = val.ToDoubleArray();
                     res = new PdfRgbColor((byte)(255 * numbers[0] + 0.5), (byte)(255 * numbers[1] + 0.5), (byte)(255 * numbers[2] + 0.5));
                 }
                 return res;
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.BBox] as PdfCosArray;
                 if (val != null && val.Length == 4)
                 {
-                    res = new PdfStandardRectangle(val.HideTemplate());
+                    res = new PdfStandardRectangle(val.ToDoubleArray());
                 }
                 return res;
             }
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 PdfCosArray val = CosDictionary[PdfNames.TextDecorationColor] as PdfCosArray;
                 if (val != null && val.Length == 3)
                 {
-                    double[] numbers = val.HideTemplate();
+                    double[] numbers = val.ToDoubleArray();
                     res = new PdfRgbColor((byte)(255 * numbers[0] + 0.5), (byte)(255 * numbers[1] + 0.5), (byte)(255 * numbers[2] + 0.5));
                 }
                 return res;
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     PdfCosArray val1 = CosDictionary[PdfNames.ColumnWidths] as PdfCosArray;
                     if (val1 != null)
                     {
-                        res = val1.HideTemplate();
+                        res = val1.ToDoubleArray();
                     }
                 }
                 return res;

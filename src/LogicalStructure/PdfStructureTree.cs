@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 for (int i = 0; i < annotsArray.Length; i += 2)
                 {
                     PdfCosNumber index = annotsArray[i] as PdfCosNumber;
-                    newAnnotsArray.UnregisterDomain((int)index.Value, annotsArray[i + 1], true);
+                    newAnnotsArray.SetElement((int)index.Value, annotsArray[i + 1], true);
                 }
             }
 

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case ToolboxEventArgs.nextGenerator:
                         {
-                            cosArray.JoinCommand = false;
+                            cosArray.IsModified = false;
                             return cosArray;
                         }
                     default:

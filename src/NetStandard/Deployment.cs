@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
 				case PdfContentStreamOperatorType.SetStrokeColorSpace:
 					return new PdfSetStrokeColorSpaceOperator(name);
 				case PdfContentStreamOperatorType.SetLineDashPattern:
-					return new PdfSetLineDashPatternOperator((o[0] as PdfCosArray).HideTemplate(), d[1]);
+					return new PdfSetLineDashPatternOperator((o[0] as PdfCosArray).ToDoubleArray(), d[1]);
 				case PdfContentStreamOperatorType.SetGrayFill:
 					return new PdfSetGrayFillOperator(d[1]);
 				case PdfContentStreamOperatorType.SetGrayStroke:

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
             double maxWidth = descriptor.GetKeyValueAsNumber("/MaxWidth", 0);
 
 
-            this.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.HideTemplate());
+            this.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.ToDoubleArray());
         }
 
         internal override double InsertContext

@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    kidsObj.JoinCommand = (false);
+                    kidsObj.IsModified = (false);
                 }
                 else
                 {
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kidsObj.JoinCommand = (false);
+                kidsObj.IsModified = (false);
             }
             else
             {
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kidsObj.JoinCommand = (false);
+                kidsObj.IsModified = (false);
             }
             else
             {
@@ -1473,9 +1473,9 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosArray wArr = stream["/W"] as PdfCosArray;
                 if (wArr != null)
                 {
-                    int xrefentrysize1 = wArr.BuildStore(0);
-                    int xrefentrysize2 = wArr.BuildStore(1);
-                    int xrefentrysize3 = wArr.BuildStore(2);
+                    int xrefentrysize1 = wArr.GetElementAsInt(0);
+                    int xrefentrysize2 = wArr.GetElementAsInt(1);
+                    int xrefentrysize3 = wArr.GetElementAsInt(2);
 
                     PdfBlockStream decodedStream = stream.DecodedStream as PdfBlockStream;
 
@@ -1488,8 +1488,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int i = 0; i < indexArr.Length; i += 2)
                         {
-                            int first = indexArr.BuildStore(i);
-                            int count = indexArr.BuildStore(i + 1);
+                            int first = indexArr.GetElementAsInt(i);
+                            int count = indexArr.GetElementAsInt(i + 1);
 
                             if (first < 0 || count < 0 || (long)first + count > file.Length)
                                 return false;
@@ -1934,7 +1934,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
 
-                            arr.JoinCommand = (false);
+                            arr.IsModified = (false);
 
                             break;
                         }

@@ -223,12 +223,12 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					(limits[0] as PdfCosString).Value = key;
 					// This flag is set whenever a limit string is changed in place.
-					limits.JoinCommand = true;
+					limits.IsModified = true;
 				}
 				if(string.CompareOrdinal(key, max) > 0)
 				{
 					(limits[1] as PdfCosString).Value = key;
-					limits.JoinCommand = true;
+					limits.IsModified = true;
 				}
 			}
 		}

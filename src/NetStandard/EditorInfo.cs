@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    kids.JoinCommand = false;
+                    kids.IsModified = false;
                 }
                 else
                 {
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kids.JoinCommand = false;
+                kids.IsModified = false;
             }
             else
             {
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kids.JoinCommand = false;
+                kids.IsModified = false;
             }
             else
             {
@@ -1743,9 +1743,9 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosArray wArray = xrefStream["/W"] as PdfCosArray;
                 if (wArray != null)
                 {
-                    int col1size = wArray.BuildStore(0);
-                    int col2size = wArray.BuildStore(1);
-                    int col3size = wArray.BuildStore(2);
+                    int col1size = wArray.GetElementAsInt(0);
+                    int col2size = wArray.GetElementAsInt(1);
+                    int col3size = wArray.GetElementAsInt(2);
 
                     PdfBlockStream dataStream = xrefStream.DecodedStream as PdfBlockStream;
 
@@ -1759,8 +1759,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int i = 0; i < indexArray.Length; i += 2)
                         {
-                            int subsectionFirstInUseObjectNumber = indexArray.BuildStore(i);
-                            int subsectionObjectsCount = indexArray.BuildStore(i + 1);
+                            int subsectionFirstInUseObjectNumber = indexArray.GetElementAsInt(i);
+                            int subsectionObjectsCount = indexArray.GetElementAsInt(i + 1);
 
                             result = UncheckConfig(dataStream, subsectionFirstInUseObjectNumber, subsectionObjectsCount, col1size, col2size, col3size);
 
@@ -2248,7 +2248,7 @@ namespace Mivoza.Pdf.NetStandard
                                     toCheck.Push(obj);
                                 }
                             }
-                            arr.JoinCommand = false;
+                            arr.IsModified = false;
                         }
                         break;
                 }

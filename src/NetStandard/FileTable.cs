@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosArray matrixArray = xObject[PdfNames.Matrix] as PdfCosArray;
                             if (matrixArray != null)
                             {
-                                PdfMatrix matrix = new PdfMatrix(matrixArray.HideTemplate());
+                                PdfMatrix matrix = new PdfMatrix(matrixArray.ToDoubleArray());
                                 // The state is copied before applying the form's Matrix, so the
                                 // caller's CTM is not changed.
                                 current = new PdfGraphicsState(current);

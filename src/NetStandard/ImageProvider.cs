@@ -228,12 +228,12 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     (limits[0] as PdfCosNumber).Value = key;
                     // The array is flagged after a limit changes.
-                    limits.JoinCommand = true;
+                    limits.IsModified = true;
                 }
                 if (key > upperLimit)
                 {
                     (limits[1] as PdfCosNumber).Value = key;
-                    limits.JoinCommand = true;
+                    limits.IsModified = true;
                 }
                 index++;
             }

@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosArray matrixArray = xObject[PdfNames.Matrix] as PdfCosArray;
                         if (matrixArray != null)
                         {
-                            var m = new PdfMatrix(matrixArray.HideTemplate());
+                            var m = new PdfMatrix(matrixArray.ToDoubleArray());
                             // The form matrix goes on a copy, so the caller's state keeps its CTM.
                             state = new PdfGraphicsState(state);
                             state.CTM.Multiply(m);

@@ -682,7 +682,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosArray array =  xObjectStream[PdfNames.Matrix] as PdfCosArray;
 			if(array != null )
 			{
-				PdfMatrix matrix1 = new PdfMatrix(array.HideTemplate());
+				PdfMatrix matrix1 = new PdfMatrix(array.ToDoubleArray());
 				// The state is copied before the form matrix is applied, so the caller's CTM is
 				// not changed.
 				graphicsState = new PdfGraphicsState(graphicsState);

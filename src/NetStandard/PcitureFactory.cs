@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case ToolboxEventArgs.nextGenerator:
                         // Reaching pathPosition is the only way to return a non-null array.
-                        array.JoinCommand = false;
+                        array.IsModified = false;
                         return array;
                     default:
                         return null;

@@ -289,12 +289,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (string.CompareOrdinal(key, limitStart) < 0)
                 {
                     limits[0] = new PdfCosString(key);
-                    limits.JoinCommand = true;
+                    limits.IsModified = true;
                 }
                 if (string.CompareOrdinal(key, limitEnd) > 0)
                 {
                     limits[1] = new PdfCosString(key);
-                    limits.JoinCommand = true;
+                    limits.IsModified = true;
                 }
             }
         }

@@ -224,12 +224,12 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					(limits[0] as PdfCosNumber).Value = key;
 					// Flags the Limits array as changed after its value is written in place.
-					limits.JoinCommand = true;
+					limits.IsModified = true;
 				}
 				if (key > maximumBound)
 				{
 					(limits[1] as PdfCosNumber).Value = key;
-					limits.JoinCommand = true;
+					limits.IsModified = true;
 				}
 			}
 		}

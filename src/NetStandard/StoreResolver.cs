@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (matrix != null)
                         {
                             PdfMatrix mtx;
-                            mtx = new PdfMatrix(matrix.HideTemplate());
+                            mtx = new PdfMatrix(matrix.ToDoubleArray());
                             // The form matrix is applied to a copy, so the caller's current state
                             // is left unchanged.
                             state = new PdfGraphicsState(state);

@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosArray matrixA = cosStream[PdfNames.Matrix] as PdfCosArray;
                         if (matrixA != null)
                         {
-                            PdfMatrix m = new PdfMatrix(matrixA.HideTemplate());
+                            PdfMatrix m = new PdfMatrix(matrixA.ToDoubleArray());
                             gs = new PdfGraphicsState(gs);
                             gs.CTM.Multiply(m);
                         }
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosArray bbox = cosStream[PdfNames.BBox] as PdfCosArray;
                             if (bbox != null)
                             {
-                                double[] bboxArray = bbox.HideTemplate();
+                                double[] bboxArray = bbox.ToDoubleArray();
                                 minX = Math.Min(bboxArray[0], bboxArray[2]);
                                 minY = Math.Min(bboxArray[1], bboxArray[3]);
                                 maxX = Math.Max(bboxArray[0], bboxArray[2]);

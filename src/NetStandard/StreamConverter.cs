@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// The form's matrix is applied to a copy of the state, so the caller's
 							// CTM is left unchanged after the form returns.
-							formMatrix = new PdfMatrix(matrixArray.HideTemplate());
+							formMatrix = new PdfMatrix(matrixArray.ToDoubleArray());
 
 							state = new PdfGraphicsState(state);
 							state.CTM.Multiply(formMatrix);

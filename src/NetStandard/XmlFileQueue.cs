@@ -697,7 +697,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosArray matrixArray = applyTo[PdfNames.Matrix] as PdfCosArray;
             if (matrixArray != null)
             {
-                PdfMatrix matrix = new PdfMatrix(matrixArray.HideTemplate());
+                PdfMatrix matrix = new PdfMatrix(matrixArray.ToDoubleArray());
                 state = new PdfGraphicsState(state);
                 state.CTM.Multiply(matrix);
             }

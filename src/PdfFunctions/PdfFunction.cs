@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				double[] res = null;
 				PdfCosArray arr = this.SaveIcon[PdfNames.C0] as PdfCosArray;
 				if (arr != null)
-					res = arr.HideTemplate();
+					res = arr.ToDoubleArray();
 				return res;
 			}
 			set
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				double[] res = null;
 				PdfCosArray arr = this.SaveIcon[PdfNames.C1] as PdfCosArray;
 				if (arr != null)
-					res = arr.HideTemplate();
+					res = arr.ToDoubleArray();
 				return res;
 			}
 			set
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				double[] res = null;
 				PdfCosArray arr = this.SaveIcon[PdfNames.Domain] as PdfCosArray;
 				if (arr != null)
-					res = arr.HideTemplate();
+					res = arr.ToDoubleArray();
 				return res;
 			}
 			set
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 double[] res = null;
                 PdfCosArray arr = this.SaveIcon[PdfNames.Range] as PdfCosArray;
                 if (arr != null)
-                    res = arr.HideTemplate();
+                    res = arr.ToDoubleArray();
                 return res;
             }
             set

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (cosFunction == null)
                 {
-                    PdfCosDictionary cosFunctionDictionary = currentArray.ResolveComponent(i) as PdfCosDictionary;
+                    PdfCosDictionary cosFunctionDictionary = currentArray.GetElement(i) as PdfCosDictionary;
 
                     if (cosFunctionDictionary != null)
                     {

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray sizeDictionary = this.SaveIcon[PdfNames.Size] as PdfCosArray;
 				if (sizeDictionary != null)
 				{
-					size = sizeDictionary.AddAssembly();
+					size = sizeDictionary.ToIntArray();
 				}
 				return size;
 			}
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray encodeDictionary = this.SaveIcon[PdfNames.Encode] as PdfCosArray;
 				if (encodeDictionary != null)
 				{
-					encode = encodeDictionary.HideTemplate();
+					encode = encodeDictionary.ToDoubleArray();
 				}
 				return encode;
 			}
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray decodeDictionary = this.SaveIcon[PdfNames.Decode] as PdfCosArray;
 				if (decodeDictionary != null)
 				{
-					decode = decodeDictionary.HideTemplate();
+					decode = decodeDictionary.ToDoubleArray();
 				}
 				return decode;
 			}

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosArray boundsDictionary = this.SaveIcon[PdfNames.Bounds] as PdfCosArray;
                 if (boundsDictionary != null)
                 {
-                    bounds = boundsDictionary.HideTemplate();
+                    bounds = boundsDictionary.ToDoubleArray();
                 }
                 return bounds;
             }
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 PdfCosArray encodeDictionary = this.SaveIcon[PdfNames.Encode] as PdfCosArray;
                 if (encodeDictionary != null)
                 {
-                    encode = encodeDictionary.HideTemplate();
+                    encode = encodeDictionary.ToDoubleArray();
                 }
                 return encode;
             }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Spatial {
 
 				PdfCosArray boundsA = cosMeasure[PdfNames.Bounds] as PdfCosArray;
 				if (boundsA != null) {
-					double[] boundsN = boundsA.HideTemplate();
+					double[] boundsN = boundsA.ToDoubleArray();
 					// The flat array holds x,y pairs; an odd trailing number is dropped, e.g. 5
 					// numbers give 2 points.
 					bounds = new PdfPoint[boundsN.Length / 2];
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Spatial {
 
 				PdfCosArray gptsA = cosMeasure[PdfNames.GPTS] as PdfCosArray;
 				if (gptsA != null) {
-					double[] boundsN = gptsA.HideTemplate();
+					double[] boundsN = gptsA.ToDoubleArray();
 					coordinates = new PdfPoint[boundsN.Length / 2];
 
 					for (int i = 0; i < coordinates.Length; i++) {
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Spatial {
 
 				PdfCosArray lptsA = cosMeasure[PdfNames.LPTS] as PdfCosArray;
 				if (lptsA != null) {
-					double[] pointsN = lptsA.HideTemplate();
+					double[] pointsN = lptsA.ToDoubleArray();
 					// Local points keep x,y order, unlike GeographicPoints.
 					points = new PdfPoint[pointsN.Length / 2];
 

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Spatial
                        PdfCosArray aPointsData = pointsArray[i] as PdfCosArray;
                        if (aPointsData != null)
                        {
-                           result[i] = aPointsData.HideTemplate();
+                           result[i] = aPointsData.ToDoubleArray();
                        }
                    }
                }

@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Spatial
                 PdfCosArray cosOrigin = cosMeasure[Core.PdfNames.O] as PdfCosArray;
                 if (cosOrigin != null)
                 {
-                    double[] originValue = cosOrigin.HideTemplate();
+                    double[] originValue = cosOrigin.ToDoubleArray();
                     // Any origin that does not hold exactly two numbers reads as null, the same as
                     // a missing origin.
                     if (originValue.Length == 2)

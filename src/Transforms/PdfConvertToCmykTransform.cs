@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Transforms
 		private PdfCosArray ConvertColorToCmyk(PdfCosArray actualComponents, PdfColorSpace actualColorSpace)
 		{
 			double[] components = new double[4];
-			double[] componentValues = actualComponents.HideTemplate();
+			double[] componentValues = actualComponents.ToDoubleArray();
 			actualColorSpace.ReduceAction(componentValues, 0, mTempValues, 0);
 
 			if (actualColorSpace.AllocateStream == PdfColorSpaceType.Rgb)

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Core.Cos
 				this.items.Add(new PdfCosNumber(items[i]));
 		}
 
-		internal bool JoinCommand
+		internal bool IsModified
 		{
 			get
 			{
@@ -106,8 +106,8 @@ namespace Mivoza.Pdf.Core.Cos
 						PdfCosArray array = this.items[i] as PdfCosArray;
 						if (array != null)
 						{
-							if (array.JoinCommand)
-								return array.JoinCommand;
+							if (array.IsModified)
+								return array.IsModified;
 						}
 					}
 				}
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return this.items.IndexOf(obj);
 		}
 
-		internal PdfCosObject ResolveComponent(int index)
+		internal PdfCosObject GetElement(int index)
 		{
 			if (index < 0 || index >= this.items.Count)
 				throw new ArgumentOutOfRangeException("index");
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public double GetElementAsNumber(int index)
 		{
-			PdfCosNumber number = this.ResolveComponent(index) as PdfCosNumber;
+			PdfCosNumber number = this.GetElement(index) as PdfCosNumber;
 			if (number != null)
 				return number.Value;
 
@@ -263,9 +263,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return 0.0d;
 		}
 
-		internal int BuildStore(int index)
+		internal int GetElementAsInt(int index)
 		{
-			PdfCosNumber cosNumber = this.ResolveComponent(index) as PdfCosNumber;
+			PdfCosNumber cosNumber = this.GetElement(index) as PdfCosNumber;
 			if (cosNumber != null)
 				return (int)cosNumber.Value;
 
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public string GetElementAsString(int index)
 		{
-			PdfCosObject obj = this.ResolveComponent(index);
+			PdfCosObject obj = this.GetElement(index);
 			if (obj != null)
 				return obj.ToString();
 
@@ -289,14 +289,14 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public bool GetElementAsBool(int index)
 		{
-			PdfCosBoolean boolValue = this.ResolveComponent(index) as PdfCosBoolean;
+			PdfCosBoolean boolValue = this.GetElement(index) as PdfCosBoolean;
 			if (boolValue != null)
 				return boolValue.Value;
 
 			return false;
 		}
 
-		internal void UnregisterDomain(int index, PdfCosObject item, bool contextRegister)
+		internal void SetElement(int index, PdfCosObject item, bool contextRegister)
 		{
 			if (item == null)
 				throw new ArgumentNullException("item", "item cannot be null.");
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this[index] = item;
 		}
 
-		internal int[] AddAssembly()
+		internal int[] ToIntArray()
 		{
 			int[] result = new int[this.items.Count];
 			for (int i = 0; i < result.Length; i++)
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return result;
 		}
 
-		internal double[] HideTemplate()
+		internal double[] ToDoubleArray()
 		{
 			double[] result = new double[this.items.Count];
 			for (int i = 0; i < result.Length; i++)
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return result;
 		}
 
-		internal void RemoveReference(bool value, int message)
+		internal void SetModifiedRecursively(bool value, int message)
 		{
 			// The id stops repeated visits within one pass, so shared or cyclic children are
 			// handled once. The field starts at 0, so a pass with id 0 changes nothing on a new
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Core.Cos
 				{
 					PdfCosArray array = this.items[i] as PdfCosArray;
 					if (array != null)
-						array.RemoveReference(value, message);
+						array.SetModifiedRecursively(value, message);
 				}
 			}
 		}
@@ -435,8 +435,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 			for (int i = 0; i < this.Length; i++)
 			{
-				PdfCosObject obj = array.ResolveComponent(i);
-				if (!this.ResolveComponent(i).IsLogicalMatch(obj))
+				PdfCosObject obj = array.GetElement(i);
+				if (!this.GetElement(i).IsLogicalMatch(obj))
 					return false;
 			}
 

@@ -256,8 +256,8 @@ namespace Mivoza.Pdf.Core.Cos
 						PdfCosArray array = pair.Value as PdfCosArray;
 						if (array != null)
 						{
-							if (array.JoinCommand)
-								return array.JoinCommand;
+							if (array.IsModified)
+								return array.IsModified;
 						}
 					}
 				}
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Core.Cos
 				{
 					PdfCosArray array = pair.Value as PdfCosArray;
 					if (array != null)
-						array.RemoveReference(value, message);
+						array.SetModifiedRecursively(value, message);
 				}
 			}
 		}
