@@ -1373,7 +1373,7 @@ namespace Mivoza.Pdf
 				{
 					if (pdfStream[PdfNames.Filter] != null)
 					{
-						objectNumber = pdfStream.ChangeEmulator(m_document.StreamingWriter, objectNumber);
+						objectNumber = pdfStream.AssignNumberOnce(m_document.StreamingWriter, objectNumber);
 					}
 				}
 			}
@@ -1388,7 +1388,7 @@ namespace Mivoza.Pdf
 				{
 					if (pdfStream[PdfNames.Filter] != null)
 					{
-						pdfStream.Save(m_document.StreamingWriter, pdfStream.ReducePciture);
+						pdfStream.Save(m_document.StreamingWriter, pdfStream.AssignedNumber);
 						pdfStream.InternalStream = null;
 					}
 				}

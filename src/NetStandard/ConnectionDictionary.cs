@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     value = new PdfCosDictionaryContainer(dictObj);
-                    ((PdfCosDictionaryContainer)value).AllocateToolbar = objectNumber;
+                    ((PdfCosDictionaryContainer)value).ExistingNumber = objectNumber;
                     ((PdfCosDictionaryContainer)value).OriginalObjectNumber = objectNumber;
                     break;
                 case ToolboxEventArgs.dataSet:
@@ -722,9 +722,9 @@ namespace Mivoza.Pdf.NetStandard
                     container = ((PdfCosDictionary)cosObject).ToContainer();
                 }
 
-                container.AllocateToolbar = objectNumber;
+                container.ExistingNumber = objectNumber;
                 container.OriginalObjectNumber = objectNumber;
-                container.Publish = generation;
+                container.Generation = generation;
                 cosObject = container;
             }
 

@@ -122,10 +122,10 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             trailer = new OutlineConverter(rootObj);
-            trailer.AllocateToolbar = rootObj.AllocateToolbar;
-            trailer.OriginalObjectNumber = rootObj.AllocateToolbar;
+            trailer.ExistingNumber = rootObj.ExistingNumber;
+            trailer.OriginalObjectNumber = rootObj.ExistingNumber;
 
-            xreftable[rootObj.AllocateToolbar].CosObject = trailer;
+            xreftable[rootObj.ExistingNumber].CosObject = trailer;
         }
 
         internal void BuildDomain()
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesObj.Type == PdfCosObjectType.Dictionary)
             {
                 pagesDict = new PdfCosDictionaryContainer(pagesObj as PdfCosDictionary);
-                pagesDict.AllocateToolbar = pagesRef.ObjectNumber;
+                pagesDict.ExistingNumber = pagesRef.ObjectNumber;
                 pagesDict.OriginalObjectNumber = pagesRef.ObjectNumber;
             }
             else
@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.NetStandard
                                 continue;
 
                             long pos = file.Seek(stream.ReduceNode, SeekOrigin.Begin);
-                            stream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)stream.AllocateToolbar, (int)stream.Publish, secHandler, buffer));
+                            stream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)stream.ExistingNumber, (int)stream.Generation, secHandler, buffer));
                             break;
                         }
                     // Object stream.
@@ -1460,14 +1460,14 @@ namespace Mivoza.Pdf.NetStandard
                 streams.Add(stream);
 
                 int size = stream.GetKeyValueAsInt("/Size", 0);
-                if (size < 0 || size > file.Length || stream.AllocateToolbar < 0 || stream.AllocateToolbar >= file.Length)
+                if (size < 0 || size > file.Length || stream.ExistingNumber < 0 || stream.ExistingNumber >= file.Length)
                     return false;
 
                 this.TogglePartition(size);
 
-                if (stream.AllocateToolbar >= xreftable.Length)
+                if (stream.ExistingNumber >= xreftable.Length)
                 {
-                    this.TogglePartition(stream.AllocateToolbar + 1);
+                    this.TogglePartition(stream.ExistingNumber + 1);
                 }
 
                 PdfCosArray wArr = stream["/W"] as PdfCosArray;
@@ -1582,7 +1582,7 @@ namespace Mivoza.Pdf.NetStandard
                                             if (streamLen != null)
                                             {
                                                 long pos1 = file.Seek(tmpStream.ReduceNode, SeekOrigin.Begin);
-                                                tmpStream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)tmpStream.AllocateToolbar, (int)tmpStream.Publish, secHandler, buffer));
+                                                tmpStream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)tmpStream.ExistingNumber, (int)tmpStream.Generation, secHandler, buffer));
                                             }
                                         }
                                     }
@@ -1605,7 +1605,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             // It's just an Dictionary. Relocating it.
                                             PdfCosDictionaryContainer newDict = new PdfCosDictionaryContainer(dict);
-                                            newDict.AllocateToolbar = objNum;
+                                            newDict.ExistingNumber = objNum;
                                             newDict.OriginalObjectNumber = objNum;
 
                                             xreftable[objNum].CosObject = newDict;
@@ -1667,7 +1667,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (xreftable[objNums[i]].EditEditor == 'o')
                 {
-                    if (xreftable[objNums[i]].SplitControl == stream.AllocateToolbar)
+                    if (xreftable[objNums[i]].SplitControl == stream.ExistingNumber)
                         xreftable[objNums[i]].CosObject = o;
                 }
             }
@@ -1845,7 +1845,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (pdfCosObject.Type == PdfCosObjectType.Cos && lockObj)
                             {
-                                (pdfCosObject as PdfCosDictionaryContainer).AllocateToolbar = 0;
+                                (pdfCosObject as PdfCosDictionaryContainer).ExistingNumber = 0;
                                 (pdfCosObject as PdfCosDictionaryContainer).IsModified = true;
                             }
 

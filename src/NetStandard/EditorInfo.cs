@@ -121,9 +121,9 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             _root = new StubQueue(rootDictionary);
-            _root.AllocateToolbar = rootDictionary.AllocateToolbar;
-            _root.OriginalObjectNumber = rootDictionary.AllocateToolbar;
-            _xrefEntries[rootDictionary.AllocateToolbar].CosObject = _root;
+            _root.ExistingNumber = rootDictionary.ExistingNumber;
+            _root.OriginalObjectNumber = rootDictionary.ExistingNumber;
+            _xrefEntries[rootDictionary.ExistingNumber].CosObject = _root;
         }
 
         internal void SearchEmulator()
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesObject.Type == PdfCosObjectType.Dictionary)
             {
                 pagesDictionary = new PdfCosDictionaryContainer(pagesObject as PdfCosDictionary);
-                pagesDictionary.AllocateToolbar = pagesEntryIndRef.ObjectNumber;
+                pagesDictionary.ExistingNumber = pagesEntryIndRef.ObjectNumber;
                 pagesDictionary.OriginalObjectNumber = pagesEntryIndRef.ObjectNumber;
             }
             else
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.NetStandard
                                     }
 
                                     _sr.Seek(stream.ReduceNode, SeekOrigin.Begin);
-                                    stream.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream.AllocateToolbar, (int)stream.Publish, _securityHandler, _commonBuffer, stream);
+                                    stream.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream.ExistingNumber, (int)stream.Generation, _securityHandler, _commonBuffer, stream);
 
                                     break;
                                 }
@@ -1735,9 +1735,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 CopyMenu(size);
 
-                if (xrefStream.AllocateToolbar >= _xrefEntries.Length)
+                if (xrefStream.ExistingNumber >= _xrefEntries.Length)
                 {
-                    CopyMenu(xrefStream.AllocateToolbar + 1);
+                    CopyMenu(xrefStream.ExistingNumber + 1);
                 }
 
                 PdfCosArray wArray = xrefStream["/W"] as PdfCosArray;
@@ -1774,7 +1774,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // A cross-reference stream is never encrypted, so it is kept as read here and not
                 // read again through the security handler.
-                Disk xrefStreamEntry = GetXrefEntry(xrefStream.AllocateToolbar);
+                Disk xrefStreamEntry = GetXrefEntry(xrefStream.ExistingNumber);
                 if ((xrefStreamEntry != null) && (xrefStreamEntry.CosObject == null))
                 {
                     xrefStreamEntry.CosObject = xrefStream;
@@ -1886,7 +1886,7 @@ namespace Mivoza.Pdf.NetStandard
                                         if (objcontentdict != null)
                                         {
                                             PdfCosDictionaryContainer container1 = new PdfCosDictionaryContainer(objcontentdict);
-                                            container1.AllocateToolbar = objectNum;
+                                            container1.ExistingNumber = objectNum;
                                             container1.OriginalObjectNumber = objectNum;
                                             _xrefEntries[objectNum].CosObject = container1;
                                             obj = container1;
@@ -1916,7 +1916,7 @@ namespace Mivoza.Pdf.NetStandard
                                             if (length != null)
                                             {
                                                 long n1 = _sr.Seek(stream1.ReduceNode, SeekOrigin.Begin);
-                                                stream1.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream1.AllocateToolbar, (int)stream1.Publish, securityHandler, _commonBuffer, stream1);
+                                                stream1.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream1.ExistingNumber, (int)stream1.Generation, securityHandler, _commonBuffer, stream1);
                                             }
                                         }
                                     }
@@ -1975,7 +1975,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObject obj = lobjstmlxr.PrintBitmap(_commonBuffer, recObjNums[i]);
                 if ((_xrefEntries[recObjNums[i]] != null) && (_xrefEntries[recObjNums[i]].EditEditor == 'o'))
                 {
-                    if (_xrefEntries[recObjNums[i]].SplitControl == objrec.AllocateToolbar)
+                    if (_xrefEntries[recObjNums[i]].SplitControl == objrec.ExistingNumber)
                     {
                         _xrefEntries[recObjNums[i]].CosObject = obj;
                     }
@@ -2171,7 +2171,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (toRemove)
                                 {
-                                    (obj as PdfCosDictionaryContainer).AllocateToolbar = 0;
+                                    (obj as PdfCosDictionaryContainer).ExistingNumber = 0;
                                     (obj as PdfCosDictionaryContainer).IsModified = true;
                                 }
 

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ReducePciture, Publish, base.ToString());
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", AssignedNumber, Generation, base.ToString());
 		}
 
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
@@ -77,19 +77,19 @@ namespace Mivoza.Pdf.NetStandard
 			XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
 			// Marked as processed before writing, so a nested save of this stream does nothing.
 			saveContextID = saveContext.ReplaceDeployment;
-			saveContext.AllocateStream[ReducePciture] = saveContext.PrintBitmap.Position;
+			saveContext.AllocateStream[AssignedNumber] = saveContext.PrintBitmap.Position;
 			FileHelper.DeployIcon(saveContext.PrintBitmap, new long[]
 				{
-					ReducePciture
+					AssignedNumber
 				});
 			saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 			// The dictionary, with Length as a reference, is written before the data.
-			WriteDictionary(saveContext, ReducePciture);
+			WriteDictionary(saveContext, AssignedNumber);
 			saveContext.PrintBitmap.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
 			long streamPosition = saveContext.PrintBitmap.Position;
 			if (StreamSaver != null)
 			{
-				StreamSaver(_rawData, saveContext, ReducePciture);
+				StreamSaver(_rawData, saveContext, AssignedNumber);
 			}
 			// With no StreamSaver nothing is written and Length becomes 0.
 			long streamEnd = saveContext.PrintBitmap.Position;

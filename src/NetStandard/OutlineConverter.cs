@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 		public override string ToString ()
 		{
 			// Content is shown as "..." and is not read, so the source stream is left untouched.
-			return string.Format (CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", (object)ReducePciture, (object)Publish, (object)base.ToString ());
+			return string.Format (CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", (object)AssignedNumber, (object)Generation, (object)base.ToString ());
 		}
 		
 		internal override void Save (XmlFileResolver saveContext, long objectNumber)
@@ -46,19 +46,19 @@ namespace Mivoza.Pdf.NetStandard
 					this.saveContextID = saveContext.ReplaceDeployment;
 					// Record where the object starts before anything is written, so the
 					// cross-reference entry points at the object header.
-					saveContext.AllocateStream [this.ReducePciture] = saveContext.PrintBitmap.Position;
+					saveContext.AllocateStream [this.AssignedNumber] = saveContext.PrintBitmap.Position;
 					FileHelper.DeployIcon (saveContext.PrintBitmap, new long [] {
-						this.ReducePciture
+						this.AssignedNumber
 					});
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "0 obj\n");
-					this.WriteDictionary (saveContext, this.ReducePciture);
+					this.WriteDictionary (saveContext, this.AssignedNumber);
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nstream\n");
 					// Length counts only the callback's bytes. The "\nstream\n" before and
 					// "\nendstream" after lie outside contentStart and contentEnd.
 					long contentStart = saveContext.PrintBitmap.Position;
 					// With no callback the stream body is empty and Length becomes 0.
 					if (this.childHandler != null) {
-						this.childHandler (this.containerMap, saveContext, this.ReducePciture);
+						this.childHandler (this.containerMap, saveContext, this.AssignedNumber);
 					}
 					long contentEnd = saveContext.PrintBitmap.Position;
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nendstream");

@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionaryContainer container = new PdfCosDictionaryContainer(dictionaryContent);
                     // Dictionaries record the given objectNumber so they can be related to their
                     // source object later.
-                    container.AllocateToolbar = objectNumber;
+                    container.ExistingNumber = objectNumber;
                     container.OriginalObjectNumber = objectNumber;
                     value = container;
                     break;
@@ -636,9 +636,9 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 // The object number and generation are stamped on every top-level dictionary or
                 // stream, whether or not it has stream data.
-                dict.AllocateToolbar = parentObjectNumber;
+                dict.ExistingNumber = parentObjectNumber;
                 dict.OriginalObjectNumber = parentObjectNumber;
-                dict.Publish = parentGenerationNumber;
+                dict.Generation = parentGenerationNumber;
                 value = dict;
             }
 

@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfCosDictionaryContainer container = this.items[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					FileHelper.DeployIcon(saveContext.PrintBitmap, container.ReducePciture);
+					FileHelper.DeployIcon(saveContext.PrintBitmap, container.AssignedNumber);
 					FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 R ");
 				}
 				else
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Core.Cos
 				{
 					// Uses the number assigned for this save when it is set, otherwise the
 					// existing number.
-					builder.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", Dictionary.ReducePciture != 0 ? Dictionary.ReducePciture : Dictionary.AllocateToolbar);
+					builder.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", Dictionary.AssignedNumber != 0 ? Dictionary.AssignedNumber : Dictionary.ExistingNumber);
 				}
 				else
 				{

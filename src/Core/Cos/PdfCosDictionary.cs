@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Core.Cos
 				if (Dictionary != null)
 				{
 					// Uses the existing number when no number has been assigned for this save.
-					builder.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", pair.Key, Dictionary.ReducePciture == 0 ? Dictionary.AllocateToolbar : Dictionary.ReducePciture);
+					builder.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", pair.Key, Dictionary.AssignedNumber == 0 ? Dictionary.ExistingNumber : Dictionary.AssignedNumber);
 				}
 				else
 				{

@@ -68,19 +68,19 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long Number { get{ return this.number; } set{ } }
 
-		internal long ReducePciture
+		internal long AssignedNumber
 		{
 			get { return this.number; }
 			set { this.number = value; }
 		}
 
-		internal long Publish
+		internal long Generation
 		{
 			get { return this.publishValue; }
 			set { this.publishValue = value; }
 		}
 
-		internal long AllocateToolbar
+		internal long ExistingNumber
 		{
 			get { return this.existingNumber; }
 			set { this.existingNumber = value; }
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this.BackingDictionary.Clear();
 		}
 
-		internal virtual long ChangeEmulator(XmlFileResolver saveContext, long objectNumber)
+		internal virtual long AssignNumberOnce(XmlFileResolver saveContext, long objectNumber)
 		{
 			// A number is given only once per pass; later calls in the same pass return
 			// objectNumber unchanged.
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return result;
 		}
 
-		internal bool ConnectCondition(int invocationContextID)
+		internal bool IsProcessedInContext(int invocationContextID)
 		{
 			return this.processContextID == invocationContextID;
 		}
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ChangeEmulator(saveContext as XmlFileResolver, objectNumber);
+			return this.AssignNumberOnce(saveContext as XmlFileResolver, objectNumber);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]

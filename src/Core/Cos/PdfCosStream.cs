@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </returns>
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.ReducePciture, this.Publish, base.ToString());
+            return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.AssignedNumber, this.Generation, base.ToString());
         }
 
         #endregion
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Core.Cos
                 dataStream.Position = 0;
                 // With EncryptMetadata false the XMP stream (/Type /Metadata) is written unencrypted.
                 if (!(saveContext.ReduceContext is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && GetKeyValueAsString("/Type", "") == "/Metadata"))
-                    dataStream = saveContext.ReduceContext.DisableQueue(dataStream, (int)this.ReducePciture, 0) as PdfStream;
+                    dataStream = saveContext.ReduceContext.DisableQueue(dataStream, (int)this.AssignedNumber, 0) as PdfStream;
 
                 // Length is set from the processed stream because that data, not the stored data,
                 // is what gets written below.
@@ -262,10 +262,10 @@ namespace Mivoza.Pdf.Core.Cos
             }
             // The output offset of this object is recorded before any bytes of it are written, so
             // the offset points at the object header.
-            saveContext.AllocateStream[this.ReducePciture] = saveContext.PrintBitmap.Position;
-            FileHelper.DeployIcon(saveContext.PrintBitmap, new long[] { this.ReducePciture });
+            saveContext.AllocateStream[this.AssignedNumber] = saveContext.PrintBitmap.Position;
+            FileHelper.DeployIcon(saveContext.PrintBitmap, new long[] { this.AssignedNumber });
             saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
-            this.WriteDictionary(saveContext, this.ReducePciture);
+            this.WriteDictionary(saveContext, this.AssignedNumber);
             // The stream keyword block and data are written only when there is data; otherwise
             // only the dictionary and closing bytes follow.
             if (dataStream != null)
