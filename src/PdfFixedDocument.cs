@@ -1348,7 +1348,7 @@ namespace Mivoza.Pdf
 
                 // The file is asked again when the slot is empty, or when a stream's content is
                 // still pending and the caller wants it loaded.
-                if ((cosObj == null) || ((cosStream != null) && cosStream.SplitAssembly && loadStreamContent))
+                if ((cosObj == null) || ((cosStream != null) && cosStream.IsContentPending && loadStreamContent))
                 {
                     cosObj = pdfFile.GetCosObjectByNumber(objectNumber, loadStreamContent);
                 }

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Content
                     PdfCosStream item = contentArray[offset] as PdfCosStream;
                     if (item != null)
                     {
-                        if (!item.ProcessBitmap)
+                        if (!item.IsGraphicsStream)
                         {
                             if (units == -1)
                             {

@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Content
                 // The decoder reads straight from the content stream, so after decoding the stream
                 // position marks the end of the image data.
                 inlineImageStream.InternalStream = scanner.ProcessQueue;
-                inlineImageStream.DeleteActivity = true;
+                inlineImageStream.DecodeFromCurrentPosition = true;
 
                 long positionBeforeDecode = scanner.ProcessQueue.Position;
                 result = PdfImageDecoder.Decode(inlineImageStream, true, true, null);

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			currentStream.InternalStream = graphicsStream;
 			// ProcessBitmap is set on the wrapping stream right after creation, before any drawing
 			// writes operators into it.
-			currentStream.ProcessBitmap = true;
+			currentStream.IsGraphicsStream = true;
 		}
 		/***************************************************************************************************************/
 

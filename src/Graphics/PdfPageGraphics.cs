@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Graphics
 		{
 			m_overlayContent = new PdfCosStream();
 			m_overlayContent.InternalStream = new PdfBlockStream();
-			m_overlayContent.ProcessBitmap = true;
+			m_overlayContent.IsGraphicsStream = true;
 
 			m_endContent = new PdfCosStream();
 			m_endContent.InternalStream = new PdfBlockStream();
-			m_endContent.ProcessBitmap = true;
+			m_endContent.IsGraphicsStream = true;
 
 			// This balances the q written by ClipToPage; the two streams must stay paired.
 			FileHelper.BatchBuildStream(m_endContent.InternalStream, " Q\n");
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 			ReduceTemplate.InternalStream = new PdfBlockStream();
 			
 
-			ReduceTemplate.ProcessBitmap = true;
+			ReduceTemplate.IsGraphicsStream = true;
 			cosArray.Add(ReduceTemplate);
 		}
 
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 			ReduceTemplate.InternalStream = new PdfBlockStream();
 			
 
-			ReduceTemplate.ProcessBitmap = true;
+			ReduceTemplate.IsGraphicsStream = true;
 			// Throws InvalidCastException if Contents is not an array. If the stream is missing,
 			// IndexOf gives -1 and the new stream is inserted at position 0.
 			cosArray.Insert(index + 1, ReduceTemplate);
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
 			ReduceTemplate.InternalStream = new PdfBlockStream();
 			
 
-			ReduceTemplate.ProcessBitmap = true;
+			ReduceTemplate.IsGraphicsStream = true;
 
 			// The old content array is replaced, not cleared, and any objects still referring to
 			// it are left alone.
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Graphics
 			m_overlayContent.InternalStream = new PdfBlockStream();
 			
 
-			m_overlayContent.ProcessBitmap = true;
+			m_overlayContent.IsGraphicsStream = true;
 
 			//create overlay content - content of this stream is the mirror of contentOverlayContent.
 			m_endContent = new PdfCosStream();
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 			m_endContent.InternalStream = new PdfBlockStream();
 			
 
-			m_endContent.ProcessBitmap = true;
+			m_endContent.IsGraphicsStream = true;
 
 			// add end overlay content.
 			FileHelper.BatchBuildStream(m_endContent.InternalStream, " Q\n");

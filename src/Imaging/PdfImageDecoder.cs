@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Imaging
     private static PdfBlockStream BatchBuildStream(PdfCosStream currentUrl, bool dataMap, ref PdfVisualImageFormat addressPosition, ref int windowDisposed, ref int namesInstance)
     {
       PdfStream windowPatternCenter = currentUrl.InternalStream.Clone();
-      if (!currentUrl.DeleteActivity)
+      if (!currentUrl.DecodeFromCurrentPosition)
       {
         windowPatternCenter.Position = 0;
       }
@@ -364,14 +364,14 @@ namespace Mivoza.Pdf.Imaging
         }
       }
 
-      if (currentUrl.DeleteActivity)
+      if (currentUrl.DecodeFromCurrentPosition)
       {
         windowPatternCenter.Position = currentUrl.InternalStream.Position;
       }
 
       var retina = new PdfBlockStream();
-      PluginHelper.BatchBuildGroup(windowPatternCenter, filters, decodeParams, dataMap, currentUrl.DeleteActivity, ref retina, ref windowDisposed, ref namesInstance);
-      if (currentUrl.DeleteActivity)
+      PluginHelper.BatchBuildGroup(windowPatternCenter, filters, decodeParams, dataMap, currentUrl.DecodeFromCurrentPosition, ref retina, ref windowDisposed, ref namesInstance);
+      if (currentUrl.DecodeFromCurrentPosition)
       {
         currentUrl.InternalStream.Position = windowPatternCenter.Position;
       }

@@ -713,8 +713,8 @@ namespace Mivoza.Pdf.NetStandard
                     //---this is a stream
                     container = ((PdfCosDictionary)cosObject).ToStream();
                     ((PdfCosStream)container).InternalStream = bodyStream;
-                    ((PdfCosStream)container).ReduceNode = streamOffset;
-                    ((PdfCosStream)container).SplitAssembly = !loadStreamData;
+                    ((PdfCosStream)container).StreamDataOffset = streamOffset;
+                    ((PdfCosStream)container).IsContentPending = !loadStreamData;
                 }
                 else
                 {

@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (stream == null)
                                 continue;
 
-                            if (stream.ReduceNode <= 0 || stream.InternalStream != null)
+                            if (stream.StreamDataOffset <= 0 || stream.InternalStream != null)
                                 continue;
 
                             PdfCosIndirectReference streamLenRef = stream[PdfNames.Length] as PdfCosIndirectReference;
@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (streamLen == null)
                                 continue;
 
-                            long pos = file.Seek(stream.ReduceNode, SeekOrigin.Begin);
+                            long pos = file.Seek(stream.StreamDataOffset, SeekOrigin.Begin);
                             stream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)stream.ExistingNumber, (int)stream.Generation, secHandler, buffer));
                             break;
                         }
@@ -1559,7 +1559,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     obj = xreftableEntry.CosObject;
                     PdfCosStream stream = obj as PdfCosStream;
-                    bool alloc = (stream != null && stream.SplitAssembly) && lockObj;
+                    bool alloc = (stream != null && stream.IsContentPending) && lockObj;
 
                     if (obj == null || alloc)
                     {
@@ -1571,7 +1571,7 @@ namespace Mivoza.Pdf.NetStandard
                                     obj = parser.ResolveProcess(buffer, lockObj);
 
                                     PdfCosStream tmpStream = obj as PdfCosStream;
-                                    if (tmpStream != null && tmpStream.ReduceNode > 0 && tmpStream.InternalStream == null && lockObj)
+                                    if (tmpStream != null && tmpStream.StreamDataOffset > 0 && tmpStream.InternalStream == null && lockObj)
                                     {
                                         PdfCosIndirectReference streamLenRef = tmpStream[PdfNames.Length] as PdfCosIndirectReference;
 
@@ -1581,7 +1581,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                             if (streamLen != null)
                                             {
-                                                long pos1 = file.Seek(tmpStream.ReduceNode, SeekOrigin.Begin);
+                                                long pos1 = file.Seek(tmpStream.StreamDataOffset, SeekOrigin.Begin);
                                                 tmpStream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)tmpStream.ExistingNumber, (int)tmpStream.Generation, secHandler, buffer));
                                             }
                                         }

@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.NetStandard
                                         continue;
                                     }
 
-                                    if (stream.ReduceNode <= 0)
+                                    if (stream.StreamDataOffset <= 0)
                                     {
                                         continue;
                                     }
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.NetStandard
                                         continue;
                                     }
 
-                                    _sr.Seek(stream.ReduceNode, SeekOrigin.Begin);
+                                    _sr.Seek(stream.StreamDataOffset, SeekOrigin.Begin);
                                     stream.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream.ExistingNumber, (int)stream.Generation, _securityHandler, _commonBuffer, stream);
 
                                     break;
@@ -1861,7 +1861,7 @@ namespace Mivoza.Pdf.NetStandard
                     obj = xrefEntry.CosObject;
 
                     PdfCosStream stream = obj as PdfCosStream;
-                    bool isObjectStream = ((stream != null) && (stream.SplitAssembly)) && resolveOdjectsLocation;
+                    bool isObjectStream = ((stream != null) && (stream.IsContentPending)) && resolveOdjectsLocation;
 
                     if ((obj == null) || isObjectStream)
                     {
@@ -1901,7 +1901,7 @@ namespace Mivoza.Pdf.NetStandard
                                     long n = _sr.Seek(xrefEntry.SplitControl, SeekOrigin.Begin);
                                     obj = _lexer.ReduceContext(_commonBuffer, resolveOdjectsLocation);
 
-                                    bool loadStreamData = ((obj is PdfCosStream) && ((obj as PdfCosStream).ReduceNode > 0) && ((obj as PdfCosStream).InternalStream == null)) && resolveOdjectsLocation;
+                                    bool loadStreamData = ((obj is PdfCosStream) && ((obj as PdfCosStream).StreamDataOffset > 0) && ((obj as PdfCosStream).InternalStream == null)) && resolveOdjectsLocation;
 
                                     if (loadStreamData)
                                     {
@@ -1915,7 +1915,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                             if (length != null)
                                             {
-                                                long n1 = _sr.Seek(stream1.ReduceNode, SeekOrigin.Begin);
+                                                long n1 = _sr.Seek(stream1.StreamDataOffset, SeekOrigin.Begin);
                                                 stream1.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream1.ExistingNumber, (int)stream1.Generation, securityHandler, _commonBuffer, stream1);
                                             }
                                         }

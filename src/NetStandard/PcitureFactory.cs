@@ -627,8 +627,8 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     dict = (value as PdfCosDictionary).ToStream();
                     (dict as PdfCosStream).InternalStream = internalStream;
-                    (dict as PdfCosStream).ReduceNode = streamPosition;
-                    (dict as PdfCosStream).SplitAssembly = !resolveObject;
+                    (dict as PdfCosStream).StreamDataOffset = streamPosition;
+                    (dict as PdfCosStream).IsContentPending = !resolveObject;
                 }
                 else
                 {

@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Redaction {
                         // Streams for which ProcessBitmap is false are collected into one buffer,
                         // so an operator sequence split across several streams is parsed as a
                         // whole.
-                        if (!cs.ProcessBitmap) {
+                        if (!cs.IsGraphicsStream) {
                             if (firstIndex == -1) {
                                 firstIndex = index;
                             }

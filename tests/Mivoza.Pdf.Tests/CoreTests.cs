@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Tests
             PdfCosStream image = new PdfCosStream();
             image.InternalStream = content;
             image[PdfNames.Filter] = PdfNames.FlateDecode;
-            image.DeleteActivity = true;
+            image.DecodeFromCurrentPosition = true;
 
             Assert.Equal("inline image data", Encoding.ASCII.GetString(image.DecodedStream.ToArray()));
             Assert.Equal(encoded.Length, content.Position);

@@ -33,25 +33,25 @@ namespace Mivoza.Pdf.Core.Cos
 
         #region Internal Properties
 
-        internal bool SplitAssembly
+        internal bool IsContentPending
         {
             get;
             set;
         }
 
-        internal bool ProcessBitmap
+        internal bool IsGraphicsStream
         {
             get;
             set;
         }
 
-        internal bool DeleteActivity
+        internal bool DecodeFromCurrentPosition
         {
             get;
             set;
         }
 
-        internal long ReduceNode
+        internal long StreamDataOffset
         {
             get;
             set;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Core.Cos
 
                 // Without DeleteActivity decoding always starts from the first byte; with it,
                 // decoding starts where the stored stream currently stands.
-                if (!DeleteActivity)
+                if (!DecodeFromCurrentPosition)
                 {
                     stream.Position = 0;
                 }
@@ -156,17 +156,17 @@ namespace Mivoza.Pdf.Core.Cos
                 }
                 // The clone is moved to the stored stream's position just before decoding, after
                 // all parameter work is done.
-                if (DeleteActivity)
+                if (DecodeFromCurrentPosition)
                 {
                     stream.Position = InternalStream.Position;
                 }
                 PdfBlockStream bs = new PdfBlockStream();
                 int inlineBitsPerComponent = 0;
                 int inlineColorSpace = 0;
-                PluginHelper.BatchBuildGroup(stream, filters, decodeParams, true, DeleteActivity, ref bs, ref inlineBitsPerComponent, ref inlineColorSpace);
+                PluginHelper.BatchBuildGroup(stream, filters, decodeParams, true, DecodeFromCurrentPosition, ref bs, ref inlineBitsPerComponent, ref inlineColorSpace);
                 // The position reached by decoding is written back so the next read on the stored
                 // stream continues after the consumed data.
-                if (DeleteActivity)
+                if (DecodeFromCurrentPosition)
                 {
                     InternalStream.Position = stream.Position;
                 }
