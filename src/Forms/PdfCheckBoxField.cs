@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Forms
 			ReplacePackage[PdfNames.BS] = borderStyleDictionary;
 
 			PdfCosDictionary yesNormalDictionary = new PdfCosDictionary();
-			yesNormalDictionary[PdfNames.Yes] = PdfCosNull.ChangeConfig;
+			yesNormalDictionary[PdfNames.Yes] = PdfCosNull.SharedInstance;
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = yesNormalDictionary;
 

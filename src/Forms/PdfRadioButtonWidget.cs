@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Forms
 			DeleteActivity[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 
 			PdfCosDictionary onAppearanceDictionary = new PdfCosDictionary();
-			onAppearanceDictionary[PdfNames.Yes] = PdfCosNull.ChangeConfig;
+			onAppearanceDictionary[PdfNames.Yes] = PdfCosNull.SharedInstance;
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = onAppearanceDictionary;
 			DeleteActivity[PdfNames.AP] = appearanceDictionary;

@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Imaging
 
       for (int i = 0; i < filters.Length; i++)
       {
-        decodeParams.Add(PdfCosNull.ChangeConfig);
+        decodeParams.Add(PdfCosNull.SharedInstance);
       }
 
       for (int i = 0; i < filters.Length; i++)

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case ToolboxEventArgs.currentColor:
                         {
-                            cosArray.Add(PdfCosNull.ChangeConfig);
+                            cosArray.Add(PdfCosNull.SharedInstance);
                             break;
                         }
                     case ToolboxEventArgs.currentUrl:
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         case ToolboxEventArgs.currentColor:
                             {
-                                value = PdfCosNull.ChangeConfig;
+                                value = PdfCosNull.SharedInstance;
                                 break;
                             }
                         // A number needs up to two tokens of lookahead to tell it from "n g R". If
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // Unlike the array and dictionary readers, an undecryptable top-level
                             // string becomes null.
-                            cosObject = PdfCosNull.ChangeConfig;
+                            cosObject = PdfCosNull.SharedInstance;
                         }
                         break;
                     }
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.NetStandard
                     cosObject = new PdfCosBoolean(false);
                     break;
                 case ToolboxEventArgs.currentColor:
-                    cosObject = PdfCosNull.ChangeConfig;
+                    cosObject = PdfCosNull.SharedInstance;
                     break;
                 case ToolboxEventArgs.currentUrl:
                     {
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     break;
                 case ToolboxEventArgs.reasonCollection:
-                    cosObject = PdfCosNull.ChangeConfig;
+                    cosObject = PdfCosNull.SharedInstance;
                     isNextToken = true;
                     break;
                 default:

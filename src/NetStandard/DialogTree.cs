@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesDict["/Visited"] != null)
                 return; //loop detected
 
-            pagesDict["/Visited"] = PdfCosNull.ChangeConfig;
+            pagesDict["/Visited"] = PdfCosNull.SharedInstance;
 
             PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
             if (kidsObj == null)
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.NetStandard
         private void OrderStub(PdfCosDictionary pagesDict)
         {
             if (pagesDict["/Visited"] != null) return; //loop detected
-            pagesDict["/Visited"] = PdfCosNull.ChangeConfig;
+            pagesDict["/Visited"] = PdfCosNull.SharedInstance;
 
             PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
             if (kidsObj == null)
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesDict["/Visited"] != null)
                 return; //loop detected
 
-            pagesDict["/Visited"] = PdfCosNull.ChangeConfig;
+            pagesDict["/Visited"] = PdfCosNull.SharedInstance;
 
             PdfCosArray kidsObj = pagesDict[PdfNames.Kids] as PdfCosArray;
             if (kidsObj == null)
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     // Object is deleted.
                     case 'f':
-                        xreftable[i].CosObject = PdfCosNull.ChangeConfig;
+                        xreftable[i].CosObject = PdfCosNull.SharedInstance;
                         break;
                 }
             }
@@ -1617,7 +1617,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
 
                             case 'f':
-                                obj = PdfCosNull.ChangeConfig;
+                                obj = PdfCosNull.SharedInstance;
                                 break;
                         }
 
@@ -1705,7 +1705,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosObject obj = this.TogglePciture(dict[key] as PdfCosIndirectReference, secHandler);
                             if (obj == null)
-                                obj = PdfCosNull.ChangeConfig;
+                                obj = PdfCosNull.SharedInstance;
 
                             dict[key] = obj;
                             break;
@@ -1731,7 +1731,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosObject obj = this.TogglePciture(array[i] as PdfCosIndirectReference, secHandler);
                             if (obj == null)
-                                obj = PdfCosNull.ChangeConfig;
+                                obj = PdfCosNull.SharedInstance;
 
                             array[i] = obj;
                             break;

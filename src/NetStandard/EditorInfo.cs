@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            pages["/Visited"] = PdfCosNull.ChangeConfig;
+            pages["/Visited"] = PdfCosNull.SharedInstance;
 
             PdfCosArray kids = pages[PdfNames.Kids] as PdfCosArray;
 
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return;
             }
-            pages["/Visited"] = PdfCosNull.ChangeConfig;
+            pages["/Visited"] = PdfCosNull.SharedInstance;
 
             PdfCosArray kids = pages[PdfNames.Kids] as PdfCosArray;
 
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            pages["/Visited"] = PdfCosNull.ChangeConfig;
+            pages["/Visited"] = PdfCosNull.SharedInstance;
 
             PdfCosArray kids = pages[PdfNames.Kids] as PdfCosArray;
 
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             case  'f':
                                 {
-                                    _xrefEntries[i].CosObject = PdfCosNull.ChangeConfig;
+                                    _xrefEntries[i].CosObject = PdfCosNull.SharedInstance;
                                     break;
                                 }
 
@@ -1869,7 +1869,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             case 'f':
                                 {
-                                    obj = PdfCosNull.ChangeConfig;
+                                    obj = PdfCosNull.SharedInstance;
                                     break;
                                 }
 
@@ -2025,7 +2025,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (obj == null)
                             {
-                                obj = PdfCosNull.ChangeConfig;
+                                obj = PdfCosNull.SharedInstance;
                             }
 
                             context[keyName] = obj;
@@ -2060,7 +2060,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (obj == null)
                             {
-                                obj = PdfCosNull.ChangeConfig;
+                                obj = PdfCosNull.SharedInstance;
                             }
 
                             tempArray[i] = obj;

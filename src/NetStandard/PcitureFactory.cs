@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.NetStandard
                         array.Add(new PdfCosBoolean(false));
                         break;
                     case ToolboxEventArgs.currentColor:
-                        array.Add(PdfCosNull.ChangeConfig);
+                        array.Add(PdfCosNull.SharedInstance);
                         break;
                     case ToolboxEventArgs.nextGenerator:
                         // Reaching pathPosition is the only way to return a non-null array.
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.NetStandard
                             value = new PdfCosBoolean(false);
                             break;
                         case ToolboxEventArgs.currentColor:
-                            value = PdfCosNull.ChangeConfig;
+                            value = PdfCosNull.SharedInstance;
                             break;
                         case ToolboxEventArgs.currentUrl:
 
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        value = PdfCosNull.ChangeConfig;
+                        value = PdfCosNull.SharedInstance;
                     }
                     break;
                 case ToolboxEventArgs.windowDisposed:
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
                     value = new PdfCosBoolean(false);
                     break;
                 case ToolboxEventArgs.currentColor:
-                    value = PdfCosNull.ChangeConfig;
+                    value = PdfCosNull.SharedInstance;
                     break;
                 // An integer value needs one extra token to tell it apart from a reference. If
                 // that token is captionInitialized or childHandler, it is the token after the
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 // A childHandler token right after the header leaves the object as null.
                 case ToolboxEventArgs.reasonCollection:
-                    value = PdfCosNull.ChangeConfig;
+                    value = PdfCosNull.SharedInstance;
                     readLength = true;
                     break;
                 default:

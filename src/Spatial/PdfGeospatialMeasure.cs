@@ -151,10 +151,10 @@ namespace Mivoza.Pdf.Spatial {
 
 				// A shorter existing array is padded with nulls so indexes 0 to 2 are valid.
 				while (pduA.Length < 3) {
-					pduA.Add(PdfCosNull.ChangeConfig);
+					pduA.Add(PdfCosNull.SharedInstance);
 				}
 
-				PdfCosObject su = PdfCosNull.ChangeConfig;
+				PdfCosObject su = PdfCosNull.SharedInstance;
 				if (value == PdfPreferredDisplayUnit.Metre) {
 					su = PdfNames.M;
 				} else if (value == PdfPreferredDisplayUnit.Kilometre) {
@@ -217,10 +217,10 @@ namespace Mivoza.Pdf.Spatial {
 				}
 
 				while (pduA.Length < 3) {
-					pduA.Add(PdfCosNull.ChangeConfig);
+					pduA.Add(PdfCosNull.SharedInstance);
 				}
 
-				PdfCosObject su = PdfCosNull.ChangeConfig;
+				PdfCosObject su = PdfCosNull.SharedInstance;
 				if (value == PdfPreferredDisplayUnit.SquareMetre) {
 					su = PdfNames.SQM;
 				} else if (value == PdfPreferredDisplayUnit.Hectare) {
@@ -274,10 +274,10 @@ namespace Mivoza.Pdf.Spatial {
 				}
 
 				while (pduA.Length < 3) {
-					pduA.Add(PdfCosNull.ChangeConfig);
+					pduA.Add(PdfCosNull.SharedInstance);
 				}
 
-				PdfCosObject su = PdfCosNull.ChangeConfig;
+				PdfCosObject su = PdfCosNull.SharedInstance;
 				if (value == PdfPreferredDisplayUnit.Degree) {
 					su = PdfNames.DEG;
 				} else if (value == PdfPreferredDisplayUnit.Grad) {

@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 			for (int i = this.items.Count; i <= index; i++)
 			{
-				this.Add(PdfCosNull.ChangeConfig);
+				this.Add(PdfCosNull.SharedInstance);
 			}
 			this[index] = item;
 		}

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Lazily created shared instance; creation is not locked, so concurrent first calls may
         /// each build one.
         /// </summary>
-        internal static PdfCosNull ChangeConfig
+        internal static PdfCosNull SharedInstance
         {
             get
             {

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Core.Cos
                 // every filter index, even when DecodeParms was absent or shorter than Filter.
                 for (int x = 0; x < filters.Length; x++)
                 {
-                    decodeParams.Add(PdfCosNull.ChangeConfig);
+                    decodeParams.Add(PdfCosNull.SharedInstance);
                 }
                 for (int x = 0; x < filters.Length; x++)
                 {

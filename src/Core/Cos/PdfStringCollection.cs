@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // A null string is stored as the PDF null object, which keeps array length equal to
             // list count.
-            PdfCosObject value = (newItem == null) ? PdfCosNull.ChangeConfig : new PdfCosString(newItem);
+            PdfCosObject value = (newItem == null) ? PdfCosNull.SharedInstance : new PdfCosString(newItem);
             this.cosArray.Insert(index, value);
         }
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             base.SetItem(index, newItem);
 
-            PdfCosObject value = (newItem == null) ? PdfCosNull.ChangeConfig : new PdfCosString(newItem);
+            PdfCosObject value = (newItem == null) ? PdfCosNull.SharedInstance : new PdfCosString(newItem);
             this.cosArray[index] = value;
         }
 
