@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 byteArrayData = saveContext.ReduceContext.DisableQueue(byteArrayData, (int)objectNumber, 0);
             }
-            this.SortConfig(saveContext.PrintBitmap, byteArrayData);
+            this.WriteLiteralString(saveContext.PrintBitmap, byteArrayData);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// backslash; every other byte is copied unchanged. For example the bytes a ( b are written
         /// as (a\(b).
         /// </summary>
-        internal void SortConfig(Stream output, byte[] data)
+        internal void WriteLiteralString(Stream output, byte[] data)
         {
             output.WriteByte(40); // open parenthesis
             if (data != null)
