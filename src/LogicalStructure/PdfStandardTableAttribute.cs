@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.LogicalStructure
             // The Headers entry is attached at construction and shares the collection's underlying
             // object, so later edits to Headers reach the dictionary without a setter.
             headers = new PdfStringCollection(); 
-            CosDictionary[PdfNames.Headers] = headers.BatchBuildStream;
+            CosDictionary[PdfNames.Headers] = headers.BackingArray;
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
-        internal PdfCosObject BatchBuildStream
+        internal PdfCosObject BackingArray
         {
             get
             {
