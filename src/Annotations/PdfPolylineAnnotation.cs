@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Annotations
             }
             context[PdfNames.Resources] = theSource;
             context.InternalStream = new PdfBlockStream();
-            context.InternalStream.BatchBuildStream(str);
+            context.InternalStream.WriteText(str);
             var Markup = GenerateLine;
             double width = Markup.Width;
             double height = Markup.Height;
@@ -309,8 +309,8 @@ namespace Mivoza.Pdf.Annotations
 
                 double yRatio = Markup.Width/width;
                 double xRatio = Markup.Height/height;
-                context.InternalStream.ProcessQueue(new double[] { xRatio, 0, 0, yRatio });
-                context.InternalStream.BatchBuildStream("0 0 cm\n");
+                context.InternalStream.WriteNumbers(new double[] { xRatio, 0, 0, yRatio });
+                context.InternalStream.WriteText("0 0 cm\n");
             }
             double[] boundingBox = new double[] { 0, 0, width, height };
             context[PdfNames.BBox] = new PdfCosArray(boundingBox);
@@ -326,19 +326,19 @@ namespace Mivoza.Pdf.Annotations
             if (LineColor != null && lineWidth > 0)
             {
                 int start = LineColor.AttachConnection(doubleBuffer, 0);
-                context.InternalStream.BatchBuildGroup(doubleBuffer, 0, start, true);
+                context.InternalStream.WriteColor(doubleBuffer, 0, start, true);
                 index += 2;
             }
             if (InteriorColor != null)
             {
                 int start = InteriorColor.AttachConnection(doubleBuffer, 0);
-                context.InternalStream.BatchBuildGroup(doubleBuffer, 0, start, false);
+                context.InternalStream.WriteColor(doubleBuffer, 0, start, false);
                 index += 1;
             }
             if (lineWidth > 0)
             {
-                context.InternalStream.ProcessQueue(new double[] { lineWidth });
-                context.InternalStream.BatchBuildStream("w\n");
+                context.InternalStream.WriteNumbers(new double[] { lineWidth });
+                context.InternalStream.WriteText("w\n");
             }
             var theCosArray = DeleteActivity[PdfNames.Vertices] as PdfCosArray;
             if (theCosArray != null)
@@ -354,15 +354,15 @@ namespace Mivoza.Pdf.Annotations
                         // 25,25.
                         double x = numbers[0] - Markup.LLX;
                         double y = numbers[1] - Markup.LLY;
-                        context.InternalStream.ProcessQueue(new[] { x, y });
-                        context.InternalStream.BatchBuildStream("m\n");
+                        context.InternalStream.WriteNumbers(new[] { x, y });
+                        context.InternalStream.WriteText("m\n");
                     }
                     for (int i = 2; i < numbers.Length; i += 2)
                     {
                         double x = numbers[i] - Markup.LLX;
                         double y = numbers[i + 1] - Markup.LLY;
-                        context.InternalStream.ProcessQueue(new[] { x, y });
-                        context.InternalStream.BatchBuildStream("l\n");
+                        context.InternalStream.WriteNumbers(new[] { x, y });
+                        context.InternalStream.WriteText("l\n");
                     }
                     // At least two points (four numbers) are needed before a paint operator is
                     // written. A single point only emits a move and is never painted.
@@ -372,12 +372,12 @@ namespace Mivoza.Pdf.Annotations
                         // builder can also serve a polygon that shares this drawing code.
                         if ((annotationType) == PdfAnnotationType.Polygon)
                         {
-                            context.InternalStream.BatchBuildStream("h ");
+                            context.InternalStream.WriteText("h ");
                         }
                         // The paint operator index is a bit sum: 2 when a visible stroke exists,
                         // plus 1 when a fill colour exists. So 0 paints nothing, 1 fills ("f"), 2
                         // strokes ("S") and 3 does both ("B").
-                        context.InternalStream.BatchBuildStream(operators[index] + "\n");
+                        context.InternalStream.WriteText(operators[index] + "\n");
                     }
                 }
             }

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// Writes a string in PDF syntax, one byte per character.
 		/// </summary>
-		internal void BatchBuildStream(string value)
+		internal void WriteText(string value)
 		{
 			FileHelper.BatchBuildStream(this, value);
 		}
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// Writes numbers in PDF syntax, each followed by a space.
 		/// </summary>
-		internal void ProcessQueue(double[] values)
+		internal void WriteNumbers(double[] values)
 		{
 			FileHelper.ProcessQueue(this, values);
 		}
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// Writes a colour: its components and the gray, RGB or CMYK operator for stroking or filling.
 		/// </summary>
-		internal void BatchBuildGroup(double[] components, int start, int count, bool stroke)
+		internal void WriteColor(double[] components, int start, int count, bool stroke)
 		{
 			FileHelper.BatchBuildGroup(this, components, start, count, stroke);
 		}
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// Returns a Flate (zlib) compressed copy of the whole stream.
 		/// </summary>
-		internal PdfStream UpdateDockingPane()
+		internal PdfStream FlateCompress()
 		{
 			return PluginHelper.UpdateDockingPane(this);
 		}

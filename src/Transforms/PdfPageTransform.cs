@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Transforms
 			PdfBlockStream result = transformedStreams.Pop();
 			for (int i = 0; i < contentStreams.Count; i++)
 			{
-				contentStreams[i].InternalStream = i == 0 ? result.UpdateDockingPane() : new PdfBlockStream();
+				contentStreams[i].InternalStream = i == 0 ? result.FlateCompress() : new PdfBlockStream();
 				contentStreams[i][PdfNames.Filter] = i == 0 ? PdfNames.FlateDecode : null;
 				contentStreams[i][PdfNames.DecodeParms] = null;
 			}

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Tests
             PdfBlockStream source = new PdfBlockStream();
             source.Write(data, 0, data.Length);
 
-            byte[] encoded = source.UpdateDockingPane().ToArray();
+            byte[] encoded = source.FlateCompress().ToArray();
 
             MemoryStream inflated = new MemoryStream();
             using (ZLibStream zlib = new ZLibStream(new MemoryStream(encoded), CompressionMode.Decompress))
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Tests
             byte[] encoded = Zlib(Encoding.ASCII.GetBytes("inline image data"));
             PdfBlockStream content = new PdfBlockStream();
             content.Write(encoded, 0, encoded.Length);
-            content.BatchBuildStream(" EI Q");
+            content.WriteText(" EI Q");
             content.Position = 0;
             PdfCosStream image = new PdfCosStream();
             image.InternalStream = content;
