@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// The data blocks; bytes past Length in the last block are not part of the data.
 		/// </summary>
-		internal List<byte[]> AttachConnection
+		internal List<byte[]> DataBlocks
 		{
 			get { return this.blocks; }
 		}
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Core
 		public override byte[] ToArray()
 		{
 			byte[] result = new byte[this.length];
-			this.TestFile(result);
+			this.CopyToBuffer(result);
 			return result;
 		}
 
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Core
 		/// Copies the whole content into the start of the specified buffer, which must be at least
 		/// Length bytes long.
 		/// </summary>
-		internal void TestFile(byte[] buffer)
+		internal void CopyToBuffer(byte[] buffer)
 		{
 			long remaining = this.length;
 			for (int i = 0; remaining > 0; i++)

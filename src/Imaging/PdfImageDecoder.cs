@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Imaging
 
           if (busyHandler == PdfVisualImageFormat.Raw && puncturedBesideWindow != null)
           {
-            if (puncturedBesideWindow.AttachConnection == ((imageObject.InternalStream as PdfBlockStream)).AttachConnection)
+            if (puncturedBesideWindow.DataBlocks == ((imageObject.InternalStream as PdfBlockStream)).DataBlocks)
             {
               PdfBlockStream minByteQueue;
               byte[] batchBuilderAnimation = new byte[destHeight * initInterval];
@@ -193,11 +193,11 @@ namespace Mivoza.Pdf.Imaging
 
             if (releasedownToEnd)
             {
-              for (int thumbnailCount = 0; thumbnailCount < puncturedBesideWindow.AttachConnection.Count; thumbnailCount++)
+              for (int thumbnailCount = 0; thumbnailCount < puncturedBesideWindow.DataBlocks.Count; thumbnailCount++)
               {
-                for (int byteIndex = 0; byteIndex < puncturedBesideWindow.AttachConnection[thumbnailCount].Length; byteIndex++)
+                for (int byteIndex = 0; byteIndex < puncturedBesideWindow.DataBlocks[thumbnailCount].Length; byteIndex++)
                 {
-                  puncturedBesideWindow.AttachConnection[thumbnailCount][byteIndex] = (byte)~puncturedBesideWindow.AttachConnection[thumbnailCount][byteIndex];
+                  puncturedBesideWindow.DataBlocks[thumbnailCount][byteIndex] = (byte)~puncturedBesideWindow.DataBlocks[thumbnailCount][byteIndex];
                 }
               }
             }
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Imaging
           }
           else if (userDeleting)
           {
-            puncturedBesideWindow.TestFile(bufferDelegate);
+            puncturedBesideWindow.CopyToBuffer(bufferDelegate);
           }
 
           imageResource.ImageStream = new PdfMemoryStream(bufferDelegate);
@@ -438,11 +438,11 @@ namespace Mivoza.Pdf.Imaging
         typeDockingPane = (removeWindows - commitDuring) / addressPosition;
         if (commitDuring != 0 || removeWindows != (addressPosition * 0x100))
         {
-          for (int i = 0; i < currentUrl.AttachConnection.Count; i++)
+          for (int i = 0; i < currentUrl.DataBlocks.Count; i++)
           {
-            for (int commitTraceUrl = 0; commitTraceUrl < currentUrl.AttachConnection[i].Length; commitTraceUrl++)
+            for (int commitTraceUrl = 0; commitTraceUrl < currentUrl.DataBlocks[i].Length; commitTraceUrl++)
             {
-              currentUrl.AttachConnection[i][commitTraceUrl] = (byte)((effectiveUpdateTrace + ((currentUrl.AttachConnection[i][commitTraceUrl] << 8) * typeDockingPane >> 8)) >> 8);
+              currentUrl.DataBlocks[i][commitTraceUrl] = (byte)((effectiveUpdateTrace + ((currentUrl.DataBlocks[i][commitTraceUrl] << 8) * typeDockingPane >> 8)) >> 8);
             }
           }
         }
