@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Core
 
 		internal BitStreamReader(Stream input)
 		{
-			this.ProcessQueue(input);
+			this.StartReading(input);
 		}
 
 		/// <summary>
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core
 		/// <summary>
 		/// Starts reading the specified stream from its current position.
 		/// </summary>
-		internal virtual void ProcessQueue(Stream input)
+		internal virtual void StartReading(Stream input)
 		{
 			this.input = input;
 			this.bitBuffer = 0;

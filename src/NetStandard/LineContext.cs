@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void AllocateStream(Stream input, Stream output)
         {
-            _bitReader.ProcessQueue(input);
+            _bitReader.StartReading(input);
 
             while (true)
             {

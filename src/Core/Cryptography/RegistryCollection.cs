@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Cryptography
 	/// </summary>
 	internal class RegistryCollection : BitStreamReader
 	{
-		internal override void ProcessQueue(Stream input)
+		internal override void StartReading(Stream input)
 		{
 			this.input = input;
 		}
