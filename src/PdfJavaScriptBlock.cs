@@ -129,7 +129,7 @@ namespace Mivoza.Pdf
                     throw new ArgumentNullException("Script", "script cannot be null.");
                 }
 
-                byte[] data = PcitureSettings.ReduceAction.ReplaceDeployment(value);
+                byte[] data = PcitureSettings.ReduceAction.EncodeText(value);
                 PdfBlockStream stream = new PdfBlockStream();
                 stream.Write(data, 0, data.Length);
                 data = null;

@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Content
                         {
                             // The name token is read without its leading slash, so one is added
                             // before looking up the shared name instance.
-                            cosObject = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(workBuffer, 0, retValueln));
+                            cosObject = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(workBuffer, 0, retValueln));
 
                             operandObjects.Add(cosObject);
                         }

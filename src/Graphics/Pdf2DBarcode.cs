@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
                 return binaryData;
             if (data != null)
             {
-                return PcitureSettings.ReduceAction.ReplaceDeployment(data);
+                return PcitureSettings.ReduceAction.EncodeText(data);
             }
             return null;
         }

@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             text = "(" + text + ")";
-            return NetStandard.PcitureSettings.ReduceAction.ReplaceDeployment(text);
+            return NetStandard.PcitureSettings.ReduceAction.EncodeText(text);
         }
 
         internal virtual string ClearVector(string text)

@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Graphics
 
                                 for (int i = 0; i < 256; i++)
                                 {
-                                    char[] chars = encoding.UpdateDockingPane(i);
+                                    char[] chars = encoding.GetCharsForCode(i);
                                     if (chars != null && chars.Length > 0)
                                     {
                                         if (widths.ContainsKey(chars[0]))

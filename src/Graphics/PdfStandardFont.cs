@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Graphics
             if (cidStandardFont == null)
             {
                
-                byte[] data = PcitureSettings.ReduceAction.ReplaceDeployment(c.ToString());
+                byte[] data = PcitureSettings.ReduceAction.EncodeText(c.ToString());
 
                 return FileSet.timer[(int)standardFontFace][data[0]];
 
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Graphics
               
                 text = "(" + ClearVector(text) + ")";
 
-                return PcitureSettings.ReduceAction.ReplaceDeployment(text);
+                return PcitureSettings.ReduceAction.EncodeText(text);
 
             }
             

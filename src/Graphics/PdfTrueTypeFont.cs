@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Graphics
             if (SearchEmulator)
             {
                 text = ClearVector(text);
-                encoded = PcitureSettings.ReduceAction.ReplaceDeployment(text);
+                encoded = PcitureSettings.ReduceAction.EncodeText(text);
             }
             else
             {
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    encoded = encoding.ReplaceDeployment(text);
+                    encoded = encoding.EncodeText(text);
                 }
             }
 
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Graphics
             if (SearchEmulator)
             {
                 text = "(" + ClearVector(text) + ")";
-                buffer = encoding.ReplaceDeployment(text);
+                buffer = encoding.EncodeText(text);
             }
             else
             {
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    buffer = encoding.ReplaceDeployment(text);
+                    buffer = encoding.EncodeText(text);
                     for (int i = 0; i < buffer.Length; i++)
                     {
                         builder.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", buffer[i]);
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Graphics
 
                 builder.Append(">");
 
-                buffer = PcitureSettings.ReduceAction.ReplaceDeployment(builder.ToString());
+                buffer = PcitureSettings.ReduceAction.EncodeText(builder.ToString());
             }
 
             return buffer;
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.Graphics
 
             byte[] buffer = null;
 
-            buffer = PcitureSettings.ReduceAction.ReplaceDeployment(builder.ToString());
+            buffer = PcitureSettings.ReduceAction.EncodeText(builder.ToString());
 
             return buffer;
         }
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Graphics
 
                 builder.Append(">");
 
-                buffer = PcitureSettings.ReduceAction.ReplaceDeployment(builder.ToString());
+                buffer = PcitureSettings.ReduceAction.EncodeText(builder.ToString());
             }
 
             return buffer;

@@ -183,12 +183,12 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] EditAddin(string currentUrl, bool dataMap)
         {
             currentUrl = "(" + ClearVector(currentUrl) + ")";
-            return encoding.ReplaceDeployment(currentUrl);
+            return encoding.EncodeText(currentUrl);
         }
 
         internal override double AttachConnection(char currentUrl)
         {
-            byte[] array = PcitureSettings.ReduceAction.ReplaceDeployment(currentUrl.ToString());
+            byte[] array = PcitureSettings.ReduceAction.EncodeText(currentUrl.ToString());
             double result = 0.0;
             if (fontWidths != null && array[0] < fontWidths.Length)
             {

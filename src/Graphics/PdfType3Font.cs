@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Graphics
             // argument is not used.
             text = "(" + ClearVector(text) + ")";
 
-            return PcitureSettings.ReduceAction.ReplaceDeployment(text);
+            return PcitureSettings.ReduceAction.EncodeText(text);
         }
 
 		/// <summary>

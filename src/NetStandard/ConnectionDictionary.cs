@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         }
                     case ToolboxEventArgs.dataSet:
-                        cosArray.Add(PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, iLength)));
+                        cosArray.Add(PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iLength)));
                         break;
                     case ToolboxEventArgs.dataMap:
                         cosArray.Add(new PdfCosNumber(QueueOptions.ProcessQueue(buffer, 0, iLength)));
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.NetStandard
                         return null;
                     }
 
-                    key = PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, iLength);
+                    key = PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iLength);
                     iLength = m_tokenizer.ReduceContext(buffer, out prevType);
 
                     if (iLength < 0)
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             break;
                         case ToolboxEventArgs.dataSet:
-                            value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, iLength));
+                            value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iLength));
                             break;
                         case ToolboxEventArgs.dataMap:
                             value = new PdfCosNumber(QueueOptions.ProcessQueue(buffer, 0, iLength));
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.NetStandard
                     ((PdfCosDictionaryContainer)value).OriginalObjectNumber = objectNumber;
                     break;
                 case ToolboxEventArgs.dataSet:
-                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, iCurrentToken));
+                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iCurrentToken));
                     break;
                 case ToolboxEventArgs.currentUrl:
                 case ToolboxEventArgs.dataMap:
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     break;
                 case ToolboxEventArgs.dataSet:
-                    cosObject = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, iLength));
+                    cosObject = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iLength));
                     break;
                 case ToolboxEventArgs.dataMap:
                     cosObject = new PdfCosNumber(QueueOptions.ProcessQueue(buffer, 0, iLength));

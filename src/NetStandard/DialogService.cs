@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
                 sb.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (code >> 8) & 0xFF, code & 0xFF);
             }
             sb.Append(">");
-            return NetStandard.PcitureSettings.ReduceAction.ReplaceDeployment(sb.ToString());
+            return NetStandard.PcitureSettings.ReduceAction.EncodeText(sb.ToString());
         }
 
         internal override byte[] SplitLine(string text, double width, bool option)
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.NetStandard
                 sb.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (code >> 8) & 0xFF, code & 0xFF);
             }
             sb.Append(">");
-            return NetStandard.PcitureSettings.ReduceAction.ReplaceDeployment(sb.ToString());
+            return NetStandard.PcitureSettings.ReduceAction.EncodeText(sb.ToString());
         }
     }
 }

@@ -1258,7 +1258,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (headerOffset >= 0)
             {
-                pdfversion = PcitureSettings.ReduceAction.PrintBitmap(buffer, headerOffset + 5, 3);
+                pdfversion = PcitureSettings.ReduceAction.DecodeBytes(buffer, headerOffset + 5, 3);
             }
 
             return headerOffset >= 0;

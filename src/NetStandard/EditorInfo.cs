@@ -1486,7 +1486,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (headerIndex >= 0)
             {
-                _headerVersion = PcitureSettings.ReduceAction.PrintBitmap(_commonBuffer, headerIndex + 5, 3);
+                _headerVersion = PcitureSettings.ReduceAction.DecodeBytes(_commonBuffer, headerIndex + 5, 3);
             }
 
             return (headerIndex >= 0);

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
       {
         PdfTextGlyph glyph = new PdfTextGlyph();
         glyph.CharCode = data[x];
-        glyph.Text = new string(encoding.UpdateDockingPane(data[x]));
+        glyph.Text = new string(encoding.GetCharsForCode(data[x]));
       glyphs.Add(glyph);
       }
     }
@@ -41,13 +41,13 @@ namespace Mivoza.Pdf.NetStandard
         if (data[x] < 128 || x + 1 >= data.Length)
         {
         glyph.CharCode = data[x];
-        glyph.Text = new string(encoding.UpdateDockingPane(data[x]));
+        glyph.Text = new string(encoding.GetCharsForCode(data[x]));
         }
         else
         {
         glyph.CharCode = data[x] * 256 + data[x + 1];
         glyph.BytesCount = 2;
-        glyph.Text = new string(encoding.UpdateDockingPane(glyph.CharCode));
+        glyph.Text = new string(encoding.GetCharsForCode(glyph.CharCode));
         ++x;
         }
       glyphs.Add(glyph);
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
             glyph.BytesCount = 2;
         }
         }
-      char[] text = encoding.UpdateDockingPane(glyph.CharCode);
+      char[] text = encoding.GetCharsForCode(glyph.CharCode);
       if (text != null)
       {
         glyph.Text = new string(text);
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
         PdfTextGlyph glyph = new PdfTextGlyph();
         glyph.BytesCount = 2;
         glyph.CharCode = data[2 * x] * 256 + data[2 * x + 1];
-        glyph.Text = new string(encoding.UpdateDockingPane(glyph.CharCode));
+        glyph.Text = new string(encoding.GetCharsForCode(glyph.CharCode));
       glyphs.Add(glyph);
       }
     }
@@ -120,7 +120,7 @@ private PdfEncoding CreateEncoding(PdfCosDictionary fontDictionary, PdfEncodingC
     {
     for (int i = 0; i < customEncodings.Count; ++i)
     {
-      if (encodingName.Value == customEncodings[i].SearchEmulator)
+      if (encodingName.Value == customEncodings[i].EncodingName)
       {
         this.encoding = customEncodings[i];
       break;
@@ -354,7 +354,7 @@ entryLength = 0;
 }
 break;
 case ToolboxEventArgs.nextUserData:
-string keyword = PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, length);
+string keyword = PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, length);
 if (keyword == "beginbfchar")
 {
   inChar = true;

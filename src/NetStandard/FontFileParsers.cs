@@ -136,7 +136,7 @@ private ActivityLayout ReadExtTextMetrics (DatabaseAttribute reader ,long offset
 /// Always reads 256 bytes. The name ends at the first zero byte, or uses all 256 if there is none.
 /// </summary>
 private string ReadString (DatabaseAttribute reader ,long offset ) {long position =reader .UpdateDockingPane .Seek (offset ,SeekOrigin .Begin );byte [ ]buffer =reader .ReplaceDeployment (256 );int length =0 ;for (;length <256 ;length ++){if (buffer [length ]==0 ){break ;}}
-return PcitureSettings .ReduceAction .PrintBitmap (buffer ,0 ,length );}
+return PcitureSettings .ReduceAction .DecodeBytes (buffer ,0 ,length );}
 /// <summary>
 /// The count includes both ends of the range. For example, codes 32..255 give 224 widths.
 /// </summary>

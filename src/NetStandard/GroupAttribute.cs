@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 			}
 
-			return PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, length);
+			return PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, length);
 		}
 
 		private int[] ReadCharWidths(DatabaseAttribute reader, long offset, byte firstChar, byte lastChar)

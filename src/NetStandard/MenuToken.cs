@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 				char[] uniValues = null;
 				for (int i = 0; i < 256; i++)
 				{
-					uniValues = baseEncoding.UpdateDockingPane(i);
+					uniValues = baseEncoding.GetCharsForCode(i);
 					_charMap[i] = new string(uniValues);
 					_charUsage[i] = 1;
 				}
@@ -108,12 +108,12 @@ namespace Mivoza.Pdf.NetStandard
 			_charMap[charCode] = unicodeValue;
 		}
 
-		internal override int Push(char c)
+		internal override int GetCharCode(char c)
 		{
 			return -1;
 		}
 
-		internal override char[] UpdateDockingPane(int index)
+		internal override char[] GetCharsForCode(int index)
 		{
 			string uniValue = "";
 			if (_charMap.ContainsKey(index))
@@ -128,17 +128,17 @@ namespace Mivoza.Pdf.NetStandard
 			return uniValue.ToCharArray();
 		}
 
-		internal override byte[] ReplaceDeployment(string text)
+		internal override byte[] EncodeText(string text)
 		{
 			return null;
 		}
 
-		internal override int ReplaceDeployment(string text, byte[] dataOut)
+		internal override int EncodeText(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
+		internal override string DecodeBytes(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

@@ -34,12 +34,12 @@ namespace Mivoza.Pdf.NetStandard
 			codeToChar[charCode] = unicodeValue;
 		}
 
-		internal override int Push(char c)
+		internal override int GetCharCode(char c)
 		{
 			return -1;
 		}
 
-		internal override char[] UpdateDockingPane(int index)
+		internal override char[] GetCharsForCode(int index)
 		{
 			string uniValue = "";
 			// Unknown codes decode to an empty array, not null, so callers can append without
@@ -51,17 +51,17 @@ namespace Mivoza.Pdf.NetStandard
 			return uniValue.ToCharArray();
 		}
 
-		internal override byte[] ReplaceDeployment(string text)
+		internal override byte[] EncodeText(string text)
 		{
 			return null;
 		}
 
-		internal override int ReplaceDeployment(string text, byte[] dataOut)
+		internal override int EncodeText(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
+		internal override string DecodeBytes(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

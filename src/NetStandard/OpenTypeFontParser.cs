@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.NetStandard
 				double[] widths = new double[224];
 				for (int code = 32; code < 256; code++)
 				{
-					char[] chars = PcitureSettings.ReduceAction.UpdateDockingPane(code);
+					char[] chars = PcitureSettings.ReduceAction.GetCharsForCode(code);
 					widths[code - 32] = this.AddSolution(this.UncheckConfig(chars[0]));
 				}
 				font[PdfNames.Subtype] = PdfNames.TrueType;

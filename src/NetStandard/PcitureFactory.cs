@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
                         array.Add(dictionary);
                         break;
                     case ToolboxEventArgs.dataSet:
-                        array.Add(PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength)));
+                        array.Add(PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength)));
                         break;
                     case ToolboxEventArgs.dataMap:
                         array.Add(new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength)));
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     // keyname stores the key without its slash; the slash is added back when the
                     // name object is looked up.
-                    keyname = PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength);
+                    keyname = PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength);
 
                     tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                     if (tokenLength < 0)
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.NetStandard
                                 return null;
                             break;
                         case ToolboxEventArgs.dataSet:
-                            value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength));
+                            value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength));
                             break;
                         case ToolboxEventArgs.dataMap:
                             value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.NetStandard
                         return null;
                     break;
                 case ToolboxEventArgs.dataSet:
-                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength));
+                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength));
                     break;
                 case ToolboxEventArgs.rootGenerator:
                     value = new PdfCosString(QueueOptions.BatchBuildStream(tokenBuffer, 0, tokenLength));
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.NetStandard
                         return null;
                     break;
                 case ToolboxEventArgs.dataSet:
-                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.PrintBitmap(tokenBuffer, 0, tokenLength));
+                    value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength));
                     break;
                 case ToolboxEventArgs.dataMap:
                     value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));

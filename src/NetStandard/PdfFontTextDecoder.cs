@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     var g = new PdfTextGlyph();
                     g.CharCode = bytes[i];
-                    g.Text = new string(this._encoding.UpdateDockingPane(bytes[i]));
+                    g.Text = new string(this._encoding.GetCharsForCode(bytes[i]));
                     glyphs.Add(g);
                 }
             }
@@ -40,13 +40,13 @@ namespace Mivoza.Pdf.NetStandard
                     if (bytes[i] < 128 || i + 1 >= bytes.Length)
                     {
                         g.CharCode = bytes[i];
-                        g.Text = new string(_encoding.UpdateDockingPane(bytes[i]));
+                        g.Text = new string(_encoding.GetCharsForCode(bytes[i]));
                     }
                     else
                     {
                         g.CharCode = bytes[i] * 256 + bytes[i + 1];
                         g.BytesCount = 2;
-                        g.Text = new string(_encoding.UpdateDockingPane(g.CharCode));
+                        g.Text = new string(_encoding.GetCharsForCode(g.CharCode));
                         i++;
                     }
                     glyphs.Add(g);
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
                             g.BytesCount = 2;
                         }
                     }
-                    var chars = this._encoding.UpdateDockingPane(g.CharCode);
+                    var chars = this._encoding.GetCharsForCode(g.CharCode);
                     if (chars != null)
                         g.Text = new string(chars);
                     glyphs.Add(g);
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
                     var g = new PdfTextGlyph();
                     g.BytesCount = 2;
                     g.CharCode = bytes[2 * i] * 256 + bytes[2 * i + 1];
-                    g.Text = new string(this._encoding.UpdateDockingPane(g.CharCode));
+                    g.Text = new string(this._encoding.GetCharsForCode(g.CharCode));
                     glyphs.Add(g);
                 }
             }
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int i = 0; i < encodings.Count; i++)
                         {
-                            if (encodingName.Value == encodings[i].SearchEmulator)
+                            if (encodingName.Value == encodings[i].EncodingName)
                             {
                                 this._encoding = encodings[i];
                                 break;
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case ToolboxEventArgs.nextUserData:
                         {
-                            string op = PcitureSettings.ReduceAction.PrintBitmap(word, 0, size);
+                            string op = PcitureSettings.ReduceAction.DecodeBytes(word, 0, size);
                             if (op == "beginbfchar")
                             {
                                 char_section = true;

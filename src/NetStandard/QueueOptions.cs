@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard {
                     Encoding.BigEndianUnicode.GetBytes(currentCancel, 0, currentCancel.Length, data, 2);
                 }
                 else {
-                    data = PcitureSettings.ReduceAction.ReplaceDeployment(currentCancel);
+                    data = PcitureSettings.ReduceAction.EncodeText(currentCancel);
                 }
             }
 
@@ -54,10 +54,10 @@ namespace Mivoza.Pdf.NetStandard {
 
                         // Bytes with no UTF-16 mark fall back to the library's single-byte
                         // decoding.
-                        return PcitureSettings.ReduceAction.PrintBitmap(currentCancel, previousManager, activeNode);
+                        return PcitureSettings.ReduceAction.DecodeBytes(currentCancel, previousManager, activeNode);
                     }
 
-                    return PcitureSettings.ReduceAction.PrintBitmap(currentCancel, previousManager, activeNode);
+                    return PcitureSettings.ReduceAction.DecodeBytes(currentCancel, previousManager, activeNode);
                 }
             }
 

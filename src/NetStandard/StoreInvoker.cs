@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 			_customEncodings[charCode] = unicodeValue.ToCharArray();
 		}
 
-		internal override char[] UpdateDockingPane(int index)
+		internal override char[] GetCharsForCode(int index)
 		{
 			// Multi-character entries win over the base table for the same code.
 			if (_customEncodings.ContainsKey(index))
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 				// The stored array itself is returned, so changing it changes the mapping.
 				return _customEncodings[index];
 			}
-			return base.UpdateDockingPane(index);
+			return base.GetCharsForCode(index);
 		}
 
 		#endregion Methods

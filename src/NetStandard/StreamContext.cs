@@ -42,12 +42,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Returns the table position, not the byte code; -1 when absent.
 		/// </summary>
-		internal override int Push(char c)
+		internal override int GetCharCode(char c)
 		{
 			return _uniMappings.IndexOf(c);
 		}
 
-		internal override char[] UpdateDockingPane(int index)
+		internal override char[] GetCharsForCode(int index)
 		{
 			// A code not in the table gives -1 and the indexer throws.
 			int num = Array.IndexOf(_uniUsed, (byte)index);
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 				};
 		}
 
-		internal override byte[] ReplaceDeployment(string text)
+		internal override byte[] EncodeText(string text)
 		{
 			if (text == null)
 			{
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 			return array;
 		}
 
-		internal override int ReplaceDeployment(string text, byte[] dataOut)
+		internal override int EncodeText(string text, byte[] dataOut)
 		{
 			if (string.IsNullOrEmpty(text))
 			{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
 			return num;
 		}
 
-		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
+		internal override string DecodeBytes(byte[] data, int dataIndex, int length)
 		{
 			if (data == null)
 			{

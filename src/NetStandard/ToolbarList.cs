@@ -38,31 +38,31 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Methods
 
-		internal override int Push(char c)
+		internal override int GetCharCode(char c)
 		{
 			return -1;
 		}
 
-		internal override char[] UpdateDockingPane(int index)
+		internal override char[] GetCharsForCode(int index)
 		{
 			// The code is taken as the character itself, so 0x4E2D decodes to the single char
 			// U+4E2D.
 			return new char[] { (char)index };
 		}
 
-		internal override byte[] ReplaceDeployment(string text)
+		internal override byte[] EncodeText(string text)
 		{
 			byte[] dataOut = null;
 			if (text != null)
 			{
 				// Two output bytes per UTF-16 unit: a 3-char string needs 6 bytes.
 				dataOut = new byte[text.Length * 2];
-				int num = ReplaceDeployment(text, dataOut);
+				int num = EncodeText(text, dataOut);
 			}
 			return dataOut;
 		}
 
-		internal override int ReplaceDeployment(string text, byte[] dataOut)
+		internal override int EncodeText(string text, byte[] dataOut)
 		{
 			int num = 0;
 			if (text != null)
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 			return num;
 		}
 
-		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
+		internal override string DecodeBytes(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

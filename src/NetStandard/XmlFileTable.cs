@@ -23,28 +23,28 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override int Push(char c)
+		internal override int GetCharCode(char c)
 		{
 			return -1;
 		}
 
-		internal override char[] UpdateDockingPane(int index)
+		internal override char[] GetCharsForCode(int index)
 		{
 			// Null, unlike the empty arrays of other tables, so callers must check.
 			return null;
 		}
 
-		internal override byte[] ReplaceDeployment(string text)
+		internal override byte[] EncodeText(string text)
 		{
 			return null;
 		}
 
-		internal override int ReplaceDeployment(string text, byte[] dataOut)
+		internal override int EncodeText(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal override string PrintBitmap(byte[] data, int dataIndex, int length)
+		internal override string DecodeBytes(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}

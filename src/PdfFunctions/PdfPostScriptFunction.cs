@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                         if (code == ToolboxEventArgs.nextUserData)
                         {
-                            string txt = PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, result);
+                            string txt = PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, result);
 
                             if (txt == "if")
                             {
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     case ToolboxEventArgs.nextUserData:
                         {
-                            string strCommand = PcitureSettings.ReduceAction.PrintBitmap(buffer, 0, result);
+                            string strCommand = PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, result);
                             int command = Array.IndexOf<string>(commandArray, strCommand);
 
                             if (command < 0)

@@ -200,8 +200,8 @@ namespace Mivoza.Pdf.Portfolios
 
             for (int i = 0; i < this.Count; i++)
             {
-                byte[] deploy = sysObj.ReplaceDeployment(this[i].FileSpecification.Value);
-                this[i].FileSpecification.Value = sysObj.PrintBitmap(deploy);
+                byte[] deploy = sysObj.EncodeText(this[i].FileSpecification.Value);
+                this[i].FileSpecification.Value = sysObj.DecodeBytes(deploy);
             }
 
             // bubble sort

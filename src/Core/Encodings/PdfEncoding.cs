@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Encodings
 				data[index++] = (byte)readByte;
 			}
 			// The byte just before the line feed is left out of the name.
-			encoding.SearchEmulator = PcitureSettings.ReduceAction.PrintBitmap(data, 0, index > 0 ? index - 1 : 0);
+			encoding.EncodingName = PcitureSettings.ReduceAction.DecodeBytes(data, 0, index > 0 ? index - 1 : 0);
 			int charCode = 0;
 			int uniValue = 0;
 			// A read that returns fewer than 4 bytes ends the table. A trailing partial record is
@@ -140,36 +140,36 @@ namespace Mivoza.Pdf.Core.Encodings
 		/// <summary>
 		/// -1 means the character has no code.
 		/// </summary>
-		internal virtual int Push(char c)
+		internal virtual int GetCharCode(char c)
 		{
 			return -1;
 		}
 
-		internal virtual char[] UpdateDockingPane(int index)
+		internal virtual char[] GetCharsForCode(int index)
 		{
 			return null;
 		}
 
-		internal virtual byte[] ReplaceDeployment(string text)
+		internal virtual byte[] EncodeText(string text)
 		{
 			return null;
 		}
 
-		internal virtual int ReplaceDeployment(string text, byte[] dataOut)
+		internal virtual int EncodeText(string text, byte[] dataOut)
 		{
 			return 0;
 		}
 
-		internal string PrintBitmap(byte[] data)
+		internal string DecodeBytes(byte[] data)
 		{
 			if (data == null)
 			{
 				return null;
 			}
-			return PrintBitmap(data, 0, data.Length);
+			return DecodeBytes(data, 0, data.Length);
 		}
 
-		internal virtual string PrintBitmap(byte[] data, int dataIndex, int length)
+		internal virtual string DecodeBytes(byte[] data, int dataIndex, int length)
 		{
 			return null;
 		}
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Core.Encodings
 			PcitureSettings encoding = new PcitureSettings();
 			for (int i = 0; i < text.Length; i++)
 			{
-				if (encoding.Push(text[i]) == -1)
+				if (encoding.GetCharCode(text[i]) == -1)
 				{
 					return true;
 				}
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
 		#region Properties
 
-		internal string SearchEmulator
+		internal string EncodingName
 		{
 			get
 			{

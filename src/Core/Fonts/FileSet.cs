@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Core.Fonts
             Mivoza.Pdf.NetStandard.PcitureSettings encoding = Mivoza.Pdf.NetStandard.PcitureSettings.ReduceAction;
             for (int i = 0; i < 256; i++)
             {
-                char[] chars = encoding.UpdateDockingPane(i);
+                char[] chars = encoding.GetCharsForCode(i);
                 if (chars != null && chars.Length > 0 && timer[fontFace][i] > 0)
                 {
                     widths[chars[0]] = timer[fontFace][i];

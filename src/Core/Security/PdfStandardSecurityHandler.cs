@@ -75,7 +75,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         set
         {
             userPassword = value;
-            userPasswordBytes = ((userPassword != null) ? PcitureSettings.ReduceAction.ReplaceDeployment(userPassword) : null);
+            userPasswordBytes = ((userPassword != null) ? PcitureSettings.ReduceAction.EncodeText(userPassword) : null);
         }
     }
 
@@ -336,7 +336,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
                 Array.Copy(passwordPadding, 0, paddedUserPassword, userPassword.Length, 32 - userPasswordBytes.Length);
             }
         }
-        byte[] ownerPasswordBytes = ((ownerPassword == null) ? null : PcitureSettings.ReduceAction.ReplaceDeployment(ownerPassword));
+        byte[] ownerPasswordBytes = ((ownerPassword == null) ? null : PcitureSettings.ReduceAction.EncodeText(ownerPassword));
         if (ownerPasswordBytes != null && ownerPasswordBytes.Length != 0)
         {
             Array.Copy(ownerPasswordBytes, 0, paddedOwnerPassword, 0, Math.Min(ownerPasswordBytes.Length, 32));

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Imaging.Png
             output.WriteByte((byte) ((dataLength >> 8) & 0xff));
             output.WriteByte((byte) ((dataLength >> 0) & 0xff));
 
-            var typeBytes = PcitureSettings.ReduceAction.ReplaceDeployment(type);
+            var typeBytes = PcitureSettings.ReduceAction.EncodeText(type);
             output.Write(typeBytes, 0, typeBytes.Length);
 
             if (data != null)
