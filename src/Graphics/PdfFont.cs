@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (fontDictionary[PdfNames.FontDescriptor] is PdfCosDictionary)
                 {
-                    if (Array.IndexOf(FileSet.currentUrl, baseFontName) != -1)
+                    if (Array.IndexOf(FileSet.baseFontNames, baseFontName) != -1)
                     {
                         if ((fontDictionary[PdfNames.Widths] == null))
                         {

@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Graphics
 
                 Type1FontMetrics fontMetricsInstance = new Type1FontMetrics(baseFont, ascent, descent, 0, capHeight, 0, 0, 0, 0, 0, new double[4]);
                 fontMetricsInstance.Widths = new int[256];
-                int[] widths = FileSet.timer[8];
+                int[] widths = FileSet.charCodeWidths[8];
 
                 PdfCosArray widthsArray = font[PdfNames.Widths] as PdfCosArray;
                 if (widthsArray != null)
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (fontDescriptor == null)
                     {
-                        int fontFace =  Array.IndexOf(FileSet.currentUrl, baseFont);
+                        int fontFace =  Array.IndexOf(FileSet.baseFontNames, baseFont);
 
                         if (fontFace == -1)
                         {
@@ -293,13 +293,13 @@ namespace Mivoza.Pdf.Graphics
                         if (fontFace != -1)
                         {
 
-                            Type1FontMetrics fontMetricsInstance = new Type1FontMetrics(baseFont, FileSet.currentAddress[fontFace], FileSet.previousValues[fontFace], 0, FileSet.firstSession[fontFace], FileSet.nextGenerator[fontFace], 0, 0, FileSet.optionsHandle[fontFace], 0, FileSet.syncObjectCount[fontFace]);
+                            Type1FontMetrics fontMetricsInstance = new Type1FontMetrics(baseFont, FileSet.ascents[fontFace], FileSet.descents[fontFace], 0, FileSet.capHeights[fontFace], FileSet.xHeights[fontFace], 0, 0, FileSet.averageWidths[fontFace], 0, FileSet.boundingBoxes[fontFace]);
 
-                            fontMetricsInstance.Widths = (int[])FileSet.timer[fontFace].Clone();
+                            fontMetricsInstance.Widths = (int[])FileSet.charCodeWidths[fontFace].Clone();
 
                             if (fontFace >= 0 && fontFace < 8)
                             {
-                                Dictionary<char, int> widths = FileSet.DisposeEditor(fontFace);
+                                Dictionary<char, int> widths = FileSet.GetUnicodeWidths(fontFace);
 
                                 for (int i = 0; i < 256; i++)
                                 {
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Graphics
 
                         fontMetricsInstance.Widths = new int[256];
 
-                        int[] widths = FileSet.timer[0];
+                        int[] widths = FileSet.charCodeWidths[0];
 
                         PdfCosArray widthsArray = font[PdfNames.Widths] as PdfCosArray;
                         if (widthsArray != null)

@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Graphics
                
                 byte[] data = PcitureSettings.ReduceAction.EncodeText(c.ToString());
 
-                return FileSet.timer[(int)standardFontFace][data[0]];
+                return FileSet.charCodeWidths[(int)standardFontFace][data[0]];
 
             }
 
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (cidStandardFont == null)
                 {
-                    return Size * FileSet.firstSession[(int)standardFontFace] / 1000;
+                    return Size * FileSet.capHeights[(int)standardFontFace] / 1000;
                 }
 
                 return cidStandardFont.InsertContext;
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Graphics
                    dict[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
                 }
 
-                dict[PdfNames.BaseFont] = new PdfCosName(FileSet.currentUrl[fontFaceIndex]);
+                dict[PdfNames.BaseFont] = new PdfCosName(FileSet.baseFontNames[fontFaceIndex]);
 
                 encoding = new PcitureSettings();
             }
@@ -538,16 +538,16 @@ namespace Mivoza.Pdf.Graphics
                 int fontFaceIndex = (int)standardFontFace;
 
 
-                string baseFont = FileSet.currentUrl[fontFaceIndex].Substring(1);
-                double[] widths = FileSet.syncObjectCount[fontFaceIndex];
-                double ascent = FileSet.currentAddress[fontFaceIndex];
-                double descent = FileSet.previousValues[fontFaceIndex];
+                string baseFont = FileSet.baseFontNames[fontFaceIndex].Substring(1);
+                double[] widths = FileSet.boundingBoxes[fontFaceIndex];
+                double ascent = FileSet.ascents[fontFaceIndex];
+                double descent = FileSet.descents[fontFaceIndex];
                 double leading = 0;
-                double capHeight = FileSet.firstSession[fontFaceIndex];
-                double xHeight = FileSet.nextGenerator[fontFaceIndex];
+                double capHeight = FileSet.capHeights[fontFaceIndex];
+                double xHeight = FileSet.xHeights[fontFaceIndex];
                 double stemV = 0;
                 double stemH = 0;
-                double averageWidth = FileSet.optionsHandle[fontFaceIndex];
+                double averageWidth = FileSet.averageWidths[fontFaceIndex];
                 double maxWidth = 0;
 
                 fontMetrics = new PdfFontMetrics(baseFont, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, widths);

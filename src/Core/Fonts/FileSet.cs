@@ -9,25 +9,25 @@ namespace Mivoza.Pdf.Core.Fonts
     internal static class FileSet
     {
         /// <summary>Base font names.</summary>
-        internal static readonly string[] currentUrl = new string[] { "/Helvetica", "/Helvetica-Bold", "/Helvetica-Oblique", "/Helvetica-BoldOblique", "/Times-Roman", "/Times-Bold", "/Times-Italic", "/Times-BoldItalic", "/Courier", "/Courier-Bold", "/Courier-Oblique", "/Courier-BoldOblique", "/Symbol", "/ZapfDingbats" };
+        internal static readonly string[] baseFontNames = new string[] { "/Helvetica", "/Helvetica-Bold", "/Helvetica-Oblique", "/Helvetica-BoldOblique", "/Times-Roman", "/Times-Bold", "/Times-Italic", "/Times-BoldItalic", "/Courier", "/Courier-Bold", "/Courier-Oblique", "/Courier-BoldOblique", "/Symbol", "/ZapfDingbats" };
 
         /// <summary>Ascent.</summary>
-        internal static readonly double[] currentAddress = new double[] { 718, 718, 718, 718, 683, 676, 683, 699, 629, 626, 629, 626, 1010, 820 };
+        internal static readonly double[] ascents = new double[] { 718, 718, 718, 718, 683, 676, 683, 699, 629, 626, 629, 626, 1010, 820 };
 
         /// <summary>Descent.</summary>
-        internal static readonly double[] previousValues = new double[] { -207, -207, -207, -207, -217, -205, -205, -205, -157, -142, -157, -142, -293, -143 };
+        internal static readonly double[] descents = new double[] { -207, -207, -207, -207, -217, -205, -205, -205, -157, -142, -157, -142, -293, -143 };
 
         /// <summary>Cap height.</summary>
-        internal static readonly double[] firstSession = new double[] { 718, 718, 718, 718, 662, 676, 653, 669, 562, 562, 562, 562, 673, 691 };
+        internal static readonly double[] capHeights = new double[] { 718, 718, 718, 718, 662, 676, 653, 669, 562, 562, 562, 562, 673, 691 };
 
         /// <summary>x height.</summary>
-        internal static readonly double[] nextGenerator = new double[] { 523, 532, 523, 532, 450, 461, 441, 462, 426, 439, 426, 439, 500, 567 };
+        internal static readonly double[] xHeights = new double[] { 523, 532, 523, 532, 450, 461, 441, 462, 426, 439, 426, 439, 500, 567 };
 
         /// <summary>Average glyph width.</summary>
-        internal static readonly double[] optionsHandle = new double[] { 537, 557, 537, 557, 513, 534, 509, 520, 600, 600, 600, 600, 587, 746 };
+        internal static readonly double[] averageWidths = new double[] { 537, 557, 537, 557, 513, 534, 509, 520, 600, 600, 600, 600, 587, 746 };
 
         /// <summary>Font bounding boxes.</summary>
-        internal static readonly double[][] syncObjectCount = new double[][]
+        internal static readonly double[][] boundingBoxes = new double[][]
         {
             new double[] { -166, -225, 1000, 931 },
             new double[] { -170, -228, 1003, 962 },
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Core.Fonts
         };
 
         /// <summary>Glyph widths by character code.</summary>
-        internal static readonly int[][] timer = new int[][]
+        internal static readonly int[][] charCodeWidths = new int[][]
         {
             new int[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 278, 278, 355, 556, 556, 889, 667, 191, 333, 333, 389, 584, 278, 333, 278, 278, 556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 278, 278, 584, 584, 584, 556, 1015, 667, 667, 722, 722, 667, 611, 778, 722, 278, 500, 667, 556, 833, 722, 778, 667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 278, 278, 278, 469, 556, 333, 556, 556, 500, 556, 556, 278, 556, 556, 222, 222, 500, 222, 833, 556, 556, 556, 556, 333, 500, 278, 556, 500, 722, 500, 500, 500, 334, 260, 334, 584, 0, 0, 0, 222, 556, 333, 1000, 556, 556, 333, 1000, 667, 333, 1000, 0, 611, 0, 0, 222, 222, 333, 333, 350, 556, 1000, 333, 1000, 500, 333, 944, 0, 500, 667, 278, 333, 556, 556, 556, 556, 260, 556, 333, 737, 370, 556, 584, 333, 737, 333, 400, 584, 333, 333, 333, 556, 537, 278, 333, 333, 365, 556, 834, 834, 834, 611, 667, 667, 667, 667, 667, 667, 1000, 722, 667, 667, 667, 667, 278, 278, 278, 278, 722, 722, 778, 778, 778, 778, 778, 584, 778, 722, 722, 722, 722, 667, 667, 611, 556, 556, 556, 556, 556, 556, 889, 500, 556, 556, 556, 556, 278, 278, 278, 278, 556, 556, 556, 556, 556, 556, 556, 584, 611, 556, 556, 556, 556, 500, 556, 500 },
             new int[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 278, 333, 474, 556, 556, 889, 722, 238, 333, 333, 389, 584, 278, 333, 278, 278, 556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 333, 333, 584, 584, 584, 611, 975, 722, 722, 722, 722, 667, 611, 778, 722, 278, 556, 722, 611, 833, 722, 778, 667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 333, 278, 333, 584, 556, 333, 556, 611, 556, 611, 556, 333, 611, 611, 278, 278, 556, 278, 889, 611, 611, 611, 611, 389, 556, 333, 611, 556, 778, 556, 556, 500, 389, 280, 389, 584, 0, 0, 0, 278, 556, 500, 1000, 556, 556, 333, 1000, 667, 333, 1000, 0, 611, 0, 0, 278, 278, 500, 500, 350, 556, 1000, 333, 1000, 556, 333, 944, 0, 500, 667, 278, 333, 556, 556, 556, 556, 280, 556, 333, 737, 370, 556, 584, 333, 737, 333, 400, 584, 333, 333, 333, 611, 556, 278, 333, 333, 365, 556, 834, 834, 834, 611, 722, 722, 722, 722, 722, 722, 1000, 722, 667, 667, 667, 667, 278, 278, 278, 278, 722, 722, 778, 778, 778, 778, 778, 584, 778, 722, 722, 722, 722, 667, 667, 611, 556, 556, 556, 556, 556, 556, 889, 556, 556, 556, 556, 556, 278, 278, 278, 278, 611, 611, 611, 611, 611, 611, 611, 584, 611, 611, 611, 611, 611, 556, 611, 556 },
@@ -67,16 +67,16 @@ namespace Mivoza.Pdf.Core.Fonts
         /// <summary>
         /// Widths of a Latin face by Unicode character.
         /// </summary>
-        internal static System.Collections.Generic.Dictionary<char, int> DisposeEditor(int fontFace)
+        internal static System.Collections.Generic.Dictionary<char, int> GetUnicodeWidths(int fontFace)
         {
             System.Collections.Generic.Dictionary<char, int> widths = new System.Collections.Generic.Dictionary<char, int>();
             Mivoza.Pdf.NetStandard.PcitureSettings encoding = Mivoza.Pdf.NetStandard.PcitureSettings.ReduceAction;
             for (int i = 0; i < 256; i++)
             {
                 char[] chars = encoding.GetCharsForCode(i);
-                if (chars != null && chars.Length > 0 && timer[fontFace][i] > 0)
+                if (chars != null && chars.Length > 0 && charCodeWidths[fontFace][i] > 0)
                 {
-                    widths[chars[0]] = timer[fontFace][i];
+                    widths[chars[0]] = charCodeWidths[fontFace][i];
                 }
             }
             return widths;
