@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				// UncheckConfig returns the name with its leading slash, so Substring(1) drops it; the
+				// GetKeyValueAsString returns the name with its leading slash, so Substring(1) drops it; the
 				// default "/" gives an empty string.
 				string name = DeleteActivity.GetKeyValueAsString("/Name", "/").Substring(1);
 				return AssemblySerializer.SaveIcon(name);

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Content
 
         /// <summary>
         /// Rewrites the content streams without the Bates sections. Consecutive streams for which
-        /// ProcessBitmap is false are concatenated and parsed together, so a marked section split
+        /// IsGraphicsStream is false are concatenated and parsed together, so a marked section split
         /// across streams is removed as one; the run is then replaced by a single Flate-encoded
         /// stream. Other streams are rewritten in place.
         /// </summary>

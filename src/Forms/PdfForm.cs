@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Forms
             kids = m_acroForm[PdfNames.Fields] as PdfCosArray;
             // The visited set and one random number are shared by the whole recursive walk. The
             // set stops cycles in Kids, and the number is passed unchanged to every
-            // RemoveReference call.
+            // SetModifiedRecursively call.
             Dictionary<PdfCosDictionary, bool> d = new Dictionary<PdfCosDictionary, bool>();
             Random random = new Random();
             if (kids != null)

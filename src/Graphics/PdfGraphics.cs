@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
 			// the stream uses PdfBlockStream as underlying stream
 			PdfBlockStream graphicsStream = new PdfBlockStream();
 			currentStream.InternalStream = graphicsStream;
-			// ProcessBitmap is set on the wrapping stream right after creation, before any drawing
+			// IsGraphicsStream is set on the wrapping stream right after creation, before any drawing
 			// writes operators into it.
 			currentStream.IsGraphicsStream = true;
 		}

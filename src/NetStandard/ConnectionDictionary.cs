@@ -688,8 +688,8 @@ namespace Mivoza.Pdf.NetStandard
                 // or given as an indirect reference yields -1 here, and then no data is loaded.
                 int length = ((PdfCosDictionary)cosObject).GetKeyValueAsInt("/Length", -1);
 
-                // With loadStreamData false only the offset is recorded and SplitAssembly marks
-                // the stream as not yet loaded, so the bytes can be read later from ReduceNode.
+                // With loadStreamData false only the offset is recorded and IsContentPending marks
+                // the stream as not yet loaded, so the bytes can be read later from StreamDataOffset.
                 if (length >= 0 && loadStreamData)
                 {
                     bodyStream = AllocateStream(length, (int)objectNumber, generation, this.m_securityHandler, buffer, (PdfCosDictionary)cosObject);

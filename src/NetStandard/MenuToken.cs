@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Decoding-only map from codes to Unicode strings. Push, Route and Trace never produce a code
+	/// Decoding-only map from codes to Unicode strings. GetCharCode, Route and Trace never produce a code
 	/// or text.
 	/// </summary>
 	internal class MenuToken : XmlFileTable

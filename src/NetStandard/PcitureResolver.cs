@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 string limitStart = (limits[0] as PdfCosString).Value;
                 string limitEnd = (limits[1] as PdfCosString).Value;
-                // A key outside a node's range moves that limit; JoinCommand marks the limits
+                // A key outside a node's range moves that limit; IsModified marks the limits
                 // array as changed.
                 if (string.CompareOrdinal(key, limitStart) < 0)
                 {

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosObject currentObject = stack.Pop();
 
-                // Containers that ConnectCondition reports for the current deployment are skipped
+                // Containers that IsProcessedInContext reports for the current deployment are skipped
                 // whole, children included.
                 if ((currentObject.Type == PdfCosObjectType.Cos) &&
                     ((currentObject as PdfCosDictionaryContainer).IsProcessedInContext(saveContext.ReplaceDeployment)))

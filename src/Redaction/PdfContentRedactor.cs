@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Redaction {
                 do {
                     PdfCosStream cs = (contents[index] as PdfCosStream);
                     if (cs != null) {
-                        // Streams for which ProcessBitmap is false are collected into one buffer,
+                        // Streams for which IsGraphicsStream is false are collected into one buffer,
                         // so an operator sequence split across several streams is parsed as a
                         // whole.
                         if (!cs.IsGraphicsStream) {

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Cos
 {
 	/// <summary>
 	/// Ordered list of COS objects. Every mutator except Clear sets the modified flag, which
-	/// JoinCommand reports together with the flags of nested arrays and dictionaries.
+	/// IsModified reports together with the flags of nested arrays and dictionaries.
 	/// </summary>
 	public class PdfCosArray : PdfCosObject
 	{
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Core.Cos
 				return false;
 			}
 
-			// Setting the flag touches only this array; use RemoveReference to reset a whole tree.
+			// Setting the flag touches only this array; use SetModifiedRecursively to reset a whole tree.
 			set { this.isModified = value; }
 		}
 
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Core.Cos
 			PdfCosArray result = new PdfCosArray();
 			for (int i = 0; i < items.Count; i++)
 			{
-				// A deep copy: each child is cloned through its own ShowContext.
+				// A deep copy: each child is cloned through its own DeepClone.
 				result.Add(items[i].DeepClone());
 			}
 

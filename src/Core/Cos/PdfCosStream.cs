@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.Core.Cos
                     return null;
                 }
                 // The clone is decoded so the stored stream keeps its own position, except where
-                // DeleteActivity copies the position back afterwards.
+                // DecodeFromCurrentPosition copies the position back afterwards.
                 PdfStream stream = InternalStream.Clone();
 
-                // Without DeleteActivity decoding always starts from the first byte; with it,
+                // Without DecodeFromCurrentPosition decoding always starts from the first byte; with it,
                 // decoding starts where the stored stream currently stands.
                 if (!DecodeFromCurrentPosition)
                 {
