@@ -1620,7 +1620,7 @@ namespace Mivoza.Pdf
                 {
                     PdfCosArray marked = m_structTreeRoot.ParentTree.DeployIcon(m_pages[i].StructParentID) as PdfCosArray;
                     if (marked != null && m_pages[i].Graphics != null)
-                        m_pages[i].Graphics.DeployIcon = marked.Length;
+                        m_pages[i].Graphics.McidCount = marked.Length;
                 }
             }
 

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf
 			PdfCosArray contents = new PdfCosArray();
 			this.contentStreamContainer[PdfNames.Contents] = contents;
 			contents.Add(m_overGraphics.OverlayContent);
-			contents.Add(m_overGraphics.ReduceTemplate);
+			contents.Add(m_overGraphics.CurrentStream);
 			contents.Add(m_overGraphics.EndContent);
 
 			// Setting MediaBox before ClipToPage makes sure the graphics get a non-null
@@ -361,8 +361,8 @@ namespace Mivoza.Pdf
 			m_graphics = new PdfPageGraphics(this);
 			// Clearing the color spaces makes the over-graphics start without any assumed color
 			// space after the original content's Q.
-			m_graphics.UpdateDockingPane.StrokeColorSpace = null;
-			m_graphics.UpdateDockingPane.FillColorSpace = null;
+			m_graphics.CurrentGraphicsState.StrokeColorSpace = null;
+			m_graphics.CurrentGraphicsState.FillColorSpace = null;
 
 			PdfCosStream endContextStream = new PdfCosStream();
 			endContextStream["/MIVOZA.Pdf:Type"] = new PdfCosName("/PageEnvelope");
@@ -378,10 +378,10 @@ namespace Mivoza.Pdf
 			contentsArray.Add(startContextStream);
 
 			contentsArray.Insert(0, m_underGraphics.OverlayContent);
-			contentsArray.Insert(1, m_underGraphics.ReduceTemplate);
+			contentsArray.Insert(1, m_underGraphics.CurrentStream);
 			contentsArray.Insert(2, m_underGraphics.EndContent);
 			contentsArray.Add(m_graphics.OverlayContent);
-			contentsArray.Add(m_graphics.ReduceTemplate);
+			contentsArray.Add(m_graphics.CurrentStream);
 			contentsArray.Add(m_graphics.EndContent);
 
 			m_underGraphics.ClipToPage(m_cropBox != null ? m_cropBox : m_mediaBox);
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf
 
 		internal override void RemoveDisk()
 		{
-			WindowScope.ClearVector(m_graphics.ReduceTemplate.InternalStream);
+			WindowScope.ClearVector(m_graphics.CurrentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -623,9 +623,9 @@ namespace Mivoza.Pdf
 		/// </summary>
 		internal override void FindProject()
 		{
-			WindowScope.FormatNode(m_graphics.ReduceTemplate.InternalStream);
+			WindowScope.FormatNode(m_graphics.CurrentStream.InternalStream);
 			PdfStandardRectangle cropOrMedia = m_cropBox != null ? m_cropBox : m_mediaBox;
-			WindowScope.ReplacePackage(m_graphics.ReduceTemplate.InternalStream, cropOrMedia.LLX, cropOrMedia.LLY, cropOrMedia.URX, cropOrMedia.URY, this.Rotation);
+			WindowScope.ReplacePackage(m_graphics.CurrentStream.InternalStream, cropOrMedia.LLX, cropOrMedia.LLY, cropOrMedia.URX, cropOrMedia.URY, this.Rotation);
 		}
 
 		/// <summary>

@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Annotations
 					break;
 			}
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-			this.NormalAppearance.Graphics.ProcessQueue();
+			this.NormalAppearance.Graphics.ResetContent();
 
 			PdfCosArray matrix = this.QuoteMenu();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
@@ -495,17 +495,17 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary gsDict = new PdfCosDictionary();
 				gsDict["/Opacity"] = aDict;
 				resDict[PdfNames.ExtGState] = gsDict;
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "/Opacity gs\r\n");
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Opacity gs\r\n");
 			}
 
 			double[] boundary = this.DrawBorder(appearance, false);
 
 			// The clip rectangle is the box minus the border on every side, so the fill and text
 			// cannot paint over the border.
-			WindowScope.JoinCommand(appearance.Graphics.ReduceTemplate.InternalStream, boundary[0], boundary[1],
+			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, boundary[0], boundary[1],
 				width - boundary[0] - boundary[2],
 				height - boundary[1] - boundary[3], 0);
-			WindowScope.DisableQueue(appearance.Graphics.ReduceTemplate.InternalStream);
+			WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
 
 			PdfColor interiorColor = this.InteriorColor;
 			if (interiorColor != null)
@@ -581,13 +581,13 @@ namespace Mivoza.Pdf.Annotations
 			double y = 0;
 			List<string> lines = null;
 
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "/Tx BMC\nBT\n");
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Tx BMC\nBT\n");
 
 			// The text colour is read from DA before the font is changed in DA, because TextColor
 			// parses that string.
 			string colorContent = this.FormatDefaultAppearance(font, this.TextColor);
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, colorContent);
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "\n");
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, colorContent);
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "\n");
 
 			double lineWrap = 1.2f;
 			PdfStringLayoutOptions options = new PdfStringLayoutOptions();
@@ -612,13 +612,13 @@ namespace Mivoza.Pdf.Annotations
 			for (int num = 0; num < lines.Count; num++)
 			{
 				xoff = Math.Max(boundary[0] * 2, 2);
-				FileHelper.ProcessQueue(appearance.Graphics.ReduceTemplate.InternalStream, new double[] { xoff - px, yOff });
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "Td\n");
+				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { xoff - px, yOff });
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 				// Line breaks left by the layout are trimmed, so they are not written into the
 				// string shown with Tj.
 				byte[] lineBuffer = font.EditAddin(lines[num].TrimEnd('\r', '\n'), false);
-				appearance.Graphics.ReduceTemplate.InternalStream.Write(lineBuffer, 0, lineBuffer.Length);
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, " Tj\n");
+				appearance.Graphics.CurrentStream.InternalStream.Write(lineBuffer, 0, lineBuffer.Length);
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
 				px = xoff;
 				// Td moves relative to the previous line start. The first line goes to (xoff, y).
 				// Every later line moves by (xoff - px = 0, -Size * 1.2). For a 12 pt font each
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Annotations
 				yOff = -font.Size * lineWrap;
 			}
 
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "ET\nEMC\n");
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "ET\nEMC\n");
 			appearance.Graphics.CompressAndClose();
 		}
 
@@ -646,17 +646,17 @@ namespace Mivoza.Pdf.Annotations
 
 				// The stroke path is inset by half the line width so the whole stroke stays inside
 				// the box. With width 2 the path runs at 1 from each edge.
-				WindowScope.BuildAssistant(annotationAppearance.Graphics.ReduceTemplate.InternalStream, borderWidth / 2, borderWidth / 2);
-				WindowScope.ChangeEmulator(annotationAppearance.Graphics.ReduceTemplate.InternalStream, width - (borderWidth / 2), borderWidth / 2);
-				WindowScope.ChangeEmulator(annotationAppearance.Graphics.ReduceTemplate.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
-				WindowScope.ChangeEmulator(annotationAppearance.Graphics.ReduceTemplate.InternalStream, borderWidth / 2, height - (borderWidth / 2));
-				WindowScope.ShowContext(annotationAppearance.Graphics.ReduceTemplate.InternalStream);
+				WindowScope.BuildAssistant(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+				WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width - (borderWidth / 2), borderWidth / 2);
+				WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
+				WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth / 2, height - (borderWidth / 2));
+				WindowScope.ShowContext(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
-				WindowScope.HideGroup(annotationAppearance.Graphics.ReduceTemplate.InternalStream, borderColor.ColorSpace.ReplacePackage);
+				WindowScope.HideGroup(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace.ReplacePackage);
 				int componentCount = borderColor.AttachConnection(this.doubleBuffer, 0);
-				WindowScope.EnableIcon(annotationAppearance.Graphics.ReduceTemplate.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, componentCount);
-				WindowScope.OpenComponent(annotationAppearance.Graphics.ReduceTemplate.InternalStream, borderWidth);
-				WindowScope.ChangeReference(annotationAppearance.Graphics.ReduceTemplate.InternalStream);
+				WindowScope.EnableIcon(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, componentCount);
+				WindowScope.OpenComponent(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth);
+				WindowScope.ChangeReference(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
 				// The insets returned here are left, bottom, right and top. OpenBuilder uses them
 				// to clip and to place the text.
@@ -675,16 +675,16 @@ namespace Mivoza.Pdf.Annotations
 			double width = annotationAppearance.Width;
 			double height = annotationAppearance.Height;
 
-			WindowScope.BuildAssistant(annotationAppearance.Graphics.ReduceTemplate.InternalStream, 0, 0);
-			WindowScope.ChangeEmulator(annotationAppearance.Graphics.ReduceTemplate.InternalStream, width, 0);
-			WindowScope.ChangeEmulator(annotationAppearance.Graphics.ReduceTemplate.InternalStream, width, height);
-			WindowScope.ChangeEmulator(annotationAppearance.Graphics.ReduceTemplate.InternalStream, 0, height);
-			WindowScope.ShowContext(annotationAppearance.Graphics.ReduceTemplate.InternalStream);
+			WindowScope.BuildAssistant(annotationAppearance.Graphics.CurrentStream.InternalStream, 0, 0);
+			WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width, 0);
+			WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width, height);
+			WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, 0, height);
+			WindowScope.ShowContext(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
-			WindowScope.DisconnectContext(annotationAppearance.Graphics.ReduceTemplate.InternalStream, color.ColorSpace.ReplacePackage);
+			WindowScope.DisconnectContext(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace.ReplacePackage);
 			int componentCount = color.AttachConnection(this.doubleBuffer, 0);
-			WindowScope.RemoveDisk(annotationAppearance.Graphics.ReduceTemplate.InternalStream, color.ColorSpace, this.doubleBuffer, 0, componentCount);
-			WindowScope.EnableResource(annotationAppearance.Graphics.ReduceTemplate.InternalStream);
+			WindowScope.RemoveDisk(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, componentCount);
+			WindowScope.EnableResource(annotationAppearance.Graphics.CurrentStream.InternalStream);
 		}
 	}
 }

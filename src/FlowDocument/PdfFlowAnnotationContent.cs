@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         internal override void JoinCommand(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] rarry)
         {
-            OnBeforeContentDraw((graphics as PdfPageGraphics).SaveIcon as PdfPage, rarry);
+            OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rarry);
             // 绘制背景
             if (Background != null)
             {
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.FlowDocument
                 graphics.EndMarkedContent();
             }
 
-            PdfPage page_ = graphics.SaveIcon as PdfPage;
+            PdfPage page_ = graphics.GraphicsContainer as PdfPage;
             if (page_ != null)
             {
 
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.FlowDocument
                     structureElement.AppendChild(ref_);
                 }
             }
-            OnAfterContentDraw((graphics as PdfPageGraphics).SaveIcon as PdfPage, rarry);
+            OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rarry);
         }
         /// <summary>
         /// Creates the Annot structure element once and appends it under each parent passed in.

@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 		internal override void JoinCommand(PdfGraphics graphics, double xPos, double yPos, double availableWidth, double availableHeight, PdfVisualRectangle[] currentPage)
 		{
-			OnBeforeContentDraw((graphics as PdfPageGraphics).SaveIcon as PdfPage, currentPage);
+			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, currentPage);
 
 			if(Background != null)
 			{
@@ -393,8 +393,8 @@ namespace Mivoza.Pdf.FlowDocument
 				PdfObjectReference reference = structureElement.Children as PdfObjectReference;
 				if (reference != null)
 				{
-					(graphics.SaveIcon as PdfPage).Document.StructureTree.MapObjectReference(_image, structureElement);
-					reference.Page = graphics.SaveIcon as PdfPage;
+					(graphics.GraphicsContainer as PdfPage).Document.StructureTree.MapObjectReference(_image, structureElement);
+					reference.Page = graphics.GraphicsContainer as PdfPage;
 				}
 			}
 
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.FlowDocument
 				}
 			}
 
-			OnAfterContentDraw((graphics as PdfPageGraphics).SaveIcon as PdfPage, currentPage);
+			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, currentPage);
 		}
 
 		internal override void RemoveReference(PdfStructureElement parentElement)

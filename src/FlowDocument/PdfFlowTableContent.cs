@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         internal override void JoinCommand(PdfGraphics graphics, Double drawingAreaOriginX, Double drawingAreaOriginY, Double drawingAreaWidth, Double drawingAreaHeight, PdfVisualRectangle[] layoutBounds)
         {
-            PdfPage page = (graphics as PdfPageGraphics).SaveIcon as PdfPage;
+            PdfPage page = (graphics as PdfPageGraphics).GraphicsContainer as PdfPage;
 
             OnBeforeContentDraw(page, layoutBounds);
 
@@ -829,7 +829,7 @@ namespace Mivoza.Pdf.FlowDocument
                 top += (Double)rowHeight;
             }
 
-            OnAfterContentDraw((graphics as PdfPageGraphics).SaveIcon as PdfPage, layoutBounds);
+            OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, layoutBounds);
         }
 
         #region _layoutData routines

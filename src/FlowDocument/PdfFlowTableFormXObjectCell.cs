@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
           // The BBox attribute is added only when the graphics target is a page. It converts the
           // visual rectangle to standard PDF coordinates.
-          PdfPage page = (graphics.SaveIcon as PdfPage);
+          PdfPage page = (graphics.GraphicsContainer as PdfPage);
 
           if (page != null)
           {

@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.FlowDocument
         if (structElem != null)
         {
           // The BBox attribute is added only when drawing onto a page.
-          PdfPage page = (graphics.SaveIcon as PdfPage);
+          PdfPage page = (graphics.GraphicsContainer as PdfPage);
 
           if (page != null)
           {

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			this.NormalAppearance = new Annotations.PdfAnnotationAppearance(width, height);
-			this.NormalAppearance.Graphics.ProcessQueue();
+			this.NormalAppearance.Graphics.ResetContent();
 
 			PdfCosArray pdfCosNumberArray = QuoteMenu();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = pdfCosNumberArray;
@@ -78,9 +78,9 @@ namespace Mivoza.Pdf.Forms
 			double[] contentRect = RegisterBuilder(appearance, false);
 
 			// The clip area is the box minus the left/bottom/right/top insets returned just above.
-			WindowScope.JoinCommand(appearance.Graphics.ReduceTemplate.InternalStream, contentRect[0], contentRect[1], width - contentRect[0] - contentRect[2], height - contentRect[1] - contentRect[3], 0);
+			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, contentRect[0], contentRect[1], width - contentRect[0] - contentRect[2], height - contentRect[1] - contentRect[3], 0);
 
-			WindowScope.DisableQueue(appearance.Graphics.ReduceTemplate.InternalStream);
+			WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
 
 			// With no font, or no selection (SelectedIndex -1), only the empty border and
 			// background are drawn.
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Forms
 
 				resDict[PdfNames.ProcSet] = procSetArray;
 
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "/Tx BMC\nBT\n");
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Tx BMC\nBT\n");
 
 				// Format font config.
 				string daStream = UncheckConfig(Font, TextColor);
@@ -142,8 +142,8 @@ namespace Mivoza.Pdf.Forms
 					Font.Size = 0;
 				}
 
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, daStream);
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "\n");
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, daStream);
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "\n");
 
 				// Centres the text line vertically. If the font is taller than the box, 1 is used.
 				// Example: height 20 and font 10 gives 5.
@@ -156,15 +156,15 @@ namespace Mivoza.Pdf.Forms
 				// Left indent is twice the left inset, with a minimum of 2.
 				double txx = Math.Max(contentRect[0] * 2, 2);
 
-				FileHelper.ProcessQueue(appearance.Graphics.ReduceTemplate.InternalStream, new double[] { txx, txy });
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "Td\n");
+				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { txx, txy });
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
 				// Text is encoded by the font before being written as a Tj operand.
 				byte[] selectedItemText = Font.EditAddin(ChangeToolbox.SelectedItem.Name, false);
-				appearance.Graphics.ReduceTemplate.InternalStream.Write(selectedItemText, 0, selectedItemText.Length);
+				appearance.Graphics.CurrentStream.InternalStream.Write(selectedItemText, 0, selectedItemText.Length);
 
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, " Tj\n");
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "ET\nEMC\n");
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "ET\nEMC\n");
 
 				appearance.Graphics.CompressAndClose();
 			}

@@ -843,19 +843,19 @@ namespace Mivoza.Pdf.Forms
 
 
 				// Fills the full appearance rectangle from the origin.
-				WindowScope.BuildAssistant(appearance.Graphics.ReduceTemplate.InternalStream, 0, 0);
-				WindowScope.ChangeEmulator(appearance.Graphics.ReduceTemplate.InternalStream, width, 0);
-				WindowScope.ChangeEmulator(appearance.Graphics.ReduceTemplate.InternalStream, width, height);
-				WindowScope.ChangeEmulator(appearance.Graphics.ReduceTemplate.InternalStream, 0, height);
-				WindowScope.ShowContext(appearance.Graphics.ReduceTemplate.InternalStream);
+				WindowScope.BuildAssistant(appearance.Graphics.CurrentStream.InternalStream, 0, 0);
+				WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, width, 0);
+				WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, width, height);
+				WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, 0, height);
+				WindowScope.ShowContext(appearance.Graphics.CurrentStream.InternalStream);
 
 
-				WindowScope.DisconnectContext(appearance.Graphics.ReduceTemplate.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
+				WindowScope.DisconnectContext(appearance.Graphics.CurrentStream.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
 
 				int count = color.AttachConnection(doubleBuffer, 0);
-				WindowScope.RemoveDisk(appearance.Graphics.ReduceTemplate.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
+				WindowScope.RemoveDisk(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
 
-				WindowScope.EnableResource(appearance.Graphics.ReduceTemplate.InternalStream);
+				WindowScope.EnableResource(appearance.Graphics.CurrentStream.InternalStream);
 			}
 		}
 
@@ -884,20 +884,20 @@ namespace Mivoza.Pdf.Forms
 
 					// The stroke path is inset by half the width, so a width of 2 in a 100-wide
 					// box runs from 1 to 99 and the line stays inside the box.
-					WindowScope.BuildAssistant(appearance.Graphics.ReduceTemplate.InternalStream, width / 2.0, width / 2.0);
-					WindowScope.ChangeEmulator(appearance.Graphics.ReduceTemplate.InternalStream, w - (width / 2.0), width / 2.0);
-					WindowScope.ChangeEmulator(appearance.Graphics.ReduceTemplate.InternalStream, w - (width / 2.0), h - (width / 2.0));
-					WindowScope.ChangeEmulator(appearance.Graphics.ReduceTemplate.InternalStream, width / 2.0, h - (width / 2.0));
-					WindowScope.ShowContext(appearance.Graphics.ReduceTemplate.InternalStream);
+					WindowScope.BuildAssistant(appearance.Graphics.CurrentStream.InternalStream, width / 2.0, width / 2.0);
+					WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, w - (width / 2.0), width / 2.0);
+					WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, w - (width / 2.0), h - (width / 2.0));
+					WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, width / 2.0, h - (width / 2.0));
+					WindowScope.ShowContext(appearance.Graphics.CurrentStream.InternalStream);
 
 
-					WindowScope.HideGroup(appearance.Graphics.ReduceTemplate.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
+					WindowScope.HideGroup(appearance.Graphics.CurrentStream.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
 
 					int count = color.AttachConnection(doubleBuffer, 0);
-					WindowScope.EnableIcon(appearance.Graphics.ReduceTemplate.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
+					WindowScope.EnableIcon(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
 
-					WindowScope.OpenComponent(appearance.Graphics.ReduceTemplate.InternalStream, width);
-					WindowScope.ChangeReference(appearance.Graphics.ReduceTemplate.InternalStream);
+					WindowScope.OpenComponent(appearance.Graphics.CurrentStream.InternalStream, width);
+					WindowScope.ChangeReference(appearance.Graphics.CurrentStream.InternalStream);
 
 					// The full border width is reported on every side as the inset for the
 					// contents. The inset is zero when there is no colour or the width is 0.

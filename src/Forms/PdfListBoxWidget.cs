@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-			this.NormalAppearance.Graphics.ProcessQueue();
+			this.NormalAppearance.Graphics.ResetContent();
 
 			// create the appearance matrix.
 			PdfCosArray matrixContainer = QuoteMenu();
@@ -67,9 +67,9 @@ namespace Mivoza.Pdf.Forms
 			double[] e = RegisterBuilder(appearance, false);
 			// The clip area is the rectangle inside the borders. For example, a 100x50 box with
 			// 1-point borders gives a 98x48 area starting at (1, 1).
-			WindowScope.JoinCommand(appearance.Graphics.ReduceTemplate.InternalStream, e[0], e[1], width - e[0] - e[2], height - e[1] - e[3], 0);
+			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, e[0], e[1], width - e[0] - e[2], height - e[1] - e[3], 0);
 			
-			WindowScope.DisableQueue(appearance.Graphics.ReduceTemplate.InternalStream);
+			WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
 
 			// Without a font no text can be drawn, so only the border and background are produced.
 			if (Font == null)
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "/Tx BMC\n");
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Tx BMC\n");
 			//selected bars
 			int[] selIdxs = ExtractEditor.SelectedIndexes;
 			// When only SelectedIndex is set, it alone is highlighted.
@@ -188,10 +188,10 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "BT\n");
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "BT\n");
 			string fontStr = UncheckConfig(Font, TextColor);
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, fontStr);
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "\n");
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, fontStr);
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "\n");
 			double tmpXOffs = firstY;
 			// The first Td is absolute, at the left inset and the first baseline; later Td moves
 			// are relative, going one line down with no x shift.
@@ -199,17 +199,17 @@ namespace Mivoza.Pdf.Forms
 
 			for (int i = listTopIdx; i <= listBottomIdx; i++)
 			{
-				FileHelper.ProcessQueue(appearance.Graphics.ReduceTemplate.InternalStream, tmpYOffs, tmpXOffs);
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "Td\n");
+				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, tmpYOffs, tmpXOffs);
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
 				byte[] txtBuf = Font.EditAddin(ExtractEditor.Items[i].Name, false);
-				appearance.Graphics.ReduceTemplate.InternalStream.Write(txtBuf, 0, txtBuf.Length);
-				FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, " Tj\n");
+				appearance.Graphics.CurrentStream.InternalStream.Write(txtBuf, 0, txtBuf.Length);
+				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
 				tmpYOffs = 0;
 				tmpXOffs = -Font.Size * leadingFactor;
 			}
 
-			FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "ET\nEMC\n");
+			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "ET\nEMC\n");
 			appearance.Graphics.CompressAndClose();
 		}
 	}

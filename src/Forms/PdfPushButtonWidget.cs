@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Forms
 
 			PdfAnnotationAppearance normalAppearance = new PdfAnnotationAppearance(width, height);
 			NormalAppearance = normalAppearance;
-			NormalAppearance.Graphics.ProcessQueue();
+			NormalAppearance.Graphics.ResetContent();
 			PdfCosArray matrix = QuoteMenu();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
@@ -480,8 +480,8 @@ namespace Mivoza.Pdf.Forms
 			// The edge widths are used in the order left, bottom, right, top. The pressed state
 			// (/D) passes true, so its border may differ.
 			double[] edgeWidths = RegisterBuilder(buttonAppearance, appearanceState == "/D");
-			WindowScope.JoinCommand(buttonAppearance.Graphics.ReduceTemplate.InternalStream, edgeWidths[0], edgeWidths[1], width - edgeWidths[0] - edgeWidths[2], height - edgeWidths[1] - edgeWidths[3], 0);
-			WindowScope.DisableQueue(buttonAppearance.Graphics.ReduceTemplate.InternalStream);
+			WindowScope.JoinCommand(buttonAppearance.Graphics.CurrentStream.InternalStream, edgeWidths[0], edgeWidths[1], width - edgeWidths[0] - edgeWidths[2], height - edgeWidths[1] - edgeWidths[3], 0);
+			WindowScope.DisableQueue(buttonAppearance.Graphics.CurrentStream.InternalStream);
 
 			// content
 			string caption = Caption;
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Forms
 			procSet.Add(PdfNames.ImageI);
 			resources[PdfNames.ProcSet] = procSet;
 
-			FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, "BT\n");
+			FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, "BT\n");
 
 			string fontOperator = UncheckConfig(font, TextColor);
 
@@ -540,8 +540,8 @@ namespace Mivoza.Pdf.Forms
 				fontOperator = UncheckConfig(font, TextColor);
 			}
 
-			FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, fontOperator);
-			FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, "\n");
+			FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, fontOperator);
+			FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, "\n");
 
 			// The caption is centred vertically. If the font is taller than the field, the result
 			// would be negative, so it is clamped to 1.
@@ -661,17 +661,17 @@ namespace Mivoza.Pdf.Forms
 			// In the IconOnly layout the text object is opened with BT but gets no Td or Tj.
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				FileHelper.ProcessQueue(buttonAppearance.Graphics.ReduceTemplate.InternalStream, new double[] { textX, textY });
+				FileHelper.ProcessQueue(buttonAppearance.Graphics.CurrentStream.InternalStream, new double[] { textX, textY });
 
-				FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, "Td\n");
+				FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
 				byte[] encodedCaption = font.EditAddin(caption, false);
-				buttonAppearance.Graphics.ReduceTemplate.InternalStream.Write(encodedCaption, 0, encodedCaption.Length);
+				buttonAppearance.Graphics.CurrentStream.InternalStream.Write(encodedCaption, 0, encodedCaption.Length);
 
-				FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, " Tj\n");
+				FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, " Tj\n");
 			}
 
-			FileHelper.BatchBuildStream(buttonAppearance.Graphics.ReduceTemplate.InternalStream, "ET\n");
+			FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, "ET\n");
 
 			buttonAppearance.Graphics.CompressAndClose();
 		}

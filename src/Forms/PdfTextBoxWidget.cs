@@ -88,15 +88,15 @@ namespace Mivoza.Pdf.Forms
                 height = swap;
             }
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.ProcessQueue();
+            NormalAppearance.Graphics.ResetContent();
             PdfCosArray matrix_ = this.QuoteMenu();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix_;
             QuotePackage(appearance);
             double[] swap2 = RegisterBuilder(appearance, false);
             // swap2 holds border insets as left, bottom, right, top; e.g. 200x20 with insets of 1
             // gives an inner box at (1,1) sized 198x18.
-            WindowScope.JoinCommand(appearance.Graphics.ReduceTemplate.InternalStream, swap2[0], swap2[1], width - swap2[0] - swap2[2], height - swap2[1] - swap2[3], 0.0);
-            WindowScope.DisableQueue(appearance.Graphics.ReduceTemplate.InternalStream);
+            WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, swap2[0], swap2[1], width - swap2[0] - swap2[2], height - swap2[1] - swap2[3], 0.0);
+            WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
             double unit_ = 0.0;
             // Each comb cell is width/MaxLength wide, e.g. 100 wide with MaxLength 5 gives
             // 20-point cells.
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Forms
             procSet_.Add(PdfNames.ImageI);
             resources_[PdfNames.ProcSet] = procSet_;
 
-            FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "/Tx BMC\nBT\n");
+            FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Tx BMC\nBT\n");
             string cosstrTemp_ = this.UncheckConfig(fontTemp_, TextColor);
             // A Font.Size of 0 means auto-size; 10 is the base size the measured width is scaled
             // from.
@@ -212,8 +212,8 @@ namespace Mivoza.Pdf.Forms
                 }
                 cosstrTemp_ = this.UncheckConfig(fontTemp_, TextColor);
             }
-            FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, cosstrTemp_);
-            FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "\n");
+            FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, cosstrTemp_);
+            FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "\n");
             bool isXFA_ = (Field.Form != null) && (Field.Form.CosObject[PdfNames.XFA] != null);
             System.Collections.Generic.List<string> textlist_ = null;
             double textheight_ = 0.0;
@@ -283,11 +283,11 @@ namespace Mivoza.Pdf.Forms
                     }
                     // Td moves relative to the previous line start, so the x offset is the
                     // difference from prevPw; later lines step down 1.2 times the font size.
-                    FileHelper.ProcessQueue(appearance.Graphics.ReduceTemplate.InternalStream, new double[] { currentPw - prevPw, offsetY_ });
-                    FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "Td\n");
+                    FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { currentPw - prevPw, offsetY_ });
+                    FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
                     byte[] dataBuf_ = fontTemp_.EditAddin(textlist_[i].TrimEnd(new char[] { '\r', '\n' }), false);
-                    appearance.Graphics.ReduceTemplate.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);
-                    FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, " Tj\n");
+                    appearance.Graphics.CurrentStream.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);
+                    FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
                     prevPw = currentPw;
                     offsetY_ = -fontTemp_.Size * lineSpaceFactor_;
                 }
@@ -319,11 +319,11 @@ namespace Mivoza.Pdf.Forms
                     double x_ = (begInx_ + i) * unit_ + (unit_ - textlenth_) / 2.0;
                     double offx_ = x_ - currentPw;
 
-                    FileHelper.ProcessQueue(appearance.Graphics.ReduceTemplate.InternalStream, new double[] { offx_, offsetY_ });
-                    FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "Td\n");
+                    FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { offx_, offsetY_ });
+                    FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
                     byte[] dataBuf_ = fontTemp_.EditAddin(txt_.Substring(i, 1), false);
-                    appearance.Graphics.ReduceTemplate.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);
-                    FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, " Tj\n");
+                    appearance.Graphics.CurrentStream.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);
+                    FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
                     currentPw = x_;
                     offsetY_ = 0.0;
                 }
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Forms
             }
 
 
-            FileHelper.BatchBuildStream(appearance.Graphics.ReduceTemplate.InternalStream, "ET\nEMC\n");
+            FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "ET\nEMC\n");
             this.appearance.Graphics.CompressAndClose();
         }
     }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Every write goes to the internal stream of the owning graphics object's template, so
 			// this class keeps no buffer of its own.
-			this.graphics.ReduceTemplate.InternalStream.WriteByte(b);
+			this.graphics.CurrentStream.InternalStream.WriteByte(b);
 		}
 
 		/// <summary>
@@ -76,8 +76,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The operator serializes itself into the same stream the other methods write to, and
 			// ends without a separator, so one is written after it like the other methods do.
-			op.OrderToolbar(this.graphics.ReduceTemplate.InternalStream);
-			FileHelper.BatchBuildStream(this.graphics.ReduceTemplate.InternalStream, " ");
+			op.OrderToolbar(this.graphics.CurrentStream.InternalStream);
+			FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, " ");
 		}
 
 		/// <summary>
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void Clear()
 		{
-		    graphics.ProcessQueue();
+		    graphics.ResetContent();
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void ResetPdfCoordinateSystem()
 		{
-		    graphics.SaveIcon.RemoveDisk();
+		    graphics.GraphicsContainer.RemoveDisk();
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void RestoreVisualCoordinateSystem()
 		{
-		    graphics.SaveIcon.FindProject();
+		    graphics.GraphicsContainer.FindProject();
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="count">Number of bytes to write to the content stream.</param>
 		public void WriteBytes(byte[] buffer, int offset, int count)
 		{
-		    graphics.ReduceTemplate.InternalStream.Write(buffer, offset, count);
+		    graphics.CurrentStream.InternalStream.Write(buffer, offset, count);
 		}
 
 		/// <summary>
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="fillMode">Path fill mode.</param>
 		public void CloseFillNonZeroStroke(PdfFillMode fillMode)
 		{
-			PdfStream stream = this.graphics.ReduceTemplate.InternalStream;
+			PdfStream stream = this.graphics.CurrentStream.InternalStream;
 
 			// PDF names the even-odd variant with a trailing asterisk, so any fill mode other than
 			// NonZeroWinding writes the starred operator.
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="fillMode">Fill mode to use to fill path.</param>
 		public void FillNonZeroStroke(PdfFillMode fillMode)
 		{
-			PdfStream stream = this.graphics.ReduceTemplate.InternalStream;
+			PdfStream stream = this.graphics.CurrentStream.InternalStream;
 
 			// Any fill mode other than NonZeroWinding selects the even-odd form B*, the same rule
 			// as the other fill-mode methods.
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The resolver writes straight into the page stream, so the tag and property list
 			// serialize in place ahead of the operator.
-			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.ReduceTemplate.InternalStream, new ContextProvider(), false);
+			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.CurrentStream.InternalStream, new ContextProvider(), false);
 
 			// Operands must precede their operator in PDF postfix syntax; saving tag then
 			// properties yields "/Tag <<...>> BDC".
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The leading space separates the last serialized operand from the operator, because
 			// the Save calls may not end with whitespace.
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, " BDC ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, " BDC ");
 		}
 
 		/// <summary>
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void BeginInlineImage()
 		{
-		    FileHelper.BatchBuildStream (graphics.ReduceTemplate.InternalStream, "BI ");
+		    FileHelper.BatchBuildStream (graphics.CurrentStream.InternalStream, "BI ");
 		}
 
 		/// <summary>
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
 		    // The tag value is converted before writing so it reaches the stream in the form a PDF
 		    // name requires; the same conversion is used for MP.
 		    temp = AssemblySerializer.DeployIcon(temp, true);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, temp + " BMC ");
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, temp + " BMC ");
 		}
 
 		/// <summary>
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void BeginText()
 		{
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "BT ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "BT ");
 		}
 
 		/// <summary>
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void BeginCompatibilitySection()
 		{
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "BX ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "BX ");
 		}
 
 		/// <summary>
@@ -236,8 +236,8 @@ namespace Mivoza.Pdf.Graphics
 		public void CCurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 		    // All six operands are written before the operator, as PDF postfix syntax requires.
-		    FileHelper.ProcessQueue(this.graphics.ReduceTemplate.InternalStream, x1, y1, x2, y2, x3, y3);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "c ");
+		    FileHelper.ProcessQueue(this.graphics.CurrentStream.InternalStream, x1, y1, x2, y2, x3, y3);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "c ");
 		}
 
 		/// <summary>
@@ -253,8 +253,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 		    // The six values form the matrix [a b c d e f]; for example 1 0 0 1 50 100 translates
 		    // by (50, 100).
-		    FileHelper.ProcessQueue(this.graphics.ReduceTemplate.InternalStream, a, b, c, d, e, f);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "cm ");
+		    FileHelper.ProcessQueue(this.graphics.CurrentStream.InternalStream, a, b, c, d, e, f);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "cm ");
 		}
 
 		/// <summary>
@@ -270,8 +270,8 @@ namespace Mivoza.Pdf.Graphics
 
 		    // The colour space is given a resource name, which the cs operator takes as its
 		    // operand.
-		    string temp = this.graphics.SaveIcon.PrintXmlFile(colorSpace);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, temp + " cs ");
+		    string temp = this.graphics.GraphicsContainer.PrintXmlFile(colorSpace);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, temp + " cs ");
 		}
 
 		/// <summary>
@@ -285,8 +285,8 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("colorSpace");
 			}
 
-		    string temp = this.graphics.SaveIcon.PrintXmlFile(colorSpace);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, temp + " CS ");
+		    string temp = this.graphics.GraphicsContainer.PrintXmlFile(colorSpace);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, temp + " CS ");
 		}
 
 		/// <summary>
@@ -298,21 +298,21 @@ namespace Mivoza.Pdf.Graphics
 		{
 			/* set the dash pattern */
 
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "[");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "[");
 
 			// A null or empty pattern writes "[]", which PDF reads as a solid line; the phase is
 			// still written after the array.
 			if (dashPattern != null && dashPattern.Length != 0)
 			{
-				FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, dashPattern);
+				FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, dashPattern);
 			}
 
             // The array is closed before the phase because d takes the array first, giving for
             // example "[3 2]0 d".
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "]");
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, dashPhase);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "]");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, dashPhase);
 
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "d ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "d ");
 		}
 
 		/// <summary>
@@ -323,8 +323,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 		    // Do takes a resource name, so the image dictionary is first registered with the page
 		    // resources.
-		    string name = graphics.SaveIcon.BuildProject(image.CosDictionary);
-		    FileHelper.BatchBuildStream(this.graphics.ReduceTemplate.InternalStream, name + " Do ");
+		    string name = graphics.GraphicsContainer.BuildProject(image.CosDictionary);
+		    FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, name + " Do ");
 		}
 
 		/// <summary>
@@ -335,9 +335,9 @@ namespace Mivoza.Pdf.Graphics
 		{
 		    // Form XObjects share the Do operator with images and are registered the same way to
 		    // obtain a name.
-		    string name = graphics.SaveIcon.BuildProject(xObject.CosDictionary);
+		    string name = graphics.GraphicsContainer.BuildProject(xObject.CosDictionary);
 
-		    FileHelper.BatchBuildStream(graphics.ReduceTemplate.InternalStream, name + " Do ");
+		    FileHelper.BatchBuildStream(graphics.CurrentStream.InternalStream, name + " Do ");
 		}
         
         /// <summary>
@@ -369,13 +369,13 @@ namespace Mivoza.Pdf.Graphics
 
 			// Serialization goes straight into the content stream so the operands land before the
 			// DP operator.
-			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.ReduceTemplate.InternalStream, new ContextProvider(), false);
+			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.CurrentStream.InternalStream, new ContextProvider(), false);
 
 			tag.Save(xmlFileResolver, 0L);
 			properties.Save(xmlFileResolver, 0L);
 
 		    // Leading space keeps the operator from running into the last serialized operand.
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, " DP ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, " DP ");
 		}
 
 		/// <summary>
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndInlineImage()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "EI ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "EI ");
 		}
 
 		/// <summary>
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndMarkedContent()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "EMC ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "EMC ");
 		}
 
 		/// <summary>
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndText()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "ET ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "ET ");
 		}
 
 		/// <summary>
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndCompatibilitySection()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "EX ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "EX ");
 		}
 
 		/// <summary>
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="fillMode">Path fill mode.</param>
 		public void FillPath(PdfFillMode fillMode)
 		{
-			PdfStream stream = this.graphics.ReduceTemplate.InternalStream;
+			PdfStream stream = this.graphics.CurrentStream.InternalStream;
 
 			// Only NonZeroWinding yields "f "; every other fill mode value falls through to the
 			// even-odd "f* ".
@@ -434,8 +434,8 @@ namespace Mivoza.Pdf.Graphics
 			// writes 1.
 			g = g < 0.0 ? 0.0 : g > 1.0 ? 1.0 : g;
 
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, g);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "g ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, g);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "g ");
 		}
 
 		/// <summary>
@@ -448,8 +448,8 @@ namespace Mivoza.Pdf.Graphics
 			// instead of raising an error.
 			g = g < 0.0 ? 0.0 : g > 1.0 ? 1.0 : g;
 
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, g);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "G ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, g);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "G ");
 		}
 
 		/// <summary>
@@ -459,8 +459,8 @@ namespace Mivoza.Pdf.Graphics
 		public void SetExtendedGraphicsState(PdfExtendedGraphicState gs)
 		{
 		    // gs takes the resource name of the ExtGState dictionary, not the dictionary itself.
-		    string temp = this.graphics.SaveIcon.ShowContext(gs);
-		    FileHelper.BatchBuildStream(this.graphics.ReduceTemplate.InternalStream, temp + " gs ");
+		    string temp = this.graphics.GraphicsContainer.ShowContext(gs);
+		    FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, temp + " gs ");
 		}
 
 		/// <summary>
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void CloseSubpath()
 		{
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "h ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "h ");
 		}
 
 		/// <summary>
@@ -482,8 +482,8 @@ namespace Mivoza.Pdf.Graphics
 			// writes 100 and -3 writes 0.
 			flatness = flatness < 0.0 ? 0.0 : flatness > 100.0 ? 100.0 : flatness;
 
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, flatness);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "i ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, flatness);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "i ");
 		}
 
 		/// <summary>
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void BeginInlineImageData()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "ID ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "ID ");
 		}
 
 		/// <summary>
@@ -501,8 +501,8 @@ namespace Mivoza.Pdf.Graphics
 		public void SetLineJoin(PdfLineJoin lineJoin)
 		{
 			// The enum is cast to int because j takes an integer style code.
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, (int) lineJoin);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "j ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, (int) lineJoin);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "j ");
 		}
 
 		/// <summary>
@@ -512,8 +512,8 @@ namespace Mivoza.Pdf.Graphics
 		public void SetLineCap(PdfLineCap lineCap)
 		{
 			// The enum is cast to int because J takes an integer cap code.
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, (int) lineCap);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "J ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, (int) lineCap);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "J ");
 		}
 
 		/// <summary>
@@ -527,8 +527,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Unlike the gray setters, CMYK components are written without clamping, so callers
 			// must keep each one within 0.0 to 1.0.
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, c, m, y, k);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "k ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, c, m, y, k);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "k ");
 		}
 
 		/// <summary>
@@ -540,8 +540,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="k">A number in the range 0.0 to 1.0 specifying the black component.</param>
 		public void SetCmykStrokeColor(double c, double m, double y, double k)
 		{
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, c, m, y, k);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "K ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, c, m, y, k);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "K ");
 		}
 
 		/// <summary>
@@ -551,8 +551,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y">y-coordinate of point.</param>
 		public void LineTo(double x, double y)
 		{
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, x, y);
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "l ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x, y);
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "l ");
 		}
 
 		/// <summary>
@@ -563,8 +563,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>This operator begins a new subpath.</remarks>
 		public void MoveTo(double x, double y)
 		{
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, x, y);
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "m ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x, y);
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "m ");
 		}
 
 		/// <summary>
@@ -573,8 +573,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="miterLimit">A numeric value specifying the miter limit.</param>
 		public void SetMiterLimit(double miterLimit)
 		{
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, miterLimit);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "M ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, miterLimit);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "M ");
 		}
 
 		/// <summary>
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Graphics
 		    // Same tag conversion as BeginMarkedContent, so BMC and MP tags are written
 		    // identically.
 		    temp = AssemblySerializer.DeployIcon(temp, true);
-		    FileHelper.BatchBuildStream(this.graphics.ReduceTemplate.InternalStream, temp + " MP ");
+		    FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, temp + " MP ");
 		}
 
 		/// <summary>
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndPath()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "n ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "n ");
 		}
 
 		/// <summary>
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void SaveGraphicsState()
 		{
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "q ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "q ");
 		}
 
 		/// <summary>
@@ -616,7 +616,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void RestoreGraphicsState()
 		{
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Q ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Q ");
 		}
 
 		/// <summary>
@@ -628,8 +628,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">Height of the rectangle.</param>
 		public void Rectangle(double x, double y, double width, double height)
 		{
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, x, y, width, height);
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "re ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x, y, width, height);
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "re ");
 		}
 
 		/// <summary>
@@ -642,8 +642,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// RGB components are not clamped here; values outside 0.0 to 1.0 reach the stream
 			// unchanged.
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, r, g, b);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "rg ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, r, g, b);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "rg ");
 		}
 
 		/// <summary>
@@ -654,8 +654,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="b">A number in the range 0.0 to 1.0 specifying the blue component of the color to be used for stroking.</param>
 		public void SetRgbStrokeColor(double r, double g, double b)
 		{
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, r, g, b);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "RG ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, r, g, b);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "RG ");
 		}
 
 		/// <summary>
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void CloseAndStrokePath()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "s ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "s ");
 		}
 
 		/// <summary>
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void StrokePath()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "S ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "S ");
 		}
 
 		/// <summary>
@@ -680,8 +680,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="color">Array of numbers specifying the color value.</param>
 		public void SetFillColor(double[] color)
 		{
-		    FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, color);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "sc ");
+		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "sc ");
 		}
 
 		/// <summary>
@@ -690,8 +690,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="color">Array of numbers specifying the stroking color value.</param>
 		public void SetStrokeColor(double[] color)
 		{
-		    FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, color);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "SC ");
+		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "SC ");
 		}
 
 		/// <summary>
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.Graphics
 			// a pattern only, just its name is written before scn.
 			if (color != null)
 			{
-				FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, color);
+				FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
 			}
 
 			/* set the pattern */
@@ -732,11 +732,11 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The pattern name is written after any color components, because for uncoloured
 				// patterns the components come first and the name last.
-				var name = this.graphics.SaveIcon.BuildAssistant(pattern);
-                FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, name + " ");
+				var name = this.graphics.GraphicsContainer.BuildAssistant(pattern);
+                FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, name + " ");
 			}
 
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "scn ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "scn ");
 		}
 
 		/// <summary>
@@ -768,18 +768,18 @@ namespace Mivoza.Pdf.Graphics
 			// SCN operator.
 			if (color != null)
 			{
-				FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, color);
+				FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
 			}
 
 			/* set the pattern */
 
 			if (pattern != null)
 			{
-			    string name = graphics.SaveIcon.BuildAssistant(pattern);
-				FileHelper.BatchBuildStream(this.graphics.ReduceTemplate.InternalStream, name + " ");
+			    string name = graphics.GraphicsContainer.BuildAssistant(pattern);
+				FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, name + " ");
 			}
 
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "SCN ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "SCN ");
 		}
 
 		/// <summary>
@@ -795,8 +795,8 @@ namespace Mivoza.Pdf.Graphics
 
 		    // sh paints the shading through its resource name, which is obtained from the owning
 		    // graphics object.
-		    string name = graphics.SaveIcon.ChangeEmulator(sh);
-			FileHelper.BatchBuildStream(this.graphics.ReduceTemplate.InternalStream, name + " sh ");
+		    string name = graphics.GraphicsContainer.ChangeEmulator(sh);
+			FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, name + " sh ");
 		}
 
 		/// <summary>
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void MoveToStartOfNextTextLine()
 		{
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "T* ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "T* ");
 		}
 
 		/// <summary>
@@ -813,8 +813,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="characterSpacing">Character spacing to set.</param>
 		public void SetCharacterSpacing(double characterSpacing)
 		{
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, characterSpacing);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Tc ");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, characterSpacing);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tc ");
         }
 
 		/// <summary>
@@ -824,8 +824,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="ty">y-coordinate of the next line.</param>
 		public void MoveTextPosition(double tx, double ty)
 		{
-		    FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, tx, ty);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Td ");
+		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, tx, ty);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Td ");
 		}
 
 		/// <summary>
@@ -836,8 +836,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>As a side effect, this operator sets the leading parameter in the text state.</remarks>
 		public void MoveTextPositionAndSetLeading(double tx, double ty)
 		{
-		    FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, tx, ty);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "TD ");
+		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, tx, ty);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "TD ");
 		}
 
 		/// <summary>
@@ -853,11 +853,11 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 		    // Tf expects the font resource name followed by the size, for example "/F1 12 Tf".
-		    string name = graphics.SaveIcon.SelectMenuItem(font);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, name + " ");
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, size);
+		    string name = graphics.GraphicsContainer.SelectMenuItem(font);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, name + " ");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, size);
 
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Tf ");
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tf ");
 		}
 
 		/// <summary>
@@ -873,10 +873,10 @@ namespace Mivoza.Pdf.Graphics
 
 			// The string is serialized by its own Save so its encoding and delimiters come from
 			// the CoS object rather than from this method.
-			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.ReduceTemplate.InternalStream, new ContextProvider(), false);
+			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.CurrentStream.InternalStream, new ContextProvider(), false);
 			text.Save(xmlFileResolver, 0L);
 
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Tj ");
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tj ");
         }
 
 		/// <summary>
@@ -892,10 +892,10 @@ namespace Mivoza.Pdf.Graphics
 
 			// The array is saved whole, so its strings and position adjustments appear in the TJ
 			// operand exactly as stored.
-			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.ReduceTemplate.InternalStream, new ContextProvider(), false);
+			XmlFileResolver xmlFileResolver = new XmlFileResolver(0, this.graphics.CurrentStream.InternalStream, new ContextProvider(), false);
 			textArray.Save(xmlFileResolver, 0L);
 
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "TJ ");
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "TJ ");
 		}
 
 		/// <summary>
@@ -904,8 +904,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="textLeading">Text leading parameter to set.</param>
 		public void SetTextLeading(double textLeading)
 		{
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, textLeading);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "TL ");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, textLeading);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "TL ");
         }
 
 		/// <summary>
@@ -919,8 +919,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="f">The y-coordinate offset of the text matrix.</param>
 		public void SetTextMatrix(double a, double b, double c, double d, double e, double f)
 		{
-		    FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, a, b, c, d, e, f);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Tm ");
+		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, a, b, c, d, e, f);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tm ");
 		}
 
 		/// <summary>
@@ -931,8 +931,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The rendering mode is written through its integer value, the form the Tr operator
 			// expects.
-			FileHelper.DeployIcon (this.graphics.ReduceTemplate.InternalStream, (int) textRenderingMode);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Tr ");
+			FileHelper.DeployIcon (this.graphics.CurrentStream.InternalStream, (int) textRenderingMode);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tr ");
 		}
 
 		/// <summary>
@@ -941,8 +941,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="textRise">Text rise parameter.</param>
 		public void SetTextRise(double textRise)
 		{
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, textRise);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Ts ");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, textRise);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Ts ");
         }
 
 		/// <summary>
@@ -951,8 +951,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="wordSpacing">Word spacing to set.</param>
 		public void SetWordSpacing(double wordSpacing)
 		{
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, wordSpacing);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Tw ");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, wordSpacing);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tw ");
         }
 
 		/// <summary>
@@ -961,8 +961,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="horizontalScaling">Horizontal scaling to set.</param>
 		public void SetTextHorizontalScaling(double horizontalScaling)
 		{
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, horizontalScaling);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "Tz ");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, horizontalScaling);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tz ");
         }
 
 		/// <summary>
@@ -974,8 +974,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y3">y-coordinate of the point, at which curve will end.</param>
 		public void VCurveTo(double x2, double y2, double x3, double y3)
 		{
-		    FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, x2, y2, x3, y3);
-		    FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "v ");
+		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x2, y2, x3, y3);
+		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "v ");
 		}
 
 		/// <summary>
@@ -984,8 +984,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="lineWidth">Line width to set.</param>
 		public void SetLineWidth(double lineWidth)
 		{
-			FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, lineWidth);
-			FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "w ");
+			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, lineWidth);
+			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "w ");
 		}
         
         /// <summary>
@@ -994,7 +994,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="fillMode">Fill mode used to determine which points lie inside the path.</param>
 		public void SetClipPath(PdfFillMode fillMode)
 		{
-			PdfStream stream = graphics.ReduceTemplate.InternalStream;
+			PdfStream stream = graphics.CurrentStream.InternalStream;
 
 			// W only marks the current path for clipping; a path-painting operator such as n must
 			// follow for the clip to take effect, so callers usually call EndPath next.
@@ -1011,8 +1011,8 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y3">y-coordinate of the point, at which curve will end.</param>
 		public void YCurveTo(double x1, double y1, double x3, double y3)
 		{
-            FileHelper.ProcessQueue (this.graphics.ReduceTemplate.InternalStream, x1, y1, x3, y3);
-            FileHelper.BatchBuildStream (this.graphics.ReduceTemplate.InternalStream, "y ");
+            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x1, y1, x3, y3);
+            FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "y ");
         }
 
 		#endregion // Methods

@@ -47,10 +47,10 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics = new PdfGraphics(this);
 			// The graphics writes into this same stream, so what is drawn becomes the form's
 			// content.
-			this.graphics.ReduceTemplate = this.contentStreamContainer as PdfCosStream;
-			this.graphics.ReduceTemplate.InternalStream = new PdfBlockStream();
+			this.graphics.CurrentStream = this.contentStreamContainer as PdfCosStream;
+			this.graphics.CurrentStream.InternalStream = new PdfBlockStream();
 			// The content stream is prepared for the box before anything is drawn.
-			WindowScope.ReplacePackage(this.graphics.ReduceTemplate.InternalStream, 0.0D, 0.0D, width, height, 0);
+			WindowScope.ReplacePackage(this.graphics.CurrentStream.InternalStream, 0.0D, 0.0D, width, height, 0);
 		}
 
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
 			this.contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
 
 			this.graphics = new PdfGraphics(this);
-			this.graphics.ReduceTemplate = this.contentStreamContainer as PdfCosStream;
+			this.graphics.CurrentStream = this.contentStreamContainer as PdfCosStream;
 
 
 			// An existing Group entry is wrapped so TransparencyGroup reflects the loaded stream.
@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.Graphics
 
 
 			this.graphics = new PdfGraphics(this);
-			this.graphics.ReduceTemplate = this.contentStreamContainer as PdfCosStream;
-			this.graphics.ReduceTemplate.InternalStream = new PdfBlockStream();
-			WindowScope.ReplacePackage(this.graphics.ReduceTemplate.InternalStream, 0.0D, 0.0D, w, h, 0);
+			this.graphics.CurrentStream = this.contentStreamContainer as PdfCosStream;
+			this.graphics.CurrentStream.InternalStream = new PdfBlockStream();
+			WindowScope.ReplacePackage(this.graphics.CurrentStream.InternalStream, 0.0D, 0.0D, w, h, 0);
 
 
 			// The orientation is cleared to TopLeft while drawing so the rotation and flip chosen
@@ -182,8 +182,8 @@ namespace Mivoza.Pdf.Graphics
 			// These two transforms are applied in this order: a shift up by Height, then a flip of
 			// the y axis. Together they map y to Height - y, so a top-left origin lands on the
 			// bottom edge.
-			WindowScope.EditAddin(this.graphics.ReduceTemplate.InternalStream, 1.0D, 0.0D, 0.0D, 1.0D, 0.0D, this.Height);
-			WindowScope.EditAddin(this.graphics.ReduceTemplate.InternalStream, 1.0D, 0.0D, 0.0D, -1.0D, 0.0D, 0.0D);
+			WindowScope.EditAddin(this.graphics.CurrentStream.InternalStream, 1.0D, 0.0D, 0.0D, 1.0D, 0.0D, this.Height);
+			WindowScope.EditAddin(this.graphics.CurrentStream.InternalStream, 1.0D, 0.0D, 0.0D, -1.0D, 0.0D, 0.0D);
 		}
 
 		/// <summary>
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Graphics
 			double urx = bbox.GetElementAsNumber(2);
 			double ury = bbox.GetElementAsNumber(3);
 
-			WindowScope.ReplacePackage(this.graphics.ReduceTemplate.InternalStream, llx, lly, urx, ury, 0);
+			WindowScope.ReplacePackage(this.graphics.CurrentStream.InternalStream, llx, lly, urx, ury, 0);
 		}
 
 

@@ -79,26 +79,26 @@ namespace Mivoza.Pdf.Graphics
 		}
 		/***************************************************************************************************************/
 
-		internal int DeployIcon
+		internal int McidCount
 		{
 			get { return this.mcidCount; }
 
 			set { this.mcidCount = value; }
 		}
 
-		internal PdfContentStreamContainer SaveIcon
+		internal PdfContentStreamContainer GraphicsContainer
 		{
 			get { return this.graphicsContainer; }
 		}
 
-		internal PdfCosStream ReduceTemplate
+		internal PdfCosStream CurrentStream
 		{
 			get { return this.currentStream; }
 
 			set { this.currentStream = value; }
 		}
 
-		internal PdfGraphicsState UpdateDockingPane
+		internal PdfGraphicsState CurrentGraphicsState
 		{
 			get
 			{
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
 		/// because the old content is dropped, and the existing buffer is reused when one is
 		/// present.
 		/// </summary>
-		internal virtual void ProcessQueue()
+		internal virtual void ResetContent()
 		{
 			currentStream[PdfNames.Filter] = null;
 
@@ -1747,7 +1747,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// add new state
-			PdfGraphicsState newGraphicsState = new PdfGraphicsState(this.UpdateDockingPane);
+			PdfGraphicsState newGraphicsState = new PdfGraphicsState(this.CurrentGraphicsState);
 			graphicsState.Push(newGraphicsState);
 
 			// Transform
@@ -2784,7 +2784,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SaveGraphicsState()
 		{
 			// clone the curren state and push it to the stack
-			PdfGraphicsState newState = new PdfGraphicsState(this.UpdateDockingPane);
+			PdfGraphicsState newState = new PdfGraphicsState(this.CurrentGraphicsState);
 			graphicsState.Push(newState);
 
 			// also write save graphics state operator
@@ -2858,7 +2858,7 @@ namespace Mivoza.Pdf.Graphics
 		{
             WindowScope.EditAddin(currentStream.InternalStream, m11, m12, m21, m22, tx, ty);
 			// Kept in the state (saved and restored with it) so that patterns follow the transform.
-			UpdateDockingPane.CTM.Multiply(new PdfMatrix(m11, m12, m21, m22, tx, ty));
+			CurrentGraphicsState.CTM.Multiply(new PdfMatrix(m11, m12, m21, m22, tx, ty));
 		}
 
 		/// <summary>

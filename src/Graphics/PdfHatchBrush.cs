@@ -126,8 +126,8 @@ namespace Mivoza.Pdf.Graphics
 			double width = Width;
 			double height = Height;
 			PdfGraphics graphics = ((Color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
-			graphics.ProcessQueue();
-			graphics.SaveIcon.FindProject();
+			graphics.ResetContent();
+			graphics.GraphicsContainer.FindProject();
 
             if (backgroundBrush != null)
                 graphics.DrawRectangle(backgroundBrush, 0.0, 0.0, width, height);

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Resets the page content so that new graphics can be drawn.
 		/// </summary>
-		internal override void ProcessQueue()
+		internal override void ResetContent()
 		{
 			var page = (PdfPage)graphicsContainer;
 			// The order matters: the graphics are detached and the content array is emptied before
@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.Graphics
 			cosArray.Clear();
 
 			// create a new cos stream whara all graphics from an adding of text or etc will appended
-			ReduceTemplate = new PdfCosStream();
+			CurrentStream = new PdfCosStream();
 			
-			ReduceTemplate.InternalStream = new PdfBlockStream();
+			CurrentStream.InternalStream = new PdfBlockStream();
 			
 
-			ReduceTemplate.IsGraphicsStream = true;
-			cosArray.Add(ReduceTemplate);
+			CurrentStream.IsGraphicsStream = true;
+			cosArray.Add(CurrentStream);
 		}
 
 		/// <summary>
@@ -100,23 +100,23 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The current stream is marked Flate and encoded, then sealed. Later drawing goes into
 			// a new stream inserted right after it, so the content order is kept.
-			ReduceTemplate[PdfNames.Filter] = PdfNames.FlateDecode;
+			CurrentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			
-			ReduceTemplate.InternalStream = PluginHelper.UpdateDockingPane(ReduceTemplate.InternalStream);
+			CurrentStream.InternalStream = PluginHelper.UpdateDockingPane(CurrentStream.InternalStream);
 
 			var cosArray = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];
-			int index = cosArray.IndexOf(ReduceTemplate);
+			int index = cosArray.IndexOf(CurrentStream);
 
 			// create a new cos stream whara all graphics from an adding of text or etc will appended
-			ReduceTemplate = new PdfCosStream();
+			CurrentStream = new PdfCosStream();
 			
-			ReduceTemplate.InternalStream = new PdfBlockStream();
+			CurrentStream.InternalStream = new PdfBlockStream();
 			
 
-			ReduceTemplate.IsGraphicsStream = true;
+			CurrentStream.IsGraphicsStream = true;
 			// Throws InvalidCastException if Contents is not an array. If the stream is missing,
 			// IndexOf gives -1 and the new stream is inserted at position 0.
-			cosArray.Insert(index + 1, ReduceTemplate);
+			cosArray.Insert(index + 1, CurrentStream);
 		}
 
 		/// <summary>
@@ -139,12 +139,12 @@ namespace Mivoza.Pdf.Graphics
 			graphicsState.Push(state);
 
 			// create a new cos stream whara all graphics from an adding of text or etc will appended
-			ReduceTemplate = new PdfCosStream();
+			CurrentStream = new PdfCosStream();
 			
-			ReduceTemplate.InternalStream = new PdfBlockStream();
+			CurrentStream.InternalStream = new PdfBlockStream();
 			
 
-			ReduceTemplate.IsGraphicsStream = true;
+			CurrentStream.IsGraphicsStream = true;
 
 			// The old content array is replaced, not cleared, and any objects still referring to
 			// it are left alone.
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The order overlay, drawing, end is what keeps q and Q around the drawing content.
 			cosArray.Add(m_overlayContent);
-			cosArray.Add(ReduceTemplate);
+			cosArray.Add(CurrentStream);
 			cosArray.Add(m_endContent);
 		}
 
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Graphics
 				page.OptionalContentGroups.BatchBuildStream = false;
 			}
 
-			WindowScope.DeploySelection(ReduceTemplate.InternalStream, ocg.SaveIcon);
+			WindowScope.DeploySelection(CurrentStream.InternalStream, ocg.SaveIcon);
 		}
 
 		/// <summary>
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Graphics
 		public void EndOptionalContentGroup()
 		{
 			// Must pair with an earlier BeginOptionalContentGroup on the same stream.
-			WindowScope.AllocateToolbar(ReduceTemplate.InternalStream);
+			WindowScope.AllocateToolbar(CurrentStream.InternalStream);
 		}
 	}
 }

@@ -63,29 +63,29 @@ namespace Mivoza.Pdf.Graphics
 
             graphics = new PdfGraphics(this);
 
-            graphics.ReduceTemplate = contentStreamContainer as PdfCosStream;
+            graphics.CurrentStream = contentStreamContainer as PdfCosStream;
             // The glyph content starts in a fresh block stream, so the d0 or d1 operator comes
             // first, as a Type 3 glyph description needs.
-            graphics.ReduceTemplate.InternalStream = new PdfBlockStream();
+            graphics.CurrentStream.InternalStream = new PdfBlockStream();
 
             if (coloredGlyph)
             {
 				// for colored glyph we specify (d0) operator instead of (d1) operator
 				// ref: PDF 32000 specs section: 9.2.2.2.2)
-                FileHelper.ProcessQueue(graphics.ReduceTemplate.InternalStream, new double[] { size.Width });
-                FileHelper.BatchBuildStream(graphics.ReduceTemplate.InternalStream, " 0 d0\n");
+                FileHelper.ProcessQueue(graphics.CurrentStream.InternalStream, new double[] { size.Width });
+                FileHelper.BatchBuildStream(graphics.CurrentStream.InternalStream, " 0 d0\n");
             }
             else
             {
                 // Uncolored glyphs write the width, a zero vertical advance and the bounding box
                 // before d1.
-                FileHelper.ProcessQueue(graphics.ReduceTemplate.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
-                FileHelper.BatchBuildStream(graphics.ReduceTemplate.InternalStream, " d1\n");
+                FileHelper.ProcessQueue(graphics.CurrentStream.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
+                FileHelper.BatchBuildStream(graphics.CurrentStream.InternalStream, " d1\n");
             }
 
             // Called with the glyph's width and height and no rotation, after the d0 or d1
             // operator has been written.
-            WindowScope.ReplacePackage(graphics.ReduceTemplate.InternalStream, 0, 0, size.Width, size.Height, 0);
+            WindowScope.ReplacePackage(graphics.CurrentStream.InternalStream, 0, 0, size.Width, size.Height, 0);
         }
 
 		/// <summary>

@@ -216,8 +216,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// the base constructor.
 				contentStreamContainer[PdfNames.BBox] = pdfBBox;
 
-				this.Graphics.ReduceTemplate.InternalStream = new PdfBlockStream();
-				WindowScope.ReplacePackage(this.Graphics.ReduceTemplate.InternalStream, 0, 0, svgWidth, svgHeight, 0);
+				this.Graphics.CurrentStream.InternalStream = new PdfBlockStream();
+				WindowScope.ReplacePackage(this.Graphics.CurrentStream.InternalStream, 0, 0, svgWidth, svgHeight, 0);
 
 				PdfGraphics g = Graphics;
 				PdfSize targetSize = new PdfSize(svgWidth, svgHeight);
