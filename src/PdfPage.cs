@@ -502,9 +502,9 @@ namespace Mivoza.Pdf
 			m_fields.ProcessQueue = true;
 			for (int i = 0; i < m_annotations.Count; i++)
 			{
-				if (m_annotations[i].DeleteActivity.GetKeyValueAsString("/Subtype", "") == "/Widget")
+				if (m_annotations[i].AnnotationDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = VectorToken.DeployIcon(m_annotations[i].DeleteActivity);
+					PdfCosDictionary fieldDictionary = VectorToken.DeployIcon(m_annotations[i].AnnotationDictionary);
 
 					if (fieldDictionary != null)
 					{

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Actions
                 targetAnnotation = value;
                 if (targetAnnotation != null)
                 {
-                    this.CosAction[PdfNames.TA] = targetAnnotation.DeleteActivity;
+                    this.CosAction[PdfNames.TA] = targetAnnotation.AnnotationDictionary;
                 }
                 else
                 {

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
 
     public Pdf3DAnnotation()
     {
-      this.DeleteActivity[PdfNames.Subtype] = PdfNames._3D;
+      this.AnnotationDictionary[PdfNames.Subtype] = PdfNames._3D;
       this.annotationType = PdfAnnotationType._3D;
     }
 
@@ -22,9 +22,9 @@ namespace Mivoza.Pdf.Annotations
       : base( currentUrl )
     {
       // Only dictionary values are wrapped; any other kind of entry leaves the field null.
-      if (this.DeleteActivity[PdfNames._3DD] is PdfCosDictionary streamDictionary)
+      if (this.AnnotationDictionary[PdfNames._3DD] is PdfCosDictionary streamDictionary)
         this.timer = new Pdf3DStream(streamDictionary);
-      if (this.DeleteActivity[PdfNames._3DA] is PdfCosDictionary activationDictionary)
+      if (this.AnnotationDictionary[PdfNames._3DA] is PdfCosDictionary activationDictionary)
         this.currentAddress = new Pdf3DActivation(activationDictionary);
       this.annotationType = PdfAnnotationType._3D;
     }
@@ -37,13 +37,13 @@ namespace Mivoza.Pdf.Annotations
         this.timer = value;
         if (this.timer != null)
         {
-          this.DeleteActivity[PdfNames._3DD] = this.timer.SaveIcon;
+          this.AnnotationDictionary[PdfNames._3DD] = this.timer.SaveIcon;
         }
         else
         {
           // Assigning null clears the entry so the dictionary does not keep a stream the property
           // no longer reports.
-          this.DeleteActivity[PdfNames._3DD] = null;
+          this.AnnotationDictionary[PdfNames._3DD] = null;
         }
       }
     }
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Annotations
         this.currentAddress = value;
         if (this.currentAddress != null)
         {
-          this.DeleteActivity[PdfNames._3DA] = this.currentAddress.BatchBuildStream;
+          this.AnnotationDictionary[PdfNames._3DA] = this.currentAddress.BatchBuildStream;
         }
         else
         {
-          this.DeleteActivity[PdfNames._3DA] = null;
+          this.AnnotationDictionary[PdfNames._3DA] = null;
         }
       }
     }

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Annotations
     {
         protected double[] doubleBuffer;
         protected PdfAnnotationType annotationType;
-        private PdfCosDictionary previousValues;
+        private PdfCosDictionary annotationCosDictionary;
         private PdfAction enter;
         private PdfAction exit;
         private PdfAction mouseDown;
@@ -39,19 +39,19 @@ namespace Mivoza.Pdf.Annotations
             // Scratch buffer for numeric work in subclasses; it is always allocated with 32 slots.
             this.doubleBuffer = new double[32];
             // A new annotation starts with its own empty dictionary, which the entries below fill.
-            this.previousValues = new PdfCosDictionaryContainer();
+            this.annotationCosDictionary = new PdfCosDictionaryContainer();
 
-            this.previousValues[PdfNames.Type] = PdfNames.Annot;
+            this.annotationCosDictionary[PdfNames.Type] = PdfNames.Annot;
             // F holds the annotation flag bits. 4 is the Print bit, so a new annotation is
             // printable by default and no other flag is set.
-            this.previousValues[PdfNames.F] = new PdfCosNumber(4);
-            this.previousValues[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
+            this.annotationCosDictionary[PdfNames.F] = new PdfCosNumber(4);
+            this.annotationCosDictionary[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
             // NM gets a fresh GUID in "D" format, so every new annotation has a unique name until
             // ID is set.
-            this.previousValues[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D")); //Enforcing Guid                             
+            this.annotationCosDictionary[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D")); //Enforcing Guid                             
             // A 1x1 rectangle at the origin is a placeholder until a real rectangle or visual
             // rectangle is assigned.
-            this.previousValues[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            this.annotationCosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 
             // This is kept in step with Rect. It is used on its own while no page is assigned, and
             // converted when Page is set.
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal PdfAnnotation(PdfCosDictionary annotationDictionary)
         {
-            this.previousValues = annotationDictionary;
+            this.annotationCosDictionary = annotationDictionary;
             this.annotationType = PdfAnnotationType.Unknown;
 
             this.doubleBuffer = new double[32];
@@ -88,16 +88,16 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal PdfCosDictionary DeleteActivity
+        internal PdfCosDictionary AnnotationDictionary
         {
             get
             {
-                return this.previousValues;
+                return this.annotationCosDictionary;
             }
 
             set
             {
-                this.previousValues = value;
+                this.annotationCosDictionary = value;
             }
         }
 
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfCosDictionary CosDictionary
         {
-            get { return this.previousValues; }
+            get { return this.annotationCosDictionary; }
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Annotations
                 this.SetAdditionalAction("/U", this.mouseUp);
                 // ChangeBookmark loads a stored /A action into mouseUp as well. Removing /A keeps
                 // the two from disagreeing once /U is set directly.
-                this.previousValues[PdfNames.A] = null;
+                this.annotationCosDictionary[PdfNames.A] = null;
             }
         }
 
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (this.page.Rotation != 0)
                         {
-                            if (this.previousValues["/P"] == null)
+                            if (this.annotationCosDictionary["/P"] == null)
                             {
                                 this.Rotation = this.page.Rotation;
                             }
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Negative stored rotations are accepted on read and mapped into 0-359. For
                 // example, -90 is returned as 270.
-                int rotation = this.previousValues.GetKeyValueAsInt("/Rotate", 0);
+                int rotation = this.annotationCosDictionary.GetKeyValueAsInt("/Rotate", 0);
                 if (rotation < 0)
                 {
                     rotation = 360 + rotation;
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentOutOfRangeException("Rotation");
                 }
 
-                this.previousValues[PdfNames.Rotate] = new PdfCosNumber(value);
+                this.annotationCosDictionary[PdfNames.Rotate] = new PdfCosNumber(value);
                 if (this.appearance != null)
                 {
                     // The appearance's Matrix is rebuilt for the new angle, so the rendered
@@ -298,18 +298,18 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string ID
         {
-            get { return this.previousValues.GetKeyValueAsString(PdfNames.NM, string.Empty); }
+            get { return this.annotationCosDictionary.GetKeyValueAsString(PdfNames.NM, string.Empty); }
             set
             {
                 // Setting null removes NM from the dictionary. Reading it back then gives an empty
                 // string, not null.
                 if (value != null)
                 {
-                    this.previousValues[PdfNames.NM] = new PdfCosString(value);
+                    this.annotationCosDictionary[PdfNames.NM] = new PdfCosString(value);
                 }
                 else
                 {
-                    this.previousValues[PdfNames.NM] = null;
+                    this.annotationCosDictionary[PdfNames.NM] = null;
                 }
             }
         }
@@ -319,14 +319,14 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public virtual string Contents
         {
-            get { return this.previousValues.GetKeyValueAsString("/Contents", string.Empty); }
+            get { return this.annotationCosDictionary.GetKeyValueAsString("/Contents", string.Empty); }
             set
             {
                 // The dictionary is written only when the value changes, so reading and writing
                 // back the same text leaves the dictionary untouched.
                 if (value != this.Contents)
                 {
-                    this.previousValues[PdfNames.Contents] = new PdfCosString(value);
+                    this.annotationCosDictionary[PdfNames.Contents] = new PdfCosString(value);
                 }
             }
         }
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing CreationDate comes back as an empty string and is parsed by
                 // ReduceTemplate.
-                return QueueOptions.ReduceTemplate(this.previousValues.GetKeyValueAsString("/CreationDate", string.Empty));
+                return QueueOptions.ReduceTemplate(this.annotationCosDictionary.GetKeyValueAsString("/CreationDate", string.Empty));
             }
 
             set
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
                 // dictionary.
                 if (value != this.CreationDate)
                 {
-                    this.previousValues[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value));
+                    this.annotationCosDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value));
                 }
             }
         }
@@ -361,14 +361,14 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return QueueOptions.ReduceTemplate(this.previousValues.GetKeyValueAsString("/M", string.Empty));
+                return QueueOptions.ReduceTemplate(this.annotationCosDictionary.GetKeyValueAsString("/M", string.Empty));
             }
 
             set
             {
                 if (value != this.ModifiedDate)
                 {
-                    this.previousValues[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(value));
+                    this.annotationCosDictionary[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(value));
                 }
             }
         }
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfStandardRectangle pdfRectangle = null;
-                PdfCosArray rectArray = this.previousValues[PdfNames.Rect] as PdfCosArray;
+                PdfCosArray rectArray = this.annotationCosDictionary[PdfNames.Rect] as PdfCosArray;
                 if (rectArray != null)
                 {
                     pdfRectangle = new PdfStandardRectangle(rectArray);
@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.Annotations
                     value.URY = temp;
                 }
 
-                this.previousValues[PdfNames.Rect] = value.CosArray;
+                this.annotationCosDictionary[PdfNames.Rect] = value.CosArray;
             }
         }
 
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         PdfCosDictionary apDictionary = new PdfCosDictionary();
                         apDictionary[PdfNames.N] = this.appearance.ContentStreamContainer;
-                        this.previousValues[PdfNames.AP] = apDictionary;
+                        this.annotationCosDictionary[PdfNames.AP] = apDictionary;
                         // A custom appearance is set, so the annotation no longer uses its
                         // standard appearance.
                         this.isStandardAppearance = false;
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Clearing the appearance removes /AP. isStandardAppearance keeps the
                         // value it had.
-                        this.previousValues[PdfNames.AP] = null;
+                        this.annotationCosDictionary[PdfNames.AP] = null;
                     }
                 }
             }
@@ -716,7 +716,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // Builds an appearance when none exists, or when asked to replace one. The base class
             // builds nothing, so only subclasses produce one.
-            if (this.previousValues[PdfNames.AP] as PdfCosDictionary == null || overrideExisting)
+            if (this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary == null || overrideExisting)
             {
                 this.OpenBuilder();
             }
@@ -824,14 +824,14 @@ namespace Mivoza.Pdf.Annotations
         {
             PdfCosStream appearanceStream = null;
 
-            PdfCosDictionary apDictionary = this.previousValues[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary apDictionary = this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary;
 
             if (apDictionary == null)
             {
                 // If no /AP exists, an appearance is built on demand. It can still be missing
                 // afterwards, and then null is returned.
                 this.OpenBuilder();
-                apDictionary = this.previousValues[PdfNames.AP] as PdfCosDictionary;
+                apDictionary = this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary;
             }
 
             if (apDictionary != null)
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary apND = apDictionary[PdfNames.N] as PdfCosDictionary;
                 // When /AS names a state, N is treated as a dictionary of states and that state's
                 // stream is chosen. A state that is missing gives null.
-                string selectedAppearanceState = this.previousValues.GetKeyValueAsString(PdfNames.AS, string.Empty);
+                string selectedAppearanceState = this.annotationCosDictionary.GetKeyValueAsString(PdfNames.AS, string.Empty);
 
                 if (selectedAppearanceState != string.Empty && apND != null)
                 {
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.Annotations
 
         internal virtual void AddSolution()
         {
-            PdfCosDictionary apDictionary = this.previousValues[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary apDictionary = this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary;
             if (apDictionary != null)
             {
                 PdfCosStream apNormal = apDictionary[PdfNames.N] as PdfCosStream;
@@ -875,7 +875,7 @@ namespace Mivoza.Pdf.Annotations
 
         internal virtual void ChangeBookmark()
         {
-            PdfCosDictionary aaDictionary = this.previousValues[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary aaDictionary = this.annotationCosDictionary[PdfNames.AA] as PdfCosDictionary;
             if (aaDictionary != null)
             {
                 this.InitAdditionalAction(aaDictionary, "/E", ref this.enter);
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Annotations
 
             // A plain /A action is treated as the mouse-up action. If /AA also holds /U, the /A
             // action wins because it is read last.
-            PdfCosDictionary actionDictionary = this.previousValues[PdfNames.A] as PdfCosDictionary;
+            PdfCosDictionary actionDictionary = this.annotationCosDictionary[PdfNames.A] as PdfCosDictionary;
 
             if (actionDictionary != null)
             {
@@ -912,25 +912,25 @@ namespace Mivoza.Pdf.Annotations
         {
             if (action != null)
             {
-                PdfCosDictionary aaDictionary = this.previousValues[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary aaDictionary = this.annotationCosDictionary[PdfNames.AA] as PdfCosDictionary;
                 if (aaDictionary == null)
                 {
                     aaDictionary = new PdfCosDictionary();
-                    this.previousValues[PdfNames.AA] = aaDictionary;
+                    this.annotationCosDictionary[PdfNames.AA] = aaDictionary;
                 }
 
                 aaDictionary[key] = action.CosAction;
             }
             else
             {
-                PdfCosDictionary aaDictionary = this.previousValues[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary aaDictionary = this.annotationCosDictionary[PdfNames.AA] as PdfCosDictionary;
                 if (aaDictionary != null)
                 {
                     aaDictionary[key] = null;
                     // An empty /AA is removed completely rather than left as an empty dictionary.
                     if (aaDictionary.Count == 0)
                     {
-                        this.previousValues[PdfNames.AA] = null;
+                        this.annotationCosDictionary[PdfNames.AA] = null;
                     }
                 }
             }
@@ -1024,7 +1024,7 @@ namespace Mivoza.Pdf.Annotations
 
         internal void CloneReference()
         {
-            PdfCosDictionary apDictionary = this.previousValues[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary apDictionary = this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary;
 
             if (apDictionary != null)
             {
@@ -1109,7 +1109,7 @@ namespace Mivoza.Pdf.Annotations
         private bool GetVectorValue(int mask)
         {
             int value = 0;
-            PdfCosNumber numberValue = this.previousValues[PdfNames.F] as PdfCosNumber;
+            PdfCosNumber numberValue = this.annotationCosDictionary[PdfNames.F] as PdfCosNumber;
             if (numberValue != null)
             {
                 value = (int)numberValue.Value;
@@ -1122,13 +1122,13 @@ namespace Mivoza.Pdf.Annotations
 
         internal void SetVectorValue(int mask, bool flagValue)
         {
-            PdfCosNumber numberValue = this.previousValues[PdfNames.F] as PdfCosNumber;
+            PdfCosNumber numberValue = this.annotationCosDictionary[PdfNames.F] as PdfCosNumber;
             if (numberValue == null)
             {
                 // A missing F is created starting from zero before the bit is changed, so setting
                 // one flag does not turn on Print.
                 numberValue = new PdfCosNumber();
-                this.previousValues[PdfNames.F] = numberValue;
+                this.annotationCosDictionary[PdfNames.F] = numberValue;
             }
 
             int value = (int)numberValue.Value;

@@ -49,10 +49,10 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
       newItem.Page = currentUrl;
       // The dictionary is written into Annots only when it is absent, and its P entry is pointed
       // back at the page dictionary.
-      if (collection.IndexOf(newItem.DeleteActivity) == -1)
+      if (collection.IndexOf(newItem.AnnotationDictionary) == -1)
       {
-        collection.Insert(index, newItem.DeleteActivity);
-        newItem.DeleteActivity[Mivoza.Pdf.Core.PdfNames.P] = currentUrl.ContentStreamContainer;
+        collection.Insert(index, newItem.AnnotationDictionary);
+        newItem.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = currentUrl.ContentStreamContainer;
       }
     }
 
@@ -77,8 +77,8 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
       }
 
       // Replacing at the same index keeps the list and the Annots array aligned.
-      collection[index] = newItem.DeleteActivity;
-      newItem.DeleteActivity[Mivoza.Pdf.Core.PdfNames.P] = currentUrl.ContentStreamContainer;
+      collection[index] = newItem.AnnotationDictionary;
+      newItem.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = currentUrl.ContentStreamContainer;
     }
 
     /// <summary>
@@ -101,7 +101,7 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
       // entirely.
       for (int i = Count - 1; i >= 0; i--)
       {
-        this[i].DeleteActivity[Mivoza.Pdf.Core.PdfNames.P] = null;
+        this[i].AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = null;
       }
 
       currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] = null;

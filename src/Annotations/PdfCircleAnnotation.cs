@@ -18,10 +18,10 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
     {
       // A new circle starts with a 1x1 rectangle and an RGB red border, and its appearance stream
       // is built at once.
-      this.DeleteActivity[PdfNames.Subtype] = PdfNames.Circle;
-      this.DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+      this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Circle;
+      this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 
-      this.DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+      this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 
       this.annotationType = PdfAnnotationType.Circle;
       this.OpenBuilder();
@@ -48,7 +48,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       {
         PdfColor color = null;
 
-        var array = this.DeleteActivity[PdfNames.IC] as PdfCosArray;
+        var array = this.AnnotationDictionary[PdfNames.IC] as PdfCosArray;
         if (array != null)
         {
           double[] values = array.ToDoubleArray();
@@ -86,11 +86,11 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
             }
 
             double[] values = value.InsertContext;
-            DeleteActivity[PdfNames.IC] = new PdfCosArray(values);
+            AnnotationDictionary[PdfNames.IC] = new PdfCosArray(values);
           }
           else
           {
-            DeleteActivity[PdfNames.IC] = null;
+            AnnotationDictionary[PdfNames.IC] = null;
           }
 
           this.OpenBuilder();
@@ -108,7 +108,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       {
         PdfColor color = null;
 
-        var array = this.DeleteActivity[PdfNames.C] as PdfCosArray;
+        var array = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
         if (array != null)
         {
           double[] values = array.ToDoubleArray();
@@ -139,11 +139,11 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
           }
 
           double[] values = value.InsertContext;
-          DeleteActivity[PdfNames.C] = new PdfCosArray(values);
+          AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
         }
         else
         {
-          DeleteActivity[PdfNames.C] = null;
+          AnnotationDictionary[PdfNames.C] = null;
         }
 
         // Unlike InteriorColor, every assignment here rebuilds the appearance, even when the value
@@ -162,7 +162,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
         // When BS or its W entry is missing, the width is 1.
         double result = 1;
 
-        var dictionary = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+        var dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
         if (dictionary != null)
         {
@@ -182,12 +182,12 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
         // An unchanged width skips creating BS and rebuilding the appearance.
         if (value != this.BorderWidth)
         {
-          var dictionary = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+          var dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
           if (dictionary == null)
           {
             dictionary = new PdfCosDictionary();
-            this.DeleteActivity[PdfNames.BS] = dictionary;
+            this.AnnotationDictionary[PdfNames.BS] = dictionary;
 
             dictionary[PdfNames.S] = PdfNames.S;
           }
@@ -345,7 +345,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       ap[PdfNames.N] = stream;
 
       // Each rebuild replaces the whole AP dictionary with a single normal appearance.
-      DeleteActivity[PdfNames.AP] = ap;
+      AnnotationDictionary[PdfNames.AP] = ap;
       this.appearance = new PdfAnnotationAppearance(stream);
     }
 }

@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfFileAttachmentAnnotation()
         {
-            DeleteActivity[PdfNames.Subtype] = new PdfCosName("/FileAttachment");
-            DeleteActivity[PdfNames.Name] = new PdfCosName("/PushPin");
-            DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/FileAttachment");
+            AnnotationDictionary[PdfNames.Name] = new PdfCosName("/PushPin");
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
             annotationType = PdfAnnotationType.FileAttachment;
             NoZoom = true;
             NoRotate = true;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             : base(annotationDictionary)
         {
             annotationType = PdfAnnotationType.FileAttachment;
-            PdfCosDictionary fs = DeleteActivity[PdfNames.FS] as PdfCosDictionary;
+            PdfCosDictionary fs = AnnotationDictionary[PdfNames.FS] as PdfCosDictionary;
             if (fs != null)
             {
                 fileSpecification = new FileSpecification(fs);
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
             if (fileSpecification == null)
             {
                 fileSpecification = new FileSpecification();
-                DeleteActivity[PdfNames.FS] = fileSpecification.Dictionary;
+                AnnotationDictionary[PdfNames.FS] = fileSpecification.Dictionary;
             }
 
             if (fileSpecification.EmbeddedFiles == null)
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Annotations
             FileHelper.BatchBuildStream(appearanceStream.InternalStream, pushPinIconContent);
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = appearanceStream;
-            DeleteActivity[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
             appearance = new PdfAnnotationAppearance(appearanceStream);
         }
 

@@ -14,8 +14,8 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// DA is set before Font is assigned, because the Font setter reads TextColor back from
 			// DA when it writes the new DA.
-			this.DeleteActivity[PdfNames.Subtype] = PdfNames.FreeText;
-			this.DeleteActivity[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
+			this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.FreeText;
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
 			this.BorderColor = new PdfRgbColor(0, 0, 0);
 			this.BorderWidth = 1;
 			this.Font = new PdfStandardFont(PdfStandardFontFace.Courier, 12);
@@ -42,11 +42,11 @@ namespace Mivoza.Pdf.Annotations
 				{
 					if (value != null)
 					{
-						this.DeleteActivity[PdfNames.Contents] = new PdfCosString(value);
+						this.AnnotationDictionary[PdfNames.Contents] = new PdfCosString(value);
 					}
 					else
 					{
-						this.DeleteActivity[PdfNames.Contents] = null;
+						this.AnnotationDictionary[PdfNames.Contents] = null;
 					}
 
 					this.OpenBuilder();
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor result = null;
 
-				PdfCosArray cArray = this.DeleteActivity[PdfNames.C] as PdfCosArray;
+				PdfCosArray cArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (cArray != null)
 				{
 					// An array of any length other than 1, 3 or 4 gives a null colour.
@@ -102,11 +102,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] components = value.InsertContext;
-					this.DeleteActivity[PdfNames.C] = new PdfCosArray(components);
+					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
 				{
-					this.DeleteActivity[PdfNames.C] = null;
+					this.AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				this.OpenBuilder();
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor result = null;
 
-				PdfCosDictionary bsDict = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary bsDict = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (bsDict != null)
 				{
 					PdfCosArray cArray = bsDict[PdfNames.BC] as PdfCosArray;
@@ -147,11 +147,11 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				// The border dictionary is created only when first needed.
-				PdfCosDictionary bsDict = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary bsDict = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (bsDict == null)
 				{
 					bsDict = new PdfCosDictionary();
-					this.DeleteActivity[PdfNames.BS] = bsDict;
+					this.AnnotationDictionary[PdfNames.BS] = bsDict;
 					bsDict[PdfNames.S] = PdfNames.S;
 				}
 
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				double result = 1;
 
-				PdfCosDictionary bsDict = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary bsDict = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (bsDict != null)
 				{
 					// When the border dictionary has no /W, the width is 1.
@@ -201,11 +201,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value != this.BorderWidth)
 				{
-					PdfCosDictionary bsDict = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary bsDict = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (bsDict == null)
 					{
 						bsDict = new PdfCosDictionary();
-						this.DeleteActivity[PdfNames.BS] = bsDict;
+						this.AnnotationDictionary[PdfNames.BS] = bsDict;
 						bsDict[PdfNames.S] = PdfNames.S;
 					}
 
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor result = null;
 
-				string content = VectorToken.ReduceStream(this.DeleteActivity);
+				string content = VectorToken.ReduceStream(this.AnnotationDictionary);
 				if (content != "")
 				{
 					string[] tokens = content.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Annotations
 
 			string fontResName = "";
 			double size = 0;
-			string content = VectorToken.ReduceStream(this.DeleteActivity);
+			string content = VectorToken.ReduceStream(this.AnnotationDictionary);
 			if (content != "")
 			{
 				// Splitting on '/' strips the slash from the font name, so it is added back below.
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (fontResName != "")
 			{
-				PdfCosDictionary fontDict = VectorToken.ProcessQueue(this.DeleteActivity, fontResName);
+				PdfCosDictionary fontDict = VectorToken.ProcessQueue(this.AnnotationDictionary, fontResName);
 				if (fontDict != null)
 				{
 					this.textFont = PdfFont.EnableQueue(fontDict);
@@ -386,15 +386,15 @@ namespace Mivoza.Pdf.Annotations
 		private void SetDefaultAppearance(PdfFont font, PdfColor color)
 		{
 			string content = this.FormatDefaultAppearance(font, color);
-			this.DeleteActivity[PdfNames.DA] = new PdfCosString(content);
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(content);
 
 			if (font != null)
 			{
-				PdfCosDictionary drDict = this.DeleteActivity[PdfNames.DR] as PdfCosDictionary;
+				PdfCosDictionary drDict = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (drDict == null)
 				{
 					drDict = new PdfCosDictionary();
-					this.DeleteActivity[PdfNames.DR] = drDict;
+					this.AnnotationDictionary[PdfNames.DR] = drDict;
 				}
 
 				PdfCosDictionary fontDict = new PdfCosDictionary();
@@ -519,11 +519,11 @@ namespace Mivoza.Pdf.Annotations
 				return;
 			}
 
-			PdfCosDictionary drDict = this.DeleteActivity[PdfNames.DR] as PdfCosDictionary;
+			PdfCosDictionary drDict = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 			if (drDict == null)
 			{
 				drDict = new PdfCosDictionary();
-				this.DeleteActivity[PdfNames.DR] = drDict;
+				this.AnnotationDictionary[PdfNames.DR] = drDict;
 			}
 
 			PdfCosDictionary fontDict = new PdfCosDictionary();
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Annotations
 			// DA is rewritten from the current font and text colour, so it always matches what is
 			// drawn.
 			string fontContent = this.FormatDefaultAppearance(this.Font, this.TextColor);
-			this.DeleteActivity[PdfNames.DA] = new PdfCosString(fontContent);
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontContent);
 
 			string usageText = this.Contents ?? "";
 			PdfFont font = this.appearanceFont;

@@ -25,11 +25,11 @@ namespace Mivoza.Pdf.Annotations
         /// </remarks>
         public PdfInkAnnotation()
         {
-            this.DeleteActivity[PdfNames.Subtype] = PdfNames.Ink;
-            this.DeleteActivity[PdfNames.InkList] = new PdfCosArray();
+            this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Ink;
+            this.AnnotationDictionary[PdfNames.InkList] = new PdfCosArray();
             // Default Rect and red colour (1 0 0) hold until points or a colour are set.
-            this.DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            this.DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             this.annotationType = PdfAnnotationType.Ink;
         }
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfPoint[][] result = null;
-                PdfCosArray ink = this.DeleteActivity[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray ink = this.AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
                 if (ink != null)
                 {
                     if (ink.Length > 0)
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
                 // appearance.
                 if (value == null)
                 {
-                    this.DeleteActivity[PdfNames.InkList] = null;
+                    this.AnnotationDictionary[PdfNames.InkList] = null;
                     return;
                 }
                 // The plus and minus 999999 sentinels are replaced by the first non-null point.
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
                 double maxy = -999999;
                 bool minimaxi = false;
                 PdfCosArray inkList = new PdfCosArray();
-                this.DeleteActivity[PdfNames.InkList] = inkList;
+                this.AnnotationDictionary[PdfNames.InkList] = inkList;
                 for (int i = 0; i < value.Length; i++)
                 {
                     // Null or empty lines are dropped, so after setting, the getter can return
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Annotations
                     // Rect gets a 25-unit margin on every side of the stroke extents. Points
                     // spanning x 100 to 200 give a Rect x range of 75 to 225, leaving room for the
                     // stroke width and round caps.
-                    this.DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
+                    this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
                 }
                 this.OpenBuilder();
             }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                PdfCosArray c = this.DeleteActivity[PdfNames.C] as PdfCosArray;
+                PdfCosArray c = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (c != null)
                 {
                     double[] color = c.ToDoubleArray();
@@ -208,11 +208,11 @@ namespace Mivoza.Pdf.Annotations
                         }
                     }
                     double[] color = value.InsertContext;
-                    this.DeleteActivity[PdfNames.C] = new PdfCosArray(color);
+                    this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(color);
                 }
                 else
                 {
-                    this.DeleteActivity[PdfNames.C] = null;
+                    this.AnnotationDictionary[PdfNames.C] = null;
                 }
                 this.OpenBuilder();
             }
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double result = 1;
-                PdfCosDictionary bs = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
                     result = bs.GetKeyValueAsNumber("/W", 1);
@@ -243,11 +243,11 @@ namespace Mivoza.Pdf.Annotations
                 // regenerate the appearance.
                 if (value != this.InkWidth)
                 {
-                    PdfCosDictionary bs = this.DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bs = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bs == null)
                     {
                         bs = new PdfCosDictionary();
-                        this.DeleteActivity[PdfNames.BS] = bs;
+                        this.AnnotationDictionary[PdfNames.BS] = bs;
                         bs[PdfNames.S] = PdfNames.S;
                     }
                     bs[PdfNames.W] = new PdfCosNumber(value);
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
             double maxx = -999999;
             double maxy = -999999;
             bool minimaxi = false;
-            PdfCosArray inkList = this.DeleteActivity[PdfNames.InkList] as PdfCosArray;
+            PdfCosArray inkList = this.AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
             if (inkList != null)
             {
                 if (inkList.Length > 0)
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Annotations
             PdfStandardRectangle rect = this.GenerateLine;
             if (minimaxi && (!rect.IsPointInRectangle(minx, miny) || !rect.IsPointInRectangle(maxx, maxy)))
             {
-                this.DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
+                this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
             }
         }
 
@@ -407,7 +407,7 @@ override void OpenBuilder()
                 // Round joins and round caps (1 j 1 J) make pen strokes look smooth at corners and
                 // at the ends of each line.
                 FileHelper.BatchBuildStream(stream.InternalStream, "1 j 1 J\n");
-                PdfCosArray inkList = this.DeleteActivity[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray inkList = this.AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
                 if (inkList != null)
                 {
                     for (int i = 0; i < inkList.Length; i++)
@@ -454,7 +454,7 @@ override void OpenBuilder()
             apDictionary[PdfNames.N] = stream;
             // The new normal appearance replaces any previous AP entry entirely, so appearances
             // written by other tools are discarded on every regeneration.
-            this.DeleteActivity[PdfNames.AP] = apDictionary;
+            this.AnnotationDictionary[PdfNames.AP] = apDictionary;
             this.appearance = new PdfAnnotationAppearance(stream);
         }
 

@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfLineAnnotation()
 		{
-			DeleteActivity[PdfNames.Subtype] = PdfNames.Line;
-			DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
-			DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Line;
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// The default line runs from 0,0 to 1,1 in red. The appearance is built right away, so
 			// a new annotation always has an AP entry.
-			DeleteActivity[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			annotationType = PdfAnnotationType.Line;
 			OpenBuilder();
 		}
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray iC = DeleteActivity[PdfNames.IC] as PdfCosArray;
+				PdfCosArray iC = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 				if (iC != null)
 				{
 					double[] colorValues = iC.ToDoubleArray();
@@ -87,11 +87,11 @@ namespace Mivoza.Pdf.Annotations
 						// The colour's components are stored unchanged, so their count (1, 3 or 4)
 						// determines which colour type the getter rebuilds.
 						double[] components = value.InsertContext;
-						DeleteActivity[PdfNames.IC] = new PdfCosArray(components);
+						AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
 					}
 					else
 					{
-						DeleteActivity[PdfNames.IC] = null;
+						AnnotationDictionary[PdfNames.IC] = null;
 					}
 					OpenBuilder();
 				}
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray pdfCosArray = DeleteActivity[PdfNames.C] as PdfCosArray;
+				PdfCosArray pdfCosArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (pdfCosArray != null)
 				{
 					double[] colorValues = pdfCosArray.ToDoubleArray();
@@ -142,11 +142,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] components = value.InsertContext;
-					DeleteActivity[PdfNames.C] = new PdfCosArray(components);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
 				{
-					DeleteActivity[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				OpenBuilder();
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				double width = 1;
-				PdfCosDictionary borderStyle = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
 					// With no border style dictionary, or no W entry in it, the width is 1.
@@ -180,17 +180,17 @@ namespace Mivoza.Pdf.Annotations
 				// The bounds and appearance are rebuilt only when the width actually changes.
 				if (value != LineWidth)
 				{
-					PdfCosDictionary borderStyle = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (borderStyle == null)
 					{
 						borderStyle = new PdfCosDictionary();
-						DeleteActivity[PdfNames.BS] = borderStyle;
+						AnnotationDictionary[PdfNames.BS] = borderStyle;
 						// A new border style dictionary gets an S entry before W is written.
 						borderStyle[PdfNames.S] = PdfNames.S;
 					}
 					borderStyle[PdfNames.W] = new PdfCosNumber(value);
 
-					PdfCosArray line = DeleteActivity[PdfNames.L] as PdfCosArray;
+					PdfCosArray line = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 					if (line != null)
 					{
 						if (line.Length == 4)
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
 							// already reads the new value. It pads the line's bounds by 5 × width
 							// on every side, enough room for symbols up to that size. For
 							// (10,20)-(110,70) with width 2, it gives [0, 10, 120, 80].
-							DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(x1, x2) - 5 * w,
+							AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(x1, x2) - 5 * w,
 						Math.Min(y1, y2) - 5 * w, Math.Max(x1, x2) + 5 * w, Math.Max(y1, y2) + 5 * w});
 						}
 					}
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfLineEndSymbol symbol = PdfLineEndSymbol.None;
 				// With no LE array, both symbols read as None. An unrecognised name also reads as
 				// None.
-				PdfCosArray lineEndings = DeleteActivity.GetKeyValueAsArray("/LE", null);
+				PdfCosArray lineEndings = AnnotationDictionary.GetKeyValueAsArray("/LE", null);
 				if (lineEndings != null)
 				{
 					string name = (lineEndings[0] as PdfCosName).Value;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (value != StartLineSymbol)
 				{
-					PdfCosArray lineEndings = DeleteActivity[PdfNames.LE] as PdfCosArray;
+					PdfCosArray lineEndings = AnnotationDictionary[PdfNames.LE] as PdfCosArray;
 					if (lineEndings == null)
 					{
 						// Both slots are created as /None so the other end's index always exists
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
 						lineEndings = new PdfCosArray();
 						lineEndings.Add(new PdfCosName("/None"));
 						lineEndings.Add(new PdfCosName("/None"));
-						DeleteActivity[PdfNames.LE] = lineEndings;
+						AnnotationDictionary[PdfNames.LE] = lineEndings;
 					}
 					// The stored PDF name is the enum member name with a slash prefixed, so the
 					// enum names must match /None, /Circle, /ClosedArrow and /OpenArrow.
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol symbol = PdfLineEndSymbol.None;
-				PdfCosArray lineEndings = DeleteActivity.GetKeyValueAsArray("/LE", null);
+				PdfCosArray lineEndings = AnnotationDictionary.GetKeyValueAsArray("/LE", null);
 				if (lineEndings != null)
 				{
 					string name = (lineEndings[1] as PdfCosName).Value;
@@ -305,13 +305,13 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (value != EndLineSymbol)
 				{
-					PdfCosArray lineEndings = DeleteActivity[PdfNames.LE] as PdfCosArray;
+					PdfCosArray lineEndings = AnnotationDictionary[PdfNames.LE] as PdfCosArray;
 					if (lineEndings == null)
 					{
 						lineEndings = new PdfCosArray();
 						lineEndings.Add(new PdfCosName("/None"));
 						lineEndings.Add(new PdfCosName("/None"));
-						DeleteActivity[PdfNames.LE] = lineEndings;
+						AnnotationDictionary[PdfNames.LE] = lineEndings;
 					}
 					lineEndings[1] = new PdfCosName("/" + value.ToString());
 					OpenBuilder();
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfPoint point = null;
 
-				PdfCosArray line = DeleteActivity[PdfNames.L] as PdfCosArray;
+				PdfCosArray line = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 				if (line != null)
 				{
 					if (line.Length == 4)
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException(nameof(StartPoint));
 				}
 
-				PdfCosArray line = DeleteActivity[PdfNames.L] as PdfCosArray;
+				PdfCosArray line = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
 				// A missing or malformed L array is replaced with a default line before one end is
 				// written, so the other end reads as the default.
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Annotations
 					line.Add(new PdfCosNumber(0));
 					line.Add(new PdfCosNumber(1));
 					line.Add(new PdfCosNumber(1));
-					DeleteActivity[PdfNames.L] = line;
+					AnnotationDictionary[PdfNames.L] = line;
 				}
 
 				value = AssemblyOptions.BatchBuildStream(value, Page);
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Annotations
 				double y2 = line.GetElementAsNumber(3);
 				double w = LineWidth;
 				// Padding is five line widths on each side, matching the LineWidth setter.
-				DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(value.X, x2) - 5 * w,
+				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(value.X, x2) - 5 * w,
 					Math.Min(value.Y, y2) - 5 * w, Math.Max(value.X, x2) + 5 * w, Math.Max(value.Y, y2) + 5 * w});
 
 				OpenBuilder();
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfPoint point = null;
 
-				PdfCosArray line = DeleteActivity[PdfNames.L] as PdfCosArray;
+				PdfCosArray line = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 				if (line != null)
 				{
 					if (line.Length == 4)
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException(nameof(StartPoint));
 				}
 
-				PdfCosArray line = DeleteActivity[PdfNames.L] as PdfCosArray;
+				PdfCosArray line = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
 				if (line == null || line.Length != 4)
 				{
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Annotations
 					line.Add(new PdfCosNumber(0));
 					line.Add(new PdfCosNumber(1));
 					line.Add(new PdfCosNumber(1));
-					DeleteActivity[PdfNames.L] = line;
+					AnnotationDictionary[PdfNames.L] = line;
 				}
 
 				value = AssemblyOptions.BatchBuildStream(value, Page);
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Annotations
 				double x1 = line.GetElementAsNumber(0);
 				double y1 = line.GetElementAsNumber(1);
 				double w = LineWidth;
-				DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(value.X, x1) - 5 * w,
+				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(value.X, x1) - 5 * w,
 					Math.Min(value.Y, y1) - 5 * w, Math.Max(value.X, x1) + 5 * w, Math.Max(value.Y, y1) + 5 * w});
 
 				OpenBuilder();
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.Annotations
 				FileHelper.BatchBuildStream(appearanceStream.InternalStream, "w\n");
 			}
 
-			PdfCosArray line = DeleteActivity[PdfNames.L] as PdfCosArray;
+			PdfCosArray line = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 			if (line != null)
 			{
 				if (line.Length == 4)
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary apDictionary = new PdfCosDictionary();
 			apDictionary[PdfNames.N] = appearanceStream;
 			// Every rebuild replaces the whole AP dictionary with only a normal (N) appearance.
-			DeleteActivity[PdfNames.AP] = apDictionary;
+			AnnotationDictionary[PdfNames.AP] = apDictionary;
 
 			appearance = new PdfAnnotationAppearance(appearanceStream);
 		}

@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfLinkAnnotation():base()
         {
-            DeleteActivity[PdfNames.Subtype] = PdfNames.Link;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Link;
 
             // Set default values
-            DeleteActivity[PdfNames.H] = PdfNames.I;
+            AnnotationDictionary[PdfNames.H] = PdfNames.I;
             // A 1x1 placeholder rectangle, so the dictionary has a /Rect before the caller sets
             // real bounds.
-            DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
 
             annotationType = PdfAnnotationType.Link;
         }
@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.Annotations
         {
             // Loading reads both /A and /Dest without clearing either one. A file that carries
             // both keeps both objects here. Only the setters enforce exclusivity.
-            PdfCosDictionary a = DeleteActivity[PdfNames.A] as PdfCosDictionary;
+            PdfCosDictionary a = AnnotationDictionary[PdfNames.A] as PdfCosDictionary;
             if (a != null)
             {
                 action = PdfAction.CreateAction(a);
             }
 
-            PdfCosArray d = DeleteActivity[PdfNames.Dest] as PdfCosArray;
+            PdfCosArray d = AnnotationDictionary[PdfNames.Dest] as PdfCosArray;
             if (d != null)
             {
                 // An array whose first element is a number refers to a page by index. Any other
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A string or name under /Dest is a named destination that is resolved elsewhere.
                 // Any other type leaves destination null.
-                PdfCosString pdfCosObject = DeleteActivity[PdfNames.Dest] as PdfCosString;
+                PdfCosString pdfCosObject = AnnotationDictionary[PdfNames.Dest] as PdfCosString;
                 if (pdfCosObject != null)
                 {
                     destination = new Mivoza.Pdf.Destinations.PdfNamedDestination();
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    PdfCosName pdfCosObject2 = DeleteActivity[PdfNames.Dest] as PdfCosName;
+                    PdfCosName pdfCosObject2 = AnnotationDictionary[PdfNames.Dest] as PdfCosName;
                     if (pdfCosObject2 != null)
                     {
                         destination = new Mivoza.Pdf.Destinations.PdfNamedDestination();
@@ -110,16 +110,16 @@ namespace Mivoza.Pdf.Annotations
                     action = value;
                     if (action != null)
                     {
-                        DeleteActivity[PdfNames.A] = action.CosAction;
+                        AnnotationDictionary[PdfNames.A] = action.CosAction;
                         // Setting an action clears /Dest and the cached destination, because only
                         // one of the two may be present.
-                        DeleteActivity[PdfNames.Dest] = null;
+                        AnnotationDictionary[PdfNames.Dest] = null;
                         this.destination = null;
                     }
                     else
                     {
                         // Clearing the action leaves any existing /Dest untouched.
-                        DeleteActivity[PdfNames.A] = null;
+                        AnnotationDictionary[PdfNames.A] = null;
                     }
                 }
             }
@@ -144,16 +144,16 @@ namespace Mivoza.Pdf.Annotations
                     this.destination = value;
                     if (this.destination == null)
                     {
-                        DeleteActivity[PdfNames.Dest] = null;
+                        AnnotationDictionary[PdfNames.Dest] = null;
                     }
                     else
                     {
                         // Named destinations are written as their name string, others as their array.
                         var namedDestination = destination as Mivoza.Pdf.Destinations.PdfNamedDestination;
-                        DeleteActivity[PdfNames.Dest] = namedDestination != null ? (PdfCosObject)namedDestination.UpdateDockingPane : destination.CosArray;
+                        AnnotationDictionary[PdfNames.Dest] = namedDestination != null ? (PdfCosObject)namedDestination.UpdateDockingPane : destination.CosArray;
 
                         // A and Dest are mutually exclusive
-                        DeleteActivity[PdfNames.A] = null;
+                        AnnotationDictionary[PdfNames.A] = null;
                         action = null;
                     }
                 }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
                 // A missing /H, or a value other than /I, /O or /P, reads back as None.
                 PdfLinkAnnotationHighlightStyle result = PdfLinkAnnotationHighlightStyle.None;
 
-                switch (DeleteActivity.GetKeyValueAsString("/H", ""))
+                switch (AnnotationDictionary.GetKeyValueAsString("/H", ""))
                 {
                     case "/I":
                         result = PdfLinkAnnotationHighlightStyle.Invert;
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Annotations
                 // The first letter of the enum name becomes the PDF name. For example, Invert
                 // gives /I and Outline gives /O. None gives /N, which the getter maps back to None
                 // through its default branch.
-                DeleteActivity[PdfNames.H] =
+                AnnotationDictionary[PdfNames.H] =
                     new PdfCosName("/" + value.ToString().Substring(0, 1));
             }
         }
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor borderColor = null;
-                PdfCosArray c = DeleteActivity[PdfNames.C] as PdfCosArray;
+                PdfCosArray c = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (c != null)
                 {
                     // The number of components selects the color space: 1 is gray, 3 is RGB and 4
@@ -243,11 +243,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] borderArray = value.InsertContext; // Gray/RGB/CMYK conversion occurs here										 
-                    DeleteActivity[PdfNames.C] = new PdfCosArray(borderArray);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(borderArray);
                 }
                 else
                 {
-                    DeleteActivity[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
                 // The appearance stream is rebuilt after every change, including when the border
                 // is removed, so the drawn border matches /C.
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing /BS dictionary or /W entry reads as width 1.0.
                 double result = 1.0;
-                PdfCosDictionary bs = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
                     result = bs.GetKeyValueAsNumber("/W", 1.0);
@@ -285,11 +285,11 @@ namespace Mivoza.Pdf.Annotations
                 // the default of 1.0.
                 if (value != this.BorderWidth)
                 {
-                    PdfCosDictionary bsDict = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bsDict = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bsDict == null)
                     {
                         bsDict = new PdfCosDictionary();
-                        DeleteActivity[PdfNames.BS] = bsDict;
+                        AnnotationDictionary[PdfNames.BS] = bsDict;
                         // A new border style dictionary gets style /S so that /W is accompanied by
                         // a style.
                         bsDict[PdfNames.S] = PdfNames.S;
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Annotations
             cacheDictionary[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary nDictionary = new PdfCosDictionary();
             nDictionary[PdfNames.N] = cacheDictionary;
-            DeleteActivity[PdfNames.AP] = nDictionary;
+            AnnotationDictionary[PdfNames.AP] = nDictionary;
             appearance = new PdfAnnotationAppearance(cacheDictionary);
         }
     }

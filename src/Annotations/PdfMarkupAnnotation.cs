@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         protected PdfMarkupAnnotation()
         {
-            DeleteActivity[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
+            AnnotationDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
             // The default subject is the runtime type name, so subclasses get their own class
             // name.
             this.Subject = GetType().Name;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // A stored /CA outside 0..1 is clamped on read. A missing /CA means fully opaque.
-                double result = DeleteActivity.GetKeyValueAsNumber("/CA", 1.0);
+                double result = AnnotationDictionary.GetKeyValueAsNumber("/CA", 1.0);
                 if (result > 1.0)
                 {
                     result = 1.0;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Annotations
                         value = 0.0;
                     }
 
-                    DeleteActivity[PdfNames.CA] = new PdfCosNumber(value);
+                    AnnotationDictionary[PdfNames.CA] = new PdfCosNumber(value);
                     // Opacity affects the rendered appearance, so the appearance is regenerated.
                     OpenBuilder();
                 }
@@ -92,14 +92,14 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return DeleteActivity.GetKeyValueAsString("/T", "");
+                return AnnotationDictionary.GetKeyValueAsString("/T", "");
             }
 
             set
             {
                 if (value != Author)
                 {
-                    DeleteActivity[PdfNames.T] = new PdfCosString(value);
+                    AnnotationDictionary[PdfNames.T] = new PdfCosString(value);
                 }
             }
         }
@@ -111,14 +111,14 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return DeleteActivity.GetKeyValueAsString("/Subj", "");
+                return AnnotationDictionary.GetKeyValueAsString("/Subj", "");
             }
 
             set
             {
                 if (value != Subject)
                 {
-                    DeleteActivity[PdfNames.Subj] = new PdfCosString(value);
+                    AnnotationDictionary[PdfNames.Subj] = new PdfCosString(value);
                 }
             }
         }
@@ -140,29 +140,29 @@ namespace Mivoza.Pdf.Annotations
                     this.inReplyTo = value;
                     if (this.inReplyTo == null)
                     {
-                        DeleteActivity[PdfNames.IRT] = null;
-                        DeleteActivity[PdfNames.RT] = null;
+                        AnnotationDictionary[PdfNames.IRT] = null;
+                        AnnotationDictionary[PdfNames.RT] = null;
                     }
                     else
                     {
                         // /IRT stores the parent's own dictionary, so it is written as a reference
                         // to that object.
-                        DeleteActivity[PdfNames.IRT] = value.DeleteActivity;
+                        AnnotationDictionary[PdfNames.IRT] = value.AnnotationDictionary;
                         // A reply is hidden whenever a parent is assigned, which overrides any
                         // earlier Hidden setting.
                         this.Hidden = true; // Threads are not visible by default
                         // An existing reply type such as /Group is kept. Only a missing one
                         // defaults to /R.
-                        if (DeleteActivity[PdfNames.RT] == null)
+                        if (AnnotationDictionary[PdfNames.RT] == null)
                         {
-                            DeleteActivity[PdfNames.RT] = PdfNames.R;
+                            AnnotationDictionary[PdfNames.RT] = PdfNames.R;
                         }
 
-                        if (DeleteActivity[PdfNames.Rect] == null)
+                        if (AnnotationDictionary[PdfNames.Rect] == null)
                         {
                             // PDF Specification: "If the annotation is a reply to another markup annotation, 
                             //   Rect and NM entries are optional but should be the same as those of the annotation being replied to"
-                            DeleteActivity[PdfNames.Rect] = this.inReplyTo.DeleteActivity[PdfNames.Rect];
+                            AnnotationDictionary[PdfNames.Rect] = this.inReplyTo.AnnotationDictionary[PdfNames.Rect];
                         }
                     }
                 }

@@ -17,11 +17,11 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfPolygonAnnotation():base()
         {
-            DeleteActivity[PdfNames.Subtype] = PdfNames.Polygon;
-            DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Polygon;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
             // The default color is red in RGB, set before the first appearance build so it is
             // drawn.
-            DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0.0, 0.0 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0.0, 0.0 });
             annotationType = PdfAnnotationType.Polygon;
             // An appearance is generated immediately so a new polygon has an /AP even before any
             // vertices change.

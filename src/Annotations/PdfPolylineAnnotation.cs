@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Annotations
         {
             // A new annotation starts with a placeholder 1x1 rectangle and a red line colour until
             // points are set.
-            DeleteActivity[PdfNames.Subtype] = PdfNames.PolyLine;
-            DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.PolyLine;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Polyline;
             OpenBuilder();
         }
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfPoint[] points = null;
-                var theCosArray = DeleteActivity[PdfNames.Vertices] as PdfCosArray;
+                var theCosArray = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
                 if (theCosArray != null)
                 {
                     if (theCosArray.Length > 0)
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 if (value == null)
                 {
-                    DeleteActivity[PdfNames.Vertices] = null;
+                    AnnotationDictionary[PdfNames.Vertices] = null;
                     return;
                 }
                 // These sentinels rely on stored coordinates staying inside ±999999. They only
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray theCosArray = new PdfCosArray();
                 // The new array replaces any earlier vertices before filling begins. Null entries
                 // in the input are skipped rather than stored.
-                DeleteActivity[PdfNames.Vertices] = theCosArray;
+                AnnotationDictionary[PdfNames.Vertices] = theCosArray;
                 for (int i = 0; i < value.Length; i++)
                 {
                     if (value[i] != null)
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
                     // example, points spanning 100..200 by 50..60 give 75, 25, 225, 85, which
                     // leaves room for wide strokes. When every entry is null the previous
                     // rectangle is kept.
-                    DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { left - 25, bottom - 25, right + 25, top + 25 });
+                    AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { left - 25, bottom - 25, right + 25, top + 25 });
                 }
                 OpenBuilder();
             }
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                var theCosArray = DeleteActivity[PdfNames.IC] as PdfCosArray;
+                var theCosArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (theCosArray != null)
                 {
                     var numbers = theCosArray.ToDoubleArray();
@@ -166,11 +166,11 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
                         double[] colors = value.InsertContext;
-                        DeleteActivity[PdfNames.IC] = new PdfCosArray(colors);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(colors);
                     }
                     else
                     {
-                        DeleteActivity[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
                     OpenBuilder();
                 }
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                var theCosArray = DeleteActivity[PdfNames.C] as PdfCosArray;
+                var theCosArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (theCosArray != null)
                 {
                     var numbers = theCosArray.ToDoubleArray();
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
                     double[] colors = value.InsertContext;
-                    DeleteActivity[PdfNames.C] = new PdfCosArray(colors);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(colors);
                 }
                 else
                 {
-                    DeleteActivity[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
                 OpenBuilder();
             }
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double lineWidth = 1;
-                var theDictionary = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+                var theDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (theDictionary != null)
                 {
                     // A border style dictionary without a width keeps the default width of 1.
@@ -243,11 +243,11 @@ namespace Mivoza.Pdf.Annotations
                 }
                 if (value != LineWidth)
                 {
-                    var theDictionary = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+                    var theDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (theDictionary == null)
                     {
                         theDictionary = new PdfCosDictionary();
-                        DeleteActivity[PdfNames.BS] = theDictionary;
+                        AnnotationDictionary[PdfNames.BS] = theDictionary;
                         // A border style dictionary created here always gets the solid style.
                         theDictionary[PdfNames.S] = PdfNames.S;
                     }
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Annotations
                 context.InternalStream.WriteNumbers(new double[] { lineWidth });
                 context.InternalStream.WriteText("w\n");
             }
-            var theCosArray = DeleteActivity[PdfNames.Vertices] as PdfCosArray;
+            var theCosArray = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
             if (theCosArray != null)
             {
                 if (theCosArray.Length > 0)
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Annotations
             context[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary theDictionary2 = new PdfCosDictionary();
             theDictionary2[PdfNames.N] = context;
-            DeleteActivity[PdfNames.AP] = theDictionary2;
+            AnnotationDictionary[PdfNames.AP] = theDictionary2;
             appearance = new PdfAnnotationAppearance(context);
         }
     }

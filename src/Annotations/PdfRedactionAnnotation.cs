@@ -17,10 +17,10 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRedactionAnnotation()
         {
-            DeleteActivity[PdfNames.Subtype] = PdfNames.Redact;
-            DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
-            DeleteActivity[PdfNames.IC] = new PdfCosArray(new double[] { 0, 0, 0 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Redact;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
+            AnnotationDictionary[PdfNames.IC] = new PdfCosArray(new double[] { 0, 0, 0 });
             annotationType = PdfAnnotationType.Redaction;
 
             OpenBuilder();
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfRgbColor pdfRgbColor = null;
-                if (DeleteActivity[PdfNames.IC] is PdfCosArray pdfCosArray)
+                if (AnnotationDictionary[PdfNames.IC] is PdfCosArray pdfCosArray)
                 {
                     double[] array = pdfCosArray.ToDoubleArray();
                     switch (array.Length)
@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Annotations
                     if (value != null)
                     {
                         double[] insertContext = value.InsertContext;
-                        DeleteActivity[PdfNames.IC] = new PdfCosArray(insertContext);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(insertContext);
                     }
                     else
                     {
-                        DeleteActivity[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
                     OpenBuilder();
                 }
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor pdfColor = null;
-                if (DeleteActivity[PdfNames.C] is PdfCosArray pdfCosArray)
+                if (AnnotationDictionary[PdfNames.C] is PdfCosArray pdfCosArray)
                 {
                     double[] array = pdfCosArray.ToDoubleArray();
                     switch (array.Length)
@@ -124,11 +124,11 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
                     double[] insertContext = value.InsertContext;
-                    DeleteActivity[PdfNames.C] = new PdfCosArray(insertContext);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(insertContext);
                 }
                 else
                 {
-                    DeleteActivity[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
                 OpenBuilder();
             }
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double num = 1.0;
-                if (DeleteActivity[PdfNames.BS] is PdfCosDictionary pdfCosDictionary)
+                if (AnnotationDictionary[PdfNames.BS] is PdfCosDictionary pdfCosDictionary)
                 {
                     // A missing /W means 1.0, and so does a missing /BS dictionary.
                     num = pdfCosDictionary.GetKeyValueAsNumber("/W", 1.0);
@@ -155,11 +155,11 @@ namespace Mivoza.Pdf.Annotations
                 // Setting the current width again skips creating /BS and rebuilding.
                 if (value != BorderWidth)
                 {
-                    PdfCosDictionary pdfCosDictionary = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary pdfCosDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (pdfCosDictionary == null)
                     {
                         pdfCosDictionary = new PdfCosDictionary();
-                        DeleteActivity[PdfNames.BS] = pdfCosDictionary;
+                        AnnotationDictionary[PdfNames.BS] = pdfCosDictionary;
                         // A newly created border style is marked solid.
                         pdfCosDictionary[PdfNames.S] = PdfNames.S;
                     }
@@ -182,11 +182,11 @@ namespace Mivoza.Pdf.Annotations
                 // overlay.
                 if (fontSet != null)
                 {
-                    DeleteActivity[PdfNames.RO] = fontSet.ContentStreamContainer;
+                    AnnotationDictionary[PdfNames.RO] = fontSet.ContentStreamContainer;
                 }
                 else
                 {
-                    DeleteActivity[PdfNames.RO] = null;
+                    AnnotationDictionary[PdfNames.RO] = null;
                 }
                 OpenBuilder();
             }
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosStream value = ToggleDialog();
             pdfCosDictionary3[PdfNames.R] = value;
             pdfCosDictionary3[PdfNames.D] = value;
-            DeleteActivity[PdfNames.AP] = pdfCosDictionary3;
+            AnnotationDictionary[PdfNames.AP] = pdfCosDictionary3;
             appearance = new PdfAnnotationAppearance(pdfCosStream);
         }
 

@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRichMediaAnnotation()
         {
-            DeleteActivity[PdfNames.Subtype] = PdfNames.RichMedia;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
             annotationType = PdfAnnotationType.RichMedia;
             content = new PdfRichMediaContent();
-            DeleteActivity[PdfNames.RichMediaContent] = content.ProcessQueue;
+            AnnotationDictionary[PdfNames.RichMediaContent] = content.ProcessQueue;
             settings = new PdfRichMediaSettings();
-            DeleteActivity[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+            AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary currentUrl) : base(currentUrl)
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
 
             // Settings are always present after loading; a missing dictionary is created and
             // written back. Content may stay null.
-            PdfCosDictionary pdfCosDictionary = DeleteActivity[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            PdfCosDictionary pdfCosDictionary = AnnotationDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
                 settings = new PdfRichMediaSettings(pdfCosDictionary);
@@ -39,16 +39,16 @@ namespace Mivoza.Pdf.Annotations
             else
             {
                 settings = new PdfRichMediaSettings();
-                DeleteActivity[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
             }
 
-            PdfCosDictionary pdfCosDictionary2 = DeleteActivity[PdfNames.RichMediaContent] as PdfCosDictionary;
+            PdfCosDictionary pdfCosDictionary2 = AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (pdfCosDictionary2 != null)
             {
                 content = new PdfRichMediaContent(pdfCosDictionary2);
             }
 
-            PdfCosDictionary pdfCosDictionary3 = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+            PdfCosDictionary pdfCosDictionary3 = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
             if (pdfCosDictionary3 != null)
             {
                 PdfCosStream pdfCosStream = pdfCosDictionary3[PdfNames.I] as PdfCosStream;
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 settings = value;
                 // Null settings remove the entry from the dictionary.
-                DeleteActivity[PdfNames.RichMediaSettings] = settings?.ProcessQueue;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = settings?.ProcessQueue;
             }
         }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Annotations
                 if (content == null)
                 {
                     content = new PdfRichMediaContent();
-                    DeleteActivity[PdfNames.RichMediaContent] = content.ProcessQueue;
+                    AnnotationDictionary[PdfNames.RichMediaContent] = content.ProcessQueue;
                 }
                 // The payload always occupies asset slot 0, replacing any earlier first asset.
                 PdfRichMediaAsset pdfRichMediaAsset = new PdfRichMediaAsset("FlashData", value);
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    DeleteActivity[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
                 }
                 // Assumes the settings object always supplies MediaActivation; the getter checks
                 // it for null but this does not.
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    DeleteActivity[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
                 }
                 settings.MediaDeactivation.DeactivationCondition = value;
             }
@@ -213,23 +213,23 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // The placeholder is stored as /I in the /MK dictionary, which is created
                         // on demand.
-                        if (!(DeleteActivity[PdfNames.MK] is PdfCosDictionary pdfCosDictionary))
+                        if (!(AnnotationDictionary[PdfNames.MK] is PdfCosDictionary pdfCosDictionary))
                         {
                             pdfCosDictionary = new PdfCosDictionary();
-                            DeleteActivity[PdfNames.MK] = pdfCosDictionary;
+                            AnnotationDictionary[PdfNames.MK] = pdfCosDictionary;
                         }
                         pdfCosDictionary[PdfNames.I] = placeholder.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary pdfCosDictionary = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary pdfCosDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                         if (pdfCosDictionary != null)
                         {
                             pdfCosDictionary[PdfNames.I] = null;
                             // An /MK left empty after clearing the image is removed entirely.
                             if (pdfCosDictionary.Count == 0)
                             {
-                                DeleteActivity[PdfNames.MK] = null;
+                                AnnotationDictionary[PdfNames.MK] = null;
                             }
                         }
                     }

@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.Annotations
 		public PdfRubberStampAnnotation()
 		{
 			// A new stamp starts as the standard Draft stamp, so its StampName is a standard name.
-			this.DeleteActivity[PdfNames.Subtype] = PdfNames.Stamp;
-			this.DeleteActivity[PdfNames.Name] = PdfNames.Draft;
+			this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Stamp;
+			this.AnnotationDictionary[PdfNames.Name] = PdfNames.Draft;
 			// Placeholder 1x1 rectangle and red color; both are used when the appearance is built.
-			this.DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			this.DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+			this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 			this.annotationType = PdfAnnotationType.RubberStamp;
 		}
                 /// <summary>
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosDictionary contextMenu = new PdfCosDictionary();
             contextMenu[PdfNames.N] = propValue;
-            this.DeleteActivity[PdfNames.AP] = contextMenu;
+            this.AnnotationDictionary[PdfNames.AP] = contextMenu;
             this.appearance = new PdfAnnotationAppearance(propValue);
         }
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 			{
                 // The stored name is a PDF name such as /Draft. The leading slash is removed
                 // before it is decoded.
-                return AssemblySerializer.SaveIcon(this.DeleteActivity.GetKeyValueAsString("/Name", "/").Substring(1));
+                return AssemblySerializer.SaveIcon(this.AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
 			}
 
 			set
@@ -191,12 +191,12 @@ namespace Mivoza.Pdf.Annotations
                     // and stored, and the old appearance is left as it is.
                     if (PdfRubberStampAnnotationName.BatchBuildGroup(value))
                     {
-                        this.DeleteActivity[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
+                        this.AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
                         this.OpenBuilder();
                     }
                     else
                     {
-                        this.DeleteActivity[PdfNames.Name] = PdfNames.GetMatchingName("/" + AssemblySerializer.DeployIcon(value));
+                        this.AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + AssemblySerializer.DeployIcon(value));
                     }
                 }
 			}
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor willCookValue = null;
-				PdfCosArray jsObject = this.DeleteActivity[PdfNames.C] as PdfCosArray;
+				PdfCosArray jsObject = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
 				if (jsObject != null)
 				{
@@ -281,13 +281,13 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] updateReference = value.InsertContext;
-					this.DeleteActivity[PdfNames.C] = new PdfCosArray(updateReference);
+					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(updateReference);
 				}
 				else
 				{
 					// Clearing C also removes the drawn box and label, because the appearance
 					// builder skips them when there is no color.
-					this.DeleteActivity[PdfNames.C] = null;
+					this.AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				// The appearance is rebuilt only for standard stamp names, like the Opacity and

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfScreenAnnotation()
 		{
-			this.DeleteActivity[PdfNames.Subtype] = PdfNames.Screen;
+			this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Screen;
 			this.annotationType = PdfAnnotationType.Screen;
 
 			// The whole action chain is built up front so the media setters can follow it without
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File = new EmbeddedFile();
 
 			// The action dictionary is stored as the A entry so it is saved with the annotation.
-			this.DeleteActivity[PdfNames.A] = this.handlerEnabled.CosAction;
+			this.AnnotationDictionary[PdfNames.A] = this.handlerEnabled.CosAction;
 		}
 
                 /// <summary>
@@ -95,19 +95,19 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns an empty string when there is no T entry.
-				return this.DeleteActivity.GetKeyValueAsString("/T", "");
+				return this.AnnotationDictionary.GetKeyValueAsString("/T", "");
 			}
 
 			set
 			{
 				if (value != null)
 				{
-					this.DeleteActivity[PdfNames.T] = new PdfCosString(value);
+					this.AnnotationDictionary[PdfNames.T] = new PdfCosString(value);
 				}
 				else
 				{
 					// Assigning null removes the T entry.
-					this.DeleteActivity[PdfNames.T] = null;
+					this.AnnotationDictionary[PdfNames.T] = null;
 				}
 			}
 		}
@@ -197,19 +197,19 @@ namespace Mivoza.Pdf.Annotations
 
 					if (this.filterMap != null)
 					{
-						PdfCosDictionary queuePointer = this.DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+						PdfCosDictionary queuePointer = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
 						if (queuePointer == null)
 						{
 							queuePointer = new PdfCosDictionary();
-							this.DeleteActivity[PdfNames.MK] = queuePointer;
+							this.AnnotationDictionary[PdfNames.MK] = queuePointer;
 						}
 
 						queuePointer[PdfNames.I] = this.filterMap.ContentStreamContainer;
 					}
 					else
 					{
-						PdfCosDictionary divisionHandler = this.DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+						PdfCosDictionary divisionHandler = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
 						if (divisionHandler != null)
 						{
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Annotations
 							// empty.
 							if (divisionHandler.Count == 0)
 							{
-								this.DeleteActivity[PdfNames.MK] = null;
+								this.AnnotationDictionary[PdfNames.MK] = null;
 							}
 						}
 					}

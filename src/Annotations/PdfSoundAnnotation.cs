@@ -23,14 +23,14 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfSoundAnnotation()
 		{
-			DeleteActivity[PdfNames.Subtype] = PdfNames.Sound;
-			DeleteActivity[PdfNames.Name] = PdfNames.Note;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Sound;
+			AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
 			// The default rectangle is a 20 by 20 square at the origin.
-			DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
-			DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
 
 			_soundStream = new PdfCosStream();
-            DeleteActivity[PdfNames.Sound] = _soundStream;
+            AnnotationDictionary[PdfNames.Sound] = _soundStream;
 			_soundStream[PdfNames.Type] = PdfNames.Sound;
 			annotationType = PdfAnnotationType.Sound;
 
@@ -49,11 +49,11 @@ namespace Mivoza.Pdf.Annotations
 
 			// A missing or non-stream /Sound entry is replaced by an empty stream, so the sound
 			// properties never meet a null stream.
-			_soundStream = DeleteActivity[PdfNames.Sound] as PdfCosStream;
+			_soundStream = AnnotationDictionary[PdfNames.Sound] as PdfCosStream;
 			if (_soundStream == null)
 			{
 				_soundStream = new PdfCosStream();
-                DeleteActivity[PdfNames.Sound] = _soundStream;
+                AnnotationDictionary[PdfNames.Sound] = _soundStream;
 			}
 			_soundStream[PdfNames.Type] = PdfNames.Sound;
 		}
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// GetKeyValueAsString returns the name with its leading slash, so Substring(1) drops it; the
 				// default "/" gives an empty string.
-				string name = DeleteActivity.GetKeyValueAsString("/Name", "/").Substring(1);
+				string name = AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1);
 				return AssemblySerializer.SaveIcon(name);
 			}
 			set
@@ -85,12 +85,12 @@ namespace Mivoza.Pdf.Annotations
 					// encoded and keeps the current appearance.
 					if (PdfSoundAnnotationName.IsDefault(value) == true)
 					{
-						DeleteActivity[PdfNames.Name] = new PdfCosName("/" + value);
+						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
 						OpenBuilder();
 					}
 					else
 					{
-						DeleteActivity[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(value));
+						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(value));
 					}
 				}
 			}
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor value = null;
-				PdfCosArray colorArray = DeleteActivity[PdfNames.C] as PdfCosArray;
+				PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] colorComponents = colorArray.ToDoubleArray();
@@ -137,12 +137,12 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 					}
 					double[] colorComponents = value.InsertContext;
-					DeleteActivity[PdfNames.C] = new PdfCosArray(colorComponents);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorComponents);
 				}
 				else
 				{
 					// Removing the entry makes the getter return null.
-					DeleteActivity[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				OpenBuilder();
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfColor value = new PdfRgbColor(0, 0, 0);
 				// The outline color is kept under a custom key rather than a standard annotation
 				// entry.
-				PdfCosArray outlineColorArray = DeleteActivity["/XFPDF:OC"] as PdfCosArray;
+				PdfCosArray outlineColorArray = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 				if (outlineColorArray != null)
 				{
 					double[] colorComponents = outlineColorArray.ToDoubleArray();
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Annotations
 				else
 				{
 					double[] colorComponents = value.InsertContext;
-					DeleteActivity["/XFPDF:OC"] = new PdfCosArray(colorComponents);
+					AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(colorComponents);
 				}
 
 				OpenBuilder();
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 						appearanceDictionary[PdfNames.N] = appearance.ContentStreamContainer;
-						DeleteActivity[PdfNames.AP] = appearanceDictionary;
+						AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 						// Marks the appearance as supplied by the caller rather than generated.
 						isStandardAppearance = false;
 
@@ -237,13 +237,13 @@ namespace Mivoza.Pdf.Annotations
 							if (page != null)
 							{
 								PdfStandardRectangle rect = AssemblyOptions.ProcessQueue(visualRectangle, page);
-								DeleteActivity[PdfNames.Rect] = rect.CosArray;
+								AnnotationDictionary[PdfNames.Rect] = rect.CosArray;
 							}
 						}
 					}
 					else
 					{
-						DeleteActivity[PdfNames.AP] = null;
+						AnnotationDictionary[PdfNames.AP] = null;
 					}
 				}
 			}

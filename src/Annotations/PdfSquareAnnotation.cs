@@ -16,10 +16,10 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfSquareAnnotation()
 		{
-			DeleteActivity[PdfNames.Subtype] = PdfNames.Square;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Square;
 			// Defaults to a 1 by 1 rectangle with a red RGB border until the caller resizes it.
-			DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Square;
 
 			OpenBuilder();
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor value = null;
-				PdfCosArray colorArray = DeleteActivity[PdfNames.IC] as PdfCosArray;
+				PdfCosArray colorArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] colorComponents = colorArray.ToDoubleArray();
@@ -76,11 +76,11 @@ namespace Mivoza.Pdf.Annotations
 							throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 						}
 						double[] colorComponents = value.InsertContext;
-						DeleteActivity[PdfNames.IC] = new PdfCosArray(colorComponents);
+						AnnotationDictionary[PdfNames.IC] = new PdfCosArray(colorComponents);
 					}
 					else
 					{
-						DeleteActivity[PdfNames.IC] = null;
+						AnnotationDictionary[PdfNames.IC] = null;
 					}
 					OpenBuilder();
 				}
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor value = null;
-				PdfCosArray colorArray = DeleteActivity[PdfNames.C] as PdfCosArray;
+				PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] colorComponents = colorArray.ToDoubleArray();
@@ -126,11 +126,11 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 					}
 					double[] colorComponents = value.InsertContext;
-					DeleteActivity[PdfNames.C] = new PdfCosArray(colorComponents);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorComponents);
 				}
 				else
 				{
-					DeleteActivity[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				OpenBuilder();
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing /BS dictionary or /W entry means a width of 1.
 				double value = 1;
-				PdfCosDictionary borderStyleDictionary = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyleDictionary != null)
 				{
 					value = borderStyleDictionary.GetKeyValueAsNumber("/W", 1);
@@ -163,11 +163,11 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else if (value != this.BorderWidth)
 				{
-					PdfCosDictionary borderStyleDictionary = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary borderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (borderStyleDictionary == null)
 					{
 						borderStyleDictionary = new PdfCosDictionary();
-						DeleteActivity[PdfNames.BS] = borderStyleDictionary;
+						AnnotationDictionary[PdfNames.BS] = borderStyleDictionary;
 						// A new border style dictionary is created with its style entry set before
 						// the width is written.
 						borderStyleDictionary[PdfNames.S] = PdfNames.S;
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = stream;
-			DeleteActivity[PdfNames.AP] = appearanceDictionary;
+			AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 			// Keeps the cached appearance object in step with the /AP entry.
 			appearance = new PdfAnnotationAppearance(stream);
 		}

@@ -16,14 +16,14 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfTextAnnotation()
         {
-            DeleteActivity[PdfNames.Subtype] = PdfNames.Text;
-            DeleteActivity[PdfNames.Name] = PdfNames.Note;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Text;
+            AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
             // The default rectangle is 20 by 20, the same size as the icon bounding box, so the
             // icon is drawn at its natural size.
-            DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
             // The default interior colour is white as three RGB components; InteriorColor reads
             // this same entry back.
-            DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
             annotationType = PdfAnnotationType.Text;
             // The sticky note keeps its on-screen size and orientation regardless of zoom and page
             // rotation.
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Annotations
             // Every rebuild replaces the whole appearance dictionary, so a custom appearance set
             // through NormalAppearance is overwritten by any later change to the icon, interior
             // colour or outline colour.
-            DeleteActivity[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
             appearance = new PdfAnnotationAppearance(appearanceStream);
         }
 
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
                 // The state model is read first, only to choose the default when the state name is
                 // missing or unknown: "Review" gives None and "Marked" gives Unmarked. A
                 // recognised state name always overrides it.
-                var stateModel = DeleteActivity.GetKeyValueAsString("/StateModel", "");
+                var stateModel = AnnotationDictionary.GetKeyValueAsString("/StateModel", "");
                 if (stateModel == "Review")
                 {
                     state = PdfTextAnnotationState.None;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     state = PdfTextAnnotationState.Unmarked;
                 }
-                var stateName = DeleteActivity.GetKeyValueAsString("/State", "");
+                var stateName = AnnotationDictionary.GetKeyValueAsString("/State", "");
                 if (stateName == "NoState")
                 {
                     state = PdfTextAnnotationState.NoState;
@@ -221,23 +221,23 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Clearing both entries makes the getter return NoState, because an empty
                         // state model and an empty state name fall through to that default.
-                        DeleteActivity[PdfNames.State] = null;
-                        DeleteActivity[PdfNames.StateModel] = null;
+                        AnnotationDictionary[PdfNames.State] = null;
+                        AnnotationDictionary[PdfNames.StateModel] = null;
                     }
                     else
                     {
                         // The state is written under the enum member's own name, so the enum names
                         // must keep matching the strings the getter compares against.
-                        DeleteActivity[PdfNames.State] = new PdfCosString(value.ToString());
+                        AnnotationDictionary[PdfNames.State] = new PdfCosString(value.ToString());
                         // Marked and Unmarked belong to the "Marked" model and every other state
                         // belongs to "Review", matching the defaults the getter applies.
                         if (value == PdfTextAnnotationState.Marked || value == PdfTextAnnotationState.Unmarked)
                         {
-                            DeleteActivity[PdfNames.StateModel] = new PdfCosString("Marked");
+                            AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Marked");
                         }
                         else
                         {
-                            DeleteActivity[PdfNames.StateModel] = new PdfCosString("Review");
+                            AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Review");
                         }
                     }
                 }
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The stored name has a leading slash, which Substring(1) removes; when the entry is
             // missing, the default "/" yields an empty string before conversion.
-            get => AssemblySerializer.SaveIcon(DeleteActivity.GetKeyValueAsString("/Name", "/").Substring(1));
+            get => AssemblySerializer.SaveIcon(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
             set
             {
                 // A null or empty name is rejected, because the stored name is built by prefixing
@@ -267,12 +267,12 @@ namespace Mivoza.Pdf.Annotations
                     // other name is converted and stored, but the existing appearance is kept.
                     if (PdfTextAnnotationName.BatchBuildGroup(value))
                     {
-                        DeleteActivity[PdfNames.Name] = new PdfCosName("/" + value);
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
                         OpenBuilder();
                     }
                     else
                     {
-                        DeleteActivity[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(value));
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(value));
                     }
                 }
             }
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor output = null;
                 // The interior colour is read from the C entry, the same array the constructor
                 // fills with white.
-                PdfCosArray c = DeleteActivity[PdfNames.C] as PdfCosArray;
+                PdfCosArray c = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (c != null)
                 {
                     var components = c.ToDoubleArray();
@@ -324,13 +324,13 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     var components = value.InsertContext;
-                    DeleteActivity[PdfNames.C] = new PdfCosArray(components);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
                 {
                     // Null removes the entry, so the getter returns null and the rebuilt
                     // appearance writes no fill colour.
-                    DeleteActivity[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
                 OpenBuilder();
             }
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor output = new PdfRgbColor((byte)0, (byte)0, (byte)0);
                 // The outline colour is kept in a library-specific dictionary key and not in a
                 // standard annotation entry, so only this class reads it back.
-                PdfCosArray outlineColor = DeleteActivity["/XFPDF:OC"] as PdfCosArray;
+                PdfCosArray outlineColor = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
                 if (outlineColor != null)
                 {
                     var components = outlineColor.ToDoubleArray();
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 var components = value.InsertContext;
-                DeleteActivity["/XFPDF:OC"] = new PdfCosArray(components);
+                AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(components);
                 OpenBuilder();
             }
         }
@@ -394,8 +394,8 @@ namespace Mivoza.Pdf.Annotations
         public bool Open 
         {
             // When the entry is absent the note is treated as closed.
-            get => DeleteActivity.GetKeyValueAsBool("/Open", false); 
-            set => DeleteActivity[PdfNames.Open] = new PdfCosBoolean(value); 
+            get => AnnotationDictionary.GetKeyValueAsBool("/Open", false); 
+            set => AnnotationDictionary[PdfNames.Open] = new PdfCosBoolean(value); 
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         var appearanceDictionary = new PdfCosDictionary();
                         appearanceDictionary[PdfNames.N] = appearance.ContentStreamContainer;
-                        DeleteActivity[PdfNames.AP] = appearanceDictionary;
+                        AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
                         // Once a custom appearance is set, it is no longer treated as the standard
                         // appearance.
                         isStandardAppearance = false;
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 PdfStandardRectangle rect = AssemblyOptions.ProcessQueue(visualRectangle, page);
-                                DeleteActivity[PdfNames.Rect] = rect.CosArray;
+                                AnnotationDictionary[PdfNames.Rect] = rect.CosArray;
                             }
                         }
                     }
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Null removes the appearance dictionary and leaves the rectangle
                         // unchanged.
-                        DeleteActivity[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }

@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Annotations
 			// A new annotation starts as a highlight over a 1x1 rectangle in yellow (RGB 1,1,0).
 			// These keys must be set before OpenBuilder, which reads the subtype, colour and
 			// rectangle.
-			DeleteActivity[PdfNames.Subtype] = PdfNames.Highlight;
-			DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			DeleteActivity[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 0 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Highlight;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 0 });
 
 			// OpenBuilder runs last so the first appearance stream matches the defaults set above.
 			annotationType = PdfAnnotationType.TextMarkup;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// A missing subtype reads as an empty string. It matches no branch below, so the
 				// getter reports Highlight.
-				string type = DeleteActivity.GetKeyValueAsString("/Subtype", "");
+				string type = AnnotationDictionary.GetKeyValueAsString("/Subtype", "");
 
 				if (type == "/Highlight")
 				{
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
 					// The name is built from the enum member's text, so each member name must
 					// match its PDF subtype spelling exactly, for example StrikeOut becomes
 					// /StrikeOut.
-					DeleteActivity[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
+					AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
 					OpenBuilder();
 				}
 			}
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The quad runs top-left, top-right, bottom-left, bottom-right. For a rectangle of
 				// (10,20)-(110,40) this gives 10 40 110 40 10 20 110 20.
-				DeleteActivity[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
+				AnnotationDictionary[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
 				OpenBuilder();
 			}
 		}
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor textMarkupColor = null;
-				PdfCosArray c = DeleteActivity[PdfNames.C] as PdfCosArray;
+				PdfCosArray c = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (c != null)
 				{
 					double[] components = c.ToDoubleArray();
@@ -147,13 +147,13 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] components = value.InsertContext;
-					DeleteActivity[PdfNames.C] = new PdfCosArray(components);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
 				{
 					// Clearing the colour removes /C, and the rebuilt appearance then holds no
 					// drawing operators.
-					DeleteActivity[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				OpenBuilder();
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfCosDictionary normal = new PdfCosDictionary();
 			normal[PdfNames.N] = form;
-			DeleteActivity[PdfNames.AP] = normal;
+			AnnotationDictionary[PdfNames.AP] = normal;
 
 			appearance = new PdfAnnotationAppearance(form);
 		}

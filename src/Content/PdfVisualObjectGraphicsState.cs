@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Content
     /// </summary>
     public class PdfVisualObjectGraphicsState
     {
-    private double currentUrl;
-    private double dataMap;
-    private PdfPathVisualObject addressPosition;
+    private double fillAlphaValue;
+    private double strokeAlphaValue;
+    private PdfPathVisualObject clippingPath;
     private string windowDisposed;
 
     internal PdfVisualObjectGraphicsState()
@@ -20,20 +20,20 @@ namespace Mivoza.Pdf.Content
     /// </summary>
     public double FillAlpha
     {
-      get => currentUrl;
-      internal set => currentUrl = value;
+      get => fillAlphaValue;
+      internal set => fillAlphaValue = value;
     }
 
     public double StrokeAlpha
     {
-      get => dataMap;
-      internal set => dataMap = value;
+      get => strokeAlphaValue;
+      internal set => strokeAlphaValue = value;
     }
 
     public PdfPathVisualObject ClippingPath
     {
-      get => addressPosition;
-      internal set => addressPosition = value;
+      get => clippingPath;
+      internal set => clippingPath = value;
     }
 
     internal string DeployIcon {

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Forms
             m_currentOption = -1;
 
 			// Both constructors start from export value "Yes" and no selected option.
-			PdfCosDictionary appearanceDictionary = DeleteActivity[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
 			if (appearanceDictionary != null)
 			{
@@ -51,11 +51,11 @@ namespace Mivoza.Pdf.Forms
 
 							// The option array is looked up on the widget first and then on its
 							// parent field.
-							m_optionMap = DeleteActivity[PdfNames.Opt] as PdfCosArray;
+							m_optionMap = AnnotationDictionary[PdfNames.Opt] as PdfCosArray;
 
 							if (m_optionMap == null)
 							{
-							    var parent = DeleteActivity[PdfNames.Parent] as PdfCosDictionary;
+							    var parent = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
 
 							    if (parent != null)
 							    {
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return DeleteActivity.GetKeyValueAsString("/AS", "/Off");
+                return AnnotationDictionary.GetKeyValueAsString("/AS", "/Off");
             }
             set
             {
@@ -125,13 +125,13 @@ namespace Mivoza.Pdf.Forms
                 // current.
                 if (value != SelectionAP)
                 {
-                    DeleteActivity[PdfNames.AS] = new PdfCosName(value);
+                    AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
 
                     // /V on the widget is rewritten only when the widget already has one.
                     // Otherwise the value lives on the field dictionary.
-                    if (DeleteActivity.GetKeyValueAsString("/V", "") != "")
+                    if (AnnotationDictionary.GetKeyValueAsString("/V", "") != "")
                     {
-                        DeleteActivity[PdfNames.V] = new PdfCosName(value);
+                        AnnotationDictionary[PdfNames.V] = new PdfCosName(value);
                     }
                 }
             }
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				PdfCheckStyle checkStyle = PdfCheckStyle.Unknown;
 
-				PdfCosDictionary nameDictionary = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+				PdfCosDictionary nameDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
 				if (nameDictionary != null)
 				{
@@ -183,13 +183,13 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (value != PdfCheckStyle.Unknown)
 				{
-					PdfCosDictionary characteristicsDictionary = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary characteristicsDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
 					if (characteristicsDictionary == null)
 					{
 						characteristicsDictionary = new PdfCosDictionary();
 
-						DeleteActivity[PdfNames.MK] = characteristicsDictionary;
+						AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
 					}
 
 					// Any style not listed below falls back to the check code "4".
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				else //value == PdfCheckStyle.Unknown
 				{
-					PdfCosDictionary characteristicsDictionary = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary characteristicsDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
 					if (characteristicsDictionary != null)
 					{
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Forms
 
 						if (characteristicsDictionary.Count == 0)
 						{
-							DeleteActivity[PdfNames.MK] = null;
+							AnnotationDictionary[PdfNames.MK] = null;
 						}
 					}
 				}
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Forms
 
                     exportValue = value;
 
-                    var appearanceDictionary = DeleteActivity[PdfNames.AP] as PdfCosDictionary;
+                    var appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                     if (appearanceDictionary != null)
                     {
@@ -520,13 +520,13 @@ namespace Mivoza.Pdf.Forms
 
 			if (appearanceStreamContainer != null)
 			{
-				PdfCosDictionary appearanceDictionary = DeleteActivity[PdfNames.AP] as PdfCosDictionary;
+				PdfCosDictionary appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
 				if (appearanceDictionary == null)
 				{
 					appearanceDictionary = new PdfCosDictionary();
 
-					DeleteActivity[PdfNames.AP] = appearanceDictionary;
+					AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 				}
 
 				PdfCosDictionary appearanceStateDictionary = appearanceDictionary[appearanceType] as PdfCosDictionary;
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			else
 			{
-				var appearanceDictionary = DeleteActivity[PdfNames.AP] as PdfCosDictionary;
+				var appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
 				if (appearanceDictionary != null)
 				{
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal override void AddSolution()
 		{
-			var appearanceDictionary = DeleteActivity[PdfNames.AP] as PdfCosDictionary;
+			var appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
 			if (appearanceDictionary != null)
 			{

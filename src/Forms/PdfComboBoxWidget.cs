@@ -86,11 +86,11 @@ namespace Mivoza.Pdf.Forms
 			// background are drawn.
 			if (Font != null && ChangeToolbox.SelectedIndex != -1)
 			{
-				PdfCosDictionary drDict = DeleteActivity[PdfNames.DR] as PdfCosDictionary;
+				PdfCosDictionary drDict = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (drDict == null)
 				{
 					drDict = new PdfCosDictionary();
-					DeleteActivity[PdfNames.DR] = drDict;
+					AnnotationDictionary[PdfNames.DR] = drDict;
 				}
 
 				PdfCosDictionary fontDict = new PdfCosDictionary();
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Forms
 				fontDict[Font.ChangeReference] = Font.FindProject;
 
 				string da = UncheckConfig(Font, TextColor);
-				DeleteActivity[PdfNames.DA] = new PdfCosString(da);
+				AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
 
 				// Create /Resources.
 				PdfCosDictionary resDict = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

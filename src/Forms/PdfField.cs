@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Forms
 
 				if (dct != null)
 				{
-					widgets[0].DeleteActivity = dct;
+					widgets[0].AnnotationDictionary = dct;
 					// update the Annots array
 					if (position != -1)
 					{

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				for (int j = 0; j < Items[i].Widgets.Count; j++)
 				{
-					if (Items[i].Widgets[j].DeleteActivity == widgetDictionary)
+					if (Items[i].Widgets[j].AnnotationDictionary == widgetDictionary)
 					{
 						return Items[i].Widgets[j];
 					}

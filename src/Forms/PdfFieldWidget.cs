@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			// Marks the dictionary as a widget annotation and starts it with a solid border one
 			// unit wide, which matches the BorderWidth getter's default.
-			DeleteActivity[PdfNames.Subtype] = PdfNames.Widget;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
 
 
 			PdfCosDictionary dict = new PdfCosDictionary();
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
 			dict[PdfNames.S] = PdfNames.S;
 			dict[PdfNames.W] = new PdfCosNumber(1.0);
 
-			DeleteActivity[PdfNames.BS] = dict;
+			AnnotationDictionary[PdfNames.BS] = dict;
 
 			annotationType = PdfAnnotationType.Widget;
 		}
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				PdfColor color = null;
 
-				PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+				PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mk != null)
 				{
 					PdfCosArray bc = mk.GetKeyValueAsArray("/BC", null);
@@ -154,11 +154,11 @@ namespace Mivoza.Pdf.Forms
 						throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-					PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 					if (mk == null)
 					{
 						mk = new PdfCosDictionary();
-						DeleteActivity[PdfNames.MK] = mk;
+						AnnotationDictionary[PdfNames.MK] = mk;
 					}
 
 					PdfCosArray array = new PdfCosArray(value.InsertContext);
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 					if (mk != null)
 					{
 						// Clearing the colour drops /BC. An /MK left empty is removed so no empty
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Forms
 						
 						if (mk.Count == 0)
 						{
-							DeleteActivity[PdfNames.MK] = null;
+							AnnotationDictionary[PdfNames.MK] = null;
 						}
 					}
 				}
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				double width = 1.0;
 
-				PdfCosDictionary bs = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (bs != null)
 				{
 					// A missing /BS or /W means a width of 1.0, the same default the constructor
@@ -213,11 +213,11 @@ namespace Mivoza.Pdf.Forms
 				// Setting the current width is a no-op, so no update is flagged.
 				if (value != BorderWidth)
 				{
-					PdfCosDictionary bs = DeleteActivity[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (bs == null)
 					{
 						bs = new PdfCosDictionary();
-						DeleteActivity[PdfNames.BS] = bs;
+						AnnotationDictionary[PdfNames.BS] = bs;
 
 						bs[PdfNames.S] = PdfNames.S;
 					}
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				PdfColor color = null;
 
-				PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+				PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mk != null)
 				{
 					PdfCosArray bg = mk.GetKeyValueAsArray("/BG", null);
@@ -281,11 +281,11 @@ namespace Mivoza.Pdf.Forms
 						throw new ArgumentOutOfRangeException("BackgroundColor", "BackgroundColor must be Gray, RGB or CMYK.");
 					}
 
-					PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 					if (mk == null)
 					{
 						mk = new PdfCosDictionary();
-						DeleteActivity[PdfNames.MK] = mk;
+						AnnotationDictionary[PdfNames.MK] = mk;
 					}
 
 					PdfCosArray array = new PdfCosArray(value.InsertContext);
@@ -293,14 +293,14 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 					if (mk != null)
 					{
 						mk[PdfNames.BG] = null;
 
 						if (mk.Count == 0)
 						{
-							DeleteActivity[PdfNames.MK] = null;
+							AnnotationDictionary[PdfNames.MK] = null;
 						}
 					}
 				}
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Forms
 
 				// Parses the operators of the /DA string from the end, so the last colour operator
 				// in it wins.
-				string daStream = VectorToken.ReduceStream(DeleteActivity);
+				string daStream = VectorToken.ReduceStream(AnnotationDictionary);
 				if (daStream != "")
 				{
 					string[] words = daStream.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				int rotation = 0;
 
-				PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+				PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mk != null)
 				{
 					rotation = mk.GetKeyValueAsInt("/R", 0);
@@ -457,11 +457,11 @@ namespace Mivoza.Pdf.Forms
 
 				if (value != Rotation)
 				{
-					PdfCosDictionary mk = DeleteActivity[PdfNames.MK] as PdfCosDictionary;
+					PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 					if (mk == null)
 					{
 						mk = new PdfCosDictionary();
-						DeleteActivity[PdfNames.MK] = mk;
+						AnnotationDictionary[PdfNames.MK] = mk;
 					}
 
 					mk[PdfNames.R] = new PdfCosNumber(value);
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Forms
 				// leaves /F alone.
 				if (value != PdfFieldWidgetVisibility.Unspecified)
 				{
-					DeleteActivity[PdfNames.F] = new PdfCosNumber((DeleteActivity.GetKeyValueAsInt("/F", 0) & ~0x27) | (int)value);
+					AnnotationDictionary[PdfNames.F] = new PdfCosNumber((AnnotationDictionary.GetKeyValueAsInt("/F", 0) & ~0x27) | (int)value);
 				}
             }
 		}
@@ -705,7 +705,7 @@ namespace Mivoza.Pdf.Forms
 
 			string value = "";
 			double size = 0;
-			string daStream = VectorToken.ReduceStream(DeleteActivity);
+			string daStream = VectorToken.ReduceStream(AnnotationDictionary);
 			if (daStream != "")
 			{
 				// Splits on spaces and line breaks, like the TextColor getter.
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.Forms
 
 			if (value != "")
 			{
-				PdfCosDictionary df = VectorToken.ProcessQueue(DeleteActivity, value);
+				PdfCosDictionary df = VectorToken.ProcessQueue(AnnotationDictionary, value);
 				if (df != null)
 				{
 					font = PdfFont.EnableQueue(df);
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			base.ChangeBookmark();
 
-			PdfCosDictionary aa = DeleteActivity[PdfNames.AA] as PdfCosDictionary;
+			PdfCosDictionary aa = AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
 			if (aa != null)
 			{
 				InitAdditionalAction(aa, "/Fo", ref focus);
@@ -808,16 +808,16 @@ namespace Mivoza.Pdf.Forms
 		internal void SetDefaultAppearance(PdfFont font, PdfColor color)
 		{
 			string a = UncheckConfig(font, color);
-			DeleteActivity[PdfNames.DA] = new PdfCosString(a);
+			AnnotationDictionary[PdfNames.DA] = new PdfCosString(a);
 
 		
 			if (font != null)
 			{
-				PdfCosDictionary dr = DeleteActivity[PdfNames.DR] as PdfCosDictionary;
+				PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (dr == null)
 				{
 					dr = new PdfCosDictionary();
-					DeleteActivity[PdfNames.DR] = dr;
+					AnnotationDictionary[PdfNames.DR] = dr;
 				}
 
 				// Replaces the whole /Font resource dictionary in /DR with one that holds only

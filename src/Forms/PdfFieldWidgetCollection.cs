@@ -77,10 +77,10 @@ namespace Mivoza.Pdf.Forms
 				PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
 				if (kids != null)
 				{
-					if (kids.IndexOf(newItem.DeleteActivity) == -1)
+					if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
 					{
-						kids.Add(newItem.DeleteActivity);
-						newItem.DeleteActivity[PdfNames.Parent] = field.ReplacePackage;
+						kids.Add(newItem.AnnotationDictionary);
+						newItem.AnnotationDictionary[PdfNames.Parent] = field.ReplacePackage;
 					}
 				}
 			}
@@ -89,14 +89,14 @@ namespace Mivoza.Pdf.Forms
 			{
 				// A widget whose dictionary is the field's own dictionary is a merged field and
 				// widget, so it is not added to /Kids.
-				if (newItem.DeleteActivity != field.ReplacePackage)
+				if (newItem.AnnotationDictionary != field.ReplacePackage)
 				{
 					field.SearchEmulator();
 					PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
-					if (kids.IndexOf(newItem.DeleteActivity) == -1)
+					if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
 					{
-						kids.Add(newItem.DeleteActivity);
-						newItem.DeleteActivity[PdfNames.Parent] = field.ReplacePackage;
+						kids.Add(newItem.AnnotationDictionary);
+						newItem.AnnotationDictionary[PdfNames.Parent] = field.ReplacePackage;
 					}
 				}
 
@@ -128,9 +128,9 @@ namespace Mivoza.Pdf.Forms
 
 			newItem.Field = field;
 			PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
-			kids[kids.IndexOf(old.DeleteActivity)] = newItem.DeleteActivity;
-			newItem.DeleteActivity[PdfNames.Parent] = field.ReplacePackage;
-			old.DeleteActivity[PdfNames.Parent] = null;
+			kids[kids.IndexOf(old.AnnotationDictionary)] = newItem.AnnotationDictionary;
+			newItem.AnnotationDictionary[PdfNames.Parent] = field.ReplacePackage;
+			old.AnnotationDictionary[PdfNames.Parent] = null;
 		}
 
 		/// <summary>
@@ -145,11 +145,11 @@ namespace Mivoza.Pdf.Forms
 			// it.
 			oldItem.Field.SearchEmulator();
 			oldItem.Field = null;
-			(field.ReplacePackage[PdfNames.Kids] as PdfCosArray).Remove(oldItem.DeleteActivity);
+			(field.ReplacePackage[PdfNames.Kids] as PdfCosArray).Remove(oldItem.AnnotationDictionary);
 
 			// Removing /Parent, together with removing the widget from /Kids, leaves the widget's
 			// dictionary unlinked from the field.
-			oldItem.DeleteActivity[PdfNames.Parent] = null;
+			oldItem.AnnotationDictionary[PdfNames.Parent] = null;
 
 			if (oldItem.Page != null)
 			{

@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Forms
                         }
                         if (annots != null)
                         {
-                            int wdg = annots.IndexOf(field.Widgets[j].DeleteActivity);
+                            int wdg = annots.IndexOf(field.Widgets[j].AnnotationDictionary);
                             if (wdg != -1)
                             {
                                 pg = p;
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Forms
                             else
                             {
                                 //if widget dictionary is embedded in field dict lokup for references in widgets collections
-                                PdfCosDictionaryContainer wdgc = field.Widgets[j].DeleteActivity as PdfCosDictionaryContainer;
+                                PdfCosDictionaryContainer wdgc = field.Widgets[j].AnnotationDictionary as PdfCosDictionaryContainer;
                                 // The widget dictionary is not in Annots by identity. A widget
                                 // held in its own object container can still match an Annots entry
                                 // that is a reference with the same object number.

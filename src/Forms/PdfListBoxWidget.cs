@@ -76,11 +76,11 @@ namespace Mivoza.Pdf.Forms
 				return;
 
 			// Create DR dictionary for font.			
-			PdfCosDictionary drDictionary = DeleteActivity[PdfNames.DR] as PdfCosDictionary;
+			PdfCosDictionary drDictionary = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 			if (drDictionary == null)
 			{
 				drDictionary = new PdfCosDictionary();
-				DeleteActivity[PdfNames.DR] = drDictionary;
+				AnnotationDictionary[PdfNames.DR] = drDictionary;
 			}
 
 			PdfCosDictionary formFontDictionary = new PdfCosDictionary();
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Forms
 
 			string daStr = UncheckConfig(Font, TextColor);
 
-			DeleteActivity[PdfNames.DA] = new PdfCosString(daStr);
+			AnnotationDictionary[PdfNames.DA] = new PdfCosString(daStr);
 
 			// Create resources dictionary for content stream
 			PdfCosDictionary resourceDictionary = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -68,19 +68,19 @@ namespace Mivoza.Pdf.Forms
 					{
 						// The /AP dictionary is created only when the first look is added, so
 						// widgets without custom looks carry no empty entry.
-						PdfCosDictionary dictionary = (DeleteActivity[PdfNames.AP]) as PdfCosDictionary;
+						PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.AP]) as PdfCosDictionary;
 
 						if (dictionary == null)
 						{
 							dictionary = new PdfCosDictionary();
-							DeleteActivity[PdfNames.AP] = dictionary;
+							AnnotationDictionary[PdfNames.AP] = dictionary;
 						}
 
 						dictionary[PdfNames.R] = rolloverAppearance.ContentStreamContainer;
 					}
 					else
 					{
-						PdfCosDictionary dictionary = (DeleteActivity[PdfNames.AP]) as PdfCosDictionary;
+						PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.AP]) as PdfCosDictionary;
 
 						if (dictionary != null)
 						{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Forms
 							// that no empty dictionary is written out.
 							if (dictionary.Count == 0)
 							{
-								DeleteActivity[PdfNames.AP] = null;
+								AnnotationDictionary[PdfNames.AP] = null;
 							}
 						}
 					}
@@ -117,19 +117,19 @@ namespace Mivoza.Pdf.Forms
 
 					if (downAppearance != null)
 					{
-						PdfCosDictionary dictionary = (DeleteActivity[PdfNames.AP]) as PdfCosDictionary;
+						PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.AP]) as PdfCosDictionary;
 
 						if (dictionary == null)
 						{
 							dictionary = new PdfCosDictionary();
-							DeleteActivity[PdfNames.AP] = dictionary;
+							AnnotationDictionary[PdfNames.AP] = dictionary;
 						}
 
 						dictionary[PdfNames.D] = downAppearance.ContentStreamContainer;
 					}
 					else
 					{
-						PdfCosDictionary dictionary = (DeleteActivity[PdfNames.AP]) as PdfCosDictionary;
+						PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.AP]) as PdfCosDictionary;
 
 						if (dictionary != null)
 						{
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
 
 							if (dictionary.Count == 0)
 							{
-								DeleteActivity[PdfNames.AP] = null;
+								AnnotationDictionary[PdfNames.AP] = null;
 							}
 						}
 					}
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Forms
 				PdfPushButtonHighlightMode mode = PdfPushButtonHighlightMode.None;
 
 				// A missing or unknown /H value reads back as None.
-				string highlight = DeleteActivity.GetKeyValueAsString("/H", "");
+				string highlight = AnnotationDictionary.GetKeyValueAsString("/H", "");
 
 				if (highlight == "/I")
 				{
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Forms
 				// The name is built from the first letter of the enum member, so Invert gives /I
 				// and Push gives /P. Any new member must begin with the letter that the getter
 				// matches, or it will read back as None.
-				DeleteActivity[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
+				AnnotationDictionary[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				string caption = "";
 
-				PdfCosDictionary dictionary = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+				PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 				if (dictionary != null)
 				{
@@ -208,19 +208,19 @@ namespace Mivoza.Pdf.Forms
 				// is dropped if nothing else is left in it.
 				if (!string.IsNullOrEmpty(value))
 				{
-					PdfCosDictionary dictionary = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+					PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 					if (dictionary == null)
 					{
 						dictionary = new PdfCosDictionary();
-						DeleteActivity[PdfNames.MK] = dictionary;
+						AnnotationDictionary[PdfNames.MK] = dictionary;
 					}
 
 					dictionary[PdfNames.CA] = new PdfCosString(value);
 				}
 				else
 				{
-					PdfCosDictionary dictionary = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+					PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 					if (dictionary != null)
 					{
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Forms
 
 						if (dictionary.Count == 0)
 						{
-							DeleteActivity[PdfNames.MK] = null;
+							AnnotationDictionary[PdfNames.MK] = null;
 						}
 					}
 				}
@@ -265,19 +265,19 @@ namespace Mivoza.Pdf.Forms
 							iconSize = new PdfSize(icon.Width, icon.Height);
 						}
 
-						PdfCosDictionary dictionary = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+						PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 						if (dictionary == null)
 						{
 							dictionary = new PdfCosDictionary();
-							DeleteActivity[PdfNames.MK] = dictionary;
+							AnnotationDictionary[PdfNames.MK] = dictionary;
 						}
 
 						dictionary[PdfNames.I] = value.ContentStreamContainer;
 					}
 					else
 					{
-						PdfCosDictionary dictionary = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+						PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 						if (dictionary != null)
 						{
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Forms
 
 							if (dictionary.Count == 0)
 							{
-								DeleteActivity[PdfNames.MK] = null;
+								AnnotationDictionary[PdfNames.MK] = null;
 							}
 						}
 					}
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				PdfPushButtonIconLayout mode = PdfPushButtonIconLayout.NoIcon;
 
-				PdfCosDictionary dictionary = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+				PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 				if (dictionary != null)
 				{
@@ -341,12 +341,12 @@ namespace Mivoza.Pdf.Forms
 				// /TP nor redraws.
 				if (IconLayout != value)
 				{
-					PdfCosDictionary dictionary = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+					PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 					if (dictionary == null)
 					{
 						dictionary = new PdfCosDictionary();
-						DeleteActivity[PdfNames.MK] = dictionary;
+						AnnotationDictionary[PdfNames.MK] = dictionary;
 					}
 
 					dictionary[PdfNames.TP] = new PdfCosNumber((int)value);
@@ -365,13 +365,13 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// A missing /Q entry reads back as 1.
-				return (PdfStringHorizontalAlign)DeleteActivity.GetKeyValueAsInt("/Q", 1);
+				return (PdfStringHorizontalAlign)AnnotationDictionary.GetKeyValueAsInt("/Q", 1);
 			}
 			set
 			{
 				if (value != Align)
 				{
-					DeleteActivity[PdfNames.Q] = new PdfCosNumber((int)value);
+					AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
 					OpenBuilder();
 				}
 			}
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			base.AddSolution();
 
-			PdfCosDictionary dictionary = (DeleteActivity[PdfNames.AP]) as PdfCosDictionary;
+			PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.AP]) as PdfCosDictionary;
 
 			if (dictionary != null)
 			{
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			PdfCosDictionary characteristics = (DeleteActivity[PdfNames.MK]) as PdfCosDictionary;
+			PdfCosDictionary characteristics = (AnnotationDictionary[PdfNames.MK]) as PdfCosDictionary;
 
 			if (characteristics != null)
 			{

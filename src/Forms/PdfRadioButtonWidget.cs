@@ -17,18 +17,18 @@ namespace Mivoza.Pdf.Forms
 		public PdfRadioButtonWidget()
 		{
 			// set default values
-			DeleteActivity[PdfNames.Type] = PdfNames.Annot;
-			DeleteActivity[PdfNames.Subtype] = PdfNames.Widget;
-			DeleteActivity[PdfNames.H] = PdfNames.I;
-			DeleteActivity[PdfNames.AS] = PdfNames.Off;
-			DeleteActivity[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			DeleteActivity[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+			AnnotationDictionary[PdfNames.Type] = PdfNames.Annot;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			AnnotationDictionary[PdfNames.H] = PdfNames.I;
+			AnnotationDictionary[PdfNames.AS] = PdfNames.Off;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 
 			PdfCosDictionary onAppearanceDictionary = new PdfCosDictionary();
 			onAppearanceDictionary[PdfNames.Yes] = PdfCosNull.SharedInstance;
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = onAppearanceDictionary;
-			DeleteActivity[PdfNames.AP] = appearanceDictionary;
+			AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 
 			Font = new PdfStandardFont(PdfStandardFontFace.ZapfDingbats, 1);
 			TextColor = new PdfRgbColor(0, 0, 0);

@@ -38,8 +38,8 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                PdfCosDictionary dictionaryParent = DeleteActivity[PdfNames.Parent] as PdfCosDictionary;
-                int value = DeleteActivity.GetKeyValueAsInt(PdfNames.Q, -1);
+                PdfCosDictionary dictionaryParent = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
+                int value = AnnotationDictionary.GetKeyValueAsInt(PdfNames.Q, -1);
                 while (value == -1 && dictionaryParent != null)
                 {
                     value = dictionaryParent.GetKeyValueAsInt(PdfNames.Q, -1);
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Forms
                 // effect writes no Q entry and skips the redraw.
                 if (value != Align)
                 {
-                    DeleteActivity[PdfNames.Q] = new PdfCosNumber((double)(int)value);
+                    AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((double)(int)value);
                     OpenBuilder();
                 }
             }
@@ -119,17 +119,17 @@ namespace Mivoza.Pdf.Forms
             {
                 return;
             }
-            PdfCosDictionary DR_ = DeleteActivity[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary DR_ = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (DR_ == null)
             {
                 DR_ = new PdfCosDictionary();
-                DeleteActivity[PdfNames.DR] = DR_;
+                AnnotationDictionary[PdfNames.DR] = DR_;
             }
             PdfCosDictionary font_ = new PdfCosDictionary();
             DR_[PdfNames.Font] = font_;
             font_[Font.ChangeReference] = Font.FindProject;
             string cosstr_ = this.UncheckConfig(Font, TextColor);
-            DeleteActivity[PdfNames.DA] = new PdfCosString(cosstr_);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(cosstr_);
             string txt_ = ProcessBitmap.Text ?? "";
             PdfFont fontTemp_ = this.appearanceFont;
             if (fontTemp_ == null)

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Holds the data about barcode symbols and widths sets.
 		/// </summary>
-		internal System.Collections.Generic.Dictionary<char, Mivoza.Pdf.NetStandard.SelectionQueue> propStoreHeader;
+		internal System.Collections.Generic.Dictionary<char, Mivoza.Pdf.NetStandard.SelectionQueue> symbolTable;
 
 		/// <summary>
 		/// Initializes a new instance of Pdf1DBarcode class.
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
 			startSymbol = '\0';
 			stopSymbol = '\0';
 			allowedSymbols = "";
-			propStoreHeader = new System.Collections.Generic.Dictionary<char, Mivoza.Pdf.NetStandard.SelectionQueue>();
+			symbolTable = new System.Collections.Generic.Dictionary<char, Mivoza.Pdf.NetStandard.SelectionQueue>();
 			//empty bar width reduction
 			barWidthReduction = 0.0;
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal int[] UnregisterCommand
+		internal int[] RequiredLength
 		{
 			get
 			{
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal char lastCaption
+		internal char StartSymbol
 		{
 			get
 			{
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal char firstTimer
+		internal char StopSymbol
 		{
 			get
 			{
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double FormatStore
+		internal double IntercharacterGapSize
 		{
 			get
 			{
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal string ExitStub
+		internal string AllowedSymbols
 		{
 			get
 			{
@@ -235,15 +235,15 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal System.Collections.Generic.Dictionary<char, Mivoza.Pdf.NetStandard.SelectionQueue> DetachBuilder
+		internal System.Collections.Generic.Dictionary<char, Mivoza.Pdf.NetStandard.SelectionQueue> SymbolTable
 		{
 			get
 			{
-				return propStoreHeader;
+				return symbolTable;
 			}
 			set
 			{
-				propStoreHeader = value;
+				symbolTable = value;
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics
 		internal override double HideTemplate(char symbol, double currentPosX, double currentPosY, double moduleHeight, double moduleWidth)
 		{
 			//get data for this symbol
-			Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = propStoreHeader[symbol];
+			Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[symbol];
 
 			double prevPosX = currentPosX;
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </remarks>
 		internal virtual double CopyMenu(char symbol)
 		{
-			Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = propStoreHeader[symbol];
+			Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[symbol];
 			if (currentSymbol == null)
 			{
 				return 0;
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Returns the first entry with a matching value; several symbols may share a value, so
 			// table order decides which wins. Returns '\0' when none matches.
-			foreach (KeyValuePair<char, Mivoza.Pdf.NetStandard.SelectionQueue> pair in propStoreHeader)
+			foreach (KeyValuePair<char, Mivoza.Pdf.NetStandard.SelectionQueue> pair in symbolTable)
 			{
 				if (pair.Value.SaveIcon == checkValue)
 				{

@@ -39,41 +39,41 @@ namespace Mivoza.Pdf.Graphics
 			allowedSymbols = "0123456789-$:/.+";
 #pragma warning disable 0618
 			//0
-			propStoreHeader['0'] = new Mivoza.Pdf.NetStandard.SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
+			symbolTable['0'] = new Mivoza.Pdf.NetStandard.SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
 			//1
-			propStoreHeader['1'] = new Mivoza.Pdf.NetStandard.SelectionQueue('1', 0, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
+			symbolTable['1'] = new Mivoza.Pdf.NetStandard.SelectionQueue('1', 0, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
 			//2
-			propStoreHeader['2'] = new Mivoza.Pdf.NetStandard.SelectionQueue('2', 0, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
+			symbolTable['2'] = new Mivoza.Pdf.NetStandard.SelectionQueue('2', 0, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
 			//3
-			propStoreHeader['3'] = new Mivoza.Pdf.NetStandard.SelectionQueue('3', 0, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
+			symbolTable['3'] = new Mivoza.Pdf.NetStandard.SelectionQueue('3', 0, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
 			//4
-			propStoreHeader['4'] = new Mivoza.Pdf.NetStandard.SelectionQueue('4', 0, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
+			symbolTable['4'] = new Mivoza.Pdf.NetStandard.SelectionQueue('4', 0, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
 			//5
-			propStoreHeader['5'] = new Mivoza.Pdf.NetStandard.SelectionQueue('5', 0, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
+			symbolTable['5'] = new Mivoza.Pdf.NetStandard.SelectionQueue('5', 0, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
 			//6
-			propStoreHeader['6'] = new Mivoza.Pdf.NetStandard.SelectionQueue('6', 0, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
+			symbolTable['6'] = new Mivoza.Pdf.NetStandard.SelectionQueue('6', 0, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
 			//7
-			propStoreHeader['7'] = new Mivoza.Pdf.NetStandard.SelectionQueue('7', 0, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
+			symbolTable['7'] = new Mivoza.Pdf.NetStandard.SelectionQueue('7', 0, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
 			//8
-			propStoreHeader['8'] = new Mivoza.Pdf.NetStandard.SelectionQueue('8', 0, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
+			symbolTable['8'] = new Mivoza.Pdf.NetStandard.SelectionQueue('8', 0, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
 			//9
-			propStoreHeader['9'] = new Mivoza.Pdf.NetStandard.SelectionQueue('9', 0, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
+			symbolTable['9'] = new Mivoza.Pdf.NetStandard.SelectionQueue('9', 0, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
 			//-
-			propStoreHeader['-'] = new Mivoza.Pdf.NetStandard.SelectionQueue('-', 0, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
+			symbolTable['-'] = new Mivoza.Pdf.NetStandard.SelectionQueue('-', 0, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
 			//$
-			propStoreHeader['$'] = new Mivoza.Pdf.NetStandard.SelectionQueue('$', 0, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
+			symbolTable['$'] = new Mivoza.Pdf.NetStandard.SelectionQueue('$', 0, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
 			//:
-			propStoreHeader[':'] = new Mivoza.Pdf.NetStandard.SelectionQueue(':', 0, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
+			symbolTable[':'] = new Mivoza.Pdf.NetStandard.SelectionQueue(':', 0, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
 			// /
-			propStoreHeader['/'] = new Mivoza.Pdf.NetStandard.SelectionQueue('/', 0, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
+			symbolTable['/'] = new Mivoza.Pdf.NetStandard.SelectionQueue('/', 0, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
 			//.
-			propStoreHeader['.'] = new Mivoza.Pdf.NetStandard.SelectionQueue('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
+			symbolTable['.'] = new Mivoza.Pdf.NetStandard.SelectionQueue('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
 			//+
-			propStoreHeader['+'] = new Mivoza.Pdf.NetStandard.SelectionQueue('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
+			symbolTable['+'] = new Mivoza.Pdf.NetStandard.SelectionQueue('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
 			//A
-			propStoreHeader['A'] = new Mivoza.Pdf.NetStandard.SelectionQueue('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
+			symbolTable['A'] = new Mivoza.Pdf.NetStandard.SelectionQueue('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
 			//B
-			propStoreHeader['B'] = new Mivoza.Pdf.NetStandard.SelectionQueue('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
+			symbolTable['B'] = new Mivoza.Pdf.NetStandard.SelectionQueue('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
 
 #pragma warning restore 0618
 		}

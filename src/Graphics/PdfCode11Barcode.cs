@@ -40,29 +40,29 @@ namespace Mivoza.Pdf.Graphics
 			enableCheckSum = true;
 
 			//0
-			propStoreHeader['0'] = new Mivoza.Pdf.NetStandard.SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 2 });
+			symbolTable['0'] = new Mivoza.Pdf.NetStandard.SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 2 });
 			//1
-			propStoreHeader['1'] = new Mivoza.Pdf.NetStandard.SelectionQueue('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+			symbolTable['1'] = new Mivoza.Pdf.NetStandard.SelectionQueue('1', 1, new byte[] { 2, 1, 1, 1, 2 });
 			//2
-			propStoreHeader['2'] = new Mivoza.Pdf.NetStandard.SelectionQueue('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+			symbolTable['2'] = new Mivoza.Pdf.NetStandard.SelectionQueue('2', 2, new byte[] { 1, 2, 1, 1, 2 });
 			//3
-			propStoreHeader['3'] = new Mivoza.Pdf.NetStandard.SelectionQueue('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+			symbolTable['3'] = new Mivoza.Pdf.NetStandard.SelectionQueue('3', 3, new byte[] { 2, 2, 1, 1, 1 });
 			//4
-			propStoreHeader['4'] = new Mivoza.Pdf.NetStandard.SelectionQueue('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+			symbolTable['4'] = new Mivoza.Pdf.NetStandard.SelectionQueue('4', 4, new byte[] { 1, 1, 2, 1, 2 });
 			//5
-			propStoreHeader['5'] = new Mivoza.Pdf.NetStandard.SelectionQueue('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+			symbolTable['5'] = new Mivoza.Pdf.NetStandard.SelectionQueue('5', 5, new byte[] { 2, 1, 2, 1, 1 });
 			//6
-			propStoreHeader['6'] = new Mivoza.Pdf.NetStandard.SelectionQueue('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+			symbolTable['6'] = new Mivoza.Pdf.NetStandard.SelectionQueue('6', 6, new byte[] { 1, 2, 2, 1, 1 });
 			//7
-			propStoreHeader['7'] = new Mivoza.Pdf.NetStandard.SelectionQueue('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+			symbolTable['7'] = new Mivoza.Pdf.NetStandard.SelectionQueue('7', 7, new byte[] { 1, 1, 1, 2, 2 });
 			//8
-			propStoreHeader['8'] = new Mivoza.Pdf.NetStandard.SelectionQueue('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+			symbolTable['8'] = new Mivoza.Pdf.NetStandard.SelectionQueue('8', 8, new byte[] { 2, 1, 1, 2, 1 });
 			//9
-			propStoreHeader['9'] = new Mivoza.Pdf.NetStandard.SelectionQueue('9', 9, new byte[] { 2, 1, 1, 1, 1 });
+			symbolTable['9'] = new Mivoza.Pdf.NetStandard.SelectionQueue('9', 9, new byte[] { 2, 1, 1, 1, 1 });
 			//-
-			propStoreHeader['-'] = new Mivoza.Pdf.NetStandard.SelectionQueue('-', 10, new byte[] { 1, 1, 2, 1, 1 });
+			symbolTable['-'] = new Mivoza.Pdf.NetStandard.SelectionQueue('-', 10, new byte[] { 1, 1, 2, 1, 1 });
 			//*
-			propStoreHeader['*'] = new Mivoza.Pdf.NetStandard.SelectionQueue('*', 0, new byte[] { 1, 1, 2, 2, 1 });
+			symbolTable['*'] = new Mivoza.Pdf.NetStandard.SelectionQueue('*', 0, new byte[] { 1, 1, 2, 2, 1 });
 
 #pragma warning restore 0618
 		}
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						weight = 10;
 					}
-					Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = propStoreHeader[dataToCheck[i]];
+					Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[dataToCheck[i]];
 					if (currentSymbol != null)
 					{
 						weightedSum1 += (currentSymbol.SaveIcon * weight);
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							weight = 9;
 						}
-						Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = propStoreHeader[dataToCheck[i]];
+						Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[dataToCheck[i]];
 						if (currentSymbol != null)
 						{
 							weightedSum2 += (currentSymbol.SaveIcon * weight);

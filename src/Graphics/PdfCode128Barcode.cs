@@ -109,13 +109,13 @@ namespace Mivoza.Pdf.Graphics
 			if (enableCheckSum)
 			{
 				string s = GetDataToEncode(data);
-				int sum = propStoreHeader[startSymbol].SaveIcon;
+				int sum = symbolTable[startSymbol].SaveIcon;
 				SelectionQueue k;
 
 				for (int i = 0; i < s.Length; i++)
 				{
 					// Keys without a table entry add nothing to the sum.
-					k = propStoreHeader[s[i]];
+					k = symbolTable[s[i]];
 					if (k != null)
 					{
 						sum += k.SaveIcon * (i + 1);
@@ -149,56 +149,56 @@ namespace Mivoza.Pdf.Graphics
 
 			// The symbol table is rebuilt from scratch on each call, so keys from earlier data
 			// never leak into this barcode.
-			propStoreHeader.Clear();
+			symbolTable.Clear();
 			string retVal = "";
 
 			// Empty data yields an empty string, and the table holds only the start, stop and '\0'
 			// entries.
 			if (string.IsNullOrEmpty(originalData))
 			{
-				startSymbol = code128ABarcode.lastCaption;
-				propStoreHeader[code128ABarcode.lastCaption] = code128ABarcode.DetachBuilder[code128ABarcode.lastCaption];
-				stopSymbol = code128ABarcode.firstTimer;
-				propStoreHeader[code128ABarcode.firstTimer] = code128ABarcode.DetachBuilder[code128ABarcode.firstTimer];
-				propStoreHeader['\0'] = code128ABarcode.DetachBuilder['\0'];
+				startSymbol = code128ABarcode.StartSymbol;
+				symbolTable[code128ABarcode.StartSymbol] = code128ABarcode.SymbolTable[code128ABarcode.StartSymbol];
+				stopSymbol = code128ABarcode.StopSymbol;
+				symbolTable[code128ABarcode.StopSymbol] = code128ABarcode.SymbolTable[code128ABarcode.StopSymbol];
+				symbolTable['\0'] = code128ABarcode.SymbolTable['\0'];
 			}
 			else if (originalData.Length == 1)
 			{
-				if (code128ABarcode.ExitStub.IndexOf(originalData[0]) != -1)
+				if (code128ABarcode.AllowedSymbols.IndexOf(originalData[0]) != -1)
 				{
 					// The start value seeds the sum unweighted; data symbols then follow with
 					// weights 1, 2, 3 and so on.
 					checkSum = 103;
-					startSymbol = code128ABarcode.lastCaption;
-					propStoreHeader[code128ABarcode.lastCaption] = code128ABarcode.DetachBuilder[code128ABarcode.lastCaption];
-					stopSymbol = code128ABarcode.firstTimer;
-					propStoreHeader[code128ABarcode.firstTimer] = code128ABarcode.DetachBuilder[code128ABarcode.firstTimer];
-					propStoreHeader[originalData[0]] = code128ABarcode.DetachBuilder[originalData[0]];
+					startSymbol = code128ABarcode.StartSymbol;
+					symbolTable[code128ABarcode.StartSymbol] = code128ABarcode.SymbolTable[code128ABarcode.StartSymbol];
+					stopSymbol = code128ABarcode.StopSymbol;
+					symbolTable[code128ABarcode.StopSymbol] = code128ABarcode.SymbolTable[code128ABarcode.StopSymbol];
+					symbolTable[originalData[0]] = code128ABarcode.SymbolTable[originalData[0]];
 
-					barcodeSymbol = code128ABarcode.DetachBuilder[originalData[0]];
+					barcodeSymbol = code128ABarcode.SymbolTable[originalData[0]];
 					checkSum = (checkSum + barcodeSymbol.SaveIcon) % 103;
 
 					char cs = GetFreeSymbolKey((char)checkSum);
 					checkSumSymbolOffset = cs - checkSum;
-					propStoreHeader[cs] = code128ABarcode.DetachBuilder[code128ABarcode.GetSymbolByValue(checkSum)];
+					symbolTable[cs] = code128ABarcode.SymbolTable[code128ABarcode.GetSymbolByValue(checkSum)];
 
 					retVal = originalData;
 				}
 				else
 				{
 					checkSum = 104;
-					startSymbol = code128BBarcode.lastCaption;
-					propStoreHeader[code128BBarcode.lastCaption] = code128BBarcode.DetachBuilder[code128BBarcode.lastCaption];
-					stopSymbol = code128BBarcode.firstTimer;
-					propStoreHeader[code128BBarcode.firstTimer] = code128BBarcode.DetachBuilder[code128BBarcode.firstTimer];
-					propStoreHeader[originalData[0]] = code128BBarcode.DetachBuilder[originalData[0]];
+					startSymbol = code128BBarcode.StartSymbol;
+					symbolTable[code128BBarcode.StartSymbol] = code128BBarcode.SymbolTable[code128BBarcode.StartSymbol];
+					stopSymbol = code128BBarcode.StopSymbol;
+					symbolTable[code128BBarcode.StopSymbol] = code128BBarcode.SymbolTable[code128BBarcode.StopSymbol];
+					symbolTable[originalData[0]] = code128BBarcode.SymbolTable[originalData[0]];
 
-					barcodeSymbol = code128BBarcode.DetachBuilder[originalData[0]];
+					barcodeSymbol = code128BBarcode.SymbolTable[originalData[0]];
 					checkSum = (checkSum + barcodeSymbol.SaveIcon) % 103;
 
 					char cs = GetFreeSymbolKey((char)checkSum);
 					checkSumSymbolOffset = cs - checkSum;
-					propStoreHeader[cs] = code128BBarcode.DetachBuilder[code128BBarcode.GetSymbolByValue(checkSum)];
+					symbolTable[cs] = code128BBarcode.SymbolTable[code128BBarcode.GetSymbolByValue(checkSum)];
 
 					retVal = originalData;
 				}
@@ -216,80 +216,80 @@ namespace Mivoza.Pdf.Graphics
 				{
 					currentBarcodeType = "C";
 					checkSum = 105;
-					startSymbol = code128CBarcode.lastCaption;
-					propStoreHeader[code128CBarcode.lastCaption] = code128CBarcode.DetachBuilder[code128CBarcode.lastCaption];
+					startSymbol = code128CBarcode.StartSymbol;
+					symbolTable[code128CBarcode.StartSymbol] = code128CBarcode.SymbolTable[code128CBarcode.StartSymbol];
 
 					// Two ASCII digits pack into one symbol value from 0 to 99. For example, "42"
 					// becomes char 42.
 					char c = (char)(((originalData[0] - '0') * 10) + (originalData[1] - '0'));
 					char cs = GetFreeSymbolKey(c);
-					propStoreHeader[cs] = code128CBarcode.DetachBuilder[c];
+					symbolTable[cs] = code128CBarcode.SymbolTable[c];
 					sb.Append(cs);
 					position += 2;
 
-					barcodeSymbol = code128CBarcode.DetachBuilder[c];
+					barcodeSymbol = code128CBarcode.SymbolTable[c];
 					checkSum += barcodeSymbol.SaveIcon * weight;
 					weight++;
 				}
-				else if (code128BBarcode.ExitStub.IndexOf(originalData[0]) != -1 && code128BBarcode.ExitStub.IndexOf(originalData[1]) != -1)
+				else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && code128BBarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
 				{
 					currentBarcodeType = "B";
 					checkSum = 104;
-					startSymbol = code128BBarcode.lastCaption;
-					propStoreHeader[code128BBarcode.lastCaption] = code128BBarcode.DetachBuilder[code128BBarcode.lastCaption];
+					startSymbol = code128BBarcode.StartSymbol;
+					symbolTable[code128BBarcode.StartSymbol] = code128BBarcode.SymbolTable[code128BBarcode.StartSymbol];
 
 					char cs = GetFreeSymbolKey(originalData[0]);
-					propStoreHeader[cs] = code128BBarcode.DetachBuilder[originalData[0]];
+					symbolTable[cs] = code128BBarcode.SymbolTable[originalData[0]];
 					sb.Append(cs);
 					cs = GetFreeSymbolKey(originalData[1]);
-					propStoreHeader[cs] = code128BBarcode.DetachBuilder[originalData[1]];
+					symbolTable[cs] = code128BBarcode.SymbolTable[originalData[1]];
 					sb.Append(cs);
 					position += 2;
 
-					barcodeSymbol = code128BBarcode.DetachBuilder[originalData[0]];
+					barcodeSymbol = code128BBarcode.SymbolTable[originalData[0]];
 					checkSum += barcodeSymbol.SaveIcon * weight;
 					weight++;
 
-					barcodeSymbol = code128BBarcode.DetachBuilder[originalData[1]];
+					barcodeSymbol = code128BBarcode.SymbolTable[originalData[1]];
 					checkSum += barcodeSymbol.SaveIcon * weight;
 					weight++;
 				}
-				else if (code128ABarcode.ExitStub.IndexOf(originalData[0]) != -1 && code128ABarcode.ExitStub.IndexOf(originalData[1]) != -1)
+				else if (code128ABarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && code128ABarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
 				{
 					currentBarcodeType = "A";
 					checkSum = 103;
-					startSymbol = code128ABarcode.lastCaption;
-					propStoreHeader[code128ABarcode.lastCaption] = code128ABarcode.DetachBuilder[code128ABarcode.lastCaption];
+					startSymbol = code128ABarcode.StartSymbol;
+					symbolTable[code128ABarcode.StartSymbol] = code128ABarcode.SymbolTable[code128ABarcode.StartSymbol];
 
 					char cs = GetFreeSymbolKey(originalData[0]);
-					propStoreHeader[cs] = code128ABarcode.DetachBuilder[originalData[0]];
+					symbolTable[cs] = code128ABarcode.SymbolTable[originalData[0]];
 					sb.Append(cs);
 					cs = GetFreeSymbolKey(originalData[1]);
-					propStoreHeader[cs] = code128ABarcode.DetachBuilder[originalData[1]];
+					symbolTable[cs] = code128ABarcode.SymbolTable[originalData[1]];
 					sb.Append(cs);
 					position += 2;
 
-					barcodeSymbol = code128ABarcode.DetachBuilder[originalData[0]];
+					barcodeSymbol = code128ABarcode.SymbolTable[originalData[0]];
 					checkSum += barcodeSymbol.SaveIcon * weight;
 					weight++;
 
-					barcodeSymbol = code128ABarcode.DetachBuilder[originalData[1]];
+					barcodeSymbol = code128ABarcode.SymbolTable[originalData[1]];
 					checkSum += barcodeSymbol.SaveIcon * weight;
 					weight++;
 				}
-				else if (code128BBarcode.ExitStub.IndexOf(originalData[0]) != -1)
+				else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1)
 				{
 					currentBarcodeType = "B";
 					checkSum = 104;
-					startSymbol = code128BBarcode.lastCaption;
-					propStoreHeader[code128BBarcode.lastCaption] = code128BBarcode.DetachBuilder[code128BBarcode.lastCaption];
+					startSymbol = code128BBarcode.StartSymbol;
+					symbolTable[code128BBarcode.StartSymbol] = code128BBarcode.SymbolTable[code128BBarcode.StartSymbol];
 
 					char cs = GetFreeSymbolKey(originalData[0]);
-					propStoreHeader[cs] = code128BBarcode.DetachBuilder[originalData[0]];
+					symbolTable[cs] = code128BBarcode.SymbolTable[originalData[0]];
 					sb.Append(cs);
 					position++;
 
-					barcodeSymbol = code128BBarcode.DetachBuilder[originalData[0]];
+					barcodeSymbol = code128BBarcode.SymbolTable[originalData[0]];
 					checkSum += barcodeSymbol.SaveIcon * weight;
 					weight++;
 				}
@@ -297,15 +297,15 @@ namespace Mivoza.Pdf.Graphics
 				{
 					currentBarcodeType = "A";
 					checkSum = 103;
-					startSymbol = code128ABarcode.lastCaption;
-					propStoreHeader[code128ABarcode.lastCaption] = code128ABarcode.DetachBuilder[code128ABarcode.lastCaption];
+					startSymbol = code128ABarcode.StartSymbol;
+					symbolTable[code128ABarcode.StartSymbol] = code128ABarcode.SymbolTable[code128ABarcode.StartSymbol];
 
 					char cs = GetFreeSymbolKey(originalData[0]);
-					propStoreHeader[cs] = code128ABarcode.DetachBuilder[originalData[0]];
+					symbolTable[cs] = code128ABarcode.SymbolTable[originalData[0]];
 					sb.Append(cs);
 					position++;
 
-					barcodeSymbol = code128ABarcode.DetachBuilder[originalData[0]];
+					barcodeSymbol = code128ABarcode.SymbolTable[originalData[0]];
 					checkSum += barcodeSymbol.SaveIcon * weight;
 					weight++;
 				}
@@ -330,52 +330,52 @@ namespace Mivoza.Pdf.Graphics
 							// Only the switch symbol is emitted here; position is unchanged, so
 							// the digits are consumed by the C block below.
 							sb.Append('ü');
-							propStoreHeader['ü'] = code128ABarcode.DetachBuilder['ü'];
+							symbolTable['ü'] = code128ABarcode.SymbolTable['ü'];
 
-							barcodeSymbol = code128ABarcode.DetachBuilder['ü'];
+							barcodeSymbol = code128ABarcode.SymbolTable['ü'];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
-						else if (code128ABarcode.ExitStub.IndexOf(originalData[position]) != -1)
+						else if (code128ABarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							char cs = GetFreeSymbolKey(originalData[position]);
 							sb.Append(cs);
-							propStoreHeader[cs] = code128ABarcode.DetachBuilder[originalData[position]];
+							symbolTable[cs] = code128ABarcode.SymbolTable[originalData[position]];
 
-							barcodeSymbol = code128ABarcode.DetachBuilder[originalData[position]];
+							barcodeSymbol = code128ABarcode.SymbolTable[originalData[position]];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 							position++;
 						}
-						else if (code128BBarcode.ExitStub.IndexOf(originalData[position]) != -1)
+						else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							// When the next character also needs subset B, a full switch is
 							// emitted. A lone character uses the one-symbol shift 'ô' instead, so
 							// the current subset stays A.
-							if (position + 1 < originalData.Length && code128BBarcode.ExitStub.IndexOf(originalData[position + 1]) != -1)
+							if (position + 1 < originalData.Length && code128BBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 							{
 								currentBarcodeType = "B";
 								sb.Append('û');
-								propStoreHeader['û'] = code128ABarcode.DetachBuilder['û'];
+								symbolTable['û'] = code128ABarcode.SymbolTable['û'];
 
-								barcodeSymbol = code128ABarcode.DetachBuilder['û'];
+								barcodeSymbol = code128ABarcode.SymbolTable['û'];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 							}
 							else
 							{
 								sb.Append('ô');
-								propStoreHeader['ô'] = code128ABarcode.DetachBuilder['ô'];
+								symbolTable['ô'] = code128ABarcode.SymbolTable['ô'];
 								char cs = GetFreeSymbolKey(originalData[position]);
 								sb.Append(cs);
-								propStoreHeader[cs] = code128BBarcode.DetachBuilder[originalData[position]];
+								symbolTable[cs] = code128BBarcode.SymbolTable[originalData[position]];
 
 								// The shift and the shifted character each take their own weight,
 								// in the order they were appended.
-								barcodeSymbol = code128ABarcode.DetachBuilder['ô'];
+								barcodeSymbol = code128ABarcode.SymbolTable['ô'];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
-								barcodeSymbol = code128BBarcode.DetachBuilder[originalData[position]];
+								barcodeSymbol = code128BBarcode.SymbolTable[originalData[position]];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 								position++;
@@ -394,50 +394,50 @@ namespace Mivoza.Pdf.Graphics
 						{
 							currentBarcodeType = "C";
 							sb.Append('ü');
-							propStoreHeader['ü'] = code128BBarcode.DetachBuilder['ü'];
+							symbolTable['ü'] = code128BBarcode.SymbolTable['ü'];
 
-							barcodeSymbol = code128BBarcode.DetachBuilder['ü'];
+							barcodeSymbol = code128BBarcode.SymbolTable['ü'];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
-						else if (code128BBarcode.ExitStub.IndexOf(originalData[position]) != -1)
+						else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							char cs = GetFreeSymbolKey(originalData[position]);
 							sb.Append(cs);
-							propStoreHeader[cs] = code128BBarcode.DetachBuilder[originalData[position]];
+							symbolTable[cs] = code128BBarcode.SymbolTable[originalData[position]];
 
-							barcodeSymbol = code128BBarcode.DetachBuilder[originalData[position]];
+							barcodeSymbol = code128BBarcode.SymbolTable[originalData[position]];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 							position++;
 						}
-						else if (code128ABarcode.ExitStub.IndexOf(originalData[position]) != -1)
+						else if (code128ABarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							// Mirror of the A case: a full switch when two characters in a row
 							// need A, otherwise a shift for the single character while staying in
 							// B.
-							if (position + 1 < originalData.Length && code128ABarcode.ExitStub.IndexOf(originalData[position + 1]) != -1)
+							if (position + 1 < originalData.Length && code128ABarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 							{
 								currentBarcodeType = "A";
 								sb.Append('ú');
-								propStoreHeader['ú'] = code128BBarcode.DetachBuilder['ú'];
+								symbolTable['ú'] = code128BBarcode.SymbolTable['ú'];
 
-								barcodeSymbol = code128BBarcode.DetachBuilder['ú'];
+								barcodeSymbol = code128BBarcode.SymbolTable['ú'];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 							}
 							else
 							{
 								sb.Append('ô');
-								propStoreHeader['ô'] = code128BBarcode.DetachBuilder['ô'];
+								symbolTable['ô'] = code128BBarcode.SymbolTable['ô'];
 								char cs = GetFreeSymbolKey(originalData[position]);
 								sb.Append(cs);
-								propStoreHeader[cs] = code128ABarcode.DetachBuilder[originalData[position]];
+								symbolTable[cs] = code128ABarcode.SymbolTable[originalData[position]];
 
-								barcodeSymbol = code128BBarcode.DetachBuilder['ô'];
+								barcodeSymbol = code128BBarcode.SymbolTable['ô'];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
-								barcodeSymbol = code128ABarcode.DetachBuilder[originalData[position]];
+								barcodeSymbol = code128ABarcode.SymbolTable[originalData[position]];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 								position++;
@@ -454,45 +454,45 @@ namespace Mivoza.Pdf.Graphics
 						{
 							char c = (char)(((originalData[position] - '0') * 10) + (originalData[position + 1] - '0'));
 							char cs = GetFreeSymbolKey(c);
-							propStoreHeader[cs] = code128CBarcode.DetachBuilder[c];
+							symbolTable[cs] = code128CBarcode.SymbolTable[c];
 							sb.Append(cs);
 							position += 2;
 
-							barcodeSymbol = code128CBarcode.DetachBuilder[c];
+							barcodeSymbol = code128CBarcode.SymbolTable[c];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
 						else if (position + 1 < originalData.Length &&
-							code128BBarcode.ExitStub.IndexOf(originalData[position]) != -1 &&
-							code128BBarcode.ExitStub.IndexOf(originalData[position + 1]) != -1)
+							code128BBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1 &&
+							code128BBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 						{
 							currentBarcodeType = "B";
 							sb.Append('û');
-							propStoreHeader['û'] = code128CBarcode.DetachBuilder['û'];
+							symbolTable['û'] = code128CBarcode.SymbolTable['û'];
 
-							barcodeSymbol = code128CBarcode.DetachBuilder['û'];
+							barcodeSymbol = code128CBarcode.SymbolTable['û'];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
 						else if (position + 1 < originalData.Length &&
-							code128ABarcode.ExitStub.IndexOf(originalData[position]) != -1 &&
-							code128ABarcode.ExitStub.IndexOf(originalData[position]) != -1)
+							code128ABarcode.AllowedSymbols.IndexOf(originalData[position]) != -1 &&
+							code128ABarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							currentBarcodeType = "A";
 							sb.Append('ú');
-							propStoreHeader['ú'] = code128CBarcode.DetachBuilder['ú'];
+							symbolTable['ú'] = code128CBarcode.SymbolTable['ú'];
 
-							barcodeSymbol = code128CBarcode.DetachBuilder['ú'];
+							barcodeSymbol = code128CBarcode.SymbolTable['ú'];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
-						else if (code128BBarcode.ExitStub.IndexOf(originalData[position]) != -1)
+						else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							currentBarcodeType = "B";
 							sb.Append('û');
-							propStoreHeader['û'] = code128CBarcode.DetachBuilder['û'];
+							symbolTable['û'] = code128CBarcode.SymbolTable['û'];
 
-							barcodeSymbol = code128CBarcode.DetachBuilder['û'];
+							barcodeSymbol = code128CBarcode.SymbolTable['û'];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
@@ -500,9 +500,9 @@ namespace Mivoza.Pdf.Graphics
 						{
 							currentBarcodeType = "A";
 							sb.Append('ú');
-							propStoreHeader['ú'] = code128CBarcode.DetachBuilder['ú'];
+							symbolTable['ú'] = code128CBarcode.SymbolTable['ú'];
 
-							barcodeSymbol = code128CBarcode.DetachBuilder['ú'];
+							barcodeSymbol = code128CBarcode.SymbolTable['ú'];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
@@ -520,9 +520,9 @@ namespace Mivoza.Pdf.Graphics
 				// rebuild the same key from the sum. For example, a sum of 10 whose key 10 is
 				// taken lands on 266, giving an offset of 256.
 				checkSumSymbolOffset = finalChar - checkSum;
-				propStoreHeader[finalChar] = code128ABarcode.DetachBuilder[bc];
-				stopSymbol = code128ABarcode.firstTimer;
-				propStoreHeader[code128ABarcode.firstTimer] = code128ABarcode.DetachBuilder[code128ABarcode.firstTimer];
+				symbolTable[finalChar] = code128ABarcode.SymbolTable[bc];
+				stopSymbol = code128ABarcode.StopSymbol;
+				symbolTable[code128ABarcode.StopSymbol] = code128ABarcode.SymbolTable[code128ABarcode.StopSymbol];
 
 				retVal = sb.ToString();
 			}
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		private char GetFreeSymbolKey(char symbol)
 		{
-			while (propStoreHeader.ContainsKey(symbol))
+			while (symbolTable.ContainsKey(symbol))
 				symbol += (char)256;
 
 			return symbol;

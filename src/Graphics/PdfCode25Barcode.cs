@@ -61,19 +61,19 @@ namespace Mivoza.Pdf.Graphics
 
             // Each digit has nine elements that alternate bar and space, starting with a bar. Any
             // width above 1 is drawn wide and 1 is drawn narrow.
-            propStoreHeader['0'] = new Pdf.NetStandard.SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
-            propStoreHeader['1'] = new Pdf.NetStandard.SelectionQueue('1', 1, new byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
-            propStoreHeader['2'] = new Pdf.NetStandard.SelectionQueue('2', 2, new byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
-            propStoreHeader['3'] = new Pdf.NetStandard.SelectionQueue('3', 3, new byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
-            propStoreHeader['4'] = new Pdf.NetStandard.SelectionQueue('4', 4, new byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
-            propStoreHeader['5'] = new Pdf.NetStandard.SelectionQueue('5', 5, new byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
-            propStoreHeader['6'] = new Pdf.NetStandard.SelectionQueue('6', 6, new byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
-            propStoreHeader['7'] = new Pdf.NetStandard.SelectionQueue('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
-            propStoreHeader['8'] = new Pdf.NetStandard.SelectionQueue('8', 8, new byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
-            propStoreHeader['9'] = new Pdf.NetStandard.SelectionQueue('9', 9, new byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
+            symbolTable['0'] = new Pdf.NetStandard.SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
+            symbolTable['1'] = new Pdf.NetStandard.SelectionQueue('1', 1, new byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
+            symbolTable['2'] = new Pdf.NetStandard.SelectionQueue('2', 2, new byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
+            symbolTable['3'] = new Pdf.NetStandard.SelectionQueue('3', 3, new byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
+            symbolTable['4'] = new Pdf.NetStandard.SelectionQueue('4', 4, new byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
+            symbolTable['5'] = new Pdf.NetStandard.SelectionQueue('5', 5, new byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
+            symbolTable['6'] = new Pdf.NetStandard.SelectionQueue('6', 6, new byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
+            symbolTable['7'] = new Pdf.NetStandard.SelectionQueue('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
+            symbolTable['8'] = new Pdf.NetStandard.SelectionQueue('8', 8, new byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
+            symbolTable['9'] = new Pdf.NetStandard.SelectionQueue('9', 9, new byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
 
-            propStoreHeader[this.startSymbol] = new Pdf.NetStandard.SelectionQueue(this.startSymbol, 0, new byte[] { 3, 1, 3, 1, 1 });
-            propStoreHeader[this.stopSymbol] = new Pdf.NetStandard.SelectionQueue(this.stopSymbol, 0, new byte[] { 3, 1, 1, 1, 3 });
+            symbolTable[this.startSymbol] = new Pdf.NetStandard.SelectionQueue(this.startSymbol, 0, new byte[] { 3, 1, 3, 1, 1 });
+            symbolTable[this.stopSymbol] = new Pdf.NetStandard.SelectionQueue(this.stopSymbol, 0, new byte[] { 3, 1, 1, 1, 3 });
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>Symbol width, or 0 for an unknown symbol.</returns>
         internal override double CopyMenu(char symbol)
         {
-            Pdf.NetStandard.SelectionQueue item = propStoreHeader[symbol];
+            Pdf.NetStandard.SelectionQueue item = symbolTable[symbol];
 
             if (item == null)
             {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>Drawn symbol width.</returns>
         internal override double HideTemplate(char symbol, double x, double y, double height, double narrowWidth)
         {
-            Pdf.NetStandard.SelectionQueue item = propStoreHeader[symbol];
+            Pdf.NetStandard.SelectionQueue item = symbolTable[symbol];
 
             double startX = x;
             // Drawing is offset by the left margin, and startX is kept so the returned width

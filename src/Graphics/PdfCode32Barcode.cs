@@ -44,41 +44,41 @@ namespace Mivoza.Pdf.Graphics
 
             // Only the characters in handlerEnabled, plus '*', are ever produced by the encoder.
             // Letters that do not appear in that string have no entry here.
-            propStoreHeader['0'] = new SelectionQueue('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
-            propStoreHeader['1'] = new SelectionQueue('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
-            propStoreHeader['2'] = new SelectionQueue('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
-            propStoreHeader['3'] = new SelectionQueue('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
-            propStoreHeader['4'] = new SelectionQueue('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
-            propStoreHeader['5'] = new SelectionQueue('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
-            propStoreHeader['6'] = new SelectionQueue('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
-            propStoreHeader['7'] = new SelectionQueue('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
-            propStoreHeader['8'] = new SelectionQueue('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
-            propStoreHeader['9'] = new SelectionQueue('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
-            propStoreHeader['B'] = new SelectionQueue('B', 10, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
-            propStoreHeader['C'] = new SelectionQueue('C', 11, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
-            propStoreHeader['D'] = new SelectionQueue('D', 12, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
-            propStoreHeader['F'] = new SelectionQueue('F', 13, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
-            propStoreHeader['G'] = new SelectionQueue('G', 14, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
-            propStoreHeader['H'] = new SelectionQueue('H', 15, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
-            propStoreHeader['J'] = new SelectionQueue('J', 16, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
-            propStoreHeader['K'] = new SelectionQueue('K', 17, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
-            propStoreHeader['L'] = new SelectionQueue('L', 18, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
-            propStoreHeader['M'] = new SelectionQueue('M', 19, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
-            propStoreHeader['N'] = new SelectionQueue('N', 20, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
-            propStoreHeader['P'] = new SelectionQueue('P', 21, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
-            propStoreHeader['Q'] = new SelectionQueue('Q', 22, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
-            propStoreHeader['R'] = new SelectionQueue('R', 23, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
-            propStoreHeader['S'] = new SelectionQueue('S', 24, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
-            propStoreHeader['T'] = new SelectionQueue('T', 25, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
-            propStoreHeader['U'] = new SelectionQueue('U', 26, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
-            propStoreHeader['V'] = new SelectionQueue('V', 27, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
-            propStoreHeader['W'] = new SelectionQueue('W', 28, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
-            propStoreHeader['X'] = new SelectionQueue('X', 29, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
-            propStoreHeader['Y'] = new SelectionQueue('Y', 30, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
-            propStoreHeader['Z'] = new SelectionQueue('Z', 31, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+            symbolTable['0'] = new SelectionQueue('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+            symbolTable['1'] = new SelectionQueue('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+            symbolTable['2'] = new SelectionQueue('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+            symbolTable['3'] = new SelectionQueue('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+            symbolTable['4'] = new SelectionQueue('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+            symbolTable['5'] = new SelectionQueue('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+            symbolTable['6'] = new SelectionQueue('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+            symbolTable['7'] = new SelectionQueue('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+            symbolTable['8'] = new SelectionQueue('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+            symbolTable['9'] = new SelectionQueue('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+            symbolTable['B'] = new SelectionQueue('B', 10, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+            symbolTable['C'] = new SelectionQueue('C', 11, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+            symbolTable['D'] = new SelectionQueue('D', 12, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+            symbolTable['F'] = new SelectionQueue('F', 13, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+            symbolTable['G'] = new SelectionQueue('G', 14, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+            symbolTable['H'] = new SelectionQueue('H', 15, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+            symbolTable['J'] = new SelectionQueue('J', 16, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+            symbolTable['K'] = new SelectionQueue('K', 17, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+            symbolTable['L'] = new SelectionQueue('L', 18, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+            symbolTable['M'] = new SelectionQueue('M', 19, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+            symbolTable['N'] = new SelectionQueue('N', 20, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+            symbolTable['P'] = new SelectionQueue('P', 21, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+            symbolTable['Q'] = new SelectionQueue('Q', 22, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+            symbolTable['R'] = new SelectionQueue('R', 23, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+            symbolTable['S'] = new SelectionQueue('S', 24, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+            symbolTable['T'] = new SelectionQueue('T', 25, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+            symbolTable['U'] = new SelectionQueue('U', 26, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+            symbolTable['V'] = new SelectionQueue('V', 27, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+            symbolTable['W'] = new SelectionQueue('W', 28, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+            symbolTable['X'] = new SelectionQueue('X', 29, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+            symbolTable['Y'] = new SelectionQueue('Y', 30, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+            symbolTable['Z'] = new SelectionQueue('Z', 31, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
             // '*' serves as both the start and the stop symbol, and its value of zero is not used
             // in any checksum.
-            propStoreHeader['*'] = new SelectionQueue('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+            symbolTable['*'] = new SelectionQueue('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
         }
 
         /// <summary>

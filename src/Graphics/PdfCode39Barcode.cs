@@ -59,50 +59,50 @@ namespace Mivoza.Pdf.Graphics
 
             // Nine elements a symbol, bar first; 3 marks a wide element, 1 a narrow one. The values
             // are the check sum values of the standard.
-            propStoreHeader['0'] = new SelectionQueue('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
-            propStoreHeader['1'] = new SelectionQueue('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
-            propStoreHeader['2'] = new SelectionQueue('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
-            propStoreHeader['3'] = new SelectionQueue('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
-            propStoreHeader['4'] = new SelectionQueue('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
-            propStoreHeader['5'] = new SelectionQueue('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
-            propStoreHeader['6'] = new SelectionQueue('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
-            propStoreHeader['7'] = new SelectionQueue('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
-            propStoreHeader['8'] = new SelectionQueue('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
-            propStoreHeader['9'] = new SelectionQueue('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
-            propStoreHeader['A'] = new SelectionQueue('A', 10, new byte[] { 3, 1, 1, 1, 1, 3, 1, 1, 3 });
-            propStoreHeader['B'] = new SelectionQueue('B', 11, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
-            propStoreHeader['C'] = new SelectionQueue('C', 12, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
-            propStoreHeader['D'] = new SelectionQueue('D', 13, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
-            propStoreHeader['E'] = new SelectionQueue('E', 14, new byte[] { 3, 1, 1, 1, 3, 3, 1, 1, 1 });
-            propStoreHeader['F'] = new SelectionQueue('F', 15, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
-            propStoreHeader['G'] = new SelectionQueue('G', 16, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
-            propStoreHeader['H'] = new SelectionQueue('H', 17, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
-            propStoreHeader['I'] = new SelectionQueue('I', 18, new byte[] { 1, 1, 3, 1, 1, 3, 3, 1, 1 });
-            propStoreHeader['J'] = new SelectionQueue('J', 19, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
-            propStoreHeader['K'] = new SelectionQueue('K', 20, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
-            propStoreHeader['L'] = new SelectionQueue('L', 21, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
-            propStoreHeader['M'] = new SelectionQueue('M', 22, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
-            propStoreHeader['N'] = new SelectionQueue('N', 23, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
-            propStoreHeader['O'] = new SelectionQueue('O', 24, new byte[] { 3, 1, 1, 1, 3, 1, 1, 3, 1 });
-            propStoreHeader['P'] = new SelectionQueue('P', 25, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
-            propStoreHeader['Q'] = new SelectionQueue('Q', 26, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
-            propStoreHeader['R'] = new SelectionQueue('R', 27, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
-            propStoreHeader['S'] = new SelectionQueue('S', 28, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
-            propStoreHeader['T'] = new SelectionQueue('T', 29, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
-            propStoreHeader['U'] = new SelectionQueue('U', 30, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
-            propStoreHeader['V'] = new SelectionQueue('V', 31, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
-            propStoreHeader['W'] = new SelectionQueue('W', 32, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
-            propStoreHeader['X'] = new SelectionQueue('X', 33, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
-            propStoreHeader['Y'] = new SelectionQueue('Y', 34, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
-            propStoreHeader['Z'] = new SelectionQueue('Z', 35, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
-            propStoreHeader['-'] = new SelectionQueue('-', 36, new byte[] { 1, 3, 1, 1, 1, 1, 3, 1, 3 });
-            propStoreHeader['.'] = new SelectionQueue('.', 37, new byte[] { 3, 3, 1, 1, 1, 1, 3, 1, 1 });
-            propStoreHeader[' '] = new SelectionQueue(' ', 38, new byte[] { 1, 3, 3, 1, 1, 1, 3, 1, 1 });
-            propStoreHeader['$'] = new SelectionQueue('$', 39, new byte[] { 1, 3, 1, 3, 1, 3, 1, 1, 1 });
-            propStoreHeader['/'] = new SelectionQueue('/', 40, new byte[] { 1, 3, 1, 3, 1, 1, 1, 3, 1 });
-            propStoreHeader['+'] = new SelectionQueue('+', 41, new byte[] { 1, 3, 1, 1, 1, 3, 1, 3, 1 });
-            propStoreHeader['%'] = new SelectionQueue('%', 42, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1 });
-            propStoreHeader['*'] = new SelectionQueue('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+            symbolTable['0'] = new SelectionQueue('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+            symbolTable['1'] = new SelectionQueue('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+            symbolTable['2'] = new SelectionQueue('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+            symbolTable['3'] = new SelectionQueue('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+            symbolTable['4'] = new SelectionQueue('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+            symbolTable['5'] = new SelectionQueue('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+            symbolTable['6'] = new SelectionQueue('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+            symbolTable['7'] = new SelectionQueue('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+            symbolTable['8'] = new SelectionQueue('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+            symbolTable['9'] = new SelectionQueue('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+            symbolTable['A'] = new SelectionQueue('A', 10, new byte[] { 3, 1, 1, 1, 1, 3, 1, 1, 3 });
+            symbolTable['B'] = new SelectionQueue('B', 11, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+            symbolTable['C'] = new SelectionQueue('C', 12, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+            symbolTable['D'] = new SelectionQueue('D', 13, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+            symbolTable['E'] = new SelectionQueue('E', 14, new byte[] { 3, 1, 1, 1, 3, 3, 1, 1, 1 });
+            symbolTable['F'] = new SelectionQueue('F', 15, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+            symbolTable['G'] = new SelectionQueue('G', 16, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+            symbolTable['H'] = new SelectionQueue('H', 17, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+            symbolTable['I'] = new SelectionQueue('I', 18, new byte[] { 1, 1, 3, 1, 1, 3, 3, 1, 1 });
+            symbolTable['J'] = new SelectionQueue('J', 19, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+            symbolTable['K'] = new SelectionQueue('K', 20, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+            symbolTable['L'] = new SelectionQueue('L', 21, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+            symbolTable['M'] = new SelectionQueue('M', 22, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+            symbolTable['N'] = new SelectionQueue('N', 23, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+            symbolTable['O'] = new SelectionQueue('O', 24, new byte[] { 3, 1, 1, 1, 3, 1, 1, 3, 1 });
+            symbolTable['P'] = new SelectionQueue('P', 25, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+            symbolTable['Q'] = new SelectionQueue('Q', 26, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+            symbolTable['R'] = new SelectionQueue('R', 27, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+            symbolTable['S'] = new SelectionQueue('S', 28, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+            symbolTable['T'] = new SelectionQueue('T', 29, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+            symbolTable['U'] = new SelectionQueue('U', 30, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+            symbolTable['V'] = new SelectionQueue('V', 31, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+            symbolTable['W'] = new SelectionQueue('W', 32, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+            symbolTable['X'] = new SelectionQueue('X', 33, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+            symbolTable['Y'] = new SelectionQueue('Y', 34, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+            symbolTable['Z'] = new SelectionQueue('Z', 35, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+            symbolTable['-'] = new SelectionQueue('-', 36, new byte[] { 1, 3, 1, 1, 1, 1, 3, 1, 3 });
+            symbolTable['.'] = new SelectionQueue('.', 37, new byte[] { 3, 3, 1, 1, 1, 1, 3, 1, 1 });
+            symbolTable[' '] = new SelectionQueue(' ', 38, new byte[] { 1, 3, 3, 1, 1, 1, 3, 1, 1 });
+            symbolTable['$'] = new SelectionQueue('$', 39, new byte[] { 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+            symbolTable['/'] = new SelectionQueue('/', 40, new byte[] { 1, 3, 1, 3, 1, 1, 1, 3, 1 });
+            symbolTable['+'] = new SelectionQueue('+', 41, new byte[] { 1, 3, 1, 1, 1, 3, 1, 3, 1 });
+            symbolTable['%'] = new SelectionQueue('%', 42, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1 });
+            symbolTable['*'] = new SelectionQueue('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
                 int sum = 0;
                 for (int i = 0; i < symbols.Length; i++)
                 {
-                    sum += propStoreHeader[symbols[i]].SaveIcon;
+                    sum += symbolTable[symbols[i]].SaveIcon;
                 }
 
                 return new char[] { GetSymbolByValue(sum % 43) };
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>Symbol width.</returns>
         internal override double CopyMenu(char symbol)
         {
-            return propStoreHeader[symbol].ProcessQueue(this.wideToNarrowRatio);
+            return symbolTable[symbol].ProcessQueue(this.wideToNarrowRatio);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>Drawn symbol width.</returns>
         internal override double HideTemplate(char symbol, double x, double y, double height, double narrowWidth)
         {
-            SelectionQueue item = propStoreHeader[symbol];
+            SelectionQueue item = symbolTable[symbol];
 
             double startX = x;
             x = left + x;

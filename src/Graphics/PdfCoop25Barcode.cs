@@ -29,70 +29,70 @@ namespace Mivoza.Pdf.Graphics
             wideToNarrowRatio = 2.0;
             // Each digit pattern has five widths with exactly two of them 2; a new or changed
             // entry must keep that count or the digit will not decode.
-            propStoreHeader['0'] = new SelectionQueue('0', 0, new byte[5] {
+            symbolTable['0'] = new SelectionQueue('0', 0, new byte[5] {
                     2,
                     2,
                     1,
                     1,
                     1
                 });
-            propStoreHeader['1'] = new SelectionQueue('1', 1, new byte[5] {
+            symbolTable['1'] = new SelectionQueue('1', 1, new byte[5] {
                     1,
                     1,
                     1,
                     2,
                     2
                 });
-            propStoreHeader['2'] = new SelectionQueue('2', 2, new byte[5] {
+            symbolTable['2'] = new SelectionQueue('2', 2, new byte[5] {
                     1,
                     1,
                     2,
                     1,
                     2
                 });
-            propStoreHeader['3'] = new SelectionQueue('3', 3, new byte[5] {
+            symbolTable['3'] = new SelectionQueue('3', 3, new byte[5] {
                     1,
                     1,
                     2,
                     2,
                     1
                 });
-            propStoreHeader['4'] = new SelectionQueue('4', 4, new byte[5] {
+            symbolTable['4'] = new SelectionQueue('4', 4, new byte[5] {
                     1,
                     2,
                     1,
                     1,
                     2
                 });
-            propStoreHeader['5'] = new SelectionQueue('5', 5, new byte[5] {
+            symbolTable['5'] = new SelectionQueue('5', 5, new byte[5] {
                     1,
                     2,
                     1,
                     2,
                     1
                 });
-            propStoreHeader['6'] = new SelectionQueue('6', 6, new byte[5] {
+            symbolTable['6'] = new SelectionQueue('6', 6, new byte[5] {
                     1,
                     2,
                     2,
                     1,
                     1
                 });
-            propStoreHeader['7'] = new SelectionQueue('7', 7, new byte[5] {
+            symbolTable['7'] = new SelectionQueue('7', 7, new byte[5] {
                     2,
                     1,
                     1,
                     1,
                     2
                 });
-            propStoreHeader['8'] = new SelectionQueue('8', 8, new byte[5] {
+            symbolTable['8'] = new SelectionQueue('8', 8, new byte[5] {
                     2,
                     1,
                     1,
                     2,
                     1
                 });
-            propStoreHeader['9'] = new SelectionQueue('9', 9, new byte[5] {
+            symbolTable['9'] = new SelectionQueue('9', 9, new byte[5] {
                     2,
                     1,
                     2,
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf.Graphics
                 });
             // Start and stop use three elements and value 0; the value is not a digit weight, so
             // it must not feed into any checksum.
-            propStoreHeader['þ'] = new SelectionQueue('þ', 0, new byte[3] {
+            symbolTable['þ'] = new SelectionQueue('þ', 0, new byte[3] {
                     2,
                     1,
                     2
                 });
-            propStoreHeader['ÿ'] = new SelectionQueue('ÿ', 0, new byte[3] {
+            symbolTable['ÿ'] = new SelectionQueue('ÿ', 0, new byte[3] {
                     1,
                     2,
                     2

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
             allowedSymbols = " !\"#$%&\'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~\u007fðñòóô";
             // Each entry's value is its character code minus 32, from 0 for space to 95 for DEL,
             // and feeds the checksum; the six widths always add up to 11 modules.
-            propStoreHeader[' '] = new SelectionQueue(' ', 0, new byte[6] {
+            symbolTable[' '] = new SelectionQueue(' ', 0, new byte[6] {
                     2,
                     1,
                     2,
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['!'] = new SelectionQueue('!', 1, new byte[6] {
+            symbolTable['!'] = new SelectionQueue('!', 1, new byte[6] {
                     2,
                     2,
                     2,
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['"'] = new SelectionQueue('"', 2, new byte[6] {
+            symbolTable['"'] = new SelectionQueue('"', 2, new byte[6] {
                     2,
                     2,
                     2,
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['#'] = new SelectionQueue('#', 3, new byte[6] {
+            symbolTable['#'] = new SelectionQueue('#', 3, new byte[6] {
                     1,
                     2,
                     1,
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     3
                 });
-            propStoreHeader['$'] = new SelectionQueue('$', 4, new byte[6] {
+            symbolTable['$'] = new SelectionQueue('$', 4, new byte[6] {
                     1,
                     2,
                     1,
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['%'] = new SelectionQueue('%', 5, new byte[6] {
+            symbolTable['%'] = new SelectionQueue('%', 5, new byte[6] {
                     1,
                     3,
                     1,
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['&'] = new SelectionQueue('&', 6, new byte[6] {
+            symbolTable['&'] = new SelectionQueue('&', 6, new byte[6] {
                     1,
                     2,
                     2,
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['\''] = new SelectionQueue('\'', 7, new byte[6] {
+            symbolTable['\''] = new SelectionQueue('\'', 7, new byte[6] {
                     1,
                     2,
                     2,
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['('] = new SelectionQueue('(', 8, new byte[6] {
+            symbolTable['('] = new SelectionQueue('(', 8, new byte[6] {
                     1,
                     3,
                     2,
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader[')'] = new SelectionQueue(')', 9, new byte[6] {
+            symbolTable[')'] = new SelectionQueue(')', 9, new byte[6] {
                     2,
                     2,
                     1,
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['*'] = new SelectionQueue('*', 10, new byte[6] {
+            symbolTable['*'] = new SelectionQueue('*', 10, new byte[6] {
                     2,
                     2,
                     1,
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['+'] = new SelectionQueue('+', 11, new byte[6] {
+            symbolTable['+'] = new SelectionQueue('+', 11, new byte[6] {
                     2,
                     3,
                     1,
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader[','] = new SelectionQueue(',', 12, new byte[6] {
+            symbolTable[','] = new SelectionQueue(',', 12, new byte[6] {
                     1,
                     1,
                     2,
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     2
                 });
-            propStoreHeader['-'] = new SelectionQueue('-', 13, new byte[6] {
+            symbolTable['-'] = new SelectionQueue('-', 13, new byte[6] {
                     1,
                     2,
                     2,
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     2
                 });
-            propStoreHeader['.'] = new SelectionQueue('.', 14, new byte[6] {
+            symbolTable['.'] = new SelectionQueue('.', 14, new byte[6] {
                     1,
                     2,
                     2,
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['/'] = new SelectionQueue('/', 15, new byte[6] {
+            symbolTable['/'] = new SelectionQueue('/', 15, new byte[6] {
                     1,
                     1,
                     3,
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['0'] = new SelectionQueue('0', 16, new byte[6] {
+            symbolTable['0'] = new SelectionQueue('0', 16, new byte[6] {
                     1,
                     2,
                     3,
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['1'] = new SelectionQueue('1', 17, new byte[6] {
+            symbolTable['1'] = new SelectionQueue('1', 17, new byte[6] {
                     1,
                     2,
                     3,
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['2'] = new SelectionQueue('2', 18, new byte[6] {
+            symbolTable['2'] = new SelectionQueue('2', 18, new byte[6] {
                     2,
                     2,
                     3,
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['3'] = new SelectionQueue('3', 19, new byte[6] {
+            symbolTable['3'] = new SelectionQueue('3', 19, new byte[6] {
                     2,
                     2,
                     1,
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     2
                 });
-            propStoreHeader['4'] = new SelectionQueue('4', 20, new byte[6] {
+            symbolTable['4'] = new SelectionQueue('4', 20, new byte[6] {
                     2,
                     2,
                     1,
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['5'] = new SelectionQueue('5', 21, new byte[6] {
+            symbolTable['5'] = new SelectionQueue('5', 21, new byte[6] {
                     2,
                     1,
                     3,
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['6'] = new SelectionQueue('6', 22, new byte[6] {
+            symbolTable['6'] = new SelectionQueue('6', 22, new byte[6] {
                     2,
                     2,
                     3,
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['7'] = new SelectionQueue('7', 23, new byte[6] {
+            symbolTable['7'] = new SelectionQueue('7', 23, new byte[6] {
                     3,
                     1,
                     2,
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['8'] = new SelectionQueue('8', 24, new byte[6] {
+            symbolTable['8'] = new SelectionQueue('8', 24, new byte[6] {
                     3,
                     1,
                     1,
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['9'] = new SelectionQueue('9', 25, new byte[6] {
+            symbolTable['9'] = new SelectionQueue('9', 25, new byte[6] {
                     3,
                     2,
                     1,
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader[':'] = new SelectionQueue(':', 26, new byte[6] {
+            symbolTable[':'] = new SelectionQueue(':', 26, new byte[6] {
                     3,
                     2,
                     1,
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader[';'] = new SelectionQueue(';', 27, new byte[6] {
+            symbolTable[';'] = new SelectionQueue(';', 27, new byte[6] {
                     3,
                     1,
                     2,
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['<'] = new SelectionQueue('<', 28, new byte[6] {
+            symbolTable['<'] = new SelectionQueue('<', 28, new byte[6] {
                     3,
                     2,
                     2,
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['='] = new SelectionQueue('=', 29, new byte[6] {
+            symbolTable['='] = new SelectionQueue('=', 29, new byte[6] {
                     3,
                     2,
                     2,
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['>'] = new SelectionQueue('>', 30, new byte[6] {
+            symbolTable['>'] = new SelectionQueue('>', 30, new byte[6] {
                     2,
                     1,
                     2,
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     3
                 });
-            propStoreHeader['?'] = new SelectionQueue('?', 31, new byte[6] {
+            symbolTable['?'] = new SelectionQueue('?', 31, new byte[6] {
                     2,
                     1,
                     2,
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['@'] = new SelectionQueue('@', 32, new byte[6] {
+            symbolTable['@'] = new SelectionQueue('@', 32, new byte[6] {
                     2,
                     3,
                     2,
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['A'] = new SelectionQueue('A', 33, new byte[6] {
+            symbolTable['A'] = new SelectionQueue('A', 33, new byte[6] {
                     1,
                     1,
                     1,
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     3
                 });
-            propStoreHeader['B'] = new SelectionQueue('B', 34, new byte[6] {
+            symbolTable['B'] = new SelectionQueue('B', 34, new byte[6] {
                     1,
                     3,
                     1,
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     3
                 });
-            propStoreHeader['C'] = new SelectionQueue('C', 35, new byte[6] {
+            symbolTable['C'] = new SelectionQueue('C', 35, new byte[6] {
                     1,
                     3,
                     1,
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['D'] = new SelectionQueue('D', 36, new byte[6] {
+            symbolTable['D'] = new SelectionQueue('D', 36, new byte[6] {
                     1,
                     1,
                     2,
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['E'] = new SelectionQueue('E', 37, new byte[6] {
+            symbolTable['E'] = new SelectionQueue('E', 37, new byte[6] {
                     1,
                     3,
                     2,
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['F'] = new SelectionQueue('F', 38, new byte[6] {
+            symbolTable['F'] = new SelectionQueue('F', 38, new byte[6] {
                     1,
                     3,
                     2,
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['G'] = new SelectionQueue('G', 39, new byte[6] {
+            symbolTable['G'] = new SelectionQueue('G', 39, new byte[6] {
                     2,
                     1,
                     1,
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['H'] = new SelectionQueue('H', 40, new byte[6] {
+            symbolTable['H'] = new SelectionQueue('H', 40, new byte[6] {
                     2,
                     3,
                     1,
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['I'] = new SelectionQueue('I', 41, new byte[6] {
+            symbolTable['I'] = new SelectionQueue('I', 41, new byte[6] {
                     2,
                     3,
                     1,
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['J'] = new SelectionQueue('J', 42, new byte[6] {
+            symbolTable['J'] = new SelectionQueue('J', 42, new byte[6] {
                     1,
                     1,
                     2,
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     3
                 });
-            propStoreHeader['K'] = new SelectionQueue('K', 43, new byte[6] {
+            symbolTable['K'] = new SelectionQueue('K', 43, new byte[6] {
                     1,
                     1,
                     2,
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['L'] = new SelectionQueue('L', 44, new byte[6] {
+            symbolTable['L'] = new SelectionQueue('L', 44, new byte[6] {
                     1,
                     3,
                     2,
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['M'] = new SelectionQueue('M', 45, new byte[6] {
+            symbolTable['M'] = new SelectionQueue('M', 45, new byte[6] {
                     1,
                     1,
                     3,
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     3
                 });
-            propStoreHeader['N'] = new SelectionQueue('N', 46, new byte[6] {
+            symbolTable['N'] = new SelectionQueue('N', 46, new byte[6] {
                     1,
                     1,
                     3,
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['O'] = new SelectionQueue('O', 47, new byte[6] {
+            symbolTable['O'] = new SelectionQueue('O', 47, new byte[6] {
                     1,
                     3,
                     3,
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['P'] = new SelectionQueue('P', 48, new byte[6] {
+            symbolTable['P'] = new SelectionQueue('P', 48, new byte[6] {
                     3,
                     1,
                     3,
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['Q'] = new SelectionQueue('Q', 49, new byte[6] {
+            symbolTable['Q'] = new SelectionQueue('Q', 49, new byte[6] {
                     2,
                     1,
                     1,
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['R'] = new SelectionQueue('R', 50, new byte[6] {
+            symbolTable['R'] = new SelectionQueue('R', 50, new byte[6] {
                     2,
                     3,
                     1,
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['S'] = new SelectionQueue('S', 51, new byte[6] {
+            symbolTable['S'] = new SelectionQueue('S', 51, new byte[6] {
                     2,
                     1,
                     3,
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['T'] = new SelectionQueue('T', 52, new byte[6] {
+            symbolTable['T'] = new SelectionQueue('T', 52, new byte[6] {
                     2,
                     1,
                     3,
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['U'] = new SelectionQueue('U', 53, new byte[6] {
+            symbolTable['U'] = new SelectionQueue('U', 53, new byte[6] {
                     2,
                     1,
                     3,
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['V'] = new SelectionQueue('V', 54, new byte[6] {
+            symbolTable['V'] = new SelectionQueue('V', 54, new byte[6] {
                     3,
                     1,
                     1,
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     3
                 });
-            propStoreHeader['W'] = new SelectionQueue('W', 55, new byte[6] {
+            symbolTable['W'] = new SelectionQueue('W', 55, new byte[6] {
                     3,
                     1,
                     1,
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['X'] = new SelectionQueue('X', 56, new byte[6] {
+            symbolTable['X'] = new SelectionQueue('X', 56, new byte[6] {
                     3,
                     3,
                     1,
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['Y'] = new SelectionQueue('Y', 57, new byte[6] {
+            symbolTable['Y'] = new SelectionQueue('Y', 57, new byte[6] {
                     3,
                     1,
                     2,
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['Z'] = new SelectionQueue('Z', 58, new byte[6] {
+            symbolTable['Z'] = new SelectionQueue('Z', 58, new byte[6] {
                     3,
                     1,
                     2,
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['['] = new SelectionQueue('[', 59, new byte[6] {
+            symbolTable['['] = new SelectionQueue('[', 59, new byte[6] {
                     3,
                     3,
                     2,
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['\\'] = new SelectionQueue('\\', 60, new byte[6] {
+            symbolTable['\\'] = new SelectionQueue('\\', 60, new byte[6] {
                     3,
                     1,
                     4,
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader[']'] = new SelectionQueue(']', 61, new byte[6] {
+            symbolTable[']'] = new SelectionQueue(']', 61, new byte[6] {
                     2,
                     2,
                     1,
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['^'] = new SelectionQueue('^', 62, new byte[6] {
+            symbolTable['^'] = new SelectionQueue('^', 62, new byte[6] {
                     4,
                     3,
                     1,
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['_'] = new SelectionQueue('_', 63, new byte[6] {
+            symbolTable['_'] = new SelectionQueue('_', 63, new byte[6] {
                     1,
                     1,
                     1,
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     4
                 });
-            propStoreHeader['`'] = new SelectionQueue('`', 64, new byte[6] {
+            symbolTable['`'] = new SelectionQueue('`', 64, new byte[6] {
                     1,
                     1,
                     1,
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['a'] = new SelectionQueue('a', 65, new byte[6] {
+            symbolTable['a'] = new SelectionQueue('a', 65, new byte[6] {
                     1,
                     2,
                     1,
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     4
                 });
-            propStoreHeader['b'] = new SelectionQueue('b', 66, new byte[6] {
+            symbolTable['b'] = new SelectionQueue('b', 66, new byte[6] {
                     1,
                     2,
                     1,
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['c'] = new SelectionQueue('c', 67, new byte[6] {
+            symbolTable['c'] = new SelectionQueue('c', 67, new byte[6] {
                     1,
                     4,
                     1,
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     2
                 });
-            propStoreHeader['d'] = new SelectionQueue('d', 68, new byte[6] {
+            symbolTable['d'] = new SelectionQueue('d', 68, new byte[6] {
                     1,
                     4,
                     1,
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['e'] = new SelectionQueue('e', 69, new byte[6] {
+            symbolTable['e'] = new SelectionQueue('e', 69, new byte[6] {
                     1,
                     1,
                     2,
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     4
                 });
-            propStoreHeader['f'] = new SelectionQueue('f', 70, new byte[6] {
+            symbolTable['f'] = new SelectionQueue('f', 70, new byte[6] {
                     1,
                     1,
                     2,
@@ -623,7 +623,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['g'] = new SelectionQueue('g', 71, new byte[6] {
+            symbolTable['g'] = new SelectionQueue('g', 71, new byte[6] {
                     1,
                     2,
                     2,
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     4
                 });
-            propStoreHeader['h'] = new SelectionQueue('h', 72, new byte[6] {
+            symbolTable['h'] = new SelectionQueue('h', 72, new byte[6] {
                     1,
                     2,
                     2,
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['i'] = new SelectionQueue('i', 73, new byte[6] {
+            symbolTable['i'] = new SelectionQueue('i', 73, new byte[6] {
                     1,
                     4,
                     2,
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['j'] = new SelectionQueue('j', 74, new byte[6] {
+            symbolTable['j'] = new SelectionQueue('j', 74, new byte[6] {
                     1,
                     4,
                     2,
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['k'] = new SelectionQueue('k', 75, new byte[6] {
+            symbolTable['k'] = new SelectionQueue('k', 75, new byte[6] {
                     2,
                     4,
                     1,
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['l'] = new SelectionQueue('l', 76, new byte[6] {
+            symbolTable['l'] = new SelectionQueue('l', 76, new byte[6] {
                     2,
                     2,
                     1,
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     4
                 });
-            propStoreHeader['m'] = new SelectionQueue('m', 77, new byte[6] {
+            symbolTable['m'] = new SelectionQueue('m', 77, new byte[6] {
                     4,
                     1,
                     3,
@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['n'] = new SelectionQueue('n', 78, new byte[6] {
+            symbolTable['n'] = new SelectionQueue('n', 78, new byte[6] {
                     2,
                     4,
                     1,
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['o'] = new SelectionQueue('o', 79, new byte[6] {
+            symbolTable['o'] = new SelectionQueue('o', 79, new byte[6] {
                     1,
                     3,
                     4,
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['p'] = new SelectionQueue('p', 80, new byte[6] {
+            symbolTable['p'] = new SelectionQueue('p', 80, new byte[6] {
                     1,
                     1,
                     1,
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     2
                 });
-            propStoreHeader['q'] = new SelectionQueue('q', 81, new byte[6] {
+            symbolTable['q'] = new SelectionQueue('q', 81, new byte[6] {
                     1,
                     2,
                     1,
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     2
                 });
-            propStoreHeader['r'] = new SelectionQueue('r', 82, new byte[6] {
+            symbolTable['r'] = new SelectionQueue('r', 82, new byte[6] {
                     1,
                     2,
                     1,
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     1
                 });
-            propStoreHeader['s'] = new SelectionQueue('s', 83, new byte[6] {
+            symbolTable['s'] = new SelectionQueue('s', 83, new byte[6] {
                     1,
                     1,
                     4,
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['t'] = new SelectionQueue('t', 84, new byte[6] {
+            symbolTable['t'] = new SelectionQueue('t', 84, new byte[6] {
                     1,
                     2,
                     4,
@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['u'] = new SelectionQueue('u', 85, new byte[6] {
+            symbolTable['u'] = new SelectionQueue('u', 85, new byte[6] {
                     1,
                     2,
                     4,
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['v'] = new SelectionQueue('v', 86, new byte[6] {
+            symbolTable['v'] = new SelectionQueue('v', 86, new byte[6] {
                     4,
                     1,
                     1,
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['w'] = new SelectionQueue('w', 87, new byte[6] {
+            symbolTable['w'] = new SelectionQueue('w', 87, new byte[6] {
                     4,
                     2,
                     1,
@@ -759,7 +759,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     2
                 });
-            propStoreHeader['x'] = new SelectionQueue('x', 88, new byte[6] {
+            symbolTable['x'] = new SelectionQueue('x', 88, new byte[6] {
                     4,
                     2,
                     1,
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['y'] = new SelectionQueue('y', 89, new byte[6] {
+            symbolTable['y'] = new SelectionQueue('y', 89, new byte[6] {
                     2,
                     1,
                     2,
@@ -775,7 +775,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     1
                 });
-            propStoreHeader['z'] = new SelectionQueue('z', 90, new byte[6] {
+            symbolTable['z'] = new SelectionQueue('z', 90, new byte[6] {
                     2,
                     1,
                     4,
@@ -783,7 +783,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['{'] = new SelectionQueue('{', 91, new byte[6] {
+            symbolTable['{'] = new SelectionQueue('{', 91, new byte[6] {
                     4,
                     1,
                     2,
@@ -791,7 +791,7 @@ namespace Mivoza.Pdf.Graphics
                     2,
                     1
                 });
-            propStoreHeader['|'] = new SelectionQueue('|', 92, new byte[6] {
+            symbolTable['|'] = new SelectionQueue('|', 92, new byte[6] {
                     1,
                     1,
                     1,
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     3
                 });
-            propStoreHeader['}'] = new SelectionQueue('}', 93, new byte[6] {
+            symbolTable['}'] = new SelectionQueue('}', 93, new byte[6] {
                     1,
                     1,
                     1,
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     1
                 });
-            propStoreHeader['~'] = new SelectionQueue('~', 94, new byte[6] {
+            symbolTable['~'] = new SelectionQueue('~', 94, new byte[6] {
                     1,
                     3,
                     1,
@@ -815,7 +815,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     1
                 });
-            propStoreHeader['\u007f'] = new SelectionQueue('\u007f', 95, new byte[6] {
+            symbolTable['\u007f'] = new SelectionQueue('\u007f', 95, new byte[6] {
                     1,
                     1,
                     4,
@@ -825,7 +825,7 @@ namespace Mivoza.Pdf.Graphics
                 });
             // The function characters do not keep code order: 'ð' is value 102 and 'ñ' is 97, so
             // values cannot be derived from character codes past 95.
-            propStoreHeader['ð'] = new SelectionQueue('ð', 102, new byte[6] {
+            symbolTable['ð'] = new SelectionQueue('ð', 102, new byte[6] {
                     4,
                     1,
                     1,
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['ñ'] = new SelectionQueue('ñ', 97, new byte[6] {
+            symbolTable['ñ'] = new SelectionQueue('ñ', 97, new byte[6] {
                     4,
                     1,
                     1,
@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     3
                 });
-            propStoreHeader['ò'] = new SelectionQueue('ò', 96, new byte[6] {
+            symbolTable['ò'] = new SelectionQueue('ò', 96, new byte[6] {
                     1,
                     1,
                     4,
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['ó'] = new SelectionQueue('ó', 100, new byte[6] {
+            symbolTable['ó'] = new SelectionQueue('ó', 100, new byte[6] {
                     1,
                     1,
                     4,
@@ -857,7 +857,7 @@ namespace Mivoza.Pdf.Graphics
                     3,
                     1
                 });
-            propStoreHeader['ô'] = new SelectionQueue('ô', 98, new byte[6] {
+            symbolTable['ô'] = new SelectionQueue('ô', 98, new byte[6] {
                     4,
                     1,
                     1,
@@ -865,7 +865,7 @@ namespace Mivoza.Pdf.Graphics
                     1,
                     1
                 });
-            propStoreHeader['õ'] = new SelectionQueue('õ', 99, new byte[6] {
+            symbolTable['õ'] = new SelectionQueue('õ', 99, new byte[6] {
                     1,
                     1,
                     3,
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     1
                 });
-            propStoreHeader['ö'] = new SelectionQueue('ö', 101, new byte[6] {
+            symbolTable['ö'] = new SelectionQueue('ö', 101, new byte[6] {
                     3,
                     1,
                     1,
@@ -881,7 +881,7 @@ namespace Mivoza.Pdf.Graphics
                     4,
                     1
                 });
-            propStoreHeader['ý'] = new SelectionQueue('ý', 104, new byte[6] {
+            symbolTable['ý'] = new SelectionQueue('ý', 104, new byte[6] {
                     2,
                     1,
                     1,
@@ -891,7 +891,7 @@ namespace Mivoza.Pdf.Graphics
                 });
             // Stop has seven widths adding up to 13 modules and value -1, so it is never a
             // checksum result or a data value.
-            propStoreHeader['ÿ'] = new SelectionQueue('ÿ', -1, new byte[7] {
+            symbolTable['ÿ'] = new SelectionQueue('ÿ', -1, new byte[7] {
                     2,
                     3,
                     3,

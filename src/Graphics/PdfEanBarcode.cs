@@ -217,46 +217,46 @@ namespace Mivoza.Pdf.Graphics
 
             // Codes 0-9 and 16-25 are the two left-half pattern sets; their leading zero width
             // makes the first element a space, so drawing starts with a gap.
-            this.propStoreHeader[(char)0] = new SelectionQueue((char)0, 0, new byte[] { 0, 3, 2, 1, 1 });
-            this.propStoreHeader[(char)1] = new SelectionQueue((char)1, 1, new byte[] { 0, 2, 2, 2, 1 });
-            this.propStoreHeader[(char)2] = new SelectionQueue((char)2, 2, new byte[] { 0, 2, 1, 2, 2 });
-            this.propStoreHeader[(char)3] = new SelectionQueue((char)3, 3, new byte[] { 0, 1, 4, 1, 1 });
-            this.propStoreHeader[(char)4] = new SelectionQueue((char)4, 4, new byte[] { 0, 1, 1, 3, 2 });
-            this.propStoreHeader[(char)5] = new SelectionQueue((char)5, 5, new byte[] { 0, 1, 2, 3, 1 });
-            this.propStoreHeader[(char)6] = new SelectionQueue((char)6, 6, new byte[] { 0, 1, 1, 1, 4 });
-            this.propStoreHeader[(char)7] = new SelectionQueue((char)7, 7, new byte[] { 0, 1, 3, 1, 2 });
-            this.propStoreHeader[(char)8] = new SelectionQueue((char)8, 8, new byte[] { 0, 1, 2, 1, 3 });
-            this.propStoreHeader[(char)9] = new SelectionQueue((char)9, 9, new byte[] { 0, 3, 1, 1, 2 });
+            this.symbolTable[(char)0] = new SelectionQueue((char)0, 0, new byte[] { 0, 3, 2, 1, 1 });
+            this.symbolTable[(char)1] = new SelectionQueue((char)1, 1, new byte[] { 0, 2, 2, 2, 1 });
+            this.symbolTable[(char)2] = new SelectionQueue((char)2, 2, new byte[] { 0, 2, 1, 2, 2 });
+            this.symbolTable[(char)3] = new SelectionQueue((char)3, 3, new byte[] { 0, 1, 4, 1, 1 });
+            this.symbolTable[(char)4] = new SelectionQueue((char)4, 4, new byte[] { 0, 1, 1, 3, 2 });
+            this.symbolTable[(char)5] = new SelectionQueue((char)5, 5, new byte[] { 0, 1, 2, 3, 1 });
+            this.symbolTable[(char)6] = new SelectionQueue((char)6, 6, new byte[] { 0, 1, 1, 1, 4 });
+            this.symbolTable[(char)7] = new SelectionQueue((char)7, 7, new byte[] { 0, 1, 3, 1, 2 });
+            this.symbolTable[(char)8] = new SelectionQueue((char)8, 8, new byte[] { 0, 1, 2, 1, 3 });
+            this.symbolTable[(char)9] = new SelectionQueue((char)9, 9, new byte[] { 0, 3, 1, 1, 2 });
 
-            this.propStoreHeader[(char)16] = new SelectionQueue((char)16, 0, new byte[] { 0, 1, 1, 2, 3 });
-            this.propStoreHeader[(char)17] = new SelectionQueue((char)17, 1, new byte[] { 0, 1, 2, 2, 2 });
-            this.propStoreHeader[(char)18] = new SelectionQueue((char)18, 2, new byte[] { 0, 2, 2, 1, 2 });
-            this.propStoreHeader[(char)19] = new SelectionQueue((char)19, 3, new byte[] { 0, 1, 1, 4, 1 });
-            this.propStoreHeader[(char)20] = new SelectionQueue((char)20, 4, new byte[] { 0, 2, 3, 1, 1 });
-            this.propStoreHeader[(char)21] = new SelectionQueue((char)21, 5, new byte[] { 0, 1, 3, 2, 1 });
-            this.propStoreHeader[(char)22] = new SelectionQueue((char)22, 6, new byte[] { 0, 4, 1, 1, 1 });
-            this.propStoreHeader[(char)23] = new SelectionQueue((char)23, 7, new byte[] { 0, 2, 1, 3, 1 });
-            this.propStoreHeader[(char)24] = new SelectionQueue((char)24, 8, new byte[] { 0, 3, 1, 2, 1 });
-            this.propStoreHeader[(char)25] = new SelectionQueue((char)25, 9, new byte[] { 0, 2, 1, 1, 3 });
+            this.symbolTable[(char)16] = new SelectionQueue((char)16, 0, new byte[] { 0, 1, 1, 2, 3 });
+            this.symbolTable[(char)17] = new SelectionQueue((char)17, 1, new byte[] { 0, 1, 2, 2, 2 });
+            this.symbolTable[(char)18] = new SelectionQueue((char)18, 2, new byte[] { 0, 2, 2, 1, 2 });
+            this.symbolTable[(char)19] = new SelectionQueue((char)19, 3, new byte[] { 0, 1, 1, 4, 1 });
+            this.symbolTable[(char)20] = new SelectionQueue((char)20, 4, new byte[] { 0, 2, 3, 1, 1 });
+            this.symbolTable[(char)21] = new SelectionQueue((char)21, 5, new byte[] { 0, 1, 3, 2, 1 });
+            this.symbolTable[(char)22] = new SelectionQueue((char)22, 6, new byte[] { 0, 4, 1, 1, 1 });
+            this.symbolTable[(char)23] = new SelectionQueue((char)23, 7, new byte[] { 0, 2, 1, 3, 1 });
+            this.symbolTable[(char)24] = new SelectionQueue((char)24, 8, new byte[] { 0, 3, 1, 2, 1 });
+            this.symbolTable[(char)25] = new SelectionQueue((char)25, 9, new byte[] { 0, 2, 1, 1, 3 });
 
             // Codes 48-57 are the right-half patterns, keyed by the ASCII digit itself so
             // right-side data needs no conversion.
-            this.propStoreHeader[(char)48] = new SelectionQueue((char)48, 0, new byte[] { 3, 2, 1, 1 });
-            this.propStoreHeader[(char)49] = new SelectionQueue((char)49, 1, new byte[] { 2, 2, 2, 1 });
-            this.propStoreHeader[(char)50] = new SelectionQueue((char)50, 2, new byte[] { 2, 1, 2, 2 });
-            this.propStoreHeader[(char)51] = new SelectionQueue((char)51, 3, new byte[] { 1, 4, 1, 1 });
-            this.propStoreHeader[(char)52] = new SelectionQueue((char)52, 4, new byte[] { 1, 1, 3, 2 });
-            this.propStoreHeader[(char)53] = new SelectionQueue((char)53, 5, new byte[] { 1, 2, 3, 1 });
-            this.propStoreHeader[(char)54] = new SelectionQueue((char)54, 6, new byte[] { 1, 1, 1, 4 });
-            this.propStoreHeader[(char)55] = new SelectionQueue((char)55, 7, new byte[] { 1, 3, 1, 2 });
-            this.propStoreHeader[(char)56] = new SelectionQueue((char)56, 8, new byte[] { 1, 2, 1, 3 });
-            this.propStoreHeader[(char)57] = new SelectionQueue((char)57, 9, new byte[] { 3, 1, 1, 2 });
+            this.symbolTable[(char)48] = new SelectionQueue((char)48, 0, new byte[] { 3, 2, 1, 1 });
+            this.symbolTable[(char)49] = new SelectionQueue((char)49, 1, new byte[] { 2, 2, 2, 1 });
+            this.symbolTable[(char)50] = new SelectionQueue((char)50, 2, new byte[] { 2, 1, 2, 2 });
+            this.symbolTable[(char)51] = new SelectionQueue((char)51, 3, new byte[] { 1, 4, 1, 1 });
+            this.symbolTable[(char)52] = new SelectionQueue((char)52, 4, new byte[] { 1, 1, 3, 2 });
+            this.symbolTable[(char)53] = new SelectionQueue((char)53, 5, new byte[] { 1, 2, 3, 1 });
+            this.symbolTable[(char)54] = new SelectionQueue((char)54, 6, new byte[] { 1, 1, 1, 4 });
+            this.symbolTable[(char)55] = new SelectionQueue((char)55, 7, new byte[] { 1, 3, 1, 2 });
+            this.symbolTable[(char)56] = new SelectionQueue((char)56, 8, new byte[] { 1, 2, 1, 3 });
+            this.symbolTable[(char)57] = new SelectionQueue((char)57, 9, new byte[] { 3, 1, 1, 2 });
 
-            this.propStoreHeader[(char)240] = new SelectionQueue((char)240, 0, new byte[] { 1, 1, 2 });   // Supplement start
-            this.propStoreHeader[(char)241] = new SelectionQueue((char)241, 1, new byte[] { 0, 1, 1 });   // Supplement separator
-            this.propStoreHeader[(char)253] = new SelectionQueue((char)253, 0, new byte[] { 1, 1, 1 });   // Start for EAN13, EAN8, UPC-A, UPC-E
-            this.propStoreHeader[(char)254] = new SelectionQueue((char)254, 0, new byte[] { 0, 1, 1, 1, 1, 1 }); // Middle for EAN13, EAN8, UPC-A, UPC-E
-            this.propStoreHeader[(char)255] = new SelectionQueue((char)255, 0, new byte[] { 1, 1, 1 });   // Stop for EAN13, EAN8, UPC-A, UPC-E
+            this.symbolTable[(char)240] = new SelectionQueue((char)240, 0, new byte[] { 1, 1, 2 });   // Supplement start
+            this.symbolTable[(char)241] = new SelectionQueue((char)241, 1, new byte[] { 0, 1, 1 });   // Supplement separator
+            this.symbolTable[(char)253] = new SelectionQueue((char)253, 0, new byte[] { 1, 1, 1 });   // Start for EAN13, EAN8, UPC-A, UPC-E
+            this.symbolTable[(char)254] = new SelectionQueue((char)254, 0, new byte[] { 0, 1, 1, 1, 1, 1 }); // Middle for EAN13, EAN8, UPC-A, UPC-E
+            this.symbolTable[(char)255] = new SelectionQueue((char)255, 0, new byte[] { 1, 1, 1 });   // Stop for EAN13, EAN8, UPC-A, UPC-E
         }
 
 
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Graphics
 
                 for (int index = 0; index < symbols.Length; index++)
                 {
-                    SelectionQueue subelement = this.propStoreHeader[symbols[index]];
+                    SelectionQueue subelement = this.symbolTable[symbols[index]];
                     // Each pattern element is summed as one module width to get the supplement
                     // width.
                     supplementXOffset += subelement.ProcessQueue(1) * this.xDimension;
@@ -884,7 +884,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The actual 1D barcode symbols are actually drawn.  
 
-            SelectionQueue subelement = this.propStoreHeader[symbol];
+            SelectionQueue subelement = this.symbolTable[symbol];
 
             double original = left;
 

@@ -35,31 +35,31 @@ namespace Mivoza.Pdf.Graphics
             this.wideToNarrowRatio = 2;
 
             // Each digit has nine elements of width 1 (narrow) or 2 (wide), two of them wide.
-            this.propStoreHeader['0'] = new SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
+            this.symbolTable['0'] = new SelectionQueue('0', 0, new byte[] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
 
-            this.propStoreHeader['1'] = new SelectionQueue('1', 1, new byte[] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
+            this.symbolTable['1'] = new SelectionQueue('1', 1, new byte[] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
 
-            this.propStoreHeader['2'] = new SelectionQueue('2', 2, new byte[] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
+            this.symbolTable['2'] = new SelectionQueue('2', 2, new byte[] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
 
-            this.propStoreHeader['3'] = new SelectionQueue('3', 3, new byte[] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
+            this.symbolTable['3'] = new SelectionQueue('3', 3, new byte[] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
 
-            this.propStoreHeader['4'] = new SelectionQueue('4', 4, new byte[] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
+            this.symbolTable['4'] = new SelectionQueue('4', 4, new byte[] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
 
-            this.propStoreHeader['5'] = new SelectionQueue('5', 5, new byte[] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
+            this.symbolTable['5'] = new SelectionQueue('5', 5, new byte[] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
 
-            this.propStoreHeader['6'] = new SelectionQueue('6', 6, new byte[] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
+            this.symbolTable['6'] = new SelectionQueue('6', 6, new byte[] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
 
-            this.propStoreHeader['7'] = new SelectionQueue('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
+            this.symbolTable['7'] = new SelectionQueue('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
 
-            this.propStoreHeader['8'] = new SelectionQueue('8', 8, new byte[] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
+            this.symbolTable['8'] = new SelectionQueue('8', 8, new byte[] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
 
-            this.propStoreHeader['9'] = new SelectionQueue('9', 9, new byte[] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
+            this.symbolTable['9'] = new SelectionQueue('9', 9, new byte[] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
 
             // The start and stop patterns reuse the 254 and 255 codes, replacing what the base
             // sets for those keys.
-            this.propStoreHeader[(char)254] = new SelectionQueue((char)254, 0, new byte[] { 1, 1, 1 });
+            this.symbolTable[(char)254] = new SelectionQueue((char)254, 0, new byte[] { 1, 1, 1 });
 
-            this.propStoreHeader[(char)255] = new SelectionQueue((char)255, 0, new byte[] { 2, 1, 1 });
+            this.symbolTable[(char)255] = new SelectionQueue((char)255, 0, new byte[] { 2, 1, 1 });
         }
     }
 }

@@ -26,19 +26,19 @@ namespace Mivoza.Pdf.Graphics
 			// Patterns run into each other with no gap between symbols.
 			intercharacterGapSize = 0.0;
 
-			propStoreHeader['0'] = new SelectionQueue('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2});
-			propStoreHeader['1'] = new SelectionQueue('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1});
-			propStoreHeader['2'] = new SelectionQueue('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2});
-			propStoreHeader['3'] = new SelectionQueue('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1});
-			propStoreHeader['4'] = new SelectionQueue('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2});
-			propStoreHeader['5'] = new SelectionQueue('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1});
-			propStoreHeader['6'] = new SelectionQueue('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2});
-			propStoreHeader['7'] = new SelectionQueue('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1});
-			propStoreHeader['8'] = new SelectionQueue('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2});
-			propStoreHeader['9'] = new SelectionQueue('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1});
+			symbolTable['0'] = new SelectionQueue('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2});
+			symbolTable['1'] = new SelectionQueue('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1});
+			symbolTable['2'] = new SelectionQueue('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2});
+			symbolTable['3'] = new SelectionQueue('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1});
+			symbolTable['4'] = new SelectionQueue('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2});
+			symbolTable['5'] = new SelectionQueue('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1});
+			symbolTable['6'] = new SelectionQueue('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2});
+			symbolTable['7'] = new SelectionQueue('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1});
+			symbolTable['8'] = new SelectionQueue('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2});
+			symbolTable['9'] = new SelectionQueue('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1});
 
-			propStoreHeader[(char) 254] = new SelectionQueue(((char) 254), 0, new byte[] { 2, 1 });
-			propStoreHeader[(char) 255] = new SelectionQueue(((char) 255), 0, new byte[] { 1, 2, 1 });
+			symbolTable[(char) 254] = new SelectionQueue(((char) 254), 0, new byte[] { 2, 1 });
+			symbolTable[(char) 255] = new SelectionQueue(((char) 255), 0, new byte[] { 1, 2, 1 });
 		}
 
 		protected internal override char[] GetCheckSumSymbols()

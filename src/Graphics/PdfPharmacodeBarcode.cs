@@ -56,8 +56,8 @@ namespace Mivoza.Pdf.Graphics
 
 			// '0' means a wide bar and '1' a narrow bar; these are the only symbols
 			// GetDataToEncode produces.
-			propStoreHeader['0'] = new SelectionQueue('0', 0, new byte[] { 3 });
-			propStoreHeader['1'] = new SelectionQueue('1', 1, new byte[] { 1 });
+			symbolTable['0'] = new SelectionQueue('0', 0, new byte[] { 3 });
+			symbolTable['1'] = new SelectionQueue('1', 1, new byte[] { 1 });
 		}
 
 		/// <summary>
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="barWidth">Narrow bar width.</param>
 		internal override double HideTemplate(char symbol, double x, double y, double height, double barWidth)
 		{
-			SelectionQueue meta = propStoreHeader[symbol];
+			SelectionQueue meta = symbolTable[symbol];
 			double initialX = x;
 			x = left + x;
 

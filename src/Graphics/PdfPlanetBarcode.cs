@@ -38,18 +38,18 @@ namespace Mivoza.Pdf.Graphics
 
 			// Each digit is five bars, with 2 meaning tall and 1 meaning short. These patterns
 			// invert the POSTNET ones.
-			propStoreHeader['0'] = new ToolboxOptions('0', 0, new byte[] { 1, 1, 2, 2, 2 });
-			propStoreHeader['1'] = new ToolboxOptions('1', 1, new byte[] { 2, 2, 2, 1, 1 });
-			propStoreHeader['2'] = new ToolboxOptions('2', 2, new byte[] { 2, 2, 1, 2, 1 });
-			propStoreHeader['3'] = new ToolboxOptions('3', 3, new byte[] { 2, 2, 1, 1, 2 });
-			propStoreHeader['4'] = new ToolboxOptions('4', 4, new byte[] { 2, 1, 2, 2, 1 });
-			propStoreHeader['5'] = new ToolboxOptions('5', 5, new byte[] { 2, 1, 2, 1, 2 });
-			propStoreHeader['6'] = new ToolboxOptions('6', 6, new byte[] { 2, 1, 1, 2, 2 });
-			propStoreHeader['7'] = new ToolboxOptions('7', 7, new byte[] { 1, 2, 2, 2, 1 });
-			propStoreHeader['8'] = new ToolboxOptions('8', 8, new byte[] { 1, 2, 2, 1, 2 });
-			propStoreHeader['9'] = new ToolboxOptions('9', 9, new byte[] { 1, 2, 1, 2, 2 });
+			symbolTable['0'] = new ToolboxOptions('0', 0, new byte[] { 1, 1, 2, 2, 2 });
+			symbolTable['1'] = new ToolboxOptions('1', 1, new byte[] { 2, 2, 2, 1, 1 });
+			symbolTable['2'] = new ToolboxOptions('2', 2, new byte[] { 2, 2, 1, 2, 1 });
+			symbolTable['3'] = new ToolboxOptions('3', 3, new byte[] { 2, 2, 1, 1, 2 });
+			symbolTable['4'] = new ToolboxOptions('4', 4, new byte[] { 2, 1, 2, 2, 1 });
+			symbolTable['5'] = new ToolboxOptions('5', 5, new byte[] { 2, 1, 2, 1, 2 });
+			symbolTable['6'] = new ToolboxOptions('6', 6, new byte[] { 2, 1, 1, 2, 2 });
+			symbolTable['7'] = new ToolboxOptions('7', 7, new byte[] { 1, 2, 2, 2, 1 });
+			symbolTable['8'] = new ToolboxOptions('8', 8, new byte[] { 1, 2, 2, 1, 2 });
+			symbolTable['9'] = new ToolboxOptions('9', 9, new byte[] { 1, 2, 1, 2, 2 });
 
-			propStoreHeader['*'] = new ToolboxOptions('*', 0, new byte[] { 2 });
+			symbolTable['*'] = new ToolboxOptions('*', 0, new byte[] { 2 });
 		}
 
 		/// <summary>

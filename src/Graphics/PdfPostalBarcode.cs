@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
         internal override double HideTemplate(char symbol, double left, double top, double height, double barDimension)
         {
             // The actual 1D barcode symbols are actually drawn.  
-            SelectionQueue subelement = (SelectionQueue)this.propStoreHeader[symbol];
+            SelectionQueue subelement = (SelectionQueue)this.symbolTable[symbol];
 
             double original = left;
 

@@ -50,44 +50,44 @@ namespace Mivoza.Pdf.Graphics
 
 			// Each value packs a row in the high byte and a column in the low byte, so 'A' = 517 =
 			// 2*256+5 is row 2, column 5. This must stay consistent with checkSumTable.
-			propStoreHeader['0'] = new ToolboxOptions('0', 257, new byte[] { 0, 0, 2, 2 });
-			propStoreHeader['1'] = new ToolboxOptions('1', 258, new byte[] { 0, 6, 3, 2 });
-			propStoreHeader['2'] = new ToolboxOptions('2', 259, new byte[] { 0, 6, 2, 3 });
-			propStoreHeader['3'] = new ToolboxOptions('3', 260, new byte[] { 6, 0, 3, 2 });
-			propStoreHeader['4'] = new ToolboxOptions('4', 261, new byte[] { 6, 0, 2, 3 });
-			propStoreHeader['5'] = new ToolboxOptions('5', 256, new byte[] { 6, 6, 3, 3 });
-			propStoreHeader['6'] = new ToolboxOptions('6', 513, new byte[] { 0, 3, 6, 2 });
-			propStoreHeader['7'] = new ToolboxOptions('7', 514, new byte[] { 0, 2, 0, 2 });
-			propStoreHeader['8'] = new ToolboxOptions('8', 515, new byte[] { 0, 2, 6, 3 });
-			propStoreHeader['9'] = new ToolboxOptions('9', 516, new byte[] { 6, 3, 0, 2 });
-			propStoreHeader['A'] = new ToolboxOptions('A', 517, new byte[] { 6, 3, 6, 3 });
-			propStoreHeader['B'] = new ToolboxOptions('B', 512, new byte[] { 6, 2, 0, 3 });
-			propStoreHeader['C'] = new ToolboxOptions('C', 769, new byte[] { 0, 3, 2, 6 });
-			propStoreHeader['D'] = new ToolboxOptions('D', 770, new byte[] { 0, 2, 3, 6 });
-			propStoreHeader['E'] = new ToolboxOptions('E', 771, new byte[] { 0, 2, 2, 0 });
-			propStoreHeader['F'] = new ToolboxOptions('F', 772, new byte[] { 6, 3, 3, 6 });
-			propStoreHeader['G'] = new ToolboxOptions('G', 773, new byte[] { 6, 3, 2, 0 });
-			propStoreHeader['H'] = new ToolboxOptions('H', 768, new byte[] { 6, 2, 3, 0 });
-			propStoreHeader['I'] = new ToolboxOptions('I', 1025, new byte[] { 3, 0, 6, 2 });
-			propStoreHeader['J'] = new ToolboxOptions('J', 1026, new byte[] { 3, 6, 0, 2 });
-			propStoreHeader['K'] = new ToolboxOptions('K', 1027, new byte[] { 3, 6, 6, 3 });
-			propStoreHeader['L'] = new ToolboxOptions('L', 1028, new byte[] { 2, 0, 0, 2 });
-			propStoreHeader['M'] = new ToolboxOptions('M', 1029, new byte[] { 2, 0, 6, 3 });
-			propStoreHeader['N'] = new ToolboxOptions('N', 1024, new byte[] { 2, 6, 0, 3 });
-			propStoreHeader['O'] = new ToolboxOptions('O', 1281, new byte[] { 3, 0, 2, 6 });
-			propStoreHeader['P'] = new ToolboxOptions('P', 1282, new byte[] { 3, 6, 3, 6 });
-			propStoreHeader['Q'] = new ToolboxOptions('Q', 1283, new byte[] { 3, 6, 2, 0 });
-			propStoreHeader['R'] = new ToolboxOptions('R', 1284, new byte[] { 2, 0, 3, 6 });
-			propStoreHeader['S'] = new ToolboxOptions('S', 1285, new byte[] { 2, 0, 2, 0 });
-			propStoreHeader['T'] = new ToolboxOptions('T', 1280, new byte[] { 2, 6, 3, 0 });
-			propStoreHeader['U'] = new ToolboxOptions('U', 1, new byte[] { 3, 3, 6, 6 });
-			propStoreHeader['V'] = new ToolboxOptions('V', 2, new byte[] { 3, 2, 0, 6 });
-			propStoreHeader['W'] = new ToolboxOptions('W', 3, new byte[] { 3, 2, 6, 0 });
-			propStoreHeader['X'] = new ToolboxOptions('X', 4, new byte[] { 2, 3, 0, 6 });
-			propStoreHeader['Y'] = new ToolboxOptions('Y', 5, new byte[] { 2, 3, 6, 0 });
-			propStoreHeader['Z'] = new ToolboxOptions('Z', 0, new byte[] { 2, 2, 0, 0 });
-			propStoreHeader['('] = new ToolboxOptions('(', 0, new byte[] { 3 });
-			propStoreHeader[')'] = new ToolboxOptions(')', 0, new byte[] { 2 });
+			symbolTable['0'] = new ToolboxOptions('0', 257, new byte[] { 0, 0, 2, 2 });
+			symbolTable['1'] = new ToolboxOptions('1', 258, new byte[] { 0, 6, 3, 2 });
+			symbolTable['2'] = new ToolboxOptions('2', 259, new byte[] { 0, 6, 2, 3 });
+			symbolTable['3'] = new ToolboxOptions('3', 260, new byte[] { 6, 0, 3, 2 });
+			symbolTable['4'] = new ToolboxOptions('4', 261, new byte[] { 6, 0, 2, 3 });
+			symbolTable['5'] = new ToolboxOptions('5', 256, new byte[] { 6, 6, 3, 3 });
+			symbolTable['6'] = new ToolboxOptions('6', 513, new byte[] { 0, 3, 6, 2 });
+			symbolTable['7'] = new ToolboxOptions('7', 514, new byte[] { 0, 2, 0, 2 });
+			symbolTable['8'] = new ToolboxOptions('8', 515, new byte[] { 0, 2, 6, 3 });
+			symbolTable['9'] = new ToolboxOptions('9', 516, new byte[] { 6, 3, 0, 2 });
+			symbolTable['A'] = new ToolboxOptions('A', 517, new byte[] { 6, 3, 6, 3 });
+			symbolTable['B'] = new ToolboxOptions('B', 512, new byte[] { 6, 2, 0, 3 });
+			symbolTable['C'] = new ToolboxOptions('C', 769, new byte[] { 0, 3, 2, 6 });
+			symbolTable['D'] = new ToolboxOptions('D', 770, new byte[] { 0, 2, 3, 6 });
+			symbolTable['E'] = new ToolboxOptions('E', 771, new byte[] { 0, 2, 2, 0 });
+			symbolTable['F'] = new ToolboxOptions('F', 772, new byte[] { 6, 3, 3, 6 });
+			symbolTable['G'] = new ToolboxOptions('G', 773, new byte[] { 6, 3, 2, 0 });
+			symbolTable['H'] = new ToolboxOptions('H', 768, new byte[] { 6, 2, 3, 0 });
+			symbolTable['I'] = new ToolboxOptions('I', 1025, new byte[] { 3, 0, 6, 2 });
+			symbolTable['J'] = new ToolboxOptions('J', 1026, new byte[] { 3, 6, 0, 2 });
+			symbolTable['K'] = new ToolboxOptions('K', 1027, new byte[] { 3, 6, 6, 3 });
+			symbolTable['L'] = new ToolboxOptions('L', 1028, new byte[] { 2, 0, 0, 2 });
+			symbolTable['M'] = new ToolboxOptions('M', 1029, new byte[] { 2, 0, 6, 3 });
+			symbolTable['N'] = new ToolboxOptions('N', 1024, new byte[] { 2, 6, 0, 3 });
+			symbolTable['O'] = new ToolboxOptions('O', 1281, new byte[] { 3, 0, 2, 6 });
+			symbolTable['P'] = new ToolboxOptions('P', 1282, new byte[] { 3, 6, 3, 6 });
+			symbolTable['Q'] = new ToolboxOptions('Q', 1283, new byte[] { 3, 6, 2, 0 });
+			symbolTable['R'] = new ToolboxOptions('R', 1284, new byte[] { 2, 0, 3, 6 });
+			symbolTable['S'] = new ToolboxOptions('S', 1285, new byte[] { 2, 0, 2, 0 });
+			symbolTable['T'] = new ToolboxOptions('T', 1280, new byte[] { 2, 6, 3, 0 });
+			symbolTable['U'] = new ToolboxOptions('U', 1, new byte[] { 3, 3, 6, 6 });
+			symbolTable['V'] = new ToolboxOptions('V', 2, new byte[] { 3, 2, 0, 6 });
+			symbolTable['W'] = new ToolboxOptions('W', 3, new byte[] { 3, 2, 6, 0 });
+			symbolTable['X'] = new ToolboxOptions('X', 4, new byte[] { 2, 3, 0, 6 });
+			symbolTable['Y'] = new ToolboxOptions('Y', 5, new byte[] { 2, 3, 6, 0 });
+			symbolTable['Z'] = new ToolboxOptions('Z', 0, new byte[] { 2, 2, 0, 0 });
+			symbolTable['('] = new ToolboxOptions('(', 0, new byte[] { 3 });
+			symbolTable[')'] = new ToolboxOptions(')', 0, new byte[] { 2 });
 		}
 
 		/// <summary>
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
 
 				for (int i = 0; i < data.Length; i++)
 				{
-					ToolboxOptions current = (ToolboxOptions) propStoreHeader[data[i]];
+					ToolboxOptions current = (ToolboxOptions) symbolTable[data[i]];
 
 					// The row and column parts of the value are summed separately.
 					weightClass = weightClass + (current.SaveIcon >> 8);

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
             parityPatterns[3] = new byte[] { 16, 16, 0, 0, 0, 16 }; parityPatterns[8] = new byte[] { 16, 0, 16, 0, 0, 16 }; parityPatterns[13] = new byte[] { 0, 0, 16, 16, 16, 0 }; parityPatterns[18] = new byte[] { 0, 16, 0, 16, 16, 0 };
             parityPatterns[4] = new byte[] { 16, 0, 16, 16, 0, 0 }; parityPatterns[9] = new byte[] { 16, 0, 0, 16, 0, 16 }; parityPatterns[14] = new byte[] { 0, 16, 0, 0, 16, 16 }; parityPatterns[19] = new byte[] { 0, 16, 16, 0, 16, 0 };
 
-            propStoreHeader['\u00FF'] = new Mivoza.Pdf.NetStandard.SelectionQueue('\u00FF', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
+            symbolTable['\u00FF'] = new Mivoza.Pdf.NetStandard.SelectionQueue('\u00FF', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
         }
 
         /// <summary>

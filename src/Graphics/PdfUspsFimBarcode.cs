@@ -45,13 +45,13 @@ namespace Mivoza.Pdf.Graphics
 
             barcodeTextPosition = PdfBarcodeTextPosition.None;
 
-            propStoreHeader['A'] = new Mivoza.Pdf.NetStandard.SelectionQueue('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
+            symbolTable['A'] = new Mivoza.Pdf.NetStandard.SelectionQueue('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
 
-            propStoreHeader['B'] = new Mivoza.Pdf.NetStandard.SelectionQueue('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
+            symbolTable['B'] = new Mivoza.Pdf.NetStandard.SelectionQueue('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
 
-            propStoreHeader['C'] = new Mivoza.Pdf.NetStandard.SelectionQueue('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+            symbolTable['C'] = new Mivoza.Pdf.NetStandard.SelectionQueue('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
 
-            propStoreHeader['D'] = new Mivoza.Pdf.NetStandard.SelectionQueue('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
+            symbolTable['D'] = new Mivoza.Pdf.NetStandard.SelectionQueue('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
         }
     }
 }

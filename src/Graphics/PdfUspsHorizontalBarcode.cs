@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Graphics
 
             intercharacterGapSize = 0;
 
-            propStoreHeader['1'] = new Mivoza.Pdf.NetStandard.SelectionQueue('1', 1, new byte[] { 1, 1 });
+            symbolTable['1'] = new Mivoza.Pdf.NetStandard.SelectionQueue('1', 1, new byte[] { 1, 1 });
 
-            propStoreHeader['E'] = new Mivoza.Pdf.NetStandard.SelectionQueue('E', 1, new byte[] { 1 });
+            symbolTable['E'] = new Mivoza.Pdf.NetStandard.SelectionQueue('E', 1, new byte[] { 1 });
         }
 
         /// <summary>

@@ -593,7 +593,7 @@ internal PdfScreenAnnotation ConnectDirectory
 {
   set
   {
-    CosAction[PdfNames.AN] = value.DeleteActivity;
+    CosAction[PdfNames.AN] = value.AnnotationDictionary;
   }
 }
 internal int ResolveProcess

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal PdfScreenAnnotation PrintBitmap
 		{
 			// Value must not be null; a null assignment throws when DeleteActivity is read.
-			set { CosAction[PdfNames.AN] = value.DeleteActivity; }
+			set { CosAction[PdfNames.AN] = value.AnnotationDictionary; }
 		}
 
 		internal int ReduceContext
