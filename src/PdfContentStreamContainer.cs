@@ -236,7 +236,7 @@ namespace Mivoza.Pdf
 			string xObjectName = "";
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
-				if (pair.Value == font.FindProject)
+				if (pair.Value == font.FontCosDictionary)
 				{
 					xObjectName = pair.Key.Value;
 					break;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf
 					index++;
 					xObjectName = String.Format("/F{0}", index);
 				}
-				xObject[xObjectName] = font.FindProject;
+				xObject[xObjectName] = font.FontCosDictionary;
 
 			}
 			return xObjectName;

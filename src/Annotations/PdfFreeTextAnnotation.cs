@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary fontDict = VectorToken.ProcessQueue(this.AnnotationDictionary, fontResName);
 				if (fontDict != null)
 				{
-					this.textFont = PdfFont.EnableQueue(fontDict);
+					this.textFont = PdfFont.CreateFont(fontDict);
 					if (this.textFont != null)
 					{
 						this.textFont.Size = size;
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				PdfCosDictionary fontDict = new PdfCosDictionary();
-				fontDict[font.ChangeReference] = font.FindProject;
+				fontDict[font.BaseFontNameWithoutSubset] = font.FontCosDictionary;
 				drDict[PdfNames.Font] = fontDict;
 			}
 		}
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Numbers are written in the invariant culture with trailing zeros dropped. For
 				// example 12.0 becomes "12", so the string parses the same way in any locale.
-				fontContent = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ChangeReference, font.Size);
+				fontContent = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.BaseFontNameWithoutSubset, font.Size);
 			}
 
 			string colorContent = "";
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfCosDictionary fontDict = new PdfCosDictionary();
 			drDict[PdfNames.Font] = fontDict;
-			fontDict[this.Font.ChangeReference] = this.Font.FindProject;
+			fontDict[this.Font.BaseFontNameWithoutSubset] = this.Font.FontCosDictionary;
 
 			// DA is rewritten from the current font and text colour, so it always matches what is
 			// drawn.
@@ -557,17 +557,17 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					if (unicodeText || ttFont.RemoveDisk.ContainsAllChars(usageText) == false)
+					if (unicodeText || ttFont.FontEncoding.ContainsAllChars(usageText) == false)
 					{
 						font = ttFont.ShowContext();
 					}
 
-					font.DisableQueue(usageText);
+					font.RegisterUsedGlyphs(usageText);
 				}
 			}
 			else
 			{
-				font.DisableQueue(usageText);
+				font.RegisterUsedGlyphs(usageText);
 			}
 
 			PdfCosDictionary resourceFontsDict = resDict[PdfNames.Font] as PdfCosDictionary;
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Annotations
 				resourceFontsDict = new PdfCosDictionary();
 				resDict[PdfNames.Font] = resourceFontsDict;
 			}
-			resourceFontsDict[font.ChangeReference] = font.FindProject;
+			resourceFontsDict[font.BaseFontNameWithoutSubset] = font.FontCosDictionary;
 
 			double y = 0;
 			List<string> lines = null;
@@ -616,7 +616,7 @@ namespace Mivoza.Pdf.Annotations
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 				// Line breaks left by the layout are trimmed, so they are not written into the
 				// string shown with Tj.
-				byte[] lineBuffer = font.EditAddin(lines[num].TrimEnd('\r', '\n'), false);
+				byte[] lineBuffer = font.EncodeStringOperand(lines[num].TrimEnd('\r', '\n'), false);
 				appearance.Graphics.CurrentStream.InternalStream.Write(lineBuffer, 0, lineBuffer.Length);
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
 				px = xoff;

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
             PdfStandardFont currentBaseUrl = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
             // The text form is sized to the measured label, so its center is used as the anchor
             // point for the text.
-            PdfFormXObject queryURL = new PdfFormXObject(currentBaseUrl.ShowAddin(name), currentBaseUrl.Size);
+            PdfFormXObject queryURL = new PdfFormXObject(currentBaseUrl.GetTextWidth(name), currentBaseUrl.Size);
 
             PdfStringAppearanceOptions classNames = new PdfStringAppearanceOptions();
             classNames.Font = currentBaseUrl;

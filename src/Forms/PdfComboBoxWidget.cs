@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Forms
 				// This replaces the whole /DR /Font dictionary, so any font entries set earlier
 				// for this widget are dropped.
 				drDict[PdfNames.Font] = fontDict;
-				fontDict[Font.ChangeReference] = Font.FindProject;
+				fontDict[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
 
 				string da = UncheckConfig(Font, TextColor);
 				AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Forms
 					resDict[PdfNames.Font] = fontDict2;
 				}
 
-				fontDict2[Font.ChangeReference] = Font.FindProject;
+				fontDict2[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
 
 				// Add procedure set.
 				PdfCosArray procSetArray = new PdfCosArray();
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Forms
 
 				// Centres the text line vertically. If the font is taller than the box, 1 is used.
 				// Example: height 20 and font 10 gives 5.
-				double txy = (height - Font.InsertContext) / 2;
+				double txy = (height - Font.ScaledAscent) / 2;
 				if (txy < 0)
 				{
 					txy = 1;
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Forms
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
 				// Text is encoded by the font before being written as a Tj operand.
-				byte[] selectedItemText = Font.EditAddin(ChangeToolbox.SelectedItem.Name, false);
+				byte[] selectedItemText = Font.EncodeStringOperand(ChangeToolbox.SelectedItem.Name, false);
 				appearance.Graphics.CurrentStream.InternalStream.Write(selectedItemText, 0, selectedItemText.Length);
 
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");

@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// Turns off subsetting, since form text typed later may use glyphs that are
 					// not yet known.
-					ttFont.BuildProject = false;
+					ttFont.SubsetFont = false;
 				}
 
 				// Rebuilds /DA from the new font while keeping the colour parsed from the current
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary df = VectorToken.ProcessQueue(AnnotationDictionary, value);
 				if (df != null)
 				{
-					font = PdfFont.EnableQueue(df);
+					font = PdfFont.CreateFont(df);
 					if (font != null)
 					{
 						// A size that failed to parse stays 0.
@@ -769,7 +769,7 @@ namespace Mivoza.Pdf.Forms
             {
 				// Produces text such as "/F1 12 Tf ". The format keeps at most six decimals and
 				// trims trailing zeros.
-				daFont = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ChangeReference, font.Size);
+				daFont = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.BaseFontNameWithoutSubset, font.Size);
             }
 
 			string daColor = "";
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf.Forms
 				// Replaces the whole /Font resource dictionary in /DR with one that holds only
 				// this font.
 				PdfCosDictionary withoutAAPattern = new PdfCosDictionary();
-				withoutAAPattern[font.ChangeReference] = font.FindProject;
+				withoutAAPattern[font.BaseFontNameWithoutSubset] = font.FontCosDictionary;
 				dr[PdfNames.Font] = withoutAAPattern;
 			}
 		}

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Forms
 			drDictionary[PdfNames.Font] = formFontDictionary;
 			// The same font entry is placed in the form DR and in the stream resources, so the DA
 			// string and the content stream resolve the same name.
-			formFontDictionary[Font.ChangeReference] = Font.FindProject;
+			formFontDictionary[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
 
 			string daStr = UncheckConfig(Font, TextColor);
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Forms
 				resourceDictionary[PdfNames.Font] = fontDictionary;
 			}
 
-			fontDictionary[Font.ChangeReference] = Font.FindProject;
+			fontDictionary[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
 
 			PdfCosArray procsetArray = new PdfCosArray();
 			procsetArray.Add(PdfNames.PDF);
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Forms
 				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, tmpYOffs, tmpXOffs);
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
-				byte[] txtBuf = Font.EditAddin(ExtractEditor.Items[i].Name, false);
+				byte[] txtBuf = Font.EncodeStringOperand(ExtractEditor.Items[i].Name, false);
 				appearance.Graphics.CurrentStream.InternalStream.Write(txtBuf, 0, txtBuf.Length);
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
 				tmpYOffs = 0;

@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Forms
 
 			PdfFont font = appearanceFont != null ? appearanceFont : Font;
 
-			font.DisableQueue(caption);
+			font.RegisterUsedGlyphs(caption);
 
 			PdfCosDictionary resources = buttonAppearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Forms
 				resources[PdfNames.Font] = fonts;
 			}
 
-			fonts[font.ChangeReference] = font.FindProject;
+			fonts[font.BaseFontNameWithoutSubset] = font.FontCosDictionary;
 
 			PdfCosArray procSet = new PdfCosArray();
 			procSet.Add(PdfNames.PDF);
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The caption is centred vertically. If the font is taller than the field, the result
 			// would be negative, so it is clamped to 1.
-			double textY = (height - this.Font.InsertContext) / 2;
+			double textY = (height - this.Font.ScaledAscent) / 2;
 
 			if (textY < 0)
 			{
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// This value is used only when Align matches none of the cases below.
-			double textX = (width - (edgeWidths[0] + 2) - (edgeWidths[1] + 2) - Font.ShowAddin(caption)) / 2;
+			double textX = (width - (edgeWidths[0] + 2) - (edgeWidths[1] + 2) - Font.GetTextWidth(caption)) / 2;
 
 			switch (Align)
 			{
@@ -565,11 +565,11 @@ namespace Mivoza.Pdf.Forms
 					break;
 
 				case PdfStringHorizontalAlign.Center:
-					textX = (width - Font.ShowAddin(caption)) / 2;
+					textX = (width - Font.GetTextWidth(caption)) / 2;
 					break;
 
 				case PdfStringHorizontalAlign.Right:
-					textX = width - (edgeWidths[2] + 2) - Font.ShowAddin(caption);
+					textX = width - (edgeWidths[2] + 2) - Font.GetTextWidth(caption);
 					break;
 			}
 
@@ -586,15 +586,15 @@ namespace Mivoza.Pdf.Forms
 						case PdfPushButtonIconLayout.IconTop:
 							// The icon and one line of text are centred together as a stack. The
 							// baseline is placed just above the icon, with a 1-point gap.
-							var topIconY = (height - Font.InsertContext - iconSize.Height) / 2;
+							var topIconY = (height - Font.ScaledAscent - iconSize.Height) / 2;
 							buttonAppearance.Graphics.DrawFormXObject(icon, (buttonAppearance.Width - iconSize.Width) / 2, topIconY, iconSize.Width, iconSize.Height);
-							textY = topIconY + iconSize.Height + this.Font.InsertContext + 1;
+							textY = topIconY + iconSize.Height + this.Font.ScaledAscent + 1;
 							break;
 
 						case PdfPushButtonIconLayout.IconBottom:
-							var bottomIconY = (height - Font.InsertContext - iconSize.Height) / 2 + Font.InsertContext + 1;
+							var bottomIconY = (height - Font.ScaledAscent - iconSize.Height) / 2 + Font.ScaledAscent + 1;
 							buttonAppearance.Graphics.DrawFormXObject(icon, (buttonAppearance.Width - iconSize.Width) / 2, bottomIconY, iconSize.Width, iconSize.Height);
-							textY = bottomIconY - Font.InsertContext;
+							textY = bottomIconY - Font.ScaledAscent;
 							break;
 
 						case PdfPushButtonIconLayout.IconLeft:
@@ -630,19 +630,19 @@ namespace Mivoza.Pdf.Forms
 							{
 								case PdfStringHorizontalAlign.Left:
 								case PdfStringHorizontalAlign.Justified:
-									buttonAppearance.Graphics.DrawFormXObject(icon, textX + Font.ShowAddin(caption) + 1, rightIconY, iconSize.Width, iconSize.Height);
+									buttonAppearance.Graphics.DrawFormXObject(icon, textX + Font.GetTextWidth(caption) + 1, rightIconY, iconSize.Width, iconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Center:
 									// The text moves left to make room for the icon after it. The
 									// icon is then drawn 1 point past the end of the text.
 									textX -= iconSize.Width / 2;
-									buttonAppearance.Graphics.DrawFormXObject(icon, textX + Font.ShowAddin(caption) + 1, rightIconY, iconSize.Width, iconSize.Height);
+									buttonAppearance.Graphics.DrawFormXObject(icon, textX + Font.GetTextWidth(caption) + 1, rightIconY, iconSize.Width, iconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Right:
 									textX -= iconSize.Width;
-									buttonAppearance.Graphics.DrawFormXObject(icon, textX + Font.ShowAddin(caption) + 1, rightIconY, iconSize.Width, iconSize.Height);
+									buttonAppearance.Graphics.DrawFormXObject(icon, textX + Font.GetTextWidth(caption) + 1, rightIconY, iconSize.Width, iconSize.Height);
 									break;
 							}
 
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Forms
 
 				FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
-				byte[] encodedCaption = font.EditAddin(caption, false);
+				byte[] encodedCaption = font.EncodeStringOperand(caption, false);
 				buttonAppearance.Graphics.CurrentStream.InternalStream.Write(encodedCaption, 0, encodedCaption.Length);
 
 				FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, " Tj\n");

@@ -89,10 +89,10 @@ namespace Mivoza.Pdf.Forms
 				line4 = string.Format(CultureInfo.InvariantCulture, "{0}", QueueOptions.ReduceTemplate(modDate.Value));
 			}
 
-			double width1 = font.ShowAddin(line1);
-			double width2 = font.ShowAddin(line2);
-			double width3 = font.ShowAddin(line3);
-			double width4 = font.ShowAddin(line4);
+			double width1 = font.GetTextWidth(line1);
+			double width2 = font.GetTextWidth(line2);
+			double width3 = font.GetTextWidth(line3);
+			double width4 = font.GetTextWidth(line4);
 
 			// The box is the widest line plus one unit of margin on each side.
 			double width = Math.Max(Math.Max(Math.Max(width1, width2), width3), width4) + 2;

@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Forms
             }
             PdfCosDictionary font_ = new PdfCosDictionary();
             DR_[PdfNames.Font] = font_;
-            font_[Font.ChangeReference] = Font.FindProject;
+            font_[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
             string cosstr_ = this.UncheckConfig(Font, TextColor);
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(cosstr_);
             string txt_ = ProcessBitmap.Text ?? "";
@@ -149,17 +149,17 @@ namespace Mivoza.Pdf.Forms
                             break;
                         }
                     }
-                    if (chnFlag_ || (!trueType_.RemoveDisk.ContainsAllChars(txt_)))
+                    if (chnFlag_ || (!trueType_.FontEncoding.ContainsAllChars(txt_)))
                     {
                         fontTemp_ = trueType_.ShowContext();
-                        fontTemp_.DisableQueue(txt_);
+                        fontTemp_.RegisterUsedGlyphs(txt_);
                     }
                 }
 
             }
             else
             {
-                fontTemp_.DisableQueue(txt_);
+                fontTemp_.RegisterUsedGlyphs(txt_);
             }
             PdfCosDictionary resources_ = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources_ == null)
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Forms
                 resFont_ = new PdfCosDictionary();
                 resources_[PdfNames.Font] = resFont_;
             }
-            resFont_[fontTemp_.ChangeReference] = fontTemp_.FindProject;
+            resFont_[fontTemp_.BaseFontNameWithoutSubset] = fontTemp_.FontCosDictionary;
             PdfCosArray procSet_ = new PdfCosArray();
             procSet_.Add(PdfNames.PDF);
             procSet_.Add(PdfNames.Text);
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Forms
                 fontTemp_.Size = 10.0;
                 if ((!ProcessBitmap.Multiline) && (txt_ != ""))
                 {
-                    double textlength_ = fontTemp_.ShowAddin(txt_);
+                    double textlength_ = fontTemp_.GetTextWidth(txt_);
                     // Scales to fit width minus 4; e.g. text 150 wide at size 10 in a 100-wide box
                     // gives 10*96/150 = 6.4.
                     double fitSize_ = (width - 4.0) / textlength_;// 宽度自适应
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Forms
                 if (!isXFA_)
                     textheight_ = height - 2.0 - fontTemp_.Size * lineSpaceFactor_;
                 else
-                    textheight_ = height - 1.0 - fontTemp_.InsertContext;
+                    textheight_ = height - 1.0 - fontTemp_.ScaledAscent;
             }
             else
             {
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Forms
                 // Single-line text is centred vertically, then raised so the descent stays inside
                 // the box; when ascent plus descent exceed the height, the baseline is placed in
                 // proportion.
-                textheight_ = (height - fontTemp_.InsertContext) / 2.0;
+                textheight_ = (height - fontTemp_.ScaledAscent) / 2.0;
 
                 double lastHeight = 0;
                 if (fontTemp_.Metrics != null && (lastHeight = -fontTemp_.Size * fontTemp_.Metrics.Descent / 1000.0) > textheight_)
@@ -275,17 +275,17 @@ namespace Mivoza.Pdf.Forms
                             currentPw = Math.Max(swap2[0] * 2.0, 2.0);
                             break;
                         case PdfStringHorizontalAlign.Center:
-                            currentPw = (width - fontTemp_.ShowAddin(textlist_[i])) / 2.0;
+                            currentPw = (width - fontTemp_.GetTextWidth(textlist_[i])) / 2.0;
                             break;
                         case PdfStringHorizontalAlign.Right:
-                            currentPw = width - (swap2[2] + 2.0) - fontTemp_.ShowAddin(textlist_[i]);
+                            currentPw = width - (swap2[2] + 2.0) - fontTemp_.GetTextWidth(textlist_[i]);
                             break;
                     }
                     // Td moves relative to the previous line start, so the x offset is the
                     // difference from prevPw; later lines step down 1.2 times the font size.
                     FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { currentPw - prevPw, offsetY_ });
                     FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
-                    byte[] dataBuf_ = fontTemp_.EditAddin(textlist_[i].TrimEnd(new char[] { '\r', '\n' }), false);
+                    byte[] dataBuf_ = fontTemp_.EncodeStringOperand(textlist_[i].TrimEnd(new char[] { '\r', '\n' }), false);
                     appearance.Graphics.CurrentStream.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);
                     FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
                     prevPw = currentPw;
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Forms
                 for (int i = 0; i < txt_.Length; i++)
                 {
                     string char_ = ProcessBitmap.Text.Substring(i, 1);
-                    double textlenth_ = fontTemp_.ShowAddin(char_);
+                    double textlenth_ = fontTemp_.GetTextWidth(char_);
 
                     // Each glyph is centred in its cell; since Td is relative, only the difference
                     // from the previous x is emitted.
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Forms
 
                     FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { offx_, offsetY_ });
                     FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
-                    byte[] dataBuf_ = fontTemp_.EditAddin(txt_.Substring(i, 1), false);
+                    byte[] dataBuf_ = fontTemp_.EncodeStringOperand(txt_.Substring(i, 1), false);
                     appearance.Graphics.CurrentStream.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);
                     FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
                     currentPw = x_;

@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Graphics
 			if (barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
 				// Font must be non-null when a text position is set, otherwise this call throws.
-				barcodeTextTextWidth = font.ShowAddin(barcodeText);
+				barcodeTextTextWidth = font.GetTextWidth(barcodeText);
 				barcodeTextTextHeight = font.Size;
 			}
 

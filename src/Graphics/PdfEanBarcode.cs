@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (firstDigit.Length > 0)
                 {
-                    actualWidth += this.font.ShowAddin(firstDigit);
+                    actualWidth += this.font.GetTextWidth(firstDigit);
                 }
 
                 // Space on the right is reserved for a separate check digit, or otherwise a second
@@ -294,11 +294,11 @@ namespace Mivoza.Pdf.Graphics
                 if (this.separateCheckDigit)
                 {
                     char[] checkDigits = this.GetCheckSumSymbols();
-                    actualWidth += this.font.ShowAddin(new string(checkDigits));
+                    actualWidth += this.font.GetTextWidth(new string(checkDigits));
                 }
                 else if (firstDigit.Length > 0)
                 {
-                    actualWidth += this.font.ShowAddin(firstDigit);
+                    actualWidth += this.font.GetTextWidth(firstDigit);
                 }
             }
 
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Graphics
             double textHeight = 0;
 
             string barcodeText = this.GetBarcodeText();
-            currentCheckWidth = this.font.ShowAddin(barcodeText);
+            currentCheckWidth = this.font.GetTextWidth(barcodeText);
             textHeight = this.font.Size;
 
             // Non-embedded text positions use the generic renderer, and only the supplement is
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.Graphics
             // bottom margins.
             currentPosition -= (this.ConnectPane + this.UpdateTextFile) * barDimension;
 
-            double currentFirstDigit = this.font.ShowAddin(this.GetFirstDigit());
+            double currentFirstDigit = this.font.GetTextWidth(this.GetFirstDigit());
 
             double checkDigitWidth = 0;
 
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Graphics
             if (this.separateCheckDigit)
             {
                 checkSum = this.GetCheckSumSymbols();
-                checkDigitWidth = this.font.ShowAddin(new string(checkSum));
+                checkDigitWidth = this.font.GetTextWidth(new string(checkSum));
             }
 
             // The bars start after the leading digit's text width and the left margin.
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Graphics
                 // The display group skips the leading digit when one is drawn separately.
                 string g1Text = barcodeText.Substring(firstDigitSize, this.groupDisplayCount);
 
-                currentCheckWidth = this.font.ShowAddin(g1Text);
+                currentCheckWidth = this.font.GetTextWidth(g1Text);
 
                 this.dataDisposed.DeployIcon(
                     g1Text,
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Graphics
                     g2Text = g2Text.Substring(0, g2Text.Length - 1);
                 }
 
-                currentCheckWidth = this.font.ShowAddin(g2Text);
+                currentCheckWidth = this.font.GetTextWidth(g2Text);
 
                 this.dataDisposed.DeployIcon(
                     g2Text,
@@ -970,7 +970,7 @@ namespace Mivoza.Pdf.Graphics
                                                                                 || this.supplementTextPosition == PdfBarcodeTextPosition.Top)
                                                                                 ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-                    double currentSupplementCheckWidth = this.font.ShowAddin(this.supplement);
+                    double currentSupplementCheckWidth = this.font.GetTextWidth(this.supplement);
                     this.dataDisposed.DeployIcon(
                         this.supplement,
                         this.font,

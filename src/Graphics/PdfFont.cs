@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
             get { return textRenderingMode; }
             set { textRenderingMode = value; }
         }
-        internal PdfEncoding RemoveDisk
+        internal PdfEncoding FontEncoding
         {
             get { return this.encoding; }
             set { this.encoding = value; }
@@ -87,22 +87,22 @@ namespace Mivoza.Pdf.Graphics
             get { return this.fontMetrics; }
         }
 
-        internal PdfCosDictionary FindProject
+        internal PdfCosDictionary FontCosDictionary
         {
             get { return this.fontCosDictionary; }
             set { this.fontCosDictionary = value; }
         }
 
-        internal virtual bool FormatNode
+        internal virtual bool UseKerning
         {
             get { return false; }
         }
 
-        internal string ChangeReference
+        internal string BaseFontNameWithoutSubset
         {
             get
             {
-                string baseFontName = EnableResource;
+                string baseFontName = BaseFontName;
 
                 int index = baseFontName.IndexOf(@"+");
                 if (index >= 0)
@@ -112,17 +112,17 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string EnableResource
+        internal string BaseFontName
         {
             get { return this.fontCosDictionary.GetKeyValueAsString("/BaseFont", ""); }
         }
 
-        internal abstract double InsertContext
+        internal abstract double ScaledAscent
         {
             get;
         }
 
-        internal abstract double TestFile
+        internal abstract double FontLineHeight
         {
             get;
         }
@@ -137,20 +137,20 @@ namespace Mivoza.Pdf.Graphics
             if (text == null)
                 throw new ArgumentNullException("text");
 
-            var b = this.EditAddin(text, false);
+            var b = this.EncodeStringOperand(text, false);
             byte[] buffer = new byte[b.Length - 2];
             Array.Copy(b, 1, buffer, 0, buffer.Length);
             return buffer;
         }
 
-        internal abstract bool SearchEmulator
+        internal abstract bool IsSimpleFont
         {
             get;
         }
 
-        internal abstract byte[] EditAddin(string text, bool option);
+        internal abstract byte[] EncodeStringOperand(string text, bool option);
 
-        internal virtual byte[] SplitLine(string text, double width, bool option)
+        internal virtual byte[] EncodeJustifiedText(string text, double width, bool option)
         {
             string spacing = string.Empty;
             int spaceCount = 0;
@@ -163,12 +163,12 @@ namespace Mivoza.Pdf.Graphics
                 i++;
             }
 
-            text = this.ClearVector(text);
+            text = this.EscapeText(text);
             double offset = 0;
 
             if (spaceCount > 0)
             {
-                offset = 1000 * (width - this.ShowAddin(text)) / spaceCount / this.Size;
+                offset = 1000 * (width - this.GetTextWidth(text)) / spaceCount / this.Size;
                 spacing = string.Format(CultureInfo.InvariantCulture, "){0:0.######}( ", -offset);
                 text = text.Replace(" ", spacing);
             }
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics
             return NetStandard.PcitureSettings.ReduceAction.EncodeText(text);
         }
 
-        internal virtual string ClearVector(string text)
+        internal virtual string EscapeText(string text)
         {
             StringBuilder st = new StringBuilder(text);
             st.Replace(@"\", @"\\");
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
             return st.ToString();
         }
 
-        internal virtual void DisableQueue(string text)
+        internal virtual void RegisterUsedGlyphs(string text)
         {
         }
 
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Graphics
                     isWord = true;
                 }
 
-                double wordWidth = this.ShowAddin(currentWord);
+                double wordWidth = this.GetTextWidth(currentWord);
 
                 if (isWord && totalWidth + wordWidth > width && !isFirstWord)
                     break;
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Graphics
                             result = 0;
                             while (result < currentWord.Length)
                             {
-                                charWidth = this.ShowAddin(currentWord.Substring(result, 1));
+                                charWidth = this.GetTextWidth(currentWord.Substring(result, 1));
                                 if (partWidth + charWidth > width)
                                     break;
 
@@ -373,14 +373,14 @@ namespace Mivoza.Pdf.Graphics
         }
 
 
-        internal virtual double ShowAddin(string text)
+        internal virtual double GetTextWidth(string text)
         {
             double total = 0;
             if (text != null)
             {
                 for (int i = 0; i < text.Length; i++)
                 {
-                    total += this.AttachConnection(text[i]);
+                    total += this.GetCharWidth(text[i]);
                 }
             }
 
@@ -396,9 +396,9 @@ namespace Mivoza.Pdf.Graphics
             return total * this.Size / 1000 + fakebold;
         }
 
-        internal abstract double AttachConnection(char ch);
+        internal abstract double GetCharWidth(char ch);
 
-        internal static PdfFont EnableQueue(PdfCosDictionary fontDictionary)
+        internal static PdfFont CreateFont(PdfCosDictionary fontDictionary)
         {
             PdfFont font = null;
 

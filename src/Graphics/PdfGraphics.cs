@@ -1339,14 +1339,14 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The font dictionary entry, when present, is given to the TrueType font before
 				// the used characters are recorded.
-				OutlineAttribute fd = font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
+				OutlineAttribute fd = font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 				if (fd != null) 
 					ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 				
 				// Records the characters in use on the TrueType font. Every text path does this
 				// before writing the encoded bytes.
-				ttf.DisableQueue(s);
+				ttf.RegisterUsedGlyphs(s);
 			}
 
 			int textRenderingMode = (int)font.TextRenderingMode;
@@ -1356,7 +1356,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// Encoding text
-			byte[] encodedText = font.EditAddin(s, font.FormatNode);
+			byte[] encodedText = font.EncodeStringOperand(s, font.UseKerning);
 
 			// calculate displacement if required
 			SolutionEventArgs.ReduceStream(s, font, align, verticalAlign, ref x, ref y, rotation);
@@ -1387,8 +1387,8 @@ namespace Mivoza.Pdf.Graphics
 					BeginArtifactMarkedContent();
 				}
 
-				double emSize = font.ShowAddin("i");
-				double mSize = font.ShowAddin("m");
+				double emSize = font.GetTextWidth("i");
+				double mSize = font.GetTextWidth("m");
 				// Thickness: a tenth of the width of "i" when "i" and "m" measure the same,
 				// otherwise a third. Example: an "i" width of 2.4 in a proportional font gives
 				// 0.8, drawn with a 0.6 pen.
@@ -1402,7 +1402,7 @@ namespace Mivoza.Pdf.Graphics
 					// These four values are two points: x1, x2 is the start and x3, x4 is the end.
 					// The underline sits one thickness below y, before rotation.
 					double x2 = y + thicknkess;
-					double x3 = x1 + font.ShowAddin(s);
+					double x3 = x1 + font.GetTextWidth(s);
 					double x4 = y + thicknkess;
 					// The end points are rotated around the text origin x, y by the same angle as
 					// the text, so the line follows rotated text.
@@ -1413,7 +1413,7 @@ namespace Mivoza.Pdf.Graphics
 				if (font.Strikethrough)
 				{
 					double x1 = x;
-					double x3 = x1 + font.ShowAddin(s);
+					double x3 = x1 + font.GetTextWidth(s);
 
 					double thisStrikethroughOffset = font.StrikethroughOffset;
 					double x2 = y;
@@ -1424,8 +1424,8 @@ namespace Mivoza.Pdf.Graphics
 					// directly.
 					if (thisStrikethroughOffset == 0)
 					{
-						x2 = x2 - font.InsertContext / 2 + thicknkess;
-						x4 = x4 - font.InsertContext / 2 + thicknkess;
+						x2 = x2 - font.ScaledAscent / 2 + thicknkess;
+						x4 = x4 - font.ScaledAscent / 2 + thicknkess;
 					}
 					else 
 					{
@@ -1465,12 +1465,12 @@ namespace Mivoza.Pdf.Graphics
 			PdfTrueTypeFont ttf = stringAppearanceOptions.Font as PdfTrueTypeFont;
 			if (ttf != null)
 			{
-				OutlineAttribute fd = stringAppearanceOptions.Font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
+				OutlineAttribute fd = stringAppearanceOptions.Font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 				if (fd != null) 
 					ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 
-				ttf.DisableQueue(s);
+				ttf.RegisterUsedGlyphs(s);
 			}
 
 			int textRenderingMode = (int)stringAppearanceOptions.Font.TextRenderingMode;
@@ -1523,7 +1523,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // align the line
                     double lineXPositioning = 0d;
-                    double pwidth = stringAppearanceOptions.Font.ShowAddin(Current_Text);
+                    double pwidth = stringAppearanceOptions.Font.GetTextWidth(Current_Text);
                     switch (stringLayoutOptions.HorizontalAlign)
                     {
                         case PdfStringHorizontalAlign.Left:
@@ -1561,16 +1561,16 @@ namespace Mivoza.Pdf.Graphics
                         // line that ends in a line break.
                         if (count == Lines.Count - 1) // last line
                         {
-                            buffEncodedText = stringAppearanceOptions.Font.EditAddin(Current_Text, stringAppearanceOptions.Font.FormatNode);
+                            buffEncodedText = stringAppearanceOptions.Font.EncodeStringOperand(Current_Text, stringAppearanceOptions.Font.UseKerning);
                         }
                         else
                         {
-                            buffEncodedText = stringAppearanceOptions.Font.SplitLine(Current_Text, stringLayoutOptions.Width, stringAppearanceOptions.Font.FormatNode);
+                            buffEncodedText = stringAppearanceOptions.Font.EncodeJustifiedText(Current_Text, stringLayoutOptions.Width, stringAppearanceOptions.Font.UseKerning);
                         }
                     }
                     else
                     {
-                        buffEncodedText = stringAppearanceOptions.Font.EditAddin(Current_Text, stringAppearanceOptions.Font.FormatNode);
+                        buffEncodedText = stringAppearanceOptions.Font.EncodeStringOperand(Current_Text, stringAppearanceOptions.Font.UseKerning);
                     }
 
                     // Write encoded text
@@ -1583,7 +1583,7 @@ namespace Mivoza.Pdf.Graphics
                     underlineStrikethroughParameters.Add(pwidth); //length
 
                     // move down by the line spacing for the next line
-                    lineOffset = -(stringAppearanceOptions.Font.TestFile + stringLayoutOptions.LineSpacingAdjustment);
+                    lineOffset = -(stringAppearanceOptions.Font.FontLineHeight + stringLayoutOptions.LineSpacingAdjustment);
                     previousXPositioning = lineXPositioning;
                     lineY -= lineOffset;
 
@@ -1607,8 +1607,8 @@ namespace Mivoza.Pdf.Graphics
                         BeginArtifactMarkedContent();
                     }
 
-                    double emSize = stringAppearanceOptions.Font.ShowAddin("i");
-                    double MSize = stringAppearanceOptions.Font.ShowAddin("m");
+                    double emSize = stringAppearanceOptions.Font.GetTextWidth("i");
+                    double MSize = stringAppearanceOptions.Font.GetTextWidth("m");
                     double thicknkess = emSize == MSize ? emSize / 10 : emSize / 3;
                     // In this path the pen uses the full thickness, not 0.75 as elsewhere.
                     PdfPen linePen = new PdfPen(stringAppearanceOptions.Brush != null ? stringAppearanceOptions.Brush.Color : stringAppearanceOptions.Pen.Color, thicknkess);
@@ -1629,9 +1629,9 @@ namespace Mivoza.Pdf.Graphics
                             double x3 = underlineStrikethroughParameters[index];
                             // Multi-line strikethrough always uses half of InsertContext, ignoring
                             // StrikethroughOffset.
-                            double y3 = underlineStrikethroughParameters[index + 1] - stringAppearanceOptions.Font.InsertContext / 2;
+                            double y3 = underlineStrikethroughParameters[index + 1] - stringAppearanceOptions.Font.ScaledAscent / 2;
                             double x4 = x3 + underlineStrikethroughParameters[index + 2];
-                            double y4 = underlineStrikethroughParameters[index + 1] - stringAppearanceOptions.Font.InsertContext / 2;
+                            double y4 = underlineStrikethroughParameters[index + 1] - stringAppearanceOptions.Font.ScaledAscent / 2;
                             WindowScope.BatchBuildGroup(x, y, x3, y3, stringLayoutOptions.Rotation, out x3, out y3);
                             WindowScope.BatchBuildGroup(x, y, x4, y4, stringLayoutOptions.Rotation, out x4, out y4);
                             DrawLine(linePen, x3, y3, x4, y4);
@@ -2075,12 +2075,12 @@ namespace Mivoza.Pdf.Graphics
 					PdfTrueTypeFont ttf = uit.Font as PdfTrueTypeFont;
 					if (ttf != null)
 					{
-						OutlineAttribute fd = uit.Font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
+						OutlineAttribute fd = uit.Font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 						if (fd != null) 
 							ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 
-						ttf.DisableQueue(dataStat);
+						ttf.RegisterUsedGlyphs(dataStat);
 					}
                     WindowScope.QuotePackage(currentStream.InternalStream, resourceName, uit.Font.Size);
 
@@ -2091,12 +2091,12 @@ namespace Mivoza.Pdf.Graphics
 					if (line.Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.NewPart && !line.Manual)
 					{
 						allocateStream = uit.ReduceAction;
-						editAddin = uit.Font.SplitLine(dataStat, allocateStream, uit.Font.FormatNode);
+						editAddin = uit.Font.EncodeJustifiedText(dataStat, allocateStream, uit.Font.UseKerning);
 					}
 					else
 					{
 						allocateStream = uit.AllocateStream;
-						editAddin = uit.Font.EditAddin(dataStat, uit.Font.FormatNode);
+						editAddin = uit.Font.EncodeStringOperand(dataStat, uit.Font.UseKerning);
 					}
 
 					// Example: with a block width of 50 and margins of 2 and 3, the text advance
@@ -2115,7 +2115,7 @@ namespace Mivoza.Pdf.Graphics
 						double pass = availableWidth - ha - allocateStream;
 						if (uitobf.SearchEmulator != 0)
 						{
-							double cw = uit.Font.ShowAddin(uitobf.SearchEmulator.ToString());
+							double cw = uit.Font.GetTextWidth(uitobf.SearchEmulator.ToString());
 							// Filler is written only when at least one whole character fits.
 							// Otherwise the full remaining space is skipped as empty.
 							int da = (int)(pass / cw);
@@ -2125,7 +2125,7 @@ namespace Mivoza.Pdf.Graphics
 								// Pads an empty string out to da copies of the filler character.
 								string da1 = "".PadLeft(da, uitobf.SearchEmulator);
 
-								byte[] editAddin1 = uitobf.Font.EditAddin(da1, false);
+								byte[] editAddin1 = uitobf.Font.EncodeStringOperand(da1, false);
 
 								// filler characters are wrapped inside artifact marked content tags
 								BeginArtifactMarkedContent();
@@ -2295,12 +2295,12 @@ namespace Mivoza.Pdf.Graphics
 					PdfTrueTypeFont ttf = uit.Font as PdfTrueTypeFont;
 					if (ttf != null)
 					{
-						OutlineAttribute fd = uit.Font.FindProject[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
+						OutlineAttribute fd = uit.Font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 						if (fd != null) 
 							ttf.DisposeEditor = fd.CopyMenu as OpenTypeFontParser;
 
-						ttf.DisableQueue(uit.Text);
+						ttf.RegisterUsedGlyphs(uit.Text);
 					}
                     WindowScope.QuotePackage(currentStream.InternalStream, resName, uit.Font.Size);
 
@@ -2309,7 +2309,7 @@ namespace Mivoza.Pdf.Graphics
 					double spacebehind = Math.Max( uit.FormatNode, uit.EditAddin);
 
 					allocateStream = uit.AllocateStream;
-					editAddin = uit.Font.EditAddin(uit.Text, uit.Font.FormatNode);
+					editAddin = uit.Font.EncodeStringOperand(uit.Text, uit.Font.UseKerning);
 
 					allocateStream -= spacebehind; // Move margin
 
@@ -2387,8 +2387,8 @@ namespace Mivoza.Pdf.Graphics
 						{
 							if (block.Font.Underline || block.Font.Strikethrough)
 							{
-								double emSize = block.Font.ShowAddin("i");
-								double mSize = block.Font.ShowAddin("m");
+								double emSize = block.Font.GetTextWidth("i");
+								double mSize = block.Font.GetTextWidth("m");
 								// Thickness: when "i" and "m" measure the same width, as in a
 								// fixed-pitch font, a tenth of that width is used, otherwise a
 								// third of the width of "i". The line is drawn at 0.75 of it.
@@ -2410,7 +2410,7 @@ namespace Mivoza.Pdf.Graphics
 									// A strikethrough offset of zero means "use half of
 									// InsertContext". Otherwise the font's offset is used,
 									// measured upward from the baseline.
-									double strikethroughOffset = block.Font.StrikethroughOffset == 0 ? block.Font.InsertContext / 2 : block.Font.StrikethroughOffset;
+									double strikethroughOffset = block.Font.StrikethroughOffset == 0 ? block.Font.ScaledAscent / 2 : block.Font.StrikethroughOffset;
 									WindowScope.BuildAssistant(currentStream.InternalStream, leftPosition, bottomRow - strikethroughOffset);
 									WindowScope.ChangeEmulator(currentStream.InternalStream, leftPosition + lineWidth, bottomRow - strikethroughOffset);
 								}
@@ -2451,8 +2451,8 @@ namespace Mivoza.Pdf.Graphics
 								{
 									if (script.Font.Underline || script.Font.Strikethrough)
 									{
-										double emSize = script.Font.ShowAddin("i");
-										double mSize = script.Font.ShowAddin("m");
+										double emSize = script.Font.GetTextWidth("i");
+										double mSize = script.Font.GetTextWidth("m");
 										double thickness = emSize == mSize ? emSize / 10 : emSize / 3;
 										PdfPen linePen = new PdfPen(script.TextColor.Color, thickness * 0.75);
 										graphicsState.Peek().CloseProject(currentStream.InternalStream, linePen, graphicsContainer);
@@ -2467,8 +2467,8 @@ namespace Mivoza.Pdf.Graphics
 											// Script strikethrough always uses half of
 											// InsertContext. StrikethroughOffset is not consulted
 											// here.
-											WindowScope.BuildAssistant(currentStream.InternalStream, statwidth, -offset + bottomRow - script.Font.InsertContext / 2);
-											WindowScope.ChangeEmulator(currentStream.InternalStream, statwidth + width, -offset + bottomRow - script.Font.InsertContext / 2);
+											WindowScope.BuildAssistant(currentStream.InternalStream, statwidth, -offset + bottomRow - script.Font.ScaledAscent / 2);
+											WindowScope.ChangeEmulator(currentStream.InternalStream, statwidth + width, -offset + bottomRow - script.Font.ScaledAscent / 2);
 										}
 										WindowScope.ChangeReference(currentStream.InternalStream);
 									}

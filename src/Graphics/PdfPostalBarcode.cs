@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                embeddedTextWidth = this.font.ShowAddin(barcodeText);
+                embeddedTextWidth = this.font.GetTextWidth(barcodeText);
 
                 embeddedTextHeight = this.font.Size;
 

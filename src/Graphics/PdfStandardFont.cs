@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfStandardFont(PdfCosDictionary dict)
         {
-            FindProject = dict;
+            FontCosDictionary = dict;
 
             string baseFont = dict.GetKeyValueAsString("/BaseFont", null);
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
 
             
 
-            FindProject = CreateFontDictionary();
+            FontCosDictionary = CreateFontDictionary();
             
         }
         
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
             Underline = font.Underline;
             Strikethrough = font.Strikethrough;
 
-            FindProject = CreateFontDictionary();
+            FontCosDictionary = CreateFontDictionary();
         }
           
         /// <summary>
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics
                     standardFontFace = value;
 
                     
-                    FindProject = CreateFontDictionary();
+                    FontCosDictionary = CreateFontDictionary();
                     
                 }
             }
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double AttachConnection(char c)
+        internal override double GetCharWidth(char c)
         {
             if (cidStandardFont == null)
             {
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Graphics
             return cidStandardFont.DisconnectContext(c);
         }
 
-        internal override double InsertContext
+        internal override double ScaledAscent
         {
             get
             {
@@ -461,11 +461,11 @@ namespace Mivoza.Pdf.Graphics
                     return Size * FileSet.capHeights[(int)standardFontFace] / 1000;
                 }
 
-                return cidStandardFont.InsertContext;
+                return cidStandardFont.ScaledAscent;
             }
         }
 
-        internal override double TestFile
+        internal override double FontLineHeight
         {
             get 
             {
@@ -475,11 +475,11 @@ namespace Mivoza.Pdf.Graphics
                     return Size;
                 }
 
-                return cidStandardFont.TestFile; 
+                return cidStandardFont.FontLineHeight; 
             }
         }
 
-        internal override bool SearchEmulator
+        internal override bool IsSimpleFont
         {
             get 
             {
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Graphics
                     return true; 
                 }
 
-                return cidStandardFont.SearchEmulator;
+                return cidStandardFont.IsSimpleFont;
             }
         }
 
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Graphics
 
                 cidStandardFont = new DialogService(standardFontFace, Size);
 
-                dict = cidStandardFont.FindProject as PdfCosDictionaryContainer;
+                dict = cidStandardFont.FontCosDictionary as PdfCosDictionaryContainer;
 
                 encoding = new ToolbarList();
             }
@@ -558,18 +558,18 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] EditAddin(string text, bool replacePair)
+        internal override byte[] EncodeStringOperand(string text, bool replacePair)
         {
             if (cidStandardFont == null)
             {
               
-                text = "(" + ClearVector(text) + ")";
+                text = "(" + EscapeText(text) + ")";
 
                 return PcitureSettings.ReduceAction.EncodeText(text);
 
             }
             
-            return cidStandardFont.EditAddin(text, replacePair);
+            return cidStandardFont.EncodeStringOperand(text, replacePair);
            
         }
     }

@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfTrueTypeFont(PdfCosDictionary fontDictionary, bool loadFontFile)
         {
-            FindProject = fontDictionary;
+            FontCosDictionary = fontDictionary;
 
-            PdfCosDictionary fontDescriptor = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptor = FontCosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (fontDescriptor != null)
             {
                 PdfCosStream fontFile = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -87,9 +87,9 @@ namespace Mivoza.Pdf.Graphics
 
             fontParser = font.DisposeEditor;
 
-            FindProject = font.FindProject;
+            FontCosDictionary = font.FontCosDictionary;
             fontMetrics = font.fontMetrics;
-            encoding = font.RemoveDisk;
+            encoding = font.FontEncoding;
             enableTextCopy = font.enableTextCopy;
             glyphWidths = font.glyphWidths;
             fontName = font.fontName;
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Kerning is used only when it was asked for and the parser has a kerning table to read.
         /// </summary>
-        internal override bool FormatNode
+        internal override bool UseKerning
         {
             get
             {
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal bool BuildProject
+        internal bool SubsetFont
         {
             get
             {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
                     fontParser.ShowAddin = subsetFont;
                     if (!subsetFont)
                     {
-                        string baseFont = FindProject.GetKeyValueAsString("/BaseFont", "");
+                        string baseFont = FontCosDictionary.GetKeyValueAsString("/BaseFont", "");
                         int i = baseFont.IndexOf("+");
                         if (i >= 0)
                         {
@@ -152,14 +152,14 @@ namespace Mivoza.Pdf.Graphics
                             // carries its leading slash.
                             baseFont = "/" + baseFont.Substring(i + 1);
                         }
-                        FindProject[PdfNames.BaseFont] = new PdfCosName(baseFont);
-                        FindProject[PdfNames.Name] = new PdfCosName(baseFont);
+                        FontCosDictionary[PdfNames.BaseFont] = new PdfCosName(baseFont);
+                        FontCosDictionary[PdfNames.Name] = new PdfCosName(baseFont);
                     }
                 }
             }
         }
 
-        internal override double InsertContext
+        internal override double ScaledAscent
         {
             get
             {
@@ -167,14 +167,14 @@ namespace Mivoza.Pdf.Graphics
                 // scaled by size, so at size 12 with 750 it gives 9.
                 double ascent = 750.0;
                 PdfCosDictionary fontDescriptor = null;
-                if (SearchEmulator)
+                if (IsSimpleFont)
                 {
-                    fontDescriptor = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
+                    fontDescriptor = FontCosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 }
                 else
                 {
                     fontDescriptor =
-                     ((PdfCosDictionary)((PdfCosArray)FindProject[PdfNames.DescendantFonts])[0])[PdfNames.FontDescriptor] as PdfCosDictionary;
+                     ((PdfCosDictionary)((PdfCosArray)FontCosDictionary[PdfNames.DescendantFonts])[0])[PdfNames.FontDescriptor] as PdfCosDictionary;
                 }
                 ascent = fontDescriptor?.GetKeyValueAsNumber("/Ascent", -1.0) ?? -1.0;
                 if (ascent < 0)
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double TestFile
+        internal override double FontLineHeight
         {
             get
             {
@@ -209,11 +209,11 @@ namespace Mivoza.Pdf.Graphics
         /// A true simple TrueType font has subtype /TrueType. Every other subtype is handled as a
         /// composite font with /DescendantFonts.
         /// </summary>
-        internal override bool SearchEmulator
+        internal override bool IsSimpleFont
         {
             get
             {
-                return (FindProject.GetKeyValueAsString("/Subtype", "") == "/TrueType");
+                return (FontCosDictionary.GetKeyValueAsString("/Subtype", "") == "/TrueType");
             }
         }
 
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Graphics
 
             fontParser.SelectMenuItem();
             fontName = fontParser.DisableQueue;
-            FindProject = fontParser.PrintXmlFile(firstFlag, secondFlag);
+            FontCosDictionary = fontParser.PrintXmlFile(firstFlag, secondFlag);
             LoadFontMetrics();
         }
 
@@ -245,10 +245,10 @@ namespace Mivoza.Pdf.Graphics
             // descriptor is then looked for on the font itself and, failing that, on its first
             // descendant font.
             LoadGlyphWidths();
-            PdfCosDictionary fontDescriptor = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptor = FontCosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (fontDescriptor == null)
             {
-                PdfCosArray descendantFonts = FindProject[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray descendantFonts = FontCosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                 if (descendantFonts != null)
                 {
                     PdfCosDictionary descendantFont = descendantFonts[0] as PdfCosDictionary;
@@ -291,10 +291,10 @@ namespace Mivoza.Pdf.Graphics
             PdfCosArray cidWidths = null;
             PdfCosNumber defaultWidth = null;
 
-            PdfCosArray widths = FindProject[PdfNames.Widths] as PdfCosArray;
+            PdfCosArray widths = FontCosDictionary[PdfNames.Widths] as PdfCosArray;
             if (widths == null)
             {
-                PdfCosArray descendantFonts = FindProject[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray descendantFonts = FontCosDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                 if (descendantFonts != null)
                 {
                     PdfCosDictionary descendantFont = descendantFonts[0] as PdfCosDictionary;
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Graphics
                 // Each /Widths entry covers exactly one code, counted up from /FirstChar, so it
                 // becomes a range whose first and last code are the same. With /FirstChar 32 and
                 // three widths, the triples are (32,32,w0), (33,33,w1), (34,34,w2).
-                int code = FindProject.GetKeyValueAsInt("/FirstChar", 0);
+                int code = FontCosDictionary.GetKeyValueAsInt("/FirstChar", 0);
                 for (int i = 0; i < widths.Length; i++)
                 {
                     double width = widths.GetElementAsNumber(i);
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontParser == null)
             {
-                PdfCosDictionary fontDescriptor = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary fontDescriptor = FontCosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 if (fontDescriptor != null)
                 {
                     PdfCosStream fontFile = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                     else
                     {
-                        Stream fontStream = OpenTypeFontParser.OrderToolbar(ChangeReference, 0);
+                        Stream fontStream = OpenTypeFontParser.OrderToolbar(BaseFontNameWithoutSubset, 0);
                         if (fontStream != null)
                         {
                             fontParser = new TrueTypeFontParser(fontStream);
@@ -405,11 +405,11 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontParser != null)
             {
-                font = new PdfTrueTypeFont(FindProject, false);
+                font = new PdfTrueTypeFont(FontCosDictionary, false);
                 font.DisposeEditor = fontParser;
                 // The new font replaces the font dictionary it was built from with one the parser
                 // produces, and then reloads its metrics from that dictionary.
-                font.FindProject = fontParser.PrintXmlFile(true, true);
+                font.FontCosDictionary = fontParser.PrintXmlFile(true, true);
                 font.Size = Size;
                 font.LoadFontMetrics();
             }
@@ -417,16 +417,16 @@ namespace Mivoza.Pdf.Graphics
             return font;
         }
 
-        internal override double ShowAddin(string text)
+        internal override double GetTextWidth(string text)
         {
-            if (FormatNode)
+            if (UseKerning)
             {
                 double width = 0;
                 if (text != null)
                 {
                     if (text.Length == 1)
                     {
-                        width = AttachConnection(text[0]);
+                        width = GetCharWidth(text[0]);
                     }
                     else
                     {
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Graphics
                 return width * Size / 1000.0 + italicExtra;
             }
 
-            return base.ShowAddin(text);
+            return base.GetTextWidth(text);
         }
 
         public override byte[] EncodeString(string text)
@@ -472,9 +472,9 @@ namespace Mivoza.Pdf.Graphics
             }
 
             byte[] encoded = null;
-            if (SearchEmulator)
+            if (IsSimpleFont)
             {
-                text = ClearVector(text);
+                text = EscapeText(text);
                 encoded = PcitureSettings.ReduceAction.EncodeText(text);
             }
             else
@@ -504,12 +504,12 @@ namespace Mivoza.Pdf.Graphics
             return encoded;
         }
 
-        internal override byte[] EditAddin(string text, bool kerning)
+        internal override byte[] EncodeStringOperand(string text, bool kerning)
         {
             byte[] buffer = null;
-            if (SearchEmulator)
+            if (IsSimpleFont)
             {
-                text = "(" + ClearVector(text) + ")";
+                text = "(" + EscapeText(text) + ")";
                 buffer = encoding.EncodeText(text);
             }
             else
@@ -594,13 +594,13 @@ namespace Mivoza.Pdf.Graphics
             return buffer;
         }
 
-        internal override byte[] SplitLine(string text, double width, bool kerning)
+        internal override byte[] EncodeJustifiedText(string text, double width, bool kerning)
         {
             byte[] buffer = null;
 
-            if (SearchEmulator)
+            if (IsSimpleFont)
             {
-                buffer = base.SplitLine(text, width, false);
+                buffer = base.EncodeJustifiedText(text, width, false);
             }
             else
             {
@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Graphics
                     // text-space thousandths, since TJ numbers are in 1/1000 of the font size. For
                     // width 200, measured 180, 4 spaces and size 10, the result is 1000*20/4/10 =
                     // 500. It is written as a negative TJ adjustment, which widens the gap.
-                    double spacing = 1000.0 * (width - ShowAddin(text)) / spaceCount / Size;
+                    double spacing = 1000.0 * (width - GetTextWidth(text)) / spaceCount / Size;
                     wordSpacing = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -spacing);
                 }
 
@@ -687,10 +687,10 @@ namespace Mivoza.Pdf.Graphics
         {
             fontParser.ShowContext(glyphIds);
 
-            if (!SearchEmulator)
+            if (!IsSimpleFont)
             {
                 PdfCosArray widths =
-                 ((PdfCosDictionary)((PdfCosArray)FindProject[PdfNames.DescendantFonts])[0])[PdfNames.W] as PdfCosArray;
+                 ((PdfCosDictionary)((PdfCosArray)FontCosDictionary[PdfNames.DescendantFonts])[0])[PdfNames.W] as PdfCosArray;
                 for (int i = 0; i < glyphIds.Length; i++)
                 {
                     bool found = false;
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void DisableQueue(string text)
+        internal override void RegisterUsedGlyphs(string text)
         {
             if (fontParser != null)
             {
@@ -805,7 +805,7 @@ namespace Mivoza.Pdf.Graphics
         public void UpdateCharsSubset(char[] chars)
         {
             string text = new string(chars);
-            DisableQueue(text);
+            RegisterUsedGlyphs(text);
         }
 
         public void UpdateGlyphsSubset(int[] glyphs)
@@ -813,7 +813,7 @@ namespace Mivoza.Pdf.Graphics
             ChangeEmulator(glyphs);
         }
 
-        internal override double AttachConnection(char c)
+        internal override double GetCharWidth(char c)
         {
             double width = 0;
             if (fontParser != null)

@@ -32,14 +32,14 @@ namespace Mivoza.Pdf.Graphics
                 editorTable = groupAttribute.BatchBuildStream(currentUrl);
             }
 
-            FindProject = EnableIcon(editorTable, namesInstance ? addressPosition : null);
+            FontCosDictionary = EnableIcon(editorTable, namesInstance ? addressPosition : null);
             encoding = PcitureSettings.ReduceAction;
             ExtractContext();
         }
 
         internal PdfType1Font(PdfCosDictionary currentUrl)
         {
-            FindProject = currentUrl;
+            FontCosDictionary = currentUrl;
             if (currentUrl[PdfNames.Widths] is PdfCosArray pdfCosArray)
             {
                 double[] dataMap = pdfCosArray.ToDoubleArray();
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
 
         private void ExtractContext()
         {
-            if (FindProject[PdfNames.FontDescriptor] is PdfCosDictionary pdfCosDictionary)
+            if (FontCosDictionary[PdfNames.FontDescriptor] is PdfCosDictionary pdfCosDictionary)
             {
                 string familyName = AssemblySerializer.SaveIcon(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
                 PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
@@ -156,12 +156,12 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double InsertContext
+        internal override double ScaledAscent
         {
             get
             {
                 double num = 750.0;
-                PdfCosDictionary pdfCosDictionary = FindProject[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary pdfCosDictionary = FontCosDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 num = pdfCosDictionary?.GetKeyValueAsNumber("/CapHeight", -1.0) ?? -1.0;
                 if (num < 0.0)
                 {
@@ -176,17 +176,17 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double TestFile => Size;
+        internal override double FontLineHeight => Size;
 
-        internal override bool SearchEmulator => true;
+        internal override bool IsSimpleFont => true;
 
-        internal override byte[] EditAddin(string currentUrl, bool dataMap)
+        internal override byte[] EncodeStringOperand(string currentUrl, bool dataMap)
         {
-            currentUrl = "(" + ClearVector(currentUrl) + ")";
+            currentUrl = "(" + EscapeText(currentUrl) + ")";
             return encoding.EncodeText(currentUrl);
         }
 
-        internal override double AttachConnection(char currentUrl)
+        internal override double GetCharWidth(char currentUrl)
         {
             byte[] array = PcitureSettings.ReduceAction.EncodeText(currentUrl.ToString());
             double result = 0.0;

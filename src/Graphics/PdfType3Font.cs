@@ -31,23 +31,23 @@ namespace Mivoza.Pdf.Graphics
             if (name == null || String.IsNullOrEmpty(name.Trim()))
                 name = "Unknown";
 
-			FindProject = new PdfCosDictionaryContainer();
+			FontCosDictionary = new PdfCosDictionaryContainer();
 
-            FindProject[PdfNames.Name] = new PdfCosName("/" + name);
-            FindProject[PdfNames.Type] = PdfNames.Font;
-            FindProject[PdfNames.Subtype] = PdfNames.Type3;
+            FontCosDictionary[PdfNames.Name] = new PdfCosName("/" + name);
+            FontCosDictionary[PdfNames.Type] = PdfNames.Font;
+            FontCosDictionary[PdfNames.Subtype] = PdfNames.Type3;
 
             // Codes 0 to 255 are covered by default, with 256 widths that all start at zero.
-            FindProject[PdfNames.FirstChar] = new PdfCosNumber(0);
-            FindProject[PdfNames.LastChar] = new PdfCosNumber(255);
-            FindProject[PdfNames.Widths] = new PdfCosArray(new double[256]);
+            FontCosDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
+            FontCosDictionary[PdfNames.LastChar] = new PdfCosNumber(255);
+            FontCosDictionary[PdfNames.Widths] = new PdfCosArray(new double[256]);
 
             this.FontBBox = new PdfStandardRectangle(0, 0, 0, 0);
             this.FontMatrix = new PdfMatrix(1, 0, 0, 1, 0, 0);
             // The encoding maps every code 0 to 255 to a two-digit hex glyph name, the same name
             // the glyph collection uses as its CharProcs key.
-            FindProject[PdfNames.Encoding] = CreateEncodingDictionary();
-            FindProject[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
+            FontCosDictionary[PdfNames.Encoding] = CreateEncodingDictionary();
+            FontCosDictionary[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
 
             // Created last, because the collection reads the CharProcs dictionary from the font
             // when it is constructed.
@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Graphics
 		public byte FirstChar
         {
             // Falls back to 0 when the entry is missing.
-            get { return (byte)FindProject.GetKeyValueAsInt(PdfNames.FirstChar, 0); }
-            set { FindProject[PdfNames.FirstChar] = new PdfCosNumber(value); }
+            get { return (byte)FontCosDictionary.GetKeyValueAsInt(PdfNames.FirstChar, 0); }
+            set { FontCosDictionary[PdfNames.FirstChar] = new PdfCosNumber(value); }
         }
 
 		/// <summary>
@@ -77,8 +77,8 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public byte LastChar
         {
-            get { return (byte)FindProject.GetKeyValueAsInt(PdfNames.LastChar, 0xFF); }
-            set { FindProject[PdfNames.LastChar] = new PdfCosNumber(value); }
+            get { return (byte)FontCosDictionary.GetKeyValueAsInt(PdfNames.LastChar, 0xFF); }
+            set { FontCosDictionary[PdfNames.LastChar] = new PdfCosNumber(value); }
         }
 
 		/// <summary>
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 double[] widths = null;
 
-                PdfCosArray widthsArray = FindProject[PdfNames.Widths] as PdfCosArray;
+                PdfCosArray widthsArray = FontCosDictionary[PdfNames.Widths] as PdfCosArray;
                 if (widthsArray != null)
                     widths = widthsArray.ToDoubleArray();
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
                 if (value == null)
                     throw new System.ArgumentNullException("Widths");
 
-                FindProject[PdfNames.Widths] = new PdfCosArray(value);
+                FontCosDictionary[PdfNames.Widths] = new PdfCosArray(value);
             }
         }
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 PdfStandardRectangle fontBBox = null;
 
-                PdfCosArray fontBBoxArray = FindProject[PdfNames.FontBBox] as PdfCosArray;
+                PdfCosArray fontBBoxArray = FontCosDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (fontBBoxArray != null)
                 {
                     // Arrays with fewer than four numbers give null rather than a partial
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
                 if (value == null)
                     throw new ArgumentNullException("FontBBox");
 
-                FindProject[PdfNames.FontBBox] = value.CosArray;
+                FontCosDictionary[PdfNames.FontBBox] = value.CosArray;
             }
         }
 
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 PdfMatrix fontMatrix = null;
 
-                PdfCosArray fontMatrixArray = FindProject[PdfNames.FontMatrix] as PdfCosArray;
+                PdfCosArray fontMatrixArray = FontCosDictionary[PdfNames.FontMatrix] as PdfCosArray;
                 if (fontMatrixArray != null)
                 {
                     // Arrays with fewer than six numbers give null.
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Graphics
                 if (value == null)
                     throw new System.ArgumentNullException("FontMatrix");
 
-                FindProject[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
+                FontCosDictionary[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
             }
         }
 
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets value indicating whether this font uses custom encoding without <see cref="PdfEncoding"/> object.
 		/// </summary>
-		internal override bool SearchEmulator
+		internal override bool IsSimpleFont
         {
             // Always true, because the encoding is the custom Differences table and not a
             // PdfEncoding object.
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Get font size.
 		/// </summary>
-		internal override double InsertContext
+		internal override double ScaledAscent
         {
             get { return this.Size; }
         }
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Get font size.
 		/// </summary>
-		internal override double TestFile
+		internal override double FontLineHeight
         {
             get { return this.Size; }
         }
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets font specific encoded character code depenting on <see cref="PdfEncoding"/>.
 		/// </summary>
-		internal override byte[] EditAddin(string text, bool addWhitespaceBefore)
+		internal override byte[] EncodeStringOperand(string text, bool addWhitespaceBefore)
         {
             // The escaped text is wrapped in parentheses to make a PDF literal string; the second
             // argument is not used.
-            text = "(" + ClearVector(text) + ")";
+            text = "(" + EscapeText(text) + ")";
 
             return PcitureSettings.ReduceAction.EncodeText(text);
         }
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets width of the specified character.
 		/// </summary>
-		internal override double AttachConnection(char charCode)
+		internal override double GetCharWidth(char charCode)
         {
             double width = 0;
 

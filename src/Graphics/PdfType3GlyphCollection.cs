@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfType3GlyphCollection(PdfType3Font font)
 		{
 			this.font = font;
-            this.charProcs = this.font.FindProject[PdfNames.CharProcs] as PdfCosDictionary;
+            this.charProcs = this.font.FontCosDictionary[PdfNames.CharProcs] as PdfCosDictionary;
 		}
 
         /// <summary>

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textWidth = font.ShowAddin(text);
+                textWidth = font.GetTextWidth(text);
 
                 textHeigth = font.Size;
             }

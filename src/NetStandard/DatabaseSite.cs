@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void BatchBuildTextFile(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
-            DatabaseSite.BatchBuildTextFile(font.ShowAddin(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+            DatabaseSite.BatchBuildTextFile(font.GetTextWidth(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
 
         /// <summary>
@@ -65,9 +65,9 @@ namespace Mivoza.Pdf.NetStandard
             double offsetX = 0.0;
             double offsetY = 0.0;
             if (verticalAlign == PdfStringVerticalAlign.Top)
-                offsetY = font.InsertContext;
+                offsetY = font.ScaledAscent;
             if (verticalAlign == PdfStringVerticalAlign.Middle)
-                offsetY = font.InsertContext / 2.0;
+                offsetY = font.ScaledAscent / 2.0;
             if (verticalAlign == PdfStringVerticalAlign.Bottom)
                 offsetY = 0.0;
             if (horizontalAlign == PdfStringHorizontalAlign.Left)
@@ -128,12 +128,12 @@ namespace Mivoza.Pdf.NetStandard
         internal static List<string> SplitControl(List<string> lines, PdfStringAppearanceOptions appearance, PdfStringLayoutOptions layout, out double firstLineOffset)
         {
             firstLineOffset = double.NaN;
-            double num1 = appearance.Font.TestFile;
+            double num1 = appearance.Font.FontLineHeight;
             bool flag = layout.Height <= 0.0;
             List<string> stringList = new List<string>();
             if (layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                firstLineOffset = appearance.Font.InsertContext;
+                firstLineOffset = appearance.Font.ScaledAscent;
                 double num2 = 0.0;
                 for (int index = 0; index < lines.Count; ++index)
                 {
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
                         // The line-spacing adjustment applies only from the third line on, because
                         // the first two steps use the bare line height.
                         if (index > 0)
-                            num1 = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                            num1 = appearance.Font.FontLineHeight + layout.LineSpacingAdjustment;
                     }
                 }
             }
@@ -158,24 +158,24 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Total block height is the first line's ascent plus the remaining line steps.
                 // Half of the spare height is placed above the block.
-                double num3 = appearance.Font.InsertContext + (lines.Count - 1) * (num1 + layout.LineSpacingAdjustment);
+                double num3 = appearance.Font.ScaledAscent + (lines.Count - 1) * (num1 + layout.LineSpacingAdjustment);
                 double num4 = (layout.Height - num3) / 2.0;
                 double num5 = num1;
                 for (int index = 0; index < lines.Count; ++index)
                 {
-                    num5 = index == 0 ? appearance.Font.InsertContext : num1;
+                    num5 = index == 0 ? appearance.Font.ScaledAscent : num1;
                     if (flag)
                     {
                         if (double.IsNaN(firstLineOffset))
-                            firstLineOffset = num4 + appearance.Font.InsertContext;
+                            firstLineOffset = num4 + appearance.Font.ScaledAscent;
                         stringList.Add(lines[index]);
                     }
                     else
                     {
-                        if (num4 + num1 > appearance.Font.InsertContext)
+                        if (num4 + num1 > appearance.Font.ScaledAscent)
                         {
                             if (double.IsNaN(firstLineOffset))
-                                firstLineOffset = num4 + appearance.Font.InsertContext;
+                                firstLineOffset = num4 + appearance.Font.ScaledAscent;
                             if (num4 + num5 > layout.Height)
                             {
                                 index = lines.Count;
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         num4 += num5;
                         if (index > 0)
-                            num1 = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                            num1 = appearance.Font.FontLineHeight + layout.LineSpacingAdjustment;
                     }
                 }
             }
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        if (num6 - appearance.Font.InsertContext > 0.0)
+                        if (num6 - appearance.Font.ScaledAscent > 0.0)
                         {
                             stringList.Insert(0, lines[index]);
                             num6 -= num1;
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
                         }
                         if (index > 0)
-                            num1 = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                            num1 = appearance.Font.FontLineHeight + layout.LineSpacingAdjustment;
                     }
                 }
             }

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
             int faceValue = ((int)fontFace);
             this.fontFace = (PathOptions)(faceValue - 100);
             this.Size = size;
-            this.FindProject = this.EnableIcon();
+            this.FontCosDictionary = this.EnableIcon();
             this.ExtractContext();
         }
 
@@ -26,13 +26,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             this.fontFace = fontFace;
             this.Size = size;
-            this.FindProject = this.EnableIcon();
+            this.FontCosDictionary = this.EnableIcon();
             this.ExtractContext();
         }
 
         internal DialogService(PdfCosDictionary fontDictionary)
         {
-            this.FindProject = fontDictionary;
+            this.FontCosDictionary = fontDictionary;
             this.ExtractContext();
         }
 
@@ -44,12 +44,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (value != this.fontFace)
                 {
                     this.fontFace = value;
-                    this.FindProject = this.EnableIcon();
+                    this.FontCosDictionary = this.EnableIcon();
                 }
             }
         }
 
-        internal override double AttachConnection(char ch)
+        internal override double GetCharWidth(char ch)
         {
             return this.DisconnectContext(ch);
         }
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private void ExtractContext()
         {
-            PdfCosDictionary descriptor = (((this.FindProject
+            PdfCosDictionary descriptor = (((this.FontCosDictionary
                 [PdfNames.DescendantFonts] as PdfCosArray)[0]
                 as PdfCosDictionary)[PdfNames.FontDescriptor]
                 as PdfCosDictionary);
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
             this.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.ToDoubleArray());
         }
 
-        internal override double InsertContext
+        internal override double ScaledAscent
         {
             get
             {
@@ -174,12 +174,12 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal override double TestFile
+        internal override double FontLineHeight
         {
             get { return this.Size; }
         }
 
-        internal override bool SearchEmulator
+        internal override bool IsSimpleFont
         {
             get { return false; }
         }
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 }
 
-                double charWidth = this.AttachConnection(text[index]) * this.Size / 1000;
+                double charWidth = this.GetCharWidth(text[index]) * this.Size / 1000;
                 if (totalWidth + charWidth > width)
                     break;
 
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal override byte[] EditAddin(string text, bool option)
+        internal override byte[] EncodeStringOperand(string text, bool option)
         {
             StringBuilder sb = new StringBuilder("<");
 
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
             return NetStandard.PcitureSettings.ReduceAction.EncodeText(sb.ToString());
         }
 
-        internal override byte[] SplitLine(string text, double width, bool option)
+        internal override byte[] EncodeJustifiedText(string text, double width, bool option)
         {
             int spaceCount = 0;
             for (int i = 0; i < text.Length; i++)
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
             string spacing = "";
             if (spaceCount > 0)
             {
-                double offset = 1000 * (width - this.ShowAddin(text)) / spaceCount / this.Size;
+                double offset = 1000 * (width - this.GetTextWidth(text)) / spaceCount / this.Size;
                 spacing = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -offset);
             }
 

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
             ref double x, ref double y,
             double angle)
         {
-            double textWidth = font.ShowAddin(text);
+            double textWidth = font.GetTextWidth(text);
 
             ReduceStream(textWidth, font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
@@ -95,10 +95,10 @@ namespace Mivoza.Pdf.NetStandard
             var offsetY = 0.0;
 
             if (PdfStringVerticalAlign.Top == verticalAlign)
-                offsetY = font.InsertContext;
+                offsetY = font.ScaledAscent;
 
             if (verticalAlign == PdfStringVerticalAlign.Middle)
-                offsetY = font.InsertContext / 2;
+                offsetY = font.ScaledAscent / 2;
 
             if (verticalAlign == PdfStringVerticalAlign.Bottom)
                 offsetY = 0;
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             firstLineY = Double.NaN;
 
-            double lineHeight = appearance.Font.TestFile;
+            double lineHeight = appearance.Font.FontLineHeight;
 
             bool isSingleLine = layout.Height <= 0;
 
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                firstLineY = appearance.Font.InsertContext;
+                firstLineY = appearance.Font.ScaledAscent;
                 double currentHeight = 0;
                 for (int i = 0; i < sourceLines.Count; i++)
                 {
@@ -209,34 +209,34 @@ namespace Mivoza.Pdf.NetStandard
                     currentHeight = currentHeight + lineHeight;
 
                     // Line spacing adjustment is applied from the second line onward.
-                    lineHeight = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                    lineHeight = appearance.Font.FontLineHeight + layout.LineSpacingAdjustment;
                 }
             }
 
             if (layout.VerticalAlign == PdfStringVerticalAlign.Middle)
             {
-                double totalHeigt = appearance.Font.InsertContext + ((sourceLines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment));
+                double totalHeigt = appearance.Font.ScaledAscent + ((sourceLines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment));
                 // Centres the block. A negative start means the block is taller than the box, and
                 // its top lines are then skipped.
                 double currentStartY = (layout.Height - totalHeigt) / 2;
                 double multiLineHeight = lineHeight;
                 for (int i = 0; i < sourceLines.Count; i++)
                 {
-                    multiLineHeight = (i == 0) ? appearance.Font.InsertContext : lineHeight;
+                    multiLineHeight = (i == 0) ? appearance.Font.ScaledAscent : lineHeight;
 
                     if (isSingleLine)
                     {
                         if (double.IsNaN(firstLineY))
-                            firstLineY = currentStartY + appearance.Font.InsertContext;
+                            firstLineY = currentStartY + appearance.Font.ScaledAscent;
 
                         lines.Add(sourceLines[i]);
                     }
                     else
                     {
-                        if (currentStartY + lineHeight > appearance.Font.InsertContext)
+                        if (currentStartY + lineHeight > appearance.Font.ScaledAscent)
                         {
                             if (double.IsNaN(firstLineY))
-                                firstLineY = currentStartY + appearance.Font.InsertContext;
+                                firstLineY = currentStartY + appearance.Font.ScaledAscent;
 
                             if (currentStartY + multiLineHeight > layout.Height)
                             {
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         currentStartY = currentStartY + multiLineHeight;
 
-                        lineHeight = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                        lineHeight = appearance.Font.FontLineHeight + layout.LineSpacingAdjustment;
                     }
                 }
             }
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.NetStandard
                         continue;
                     }
 
-                    if (y - appearance.Font.InsertContext > 0)
+                    if (y - appearance.Font.ScaledAscent > 0)
                     {
                         lines.Insert(0, sourceLines[i]);
                         y = y - lineHeight;
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     if (i > 0)
-                        lineHeight = appearance.Font.TestFile + layout.LineSpacingAdjustment;
+                        lineHeight = appearance.Font.FontLineHeight + layout.LineSpacingAdjustment;
                 }
             }
 

@@ -491,16 +491,16 @@ namespace Mivoza.Pdf.NetStandard
 							else
 							{
 								Graphics.PdfTrueTypeFont actual = currentCancel as Graphics.PdfTrueTypeFont;
-								if (actual != null && actual.SearchEmulator)
+								if (actual != null && actual.IsSimpleFont)
 								{
-									if (activeNode.ContainsKey("Font:" + actual.ChangeReference))
+									if (activeNode.ContainsKey("Font:" + actual.BaseFontNameWithoutSubset))
 									{
-										resultFont = activeNode["Font:" + actual.ChangeReference] as Graphics.PdfTrueTypeFont;
+										resultFont = activeNode["Font:" + actual.BaseFontNameWithoutSubset] as Graphics.PdfTrueTypeFont;
 									}
 									else
 									{
 										resultFont = actual.ShowContext();
-										activeNode["Font:" + actual.ChangeReference] = resultFont;
+										activeNode["Font:" + actual.BaseFontNameWithoutSubset] = resultFont;
 									}
 								}
 							}
@@ -510,8 +510,8 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// Asian text keeps its font when that font already has a ToolbarList;
 							// otherwise a shared CJK font of the same size is used.
-							if (currentCancel.RemoveDisk == null
-								|| !(currentCancel.RemoveDisk is ToolbarList))
+							if (currentCancel.FontEncoding == null
+								|| !(currentCancel.FontEncoding is ToolbarList))
 							{
 								string fontKey = "Font:HanyangSystemsGothicMedium:" + currentCancel.Size;
 								if (activeNode.ContainsKey(fontKey))
@@ -528,8 +528,8 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case ChineseFont:
 						{
-							if (currentCancel.RemoveDisk == null
-								|| !(currentCancel.RemoveDisk is ToolbarList))
+							if (currentCancel.FontEncoding == null
+								|| !(currentCancel.FontEncoding is ToolbarList))
 							{
 								string fontKey = "Font:SinoTypeSongLight:" + currentCancel.Size;
 								if (activeNode.ContainsKey(fontKey))
@@ -546,8 +546,8 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case JapaneseFont:
 						{
-							if (currentCancel.RemoveDisk == null
-								|| !(currentCancel.RemoveDisk is ToolbarList))
+							if (currentCancel.FontEncoding == null
+								|| !(currentCancel.FontEncoding is ToolbarList))
 							{
 								string fontKey = "Font:KozMinProVIRegular:" + currentCancel.Size;
 								if (activeNode.ContainsKey(fontKey))

@@ -452,14 +452,14 @@ namespace Mivoza.Pdf.NetStandard
                         else
                         {
                             PdfTrueTypeFont pdfTrueTypeFont = font as PdfTrueTypeFont;
-                            if (pdfTrueTypeFont != null && pdfTrueTypeFont.SearchEmulator == true)
+                            if (pdfTrueTypeFont != null && pdfTrueTypeFont.IsSimpleFont == true)
                             {
-                                if (fontCache.ContainsKey("Font:" + pdfTrueTypeFont.ChangeReference))
-                                    pdfFont = fontCache["Font:" + pdfTrueTypeFont.ChangeReference] as PdfTrueTypeFont;
+                                if (fontCache.ContainsKey("Font:" + pdfTrueTypeFont.BaseFontNameWithoutSubset))
+                                    pdfFont = fontCache["Font:" + pdfTrueTypeFont.BaseFontNameWithoutSubset] as PdfTrueTypeFont;
                                 else
                                 {
                                     pdfFont = pdfTrueTypeFont.ShowContext();
-                                    fontCache["Font:" + pdfTrueTypeFont.ChangeReference] = pdfFont;
+                                    fontCache["Font:" + pdfTrueTypeFont.BaseFontNameWithoutSubset] = pdfFont;
                                 }
                             }
                         }
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 3:
                         // A font whose RemoveDisk is a ToolbarList is kept as is; only other fonts
                         // are replaced by the shared Asian font.
-                        if (font.RemoveDisk != null && font.RemoveDisk is ToolbarList)
+                        if (font.FontEncoding != null && font.FontEncoding is ToolbarList)
                             pdfFont = font;
                         else
                         {
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     case 4:
-                        if (font.RemoveDisk != null && font.RemoveDisk is ToolbarList)
+                        if (font.FontEncoding != null && font.FontEncoding is ToolbarList)
                             pdfFont = font;
                         else
                         {
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     case 2:
-                        if (font.RemoveDisk != null && font.RemoveDisk is ToolbarList)
+                        if (font.FontEncoding != null && font.FontEncoding is ToolbarList)
                             pdfFont = font;
                         else
                         {

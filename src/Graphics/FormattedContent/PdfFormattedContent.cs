@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					for (int b = 0; b < blocks.Count; b++)
 					{
 						string text = b == blocks.Count - 1 ? blocks[b].Text.TrimEnd(' ', '\n') : blocks[b].Text;
-						wordWidth += blocks[b].Font == null ? 0 : blocks[b].Font.ShowAddin(text);
+						wordWidth += blocks[b].Font == null ? 0 : blocks[b].Font.GetTextWidth(text);
 					}
 
 					bool hasText = line.Blocks.Count > (line.NewLine && paragraph.Bullet != null ? 1 : 0);

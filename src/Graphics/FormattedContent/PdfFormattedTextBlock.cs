@@ -75,12 +75,12 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// </summary>
 		internal override double PrintBitmap
 		{
-			get { return this.m_font == null ? 0 : this.m_font.TestFile; }
+			get { return this.m_font == null ? 0 : this.m_font.FontLineHeight; }
 		}
 
 		internal override double ReduceContext
 		{
-			get { return this.m_font == null ? 0 : this.m_font.InsertContext; }
+			get { return this.m_font == null ? 0 : this.m_font.ScaledAscent; }
 		}
 
 		/// <summary>
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				double width = 0;
 
 				if (this.m_font != null && this.text != null)
-					width = this.m_font.ShowAddin(this.text);
+					width = this.m_font.GetTextWidth(this.text);
 
 				width += Math.Max(this.EditAddin, this.FormatNode);
 

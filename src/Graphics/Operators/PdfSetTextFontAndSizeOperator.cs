@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                             fonts = new PdfCosDictionary();
                             resources[PdfNames.Font] = fonts;
                         }
-                        fonts[this.fontID] = this.font.FindProject;
+                        fonts[this.fontID] = this.font.FontCosDictionary;
                     }
                 }
             }

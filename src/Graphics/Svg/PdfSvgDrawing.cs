@@ -1801,7 +1801,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfPen pen = null;
 				PdfBrush brush = null;
-				SVGConverter.GetPenBrush(domElement, _nameCache.GetName("stroke"), _nameCache.GetName("fill"), new PdfVisualRectangle(x, y, font.ShowAddin(domElement.Content), fontsize), out pen, out brush);
+				SVGConverter.GetPenBrush(domElement, _nameCache.GetName("stroke"), _nameCache.GetName("fill"), new PdfVisualRectangle(x, y, font.GetTextWidth(domElement.Content), fontsize), out pen, out brush);
 
 				PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
 				layoutOptions.X = x;
@@ -1815,7 +1815,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// A trailing space is appended to the text. The advance below measures the same
 				// string, so consecutive spans are separated by one space.
 				g.DrawString(domElement.Content+" ", options, layoutOptions);
-				double strLen = font.ShowAddin(domElement.Content + " ");
+				double strLen = font.GetTextWidth(domElement.Content + " ");
 				spanSize.Width = dx + strLen;
 				spanSize.Height = dy;
 

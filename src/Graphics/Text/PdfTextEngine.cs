@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
             // Height is a single line height whatever the string holds; line breaks inside s are
             // not counted.
-            return new PdfSize() { Width = font.ShowAddin(s), Height = font.TestFile };
+            return new PdfSize() { Width = font.GetTextWidth(s), Height = font.FontLineHeight };
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
                 // Each rectangle sits at the origin; placing lines one below another is left to
                 // the caller.
-                PdfTextLine textLine = new PdfTextLine(line, new PdfVisualRectangle(0, 0, font.ShowAddin(line), font.TestFile));
+                PdfTextLine textLine = new PdfTextLine(line, new PdfVisualRectangle(0, 0, font.GetTextWidth(line), font.FontLineHeight));
                 lines.Add(textLine);
             }
             // The result is read-only for callers.
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics.Text
         {
             // Height is line count times line height, so three wrapped lines at a line height of
             // 12 give 36; no extra gap is added between lines.
-            return PdfTextEngine.WrapString(s, font, width, forceLongWordsWrap).Count * font.TestFile;
+            return PdfTextEngine.WrapString(s, font, width, forceLongWordsWrap).Count * font.FontLineHeight;
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics.Text
             // Only whole lines count: with height 30 and line height 12, 30 / 12 = 2.5 truncates
             // to 2 lines. The Math.Min guard keeps the loop inside the list when the box is taller
             // than the text.
-            int linesToDisplayCount = Math.Min((int)(height / font.TestFile), wrappedStringLines.Count);
+            int linesToDisplayCount = Math.Min((int)(height / font.FontLineHeight), wrappedStringLines.Count);
 
             StringBuilder subString = new StringBuilder();
             for (int i = 0; i < linesToDisplayCount; i++)
