@@ -169,7 +169,7 @@ namespace Mivoza.Pdf
 					colorSpace.Type == PdfColorSpaceType.Gray)
 			{
 				// Returned as is. No resource entry is created for these types.
-				return colorSpace.ReplacePackage;
+				return colorSpace.ColorSpaceName;
 			}
 
 			// When the resources are inherited, the new entry is written into the ancestor's

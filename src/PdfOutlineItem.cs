@@ -200,7 +200,7 @@ namespace Mivoza.Pdf
             {
                 if (value != null)
                 {
-                    dictionary[PdfNames.C] = new PdfCosArray(value.InsertContext);
+                    dictionary[PdfNames.C] = new PdfCosArray(value.ComponentArray);
                 }
                 else
                 {

@@ -85,7 +85,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
               throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
             }
 
-            double[] values = value.InsertContext;
+            double[] values = value.ComponentArray;
             AnnotationDictionary[PdfNames.IC] = new PdfCosArray(values);
           }
           else
@@ -138,7 +138,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
             throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
           }
 
-          double[] values = value.InsertContext;
+          double[] values = value.ComponentArray;
           AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
         }
         else
@@ -291,14 +291,14 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       if (BorderColor != null && bw > 0)
       {
 
-        length = BorderColor.AttachConnection(doubleBuffer, 0);
+        length = BorderColor.WriteComponents(doubleBuffer, 0);
         FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, length, true);
         filled = 2;            
       }
 
       if (InteriorColor != null)
       {
-        length = InteriorColor.AttachConnection(doubleBuffer, 0);
+        length = InteriorColor.WriteComponents(doubleBuffer, 0);
         FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, length, false);
         filled++;
       }

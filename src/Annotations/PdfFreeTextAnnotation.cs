@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException(nameof(InteriorColor), "InteriorColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] components = value.InsertContext;
+                    double[] components = value.ComponentArray;
 					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException(nameof(BorderColor), "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] components = value.InsertContext;
+                    double[] components = value.ComponentArray;
 					bsDict[PdfNames.BC] = new PdfCosArray(components);
 				}
 				else
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (color != null)
 			{
-				double[] components = color.InsertContext;
+				double[] components = color.ComponentArray;
 				switch (components.Length)
 				{
 					case 1:
@@ -652,8 +652,8 @@ namespace Mivoza.Pdf.Annotations
 				WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth / 2, height - (borderWidth / 2));
 				WindowScope.ShowContext(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
-				WindowScope.HideGroup(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace.ReplacePackage);
-				int componentCount = borderColor.AttachConnection(this.doubleBuffer, 0);
+				WindowScope.HideGroup(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace.ColorSpaceName);
+				int componentCount = borderColor.WriteComponents(this.doubleBuffer, 0);
 				WindowScope.EnableIcon(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, componentCount);
 				WindowScope.OpenComponent(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth);
 				WindowScope.ChangeReference(annotationAppearance.Graphics.CurrentStream.InternalStream);
@@ -681,8 +681,8 @@ namespace Mivoza.Pdf.Annotations
 			WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, 0, height);
 			WindowScope.ShowContext(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
-			WindowScope.DisconnectContext(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace.ReplacePackage);
-			int componentCount = color.AttachConnection(this.doubleBuffer, 0);
+			WindowScope.DisconnectContext(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace.ColorSpaceName);
+			int componentCount = color.WriteComponents(this.doubleBuffer, 0);
 			WindowScope.RemoveDisk(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, componentCount);
 			WindowScope.EnableResource(annotationAppearance.Graphics.CurrentStream.InternalStream);
 		}

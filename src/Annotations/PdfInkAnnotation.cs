@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Annotations
                             }
                         }
                     }
-                    double[] color = value.InsertContext;
+                    double[] color = value.ComponentArray;
                     this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(color);
                 }
                 else
@@ -400,7 +400,7 @@ override void OpenBuilder()
             if ((this.InkColor != null) && (inkWidth > 0))
             {
                 //write Color
-                int endOfStream = this.InkColor.AttachConnection(this.doubleBuffer, 0);
+                int endOfStream = this.InkColor.WriteComponents(this.doubleBuffer, 0);
                 FileHelper.BatchBuildGroup(stream.InternalStream, this.doubleBuffer, 0, endOfStream, true);
                 FileHelper.ProcessQueue(stream.InternalStream, new double[] { inkWidth });
                 FileHelper.BatchBuildStream(stream.InternalStream, "w\n");

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
 
 						// The colour's components are stored unchanged, so their count (1, 3 or 4)
 						// determines which colour type the getter rebuilds.
-						double[] components = value.InsertContext;
+						double[] components = value.ComponentArray;
 						AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
 					}
 					else
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException(nameof(LineColor), "LineColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] components = value.InsertContext;
+					double[] components = value.ComponentArray;
 					AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Annotations
 			// operator is written.
 			if (LineColor != null && lineWidth > 0)
 			{
-				int entryCount = LineColor.AttachConnection(doubleBuffer, 0);
+				int entryCount = LineColor.WriteComponents(doubleBuffer, 0);
 				FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, entryCount, true);
 				// Set to 2 rather than incremented so that adding an interior colour below gives
 				// 3, and an interior colour alone gives 1.
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (InteriorColor != null)
 			{
-				int count = InteriorColor.AttachConnection(doubleBuffer, 0);
+				int count = InteriorColor.WriteComponents(doubleBuffer, 0);
 				FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, count, false);
 				symCount++;
 			}

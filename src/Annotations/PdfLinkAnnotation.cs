@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] borderArray = value.InsertContext; // Gray/RGB/CMYK conversion occurs here										 
+                    double[] borderArray = value.ComponentArray; // Gray/RGB/CMYK conversion occurs here										 
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(borderArray);
                 }
                 else
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Annotations
             double lineWeight = BorderWidth;
             if ((BorderColor != null) && (lineWeight > 0.0))
             {
-                int indexValue = BorderColor.AttachConnection(doubleBuffer, 0);
+                int indexValue = BorderColor.WriteComponents(doubleBuffer, 0);
 
                 FileHelper.BatchBuildGroup(cacheDictionary.InternalStream, doubleBuffer, 0, indexValue, true);
                 FileHelper.ProcessQueue(cacheDictionary.InternalStream, new double[] { lineWeight });

@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Annotations
                         {
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
-                        double[] colors = value.InsertContext;
+                        double[] colors = value.ComponentArray;
                         AnnotationDictionary[PdfNames.IC] = new PdfCosArray(colors);
                     }
                     else
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
-                    double[] colors = value.InsertContext;
+                    double[] colors = value.ComponentArray;
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(colors);
                 }
                 else
@@ -325,13 +325,13 @@ namespace Mivoza.Pdf.Annotations
             // zero width or a null colour leaves the stroke bit out of the operator index.
             if (LineColor != null && lineWidth > 0)
             {
-                int start = LineColor.AttachConnection(doubleBuffer, 0);
+                int start = LineColor.WriteComponents(doubleBuffer, 0);
                 context.InternalStream.WriteColor(doubleBuffer, 0, start, true);
                 index += 2;
             }
             if (InteriorColor != null)
             {
-                int start = InteriorColor.AttachConnection(doubleBuffer, 0);
+                int start = InteriorColor.WriteComponents(doubleBuffer, 0);
                 context.InternalStream.WriteColor(doubleBuffer, 0, start, false);
                 index += 1;
             }

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        double[] insertContext = value.InsertContext;
+                        double[] insertContext = value.ComponentArray;
                         AnnotationDictionary[PdfNames.IC] = new PdfCosArray(insertContext);
                     }
                     else
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
-                    double[] insertContext = value.InsertContext;
+                    double[] insertContext = value.ComponentArray;
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(insertContext);
                 }
                 else
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
             // width the rectangle path is built but ended with an empty operator.
             if (BorderColor != null && borderWidth > 0.0)
             {
-                int pageStart = BorderColor.AttachConnection(doubleBuffer, 0);
+                int pageStart = BorderColor.WriteComponents(doubleBuffer, 0);
                 FileHelper.BatchBuildGroup(pdfCosStream.InternalStream, doubleBuffer, 0, pageStart, true);
                 num = 2;
             }
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Annotations
                 // stroked.
                 if (OverlayInteriorColor != null)
                 {
-                    int pageStart = OverlayInteriorColor.AttachConnection(doubleBuffer, 0);
+                    int pageStart = OverlayInteriorColor.WriteComponents(doubleBuffer, 0);
                     FileHelper.BatchBuildGroup(pdfCosStream.InternalStream, doubleBuffer, 0, pageStart, false);
                     num2++;
                 }

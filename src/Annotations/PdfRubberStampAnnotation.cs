@@ -132,10 +132,10 @@ namespace Mivoza.Pdf.Annotations
             // uncompressed, with no Filter entry.
             if (this.Color != null)
             {
-                int k = this.Color.AttachConnection(this.doubleBuffer, 0);
-                WindowScope.HideGroup(propValue.InternalStream, this.Color.ColorSpace.ReplacePackage);
+                int k = this.Color.WriteComponents(this.doubleBuffer, 0);
+                WindowScope.HideGroup(propValue.InternalStream, this.Color.ColorSpace.ColorSpaceName);
                 WindowScope.EnableIcon(propValue.InternalStream, this.Color.ColorSpace, this.doubleBuffer, 0, k);
-                WindowScope.DisconnectContext(propValue.InternalStream, this.Color.ColorSpace.ReplacePackage);
+                WindowScope.DisconnectContext(propValue.InternalStream, this.Color.ColorSpace.ColorSpaceName);
                 WindowScope.RemoveDisk(propValue.InternalStream, this.Color.ColorSpace, this.doubleBuffer, 0, k);
 
                 WindowScope.OpenComponent(propValue.InternalStream, 1);
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("Color", "Color must be Gray, RGB or CMYK.");
 					}
 
-					double[] updateReference = value.InsertContext;
+					double[] updateReference = value.ComponentArray;
 					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(updateReference);
 				}
 				else

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 					}
-					double[] colorComponents = value.InsertContext;
+					double[] colorComponents = value.ComponentArray;
 					AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorComponents);
 				}
 				else
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					double[] colorComponents = value.InsertContext;
+					double[] colorComponents = value.ComponentArray;
 					AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(colorComponents);
 				}
 

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
 						{
 							throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 						}
-						double[] colorComponents = value.InsertContext;
+						double[] colorComponents = value.ComponentArray;
 						AnnotationDictionary[PdfNames.IC] = new PdfCosArray(colorComponents);
 					}
 					else
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 					}
-					double[] colorComponents = value.InsertContext;
+					double[] colorComponents = value.ComponentArray;
 					AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorComponents);
 				}
 				else
@@ -251,13 +251,13 @@ namespace Mivoza.Pdf.Annotations
 			// width with a color still gives no stroke.
 			if (this.BorderColor != null && borderWidth > 0)
 			{
-                int colorBytes = this.BorderColor.AttachConnection(doubleBuffer, 0);
+                int colorBytes = this.BorderColor.WriteComponents(doubleBuffer, 0);
                 FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, colorBytes, true);
 				commandSetIndex = 2;
 			}
 			if (this.InteriorColor != null)
 			{
-                int colorBytes = this.InteriorColor.AttachConnection(doubleBuffer, 0);
+                int colorBytes = this.InteriorColor.WriteComponents(doubleBuffer, 0);
                 FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, colorBytes, false);
 				commandSetIndex++;
 			}

@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.Annotations
             FileHelper.BatchBuildStream(appearanceStream.InternalStream, opacityOperator);
             // The outline colour is always emitted, because its getter falls back to black when no
             // colour is stored, so the stroke colour is defined before any icon path is drawn.
-            int colorLength = OutlineColor.AttachConnection(doubleBuffer, 0);
+            int colorLength = OutlineColor.WriteComponents(doubleBuffer, 0);
             FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, colorLength, true);
             // With no interior colour stored, no fill colour is written and icons that fill use
             // the viewer's default fill colour.
             if (InteriorColor != null)
             {
-                colorLength = InteriorColor.AttachConnection(doubleBuffer, 0);
+                colorLength = InteriorColor.WriteComponents(doubleBuffer, 0);
                 FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, colorLength, false);
             }
             // The match is exact and case-sensitive; an icon name not listed here leaves the
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException(nameof(InteriorColor), "InteriorColor must be Gray, RGB or CMYK.");
                     }
 
-                    var components = value.InsertContext;
+                    var components = value.ComponentArray;
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentOutOfRangeException(nameof(OutlineColor), "OutlineColor must be Gray, RGB or CMYK.");
                 }
 
-                var components = value.InsertContext;
+                var components = value.ComponentArray;
                 AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(components);
                 OpenBuilder();
             }

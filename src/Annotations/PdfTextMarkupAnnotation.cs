@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("TextMarkupColor", "TextMarkupColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] components = value.InsertContext;
+					double[] components = value.ComponentArray;
 					AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (markerColor != null)
 			{
-				int markerComponentsLength = markerColor.AttachConnection(doubleBuffer, 0);
+				int markerComponentsLength = markerColor.WriteComponents(doubleBuffer, 0);
 
 				switch (TextMarkupType)
 				{

@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Content
                 gs.StrokeColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceObject);
                 if (gs.StrokeColorSpace != null)
                 {
-                    gs.StrokeColorSpace.ReplacePackage = colorSpaceID.Value;
+                    gs.StrokeColorSpace.ColorSpaceName = colorSpaceID.Value;
 
                     switch (gs.StrokeColorSpace.Type)
                     {
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Content
                 {
                     gs.StrokePatternColorID = "/Pattern";
                     gs.StrokeColorSpace = new PdfPatternColorSpace(null);
-                    gs.StrokeColorSpace.ReplacePackage = colorSpaceID.Value;
+                    gs.StrokeColorSpace.ColorSpaceName = colorSpaceID.Value;
                 }
             }
         }
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Content
                 gs.FillColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceObject);
                 if (gs.FillColorSpace != null)
                 {
-                    gs.FillColorSpace.ReplacePackage = colorSpaceID.Value;
+                    gs.FillColorSpace.ColorSpaceName = colorSpaceID.Value;
 
                     switch (gs.FillColorSpace.Type)
                     {
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Content
                 {
                     gs.FillPatternColorID = "/Pattern";
                     gs.FillColorSpace = new PdfPatternColorSpace(null);
-                    gs.FillColorSpace.ReplacePackage = colorSpaceID.Value;
+                    gs.FillColorSpace.ColorSpaceName = colorSpaceID.Value;
                 }
             }
         }

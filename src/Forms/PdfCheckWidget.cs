@@ -733,12 +733,12 @@ namespace Mivoza.Pdf.Forms
 			{
                 // The color is written to both stroke and fill, because the cross is stroked and
                 // the other marks are filled.
-                int dictIndex = textColor.AttachConnection(doubleBuffer, 0);
+                int dictIndex = textColor.WriteComponents(doubleBuffer, 0);
 
-                WindowScope.DisconnectContext(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ReplacePackage);
+                WindowScope.DisconnectContext(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ColorSpaceName);
                 WindowScope.RemoveDisk(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, dictIndex);
 
-                WindowScope.HideGroup(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ReplacePackage);
+                WindowScope.HideGroup(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ColorSpaceName);
                 WindowScope.EnableIcon(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, dictIndex);
 
 			    var checkStyle = CheckStyle;

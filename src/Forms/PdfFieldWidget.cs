@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Forms
 						AnnotationDictionary[PdfNames.MK] = mk;
 					}
 
-					PdfCosArray array = new PdfCosArray(value.InsertContext);
+					PdfCosArray array = new PdfCosArray(value.ComponentArray);
 					mk[PdfNames.BC] = array;
 				}
 				else
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Forms
 						AnnotationDictionary[PdfNames.MK] = mk;
 					}
 
-					PdfCosArray array = new PdfCosArray(value.InsertContext);
+					PdfCosArray array = new PdfCosArray(value.ComponentArray);
 					mk[PdfNames.BG] = array;
 				}
 				else
@@ -777,7 +777,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Only 1, 3 or 4 components produce a colour operator. Any other count writes only
 				// the font part.
-				switch (color.AttachConnection(doubleBuffer, 0))
+				switch (color.WriteComponents(doubleBuffer, 0))
 				{
 					case 1:
 					{
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.Forms
 
 				WindowScope.DisconnectContext(appearance.Graphics.CurrentStream.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
 
-				int count = color.AttachConnection(doubleBuffer, 0);
+				int count = color.WriteComponents(doubleBuffer, 0);
 				WindowScope.RemoveDisk(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
 
 				WindowScope.EnableResource(appearance.Graphics.CurrentStream.InternalStream);
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Forms
 
 					WindowScope.HideGroup(appearance.Graphics.CurrentStream.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
 
-					int count = color.AttachConnection(doubleBuffer, 0);
+					int count = color.WriteComponents(doubleBuffer, 0);
 					WindowScope.EnableIcon(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
 
 					WindowScope.OpenComponent(appearance.Graphics.CurrentStream.InternalStream, width);

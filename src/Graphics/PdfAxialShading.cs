@@ -72,8 +72,8 @@ namespace Mivoza.Pdf.Graphics
                 PdfExponentialFunction exponentialFuntion = _function as PdfExponentialFunction; // axial always use it
                 if (exponentialFuntion != null)
                 {
-                    _pdfStartColor = this.ColorSpace.CloneAssistant(exponentialFuntion.C0);
-                    _pdfEndColor = this.ColorSpace.CloneAssistant(exponentialFuntion.C1);
+                    _pdfStartColor = this.ColorSpace.CreateColor(exponentialFuntion.C0);
+                    _pdfEndColor = this.ColorSpace.CreateColor(exponentialFuntion.C1);
                 }
             }
 		}
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // The color's InsertContext supplies the components written as C0.
-                exponentialFunction.C0 = _pdfStartColor.InsertContext;
+                exponentialFunction.C0 = _pdfStartColor.ComponentArray;
             }
         }
 
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
                 }
 
-                exponentialFunction.C1 = _pdfEndColor.InsertContext;
+                exponentialFunction.C1 = _pdfEndColor.ComponentArray;
             }
         }
 

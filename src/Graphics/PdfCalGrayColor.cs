@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
             };
         }
 
-        internal override int AttachConnection(double[] rgb, int rgbPoint)
+        internal override int WriteComponents(double[] rgb, int rgbPoint)
         {
             // One component is written, and the return value tells the caller how far to move the
             // offset.

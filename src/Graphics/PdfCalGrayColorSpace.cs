@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
             get { return 1; }
         }
 
-        internal override PdfColorSpaceType AllocateStream
+        internal override PdfColorSpaceType SpaceType
         {
             get
             {
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Graphics
             rgb[rgbOffset + 2] = (byte)(255.0 * X[2] + 0.5);
         }
 
-        internal override void  ReduceAction(double[] rgb, int rgbPoint, double[] toCut, int cutPoint)
+        internal override void  ConvertToRgbComponents(double[] rgb, int rgbPoint, double[] toCut, int cutPoint)
  	    {
             double[] whitePoint = this.WhitePoint;
 
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
             toCut[cutPoint] = 0.21 * X[0] + 0.72 * X[1] + 0.07 * X[2];
         }
 
-        internal override PdfColor CloneAssistant(double[] rgb)
+        internal override PdfColor CreateColor(double[] rgb)
         {
             return new PdfCalGrayColor(this)
             {

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
             };
         }
 
-        internal override int AttachConnection(double[] rgb, int rgbPoint)
+        internal override int WriteComponents(double[] rgb, int rgbPoint)
         {
             rgb[rgbPoint] = red;
             rgb[rgbPoint + 1] = green;

@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Conversions from this space produce RGB components, so callers treat the reduced result
 		/// as three values.
 		/// </summary>
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
 			get
 			{
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Same pipeline as ConvertToRgb but writes three doubles in 0..1 instead of bytes; keep
 		/// the two in step when changing either.
 		/// </summary>
-		internal override void ReduceAction(double[] source, int sourceOffset, double[] destination, int destinationOffset)
+		internal override void ConvertToRgbComponents(double[] source, int sourceOffset, double[] destination, int destinationOffset)
 		{
 			double[] gamma = Gamma;
 			if (gamma == null)
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColor CloneAssistant(double[] components)
+		internal override PdfColor CreateColor(double[] components)
 		{
 			return new PdfCalRgbColor(this) { Red = components[0], Green = components[1], Blue = components[2] };
 		}

@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Writes C, M, Y, K in that order and returns 4, the number of slots used.
 		/// </summary>
-		internal override int AttachConnection(double[] components, int offset)
+		internal override int WriteComponents(double[] components, int offset)
 		{
 			components[offset] = this.c;
 			components[offset + 1] = this.m;

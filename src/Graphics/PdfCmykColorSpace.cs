@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Uses the fixed device name instead of the generated resource name from the base class.
 		/// </summary>
-		internal override string ReplacePackage
+		internal override string ColorSpaceName
 		{
 			get
 			{
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
 			get
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Already in the target model, so the four components are copied unchanged.
 		/// </summary>
-		internal override void ReduceAction(double[] source, int sourceOffset, double[] destination, int destinationOffset)
+		internal override void ConvertToRgbComponents(double[] source, int sourceOffset, double[] destination, int destinationOffset)
 		{
 			destination[destinationOffset] = source[sourceOffset];
 			destination[destinationOffset + 1] = source[sourceOffset + 1];
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 			destination[destinationOffset + 3] = source[sourceOffset + 3];
 		}
 
-		internal override PdfColor CloneAssistant(double[] components)
+		internal override PdfColor CreateColor(double[] components)
 		{
 			return new PdfCmykColor(components[0], components[1], components[2], components[3]);
 		}

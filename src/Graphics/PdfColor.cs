@@ -51,12 +51,12 @@ namespace Mivoza.Pdf.Graphics
 		/// Allocates by the space's component count; a subclass writing more values than that count
 		/// would overflow the array.
 		/// </summary>
-		internal double[] InsertContext
+		internal double[] ComponentArray
 		{
 			get
 			{
 				double[] colorComp = new double[currentColor.ColorComponentCount];
-				int count = AttachConnection(colorComp, 0);
+				int count = WriteComponents(colorComp, 0);
 
 				return colorComp;
 			}
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Methods
 
-		internal abstract int AttachConnection(double[] components, int offset);
+		internal abstract int WriteComponents(double[] components, int offset);
 
 		/// <summary>
 		/// Always returns false regardless of input.
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Goes through the space's shared work buffer, so concurrent calls on one space can
 			// interfere.
-			return this.currentColor.OpenComponent(this.InsertContext);
+			return this.currentColor.ComponentsToRgbColor(this.ComponentArray);
 		}
 
 		public abstract PdfColor Copy();

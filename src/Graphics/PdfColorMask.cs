@@ -60,14 +60,14 @@ namespace Mivoza.Pdf.Graphics
             // A null start or end color gives no mask array at all.
             if (startColor != null && endColor != null)
             {
-                double[] colorComponents1 = startColor.InsertContext;
+                double[] colorComponents1 = startColor.ComponentArray;
                 // RGB components run from 0 to 1 and are rounded to the range 0 to 255, e.g. 0.5
                 // becomes 128.
                 if (startColor.ColorSpace.Type == PdfColorSpaceType.Rgb) 
                     colorComponents1 = new double[] { (int)(colorComponents1[0] * 255 + 0.5), 
                                                   (int)(colorComponents1[1] * 255 + 0.5), 
                                                   (int)(colorComponents1[2] * 255 + 0.5) };
-                double[] colorComponents2 = endColor.InsertContext;
+                double[] colorComponents2 = endColor.ComponentArray;
                 if (endColor.ColorSpace.Type == PdfColorSpaceType.Rgb) 
                     colorComponents2 = new double[] { (int)(colorComponents2[0] * 255 + 0.5),
                                                   (int)(colorComponents2[1] * 255 + 0.5),

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region [Internal] {Properties} : Implemented
 
-		internal string TestFile
+		internal string StrokeOperator
 		{
 			get
 			{
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal string SearchEmulator
+		internal string FillOperator
 		{
 			get
 			{
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal virtual string ReplacePackage
+		internal virtual string ColorSpaceName
 		{
 			get
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Methods
 
-		internal virtual PdfColorSpaceType AllocateStream
+		internal virtual PdfColorSpaceType SpaceType
 		{
 			get
 			{
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 		/// The base ConvertToRgb does nothing, so an unrecognized space returns whatever the buffer
 		/// already holds, zeros when new.
 		/// </summary>
-		internal virtual PdfRgbColor OpenComponent(double[] components)
+		internal virtual PdfRgbColor ComponentsToRgbColor(double[] components)
 		{
 			ConvertToRgb(components, 0, workBuffer, 0);
 			return new PdfRgbColor(workBuffer[0], workBuffer[1], workBuffer[2]);
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Methods
 
-		internal virtual void ReduceAction(double[] source, int sourceOffset, double[] destination, int destinationOffset) { }
+		internal virtual void ConvertToRgbComponents(double[] source, int sourceOffset, double[] destination, int destinationOffset) { }
 
 		#endregion Internal Methods
 
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Graphics
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public virtual void Init() { }
 
-		internal virtual PdfColor CloneAssistant(double[] components)
+		internal virtual PdfColor CreateColor(double[] components)
 		{
 			return null;
 		}

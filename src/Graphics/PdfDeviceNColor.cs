@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
 			return hashCode.GetHashCode();
 		}
 
-		internal override int AttachConnection(double[] components, int offset)
+		internal override int WriteComponents(double[] components, int offset)
 		{
 			int length = this.colorComponents.Length;
 			Array.Copy(this.colorComponents, 0, components, offset, length);

@@ -163,9 +163,9 @@ namespace Mivoza.Pdf.Graphics
 			get { return _colorantNames.Count; }
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
-			get { return _alternateColorSpace.AllocateStream; }
+			get { return _alternateColorSpace.SpaceType; }
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ConvertToRgbComponents(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
 			if (colorOffset != 0)
 			{
@@ -227,10 +227,10 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			double[] alternateColor = _tintTransform.Calculate(color);
-			_alternateColorSpace.ReduceAction(alternateColor, 0, device, deviceOffset);
+			_alternateColorSpace.ConvertToRgbComponents(alternateColor, 0, device, deviceOffset);
 		}
 
-		internal override PdfColor CloneAssistant(double[] color)
+		internal override PdfColor CreateColor(double[] color)
 		{
 			PdfDeviceNColor devicenColor = new PdfDeviceNColor(this);
 			devicenColor.ColorComponents = new double[this.ColorComponentCount];

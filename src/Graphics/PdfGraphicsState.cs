@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Graphics
 						if (patternPen.UncoloredPatternPaintColor == null)
 							throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
-						paintColor = patternPen.UncoloredPatternPaintColor.InsertContext;
+						paintColor = patternPen.UncoloredPatternPaintColor.ComponentArray;
 						string paintColorSpacePath = container.PrintXmlFile(patternPen.UncoloredPatternPaintColor.ColorSpace);
 						colorSpaceName = container.PrintXmlFile(pen.Color.ColorSpace);
 						((PdfPatternColorSpace)pen.Color.ColorSpace).HideGroup[1] = new PdfCosName(paintColorSpacePath);
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Graphics
 						Mivoza.Pdf.NetStandard.WindowScope.HideGroup(stream, colorSpaceName);
 
 					// The pen's color array is stored by reference, not cloned.
-					strokeColor = pen.Color.InsertContext;
+					strokeColor = pen.Color.ComponentArray;
 					strokeColorSpace = pen.Color.ColorSpace;
 					// Three forms: plain components, pattern name alone for colored patterns, or
 					// pattern name with paint components for uncolored ones.
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Graphics
 					if (patternBrush.UncoloredPatternPaintColor == null)
 						throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
-					paintColor = patternBrush.UncoloredPatternPaintColor.InsertContext;
+					paintColor = patternBrush.UncoloredPatternPaintColor.ComponentArray;
 					string paintColorSpacePath = container.PrintXmlFile(patternBrush.UncoloredPatternPaintColor.ColorSpace);
 					colorSpaceName = container.PrintXmlFile(brush.Color.ColorSpace);
 					((PdfPatternColorSpace)brush.Color.ColorSpace).HideGroup[1] = new PdfCosName(paintColorSpacePath);
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Graphics
 				if (!brush.Color.ColorSpace.Equals(fillColorSpace))
 					Mivoza.Pdf.NetStandard.WindowScope.DisconnectContext(stream, colorSpaceName);
 
-				fillColor = brush.Color.InsertContext;
+				fillColor = brush.Color.ComponentArray;
 				fillColorSpace = brush.Color.ColorSpace;
 				if (patternName == null)
 					Mivoza.Pdf.NetStandard.WindowScope.RemoveDisk(stream, fillColorSpace, fillColor, 0, fillColor.Length);

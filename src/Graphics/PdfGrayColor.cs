@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfGrayColor(_g);
 		}
 
-		internal override int AttachConnection(double[] color, int index)
+		internal override int WriteComponents(double[] color, int index)
 		{
 			color[index] = _g;
 			return 1;

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 			return base.GetHashCode();
 		}
 
-		internal override string ReplacePackage
+		internal override string ColorSpaceName
 		{
 			get { return "/DeviceGray"; }
 		}
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return 1; }
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
 			get { return PdfColorSpaceType.Gray; }
 		}
@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset] = rgb[rgbOffset + 1] = rgb[rgbOffset + 2] = (byte)(color[colorOffset] * 255 + 0.5);
 		}
 
-		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ConvertToRgbComponents(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
 			device[deviceOffset] = color[colorOffset];
 		}
 
-		internal override PdfColor CloneAssistant(double[] color)
+		internal override PdfColor CreateColor(double[] color)
 		{
 			if (color == null || color.Length == 0)
 			{

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 			return temp.GetHashCode();
 		}
 
-		internal override int AttachConnection(double[] color, int index)
+		internal override int WriteComponents(double[] color, int index)
 		{
 			int colorComponentsLength = _colorComponents.Length;
 			Array.Copy(_colorComponents, 0, color, index, colorComponentsLength);

@@ -177,9 +177,9 @@ namespace Mivoza.Pdf.Graphics
 			get { return this.ColorComponents; }
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
-			get { return _alternateColorSpace.AllocateStream; }
+			get { return _alternateColorSpace.SpaceType; }
 		}
 
 		/// <summary>
@@ -195,12 +195,12 @@ namespace Mivoza.Pdf.Graphics
 			_alternateColorSpace.ConvertToRgb(color, colorOffset, rgb, rgbOffset);
 		}
 
-		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ConvertToRgbComponents(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
-			_alternateColorSpace.ReduceAction(color, colorOffset, device, deviceOffset);
+			_alternateColorSpace.ConvertToRgbComponents(color, colorOffset, device, deviceOffset);
 		}
 
-		internal override PdfColor CloneAssistant(double[] color)
+		internal override PdfColor CreateColor(double[] color)
 		{
 			PdfIccColor iccColor = new PdfIccColor(this);
 			iccColor.ColorComponents = new double[ColorComponents];

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfIndexedColor(ColorSpace as PdfIndexedColorSpace) { ColorIndex = this.ColorIndex };
 		}
 
-		internal override int AttachConnection(double[] color, int index)
+		internal override int WriteComponents(double[] color, int index)
 		{
 			color[index] = _index;
 			return 1;

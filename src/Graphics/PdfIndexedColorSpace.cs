@@ -195,9 +195,9 @@ namespace Mivoza.Pdf.Graphics
 			get { return 1; }
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
-			get { return _baseColorSpace.AllocateStream; }
+			get { return _baseColorSpace.SpaceType; }
 		}
 
 		/// <summary>
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Graphics
 								devicenTemp[j] = (double)devicenTable[i * devicenea + j] / 255;
 							}
 							
-							_baseColorSpace.ReduceAction(devicenTemp, 0, _colorTable, i * len);
+							_baseColorSpace.ConvertToRgbComponents(devicenTemp, 0, _colorTable, i * len);
 						}
 						break;
 					default:
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Graphics
 							{
 								temp[j] = (double)lookupTable[i * baseCS + j] / 255;
 							}
-							_baseColorSpace.ReduceAction(temp, 0, _colorTable, i * baseCS);
+							_baseColorSpace.ConvertToRgbComponents(temp, 0, _colorTable, i * baseCS);
 						}
 						break;
 				}
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override void ReduceAction(double[] color, int colorOffset, double[] device, int deviceOffset)
+		internal override void ConvertToRgbComponents(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
 			int index = (int)(color[colorOffset]);
 			int blockSize = _baseColorSpace.ColorComponentCount;
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColor CloneAssistant(double[] color)
+		internal override PdfColor CreateColor(double[] color)
 		{
 			PdfIndexedColor indexedColor = new PdfIndexedColor(this);
 			indexedColor.ColorIndex = (int)color[0];

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfLabColor(ColorSpace as PdfLabColorSpace) { L = _l, A = _a, B = _b };
 		}
 
-		internal override int AttachConnection(double[] color, int index)
+		internal override int WriteComponents(double[] color, int index)
 		{
 			color[index] = _l;
 			color[index + 1] = _a;

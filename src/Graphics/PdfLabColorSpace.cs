@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
 			get
 			{
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Follows the same steps as ConvertToRgb but writes clamped fractions in [0,1] instead of
 		/// bytes.
 		/// </summary>
-		internal override void ReduceAction(double[] color, int colorOffset, double[] rgb, int rgbOffset)
+		internal override void ConvertToRgbComponents(double[] color, int colorOffset, double[] rgb, int rgbOffset)
 		{
 			var l = color[colorOffset];
 			var a = color[colorOffset + 1];
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = Math.Sqrt(bb < 0 ? 0 : (bb > 1 ? 1 : bb));
 		}
 
-		internal override PdfColor CloneAssistant(double[] color)
+		internal override PdfColor CreateColor(double[] color)
 		{
 			return new PdfLabColor(this)
 			{

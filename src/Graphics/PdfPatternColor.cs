@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
             return base.GetHashCode();
         }
 
-        internal override int AttachConnection(double[] currentUrl, int dataMap)
+        internal override int WriteComponents(double[] currentUrl, int dataMap)
         {
             // Always returns 0 and ignores both arguments.
             return 0;

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// The argument is ignored. Every call returns a new pattern colour bound to this space.
         /// </summary>
-        internal override PdfColor CloneAssistant(double[] currentUrl)
+        internal override PdfColor CreateColor(double[] currentUrl)
         {
             return new PdfPatternColor(this);
         }

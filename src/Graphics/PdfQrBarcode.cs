@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics
                 var contentStream = new PdfContentStream(dataDisposed.BatchBuildStream);
 
                 contentStream.SetFillColorSpace(barColor.ColorSpace);
-                contentStream.SetFillColor(barColor.InsertContext);
+                contentStream.SetFillColor(barColor.ComponentArray);
 
                 // Row lengths are read per row, not taken from SaveIcon().
                 for (int y = 0; y < tempText.Length; y++)

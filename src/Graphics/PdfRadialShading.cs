@@ -69,8 +69,8 @@ namespace Mivoza.Pdf.Graphics
                 PdfExponentialFunction exponentialFunction = _function as PdfExponentialFunction;
                 if (exponentialFunction != null)
                 {
-                    _pdfStartColor = this.ColorSpace.CloneAssistant(exponentialFunction.C0);
-                    _pdfEndColor = this.ColorSpace.CloneAssistant(exponentialFunction.C1);
+                    _pdfStartColor = this.ColorSpace.CreateColor(exponentialFunction.C0);
+                    _pdfEndColor = this.ColorSpace.CreateColor(exponentialFunction.C1);
                 }
             }
 		}
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// The color's InsertContext supplies the components written as C0; EndColor writes C1
 				// the same way.
-				exponentialFunction.C0 = _pdfStartColor.InsertContext;
+				exponentialFunction.C0 = _pdfStartColor.ComponentArray;
 			}
         }
 
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new System.ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
 
-				exponentialFunction.C1 = _pdfEndColor.InsertContext;
+				exponentialFunction.C1 = _pdfEndColor.ComponentArray;
 			}
         }
 

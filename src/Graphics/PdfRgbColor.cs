@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 		/// slots used. The caller must leave room up to offset + 2. For example, r = 128 gives 128
 		/// / 255 ≈ 0.502.
 		/// </summary>
-		internal override int AttachConnection(double[] components, int offset)
+		internal override int WriteComponents(double[] components, int offset)
 		{
 			components[offset] = this.r / 255.0;
 			components[offset + 1] = this.g / 255.0;

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
 			return base.GetHashCode();
 		}
         
-		internal override string ReplacePackage
+		internal override string ColorSpaceName
 		{
 			get { return "/DeviceRGB"; }
 		}
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return 3; }
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
 			get { return PdfColorSpaceType.Rgb; }
 		}
@@ -100,14 +100,14 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Device RGB is already its own target form, so the three values are copied unchanged.
 		/// </summary>
-		internal override void ReduceAction(double[] source, int sourceOffset, double[] destination, int destinationOffset)
+		internal override void ConvertToRgbComponents(double[] source, int sourceOffset, double[] destination, int destinationOffset)
 		{
 			destination[destinationOffset] = source[sourceOffset];
 			destination[destinationOffset + 1] = source[sourceOffset + 1];
 			destination[destinationOffset + 2] = source[sourceOffset + 2];
 		}
 
-		internal override PdfColor CloneAssistant(double[] components)
+		internal override PdfColor CreateColor(double[] components)
 		{
 			// A null array, or one without exactly three values, gives the default color, which is
 			// black (0,0,0).

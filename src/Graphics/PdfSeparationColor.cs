@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
 			return tint.GetHashCode();
 		}
 
-		internal override int AttachConnection(double[] components, int offset)
+		internal override int WriteComponents(double[] components, int offset)
 		{
 			// A separation color has a single component, the tint.
 			components[offset] = this.tint;

@@ -160,11 +160,11 @@ namespace Mivoza.Pdf.Graphics
 			get { return 1; }
 		}
 
-		internal override PdfColorSpaceType AllocateStream
+		internal override PdfColorSpaceType SpaceType
 		{
 			// Reports the alternate space's value, since that space determines what the tint
 			// finally becomes.
-			get { return this.alternateColorSpace.AllocateStream; }
+			get { return this.alternateColorSpace.SpaceType; }
 		}
 		#endregion
 
@@ -208,15 +208,15 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal methods
 
-		internal override void ReduceAction(double[] source, int sourceOffset, double[] destination, int destinationOffset)
+		internal override void ConvertToRgbComponents(double[] source, int sourceOffset, double[] destination, int destinationOffset)
 		{
 			// The tint is first run through the function to give alternate-space components, which
 			// the alternate space then reduces into destination.
 			double[] alternateColorSource = this.tintTransform.Calculate(new double[] { source[sourceOffset] });
-			this.alternateColorSpace.ReduceAction(alternateColorSource, 0, destination, destinationOffset);
+			this.alternateColorSpace.ConvertToRgbComponents(alternateColorSource, 0, destination, destinationOffset);
 		}
 
-		internal override PdfColor CloneAssistant(double[] components)
+		internal override PdfColor CreateColor(double[] components)
 		{
 			// The Tint setter clamps components[0] into [0, 1].
 			return new PdfSeparationColor(this) { Tint = components[0] };

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 return res;
             }
             // A null colour stores null under the key instead of writing an array.
-            set { CosDictionary[PdfNames.BackgroundColor] = value == null ? null : new PdfCosArray(value.InsertContext); }
+            set { CosDictionary[PdfNames.BackgroundColor] = value == null ? null : new PdfCosArray(value.ComponentArray); }
         }
 
         public PdfRgbColor BorderColor
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
                 return res;
             }
-            set { CosDictionary[PdfNames.BorderColor] = value == null ? null : new PdfCosArray(value.InsertContext); }
+            set { CosDictionary[PdfNames.BorderColor] = value == null ? null : new PdfCosArray(value.ComponentArray); }
         }
 
         public PdfStandardLayoutBorderStyle BorderStyle
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
                 return res;
             }
-            set { CosDictionary[PdfNames.Color] = value == null ? null : new PdfCosArray(value.InsertContext); }
+            set { CosDictionary[PdfNames.Color] = value == null ? null : new PdfCosArray(value.ComponentArray); }
         }
 
         public double SpaceBefore
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
                 return res;
             }
-            set { CosDictionary[PdfNames.TextDecorationColor] = value == null ? null : new PdfCosArray(value.InsertContext); }
+            set { CosDictionary[PdfNames.TextDecorationColor] = value == null ? null : new PdfCosArray(value.ComponentArray); }
         }
        
         public double TextDecorationThickness

@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.NetStandard
                     // be a pattern colour.
                     if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
                     {
-                        fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CloneAssistant(state.FillColor) as PdfPatternColor);
+                        fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
                     }
                     else
                     {
-                        fragment.Brush = new PdfBrush(state.FillColorSpace.CloneAssistant(state.FillColor));
+                        fragment.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
                     }
                 }
             }
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // Pen width comes from the current line width, and cap and join are
                             // copied from the state at the time the text is shown.
-                            fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CloneAssistant(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+                            fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
                         }
                         else
                         {
-                            fragment.Pen = new PdfPen(state.StrokeColorSpace.CloneAssistant(state.StrokeColor), state.LineWidth);
+                            fragment.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
                         }
 
                         fragment.Pen.LineCap = state.LineCap;

@@ -457,8 +457,8 @@ namespace Mivoza.Pdf.NetStandard
                 var exponential = new PdfFunctions.PdfExponentialFunction();
                 exponential.Exponent = 1;
                 exponential.Domain = new double[] { 0, 1 };
-                exponential.C0 = stopcolors[0].InsertContext;
-                exponential.C1 = stopcolors[1].InsertContext;
+                exponential.C0 = stopcolors[0].ComponentArray;
+                exponential.C1 = stopcolors[1].ComponentArray;
                 response = exponential;
             }
             else
@@ -471,8 +471,8 @@ namespace Mivoza.Pdf.NetStandard
                     var exponential = new PdfFunctions.PdfExponentialFunction();
                     exponential.Exponent = 1;
                     exponential.Domain = new double[] { 0, 1 };
-                    exponential.C0 = stopcolors[i].InsertContext;
-                    exponential.C1 = stopcolors[i + 1].InsertContext;
+                    exponential.C0 = stopcolors[i].ComponentArray;
+                    exponential.C1 = stopcolors[i + 1].ComponentArray;
                     stichingresult.Functions.Add(exponential);
                     encodes.Add(0);
                     encodes.Add(1);

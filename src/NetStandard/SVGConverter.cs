@@ -574,8 +574,8 @@ namespace Mivoza.Pdf.NetStandard
 				exFunc.Exponent = 1;
 				exFunc.Domain = new double[] { 0, 1 };
 
-				exFunc.C0 = stopColor[0].InsertContext;
-				exFunc.C1 = stopColor[1].InsertContext;
+				exFunc.C0 = stopColor[0].ComponentArray;
+				exFunc.C1 = stopColor[1].ComponentArray;
 
 				finalFunc = exFunc;
 			}
@@ -593,8 +593,8 @@ namespace Mivoza.Pdf.NetStandard
 					exFunc.Exponent = 1;
 					exFunc.Domain = new double[] { 0, 1 };
 
-					exFunc.C0 = stopColor[j].InsertContext;
-					exFunc.C1 = stopColor[j + 1].InsertContext;
+					exFunc.C0 = stopColor[j].ComponentArray;
+					exFunc.C1 = stopColor[j + 1].ComponentArray;
 
 					func.Functions.Add(exFunc);
 

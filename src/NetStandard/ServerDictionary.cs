@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.NetStandard
 														 int outputInstance)
 		{
 			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
-			FileHelper.BatchBuildStream(currentCancel, previousManager.SearchEmulator + "\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager.FillOperator + "\n");
 		}
 
 		/// <summary>
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void EditOptions(Stream currentCancel, PdfColorSpace previousManager, double[] activeNode, int namesInstance, int outputInstance)
 		{
 			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
-			FileHelper.BatchBuildStream(currentCancel, previousManager.TestFile + "\n");
+			FileHelper.BatchBuildStream(currentCancel, previousManager.StrokeOperator + "\n");
 		}
 
 		/// <summary>

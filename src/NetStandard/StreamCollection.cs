@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosName nOri = objectOperands[0] as PdfCosName;
                         gs.StrokePatternColorID = nOri.Value;
                         gs.StrokeColorSpace = new PdfPatternColorSpace(null);
-                        gs.StrokeColorSpace.ReplacePackage = nOri.Value;
+                        gs.StrokeColorSpace.ColorSpaceName = nOri.Value;
                     }
                 }
             }
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosName nOri = objectOperands[0] as PdfCosName;
                         gs.FillPatternColorID = nOri.Value;
                         gs.FillColorSpace = new PdfPatternColorSpace(null);
-                        gs.FillColorSpace.ReplacePackage = nOri.Value;
+                        gs.FillColorSpace.ColorSpaceName = nOri.Value;
                     }
                 }
             }
@@ -609,11 +609,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (currentUrl.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                dataMap.Pen = new PdfPatternPen(currentUrl.StrokeColorSpace.CloneAssistant(currentUrl.StrokeColor) as PdfPatternColor, currentUrl.LineWidth);
+                dataMap.Pen = new PdfPatternPen(currentUrl.StrokeColorSpace.CreateColor(currentUrl.StrokeColor) as PdfPatternColor, currentUrl.LineWidth);
             }
             else
             {
-                dataMap.Pen = new PdfPen(currentUrl.StrokeColorSpace.CloneAssistant(currentUrl.StrokeColor), currentUrl.LineWidth);
+                dataMap.Pen = new PdfPen(currentUrl.StrokeColorSpace.CreateColor(currentUrl.StrokeColor), currentUrl.LineWidth);
             }
 
             dataMap.Pen.LineCap = currentUrl.LineCap;
@@ -675,11 +675,11 @@ namespace Mivoza.Pdf.NetStandard
 
             if (currentUrl.FillColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                path.Brush = new PdfPatternBrush(currentUrl.FillColorSpace.CloneAssistant(currentUrl.FillColor) as PdfPatternColor);
+                path.Brush = new PdfPatternBrush(currentUrl.FillColorSpace.CreateColor(currentUrl.FillColor) as PdfPatternColor);
             }
             else
             {
-                path.Brush = new PdfBrush(currentUrl.FillColorSpace.CloneAssistant(currentUrl.FillColor));
+                path.Brush = new PdfBrush(currentUrl.FillColorSpace.CreateColor(currentUrl.FillColor));
             }
 
             path.CTM = new PdfMatrix(currentUrl.CTM);
@@ -707,11 +707,11 @@ namespace Mivoza.Pdf.NetStandard
 
             if (currentUrl.FillColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                path.Brush = new PdfPatternBrush(currentUrl.FillColorSpace.CloneAssistant(currentUrl.FillColor) as PdfPatternColor);
+                path.Brush = new PdfPatternBrush(currentUrl.FillColorSpace.CreateColor(currentUrl.FillColor) as PdfPatternColor);
             }
             else
             {
-                path.Brush = new PdfBrush(currentUrl.FillColorSpace.CloneAssistant(currentUrl.FillColor));
+                path.Brush = new PdfBrush(currentUrl.FillColorSpace.CreateColor(currentUrl.FillColor));
             }
 
             path.CTM = new PdfMatrix(currentUrl.CTM);

@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
 
-			FileHelper.BatchBuildStream(stream, colorSpace.TestFile + "\n");
+			FileHelper.BatchBuildStream(stream, colorSpace.StrokeOperator + "\n");
 		}
 
 		/// <summary>
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
 
-			FileHelper.BatchBuildStream(stream, colorSpace.SearchEmulator + "\n");
+			FileHelper.BatchBuildStream(stream, colorSpace.FillOperator + "\n");
 		}
 
 		/// <summary>

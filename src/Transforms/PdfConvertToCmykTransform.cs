@@ -164,20 +164,20 @@ namespace Mivoza.Pdf.Transforms
 				PdfSetStrokeColorOperator op = input as PdfSetStrokeColorOperator;
 				// The operands are reduced through the current stroke space into mTempValues.
 				// AllocateStream then selects how those reduced values map to CMYK.
-				mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].ReduceAction(op.ColorComponents, 0, mTempValues, 0);
+				mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].ConvertToRgbComponents(op.ColorComponents, 0, mTempValues, 0);
 
-				if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Rgb)
+				if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 				{
 					PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 				}
-				else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Cmyk)
+				else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 				{
 					for (int i = 0; i < components.Length; i++)
 					{
 						components[i] = mTempValues[i];
 					}
 				}
-				else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Gray)
+				else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Gray)
 				{
 					// Gray maps to black only: K = 1 - gray, so white (1) gives K 0.
 					components[3] = 1 - mTempValues[0];
@@ -190,20 +190,20 @@ namespace Mivoza.Pdf.Transforms
 				double[] components = new double[4];
 
 				PdfSetFillColorOperator op = input as PdfSetFillColorOperator;
-				mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].ReduceAction(op.ColorComponents, 0, mTempValues, 0);
+				mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].ConvertToRgbComponents(op.ColorComponents, 0, mTempValues, 0);
 
-				if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Rgb)
+				if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 				{
 					PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 				}
-				else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Cmyk)
+				else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 				{
 					for (int i = 0; i < components.Length; i++)
 					{
 						components[i] = mTempValues[i];
 					}
 				}
-				else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Gray)
+				else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Gray)
 				{
 					components[3] = 1 - mTempValues[0];
 				}
@@ -219,20 +219,20 @@ namespace Mivoza.Pdf.Transforms
 				// are a pattern reference, not colour values.
 				if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].Type != PdfColorSpaceType.Pattern)
 				{
-					mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].ReduceAction(op.ColorComponents, 0, mTempValues, 0);
+					mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].ConvertToRgbComponents(op.ColorComponents, 0, mTempValues, 0);
 
-					if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Rgb)
+					if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 					{
 						PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 					}
-					else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Cmyk)
+					else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 					{
 						for (int i = 0; i < components.Length; i++)
 						{
 							components[i] = mTempValues[i];
 						}
 					}
-					else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Gray)
+					else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Gray)
 					{
 						components[3] = 1 - mTempValues[0];
 					}
@@ -249,20 +249,20 @@ namespace Mivoza.Pdf.Transforms
 				PdfSetFillColorNOperator op = input as PdfSetFillColorNOperator;
 				if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].Type != PdfColorSpaceType.Pattern)
 				{
-					mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].ReduceAction(op.ColorComponents, 0, mTempValues, 0);
+					mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].ConvertToRgbComponents(op.ColorComponents, 0, mTempValues, 0);
 
-					if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Rgb)
+					if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 					{
 						PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 					}
-					else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Cmyk)
+					else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 					{
 						for (int i = 0; i < components.Length; i++)
 						{
 							components[i] = mTempValues[i];
 						}
 					}
-					else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].AllocateStream == PdfColorSpaceType.Gray)
+					else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Gray)
 					{
 						components[3] = 1 - mTempValues[0];
 					}
@@ -387,8 +387,8 @@ namespace Mivoza.Pdf.Transforms
 			if (imageColorSpace.Type == PdfColorSpaceType.Indexed)
 			{
 				PdfIndexedColorSpace indexedColorSpace = imageColorSpace as PdfIndexedColorSpace;
-				if (indexedColorSpace.BaseColorSpace.AllocateStream != PdfColorSpaceType.Gray &&
-					indexedColorSpace.BaseColorSpace.AllocateStream != PdfColorSpaceType.Cmyk)
+				if (indexedColorSpace.BaseColorSpace.SpaceType != PdfColorSpaceType.Gray &&
+					indexedColorSpace.BaseColorSpace.SpaceType != PdfColorSpaceType.Cmyk)
 				{
 					indexedColorSpace.Init();
 					double[] rgbColorTable = indexedColorSpace.ColorTableDouble;
@@ -468,19 +468,19 @@ namespace Mivoza.Pdf.Transforms
 						components[i] = workBytes[i] / (double)255;
 					}
 
-					info.ColorSpace.ReduceAction(components, 0, mTempValues, 0);
-					if (info.ColorSpace.AllocateStream == PdfColorSpaceType.Rgb)
+					info.ColorSpace.ConvertToRgbComponents(components, 0, mTempValues, 0);
+					if (info.ColorSpace.SpaceType == PdfColorSpaceType.Rgb)
 					{
 						PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 					}
-					else if (info.ColorSpace.AllocateStream == PdfColorSpaceType.Cmyk)
+					else if (info.ColorSpace.SpaceType == PdfColorSpaceType.Cmyk)
 					{
 						for (int i = 0; i < cmyk.Length; i++)
 						{
 							cmyk[i] = mTempValues[i];
 						}
 					}
-					else if (info.ColorSpace.AllocateStream == PdfColorSpaceType.Gray)
+					else if (info.ColorSpace.SpaceType == PdfColorSpaceType.Gray)
 					{
 						cmyk[0] = cmyk[1] = cmyk[2] = 0;
 						cmyk[3] = 1 - mTempValues[0];
@@ -527,20 +527,20 @@ namespace Mivoza.Pdf.Transforms
 		{
 			double[] components = new double[4];
 			double[] componentValues = actualComponents.ToDoubleArray();
-			actualColorSpace.ReduceAction(componentValues, 0, mTempValues, 0);
+			actualColorSpace.ConvertToRgbComponents(componentValues, 0, mTempValues, 0);
 
-			if (actualColorSpace.AllocateStream == PdfColorSpaceType.Rgb)
+			if (actualColorSpace.SpaceType == PdfColorSpaceType.Rgb)
 			{
 				PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 			}
-			else if (actualColorSpace.AllocateStream == PdfColorSpaceType.Cmyk)
+			else if (actualColorSpace.SpaceType == PdfColorSpaceType.Cmyk)
 			{
 				for (int i = 0; i < components.Length; i++)
 				{
 					components[i] = mTempValues[i];
 				}
 			}
-			else if (actualColorSpace.AllocateStream == PdfColorSpaceType.Gray)
+			else if (actualColorSpace.SpaceType == PdfColorSpaceType.Gray)
 			{
 				components[0] = components[1] = components[2] = 0;
 				components[3] = 1 - mTempValues[0];

@@ -160,17 +160,17 @@ namespace Mivoza.Pdf.Transforms
                 // The source values are passed through ReduceAction, and colorTransform is then
                 // read as RGB, CMYK or gray according to AllocateStream. If AllocateStream is none
                 // of these, the gray value stays 0.
-                colorSpace.ReduceAction(setStrokeColorOperator.ColorComponents, 0, colorTransform, 0);
+                colorSpace.ConvertToRgbComponents(setStrokeColorOperator.ColorComponents, 0, colorTransform, 0);
 
                 double[] grayColorComponents = new double[1];
 
-                if (colorSpace.AllocateStream == PdfColorSpaceType.Rgb)
+                if (colorSpace.SpaceType == PdfColorSpaceType.Rgb)
                 {
                     // These luminance weights sum to 1.0. White (1,1,1) gives 1.0, pure red gives
                     // 0.21, and pure green gives 0.72.
                     grayColorComponents[0] = 0.21 * colorTransform[0] + 0.72 * colorTransform[1] + 0.07 * colorTransform[2];
                 }
-                else if (colorSpace.AllocateStream == PdfColorSpaceType.Cmyk)
+                else if (colorSpace.SpaceType == PdfColorSpaceType.Cmyk)
                 {
                     double R = 0, G = 0, B = 0;
                     // CMYK is first taken to RGB so that the same weights apply to every source
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Transforms
                     PdfColorUtility.ConvertCmykToRgb(colorTransform, 0, ref R, ref G, ref B);
                     grayColorComponents[0] = 0.21 * R + 0.72 * G + 0.07 * B;
                 }
-                else if (colorSpace.AllocateStream == PdfColorSpaceType.Gray)
+                else if (colorSpace.SpaceType == PdfColorSpaceType.Gray)
                 {
                     grayColorComponents[0] = colorTransform[0];
                 }
@@ -190,21 +190,21 @@ namespace Mivoza.Pdf.Transforms
                 PdfSetFillColorOperator setFillColorOperator = input as PdfSetFillColorOperator;
                 PdfColorSpace colorSpace = currentColorFillingList[currentColorFillingList.Count - 1];
 
-                colorSpace.ReduceAction(setFillColorOperator.ColorComponents, 0, colorTransform, 0);
+                colorSpace.ConvertToRgbComponents(setFillColorOperator.ColorComponents, 0, colorTransform, 0);
 
                 double[] grayColorComponents = new double[1];
 
-                if (colorSpace.AllocateStream == PdfColorSpaceType.Rgb)
+                if (colorSpace.SpaceType == PdfColorSpaceType.Rgb)
                 {
                     grayColorComponents[0] = 0.21 * colorTransform[0] + 0.72 * colorTransform[1] + 0.07 * colorTransform[2];
                 }
-                else if (colorSpace.AllocateStream == PdfColorSpaceType.Cmyk)
+                else if (colorSpace.SpaceType == PdfColorSpaceType.Cmyk)
                 {
                     double R = 0, G = 0, B = 0;
                     PdfColorUtility.ConvertCmykToRgb(colorTransform, 0, ref R, ref G, ref B);
                     grayColorComponents[0] = 0.21 * R + 0.72 * G + 0.07 * B;
                 }
-                else if (colorSpace.AllocateStream == PdfColorSpaceType.Gray)
+                else if (colorSpace.SpaceType == PdfColorSpaceType.Gray)
                 {
                     grayColorComponents[0] = colorTransform[0];
                 }
@@ -220,21 +220,21 @@ namespace Mivoza.Pdf.Transforms
                 // operator is left as it is.
                 if (colorSpace.Type != PdfColorSpaceType.Pattern)
                 {
-                    colorSpace.ReduceAction(setStrokeColorNOperator.ColorComponents, 0, colorTransform, 0);
+                    colorSpace.ConvertToRgbComponents(setStrokeColorNOperator.ColorComponents, 0, colorTransform, 0);
 
                     double[] grayColorComponents = new double[1];
 
-                    if (colorSpace.AllocateStream == PdfColorSpaceType.Rgb)
+                    if (colorSpace.SpaceType == PdfColorSpaceType.Rgb)
                     {
                         grayColorComponents[0] = 0.21 * colorTransform[0] + 0.72 * colorTransform[1] + 0.07 * colorTransform[2];
                     }
-                    else if (colorSpace.AllocateStream == PdfColorSpaceType.Cmyk)
+                    else if (colorSpace.SpaceType == PdfColorSpaceType.Cmyk)
                     {
                         double R = 0, G = 0, B = 0;
                         PdfColorUtility.ConvertCmykToRgb(colorTransform, 0, ref R, ref G, ref B);
                         grayColorComponents[0] = 0.21 * R + 0.72 * G + 0.07 * B;
                     }
-                    else if (colorSpace.AllocateStream == PdfColorSpaceType.Gray)
+                    else if (colorSpace.SpaceType == PdfColorSpaceType.Gray)
                     {
                         grayColorComponents[0] = colorTransform[0];
                     }
@@ -251,21 +251,21 @@ namespace Mivoza.Pdf.Transforms
 
                 if (colorSpace.Type != PdfColorSpaceType.Pattern)
                 {
-                    colorSpace.ReduceAction(setFillColorNOperator.ColorComponents, 0, colorTransform, 0);
+                    colorSpace.ConvertToRgbComponents(setFillColorNOperator.ColorComponents, 0, colorTransform, 0);
 
                     double[] grayColorComponents = new double[1];
 
-                    if (colorSpace.AllocateStream == PdfColorSpaceType.Rgb)
+                    if (colorSpace.SpaceType == PdfColorSpaceType.Rgb)
                     {
                         grayColorComponents[0] = 0.21 * colorTransform[0] + 0.72 * colorTransform[1] + 0.07 * colorTransform[2];
                     }
-                    else if (colorSpace.AllocateStream == PdfColorSpaceType.Cmyk)
+                    else if (colorSpace.SpaceType == PdfColorSpaceType.Cmyk)
                     {
                         double R = 0, G = 0, B = 0;
                         PdfColorUtility.ConvertCmykToRgb(colorTransform, 0, ref R, ref G, ref B);
                         grayColorComponents[0] = 0.21 * R + 0.72 * G + 0.07 * B;
                     }
-                    else if (colorSpace.AllocateStream == PdfColorSpaceType.Gray)
+                    else if (colorSpace.SpaceType == PdfColorSpaceType.Gray)
                     {
                         grayColorComponents[0] = colorTransform[0];
                     }
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Transforms
                 PdfIndexedColorSpace indexedColorSpace = inputColorSpace as PdfIndexedColorSpace;
 
                 // A palette that is already based on gray is left untouched.
-                if (indexedColorSpace.BaseColorSpace.AllocateStream != PdfColorSpaceType.Gray)
+                if (indexedColorSpace.BaseColorSpace.SpaceType != PdfColorSpaceType.Gray)
                 {
                     indexedColorSpace.Init();
                     byte[] intermediateColorTable = indexedColorSpace.RgbColorTable;
@@ -485,18 +485,18 @@ namespace Mivoza.Pdf.Transforms
                                 // example, a gray of 0.5 gives 128.
                                 colorComponents[i] = intermediateLine[col * colorComponentCount + i] / 255d;
                             }
-                            intermediateImage.ColorSpace.ReduceAction(colorComponents, 0, colorTransform, 0);
+                            intermediateImage.ColorSpace.ConvertToRgbComponents(colorComponents, 0, colorTransform, 0);
 
-                            if (intermediateImage.ColorSpace.AllocateStream == PdfColorSpaceType.Rgb)
+                            if (intermediateImage.ColorSpace.SpaceType == PdfColorSpaceType.Rgb)
                             {
                                 gray = 0.21 * colorTransform[0] + 0.72 * colorTransform[1] + 0.07 * colorTransform[2];
                             }
-                            else if (intermediateImage.ColorSpace.AllocateStream == PdfColorSpaceType.Cmyk)
+                            else if (intermediateImage.ColorSpace.SpaceType == PdfColorSpaceType.Cmyk)
                             {
                                 PdfColorUtility.ConvertCmykToRgb(colorTransform, 0, ref R, ref G, ref B);
                                 gray = 0.21 * R + 0.72 * G + 0.07 * B;
                             }
-                            else if (intermediateImage.ColorSpace.AllocateStream == PdfColorSpaceType.Gray)
+                            else if (intermediateImage.ColorSpace.SpaceType == PdfColorSpaceType.Gray)
                             {
                                 gray = colorTransform[0];
                             }
