@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The operator serializes itself into the same stream the other methods write to, and
 			// ends without a separator, so one is written after it like the other methods do.
-			op.OrderToolbar(this.graphics.CurrentStream.InternalStream);
+			op.WriteOperatorTo(this.graphics.CurrentStream.InternalStream);
 			FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, " ");
 		}
 

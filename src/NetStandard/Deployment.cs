@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 			Stream output = transform.transformedStreams.Peek();
 			for (int i = 0; i < transform.outputOperators.Count; i++)
 			{
-				transform.outputOperators[i].OrderToolbar(output);
+				transform.outputOperators[i].WriteOperatorTo(output);
 				output.WriteByte((byte)'\n');
 			}
 			transform.outputOperators.Clear();
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
 				this.source = source;
 			}
 
-			internal override void OrderToolbar(Stream stream)
+			internal override void WriteOperatorTo(Stream stream)
 			{
 				stream.Write(source, 0, source.Length);
 			}

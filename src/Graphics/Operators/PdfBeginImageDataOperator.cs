@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Writes an inline image in the form BI, then key/value pairs each on its own line, then
         /// ID, the raw bytes, a newline, and EI. Nothing is written when there is no dictionary.
         /// </summary>
-        internal override void OrderToolbar(Stream contentStream)
+        internal override void WriteOperatorTo(Stream contentStream)
         {
             if (_cosDictionary != null)
             {

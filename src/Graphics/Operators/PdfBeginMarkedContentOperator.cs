@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The tag name and a space are written before the operator, giving output such as "/OC
         /// BMC". With no tag, only the operator is written.
         /// </summary>
-        internal override void OrderToolbar(Stream contentStream)
+        internal override void WriteOperatorTo(Stream contentStream)
         {
             if (_tag != null)
             {
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 contentStream.WriteByte((byte)0x20);
             }
 
-            base.OrderToolbar(contentStream);
+            base.WriteOperatorTo(contentStream);
         }
     }
 }

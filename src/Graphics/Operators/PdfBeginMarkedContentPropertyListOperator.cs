@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// Operands are written only when set, so an instance built by the parameterless
 			// constructor emits the bare operator.
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				properties.Save(new XmlFileResolver(0, stream, new ContextProvider(), false), 0L);
 				stream.WriteByte(32);
 			}
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// Order matters: the first control point, then the second, then the end point, as PDF
 			// expects.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				x3,
 				y3
 			});
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// Operands follow the PDF order a b c d e f; a translation by (10, 20) is 1 0 0 1 10
 			// 20.
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				_dx,
 				_dy
 			});
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

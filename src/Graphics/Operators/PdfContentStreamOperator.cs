@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// Subclasses write their operands first, each followed by a space, and then call this
 		/// method to append the operator.
 		/// </summary>
-		internal virtual void OrderToolbar(Stream stream)
+		internal virtual void WriteOperatorTo(Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, opCodes[type]);
 		}

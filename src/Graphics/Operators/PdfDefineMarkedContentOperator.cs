@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// A missing tag is skipped instead of throwing, which leaves MP without its operand.
 			if (tag != null)
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				FileHelper.BatchBuildStream(stream, tag.Value);
 				stream.WriteByte(32);
 			}
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

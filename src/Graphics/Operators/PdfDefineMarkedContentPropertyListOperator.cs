@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// Writes the operator, and its operands to the specified stream.
 		/// </summary>
 		/// <param name="stream">The destination stream.</param>
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// Operand order is tag, then properties, then DP; each unset operand is left out.
 			if (tag != null)
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				properties.Save(new XmlFileResolver(0, stream, new ContextProvider(), false), 0L);
 				stream.WriteByte(32);
 			}
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -111,14 +111,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// Writes the operator, and its operands to the specified stream.
 		/// </summary>
 		/// <param name="stream">The destination stream.</param>
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// With no name set, nothing is written, not even the operator.
 			if (formXObjectID != null)
 			{
 				FileHelper.BatchBuildStream(stream, formXObjectID.Value);
 				stream.WriteByte(32);
-				base.OrderToolbar(stream);
+				base.WriteOperatorTo(stream);
 			}
 		}
 	}

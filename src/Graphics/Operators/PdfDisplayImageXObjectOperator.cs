@@ -78,14 +78,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// Writes the operator, and its operands to the specified stream.
 		/// </summary>
 		/// <param name="stream">The destination stream.</param>
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// Without a name, the whole operator is left out.
 			if (imageID != null)
 			{
 				FileHelper.BatchBuildStream(stream, imageID.Value);
 				stream.WriteByte(32);
-				base.OrderToolbar(stream);
+				base.WriteOperatorTo(stream);
 			}
 		}
 	}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// The operands must come before the operator: "X Y l".
 			FileHelper.ProcessQueue(stream, new double[2]
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				x,
 				y
 			});
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

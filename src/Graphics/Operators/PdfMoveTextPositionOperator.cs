@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			FileHelper.ProcessQueue(stream, new double[2]
 			{
 				x,
 				y
 			});
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

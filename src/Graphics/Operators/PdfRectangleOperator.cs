@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			// The operand order must be x y width height.
 			FileHelper.ProcessQueue(stream, new double[4]
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				width,
 				height
 			});
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

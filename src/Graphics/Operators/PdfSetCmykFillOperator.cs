@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			FileHelper.ProcessQueue(stream, new double[4]
 			{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				yellow,
 				black
 			});
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

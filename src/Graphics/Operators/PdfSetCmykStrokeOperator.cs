@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void OrderToolbar(Stream stream)
+		internal override void WriteOperatorTo(Stream stream)
 		{
 			FileHelper.ProcessQueue(stream, new double[4]
 			{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				this.yellow,
 				this.black
 			});
-			base.OrderToolbar(stream);
+			base.WriteOperatorTo(stream);
 		}
 	}
 }

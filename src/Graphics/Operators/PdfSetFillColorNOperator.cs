@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Components come first and the pattern name last, each part skipped when null, so a
         /// pattern-only colour writes just the name before the operator.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if (this.colorComponents != null)
             {
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte(32);
             }
 
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// No null check here: the constructor can store a null array, which the setter would have
         /// refused.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, this.colorComponents);
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
         }
 	}
 }

@@ -70,13 +70,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Nothing at all is written when the name is null, not even the operator keyword.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if (this.colorSpaceID != null)
             {
                 FileHelper.BatchBuildStream(stream, this.colorSpaceID.Value);
                 stream.WriteByte(32);
-                base.OrderToolbar(stream);
+                base.WriteOperatorTo(stream);
                 // Registration needs a changed colour space and a Context. The constructor sets
                 // the colour space without raising the flag, so that path never registers it.
                 if (this.colorSpaceChanged && this.colorSpace != null && this.Context != null)

@@ -34,13 +34,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.flatness
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -42,14 +42,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// A null name writes nothing, not even the operator, so the output stays well formed.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if (this.graphicsStateID != null)
             {
                 FileHelper.BatchBuildStream(stream, this.graphicsStateID.Value);
                 // The space separates the name from the operator keyword.
                 stream.WriteByte(32);
-                base.OrderToolbar(stream);
+                base.WriteOperatorTo(stream);
             }
         }
 	}

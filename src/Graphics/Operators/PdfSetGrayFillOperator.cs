@@ -33,13 +33,13 @@ namespace Mivoza.Pdf.Graphics.Operators
                 this.gray = ((value < 0d) ? 0d : (value > 1d ? 1d : value));
 			}
 		}
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.gray
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

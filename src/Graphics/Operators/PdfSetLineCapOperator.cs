@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             // The enum is written as its integer value, so the enum values must match the codes
             // the operator expects.
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				(int)this.lineCap
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             // Bytes 91 and 93 are the brackets around the array. A null array writes "[] ", which
             // gives a solid line.
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				this.dashPhase
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
         }
 	}
 }

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             // The enum is written as its integer value, so the enum values must match the codes
             // the operator expects.
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				(int)this.lineJoin
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -33,13 +33,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.lineWidth
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

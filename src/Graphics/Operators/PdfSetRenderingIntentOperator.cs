@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// A null intent writes nothing, which can only happen through the parameterless or
         /// constructor path because the setter rejects null.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if (this.renderingIntent != null)
             {
                 FileHelper.BatchBuildStream(stream, this.renderingIntent.Value);
                 stream.WriteByte(32);
-                base.OrderToolbar(stream);
+                base.WriteOperatorTo(stream);
             }
         }
 	}

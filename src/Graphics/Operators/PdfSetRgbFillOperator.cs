@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Channels are written in red, green, blue order, which the operator expects.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, new double[]
 			{
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				this.green,
 				this.blue
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Channels are written in red, green, blue order, which the operator expects.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, new double[]
 			{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				this.green,
 				this.blue
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

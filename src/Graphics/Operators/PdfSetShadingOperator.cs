@@ -70,13 +70,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// A null name writes nothing, not even the operator keyword.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if (this.shadingID != null)
             {
                 FileHelper.BatchBuildStream(stream, this.shadingID.Value);
                 stream.WriteByte(32);
-                base.OrderToolbar(stream);
+                base.WriteOperatorTo(stream);
             }
         }
 	}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// Components come first and the pattern name last, each part skipped when null.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if ((this.colorComponents != null))
             {
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 FileHelper.BatchBuildStream(stream, this.patternID.Value);
                 stream.WriteByte(32);
             }
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
         }
 	}
 }

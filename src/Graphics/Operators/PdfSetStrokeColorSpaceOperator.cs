@@ -71,13 +71,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The name and the operator are written first. Resource registration runs only when a name
         /// exists, so a null name writes nothing and registers nothing.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if ((this.colorSpaceID != null))
             {
                 FileHelper.BatchBuildStream(stream, this.colorSpaceID.Value);
                 stream.WriteByte(32);
-                base.OrderToolbar(stream);
+                base.WriteOperatorTo(stream);
                 // A missing Resources or ColorSpace dictionary is created on demand, and an
                 // existing entry with the same name is replaced.
                 if (this.colorSpaceChanged && this.colorSpace != null)

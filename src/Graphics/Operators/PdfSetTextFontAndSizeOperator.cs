@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Writes the font name, then the size, then the operator. A null name skips both the
         /// output and the registration.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             if (this.fontID != null)
             {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				{
 					this.fontSize
 				});
-                base.OrderToolbar(stream);
+                base.WriteOperatorTo(stream);
                 // Needs both a changed font and a Context. Missing Resources or Font dictionaries
                 // are created, and a font already stored under this name is replaced.
                 if (this.fontChanged && this.font != null)

@@ -31,13 +31,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 				this.textLeading = value;
 			}
 		}
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.textLeading
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The order m11, m12, m21, m22, dx, dy is the operand order; for example 1 0 0 1 100 200
         /// places text at 100,200 with no scaling.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
 			FileHelper.ProcessQueue(stream, new double[]
 			{
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				this.dx,
 				this.dy
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }

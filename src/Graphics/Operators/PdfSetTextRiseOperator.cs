@@ -35,13 +35,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The rise is written as given, so a negative value is allowed and passes through
         /// unchanged.
         /// </summary>
-        internal override void OrderToolbar(Stream stream)
+        internal override void WriteOperatorTo(Stream stream)
         {
             FileHelper.ProcessQueue(stream, new double[]
 			{
 				this.textRise
 			});
-            base.OrderToolbar(stream);
+            base.WriteOperatorTo(stream);
 		}
 	}
 }
