@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
 
                 image = value;
                 // The dictionary points at the image's own stream, so it is shared and not copied.
-                dictionary[PdfNames.Image] = image.ReduceContext;
+                dictionary[PdfNames.Image] = image.ImageCosStream;
             }
         }
 

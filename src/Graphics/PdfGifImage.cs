@@ -81,10 +81,10 @@ namespace Mivoza.Pdf.Graphics
 					{
 						throw new GifDecodeException("Invalid GIF image, width or height is zero.");
 					}
-					ReduceContext = frame.ReduceAction(false);
+					ImageCosStream = frame.ReduceAction(false);
 					// The colour space is read back from the new dictionary so it always matches
 					// the selected frame.
-					base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ReduceContext[PdfNames.ColorSpace]);
+					base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);
 				}
 			}
 		}
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -100,14 +100,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 	}

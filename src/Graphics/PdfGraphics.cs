@@ -1059,7 +1059,7 @@ namespace Mivoza.Pdf.Graphics
 			// Check image orientation
 			if (image.Orientation == PdfImageOrientation.TopLeft)
 			{
-				string content = graphicsContainer.BuildProject(image.ReduceContext);
+				string content = graphicsContainer.BuildProject(image.ImageCosStream);
 				// A flag is -1 when its flip bit is set in the flags value and 1 otherwise. Both
 				// bits may be set together, which flips the image in both directions.
 				int reverseFlipFlagVertical = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets cos representation of the image.
 		/// </summary>
-        internal PdfCosStream ReduceContext
+        internal PdfCosStream ImageCosStream
         {
             get { return baseStream; }
             set { baseStream = value; }
@@ -134,9 +134,9 @@ namespace Mivoza.Pdf.Graphics
                 // Null removes the color space entry from the stream.
                 colorSpace = value;
                 if (colorSpace != null)
-                    this.ReduceContext[PdfNames.ColorSpace] = colorSpace.EditAddin;
+                    this.ImageCosStream[PdfNames.ColorSpace] = colorSpace.EditAddin;
                 else
-                    this.ReduceContext[PdfNames.ColorSpace] = null;
+                    this.ImageCosStream[PdfNames.ColorSpace] = null;
             }
         }
 
@@ -145,14 +145,14 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
         public int BitsPerComponent
         {
-            get { return this.ReduceContext.GetKeyValueAsInt("/BitsPerComponent", 0); }
+            get { return this.ImageCosStream.GetKeyValueAsInt("/BitsPerComponent", 0); }
             set
             {
                 // Only 1, 2, 4, 8 or 16 bits per component are accepted.
                 if (value != 1 && value != 2 && value != 4 && value != 8 && value != 16)
                     throw new System.ArgumentOutOfRangeException("BitsPerComponent", "BitsPerComponent must be 1, 2, 4, 8 or 16.");
 
-                this.ReduceContext[PdfNames.BitsPerComponent] = new PdfCosNumber(value);
+                this.ImageCosStream[PdfNames.BitsPerComponent] = new PdfCosNumber(value);
             }
         }
 

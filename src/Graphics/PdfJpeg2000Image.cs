@@ -18,16 +18,16 @@ namespace Mivoza.Pdf.Graphics
 		private void Initialize(Stream stream)
 		{
 			byte[] buffer = new byte[65536];
-			ReduceContext.InternalStream = new PdfBlockStream();
+			ImageCosStream.InternalStream = new PdfBlockStream();
 			// The whole source is copied into memory, so the caller's stream can be closed after
 			// construction.
 			int num = stream.Read(buffer, 0, buffer.Length);
 			while (num > 0)
 			{
-				ReduceContext.InternalStream.Write(buffer, 0, num);
+				ImageCosStream.InternalStream.Write(buffer, 0, num);
 				num = stream.Read(buffer, 0, buffer.Length);
 			}
-			ReduceContext.InternalStream.Position = 0L;
+			ImageCosStream.InternalStream.Position = 0L;
 			GroupService jpxReader = new GroupService();
 			int width = 0;
 			int height = 0;
@@ -36,29 +36,29 @@ namespace Mivoza.Pdf.Graphics
 			// stays 3, so the image is still created as RGB with zero size.
 			try
 			{
-				jpxReader.ProcessQueue(ReduceContext.InternalStream, out width, out height, out components);
+				jpxReader.ProcessQueue(ImageCosStream.InternalStream, out width, out height, out components);
 			}
 			catch
 			{
 			}
 			// The header probe moved the position, so it is rewound before the data is written
 			// out.
-			ReduceContext.InternalStream.Position = 0L;
-			ReduceContext[PdfNames.Filter] = PdfNames.JPXDecode;
-			ReduceContext[PdfNames.Width] = new PdfCosNumber(width);
-			ReduceContext[PdfNames.Height] = new PdfCosNumber(height);
-			ReduceContext[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
+			ImageCosStream.InternalStream.Position = 0L;
+			ImageCosStream[PdfNames.Filter] = PdfNames.JPXDecode;
+			ImageCosStream[PdfNames.Width] = new PdfCosNumber(width);
+			ImageCosStream[PdfNames.Height] = new PdfCosNumber(height);
+			ImageCosStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
 			// Other component counts leave ColorSpace unset.
 			switch (components)
 			{
 			case 1:
-				ReduceContext[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+				ImageCosStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 				break;
 			case 3:
-				ReduceContext[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+				ImageCosStream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
 				break;
 			case 4:
-				ReduceContext[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
+				ImageCosStream[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
 				break;
 			}
 		}
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -74,14 +74,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 	}

@@ -17,29 +17,29 @@ namespace Mivoza.Pdf.Graphics
 		}
 		private void Initialize(Stream stream)
 		{
-			ReduceContext = new PdfCosStream();
-			ReduceContext[PdfNames.Subtype] = PdfNames.Image;
+			ImageCosStream = new PdfCosStream();
+			ImageCosStream[PdfNames.Subtype] = PdfNames.Image;
 			PdfBlockStream pdfBlockStream = stream as PdfBlockStream;
 			if (pdfBlockStream != null)
 			{
 				// A PdfBlockStream is used directly rather than copied, so later changes to it
 				// show in this image.
-				ReduceContext.InternalStream = pdfBlockStream;
+				ImageCosStream.InternalStream = pdfBlockStream;
 			}
 			else
 			{
 				byte[] array = new byte[65536];
-				ReduceContext.InternalStream = new PdfBlockStream();
+				ImageCosStream.InternalStream = new PdfBlockStream();
 				int num = stream.Read(array, 0, array.Length);
 				while (num > 0)
 				{
-					ReduceContext.InternalStream.Write(array, 0, num);
+					ImageCosStream.InternalStream.Write(array, 0, num);
 					num = stream.Read(array, 0, array.Length);
 				}
-				ReduceContext.InternalStream.Position = 0L;
+				ImageCosStream.InternalStream.Position = 0L;
 			}
-			ReduceContext[PdfNames.Filter] = PdfNames.DCTDecode;
-			WindowResolver windowResolver = new WindowResolver(ReduceContext.InternalStream);
+			ImageCosStream[PdfNames.Filter] = PdfNames.DCTDecode;
+			WindowResolver windowResolver = new WindowResolver(ImageCosStream.InternalStream);
 			windowResolver.ChangeToolbox();
 			int num2 = 0;
 			int num3 = 1;
@@ -56,13 +56,13 @@ namespace Mivoza.Pdf.Graphics
 				pdfCosArray.Add(new PdfCosNumber(num2));
 				pdfCosArray.Add(new PdfCosNumber(num3));
 			}
-			ReduceContext[PdfNames.Decode] = pdfCosArray;
+			ImageCosStream[PdfNames.Decode] = pdfCosArray;
 			Orientation = (PdfImageOrientation)windowResolver.CopyMenu;
 			// Going through the property setters makes a zero width or height throw
 			// ArgumentOutOfRangeException.
 			Width = windowResolver.UnregisterDomain;
 			Height = windowResolver.AddAssembly;
-			ReduceContext[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
+			ImageCosStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
 			// Other component counts leave the colour space unchanged.
 			switch (windowResolver.HideTemplate)
 			{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -89,14 +89,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 	}

@@ -19,15 +19,15 @@ namespace Mivoza.Pdf.Graphics
 		{
 			ProcessCollection processCollection = new ProcessCollection();
 			processCollection.UpdateDockingPane(stream);
-			ReduceContext = processCollection.ReplaceDeployment();
+			ImageCosStream = processCollection.ReplaceDeployment();
 			// Read back from the dictionary so ColorSpace matches the decoded data.
-			base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ReduceContext[PdfNames.ColorSpace]);
+			base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);
 		}
 		public override int Width
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -35,14 +35,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 	}

@@ -27,19 +27,19 @@ namespace Mivoza.Pdf.Graphics
 				// Compression makes a Flate-compressed copy and marks the Filter to match; without
 				// it the stream is wrapped unchanged.
 				pdfBlockStream = PluginHelper.UpdateDockingPane(stream);
-				ReduceContext[PdfNames.Filter] = PdfNames.FlateDecode;
+				ImageCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			}
 			else
 			{
 				pdfBlockStream = new PdfBlockStream(stream);
 			}
-			ReduceContext.InternalStream = pdfBlockStream;
+			ImageCosStream.InternalStream = pdfBlockStream;
 		}
 		public override int Width
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -47,14 +47,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 	}

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
             // This changes the source image itself: its color space is replaced with gray and its
             // stream becomes the mask.
             sourceImage.ColorSpace = new PdfGrayColorSpace();
-            maskObject = sourceImage.ReduceContext;
+            maskObject = sourceImage.ImageCosStream;
         }
 	}
 }

@@ -38,8 +38,8 @@ namespace Mivoza.Pdf.Graphics
 			// This changes the source image in place, and its stream is then shared as the mask.
 			sourceImage.ColorSpace = new PdfGrayColorSpace();
             
-			sourceImage.ReduceContext[PdfNames.ImageMask] = new PdfCosBoolean(true);
-            maskObject = sourceImage.ReduceContext;
+			sourceImage.ImageCosStream[PdfNames.ImageMask] = new PdfCosBoolean(true);
+            maskObject = sourceImage.ImageCosStream;
         }
 
         /// <summary>

@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.Graphics
 						throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
 					}
 					// Passing false means the source stream is not disposed along with this frame.
-					ReduceContext = solutionManager.FindProject(false);
+					ImageCosStream = solutionManager.FindProject(false);
 					activeFrame = frameIndex;
-					base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ReduceContext[PdfNames.ColorSpace]);
+					base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);
 				}
 			}
 		}
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -97,14 +97,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 		/// <summary>

@@ -33,9 +33,9 @@ namespace Mivoza.Pdf.Graphics
 			FunctionSettings functionSettings = new FunctionSettings(stream, disposeStream);
 			// This handler supplies the bytes when the stream content is written.
 			functionSettings.StreamSaver += new DeploymentEventArgs(CopyImageData);
-			ReduceContext = functionSettings;
-			ReduceContext[PdfNames.Subtype] = PdfNames.Image;
-			ReduceContext[PdfNames.Filter] = PdfNames.DCTDecode;
+			ImageCosStream = functionSettings;
+			ImageCosStream[PdfNames.Subtype] = PdfNames.Image;
+			ImageCosStream[PdfNames.Filter] = PdfNames.DCTDecode;
 			WindowResolver windowResolver = new WindowResolver(stream);
 			windowResolver.ChangeToolbox();
 			stream.Position = position;
@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.Graphics
 				pdfCosArray.Add(new PdfCosNumber(num));
 				pdfCosArray.Add(new PdfCosNumber(num2));
 			}
-			ReduceContext[PdfNames.Decode] = pdfCosArray;
+			ImageCosStream[PdfNames.Decode] = pdfCosArray;
 			Orientation = (PdfImageOrientation)windowResolver.CopyMenu;
 			// The setters throw on a zero dimension read from the header.
 			Width = windowResolver.UnregisterDomain;
 			Height = windowResolver.AddAssembly;
-			ReduceContext[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
+			ImageCosStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
 			switch (windowResolver.HideTemplate)
 			{
 			case 1:
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 		/// <summary>

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Width", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Width", 0);
 			}
 			set
 			{
@@ -59,14 +59,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Width] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 		public override int Height
 		{
 			get
 			{
-				return ReduceContext.GetKeyValueAsInt("/Height", 0);
+				return ImageCosStream.GetKeyValueAsInt("/Height", 0);
 			}
 			set
 			{
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
 				}
-				ReduceContext[PdfNames.Height] = new PdfCosNumber(value);
+				ImageCosStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 		/// <summary>
@@ -125,8 +125,8 @@ namespace Mivoza.Pdf.Graphics
 			{
 				throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
 			}
-			ReduceContext = solutionManager.FindProject(disposeStream);
-			base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ReduceContext[PdfNames.ColorSpace]);
+			ImageCosStream = solutionManager.FindProject(disposeStream);
+			base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);
 		}
 	}
 }

@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Portfolios
 					if (this._thumbnail != null)
 					{
 						// Stores the image's COS object under /Thumb; null clears the entry.
-						this._folderDictionary[PdfNames.Thumb] = this._thumbnail.ReduceContext;
+						this._folderDictionary[PdfNames.Thumb] = this._thumbnail.ImageCosStream;
 					}
 					else
 					{

@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Transforms
 								{
 									// The new image is stored under NewImageID; the old entry is
 									// kept, so other uses of the old name still resolve.
-									imageDictionary[args.NewImageID] = args.NewImage.ReduceContext;
+									imageDictionary[args.NewImageID] = args.NewImage.ImageCosStream;
 									input = new PdfDisplayImageXObjectOperator(args.NewImageID);
 								}
 								else
