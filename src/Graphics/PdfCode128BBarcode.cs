@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics {
 			// Start symbol ý maps to value 104 in the table below; it begins every barcode of this
 			// kind.
 			startSymbol = 'ý';
-			// Every char here needs an entry in propStoreHeader below, or its lookup will fail.
+			// Every char here needs an entry in symbolTable below, or its lookup will fail.
 			// The last five (ðñòóô) are symbols that may appear in the data; ü, ú, ý and ÿ have
 			// table entries but are not allowed as input.
 			allowedSymbols = " !\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~\u007Fðñòóô";

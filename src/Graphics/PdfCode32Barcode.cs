@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Index n is the base-32 digit for value n. The string holds exactly 32 characters,
         /// matching the 0 to 31 remainders of division by 32, and each one must have an entry in
-        /// propStoreHeader.
+        /// symbolTable.
         /// </summary>
         private string handlerEnabled = "0123456789BCDFGHJKLMNPQRSTUVWXYZ";
 

@@ -1419,7 +1419,7 @@ namespace Mivoza.Pdf.Graphics
 					double x2 = y;
 					double x4 = y;
 
-					// With no offset set, the line is placed half of InsertContext up from the
+					// With no offset set, the line is placed half of ScaledAscent up from the
 					// baseline, less one thickness. Otherwise the font's offset is subtracted
 					// directly.
 					if (thisStrikethroughOffset == 0)
@@ -1627,7 +1627,7 @@ namespace Mivoza.Pdf.Graphics
                         if (stringAppearanceOptions.Font.Strikethrough)
                         {
                             double x3 = underlineStrikethroughParameters[index];
-                            // Multi-line strikethrough always uses half of InsertContext, ignoring
+                            // Multi-line strikethrough always uses half of ScaledAscent, ignoring
                             // StrikethroughOffset.
                             double y3 = underlineStrikethroughParameters[index + 1] - stringAppearanceOptions.Font.ScaledAscent / 2;
                             double x4 = x3 + underlineStrikethroughParameters[index + 2];
@@ -2408,7 +2408,7 @@ namespace Mivoza.Pdf.Graphics
 								if (block.Font.Strikethrough)
 								{
 									// A strikethrough offset of zero means "use half of
-									// InsertContext". Otherwise the font's offset is used,
+									// ScaledAscent". Otherwise the font's offset is used,
 									// measured upward from the baseline.
 									double strikethroughOffset = block.Font.StrikethroughOffset == 0 ? block.Font.ScaledAscent / 2 : block.Font.StrikethroughOffset;
 									WindowScope.BuildAssistant(currentStream.InternalStream, leftPosition, bottomRow - strikethroughOffset);
@@ -2465,7 +2465,7 @@ namespace Mivoza.Pdf.Graphics
 										if (script.Font.Strikethrough)
 										{
 											// Script strikethrough always uses half of
-											// InsertContext. StrikethroughOffset is not consulted
+											// ScaledAscent. StrikethroughOffset is not consulted
 											// here.
 											WindowScope.BuildAssistant(currentStream.InternalStream, statwidth, -offset + bottomRow - script.Font.ScaledAscent / 2);
 											WindowScope.ChangeEmulator(currentStream.InternalStream, statwidth + width, -offset + bottomRow - script.Font.ScaledAscent / 2);
