@@ -564,7 +564,7 @@ namespace Mivoza.Pdf
 					{
 						if (fieldWidget.Visibility == PdfFieldWidgetVisibility.Visible || fieldWidget.Visibility == PdfFieldWidgetVisibility.Unspecified)
 						{
-							fieldWidget.SaveTreeNode(appendingStream.InternalStream);
+							fieldWidget.FlattenAppearance(appendingStream.InternalStream);
 							anyAppends = true;
 						}
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf
 			{
 				for (int i = 0; i < m_annotations.Count; i++)
 				{
-					m_annotations[i].CloneReference();
+					m_annotations[i].FinishAppearanceFontSubsets();
 				}
 			}
 		}

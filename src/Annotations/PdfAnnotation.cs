@@ -73,8 +73,8 @@ namespace Mivoza.Pdf.Annotations
 
             // The existing normal appearance must be loaded before the actions. Subclasses may
             // override both steps.
-            this.AddSolution();
-            this.ChangeBookmark();
+            this.LoadAppearance();
+            this.LoadActions();
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 this.mouseUp = value;
                 this.SetAdditionalAction("/U", this.mouseUp);
-                // ChangeBookmark loads a stored /A action into mouseUp as well. Removing /A keeps
+                // LoadActions loads a stored /A action into mouseUp as well. Removing /A keeps
                 // the two from disagreeing once /U is set directly.
                 this.annotationCosDictionary[PdfNames.A] = null;
             }
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Rectangle normalises corner order, so the converted rectangle may come
                         // out with its corners swapped into order.
-                        this.GenerateLine = AssemblyOptions.ProcessQueue(this.visualRectangle, this.page);
+                        this.RawRectangle = AssemblyOptions.ProcessQueue(this.visualRectangle, this.page);
                     }
 
                     if (this.Rotation == 0)
@@ -382,12 +382,12 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Each flag property tests one bit of F. The masks are 1, 2, 4, 8 and so on up to
                 // 512, one bit per property.
-                return this.GetVectorValue(1);
+                return this.GetFlag(1);
             }
 
             set
             {
-                this.SetVectorValue(1, value);
+                this.SetFlag(1, value);
             }
         }
 
@@ -398,12 +398,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(2);
+                return this.GetFlag(2);
             }
 
             set
             {
-                this.SetVectorValue(2, value);
+                this.SetFlag(2, value);
             }
         }
 
@@ -414,12 +414,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(4);
+                return this.GetFlag(4);
             }
 
             set
             {
-                this.SetVectorValue(4, value);
+                this.SetFlag(4, value);
             }
         }
 
@@ -430,12 +430,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(8);
+                return this.GetFlag(8);
             }
 
             set
             {
-                this.SetVectorValue(8, value);
+                this.SetFlag(8, value);
             }
         }
 
@@ -446,12 +446,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(16);
+                return this.GetFlag(16);
             }
 
             set
             {
-                this.SetVectorValue(16, value);
+                this.SetFlag(16, value);
             }
         }
 
@@ -463,12 +463,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(32);
+                return this.GetFlag(32);
             }
 
             set
             {
-                this.SetVectorValue(32, value);
+                this.SetFlag(32, value);
             }
         }
 
@@ -479,12 +479,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(64);
+                return this.GetFlag(64);
             }
 
             set
             {
-                this.SetVectorValue(64, value);
+                this.SetFlag(64, value);
             }
         }
 
@@ -495,12 +495,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(128);
+                return this.GetFlag(128);
             }
 
             set
             {
-                this.SetVectorValue(128, value);
+                this.SetFlag(128, value);
             }
         }
 
@@ -511,12 +511,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(256);
+                return this.GetFlag(256);
             }
 
             set
             {
-                this.SetVectorValue(256, value);
+                this.SetFlag(256, value);
             }
         }
 
@@ -528,19 +528,19 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetVectorValue(512);
+                return this.GetFlag(512);
             }
 
             set
             {
-                this.SetVectorValue(512, value);
+                this.SetFlag(512, value);
             }
         }
 
         /// <summary>
         /// The raw /Rect in page space. This returns null when /Rect is missing or is not an array.
         /// </summary>
-        internal virtual PdfStandardRectangle GenerateLine
+        internal virtual PdfStandardRectangle RawRectangle
         {
             get
             {
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    return AssemblyOptions.ReduceStream(this.GenerateLine, this.Page);
+                    return AssemblyOptions.ReduceStream(this.RawRectangle, this.Page);
                 }
             }
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Annotations
                 // is known, and otherwise when Page is assigned.
                 if (this.page != null)
                 {
-                    this.GenerateLine = AssemblyOptions.ProcessQueue(value, this.page);
+                    this.RawRectangle = AssemblyOptions.ProcessQueue(value, this.page);
                 }
             }
         }
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The appearance is drawn before the annotation is removed from the page, because
             // drawing still reads its rectangle and appearance.
-            this.SaveTreeNode(pageContentStream.InternalStream);
+            this.FlattenAppearance(pageContentStream.InternalStream);
 
             if (structureElement != null)
             {
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Annotations
             // builds nothing, so only subclasses produce one.
             if (this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary == null || overrideExisting)
             {
-                this.OpenBuilder();
+                this.CreateAppearanceStream();
             }
         }
 
@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // If no /AP exists, an appearance is built on demand. It can still be missing
                 // afterwards, and then null is returned.
-                this.OpenBuilder();
+                this.CreateAppearanceStream();
                 apDictionary = this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary;
             }
 
@@ -852,12 +852,12 @@ namespace Mivoza.Pdf.Annotations
             return appearanceStream;
         }
 
-        internal virtual void OpenBuilder()
+        internal virtual void CreateAppearanceStream()
         {
             /* Subclasses must override this method to create appearance stream if possible. */
         }
 
-        internal virtual void AddSolution()
+        internal virtual void LoadAppearance()
         {
             PdfCosDictionary apDictionary = this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary;
             if (apDictionary != null)
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal virtual void ChangeBookmark()
+        internal virtual void LoadActions()
         {
             PdfCosDictionary aaDictionary = this.annotationCosDictionary[PdfNames.AA] as PdfCosDictionary;
             if (aaDictionary != null)
@@ -941,9 +941,9 @@ namespace Mivoza.Pdf.Annotations
         /// rectangle. Nothing is written when there is no appearance or when the width or height is
         /// zero.
         /// </summary>
-        internal void SaveTreeNode(Stream outputStream)
+        internal void FlattenAppearance(Stream outputStream)
         {
-            PdfStandardRectangle rect = this.GenerateLine;
+            PdfStandardRectangle rect = this.RawRectangle;
             
             double x = Math.Min(rect.LLX, rect.URX);
             double y = Math.Min(rect.LLY, rect.URY);
@@ -1022,7 +1022,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal void CloneReference()
+        internal void FinishAppearanceFontSubsets()
         {
             PdfCosDictionary apDictionary = this.annotationCosDictionary[PdfNames.AP] as PdfCosDictionary;
 
@@ -1036,7 +1036,7 @@ namespace Mivoza.Pdf.Annotations
                     PdfCosDictionary appearanceState = apDictionary[currentKey] as PdfCosDictionary;
                     if (appearanceState != null)
                     {
-                        this.DisposeAppearanceState(appearanceState);
+                        this.FinishAppearanceStateFonts(appearanceState);
                     }
                 }
             }
@@ -1047,7 +1047,7 @@ namespace Mivoza.Pdf.Annotations
         /// rectangle width or height keeps the result in positive space. For example, at 90 with a
         /// width of 40, the matrix is 0 1 -1 0 40 0. Other angles give the identity.
         /// </summary>
-        internal PdfCosArray QuoteMenu()
+        internal PdfCosArray CreateRotationMatrix()
         {
             PdfCosArray matrixArray = new PdfCosArray(new double[] { 1, 0, 0, 1, 0, 0 });
             int rotation = this.Rotation;
@@ -1055,24 +1055,24 @@ namespace Mivoza.Pdf.Annotations
             {
                 case 90:
                 case -270:
-                    matrixArray = new PdfCosArray(new double[] { 0, 1, -1, 0, 0 + this.GenerateLine.Width, 0 });
+                    matrixArray = new PdfCosArray(new double[] { 0, 1, -1, 0, 0 + this.RawRectangle.Width, 0 });
                     break;
 
                 case 180:
                 case -180:
-                    matrixArray = new PdfCosArray(new double[] { -1, 0, 0, -1, 0 + this.GenerateLine.Width, 0 + this.GenerateLine.Height });
+                    matrixArray = new PdfCosArray(new double[] { -1, 0, 0, -1, 0 + this.RawRectangle.Width, 0 + this.RawRectangle.Height });
                     break;
 
                 case 270:
                 case -90:
-                    matrixArray = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, 0 + this.GenerateLine.Height });
+                    matrixArray = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, 0 + this.RawRectangle.Height });
                     break;
             }
 
             return matrixArray;
         }
 
-        private void DisposeAppearanceState(PdfCosDictionary appearanceState)
+        private void FinishAppearanceStateFonts(PdfCosDictionary appearanceState)
         {
             // One registry is shared across all substates of this entry, so resources that several
             // states share are processed once.
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        private bool GetVectorValue(int mask)
+        private bool GetFlag(int mask)
         {
             int value = 0;
             PdfCosNumber numberValue = this.annotationCosDictionary[PdfNames.F] as PdfCosNumber;
@@ -1120,7 +1120,7 @@ namespace Mivoza.Pdf.Annotations
             return ((value & mask) == mask);
         }
 
-        internal void SetVectorValue(int mask, bool flagValue)
+        internal void SetFlag(int mask, bool flagValue)
         {
             PdfCosNumber numberValue = this.annotationCosDictionary[PdfNames.F] as PdfCosNumber;
             if (numberValue == null)

@@ -24,7 +24,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 
       this.annotationType = PdfAnnotationType.Circle;
-      this.OpenBuilder();
+      this.CreateAppearanceStream();
     }
 
     /// <summary>
@@ -93,7 +93,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
             AnnotationDictionary[PdfNames.IC] = null;
           }
 
-          this.OpenBuilder();
+          this.CreateAppearanceStream();
         }
       }
 
@@ -148,7 +148,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
 
         // Unlike InteriorColor, every assignment here rebuilds the appearance, even when the value
         // is unchanged.
-        this.OpenBuilder();
+        this.CreateAppearanceStream();
       }
     }
 
@@ -194,7 +194,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
 
           dictionary[PdfNames.W] = new PdfCosNumber(value);
 
-          this.OpenBuilder();
+          this.CreateAppearanceStream();
         }
       }
     }
@@ -202,23 +202,23 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
     /// <summary>
     /// Gets or sets the dimensions of the annotation.
     /// </summary>
-    internal override PdfStandardRectangle GenerateLine
+    internal override PdfStandardRectangle RawRectangle
     {
       get
       {
-        return base.GenerateLine;
+        return base.RawRectangle;
       }
       set
       {
-        base.GenerateLine = value;
-        this.OpenBuilder();
+        base.RawRectangle = value;
+        this.CreateAppearanceStream();
       }
     }
 
     /// <summary>
     /// Create the annotation with the current infomation.
     /// </summary>
-    internal override void OpenBuilder()
+    internal override void CreateAppearanceStream()
     {
 
       PdfCosStream stream = new PdfCosStream();
@@ -255,7 +255,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       stream[Mivoza.Pdf.Core.PdfNames.Resources] = resources;
 
       ////BBOX
-      PdfStandardRectangle rectangle = this.GenerateLine;
+      PdfStandardRectangle rectangle = this.RawRectangle;
       double width = rectangle.Width;
       double height = rectangle.Height;
 

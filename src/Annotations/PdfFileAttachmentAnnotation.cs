@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
             NoZoom = true;
             NoRotate = true;
             Print = true;
-            OpenBuilder();
+            CreateAppearanceStream();
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Annotations
             return fileSpecification;
         }
 
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;

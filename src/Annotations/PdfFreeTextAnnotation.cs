@@ -23,13 +23,13 @@ namespace Mivoza.Pdf.Annotations
 		}
 
 		/// <summary>
-		/// The font is taken from DA through AddSolution, so a loaded annotation keeps its font and
+		/// The font is taken from DA through LoadAppearance, so a loaded annotation keeps its font and
 		/// size.
 		/// </summary>
 		internal PdfFreeTextAnnotation(PdfCosDictionary dictionary) : base(dictionary)
 		{
 			this.annotationType = PdfAnnotationType.FreeText;
-			this.AddSolution();
+			this.LoadAppearance();
 		}
 
 		public override string Contents
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Annotations
 						this.AnnotationDictionary[PdfNames.Contents] = null;
 					}
 
-					this.OpenBuilder();
+					this.CreateAppearanceStream();
 				}
 			}
 		}
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 					this.AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				this.OpenBuilder();
+				this.CreateAppearanceStream();
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
 					bsDict[PdfNames.BC] = null;
 				}
 
-				this.OpenBuilder();
+				this.CreateAppearanceStream();
 			}
 		}
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					bsDict[PdfNames.W] = new PdfCosNumber(value);
-					this.OpenBuilder();
+					this.CreateAppearanceStream();
 				}
 			}
 		}
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				this.textFont = value;
 				this.SetDefaultAppearance(this.textFont, this.TextColor);
-				this.OpenBuilder();
+				this.CreateAppearanceStream();
 			}
 		}
 
@@ -327,23 +327,23 @@ namespace Mivoza.Pdf.Annotations
 
                 // A null colour writes a DA with no colour operator.
                 this.SetDefaultAppearance(this.textFont, value);
-				this.OpenBuilder();
+				this.CreateAppearanceStream();
 			}
 		}
 
-		internal override PdfStandardRectangle GenerateLine
+		internal override PdfStandardRectangle RawRectangle
 		{
-			get { return base.GenerateLine; }
+			get { return base.RawRectangle; }
 			set
 			{
-				base.GenerateLine = value;
-				this.OpenBuilder();
+				base.RawRectangle = value;
+				this.CreateAppearanceStream();
 			}
 		}
 
-		internal override void AddSolution()
+		internal override void LoadAppearance()
 		{
-			base.AddSolution();
+			base.LoadAppearance();
 
 			string fontResName = "";
 			double size = 0;
@@ -436,15 +436,15 @@ namespace Mivoza.Pdf.Annotations
 			return fontContent + colorContent;
 		}
 
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
-			// Nothing is drawn when GenerateLine.IsEmpty is true.
-			if (this.GenerateLine.IsEmpty)
+			// Nothing is drawn when RawRectangle.IsEmpty is true.
+			if (this.RawRectangle.IsEmpty)
 			{
 				return;
 			}
 
-			PdfStandardRectangle frame = this.GenerateLine;
+			PdfStandardRectangle frame = this.RawRectangle;
 			int rotation = this.Rotation;
 			double width = frame.Width;
 			double height = frame.Height;
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Annotations
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
 			this.NormalAppearance.Graphics.ResetContent();
 
-			PdfCosArray matrix = this.QuoteMenu();
+			PdfCosArray matrix = this.CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
 			PdfCosDictionary resDict = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Annotations
 				WindowScope.OpenComponent(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth);
 				WindowScope.ChangeReference(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
-				// The insets returned here are left, bottom, right and top. OpenBuilder uses them
+				// The insets returned here are left, bottom, right and top. CreateAppearanceStream uses them
 				// to clip and to place the text.
 				right = top = bottom = left = borderWidth;
 			}

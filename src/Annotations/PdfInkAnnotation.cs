@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Annotations
                     // stroke width and round caps.
                     this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
                 }
-                this.OpenBuilder();
+                this.CreateAppearanceStream();
             }
         }
 
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     this.AnnotationDictionary[PdfNames.C] = null;
                 }
-                this.OpenBuilder();
+                this.CreateAppearanceStream();
             }
         }
 
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
                         bs[PdfNames.S] = PdfNames.S;
                     }
                     bs[PdfNames.W] = new PdfCosNumber(value);
-                    this.OpenBuilder();
+                    this.CreateAppearanceStream();
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                 }
             }
-            PdfStandardRectangle rect = this.GenerateLine;
+            PdfStandardRectangle rect = this.RawRectangle;
             if (minimaxi && (!rect.IsPointInRectangle(minx, miny) || !rect.IsPointInRectangle(maxx, maxy)))
             {
                 this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Annotations
         }
 
         internal
-override void OpenBuilder()
+override void CreateAppearanceStream()
         {
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Type] = PdfNames.XObject;
@@ -363,7 +363,7 @@ override void OpenBuilder()
             stream[PdfNames.Resources] = resource;
             stream.InternalStream = new PdfBlockStream();
             FileHelper.BatchBuildStream(stream.InternalStream, stateName);
-            PdfStandardRectangle rect = this.GenerateLine;
+            PdfStandardRectangle rect = this.RawRectangle;
             double width = rect.Width;
             double height = rect.Height;
             int endAngle = this.Rotation;

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
 			// a new annotation always has an AP entry.
 			AnnotationDictionary[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			annotationType = PdfAnnotationType.Line;
-			OpenBuilder();
+			CreateAppearanceStream();
 		}
 
 		internal PdfLineAnnotation(PdfCosDictionary source) : base(source)
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						AnnotationDictionary[PdfNames.IC] = null;
 					}
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Annotations
 					// The stored PDF name is the enum member name with a slash prefixed, so the
 					// enum names must match /None, /Circle, /ClosedArrow and /OpenArrow.
 					lineEndings[0] = new PdfCosName("/" + value.ToString());
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Annotations
 						AnnotationDictionary[PdfNames.LE] = lineEndings;
 					}
 					lineEndings[1] = new PdfCosName("/" + value.ToString());
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Annotations
 				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(value.X, x2) - 5 * w,
 					Math.Min(value.Y, y2) - 5 * w, Math.Max(value.X, x2) + 5 * w, Math.Max(value.Y, y2) + 5 * w});
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -471,11 +471,11 @@ namespace Mivoza.Pdf.Annotations
 				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]{Math.Min(value.X, x1) - 5 * w,
 					Math.Min(value.Y, y1) - 5 * w, Math.Max(value.X, x1) + 5 * w, Math.Max(value.Y, y1) + 5 * w});
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			PdfCosStream appearanceStream = new PdfCosStream();
 
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Annotations
 			appearanceStream.InternalStream = new PdfBlockStream();
 			FileHelper.BatchBuildStream(appearanceStream.InternalStream, content);
 
-			PdfStandardRectangle rect = GenerateLine;
+			PdfStandardRectangle rect = RawRectangle;
 
 			double w = rect.Width;
 			double h = rect.Height;

@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 // The appearance stream is rebuilt after every change, including when the border
                 // is removed, so the drawn border matches /C.
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
 
             set
             {
-                // Zero is allowed and suppresses the border stroke in OpenBuilder. Negative widths
+                // Zero is allowed and suppresses the border stroke in CreateAppearanceStream. Negative widths
                 // throw.
                 if (value < 0.0)
                 {
@@ -295,23 +295,23 @@ namespace Mivoza.Pdf.Annotations
                         bsDict[PdfNames.S] = PdfNames.S;
                     }
                     bsDict[PdfNames.W] = new PdfCosNumber(value);
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }
 
-        internal override Mivoza.Pdf.Graphics.PdfStandardRectangle GenerateLine
+        internal override Mivoza.Pdf.Graphics.PdfStandardRectangle RawRectangle
         {
             get
             {
-                return base.GenerateLine;
+                return base.RawRectangle;
             }
 
             set
             {
-                base.GenerateLine = value;
+                base.RawRectangle = value;
                 // Changing the rectangle changes the BBox, so the appearance is regenerated.
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Annotations
         /// the rectangle when a color is set and the width is positive, then replaces any previous
         /// appearance.
         /// </summary>
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream cacheDictionary = new PdfCosStream();
             cacheDictionary[PdfNames.Type] = PdfNames.XObject;
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Annotations
             resDictoionary[PdfNames.ProcSet] = procSetArray;
             cacheDictionary[PdfNames.Resources] = resDictoionary;
 
-            Mivoza.Pdf.Graphics.PdfStandardRectangle rectangle = GenerateLine;
+            Mivoza.Pdf.Graphics.PdfStandardRectangle rectangle = RawRectangle;
             double dimensionMinor = rectangle.Width, dimensionMajor = rectangle.Height;
             int currentCaliber = Rotation;
             // For quarter-turn rotations, width and height are swapped so the BBox is laid out in

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
 
                     AnnotationDictionary[PdfNames.CA] = new PdfCosNumber(value);
                     // Opacity affects the rendered appearance, so the appearance is regenerated.
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }

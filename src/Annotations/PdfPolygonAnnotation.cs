@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
             annotationType = PdfAnnotationType.Polygon;
             // An appearance is generated immediately so a new polygon has an /AP even before any
             // vertices change.
-            OpenBuilder();
+            CreateAppearanceStream();
         }
 
         /// <summary>

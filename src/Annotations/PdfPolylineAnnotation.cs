@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Annotations
             AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Polyline;
-            OpenBuilder();
+            CreateAppearanceStream();
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
                     // rectangle is kept.
                     AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { left - 25, bottom - 25, right + 25, top + 25 });
                 }
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         AnnotationDictionary[PdfNames.IC] = null;
                     }
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     AnnotationDictionary[PdfNames.C] = null;
                 }
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Annotations
                         theDictionary[PdfNames.S] = PdfNames.S;
                     }
                     theDictionary[PdfNames.W] = new PdfCosNumber(value);
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Annotations
         /// and vertices, and replaces any existing appearance dictionary. Every setter calls this
         /// after it changes a value.
         /// </summary>
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             var context = new PdfCosStream();
             context[PdfNames.Type] = PdfNames.XObject;
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Annotations
             context[PdfNames.Resources] = theSource;
             context.InternalStream = new PdfBlockStream();
             context.InternalStream.WriteText(str);
-            var Markup = GenerateLine;
+            var Markup = RawRectangle;
             double width = Markup.Width;
             double height = Markup.Height;
             int rotation = Rotation;

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Annotations
             AnnotationDictionary[PdfNames.IC] = new PdfCosArray(new double[] { 0, 0, 0 });
             annotationType = PdfAnnotationType.Redaction;
 
-            OpenBuilder();
+            CreateAppearanceStream();
         }
 
         internal PdfRedactionAnnotation(PdfCosDictionary currentUrl) : base(currentUrl)
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         AnnotationDictionary[PdfNames.IC] = null;
                     }
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     AnnotationDictionary[PdfNames.C] = null;
                 }
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Annotations
                         pdfCosDictionary[PdfNames.S] = PdfNames.S;
                     }
                     pdfCosDictionary[PdfNames.W] = new PdfCosNumber(value);
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -188,20 +188,20 @@ namespace Mivoza.Pdf.Annotations
                 {
                     AnnotationDictionary[PdfNames.RO] = null;
                 }
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 
-        internal override PdfStandardRectangle GenerateLine
+        internal override PdfStandardRectangle RawRectangle
         {
             get
             {
-                return base.GenerateLine;
+                return base.RawRectangle;
             }
             set
             {
-                base.GenerateLine = value;
-                OpenBuilder();
+                base.RawRectangle = value;
+                CreateAppearanceStream();
             }
         }
 
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds the whole /AP dictionary from the current state, so every setter that changes
         /// geometry, colour or width must call it or the drawn appearance goes stale.
         /// </summary>
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream pdfCosStream = new PdfCosStream();
             pdfCosStream[PdfNames.Type] = PdfNames.XObject;
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
                 text = "/Opacity gs\r\n";
             }
             pdfCosStream[PdfNames.Resources] = pdfCosDictionary;
-            PdfStandardRectangle generateLine = GenerateLine;
+            PdfStandardRectangle generateLine = RawRectangle;
             double pageWidth = generateLine.Width;
             double pageHeight = generateLine.Height;
             int rotation = Rotation;
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
             pdfCosDictionary[PdfNames.ProcSet] = pdfCosArray;
             pdfCosStream[PdfNames.Resources] = pdfCosDictionary;
-            PdfStandardRectangle generateLine = GenerateLine;
+            PdfStandardRectangle generateLine = RawRectangle;
             double pageWidth = generateLine.Width;
             double pageHeight = generateLine.Height;
             int rotation = Rotation;

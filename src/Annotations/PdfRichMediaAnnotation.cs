@@ -236,12 +236,12 @@ namespace Mivoza.Pdf.Annotations
                     // Assigning a placeholder switches back to a generated appearance, discarding
                     // a loaded one.
                     isStandardAppearance = true;
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }
 
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             if (isStandardAppearance)
             {
@@ -251,10 +251,10 @@ namespace Mivoza.Pdf.Annotations
                     double height = 0.0;
                     // Size comes from the annotation rectangle, falling back to the visual
                     // rectangle, else 0x0.
-                    if (GenerateLine != null)
+                    if (RawRectangle != null)
                     {
-                        width = GenerateLine.Width;
-                        height = GenerateLine.Height;
+                        width = RawRectangle.Width;
+                        height = RawRectangle.Height;
                     }
                     else if (VisualRectangle != null)
                     {
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Annotations
                 return;
             }
             // For a loaded appearance only the Matrix is refreshed, keeping the content.
-            PdfCosArray cosObject = QuoteMenu();
+            PdfCosArray cosObject = CreateRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = cosObject;
         }
 

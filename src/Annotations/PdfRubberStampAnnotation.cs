@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds the normal appearance stream from the stamp name, color, opacity, rectangle and
         /// rotation, and stores it under the AP /N entry.
         /// </summary>
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             this.isStandardAppearance = true;
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 
             FileHelper.BatchBuildStream(propValue.InternalStream, loadInputStream);
 
-            double[] decodeBCE = this.GenerateLine.GetDoubleArray();
+            double[] decodeBCE = this.RawRectangle.GetDoubleArray();
             // The BBox starts at the origin and uses the rectangle's size. For example, a rect
             // [100 200 250 240] gives [0 0 150 40].
             double[] offsetHeight = { 0, 0, Math.Abs(decodeBCE[2] - decodeBCE[0]), Math.Abs(decodeBCE[3] - decodeBCE[1]) };
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
                     if (PdfRubberStampAnnotationName.BatchBuildGroup(value))
                     {
                         this.AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
-                        this.OpenBuilder();
+                        this.CreateAppearanceStream();
                     }
                     else
                     {
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Annotations
 
                     if (PdfRubberStampAnnotationName.BatchBuildGroup(this.StampName))
                     {
-                        this.OpenBuilder();
+                        this.CreateAppearanceStream();
                     }
 				}
 			}
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
 				// rectangle setters.
 				if (PdfRubberStampAnnotationName.BatchBuildGroup(this.StampName))
 				{
-					this.OpenBuilder();
+					this.CreateAppearanceStream();
 				}
 			}
 		}
@@ -302,22 +302,22 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Gets or sets bounding box, in user space. Box contains annotation's visible rectangle after taking into account the <see cref="PdfStandardRectangle"/> array entries.
 		/// </summary>
-		internal override PdfStandardRectangle GenerateLine
+		internal override PdfStandardRectangle RawRectangle
 		{
 			get
 			{
-				return base.GenerateLine;
+				return base.RawRectangle;
 			}
 
 			set
 			{
-				base.GenerateLine = value;
+				base.RawRectangle = value;
 
                 // Changing the rectangle changes the BBox and the scaling, so standard stamps are
                 // redrawn to match.
                 if (PdfRubberStampAnnotationName.BatchBuildGroup(this.StampName))
                 {
-                    this.OpenBuilder();
+                    this.CreateAppearanceStream();
                 }
 			}
 		}

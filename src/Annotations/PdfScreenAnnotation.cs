@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			// A loaded appearance is kept. OpenBuilder then only updates its Matrix and does not
+			// A loaded appearance is kept. CreateAppearanceStream then only updates its Matrix and does not
 			// redraw it.
 			if (this.appearance != null)
 			{
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Annotations
 					// Setting an icon switches to a generated appearance and replaces any
 					// appearance that was loaded.
 					this.isStandardAppearance = true;
-					this.OpenBuilder();
+					this.CreateAppearanceStream();
 				}
 			}
 		}
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             if (this.isStandardAppearance)
             {
@@ -295,10 +295,10 @@ namespace Mivoza.Pdf.Annotations
 
                     // The rectangle is used first, then VisualRectangle. If both are null, the
                     // size is 0x0.
-                    if (this.GenerateLine != null)
+                    if (this.RawRectangle != null)
                     {
-                        width = this.GenerateLine.Width;
-                        height = this.GenerateLine.Height;
+                        width = this.RawRectangle.Width;
+                        height = this.RawRectangle.Height;
                     }
                     else if (this.VisualRectangle != null)
                     {
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Annotations
             }
             else
             {
-                PdfCosArray matrix = this.QuoteMenu();
+                PdfCosArray matrix = this.CreateRotationMatrix();
                 // A loaded appearance only has its Matrix refreshed; its content is never changed
                 // here.
                 this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
 			Print = true;
 
 			// The appearance is built last so it sees the icon name, color and flags set above.
-			OpenBuilder();
+			CreateAppearanceStream();
 		}
 
 		internal PdfSoundAnnotation(PdfCosDictionary dictionary)
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
 					if (PdfSoundAnnotationName.IsDefault(value) == true)
 					{
 						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
-						OpenBuilder();
+						CreateAppearanceStream();
 					}
 					else
 					{
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(colorComponents);
 				}
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Annotations
 			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Square;
 
-			OpenBuilder();
+			CreateAppearanceStream();
 		}
 
 		internal PdfSquareAnnotation(PdfCosDictionary dictionary)
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						AnnotationDictionary[PdfNames.IC] = null;
 					}
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -173,27 +173,27 @@ namespace Mivoza.Pdf.Annotations
 						borderStyleDictionary[PdfNames.S] = PdfNames.S;
 					}
 					borderStyleDictionary[PdfNames.W] = new PdfCosNumber(value);
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
 		#endregion
 
-		internal override PdfStandardRectangle GenerateLine
+		internal override PdfStandardRectangle RawRectangle
 		{
 			get
 			{
-				return base.GenerateLine;
+				return base.RawRectangle;
 			}
 			set
 			{
-				base.GenerateLine = value;
+				base.RawRectangle = value;
 				// Moving or resizing the rectangle must redraw the square.
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			PdfCosStream stream = new PdfCosStream();
 			stream[PdfNames.Type] = PdfNames.XObject;
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Annotations
 
 			stream[PdfNames.Resources] = resources;
 
-			PdfStandardRectangle rectangle = this.GenerateLine;
+			PdfStandardRectangle rectangle = this.RawRectangle;
 			double width = rectangle.Width;
 			double height = rectangle.Height;
 			int rotation = this.Rotation;

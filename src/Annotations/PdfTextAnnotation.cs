@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Annotations
             Print = true;
             // Builds the appearance only after the name, colour and flags above are stored,
             // because the builder reads them back from the dictionary.
-            OpenBuilder();
+            CreateAppearanceStream();
         }
 
         internal PdfTextAnnotation(PdfCosDictionary annotationDictionary)
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
             annotationType = PdfAnnotationType.Text;
         }
 
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Annotations
                     if (PdfTextAnnotationName.BatchBuildGroup(value))
                     {
                         AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
-                        OpenBuilder();
+                        CreateAppearanceStream();
                     }
                     else
                     {
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Annotations
                     // appearance writes no fill colour.
                     AnnotationDictionary[PdfNames.C] = null;
                 }
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Annotations
 
                 var components = value.ComponentArray;
                 AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(components);
-                OpenBuilder();
+                CreateAppearanceStream();
             }
         }
 

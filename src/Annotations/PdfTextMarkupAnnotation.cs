@@ -17,15 +17,15 @@ namespace Mivoza.Pdf.Annotations
 		public PdfTextMarkupAnnotation()
 		{
 			// A new annotation starts as a highlight over a 1x1 rectangle in yellow (RGB 1,1,0).
-			// These keys must be set before OpenBuilder, which reads the subtype, colour and
+			// These keys must be set before CreateAppearanceStream, which reads the subtype, colour and
 			// rectangle.
 			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Highlight;
 			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 0 });
 
-			// OpenBuilder runs last so the first appearance stream matches the defaults set above.
+			// CreateAppearanceStream runs last so the first appearance stream matches the defaults set above.
 			annotationType = PdfAnnotationType.TextMarkup;
-			OpenBuilder();
+			CreateAppearanceStream();
 		}
 
 		/// <summary>
@@ -80,26 +80,26 @@ namespace Mivoza.Pdf.Annotations
 					// match its PDF subtype spelling exactly, for example StrikeOut becomes
 					// /StrikeOut.
 					AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
 
-		internal override PdfStandardRectangle GenerateLine
+		internal override PdfStandardRectangle RawRectangle
 		{
 			get
 			{
-				return base.GenerateLine;
+				return base.RawRectangle;
 			}
 
 			set
 			{
-				base.GenerateLine = value;
+				base.RawRectangle = value;
 
 				// The quad runs top-left, top-right, bottom-left, bottom-right. For a rectangle of
 				// (10,20)-(110,40) this gives 10 40 110 40 10 20 110 20.
 				AnnotationDictionary[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Rebuilds the normal appearance form from the current subtype, colour, opacity, rectangle
 		/// and rotation, replacing /AP each time.
 		/// </summary>
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			PdfCosStream form = new PdfCosStream();
 			form[PdfNames.Type] = PdfNames.XObject;
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Annotations
 
 			form[PdfNames.Resources] = resource;
 
-			PdfStandardRectangle rectangle = GenerateLine;
+			PdfStandardRectangle rectangle = RawRectangle;
 
 			double width = rectangle.Width;
 			double height = rectangle.Height;

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Forms
 				}
 
 				// The appearance streams are rebuilt after every style change, including Unknown.
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Forms
 		/// "/Off" counts as the on state, so with several on keys the last one enumerated wins.
 		/// Entries that are not streams are skipped.
 		/// </summary>
-		internal override void AddSolution()
+		internal override void LoadAppearance()
 		{
 			var appearanceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
@@ -663,12 +663,12 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			// No appearance is built when the widget rectangle reports ProcessQueue.
-			if (GenerateLine.IsEmpty) return;
+			if (RawRectangle.IsEmpty) return;
 
-			PdfStandardRectangle widgetRectangle = GenerateLine;
+			PdfStandardRectangle widgetRectangle = RawRectangle;
 
 			double width = widgetRectangle.Width;
 
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.Forms
 
 			CheckedStateNormalAppearance.Graphics.ResetContent();
 
-			var matrixArray = QuoteMenu();
+			var matrixArray = CreateRotationMatrix();
 
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrixArray;
 

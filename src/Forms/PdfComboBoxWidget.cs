@@ -40,18 +40,18 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region BuildAppearance()
+		#region CreateAppearanceStream()
 
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			// A rectangle flagged this way gets no appearance, and the existing one is left in
 			// place.
-			if (GenerateLine.IsEmpty == true)
+			if (RawRectangle.IsEmpty == true)
 			{
 				return;
 			}
 
-			PdfStandardRectangle rect = GenerateLine;
+			PdfStandardRectangle rect = RawRectangle;
 			int rotation = Rotation;
 
 			double width = rect.Width;
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
 			this.NormalAppearance = new Annotations.PdfAnnotationAppearance(width, height);
 			this.NormalAppearance.Graphics.ResetContent();
 
-			PdfCosArray pdfCosNumberArray = QuoteMenu();
+			PdfCosArray pdfCosNumberArray = CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = pdfCosNumberArray;
 
 			QuotePackage(appearance);

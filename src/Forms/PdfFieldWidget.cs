@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Forms
 
 			// Reads the /AA entries so Focus and Blur reflect the actions already stored in the
 			// document.
-			ChangeBookmark();
+			LoadActions();
 		}
 
 		#region Public Properties
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Forms
 
 					bs[PdfNames.W] = new PdfCosNumber(value);
 						
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Forms
 				// removes the colour part.
 				SetDefaultAppearance(font, value);
 
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Forms
 
 					mk[PdfNames.R] = new PdfCosNumber(value);
 
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Forms
 				// Rebuilds /DA from the new font while keeping the colour parsed from the current
 				// /DA.
 				SetDefaultAppearance(font, TextColor);
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -699,9 +699,9 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Parses the annotation's font from the default appearance.
 		/// </summary>
-		internal override void AddSolution()
+		internal override void LoadAppearance()
 		{
-			base.AddSolution();
+			base.LoadAppearance();
 
 			string value = "";
 			double size = 0;
@@ -746,9 +746,9 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Parses the annotation from the additional actions.
 		/// </summary>
-		internal override void ChangeBookmark()
+		internal override void LoadActions()
 		{
-			base.ChangeBookmark();
+			base.LoadActions();
 
 			PdfCosDictionary aa = AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
 			if (aa != null)

@@ -27,17 +27,17 @@ namespace Mivoza.Pdf.Forms
 			get { return this.Field as PdfListBoxField; }
 		}
 		// a method to create this.NormalAppearance according to settings.
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			// When this test is true, no appearance is built and any previous NormalAppearance is
 			// left in place.
-			if (this.GenerateLine.IsEmpty)
+			if (this.RawRectangle.IsEmpty)
 			{
 				return;
 			}
 
 			// Create appearance.
-			PdfStandardRectangle rect = this.GenerateLine;
+			PdfStandardRectangle rect = this.RawRectangle;
 			double width = rect.Width;
 			double height = rect.Height;
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Forms
 			this.NormalAppearance.Graphics.ResetContent();
 
 			// create the appearance matrix.
-			PdfCosArray matrixContainer = QuoteMenu();
+			PdfCosArray matrixContainer = CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrixContainer;
 
 			// create a border and a backcolor

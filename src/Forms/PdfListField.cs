@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Forms
 					base.SetFieldValue((selectedIndex != -1) ? SelectedItem.Value : null);
 					for (int i = 0; i < Widgets.Count; i++)
 					{
-						Widgets[i].OpenBuilder();
+						Widgets[i].CreateAppearanceStream();
 					}
 				}
 			}
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Forms
 
 				for (int i = 0; i < Widgets.Count; i++)
 				{
-					Widgets[i].OpenBuilder();
+					Widgets[i].CreateAppearanceStream();
 				}
 			}
 		}

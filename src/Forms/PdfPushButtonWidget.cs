@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Forms
 	{
 		/// <summary>
 		/// The rollover and down looks are cached here, and each setter keeps a matching /R or /D
-		/// entry in the /AP dictionary in step with the cache. AddSolution fills the cache again
+		/// entry in the /AP dictionary in step with the cache. LoadAppearance fills the cache again
 		/// from a loaded dictionary.
 		/// </summary>
 		PdfAnnotationAppearance rolloverAppearance;
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Forms
 
 				// The normal look is redrawn on every assignment, even when the caption has not
 				// changed.
-				OpenBuilder();
+				CreateAppearanceStream();
 			}
 		}
 
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Forms
 						}
 					}
 					// The normal look is redrawn only when the icon reference actually changes.
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Forms
 				if (iconSize != value)
 				{
 					iconSize = value;
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Forms
 					}
 
 					dictionary[PdfNames.TP] = new PdfCosNumber((int)value);
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 
 			}
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Forms
 				if (value != Align)
 				{
 					AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
-					OpenBuilder();
+					CreateAppearanceStream();
 				}
 			}
 		}
@@ -382,9 +382,9 @@ namespace Mivoza.Pdf.Forms
 		/// This rebuilds the cached looks and the icon from the loaded dictionary. Entries that are
 		/// missing or are not streams leave the matching field as it was.
 		/// </summary>
-		internal override void AddSolution()
+		internal override void LoadAppearance()
 		{
-			base.AddSolution();
+			base.LoadAppearance();
 
 			PdfCosDictionary dictionary = (AnnotationDictionary[PdfNames.AP]) as PdfCosDictionary;
 
@@ -431,16 +431,16 @@ namespace Mivoza.Pdf.Forms
 		}
 
 
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			// Drawing is skipped when the widget rectangle reports ProcessQueue, and the previous
 			// normal look is kept.
-			if (GenerateLine.IsEmpty)
+			if (RawRectangle.IsEmpty)
 			{
 				return;
 			}
 
-			var rectangle = GenerateLine;
+			var rectangle = RawRectangle;
 			int rotation = this.Rotation;
 			double width = rectangle.Width;
 			double height = rectangle.Height;
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Forms
 			PdfAnnotationAppearance normalAppearance = new PdfAnnotationAppearance(width, height);
 			NormalAppearance = normalAppearance;
 			NormalAppearance.Graphics.ResetContent();
-			PdfCosArray matrix = QuoteMenu();
+			PdfCosArray matrix = CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
 			DrawAppearance(appearance, "/N");

@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
 				return;
 			}
 
-			widget.OpenBuilder();
+			widget.CreateAppearanceStream();
 		}
 	}
 }

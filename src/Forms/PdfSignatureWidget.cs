@@ -38,14 +38,14 @@ namespace Mivoza.Pdf.Forms
 		/// Builds the stamp from up to four lines (signer, reason, location, signing date) and
 		/// scales it to fill the widget.
 		/// </summary>
-		internal override void OpenBuilder()
+		internal override void CreateAppearanceStream()
 		{
 			if (SignatureField.Signature == null)
 			{
 				return;
 			}
 
-			PdfStandardRectangle rect = GenerateLine;
+			PdfStandardRectangle rect = RawRectangle;
 
 			int rotation = Rotation;
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
 				return;
 			}
 
-			PdfCosArray m = this.QuoteMenu();
+			PdfCosArray m = this.CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = m;
 	
 			// draw txt content

@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Forms
 				// Every widget shows the value, so each one is redrawn after V changes.
 				for (int i = 0; i < Widgets.Count; i++)
 				{
-					Widgets[i].OpenBuilder();
+					Widgets[i].CreateAppearanceStream();
 				}
 			}
 		}

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Forms
 {
   
     /// <summary>
-    /// Widget of a text box field; OpenBuilder rebuilds its normal appearance stream from the field
+    /// Widget of a text box field; CreateAppearanceStream rebuilds its normal appearance stream from the field
     /// value, font, colour, alignment and comb settings.
     /// </summary>
     public class PdfTextBoxWidget : PdfFieldWidget
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
                 if (value != Align)
                 {
                     AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((double)(int)value);
-                    OpenBuilder();
+                    CreateAppearanceStream();
                 }
             }
         }
@@ -69,13 +69,13 @@ namespace Mivoza.Pdf.Forms
         /// Step order matters: size and border come first, then fonts and resources, then one BT/ET
         /// text block wrapped in /Tx BMC ... EMC.
         /// </summary>
-        internal override void OpenBuilder()
+        internal override void CreateAppearanceStream()
         {
-            if (GenerateLine.IsEmpty)
+            if (RawRectangle.IsEmpty)
             {
                 return;
             }
-            PdfStandardRectangle rectangle_ = this.GenerateLine;
+            PdfStandardRectangle rectangle_ = this.RawRectangle;
             int rotate = Rotation;
             double width = rectangle_.Width;
             double height = rectangle_.Height;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Forms
             }
             NormalAppearance = new PdfAnnotationAppearance(width, height);
             NormalAppearance.Graphics.ResetContent();
-            PdfCosArray matrix_ = this.QuoteMenu();
+            PdfCosArray matrix_ = this.CreateRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix_;
             QuotePackage(appearance);
             double[] swap2 = RegisterBuilder(appearance, false);

@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Redaction {
                 // Annotations of other kinds are skipped; only redaction annotations define areas.
                 PdfRedactionAnnotation annotation = ((page.Annotations)[i] as PdfRedactionAnnotation);
                 if (annotation != null) {
-                    rectangles.Add(annotation.GenerateLine);
+                    rectangles.Add(annotation.RawRectangle);
                     // No fill color is given, so RedactContent draws no box; the annotation's own
                     // appearance is drawn afterwards instead.
                     colors.Add(null);
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Redaction {
                 throw new ArgumentException("The redaction annotation does not belong to current page.");
             }
             List<PdfStandardRectangle> rectangles = new List<PdfStandardRectangle>();
-            rectangles.Add(redactionAnnotation.GenerateLine);
+            rectangles.Add(redactionAnnotation.RawRectangle);
             List<PdfColor> colors = new List<PdfColor>();
             colors.Add(null);
             List<PdfContentRedactType> types = new List<PdfContentRedactType>();
