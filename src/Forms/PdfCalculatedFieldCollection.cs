@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				for (int j = 0; j < fields.Count; j++)
 				{
-					if (fields[j].ReplacePackage == fieldsArray[i])
+					if (fields[j].FieldDictionary == fieldsArray[i])
 					{
 						base.InsertItem(Count, fields[j]);
 						break;
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
 					document.CosObject[PdfNames.CO] = fieldsArray;
 				}
 				base.InsertItem(index, newItem);
-				fieldsArray.Insert(index, newItem.ReplacePackage);
+				fieldsArray.Insert(index, newItem.FieldDictionary);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Forms
 				fieldsArray = new PdfCosArray();
 				document.CosObject[PdfNames.CO] = fieldsArray;
 			}
-			fieldsArray[index] = newItem.ReplacePackage;
+			fieldsArray[index] = newItem.FieldDictionary;
 		}
 
 		/// <summary>

@@ -17,39 +17,39 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		public PdfCheckBoxField(string name) : base(name)
 		{
-			EditAddin(name);
+			ValidateFieldName(name);
 
 			Type = PdfFieldType.CheckBox;
 
-			ReplacePackage[PdfNames.FT] = PdfNames.Btn;
+			FieldDictionary[PdfNames.FT] = PdfNames.Btn;
 
-			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
-			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
-			ReplacePackage[PdfNames.H] = PdfNames.I;
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.H] = PdfNames.I;
 
-			ReplacePackage[PdfNames.AS] = PdfNames.Off;
-			ReplacePackage[PdfNames.V] = PdfNames.Off;
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.AS] = PdfNames.Off;
+			FieldDictionary[PdfNames.V] = PdfNames.Off;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
 
-			ReplacePackage[PdfNames.F] = new PdfCosNumber(4);
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
 
-			ReplacePackage[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
 			PdfCosDictionary borderStyleDictionary = new PdfCosDictionary();
 			borderStyleDictionary[PdfNames.S] = PdfNames.S;
 			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
-			ReplacePackage[PdfNames.BS] = borderStyleDictionary;
+			FieldDictionary[PdfNames.BS] = borderStyleDictionary;
 
 			PdfCosDictionary yesNormalDictionary = new PdfCosDictionary();
 			yesNormalDictionary[PdfNames.Yes] = PdfCosNull.SharedInstance;
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = yesNormalDictionary;
 
-			ReplacePackage[PdfNames.AP] = appearanceDictionary;
+			FieldDictionary[PdfNames.AP] = appearanceDictionary;
 
-			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+			TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 
-			SplitLine();
+			LoadWidgets();
 
 			this.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			this.Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -60,13 +60,13 @@ namespace Mivoza.Pdf.Forms
 		internal PdfCheckBoxField(string fullPath, PdfCosDictionary fieldDictionary, bool firstTime) : base(fullPath)
 		{
 			Type = PdfFieldType.CheckBox;
-			ReplacePackage = fieldDictionary;
+			FieldDictionary = fieldDictionary;
 			if (firstTime)
 			{
 				this.name = fullPath;
-				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+				TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 			}
-			SplitLine();
+			LoadWidgets();
 		}
 
 		/// <summary>
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// this is a proxy property for the field default state.
 				string stringValue = value != null ? value.ToString() : "";
-				ReplacePackage[PdfNames.DV] = new PdfCosName(stringValue);
+				FieldDictionary[PdfNames.DV] = new PdfCosName(stringValue);
 			}
 		}
 

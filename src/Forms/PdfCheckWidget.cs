@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The field dictionary has no /T when it is only a kid, so the value is written on
 				// its parent. The parent must exist here, or the writes below fail.
-				PdfCosDictionary buttonField = Field.ReplacePackage;
+				PdfCosDictionary buttonField = Field.FieldDictionary;
 
 				if (buttonField.GetKeyValueAsString("/T", "") == "")
 				{

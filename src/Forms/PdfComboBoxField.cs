@@ -22,38 +22,38 @@ namespace Mivoza.Pdf.Forms
 		{
 			// Rejects a null or empty name, or one with an empty segment between dots, before the
 			// base dictionary is touched.
-			EditAddin(name);
+			ValidateFieldName(name);
 			Type = PdfFieldType.ComboBox;
-			EditAddin(name);
+			ValidateFieldName(name);
 
 			Type = PdfFieldType.ComboBox;
 
 			// Ff 0x00020000 is bit 18 (Combo), which turns the choice field into a combo box.
 			// Editable (262144) and the other flags are added on top of it later.
-			ReplacePackage[PdfNames.FT] = PdfNames.Ch;
-			ReplacePackage[PdfNames.Ff] = new PdfCosNumber(0x00020000);
+			FieldDictionary[PdfNames.FT] = PdfNames.Ch;
+			FieldDictionary[PdfNames.Ff] = new PdfCosNumber(0x00020000);
 
-			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
-			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
 			// A 1x1 placeholder rectangle. It is expected to be replaced once the widget is placed
 			// on a page.
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			ReplacePackage[PdfNames.F] = new PdfCosNumber(4); // Print flag
-			ReplacePackage[PdfNames.T] = new PdfCosString(name);
-			ReplacePackage[PdfNames.Opt] = new PdfCosArray();
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4); // Print flag
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.Opt] = new PdfCosArray();
 
 			PdfCosDictionary borderStyleDictionary = new PdfCosDictionary();
 			borderStyleDictionary[PdfNames.S] = PdfNames.S; // solid dashe, beveled, inset, underline
 			borderStyleDictionary[PdfNames.W] = new PdfCosNumber(1);
 
-			ReplacePackage[PdfNames.BS] = borderStyleDictionary;
+			FieldDictionary[PdfNames.BS] = borderStyleDictionary;
 
-			// Must come after every ReplacePackage key is set, because the reduced field
+			// Must come after every FieldDictionary key is set, because the reduced field
 			// dictionary is derived from the dictionary as it is at this point.
-			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+			TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 			// Widgets[0] only exists after this call. Because the dictionary's Subtype is /Widget,
 			// exactly one widget is built from it.
-			SplitLine();
+			LoadWidgets();
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
 		}
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
 		#region PdfComboBoxField(string name, PdfCosDictionary fieldDictionary, bool isNewField)
 
 		/// <summary>
-		/// When isNewField is false, the existing OpenComponent and the name built from the parent
+		/// When isNewField is false, the existing TopFieldDictionary and the name built from the parent
 		/// chain are kept.
 		/// </summary>
 		internal PdfComboBoxField(string name, PdfCosDictionary fieldDictionary, bool isNewField)
@@ -80,18 +80,18 @@ namespace Mivoza.Pdf.Forms
 				fieldDictionary[PdfNames.Opt] = options;
 			}
 
-			// Assigning ReplacePackage rebuilds the dotted name from the /Parent chain and reloads
+			// Assigning FieldDictionary rebuilds the dotted name from the /Parent chain and reloads
 			// the actions. For a new field, the explicit name then overrides that result.
-			ReplacePackage = fieldDictionary;
+			FieldDictionary = fieldDictionary;
 
 			if (isNewField)
 			{
 				this.name = name;
-				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+				TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 			}
 
 			// Widgets must exist before PopulateField runs.
-			SplitLine();
+			LoadWidgets();
 			PopulateField();
 		}
 
@@ -106,12 +106,12 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (this.InsertContext & 262144) == 262144;
+				return (this.FieldFlagBits & 262144) == 262144;
 			}
 
 			set
 			{
-				int ff = this.InsertContext;
+				int ff = this.FieldFlagBits;
 				if (value)
 				{
 					ff |= 262144;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Forms
 					ff &= ~262144;
 				}
 
-				this.InsertContext = ff;
+				this.FieldFlagBits = ff;
 				// Reads the flag back from /Ff instead of from value, so edit always matches what
 				// was stored.
 				edit = Editable;
@@ -141,12 +141,12 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The stored bit means "do not spell check", so the result is the inverse of the
 				// bit.
-				return !((this.InsertContext & 4194304) == 4194304);
+				return !((this.FieldFlagBits & 4194304) == 4194304);
 			}
 
 			set
 			{
-				int ff = this.InsertContext;
+				int ff = this.FieldFlagBits;
 				if (value)
 				{
 					ff &= ~4194304;
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Forms
 					ff |= 4194304;
 				}
 
-				this.InsertContext = ff;
+				this.FieldFlagBits = ff;
 			}
 		}
 

@@ -72,9 +72,9 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region CosDictionary
+		#region FieldDictionary
 
-		internal PdfCosDictionary ReplacePackage
+		internal PdfCosDictionary FieldDictionary
 		{
 			get
 			{
@@ -134,9 +134,9 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region FieldCosDictionary
+		#region TopFieldDictionary
 
-		internal PdfCosDictionary OpenComponent
+		internal PdfCosDictionary TopFieldDictionary
 		{
 			get
 			{
@@ -151,13 +151,13 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region FieldsPath
+		#region DictionaryPath
 
 		/// <summary>
 		/// Returns the chain of dictionaries from the topmost ancestor down to this field. The loop
 		/// stops at the first node holding a /Fields array, and that node is left out.
 		/// </summary>
-		internal List<PdfCosDictionary> AttachConnection
+		internal List<PdfCosDictionary> DictionaryPath
 		{
 			get
 			{
@@ -191,9 +191,9 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region FieldFlags
+		#region FieldFlagBits
 
-		internal int InsertContext
+		internal int FieldFlagBits
 		{
 			get
 			{
@@ -209,9 +209,9 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region IsUpdating
+		#region IsUpdateInProgress
 
-		internal bool TestFile
+		internal bool IsUpdateInProgress
 		{
 			get
 			{
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Validates the name before any form bookkeeping, so an invalid name leaves the
 				// form unchanged.
-				EditAddin(value);
+				ValidateFieldName(value);
 				if (Form != null)
 				{
 					// Remove old name.
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Forms
 					Form.DeleteField(this);
 				}
 
-				ReplacePackage[PdfNames.T] = new PdfCosString(value);
+				FieldDictionary[PdfNames.T] = new PdfCosString(value);
 				// The reduced dictionary is rebuilt after /T changes so it carries the new name.
 				fieldCosDictionary = VectorToken.ReduceTemplate(cosDictionary);
 				if (Form != null)
@@ -459,12 +459,12 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (this.InsertContext & 1) == 1;
+				return (this.FieldFlagBits & 1) == 1;
 			}
 
 			set
 			{
-				int ff = this.InsertContext;
+				int ff = this.FieldFlagBits;
 				if (value)
 				{
 					ff |= 1;
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Forms
 					ff &= ~1;
 				}
 
-				this.InsertContext = ff;
+				this.FieldFlagBits = ff;
 			}
 		}
 
@@ -489,12 +489,12 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (this.InsertContext & 2) == 2;
+				return (this.FieldFlagBits & 2) == 2;
 			}
 
 			set
 			{
-				int ff = this.InsertContext;
+				int ff = this.FieldFlagBits;
 				if (value)
 				{
 					ff |= 2;
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Forms
 					ff &= ~2;
 				}
 
-				this.InsertContext = ff;
+				this.FieldFlagBits = ff;
 			}
 		}
 
@@ -520,12 +520,12 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// The stored bit is NoExport, so the result is the inverse of the bit.
-				return (this.InsertContext & 4) != 4;
+				return (this.FieldFlagBits & 4) != 4;
 			}
 
 			set
 			{
-				int ff = this.InsertContext;
+				int ff = this.FieldFlagBits;
 				if (value)
 				{
 					ff &= ~4;
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Forms
 					ff |= 4;
 				}
 
-				this.InsertContext = ff;
+				this.FieldFlagBits = ff;
 			}
 		}
 
@@ -717,9 +717,9 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region ResolveTargetField()
+		#region SplitWidgetFromField()
 
-		internal void SearchEmulator()
+		internal void SplitWidgetFromField()
 		{
 			// Applies only when the field dictionary is itself the widget. The replacement
 			// dictionary is written into the same slot of the page's /Annots array, so the page
@@ -751,13 +751,13 @@ namespace Mivoza.Pdf.Forms
 		}
 		#endregion
 
-		#region CheckFieldName(string name)
+		#region ValidateFieldName(string name)
 
 		/// <summary>
 		/// Check whether field name is valid.
 		/// </summary>
 		/// <param name="name">Field name to check.</param>
-		internal void EditAddin(string name)
+		internal void ValidateFieldName(string name)
 		{
 			if (string.IsNullOrEmpty(name))
 			{
@@ -778,9 +778,9 @@ namespace Mivoza.Pdf.Forms
 
 		#endregion
 
-		#region IsWidget(PdfCosDictionary d)
+		#region LoadWidgets()
 
-		internal void SplitLine()
+		internal void LoadWidgets()
 		{
 			PdfFieldWidget pdfW;
 
@@ -858,7 +858,7 @@ namespace Mivoza.Pdf.Forms
 
 		private void UpdateActions()
 		{
-			PdfCosDictionary actions = ReplacePackage[PdfNames.AA] as PdfCosDictionary;
+			PdfCosDictionary actions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 			if (actions != null)
 			{
 				// Loads calculate (/C), format (/F), validate (/V) and keystroke (/K) actions from
@@ -897,18 +897,18 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (action != null)
 			{
-				PdfCosDictionary actions = ReplacePackage[PdfNames.AA] as PdfCosDictionary;
+				PdfCosDictionary actions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 				if (actions == null)
 				{
 					actions = new PdfCosDictionary();
-					ReplacePackage[PdfNames.AA] = actions;
+					FieldDictionary[PdfNames.AA] = actions;
 				}
 
 				actions[key] = action.CosAction;
 			}
 			else
 			{
-				PdfCosDictionary actions = ReplacePackage[PdfNames.AA] as PdfCosDictionary;
+				PdfCosDictionary actions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 				if (actions != null)
 				{
 					// Clearing one key leaves the others in place. /AA is removed once it is
@@ -916,7 +916,7 @@ namespace Mivoza.Pdf.Forms
 					actions[key] = null;
 					if (actions.Count == 0)
 					{
-						ReplacePackage[PdfNames.AA] = null;
+						FieldDictionary[PdfNames.AA] = null;
 					}
 				}
 			}

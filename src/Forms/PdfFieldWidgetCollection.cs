@@ -74,13 +74,13 @@ namespace Mivoza.Pdf.Forms
 
 				// For radio buttons, the widget is linked into /Kids here only when /Kids already
 				// exists. Otherwise the general path below creates it.
-				PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
+				PdfCosArray kids = field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
 				if (kids != null)
 				{
 					if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
 					{
 						kids.Add(newItem.AnnotationDictionary);
-						newItem.AnnotationDictionary[PdfNames.Parent] = field.ReplacePackage;
+						newItem.AnnotationDictionary[PdfNames.Parent] = field.FieldDictionary;
 					}
 				}
 			}
@@ -89,14 +89,14 @@ namespace Mivoza.Pdf.Forms
 			{
 				// A widget whose dictionary is the field's own dictionary is a merged field and
 				// widget, so it is not added to /Kids.
-				if (newItem.AnnotationDictionary != field.ReplacePackage)
+				if (newItem.AnnotationDictionary != field.FieldDictionary)
 				{
-					field.SearchEmulator();
-					PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
+					field.SplitWidgetFromField();
+					PdfCosArray kids = field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
 					if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
 					{
 						kids.Add(newItem.AnnotationDictionary);
-						newItem.AnnotationDictionary[PdfNames.Parent] = field.ReplacePackage;
+						newItem.AnnotationDictionary[PdfNames.Parent] = field.FieldDictionary;
 					}
 				}
 
@@ -120,16 +120,16 @@ namespace Mivoza.Pdf.Forms
 		{
 			// The replaced widget is released from the field before the new one takes its slot,
 			// and the new widget's dictionary takes the old one's place in /Kids.
-			field.SearchEmulator();
+			field.SplitWidgetFromField();
 			PdfFieldWidget old = Items[index];
 			old.Field = null;
 
 			base.SetItem(index, newItem);
 
 			newItem.Field = field;
-			PdfCosArray kids = field.ReplacePackage[PdfNames.Kids] as PdfCosArray;
+			PdfCosArray kids = field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
 			kids[kids.IndexOf(old.AnnotationDictionary)] = newItem.AnnotationDictionary;
-			newItem.AnnotationDictionary[PdfNames.Parent] = field.ReplacePackage;
+			newItem.AnnotationDictionary[PdfNames.Parent] = field.FieldDictionary;
 			old.AnnotationDictionary[PdfNames.Parent] = null;
 		}
 
@@ -143,9 +143,9 @@ namespace Mivoza.Pdf.Forms
 
 			// /Kids is ensured on the owning field before the widget's dictionary is removed from
 			// it.
-			oldItem.Field.SearchEmulator();
+			oldItem.Field.SplitWidgetFromField();
 			oldItem.Field = null;
-			(field.ReplacePackage[PdfNames.Kids] as PdfCosArray).Remove(oldItem.AnnotationDictionary);
+			(field.FieldDictionary[PdfNames.Kids] as PdfCosArray).Remove(oldItem.AnnotationDictionary);
 
 			// Removing /Parent, together with removing the widget from /Kids, leaves the widget's
 			// dictionary unlinked from the field.

@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfCosDictionary kid = null;
                 PdfCosArray kids = m_acroForm[PdfNames.Fields] as PdfCosArray;
-                List<PdfCosDictionary> dicts = field.AttachConnection;
+                List<PdfCosDictionary> dicts = field.DictionaryPath;
                 // The new field is grafted only if its first dictionary is not already a root
                 // entry. dicts runs from the outermost ancestor to the field itself, so each step
                 // goes one level deeper.
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void DeleteField(PdfField field)
         {
-            PdfCosDictionary field_dict = field.ReplacePackage;
+            PdfCosDictionary field_dict = field.FieldDictionary;
             PdfCosDictionary parent = field_dict[PdfNames.Parent] as PdfCosDictionary;
             while (parent != null)
             {

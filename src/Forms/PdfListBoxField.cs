@@ -23,31 +23,31 @@ namespace Mivoza.Pdf.Forms
 		{
 			// Registers the name before the field dictionary is filled in, so the entries below
 			// are written for this field.
-			EditAddin(name);
+			ValidateFieldName(name);
 			// set field type
 			Type = PdfFieldType.ListBox;
-			ReplacePackage[PdfNames.FT] = PdfNames.Ch;
-			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
-			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.FT] = PdfNames.Ch;
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
 			// A 1x1 rectangle at the origin is a placeholder size until the widget is given real
 			// bounds.
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			ReplacePackage[PdfNames.F] = new PdfCosNumber(4);
-			ReplacePackage[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 			// Starts with an empty option array so the item collection always finds an Opt array
 			// to insert into.
-			ReplacePackage[PdfNames.Opt] = new PdfCosArray();
+			FieldDictionary[PdfNames.Opt] = new PdfCosArray();
 
 			PdfCosDictionary bsDictionary = new PdfCosDictionary();
 			bsDictionary[PdfNames.S] = PdfNames.S;
 			bsDictionary[PdfNames.W] = new PdfCosNumber(1);
-			ReplacePackage[PdfNames.BS] = bsDictionary;
+			FieldDictionary[PdfNames.BS] = bsDictionary;
 
 			// Built only after the dictionary is complete, so the template reflects every entry
 			// set above.
-			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
-			SplitLine();
-			// Setting the font and color requires the widget created by SplitLine, so these lines
+			TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
+			LoadWidgets();
+			// Setting the font and color requires the widget created by LoadWidgets, so these lines
 			// must follow it.
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -74,17 +74,17 @@ namespace Mivoza.Pdf.Forms
 				fieldDictionary[PdfNames.Opt] = opt;
 			}
 
-			ReplacePackage = fieldDictionary;
+			FieldDictionary = fieldDictionary;
 
 			// Only named fields get their name and template set here.
 			if (isNamed)
 			{
 				name = fieldName;
-				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+				TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 			}
 
-			SplitLine();
-			// Must run after ReplacePackage is assigned, because it reads V, I, Opt and the flags
+			LoadWidgets();
+			// Must run after FieldDictionary is assigned, because it reads V, I, Opt and the flags
 			// from that dictionary.
 			PopulateField();
 		}
@@ -96,10 +96,10 @@ namespace Mivoza.Pdf.Forms
 		{
 			// Bit 21 of the field flags holds the multiple-selection setting; the other bits are
 			// kept as they are.
-			get { return (InsertContext & (1 << 21)) == (1 << 21); }
+			get { return (FieldFlagBits & (1 << 21)) == (1 << 21); }
 			set
 			{
-				int ff = InsertContext;
+				int ff = FieldFlagBits;
 				if (value)
 				{
 					ff |= (1 << 21);
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					ff &= ~(1 << 21);
 				}
-				InsertContext = ff;
+				FieldFlagBits = ff;
 			}
 		}
 

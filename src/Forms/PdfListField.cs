@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Forms
 		public bool Sort
 		{
 			// Bit 19 of the field flags is Sort; other bits are preserved.
-			get { return (InsertContext & (1 << 19)) == (1 << 19); }
+			get { return (FieldFlagBits & (1 << 19)) == (1 << 19); }
 			set
 			{
-				int ff = InsertContext;
+				int ff = FieldFlagBits;
 				if (value)
 				{
 					ff |= (1 << 19);
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					ff &= ~(1 << 19);
 				}
-				InsertContext = ff;
+				FieldFlagBits = ff;
 			}
 		}
 
@@ -66,11 +66,11 @@ namespace Mivoza.Pdf.Forms
 		public bool CommitOnSelectionChange
 		{
 			// Bit 26 of the field flags is CommitOnSelectionChange.
-			get { return (InsertContext & (1 << 26)) == (1 << 26); }
+			get { return (FieldFlagBits & (1 << 26)) == (1 << 26); }
 
 			set
 			{
-				int ff = InsertContext;
+				int ff = FieldFlagBits;
 				if (value)
 				{
 					ff |= (1 << 26);
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					ff &= ~(1 << 26);
 				}
-				InsertContext = ff;
+				FieldFlagBits = ff;
 			}
 		}
 
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Forms
 					idxArr = new PdfCosArray(new double[] { selectedIndex });
 				}
 
-				ReplacePackage[PdfNames.I] = idxArr;
+				FieldDictionary[PdfNames.I] = idxArr;
 			}
 		}
 
@@ -203,8 +203,8 @@ namespace Mivoza.Pdf.Forms
 					selectedIndexes = null;
 				}
 
-				ReplacePackage[PdfNames.I] = idxArr;
-				ReplacePackage[PdfNames.V] = valueArr;
+				FieldDictionary[PdfNames.I] = idxArr;
+				FieldDictionary[PdfNames.V] = valueArr;
 
 				for (int i = 0; i < Widgets.Count; i++)
 				{
@@ -313,14 +313,14 @@ namespace Mivoza.Pdf.Forms
 			List<int> idxArr = new List<int>();
 			List<int> selIdxsTmp = new List<int>();
 
-			PdfCosString valObjStr = ReplacePackage[PdfNames.V] as PdfCosString;
+			PdfCosString valObjStr = FieldDictionary[PdfNames.V] as PdfCosString;
 			if (valObjStr != null)
 			{
 				tmpStrV = valObjStr.Value;
 				valueArr.Add(tmpStrV);
 			}
 
-			PdfCosArray valObjArr = ReplacePackage[PdfNames.V] as PdfCosArray;
+			PdfCosArray valObjArr = FieldDictionary[PdfNames.V] as PdfCosArray;
 			if (valObjArr != null)
 			{
 				auto = false;
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			PdfCosArray idxObjArr = ReplacePackage[PdfNames.I] as PdfCosArray;
+			PdfCosArray idxObjArr = FieldDictionary[PdfNames.I] as PdfCosArray;
 			if (idxObjArr != null)
 			{
 				auto = false;
@@ -347,12 +347,12 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// Bit 18 of the field flags marks the list as editable.
-			edit = (this.InsertContext & (1 << 18)) == (1 << 18);
+			edit = (this.FieldFlagBits & (1 << 18)) == (1 << 18);
 
 			// Suppresses syncing to Opt while items are rebuilt from Opt itself; otherwise every
 			// option would be inserted twice.
 			previousMessage.ReduceStream = true;
-			PdfCosArray optObj = ReplacePackage[PdfNames.Opt] as PdfCosArray;
+			PdfCosArray optObj = FieldDictionary[PdfNames.Opt] as PdfCosArray;
 			if (optObj != null)
 			{
 				for (int i = 0; i < optObj.Length; i++)

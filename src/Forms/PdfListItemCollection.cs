@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Forms
 			// Syncing is skipped while the owner loads items from Opt.
 			if (!suppressSync)
 			{
-				PdfCosArray transitions = this.owner.ReplacePackage[PdfNames.Opt] as PdfCosArray;
+				PdfCosArray transitions = this.owner.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 				PdfCosArray optItem = new PdfCosArray();
 				optItem.Add(new PdfCosString(newItem.Value));
 				optItem.Add(new PdfCosString(newItem.Name));
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (!suppressSync)
 			{
-				PdfCosArray transitions = this.owner.ReplacePackage[PdfNames.Opt] as PdfCosArray;
+				PdfCosArray transitions = this.owner.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 				PdfCosArray optItem = new PdfCosArray();
 				optItem.Add(new PdfCosString(newItem.Value));
 				optItem.Add(new PdfCosString(newItem.Name));
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (!suppressSync)
 			{
-				(this.owner.ReplacePackage[PdfNames.Opt] as PdfCosArray).RemoveAt(index);
+				(this.owner.FieldDictionary[PdfNames.Opt] as PdfCosArray).RemoveAt(index);
 			}
 			base.RemoveItem(index);
 		}
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected override void ClearItems()
 		{
-			(this.owner.ReplacePackage[PdfNames.Opt] as PdfCosArray).Clear();
+			(this.owner.FieldDictionary[PdfNames.Opt] as PdfCosArray).Clear();
 			base.ClearItems();
 		}
 

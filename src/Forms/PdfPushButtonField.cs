@@ -19,30 +19,30 @@ namespace Mivoza.Pdf.Forms
 		public PdfPushButtonField(string name)
 			: base(name)
 		{
-			EditAddin(name);
+			ValidateFieldName(name);
 			// set field type
 			Type = PdfFieldType.PushButton;
-			ReplacePackage[PdfNames.FT] = PdfNames.Btn;
+			FieldDictionary[PdfNames.FT] = PdfNames.Btn;
 			// Bit 17 of the field flags (1 << 16) marks the button as a push button, not a check
 			// box or radio button.
-			ReplacePackage[PdfNames.Ff] = new PdfCosNumber(1 << 16);
-			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
-			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
-			ReplacePackage[PdfNames.H] = PdfNames.I;
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.Ff] = new PdfCosNumber(1 << 16);
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.H] = PdfNames.I;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// Annotation flag 4 is the Print flag, so the button is printed.
-			ReplacePackage[PdfNames.F] = new PdfCosNumber(4);
-			ReplacePackage[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
 			// Create border style dictionary
 			PdfCosDictionary bsDictionary = new PdfCosDictionary();
 			bsDictionary[PdfNames.S] = PdfNames.S; //this means solid line border
 			bsDictionary[PdfNames.W] = new PdfCosNumber(1);
-			ReplacePackage[PdfNames.BS] = bsDictionary;
+			FieldDictionary[PdfNames.BS] = bsDictionary;
 
-			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
-			SplitLine();
-			// Widgets[0] only exists after SplitLine, so these settings must follow that call.
+			TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
+			LoadWidgets();
+			// Widgets[0] only exists after LoadWidgets, so these settings must follow that call.
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
 		}
@@ -58,14 +58,14 @@ namespace Mivoza.Pdf.Forms
 		{
 			// set field type
 			Type = PdfFieldType.PushButton;
-			ReplacePackage = fieldDictionary;
+			FieldDictionary = fieldDictionary;
 			if (isNamed)
 			{
 				name = fieldName;
-				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+				TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 			}
 
-			SplitLine();
+			LoadWidgets();
 		}
 
 		/// <summary>

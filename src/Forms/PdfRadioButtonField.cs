@@ -19,16 +19,16 @@ namespace Mivoza.Pdf.Forms
 		{
 			// The flag 1 << 15 is the Radio bit of the button field flags. The value starts as
 			// /Off, and /Kids starts empty until widgets are added.
-			EditAddin(name);
+			ValidateFieldName(name);
 
 			Type = PdfFieldType.RadioButton;
-			ReplacePackage[PdfNames.FT] = PdfNames.Btn;
-			ReplacePackage[PdfNames.T] = new PdfCosString(name);
-			ReplacePackage[PdfNames.V] = PdfNames.Off;
-			ReplacePackage[PdfNames.Kids] = new PdfCosArray();
-			ReplacePackage[PdfNames.Ff] = new PdfCosNumber(1 << 15);
+			FieldDictionary[PdfNames.FT] = PdfNames.Btn;
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.V] = PdfNames.Off;
+			FieldDictionary[PdfNames.Kids] = new PdfCosArray();
+			FieldDictionary[PdfNames.Ff] = new PdfCosNumber(1 << 15);
 
-			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+			TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 		}
 
 
@@ -38,17 +38,17 @@ namespace Mivoza.Pdf.Forms
 		internal PdfRadioButtonField(string name, PdfCosDictionary fieldDictionary, bool assignName)
 			: base(name)
 		{
-			EditAddin(name);
+			ValidateFieldName(name);
 			Type = PdfFieldType.RadioButton;
-			ReplacePackage = fieldDictionary;
+			FieldDictionary = fieldDictionary;
 			if (assignName)
 			{
 				this.name = name;
-				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+				TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 			}
 			// The assignName flag decides whether this object adopts the given name and rebuilds
-			// OpenComponent. Otherwise the dictionary is kept with its own name.
-			SplitLine();
+			// TopFieldDictionary. Otherwise the dictionary is kept with its own name.
+			LoadWidgets();
 		}
 
 
@@ -60,16 +60,16 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 1 << 14 is the NoToggleToOff button flag.
-				return (this.InsertContext & (1 << 14)) == (1 << 14);
+				return (this.FieldFlagBits & (1 << 14)) == (1 << 14);
 			}
 			set
 			{
-				int flags = this.InsertContext;
+				int flags = this.FieldFlagBits;
 				if (value)
 					flags = flags | (1 << 14);
 				else
 					flags = flags & ~(1 << 14);
-				this.InsertContext = flags;
+				this.FieldFlagBits = flags;
 			}
 		}
 
@@ -83,16 +83,16 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 1 << 25 is the RadiosInUnison button flag.
-				return (this.InsertContext & (1 << 25)) == (1 << 25);
+				return (this.FieldFlagBits & (1 << 25)) == (1 << 25);
 			}
 			set
 			{
-				int flags = this.InsertContext;
+				int flags = this.FieldFlagBits;
 				if (value)
 					flags = flags | (1 << 25);
 				else
 					flags = flags & ~(1 << 25);
-				this.InsertContext = flags;
+				this.FieldFlagBits = flags;
 			}
 		}
 
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				string t_Value = value != null ? value.ToString() : "";
 
-				ReplacePackage[PdfNames.DV] = new PdfCosName(t_Value);
+				FieldDictionary[PdfNames.DV] = new PdfCosName(t_Value);
 			}
 		}
 

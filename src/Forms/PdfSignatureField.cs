@@ -19,40 +19,40 @@ namespace Mivoza.Pdf.Forms
 		/// <param name="name">The name of the signature field.</param>
 		public PdfSignatureField(string name): base(name)
 		{
-			EditAddin(name);
+			ValidateFieldName(name);
 			Type = PdfFieldType.Signature;
 
 			// set necessary non default elements
-			ReplacePackage[PdfNames.FT] = PdfNames.Sig;
-			ReplacePackage[PdfNames.T] = new PdfCosString(name);
-			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
-			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			ReplacePackage[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+			FieldDictionary[PdfNames.FT] = PdfNames.Sig;
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
 
             PdfCosDictionary borderDictionary = new PdfCosDictionary();
             borderDictionary[PdfNames.S] = PdfNames.S;
             borderDictionary[PdfNames.W] = new PdfCosNumber(1);
-            ReplacePackage[PdfNames.BS] = borderDictionary;
+            FieldDictionary[PdfNames.BS] = borderDictionary;
 
 			// The widget dictionary is built from the field dictionary only after every key above
 			// is set, so it carries the same rectangle, flags and border.
-			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+			TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 
-			SplitLine();
+			LoadWidgets();
 		}
 
 		internal PdfSignatureField(string name, PdfCosDictionary dictionary, bool deepClone)
 			: base(name)
 		{
 			Type = PdfFieldType.Signature;
-            ReplacePackage = dictionary;
+            FieldDictionary = dictionary;
 
 			PdfCosDictionary signatureDictionary;
 
 			// An existing lock dictionary is wrapped so that LockFieldAction reflects what the
 			// document already holds.
-			PdfCosDictionary signatureLockDictionary = ReplacePackage[PdfNames.Lock] as PdfCosDictionary;
+			PdfCosDictionary signatureLockDictionary = FieldDictionary[PdfNames.Lock] as PdfCosDictionary;
 			if (signatureLockDictionary != null)
 			{
 				lockFieldAction = new PdfSignatureLockFieldAction(signatureLockDictionary);
@@ -61,10 +61,10 @@ namespace Mivoza.Pdf.Forms
 			// Shallow copies keep the widget they already have.
 			if (deepClone)
 			{
-				OpenComponent = VectorToken.ReduceTemplate(ReplacePackage); // it's only on deep clones
+				TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary); // it's only on deep clones
 			}
 			
-			signatureDictionary = ReplacePackage[PdfNames.V] as PdfCosDictionary;
+			signatureDictionary = FieldDictionary[PdfNames.V] as PdfCosDictionary;
 
 			// Only the listed sub-filters become a computed signature. Any other signature value
 			// leaves Signature null, while V stays in the dictionary.
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			SplitLine();
+			LoadWidgets();
 		}
 
 		/// <summary>
@@ -97,11 +97,11 @@ namespace Mivoza.Pdf.Forms
 
 				if (signature == null)
 				{
-					ReplacePackage[PdfNames.V] = null;
+					FieldDictionary[PdfNames.V] = null;
 				}
 				else
 				{
-					ReplacePackage[PdfNames.V] = signature.CosDictionary;
+					FieldDictionary[PdfNames.V] = signature.CosDictionary;
 				}
 
 				CreateAppearance();
@@ -123,11 +123,11 @@ namespace Mivoza.Pdf.Forms
 				lockFieldAction = value;
 				if (lockFieldAction == null)
 				{
-					ReplacePackage[PdfNames.Lock] = null;
+					FieldDictionary[PdfNames.Lock] = null;
 				}
 				else
 				{
-					ReplacePackage[PdfNames.Lock] = lockFieldAction.BatchBuildStream;
+					FieldDictionary[PdfNames.Lock] = lockFieldAction.BatchBuildStream;
 				}
 			}
 		}

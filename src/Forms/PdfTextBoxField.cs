@@ -18,34 +18,34 @@ namespace Mivoza.Pdf.Forms
 		/// <param name="name">name</param>
 		public PdfTextBoxField(string name): base(name)
 		{
-			EditAddin(name);
+			ValidateFieldName(name);
 			Type = PdfFieldType.TextBox;
 
 			// default field values
-			ReplacePackage[PdfNames.FT] = PdfNames.Tx;
+			FieldDictionary[PdfNames.FT] = PdfNames.Tx;
 
 			// set necessary non default elements
-			ReplacePackage[PdfNames.Type] = PdfNames.Annot;
-			ReplacePackage[PdfNames.Subtype] = PdfNames.Widget;
-			ReplacePackage[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			ReplacePackage[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
-			ReplacePackage[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
             // border style
             PdfCosDictionary borderDictionary = new PdfCosDictionary();
             borderDictionary[PdfNames.S] = PdfNames.S;
             borderDictionary[PdfNames.W] = new PdfCosNumber(1);
-            ReplacePackage[PdfNames.BS] = borderDictionary;
+            FieldDictionary[PdfNames.BS] = borderDictionary;
 			// These are set through the properties so the bits are in the Ff flags before the
 			// widget dictionary is copied from the field.
 			Scroll = true;
 			ReadOnly = false;
             
-			OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);
+			TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);
 
-			SplitLine();
+			LoadWidgets();
 
-            // Font and color go on the widget, so they must be set after SplitLine.
+            // Font and color go on the widget, so they must be set after LoadWidgets.
             Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
 		}
@@ -54,16 +54,16 @@ namespace Mivoza.Pdf.Forms
 			: base(name)
 		{
 			Type = PdfFieldType.TextBox;
-			ReplacePackage = dictionary;
+			FieldDictionary = dictionary;
 
 			if (deepClone)
 			{
                 this.name = name;
-                OpenComponent = VectorToken.ReduceTemplate(ReplacePackage);				
-                OpenComponent[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
+                TopFieldDictionary = VectorToken.ReduceTemplate(FieldDictionary);				
+                TopFieldDictionary[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
 			}
 
-			SplitLine();
+			LoadWidgets();
 		}
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ReplacePackage.GetKeyValueAsString("/V", null);
+				return FieldDictionary.GetKeyValueAsString("/V", null);
 			}
 			set
 			{
@@ -91,11 +91,11 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Multiline is the 0x1000 bit of the field flags.
-				return (InsertContext & (1 << 12)) == (1 << 12);
+				return (FieldFlagBits & (1 << 12)) == (1 << 12);
 			}
 			set
 			{
-				int fValue = InsertContext;
+				int fValue = FieldFlagBits;
 
 				if (value)
 				{
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Forms
 					fValue = fValue & (~(1 << 12));
 				}
 
-				InsertContext = fValue;
+				FieldFlagBits = fValue;
 
 				// Multiline excludes Password and Comb, so turning it on clears them. Turning it
 				// off leaves them as they are.
@@ -129,11 +129,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The 0x800000 bit means no scrolling, so the property is its inverse and true
 				// clears it.
-				return !((InsertContext & (1 << 23)) == (1 << 23));
+				return !((FieldFlagBits & (1 << 23)) == (1 << 23));
 			}
 			set
 			{
-				int fValue = InsertContext;
+				int fValue = FieldFlagBits;
 
 				if (value)
 				{
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Forms
 					fValue |= 1 << 23;
 				}
 
-				InsertContext = fValue;
+				FieldFlagBits = fValue;
 			}
 		}
 
@@ -158,11 +158,11 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// The 0x400000 bit means no spell check, so true clears it.
-				return !((InsertContext & (1 << 22)) == (1 << 22));
+				return !((FieldFlagBits & (1 << 22)) == (1 << 22));
 			}
 			set
 			{
-				int fValue = InsertContext;
+				int fValue = FieldFlagBits;
 
 				if (value)
 				{
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Forms
 					fValue |= 1 << 22;
 				}
 
-				InsertContext = fValue;
+				FieldFlagBits = fValue;
 			}
 		}
 
@@ -186,11 +186,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (InsertContext & (1 << 13)) == (1 << 13);
+				return (FieldFlagBits & (1 << 13)) == (1 << 13);
 			}
 			set
 			{
-				int fValue = InsertContext;
+				int fValue = FieldFlagBits;
 
 				if (value)
 				{
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Forms
 					fValue = fValue & (~(1 << 13));
 				}
 
-				InsertContext = fValue;
+				FieldFlagBits = fValue;
 
 				// Password excludes Multiline and Comb. These setters only call each other when
 				// their own flag is on, and each call turns a flag off, so they cannot loop.
@@ -222,11 +222,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (InsertContext & (1 << 24)) == (1 << 24);
+				return (FieldFlagBits & (1 << 24)) == (1 << 24);
 			}
 			set
 			{
-				int fValue = InsertContext;
+				int fValue = FieldFlagBits;
 
 				if (value)
 				{
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Forms
 					fValue = fValue & (~(1 << 24));
 				}
 
-				InsertContext = fValue;
+				FieldFlagBits = fValue;
 
 				// Comb excludes Multiline and Password in the same way.
 				if (value)
@@ -257,11 +257,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (InsertContext & (1 << 20)) == (1 << 20);
+				return (FieldFlagBits & (1 << 20)) == (1 << 20);
 			}
 			set
 			{
-				int fValue = InsertContext;
+				int fValue = FieldFlagBits;
 
 				if (value)
 				{
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Forms
 					fValue = fValue & (~(1 << 20));
 				}
 
-				InsertContext = fValue;
+				FieldFlagBits = fValue;
 
 				// A file select field forces scrolling on and turns spell check, password and
 				// multiline off.
@@ -290,11 +290,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (InsertContext & (1 << 25)) == (1 << 25);
+				return (FieldFlagBits & (1 << 25)) == (1 << 25);
 			}
 			set
 			{
-				int fValue = InsertContext;
+				int fValue = FieldFlagBits;
 
 				if (value)
 				{
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Forms
 					fValue = fValue & (~(1 << 25));
 				}
 
-				InsertContext = fValue;
+				FieldFlagBits = fValue;
 			}
 		}
 
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ReplacePackage.GetKeyValueAsInt("/MaxLen", 0);
+				return FieldDictionary.GetKeyValueAsInt("/MaxLen", 0);
 			}
 			set
 			{
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Forms
 				// MaxLen entry. A missing entry reads as 0.
 				if (MaxLength != value)
 				{
-					ReplacePackage[PdfNames.MaxLen] = new PdfCosNumber(value);
+					FieldDictionary[PdfNames.MaxLen] = new PdfCosNumber(value);
 				}
 			}
 		}
@@ -340,11 +340,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (value != null)
 				{
-                    ReplacePackage[PdfNames.V] = new PdfCosString(value.ToString());				
+                    FieldDictionary[PdfNames.V] = new PdfCosString(value.ToString());				
 				}
 				else
 				{
-                    ReplacePackage[PdfNames.V] = null;				
+                    FieldDictionary[PdfNames.V] = null;				
 				}
 
 				// Every widget shows the value, so each one is redrawn after V changes.

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
                 unit_ = width / ProcessBitmap.MaxLength;
                 // Cell divider lines are drawn only when the field has /XFld and the left inset is
                 // positive.
-                if ((ProcessBitmap.ReplacePackage["/XFld"] != null) && (swap2[0] > 0.0))
+                if ((ProcessBitmap.FieldDictionary["/XFld"] != null) && (swap2[0] > 0.0))
                 {
                     PdfPen recordItem_ = new PdfPen(this.BorderColor, 1.0);
                     for (int i = 1; i < ProcessBitmap.MaxLength; i++)
