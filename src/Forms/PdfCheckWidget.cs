@@ -709,11 +709,11 @@ namespace Mivoza.Pdf.Forms
 
         void DrawAppearance(PdfAnnotationAppearance appearanceStreamContainer, string appearanceStateString, bool drawSymbol)
         {
-            QuotePackage(appearanceStreamContainer);
+            DrawWidgetBackground(appearanceStreamContainer);
 
             // Down appearances are drawn through the border helper with the flag set. It returns
             // the border insets used to place the symbol.
-            double[] borderPresence = RegisterBuilder(appearanceStreamContainer, appearanceStateString == "/D");
+            double[] borderPresence = DrawWidgetBorder(appearanceStreamContainer, appearanceStateString == "/D");
 
             if (drawSymbol) DrawCheckSymbol(appearanceStreamContainer, borderPresence);
 
@@ -802,9 +802,9 @@ namespace Mivoza.Pdf.Forms
 		}
 		#endregion RenderingHelpers
 
-		internal override string UncheckConfig(PdfFont font, PdfColor color)
+		internal override string BuildDefaultAppearance(PdfFont font, PdfColor color)
 		{
-			string t = base.UncheckConfig(font, color);
+			string t = base.BuildDefaultAppearance(font, color);
 
 			if (font == null)
 			{

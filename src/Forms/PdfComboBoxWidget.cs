@@ -73,9 +73,9 @@ namespace Mivoza.Pdf.Forms
 			PdfCosArray pdfCosNumberArray = CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = pdfCosNumberArray;
 
-			QuotePackage(appearance);
+			DrawWidgetBackground(appearance);
 
-			double[] contentRect = RegisterBuilder(appearance, false);
+			double[] contentRect = DrawWidgetBorder(appearance, false);
 
 			// The clip area is the box minus the left/bottom/right/top insets returned just above.
 			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, contentRect[0], contentRect[1], width - contentRect[0] - contentRect[2], height - contentRect[1] - contentRect[3], 0);
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Forms
 				drDict[PdfNames.Font] = fontDict;
 				fontDict[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
 
-				string da = UncheckConfig(Font, TextColor);
+				string da = BuildDefaultAppearance(Font, TextColor);
 				AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
 
 				// Create /Resources.
@@ -132,13 +132,13 @@ namespace Mivoza.Pdf.Forms
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Tx BMC\nBT\n");
 
 				// Format font config.
-				string daStream = UncheckConfig(Font, TextColor);
+				string daStream = BuildDefaultAppearance(Font, TextColor);
 				// A font size of 0 means auto size. Ten points is used only for the stream text,
 				// and the size is restored to 0 so /DA still asks the viewer to auto size.
 				if (Font.Size == 0)
 				{
 					Font.Size = 10;
-					daStream = UncheckConfig(Font, TextColor);
+					daStream = BuildDefaultAppearance(Font, TextColor);
 					Font.Size = 0;
 				}
 

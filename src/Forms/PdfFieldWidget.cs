@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.Forms
 		/// Serializes the appearance of the annotation into a string.
 		/// </summary>
 		/// <returns>The string which the appearance was serialized to.</returns>
-		internal virtual string UncheckConfig(PdfFont font, PdfColor color)
+		internal virtual string BuildDefaultAppearance(PdfFont font, PdfColor color)
         {
 			string daFont = "";
 			if (font != null)
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void SetDefaultAppearance(PdfFont font, PdfColor color)
 		{
-			string a = UncheckConfig(font, color);
+			string a = BuildDefaultAppearance(font, color);
 			AnnotationDictionary[PdfNames.DA] = new PdfCosString(a);
 
 		
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Forms
 		/// Serializes a background of the annotation.
 		/// </summary>
 		/// <param name="appearance">An appearance of the annotation.</param>
-		internal virtual void QuotePackage(PdfAnnotationAppearance appearance)
+		internal virtual void DrawWidgetBackground(PdfAnnotationAppearance appearance)
 		{
 			PdfColor color = BackgroundColor;
 			if (color != null)
@@ -865,7 +865,7 @@ namespace Mivoza.Pdf.Forms
 		/// <param name="appearance">An appearance of the annotation.</param>
 		/// <param name="createFreindlyAppearance">A flag indicating whether this widget's amount of space taken by its border must be computed, assuming that the widget does not already have an appearance stream.</param>
 		/// <returns>A collection containing 4 elements with the minimum distances from the widget's borders to the contents.</returns>
-		internal virtual double[] RegisterBuilder(PdfAnnotationAppearance appearance, bool createFreindlyAppearance)
+		internal virtual double[] DrawWidgetBorder(PdfAnnotationAppearance appearance, bool createFreindlyAppearance)
 		{
 			PdfColor color = BorderColor;
 			double width = BorderWidth;

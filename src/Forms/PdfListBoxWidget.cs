@@ -60,11 +60,11 @@ namespace Mivoza.Pdf.Forms
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrixContainer;
 
 			// create a border and a backcolor
-			QuotePackage(appearance);
+			DrawWidgetBackground(appearance);
 
 			// calculate bounds after BackColor and BorderColor has been set.
 			// e[0], e[1], e[2], e[3] contain border widths in this order: left, bottom, right, top.
-			double[] e = RegisterBuilder(appearance, false);
+			double[] e = DrawWidgetBorder(appearance, false);
 			// The clip area is the rectangle inside the borders. For example, a 100x50 box with
 			// 1-point borders gives a 98x48 area starting at (1, 1).
 			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, e[0], e[1], width - e[0] - e[2], height - e[1] - e[3], 0);
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Forms
 			// string and the content stream resolve the same name.
 			formFontDictionary[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
 
-			string daStr = UncheckConfig(Font, TextColor);
+			string daStr = BuildDefaultAppearance(Font, TextColor);
 
 			AnnotationDictionary[PdfNames.DA] = new PdfCosString(daStr);
 
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "BT\n");
-			string fontStr = UncheckConfig(Font, TextColor);
+			string fontStr = BuildDefaultAppearance(Font, TextColor);
 			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, fontStr);
 			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "\n");
 			double tmpXOffs = firstY;

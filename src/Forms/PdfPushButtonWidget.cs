@@ -475,11 +475,11 @@ namespace Mivoza.Pdf.Forms
 			double width = buttonAppearance.Width;
 			double height = buttonAppearance.Height;
 
-			QuotePackage(buttonAppearance);
+			DrawWidgetBackground(buttonAppearance);
 
 			// The edge widths are used in the order left, bottom, right, top. The pressed state
 			// (/D) passes true, so its border may differ.
-			double[] edgeWidths = RegisterBuilder(buttonAppearance, appearanceState == "/D");
+			double[] edgeWidths = DrawWidgetBorder(buttonAppearance, appearanceState == "/D");
 			WindowScope.JoinCommand(buttonAppearance.Graphics.CurrentStream.InternalStream, edgeWidths[0], edgeWidths[1], width - edgeWidths[0] - edgeWidths[2], height - edgeWidths[1] - edgeWidths[3], 0);
 			WindowScope.DisableQueue(buttonAppearance.Graphics.CurrentStream.InternalStream);
 
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.Forms
 
 			FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, "BT\n");
 
-			string fontOperator = UncheckConfig(font, TextColor);
+			string fontOperator = BuildDefaultAppearance(font, TextColor);
 
 			// A font size of 0 is treated as 10 points, and the operator is built again so the
 			// stream gets the size that was actually used.
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				font.Size = 10;
 
-				fontOperator = UncheckConfig(font, TextColor);
+				fontOperator = BuildDefaultAppearance(font, TextColor);
 			}
 
 			FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, fontOperator);

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Forms
 		/// Fills the background: an ellipse for the circle check style, a rectangle otherwise. With
 		/// no background color nothing is drawn.
 		/// </summary>
-		internal override void QuotePackage(PdfAnnotationAppearance appearance)
+		internal override void DrawWidgetBackground(PdfAnnotationAppearance appearance)
 		{
 			PdfColor backgroundColor = BackgroundColor;
 			if (backgroundColor != null)
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Forms
 		/// Draws the border and returns the insets the check mark must keep clear of, in the order
 		/// padding, bottom, left, right.
 		/// </summary>
-		internal override double[] RegisterBuilder(PdfAnnotationAppearance appearance, bool isOn)
+		internal override double[] DrawWidgetBorder(PdfAnnotationAppearance appearance, bool isOn)
 		{
 			PdfColor borderColor = BorderColor;
 

@@ -91,8 +91,8 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance.Graphics.ResetContent();
             PdfCosArray matrix_ = this.CreateRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix_;
-            QuotePackage(appearance);
-            double[] swap2 = RegisterBuilder(appearance, false);
+            DrawWidgetBackground(appearance);
+            double[] swap2 = DrawWidgetBorder(appearance, false);
             // swap2 holds border insets as left, bottom, right, top; e.g. 200x20 with insets of 1
             // gives an inner box at (1,1) sized 198x18.
             WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, swap2[0], swap2[1], width - swap2[0] - swap2[2], height - swap2[1] - swap2[3], 0.0);
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary font_ = new PdfCosDictionary();
             DR_[PdfNames.Font] = font_;
             font_[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
-            string cosstr_ = this.UncheckConfig(Font, TextColor);
+            string cosstr_ = this.BuildDefaultAppearance(Font, TextColor);
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(cosstr_);
             string txt_ = ProcessBitmap.Text ?? "";
             PdfFont fontTemp_ = this.appearanceFont;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Forms
             resources_[PdfNames.ProcSet] = procSet_;
 
             FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Tx BMC\nBT\n");
-            string cosstrTemp_ = this.UncheckConfig(fontTemp_, TextColor);
+            string cosstrTemp_ = this.BuildDefaultAppearance(fontTemp_, TextColor);
             // A Font.Size of 0 means auto-size; 10 is the base size the measured width is scaled
             // from.
             bool fitFlag_ = Font.Size == 0.0;
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Forms
                         fontTemp_.Size = fontTemp_.Size * (0.8 * height) / fontHeight_;
                     }
                 }
-                cosstrTemp_ = this.UncheckConfig(fontTemp_, TextColor);
+                cosstrTemp_ = this.BuildDefaultAppearance(fontTemp_, TextColor);
             }
             FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, cosstrTemp_);
             FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "\n");
