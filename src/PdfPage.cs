@@ -55,7 +55,7 @@ namespace Mivoza.Pdf
 			if (hasFields)
 			{
 				m_fields = new PdfFieldCollection(null);
-				m_fields.DeployIcon = this;
+				m_fields.OwnerPage = this;
 			}
 
 			PdfCosArray viewportsArray = dictionary[PdfNames.VP] as PdfCosArray;
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf
 
 			m_annotations = new PdfAnnotationCollection(this);
 			m_fields = new PdfFieldCollection(null);
-			m_fields.DeployIcon = this;
+			m_fields.OwnerPage = this;
 			m_optionalContentGroups = new PdfOptionalContentGroupCollection();
 		}
 
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		internal void BuildStore(PdfCosDictionary acroForm)
 		{
-			m_fields.ProcessQueue = true;
+			m_fields.LoadInProgress = true;
 			for (int i = 0; i < m_annotations.Count; i++)
 			{
 				if (m_annotations[i].AnnotationDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf
 					}
 				}
 			}
-			m_fields.ProcessQueue = false;
+			m_fields.LoadInProgress = false;
 		}
 
 		/// <summary>

@@ -84,11 +84,11 @@ namespace Mivoza.Pdf
                 for (int i = 0; i < item.Fields.Count; i++)
                 {
                     var template = m_document.Form.Fields[item.Fields[i].Name];
-                    m_document.Form.Fields.SaveIcon(item.Fields[i]);
+                    m_document.Form.Fields.AddIfMissing(item.Fields[i]);
                     if (template != null)
                     {
-                        item.Fields.ReduceTemplate(item.Fields[i]);
-                        item.Fields.ReplaceDeployment(i, template);
+                        item.Fields.DetachField(item.Fields[i]);
+                        item.Fields.AttachFieldAt(i, template);
                     }
                 }
                 if (item.OptionalContentGroups.Count > 0)

@@ -325,10 +325,10 @@ namespace Mivoza.Pdf.Forms
 					// Remove old name.
 					if (Form.Fields[value] != null)
 					{
-						Form.Fields.ReduceTemplate(this);
+						Form.Fields.DetachField(this);
 						for (int i = 0; i < Form.Document.Pages.Count; i++)
 						{
-							Form.Document.Pages[i].Fields.ReduceTemplate(this);
+							Form.Document.Pages[i].Fields.DetachField(this);
 						}
 					}
 

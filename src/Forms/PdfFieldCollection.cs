@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// The page whose fields this collection holds; null for the fields of a document form.
 		/// </summary>
-		internal PdfPage DeployIcon
+		internal PdfPage OwnerPage
 		{
 			get { return page; }
 			set { page = value; }
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// While true, fields read from a file are only listed; neither the page nor the form is changed.
 		/// </summary>
-		internal bool ProcessQueue
+		internal bool LoadInProgress
 		{
 			get { return loading; }
 			set { loading = value; }
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Adds a field of a page to the fields of the document form.
 		/// </summary>
-		internal void SaveIcon(PdfField field)
+		internal void AddIfMissing(PdfField field)
 		{
 			if (IndexOf(field) == -1)
 			{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Takes a field off the list without changing the page or the form tree.
 		/// </summary>
-		internal void ReduceTemplate(PdfField field)
+		internal void DetachField(PdfField field)
 		{
 			int index = IndexOf(field);
 			if (index != -1)
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Lists a field at the given index without changing the page or the form tree.
 		/// </summary>
-		internal void ReplaceDeployment(int index, PdfField field)
+		internal void AttachFieldAt(int index, PdfField field)
 		{
 			base.InsertItem(index, field);
 		}
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Forms
 
 				if (page.Document != null)
 				{
-					page.Document.Form.Fields.SaveIcon(newItem);
+					page.Document.Form.Fields.AddIfMissing(newItem);
 				}
 			}
 		}
