@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Forms
 
 		#region FieldBase
 
-		internal PdfComboBoxField ChangeToolbox
+		internal PdfComboBoxField ComboBoxField
 		{
 			// Null if the owning field is not a combo box.
 			get { return Field as PdfComboBoxField; }
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Forms
 
 			// With no font, or no selection (SelectedIndex -1), only the empty border and
 			// background are drawn.
-			if (Font != null && ChangeToolbox.SelectedIndex != -1)
+			if (Font != null && ComboBoxField.SelectedIndex != -1)
 			{
 				PdfCosDictionary drDict = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (drDict == null)
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Forms
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
 				// Text is encoded by the font before being written as a Tj operand.
-				byte[] selectedItemText = Font.EncodeStringOperand(ChangeToolbox.SelectedItem.Name, false);
+				byte[] selectedItemText = Font.EncodeStringOperand(ComboBoxField.SelectedItem.Name, false);
 				appearance.Graphics.CurrentStream.InternalStream.Write(selectedItemText, 0, selectedItemText.Length);
 
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
