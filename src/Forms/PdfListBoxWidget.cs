@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Gets the PDF form list box field .
 		/// </summary>
-		internal PdfListBoxField ExtractEditor
+		internal PdfListBoxField ListBoxField
 		{
 			get { return this.Field as PdfListBoxField; }
 		}
@@ -136,17 +136,17 @@ namespace Mivoza.Pdf.Forms
 			//get how many lines can be revealed in the rectangle
 			int revealLineCount = (int)(((height - e[1] - e[3])) / lineSpace);
 			int listTopIdx = 0;
-			int listBottomIdx = ExtractEditor.Items.Count - 1;
-			if (revealLineCount < ExtractEditor.Items.Count)
+			int listBottomIdx = ListBoxField.Items.Count - 1;
+			if (revealLineCount < ListBoxField.Items.Count)
 			{
-				if (ExtractEditor.SelectedIndex != -1)
+				if (ListBoxField.SelectedIndex != -1)
 				{
 					// A selection below the first page scrolls the view so that the selected item
 					// is the bottom visible line; otherwise the view starts at item 0.
-					if (ExtractEditor.SelectedIndex >= revealLineCount)
+					if (ListBoxField.SelectedIndex >= revealLineCount)
 					{
 						//selected view page bottom
-						listBottomIdx = ExtractEditor.SelectedIndex;
+						listBottomIdx = ListBoxField.SelectedIndex;
 						listTopIdx = listBottomIdx - revealLineCount + 1;
 					}
 					else
@@ -165,13 +165,13 @@ namespace Mivoza.Pdf.Forms
 
 			FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "/Tx BMC\n");
 			//selected bars
-			int[] selIdxs = ExtractEditor.SelectedIndexes;
+			int[] selIdxs = ListBoxField.SelectedIndexes;
 			// When only SelectedIndex is set, it alone is highlighted.
 			if (selIdxs == null)
 			{
-				if (ExtractEditor.SelectedIndex != -1)
+				if (ListBoxField.SelectedIndex != -1)
 				{
-					selIdxs = new int[] { ExtractEditor.SelectedIndex };
+					selIdxs = new int[] { ListBoxField.SelectedIndex };
 				}
 			}
 
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Forms
 				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, tmpYOffs, tmpXOffs);
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
-				byte[] txtBuf = Font.EncodeStringOperand(ExtractEditor.Items[i].Name, false);
+				byte[] txtBuf = Font.EncodeStringOperand(ListBoxField.Items[i].Name, false);
 				appearance.Graphics.CurrentStream.InternalStream.Write(txtBuf, 0, txtBuf.Length);
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, " Tj\n");
 				tmpYOffs = 0;
