@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Gets PdfPushButtonField field object.
 		/// </summary>
-		internal PdfPushButtonField ChangeConfig
+		internal PdfPushButtonField PushButtonField
 		{
 			get
 			{
