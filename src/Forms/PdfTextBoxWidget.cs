@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Forms
         {
         }
 
-        internal PdfTextBoxField ProcessBitmap
+        internal PdfTextBoxField TextBoxField
         {
             get
             {
@@ -100,15 +100,15 @@ namespace Mivoza.Pdf.Forms
             double unit_ = 0.0;
             // Each comb cell is width/MaxLength wide, e.g. 100 wide with MaxLength 5 gives
             // 20-point cells.
-            if (ProcessBitmap.Comb)
+            if (TextBoxField.Comb)
             {
-                unit_ = width / ProcessBitmap.MaxLength;
+                unit_ = width / TextBoxField.MaxLength;
                 // Cell divider lines are drawn only when the field has /XFld and the left inset is
                 // positive.
-                if ((ProcessBitmap.FieldDictionary["/XFld"] != null) && (swap2[0] > 0.0))
+                if ((TextBoxField.FieldDictionary["/XFld"] != null) && (swap2[0] > 0.0))
                 {
                     PdfPen recordItem_ = new PdfPen(this.BorderColor, 1.0);
-                    for (int i = 1; i < ProcessBitmap.MaxLength; i++)
+                    for (int i = 1; i < TextBoxField.MaxLength; i++)
                     {
                         appearance.Graphics.DrawLine(recordItem_, (double)i * unit_, 0.0, (double)i * unit_, height);
                     }
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Forms
             font_[Font.BaseFontNameWithoutSubset] = Font.FontCosDictionary;
             string cosstr_ = this.BuildDefaultAppearance(Font, TextColor);
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(cosstr_);
-            string txt_ = ProcessBitmap.Text ?? "";
+            string txt_ = TextBoxField.Text ?? "";
             PdfFont fontTemp_ = this.appearanceFont;
             if (fontTemp_ == null)
             {
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Forms
             if (fitFlag_)
             {
                 fontTemp_.Size = 10.0;
-                if ((!ProcessBitmap.Multiline) && (txt_ != ""))
+                if ((!TextBoxField.Multiline) && (txt_ != ""))
                 {
                     double textlength_ = fontTemp_.GetTextWidth(txt_);
                     // Scales to fit width minus 4; e.g. text 150 wide at size 10 in a 100-wide box
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Forms
             System.Collections.Generic.List<string> textlist_ = null;
             double textheight_ = 0.0;
             double lineSpaceFactor_ = 1.2f;
-            if (ProcessBitmap.Multiline)
+            if (TextBoxField.Multiline)
             {
                 PdfStringLayoutOptions layout_ = new PdfStringLayoutOptions();
                 layout_.Width = width - 4.0;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Forms
             double offsetY_ = textheight_;
             double currentPw = swap2[0] * 2.0;
             double prevPw = 0.0;
-            if (!ProcessBitmap.Comb)
+            if (!TextBoxField.Comb)
             {
                 for (int i = 0; i < textlist_.Count; i++)
                 {
@@ -304,14 +304,14 @@ namespace Mivoza.Pdf.Forms
                     case PdfStringHorizontalAlign.Right:
                         // Right alignment fills the last cells, e.g. MaxLength 8 with 3 characters
                         // starts at cell 5. Center falls through and starts at cell 0.
-                        begInx_ = ProcessBitmap.MaxLength - txt_.Length;
+                        begInx_ = TextBoxField.MaxLength - txt_.Length;
                         break;
                 }
 
                 currentPw = 0.0;
                 for (int i = 0; i < txt_.Length; i++)
                 {
-                    string char_ = ProcessBitmap.Text.Substring(i, 1);
+                    string char_ = TextBoxField.Text.Substring(i, 1);
                     double textlenth_ = fontTemp_.GetTextWidth(char_);
 
                     // Each glyph is centred in its cell; since Td is relative, only the difference
