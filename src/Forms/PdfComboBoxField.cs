@@ -166,12 +166,12 @@ namespace Mivoza.Pdf.Forms
 
 		internal override void ImportValue(FdfFieldEntry fieldInfo)
 		{
-			// ReadOnly is cleared for a moment so HideGroup can be assigned, then restored. The
+			// ReadOnly is cleared for a moment so SelectedExportValue can be assigned, then restored. The
 			// field's read-only state is therefore unchanged by the time the base flags are
 			// applied.
 			bool readOnly = ReadOnly;
 			ReadOnly = false;
-			HideGroup = fieldInfo.FieldValue;
+			SelectedExportValue = fieldInfo.FieldValue;
 			ReadOnly = readOnly;
 
 			base.ImportValue(fieldInfo);

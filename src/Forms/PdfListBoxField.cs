@@ -114,13 +114,13 @@ namespace Mivoza.Pdf.Forms
 
 		internal override void ImportValue(FdfFieldEntry streamEditor)
 		{
-			// ReadOnly is lifted while values are imported, because the HideGroup setter ignores
+			// ReadOnly is lifted while values are imported, because the SelectedExportValue setter ignores
 			// writes to read-only fields, and it is restored afterwards.
 			bool ro = ReadOnly;
 			ReadOnly = false;
 			if (streamEditor.FieldValues == null)
 			{
-				HideGroup = streamEditor.FieldValue;
+				SelectedExportValue = streamEditor.FieldValue;
 			}
 			else
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// Values that match no item export value give -1 and are skipped, so unknown
 					// values leave the selection unchanged.
-					tmpIdx = previousMessage.ProcessQueue(streamEditor.FieldValues[i]);
+					tmpIdx = listItems.ProcessQueue(streamEditor.FieldValues[i]);
 					if (tmpIdx != -1)
 					{
 						tmpSelIdxs.Add(tmpIdx);

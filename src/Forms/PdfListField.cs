@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Forms
         protected bool isUnlistedValue;
         
 		protected bool edit;
-		internal PdfListItemCollection previousMessage;
+		internal PdfListItemCollection listItems;
         
 		protected int selectedIndex;
 		protected int[] selectedIndexes;
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Forms
         {
             edit = false;
             isUnlistedValue = false;
-            previousMessage = new PdfListItemCollection(this);
+            listItems = new PdfListItemCollection(this);
 			// -1 means nothing is selected, and selectedIndexes stays null in that case.
 			selectedIndex = -1;
 			selectedIndexes = null;
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Gets the list of the field's items.
 		/// </summary>
-		public PdfListItemCollection Items { get { return previousMessage; } }
+		public PdfListItemCollection Items { get { return listItems; } }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether the field's items is displayed in alphabetical order.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Forms
 			set
 			{
 				// -1 clears the selection; any other value outside 0..Count-1 throws.
-				if (value >= this.previousMessage.Count || value < -1)
+				if (value >= this.listItems.Count || value < -1)
 				{
 					throw new ArgumentOutOfRangeException("SelectedIndex", "SelectedIndex can not be lower than -1 or greater than or equal to Items.Count");
 				}
@@ -166,10 +166,10 @@ namespace Mivoza.Pdf.Forms
 					{
 						if (value[i] >= 0)
 						{
-							if (value[i] < this.previousMessage.Count)
+							if (value[i] < this.listItems.Count)
 							{
 								idxArr.Add(new PdfCosNumber(value[i]));
-								valueArr.Add(new PdfCosString(this.previousMessage[value[i]].Value));
+								valueArr.Add(new PdfCosString(this.listItems[value[i]].Value));
 								selIdxsTmp.Add(value[i]);
 							}
 						}
@@ -224,10 +224,10 @@ namespace Mivoza.Pdf.Forms
 					return null;
 				}
 
-				return this.previousMessage[selectedIndex];
+				return this.listItems[selectedIndex];
 			}
 			set {
-				int selIdx = this.previousMessage.IndexOf(value);
+				int selIdx = this.listItems.IndexOf(value);
 				if (selIdx == -1)
 				{
 					if(value!=null)
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal string HideGroup
+		internal string SelectedExportValue
 		{
 			get
 			{
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					return null;
 				}
-				return previousMessage[selectedIndex].Value;
+				return listItems[selectedIndex].Value;
 			}
 			set
 			{
@@ -273,11 +273,11 @@ namespace Mivoza.Pdf.Forms
 					else
 					{
 						bool found = false;
-						for (int i = 0; i < previousMessage.Count; i++)
+						for (int i = 0; i < listItems.Count; i++)
 						{
 							// Matches on the export value, not the displayed name. The first match
 							// wins.
-							if (previousMessage[i].Value == value)
+							if (listItems[i].Value == value)
 							{
 								SelectedIndex = i;
 								found = true;
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Forms
 
 			// Suppresses syncing to Opt while items are rebuilt from Opt itself; otherwise every
 			// option would be inserted twice.
-			previousMessage.ReduceStream = true;
+			listItems.ReduceStream = true;
 			PdfCosArray optObj = FieldDictionary[PdfNames.Opt] as PdfCosArray;
 			if (optObj != null)
 			{
@@ -412,17 +412,17 @@ namespace Mivoza.Pdf.Forms
 
 					if (tmpLI != null)
 					{
-						previousMessage.Add(tmpLI);
+						listItems.Add(tmpLI);
 					}
 				}
 			}
 
 
-			for (int i = 0; i < previousMessage.Count; i++)
+			for (int i = 0; i < listItems.Count; i++)
 			{
 				if (auto)
 				{
-					if (previousMessage[i].Value == tmpStrV)
+					if (listItems[i].Value == tmpStrV)
 					{
 						selIdxsTmp.Add(i);
 						break;
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Forms
 					{
 						selIdxsTmp.Add(i);
 					}
-					else if (valueArr.Contains(previousMessage[i].Value) && idxArr.Count == 0)
+					else if (valueArr.Contains(listItems[i].Value) && idxArr.Count == 0)
 					{
 						selIdxsTmp.Add(i);
 					}
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Forms
 				selectedIndex = selIdxsTmp[0];
 				selectedIndexes = selIdxsTmp.ToArray();
 			}
-			previousMessage.ReduceStream = false;
+			listItems.ReduceStream = false;
 		}
 
 		protected override void SetFieldValue(object value)
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			else
 			{
-				HideGroup = value.ToString();
+				SelectedExportValue = value.ToString();
 			}
 		}
 
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Forms
 			ReadOnly = false;
 			if (treeNodeStream.Values == null)
 			{
-				HideGroup = treeNodeStream.Value;
+				SelectedExportValue = treeNodeStream.Value;
 			}
 			else
 			{
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Forms
 				int tmpIdx = -1;
 				for (int i = 0; i < treeNodeStream.Values.Length; i++)
 				{
-					tmpIdx = previousMessage.ProcessQueue(treeNodeStream.Values[i]);
+					tmpIdx = listItems.ProcessQueue(treeNodeStream.Values[i]);
 					if (tmpIdx != -1)
 					{
 						tmpSelIdxs.Add(tmpIdx);
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Forms
 			int tmpIdx = -1;
 			for (int i = 0; i < values.Length; i++)
 			{
-				tmpIdx = previousMessage.ProcessQueue(values[i]);
+				tmpIdx = listItems.ProcessQueue(values[i]);
 				if (tmpIdx != -1)
 				{
 					tmpSelIdxs.Add(tmpIdx);
