@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Forms
 		}
 
 
-		internal string HideGroup
+		internal string SelectedExportValue
 		{
 			get
 			{
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Forms
 				// A leading slash in the imported name is removed, so /Yes and Yes choose the same
 				// widget.
 				int index = stream.FieldValue.StartsWith("/") ? 1 : 0;
-				HideGroup = stream.FieldValue.Substring(index);
+				SelectedExportValue = stream.FieldValue.Substring(index);
 			}
 
 			ReadOnly = readOnly;
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Forms
 			var readOnly = ReadOnly;
 			ReadOnly = false;
 
-			HideGroup = stream.Value;
+			SelectedExportValue = stream.Value;
 
 			ReadOnly = readOnly;
 		}
