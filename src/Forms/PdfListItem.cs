@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Forms
 			this.exportValue = value;
 		}
 
-		internal static PdfListItem ReduceStream(string name, string value)
+		internal static PdfListItem CreateItem(string name, string value)
 		{
 			return new PdfListItem(name, value);
 		}
