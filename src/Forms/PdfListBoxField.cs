@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// Values that match no item export value give -1 and are skipped, so unknown
 					// values leave the selection unchanged.
-					tmpIdx = listItems.ProcessQueue(streamEditor.FieldValues[i]);
+					tmpIdx = listItems.IndexOfValue(streamEditor.FieldValues[i]);
 					if (tmpIdx != -1)
 					{
 						tmpSelIdxs.Add(tmpIdx);

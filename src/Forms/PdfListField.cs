@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Forms
 
 			// Suppresses syncing to Opt while items are rebuilt from Opt itself; otherwise every
 			// option would be inserted twice.
-			listItems.ReduceStream = true;
+			listItems.SuppressSync = true;
 			PdfCosArray optObj = FieldDictionary[PdfNames.Opt] as PdfCosArray;
 			if (optObj != null)
 			{
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Forms
 				selectedIndex = selIdxsTmp[0];
 				selectedIndexes = selIdxsTmp.ToArray();
 			}
-			listItems.ReduceStream = false;
+			listItems.SuppressSync = false;
 		}
 
 		protected override void SetFieldValue(object value)
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Forms
 				int tmpIdx = -1;
 				for (int i = 0; i < treeNodeStream.Values.Length; i++)
 				{
-					tmpIdx = listItems.ProcessQueue(treeNodeStream.Values[i]);
+					tmpIdx = listItems.IndexOfValue(treeNodeStream.Values[i]);
 					if (tmpIdx != -1)
 					{
 						tmpSelIdxs.Add(tmpIdx);
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Forms
 			int tmpIdx = -1;
 			for (int i = 0; i < values.Length; i++)
 			{
-				tmpIdx = listItems.ProcessQueue(values[i]);
+				tmpIdx = listItems.IndexOfValue(values[i]);
 				if (tmpIdx != -1)
 				{
 					tmpSelIdxs.Add(tmpIdx);

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Forms
 			this.owner = owner;
 		}
 
-		internal bool ReduceStream
+		internal bool SuppressSync
 		{
 			get{ return suppressSync; }
 			set { suppressSync = value; }
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
 			base.ClearItems();
 		}
 
-		internal int ProcessQueue(string value)
+		internal int IndexOfValue(string value)
 		{
 			// Returns the first item whose export value equals the argument, or -1 when none
 			// matches.
