@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             this.annotationCosDictionary[PdfNames.Type] = PdfNames.Annot;
             // F holds the annotation flag bits. 4 is the Print bit, so a new annotation is
             // printable by default and no other flag is set.
-            this.annotationCosDictionary[PdfNames.F] = new PdfCosNumber(4);
+            this.annotationCosDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
             this.annotationCosDictionary[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
             // NM gets a fresh GUID in "D" format, so every new annotation has a unique name until
             // ID is set.
@@ -414,12 +414,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.GetFlag(4);
+                return this.GetFlag((int)PdfAnnotationFlags.Print);
             }
 
             set
             {
-                this.SetFlag(4, value);
+                this.SetFlag((int)PdfAnnotationFlags.Print, value);
             }
         }
 
