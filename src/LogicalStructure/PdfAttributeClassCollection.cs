@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// <summary>
         /// Returns the single name while no change has been made, otherwise the array.
         /// </summary>
-        internal PdfCosObject ReduceStream
+        internal PdfCosObject ClassNameObject
         {
             get
             {

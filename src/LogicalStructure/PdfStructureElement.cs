@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 classNames = value;
 
-                dictionary[PdfNames.C] = classNames != null ? classNames.ReduceStream : null;
+                dictionary[PdfNames.C] = classNames != null ? classNames.ClassNameObject : null;
             }
         }
 
