@@ -47,12 +47,12 @@ namespace Mivoza.Pdf.Content
             cosProperties[PdfNames.Subtype] = PdfNames.BatesN;
 
             // Document settings are fetched once and stored on every page.
-            string docSettings = batesNumberProvider.DeployIcon();
+            string docSettings = batesNumberProvider.GetSettingsXml();
 
             for (int offset = 0; offset < document.Pages.Count; offset++)
             {
                 // Page indices passed to the provider are zero-based.
-                string pageBatesNumber = batesNumberProvider.SaveIcon(offset);
+                string pageBatesNumber = batesNumberProvider.FormatBatesNumber(offset);
 
                 PdfStringAppearanceOptions drawingOptions = new PdfStringAppearanceOptions(batesNumberAppearance.Font, null, batesNumberAppearance.Brush);
                 PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();

@@ -71,11 +71,11 @@ namespace Mivoza.Pdf.Content
             }
         }
 
-        internal string DeployIcon()
+        internal string GetSettingsXml()
         {
             return String.Format(CultureInfo.InvariantCulture, "<Bates start=\"{0}\" ndigits=\"{1}\" prefix=\"{2}\" suffix=\"{3}\"/>", m_start, m_numberOfDigits, m_prefix, m_suffix);
         }
-        internal string SaveIcon(int pageOffset)
+        internal string FormatBatesNumber(int pageOffset)
         {
             // pageOffset is zero-based from StartNumber; start 1 and offset 4 gives 5.
             int page = m_start + pageOffset;

@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Content
         /// </summary>
         /// <param name="pageIndex">Zero-based index of the page to get the Bates number for.</param>
         /// <returns>Bates number for the page.</returns>
-        public abstract string SaveIcon(int pageIndex);
+        public abstract string FormatBatesNumber(int pageIndex);
 
         /// <summary>
         /// Gets the document settings that are stored with every written Bates number.
         /// </summary>
         /// <returns>Document settings for the Bates numbers.</returns>
-        public abstract string DeployIcon();
+        public abstract string GetSettingsXml();
     }
 }
