@@ -14,18 +14,18 @@ namespace Mivoza.Pdf.Content
     /// </summary>
     public class PdfContentExtractionContext
     {
-        private readonly ResourceProvider syncMessage;
-        private readonly DatabaseScope dataMap;
+        private readonly ResourceProvider textContext;
+        private readonly DatabaseScope visualObjectContext;
 
         public PdfContentExtractionContext()
         {
-            syncMessage = new ResourceProvider(null);
-            dataMap = new DatabaseScope(null);
+            textContext = new ResourceProvider(null);
+            visualObjectContext = new DatabaseScope(null);
         }
 
-        internal ResourceProvider ReduceStream
+        internal ResourceProvider TextContext
         {
-            get => syncMessage;
+            get => textContext;
         }
 
         /// <summary>
@@ -34,13 +34,13 @@ namespace Mivoza.Pdf.Content
         /// </summary>
         public PdfTextExtractionOptions TextExtractionOptions
         {
-            set => syncMessage.AttachConnection = value;
-            get => syncMessage.AttachConnection;
+            set => textContext.AttachConnection = value;
+            get => textContext.AttachConnection;
         }
 
-        internal DatabaseScope ProcessQueue
+        internal DatabaseScope VisualObjectContext
         {
-            get => dataMap;
+            get => visualObjectContext;
         }
     }
 }

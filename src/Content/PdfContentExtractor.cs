@@ -137,15 +137,15 @@ namespace Mivoza.Pdf.Content
                 // encodings, the image-data flag and the container flag.
                 StreamCollection hnp = new StreamCollection(m_page, -1);
 
-                context.ProcessQueue.ReduceAction = m_page.ContentStreamContainer;
+                context.VisualObjectContext.ReduceAction = m_page.ContentStreamContainer;
 
-                context.ProcessQueue.OpenComponent = m_encodings;
+                context.VisualObjectContext.OpenComponent = m_encodings;
 
-                context.ProcessQueue.InsertContext = includeImageData;
+                context.VisualObjectContext.InsertContext = includeImageData;
 
-                context.ProcessQueue.TestFile = keepGraphicContainers;
+                context.VisualObjectContext.TestFile = keepGraphicContainers;
 
-                hnp.Context = context.ProcessQueue;
+                hnp.Context = context.VisualObjectContext;
 
                 //takes slightly more memory but gives more performance
                 PdfBlockStream sliced = new PdfBlockStream();
@@ -422,22 +422,22 @@ namespace Mivoza.Pdf.Content
 
             if (contentStreams != null)
             {
-                if (context.ReduceStream.AttachConnection != null)
+                if (context.TextContext.AttachConnection != null)
                 {
-                    if (context.ReduceStream.AttachConnection.VisualExtractionBounds != null)
+                    if (context.TextContext.AttachConnection.VisualExtractionBounds != null)
                     {
                         // The visual bounds are converted with the page before parsing, so the
                         // parser receives the region in the coordinates it works in.
-                        context.ReduceStream.AttachConnection.ExtractionBounds = AssemblyOptions.ProcessQueue(context.ReduceStream.AttachConnection.VisualExtractionBounds, m_page);
+                        context.TextContext.AttachConnection.ExtractionBounds = AssemblyOptions.ProcessQueue(context.TextContext.AttachConnection.VisualExtractionBounds, m_page);
                     }
                 }
 
                 TParser hnp = new TParser();
 
-                context.ReduceStream.ReduceAction = m_page.ContentStreamContainer;
-                context.ReduceStream.OpenComponent = m_encodings;
+                context.TextContext.ReduceAction = m_page.ContentStreamContainer;
+                context.TextContext.OpenComponent = m_encodings;
 
-                (hnp as PdfContentParser).Context = context.ReduceStream;
+                (hnp as PdfContentParser).Context = context.TextContext;
 
                 //to takes slightly more memory but gives more performance
                 PdfBlockStream sliced = new PdfBlockStream();
@@ -465,9 +465,9 @@ namespace Mivoza.Pdf.Content
                 sliced.Position = 0;
                 (hnp as PdfContentParser).ParseContent(sliced, true, true);
 
-                if (context.ReduceStream.AttachConnection != null)
+                if (context.TextContext.AttachConnection != null)
                 {
-                    if (context.ReduceStream.AttachConnection.VisualExtractionBounds != null)
+                    if (context.TextContext.AttachConnection.VisualExtractionBounds != null)
                     {
                         // Walks backwards so RemoveAt does not shift items that are still to be
                         // checked. Fragments left with no glyphs after bounds filtering are
