@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Content
                 // Rewinds the joined buffer so parsing starts at its first byte.
                 sliced.Position = 0;
                 hnp.ParseContent(sliced, true, true);
-                SaveIcon(hnp.ExitWindow);
+                TransformToPageSpace(hnp.ExitWindow);
                 retValue = new PdfVisualObjectCollection(hnp.ExitWindow);
             }
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Content
         /// Transforms the coordinates of the extracted visual objects into page space.
         /// </summary>
         /// <param name="objects">Visual objects to transform.</param>
-        private void SaveIcon(IList<PdfVisualObject> objects)
+        private void TransformToPageSpace(IList<PdfVisualObject> objects)
         {
             for (int i = 0; i < objects.Count; ++i)
             {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Content
 
                     // Form XObjects can nest, so their child objects are transformed by recursion
                     // at every depth.
-                    this.SaveIcon(formXObject.VisualObjects);
+                    this.TransformToPageSpace(formXObject.VisualObjects);
                 }
                 else if (objects[i].Type == PdfVisualObjectType.Text)
                 {
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Content
             }
 
             // GroupFactory is the parser type used for text fragments.
-            return ReduceTemplate<GroupFactory>(context);
+            return ParseTextFragments<GroupFactory>(context);
         }
 
         /// <summary>
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Content
         /// </summary>
         /// <param name="context">Context that will be used by interpreter to extract the objects.</param>
         /// <returns>A <see cref="PdfTextFragmentCollection"/> containing the text fragments found within page content streams.</returns>
-        private PdfTextFragmentCollection ReduceTemplate<TParser>(PdfContentExtractionContext context)
+        private PdfTextFragmentCollection ParseTextFragments<TParser>(PdfContentExtractionContext context)
             where TParser : new()
         {
             PdfTextFragmentCollection retValue = new PdfTextFragmentCollection(new List<PdfTextFragment>());
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Content
 
             // StoreResolver is used here as the parser, and its fragments are joined using the
             // line and word spacing rules.
-            PdfTextFragmentCollection fragments = ReduceTemplate<StoreResolver>(context);
+            PdfTextFragmentCollection fragments = ParseTextFragments<StoreResolver>(context);
 
             for (int i = 0; i < fragments.Count; ++i)
             {
