@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Replaces the whole state stack with a single entry.
         /// </summary>
-        internal void TestDockingPane(PdfGraphicsState state)
+        internal void ResetStateStack(PdfGraphicsState state)
         {
             graphicsState.Clear();
             graphicsState.Push(state);

@@ -551,12 +551,12 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.SetTextFontAndSize)
             {
-                manager.TestDockingPane(gs);
+                manager.ResetStateStack(gs);
                 manager.HandleOperator(op, doubleOperands, objectOperands);
             }
             else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2 || op == PdfContentStreamOperatorType.ShowText3 || op == PdfContentStreamOperatorType.ShowText4)
             {
-                manager.TestDockingPane(gs);
+                manager.ResetStateStack(gs);
                 manager.HandleOperator(op, doubleOperands, objectOperands);
                 for (int i = 0; i < manager.CleanVector.Count; i++)
                 {
