@@ -71,18 +71,18 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal virtual void RemoveDisk() { }
+		internal virtual void ResetToPdfCoordinates() { }
 
-		internal virtual void FindProject() { }
+		internal virtual void SetUpVisualCoordinates() { }
 
 		/// <summary>
 		/// Looks for a Resources dictionary on this container or its ancestors. If none is found, a
 		/// new one is created on this container only, and the XObject subdictionary is created on
 		/// demand.
 		/// </summary>
-		internal string BuildProject(PdfCosDictionary xObjectDictionary)
+		internal string AddXObjectResource(PdfCosDictionary xObjectDictionary)
 		{
-			PdfCosDictionary cosResource = this.CloseProject();
+			PdfCosDictionary cosResource = this.GetInheritedResources();
 			if (cosResource == null)
 			{
 				cosResource = new PdfCosDictionary();
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf
 		/// Device RGB, CMYK and Gray colour spaces are used by their own name and are never added
 		/// to the ColorSpace resources. All other types are registered as /CSn.
 		/// </summary>
-		internal string PrintXmlFile(PdfColorSpace colorSpace)
+		internal string AddColorSpaceResource(PdfColorSpace colorSpace)
 		{
 			if (colorSpace.Type == PdfColorSpaceType.Rgb || colorSpace.Type == PdfColorSpaceType.Cmyk ||
 					colorSpace.Type == PdfColorSpaceType.Gray)
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf
 			// When the resources are inherited, the new entry is written into the ancestor's
 			// dictionary that was found. It is therefore shared with every container that inherits
 			// from that ancestor.
-			PdfCosDictionary cosResource = this.CloseProject();
+			PdfCosDictionary cosResource = this.GetInheritedResources();
 			if (cosResource == null)
 			{
 				cosResource = new PdfCosDictionary();
@@ -217,9 +217,9 @@ namespace Mivoza.Pdf
 		/// Registers the font under a unique /Fn name. A font object that is already registered
 		/// keeps its existing name.
 		/// </summary>
-		internal string SelectMenuItem(PdfFont font)
+		internal string AddFontResource(PdfFont font)
 		{
-			PdfCosDictionary cosResource = this.CloseProject();
+			PdfCosDictionary cosResource = this.GetInheritedResources();
 			if (cosResource == null)
 			{
 				cosResource = new PdfCosDictionary();
@@ -262,9 +262,9 @@ namespace Mivoza.Pdf
 		/// Registers the extended graphics state under a unique /GSn name, reusing the name if this
 		/// object is already present.
 		/// </summary>
-		internal string ShowContext(PdfExtendedGraphicState graphicState)
+		internal string AddExtGStateResource(PdfExtendedGraphicState graphicState)
 		{
-			PdfCosDictionary cosResource = this.CloseProject();
+			PdfCosDictionary cosResource = this.GetInheritedResources();
 			if (cosResource == null)
 			{
 				cosResource = new PdfCosDictionary();
@@ -306,9 +306,9 @@ namespace Mivoza.Pdf
 		/// Registers the pattern under a unique /PATn name, reusing the name if this object is
 		/// already present. ctm is the transform the graphics added to the frame, if known.
 		/// </summary>
-		internal string BuildAssistant(PdfPattern pattern, PdfMatrix ctm = null)
+		internal string AddPatternResource(PdfPattern pattern, PdfMatrix ctm = null)
 		{
-			PdfCosDictionary cosResource = this.CloseProject();
+			PdfCosDictionary cosResource = this.GetInheritedResources();
 			if (cosResource == null)
 			{
 				cosResource = new PdfCosDictionary();
@@ -377,9 +377,9 @@ namespace Mivoza.Pdf
 		/// Registers the shading under a unique /SHn name, reusing the name if this object is
 		/// already present.
 		/// </summary>
-		internal string ChangeEmulator(PdfShading shading)
+		internal string AddShadingResource(PdfShading shading)
 		{
-			PdfCosDictionary cosResource = this.CloseProject();
+			PdfCosDictionary cosResource = this.GetInheritedResources();
 			if (cosResource == null)
 			{
 				cosResource = new PdfCosDictionary();
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf
 		/// Returns the nearest Resources dictionary, starting with this container and then
 		/// following Parent links. Returns null if no container in the chain has one.
 		/// </summary>
-		internal PdfCosDictionary CloseProject()
+		internal PdfCosDictionary GetInheritedResources()
 		{
 			PdfCosDictionary currentResource = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 			PdfCosDictionary currentContainer = contentStreamContainer;

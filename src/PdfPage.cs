@@ -596,7 +596,7 @@ namespace Mivoza.Pdf
 		{
 			Dictionary<PdfCosDictionary, PdfCosDictionary> replacedDictDict = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
 
-			PdfCosDictionary dictionaryClone = this.CloseProject();
+			PdfCosDictionary dictionaryClone = this.GetInheritedResources();
 
 			if (dictionaryClone != null)
 			{
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal override void RemoveDisk()
+		internal override void ResetToPdfCoordinates()
 		{
 			WindowScope.ClearVector(m_graphics.CurrentStream.InternalStream);
 		}
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf
 		/// Fills the over-graphics start stream using the effective page rectangle (CropBox, else
 		/// MediaBox) and the rotation, so drawing coordinates follow the visible page.
 		/// </summary>
-		internal override void FindProject()
+		internal override void SetUpVisualCoordinates()
 		{
 			WindowScope.FormatNode(m_graphics.CurrentStream.InternalStream);
 			PdfStandardRectangle cropOrMedia = m_cropBox != null ? m_cropBox : m_mediaBox;

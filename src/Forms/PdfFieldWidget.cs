@@ -850,7 +850,7 @@ namespace Mivoza.Pdf.Forms
 				WindowScope.ShowContext(appearance.Graphics.CurrentStream.InternalStream);
 
 
-				WindowScope.DisconnectContext(appearance.Graphics.CurrentStream.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
+				WindowScope.DisconnectContext(appearance.Graphics.CurrentStream.InternalStream, appearance.AddColorSpaceResource(color.ColorSpace));
 
 				int count = color.WriteComponents(doubleBuffer, 0);
 				WindowScope.RemoveDisk(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
@@ -891,7 +891,7 @@ namespace Mivoza.Pdf.Forms
 					WindowScope.ShowContext(appearance.Graphics.CurrentStream.InternalStream);
 
 
-					WindowScope.HideGroup(appearance.Graphics.CurrentStream.InternalStream, appearance.PrintXmlFile(color.ColorSpace));
+					WindowScope.HideGroup(appearance.Graphics.CurrentStream.InternalStream, appearance.AddColorSpaceResource(color.ColorSpace));
 
 					int count = color.WriteComponents(doubleBuffer, 0);
 					WindowScope.EnableIcon(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);

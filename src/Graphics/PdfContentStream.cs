@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void ResetPdfCoordinateSystem()
 		{
-		    graphics.GraphicsContainer.RemoveDisk();
+		    graphics.GraphicsContainer.ResetToPdfCoordinates();
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void RestoreVisualCoordinateSystem()
 		{
-		    graphics.GraphicsContainer.FindProject();
+		    graphics.GraphicsContainer.SetUpVisualCoordinates();
 		}
 
 		/// <summary>
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
 
 		    // The colour space is given a resource name, which the cs operator takes as its
 		    // operand.
-		    string temp = this.graphics.GraphicsContainer.PrintXmlFile(colorSpace);
+		    string temp = this.graphics.GraphicsContainer.AddColorSpaceResource(colorSpace);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, temp + " cs ");
 		}
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("colorSpace");
 			}
 
-		    string temp = this.graphics.GraphicsContainer.PrintXmlFile(colorSpace);
+		    string temp = this.graphics.GraphicsContainer.AddColorSpaceResource(colorSpace);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, temp + " CS ");
 		}
 
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		    // Do takes a resource name, so the image dictionary is first registered with the page
 		    // resources.
-		    string name = graphics.GraphicsContainer.BuildProject(image.CosDictionary);
+		    string name = graphics.GraphicsContainer.AddXObjectResource(image.CosDictionary);
 		    FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, name + " Do ");
 		}
 
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		    // Form XObjects share the Do operator with images and are registered the same way to
 		    // obtain a name.
-		    string name = graphics.GraphicsContainer.BuildProject(xObject.CosDictionary);
+		    string name = graphics.GraphicsContainer.AddXObjectResource(xObject.CosDictionary);
 
 		    FileHelper.BatchBuildStream(graphics.CurrentStream.InternalStream, name + " Do ");
 		}
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SetExtendedGraphicsState(PdfExtendedGraphicState gs)
 		{
 		    // gs takes the resource name of the ExtGState dictionary, not the dictionary itself.
-		    string temp = this.graphics.GraphicsContainer.ShowContext(gs);
+		    string temp = this.graphics.GraphicsContainer.AddExtGStateResource(gs);
 		    FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, temp + " gs ");
 		}
 
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The pattern name is written after any color components, because for uncoloured
 				// patterns the components come first and the name last.
-				var name = this.graphics.GraphicsContainer.BuildAssistant(pattern);
+				var name = this.graphics.GraphicsContainer.AddPatternResource(pattern);
                 FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, name + " ");
 			}
 
@@ -775,7 +775,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (pattern != null)
 			{
-			    string name = graphics.GraphicsContainer.BuildAssistant(pattern);
+			    string name = graphics.GraphicsContainer.AddPatternResource(pattern);
 				FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, name + " ");
 			}
 
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf.Graphics
 
 		    // sh paints the shading through its resource name, which is obtained from the owning
 		    // graphics object.
-		    string name = graphics.GraphicsContainer.ChangeEmulator(sh);
+		    string name = graphics.GraphicsContainer.AddShadingResource(sh);
 			FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, name + " sh ");
 		}
 
@@ -853,7 +853,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 		    // Tf expects the font resource name followed by the size, for example "/F1 12 Tf".
-		    string name = graphics.GraphicsContainer.SelectMenuItem(font);
+		    string name = graphics.GraphicsContainer.AddFontResource(font);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, name + " ");
             FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, size);
 

@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-		internal override void RemoveDisk()
+		internal override void ResetToPdfCoordinates()
 		{
 			// These two transforms are applied in this order: a shift up by Height, then a flip of
 			// the y axis. Together they map y to Height - y, so a top-left origin lands on the
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Graphics
 		/// The content stream is re-prepared from whatever box is stored now, so a box that was
 		/// loaded or replaced is honoured.
 		/// </summary>
-		internal override void FindProject()
+		internal override void SetUpVisualCoordinates()
 		{
 			// A missing or malformed BBox makes this cast yield null and the reads below fail.
 			PdfCosArray bbox = this.contentStreamContainer[PdfNames.BBox] as PdfCosArray;

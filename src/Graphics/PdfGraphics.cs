@@ -1059,7 +1059,7 @@ namespace Mivoza.Pdf.Graphics
 			// Check image orientation
 			if (image.Orientation == PdfImageOrientation.TopLeft)
 			{
-				string content = graphicsContainer.BuildProject(image.ImageCosStream);
+				string content = graphicsContainer.AddXObjectResource(image.ImageCosStream);
 				// A flag is -1 when its flip bit is set in the flags value and 1 otherwise. Both
 				// bits may be set together, which flips the image in both directions.
 				int reverseFlipFlagVertical = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
@@ -1148,7 +1148,7 @@ namespace Mivoza.Pdf.Graphics
 			// The cast result is used without a null check. The mask stream must therefore be a
 			// PdfCosStream, or the next line fails.
 			PdfCosStream maskStream = stencilMask.ReduceStream() as PdfCosStream;
-			string content = graphicsContainer.BuildProject(maskStream);
+			string content = graphicsContainer.AddXObjectResource(maskStream);
 			// The source width and height are read from the mask dictionary, with 0 when an entry
 			// is absent. A missing /Height makes the ratio infinite, and a missing /Width makes it
 			// zero.
@@ -1331,7 +1331,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// select the specified font
-			string resourceName = graphicsContainer.SelectMenuItem(font);
+			string resourceName = graphicsContainer.AddFontResource(font);
 
 			// Update font with the characters used
 			PdfTrueTypeFont ttf = font as PdfTrueTypeFont;
@@ -1459,7 +1459,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// select the specified font
-			string resourceName = graphicsContainer.SelectMenuItem(stringAppearanceOptions.Font);
+			string resourceName = graphicsContainer.AddFontResource(stringAppearanceOptions.Font);
 
 			// Update font with the characters used
 			PdfTrueTypeFont ttf = stringAppearanceOptions.Font as PdfTrueTypeFont;
@@ -2069,7 +2069,7 @@ namespace Mivoza.Pdf.Graphics
                     WindowScope.AddSolution(currentStream.InternalStream, textRenderingMode);
 
 					// select the specified font
-					string resourceName = graphicsContainer.SelectMenuItem(uit.Font);
+					string resourceName = graphicsContainer.AddFontResource(uit.Font);
 
 					// Update font with the characters used
 					PdfTrueTypeFont ttf = uit.Font as PdfTrueTypeFont;
@@ -2289,7 +2289,7 @@ namespace Mivoza.Pdf.Graphics
 					}
                     WindowScope.AddSolution(currentStream.InternalStream, type);
 
-					string resName = graphicsContainer.SelectMenuItem(uit.Font);
+					string resName = graphicsContainer.AddFontResource(uit.Font);
 
 					// Update font with the characters used
 					PdfTrueTypeFont ttf = uit.Font as PdfTrueTypeFont;
@@ -2745,7 +2745,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The shading becomes a container resource, and its name is what the paint operator
 			// refers to.
-			string shadingName = graphicsContainer.ChangeEmulator(shading);
+			string shadingName = graphicsContainer.AddShadingResource(shading);
 			WindowScope.SelectMenuItem(currentStream.InternalStream, shadingName);
 		}
 
@@ -2829,7 +2829,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The extended state is registered as a resource first, and only its name goes into
 			// the stream.
-			string gss = graphicsContainer.ShowContext(extendedGraphicState);
+			string gss = graphicsContainer.AddExtGStateResource(extendedGraphicState);
             WindowScope.SplitLine(currentStream.InternalStream, gss);
 		}
 
@@ -2999,7 +2999,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The resource name is obtained before the marked content opens, so the resource
 			// exists before the draw is written.
-			string content = graphicsContainer.BuildProject(formXObject.ContentStreamContainer);
+			string content = graphicsContainer.AddXObjectResource(formXObject.ContentStreamContainer);
 			int reverseFlipFlagVertical = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
 			int reverseFlipFlagHorizontal = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 

@@ -626,8 +626,8 @@ namespace Mivoza.Pdf.Graphics
 							throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
 						paintColor = patternPen.UncoloredPatternPaintColor.ComponentArray;
-						string paintColorSpacePath = container.PrintXmlFile(patternPen.UncoloredPatternPaintColor.ColorSpace);
-						colorSpaceName = container.PrintXmlFile(pen.Color.ColorSpace);
+						string paintColorSpacePath = container.AddColorSpaceResource(patternPen.UncoloredPatternPaintColor.ColorSpace);
+						colorSpaceName = container.AddColorSpaceResource(pen.Color.ColorSpace);
 						((PdfPatternColorSpace)pen.Color.ColorSpace).HideGroup[1] = new PdfCosName(paintColorSpacePath);
 					}
 					else
@@ -636,11 +636,11 @@ namespace Mivoza.Pdf.Graphics
 						// is used.
 						colorSpaceName = "/Pattern";
 					}
-					patternName = container.BuildAssistant(pdfPattern, ctm);
+					patternName = container.AddPatternResource(pdfPattern, ctm);
 				}
 				else
 				{
-					colorSpaceName = container.PrintXmlFile(pen.Color.ColorSpace);
+					colorSpaceName = container.AddColorSpaceResource(pen.Color.ColorSpace);
 				}
 
 				// The color space command is written only when the space object differs; the color
@@ -718,19 +718,19 @@ namespace Mivoza.Pdf.Graphics
 						throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
 
 					paintColor = patternBrush.UncoloredPatternPaintColor.ComponentArray;
-					string paintColorSpacePath = container.PrintXmlFile(patternBrush.UncoloredPatternPaintColor.ColorSpace);
-					colorSpaceName = container.PrintXmlFile(brush.Color.ColorSpace);
+					string paintColorSpacePath = container.AddColorSpaceResource(patternBrush.UncoloredPatternPaintColor.ColorSpace);
+					colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
 					((PdfPatternColorSpace)brush.Color.ColorSpace).HideGroup[1] = new PdfCosName(paintColorSpacePath);
 				}
 				else
 				{
 					colorSpaceName = "/Pattern";
 				}
-				patternName = container.BuildAssistant(pdfPattern, ctm);
+				patternName = container.AddPatternResource(pdfPattern, ctm);
 			}
 			else
 			{
-				colorSpaceName = container.PrintXmlFile(brush.Color.ColorSpace);
+				colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
 			}
 
 			if (!brush.Color.TestFile(fillColor))

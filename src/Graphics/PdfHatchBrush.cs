@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics
 			double height = Height;
 			PdfGraphics graphics = ((Color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
 			graphics.ResetContent();
-			graphics.GraphicsContainer.FindProject();
+			graphics.GraphicsContainer.SetUpVisualCoordinates();
 
             if (backgroundBrush != null)
                 graphics.DrawRectangle(backgroundBrush, 0.0, 0.0, width, height);
