@@ -127,8 +127,8 @@ namespace Mivoza.Pdf.FlowDocument
                 widthForContentHeight = width;
                 double offsetY = 0.0;
                 PdfVisualRectangle[] rarray = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-                this.Publish();
-                this.OrderToolbox(0.0, 0.0, width, 999999999.0, rarray, ref offsetY);
+                this.ResetLayout();
+                this.LayoutContent(0.0, 0.0, width, 999999999.0, rarray, ref offsetY);
                 layoutPassCount = 0;
                 contentHeight = rarray[2].Height;
             }
@@ -136,13 +136,13 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
 
-        internal override PdfFlowContent[] ReducePciture(double width, double height)
+        internal override PdfFlowContent[] SplitContent(double width, double height)
         {
             PdfFlowContent[] rarray = new PdfFlowContent[2];
             double offsetY = 0;
             PdfVisualRectangle[] rarray_ = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-            this.Publish();
-            int flag_ = this.OrderToolbox(0.0, 0.0, width, height, rarray_, ref offsetY);
+            this.ResetLayout();
+            int flag_ = this.LayoutContent(0.0, 0.0, width, height, rarray_, ref offsetY);
             layoutPassCount = 0;
             // Result 1 means it fits here, so the content is returned as the first slot; otherwise
             // it all moves to the second slot for the next area.
@@ -160,12 +160,12 @@ namespace Mivoza.Pdf.FlowDocument
 
         }
 
-        internal override void Publish()
+        internal override void ResetLayout()
         {
             layoutPassCount = 0;
         }
 
-        internal override int OrderToolbox(double x, double y, double width, double height, PdfVisualRectangle[] rarry, ref double offsetY)
+        internal override int LayoutContent(double x, double y, double width, double height, PdfVisualRectangle[] rarry, ref double offsetY)
         {
             PdfPoint offset_ = new PdfPoint();
             PdfSize size_ = new PdfSize();
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.FlowDocument
             return layoutResult;
         }
 
-        internal override void JoinCommand(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] rarry)
+        internal override void DrawContent(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] rarry)
         {
             OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rarry);
             // 绘制背景
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Creates the Annot structure element once and appends it under each parent passed in.
         /// </summary>
-        internal override void RemoveReference(PdfStructureElement parent)
+        internal override void AddStructureElements(PdfStructureElement parent)
         {
             if (structureElement == null)
             {

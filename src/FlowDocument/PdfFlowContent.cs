@@ -120,33 +120,33 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Splits the content into the part that fits in the available space and the rest.
 		/// </summary>
-		internal abstract PdfFlowContent[] ReducePciture(double availableWidth, double availableHeight);
+		internal abstract PdfFlowContent[] SplitContent(double availableWidth, double availableHeight);
 
 		/// <summary>
 		/// Resets the layout state before the content is laid out again.
 		/// </summary>
-		internal abstract void Publish();
+		internal abstract void ResetLayout();
 
 		/// <summary>
 		/// Lays out the content in the available space, filling the content, inner and outer bounds.
 		/// </summary>
 		/// <returns>1 when the content fits.</returns>
-		internal abstract int OrderToolbox(double x, double y, double availableWidth, double availableHeight, PdfVisualRectangle[] bounds, ref double height);
+		internal abstract int LayoutContent(double x, double y, double availableWidth, double availableHeight, PdfVisualRectangle[] bounds, ref double height);
 
 		/// <summary>
 		/// Draws the content in the bounds computed by the layout.
 		/// </summary>
-		internal abstract void JoinCommand(PdfGraphics graphics, double x, double y, double availableWidth, double availableHeight, PdfVisualRectangle[] bounds);
+		internal abstract void DrawContent(PdfGraphics graphics, double x, double y, double availableWidth, double availableHeight, PdfVisualRectangle[] bounds);
 
 		/// <summary>
 		/// Adds the structure elements of the content to the parent element.
 		/// </summary>
-		internal abstract void RemoveReference(PdfStructureElement parentElement);
+		internal abstract void AddStructureElements(PdfStructureElement parentElement);
 
 		/// <summary>
 		/// Gets the horizontal align of the content within its available width.
 		/// </summary>
-		internal virtual PdfGraphicAlign ResolveComponent()
+		internal virtual PdfGraphicAlign GetContentHorizontalAlign()
 		{
 			return PdfGraphicAlign.Near;
 		}

@@ -950,7 +950,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (documentDefaults.EnableAutomaticTagging)
                     {
-                        tocSettings.ContentsTitle.RemoveReference(parentStructureElementForToc);
+                        tocSettings.ContentsTitle.AddStructureElements(parentStructureElementForToc);
                         var height = tocSettings.ContentsTitle.GetContentHeight(999999, true);
                     }
 
@@ -1049,7 +1049,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             if (createStructureElement)
             {
-                flowContent.RemoveReference(this.parentStructureElementForContent);
+                flowContent.AddStructureElements(this.parentStructureElementForContent);
             }
 
             bool namedDestinationAdded = false;
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf.FlowDocument
             PdfVisualRectangle[] bounds = { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
 
-            flowContent.Publish();
+            flowContent.ResetLayout();
 
             do
             {
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // page.
                 if (AvailableHeight > 0)
                 {
-                    getPageResult = flowContent.OrderToolbox(pageDefaults.Margins.Left, currentMarginTop, AvailableWidth, AvailableHeight, bounds, ref contentHeight);
+                    getPageResult = flowContent.LayoutContent(pageDefaults.Margins.Left, currentMarginTop, AvailableWidth, AvailableHeight, bounds, ref contentHeight);
                 }
                 else
                 {
@@ -1145,7 +1145,7 @@ namespace Mivoza.Pdf.FlowDocument
                         this.beforeDrawContent(this, drawArgs);
                     }
 
-                    flowContent.JoinCommand(currentPage.Graphics, pageDefaults.Margins.Left, currentMarginTop, AvailableWidth, AvailableHeight, bounds);
+                    flowContent.DrawContent(currentPage.Graphics, pageDefaults.Margins.Left, currentMarginTop, AvailableWidth, AvailableHeight, bounds);
 
                     if (afterDrawContent != null)
                     {

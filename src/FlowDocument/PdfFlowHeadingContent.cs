@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal override void RemoveReference(PdfStructureElement parentElement)
+		internal override void AddStructureElements(PdfStructureElement parentElement)
 		{
 			// An existing structure element is kept; otherwise one is named from the level, e.g.
 			// "H2".

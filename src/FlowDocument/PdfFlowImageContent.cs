@@ -181,10 +181,10 @@ namespace Mivoza.Pdf.FlowDocument
 				double nextY = 0;
 				PdfVisualRectangle[] rectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-				Publish();
+				ResetLayout();
 				// A huge available height lets the layout ignore vertical limits; the height taken
 				// is the outer rectangle's, margins included.
-				int renderResult = OrderToolbox(0, 0, width, 999999999, rectangles, ref nextY);
+				int renderResult = LayoutContent(0, 0, width, 999999999, rectangles, ref nextY);
 				// Reset so the measuring pass does not count as a placement attempt.
 				_imageTransitor = 0;
 
@@ -194,19 +194,19 @@ namespace Mivoza.Pdf.FlowDocument
 			return contentHeight;
 		}
 
-		internal override PdfGraphicAlign ResolveComponent()
+		internal override PdfGraphicAlign GetContentHorizontalAlign()
 		{
 			return _horizontalAlign;
 		}
 
-		internal override PdfFlowContent[] ReducePciture(double availableWidth, double availableHeight)
+		internal override PdfFlowContent[] SplitContent(double availableWidth, double availableHeight)
 		{
 			PdfFlowContent[] result = new PdfFlowContent[2];
 			double nextY = 0;
 			PdfVisualRectangle[] rectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			Publish();
-			int renderResult = OrderToolbox(0, 0, availableWidth, availableHeight, rectangles, ref nextY);
+			ResetLayout();
+			int renderResult = LayoutContent(0, 0, availableWidth, availableHeight, rectangles, ref nextY);
 			_imageTransitor = 0;
 
 			// On fit the image goes in result[0]; otherwise the whole image moves to result[1], as
@@ -225,12 +225,12 @@ namespace Mivoza.Pdf.FlowDocument
 			return result;
 		}
 
-		internal override void Publish()
+		internal override void ResetLayout()
 		{
 			_imageTransitor = 0;
 		}
 
-		internal override int OrderToolbox(double xPos, double yPos, double availableWidth, double availableHeight, PdfVisualRectangle[] outRect, ref double nextY)
+		internal override int LayoutContent(double xPos, double yPos, double availableWidth, double availableHeight, PdfVisualRectangle[] outRect, ref double nextY)
 		{
 			PdfPoint imageOffset = new PdfPoint();
 			PdfSize imageSize = new PdfSize();
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return _renderState;
 		}
 
-		internal override void JoinCommand(PdfGraphics graphics, double xPos, double yPos, double availableWidth, double availableHeight, PdfVisualRectangle[] currentPage)
+		internal override void DrawContent(PdfGraphics graphics, double xPos, double yPos, double availableWidth, double availableHeight, PdfVisualRectangle[] currentPage)
 		{
 			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, currentPage);
 
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.FlowDocument
 			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, currentPage);
 		}
 
-		internal override void RemoveReference(PdfStructureElement parentElement)
+		internal override void AddStructureElements(PdfStructureElement parentElement)
 		{
 			// The element is reused from the image when available, otherwise a new "Figure" is
 			// made.

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int i = 0; i < this._content.Count; i++)
                 {
-                    this._content[i].Publish();
+                    this._content[i].ResetLayout();
                     this.cellHeight += this._content[i].GetContentHeight(contentWidth);
                 }
             }
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
             else if (i < this._content.Count)
             {
-                PdfFlowContent[] splittedContent = this._content[i].ReducePciture(availableContentWidth, availableContentHeight - contentHeight);
+                PdfFlowContent[] splittedContent = this._content[i].SplitContent(availableContentWidth, availableContentHeight - contentHeight);
 
                 if (splittedContent[0] == null && i == 0)
                 {
@@ -231,8 +231,8 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 curX = x + this.InnerMargins.Left + hLeftBorderPenWidth;
 
-                this._content[i].Publish();
-                int value = this._content[i].OrderToolbox(curX, curY, contentWidth, contentHeight, bounds, ref singleContentHeight);
+                this._content[i].ResetLayout();
+                int value = this._content[i].LayoutContent(curX, curY, contentWidth, contentHeight, bounds, ref singleContentHeight);
 
                 if (this._content[i] is PdfFlowTableContent)
                 {
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.FlowDocument
                     bounds[2].Left = curX;
                 }
 
-                this._content[i].JoinCommand(graphics, curX, curY, contentWidth, contentHeight, bounds);
+                this._content[i].DrawContent(graphics, curX, curY, contentWidth, contentHeight, bounds);
                 curY += singleContentHeight;
             }
         }
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             for (int i = 0; i < _content.Count; i++)
             {
-                _content[i].RemoveReference(structureElement);
+                _content[i].AddStructureElements(structureElement);
             }
         }
     }

@@ -390,8 +390,8 @@ namespace Mivoza.Pdf.FlowDocument
                 double lastContentHeight = 0;
                 PdfVisualRectangle[] contentBounds = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                Publish();
-                OrderToolbox(0, 0, width, 999999999, contentBounds, ref lastContentHeight);
+                ResetLayout();
+                LayoutContent(0, 0, width, 999999999, contentBounds, ref lastContentHeight);
 
                 contentHeight = contentBounds[2].Height;
             }
@@ -404,14 +404,14 @@ namespace Mivoza.Pdf.FlowDocument
         /// <param name="width">Width of the space the content is enabled to flow.</param>
         /// <param name="height">Height of the desired content height for the first new flow content. The first content height should be equal or less than the supplied height.</param>
         /// <returns>Array of two new flow contents created by breaking the flow content after the supplied height.</returns>
-        internal override PdfFlowContent[] ReducePciture(double width, double height)
+        internal override PdfFlowContent[] SplitContent(double width, double height)
         {
             PdfFlowContent[] splitedContent = new PdfFlowContent[2];
             double lastContentHeight = 0;
             PdfVisualRectangle[] contentBounds = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            Publish();
-            int fittedRows = OrderToolbox(0, 0, width, height, contentBounds, ref lastContentHeight);
+            ResetLayout();
+            int fittedRows = LayoutContent(0, 0, width, height, contentBounds, ref lastContentHeight);
 
             // -1 means nothing fitted, so the whole table moves on. 0 means a partial fit, so the
             // table is split into two new tables. 1 means everything fitted.
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Resets the per-pass layout state. Row heights start from each row's MinHeight, and
         /// _layoutData starts as a shallow list of the user's rows.
         /// </summary>
-        internal override void Publish()
+        internal override void ResetLayout()
         {
             if (_headerRows != null)
             {
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     _headerRows.Background = this.Background;
                     _headerRows.Border = _borderPen;
-                    _headerRows.Publish();
+                    _headerRows.ResetLayout();
                 }
             }
 
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.FlowDocument
             ResolveTableStructure();
         }
 
-        internal override int OrderToolbox(Double originX, Double originY, Double width, Double height, PdfVisualRectangle[] contentBounds, ref Double lastContentHeight)
+        internal override int LayoutContent(Double originX, Double originY, Double width, Double height, PdfVisualRectangle[] contentBounds, ref Double lastContentHeight)
         {
             Double contentHeight = 0;
 
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (_headerRows.Rows.Count > 0)
                 {
-                    _headerRows.Publish();
+                    _headerRows.ResetLayout();
 
                     _headerRows.OuterMargins = new PdfFlowContentMargins(this.OuterMargins);
                     _headerRows.OuterMargins.Bottom = 0.0;
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.FlowDocument
                         _headerRows.InnerMargins.Top = 0.0;
                     }
 
-                    int headerFitted = _headerRows.OrderToolbox(originX, originY, width, height, contentBounds, ref lastContentHeight);
+                    int headerFitted = _headerRows.LayoutContent(originX, originY, width, height, contentBounds, ref lastContentHeight);
 
                     // Header height is subtracted from the space left for body rows and added back
                     // into the total at the end.
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        internal override void JoinCommand(PdfGraphics graphics, Double drawingAreaOriginX, Double drawingAreaOriginY, Double drawingAreaWidth, Double drawingAreaHeight, PdfVisualRectangle[] layoutBounds)
+        internal override void DrawContent(PdfGraphics graphics, Double drawingAreaOriginX, Double drawingAreaOriginY, Double drawingAreaWidth, Double drawingAreaHeight, PdfVisualRectangle[] layoutBounds)
         {
             PdfPage page = (graphics as PdfPageGraphics).GraphicsContainer as PdfPage;
 
@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (_headerRows.Rows.Count > 0)
                 {
-                    _headerRows.JoinCommand(graphics, drawingAreaOriginX, drawingAreaOriginY, drawingAreaWidth, drawingAreaHeight, layoutBounds);
+                    _headerRows.DrawContent(graphics, drawingAreaOriginX, drawingAreaOriginY, drawingAreaWidth, drawingAreaHeight, layoutBounds);
 
                     // The header height has its margins removed, so body rows start directly below
                     // the header rows.
@@ -1567,7 +1567,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         #endregion _layoutData routines
 
-        internal override void RemoveReference(PdfStructureElement parent)
+        internal override void AddStructureElements(PdfStructureElement parent)
         {
             if (structureElement == null)
             {

@@ -76,10 +76,10 @@ namespace Mivoza.Pdf.FlowDocument
 				// r[0] is the content box, r[1] the box inside the outer margins, and r[2] the
 				// whole area; DoLayout fills all three.
 				PdfVisualRectangle[] r = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-				this.Publish();
+				this.ResetLayout();
 				// The huge height makes sure all content fits in one pass, so r[2].Height gives
 				// the full height.
-				this.OrderToolbox(0, 0, width, 999999999, r, ref newHeight);
+				this.LayoutContent(0, 0, width, 999999999, r, ref newHeight);
 				// _layoutCount is reset so the next real layout counts as a first pass and applies
 				// top margins again.
 				_layoutCount = 0;
@@ -88,14 +88,14 @@ namespace Mivoza.Pdf.FlowDocument
 			return contentHeight;
 		}
 
-		internal override PdfFlowContent[] ReducePciture(Double width, Double height)
+		internal override PdfFlowContent[] SplitContent(Double width, Double height)
 		{
 			PdfFlowContent[] result = new PdfFlowContent[2];
 
 			double newHeight = 0;
 			PdfVisualRectangle[] r = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-			this.Publish();
-			int doLayoutResult = this.OrderToolbox(0, 0, width, height, r, ref newHeight);
+			this.ResetLayout();
+			int doLayoutResult = this.LayoutContent(0, 0, width, height, r, ref newHeight);
 			_layoutCount = 0;
 			// DoLayout returns 1 when everything fits, 0 for a partial fit and -1 when nothing
 			// fits.
@@ -147,12 +147,12 @@ namespace Mivoza.Pdf.FlowDocument
 			return result;
 		}
 
-		internal override void Publish()
+		internal override void ResetLayout()
 		{
 			_layoutCount = 0;
 		}
 
-		internal override int OrderToolbox(double x, double y, double width, double height, PdfVisualRectangle[] r, ref double newHeight)
+		internal override int LayoutContent(double x, double y, double width, double height, PdfVisualRectangle[] r, ref double newHeight)
 		{
 			// Only the first pass after Reset applies the top margins; later passes are
 			// continuations on new pages and start at y.
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return _layoutResult;
 		}
 
-		internal override void JoinCommand(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] r)
+		internal override void DrawContent(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] r)
         {
 			this.OnBeforeContentDraw((graphics as PdfPageGraphics).Page as PdfPage, r);
 
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.FlowDocument
 			this.OnAfterContentDraw((graphics as PdfPageGraphics).Page as PdfPage, r);
 		}
 
-		internal override void RemoveReference(PdfStructureElement parent)
+		internal override void AddStructureElements(PdfStructureElement parent)
 		{
 			if (StructureElement == null)
 			{
