@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.FlowDocument
                 page.Graphics.BeginMarkedContent("/Artifact", propertyList);
             }
 
-            PdfFlowDocumentFooter footer = this.headersFooters.UpdateDockingPane(isFirstPage, isOddPage);
+            PdfFlowDocumentFooter footer = this.headersFooters.GetPageFooter(isFirstPage, isOddPage);
 
             if (footer != null)
             {
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.FlowDocument
                 page.Graphics.BeginMarkedContent("/Artifact", propertyList);
             }
 
-            PdfFlowDocumentHeader header = this.headersFooters.ReduceTemplate(isFirstPage, isOddPage);
+            PdfFlowDocumentHeader header = this.headersFooters.GetPageHeader(isFirstPage, isOddPage);
 
             if (header != null)
             {

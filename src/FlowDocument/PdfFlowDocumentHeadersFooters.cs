@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// First page wins over even page; a first page that is also even gets the first-page
 		/// header. The result may be null.
 		/// </summary>
-		internal PdfFlowDocumentHeader ReduceTemplate(bool isFirstPage, bool isEvenPage)
+		internal PdfFlowDocumentHeader GetPageHeader(bool isFirstPage, bool isEvenPage)
 		{
 			PdfFlowDocumentHeader header = _mainHeader;
 
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Footer counterpart of ReduceTemplate with the same precedence; the result may be null.
 		/// </summary>
-		internal PdfFlowDocumentFooter UpdateDockingPane(bool isFirstPage, bool isEvenPage)
+		internal PdfFlowDocumentFooter GetPageFooter(bool isFirstPage, bool isEvenPage)
 		{
 			PdfFlowDocumentFooter footer = _mainFooter;
 
