@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
 
             // BuildStore holds one counter per level, so a level-3 heading carries three numbers.
-            heading.BuildStore = new int[heading.Level];
+            heading.HeadingNumbers = new int[heading.Level];
 
             if (isPreviousHeadingLower || foundPreviousNumbered)
             {
@@ -664,34 +664,34 @@ namespace Mivoza.Pdf.FlowDocument
                 // heading "2.3", a level-3 heading becomes "2.3.1" because new levels start at 1.
                 // After a numbered sibling "2.3.1", it becomes "2.3.2" because the last counter is
                 // incremented.
-                Array.Copy(headingContentList[i].BuildStore, heading.BuildStore, headingContentList[i].BuildStore.Length);
+                Array.Copy(headingContentList[i].HeadingNumbers, heading.HeadingNumbers, headingContentList[i].HeadingNumbers.Length);
 
                 if (isPreviousHeadingLower)
                 {
-                    for (i = headingContentList[i].BuildStore.Length; i < heading.BuildStore.Length; i++)
+                    for (i = headingContentList[i].HeadingNumbers.Length; i < heading.HeadingNumbers.Length; i++)
                     {
-                        heading.BuildStore[i] = 1;
+                        heading.HeadingNumbers[i] = 1;
                     }
                 }
                 else
                 {
-                    heading.BuildStore[heading.Level - 1] = heading.BuildStore[heading.Level - 1] + 1;
+                    heading.HeadingNumbers[heading.Level - 1] = heading.HeadingNumbers[heading.Level - 1] + 1;
                 }
             }
             else
             {
                 // With no earlier heading to continue from, every level starts at 1, for example
                 // "1.1" for a first level-2 heading.
-                for (i = 0; i < heading.BuildStore.Length; i++)
+                for (i = 0; i < heading.HeadingNumbers.Length; i++)
                 {
-                    heading.BuildStore[i] = 1;
+                    heading.HeadingNumbers[i] = 1;
                 }
             }
 
             // The number text reuses the formatting of the first block of the first paragraph, so
             // CleanBookmark needs at least one paragraph with a text block first.
             PdfFormattedTextBlock numberingTextBlock = new PdfFormattedTextBlock(heading.FormattedContent.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
-            numberingTextBlock.Text = heading.UnregisterDomain + " ";
+            numberingTextBlock.Text = heading.NumberingText + " ";
 
             heading.FormattedContent.Paragraphs[0].Blocks.Insert(0, numberingTextBlock);
 
@@ -714,14 +714,14 @@ namespace Mivoza.Pdf.FlowDocument
 
                     PdfOutlineItem outlineItem = new PdfOutlineItem();
                     outlineItem.Title = headingContentList[i].ToString();
-                    outlineItem.Destination = new PdfNamedDestination() { Name = headingContentList[i].AddAssembly };
+                    outlineItem.Destination = new PdfNamedDestination() { Name = headingContentList[i].HeadingDestinationName };
                     
-                    if (headingContentList[i].HideTemplate != null)
+                    if (headingContentList[i].ParentHeading != null)
                     {
                        // The parent has a smaller level than the child and appears earlier in the
                        // list, so whenever the child passes the level filter, the parent was
                        // already mapped.
-                       tempCollection = contentMapping[headingContentList[i].HideTemplate].Items;
+                       tempCollection = contentMapping[headingContentList[i].ParentHeading].Items;
                     }
 
                     tempCollection.Add(outlineItem);
@@ -771,13 +771,13 @@ namespace Mivoza.Pdf.FlowDocument
                         // Page numbers in this first pass are only used to measure the entries.
                         // The real labels are recomputed in the second pass, once the contents
                         // page count is known.
-                        string pageNumberLabel = String.Format("{0}", pdfDocument.Pages.IndexOf(headingContentList[i].CopyMenu) + 1);
+                        string pageNumberLabel = String.Format("{0}", pdfDocument.Pages.IndexOf(headingContentList[i].HeadingPage) + 1);
 
                         if (tocSettings.ContentsPageNumbers != null)
                         {
-                            if (tocSettings.ContentsPageNumbers.ContainsKey(headingContentList[i].CopyMenu))
+                            if (tocSettings.ContentsPageNumbers.ContainsKey(headingContentList[i].HeadingPage))
                             {
-                                pageNumberLabel = tocSettings.ContentsPageNumbers[headingContentList[i].CopyMenu];
+                                pageNumberLabel = tocSettings.ContentsPageNumbers[headingContentList[i].HeadingPage];
                             }
                         }
 
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.FlowDocument
                         }
 
                         PdfNamedDestination linkTarger = new PdfNamedDestination();
-                        linkTarger.Name = headingContentList[i].AddAssembly;
+                        linkTarger.Name = headingContentList[i].HeadingDestinationName;
 
                         PdfGoToAction link = new PdfGoToAction();
                         link.Destination = linkTarger;
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf.FlowDocument
                         // For example, with 10 pages, 2 contents pages and position 0, a heading
                         // at original index 4 is now at 5 and is labelled 7. A heading before the
                         // insertion point keeps its index and only gets the one-based +1.
-                        int pageNumberValue = pdfDocument.Pages.IndexOf(headingContentList[i].CopyMenu);
+                        int pageNumberValue = pdfDocument.Pages.IndexOf(headingContentList[i].HeadingPage);
 
                         if (pageNumberValue > insertPosition)
                         {
@@ -921,9 +921,9 @@ namespace Mivoza.Pdf.FlowDocument
 
                         if (tocSettings.ContentsPageNumbers != null)
                         {
-                            if (tocSettings.ContentsPageNumbers.ContainsKey(headingContentList[i].CopyMenu))
+                            if (tocSettings.ContentsPageNumbers.ContainsKey(headingContentList[i].HeadingPage))
                             {
-                                pageNumberLabel = tocSettings.ContentsPageNumbers[headingContentList[i].CopyMenu];
+                                pageNumberLabel = tocSettings.ContentsPageNumbers[headingContentList[i].HeadingPage];
                             }
                         }
 
@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (headingContentList[i].Level < heading.Level)
                     {
-                        heading.HideTemplate = headingContentList[i];
+                        heading.ParentHeading = headingContentList[i];
                         break;
                     }
                 }
@@ -1035,7 +1035,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // The list position gives each heading a unique name such as "HC3". The same name
                 // is used for the named destination, the outline item and the contents links.
                 headingContentList.Add(heading);
-                heading.AddAssembly = "HC" + headingContentList.Count.ToString();
+                heading.HeadingDestinationName = "HC" + headingContentList.Count.ToString();
 
                 if (heading.AutoNumber)
                 {
@@ -1116,7 +1116,7 @@ namespace Mivoza.Pdf.FlowDocument
                             pageDestinationAdded = true;
                             // Records the page where the heading first appears. The contents page
                             // derives its numbers from this page.
-                            heading.CopyMenu = currentPage;
+                            heading.HeadingPage = currentPage;
 
                             PdfPageDirectDestination destination = new PdfPageDirectDestination();
                             destination.Page = currentPage;
@@ -1126,7 +1126,7 @@ namespace Mivoza.Pdf.FlowDocument
                             destination.Zoom = 0;
 
                             PdfNamedDestination namedDestination = new PdfNamedDestination();
-                            namedDestination.Name = heading.AddAssembly;
+                            namedDestination.Name = heading.HeadingDestinationName;
                             namedDestination.Destination = destination;
 
                             pdfDocument.NamedDestinations.Add(namedDestination);

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal int[] BuildStore
+		internal int[] HeadingNumbers
 		{
 			get
 			{
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal string UnregisterDomain
+		internal string NumberingText
 		{
 			get
 			{
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal string AddAssembly
+		internal string HeadingDestinationName
 		{
 			get
 			{
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal PdfFlowHeadingContent HideTemplate
+		internal PdfFlowHeadingContent ParentHeading
 		{
 			get
 			{
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal PdfPage CopyMenu
+		internal PdfPage HeadingPage
 		{
 			get
 			{
