@@ -247,26 +247,26 @@ namespace Mivoza.Pdf.FlowDocument
         #endregion
 
         #region Internal Methods
-        internal virtual bool DisconnectContext
+        internal virtual bool HasDynamicContent
         {
             get
             {
                 return !_isAcroFormFieldExported;
             }
         }
-        internal abstract PdfFlowTableCell EnableIcon();
-        internal abstract PdfFlowTableCell ExtractContext();
-        internal virtual double RemoveDisk(double availableWidth)
+        internal abstract PdfFlowTableCell ShallowClone();
+        internal abstract PdfFlowTableCell CreateEmptyCopy();
+        internal virtual double GetCellHeight(double availableWidth)
         {
             return cellHeight;
         }
-        internal abstract PdfFlowTableCell[] FindProject(double availableWidth, double availableHeight);
-        internal virtual void ChangeReference(PdfGraphics graphics, int columnIndex, double x, double y, double width, double height)
+        internal abstract PdfFlowTableCell[] SplitCell(double availableWidth, double availableHeight);
+        internal virtual void DrawCellContent(PdfGraphics graphics, int columnIndex, double x, double y, double width, double height)
         {
         }
-        internal void SelectMenuItem(PdfGraphics graphics, int columnIndex, double x, double y, double width, double height)
+        internal void DrawBackground(PdfGraphics graphics, int columnIndex, double x, double y, double width, double height)
         {
-            PdfBrush fill = OrderToolbox(columnIndex);
+            PdfBrush fill = GetBackground(columnIndex);
 
             if (fill != null)
             {
@@ -279,23 +279,23 @@ namespace Mivoza.Pdf.FlowDocument
                     graphics.EndMarkedContent();
             }
         }
-        internal void ShowContext(PdfGraphics graphics, double x, double y, double width, double height)
+        internal void DrawBorders(PdfGraphics graphics, double x, double y, double width, double height)
         {
-            PdfPen topBorderPen = ChangeEmulator();
+            PdfPen topBorderPen = GetTopBorderPen();
             double hTopBorderPenWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
 
-            PdfPen rightBorderPen = CloseProject();
+            PdfPen rightBorderPen = GetRightBorderPen();
             double hRightBorderPenWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
 
-            PdfPen bottomBorderPen = ReducePciture();
+            PdfPen bottomBorderPen = GetBottomBorderPen();
             double hBottomBorderPenWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
-            PdfPen leftBorderPen = Publish();
+            PdfPen leftBorderPen = GetLeftBorderPen();
             double hLeftBorderPenWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
 
-            ShowContext(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, x, y, width, height);
+            DrawBorders(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, x, y, width, height);
         }
-        internal void ShowContext(PdfGraphics graphics, PdfPen topBorderPen, PdfPen rightBorderPen, PdfPen bottomBorderPen, PdfPen leftBorderPen, double x, double y, double width, double height)
+        internal void DrawBorders(PdfGraphics graphics, PdfPen topBorderPen, PdfPen rightBorderPen, PdfPen bottomBorderPen, PdfPen leftBorderPen, double x, double y, double width, double height)
         {
             if (topBorderPen != null && topBorderPen == rightBorderPen)
             {
@@ -366,11 +366,11 @@ namespace Mivoza.Pdf.FlowDocument
                 graphics.EndMarkedContent();
 
         }
-        internal int BuildAssistant()
+        internal int GetColumnIndex()
         {
             return this._row.Table.FindCellCol(this);
         }
-        internal PdfPen ChangeEmulator()
+        internal PdfPen GetTopBorderPen()
         {
             PdfPen topBorderPen = null;
 
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             return topBorderPen;
         }
-        internal PdfPen CloseProject()
+        internal PdfPen GetRightBorderPen()
         {
             PdfPen rightBorderPen = null;
 
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             return rightBorderPen;
         }
-        internal PdfPen ReducePciture()
+        internal PdfPen GetBottomBorderPen()
         {
             PdfPen bottomBorderPen = null;
 
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             return bottomBorderPen;
         }
-        internal PdfPen Publish()
+        internal PdfPen GetLeftBorderPen()
         {
             PdfPen leftBorderPen = null;
 
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             return leftBorderPen;
         }
-        internal PdfBrush OrderToolbox(int columnIndex)
+        internal PdfBrush GetBackground(int columnIndex)
         {
             PdfBrush background = _background;
 
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             return background;
         }
-        internal PdfGraphicAlign JoinCommand(int columnIndex)
+        internal PdfGraphicAlign GetHorizontalAlign(int columnIndex)
         {
             PdfGraphicAlign horizontalAlign = PdfGraphicAlign.Near;
 
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             return horizontalAlign;
         }
-        internal PdfGraphicAlign RemoveReference(int columnIndex)
+        internal PdfGraphicAlign GetVerticalAlign(int columnIndex)
         {
             PdfGraphicAlign verticalAlign = PdfGraphicAlign.Near;
 
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             return verticalAlign;
         }
-        internal virtual void EnableResource(PdfStructureElement parentStructureElement, PdfStructureElement tableStructureElement)
+        internal virtual void AddCellStructureElement(PdfStructureElement parentStructureElement, PdfStructureElement tableStructureElement)
         {
             if (structureElement == null)
                 structureElement = tableStructureElement;

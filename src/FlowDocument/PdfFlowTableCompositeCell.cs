@@ -55,35 +55,35 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        internal override PdfFlowTableCell EnableIcon()
+        internal override PdfFlowTableCell ShallowClone()
         {
             return new PdfFlowTableCompositeCell(this);
         }
 
-        internal override PdfFlowTableCell ExtractContext()
+        internal override PdfFlowTableCell CreateEmptyCopy()
         {
-            PdfFlowTableCompositeCell cell = this.EnableIcon() as PdfFlowTableCompositeCell;
+            PdfFlowTableCompositeCell cell = this.ShallowClone() as PdfFlowTableCompositeCell;
             cell._content.Clear();
             return cell;
         }
 
-        internal override double RemoveDisk(double availableWidth)
+        internal override double GetCellHeight(double availableWidth)
         {
             if (this.widthForCellHeight != availableWidth)
             {
                 this.widthForCellHeight = availableWidth;
                 this.cellHeight = 0;
 
-                PdfPen topBorderPen = this.ChangeEmulator();
+                PdfPen topBorderPen = this.GetTopBorderPen();
                 double hTopBorderPenWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
 
-                PdfPen rightBorderPen = this.CloseProject();
+                PdfPen rightBorderPen = this.GetRightBorderPen();
                 double hRightBorderPenWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
 
-                PdfPen bottomBorderPen = this.ReducePciture();
+                PdfPen bottomBorderPen = this.GetBottomBorderPen();
                 double hBottomBorderPenWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
-                PdfPen leftBorderPen = this.Publish();
+                PdfPen leftBorderPen = this.GetLeftBorderPen();
                 double hLeftBorderPenWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
 
                 this.cellHeight = this.InnerMargins.Top + this.InnerMargins.Bottom + hTopBorderPenWidth + hBottomBorderPenWidth;
@@ -99,21 +99,21 @@ namespace Mivoza.Pdf.FlowDocument
             return this.cellHeight;
         }
 
-        internal override PdfFlowTableCell[] FindProject(double availableWidth, double availableHeight)
+        internal override PdfFlowTableCell[] SplitCell(double availableWidth, double availableHeight)
         {
             PdfFlowTableCompositeCell cell0 = null;
             PdfFlowTableCompositeCell cell1 = this;
 
-            PdfPen topBorderPen = this.ChangeEmulator();
+            PdfPen topBorderPen = this.GetTopBorderPen();
             double hTopBorderPenWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
 
-            PdfPen bottomBorderPen = this.ReducePciture();
+            PdfPen bottomBorderPen = this.GetBottomBorderPen();
             double hBottomBorderPenWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
-            PdfPen leftBorderPen = this.Publish();
+            PdfPen leftBorderPen = this.GetLeftBorderPen();
             double hLeftBorderPenWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
 
-            PdfPen rightBorderPen = this.CloseProject();
+            PdfPen rightBorderPen = this.GetRightBorderPen();
             double hRightBorderPenWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
 
             double availableContentWidth = availableWidth - this.InnerMargins.Left - this.InnerMargins.Right - hLeftBorderPenWidth - hRightBorderPenWidth;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             if (availableContentHeight < 0)
             {
-                cell0 = (PdfFlowTableCompositeCell)this.ExtractContext();
+                cell0 = (PdfFlowTableCompositeCell)this.CreateEmptyCopy();
                 cell0.IsAcroFormFieldExported = true;
                 cell1 = this;
             }
@@ -144,16 +144,16 @@ namespace Mivoza.Pdf.FlowDocument
 
                 if (splittedContent[0] == null && i == 0)
                 {
-                    cell0 = (PdfFlowTableCompositeCell)this.ExtractContext();
+                    cell0 = (PdfFlowTableCompositeCell)this.CreateEmptyCopy();
                     cell0.IsAcroFormFieldExported = true;
                     cell1 = this;
                 }
                 else
                 {
-                    cell0 = (PdfFlowTableCompositeCell)this.ExtractContext();
+                    cell0 = (PdfFlowTableCompositeCell)this.CreateEmptyCopy();
                     cell0.InnerMargins.Bottom = 0;
 
-                    cell1 = (PdfFlowTableCompositeCell)this.ExtractContext();
+                    cell1 = (PdfFlowTableCompositeCell)this.CreateEmptyCopy();
                     cell1.InnerMargins.Top = 0;
 
                     for (int k = 0; k < i; k++)
@@ -175,10 +175,10 @@ namespace Mivoza.Pdf.FlowDocument
             }
             else
             {
-                cell0 = (PdfFlowTableCompositeCell)this.EnableIcon();
+                cell0 = (PdfFlowTableCompositeCell)this.ShallowClone();
                 cell0.InnerMargins.Bottom = 0;
 
-                cell1 = (PdfFlowTableCompositeCell)this.ExtractContext();
+                cell1 = (PdfFlowTableCompositeCell)this.CreateEmptyCopy();
             }
 
             if (cell0 != null)
@@ -189,26 +189,26 @@ namespace Mivoza.Pdf.FlowDocument
 
             return new PdfFlowTableCell[] { cell0, cell1 };
         }
-        internal override void ChangeReference(PdfGraphics graphics, int columnIndex, double x, double y, double width, double height)
+        internal override void DrawCellContent(PdfGraphics graphics, int columnIndex, double x, double y, double width, double height)
         {
-            this.SelectMenuItem(graphics, columnIndex, x, y, width, height);
+            this.DrawBackground(graphics, columnIndex, x, y, width, height);
 
-            PdfPen topBorderPen = this.ChangeEmulator();
+            PdfPen topBorderPen = this.GetTopBorderPen();
             double hTopBorderPenWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
 
-            PdfPen rightBorderPen = this.CloseProject();
+            PdfPen rightBorderPen = this.GetRightBorderPen();
             double hRightBorderPenWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
 
-            PdfPen bottomBorderPen = this.ReducePciture();
+            PdfPen bottomBorderPen = this.GetBottomBorderPen();
             double hBottomBorderPenWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
-            PdfPen leftBorderPen = this.Publish();
+            PdfPen leftBorderPen = this.GetLeftBorderPen();
             double hLeftBorderPenWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
 
             double contentWidth = width - this.InnerMargins.Left - this.InnerMargins.Right - hLeftBorderPenWidth - hRightBorderPenWidth;
             double contentHeight = height - this.InnerMargins.Top - this.InnerMargins.Bottom - hTopBorderPenWidth - hBottomBorderPenWidth;
 
-            this.ShowContext(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, x, y, width, height);
+            this.DrawBorders(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, x, y, width, height);
 
             double curX = x + this.InnerMargins.Left + hLeftBorderPenWidth;
             double curY = y + this.InnerMargins.Top + hTopBorderPenWidth;
@@ -216,10 +216,10 @@ namespace Mivoza.Pdf.FlowDocument
             switch (this.VerticalAlign)
             {
                 case PdfGraphicAlign.Center:
-                    curY = y + (height - this.RemoveDisk(width)) / 2 + this.InnerMargins.Top + hTopBorderPenWidth;
+                    curY = y + (height - this.GetCellHeight(width)) / 2 + this.InnerMargins.Top + hTopBorderPenWidth;
                     break;
                 case PdfGraphicAlign.Far:
-                    curY = y + height - this.RemoveDisk(width) + this.InnerMargins.Top + hTopBorderPenWidth;
+                    curY = y + height - this.GetCellHeight(width) + this.InnerMargins.Top + hTopBorderPenWidth;
                     break;
             }
 
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.FlowDocument
                 curY += singleContentHeight;
             }
         }
-        internal override void EnableResource(PdfStructureElement parentStructureElement, PdfStructureElement tableStructureElement)
+        internal override void AddCellStructureElement(PdfStructureElement parentStructureElement, PdfStructureElement tableStructureElement)
         {
             if (structureElement == null)
                 structureElement = tableStructureElement;

@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.FlowDocument
                             _beforeCellDraw(this, e);
                         }
 
-                        cell.ChangeReference(graphics, c, left, top, (Double)cellWidth, (Double)cellHeight);
+                        cell.DrawCellContent(graphics, c, left, top, (Double)cellWidth, (Double)cellHeight);
 
                         if (_afterCellDraw != null)
                         {
@@ -1032,7 +1032,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                         // A cell's height is measured across the full width of every column it
                         // spans.
-                        cellHeight = cell.RemoveDisk((Double)cellWidth);
+                        cellHeight = cell.GetCellHeight((Double)cellWidth);
 
                         if (_spanData.ContainsKey(cell))
                         {
@@ -1213,7 +1213,7 @@ namespace Mivoza.Pdf.FlowDocument
                         splitCellWidth = availableHeight;
                     }
 
-                    PdfFlowTableCell[] mcv = spanData.Cell.FindProject(spanData.Width, splitCellWidth);
+                    PdfFlowTableCell[] mcv = spanData.Cell.SplitCell(spanData.Width, splitCellWidth);
 
                     // If the cell cannot be divided, or its top piece reports IsRowSpaned, the
                     // span is kept whole when no row was split. After a row split, the whole cell
@@ -1227,7 +1227,7 @@ namespace Mivoza.Pdf.FlowDocument
                         }
                         else
                         {
-                            mcv[0] = spanData.Cell.ExtractContext();
+                            mcv[0] = spanData.Cell.CreateEmptyCopy();
                         }
                     }
 
@@ -1482,7 +1482,7 @@ namespace Mivoza.Pdf.FlowDocument
                     // span breaking handles it.
                     if (row.Cells[cpos] != null && sd == null)
                     {
-                        splitCell = row.Cells[cpos].FindProject((Double)cellWidth, height);
+                        splitCell = row.Cells[cpos].SplitCell((Double)cellWidth, height);
                     }
                     else
                     {
@@ -1586,7 +1586,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (_headerRows.Rows[i].Cells[j] != null)
                     {
-                        _headerRows.Rows[i].Cells[j].EnableResource(_headerRows.Rows[i].StructureElement, new PdfStructureElement("TH"));
+                        _headerRows.Rows[i].Cells[j].AddCellStructureElement(_headerRows.Rows[i].StructureElement, new PdfStructureElement("TH"));
                     }
                 }
             }
@@ -1599,7 +1599,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (_tableRows[i].Cells[j] != null)
                     {
-                        _tableRows[i].Cells[j].EnableResource(_tableRows[i].StructureElement, new PdfStructureElement("TD"));
+                        _tableRows[i].Cells[j].AddCellStructureElement(_tableRows[i].StructureElement, new PdfStructureElement("TD"));
                     }
                 }
             }

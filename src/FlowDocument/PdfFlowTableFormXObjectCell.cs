@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// A form XObject cell has fixed content, so its height depends only on the width.
     /// </summary>
-    internal override bool DisconnectContext
+    internal override bool HasDynamicContent
     {
       get
       {
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.FlowDocument
       }
     }
 
-    internal override PdfFlowTableCell EnableIcon()
+    internal override PdfFlowTableCell ShallowClone()
     {
       return new PdfFlowTableFormXObjectCell(this);
     }
@@ -218,9 +218,9 @@ namespace Mivoza.Pdf.FlowDocument
     /// Copy that keeps the formatting but drops the content, so it draws only its background and
     /// borders.
     /// </summary>
-    internal override PdfFlowTableCell ExtractContext()
+    internal override PdfFlowTableCell CreateEmptyCopy()
     {
-      PdfFlowTableFormXObjectCell cell = EnableIcon() as PdfFlowTableFormXObjectCell;
+      PdfFlowTableFormXObjectCell cell = ShallowClone() as PdfFlowTableFormXObjectCell;
       cell._content = null;
 
       return cell;
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// cellHeight. Only half of each border width is counted, because the border stroke is centred
     /// on the cell edge.
     /// </summary>
-    internal override double RemoveDisk(double width)
+    internal override double GetCellHeight(double width)
     {
       //measure content starts
       if (widthForCellHeight != width)
@@ -240,16 +240,16 @@ namespace Mivoza.Pdf.FlowDocument
         widthForCellHeight = width;
         cellHeight = 0.0;
 
-        PdfPen leftBorder = Publish();
+        PdfPen leftBorder = GetLeftBorderPen();
         double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-        PdfPen topBorder = ChangeEmulator();
+        PdfPen topBorder = GetTopBorderPen();
         double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-        PdfPen rightBorder = CloseProject();
+        PdfPen rightBorder = GetRightBorderPen();
         double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-        PdfPen bottomBorder = ReducePciture();
+        PdfPen bottomBorder = GetBottomBorderPen();
         double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
 
@@ -270,14 +270,14 @@ namespace Mivoza.Pdf.FlowDocument
     /// the whole cell fits in the given height, and to the second part otherwise. The empty part is
     /// marked as row-spanned.
     /// </summary>
-    internal override PdfFlowTableCell[] FindProject(double width, double height)
+    internal override PdfFlowTableCell[] SplitCell(double width, double height)
     {
       PdfFlowTableFormXObjectCell leftCell = null;
       PdfFlowTableFormXObjectCell rightCell = this;
 
       // A cell exactly as tall as the space is not treated as fitting and moves its content to the
       // second part.
-      if (RemoveDisk(width) < height)
+      if (GetCellHeight(width) < height)
       {
         leftCell = new PdfFlowTableFormXObjectCell(this);
         // The margin on the split edge is removed from both parts so no gap appears at the page
@@ -328,23 +328,23 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// Draws the background, then the borders, then the content, so the content paints over both.
     /// </summary>
-    internal override void ChangeReference(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
+    internal override void DrawCellContent(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
     {
-      SelectMenuItem(graphics, rowIndex, left, top, width, height);
+      DrawBackground(graphics, rowIndex, left, top, width, height);
 
-      PdfPen leftBorder = Publish();
+      PdfPen leftBorder = GetLeftBorderPen();
       double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-      PdfPen topBorder = ChangeEmulator();
+      PdfPen topBorder = GetTopBorderPen();
       double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-      PdfPen rightBorder = CloseProject();
+      PdfPen rightBorder = GetRightBorderPen();
       double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-      PdfPen bottomBorder = ReducePciture();
+      PdfPen bottomBorder = GetBottomBorderPen();
       double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
-      ShowContext(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
+      DrawBorders(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
 
       //draw form XObject
 
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         //alignment first
 
-        switch (JoinCommand(rowIndex))
+        switch (GetHorizontalAlign(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        switch (RemoveReference(rowIndex))
+        switch (GetVerticalAlign(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {

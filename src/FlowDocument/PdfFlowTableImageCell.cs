@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// An image cell has fixed content, so its height depends only on the width.
     /// </summary>
-    internal override bool DisconnectContext
+    internal override bool HasDynamicContent
     {
       get
       {
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.FlowDocument
       }
     }
 
-    internal override PdfFlowTableCell EnableIcon()
+    internal override PdfFlowTableCell ShallowClone()
     {
       return new PdfFlowTableImageCell(this);
     }
@@ -213,9 +213,9 @@ namespace Mivoza.Pdf.FlowDocument
     /// Copy that keeps the formatting but drops the image, so it draws only its background and
     /// borders.
     /// </summary>
-    internal override PdfFlowTableCell ExtractContext()
+    internal override PdfFlowTableCell CreateEmptyCopy()
     {
-      PdfFlowTableImageCell cell = EnableIcon() as PdfFlowTableImageCell;
+      PdfFlowTableImageCell cell = ShallowClone() as PdfFlowTableImageCell;
       cell._content = null;
 
       return cell;
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.FlowDocument
     /// The result is cached per width. Border half-widths are counted because strokes are centred
     /// on the cell edges.
     /// </summary>
-    internal override double RemoveDisk(double width)
+    internal override double GetCellHeight(double width)
     {
       //measure content starts
       if (widthForCellHeight != width)
@@ -234,16 +234,16 @@ namespace Mivoza.Pdf.FlowDocument
         widthForCellHeight = width;
         cellHeight = 0.0;
 
-        PdfPen leftBorder = Publish();
+        PdfPen leftBorder = GetLeftBorderPen();
         double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-        PdfPen topBorder = ChangeEmulator();
+        PdfPen topBorder = GetTopBorderPen();
         double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-        PdfPen rightBorder = CloseProject();
+        PdfPen rightBorder = GetRightBorderPen();
         double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-        PdfPen bottomBorder = ReducePciture();
+        PdfPen bottomBorder = GetBottomBorderPen();
         double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
 
@@ -264,12 +264,12 @@ namespace Mivoza.Pdf.FlowDocument
     /// the whole cell fits strictly inside the given height. Otherwise the first part is left empty
     /// and marked as row-spanned.
     /// </summary>
-    internal override PdfFlowTableCell[] FindProject(double width, double height)
+    internal override PdfFlowTableCell[] SplitCell(double width, double height)
     {
       PdfFlowTableImageCell leftCell = null;
       PdfFlowTableImageCell rightCell = this;
 
-      if (RemoveDisk(width) < height)
+      if (GetCellHeight(width) < height)
       {
         leftCell = new PdfFlowTableImageCell(this);
         // Clearing the margin on the split edge avoids a gap at the page break.
@@ -318,23 +318,23 @@ namespace Mivoza.Pdf.FlowDocument
     /// <summary>
     /// Draws the background, borders and image in that order, so the image paints on top.
     /// </summary>
-    internal override void ChangeReference(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
+    internal override void DrawCellContent(PdfGraphics graphics, int rowIndex, double left, double top, double width, double height)
     {
-      SelectMenuItem(graphics, rowIndex, left, top, width, height);
+      DrawBackground(graphics, rowIndex, left, top, width, height);
 
-      PdfPen leftBorder = Publish();
+      PdfPen leftBorder = GetLeftBorderPen();
       double leftBorderHalfWidth = leftBorder != null ? leftBorder.Width / 2.0 : 0.0;
 
-      PdfPen topBorder = ChangeEmulator();
+      PdfPen topBorder = GetTopBorderPen();
       double topBorderHalfWidth = topBorder != null ? topBorder.Width / 2.0 : 0.0;
 
-      PdfPen rightBorder = CloseProject();
+      PdfPen rightBorder = GetRightBorderPen();
       double rightBorderHalfWidth = rightBorder != null ? rightBorder.Width / 2.0 : 0.0;
 
-      PdfPen bottomBorder = ReducePciture();
+      PdfPen bottomBorder = GetBottomBorderPen();
       double bottomBorderHalfWidth = bottomBorder != null ? bottomBorder.Width / 2.0 : 0.0;
 
-      ShowContext(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
+      DrawBorders(graphics, topBorder, rightBorder, bottomBorder, leftBorder, left, top, width, height);
 
       //draw image
 
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         //alignment first
 
-        switch (JoinCommand(rowIndex))
+        switch (GetHorizontalAlign(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        switch (RemoveReference(rowIndex))
+        switch (GetVerticalAlign(rowIndex))
         {
           case PdfGraphicAlign.Center:
             {

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
           if (_cells[i] != null)
           {
-            hasDynamicContent = hasDynamicContent || _cells[i].DisconnectContext;
+            hasDynamicContent = hasDynamicContent || _cells[i].HasDynamicContent;
           }
         }
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.FlowDocument
         // Null cells are kept as nulls so that column positions stay the same.
         if (_cells[i] != null)
         {
-          row.Cells.Add(_cells[i].EnableIcon());
+          row.Cells.Add(_cells[i].ShallowClone());
         }
         else
         {

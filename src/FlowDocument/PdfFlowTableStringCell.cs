@@ -162,21 +162,21 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Returns a shallow clone of this <c>PdfFlowTableStringCell</c> object.
 		/// </summary>
 		/// <returns></returns>
-		internal override PdfFlowTableCell EnableIcon()
+		internal override PdfFlowTableCell ShallowClone()
 		{
 			return new PdfFlowTableStringCell(this);
 		}
 
-		internal override PdfFlowTableCell ExtractContext()
+		internal override PdfFlowTableCell CreateEmptyCopy()
 		{
 			// Keeps font, colour, margins, borders and spans, but with no text, so the cell still
 			// takes up its place and draws its frame.
-			PdfFlowTableStringCell result = this.EnableIcon() as PdfFlowTableStringCell;
+			PdfFlowTableStringCell result = this.ShallowClone() as PdfFlowTableStringCell;
 			result._content = "";
 			return result;
 		}
 
-		internal override double RemoveDisk(double width)
+		internal override double GetCellHeight(double width)
 		{
 			// The height is cached per width; any change to content, font or margins after a call
 			// returns a stale value until the width changes.
@@ -185,15 +185,15 @@ namespace Mivoza.Pdf.FlowDocument
 				widthForCellHeight = width;
 				cellHeight = 0;
 
-				PdfPen topBorderStroke = ChangeEmulator();
+				PdfPen topBorderStroke = GetTopBorderPen();
 				// Only half of each border pen lies inside the cell, so half its width is taken
 				// from the content area. A 2-point top border uses 1 point.
 				double topBorderMiddle = topBorderStroke != null ? topBorderStroke.Width / 2 : 0;
-				PdfPen rightBorderStroke = CloseProject();
+				PdfPen rightBorderStroke = GetRightBorderPen();
 				double rightBorderMiddle = rightBorderStroke != null ? rightBorderStroke.Width / 2 : 0;
-				PdfPen bottomBorderStroke = ReducePciture();
+				PdfPen bottomBorderStroke = GetBottomBorderPen();
 				double bottomBorderMiddle = bottomBorderStroke != null ? bottomBorderStroke.Width / 2 : 0;
-				PdfPen leftBorderStroke = Publish();
+				PdfPen leftBorderStroke = GetLeftBorderPen();
 				double leftBorderMiddle = leftBorderStroke != null ? leftBorderStroke.Width / 2 : 0;
 
 				if (!String.IsNullOrEmpty(_content) && _font != null)
@@ -216,24 +216,24 @@ namespace Mivoza.Pdf.FlowDocument
 				}
 				else
 				{
-					cellHeight = base.RemoveDisk(width);
+					cellHeight = base.GetCellHeight(width);
 				}
 			}
 			return cellHeight;
 		}
 
-		internal override PdfFlowTableCell[] FindProject(double width, double height)
+		internal override PdfFlowTableCell[] SplitCell(double width, double height)
 		{
 			PdfFlowTableStringCell part1 = null;
 			PdfFlowTableStringCell part2 = this;
 
 			if (_multiline)
 			{
-				PdfPen topBorderStroke = ChangeEmulator();
+				PdfPen topBorderStroke = GetTopBorderPen();
 				double topBorderMiddle = topBorderStroke != null ? topBorderStroke.Width / 2 : 0;
-				PdfPen leftBorderStroke = Publish();
+				PdfPen leftBorderStroke = GetLeftBorderPen();
 				double leftBorderMiddle = leftBorderStroke != null ? leftBorderStroke.Width / 2 : 0;
-				PdfPen rightBorderStroke = CloseProject();
+				PdfPen rightBorderStroke = GetRightBorderPen();
 				double rightBorderMiddle = rightBorderStroke != null ? rightBorderStroke.Width / 2 : 0;
 
 				// Only the top margin is taken from the height, because the first part drops its
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.FlowDocument
 				// A single-line cell cannot be divided. It stays whole on this side only if it
 				// fits strictly inside height and has a non-zero height; otherwise all of it moves
 				// on.
-				if (RemoveDisk(width) < height && cellHeight > 0)
+				if (GetCellHeight(width) < height && cellHeight > 0)
 				{
 					part1 = new PdfFlowTableStringCell(this);
 					part1.InnerMargins.Bottom = 0;
@@ -324,20 +324,20 @@ namespace Mivoza.Pdf.FlowDocument
 			return new PdfFlowTableCell[] { part1, part2 };
 		}
 
-		internal override void ChangeReference(PdfGraphics graphics, int cellIndex, double x, double y, double width, double height)
+		internal override void DrawCellContent(PdfGraphics graphics, int cellIndex, double x, double y, double width, double height)
 		{
-			SelectMenuItem(graphics, cellIndex, x, y, width, height);
+			DrawBackground(graphics, cellIndex, x, y, width, height);
 
-			PdfPen topBorderStroke = ChangeEmulator();
+			PdfPen topBorderStroke = GetTopBorderPen();
 			double topBorderMiddle = topBorderStroke != null ? topBorderStroke.Width / 2 : 0;
-			PdfPen rightBorderStroke = CloseProject();
+			PdfPen rightBorderStroke = GetRightBorderPen();
 			double rightBorderMiddle = rightBorderStroke != null ? rightBorderStroke.Width / 2 : 0;
-			PdfPen bottomBorderStroke = ReducePciture();
+			PdfPen bottomBorderStroke = GetBottomBorderPen();
 			double bottomBorderMiddle = bottomBorderStroke != null ? bottomBorderStroke.Width / 2 : 0;
-			PdfPen leftBorderStroke = Publish();
+			PdfPen leftBorderStroke = GetLeftBorderPen();
 			double leftBorderMiddle = leftBorderStroke != null ? leftBorderStroke.Width / 2 : 0;
 
-			ShowContext(graphics, topBorderStroke, rightBorderStroke, bottomBorderStroke, leftBorderStroke, x, y, width, height);
+			DrawBorders(graphics, topBorderStroke, rightBorderStroke, bottomBorderStroke, leftBorderStroke, x, y, width, height);
 
 			// Only single-line cells in NoOverflow mode are clipped to the area inside the
 			// borders; multiline text is held in by its layout box. The save here must match the
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.FlowDocument
 				layout.X = x + InnerMargins.Left + leftBorderMiddle;
 				layout.Y = y + InnerMargins.Top + topBorderMiddle;
 
-				PdfGraphicAlign allign = JoinCommand(cellIndex);
+				PdfGraphicAlign allign = GetHorizontalAlign(cellIndex);
 				switch (allign)
 				{
 					case PdfGraphicAlign.Near:
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.FlowDocument
 						break;
 				}
 
-				allign = RemoveReference(cellIndex);
+				allign = GetVerticalAlign(cellIndex);
 				switch (allign)
 				{
 					case PdfGraphicAlign.Near:
