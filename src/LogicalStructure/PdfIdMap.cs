@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Properties
 
-        internal PdfCosObject ReduceStream
+        internal PdfCosObject IdTreeObject
         {
             get { return _cosDictionary.BatchBuildStream; }
         }

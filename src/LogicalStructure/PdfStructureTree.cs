@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 this.mapInstance = value;
-                this.treeDictionary[PdfNames.IDTree] = this.mapInstance != null ? this.mapInstance.ReduceStream : null;
+                this.treeDictionary[PdfNames.IDTree] = this.mapInstance != null ? this.mapInstance.IdTreeObject : null;
             }
         }
 
