@@ -66,7 +66,7 @@ namespace Mivoza.Pdf
             }
         }
 				
-        internal PdfCosDictionary ReduceStream
+        internal PdfCosDictionary JavaScriptDictionary
         {
             get
             {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf
         }
 
         private PdfCosString name;
-        internal PdfCosString ProcessQueue
+        internal PdfCosString NameString
         {
             get
             {

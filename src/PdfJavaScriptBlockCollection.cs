@@ -43,7 +43,7 @@ namespace Mivoza.Pdf
             for (int i = 0; i < this.namesArray.Length; i += 2)
             {
                 PdfJavaScriptBlock jsBlock = new PdfJavaScriptBlock(this.namesArray[i + 1] as PdfCosDictionary);
-                jsBlock.ProcessQueue = this.namesArray[i] as PdfCosString;
+                jsBlock.NameString = this.namesArray[i] as PdfCosString;
                 base.InsertItem(i / 2, jsBlock);
             }
         }
@@ -145,12 +145,12 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    namesArray.Insert(index * 2, newItem.ProcessQueue);
+                    namesArray.Insert(index * 2, newItem.NameString);
                 }
 
                 // The key goes in first at 2*index and the script right after it, keeping the pair
                 // layout.
-                namesArray.Insert(index * 2 + 1, newItem.ReduceStream);
+                namesArray.Insert(index * 2 + 1, newItem.JavaScriptDictionary);
             }
         }
 
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf
         /// <param name="newItem"></param>
         protected override void SetItem(int index, PdfJavaScriptBlock newItem)
         {
-            PdfCosString key = newItem.ProcessQueue;
+            PdfCosString key = newItem.NameString;
             if (string.IsNullOrEmpty(newItem.Name))
             {
                 // An unnamed block keeps the key it already has in the list, or gets a new one.
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf
             base.SetItem(index, newItem);
 
             namesArray[index * 2] = key;
-            namesArray[index * 2 + 1] = newItem.ReduceStream;
+            namesArray[index * 2 + 1] = newItem.JavaScriptDictionary;
         }
 
         /// <summary>

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The "/JS" entry is written only when it is a dictionary; otherwise
                     // "/OnInstantiate" is set to null.
-                    PdfCosDictionary pdfAction = javaScript.ReduceStream[PdfNames.JS] as PdfCosDictionary; 
+                    PdfCosDictionary pdfAction = javaScript.JavaScriptDictionary[PdfNames.JS] as PdfCosDictionary; 
 
                     pdfCosDictionary[PdfNames.OnInstantiate] = pdfAction;
                 }
