@@ -1041,7 +1041,7 @@ namespace Mivoza.Pdf
 
                 if (m_markInformation != null)
                 {
-                    m_catalogDictionary[PdfNames.MarkInfo] = m_markInformation.BatchBuildStream;
+                    m_catalogDictionary[PdfNames.MarkInfo] = m_markInformation.MarkInfoDictionary;
                 }
                 else
                 {

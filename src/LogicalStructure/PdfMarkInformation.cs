@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			this.markInfoDictionary = dictionary;
 		}
 
-		internal PdfCosDictionary BatchBuildStream
+		internal PdfCosDictionary MarkInfoDictionary
 		{
 			get
 			{
