@@ -86,7 +86,7 @@ namespace Mivoza.Pdf
         #endregion
 
 				
-        internal PdfCosDictionary SaveIcon
+        internal PdfCosDictionary OutlineDictionary
         {
             get
             {
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf
                     {
                         // /Parent always points at the parent's current dictionary and is removed
                         // when the item is detached.
-                        dictionary[PdfNames.Parent] = parent.SaveIcon;
+                        dictionary[PdfNames.Parent] = parent.OutlineDictionary;
                     }
                     else
                     {
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf
             {
                 // A /Count of zero or more means expanded; a missing /Count reads as 0 and so
                 // counts as expanded.
-                return ReduceTemplate >= 0;
+                return DescendantCount >= 0;
             }
 
             set
@@ -333,12 +333,12 @@ namespace Mivoza.Pdf
                 {
                     // Collapsing flips the sign of /Count, for example 3 becomes -3. A count of 0
                     // stays 0, so an item without visible children always reads as expanded.
-                    ReduceTemplate = -ReduceTemplate;
+                    DescendantCount = -DescendantCount;
                 }
             }
         }
 
-        internal int ReduceTemplate
+        internal int DescendantCount
         {
             get
             {
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf
 
             set
             {
-                if (value != ReduceTemplate)
+                if (value != DescendantCount)
                 {
                     dictionary[PdfNames.Count] = new PdfCosNumber(value);
                 }

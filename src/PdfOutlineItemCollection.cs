@@ -65,14 +65,14 @@ namespace Mivoza.Pdf
 				outlinesRoot = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 				if(outlinesRoot != null)
 				{
-					newItem.SaveIcon[PdfNames.Parent] = outlinesRoot;
+					newItem.OutlineDictionary[PdfNames.Parent] = outlinesRoot;
 				}
 			}
 			LinkItem(index, newItem);
 			PdfCosDictionary container = null;
 			if(parentItem != null)
 			{
-				container = parentItem.SaveIcon;
+				container = parentItem.OutlineDictionary;
 			}
 			else
 			{
@@ -104,8 +104,8 @@ namespace Mivoza.Pdf
 			// The replaced item is detached from its neighbours before LinkItem rewires the slot
 			// to the new item.
 			PdfOutlineItem oldItem = Items[index];
-			oldItem.SaveIcon[PdfNames.Prev] = null;
-			oldItem.SaveIcon[PdfNames.Next] = null;
+			oldItem.OutlineDictionary[PdfNames.Prev] = null;
+			oldItem.OutlineDictionary[PdfNames.Next] = null;
 			oldItem.Parent = null;
 			base.SetItem (index, newItem);
 			newItem.Parent = parentItem;
@@ -117,12 +117,12 @@ namespace Mivoza.Pdf
 			base.RemoveItem(index);
 			// Neighbour links are read from the removed item's dictionary after base removal, so
 			// they still point at the old siblings.
-			PdfCosDictionary previous = item.SaveIcon[PdfNames.Prev] as PdfCosDictionary;
+			PdfCosDictionary previous = item.OutlineDictionary[PdfNames.Prev] as PdfCosDictionary;
 			if(previous != null)
 			{
 				previous[PdfNames.Next] = null;
 			}
-			PdfCosDictionary next = item.SaveIcon[PdfNames.Next] as PdfCosDictionary;
+			PdfCosDictionary next = item.OutlineDictionary[PdfNames.Next] as PdfCosDictionary;
 			if(next != null)
 			{
 				next[PdfNames.Prev] = null;
@@ -131,15 +131,15 @@ namespace Mivoza.Pdf
 			// already cleared above.
 			if(previous != null && next != null)
 			{
-				previous[PdfNames.Next] = item.SaveIcon[PdfNames.Next];
-				next[PdfNames.Prev] = item.SaveIcon[PdfNames.Prev];
+				previous[PdfNames.Next] = item.OutlineDictionary[PdfNames.Next];
+				next[PdfNames.Prev] = item.OutlineDictionary[PdfNames.Prev];
 			}
-			item.SaveIcon[PdfNames.Prev] = null;
-			item.SaveIcon[PdfNames.Next] = null;
+			item.OutlineDictionary[PdfNames.Prev] = null;
+			item.OutlineDictionary[PdfNames.Next] = null;
 			PdfCosDictionary container = null;
 			if(parentItem != null)
 			{
-				container = parentItem.SaveIcon;
+				container = parentItem.OutlineDictionary;
 			}
 			else
 			{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf
 				container[PdfNames.First] = null;
 				if(Count > 0)
 				{
-					container[PdfNames.First] = Items[0].SaveIcon;
+					container[PdfNames.First] = Items[0].OutlineDictionary;
 				}
 			}
 			// After removal Count has dropped, so index == Count means the removed item was the
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf
 				container[PdfNames.Last] = null;
 				if(Count > 0)
 				{
-					container[PdfNames.Last] = Items[Count - 1].SaveIcon;
+					container[PdfNames.Last] = Items[Count - 1].OutlineDictionary;
 				}
 			}
 			// Mirror of the insert rule: the count moves one step toward zero whichever sign it
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf
 			PdfCosDictionary container = null;
 			if(parentItem != null)
 			{
-				container = parentItem.SaveIcon;
+				container = parentItem.OutlineDictionary;
 			}
 			else
 			{
@@ -207,66 +207,66 @@ namespace Mivoza.Pdf
 		{
 			if(index == 0)
 			{
-				item.SaveIcon[PdfNames.Prev] = null;
+				item.OutlineDictionary[PdfNames.Prev] = null;
 				if(Count > 1)
 				{
-					item.SaveIcon[PdfNames.Next] = Items[1].SaveIcon;
-					Items[1].SaveIcon[PdfNames.Prev] = item.SaveIcon;
-					Items[1].SaveIcon.IsModified = false;
+					item.OutlineDictionary[PdfNames.Next] = Items[1].OutlineDictionary;
+					Items[1].OutlineDictionary[PdfNames.Prev] = item.OutlineDictionary;
+					Items[1].OutlineDictionary.IsModified = false;
 				}
 				else
 				{
 
-					item.SaveIcon[PdfNames.Next] = null;
+					item.OutlineDictionary[PdfNames.Next] = null;
 				}
 				PdfCosDictionary firstContainer = null;
 				if(parentItem != null)
 				{
-					firstContainer = parentItem.SaveIcon;
+					firstContainer = parentItem.OutlineDictionary;
 				}
 				else
 				{
 					firstContainer = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 				}
-				firstContainer[PdfNames.First] = item.SaveIcon;
+				firstContainer[PdfNames.First] = item.OutlineDictionary;
 			}
 			// A single item is both first and last, so it passes through both branches.
 			if(index == Count - 1)
 			{
-				item.SaveIcon[PdfNames.Next] = null;
+				item.OutlineDictionary[PdfNames.Next] = null;
 				if(Count > 1)
 				{
-					item.SaveIcon[PdfNames.Prev] = Items[index - 1].SaveIcon;
-					Items[index - 1].SaveIcon[PdfNames.Next] = item.SaveIcon;
-					Items[index - 1].SaveIcon.IsModified = false;
+					item.OutlineDictionary[PdfNames.Prev] = Items[index - 1].OutlineDictionary;
+					Items[index - 1].OutlineDictionary[PdfNames.Next] = item.OutlineDictionary;
+					Items[index - 1].OutlineDictionary.IsModified = false;
 				}
 				else
 				{
 
-					item.SaveIcon[PdfNames.Prev] = null;
+					item.OutlineDictionary[PdfNames.Prev] = null;
 				}
 				PdfCosDictionary lastContainer = null;
 				if(parentItem != null)
 				{
-					lastContainer = parentItem.SaveIcon;
+					lastContainer = parentItem.OutlineDictionary;
 				}
 				else
 				{
 					lastContainer = document.pdfFile.PdfCatalog[PdfNames.Outlines] as PdfCosDictionary;
 				}
-				lastContainer[PdfNames.Last] = item.SaveIcon;
+				lastContainer[PdfNames.Last] = item.OutlineDictionary;
 			}
 			// Middle positions link to both neighbours; the ends were handled above.
 			if(index > 0)
 			{
 				if(index < Count - 1)
 				{
-					item.SaveIcon[PdfNames.Prev] = Items[index - 1].SaveIcon;
-					Items[index - 1].SaveIcon[PdfNames.Next] = item.SaveIcon;
-					Items[index - 1].SaveIcon.IsModified = false;
-					item.SaveIcon[PdfNames.Next] = Items[index + 1].SaveIcon;
-					Items[index + 1].SaveIcon[PdfNames.Prev] = item.SaveIcon;
-					Items[index + 1].SaveIcon.IsModified = false;
+					item.OutlineDictionary[PdfNames.Prev] = Items[index - 1].OutlineDictionary;
+					Items[index - 1].OutlineDictionary[PdfNames.Next] = item.OutlineDictionary;
+					Items[index - 1].OutlineDictionary.IsModified = false;
+					item.OutlineDictionary[PdfNames.Next] = Items[index + 1].OutlineDictionary;
+					Items[index + 1].OutlineDictionary[PdfNames.Prev] = item.OutlineDictionary;
+					Items[index + 1].OutlineDictionary.IsModified = false;
 				}
 			}
 		}
