@@ -34,7 +34,7 @@ namespace Mivoza.Pdf
 				profile = new PdfIccColorSpace(colorSpaceArray);
 			}
 		}
-		internal PdfCosDictionary ReduceStream
+		internal PdfCosDictionary OutputIntentDictionary
 		{
 			get{return dictionary;}
 			set

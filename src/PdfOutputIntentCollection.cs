@@ -46,13 +46,13 @@ namespace Mivoza.Pdf
 			if(this.IndexOf(newItem) == -1)
 			{
 				base.InsertItem (index, newItem);
-				array.Insert(index, newItem.ReduceStream);
+				array.Insert(index, newItem.OutputIntentDictionary);
 			}
 		}
 		protected override void SetItem(int index, PdfOutputIntent newItem)
 		{
 			base.SetItem (index, newItem);
-			array[index] = newItem.ReduceStream;
+			array[index] = newItem.OutputIntentDictionary;
 		}
 		protected override void RemoveItem(int index)
 		{
