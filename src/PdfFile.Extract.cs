@@ -36,7 +36,7 @@ namespace Mivoza.Pdf
                 if (withResources)
                 {
                     // The annotations are resolved with the page, so they load without the file.
-                    pages[i].ResolveComponent();
+                    pages[i].LoadAnnotations();
                 }
             }
 

@@ -1307,7 +1307,7 @@ namespace Mivoza.Pdf
             {
                 for (int i = 0; i < m_pages.Count; i++)
                 {
-                    m_pages[i].AddAssembly();
+                    m_pages[i].WriteFontSubsets();
                 }
             }
         }
@@ -1740,7 +1740,7 @@ namespace Mivoza.Pdf
             int k = 0;
             while (k < this.m_pages.Count)
             {
-                m_pages[k].ResolveComponent();
+                m_pages[k].LoadAnnotations();
 
                 PdfAnnotationCollection annots = m_pages[k].Annotations;
                 for (int j = 0; j < annots.Count; j++)

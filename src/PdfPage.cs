@@ -44,10 +44,10 @@ namespace Mivoza.Pdf
 
 			// Boxes and rotation must be read before RemoveReference below, because it passes
 			// CropBox or MediaBox to ClipToPage.
-			OrderToolbox(this.contentStreamContainer);
+			ReadBoxesAndRotation(this.contentStreamContainer);
 
 			if (isNewPageObject)
-				this.RemoveReference();
+				this.WrapExistingContent();
 
 			if (hasAnnotations)
 				m_annotations = new PdfAnnotationCollection(this);
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		private void OrderToolbox(PdfCosDictionaryContainer dictionary)
+		private void ReadBoxesAndRotation(PdfCosDictionaryContainer dictionary)
 		{
 			// A missing MediaBox falls back to US Letter, 612 x 792 points. A MediaBox array of
 			// any length other than 4 is rejected, but malformed Art, Trim or Bleed boxes are just
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf
 		/// original object number only, so direct (non-reference) entries in ON, OFF or Locked
 		/// never match.
 		/// </summary>
-		internal void JoinCommand(PdfCosDictionary options)
+		internal void LoadOptionalContentGroups(PdfCosDictionary options)
 		{
 			PdfCosArray onOCGs = null;
 			PdfCosArray offOCGs = null;
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf
 		/// any graphics state the original content leaves behind from leaking into the
 		/// over-graphics streams.
 		/// </summary>
-		internal void RemoveReference()
+		internal void WrapExistingContent()
 		{
 			PdfCosArray contentsArray = null;
 
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf
 		/// Loads /Annots, which may be an inline array or an indirect reference, into the
 		/// annotation collection. Each annotation's /P is set to this page.
 		/// </summary>
-		internal void ResolveComponent()
+		internal void LoadAnnotations()
 		{
 			PdfCosArray annotsArray = this.contentStreamContainer[PdfNames.Annots] as PdfCosArray;
 
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf
 		/// replaced in place by the first widget of its field, so the index stays in step with the
 		/// collection.
 		/// </summary>
-		internal void BuildStore(PdfCosDictionary acroForm)
+		internal void BindWidgetsToFields(PdfCosDictionary acroForm)
 		{
 			m_fields.LoadInProgress = true;
 			for (int i = 0; i < m_annotations.Count; i++)
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf
 		/// Clones the page dictionary and rewrites its inner dictionaries through the replacement
 		/// map, then asks each annotation to clone its references.
 		/// </summary>
-		internal void AddAssembly()
+		internal void WriteFontSubsets()
 		{
 			Dictionary<PdfCosDictionary, PdfCosDictionary> replacedDictDict = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
 
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf
 		/// Removes image XObjects from the resources, recursing into the resources of nested
 		/// XObjects, so a saved page no longer holds their data.
 		/// </summary>
-		private void HideTemplate(PdfCosDictionary resources)
+		private void RemoveImageXObjects(PdfCosDictionary resources)
 		{
 			PdfCosDictionary xobject = resources[PdfNames.XObject] as PdfCosDictionary;
 
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf
 
 						if (subResources != null)
 						{
-							HideTemplate(subResources);
+							RemoveImageXObjects(subResources);
 						}
 					}
 				}
@@ -1277,7 +1277,7 @@ namespace Mivoza.Pdf
 			this.contentStreamContainer[PdfNames.Resources] = resources;
 			this.contentStreamContainer[PdfNames.Type] = PdfNames.Page;
 			if (resources != null)
-				HideTemplate(resources);
+				RemoveImageXObjects(resources);
 		}
 
 		/// <summary>
