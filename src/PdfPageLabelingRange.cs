@@ -24,7 +24,7 @@ namespace Mivoza.Pdf
 		{
 			this.dictionary = dictionary;
 		}
-		internal PdfCosDictionary ReduceStream
+		internal PdfCosDictionary PageLabelDictionary
 		{
 			get{return dictionary;}
 			set

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf
 				for(int k = 0; k < Count; k = k + 1)
 				{
 					flat.Insert(2 * k, new PdfCosNumber((double)this[k].DocumentPageNumber));
-					flat.Insert(2 * k + 1, this[k].ReduceStream);
+					flat.Insert(2 * k + 1, this[k].PageLabelDictionary);
 				}
 				pageLabels = new PdfCosDictionaryContainer();
 				pageLabels[PdfNames.Nums] = flat;
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf
 			PdfCosArray nums = GetNumsArray(true);
 			base.InsertItem (index, newItem);
 			nums.Insert(2 * index, new PdfCosNumber((double)newItem.DocumentPageNumber));
-			nums.Insert(2 * index + 1, newItem.ReduceStream);
+			nums.Insert(2 * index + 1, newItem.PageLabelDictionary);
 		}
 		protected override void SetItem(int index, PdfPageLabelingRange newItem)
 		{
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf
 			base.SetItem (index, newItem);
 			PdfCosArray nums = GetNumsArray(true);
 			nums[2 * index] = new PdfCosNumber((double)newItem.DocumentPageNumber);
-			nums[2 * index + 1] = newItem.ReduceStream;
+			nums[2 * index + 1] = newItem.PageLabelDictionary;
 		}
 		protected override void RemoveItem(int index)
 		{
