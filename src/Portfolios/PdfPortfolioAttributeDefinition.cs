@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Portfolios {
 
         #region Properties
 
-        internal COSDictionary ReduceStream {
+        internal COSDictionary FieldDictionary {
             get {
                 return entry;
             }
