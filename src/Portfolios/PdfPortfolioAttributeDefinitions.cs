@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Portfolios
 		/// Keyed by the full PDF name form ("/" plus the encoded key), the same key used in the
 		/// schema dictionary.
 		/// </summary>
-		private Dictionary<string, PdfPortfolioAttributeDefinition> _dataMap;
+		private Dictionary<string, PdfPortfolioAttributeDefinition> _definitionsByKey;
 #endregion Private Fields
 
 #region Constructors
@@ -31,13 +31,13 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			this._schemaDictionary = new PdfCosDictionary();
 			this._schemaDictionary[Core.PdfNames.Type] = Core.PdfNames.CollectionSchema;
-			this._dataMap = new Dictionary<string, PdfPortfolioAttributeDefinition>();			
+			this._definitionsByKey = new Dictionary<string, PdfPortfolioAttributeDefinition>();			
 		}
 
 		internal PdfPortfolioAttributeDefinitions(PdfCosDictionary schemaDictionary)
 		{
 			this._schemaDictionary = schemaDictionary;
-			this._dataMap = new Dictionary<string, PdfPortfolioAttributeDefinition>();
+			this._definitionsByKey = new Dictionary<string, PdfPortfolioAttributeDefinition>();
 			// Only entries whose value is a dictionary become definitions; the /Type name and any
 			// other non-dictionary values are skipped.
 			foreach (string key in schemaDictionary.Keys)
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Portfolios
 				if (dic != null)
 				{
 					PdfPortfolioAttributeDefinition scheme = new PdfPortfolioAttributeDefinition(dic);
-					this._dataMap[key] = scheme;
+					this._definitionsByKey[key] = scheme;
 				}
 			}
 		}
@@ -80,9 +80,9 @@ namespace Mivoza.Pdf.Portfolios
 				// Lookup uses the same "/" plus DeployIcon form as the setter, so a get with the
 				// plain key finds what a set stored.
 				key = "/" + AssemblySerializer.DeployIcon(key);
-				if (this._dataMap.ContainsKey(key))
+				if (this._definitionsByKey.ContainsKey(key))
 				{
-					return this._dataMap[key];
+					return this._definitionsByKey[key];
 				}
 				return null;
 			}
@@ -105,14 +105,14 @@ namespace Mivoza.Pdf.Portfolios
 					// The schema dictionary holds the definition's COS object, not a copy of the
 					// map entry, so both must be updated together.
 					this._schemaDictionary[key] = value.FieldDictionary;
-					this._dataMap[key] = value;
+					this._definitionsByKey[key] = value;
 				}
 				//remove item
 				else
 				{
-					if (this._dataMap.ContainsKey(key))
+					if (this._definitionsByKey.ContainsKey(key))
 					{
-						bool result = this._dataMap.Remove(key);
+						bool result = this._definitionsByKey.Remove(key);
 					}
 					// Removal from the COS dictionary runs even when the map had no entry, so a
 					// key present only in the PDF is also dropped.
@@ -130,8 +130,8 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				// Keys come from the map, so schema entries that were not dictionaries on load
 				// never appear here.
-				string[] keys = new string[this._dataMap.Count];
-				this._dataMap.Keys.CopyTo(keys, 0);
+				string[] keys = new string[this._definitionsByKey.Count];
+				this._definitionsByKey.Keys.CopyTo(keys, 0);
 				for (int i = 0; i < keys.Length; i++)
 				{
 					//remove / from the key.
