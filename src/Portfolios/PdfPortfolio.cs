@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Portfolios {
 
                     // The array holds pairs: an even index is the file name key and the next index
                     // is its file specification, so item i sits at 2i.
-                    for (int ind = 0; ind < items.BatchBuildStream.Length; ind += 2) {
+                    for (int ind = 0; ind < items.ItemsArray.Length; ind += 2) {
                         string folderPath = "";
                         if (items[ind / 2].Folder != null) {
                             // A file in a folder gets its folder number in angle brackets as a
@@ -284,12 +284,12 @@ namespace Mivoza.Pdf.Portfolios {
                         }
                         PdfCosString fileName = new PdfCosString(folderPath + items[ind / 2].FileName);
                         items[ind / 2].FileSpecification = fileName;
-                        items.BatchBuildStream[ind] = fileName;
+                        items.ItemsArray[ind] = fileName;
                         if (collection != null) {
                             if (collection.InitialItem != null) {
                                 // The startup file is matched by its specification object, because
                                 // its name key has just been rebuilt.
-                                if (items.BatchBuildStream[ind + 1] == collection.InitialItem.EmbeddedFile.Dictionary) {
+                                if (items.ItemsArray[ind + 1] == collection.InitialItem.EmbeddedFile.Dictionary) {
                                     collection.CollectionDictionary[PdfNames.D] = fileName;
                                 }
                             }
@@ -297,8 +297,8 @@ namespace Mivoza.Pdf.Portfolios {
                     }
                     // Entries are reordered before the array is stored as the EmbeddedFiles name
                     // tree.
-                    items.DeployIcon();
-                    embeddedFilesCos[PdfNames.Names] = items.BatchBuildStream;
+                    items.NormalizeAndSortKeys();
+                    embeddedFilesCos[PdfNames.Names] = items.ItemsArray;
                 }
             }
         }
@@ -377,8 +377,8 @@ namespace Mivoza.Pdf.Portfolios {
                 // and the last match wins.
                 string docName = collection.CollectionDictionary.GetKeyValueAsString("/D", "");
                 if (docName != "") {
-                    for (int ind = 0; ind < items.BatchBuildStream.Length; ind += 2) {
-                        COSString file = items.BatchBuildStream[ind] as COSString;
+                    for (int ind = 0; ind < items.ItemsArray.Length; ind += 2) {
+                        COSString file = items.ItemsArray[ind] as COSString;
                         if (file != null) {
                             if (file.Value == docName) {
                                 collection.InitialItem = this.items[ind / 2];
@@ -387,8 +387,8 @@ namespace Mivoza.Pdf.Portfolios {
                     }
                 }
                 if (collection.RootFolder != null) {
-                    for (int ind = 0; ind < items.BatchBuildStream.Length; ind += 2) {
-                        COSString file = items.BatchBuildStream[ind] as COSString;
+                    for (int ind = 0; ind < items.ItemsArray.Length; ind += 2) {
+                        COSString file = items.ItemsArray[ind] as COSString;
                         if (file != null) {
                             string folderName = file.Value;
                             int startC = folderName.IndexOf("<");

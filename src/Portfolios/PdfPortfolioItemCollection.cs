@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Portfolios
         /// Rewrites every key and then sorts the items by ordinal comparison of the new keys; each
         /// swap goes through SetItem, so the backing array is reordered too.
         /// </summary>
-        internal void DeployIcon()
+        internal void NormalizeAndSortKeys()
         {
             PcitureSettings sysObj = Mivoza.Pdf.NetStandard.PcitureSettings.ReduceAction;
 
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Portfolios
 
         #region Properties
 
-        internal PdfCosArray BatchBuildStream
+        internal PdfCosArray ItemsArray
         {
             get { return _cosArray; }
         }
