@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.sortInformation = value;
                     if (this.sortInformation != null)
                     {
-                        this.collectionDictionary[PdfNames.Sort] = this.sortInformation.BatchBuildStream;
+                        this.collectionDictionary[PdfNames.Sort] = this.sortInformation.SortDictionary;
                     }
                     else
                     {

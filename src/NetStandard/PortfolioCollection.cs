@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.NetStandard
 					if (this._sortInformation != null)
 					{
 						// Assigning a value stores its COS object under /Sort; null removes /Sort.
-						this._portfolioDictionary[PdfNames.Sort] = this._sortInformation.BatchBuildStream;
+						this._portfolioDictionary[PdfNames.Sort] = this._sortInformation.SortDictionary;
 					}
 					else
 					{

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Portfolios
 
         #region Properties
 
-        internal PdfCosDictionary BatchBuildStream => _cosDictionary;
+        internal PdfCosDictionary SortDictionary => _cosDictionary;
 
         /// <summary>
         /// Gets/sets ascending values for sort fields.
