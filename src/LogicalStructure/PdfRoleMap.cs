@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			this.roleMapDictionary = dictionary;
 		}
 
-		internal PdfCosDictionary BatchBuildStream
+		internal PdfCosDictionary RoleMapDictionary
 		{
 			get
 			{

@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 this.rolesInstance = value;
-                this.treeDictionary[PdfNames.RoleMap] = this.rolesInstance != null ? this.rolesInstance.BatchBuildStream : null;
+                this.treeDictionary[PdfNames.RoleMap] = this.rolesInstance != null ? this.rolesInstance.RoleMapDictionary : null;
             }
         }
 
