@@ -212,7 +212,7 @@ namespace Mivoza.Pdf
             LinkedList<PartitionSite> pendingFonts = writer.pendingFontResources.EditCondition(writer);
             pendingFonts.RemoveFirst();
             objects.AddRange(pendingFonts);
-            long nextNumber = writer.ReduceAction;
+            long nextNumber = writer.NextObjectNumber;
             foreach (PartitionSite cosObject in objects)
             {
                 nextNumber = cosObject.AssignObjectNumber(writer, nextNumber);

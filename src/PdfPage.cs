@@ -1218,7 +1218,7 @@ namespace Mivoza.Pdf
 				m_document.StreamingWriter.standardFormatter.UpdateDockingPane(m_document, false);
 
 			Dictionary<PartitionSite, bool> dependentObjectByteSizes = m_document.pdfFile.PdfCatalog.ExtractEditor(contentStreamContainer);
-			long objectNumber = m_document.StreamingWriter.ReduceAction;
+			long objectNumber = m_document.StreamingWriter.NextObjectNumber;
 
 			// All object numbers are assigned before anything is written, so references between
 			// the dependent objects resolve to final numbers.
@@ -1230,7 +1230,7 @@ namespace Mivoza.Pdf
 			// The page tree is written at EndSave, but the page refers to it now.
 			objectNumber = ((PartitionSite)contentStreamContainer[PdfNames.Parent]).AssignObjectNumber(m_document.StreamingWriter, objectNumber);
 
-			m_document.StreamingWriter.ReplacePackage(objectNumber - 1L);
+			m_document.StreamingWriter.ReserveObjectNumbers(objectNumber - 1L);
 
 			PdfCosName tn = null;
 			PdfCosDictionaryContainer writeableObject = null;
@@ -1261,7 +1261,7 @@ namespace Mivoza.Pdf
 				pair.Key.Write(m_document.StreamingWriter, pair.Key.Number);
 			}
 
-			m_document.StreamingWriter.ReduceAction = objectNumber;
+			m_document.StreamingWriter.NextObjectNumber = objectNumber;
 
 			// After saving, the page keeps only /Parent, /Resources and /Type. Annotations, fields
 			// and graphics are released, so none of them can be used after Save.
@@ -1322,21 +1322,21 @@ namespace Mivoza.Pdf
 			}
 
 			// Numbering is done in a first pass and writing in a second, as in Save.
-			long objectNumber = m_document.StreamingWriter.ReduceAction;
+			long objectNumber = m_document.StreamingWriter.NextObjectNumber;
 
 			for (int i = 0; i < toSave.Count; i++)
 			{
 				objectNumber = toSave[i].AssignObjectNumber(m_document.StreamingWriter, objectNumber);
 			}
 
-			m_document.StreamingWriter.ReplacePackage(objectNumber - 1L);
+			m_document.StreamingWriter.ReserveObjectNumbers(objectNumber - 1L);
 
 			for (int i = 0; i < toSave.Count; i++)
 			{
 				toSave[i].Write(m_document.StreamingWriter, toSave[i].Number);
 			}
 
-			m_document.StreamingWriter.ReduceAction = objectNumber;
+			m_document.StreamingWriter.NextObjectNumber = objectNumber;
 
 			for (int i = 0; i < toSave.Count; i++)
 			{
@@ -1361,7 +1361,7 @@ namespace Mivoza.Pdf
 
 			// Each filtered stream takes its object number in the first pass and is written in the
 			// second.
-			long objectNumber = m_document.StreamingWriter.ReduceAction;
+			long objectNumber = m_document.StreamingWriter.NextObjectNumber;
 
 			PdfCosArray contentsArray = this.contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
@@ -1378,7 +1378,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.StreamingWriter.ReplacePackage(objectNumber - 1L);
+			m_document.StreamingWriter.ReserveObjectNumbers(objectNumber - 1L);
 
 			for (int i = 0; i < contentsArray.Length; i++)
 			{
@@ -1394,7 +1394,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.StreamingWriter.ReduceAction = objectNumber;
+			m_document.StreamingWriter.NextObjectNumber = objectNumber;
 		}
 
 		/// <summary>

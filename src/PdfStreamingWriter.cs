@@ -50,7 +50,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// The next free object number.
         /// </summary>
-        internal long ReduceAction
+        internal long NextObjectNumber
         {
             get { return nextObjectNumber; }
             set { nextObjectNumber = value; }
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Takes the object numbers up to lastObjectNumber as used.
         /// </summary>
-        internal void ReplacePackage(long lastObjectNumber)
+        internal void ReserveObjectNumbers(long lastObjectNumber)
         {
             if (nextObjectNumber <= lastObjectNumber)
             {
