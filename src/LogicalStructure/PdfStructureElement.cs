@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
         }
 
-        internal PdfCosObject NodeMap
+        internal PdfCosObject ParentEntry
         {
             get
             {
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
             else
             {
-                children = AttachConnection(this, dictionary[PdfNames.K], document);
+                children = CreateContentItem(this, dictionary[PdfNames.K], document);
             }
         }
 
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// any other dictionary is treated as a child structure element. Null or other kinds yield
         /// null.
         /// </summary>
-        internal static IPdfStructureElementContent AttachConnection(PdfStructureElement parent, PdfCosObject content, PdfFixedDocument document)
+        internal static IPdfStructureElementContent CreateContentItem(PdfStructureElement parent, PdfCosObject content, PdfFixedDocument document)
         {
             IPdfStructureElementContent result = null;
 

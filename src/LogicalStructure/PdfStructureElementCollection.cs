@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 // Written before the array insert, which overwrites P and clears any managed
                 // parent on the new item.
-                newItem.NodeMap = cosMap;
+                newItem.ParentEntry = cosMap;
             }
 
             // Kept in the same order as the managed list, so an index refers to the same element
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
             if (cosMap != null)
             {
-                newItem.NodeMap = cosMap;
+                newItem.ParentEntry = cosMap;
             }
 
             references[index] = newItem.CosDictionary;

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.LogicalStructure
             this.contentArray = cosArray;
             for (int i = 0; i < cosArray.Length; i++)
             {
-                IPdfStructureElementContent cosItem = PdfStructureElement.AttachConnection(parentElement, cosArray[i], document);
+                IPdfStructureElementContent cosItem = PdfStructureElement.CreateContentItem(parentElement, cosArray[i], document);
                 if (cosItem != null)
                 {
                     // Calls base.InsertItem directly so loading does not insert the existing

@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     if (structureElement != null)
                     {
                         this.treeDictionary[PdfNames.K] = structureElement.CosDictionary;
-                        structureElement.NodeMap = this.treeDictionary;
+                        structureElement.ParentEntry = this.treeDictionary;
                     }
                     else
                     {
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.LogicalStructure
                             seElCol.NodeMap = this.treeDictionary;
                             for (int i = 0; i < seElCol.Count; i++)
                             {
-                                seElCol[i].NodeMap = this.treeDictionary;
+                                seElCol[i].ParentEntry = this.treeDictionary;
                             }
                         }
                     }
