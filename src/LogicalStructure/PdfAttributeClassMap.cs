@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
             // A set of attributes maps a name to the collection's backing object instead of a
             // single dictionary.
-            _cosDictionary[name] = attributes.BatchBuildStream;
+            _cosDictionary[name] = attributes.AttributesArray;
         }
 
         /// <summary>

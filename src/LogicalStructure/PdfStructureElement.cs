@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 attributes = value;
 
-                dictionary[PdfNames.A] = attributes != null ? attributes.BatchBuildStream : null;
+                dictionary[PdfNames.A] = attributes != null ? attributes.AttributesArray : null;
             }
         }
 

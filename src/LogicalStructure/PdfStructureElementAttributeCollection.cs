@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.LogicalStructure
             this.cosArray = cosArray;
         }
 
-        internal PdfCosObject BatchBuildStream
+        internal PdfCosObject AttributesArray
         {
             get
             {
