@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 references = value;
 
-                dictionary[PdfNames.Ref] = references != null ? references.InsertContext : null;
+                dictionary[PdfNames.Ref] = references != null ? references.KidsArray : null;
             }
         }
 

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
         }
 
-        internal PdfCosObject InsertContext
+        internal PdfCosObject KidsArray
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
         }
 
-        internal PdfCosObject NodeMap
+        internal PdfCosObject ParentEntry
         {
             get
             {

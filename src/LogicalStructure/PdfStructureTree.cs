@@ -144,8 +144,8 @@ namespace Mivoza.Pdf.LogicalStructure
                         PdfStructureElementCollection seElCol = value as PdfStructureElementCollection;
                         if (seElCol != null)
                         {
-                            this.treeDictionary[PdfNames.K] = seElCol.InsertContext;
-                            seElCol.NodeMap = this.treeDictionary;
+                            this.treeDictionary[PdfNames.K] = seElCol.KidsArray;
+                            seElCol.ParentEntry = this.treeDictionary;
                             for (int i = 0; i < seElCol.Count; i++)
                             {
                                 seElCol[i].ParentEntry = this.treeDictionary;
