@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Content
             }
         }
 
-        internal PdfCosStream OpenComponent
+        internal PdfCosStream ImageXObjectStream
         {
             get
             {
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Content
         /// Blacks out the whole image by zeroing its in-memory buffer; the data must be a
         /// PdfMemoryStream.
         /// </summary>
-        internal void TestFile()
+        internal void ClearAllPixels()
         {
             PdfMemoryStream ms = m_extractedImage as PdfMemoryStream;
             Array.Clear(ms.Buffer, 0, ms.Buffer.Length);
@@ -573,18 +573,18 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Clears the same column range on every row from startY to endY inclusive.
         /// </summary>
-        internal void SearchEmulator(int startX, int startY, int endX, int endY)
+        internal void ClearRectangle(int startX, int startY, int endX, int endY)
         {
             for (int i = startY; i <= endY; i++)
             {
-                EditAddin(startX, endX, i);
+                ClearRowRun(startX, endX, i);
             }
         }
 
         /// <summary>
         /// Zeroes pixels startX..endX inclusive on one row; an endX of -1 means nothing to clear.
         /// </summary>
-        internal void EditAddin(int startX, int endX, int row)
+        internal void ClearRowRun(int startX, int endX, int row)
         {
             if (endX == -1)
             {

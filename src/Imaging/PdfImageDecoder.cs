@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Imaging
       }
 
       var imageResource = new PdfVisualImage();
-      imageResource.OpenComponent = imageObject;
+      imageResource.ImageXObjectStream = imageObject;
       imageResource.ImageFormat = busyHandler;
 
       if (puncturedBesideWindow != null)
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Imaging
       if (columnCommit != null)
       {
         var activeHandler = new PdfVisualImage();
-        activeHandler.OpenComponent = imageObject;
+        activeHandler.ImageXObjectStream = imageObject;
         activeHandler.ImageStream = columnCommit;
         activeHandler.BitsPerComponent = 8;
         activeHandler.ColorSpace = new PdfGrayColorSpace();

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard
                                 image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpace);
                             }
                             image.IsImageMask = xObject.GetKeyValueAsBool(PdfNames.ImageMask, false);
-                            image.OpenComponent = xObject;
+                            image.ImageXObjectStream = xObject;
                         }
                         image.ImageID = xObjectName.Value;
                         // The corners of the unit square are mapped through the CTM to give the

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
                                 image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceItem);
                             }
                             image.IsImageMask = xObject.GetKeyValueAsBool(PdfNames.ImageMask, false);
-                            image.OpenComponent = xObject;
+                            image.ImageXObjectStream = xObject;
                         }
                         image.ImageID = xObjectName.Value;
                         // The unit square is image space; mapping it by the CTM gives the placed

@@ -460,12 +460,12 @@ namespace Mivoza.Pdf.NetStandard
 									top == 0 &&
 									botton == img.Height - 1)
 								{
-									img.TestFile();
+									img.ClearAllPixels();
 									continue;
 								}
 								else
 								{
-									img.SearchEmulator(left,top,right, botton);
+									img.ClearRectangle(left,top,right, botton);
 									continue;
 								}
 							}
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							if(edges[j] == null)
 								continue ;
-							img.EditAddin(edges[j][0], edges[j][1], j+top);	 						
+							img.ClearRowRun(edges[j][0], edges[j][1], j+top);	 						
 						}
 					}
 				}				 

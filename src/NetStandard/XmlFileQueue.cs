@@ -472,11 +472,11 @@ namespace Mivoza.Pdf.NetStandard
                             // the whole image.
                             if (minX == 0 && maxX == editingImage.Width - 1 && minY == 0 && maxY == editingImage.Height - 1)
                             {
-                                editingImage.TestFile();
+                                editingImage.ClearAllPixels();
                             }
                             else
                             {
-                                editingImage.SearchEmulator(minX, minY, maxX, maxY);
+                                editingImage.ClearRectangle(minX, minY, maxX, maxY);
                             }
                         }
                         else
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // Rows that no edge touched are left unchanged.
                                 if (bits[j] != null)
                                 {
-                                    editingImage.EditAddin(bits[j][0], bits[j][1], j + minY);
+                                    editingImage.ClearRowRun(bits[j][0], bits[j][1], j + minY);
                                 }
                             }
                         }

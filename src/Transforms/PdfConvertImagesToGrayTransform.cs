@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Transforms
             {
                 // CalGray samples already carry one component. They are copied into a stream
                 // labelled DeviceGray.
-                result = new PdfCosStream(image.OpenComponent.BackingDictionary)
+                result = new PdfCosStream(image.ImageXObjectStream.BackingDictionary)
                 {
                     [PdfNames.Filter] = PdfNames.FlateDecode,
                     [PdfNames.ColorSpace] = PdfNames.DeviceGray,
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Transforms
 
             // The buffer is rewound so the new stream is read from its first byte.
             grayStream.Position = 0;
-            return new PdfCosStream(image.OpenComponent.BackingDictionary)
+            return new PdfCosStream(image.ImageXObjectStream.BackingDictionary)
             {
                 [PdfNames.Filter] = PdfNames.FlateDecode,
                 [PdfNames.ColorSpace] = PdfNames.DeviceGray,
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Transforms
             grayIndexColorSpace.ColorTable = grayColorTable;
             // The index samples are copied as they are. Only the palette changes, so each pixel
             // keeps pointing at the same entry, now gray.
-            return new PdfCosStream(image.OpenComponent.BackingDictionary)
+            return new PdfCosStream(image.ImageXObjectStream.BackingDictionary)
             {
                 [PdfNames.Filter] = PdfNames.FlateDecode,
                 [PdfNames.ColorSpace] = grayIndexColorSpace.EditAddin,
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Transforms
 
             grayStream.Position = 0;
 
-            return new PdfCosStream(image.OpenComponent.BackingDictionary)
+            return new PdfCosStream(image.ImageXObjectStream.BackingDictionary)
             {
                 [PdfNames.Filter] = PdfNames.FlateDecode,
                 [PdfNames.ColorSpace] = PdfNames.DeviceGray,
