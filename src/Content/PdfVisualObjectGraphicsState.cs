@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Content
     private double fillAlphaValue;
     private double strokeAlphaValue;
     private PdfPathVisualObject clippingPath;
-    private string windowDisposed;
+    private string extGStateResourceName;
 
     internal PdfVisualObjectGraphicsState()
     {
@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.Content
       internal set => clippingPath = value;
     }
 
-    internal string DeployIcon {
-      get => windowDisposed;
-      set => windowDisposed = value;
+    internal string ExtGStateResourceName {
+      get => extGStateResourceName;
+      set => extGStateResourceName = value;
     }
         
     }

@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.NetStandard
                         visualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
                         visualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                         visualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                        visualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
+                        visualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
                         visualObject.MarkContentID = fontSet;
 
                         dataDisposed.Add(visualObject);
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.NetStandard
                             formXObjectVisualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                             formXObjectVisualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
                             formXObjectVisualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
-                            formXObjectVisualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
+                            formXObjectVisualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
 
                             formXObjectVisualObject.FormXObjectCorners = corners;
 
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.NetStandard
                 visualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
                 visualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                 visualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                visualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
+                visualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
                 visualObject.MarkContentID = fontSet;
 
                 dataDisposed.Add(visualObject);
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.NetStandard
                         shadingVisualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
                         shadingVisualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                         shadingVisualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                        shadingVisualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
+                        shadingVisualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
                         shadingVisualObject.MarkContentID = fontSet;
 
                         dataDisposed.Add(shadingVisualObject);
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.NetStandard
                     textVisualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
                     textVisualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                     textVisualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                    textVisualObject.GraphicsState.DeployIcon = gs.ChangeEmulator;
+                    textVisualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
                     textVisualObject.CharacterSpacing = gs.CharacterSpacing;
                     textVisualObject.WordSpacing = gs.WordSpacing;
                     textVisualObject.HorizontalScaling = gs.HorizontalScaling;
@@ -657,7 +657,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.NetStandard
             path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
@@ -780,7 +780,7 @@ namespace Mivoza.Pdf.NetStandard
             lastPathObject.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
             lastPathObject.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             lastPathObject.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            lastPathObject.GraphicsState.DeployIcon = currentUrl.ChangeEmulator;
+            lastPathObject.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
             lastPathObject.MarkContentID = fontSet;
 
             dataDisposed.Add(lastPathObject);
