@@ -42,7 +42,7 @@ namespace Mivoza.Pdf
 		{
 			m_pageCosDictionary = dictionary;
 
-			// Boxes and rotation must be read before RemoveReference below, because it passes
+			// Boxes and rotation must be read before WrapExistingContent below, because it passes
 			// CropBox or MediaBox to ClipToPage.
 			ReadBoxesAndRotation(this.contentStreamContainer);
 
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf
 		}
 
 		/// <summary>
-		/// The frame FindProject writes, as a matrix: the y-down corner of the visible page for the
+		/// The frame SetUpVisualCoordinates writes, as a matrix: the y-down corner of the visible page for the
 		/// rotation.
 		/// </summary>
 		internal override PdfMatrix PatternFrame

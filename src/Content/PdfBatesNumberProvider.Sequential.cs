@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Content
             }
             set
             {
-                // Null is stored as empty so SaveIcon can concatenate without a null check.
+                // Null is stored as empty so FormatBatesNumber can concatenate without a null check.
                 m_prefix = value ?? "";
             }
         }

@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Content
 
             if (contentStreams != null)
             {
-                // Extraction settings go through the context's ProcessQueue: the page dictionary,
+                // Extraction settings go through the context's VisualObjectContext: the page dictionary,
                 // encodings, the image-data flag and the container flag.
                 StreamCollection hnp = new StreamCollection(m_page, -1);
 

@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.FlowDocument
             PdfSize paddingSize_ = new PdfSize();
 
             offsetY = 0.0;
-            // layoutPassCount is 1 only on the first attempt after Publish, so overflow is marked
+            // layoutPassCount is 1 only on the first attempt after ResetLayout, so overflow is marked
             // -1 only there; later passes keep 1.
             layoutPassCount++;
             // 获取注释大小

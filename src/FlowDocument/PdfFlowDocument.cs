@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
             }
 
-            // BuildStore holds one counter per level, so a level-3 heading carries three numbers.
+            // HeadingNumbers holds one counter per level, so a level-3 heading carries three numbers.
             heading.HeadingNumbers = new int[heading.Level];
 
             if (isPreviousHeadingLower || foundPreviousNumbered)
@@ -1020,7 +1020,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             if (heading != null)
             {
-                // HideTemplate is set to the nearest earlier heading with a smaller level. It
+                // ParentHeading is set to the nearest earlier heading with a smaller level. It
                 // stays null for a heading with no shallower predecessor, which then sits at the
                 // outline root.
                 for (int i = headingContentList.Count - 1; i >= 0; i--)
@@ -1043,7 +1043,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
                 // Drawing happens on a copy, while the original stays in headingContentList and
-                // receives the numbering and CopyMenu page.
+                // receives the numbering and HeadingPage page.
                 flowContent = new PdfFlowHeadingContent(heading);
             }
 

@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.FlowDocument
 		}
 
 		/// <summary>
-		/// Footer counterpart of ReduceTemplate with the same precedence; the result may be null.
+		/// Footer counterpart of GetPageHeader with the same precedence; the result may be null.
 		/// </summary>
 		internal PdfFlowDocumentFooter GetPageFooter(bool isFirstPage, bool isEvenPage)
 		{

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.FlowDocument
 			set
 			{
 				// Only levels 1 to 8 are accepted, matching the H1 to H8 structure tags built in
-				// RemoveReference.
+				// AddStructureElements.
 				if (value < 1 || value > 8)
 				{
 					throw new ArgumentOutOfRangeException("Level");

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.FlowDocument
 		int _renderState;
 
 		/// <summary>
-		/// Counts OrderToolbox calls since the last reset; the fit check applies only on the first
+		/// Counts LayoutContent calls since the last reset; the fit check applies only on the first
 		/// call.
 		/// </summary>
 		int _imageTransitor;

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.LogicalStructure
         }
 
         /// <summary>
-        /// Items that AttachConnection returns as null are skipped but stay in the underlying
+        /// Items that CreateContentItem returns as null are skipped but stay in the underlying
         /// array, so list indexes can fall behind array indexes for a loaded collection.
         /// </summary>
         internal PdfStructureElementContentCollection(PdfStructureElement parentElement, Mivoza.Pdf.Core.Cos.PdfCosArray cosArray, PdfFixedDocument document)
