@@ -92,7 +92,7 @@ namespace Mivoza.Pdf
 				{
 					count = count - 1;
 				}
-				container[PdfNames.Count] = new PdfCosNumber((double)count);
+				container[PdfNames.Count] = new PdfCosNumber(count);
 			}
 		}
 		protected override void SetItem(int index, PdfOutlineItem newItem)
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf
 			{
 				count = count + 1;
 			}
-			container[PdfNames.Count] = new PdfCosNumber((double)count);
+			container[PdfNames.Count] = new PdfCosNumber(count);
 			item.Parent = null;
 		}
 		protected override void ClearItems()

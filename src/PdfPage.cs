@@ -784,7 +784,7 @@ namespace Mivoza.Pdf
 
 				// Reference comparison: assigning the same instance again does not rewrite
 				// /MediaBox, but still refreshes the graphics rectangles.
-				if ((object)m_mediaBox != (object)value)
+				if (m_mediaBox != value)
 				{
 					m_mediaBox = value;
 					this.contentStreamContainer[PdfNames.MediaBox] = m_mediaBox.CosArray;
@@ -829,7 +829,7 @@ namespace Mivoza.Pdf
 					this.contentStreamContainer.RemoveKey("/CropBox");
 					m_cropBox = value;
 				}
-				else if ((object)m_cropBox != (object)value)
+				else if (m_cropBox != value)
 				{
 					m_cropBox = value;
 					this.contentStreamContainer[PdfNames.CropBox] = m_cropBox.CosArray;
@@ -865,7 +865,7 @@ namespace Mivoza.Pdf
 				}
 				else
 				{
-					if ((object)m_artBox != (object)value)
+					if (m_artBox != value)
 					{
 						m_artBox = value;
 						this.contentStreamContainer[PdfNames.ArtBox] = m_artBox.CosArray;
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf
 				}
 				else
 				{
-					if ((object)m_trimBox != (object)value)
+					if (m_trimBox != value)
 					{
 						m_trimBox = value;
 						this.contentStreamContainer[PdfNames.TrimBox] = m_trimBox.CosArray;
@@ -922,7 +922,7 @@ namespace Mivoza.Pdf
 				}
 				else
 				{
-					if ((object)m_bleedBox != (object)value)
+					if (m_bleedBox != value)
 					{
 						m_bleedBox = value;
 						this.contentStreamContainer[PdfNames.BleedBox] = m_bleedBox.CosArray;

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf
             for (int i = 0; i < Count; i++)
             {
                 var page = this[i];
-                if ((object)page.ContentStreamContainer == (object)pageDictionary)
+                if (page.ContentStreamContainer == pageDictionary)
                     return i;
             }
             return -1;

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf
 				PdfCosArray flat = new PdfCosArray();
 				for(int k = 0; k < Count; k = k + 1)
 				{
-					flat.Insert(2 * k, new PdfCosNumber((double)this[k].DocumentPageNumber));
+					flat.Insert(2 * k, new PdfCosNumber(this[k].DocumentPageNumber));
 					flat.Insert(2 * k + 1, this[k].PageLabelDictionary);
 				}
 				pageLabels = new PdfCosDictionaryContainer();
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf
 			}
 			PdfCosArray nums = GetNumsArray(true);
 			base.InsertItem (index, newItem);
-			nums.Insert(2 * index, new PdfCosNumber((double)newItem.DocumentPageNumber));
+			nums.Insert(2 * index, new PdfCosNumber(newItem.DocumentPageNumber));
 			nums.Insert(2 * index + 1, newItem.PageLabelDictionary);
 		}
 		protected override void SetItem(int index, PdfPageLabelingRange newItem)
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf
 			}
 			base.SetItem (index, newItem);
 			PdfCosArray nums = GetNumsArray(true);
-			nums[2 * index] = new PdfCosNumber((double)newItem.DocumentPageNumber);
+			nums[2 * index] = new PdfCosNumber(newItem.DocumentPageNumber);
 			nums[2 * index + 1] = newItem.PageLabelDictionary;
 		}
 		protected override void RemoveItem(int index)

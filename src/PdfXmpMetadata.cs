@@ -288,7 +288,7 @@ namespace Mivoza.Pdf
                         // node from the extension description. FillPdfa then writes part and
                         // conformance into the extension description, so the identification is not
                         // kept twice.
-                        if (((object)pdfaidNode  != (object)pdfaRdf))
+                        if ((pdfaidNode  != pdfaRdf))
                         {
                             bool result = rdfNode.ChildNodes.Remove(pdfaidNode);
                         }

@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Content
                                 {
                                     // Scales a byte sample to the 0..1 range that ConvertToRgb
                                     // takes: 255 becomes 1.0.
-                                    dBuffer[k] = ((double)buffer[k]) / 255.0;
+                                    dBuffer[k] = buffer[k] / 255.0;
                                 }
                                 m_colorSpace.ConvertToRgb(dBuffer, 0, rgbBuffer, 0);
                                 rgbImageStream.Write(rgbBuffer, 0, 3);
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.Content
                             imageStream.Read(buffer, 0, buffer.Length);
                             for (int k = 0; k < dBuffer.Length; k++)
                             {
-                                dBuffer[k] = ((double)buffer[k]) / 255.0;
+                                dBuffer[k] = buffer[k] / 255.0;
                             }
                             m_colorSpace.ConvertToRgb(dBuffer, 0, rgbBuffer, 0);
                             if (alphaStream != null)

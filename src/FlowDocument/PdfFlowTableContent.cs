@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.FlowDocument
             for (int i = 0; i < columnCount; i++)
             {
                 _columns[i] = new PdfFlowTableColumn();
-                _columns[i].Width = 100.0 / (double)columnCount;
+                _columns[i].Width = 100.0 / columnCount;
                 _columns[i].WidthIsRelativeToTable = true;
             }
 
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                     // The x position always advances by one column, so cells hidden under a span
                     // keep later cells aligned.
-                    left += (Double)_calculatedColumnWidths[c];
+                    left += _calculatedColumnWidths[c];
                 }
                 top += (Double)rowHeight;
             }
@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf.FlowDocument
                         int lastColForCellWidth = Math.Min(c + (int)cell.ColSpan, _columns.Length);
                         for (int j = c; j < lastColForCellWidth; j++)
                         {
-                            cellWidth += (Double)_calculatedColumnWidths[j];
+                            cellWidth += _calculatedColumnWidths[j];
                         }
 
                         // A cell's height is measured across the full width of every column it
@@ -1038,7 +1038,7 @@ namespace Mivoza.Pdf.FlowDocument
                         {
                             sd = _spanData[cell];
 
-                            sd.Width = (Double)cellWidth;
+                            sd.Width = cellWidth;
                             sd.Height = 0;
                             // now adjust row span height
                             int lastRowForCellHeight = Math.Min(r + (int)cell.RowSpan, _layoutData.Count);
@@ -1113,7 +1113,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
             byte[] newFlags = new byte[_columns.Length];
 
-            Array.Copy(_flagData[nonFittedRow], newFlags, (int)newFlags.Length);
+            Array.Copy(_flagData[nonFittedRow], newFlags, newFlags.Length);
 
             _flagData.Insert(nonFittedRow + 1, newFlags);
         }
@@ -1198,14 +1198,14 @@ namespace Mivoza.Pdf.FlowDocument
                 if (spanData.Row <= row && row < spanData.Row + spanData.RowSpan)
                 {
                     // the span holds the row where the split is expected
-                    Double splitCellWidth = (Double)0;
+                    Double splitCellWidth = 0;
 
                     // Despite its name, splitCellWidth is a height: the sum of the row heights
                     // from the span's first row through the overflowing row. With rows of 20 and
                     // 30 it is 50, clamped to availableHeight when no row split took place.
                     for (int j = spanData.Row; j <= row; j++)
                     {
-                        splitCellWidth += (Double)_rowHeights[j];
+                        splitCellWidth += _rowHeights[j];
                     }
 
                     if (!wasSplit && splitCellWidth > availableHeight)

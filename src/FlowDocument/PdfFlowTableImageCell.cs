@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.FlowDocument
         else if (_content != null)
         {
           // The casts force floating-point division. Example: 640 x 480 gives 1.333.
-          double ratio = (double)_content.Width / (double)_content.Height;
+          double ratio = _content.Width / _content.Height;
 
           if (_width > 0.0)
           {

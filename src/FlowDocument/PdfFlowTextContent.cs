@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 		internal override void DrawContent(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] r)
         {
-			this.OnBeforeContentDraw((graphics as PdfPageGraphics).Page as PdfPage, r);
+			this.OnBeforeContentDraw((graphics as PdfPageGraphics).Page, r);
 
 			PdfFormattedContent outFormattedContent = null;
 			// Draw uses the result of the last DoLayout, so DoLayout must be run with the same r
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.FlowDocument
 				graphics.DrawFormattedContent(outFormattedContent, r[0].Left, r[0].Top);
 			}
 
-			this.OnAfterContentDraw((graphics as PdfPageGraphics).Page as PdfPage, r);
+			this.OnAfterContentDraw((graphics as PdfPageGraphics).Page, r);
 		}
 
 		internal override void AddStructureElements(PdfStructureElement parent)

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Portfolios
 			}
 			set
 			{
-				this._folderDictionary[PdfNames.ID] = new PdfCosNumber((double)value);
+				this._folderDictionary[PdfNames.ID] = new PdfCosNumber(value);
 			}
 		}
 
