@@ -507,7 +507,7 @@ namespace Mivoza.Pdf
         {
             SetXmlNamespaceAttribute(pdfuaid, "pdfuaid", "http://www.aiim.org/pdfua/ns/id/", cache);
 
-            XmlNode part = FindOrCreateNode(pdfuaid, "pdfuaid:part", _pdfaPart, cache);
+            FindOrCreateNode(pdfuaid, "pdfuaid:part", _pdfaPart, cache);
         }
 
         private void FillPdfa(XmlNode pdfaRdf, XmlNameCache cache)
@@ -516,9 +516,9 @@ namespace Mivoza.Pdf
             SetXmlNamespaceAttribute(pdfaRdf, "pdfaSchema", "http://www.aiim.org/pdfa/ns/schema#", cache);
             SetXmlNamespaceAttribute(pdfaRdf, "pdfaProperty", "http://www.aiim.org/pdfa/ns/property#", cache);
 
-            XmlNode part = FindOrCreateNode(pdfaRdf, "pdfaid:part", _pdfaPart, cache);
-            XmlNode conformance = FindOrCreateNode(pdfaRdf, "pdfaid:conformance", _pdfaConformance, cache);
-            XmlNode pdfaExtension = FindOrCreateNode(pdfaRdf, "pdfaExtension:schemas", cache);
+            FindOrCreateNode(pdfaRdf, "pdfaid:part", _pdfaPart, cache);
+            FindOrCreateNode(pdfaRdf, "pdfaid:conformance", _pdfaConformance, cache);
+            FindOrCreateNode(pdfaRdf, "pdfaExtension:schemas", cache);
         }
 
         /// <summary>
@@ -593,10 +593,10 @@ namespace Mivoza.Pdf
             XmlNode pdfaExtensionBag_pdfDescription = FindPdfaDescriptionByChildNodeValue(
                 schemaList, "pdfaSchema:namespaceURI", "http://ns.adobe.com/pdf/1.3/", cache);
 
-            XmlNode pdfaExtensionBag_pdfDescription_nsUrl = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_pdfDescription, "pdfaSchema:namespaceURI", "http://ns.adobe.com/pdf/1.3/", cache);
 
-            XmlNode pdfaExtensionBag_pdfDescription_prefix = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_pdfDescription, "pdfaSchema:prefix", "pdf", cache);
 
             FindOrCreateNode(pdfaExtensionBag_pdfDescription, "pdfaSchema:schema", "Adobe PDF Schema", cache);
@@ -617,13 +617,13 @@ namespace Mivoza.Pdf
             XmlNode pdfaExtensionBag_xmpMMDescription = FindPdfaDescriptionByChildNodeValue(
                 schemaList, "pdfaSchema:namespaceURI", "http://ns.adobe.com/xap/1.0/mm/", cache);
 
-            XmlNode pdfaExtensionBag_xmpMMDescription_nsUrl = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_xmpMMDescription, "pdfaSchema:namespaceURI", "http://ns.adobe.com/xap/1.0/mm/", cache);
 
-            XmlNode pdfaExtensionBag_xmpMMDescription_prefix = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_xmpMMDescription, "pdfaSchema:prefix", "xmpMM", cache);
 
-            XmlNode pdfaExtensionBag_xmpMMDescription_schemaDesc = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_xmpMMDescription, "pdfaSchema:schema", "XMP Media Management Schema", cache);
 
             XmlNode pdfaExtensionBag_xmpMMPropertySeq = FindOrCreateNode(pdfaExtensionBag_xmpMMDescription, "pdfaSchema:property", cache);
@@ -644,7 +644,7 @@ namespace Mivoza.Pdf
 
             FindOrCreateNode(pdfaExtensionBag_pdfaidDescription, "pdfaSchema:namespaceURI", "http://www.aiim.org/pdfa/ns/id/", cache);
 
-            XmlNode pdfaExtensionBag_pdfaidDescription_prefix = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_pdfaidDescription, "pdfaSchema:prefix", "pdfaid", cache);
 
             FindOrCreateNode(pdfaExtensionBag_pdfaidDescription, "pdfaSchema:schema", "PDF/A ID Schema", cache);
@@ -684,16 +684,16 @@ namespace Mivoza.Pdf
             XmlNode pdfaExtensionBag_pdfPropertyList_property = FindPdfaDescriptionByChildNodeValue(
                 propertyList, "pdfaProperty:name", name, cache);
 
-            XmlNode pdfaExtensionBag_pdfPropertyList_property_category = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_pdfPropertyList_property, "pdfaProperty:category", category, cache);
 
-            XmlNode pdfaExtensionBag_pdfPropertyList_property_desc = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_pdfPropertyList_property, "pdfaProperty:description", description, cache);
 
-            XmlNode pdfaExtensionBag_pdfPropertyList_property_name = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_pdfPropertyList_property, "pdfaProperty:name", name, cache);
 
-            XmlNode pdfaExtensionBag_pdfPropertyList_property_valueType = FindOrCreateNode(
+            FindOrCreateNode(
                 pdfaExtensionBag_pdfPropertyList_property, "pdfaProperty:valueType", valueType, cache);
 
         }

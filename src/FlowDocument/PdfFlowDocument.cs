@@ -853,7 +853,7 @@ namespace Mivoza.Pdf.FlowDocument
                                 {
                                     while (tocLevels.Peek() >= headingContentList[i].Level)
                                     {
-                                        PdfStructureElement tocElement = tocStack.Pop();
+                                        tocStack.Pop();
                                         tocLevels.Pop();
                                     }
                                 }
@@ -951,7 +951,7 @@ namespace Mivoza.Pdf.FlowDocument
                     if (documentDefaults.EnableAutomaticTagging)
                     {
                         tocSettings.ContentsTitle.AddStructureElements(parentStructureElementForToc);
-                        var height = tocSettings.ContentsTitle.GetContentHeight(999999, true);
+                        tocSettings.ContentsTitle.GetContentHeight(999999, true);
                     }
 
                     AddContentInternal(tocSettings.ContentsTitle, false);

@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.FlowDocument
 				ResetLayout();
 				// A huge available height lets the layout ignore vertical limits; the height taken
 				// is the outer rectangle's, margins included.
-				int renderResult = LayoutContent(0, 0, width, 999999999, rectangles, ref nextY);
+				LayoutContent(0, 0, width, 999999999, rectangles, ref nextY);
 				// Reset so the measuring pass does not count as a placement attempt.
 				_imageTransitor = 0;
 
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.FlowDocument
 				}
 			}
 
-			PdfSize abuttingContentSize = graphics.DrawImage(_image, currentPage[0].Left, currentPage[0].Top, currentPage[0].Width, currentPage[0].Height);
+			graphics.DrawImage(_image, currentPage[0].Left, currentPage[0].Top, currentPage[0].Width, currentPage[0].Height);
 
 			if (structureElement != null)
 			{

@@ -282,16 +282,9 @@ namespace Mivoza.Pdf.FlowDocument
         internal void DrawBorders(PdfGraphics graphics, double x, double y, double width, double height)
         {
             PdfPen topBorderPen = GetTopBorderPen();
-            double hTopBorderPenWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
-
             PdfPen rightBorderPen = GetRightBorderPen();
-            double hRightBorderPenWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
-
             PdfPen bottomBorderPen = GetBottomBorderPen();
-            double hBottomBorderPenWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
-
             PdfPen leftBorderPen = GetLeftBorderPen();
-            double hLeftBorderPenWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
 
             DrawBorders(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, x, y, width, height);
         }

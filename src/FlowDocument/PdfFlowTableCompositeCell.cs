@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.FlowDocument
                 curX = x + this.InnerMargins.Left + hLeftBorderPenWidth;
 
                 this._content[i].ResetLayout();
-                int value = this._content[i].LayoutContent(curX, curY, contentWidth, contentHeight, bounds, ref singleContentHeight);
+                this._content[i].LayoutContent(curX, curY, contentWidth, contentHeight, bounds, ref singleContentHeight);
 
                 if (this._content[i] is PdfFlowTableContent)
                 {

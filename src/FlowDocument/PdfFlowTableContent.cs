@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.FlowDocument
                         _headerRows.InnerMargins.Top = 0.0;
                     }
 
-                    int headerFitted = _headerRows.LayoutContent(originX, originY, width, height, contentBounds, ref lastContentHeight);
+                    _headerRows.LayoutContent(originX, originY, width, height, contentBounds, ref lastContentHeight);
 
                     // Header height is subtracted from the space left for body rows and added back
                     // into the total at the end.
