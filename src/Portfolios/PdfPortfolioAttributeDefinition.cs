@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Portfolios {
 
         #region Properties
 
-        internal COSDictionary FieldDictionary {
+        internal COSDictionary CollectionFieldDictionary {
             get {
                 return entry;
             }

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Portfolios
 				{
 					// The schema dictionary holds the definition's COS object, not a copy of the
 					// map entry, so both must be updated together.
-					this._schemaDictionary[key] = value.FieldDictionary;
+					this._schemaDictionary[key] = value.CollectionFieldDictionary;
 					this._definitionsByKey[key] = value;
 				}
 				//remove item
