@@ -71,7 +71,7 @@ namespace Mivoza.Pdf
         {
             long start = stream.Position;
             XmlFileResolver context = NewContext(stream, securityHandler);
-            PdfCosDictionaryContainer encrypt = securityHandler != null ? securityHandler.RemoveDisk() : null;
+            PdfCosDictionaryContainer encrypt = securityHandler != null ? securityHandler.CreateEncryptDictionary() : null;
 
             WriteHeader(stream);
 
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf
         /// </summary>
         internal void FinishSave(PdfStreamingWriter writer, byte[] id)
         {
-            PdfCosDictionaryContainer encrypt = writer.SecurityHandler != null ? writer.SecurityHandler.RemoveDisk() : null;
+            PdfCosDictionaryContainer encrypt = writer.SecurityHandler != null ? writer.SecurityHandler.CreateEncryptDictionary() : null;
 
             List<PartitionSite> objects = CollectObjects(writer);
             // Then the fonts of saved pages that the catalog does not reach (one used only in a

@@ -1194,8 +1194,8 @@ namespace Mivoza.Pdf
             // derive from the same id that is written to the file.
             if (securityHandler != null)
             {
-                securityHandler.SelectMenuItem = id;
-                securityHandler.FindProject();
+                securityHandler.DocumentId = id;
+                securityHandler.InitializeEncryption();
             }
 
             WritePendingFontSubsets();
@@ -1233,8 +1233,8 @@ namespace Mivoza.Pdf
         {
             if (securityHandler != null)
             {
-                securityHandler.SelectMenuItem = id;
-                securityHandler.FindProject();
+                securityHandler.DocumentId = id;
+                securityHandler.InitializeEncryption();
             }
 
             // totalPageCount is 1 for new or fully loaded documents, and the parser's page count

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             // Strings are decrypted per object; a null result becomes an empty
                             // string rather than failing the array.
-                            sanitizedBytes = this.m_securityHandler.ShowAddin(sanitizedBytes, (int)objectNumber, generationNumber);
+                            sanitizedBytes = this.m_securityHandler.DecryptData(sanitizedBytes, (int)objectNumber, generationNumber);
 
                             if (sanitizedBytes == null)
                             {
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 byte[] sanitizedBytes = new byte[iLength];
                                 Array.Copy(buffer, sanitizedBytes, iLength);
-                                sanitizedBytes = this.m_securityHandler.ShowAddin(sanitizedBytes, (int)objectNumber, generationNumber);
+                                sanitizedBytes = this.m_securityHandler.DecryptData(sanitizedBytes, (int)objectNumber, generationNumber);
 
                                 if (sanitizedBytes != null)
                                 {
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         byte[] sanitizedBytes = new byte[iLength];
                         Array.Copy(buffer, sanitizedBytes, iLength);
-                        sanitizedBytes = this.SaveIcon.ShowAddin(sanitizedBytes, (int)objectNumber, generation);
+                        sanitizedBytes = this.SaveIcon.DecryptData(sanitizedBytes, (int)objectNumber, generation);
 
                         if (sanitizedBytes != null)
                         {
@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.NetStandard
             // The handler may return another stream type; the "as" cast then gives null. With
             // EncryptMetadata false the XMP stream (/Type /Metadata) is stored unencrypted.
             if (!(securityHandler is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && dictionary.GetKeyValueAsString("/Type", "") == "/Metadata"))
-                returnStream = securityHandler.ShowAddin(returnStream, objectNumber, generationNumber) as PdfBlockStream;
+                returnStream = securityHandler.DecryptData(returnStream, objectNumber, generationNumber) as PdfBlockStream;
 
             return returnStream;
         }

@@ -13,17 +13,17 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal override byte[] DisableQueue(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal override byte[] EncryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
             return dataBytes;
         }
 
-        internal override byte[] ShowAddin(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal override byte[] DecryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
             return dataBytes; 
         }
 
-        internal override void ExtractContext(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal override void EncryptStream(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             byte[] buffer = new byte[65536];
             int count = encryptedStream.Read(buffer, 0, buffer.Length);
@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal override Stream DisableQueue(Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal override Stream EncryptData(Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             return decryptedStream;
         }
 
-        internal override Stream ShowAddin(Stream encryptedStream, int objectNumber, int objectGeneration)
+        internal override Stream DecryptData(Stream encryptedStream, int objectNumber, int objectGeneration)
         {
             return encryptedStream;
         }

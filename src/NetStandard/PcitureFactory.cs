@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.NetStandard
                         System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
                         // Strings are decrypted with the numbers of the indirect object that
                         // contains them, not with the position of the array.
-                        literalBuffer = securityHandler.ShowAddin(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                        literalBuffer = securityHandler.DecryptData(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
                         // When decryption yields nothing, the element is kept as an empty string
                         // so the array length and later indexes do not change.
                         if (literalBuffer == null)
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard
                         case ToolboxEventArgs.rootGenerator:
                             byte[] literalBuffer = new byte[tokenLength];
                             System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
-                            literalBuffer = securityHandler.ShowAddin(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                            literalBuffer = securityHandler.DecryptData(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
                             // A failed decryption leaves an empty PdfCosString here, unlike the
                             // array path, which stores an empty binary value, and the top-level
                             // path, which stores a null object.
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.NetStandard
                 case ToolboxEventArgs.rootGenerator:
                     byte[] literalBuffer = new byte[tokenLength];
                     System.Array.Copy(tokenBuffer, literalBuffer, tokenLength);
-                    literalBuffer = securityHandler.ShowAddin(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
+                    literalBuffer = securityHandler.DecryptData(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
                     if (literalBuffer != null)
                     {
                         value = new PdfCosString(QueueOptions.BatchBuildStream(literalBuffer, 0, literalBuffer.Length));
@@ -667,7 +667,7 @@ namespace Mivoza.Pdf.NetStandard
             } while (streamLength > 0 && numberOfBytesToRead == numberOfBytesRead);
             // The copy is rewound before it is passed on, so the handler reads it from the start.
             tempStream.Position = 0;
-            tempStream = handler.ShowAddin((Stream)tempStream, objectNumber, generationNumber) as PdfBlockStream;
+            tempStream = handler.DecryptData((Stream)tempStream, objectNumber, generationNumber) as PdfBlockStream;
             return tempStream;
         }
     }

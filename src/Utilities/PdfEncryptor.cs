@@ -49,8 +49,8 @@ namespace Mivoza.Pdf.Utilities
             // this method.
             if (securityHandler != null)
             {
-                securityHandler.SelectMenuItem = guid;
-                securityHandler.FindProject();
+                securityHandler.DocumentId = guid;
+                securityHandler.InitializeEncryption();
             }
             file.Save(output, guid, securityHandler, enableObjectCompression);
         }

@@ -101,9 +101,9 @@ namespace Mivoza.Pdf.Utilities
             if (securityHandler != null)
             {
                 // The handler receives the same identifier that is passed to the writer below, and
-                // it must get it before FindProject runs.
-                securityHandler.SelectMenuItem = elementId;
-                securityHandler.FindProject();
+                // it must get it before InitializeEncryption runs.
+                securityHandler.DocumentId = elementId;
+                securityHandler.InitializeEncryption();
             }
 
             mainFile.Save(output, elementId, securityHandler, enableObjectCompression);

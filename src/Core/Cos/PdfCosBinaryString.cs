@@ -41,9 +41,9 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			string hex = "0123456789ABCDEF";
 			int b = 0;
-			// The bytes pass through the save context's DisableQueue with the object number and
+			// The bytes pass through the save context's EncryptData with the object number and
 			// generation 0 before they are written, so the output can differ from Value.
-			byte[] encryptedData = saveContext.ReduceContext.DisableQueue(this.value, (int)objectNumber, 0);
+			byte[] encryptedData = saveContext.ReduceContext.EncryptData(this.value, (int)objectNumber, 0);
 
 			saveContext.PrintBitmap.WriteByte((byte)'<');
 

@@ -249,12 +249,12 @@ namespace Mivoza.Pdf.Core.Cos
             var dataStream = InternalStream;
             if (dataStream != null)
             {
-                // The position is reset so DisableQueue sees the whole stream rather than whatever
+                // The position is reset so EncryptData sees the whole stream rather than whatever
                 // remains after an earlier read.
                 dataStream.Position = 0;
                 // With EncryptMetadata false the XMP stream (/Type /Metadata) is written unencrypted.
                 if (!(saveContext.ReduceContext is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && GetKeyValueAsString("/Type", "") == "/Metadata"))
-                    dataStream = saveContext.ReduceContext.DisableQueue(dataStream, (int)this.AssignedNumber, 0) as PdfStream;
+                    dataStream = saveContext.ReduceContext.EncryptData(dataStream, (int)this.AssignedNumber, 0) as PdfStream;
 
                 // Length is set from the processed stream because that data, not the stored data,
                 // is what gets written below.

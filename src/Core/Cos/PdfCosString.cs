@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Core.Cos
             // Null data is still written, producing an empty pair of parentheses.
             if (byteArrayData != null)
             {
-                byteArrayData = saveContext.ReduceContext.DisableQueue(byteArrayData, (int)objectNumber, 0);
+                byteArrayData = saveContext.ReduceContext.EncryptData(byteArrayData, (int)objectNumber, 0);
             }
             this.WriteLiteralString(saveContext.PrintBitmap, byteArrayData);
         }

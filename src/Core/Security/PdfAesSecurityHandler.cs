@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Core.Security
 
         }
 
-        internal override byte[] DisableQueue(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal override byte[] EncryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
             long totalMemory = System.GC.GetTotalMemory(false);
             DateTime dt = System.DateTime.Now;
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Core.Security
             return encryptedBytes;
         }
 
-        internal override byte[] ShowAddin(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal override byte[] DecryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
 
             byte[] decryptedBytes = null;
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Core.Security
             return decryptedBytes;
         }
         
-        internal override void HideGroup(int objectNumber, int objectGeneration)
+        internal override void BeginStreamEncryption(int objectNumber, int objectGeneration)
         {
             
             long totalMemory = System.GC.GetTotalMemory(false);
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Core.Security
              
         }
 
-        internal override void DisconnectContext(byte[] dataBytes, int offset, int count, Stream encryptedStream)
+        internal override void EncryptStreamPart(byte[] dataBytes, int offset, int count, Stream encryptedStream)
         {
            
             byte[] encryptedBytes = _decryptNode.BatchBuildStream(dataBytes, offset, count);
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal override void EnableIcon(Stream encryptedStream)
+        internal override void EndStreamEncryption(Stream encryptedStream)
         {
             byte[] encryptedBytes = _decryptNode.ReduceStream();
 
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal override void ExtractContext(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal override void EncryptStream(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             
             long totalMemory = System.GC.GetTotalMemory(false);
@@ -463,17 +463,17 @@ namespace Mivoza.Pdf.Core.Security
 
         }
 
-        internal override Stream DisableQueue(Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal override Stream EncryptData(Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             PdfBlockStream encryptedStream = new PdfBlockStream();
 
-            ExtractContext(decryptedStream, encryptedStream, objectNumber, objectGeneration);
+            EncryptStream(decryptedStream, encryptedStream, objectNumber, objectGeneration);
 
 
             return encryptedStream;
         }
 
-        internal override Stream ShowAddin(Stream encryptedStream, int objectNumber, int objectGeneration)
+        internal override Stream DecryptData(Stream encryptedStream, int objectNumber, int objectGeneration)
         {
            
             PdfBlockStream decryptedStream = new PdfBlockStream();
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.Core.Security
             int count = permissionsCipher.ExtractContext(permissionsBytes, 0, decryptedPermissions, 0);
         } 
 
-        internal override PdfCosDictionaryContainer RemoveDisk()
+        internal override PdfCosDictionaryContainer CreateEncryptDictionary()
         {
 
             int V = 0;
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.Core.Security
                 CFM = "/AESV2";
             }
 
-            PdfCosDictionaryContainer encryptCosDictionary = base.RemoveDisk();
+            PdfCosDictionaryContainer encryptCosDictionary = base.CreateEncryptDictionary();
 
 
             if (_ownerEncryptionBytes != null)

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Core.Security
         }
 
 
-        internal override byte[] DisableQueue(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal override byte[] EncryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
 
             byte[] objectEncryptionKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Core.Security
             return encryptedBytes;
         }
 
-        internal override byte[] ShowAddin(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal override byte[] DecryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
                             
             byte[] objectEncryptionKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Core.Security
             return decryptedBytes;        
         }
         
-        internal override void HideGroup(int objectNumber, int objectGeneration)
+        internal override void BeginStreamEncryption(int objectNumber, int objectGeneration)
         {
 
             byte[] objectEncryptionKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Core.Security
              
         }
 
-        internal override void DisconnectContext(byte[] dataBytes, int offset, int count, Stream encryptedStream)
+        internal override void EncryptStreamPart(byte[] dataBytes, int offset, int count, Stream encryptedStream)
         {
 
             byte[] encryptedBytes = new byte[count];
@@ -149,11 +149,11 @@ namespace Mivoza.Pdf.Core.Security
             encryptedStream.Write(encryptedBytes, 0, count);
         }
 
-        internal override void EnableIcon(Stream encryptedStream)
+        internal override void EndStreamEncryption(Stream encryptedStream)
         {
         }
 
-        internal override void ExtractContext(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal override void EncryptStream(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             
             byte[] objectEncryptionKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Core.Security
             
         }
 
-        internal override Stream DisableQueue(Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal override Stream EncryptData(Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             byte[] objectEncryptionKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Core.Security
             return TransformRC4(decryptedStream);
         }
 
-        internal override Stream ShowAddin(Stream encryptedStream, int objectNumber, int objectGeneration)
+        internal override Stream DecryptData(Stream encryptedStream, int objectNumber, int objectGeneration)
         {
             byte[] objectEncryptionKey = GetObjectEncryptionKey(objectNumber, objectGeneration, null);
             
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Core.Security
             return TransformRC4(encryptedStream);
         }
 
-        internal override PdfCosDictionaryContainer RemoveDisk()
+        internal override PdfCosDictionaryContainer CreateEncryptDictionary()
         {
 
             int keySize = this.KeySize;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Core.Security
             }
         
 
-            PdfCosDictionaryContainer encryptCosDictionary = base.RemoveDisk();
+            PdfCosDictionaryContainer encryptCosDictionary = base.CreateEncryptDictionary();
     
             encryptCosDictionary["/O"] = new PdfCosString(ownerKey);
             encryptCosDictionary["/U"] = new PdfCosString(userKey);

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Core.Security
         
         protected byte[] documentID;
 
-        internal byte[] SelectMenuItem
+        internal byte[] DocumentId
         {
             get
             {
@@ -33,49 +33,49 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
         
-        internal virtual void FindProject()
+        internal virtual void InitializeEncryption()
         {
         }
         
-        internal virtual byte[] DisableQueue(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal virtual byte[] EncryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
             return null;
         }
 
-        internal virtual byte[] ShowAddin(byte[] dataBytes, int objectNumber, int objectGeneration)
+        internal virtual byte[] DecryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
         {
             return null;
         }
         
-        internal virtual void HideGroup(int objectNumber, int objectGeneration)
+        internal virtual void BeginStreamEncryption(int objectNumber, int objectGeneration)
         {
         }
 
-        internal virtual void DisconnectContext(byte[] dataBytes, int offset, int count, Stream encryptedStream)
+        internal virtual void EncryptStreamPart(byte[] dataBytes, int offset, int count, Stream encryptedStream)
         {
             encryptedStream.Write(dataBytes, offset, count);
         }
 
-        internal virtual void EnableIcon(Stream encryptedStream)
+        internal virtual void EndStreamEncryption(Stream encryptedStream)
         {
         }
 
-        internal virtual void ExtractContext(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal virtual void EncryptStream(Stream encryptedStream, Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual Stream DisableQueue(Stream decryptedStream, int objectNumber, int objectGeneration)
+        internal virtual Stream EncryptData(Stream decryptedStream, int objectNumber, int objectGeneration)
         {
             return null;
         }
 
-        internal virtual Stream ShowAddin(Stream encryptedStream, int objectNumber, int objectGeneration)
+        internal virtual Stream DecryptData(Stream encryptedStream, int objectNumber, int objectGeneration)
         {
             return null;
         }
 
-        internal virtual PdfCosDictionaryContainer RemoveDisk()
+        internal virtual PdfCosDictionaryContainer CreateEncryptDictionary()
         {
             return null;
         }

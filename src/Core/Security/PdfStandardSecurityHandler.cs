@@ -300,7 +300,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         encryptMetadata = true;
     }
 
-    internal override void FindProject()
+    internal override void InitializeEncryption()
     {
         ClearVector(null);
     }
@@ -704,17 +704,17 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         return k;
     }
 
-    internal override byte[] DisableQueue(byte[] data, int objectNumber, int generationNumber)
+    internal override byte[] EncryptData(byte[] data, int objectNumber, int generationNumber)
     {
         return data;
     }
 
-    internal override byte[] ShowAddin(byte[] data, int objectNumber, int generationNumber)
+    internal override byte[] DecryptData(byte[] data, int objectNumber, int generationNumber)
     {
         return data;
     }
 
-    internal override PdfCosDictionaryContainer RemoveDisk()
+    internal override PdfCosDictionaryContainer CreateEncryptDictionary()
     {
         return new PdfCosDictionaryContainer
         {
@@ -821,7 +821,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         pdfStandardSecurityHandler.ShowContext = revision;
         pdfStandardSecurityHandler.UserPassword = password;
         pdfStandardSecurityHandler.OwnerPassword = password;
-        pdfStandardSecurityHandler.SelectMenuItem = fileID;
+        pdfStandardSecurityHandler.DocumentId = fileID;
         if (version == 1)
         {
             pdfStandardSecurityHandler.KeySize = 40;
