@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                         id = (idArr[0] as PdfCosString).BinaryValue;
                     }
 
-                    secHandler = PdfStandardSecurityHandler.ResolveComponent(encryptDict, id, password);
+                    secHandler = PdfStandardSecurityHandler.CreateSecurityHandler(encryptDict, id, password);
                     parser.SecurityHandler = (secHandler);
                 }
             }
@@ -89,16 +89,16 @@ namespace Mivoza.Pdf.NetStandard
                     byte[] fileEncKey;
                     byte[] permsKey;
 
-                    secHandler = PdfStandardSecurityHandler.BuildStore(encryptDict, id, paswordUser, out oKey, out uKey, out encKey, out fileEncKey, out permsKey);
+                    secHandler = PdfStandardSecurityHandler.ReadEncryptDictionary(encryptDict, id, paswordUser, out oKey, out uKey, out encKey, out fileEncKey, out permsKey);
 
                     switch (encryption)
                     {
                         case 1:
-                            opened = (secHandler as PdfStandardSecurityHandler).JoinCommand(oKey, uKey);
+                            opened = (secHandler as PdfStandardSecurityHandler).IsUserPasswordValid(oKey, uKey);
                             break;
 
                         case 2:
-                            opened = (secHandler as PdfStandardSecurityHandler).RemoveReference(oKey, uKey);
+                            opened = (secHandler as PdfStandardSecurityHandler).IsOwnerPasswordValid(oKey, uKey);
                             break;
                     }
                 }

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                         id = (idArray[0] as PdfCosString).BinaryValue;
                     }
 
-                    _securityHandler = PdfStandardSecurityHandler.ResolveComponent(encryptDictionary, id, password);
+                    _securityHandler = PdfStandardSecurityHandler.CreateSecurityHandler(encryptDictionary, id, password);
 
                     _lexer.SaveIcon = _securityHandler;
                 }
@@ -87,15 +87,15 @@ namespace Mivoza.Pdf.NetStandard
 
                     byte[] id = ((_xrefs[0]["/ID"] as PdfCosArray)[0] as PdfCosString).BinaryValue;
 
-                    _securityHandler = PdfStandardSecurityHandler.BuildStore(encryptDictionary, id, password, out byte[] ownerValue, out byte[] userValue, out byte[] encryptionKey, out byte[] ownerKey, out byte[] userKey);
+                    _securityHandler = PdfStandardSecurityHandler.ReadEncryptDictionary(encryptDictionary, id, password, out byte[] ownerValue, out byte[] userValue, out byte[] encryptionKey, out byte[] ownerKey, out byte[] userKey);
 
                     switch(openMode)
                     {
                         case 1:
-                            result = (_securityHandler as PdfStandardSecurityHandler).JoinCommand(ownerValue, userValue);
+                            result = (_securityHandler as PdfStandardSecurityHandler).IsUserPasswordValid(ownerValue, userValue);
                             break;
                         case 2:
-                            result = (_securityHandler as PdfStandardSecurityHandler).RemoveReference(ownerValue, userValue);
+                            result = (_securityHandler as PdfStandardSecurityHandler).IsOwnerPasswordValid(ownerValue, userValue);
                             break;
                     }
                 }

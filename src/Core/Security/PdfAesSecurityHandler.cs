@@ -80,20 +80,20 @@ namespace Mivoza.Pdf.Core.Security
         {
             _documentKeyBytes = value;
             
-            optionsHandle = new PackageCollection();
+            md5Hasher = new PackageCollection();
         }
 
-        internal override void ClearVector(byte[] documentKey)
+        internal override void ComputeKeys(byte[] documentKey)
         {
             if (KeySize == 128)
             {
                
-                base.ClearVector(documentKey);
+                base.ComputeKeys(documentKey);
                 
             }
             else
             {
-                optionsHandle = new PackageCollection();  
+                md5Hasher = new PackageCollection();  
 
                 _documentKeyBytes = new byte[32];
                 
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Core.Security
 
             byte[] permissions = new byte[16];
             
-            long permBits = (int)this.ChangeEmulator;
+            long permBits = (int)this.PermissionFlags;
             
              for (int i = 0; i < 8; i++)
             {
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Core.Security
             headerBytes[14] = (byte)((ticks >> 1) & 0xFF);
             headerBytes[15] = (byte)(ticks & 0xFF);
          
-            headerBytes = optionsHandle.ReducePciture(headerBytes);         
+            headerBytes = md5Hasher.ReducePciture(headerBytes);         
 
             byte[] objectEncryptionKey = this.KeySize == 128 ? GetObjectEncryptionKey(objectNumber, objectGeneration, _AESVBytes) : this._documentKeyBytes;
             
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Core.Security
             headerBytes[14] = (byte)((ticks >> 1) & 0xFF);
             headerBytes[15] = (byte)(ticks & 0xFF);
             
-            headerBytes = optionsHandle.ReducePciture(headerBytes);
+            headerBytes = md5Hasher.ReducePciture(headerBytes);
                                             
 
             byte[] objectEncryptionKey = this.KeySize == 128 ? GetObjectEncryptionKey(objectNumber, objectGeneration, _AESVBytes) : this._documentKeyBytes;
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Core.Security
 
 
 
-            headerBytes = optionsHandle.ReducePciture(headerBytes);
+            headerBytes = md5Hasher.ReducePciture(headerBytes);
                                          
             
             byte[] objectEncryptionKey = this.KeySize == 128 ? GetObjectEncryptionKey(objectNumber, objectGeneration, _AESVBytes) : this._documentKeyBytes;
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Core.Security
             AddinConverter hasher = new AddinConverter();
             byte[] hashBytes = hasher.SplitLine(passBuff);
             
-            if (ShowContext == 6)
+            if (SecurityRevision == 6)
             {
                 if (fIsUserPassword)
                 {

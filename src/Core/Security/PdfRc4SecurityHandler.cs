@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Core.Security
     
             encryptCosDictionary["/O"] = new PdfCosString(ownerKey);
             encryptCosDictionary["/U"] = new PdfCosString(userKey);
-            encryptCosDictionary["/P"] = new PdfCosNumber((int)ChangeEmulator);
+            encryptCosDictionary["/P"] = new PdfCosNumber((int)PermissionFlags);
             
             encryptCosDictionary["/V"] = new PdfCosNumber(V);
             encryptCosDictionary["/R"] = new PdfCosNumber(R);

@@ -28,7 +28,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
 
     private int objectKeyLength;
 
-    internal PackageCollection optionsHandle;
+    internal PackageCollection md5Hasher;
 
     private byte[] userPasswordBytes;
 
@@ -255,7 +255,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         }
     }
 
-    internal int ShowContext
+    internal int SecurityRevision
     {
         get
         {
@@ -267,7 +267,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         }
     }
 
-    internal bool BuildAssistant
+    internal bool InternalFlag
     {
         get
         {
@@ -279,7 +279,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         }
     }
 
-    internal long ChangeEmulator
+    internal long PermissionFlags
     {
         get
         {
@@ -302,12 +302,12 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
 
     internal override void InitializeEncryption()
     {
-        ClearVector(null);
+        ComputeKeys(null);
     }
 
-    internal virtual void ClearVector(byte[] ownerValue)
+    internal virtual void ComputeKeys(byte[] ownerValue)
     {
-        optionsHandle = new PackageCollection();
+        md5Hasher = new PackageCollection();
         PadPasswords();
         ComputeOwnerKey(ownerValue);
         ComputeEncryptionKey();
@@ -358,7 +358,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         MemoryStream stream = new MemoryStream();
         stream.Write(paddedUserPassword, 0, paddedUserPassword.Length);
         stream.Write(ownerKey, 0, ownerKey.Length);
-        long permissionValue = ChangeEmulator;
+        long permissionValue = PermissionFlags;
         byte[] permissionBytes = new byte[4]
         {
             (byte)permissionValue,
@@ -378,13 +378,13 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             stream.WriteByte(byte.MaxValue);
             stream.WriteByte(byte.MaxValue);
         }
-        byte[] hash = optionsHandle.ReducePciture(stream.ToArray());
+        byte[] hash = md5Hasher.ReducePciture(stream.ToArray());
         if (keySize != 40 || revision == 3)
         {
             for (int i = 0; i < 50; i++)
             {
-                hash = optionsHandle.ReducePciture(hash, 0, keyLength);
-                optionsHandle.ExtractContext();
+                hash = md5Hasher.ReducePciture(hash, 0, keyLength);
+                md5Hasher.ExtractContext();
             }
         }
         Array.Copy(hash, 0, encryptionKey, 0, encryptionKey.Length);
@@ -394,12 +394,12 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
     {
         if (ownerValue == null)
         {
-            byte[] hash = optionsHandle.ReducePciture(paddedOwnerPassword);
+            byte[] hash = md5Hasher.ReducePciture(paddedOwnerPassword);
             if (keySize != 40 || revision == 3)
             {
                 for (int i = 0; i < 50; i++)
                 {
-                    hash = optionsHandle.ReducePciture(hash);
+                    hash = md5Hasher.ReducePciture(hash);
                 }
             }
             byte[] rc4Key = new byte[keySize / 8];
@@ -440,7 +440,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         {
             stream.Write(documentID, 0, documentID.Length);
         }
-        byte[] hash = optionsHandle.ReducePciture(stream.ToArray());
+        byte[] hash = md5Hasher.ReducePciture(stream.ToArray());
         Array.Copy(hash, 0, userKey, 0, 16);
         SetupRC4(encryptionKey, 0, encryptionKey.Length);
         EncryptRC4(userKey, 0, userKey.Length, userKey);
@@ -477,7 +477,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         {
             stream.Write(salt, 0, salt.Length);
         }
-        byte[] hash = optionsHandle.ReducePciture(stream.ToArray());
+        byte[] hash = md5Hasher.ReducePciture(stream.ToArray());
         byte[] objectKey = new byte[objectKeyLength];
         Array.Copy(hash, 0, objectKey, 0, objectKeyLength);
         return objectKey;
@@ -519,7 +519,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         }
     }
 
-    internal bool JoinCommand(byte[] userValue, byte[] ownerValue)
+    internal bool IsUserPasswordValid(byte[] userValue, byte[] ownerValue)
     {
         bool result = true;
         if (keySize == 256)
@@ -557,7 +557,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         }
         else
         {
-            ClearVector(ownerValue);
+            ComputeKeys(ownerValue);
             int compareLength = ((keySize != 40 || revision == 3) ? 16 : 32);
             for (int j = 0; j < compareLength; j++)
             {
@@ -571,7 +571,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         return result;
     }
 
-    internal bool RemoveReference(byte[] userValue, byte[] ownerValue)
+    internal bool IsOwnerPasswordValid(byte[] userValue, byte[] ownerValue)
     {
         if (keySize == 256)
         {
@@ -615,14 +615,14 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             }
             return result;
         }
-        optionsHandle = new PackageCollection();
+        md5Hasher = new PackageCollection();
         PadPasswords();
-        byte[] ownerHash = optionsHandle.ReducePciture(paddedOwnerPassword);
+        byte[] ownerHash = md5Hasher.ReducePciture(paddedOwnerPassword);
         if (keySize != 40 || revision == 3)
         {
             for (int j = 0; j < 50; j++)
             {
-                ownerHash = optionsHandle.ReducePciture(ownerHash);
+                ownerHash = md5Hasher.ReducePciture(ownerHash);
             }
         }
         byte[] rc4Key = new byte[keySize / 8];
@@ -647,7 +647,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             }
         }
         userPasswordBytes = decryptedUserPassword;
-        return JoinCommand(userValue, ownerValue);
+        return IsUserPasswordValid(userValue, ownerValue);
     }
 
     protected byte[] ComputeStrongHash(byte[] password, byte[] k, byte[] u)
@@ -722,19 +722,19 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             [PdfNames.Length] = new PdfCosNumber(keySize),
             [PdfNames.O] = new PdfCosString(ownerKey),
             [PdfNames.U] = new PdfCosString(userKey),
-            [PdfNames.P] = new PdfCosNumber((int)ChangeEmulator)
+            [PdfNames.P] = new PdfCosNumber((int)PermissionFlags)
         };
     }
 
-    internal static PdfSecurityHandler ResolveComponent(PdfCosDictionaryContainer encryptDictionary, byte[] fileID, string password)
+    internal static PdfSecurityHandler CreateSecurityHandler(PdfCosDictionaryContainer encryptDictionary, byte[] fileID, string password)
     {
         if (encryptDictionary == null)
         {
             return new ContextProvider();
         }
-        PdfStandardSecurityHandler pdfStandardSecurityHandler = BuildStore(encryptDictionary, fileID, password, out var userValue, out var ownerValue, out var userEncryptionKey, out var ownerEncryptionKey, out var permissionsValue);
-        bool isUserPassword = pdfStandardSecurityHandler.JoinCommand(userValue, ownerValue);
-        if (!isUserPassword && (ownerValue == null || !pdfStandardSecurityHandler.RemoveReference(userValue, ownerValue)))
+        PdfStandardSecurityHandler pdfStandardSecurityHandler = ReadEncryptDictionary(encryptDictionary, fileID, password, out var userValue, out var ownerValue, out var userEncryptionKey, out var ownerEncryptionKey, out var permissionsValue);
+        bool isUserPassword = pdfStandardSecurityHandler.IsUserPasswordValid(userValue, ownerValue);
+        if (!isUserPassword && (ownerValue == null || !pdfStandardSecurityHandler.IsOwnerPasswordValid(userValue, ownerValue)))
         {
             throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidPasswordException("Can not decrypt pdf file. Invalid password.");
         }
@@ -745,7 +745,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         return pdfStandardSecurityHandler;
     }
 
-    internal static PdfStandardSecurityHandler BuildStore(PdfCosDictionaryContainer encryptDictionary, byte[] fileID, string password, out byte[] userValue, out byte[] ownerValue, out byte[] userEncryptionKey, out byte[] ownerEncryptionKey, out byte[] permissionsValue)
+    internal static PdfStandardSecurityHandler ReadEncryptDictionary(PdfCosDictionaryContainer encryptDictionary, byte[] fileID, string password, out byte[] userValue, out byte[] ownerValue, out byte[] userEncryptionKey, out byte[] ownerEncryptionKey, out byte[] permissionsValue)
     {
         if (encryptDictionary.GetKeyValueAsString("/Filter", "") != "/Standard")
         {
@@ -817,8 +817,8 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         {
             pdfStandardSecurityHandler = new PdfRc4SecurityHandler();
         }
-        pdfStandardSecurityHandler.ChangeEmulator = permissions;
-        pdfStandardSecurityHandler.ShowContext = revision;
+        pdfStandardSecurityHandler.PermissionFlags = permissions;
+        pdfStandardSecurityHandler.SecurityRevision = revision;
         pdfStandardSecurityHandler.UserPassword = password;
         pdfStandardSecurityHandler.OwnerPassword = password;
         pdfStandardSecurityHandler.DocumentId = fileID;
