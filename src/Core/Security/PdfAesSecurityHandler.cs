@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Core.Security
         private readonly byte[] _AESVBytes = { 0x73, 0x41, 0x6C, 0x54 };
         private NodeManager _decryptNode;
 
-        internal void ChangeReference(byte[] value)
+        internal void SetDocumentKey(byte[] value)
         {
             _documentKeyBytes = value;
             
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Core.Security
 
         }
 
-        internal void BuildProject(bool fIsUserPassword, byte[] userKeyBytes, byte[] userEncryptionKeyBytes, byte[] ownerKeyBytes, byte[] ownerEncryptionKeyBytes, byte[] permissionsBytes)
+        internal void ComputeDocumentKey(bool fIsUserPassword, byte[] userKeyBytes, byte[] userEncryptionKeyBytes, byte[] ownerKeyBytes, byte[] ownerEncryptionKeyBytes, byte[] permissionsBytes)
         {
             byte[] keySaltBytes = new byte[8];
             byte[] decryptedPermissions = new byte[16];

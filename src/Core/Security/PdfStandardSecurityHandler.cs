@@ -740,7 +740,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         }
         if (pdfStandardSecurityHandler.KeySize == 256)
         {
-            (pdfStandardSecurityHandler as PdfAesSecurityHandler).BuildProject(isUserPassword, userValue, userEncryptionKey, ownerValue, ownerEncryptionKey, permissionsValue);
+            (pdfStandardSecurityHandler as PdfAesSecurityHandler).ComputeDocumentKey(isUserPassword, userValue, userEncryptionKey, ownerValue, ownerEncryptionKey, permissionsValue);
         }
         return pdfStandardSecurityHandler;
     }
