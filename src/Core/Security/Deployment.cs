@@ -59,17 +59,17 @@ namespace Mivoza.Pdf.Core.Security
     {
         private MD5 md5 = MD5.Create();
 
-        internal byte[] ReducePciture(byte[] data)
+        internal byte[] ComputeMd5(byte[] data)
         {
             return md5.ComputeHash(data);
         }
 
-        internal byte[] ReducePciture(byte[] data, int offset, int count)
+        internal byte[] ComputeMd5(byte[] data, int offset, int count)
         {
             return md5.ComputeHash(data, offset, count);
         }
 
-        internal void ExtractContext()
+        internal void ResetMd5()
         {
             md5.Initialize();
         }

@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Core.Security
             headerBytes[14] = (byte)((ticks >> 1) & 0xFF);
             headerBytes[15] = (byte)(ticks & 0xFF);
          
-            headerBytes = md5Hasher.ReducePciture(headerBytes);         
+            headerBytes = md5Hasher.ComputeMd5(headerBytes);         
 
             byte[] objectEncryptionKey = this.KeySize == 128 ? GetObjectEncryptionKey(objectNumber, objectGeneration, _AESVBytes) : this._documentKeyBytes;
             
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Core.Security
             headerBytes[14] = (byte)((ticks >> 1) & 0xFF);
             headerBytes[15] = (byte)(ticks & 0xFF);
             
-            headerBytes = md5Hasher.ReducePciture(headerBytes);
+            headerBytes = md5Hasher.ComputeMd5(headerBytes);
                                             
 
             byte[] objectEncryptionKey = this.KeySize == 128 ? GetObjectEncryptionKey(objectNumber, objectGeneration, _AESVBytes) : this._documentKeyBytes;
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Core.Security
 
 
 
-            headerBytes = md5Hasher.ReducePciture(headerBytes);
+            headerBytes = md5Hasher.ComputeMd5(headerBytes);
                                          
             
             byte[] objectEncryptionKey = this.KeySize == 128 ? GetObjectEncryptionKey(objectNumber, objectGeneration, _AESVBytes) : this._documentKeyBytes;

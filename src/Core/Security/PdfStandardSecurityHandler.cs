@@ -378,13 +378,13 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             stream.WriteByte(byte.MaxValue);
             stream.WriteByte(byte.MaxValue);
         }
-        byte[] hash = md5Hasher.ReducePciture(stream.ToArray());
+        byte[] hash = md5Hasher.ComputeMd5(stream.ToArray());
         if (keySize != 40 || revision == 3)
         {
             for (int i = 0; i < 50; i++)
             {
-                hash = md5Hasher.ReducePciture(hash, 0, keyLength);
-                md5Hasher.ExtractContext();
+                hash = md5Hasher.ComputeMd5(hash, 0, keyLength);
+                md5Hasher.ResetMd5();
             }
         }
         Array.Copy(hash, 0, encryptionKey, 0, encryptionKey.Length);
@@ -394,12 +394,12 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
     {
         if (ownerValue == null)
         {
-            byte[] hash = md5Hasher.ReducePciture(paddedOwnerPassword);
+            byte[] hash = md5Hasher.ComputeMd5(paddedOwnerPassword);
             if (keySize != 40 || revision == 3)
             {
                 for (int i = 0; i < 50; i++)
                 {
-                    hash = md5Hasher.ReducePciture(hash);
+                    hash = md5Hasher.ComputeMd5(hash);
                 }
             }
             byte[] rc4Key = new byte[keySize / 8];
@@ -440,7 +440,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         {
             stream.Write(documentID, 0, documentID.Length);
         }
-        byte[] hash = md5Hasher.ReducePciture(stream.ToArray());
+        byte[] hash = md5Hasher.ComputeMd5(stream.ToArray());
         Array.Copy(hash, 0, userKey, 0, 16);
         SetupRC4(encryptionKey, 0, encryptionKey.Length);
         EncryptRC4(userKey, 0, userKey.Length, userKey);
@@ -477,7 +477,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         {
             stream.Write(salt, 0, salt.Length);
         }
-        byte[] hash = md5Hasher.ReducePciture(stream.ToArray());
+        byte[] hash = md5Hasher.ComputeMd5(stream.ToArray());
         byte[] objectKey = new byte[objectKeyLength];
         Array.Copy(hash, 0, objectKey, 0, objectKeyLength);
         return objectKey;
@@ -617,12 +617,12 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
         }
         md5Hasher = new PackageCollection();
         PadPasswords();
-        byte[] ownerHash = md5Hasher.ReducePciture(paddedOwnerPassword);
+        byte[] ownerHash = md5Hasher.ComputeMd5(paddedOwnerPassword);
         if (keySize != 40 || revision == 3)
         {
             for (int j = 0; j < 50; j++)
             {
-                ownerHash = md5Hasher.ReducePciture(ownerHash);
+                ownerHash = md5Hasher.ComputeMd5(ownerHash);
             }
         }
         byte[] rc4Key = new byte[keySize / 8];
