@@ -28,20 +28,20 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal byte[] ProcessQueue(byte[] data)
+        internal byte[] TransformAll(byte[] data)
         {
             cryptoStream.Write(data, 0, data.Length);
             cryptoStream.FlushFinalBlock();
             return output.ToArray();
         }
 
-        internal byte[] BatchBuildStream(byte[] data, int offset, int count)
+        internal byte[] TransformChunk(byte[] data, int offset, int count)
         {
             cryptoStream.Write(data, offset, count);
             return TakeOutput();
         }
 
-        internal byte[] ReduceStream()
+        internal byte[] FinishTransform()
         {
             cryptoStream.FlushFinalBlock();
             return TakeOutput();

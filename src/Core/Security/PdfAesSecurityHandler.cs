@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Core.Security
             
             NodeManager encryptNode = new NodeManager(true, objectEncryptionKey, headerBytes);
 
-            byte[] encryptedBytes = encryptNode.ProcessQueue(dataBytes);
+            byte[] encryptedBytes = encryptNode.TransformAll(dataBytes);
 
             return encryptedBytes;
         }
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Core.Security
 
                 try
                 {
-                    decryptedBytes = decryptNode.ProcessQueue(encryptedBytes);
+                    decryptedBytes = decryptNode.TransformAll(encryptedBytes);
                 }
                 catch
                 {
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Core.Security
         internal override void EncryptStreamPart(byte[] dataBytes, int offset, int count, Stream encryptedStream)
         {
            
-            byte[] encryptedBytes = _decryptNode.BatchBuildStream(dataBytes, offset, count);
+            byte[] encryptedBytes = _decryptNode.TransformChunk(dataBytes, offset, count);
 
             if (encryptedBytes != null)
             {
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Core.Security
 
         internal override void EndStreamEncryption(Stream encryptedStream)
         {
-            byte[] encryptedBytes = _decryptNode.ReduceStream();
+            byte[] encryptedBytes = _decryptNode.FinishTransform();
 
             if (encryptedBytes != null)
             {
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Core.Security
 
                 if (count > 0)
                 {
-                    byte[] decryptedBytes = decryptNode.BatchBuildStream(encryptedBytes, 0, count);
+                    byte[] decryptedBytes = decryptNode.TransformChunk(encryptedBytes, 0, count);
                     
                     if (decryptedBytes != null)
                     {
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Core.Security
             }
 
 
-            byte[] someMoreBytes = decryptNode.ReduceStream();
+            byte[] someMoreBytes = decryptNode.FinishTransform();
 
             if (someMoreBytes != null)
             {
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Core.Security
 
                     if (count > 0)
                     {
-                        byte[] someMoreBytes = decryptNode.BatchBuildStream(encryptedBytes, 0, count);
+                        byte[] someMoreBytes = decryptNode.TransformChunk(encryptedBytes, 0, count);
 
                         if (someMoreBytes != null)
                         {
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Core.Security
                 }
 
 
-                byte[] someMoreBytes2 = decryptNode.ReduceStream();
+                byte[] someMoreBytes2 = decryptNode.FinishTransform();
 
                 if (someMoreBytes2 != null)
                 {
