@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Core.Security
     {
         private ICryptoTransform transform;
 
-        internal void UpdateDockingPane(bool forEncryption, byte[] iv, byte[] key)
+        internal void InitializeCbc(bool forEncryption, byte[] iv, byte[] key)
         {
             using (Aes aes = Aes.Create())
             {
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal int ReduceContext(byte[] input, int inputOffset, byte[] output, int outputOffset)
+        internal int ProcessCbcBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
             return transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
         }

@@ -164,10 +164,10 @@ namespace Mivoza.Pdf.Core.Security
                       
             byte[] emptyInitVector = new byte[16];
 
-            _aesCipher.UpdateDockingPane(true, emptyInitVector, hashBytes);
+            _aesCipher.InitializeCbc(true, emptyInitVector, hashBytes);
             _userEncryptionBytes = new byte[32];
-            _aesCipher.ReduceContext(documentKey, 0, _userEncryptionBytes, 0);
-            _aesCipher.ReduceContext(documentKey, 16, _userEncryptionBytes, 16);
+            _aesCipher.ProcessCbcBlock(documentKey, 0, _userEncryptionBytes, 0);
+            _aesCipher.ProcessCbcBlock(documentKey, 16, _userEncryptionBytes, 16);
             
         }
 
@@ -229,10 +229,10 @@ namespace Mivoza.Pdf.Core.Security
             
             byte[] emptyInitVector = new byte[16];
 
-            _aesCipher.UpdateDockingPane(true, emptyInitVector, hashBytes);
+            _aesCipher.InitializeCbc(true, emptyInitVector, hashBytes);
             _ownerEncryptionBytes = new byte[32];
-            _aesCipher.ReduceContext(documentKey, 0, _ownerEncryptionBytes, 0);
-            _aesCipher.ReduceContext(documentKey, 16, _ownerEncryptionBytes, 16);
+            _aesCipher.ProcessCbcBlock(documentKey, 0, _ownerEncryptionBytes, 0);
+            _aesCipher.ProcessCbcBlock(documentKey, 16, _ownerEncryptionBytes, 16);
                   
         }
 
@@ -596,11 +596,11 @@ namespace Mivoza.Pdf.Core.Security
             byte[] emptyInitVector = new byte[16];
 
             BuilderAttribute keyCipher = new BuilderAttribute();
-            keyCipher.UpdateDockingPane(false, emptyInitVector, hashBytes);
+            keyCipher.InitializeCbc(false, emptyInitVector, hashBytes);
 
             _documentKeyBytes = new byte[32];
-            keyCipher.ReduceContext(encryptedKeyBytes, 0, _documentKeyBytes, 0);            
-            keyCipher.ReduceContext(encryptedKeyBytes, 16, _documentKeyBytes, 16);
+            keyCipher.ProcessCbcBlock(encryptedKeyBytes, 0, _documentKeyBytes, 0);            
+            keyCipher.ProcessCbcBlock(encryptedKeyBytes, 16, _documentKeyBytes, 16);
             
             ProcessAttribute permissionsCipher = new ProcessAttribute();
             permissionsCipher.HideGroup(false, _documentKeyBytes);

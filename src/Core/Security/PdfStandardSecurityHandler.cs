@@ -683,10 +683,10 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             Buffer.BlockCopy(k, 0, aesKey, 0, 16);
             Buffer.BlockCopy(k, 16, aesIV, 0, 16);
             BuilderAttribute aes = new BuilderAttribute();
-            aes.UpdateDockingPane(true, aesIV, aesKey);
+            aes.InitializeCbc(true, aesIV, aesKey);
             for (position = 0; position < inputLength; position += 16)
             {
-                aes.ReduceContext(repeatedInput, position, encrypted, position);
+                aes.ProcessCbcBlock(repeatedInput, position, encrypted, position);
             }
             int hashIndex = 0;
             for (int m = 0; m < 16; m++)
