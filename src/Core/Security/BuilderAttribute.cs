@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core.Security
     {
         private ICryptoTransform transform;
 
-        internal void HideGroup(bool forEncryption, byte[] key)
+        internal void InitializeEcb(bool forEncryption, byte[] key)
         {
             using (Aes aes = Aes.Create())
             {
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal int ExtractContext(byte[] input, int inputOffset, byte[] output, int outputOffset)
+        internal int ProcessEcbBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
             return transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
         }

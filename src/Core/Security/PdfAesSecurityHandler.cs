@@ -269,8 +269,8 @@ namespace Mivoza.Pdf.Core.Security
 
             _permissionsBytes = new byte[16];
             ProcessAttribute permissionsCipher = new ProcessAttribute();
-            permissionsCipher.HideGroup(true, documentKey);
-            int count = permissionsCipher.ExtractContext(permissions, 0, _permissionsBytes, 0);
+            permissionsCipher.InitializeEcb(true, documentKey);
+            int count = permissionsCipher.ProcessEcbBlock(permissions, 0, _permissionsBytes, 0);
 
 
         }
@@ -603,9 +603,9 @@ namespace Mivoza.Pdf.Core.Security
             keyCipher.ProcessCbcBlock(encryptedKeyBytes, 16, _documentKeyBytes, 16);
             
             ProcessAttribute permissionsCipher = new ProcessAttribute();
-            permissionsCipher.HideGroup(false, _documentKeyBytes);
+            permissionsCipher.InitializeEcb(false, _documentKeyBytes);
 
-            int count = permissionsCipher.ExtractContext(permissionsBytes, 0, decryptedPermissions, 0);
+            int count = permissionsCipher.ProcessEcbBlock(permissionsBytes, 0, decryptedPermissions, 0);
         } 
 
         internal override PdfCosDictionaryContainer CreateEncryptDictionary()
