@@ -9,12 +9,12 @@ namespace Mivoza.Pdf.Core.Security
     {
         protected abstract HashAlgorithm Create();
 
-        internal byte[] SplitLine(byte[] data)
+        internal byte[] ComputeDigest(byte[] data)
         {
-            return SplitLine(data, 0, data.Length);
+            return ComputeDigest(data, 0, data.Length);
         }
 
-        internal byte[] SplitLine(byte[] data, int offset, int count)
+        internal byte[] ComputeDigest(byte[] data, int offset, int count)
         {
             using (HashAlgorithm hash = Create())
             {

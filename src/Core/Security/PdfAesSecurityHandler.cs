@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(userSalt, 0, passwordData, passwordLen, 8);
 
             AddinConverter hasher = new AddinConverter();
-            byte[] hashBytes = hasher.SplitLine(passwordData);
+            byte[] hashBytes = hasher.ComputeDigest(passwordData);
                       
             if (_fUseStrongEncryption)
             {
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(passwordBytes, 0, passwordData, 0, passwordLen);
             Array.Copy(userSalt, 8, passwordData, passwordLen, 8);
 
-            hashBytes = hasher.SplitLine(passwordData);
+            hashBytes = hasher.ComputeDigest(passwordData);
             
             if (_fUseStrongEncryption)
             {
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(userKey, 0, passwordData, passwordLen + 8, userKey.Length);
 
             AddinConverter hasher = new AddinConverter();
-            byte[] hashBytes = hasher.SplitLine(passwordData);
+            byte[] hashBytes = hasher.ComputeDigest(passwordData);
                         
             if (_fUseStrongEncryption)
             {
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Core.Security
             Array.Copy(ownerSalt, 8, passwordData, passwordLen, 8);
             Array.Copy(userKey, 0, passwordData, passwordLen + 8, userKey.Length);
             
-            hashBytes = hasher.SplitLine(passwordData);
+            hashBytes = hasher.ComputeDigest(passwordData);
                         
             if (_fUseStrongEncryption)
             {
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Core.Security
             }
 
             AddinConverter hasher = new AddinConverter();
-            byte[] hashBytes = hasher.SplitLine(passBuff);
+            byte[] hashBytes = hasher.ComputeDigest(passBuff);
             
             if (SecurityRevision == 6)
             {

@@ -535,7 +535,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             Array.Copy(passwordBytes, 0, hashInput, 0, passwordLength);
             Array.Copy(validationSalt, 0, hashInput, passwordLength, 8);
             AddinConverter sha256 = new AddinConverter();
-            byte[] hash = sha256.SplitLine(hashInput);
+            byte[] hash = sha256.ComputeDigest(hashInput);
             if (revision == 6)
             {
                 if (passwordLength < passwordBytes.Length)
@@ -587,7 +587,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             Array.Copy(validationSalt, 0, hashInput, passwordLength, 8);
             Array.Copy(userValue, 0, hashInput, passwordLength + 8, 48);
             AddinConverter sha256 = new AddinConverter();
-            byte[] hash = sha256.SplitLine(hashInput);
+            byte[] hash = sha256.ComputeDigest(hashInput);
             if (revision == 6)
             {
                 if (userValue.Length > 48)
@@ -693,7 +693,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             {
                 hashIndex = (((hashIndex % 3) + encrypted[m] % 3) % 3);
             }
-            k = hashAlgorithms[hashIndex].SplitLine(encrypted, 0, inputLength);
+            k = hashAlgorithms[hashIndex].ComputeDigest(encrypted, 0, inputLength);
         }
         if (k.Length > 32)
         {
