@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The function's own dictionary is stored, so later edits to the function object
                 // show up in this shading.
-                _shading[PdfNames.Function] = _function.SaveIcon;
+                _shading[PdfNames.Function] = _function.FunctionCosDictionary;
 			}
 		}
 

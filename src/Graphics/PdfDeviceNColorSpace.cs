@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
 																			 0x64, 0x75, 0x70, // dup  
 																			 0x7D}; // }
 
-			Array.Add(_tintTransform.SaveIcon);
+			Array.Add(_tintTransform.FunctionCosDictionary);
 
 			type = PdfColorSpaceType.DeviceN;
 			strokeOperator = "SCN";
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				_tintTransform = value;
-				Array[3] = _tintTransform.SaveIcon;
+				Array[3] = _tintTransform.FunctionCosDictionary;
 			}
 		}
 

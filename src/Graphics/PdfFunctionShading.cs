@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The function's own dictionary is stored, so later edits to the function show up
                 // here.
-                _shading[PdfNames.Function] = _function.SaveIcon;
+                _shading[PdfNames.Function] = _function.FunctionCosDictionary;
 			}
 		}
 

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
 
                 _function = value;
                 // The function's dictionary itself is stored, so later edits to it show up here.
-                _shading[PdfNames.Function] = _function.SaveIcon;
+                _shading[PdfNames.Function] = _function.FunctionCosDictionary;
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
 			this.tintTransform.Domain = new double[] { 0, 1 };
 			this.tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
 			(this.tintTransform as PdfPostScriptFunction).PostScript = System.Text.Encoding.ASCII.GetBytes("{dup dup dup}");
-			CosColorSpaces.Add(this.tintTransform.SaveIcon);
+			CosColorSpaces.Add(this.tintTransform.FunctionCosDictionary);
 
 			this.type = PdfColorSpaceType.Separation;
 			this.strokeOperator = "SCN";
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				this.tintTransform = value;
 				// Keeps entry 3 of the underlying array in step with the function object.
-				CosColorSpaces[3] = this.tintTransform.SaveIcon;
+				CosColorSpaces[3] = this.tintTransform.FunctionCosDictionary;
 			}
 		}
 

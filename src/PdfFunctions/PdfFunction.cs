@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			// Every constructor writes FunctionType 2 so the dictionary identifies itself as
 			// exponential when written out.
-			this.SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(2);
+			this.FunctionCosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		internal PdfExponentialFunction(bool dflt) : this()
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			this.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
 			this.Exponent = 1;
 			this.C0 = new double[4];
-			this.SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(2);
+			this.FunctionCosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			this.C0 = c0;
 			this.C1 = c1;
 			this.Exponent = exponent;
-			this.SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(2);
+			this.FunctionCosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		#endregion Initialization
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] res = null;
-				PdfCosArray arr = this.SaveIcon[PdfNames.C0] as PdfCosArray;
+				PdfCosArray arr = this.FunctionCosDictionary[PdfNames.C0] as PdfCosArray;
 				if (arr != null)
 					res = arr.ToDoubleArray();
 				return res;
@@ -76,9 +76,9 @@ namespace Mivoza.Pdf.PdfFunctions
 				// Assigning null writes null for C0, so the getter returns null and Calculate
 				// falls back to zeros.
 				if (value != null)
-					this.SaveIcon[PdfNames.C0] = new PdfCosArray(value);
+					this.FunctionCosDictionary[PdfNames.C0] = new PdfCosArray(value);
 				else
-					this.SaveIcon[PdfNames.C0] = null;
+					this.FunctionCosDictionary[PdfNames.C0] = null;
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] res = null;
-				PdfCosArray arr = this.SaveIcon[PdfNames.C1] as PdfCosArray;
+				PdfCosArray arr = this.FunctionCosDictionary[PdfNames.C1] as PdfCosArray;
 				if (arr != null)
 					res = arr.ToDoubleArray();
 				return res;
@@ -98,9 +98,9 @@ namespace Mivoza.Pdf.PdfFunctions
 			set
 			{
 				if (value != null)
-					this.SaveIcon[PdfNames.C1] = new PdfCosArray(value);
+					this.FunctionCosDictionary[PdfNames.C1] = new PdfCosArray(value);
 				else
-					this.SaveIcon[PdfNames.C1] = null;
+					this.FunctionCosDictionary[PdfNames.C1] = null;
 			}
 		}
 
@@ -110,21 +110,21 @@ namespace Mivoza.Pdf.PdfFunctions
 		public double Exponent
 		{
 			// When /N is missing the exponent reads as 0, so every input maps to C1 in Calculate.
-			get { return this.SaveIcon.GetKeyValueAsNumber("/N", 0); }
-			set { this.SaveIcon[PdfNames.N] = new PdfCosNumber(value); }
+			get { return this.FunctionCosDictionary.GetKeyValueAsNumber("/N", 0); }
+			set { this.FunctionCosDictionary[PdfNames.N] = new PdfCosNumber(value); }
 		}
 
 		#endregion Public properties
 
 		#region Internal properties
 
-		internal override int DeployIcon
+		internal override int OutputCount
 		{
 			get
 			{
 				// Output count comes from Range when set, then from C0, then C1, and is 1 when
 				// none is present.
-				int range = base.DeployIcon;
+				int range = base.OutputCount;
 				if (range == 0)
 				{
 					double[] arr = this.C0;
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override double[] Calculate(double[] input)
 		{
-			int n = this.DeployIcon;
+			int n = this.OutputCount;
 
 			double[] co = this.C0;
 			if (co == null)
@@ -227,19 +227,19 @@ namespace Mivoza.Pdf.PdfFunctions
 
 		#region Internal properties
 
-		internal PdfCosDictionary SaveIcon
+		internal PdfCosDictionary FunctionCosDictionary
 		{
 			get { return this.m_container; }
 			set { this.m_container = value; }
 		}
 
-		internal int ReduceTemplate
+		internal int InputCount
 		{
 			// Input count is half the Domain length, and 0 when Domain is missing.
 			get { return this.Domain == null ? 0 : this.Domain.Length / 2; }
 		}
 
-		internal virtual int DeployIcon
+		internal virtual int OutputCount
 		{
 			get { return this.Range == null ? 0 : this.Range.Length / 2; }
 		}
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] res = null;
-				PdfCosArray arr = this.SaveIcon[PdfNames.Domain] as PdfCosArray;
+				PdfCosArray arr = this.FunctionCosDictionary[PdfNames.Domain] as PdfCosArray;
 				if (arr != null)
 					res = arr.ToDoubleArray();
 				return res;
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				// Domain cannot be removed, only replaced; Range may be cleared with null.
 				if (value == null)
 					throw new ArgumentNullException("Domain");
-				this.SaveIcon[PdfNames.Domain] = new PdfCosArray(value);
+				this.FunctionCosDictionary[PdfNames.Domain] = new PdfCosArray(value);
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] res = null;
-                PdfCosArray arr = this.SaveIcon[PdfNames.Range] as PdfCosArray;
+                PdfCosArray arr = this.FunctionCosDictionary[PdfNames.Range] as PdfCosArray;
                 if (arr != null)
                     res = arr.ToDoubleArray();
                 return res;
@@ -286,9 +286,9 @@ namespace Mivoza.Pdf.PdfFunctions
             set
             {
                 if (value != null)
-                    this.SaveIcon[PdfNames.Range] = new PdfCosArray(value);
+                    this.FunctionCosDictionary[PdfNames.Range] = new PdfCosArray(value);
                 else
-                    this.SaveIcon[PdfNames.Range] = null;
+                    this.FunctionCosDictionary[PdfNames.Range] = null;
             }
         }
 

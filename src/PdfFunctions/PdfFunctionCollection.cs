@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             base.InsertItem(index, newItem);
 
-            if (array.IndexOf(newItem.SaveIcon) == -1)
+            if (array.IndexOf(newItem.FunctionCosDictionary) == -1)
             {
-                array.Insert(index, newItem.SaveIcon);
+                array.Insert(index, newItem.FunctionCosDictionary);
             }
         }
 
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             base.SetItem(index, newItem);
 
-            array[index] = newItem.SaveIcon;
+            array[index] = newItem.FunctionCosDictionary;
         }
 
         protected override void RemoveItem(int index)
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
             base.RemoveItem(index);
 
-            array.Remove(removedItem.SaveIcon);
+            array.Remove(removedItem.FunctionCosDictionary);
         }
 
         protected override void ClearItems()

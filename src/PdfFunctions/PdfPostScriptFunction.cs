@@ -18,21 +18,21 @@ namespace Mivoza.Pdf.PdfFunctions
         public PdfPostScriptFunction()
             : base(new PdfCosStream())
         {
-            SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(4.0);
+            FunctionCosDictionary[PdfNames.FunctionType] = new PdfCosNumber(4.0);
         }
 
         public PdfPostScriptFunction(byte[] postScript)
             : this()
         {
             PostScript = postScript;
-            SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(4.0);
+            FunctionCosDictionary[PdfNames.FunctionType] = new PdfCosNumber(4.0);
         }
 
         public byte[] PostScript
         {
             get
             {
-                return ((PdfCosStream)SaveIcon).Stream;
+                return ((PdfCosStream)FunctionCosDictionary).Stream;
             }
 
             set
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Stream", "Stream cannot be null.");
                 }
 
-                ((PdfCosStream)SaveIcon).Stream = value;
+                ((PdfCosStream)FunctionCosDictionary).Stream = value;
                 // The program is parsed again on the next evaluation.
                 commandTypeArray = null;
             }
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 commandTypeArray = new List<Instruction>();
                 byte[] buffer = new byte[64];
-                StubInvoker read = new StubInvoker(((PdfCosStream)SaveIcon).DecodedStream);
+                StubInvoker read = new StubInvoker(((PdfCosStream)FunctionCosDictionary).DecodedStream);
                 bool reader = ParseProcedure(read, buffer);
             }
         }
@@ -755,8 +755,8 @@ namespace Mivoza.Pdf.PdfFunctions
             UpdateDockingPane();
 
             OperandStack stack = new OperandStack();
-            int numInputs = ReduceTemplate;
-            int numOutputs = DeployIcon;
+            int numInputs = InputCount;
+            int numOutputs = OutputCount;
             double[] outputs = new double[numOutputs];
             double[] domain = Domain;
             double[] range = Range;

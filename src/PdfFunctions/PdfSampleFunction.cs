@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		/// </summary>
 		public PdfSampleFunction() : base(new PdfCosStream())
 		{
-			SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(0);
+			FunctionCosDictionary[PdfNames.FunctionType] = new PdfCosNumber(0);
 		}
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (this.SaveIcon as PdfCosStream).Stream;
+				return (this.FunctionCosDictionary as PdfCosStream).Stream;
 			}
 			set
 			{
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				{
 					throw new ArgumentNullException("Samples");
 				}
-				(this.SaveIcon as PdfCosStream).Stream = value;
+				(this.FunctionCosDictionary as PdfCosStream).Stream = value;
 			}
 		}
 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				Int32[] size = null;
-				PdfCosArray sizeDictionary = this.SaveIcon[PdfNames.Size] as PdfCosArray;
+				PdfCosArray sizeDictionary = this.FunctionCosDictionary[PdfNames.Size] as PdfCosArray;
 				if (sizeDictionary != null)
 				{
 					size = sizeDictionary.ToIntArray();
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				{
 					throw new ArgumentNullException("Size");
 				}
-				this.SaveIcon[PdfNames.Size] = new PdfCosArray(value);
+				this.FunctionCosDictionary[PdfNames.Size] = new PdfCosArray(value);
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] encode = null;
-				PdfCosArray encodeDictionary = this.SaveIcon[PdfNames.Encode] as PdfCosArray;
+				PdfCosArray encodeDictionary = this.FunctionCosDictionary[PdfNames.Encode] as PdfCosArray;
 				if (encodeDictionary != null)
 				{
 					encode = encodeDictionary.ToDoubleArray();
@@ -112,11 +112,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					this.SaveIcon[PdfNames.Encode] = new PdfCosArray(value);
+					this.FunctionCosDictionary[PdfNames.Encode] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.SaveIcon[PdfNames.Encode] = null;
+					this.FunctionCosDictionary[PdfNames.Encode] = null;
 				}
 			}
 		}
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				double[] decode = null;
-				PdfCosArray decodeDictionary = this.SaveIcon[PdfNames.Decode] as PdfCosArray;
+				PdfCosArray decodeDictionary = this.FunctionCosDictionary[PdfNames.Decode] as PdfCosArray;
 				if (decodeDictionary != null)
 				{
 					decode = decodeDictionary.ToDoubleArray();
@@ -140,11 +140,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					this.SaveIcon[PdfNames.Decode] = new PdfCosArray(value);
+					this.FunctionCosDictionary[PdfNames.Decode] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.SaveIcon[PdfNames.Decode] = null;
+					this.FunctionCosDictionary[PdfNames.Decode] = null;
 				}
 			}
 		}
@@ -156,11 +156,11 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return this.SaveIcon.GetKeyValueAsInt("/BitsPerSample", 0);
+				return this.FunctionCosDictionary.GetKeyValueAsInt("/BitsPerSample", 0);
 			}
 			set
 			{
-				this.SaveIcon[PdfNames.BitsPerSample] = new PdfCosNumber(value);
+				this.FunctionCosDictionary[PdfNames.BitsPerSample] = new PdfCosNumber(value);
 			}
 		}
 
@@ -171,11 +171,11 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (PdfFunctionInterpolationMode)this.SaveIcon.GetKeyValueAsInt("/Order", 1);
+				return (PdfFunctionInterpolationMode)this.FunctionCosDictionary.GetKeyValueAsInt("/Order", 1);
 			}
 			set
 			{
-				this.SaveIcon[PdfNames.Order] = new PdfCosNumber((int)value);
+				this.FunctionCosDictionary[PdfNames.Order] = new PdfCosNumber((int)value);
 			}
 		}
 
@@ -197,8 +197,8 @@ namespace Mivoza.Pdf.PdfFunctions
 
 			int[] size = this.Size;
 
-			int m = this.ReduceTemplate;
-			int n = this.DeployIcon;
+			int m = this.InputCount;
+			int n = this.OutputCount;
 
 			double[] output = new double[n];
 
@@ -319,8 +319,8 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			int i;
 			long count = 0;
-			int n = this.DeployIcon;
-			int m = this.ReduceTemplate;
+			int n = this.OutputCount;
+			int m = this.InputCount;
 			int[] size = this.Size;
 
 			count = n;
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				}
 			}
 
-			PdfCosStream streamDictionary = (this.SaveIcon as PdfCosStream);
+			PdfCosStream streamDictionary = (this.FunctionCosDictionary as PdfCosStream);
 			Stream stm = streamDictionary.DecodedStream;
 
 			int bitsPerSample = this.BitsPerSample;

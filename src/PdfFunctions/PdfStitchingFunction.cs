@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.PdfFunctions
         /// </summary>
         internal PdfStitchingFunction(PdfCosDictionary dictionary) : base(dictionary)
         {
-            PdfCosArray functionsArray = this.SaveIcon[PdfNames.Functions] as PdfCosArray;
+            PdfCosArray functionsArray = this.FunctionCosDictionary[PdfNames.Functions] as PdfCosArray;
 
             if (functionsArray == null)
             {
                 functionsArray = new PdfCosArray();
-                this.SaveIcon[PdfNames.Functions] = functionsArray;
+                this.FunctionCosDictionary[PdfNames.Functions] = functionsArray;
             }
 
             this.functions = new PdfFunctionCollection(functionsArray);
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.PdfFunctions
         public PdfStitchingFunction() : base()
         {
             PdfCosArray functionsArray = new PdfCosArray();
-            this.SaveIcon[PdfNames.Functions] = functionsArray;
+            this.FunctionCosDictionary[PdfNames.Functions] = functionsArray;
             this.functions = new PdfFunctionCollection(functionsArray);
-            this.SaveIcon[PdfNames.FunctionType] = new PdfCosNumber(3);
+            this.FunctionCosDictionary[PdfNames.FunctionType] = new PdfCosNumber(3);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] bounds = null;
-                PdfCosArray boundsDictionary = this.SaveIcon[PdfNames.Bounds] as PdfCosArray;
+                PdfCosArray boundsDictionary = this.FunctionCosDictionary[PdfNames.Bounds] as PdfCosArray;
                 if (boundsDictionary != null)
                 {
                     bounds = boundsDictionary.ToDoubleArray();
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     throw new ArgumentNullException("Bounds");
                 }
-                this.SaveIcon[PdfNames.Bounds] = new PdfCosArray(value);
+                this.FunctionCosDictionary[PdfNames.Bounds] = new PdfCosArray(value);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] encode = null;
-                PdfCosArray encodeDictionary = this.SaveIcon[PdfNames.Encode] as PdfCosArray;
+                PdfCosArray encodeDictionary = this.FunctionCosDictionary[PdfNames.Encode] as PdfCosArray;
                 if (encodeDictionary != null)
                 {
                     encode = encodeDictionary.ToDoubleArray();
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     throw new ArgumentNullException("Encode");
                 }
-                this.SaveIcon[PdfNames.Encode] = new PdfCosArray(value);
+                this.FunctionCosDictionary[PdfNames.Encode] = new PdfCosArray(value);
             }
         }
 
