@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Spatial
             }
         }
 
-        internal PdfCosDictionary DeployIcon
+        internal PdfCosDictionary ViewportCosDictionary
         {
             get
             {

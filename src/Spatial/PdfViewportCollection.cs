@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.Spatial
         {
             // The identity check stops a dictionary already in the array from being added twice;
             // the duplicate is left out of the list too, so list and array positions match.
-            if (_cosViewports.IndexOf(newViewport.DeployIcon) == -1)
+            if (_cosViewports.IndexOf(newViewport.ViewportCosDictionary) == -1)
             {
                 base.InsertItem(index, newViewport);
-                _cosViewports.Insert(index, newViewport.DeployIcon);
+                _cosViewports.Insert(index, newViewport.ViewportCosDictionary);
             }
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Spatial
         protected override void SetItem(int index, PdfViewport viewport)
         {
             // The old viewport's dictionary is replaced in the array as well.
-            _cosViewports[_cosViewports.IndexOf(this[index].DeployIcon)] = viewport.DeployIcon;
+            _cosViewports[_cosViewports.IndexOf(this[index].ViewportCosDictionary)] = viewport.ViewportCosDictionary;
             base.SetItem(index, viewport);
         }
 
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Spatial
             // matching array entry.
             PdfViewport removedViewport = this[index];
             base.RemoveItem(index);
-            _cosViewports.Remove(removedViewport.DeployIcon);
+            _cosViewports.Remove(removedViewport.ViewportCosDictionary);
         }
 
         /// <summary>
