@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Spatial {
 			cosCoodinateSystem = new PdfCosDictionary();
 		}
 
-		internal PdfCosDictionary BatchBuildGroup {
+		internal PdfCosDictionary CoordinateSystemCosDictionary {
 			get {
 				return cosCoodinateSystem;
 			}
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Spatial {
 		/// Picks the subclass from the /Type name: /GEOGCS or /PROJCS; a missing or other type
 		/// returns null.
 		/// </summary>
-		internal static PdfCoordinateSystem BatchBuildStream(PdfCosDictionary cosDictionary) {
+		internal static PdfCoordinateSystem CreateCoordinateSystem(PdfCosDictionary cosDictionary) {
 			PdfCoordinateSystem cs = null;
 			PdfCosName type = cosDictionary[PdfNames.Type] as PdfCosName;
 

@@ -24,12 +24,12 @@ namespace Mivoza.Pdf.Spatial {
 			// of unknown type leaves the field null.
 			PdfCosDictionary coodinateSystemD = cosDictionary[PdfNames.GCS] as PdfCosDictionary;
 			if (coodinateSystemD != null) {
-				coordinateSystem = PdfCoordinateSystem.BatchBuildStream(coodinateSystemD);
+				coordinateSystem = PdfCoordinateSystem.CreateCoordinateSystem(coodinateSystemD);
 			}
 
 			coodinateSystemD = cosDictionary[PdfNames.DCS] as PdfCosDictionary;
 			if (coodinateSystemD != null) {
-				dataCoordinateSystem = PdfCoordinateSystem.BatchBuildStream(coodinateSystemD);
+				dataCoordinateSystem = PdfCoordinateSystem.CreateCoordinateSystem(coodinateSystemD);
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Spatial {
 				coordinateSystem = value;
 				// Stores the system's own dictionary, so later edits to that object show up in
 				// this measure.
-				cosMeasure[PdfNames.GCS] = coordinateSystem.BatchBuildGroup;
+				cosMeasure[PdfNames.GCS] = coordinateSystem.CoordinateSystemCosDictionary;
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Spatial {
 				dataCoordinateSystem = value;
 
 				if (dataCoordinateSystem != null) {
-					cosMeasure[PdfNames.DCS] = dataCoordinateSystem.BatchBuildGroup;
+					cosMeasure[PdfNames.DCS] = dataCoordinateSystem.CoordinateSystemCosDictionary;
 				} else {
 					cosMeasure[PdfNames.DCS] = null;
 				}
