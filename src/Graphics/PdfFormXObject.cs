@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (this.pointData != null)
 				{
-					this.contentStreamContainer[PdfNames.PtData] = this.pointData.BatchBuildStream;
+					this.contentStreamContainer[PdfNames.PtData] = this.pointData.PointDataCosDictionary;
 				}
 				else
 				{

@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 pointData = value;
                 if (pointData != null)
-                    baseStream[PdfNames.PtData] = pointData.BatchBuildStream;
+                    baseStream[PdfNames.PtData] = pointData.PointDataCosDictionary;
                 else
                     baseStream[PdfNames.PtData] = null;
             }

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Spatial
             _cosMeasure = cosPointData;
         }
 
-        internal PdfCosDictionary BatchBuildStream
+        internal PdfCosDictionary PointDataCosDictionary
         {
             get
             {

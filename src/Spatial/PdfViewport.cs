@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Spatial
                 _pointData = value;
                 if (_pointData != null)
                 {
-                    _cosViewport[Core.PdfNames.PtData] = _pointData.BatchBuildStream;
+                    _cosViewport[Core.PdfNames.PtData] = _pointData.PointDataCosDictionary;
                 }
                 else
                 {
