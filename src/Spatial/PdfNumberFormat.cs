@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Spatial {
 			this.cosNumberFormat = cosNumberFormat;
 		}
 
-		internal PdfCosDictionary BatchBuildStream {
+		internal PdfCosDictionary NumberFormatCosDictionary {
 			get {
 				return cosNumberFormat;
 			}

@@ -35,15 +35,15 @@ namespace Mivoza.Pdf.Spatial {
 
 		protected override void InsertItem(int index, PdfNumberFormat numberFormat) {
 			// A dictionary already in the array is not inserted twice, to the list or the array.
-			if (cosArray.IndexOf(numberFormat.BatchBuildStream) == -1) {
+			if (cosArray.IndexOf(numberFormat.NumberFormatCosDictionary) == -1) {
 				base.InsertItem(index, numberFormat);
-				cosArray.Insert(index, numberFormat.BatchBuildStream);
+				cosArray.Insert(index, numberFormat.NumberFormatCosDictionary);
 			}
 		}
 
 		protected override void SetItem(int index, PdfNumberFormat viewport) {
 			// The old dictionary is replaced in the array as well.
-			cosArray[cosArray.IndexOf(this[index].BatchBuildStream)] = viewport.BatchBuildStream;
+			cosArray[cosArray.IndexOf(this[index].NumberFormatCosDictionary)] = viewport.NumberFormatCosDictionary;
 			base.SetItem(index, viewport);
 		}
 
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Spatial {
 			PdfNumberFormat numberFormat = this[index];
 			base.RemoveItem(index);
 			// Removes by dictionary identity after the list removal.
-			cosArray.Remove(numberFormat.BatchBuildStream);
+			cosArray.Remove(numberFormat.NumberFormatCosDictionary);
 		}
 		
 		protected override void ClearItems() {
