@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Spatial {
 			}
 		}
 
-		internal PdfCosArray BatchBuildStream {
+		internal PdfCosArray NumberFormatsCosArray {
 			get {
 				return cosArray;
 			}

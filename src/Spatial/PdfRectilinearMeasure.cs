@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Spatial
                 _x = value;
                 // The collection's own object is stored, not a copy, so later edits to the
                 // collection show in this measure.
-                cosMeasure[Core.PdfNames.X] = _x.BatchBuildStream;
+                cosMeasure[Core.PdfNames.X] = _x.NumberFormatsCosArray;
             }
         }
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Spatial
                 _y = value;
                 if (_y != null)
                 {
-                    cosMeasure[Core.PdfNames.Y] = _y.BatchBuildStream;
+                    cosMeasure[Core.PdfNames.Y] = _y.NumberFormatsCosArray;
                 }
                 else
                 {
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Spatial
                     throw new System.ArgumentNullException("Distance");
                 }
                 _distance = value;
-                cosMeasure[Core.PdfNames.D] = _distance.BatchBuildStream;
+                cosMeasure[Core.PdfNames.D] = _distance.NumberFormatsCosArray;
             }
         }
 
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Spatial
                     throw new System.ArgumentNullException("Area");
                 }
                 _area = value;
-                cosMeasure[Core.PdfNames.A] = _area.BatchBuildStream;
+                cosMeasure[Core.PdfNames.A] = _area.NumberFormatsCosArray;
             }
         }
 
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Spatial
                 _angle = value;
                 if (_angle != null)
                 {
-                    cosMeasure[Core.PdfNames.T] = _angle.BatchBuildStream;
+                    cosMeasure[Core.PdfNames.T] = _angle.NumberFormatsCosArray;
                 }
                 else
                 {
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Spatial
                 _slope = value;
                 if (_slope != null)
                 {
-                    cosMeasure[Core.PdfNames.S] = _slope.BatchBuildStream;
+                    cosMeasure[Core.PdfNames.S] = _slope.NumberFormatsCosArray;
                 }
                 else
                 {
