@@ -1113,7 +1113,7 @@ namespace Mivoza.Pdf
 
 				if (m_viewports != null)
 				{
-					this.CosDictionary[PdfNames.VP] = m_viewports.BatchBuildStream;
+					this.CosDictionary[PdfNames.VP] = m_viewports.ViewportsCosArray;
 				}
 				else
 				{

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Spatial
             }
         }
 
-        internal PdfCosArray BatchBuildStream
+        internal PdfCosArray ViewportsCosArray
         {
             get
             {
