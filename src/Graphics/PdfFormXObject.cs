@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (this.measure != null)
 				{
-					this.contentStreamContainer[PdfNames.Measure] = this.measure.UpdateDockingPane;
+					this.contentStreamContainer[PdfNames.Measure] = this.measure.MeasureCosDictionary;
 				}
 				else
 				{

@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 measure = value;
                 if (measure != null)
-                    baseStream[PdfNames.Measure] = measure.UpdateDockingPane;
+                    baseStream[PdfNames.Measure] = measure.MeasureCosDictionary;
                 else
                     baseStream[PdfNames.Measure] = null;
             }

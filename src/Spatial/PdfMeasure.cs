@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Spatial {
 			cosMeasure[PdfNames.Type] = PdfNames.Measure;
 		}
 
-		internal PdfCosDictionary UpdateDockingPane {
+		internal PdfCosDictionary MeasureCosDictionary {
 			get {
 				return cosMeasure;
 			}
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Spatial {
 		/// <summary>
 		/// /GEO and /RL subtypes produce an object; any other or missing subtype returns null.
 		/// </summary>
-		internal static PdfMeasure ReplaceDeployment(PdfCosDictionary cosDictionary) {
+		internal static PdfMeasure CreateMeasure(PdfCosDictionary cosDictionary) {
 			PdfMeasure measure = null;
 			PdfCosName subtype = cosDictionary[PdfNames.Subtype] as PdfCosName;
 

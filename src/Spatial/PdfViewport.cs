@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Spatial
             if (cosMeasure != null)
             {
                 // The concrete measure type is chosen from the stored dictionary.
-                _measure = PdfMeasure.ReplaceDeployment(cosMeasure);
+                _measure = PdfMeasure.CreateMeasure(cosMeasure);
             }
             PdfCosDictionary cosPtData = _cosViewport[Core.PdfNames.PtData] as PdfCosDictionary;
             if (cosPtData != null)
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Spatial
                 {
                     // The measure's dictionary is shared, not copied; one measure given to two
                     // viewports is one object in both.
-                    _cosViewport[Core.PdfNames.Measure] = _measure.UpdateDockingPane;
+                    _cosViewport[Core.PdfNames.Measure] = _measure.MeasureCosDictionary;
                 }
                 else
                 {
