@@ -1272,9 +1272,9 @@ namespace Mivoza.Pdf
             UpdateFileAttachments();
             WriteOptionalContentGroups();
 
-            // With a formatter, ReplaceDeployment runs twice: once before metadata is copied, and
-            // again after UpdateDockingPane has prepared the document.
-            if (m_stream.standardFormatter != null) { m_stream.standardFormatter.ReplaceDeployment(this); }
+            // With a formatter, WriteConformanceMetadata runs twice: once before metadata is copied, and
+            // again after ValidateDocument has prepared the document.
+            if (m_stream.standardFormatter != null) { m_stream.standardFormatter.WriteConformanceMetadata(this); }
 
             CopyMetadata();
             RemoveReferenceToPageDictionary();
@@ -1284,8 +1284,8 @@ namespace Mivoza.Pdf
 
             if (m_stream.standardFormatter != null)
             {
-                m_stream.standardFormatter.UpdateDockingPane(this, true);
-                m_stream.standardFormatter.ReplaceDeployment(this);
+                m_stream.standardFormatter.ValidateDocument(this, true);
+                m_stream.standardFormatter.WriteConformanceMetadata(this);
             }
 
             //save document

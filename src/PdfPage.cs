@@ -1215,7 +1215,7 @@ namespace Mivoza.Pdf
 			// Writes the page and every object it depends on, then releases the page's content to
 			// save memory. BeginSave must have been called first.
 			if (m_document.StreamingWriter.standardFormatter != null)
-				m_document.StreamingWriter.standardFormatter.UpdateDockingPane(m_document, false);
+				m_document.StreamingWriter.standardFormatter.ValidateDocument(m_document, false);
 
 			Dictionary<PartitionSite, bool> dependentObjectByteSizes = m_document.pdfFile.PdfCatalog.ExtractEditor(contentStreamContainer);
 			long objectNumber = m_document.StreamingWriter.NextObjectNumber;

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Standards
 			}
 			// Conformance metadata is written only after validation passes, and the document is
 			// saved after that.
-			formatter.ReplaceDeployment(document);
+			formatter.WriteConformanceMetadata(document);
 			document.Save(stream);
 		}
 
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Standards
 		/// Clears errors from any earlier run before validating again. It throws when anything is
 		/// found and never saves the document.
 		/// </summary>
-		internal override void UpdateDockingPane(PdfFixedDocument document, bool checkTrueTypeEmbedding)
+		internal override void ValidateDocument(PdfFixedDocument document, bool checkTrueTypeEmbedding)
 		{
 			// Without this Clear, errors from an earlier call would be reported again.
 			m_aggregatedExceptions.Clear();
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Standards
 		/// Writes the PDF/A part number (1, 2 or 3) and the conformance letter (A, B or U) into the
 		/// XMP metadata. For example, PdfA2u writes "2" and "U".
 		/// </summary>
-		internal override void ReplaceDeployment(PdfFixedDocument document)
+		internal override void WriteConformanceMetadata(PdfFixedDocument document)
 		{
 			document.XmpMetadata.Modified = true;
 			switch (m_format)

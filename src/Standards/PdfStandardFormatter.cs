@@ -10,10 +10,10 @@ namespace Mivoza.Pdf.Standards {
 		/// Base implementations do nothing, so a derived formatter overrides only the hooks it
 		/// needs.
 		/// </summary>
-		internal virtual void UpdateDockingPane(PdfFixedDocument document, bool flag) {
+		internal virtual void ValidateDocument(PdfFixedDocument document, bool flag) {
 		}
 
-		internal virtual void ReplaceDeployment(PdfFixedDocument document) {
+		internal virtual void WriteConformanceMetadata(PdfFixedDocument document) {
 		}
 	}
 }

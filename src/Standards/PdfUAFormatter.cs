@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Standards {
 			PdfUAFormatter formatter = new PdfUAFormatter(format);
 			// Metadata must be adjusted before Save writes the document, otherwise the stream gets
 			// the document without the PDF/UA properties.
-			formatter.ReplaceDeployment(document);
+			formatter.WriteConformanceMetadata(document);
 			document.Save(stream);
 		}
 
-		/// <see cref="PdfStandardFormatter.ReplaceDeployment"/>
-		internal override void ReplaceDeployment(PdfFixedDocument document) {
+		/// <see cref="PdfStandardFormatter.WriteConformanceMetadata"/>
+		internal override void WriteConformanceMetadata(PdfFixedDocument document) {
 			document.XmpMetadata.PdfuaExtension = true;
 
 			// Only PdfUA1 sets the part value "1" (written as pdfuaid:part) and clears the conformance;
