@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// An empty output stream is pushed and outputOperators is reset before Setup, so each run
 		/// starts fresh.
 		/// </summary>
-		internal override void SortOutline()
+		internal override void TransformContent()
 		{
             transformedStreams.Push(new PdfBlockStream());
             outputOperators = new System.Collections.Generic.List<PdfContentStreamOperator>();

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Transforms
 		/// Transforms the content of the current container, then the form XObjects it displays, and
 		/// writes the transformed content back.
 		/// </summary>
-		internal virtual void SortOutline()
+		internal virtual void TransformContent()
 		{
 			List<PdfContentStreamOperator> previousOutput = outputOperators;
 			List<PdfCosStream> previousForms = displayedForms;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Transforms
 				if (transformedForms.Add(forms[i]))
 				{
 					context = new PdfContentStreamContainer(forms[i]);
-					SortOutline();
+					TransformContent();
 				}
 			}
 			context = owner;

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Transforms
 		public void ApplyTransform(PdfPageTransform transform)
 		{
 			transform.context = container;
-			transform.SortOutline();
+			transform.TransformContent();
 		}
 	}
 }
