@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Content
                         if (m_colorSpace.Type == PdfColorSpaceType.Indexed)
                         {
                             (m_colorSpace as PdfIndexedColorSpace).Init();
-                            pngEncoder.ReplaceDeployment = (m_colorSpace as PdfIndexedColorSpace).RgbColorTable;
+                            pngEncoder.PaletteData = (m_colorSpace as PdfIndexedColorSpace).RgbColorTable;
                         }
                     }
                     pngEncoder.Encode(destStream);

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Imaging.Png
 
         private static byte[] PNGHeader = {137, 80, 78, 71, 13, 10, 26, 10};
 
-        internal byte[] ReplaceDeployment
+        internal byte[] PaletteData
         {
             get { return m_Palette; }
             set { m_Palette = value; }
