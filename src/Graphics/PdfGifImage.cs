@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			gifDecoder = new GifDecoder();
 			gifDecoder.Decode(stream);
-			frameCount = gifDecoder.UpdateDockingPane.Count;
+			frameCount = gifDecoder.FrameDescriptors.Count;
 			// Set to -1 so the ActiveFrame setter sees a change even when frameIndex is 0 and
 			// builds the image dictionary.
 			activeFrame = -1;
@@ -64,15 +64,15 @@ namespace Mivoza.Pdf.Graphics
 					activeFrame = value;
 					// Out-of-range indexes are clamped rather than rejected, so 7 on a 3-frame
 					// file selects frame 2 and -5 selects frame 0.
-					if (activeFrame > gifDecoder.UpdateDockingPane.Count - 1)
+					if (activeFrame > gifDecoder.FrameDescriptors.Count - 1)
 					{
-						activeFrame = gifDecoder.UpdateDockingPane.Count - 1;
+						activeFrame = gifDecoder.FrameDescriptors.Count - 1;
 					}
 					if (activeFrame < 0)
 					{
 						activeFrame = 0;
 					}
-					RegistrySettings frame = gifDecoder.UpdateDockingPane[activeFrame];
+					RegistrySettings frame = gifDecoder.FrameDescriptors[activeFrame];
 					int width = frame.PrintBitmap;
 					int height = frame.ReduceContext;
 					// A zero-sized frame is rejected before its dictionary replaces the current

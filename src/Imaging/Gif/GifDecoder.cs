@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Imaging.Gif
             m_FrameDescriptors = new List<RegistrySettings>();
         }
 
-        internal List<RegistrySettings> UpdateDockingPane
+        internal List<RegistrySettings> FrameDescriptors
         {
             get { return m_FrameDescriptors; }
         }
