@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core.Encodings
 		{
 			get
 			{
-				return currentUrl;
+				return glyphCodes;
 			}
 		}
 
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Core.Encodings
 				charName = charName.Substring(0, num);
 			}
 			char index = '\0';
-			if (currentUrl.TryGetValue(charName, out index))
+			if (glyphCodes.TryGetValue(charName, out index))
 			{
 				return index;
 			}

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Encodings
     {
         static PdfAdobeGlyphList()
         {
-            currentUrl = new Dictionary<string, char>
+            glyphCodes = new Dictionary<string, char>
             {
                 ["A"] = 'A',
                 ["AE"] = 'Æ',

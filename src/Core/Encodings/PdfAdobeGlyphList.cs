@@ -6,6 +6,6 @@ namespace Mivoza.Pdf.Core.Encodings
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public partial class PdfAdobeGlyphList
 	{
-        private static System.Collections.Generic.Dictionary<string, char> currentUrl;
+        private static System.Collections.Generic.Dictionary<string, char> glyphCodes;
 	}
 }
