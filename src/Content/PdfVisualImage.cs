@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Content
                 // stream before raw, TIFF or PNG output.
                 if (m_imageFormat == PdfVisualImageFormat.Jpeg || m_imageFormat == PdfVisualImageFormat.Jpeg2000)
                 {
-                    imageStream = PdfImageDecoder.BatchBuildGroup(m_baseStream, true).ImageStream;
+                    imageStream = PdfImageDecoder.DecodeImage(m_baseStream, true).ImageStream;
                 }
                 switch (imageSaveFormat)
                 {

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Imaging
   {
 
 
-    internal static PdfVisualImage BatchBuildGroup(PdfCosStream currentUrl, bool dataMap)
+    internal static PdfVisualImage DecodeImage(PdfCosStream currentUrl, bool dataMap)
     {
       return Decode(currentUrl, dataMap, false, null);
     }
@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Imaging
         colorspace = PdfColorSpace.CreateFromCosColorSpace(imageObject[PdfNames.ColorSpace]);
         multipleUnevaluatedPage = colorspace.ColorComponentCount;
       }
-      var disposedDuring = ReduceStream(imageObject, colorspace, multipleUnevaluatedPage, execution);
-      var activeConfig = ProcessQueue(imageObject, multipleUnevaluatedPage);
+      var disposedDuring = GetDecodeValues(imageObject, colorspace, multipleUnevaluatedPage, execution);
+      var activeConfig = GetColorKeyMask(imageObject, multipleUnevaluatedPage);
       PdfVisualImageFormat busyHandler = PdfVisualImageFormat.Raw;
       PdfBlockStream puncturedBesideWindow = null;
       PdfArgbStream storageGroup = null;
@@ -56,16 +56,16 @@ namespace Mivoza.Pdf.Imaging
         bool renderedDirectly = false;
         if (context != null && context.DecodeForRendering)
         {
-          if (UpdateDockingPane(imageObject))
+          if (IsSimpleJpeg(imageObject))
           {
-            storageGroup = ReduceTemplate(imageObject, unitColumn, destHeight);
+            storageGroup = DecodeJpegToArgb(imageObject, unitColumn, destHeight);
             renderedDirectly = true;
           }
         }
 
         if (!renderedDirectly)
         {
-          puncturedBesideWindow = BatchBuildStream(imageObject, forceJpegDecoding, ref busyHandler, ref unitColumn, ref destHeight);
+          puncturedBesideWindow = DecodeStreamData(imageObject, forceJpegDecoding, ref busyHandler, ref unitColumn, ref destHeight);
           if (puncturedBesideWindow != null)
           {
             if (puncturedBesideWindow.Length == 0)
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Imaging
                   }
                 }
               }
-              disposedDuring = ReduceStream(imageObject, colorspace, multipleUnevaluatedPage, execution);
+              disposedDuring = GetDecodeValues(imageObject, colorspace, multipleUnevaluatedPage, execution);
             }
           }
 
@@ -203,11 +203,11 @@ namespace Mivoza.Pdf.Imaging
             }
             if (colorspace != null && colorspace.Type == PdfColorSpaceType.Indexed)
             {
-              DeployIcon(puncturedBesideWindow, disposedDuring, (1 << execution) - 1);
+              ApplyIndexedDecode(puncturedBesideWindow, disposedDuring, (1 << execution) - 1);
             }
             else
             {
-              SaveIcon(puncturedBesideWindow, disposedDuring, multipleUnevaluatedPage);
+              ApplyDecode(puncturedBesideWindow, disposedDuring, multipleUnevaluatedPage);
             }
           }
         }
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Imaging
       return imageResource;
     }
 
-    private static PdfBlockStream BatchBuildStream(PdfCosStream currentUrl, bool dataMap, ref PdfVisualImageFormat addressPosition, ref int windowDisposed, ref int namesInstance)
+    private static PdfBlockStream DecodeStreamData(PdfCosStream currentUrl, bool dataMap, ref PdfVisualImageFormat addressPosition, ref int windowDisposed, ref int namesInstance)
     {
       PdfStream windowPatternCenter = currentUrl.InternalStream.Clone();
       if (!currentUrl.DecodeFromCurrentPosition)
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Imaging
       return retina;
     }
 
-    private static double[] ReduceStream(PdfCosStream currentUrl, PdfColorSpace dataMap, int addressPosition, int windowDisposed)
+    private static double[] GetDecodeValues(PdfCosStream currentUrl, PdfColorSpace dataMap, int addressPosition, int windowDisposed)
     {
       double[] self = new double[System.Math.Max(64, addressPosition * 2)];
       PdfCosArray cosArray = currentUrl[PdfNames.Decode] as PdfCosArray;
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Imaging
       return self;
     }
 
-    private static int[] ProcessQueue(PdfCosStream currentUrl, int dataMap)
+    private static int[] GetColorKeyMask(PdfCosStream currentUrl, int dataMap)
     {
       int[] refreshIndexDuring = null;
       PdfCosArray disposedThread = currentUrl[PdfNames.Mask] as PdfCosArray;
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Imaging
       return refreshIndexDuring;
     }
 
-    private static void DeployIcon(PdfBlockStream currentUrl, double[] dataMap, int addressPosition)
+    private static void ApplyIndexedDecode(PdfBlockStream currentUrl, double[] dataMap, int addressPosition)
     {
       int effectiveUpdateTrace = 0, typeDockingPane = 0;
       {
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Imaging
       }
     }
 
-    private static void SaveIcon(PdfBlockStream currentUrl, double[] dataMap, int addressPosition)
+    private static void ApplyDecode(PdfBlockStream currentUrl, double[] dataMap, int addressPosition)
     {
       int[] _initializerDown = new int[System.Math.Max(32, addressPosition)];
       int[] _initializerUp = new int[System.Math.Max(32, addressPosition)];
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Imaging
       }
     }
 
-    private static PdfArgbStream ReduceTemplate(PdfCosStream currentUrl, int dataMap, int addressPosition)
+    private static PdfArgbStream DecodeJpegToArgb(PdfCosStream currentUrl, int dataMap, int addressPosition)
     {
       var activeGroup = new PdfArgbStream(dataMap * addressPosition);
       currentUrl.InternalStream.Position = 0;
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Imaging
       return activeGroup;
     }
 
-    private static bool UpdateDockingPane(PdfCosStream currentUrl)
+    private static bool IsSimpleJpeg(PdfCosStream currentUrl)
     {
       int effectiveUpdateTrace = currentUrl.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
       string typeDockingPane = currentUrl.GetKeyValueAsString(PdfNames.ColorSpace, "");

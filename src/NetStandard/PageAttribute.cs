@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.NetStandard
 					if(img == null)
 					{
 						//根据图像对象数据{原始字典数据}创建图像解码器
-						img = PdfImageDecoder.BatchBuildGroup(xObjectStream,true);
+						img = PdfImageDecoder.DecodeImage(xObjectStream,true);
 						//如果图像格式为Jpeg2000格式，不能修改
 						if(img.ImageFormat == PdfVisualImageFormat.Jpeg2000)
 							return;

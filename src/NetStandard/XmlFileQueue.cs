@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (editingImage == null)
                         {
                             //otevření grafiky
-                            editingImage = PdfImageDecoder.BatchBuildGroup(image, true);
+                            editingImage = PdfImageDecoder.DecodeImage(image, true);
                             //pro jpeg2000 většinou nelze provádět redigování
                             if (editingImage.ImageFormat == PdfVisualImageFormat.Jpeg2000)
                             {

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Transforms
                                 // default.
                                 if (info != "/DeviceGray")
                                 {
-                                    PdfVisualImage theImage = PdfImageDecoder.BatchBuildGroup(pdfCosStream, true);
+                                    PdfVisualImage theImage = PdfImageDecoder.DecodeImage(pdfCosStream, true);
                                     var result = ConvertImageToGray(theImage);
 
                                     // This replaces the entry in the XObject dictionary itself.

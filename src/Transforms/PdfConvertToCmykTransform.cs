@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Transforms
 			}
 			else
 			{
-				PdfVisualImage imageInfo = PdfImageDecoder.BatchBuildGroup(image, true);
+				PdfVisualImage imageInfo = PdfImageDecoder.DecodeImage(image, true);
 				// Only 8-bit samples are converted; an image at any other depth is left as it is.
 				if (imageInfo.BitsPerComponent != 8)
 				{

@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                PdfVisualImage intermediateImage = PdfImageDecoder.BatchBuildGroup(inputStream, true);
+                PdfVisualImage intermediateImage = PdfImageDecoder.DecodeImage(inputStream, true);
                 // Only 8-bit samples are converted; an image at any other depth is left as it is.
                 if (intermediateImage.BitsPerComponent == 8)
                 {

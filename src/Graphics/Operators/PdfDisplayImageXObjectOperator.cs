@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// null.
 				if (image == null && imageStream != null)
 				{
-					image = PdfImageDecoder.BatchBuildGroup(imageStream, false);
+					image = PdfImageDecoder.DecodeImage(imageStream, false);
 				}
 				return image;
 			}
