@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Transforms
 				{
 					if (colorSpace.Type == PdfColorSpaceType.Indexed)
 					{
-						// Indexed spaces get Init here, so later ReduceAction calls on this space
+						// Indexed spaces get Init here, so later ConvertToRgbComponents calls on this space
 						// can read its colour table.
 						colorSpace.Init();
 					}
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Transforms
 
 				PdfSetStrokeColorOperator op = input as PdfSetStrokeColorOperator;
 				// The operands are reduced through the current stroke space into mTempValues.
-				// AllocateStream then selects how those reduced values map to CMYK.
+				// SpaceType then selects how those reduced values map to CMYK.
 				mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].ConvertToRgbComponents(op.ColorComponents, 0, mTempValues, 0);
 
 				if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)

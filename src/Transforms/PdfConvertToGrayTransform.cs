@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Transforms
             // forms can each bind the same name to a different space.
             colorSpaceListStack = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, PdfColorSpace>>();
 
-            // A shared scratch buffer that every ReduceAction call overwrites. Because of this,
+            // A shared scratch buffer that every ConvertToRgbComponents call overwrites. Because of this,
             // one instance must handle one operator at a time. CMYK reads four entries and RGB
             // reads three.
             colorTransform = new double[8];
@@ -157,8 +157,8 @@ namespace Mivoza.Pdf.Transforms
                 PdfSetStrokeColorOperator setStrokeColorOperator = input as PdfSetStrokeColorOperator;
                 PdfColorSpace colorSpace = currentColorStrokingList[currentColorStrokingList.Count - 1];
 
-                // The source values are passed through ReduceAction, and colorTransform is then
-                // read as RGB, CMYK or gray according to AllocateStream. If AllocateStream is none
+                // The source values are passed through ConvertToRgbComponents, and colorTransform is then
+                // read as RGB, CMYK or gray according to SpaceType. If SpaceType is none
                 // of these, the gray value stays 0.
                 colorSpace.ConvertToRgbComponents(setStrokeColorOperator.ColorComponents, 0, colorTransform, 0);
 
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Transforms
                         {
                             for (int i = 0; i < colorComponentCount; i++)
                             {
-                                // The other spaces are scaled to 0..1 before ReduceAction, so the
+                                // The other spaces are scaled to 0..1 before ConvertToRgbComponents, so the
                                 // resulting gray is multiplied by 255 again when written. For
                                 // example, a gray of 0.5 gives 128.
                                 colorComponents[i] = intermediateLine[col * colorComponentCount + i] / 255d;
