@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Internal
 			long oldBitPosition = Position;
 			Position = 0;
 			// Rounds the bit length up to whole bytes; 13 bits give 2 bytes.
-			int fullBytes = (int)((m_bitLength + 7) / 8);
+			int fullBytes = (m_bitLength + 7) / 8;
 
 			byte[] buf = new byte[1];
 			for (int i = 0; i < fullBytes; i++)
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Internal
 
 		public BigInteger ToBigInteger()
 		{
-			return ToBigInteger(0, (int)m_bitLength);
+			return ToBigInteger(0, m_bitLength);
 		}
 
 		public BigInteger ToBigInteger(int startPosition, int bitsCount)
@@ -273,10 +273,10 @@ namespace Mivoza.Pdf.Internal
 			if (startPosition < 0 || startPosition >= m_bitLength)
 				throw new ArgumentOutOfRangeException("startPosition");
 
-			if (bitsCount <= 0 || bitsCount > (int)m_bitLength)
+			if (bitsCount <= 0 || bitsCount > m_bitLength)
 				throw new ArgumentOutOfRangeException("bitsCount");
 
-			if (bitsCount + startPosition > (int)m_bitLength)
+			if (bitsCount + startPosition > m_bitLength)
 				throw new ArgumentOutOfRangeException("bitsCount");
 
 			Position = startPosition;

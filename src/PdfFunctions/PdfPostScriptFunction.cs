@@ -385,11 +385,11 @@ namespace Mivoza.Pdf.PdfFunctions
                                 else
                                 {
                                     commandTypeArray[pass].Name = InstructionType.Operator;
-                                    commandTypeArray[pass].Value = (double)Array.IndexOf<string>(commandArray, "if");
+                                    commandTypeArray[pass].Value = Array.IndexOf<string>(commandArray, "if");
                                     commandTypeArray[pass + 2].Name = InstructionType.Address;
-                                    commandTypeArray[pass + 2].Value = (double)loops;
+                                    commandTypeArray[pass + 2].Value = loops;
                                     commandTypeArray[pass + 3].Name = InstructionType.Address;
-                                    commandTypeArray[pass + 3].Value = (double)commandTypeArray.Count;
+                                    commandTypeArray[pass + 3].Value = commandTypeArray.Count;
                                 }
                             }
                             else if (txt == "ifelse")
@@ -401,13 +401,13 @@ namespace Mivoza.Pdf.PdfFunctions
                                 else
                                 {
                                     commandTypeArray[pass].Name = InstructionType.Operator;
-                                    commandTypeArray[pass].Value = (double)Array.IndexOf<string>(commandArray, "ifelse");
+                                    commandTypeArray[pass].Value = Array.IndexOf<string>(commandArray, "ifelse");
                                     commandTypeArray[pass + 1].Name = InstructionType.Address;
-                                    commandTypeArray[pass + 1].Value = (double)loopCount;
+                                    commandTypeArray[pass + 1].Value = loopCount;
                                     commandTypeArray[pass + 2].Name = InstructionType.Address;
-                                    commandTypeArray[pass + 2].Value = (double)loops;
+                                    commandTypeArray[pass + 2].Value = loops;
                                     commandTypeArray[pass + 3].Name = InstructionType.Address;
-                                    commandTypeArray[pass + 3].Value = (double)commandTypeArray.Count;
+                                    commandTypeArray[pass + 3].Value = commandTypeArray.Count;
                                 }
                             }
                             else
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.PdfFunctions
                             }
                             else
                             {
-                                value = new Instruction(InstructionType.Operator, (double)command);
+                                value = new Instruction(InstructionType.Operator, command);
                                 commandTypeArray.Add(value);
                             }
                         }

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Transforms
 
 						// Decoding runs only when DecodeOldImage is set and the stream exists;
 						// otherwise handlers see null.
-						PdfVisualImage decodedImage = image != null ? (decodeOldImageField ? PdfImageDecoder.DecodeImage(image, true) as PdfVisualImage : null) : null;
+						PdfVisualImage decodedImage = image != null ? (decodeOldImageField ? PdfImageDecoder.DecodeImage(image, true) : null) : null;
 
 						if (this.ReplaceImageField != null)
 						{

@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Core.Security
         {
             long totalMemory = System.GC.GetTotalMemory(false);
             DateTime dt = System.DateTime.Now;
-            long ticks = (long)(dt.Ticks + System.Environment.TickCount);                       
+            long ticks = dt.Ticks + System.Environment.TickCount;                       
             byte[] headerBytes = new byte[16];
             headerBytes[0] = (byte)((totalMemory >> 7) & 0xFF);
             headerBytes[1] = (byte)((totalMemory >> 6) & 0xFF);
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Core.Security
             
             long totalMemory = System.GC.GetTotalMemory(false);
             DateTime dt = System.DateTime.Now;
-            long ticks = (long)(dt.Ticks + System.Environment.TickCount);            
+            long ticks = dt.Ticks + System.Environment.TickCount;            
             byte[] headerBytes = new byte[16];
             headerBytes[0] = (byte)((totalMemory >> 7) & 0xFF);
             headerBytes[1] = (byte)((totalMemory >> 6) & 0xFF);
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Core.Security
             
             long totalMemory = System.GC.GetTotalMemory(false);
             DateTime dt = System.DateTime.Now;
-            long ticks = (long)(dt.Ticks + System.Environment.TickCount);            
+            long ticks = dt.Ticks + System.Environment.TickCount;            
             byte[] headerBytes = new byte[16];
             headerBytes[0] = (byte)((totalMemory >> 7) & 0xFF);
             headerBytes[1] = (byte)((totalMemory >> 6) & 0xFF);

@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
 			// Layout after the directory: 2-byte count, 12 bytes per entry, 4-byte next link, two
 			// 8-byte resolution rationals, then the palette. With 15 entries at offset 8:
 			// 8+2+180+4+16 = 210.
-			long dataOffset = ifdStart + 2L + (long)entryCount * 12L + 4L + 8L + 8L + paletteSize;
+			long dataOffset = ifdStart + 2L + entryCount * 12L + 4L + 8L + 8L + paletteSize;
 			WriteTag(binaryWriter, 273, 4, (int)dataOffset);
 			int samplesPerPixel = 1;
 			if (photometricInterpretation == 0 || photometricInterpretation == 1 || photometricInterpretation == 3)
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
 				long compressedLength = 0L;
 				if (compressionType == EditorDesigner.currentColor)
 				{
-					compressedLength = PluginHelper.UpdateDockingPane((Stream)input, outputStream);
+					compressedLength = PluginHelper.UpdateDockingPane(input, outputStream);
 				}
 				else
 				{
