@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Core.Security
             _permissionsBytes = new byte[16];
             ProcessAttribute permissionsCipher = new ProcessAttribute();
             permissionsCipher.InitializeEcb(true, documentKey);
-            int count = permissionsCipher.ProcessEcbBlock(permissions, 0, _permissionsBytes, 0);
+            permissionsCipher.ProcessEcbBlock(permissions, 0, _permissionsBytes, 0);
 
 
         }
@@ -305,9 +305,7 @@ namespace Mivoza.Pdf.Core.Security
             
             NodeManager encryptNode = new NodeManager(true, objectEncryptionKey, headerBytes);
 
-            byte[] encryptedBytes = encryptNode.TransformAll(dataBytes);
-
-            return encryptedBytes;
+            return encryptNode.TransformAll(dataBytes);
         }
 
         internal override byte[] DecryptData(byte[] dataBytes, int objectNumber, int objectGeneration)
@@ -605,7 +603,7 @@ namespace Mivoza.Pdf.Core.Security
             ProcessAttribute permissionsCipher = new ProcessAttribute();
             permissionsCipher.InitializeEcb(false, _documentKeyBytes);
 
-            int count = permissionsCipher.ProcessEcbBlock(permissionsBytes, 0, decryptedPermissions, 0);
+            permissionsCipher.ProcessEcbBlock(permissionsBytes, 0, decryptedPermissions, 0);
         } 
 
         internal override PdfCosDictionaryContainer CreateEncryptDictionary()

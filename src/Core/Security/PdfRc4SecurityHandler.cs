@@ -185,8 +185,6 @@ namespace Mivoza.Pdf.Core.Security
         internal override PdfCosDictionaryContainer CreateEncryptDictionary()
         {
 
-            int keySize = this.KeySize;
-
             int V = 0;
             int R = 0;
 
@@ -227,7 +225,7 @@ namespace Mivoza.Pdf.Core.Security
                 PdfCosDictionary cryptFilterCosDictionary = new PdfCosDictionary();
                 cryptFilterCosDictionary["/CFM"] = new PdfCosName("/V2");
                 cryptFilterCosDictionary["/AuthEvent"] = new PdfCosName("/DocOpen");
-                cryptFilterCosDictionary["/Length"] = new PdfCosNumber(keySize);
+                cryptFilterCosDictionary["/Length"] = new PdfCosNumber(this.KeySize);
 
                 PdfCosDictionary cryptFiltersCosDictionary = new PdfCosDictionary();
                 cryptFiltersCosDictionary["/StdCF"] = cryptFilterCosDictionary;
