@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Internal
 			{
 				// Bit position is byte position times eight plus the bit offset inside the current
 				// byte; byte 2 at bit 3 gives 19.
-				return (int)m_memoryStream.Position * 8 + m_bitIndex;
+				return (int)m_memoryStream.Position * BitsPerByte + m_bitIndex;
 			}
 
 			set
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Internal
 		{
 			// Advances to the next byte boundary; does nothing when already aligned.
 			if (m_bitIndex != 0)
-				Seek(8 - m_bitIndex, SeekOrigin.Current);
+				Seek(BitsPerByte - m_bitIndex, SeekOrigin.Current);
 		}
 
 		public virtual int Read(int bitCount)
@@ -166,8 +166,7 @@ namespace Mivoza.Pdf.Internal
 			if (nr == 0)
 				return 0;
 			
-			int nl = 32;
-			if(nr > nl)
+			if(nr > MaxBitCount)
 				throw new ArgumentOutOfRangeException("bitCount");
 			
 			int i = 0;
@@ -200,7 +199,7 @@ namespace Mivoza.Pdf.Internal
 			{
 				// Copies at most eight bits per step so the final partial byte carries only the
 				// bits that remain.
-				int bitsCount = Math.Min(8, (int)(bitStream.m_bitLength - bitStream.Position));
+				int bitsCount = Math.Min(BitsPerByte, (int)(bitStream.m_bitLength - bitStream.Position));
 				byte data = (byte)bitStream.Read(bitsCount);
 				Write(data, bitsCount);
 
@@ -219,12 +218,12 @@ namespace Mivoza.Pdf.Internal
 			long oldBitPosition = Position;
 			Position = 0;
 			// Rounds the bit length up to whole bytes; 13 bits give 2 bytes.
-			int fullBytes = (m_bitLength + 7) / 8;
+			int fullBytes = (m_bitLength + 7) / BitsPerByte;
 
 			byte[] buf = new byte[1];
 			for (int i = 0; i < fullBytes; i++)
 			{
-				buf[0] = (byte)Read(8);
+				buf[0] = (byte)Read(BitsPerByte);
 				stream.Write(buf, 0, 1);
 			}
 
@@ -288,15 +287,15 @@ namespace Mivoza.Pdf.Internal
 			while (i == 0 || i - m_bitIndex < bitsCount)
 			{
 				m_memoryStream.Read(buf, 0, 1);
-				value <<= 8;
+				value <<= BitsPerByte;
 				value += (BigInteger)(int)buf[0];
-				i += 8;
+				i += BitsPerByte;
 			}
 
-			m_bitIndex = (m_bitIndex + bitsCount) % 8;
+			m_bitIndex = (m_bitIndex + bitsCount) % BitsPerByte;
 			if (m_bitIndex != 0)
 			{
-				value >>= 8 - m_bitIndex;
+				value >>= BitsPerByte - m_bitIndex;
 				// If the read ends mid-byte the stream steps back one byte so the next read
 				// resumes inside it.
 				m_memoryStream.Seek(-1, SeekOrigin.Current);
@@ -307,7 +306,7 @@ namespace Mivoza.Pdf.Internal
 
 		private int GetBitLength()
 		{
-			return (int)m_memoryStream.Length * 8;
+			return (int)m_memoryStream.Length * BitsPerByte;
 		}
 
 		private int ReadInternal(int bitCount)
@@ -315,7 +314,7 @@ namespace Mivoza.Pdf.Internal
 			if (bitCount < 0)
 				throw new ArgumentOutOfRangeException("bitsCount");
 
-			if (bitCount > 32)
+			if (bitCount > MaxBitCount)
 				throw new ArgumentOutOfRangeException("bitsCount");
 
 			if (bitCount == 0)
@@ -329,19 +328,19 @@ namespace Mivoza.Pdf.Internal
 			while (i == 0 || i - m_bitIndex < bitCount)
 			{
 				m_memoryStream.Read(buf, 0, 1);
-				value <<= 8;
+				value <<= BitsPerByte;
 				value += buf[0];
-				i += 8;
+				i += BitsPerByte;
 			}
 
-			m_bitIndex = (m_bitIndex + bitCount) % 8;
+			m_bitIndex = (m_bitIndex + bitCount) % BitsPerByte;
 			if (m_bitIndex != 0)
 			{
-				value >>= 8 - m_bitIndex;
+				value >>= BitsPerByte - m_bitIndex;
 				m_memoryStream.Seek(-1, SeekOrigin.Current);
 			}
 
-			if (bitCount < 32)
+			if (bitCount < MaxBitCount)
 			{
 				int nMask = (1 << bitCount) - 1;
 				value &= nMask;
@@ -367,7 +366,7 @@ namespace Mivoza.Pdf.Internal
 				m_memoryStream.Read(buf, 0, 1);
 				m_memoryStream.Seek(-1, SeekOrigin.Current);
 				// Bit offset 0 is the most significant bit, so offset k lands at shift 7 - k.
-				int n = (8 - m_bitIndex - 1) % 8;
+				int n = (BitsPerByte - m_bitIndex - 1) % BitsPerByte;
 				byte val2 = (byte)(bit << n);
 				// Bits are only ORed in, so writing 0 over an existing 1 leaves the 1 set.
 				buf[0] |= val2;
@@ -391,9 +390,9 @@ namespace Mivoza.Pdf.Internal
 				throw new ArgumentOutOfRangeException("pos");
 
 			// Splits a bit position into byte and bit parts; 19 gives byte 2, bit 3.
-			int nBytePos = pos / 8;
+			int nBytePos = pos / BitsPerByte;
 			m_memoryStream.Seek(nBytePos, SeekOrigin.Begin);
-			int nBitPos = pos - nBytePos * 8;
+			int nBitPos = pos - nBytePos * BitsPerByte;
 			m_bitIndex = nBitPos;
 		}
 
