@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.PdfFunctions
         internal PdfPostScriptFunction(PdfCosDictionary cosFunction)
             : base(cosFunction)
         {
-            UpdateDockingPane();
+            ParseProgram();
         }
 
         public PdfPostScriptFunction()
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.PdfFunctions
         private static string[] commandArray = new string[]{"abs", "add", "and", "atan", "bitshift", "ceiling", "copy", "cos", "cvi", "cvr", "div", "dup", "eq", "exch", "exp", "false", "floor", "ge", "gt", "idiv", "index", "le", "ln", "log", "lt", "mod", "mul", "ne", "neg", "not", "or", "pop", "roll", "round", "sin", "sqrt", "sub", "true", "truncate", "xor", "if", "ifelse", "return" };
         private List<Instruction> commandTypeArray;
 
-        internal void UpdateDockingPane()
+        internal void ParseProgram()
         {
             if (commandTypeArray == null)
             {
@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.PdfFunctions
         public override double[] Calculate(double[] input)
         {
             // Functions built in code are parsed on their first evaluation.
-            UpdateDockingPane();
+            ParseProgram();
 
             OperandStack stack = new OperandStack();
             int numInputs = InputCount;
