@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 commandTypeArray = new List<Instruction>();
                 byte[] buffer = new byte[64];
                 StubInvoker read = new StubInvoker(((PdfCosStream)FunctionCosDictionary).DecodedStream);
-                bool reader = ParseProcedure(read, buffer);
+                ParseProcedure(read, buffer);
             }
         }
 
