@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Core.Security
         private byte[] _userEncryptionBytes;
         private byte[] _permissionsBytes;
         private readonly byte[] _AESVBytes = { 0x73, 0x41, 0x6C, 0x54 };
-        private NodeManager _decryptNode;
+        private NodeManager _streamEncryptNode;
 
         internal void SetDocumentKey(byte[] value)
         {
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Core.Security
             byte[] objectEncryptionKey = this.KeySize == 128 ? GetObjectEncryptionKey(objectNumber, objectGeneration, _AESVBytes) : this._documentKeyBytes;
                 
         
-            _decryptNode = new NodeManager(true, objectEncryptionKey, headerBytes);
+            _streamEncryptNode = new NodeManager(true, objectEncryptionKey, headerBytes);
             
              
         }
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Core.Security
         internal override void EncryptStreamPart(byte[] dataBytes, int offset, int count, Stream encryptedStream)
         {
            
-            byte[] encryptedBytes = _decryptNode.TransformChunk(dataBytes, offset, count);
+            byte[] encryptedBytes = _streamEncryptNode.TransformChunk(dataBytes, offset, count);
 
             if (encryptedBytes != null)
             {
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Core.Security
 
         internal override void EndStreamEncryption(Stream encryptedStream)
         {
-            byte[] encryptedBytes = _decryptNode.FinishTransform();
+            byte[] encryptedBytes = _streamEncryptNode.FinishTransform();
 
             if (encryptedBytes != null)
             {
