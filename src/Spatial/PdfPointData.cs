@@ -7,28 +7,28 @@ namespace Mivoza.Pdf.Spatial
     /// </summary>
     public class PdfPointData
     {
-        private PdfCosDictionary _cosMeasure;
+        private PdfCosDictionary _cosPointData;
 
         /// <summary>
         /// Initializes new instance of PdfPointData class.
         /// </summary>
         public PdfPointData()
         {
-            _cosMeasure = new PdfCosDictionaryContainer();
-            _cosMeasure[Core.PdfNames.Type] = Core.PdfNames.PtData;
-            _cosMeasure[Core.PdfNames.Subtype] = Core.PdfNames.Cloud;
+            _cosPointData = new PdfCosDictionaryContainer();
+            _cosPointData[Core.PdfNames.Type] = Core.PdfNames.PtData;
+            _cosPointData[Core.PdfNames.Subtype] = Core.PdfNames.Cloud;
         }
 
         internal PdfPointData(PdfCosDictionary cosPointData)
         {
-            _cosMeasure = cosPointData;
+            _cosPointData = cosPointData;
         }
 
         internal PdfCosDictionary PointDataCosDictionary
         {
             get
             {
-                return _cosMeasure;
+                return _cosPointData;
             }
         }
 
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Spatial
                 // Stays null when the dictionary has no name array, so callers can tell "absent"
                 // from an empty array.
                 PdfPointDataType[] result = null; 
-                PdfCosArray namesArray = _cosMeasure[Core.PdfNames.Names] as PdfCosArray;
+                PdfCosArray namesArray = _cosPointData[Core.PdfNames.Names] as PdfCosArray;
                 if (namesArray != null)
                 {
                     // Entries that are not one of the three recognised names keep the enum's
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Spatial
                         aNamesArray.Add(Core.PdfNames.ALT);
                     }
                 }
-                _cosMeasure[Core.PdfNames.Names] = aNamesArray;
+                _cosPointData[Core.PdfNames.Names] = aNamesArray;
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Spatial
                double[][] result = null;
                // Null when the key is missing; an inner slot stays null when its entry is not an
                // array, keeping indexes aligned with the stored entries.
-               PdfCosArray pointsArray = _cosMeasure[Core.PdfNames.XPTS] as PdfCosArray;
+               PdfCosArray pointsArray = _cosPointData[Core.PdfNames.XPTS] as PdfCosArray;
                if (pointsArray != null)
                {
                    result = new double[pointsArray.Length][];
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Spatial
                 PdfCosArray aPointsArray = new PdfCosArray();
                 // The array is attached before it is filled; rows are added to the same instance,
                 // so the dictionary sees every row.
-                _cosMeasure[Core.PdfNames.XPTS] = aPointsArray;
+                _cosPointData[Core.PdfNames.XPTS] = aPointsArray;
                 for (int i = 0; i < value.Length; i++)
                 {
                     double[] aData = value[i];
