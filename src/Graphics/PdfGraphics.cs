@@ -1886,12 +1886,12 @@ namespace Mivoza.Pdf.Graphics
 				{
 					block = (PdfFormattedTextBlock)blocks[blockIndex];
 					// Justified lines use the justified block width, except for a paragraph's last
-					// line and for lines where AllocateStream is set. All four passes use this
+					// line and for lines where Manual is set. All four passes use this
 					// same choice, so backgrounds, text, decorations and links line up.
 					double lineWidth = (line.Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified
 						|| line.NewPart || line.Manual)
-						? block.AllocateStream
-							: block.ReduceAction;
+						? block.BlockWidth
+							: block.JustifiedWidth;
 
 					// The larger of the two block margins is taken off the width and added back
 					// after the scripts. Scripts therefore start right after the main text, inside
@@ -1935,7 +1935,7 @@ namespace Mivoza.Pdf.Graphics
 						for (int scriptIndex = 0; scriptIndex < scriptinfo.Count; scriptIndex++)
 						{
 							PdfFormattedTextBlock script = scriptinfo[scriptIndex];
-							double width = script.AllocateStream;
+							double width = script.BlockWidth;
 
 							if (script.BackgroundColor != null)
 							{
@@ -1946,7 +1946,7 @@ namespace Mivoza.Pdf.Graphics
 									// The offset is subtracted from bottomRow here. The text pass
 									// moves by +offset in text space, where y grows upward, while
 									// this pass measures downward from the top.
-									WindowScope.JoinCommand(currentStream.InternalStream, statwidth, -offset + bottomRow, width, -script.ReduceContext, 0);
+									WindowScope.JoinCommand(currentStream.InternalStream, statwidth, -offset + bottomRow, width, -script.BlockAscent, 0);
 									WindowScope.EnableResource(currentStream.InternalStream);
 								}
 							}
@@ -2010,10 +2010,10 @@ namespace Mivoza.Pdf.Graphics
 				if (line.NewLine)
 				{
 					// The paragraph element is opened when the paragraph starts, unless its first
-					// block carries the TestFile flag. In that case it is opened after the flagged
+					// block carries the IsBullet flag. In that case it is opened after the flagged
 					// block, further down. Each opening pairs with the close at the paragraph's
 					// last line.
-					if (line.Blocks.Count <= 0 || !line.Blocks[0].TestFile)
+					if (line.Blocks.Count <= 0 || !line.Blocks[0].IsBullet)
 					{
 						if (line.Paragraph.StructureElement != null)
 						{
@@ -2090,12 +2090,12 @@ namespace Mivoza.Pdf.Graphics
 
 					if (line.Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.NewPart && !line.Manual)
 					{
-						allocateStream = uit.ReduceAction;
+						allocateStream = uit.JustifiedWidth;
 						editAddin = uit.Font.EncodeJustifiedText(dataStat, allocateStream, uit.Font.UseKerning);
 					}
 					else
 					{
-						allocateStream = uit.AllocateStream;
+						allocateStream = uit.BlockWidth;
 						editAddin = uit.Font.EncodeStringOperand(dataStat, uit.Font.UseKerning);
 					}
 
@@ -2173,10 +2173,10 @@ namespace Mivoza.Pdf.Graphics
 
 					ha = ha + allocateStream + leftMargin;
 
-					// A block with the TestFile flag opens the paragraph's element after it,
+					// A block with the IsBullet flag opens the paragraph's element after it,
 					// matching the skipped opening at the paragraph start. It is closed when the
 					// paragraph's last line ends.
-					if (uit.TestFile)
+					if (uit.IsBullet)
 					{
 						if (line.Paragraph.StructureElement != null)
 						{
@@ -2219,7 +2219,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				// The paragraph's element is closed after its last line, pairing with the opening
-				// at the start or after a TestFile block.
+				// at the start or after an IsBullet block.
 				if (line.NewPart)
 				{
 					if (line.Paragraph.StructureElement != null)
@@ -2308,7 +2308,7 @@ namespace Mivoza.Pdf.Graphics
 					double allocateStream = 0;
 					double spacebehind = Math.Max( uit.FormatNode, uit.EditAddin);
 
-					allocateStream = uit.AllocateStream;
+					allocateStream = uit.BlockWidth;
 					editAddin = uit.Font.EncodeStringOperand(uit.Text, uit.Font.UseKerning);
 
 					allocateStream -= spacebehind; // Move margin
@@ -2375,8 +2375,8 @@ namespace Mivoza.Pdf.Graphics
 					block = (PdfFormattedTextBlock)blocks[blockIndex];
 					double lineWidth = (line.Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified
 						|| line.NewPart || line.Manual)
-						? block.AllocateStream
-							: block.ReduceAction;
+						? block.BlockWidth
+							: block.JustifiedWidth;
 
 					double spacing = Math.Max(block.EditAddin, block.FormatNode);
 					lineWidth -= spacing;
@@ -2443,7 +2443,7 @@ namespace Mivoza.Pdf.Graphics
 						for (int scriptIndex = 0; scriptIndex < scriptinfo.Count; scriptIndex++)
 						{
 							PdfFormattedTextBlock script = scriptinfo[scriptIndex];
-							double width = script.AllocateStream;
+							double width = script.BlockWidth;
 
 							if (script.TextColor != null)
 							{
@@ -2536,11 +2536,11 @@ namespace Mivoza.Pdf.Graphics
 					if (line.Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
 						line.NewPart || line.Manual)
 					{
-						lineWidth = uit.AllocateStream;
+						lineWidth = uit.BlockWidth;
 					}
 					else
 					{
-						lineWidth = uit.ReduceAction;
+						lineWidth = uit.JustifiedWidth;
 					}
 
 					double height = Math.Max(uit.EditAddin, uit.FormatNode);
@@ -2636,7 +2636,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							PdfFormattedTextBlock uitscript = scriptinfo[scriptIndex];
 
-							double scriptWidth = uitscript.AllocateStream;
+							double scriptWidth = uitscript.BlockWidth;
 
 							if (uitscript.Action != null)
 							{
@@ -2652,7 +2652,7 @@ namespace Mivoza.Pdf.Graphics
 
 									rectannot.Action = uitscript.Action;
 									rectannot.HighlightStyle = PdfLinkAnnotationHighlightStyle.None;
-									rectannot.VisualRectangle = new PdfVisualRectangle(x + statwidth, -offset + y + va - uitscript.ReduceContext, scriptWidth, uitscript.ReduceContext);
+									rectannot.VisualRectangle = new PdfVisualRectangle(x + statwidth, -offset + y + va - uitscript.BlockAscent, scriptWidth, uitscript.BlockAscent);
 									rectannot.Contents = uitscript.Text;
 
 									PdfStructureElement tag1 = null;

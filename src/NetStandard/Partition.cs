@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 				double lineHeight = 0;
 				for (int blockIndex = 0; blockIndex < m_blocks.Count; blockIndex++)
 				{
-					lineHeight = Math.Max(lineHeight, m_blocks[blockIndex].PrintBitmap);
+					lineHeight = Math.Max(lineHeight, m_blocks[blockIndex].BlockLineHeight);
 				}
 				return lineHeight;
 			}
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 				double lineAscent = 0;
 				for (int blockIndex = 0; blockIndex < m_blocks.Count; blockIndex++)
 				{
-					lineAscent = Math.Max(lineAscent, m_blocks[blockIndex].ReduceContext);
+					lineAscent = Math.Max(lineAscent, m_blocks[blockIndex].BlockAscent);
 				}
 				return lineAscent;
 			}
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
 				double lineWidth = 0;
 				for (int blockIndex = 0; blockIndex < m_blocks.Count; blockIndex++)
 				{
-					lineWidth += m_blocks[blockIndex].AllocateStream;
+					lineWidth += m_blocks[blockIndex].BlockWidth;
 				}
 
 				return lineWidth;
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (line.Paragraph.Bullet == null || line.NewLine)
 				bulletWidth = 0;
 			else
-				bulletWidth = line.Paragraph.Bullet.AllocateStream;
+				bulletWidth = line.Paragraph.Bullet.BlockWidth;
 
 			double paragraphWidth = lineWidth - line.Paragraph.LeftIndentation - line.Paragraph.RightIndentation - bulletWidth;
 
@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.NetStandard
 			// ends up as one block; i is reset only when a merge fails.
 			while (i < m_blocks.Count)
 			{
-				if (m_blocks[blockIndex].ReplacePackage(m_blocks[i]))
+				if (m_blocks[blockIndex].CanJoinWith(m_blocks[i]))
 				{
-					m_blocks[blockIndex].OpenComponent(m_blocks[i]);
+					m_blocks[blockIndex].JoinWith(m_blocks[i]);
 					m_blocks.RemoveAt(i);
 				}
 				else

@@ -44,14 +44,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Line width is the plain sum of block widths, each of which already includes its
 		/// superscript or subscript width.
 		/// </summary>
-		internal override double AllocateStream
+		internal override double BlockWidth
 		{
 			get
 			{
 				double width = 0;
 
 				for (int i = 0; i < this.m_blocks.Count; i++)
-					width += this.m_blocks[i].AllocateStream;
+					width += this.m_blocks[i].BlockWidth;
 
 				return width;
 			}

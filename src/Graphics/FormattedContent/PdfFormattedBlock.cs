@@ -32,12 +32,12 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Whether the block is the bullet of a paragraph.
 		/// </summary>
-		internal bool TestFile { get; set; }
+		internal bool IsBullet { get; set; }
 
 		/// <summary>
 		/// Line height of the block.
 		/// </summary>
-		internal virtual double PrintBitmap
+		internal virtual double BlockLineHeight
 		{
 			get { return 0; }
 		}
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Ascent of the block.
 		/// </summary>
-		internal virtual double ReduceContext
+		internal virtual double BlockAscent
 		{
 			get { return 0; }
 		}
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Width of the block.
 		/// </summary>
-		internal virtual double AllocateStream
+		internal virtual double BlockWidth
 		{
 			get { return 0; }
 		}
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Width of the block in a justified line, set by the layout.
 		/// </summary>
-		internal virtual double ReduceAction
+		internal virtual double JustifiedWidth
 		{
 			get { return this.justifiedWidth; }
 			set { this.justifiedWidth = value; }
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Whether the block holds a space, where a justified line may stretch.
 		/// </summary>
-		internal virtual bool CloneAssistant
+		internal virtual bool ContainsSpace
 		{
 			get { return false; }
 		}
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Whether the block can be joined with the given block that follows it.
 		/// </summary>
-		internal virtual bool ReplacePackage(PdfFormattedBlock block)
+		internal virtual bool CanJoinWith(PdfFormattedBlock block)
 		{
 			return false;
 		}
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Joins the given block to this one.
 		/// </summary>
-		internal virtual void OpenComponent(PdfFormattedBlock block)
+		internal virtual void JoinWith(PdfFormattedBlock block)
 		{
 		}
 	}

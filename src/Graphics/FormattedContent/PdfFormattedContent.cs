@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				}
 				for (int b = 0; b < line.Blocks.Count; b++)
 				{
-					if (!line.Blocks[b].TestFile)
+					if (!line.Blocks[b].IsBullet)
 						current.Blocks.Add(line.Blocks[b]);
 				}
 				// The break the layout took off the end of the line is put back, so the text
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			else
 			{
 				if (paragraph.Bullet != null)
-					available -= paragraph.Bullet.AllocateStream;
+					available -= paragraph.Bullet.BlockWidth;
 				if (paragraph.FirstLineIndent < 0)
 					available += paragraph.FirstLineIndent;
 			}
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			if (line.Blocks.Count > 0)
 			{
 				PdfFormattedTextBlock last = line.Blocks[line.Blocks.Count - 1] as PdfFormattedTextBlock;
-				if (last != null && !last.TestFile)
+				if (last != null && !last.IsBullet)
 					last.Text = last.Text.TrimEnd(' ');
 			}
 
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				PdfFormattedBlock block = line.Blocks[i];
 				PdfFormattedTextBlock textBlock = block as PdfFormattedTextBlock;
 				double blockSpaces = textBlock != null ? textBlock.Text.Split(' ').Length - 1 : 0;
-				block.ReduceAction = block.AllocateStream + (spaces > 0 ? extra * blockSpaces / spaces : 0);
+				block.JustifiedWidth = block.BlockWidth + (spaces > 0 ? extra * blockSpaces / spaces : 0);
 			}
 
 			this.lines.Add(line);

@@ -173,17 +173,17 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		public PdfFormattedBlock Bullet
 		{
 			get { return this.m_bullet; }
-			// The old bullet has its TestFile flag cleared before the new one is stored, so only
+			// The old bullet has its IsBullet flag cleared before the new one is stored, so only
 			// the current bullet carries the flag; assigning the same block again leaves it set.
 			set
 			{
 				if (this.m_bullet != null)
-				     this.m_bullet.TestFile = false;
+				     this.m_bullet.IsBullet = false;
 
 				this.m_bullet = value;
 
 				if (this.m_bullet != null)
-					this.m_bullet.TestFile = true;
+					this.m_bullet.IsBullet = true;
 			}
 		}
 

@@ -71,14 +71,14 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		#region Internal Properties
 
 		/// <summary>
-		/// A block with no font reports 0 here and in ReduceContext rather than throwing.
+		/// A block with no font reports 0 here and in BlockAscent rather than throwing.
 		/// </summary>
-		internal override double PrintBitmap
+		internal override double BlockLineHeight
 		{
 			get { return this.m_font == null ? 0 : this.m_font.FontLineHeight; }
 		}
 
-		internal override double ReduceContext
+		internal override double BlockAscent
 		{
 			get { return this.m_font == null ? 0 : this.m_font.ScaledAscent; }
 		}
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// wider of the two adds to the width. Text 20 wide with superscripts 6 and subscripts 4
 		/// gives 26.
 		/// </summary>
-		internal override double AllocateStream
+		internal override double BlockWidth
 		{
 			get
 			{
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				double width = 0;
 
 				for (int i = 0; i < this.m_superscript.Count; i++)
-					width += this.m_superscript[i].AllocateStream;
+					width += this.m_superscript[i].BlockWidth;
 				return width;
 			}
 		}
@@ -122,11 +122,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				double ascent = 0;
 
 				for (int i = 0; i < this.m_superscript.Count; i++)
-					ascent = Math.Max(this.m_superscript[i].ReduceContext, ascent);
-				// The result is the block's own ReduceContext minus 0.65 times the largest
+					ascent = Math.Max(this.m_superscript[i].BlockAscent, ascent);
+				// The result is the block's own BlockAscent minus 0.65 times the largest
 				// superscript value; with 10 and 8 that is 10 - 5.2 = 4.8. No superscripts gives
 				// the plain value.
-				return this.ReduceContext - 0.65 * ascent;
+				return this.BlockAscent - 0.65 * ascent;
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				double width = 0;
 
 				for (int i = 0; i < this.m_subscript.Count; i++)
-					width += this.m_subscript[i].AllocateStream;
+					width += this.m_subscript[i].BlockWidth;
 				return width;
 			}
 		}
@@ -150,16 +150,16 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 				for (int i = 0; i < this.m_subscript.Count; i++)
 				{
-					descent = Math.Max(this.m_subscript[i].ReduceContext, descent);
+					descent = Math.Max(this.m_subscript[i].BlockAscent, descent);
 				}
-				// Negative of 0.3 times the largest subscript ReduceContext; subscripts of 8 and 6
+				// Negative of 0.3 times the largest subscript BlockAscent; subscripts of 8 and 6
 				// give -2.4, and none gives 0.
 				return -0.3 * descent;
 			}
 		}
 
 
-		internal override bool CloneAssistant
+		internal override bool ContainsSpace
 		{
 			get
 			{
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		public string Text
 		{
 			get { return this.text; }
-			// Null is stored as "", which keeps text non-null for CloneAssistant and DisableQueue.
+			// Null is stored as "", which keeps text non-null for ContainsSpace and DisableQueue.
 			set { this.text = value == null ? "" : value; }
 		}
 
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// </summary>
 		/// <param name="block"><see cref="PdfFormattedBlock" /> to check.</param>
 		/// <returns>true if this instance can replace otherBock or false otherwise.</returns>
-		internal override bool ReplacePackage(PdfFormattedBlock block)
+		internal override bool CanJoinWith(PdfFormattedBlock block)
 		{
 			bool result = false;
 			PdfFormattedTextBlock otherTextBlock = block as PdfFormattedTextBlock;
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 			// A ReferenceService block is never replaceable, whatever the style comparison found,
 			// and a paragraph's bullet is never joined with the text after it.
-			if (block is ReferenceService || this.TestFile)
+			if (block is ReferenceService || this.IsBullet)
 				result = false;
 			return result;
 		}
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// When implemented in derived class this method causes combining content of formated blocks.
 		/// </summary>
 		/// <param name="block">Block with content to concatenate with content of this instance.</param>
-		internal override void OpenComponent(PdfFormattedBlock block)
+		internal override void JoinWith(PdfFormattedBlock block)
 		{
 			PdfFormattedTextBlock addition = block as PdfFormattedTextBlock;
 			if (addition != null)
