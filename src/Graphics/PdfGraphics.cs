@@ -1896,7 +1896,7 @@ namespace Mivoza.Pdf.Graphics
 					// The larger of the two block margins is taken off the width and added back
 					// after the scripts. Scripts therefore start right after the main text, inside
 					// that margin.
-					double spacing = Math.Max(block.EditAddin, block.FormatNode);
+					double spacing = Math.Max(block.SuperscriptWidth, block.SubscriptWidth);
 					lineWidth -= spacing;
 
 					if (block.BackgroundColor != null)
@@ -1919,12 +1919,12 @@ namespace Mivoza.Pdf.Graphics
 						if (type == 0)
 						{
 							scriptinfo = block.Superscript;
-							offset = block.SplitLine; // The vertical position
+							offset = block.SuperscriptOffset; // The vertical position
 						}
 						else
 						{
 							scriptinfo = block.Subscript;
-							offset = block.ClearVector; // The vertical position
+							offset = block.SubscriptOffset; // The vertical position
 						}
 
 						// Scripts start at the end of the block's text. Superscripts and
@@ -2086,7 +2086,7 @@ namespace Mivoza.Pdf.Graphics
 
 					byte[] editAddin = null;
 					double allocateStream = 0;
-					double leftMargin = Math.Max(uit.FormatNode, uit.EditAddin);
+					double leftMargin = Math.Max(uit.SubscriptWidth, uit.SuperscriptWidth);
 
 					if (line.Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.NewPart && !line.Manual)
 					{
@@ -2256,12 +2256,12 @@ namespace Mivoza.Pdf.Graphics
 				if (count == 0)
 				{
 					uitarray = currentBlock.Superscript;
-					yy = currentBlock.SplitLine; // The vertical location
+					yy = currentBlock.SuperscriptOffset; // The vertical location
 				}
 				else
 				{
 					uitarray = currentBlock.Subscript;
-					yy = currentBlock.ClearVector; // The vertical location
+					yy = currentBlock.SubscriptOffset; // The vertical location
 				}
 
 				nr1 = 0;
@@ -2306,7 +2306,7 @@ namespace Mivoza.Pdf.Graphics
 
 					byte[] editAddin = null;
 					double allocateStream = 0;
-					double spacebehind = Math.Max( uit.FormatNode, uit.EditAddin);
+					double spacebehind = Math.Max( uit.SubscriptWidth, uit.SuperscriptWidth);
 
 					allocateStream = uit.BlockWidth;
 					editAddin = uit.Font.EncodeStringOperand(uit.Text, uit.Font.UseKerning);
@@ -2378,7 +2378,7 @@ namespace Mivoza.Pdf.Graphics
 						? block.BlockWidth
 							: block.JustifiedWidth;
 
-					double spacing = Math.Max(block.EditAddin, block.FormatNode);
+					double spacing = Math.Max(block.SuperscriptWidth, block.SubscriptWidth);
 					lineWidth -= spacing;
 
 					if (block.TextColor != null)
@@ -2430,12 +2430,12 @@ namespace Mivoza.Pdf.Graphics
 						if (type == 0)
 						{
 							scriptinfo = block.Superscript;
-							offset = block.SplitLine; // The vertical position
+							offset = block.SuperscriptOffset; // The vertical position
 						}
 						else
 						{
 							scriptinfo = block.Subscript;
-							offset = block.ClearVector; // The vertical position
+							offset = block.SubscriptOffset; // The vertical position
 						}
 
 						double statwidth = leftPosition;
@@ -2543,7 +2543,7 @@ namespace Mivoza.Pdf.Graphics
 						lineWidth = uit.JustifiedWidth;
 					}
 
-					double height = Math.Max(uit.EditAddin, uit.FormatNode);
+					double height = Math.Max(uit.SuperscriptWidth, uit.SubscriptWidth);
 					lineWidth -= height;
 
 					// Set the link for the whole block
@@ -2622,12 +2622,12 @@ namespace Mivoza.Pdf.Graphics
 						if (type == 0)
 						{
 							scriptinfo = uit.Superscript;
-							offset = uit.SplitLine; // The vertical position
+							offset = uit.SuperscriptOffset; // The vertical position
 						}
 						else
 						{
 							scriptinfo = uit.Subscript;
-							offset = uit.ClearVector; // The vertical position
+							offset = uit.SubscriptOffset; // The vertical position
 						}
 
 						double statwidth = ha;

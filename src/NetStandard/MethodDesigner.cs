@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Each piece split off keeps this block's formatting and hyphenation character; only the
 		/// text is cut. Substring throws if the range falls outside Text.
 		/// </summary>
-		internal override PdfFormattedTextBlock AttachConnection(int pStartIndex, int pLength)
+		internal override PdfFormattedTextBlock CopyPart(int pStartIndex, int pLength)
 		{
 			MethodDesigner subText = new MethodDesigner(this);
 			subText.Text = Text.Substring(pStartIndex, pLength);

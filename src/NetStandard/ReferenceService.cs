@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #endregion
 
-        internal override PdfFormattedTextBlock AttachConnection(int startIndex, int length)
+        internal override PdfFormattedTextBlock CopyPart(int startIndex, int length)
         {
             // Copying this piece keeps the extra character, then only the text is swapped;
             // Substring throws if the range exceeds the text.

@@ -246,8 +246,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					for (int i = 0; i < this.m_content.Count; i++)
 					{
 						// The cast assumes every block is a PdfFormattedTextBlock; any other block
-						// type gives null here and the DisableQueue call then throws.
-						List<PdfFormattedTextBlock> textBlocks = (this.m_content[i] as PdfFormattedTextBlock).DisableQueue();
+						// type gives null here and the SplitIntoWords call then throws.
+						List<PdfFormattedTextBlock> textBlocks = (this.m_content[i] as PdfFormattedTextBlock).SplitIntoWords();
 						if (textBlocks.Count > 0)
 						{
 							int j = 0;

@@ -97,13 +97,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				if (this.m_font != null && this.text != null)
 					width = this.m_font.GetTextWidth(this.text);
 
-				width += Math.Max(this.EditAddin, this.FormatNode);
+				width += Math.Max(this.SuperscriptWidth, this.SubscriptWidth);
 
 				return width;
 			}
 		}
 
-		internal double EditAddin
+		internal double SuperscriptWidth
 		{
 			get
 			{
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		}
 
-		internal double SplitLine
+		internal double SuperscriptOffset
 		{
 			get
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		}
 
-		internal double FormatNode
+		internal double SubscriptWidth
 		{
 			get
 			{
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		}
 
-		internal double ClearVector
+		internal double SubscriptOffset
 		{
 			get
 			{
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		public string Text
 		{
 			get { return this.text; }
-			// Null is stored as "", which keeps text non-null for ContainsSpace and DisableQueue.
+			// Null is stored as "", which keeps text non-null for ContainsSpace and SplitIntoWords.
 			set { this.text = value == null ? "" : value; }
 		}
 
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// subscripts, so splitting never duplicates them; startIndex and length must lie within
 		/// Text.
 		/// </summary>
-		internal virtual PdfFormattedTextBlock AttachConnection(int startIndex, int length)
+		internal virtual PdfFormattedTextBlock CopyPart(int startIndex, int length)
 		{
 			PdfFormattedTextBlock block = new PdfFormattedTextBlock(this);
 			block.Text = this.Text.Substring(startIndex, length);
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			return block;
 		}
 
-		internal List<PdfFormattedTextBlock> DisableQueue()
+		internal List<PdfFormattedTextBlock> SplitIntoWords()
 		{
 			List<PdfFormattedTextBlock> textBlocks = new List<PdfFormattedTextBlock>();
 			PdfFormattedTextBlock textBlock = null;
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			text = text.Replace("\t", " ");
 			// The full text is copied first so later pieces come from the cleaned text while
 			// keeping this block's styling without its scripts.
-			PdfFormattedTextBlock newBlock = this.AttachConnection(0, this.Text.Length);
+			PdfFormattedTextBlock newBlock = this.CopyPart(0, this.Text.Length);
 			newBlock.Text = text;
 
 			char[] delimiters = { ' ', '\n' };
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				if (oldIndex == -1)
 				{
 					// rest of text
-					textBlock = newBlock.AttachConnection(index, text.Length - index);
+					textBlock = newBlock.CopyPart(index, text.Length - index);
 					oldIndex = index;
 				}
 				else
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						// wracamy o jeden do poprzedniego slowa
 						oldIndex--;
 
-					textBlock = newBlock.AttachConnection(index, oldIndex - index + 1);
+					textBlock = newBlock.CopyPart(index, oldIndex - index + 1);
 					index = oldIndex + 1;
 				}
 				// Empty pieces, such as the remainder after text that ends on a delimiter, are
