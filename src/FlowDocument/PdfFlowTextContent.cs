@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.FlowDocument
 			r[1].Width = w1;
 
 			double h1 = height;
-			formattedContent.ReduceContext(w1 - InnerMargins.Left - InnerMargins.Right);
+			formattedContent.BreakIntoLines(w1 - InnerMargins.Left - InnerMargins.Right);
 			r[0].Width = w1 - InnerMargins.Left - InnerMargins.Right;
 
 			double h2 = h1;

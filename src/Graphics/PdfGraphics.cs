@@ -1715,7 +1715,7 @@ namespace Mivoza.Pdf.Graphics
 		private void DrawFormattedContentCore(PdfFormattedContent formattedContent, double x, double y, double width, double height, double rotation)
 		{
 			// Build the lines of the content
-			DeviceCollection layout = formattedContent.ReduceContext(width);
+			DeviceCollection layout = formattedContent.BreakIntoLines(width);
 
 			// Content that produces no lines writes nothing at all: no save, no transform and no
 			// annotations.
@@ -1760,7 +1760,7 @@ namespace Mivoza.Pdf.Graphics
 			WindowScope.EditAddin(currentStream.InternalStream, 1, 0, 0, 1, 0, rectHeight);
 
 			// Write content
-			int count = formattedContent.AllocateStream(height);
+			int count = formattedContent.CountFittingLines(height);
 			// Backgrounds are drawn before the text so the text paints over them. They are marked
 			// as artifacts so they stay out of the structure tree.
 			BeginArtifactMarkedContent();
@@ -1772,7 +1772,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				BeginStructureElement(formattedContent.StructureElement);
 			}
-			DrawFormattedText(layout, count, formattedContent.ReduceTemplate); // Write text
+			DrawFormattedText(layout, count, formattedContent.LayoutWidth); // Write text
 			if (formattedContent.StructureElement != null)
 			{
 				EndStructureElement();
@@ -1790,7 +1790,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Link rectangles are computed in page space from x and y + rectHeight, without the
 			// rotation. With a non-zero rotation, the rectangles do not follow the rotated text.
-			CreateLinkAnnotations(layout, x, y + rectHeight, count, formattedContent.ReduceTemplate, formattedContent.StructureElement);          // Write links
+			CreateLinkAnnotations(layout, x, y + rectHeight, count, formattedContent.LayoutWidth, formattedContent.StructureElement);          // Write links
 		}
 
 		private void DrawParagraphBackgrounds(DeviceCollection layout, int lineCount, double width)

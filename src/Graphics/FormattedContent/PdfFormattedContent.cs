@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Width of the last layout.
 		/// </summary>
-		internal double ReduceTemplate
+		internal double LayoutWidth
 		{
 			get { return this.layoutWidth; }
 		}
@@ -63,14 +63,14 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// last layout, or, with none, leaves the width unrestricted: lines break only at manual
 		/// breaks and the width is that of the widest line.
 		/// </summary>
-		internal DeviceCollection ReduceContext(double width)
+		internal DeviceCollection BreakIntoLines(double width)
 		{
 			if (width <= 0)
 			{
 				width = this.layoutWidth;
 				if (width <= 0)
 				{
-					DeviceCollection unrestricted = this.ReduceContext(double.MaxValue);
+					DeviceCollection unrestricted = this.BreakIntoLines(double.MaxValue);
 					for (int i = 0; i < unrestricted.Count; i++)
 						width = Math.Max(width, unrestricted[i].Width - this.Available(unrestricted[i], 0));
 				}
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Number of lines of the last layout that fit the height.
 		/// </summary>
-		internal int AllocateStream(double height)
+		internal int CountFittingLines(double height)
 		{
 			double consumedHeight;
 			return this.Layout(height, out consumedHeight);
@@ -209,8 +209,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		internal PdfFormattedContent SplitByBox(double width, double height, bool wrap)
 		{
 			if (wrap || this.lines == null)
-				this.ReduceContext(width);
-			int count = this.AllocateStream(height);
+				this.BreakIntoLines(width);
+			int count = this.CountFittingLines(height);
 			if (count == 0)
 				return null;
 
