@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			{
 				PdfFormattedParagraph paragraph = this.paragraphs[p];
 				Partition line = this.StartLine(paragraph, true);
-				List<TextFileLoader> words = paragraph.ReduceAction;
+				List<TextFileLoader> words = paragraph.WordBlocks;
 
 				for (int w = 0; w < words.Count; w++)
 				{

@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// the two touch with no space or newline between them. For "ab" followed by "cd ef", "ab"
 		/// and "cd " share a line and "ef" gets its own.
 		/// </summary>
-		internal List<TextFileLoader> ReduceAction
+		internal List<TextFileLoader> WordBlocks
 		{
 			get
 			{
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// True as soon as any block has a non-null Action; an empty paragraph returns false.
 		/// </summary>
-		internal bool CloneAssistant
+		internal bool HasActions
 		{
 			get
 			{
