@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Bars plus top and bottom quiet zones; text placed above or below adds one font size,
 			// embedded text adds nothing.
-			double height = yDimension + (ConnectPane + UpdateTextFile) * xDimension;
+			double height = yDimension + (QuietZoneTop + QuietZoneBottom) * xDimension;
 			if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
 			{
 				if (font != null)
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Graphics
 			double barcodePosX = Width;
 
 			//top of the bars
-			double barcodePosX1 = AllocateQueue + ConnectPane * xDimension;
+			double barcodePosX1 = BarcodeTop + QuietZoneTop * xDimension;
 
 			//get barcode text
 			string barcodeText = GetBarcodeText();
@@ -358,11 +358,11 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The background covers the full computed width and height, quiet zones and text
 				// included.
-				dataDisposed.ProcessQueue(left, AllocateQueue, barcodePosX, barcodePosY, backgroundColor);
+				barcodeRenderer.ProcessQueue(left, BarcodeTop, barcodePosX, barcodePosY, backgroundColor);
 			}
 
 			//update barcode Y with margin restriction
-			barcodePosY -= (ConnectPane + UpdateTextFile) * xDimension;
+			barcodePosY -= (QuietZoneTop + QuietZoneBottom) * xDimension;
 
 			//barcode text position
 			double calcY = barcodePosY;
@@ -383,14 +383,14 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			//barcode X
-			double barcodePosX2 = ToggleDialog * xDimension;
+			double barcodePosX2 = QuietZoneLeft * xDimension;
 
 			//render symbols
 			int i;
 			for (i = 0; i < barcodeSymbols.Length; i++)
 			{
 				//get rendered width
-				double currentSymbolWidth = HideTemplate(barcodeSymbols[i], barcodePosX2, barcodePosX1, calcY, xDimension);
+				double currentSymbolWidth = RenderSymbol(barcodeSymbols[i], barcodePosX2, barcodePosX1, calcY, xDimension);
 
 				//update barcode X
 				barcodePosX2 = barcodePosX2  + currentSymbolWidth + intercharacterGapSize * xDimension;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Graphics
 			if (barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
 				PdfStringVerticalAlign textAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-				dataDisposed.DeployIcon(barcodeText, font, left, AllocateQueue + ConnectPane * xDimension, barcodeWidth, barcodePosY, barcodeTextTextWidth, textAlign, textColor, backgroundColor);
+				barcodeRenderer.DeployIcon(barcodeText, font, left, BarcodeTop + QuietZoneTop * xDimension, barcodeWidth, barcodePosY, barcodeTextTextWidth, textAlign, textColor, backgroundColor);
 			}
 		}
 
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="currentPosY">Current Y position.</param>
 		/// <param name="moduleHeight">Module height.</param>
 		/// <param name="moduleWidth">Module width.</param>
-		internal override double HideTemplate(char symbol, double currentPosX, double currentPosY, double moduleHeight, double moduleWidth)
+		internal override double RenderSymbol(char symbol, double currentPosX, double currentPosY, double moduleHeight, double moduleWidth)
 		{
 			//get data for this symbol
 			Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[symbol];
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Graphics
 					// shifting half of it, and skipped if nothing would remain.
 					if ((i % 2 == 0) && (currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction > 0))
 					{
-						dataDisposed.ProcessQueue(currentPosX + barWidthReduction / 2, currentPosY, currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction, moduleHeight, barColor);
+						barcodeRenderer.ProcessQueue(currentPosX + barWidthReduction / 2, currentPosY, currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction, moduleHeight, barColor);
 					}
 					currentPosX = currentPosX + currentSymbol.ReduceTemplate[i] * moduleWidth;
 				}
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Graphics
 		protected internal virtual double GetBarcodeWidth()
 		{
 			// Width in modules: left quiet zone, symbols with gaps between them, right quiet zone.
-			double width = ToggleDialog;
+			double width = QuietZoneLeft;
 			string barcodeSymbols = GetBarcodeSymbols();
 			for (int i = 0; i < barcodeSymbols.Length; i++)
 			{
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Graphics
 					width = width + intercharacterGapSize;
 				}
 			}
-			width = width + DisableStream;
+			width = width + QuietZoneRight;
 			return width;
 		}
 

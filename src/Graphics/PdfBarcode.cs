@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Graphics
 	{
 		protected double left;
 
-		internal double fontSet;
+		internal double barcodeTop;
 
 		protected PdfColor backgroundColor;
 
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Graphics
 
 		protected string data;
 
-		internal Mivoza.Pdf.NetStandard.PcitureManager dataDisposed;
+		internal Mivoza.Pdf.NetStandard.PcitureManager barcodeRenderer;
 
 		private PdfBarcodeQuietZones quietZones;
 
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 			backgroundColor = new PdfRgbColor(255, 255, 255);
 			barColor = new PdfRgbColor(0, 0, 0);
 			textColor = new PdfRgbColor(0, 0, 0);
-			dataDisposed = new Mivoza.Pdf.NetStandard.PcitureManager();
+			barcodeRenderer = new Mivoza.Pdf.NetStandard.PcitureManager();
 			xDimension = 0.864;
 			yDimension = 50;
 			quietZones = new PdfBarcodeQuietZones();
@@ -40,19 +40,19 @@ namespace Mivoza.Pdf.Graphics
 			quietZones.Left = quietZones.Right = quietZones.Top = quietZones.Bottom = 3;
 		}
 
-		internal PdfGraphics GenerateTreeNode
+		internal PdfGraphics TargetGraphics
 		{
 			get
 			{
-				return dataDisposed.BatchBuildStream;
+				return barcodeRenderer.BatchBuildStream;
 			}
 			set
 			{
-				dataDisposed.BatchBuildStream = value;
+				barcodeRenderer.BatchBuildStream = value;
 			}
 		}
 
-		internal double ToggleDialog
+		internal double QuietZoneLeft
 		{
 			get
 			{
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double DisableStream
+		internal double QuietZoneRight
 		{
 			get
 			{
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double ConnectPane
+		internal double QuietZoneTop
 		{
 			get
 			{
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double UpdateTextFile
+		internal double QuietZoneBottom
 		{
 			get
 			{
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double NavigateDialog
+		internal double BarcodeLeft
 		{
 			get
 			{
@@ -96,15 +96,15 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal double AllocateQueue
+		internal double BarcodeTop
 		{
 			get
 			{
-				return fontSet;
+				return barcodeTop;
 			}
 			set
 			{
-				fontSet = value;
+				barcodeTop = value;
 			}
 		}
 
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		}
 
-		internal virtual double HideTemplate(char symbol, double currentPosX, double currentPosY, double moduleHeight, double moduleWidth)
+		internal virtual double RenderSymbol(char symbol, double currentPosX, double currentPosY, double moduleHeight, double moduleWidth)
 		{
 			return 0;
 		}
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (isBar)
 				{
-					dataDisposed.ProcessQueue(left, top, bars[i] * barWidth, barHeight, barColor);
+					barcodeRenderer.ProcessQueue(left, top, bars[i] * barWidth, barHeight, barColor);
 				}
 				left += bars[i] * barWidth;
 				isBar = !(isBar);

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">Symbol height.</param>
         /// <param name="narrowWidth">Narrow bar width.</param>
         /// <returns>Drawn symbol width.</returns>
-        internal override double HideTemplate(char symbol, double x, double y, double height, double narrowWidth)
+        internal override double RenderSymbol(char symbol, double x, double y, double height, double narrowWidth)
         {
             Pdf.NetStandard.SelectionQueue item = symbolTable[symbol];
 
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics
                             // The bar is narrowed by barWidthReduction and centered in its slot,
                             // while x still moves by the full slot width so the spacing stays the
                             // same.
-                            dataDisposed.ProcessQueue(x + (barWidthReduction / 2),
+                            barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2),
                                                       y,
                                                       (narrowWidth * wideToNarrowRatio) - barWidthReduction,
                                                       height,
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                         else
                         {
-                            dataDisposed.ProcessQueue(x + (barWidthReduction / 2),
+                            barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2),
                                                       y,
                                                       narrowWidth - barWidthReduction,
                                                       height,

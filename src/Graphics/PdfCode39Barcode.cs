@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">Symbol height.</param>
         /// <param name="narrowWidth">Narrow bar width.</param>
         /// <returns>Drawn symbol width.</returns>
-        internal override double HideTemplate(char symbol, double x, double y, double height, double narrowWidth)
+        internal override double RenderSymbol(char symbol, double x, double y, double height, double narrowWidth)
         {
             SelectionQueue item = symbolTable[symbol];
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Graphics
                 // Even indexes are bars, odd indexes are spaces.
                 if (i % 2 == 0)
                 {
-                    dataDisposed.ProcessQueue(x + (barWidthReduction / 2), y, width - barWidthReduction, height, barColor);
+                    barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2), y, width - barWidthReduction, height, barColor);
                 }
 
                 x += width;

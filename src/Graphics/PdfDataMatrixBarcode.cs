@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// Adds ToggleDialog and DisableStream modules to the matrix modules, all scaled by
+        /// Adds QuietZoneLeft and QuietZoneRight modules to the matrix modules, all scaled by
         /// xDimension. Returns 0 instead of throwing when the data fits no size, while Render
         /// throws for the same input. The data is encoded again on every call.
         /// </summary>
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (actualMatrixDimension != null)
             {
-                actualWidth = (actualMatrixDimension.ReplaceDeployment * xDimension) + ((ToggleDialog + DisableStream) * xDimension);
+                actualWidth = (actualMatrixDimension.ReplaceDeployment * xDimension) + ((QuietZoneLeft + QuietZoneRight) * xDimension);
             }
 
             return actualWidth;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (actualMatrixDimension != null)
             {
-                actualHeight = (actualMatrixDimension.UpdateDockingPane * xDimension) + ((ConnectPane + UpdateTextFile) * xDimension);
+                actualHeight = (actualMatrixDimension.UpdateDockingPane * xDimension) + ((QuietZoneTop + QuietZoneBottom) * xDimension);
             }
 
             return actualHeight;
@@ -403,17 +403,17 @@ namespace Mivoza.Pdf.Graphics
             double yCursor = xDimension;
 
             double xOrigin = left;
-            double yOrigin = fontSet;
+            double yOrigin = barcodeTop;
 
             if (backgroundColor != null)
             {
                 // The background covers the full Width by Height, including the margins, before
                 // the origin moves past them.
-                dataDisposed.ProcessQueue(xOrigin, yOrigin, Width, Height, backgroundColor);
+                barcodeRenderer.ProcessQueue(xOrigin, yOrigin, Width, Height, backgroundColor);
             }
 
-            xOrigin += ToggleDialog * xDimension;
-            yOrigin += ConnectPane * xDimension;
+            xOrigin += QuietZoneLeft * xDimension;
+            yOrigin += QuietZoneTop * xDimension;
 
             // Each region spans its data modules plus two pattern modules in each direction.
             double xLongSide = (dataMap.ReduceContext + 2) * xCursor;
@@ -427,14 +427,14 @@ namespace Mivoza.Pdf.Graphics
                     // Each region gets a solid left column and bottom row; only odd-indexed
                     // modules of its top row and right column are drawn, which gives alternating
                     // edges.
-                    dataDisposed.ProcessQueue(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide), xCursor, yLongSide, barColor);
-                    dataDisposed.ProcessQueue(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide) + yLongSide - yCursor, xLongSide, yCursor, barColor);
+                    barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide), xCursor, yLongSide, barColor);
+                    barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide) + yLongSide - yCursor, xLongSide, yCursor, barColor);
 
                     for (int k = 0; k < dataMap.ReduceContext; k++)
                     {
                         if (k % 2 == 1)
                         {
-                            dataDisposed.ProcessQueue(xOrigin + (j * xLongSide) + xCursor + (k * xCursor), yOrigin + (i * yLongSide), xCursor, yCursor, barColor);
+                            barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide) + xCursor + (k * xCursor), yOrigin + (i * yLongSide), xCursor, yCursor, barColor);
                         }
                     }
 
@@ -442,15 +442,15 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if (k % 2 == 1)
                         {
-                            dataDisposed.ProcessQueue(xOrigin + (j * xLongSide) + xLongSide - xCursor, yOrigin + (i * yLongSide) + (k * yCursor), xCursor, yCursor, barColor);
+                            barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide) + xLongSide - xCursor, yOrigin + (i * yLongSide) + (k * yCursor), xCursor, yCursor, barColor);
                         }
                     }
                 }
             }
 
             // Data placement starts one module inside the top-left pattern border.
-            xOrigin = left + (ToggleDialog * xDimension) + xCursor;
-            yOrigin = fontSet + (ConnectPane * xDimension) + yCursor;
+            xOrigin = left + (QuietZoneLeft * xDimension) + xCursor;
+            yOrigin = barcodeTop + (QuietZoneTop * xDimension) + yCursor;
 
             for (int i = 0; i < dataMap.CloneAssistant; i++)
             {
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Graphics
                         // 1 marks a module that is dark regardless of the data.
                         if (p == 1)
                         {
-                            dataDisposed.ProcessQueue(pixelX, pixelY, xCursor, yCursor, barColor);
+                            barcodeRenderer.ProcessQueue(pixelX, pixelY, xCursor, yCursor, barColor);
                         }
                         else
                         {
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Graphics
 
                             if (((byte)(modData[index] >> (8 - bit)) & 1) == 1)
                             {
-                                dataDisposed.ProcessQueue(pixelX, pixelY, xCursor, yCursor, barColor);
+                                barcodeRenderer.ProcessQueue(pixelX, pixelY, xCursor, yCursor, barColor);
                             }
                         }
                     }

@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Graphics
         protected override double GetActualHeight()
         {
             // Bar height plus the top and bottom margins, which are given in modules.
-            double height = this.yDimension + ((this.ConnectPane + this.UpdateTextFile) * this.xDimension);
+            double height = this.yDimension + ((this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension);
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // The width also includes the gap before the supplement and the right margin.
-                supplementXOffset += (this.supplementMinMargin * this.xDimension) + (this.DisableStream * this.xDimension);
+                supplementXOffset += (this.supplementMinMargin * this.xDimension) + (this.QuietZoneRight * this.xDimension);
             }
 
             return supplementXOffset;
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Graphics
                 this.barcodeTextPosition != PdfBarcodeTextPosition.BottomEmbedded)
             {
                 base.Render();
-                this.ResolveEditor(currentPosition - ((this.ConnectPane + this.UpdateTextFile) * barDimension), textHeight);
+                this.ResolveEditor(currentPosition - ((this.QuietZoneTop + this.QuietZoneBottom) * barDimension), textHeight);
                 return;
             }
 
@@ -622,16 +622,16 @@ namespace Mivoza.Pdf.Graphics
                 return;
             }
 
-            double bottomPosition = this.fontSet + (this.ConnectPane * barDimension);
+            double bottomPosition = this.barcodeTop + (this.QuietZoneTop * barDimension);
 
             if (this.backgroundColor != null)
             {
-                this.dataDisposed.ProcessQueue(this.left, this.fontSet, totalWidth, currentPosition, this.backgroundColor);
+                this.barcodeRenderer.ProcessQueue(this.left, this.barcodeTop, totalWidth, currentPosition, this.backgroundColor);
             }
 
             // From here on currentPosition is the height of the bar area without the top and
             // bottom margins.
-            currentPosition -= (this.ConnectPane + this.UpdateTextFile) * barDimension;
+            currentPosition -= (this.QuietZoneTop + this.QuietZoneBottom) * barDimension;
 
             double currentFirstDigit = this.font.GetTextWidth(this.GetFirstDigit());
 
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // The bars start after the leading digit's text width and the left margin.
-            double startPosition = currentFirstDigit + (this.ToggleDialog * barDimension);
+            double startPosition = currentFirstDigit + (this.QuietZoneLeft * barDimension);
 
             double symbolWidth;
             double markerWidth = 0;
@@ -675,7 +675,7 @@ namespace Mivoza.Pdf.Graphics
                     advanceValue = markerWidth + ((textHeight / 2));
                 }
 
-                symbolWidth = this.HideTemplate(symbols[i], startPosition, bottomPosition + advanceValue, barHeight - markerWidth, barDimension);
+                symbolWidth = this.RenderSymbol(symbols[i], startPosition, bottomPosition + advanceValue, barHeight - markerWidth, barDimension);
 
                 startPosition += symbolWidth;
             }
@@ -692,10 +692,10 @@ namespace Mivoza.Pdf.Graphics
                 embeddedTextTop = this.displayFirstDigitOnSameBaseline ? bottomPosition : bottomPosition + textHeight / 2;
                 embeddedTextHeight = this.displayFirstDigitOnSameBaseline ? currentPosition : currentPosition - textHeight;
 
-                this.dataDisposed.DeployIcon(
+                this.barcodeRenderer.DeployIcon(
                     this.GetFirstDigit(),
                     this.font,
-                    this.left + (this.ToggleDialog * barDimension),
+                    this.left + (this.QuietZoneLeft * barDimension),
                     embeddedTextTop,
                     currentFirstDigit,
                     embeddedTextHeight,
@@ -720,10 +720,10 @@ namespace Mivoza.Pdf.Graphics
 
                 currentCheckWidth = this.font.GetTextWidth(g1Text);
 
-                this.dataDisposed.DeployIcon(
+                this.barcodeRenderer.DeployIcon(
                     g1Text,
                     this.font,
-                    this.left + (this.ToggleDialog * barDimension) + currentFirstDigit + separatorWidth,
+                    this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + separatorWidth,
                     bottomPosition,
                     g1,
                     currentPosition,
@@ -742,10 +742,10 @@ namespace Mivoza.Pdf.Graphics
 
                 currentCheckWidth = this.font.GetTextWidth(g2Text);
 
-                this.dataDisposed.DeployIcon(
+                this.barcodeRenderer.DeployIcon(
                     g2Text,
                     this.font,
-                    this.left + (this.ToggleDialog * barDimension) + currentFirstDigit + separatorWidth + g1 + separatorWidth + barDimension,
+                    this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + separatorWidth + g1 + separatorWidth + barDimension,
                     bottomPosition,
                     g1,
                     currentPosition,
@@ -772,9 +772,9 @@ namespace Mivoza.Pdf.Graphics
                     textValue = textValue.Substring(0, textValue.Length - 1);
                 }
 
-                this.dataDisposed.DeployIcon(textValue,
+                this.barcodeRenderer.DeployIcon(textValue,
                                      this.font,
-                                     this.left + (this.ToggleDialog * barDimension) + currentFirstDigit + 1 + separatorWidth,
+                                     this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + 1 + separatorWidth,
                                      bottomPosition,
                                      currentCheckWidth,
                                      currentPosition,
@@ -792,14 +792,14 @@ namespace Mivoza.Pdf.Graphics
 
                 // The check digit is placed after the whole bar area minus the margins, to the
                 // right of the stop guard.
-                double embeddedCheckDigitTextLeft = base.GetActualWidth() - ((this.ToggleDialog + this.DisableStream) * barDimension);
+                double embeddedCheckDigitTextLeft = base.GetActualWidth() - ((this.QuietZoneLeft + this.QuietZoneRight) * barDimension);
 
                 string checkDigitValue = barcodeText.Substring(barcodeText.Length - 1);
 
-                this.dataDisposed.DeployIcon(
+                this.barcodeRenderer.DeployIcon(
                     checkDigitValue,
                     this.font,
-                    this.left + (this.ToggleDialog * barDimension) + currentFirstDigit + embeddedCheckDigitTextLeft,
+                    this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + embeddedCheckDigitTextLeft,
                     bottomPosition + (textHeight / 2),
                     checkDigitWidth,
                     currentPosition - textHeight,
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Graphics
                     null);
             }
 
-            this.ResolveEditor(currentPosition - ((this.ConnectPane + this.UpdateTextFile) * barDimension), textHeight);
+            this.ResolveEditor(currentPosition - ((this.QuietZoneTop + this.QuietZoneBottom) * barDimension), textHeight);
         }
 
         /// <summary>
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">Height of the bar.</param>
         /// <param name="barDimension">Width in point (each bar thickness).</param>
         /// <returns>Returns total width of the symbol of the current barcode.</returns>
-        internal override double HideTemplate(char symbol, double left, double bottom, double height, double barDimension)
+        internal override double RenderSymbol(char symbol, double left, double bottom, double height, double barDimension)
         {
             int dir = 1;
 
@@ -902,7 +902,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if ((subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction > 0)
                         {
-                            this.dataDisposed.ProcessQueue(left + (this.barWidthReduction / 2), bottom, (subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction - shift, height, this.barColor);
+                            this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), bottom, (subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction - shift, height, this.barColor);
                         }
                     }
 
@@ -948,7 +948,7 @@ namespace Mivoza.Pdf.Graphics
                 double currentPosition = this.Width - startPosition;
                 double vstart = 0;
                 // The supplement block is centred vertically within the main bar height.
-                double topStart = this.fontSet + (this.ConnectPane * barDimension) + (barHeight - currentBarTop) / 2;
+                double topStart = this.barcodeTop + (this.QuietZoneTop * barDimension) + (barHeight - currentBarTop) / 2;
                 double currentTop = topStart;
                 if (this.supplementTextPosition == PdfBarcodeTextPosition.Top ||
                     this.supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded)
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.Graphics
                
                 for (int k = 0; k < symbols.Length; k++)
                 {
-                    vstart = this.HideTemplate(symbols[k], currentPosition, currentTop, currentBarHeigth, barDimension);
+                    vstart = this.RenderSymbol(symbols[k], currentPosition, currentTop, currentBarHeigth, barDimension);
                     currentPosition += vstart;
                 }
 
@@ -971,7 +971,7 @@ namespace Mivoza.Pdf.Graphics
                                                                                 ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
                     double currentSupplementCheckWidth = this.font.GetTextWidth(this.supplement);
-                    this.dataDisposed.DeployIcon(
+                    this.barcodeRenderer.DeployIcon(
                         this.supplement,
                         this.font,
                         this.left + this.Width - startPosition,

@@ -2915,11 +2915,11 @@ namespace Mivoza.Pdf.Graphics
 		/// of the barcode to draw.</param>
 		public void DrawBarcode(PdfBarcode barcode, double x, double y)
 		{
-			barcode.NavigateDialog = x;
-			barcode.AllocateQueue = y;
+			barcode.BarcodeLeft = x;
+			barcode.BarcodeTop = y;
 			// The barcode is given this graphics object and the position, then renders itself.
 			// Nothing is checked for null here.
-			barcode.GenerateTreeNode = this;
+			barcode.TargetGraphics = this;
 			barcode.Render();
 		}
 

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y">Vertical position.</param>
 		/// <param name="height">Bar height.</param>
 		/// <param name="barWidth">Narrow bar width.</param>
-		internal override double HideTemplate(char symbol, double x, double y, double height, double barWidth)
+		internal override double RenderSymbol(char symbol, double x, double y, double height, double barWidth)
 		{
 			SelectionQueue meta = symbolTable[symbol];
 			double initialX = x;
@@ -79,12 +79,12 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The bar is shrunk by barWidthReduction and shifted by half of it so it stays
 				// centred. The advance below still uses the full width, so spacing is unaffected.
-				dataDisposed.ProcessQueue(x + (barWidthReduction / 2.0), y, barWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
+				barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2.0), y, barWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
 				x = x + (barWidth * wideToNarrowRatio);
 			}
 			else
 			{
-				dataDisposed.ProcessQueue(x + (barWidthReduction / 2.0), y, barWidth - barWidthReduction, height, barColor);
+				barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2.0), y, barWidth - barWidthReduction, height, barColor);
 				x = x + barWidth;
 			}
 

@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Graphics
 
             double currentBarHeight = this.Height;
 
-            double barHeight = currentBarHeight - ((this.ConnectPane + this.UpdateTextFile) * this.xDimension);
+            double barHeight = currentBarHeight - ((this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension);
 
             double currentWidth = this.Width;
 
-            double barTop = this.fontSet + (this.ConnectPane * this.xDimension);
+            double barTop = this.barcodeTop + (this.QuietZoneTop * this.xDimension);
 
             string barcodeText = this.GetBarcodeText();
 
@@ -75,23 +75,23 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
                 {
-                    barTop = this.fontSet + embeddedTextHeight + 1;
+                    barTop = this.barcodeTop + embeddedTextHeight + 1;
                 }
             }
 
             if (this.backgroundColor != null)
             {
-                this.dataDisposed.ProcessQueue(this.left, this.fontSet, currentWidth, currentBarHeight, this.backgroundColor);
+                this.barcodeRenderer.ProcessQueue(this.left, this.barcodeTop, currentWidth, currentBarHeight, this.backgroundColor);
             }
 
             // Initialization of the first bars.
-            double startPosition = this.ToggleDialog * this.xDimension;
+            double startPosition = this.QuietZoneLeft * this.xDimension;
 
             double vstart = 0;
 
             for (int k = 0; k < symbols.Length; k++)
             {
-                vstart = this.HideTemplate(symbols[k], startPosition, barTop, barHeight, this.xDimension) + 
+                vstart = this.RenderSymbol(symbols[k], startPosition, barTop, barHeight, this.xDimension) + 
                          this.intercharacterGapSize * this.xDimension;
 
                 startPosition += vstart;
@@ -103,13 +103,13 @@ namespace Mivoza.Pdf.Graphics
                                                               this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
                                                               ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-                this.dataDisposed.DeployIcon(
+                this.barcodeRenderer.DeployIcon(
                     barcodeText,
                     this.font,
                     this.left,
-                    this.fontSet + (this.ConnectPane  * this.xDimension),
+                    this.barcodeTop + (this.QuietZoneTop  * this.xDimension),
                     this.Width,
-                    currentBarHeight - ((this.ConnectPane  * this.xDimension) + (this.UpdateTextFile * this.xDimension)),
+                    currentBarHeight - ((this.QuietZoneTop  * this.xDimension) + (this.QuietZoneBottom * this.xDimension)),
                     embeddedTextWidth,
                     embeddedTextVerticalAlign,
                     this.textColor,
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">The Height of the bar.</param>
         /// <param name="barDimension">The Width of the bar.</param>
         /// <returns>Returns the total width of the rendered symbol.</returns>
-        internal override double HideTemplate(char symbol, double left, double top, double height, double barDimension)
+        internal override double RenderSymbol(char symbol, double left, double top, double height, double barDimension)
         {
             // The actual 1D barcode symbols are actually drawn.  
             SelectionQueue subelement = (SelectionQueue)this.symbolTable[symbol];
@@ -144,27 +144,27 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (subelement.ReduceTemplate[k] == 1)
                     {
-                        this.dataDisposed.ProcessQueue(left + (this.barWidthReduction / 2), top + (height / 2), barDimension - this.barWidthReduction, height / 2, this.barColor);
+                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top + (height / 2), barDimension - this.barWidthReduction, height / 2, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 2)
                     {
-                        this.dataDisposed.ProcessQueue(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, height, this.barColor);
+                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, height, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 3)
                     {
-                        this.dataDisposed.ProcessQueue(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
+                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 0)
                     {
-                        this.dataDisposed.ProcessQueue(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.25 * height, this.barColor);
+                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.25 * height, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 6)
                     {
-                        this.dataDisposed.ProcessQueue(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
+                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
                     }
 
                     // Add Module width.

@@ -172,13 +172,13 @@ namespace Mivoza.Pdf.Graphics
             // paint over it.
             if (backgroundColor != null)
             {
-                dataDisposed.ProcessQueue(left, fontSet, manager.SaveIcon() * xDimension, manager.DeployIcon() * xDimension, backgroundColor);
+                barcodeRenderer.ProcessQueue(left, barcodeTop, manager.SaveIcon() * xDimension, manager.DeployIcon() * xDimension, backgroundColor);
             }
 
             if (barColor != null)
             {
                 // With no barColor, only the background, if any, is drawn.
-                var contentStream = new PdfContentStream(dataDisposed.BatchBuildStream);
+                var contentStream = new PdfContentStream(barcodeRenderer.BatchBuildStream);
 
                 contentStream.SetFillColorSpace(barColor.ColorSpace);
                 contentStream.SetFillColor(barColor.ComponentArray);
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             // All squares go into one path that is filled once below, rather than
                             // one fill per module.
-                            contentStream.Rectangle(left + (x * xDimension), fontSet + (y * xDimension), xDimension, xDimension);
+                            contentStream.Rectangle(left + (x * xDimension), barcodeTop + (y * xDimension), xDimension, xDimension);
                         }
                     }
                 }

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The bars lie horizontally, so width is bar length plus the vertical quiet zones, and
             // height comes from the symbol count.
-            double width = yDimension + ((ConnectPane) + (UpdateTextFile)) * xDimension;
+            double width = yDimension + ((QuietZoneTop) + (QuietZoneBottom)) * xDimension;
 
             if ((barcodeTextPosition == PdfBarcodeTextPosition.Top) || (barcodeTextPosition == PdfBarcodeTextPosition.Bottom))
             {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
             double effectiveWidth = Width;
 
             // The first bar starts below the top quiet zone.
-            double barCodeBoundY = fontSet + ConnectPane * xDimension;
+            double barCodeBoundY = barcodeTop + QuietZoneTop * xDimension;
 
             string text = GetBarcodeText();
 
@@ -116,11 +116,11 @@ namespace Mivoza.Pdf.Graphics
 
             if (backgroundColor != null)
             {
-                dataDisposed.ProcessQueue(left, fontSet, effectiveWidth, effectiveHeight, backgroundColor);
+                barcodeRenderer.ProcessQueue(left, barcodeTop, effectiveWidth, effectiveHeight, backgroundColor);
             }
 
             // Quiet-zone height is taken out before the text is placed.
-            effectiveHeight -= ((ConnectPane) + (UpdateTextFile)) * xDimension;
+            effectiveHeight -= ((QuietZoneTop) + (QuietZoneBottom)) * xDimension;
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -133,12 +133,12 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            double dl = left + ToggleDialog * xDimension;
+            double dl = left + QuietZoneLeft * xDimension;
 
             for (int i = 0; i < symbols.Length; i++)
             {
                 // Each symbol is drawn as a horizontal bar yDimension long and xDimension thick.
-                dataDisposed.ProcessQueue(dl, barCodeBoundY, yDimension, xDimension, barColor);
+                barcodeRenderer.ProcessQueue(dl, barCodeBoundY, yDimension, xDimension, barColor);
 
                 // Step of two x-dimensions means a bar and then an equal gap.
                 barCodeBoundY += 2 * xDimension;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                 }
 
-                dataDisposed.DeployIcon(text, font, left, fontSet + ConnectPane * xDimension, barcodeActualWidth,
+                barcodeRenderer.DeployIcon(text, font, left, barcodeTop + QuietZoneTop * xDimension, barcodeActualWidth,
                     effectiveHeight, textWidth, align, textColor, backgroundColor);
             }
         }
