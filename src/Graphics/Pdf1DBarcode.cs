@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>
 		/// Symbol must be valid.
 		/// </remarks>
-		internal virtual double CopyMenu(char symbol)
+		internal virtual double GetSymbolWidth(char symbol)
 		{
 			Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[symbol];
 			if (currentSymbol == null)
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Graphics
 			string barcodeSymbols = GetBarcodeSymbols();
 			for (int i = 0; i < barcodeSymbols.Length; i++)
 			{
-				width = width + CopyMenu(barcodeSymbols[i]);
+				width = width + GetSymbolWidth(barcodeSymbols[i]);
 				if (i != barcodeSymbols.Length - 1)
 				{
 					width = width + intercharacterGapSize;

@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="symbol">Symbol.</param>
         /// <returns>Symbol width, or 0 for an unknown symbol.</returns>
-        internal override double CopyMenu(char symbol)
+        internal override double GetSymbolWidth(char symbol)
         {
             Pdf.NetStandard.SelectionQueue item = symbolTable[symbol];
 

@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="symbol">Symbol.</param>
         /// <returns>Symbol width.</returns>
-        internal override double CopyMenu(char symbol)
+        internal override double GetSymbolWidth(char symbol)
         {
             return symbolTable[symbol].ProcessQueue(this.wideToNarrowRatio);
         }
