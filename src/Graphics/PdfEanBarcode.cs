@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Graphics
 
 
             // Adds the supplement width plus its margins, or zero when there is no supplement.
-            actualWidth += this.TestPage();
+            actualWidth += this.GetSupplementWidth();
 
             return actualWidth;
         }
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Graphics
         /// Searches parity pattern. 
         /// </summary>
         /// <returns>Returns parity pattern.</returns>
-        private int SearchComponent()
+        private int GetSupplementParity()
         {
             int value = 0;
 
@@ -530,14 +530,14 @@ namespace Mivoza.Pdf.Graphics
         /// Converts supplement to barcode symbols. 
         /// </summary>
         /// <returns>Returns barcode symbols.</returns>
-        private string PrintSymbol()
+        private string GetSupplementSymbols()
         {
             StringBuilder result = new StringBuilder();
 
             // Concat delineator.
             result = result.Append((char)240);
 
-            int parityCheck = this.SearchComponent();
+            int parityCheck = this.GetSupplementParity();
 
             byte[] parity = this.supplement.Length == 2 ? this.parityPattern20[parityCheck] : this.parityPattern50[parityCheck];
 
@@ -564,13 +564,13 @@ namespace Mivoza.Pdf.Graphics
         /// Render supplement test and gets required offset width. 
         /// </summary>
         /// <returns>Returns required offset width.</returns>
-        private double TestPage()
+        private double GetSupplementWidth()
         {
             double supplementXOffset = 0;
 
             if (this.supplement != null && this.supplement.Length > 0)
             {
-                string symbols = this.PrintSymbol();
+                string symbols = this.GetSupplementSymbols();
 
                 for (int index = 0; index < symbols.Length; index++)
                 {
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Graphics
                 this.barcodeTextPosition != PdfBarcodeTextPosition.BottomEmbedded)
             {
                 base.Render();
-                this.ResolveEditor(currentPosition - ((this.QuietZoneTop + this.QuietZoneBottom) * barDimension), textHeight);
+                this.RenderSupplement(currentPosition - ((this.QuietZoneTop + this.QuietZoneBottom) * barDimension), textHeight);
                 return;
             }
 
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Graphics
                     null);
             }
 
-            this.ResolveEditor(currentPosition - ((this.QuietZoneTop + this.QuietZoneBottom) * barDimension), textHeight);
+            this.RenderSupplement(currentPosition - ((this.QuietZoneTop + this.QuietZoneBottom) * barDimension), textHeight);
         }
 
         /// <summary>
@@ -927,7 +927,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="barHeight">Bar height.</param>
         /// <param name="embeddedTextHeight">Text height.</param>
-        private void ResolveEditor(double barHeight, double embeddedTextHeight)
+        private void RenderSupplement(double barHeight, double embeddedTextHeight)
         {
             if (this.supplement != null && this.supplement.Length > 0)
             {
@@ -944,7 +944,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // The supplement starts at its minimum margin, measured back from the right edge
                 // of the full width.
-                double startPosition = this.TestPage() - (this.supplementMinMargin * barDimension);
+                double startPosition = this.GetSupplementWidth() - (this.supplementMinMargin * barDimension);
                 double currentPosition = this.Width - startPosition;
                 double vstart = 0;
                 // The supplement block is centred vertically within the main bar height.
@@ -956,7 +956,7 @@ namespace Mivoza.Pdf.Graphics
                     currentTop += embeddedTextHeight;
                 }
 
-                string symbols = this.PrintSymbol();
+                string symbols = this.GetSupplementSymbols();
                
                 for (int k = 0; k < symbols.Length; k++)
                 {
