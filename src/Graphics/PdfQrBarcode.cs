@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.Graphics
     {
         #region Fields.
 
-        private Mivoza.Pdf.NetStandard.ProcessInfo currentFilter;
-        private Mivoza.Pdf.NetStandard.MenuItemConverter manager;
+        private Mivoza.Pdf.NetStandard.ProcessInfo qrEncoder;
+        private Mivoza.Pdf.NetStandard.MenuItemConverter qrCode;
 
-        private PdfQrBarcodeErrorCorrectionLevel previousMessage;
-        private PdfQrBarcodeCharacterSet nameToken;
+        private PdfQrBarcodeErrorCorrectionLevel errorCorrectionLevel;
+        private PdfQrBarcodeCharacterSet qrCharacterSet;
 
         #endregion
 
@@ -24,13 +24,13 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public PdfQrBarcode()
         {
-            previousMessage = PdfQrBarcodeErrorCorrectionLevel.L;
-            nameToken = PdfQrBarcodeCharacterSet.ISO88591;
+            errorCorrectionLevel = PdfQrBarcodeErrorCorrectionLevel.L;
+            qrCharacterSet = PdfQrBarcodeCharacterSet.ISO88591;
 
             // Data starts as a single space, not an empty string.
             data = " ";
 
-            currentFilter = new Mivoza.Pdf.NetStandard.ProcessInfo();
+            qrEncoder = new Mivoza.Pdf.NetStandard.ProcessInfo();
 
             // Four-module quiet zone on each side. These values are cast to int when passed to the
             // builder, so fractional values are truncated.
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return previousMessage;
+                return errorCorrectionLevel;
             }
             set
             {
-                previousMessage = value;
+                errorCorrectionLevel = value;
             }
         }
 
@@ -63,11 +63,11 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return nameToken;
+                return qrCharacterSet;
             }
             set
             {
-                nameToken = value;
+                qrCharacterSet = value;
             }
         }
 
@@ -87,9 +87,9 @@ namespace Mivoza.Pdf.Graphics
             // drawn symbol disagree.
             if (binaryData != null)
             {
-                manager = currentFilter.BatchBuildStream(binaryData, previousMessage, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
-            else if (nameToken == PdfQrBarcodeCharacterSet.UTF8)
+            else if (qrCharacterSet == PdfQrBarcodeCharacterSet.UTF8)
             {
                 var agentSettings = System.Text.Encoding.UTF8.GetBytes(Data);
                 // UTF-8 text is passed as raw bytes with the UTF-8 preamble (EF BB BF) in front,
@@ -100,14 +100,14 @@ namespace Mivoza.Pdf.Graphics
                 Array.Copy(symbol, targetInfo, symbol.Length);
                 Array.Copy(agentSettings, 0, targetInfo, symbol.Length, agentSettings.Length);
 
-                manager = currentFilter.BatchBuildStream(targetInfo, previousMessage, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else
             {
-                manager = currentFilter.BatchBuildStream(Data, previousMessage, nameToken, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             // Height in user units: module rows times xDimension.
-            return xDimension * manager.DeployIcon();
+            return xDimension * qrCode.DeployIcon();
         }
 
         /// <summary>
@@ -119,9 +119,9 @@ namespace Mivoza.Pdf.Graphics
             // Same build as in GetActualHeight.
             if (binaryData != null)
             {
-                manager = currentFilter.BatchBuildStream(binaryData, previousMessage, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
-            else if (nameToken == PdfQrBarcodeCharacterSet.UTF8)
+            else if (qrCharacterSet == PdfQrBarcodeCharacterSet.UTF8)
             {
                 var agentSettings = System.Text.Encoding.UTF8.GetBytes(Data);
                 var symbol = System.Text.Encoding.UTF8.GetPreamble();
@@ -130,14 +130,14 @@ namespace Mivoza.Pdf.Graphics
                 Array.Copy(symbol, targetInfo, symbol.Length);
                 Array.Copy(agentSettings, 0, targetInfo, symbol.Length, agentSettings.Length);
 
-                manager = currentFilter.BatchBuildStream(targetInfo, previousMessage, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else
             {
-                manager = currentFilter.BatchBuildStream(Data, previousMessage, nameToken, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             // Width in user units: module columns times xDimension.
-            return xDimension * manager.SaveIcon();
+            return xDimension * qrCode.SaveIcon();
         }
 
         /// <summary>
@@ -149,9 +149,9 @@ namespace Mivoza.Pdf.Graphics
             // size query made with different settings.
             if (binaryData != null)
             {
-                manager = currentFilter.BatchBuildStream(binaryData, previousMessage, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
-            else if (nameToken == PdfQrBarcodeCharacterSet.UTF8)
+            else if (qrCharacterSet == PdfQrBarcodeCharacterSet.UTF8)
             {
                 var agentSettings = System.Text.Encoding.UTF8.GetBytes(Data);
                 var symbol = System.Text.Encoding.UTF8.GetPreamble();
@@ -160,19 +160,19 @@ namespace Mivoza.Pdf.Graphics
                 Array.Copy(symbol, targetInfo, symbol.Length);
                 Array.Copy(agentSettings, 0, targetInfo, symbol.Length, agentSettings.Length);
 
-                manager = currentFilter.BatchBuildStream(targetInfo, previousMessage, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else
             {
-                manager = currentFilter.BatchBuildStream(Data, previousMessage, nameToken, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.BatchBuildStream(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
-            sbyte[][] tempText = manager.UpdateDockingPane();
+            sbyte[][] tempText = qrCode.UpdateDockingPane();
 
             // The background covers the whole matrix area and is drawn before the modules, so they
             // paint over it.
             if (backgroundColor != null)
             {
-                barcodeRenderer.ProcessQueue(left, barcodeTop, manager.SaveIcon() * xDimension, manager.DeployIcon() * xDimension, backgroundColor);
+                barcodeRenderer.ProcessQueue(left, barcodeTop, qrCode.SaveIcon() * xDimension, qrCode.DeployIcon() * xDimension, backgroundColor);
             }
 
             if (barColor != null)
