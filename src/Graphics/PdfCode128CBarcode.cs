@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Symbol that switches to code set A (value 101).
         /// </summary>
-        internal const char firstSession = 'ú';
+        internal const char CodeSetASymbol = 'ú';
 
         /// <summary>
         /// Symbol that switches to code set B (value 100).
         /// </summary>
-        internal const char previousValues = 'û';
+        internal const char CodeSetBSymbol = 'û';
 
         /// <summary>
         /// Initializes a new instance of the PdfCode128CBarcode class.
@@ -151,8 +151,8 @@ namespace Mivoza.Pdf.Graphics
             // Keyed by the character at index 10 of allowedSymbols; reordering that string changes
             // which character carries value 102.
             symbolTable[allowedSymbols[10]] = new Pdf.NetStandard.SelectionQueue(allowedSymbols[10], 102, new byte[] { 4, 1, 1, 1, 3, 1 });
-            symbolTable[firstSession] = new Pdf.NetStandard.SelectionQueue(firstSession, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
-            symbolTable[previousValues] = new Pdf.NetStandard.SelectionQueue(previousValues, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
+            symbolTable[CodeSetASymbol] = new Pdf.NetStandard.SelectionQueue(CodeSetASymbol, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+            symbolTable[CodeSetBSymbol] = new Pdf.NetStandard.SelectionQueue(CodeSetBSymbol, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
             // Its value 105 is read back as the starting term of the checksum.
             symbolTable[this.startSymbol] = new Pdf.NetStandard.SelectionQueue(this.startSymbol, 105, new byte[] { 2, 1, 1, 2, 3, 2 });
             // This entry has seven widths where every other entry has six, and value -1, so it can
