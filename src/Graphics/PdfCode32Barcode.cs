@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
             // base 32.
             showCheckSum = true;
 
-            // Only the characters in handlerEnabled, plus '*', are ever produced by the encoder.
+            // Only the characters in base32Digits, plus '*', are ever produced by the encoder.
             // Letters that do not appear in that string have no entry here.
             symbolTable['0'] = new SelectionQueue('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
             symbolTable['1'] = new SelectionQueue('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
                 data = data / 32;
                 // Inserting at the front puts the most significant base-32 digit first. For
                 // example, 100 is 3*32 + 4, which gives "34".
-                originalDataBuilder = originalDataBuilder.Insert(0, handlerEnabled[rem]);
+                originalDataBuilder = originalDataBuilder.Insert(0, base32Digits[rem]);
             }
             // The converted digits are padded with leading "0" characters to a fixed six. For
             // example, 100 encodes as "000034".
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
         /// matching the 0 to 31 remainders of division by 32, and each one must have an entry in
         /// symbolTable.
         /// </summary>
-        private string handlerEnabled = "0123456789BCDFGHJKLMNPQRSTUVWXYZ";
+        private string base32Digits = "0123456789BCDFGHJKLMNPQRSTUVWXYZ";
 
         #endregion
     }
