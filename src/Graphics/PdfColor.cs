@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Graphics
 	{
 		#region Private Fields
 
-		private PdfColorSpace currentColor;
+		private PdfColorSpace colorSpaceValue;
 
 		#endregion Private Fields
 
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new System.ArgumentNullException("colorSpace", "colorSpace cannot be null.");
 			}
 
-			this.currentColor = colorSpace;
+			this.colorSpaceValue = colorSpace;
 		}
 
 		#endregion Public Constructors
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return currentColor;
+				return colorSpaceValue;
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				double[] colorComp = new double[currentColor.ColorComponentCount];
+				double[] colorComp = new double[colorSpaceValue.ColorComponentCount];
 				int count = WriteComponents(colorComp, 0);
 
 				return colorComp;
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Always returns false regardless of input.
 		/// </summary>
-		internal bool TestFile(double[] components)
+		internal bool EqualsComponents(double[] components)
 		{
 			return false;
 		}
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Goes through the space's shared work buffer, so concurrent calls on one space can
 			// interfere.
-			return this.currentColor.ComponentsToRgbColor(this.ComponentArray);
+			return this.colorSpaceValue.ComponentsToRgbColor(this.ComponentArray);
 		}
 
 		public abstract PdfColor Copy();

@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// The color space command is written only when the space object differs; the color
 				// command follows it, because setting a space resets the current color.
-				if (!pen.Color.TestFile(strokeColor))
+				if (!pen.Color.EqualsComponents(strokeColor))
 				{
 					if (!pen.Color.ColorSpace.Equals(strokeColorSpace))
 						Mivoza.Pdf.NetStandard.WindowScope.HideGroup(stream, colorSpaceName);
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Graphics
 				colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
 			}
 
-			if (!brush.Color.TestFile(fillColor))
+			if (!brush.Color.EqualsComponents(fillColor))
 			{
 				if (!brush.Color.ColorSpace.Equals(fillColorSpace))
 					Mivoza.Pdf.NetStandard.WindowScope.DisconnectContext(stream, colorSpaceName);
