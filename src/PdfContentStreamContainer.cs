@@ -192,7 +192,7 @@ namespace Mivoza.Pdf
 			string xObjectName = "";
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
-				if (pair.Value == colorSpace.EditAddin)
+				if (pair.Value == colorSpace.ColorSpaceCosObject)
 				{
 					xObjectName = pair.Key.Value;
 					break;
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf
 					index++;
 					xObjectName = String.Format("/CS{0}", index);
 				}
-				xObject[xObjectName] = colorSpace.EditAddin;
+				xObject[xObjectName] = colorSpace.ColorSpaceCosObject;
 			}
 			return xObjectName;
 		}

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfCosArray _colorSpace
         {
-            get { return EditAddin as PdfCosArray; }
+            get { return ColorSpaceCosObject as PdfCosArray; }
         }
 
         /// <summary>

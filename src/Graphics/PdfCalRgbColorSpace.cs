@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfCosArray InsertContext
 		{
-			get { return EditAddin as PdfCosArray; }
+			get { return ColorSpaceCosObject as PdfCosArray; }
 		}
 
 		#endregion Internal Properties

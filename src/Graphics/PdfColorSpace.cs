@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfCosObject EditAddin
+		internal PdfCosObject ColorSpaceCosObject
 		{
 			get
 			{

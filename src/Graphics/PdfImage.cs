@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
                 // Null removes the color space entry from the stream.
                 colorSpace = value;
                 if (colorSpace != null)
-                    this.ImageCosStream[PdfNames.ColorSpace] = colorSpace.EditAddin;
+                    this.ImageCosStream[PdfNames.ColorSpace] = colorSpace.ColorSpaceCosObject;
                 else
                     this.ImageCosStream[PdfNames.ColorSpace] = null;
             }

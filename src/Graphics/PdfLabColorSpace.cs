@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return EditAddin as PdfCosArray;
+				return ColorSpaceCosObject as PdfCosArray;
 			}
 		}
 

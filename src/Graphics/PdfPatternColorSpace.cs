@@ -34,13 +34,13 @@ namespace Mivoza.Pdf.Graphics
 
         /// <summary>
         /// This property reads the same array passed to the base constructor, so adding to it
-        /// changes the colour space's contents. It is null if EditAddin is not a PdfCosArray.
+        /// changes the colour space's contents. It is null if ColorSpaceCosObject is not a PdfCosArray.
         /// </summary>
         internal PdfCosArray HideGroup
         {
             get
             {
-                return this.EditAddin as PdfCosArray; 
+                return this.ColorSpaceCosObject as PdfCosArray; 
             }
         }
 

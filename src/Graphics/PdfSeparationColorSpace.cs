@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 			// The default alternate space is CMYK. The function {dup dup dup} copies the tint into
 			// four outputs, so a tint t maps to C = M = Y = K = t.
 			this.alternateColorSpace = new PdfCmykColorSpace();
-			CosColorSpaces.Add(this.alternateColorSpace.EditAddin);
+			CosColorSpaces.Add(this.alternateColorSpace.ColorSpaceCosObject);
 
 			this.tintTransform = new PdfPostScriptFunction() as PdfFunction;
 			this.tintTransform.Domain = new double[] { 0, 1 };
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.EditAddin as PdfCosArray;
+				return this.ColorSpaceCosObject as PdfCosArray;
 			}
 		}
 		#endregion
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				this.alternateColorSpace = value;
 				// Keeps entry 2 of the underlying array in step with the alternate space.
-				CosColorSpaces[2] = this.alternateColorSpace.EditAddin;
+				CosColorSpaces[2] = this.alternateColorSpace.ColorSpaceCosObject;
 			}
 		}
 

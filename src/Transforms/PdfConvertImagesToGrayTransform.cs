@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Transforms
             return new PdfCosStream(image.ImageXObjectStream.BackingDictionary)
             {
                 [PdfNames.Filter] = PdfNames.FlateDecode,
-                [PdfNames.ColorSpace] = grayIndexColorSpace.EditAddin,
+                [PdfNames.ColorSpace] = grayIndexColorSpace.ColorSpaceCosObject,
                 InternalStream = PluginHelper.UpdateDockingPane(image.ImageStream)
             };
         }

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         colorSpaces = new PdfCosDictionary();
                         resources[PdfNames.ColorSpace] = colorSpaces;
                     }
-                    colorSpaces[this.colorSpaceID] = this.colorSpace.EditAddin;
+                    colorSpaces[this.colorSpaceID] = this.colorSpace.ColorSpaceCosObject;
                 }
             }
 		}
