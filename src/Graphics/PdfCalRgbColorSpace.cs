@@ -36,8 +36,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Builds the two-element layout the properties rely on: the name at index 0, the
 			// parameter dictionary at index 1.
-			InsertContext.Add(PdfNames.CalRGB);
-			InsertContext.Add(new PdfCosDictionary());
+			CalRgbArray.Add(PdfNames.CalRGB);
+			CalRgbArray.Add(new PdfCosDictionary());
 
 			// A new space always gets a white point, since WhitePoint has no null fallback in the
 			// conversions.
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Properties
 
-		internal PdfCosArray InsertContext
+		internal PdfCosArray CalRgbArray
 		{
 			get { return ColorSpaceCosObject as PdfCosArray; }
 		}
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] value = null;
 
-				PdfCosArray whitePoint = (InsertContext[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
+				PdfCosArray whitePoint = (CalRgbArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
 				if (whitePoint != null)
 				{
 					value = whitePoint.ToDoubleArray();
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new System.ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
 				}
 
-				(InsertContext[1] as PdfCosDictionary)[PdfNames.WhitePoint] = new PdfCosArray(value);
+				(CalRgbArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] = new PdfCosArray(value);
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] value = null;
 
-				PdfCosArray blackPoint = (InsertContext[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
+				PdfCosArray blackPoint = (CalRgbArray[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
 				if (blackPoint != null)
 				{
 					value = blackPoint.ToDoubleArray();
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 				}
 
-				PdfCosDictionary colorSpaceDict = InsertContext[1] as PdfCosDictionary;
+				PdfCosDictionary colorSpaceDict = CalRgbArray[1] as PdfCosDictionary;
 
 				if (value != null)
 				{
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] value = null;
 
-				PdfCosArray gamma = (InsertContext[1] as PdfCosDictionary)[PdfNames.Gamma] as PdfCosArray;
+				PdfCosArray gamma = (CalRgbArray[1] as PdfCosDictionary)[PdfNames.Gamma] as PdfCosArray;
 				if (gamma != null)
 				{
 					value = gamma.ToDoubleArray();
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 				}
 
-				PdfCosDictionary colorSpaceDict = InsertContext[1] as PdfCosDictionary;
+				PdfCosDictionary colorSpaceDict = CalRgbArray[1] as PdfCosDictionary;
 
 				if (value != null)
 				{
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] value = null;
-				PdfCosArray matrix = (this.InsertContext[1] as PdfCosDictionary)[PdfNames.Matrix] as PdfCosArray;
+				PdfCosArray matrix = (this.CalRgbArray[1] as PdfCosDictionary)[PdfNames.Matrix] as PdfCosArray;
 
 				if (matrix != null)
 				{
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 				}
 
-				PdfCosDictionary colorSpaceDict = InsertContext[1] as PdfCosDictionary;
+				PdfCosDictionary colorSpaceDict = CalRgbArray[1] as PdfCosDictionary;
 
 				if (value != null)
 				{
