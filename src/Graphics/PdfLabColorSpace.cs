@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.Graphics
 		public PdfLabColorSpace()
 			: base(new PdfCosArray())
 		{
-			ShowAddin.Add(PdfNames.Lab);
-			ShowAddin.Add(new PdfCosDictionary());
+			LabArray.Add(PdfNames.Lab);
+			LabArray.Add(new PdfCosDictionary());
 			// A white point is set at once because the getter and the other properties read it
 			// from this dictionary.
 			WhitePoint = new double[] { 0.9505, 1, 1.0890 };
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Properties
 
-		internal PdfCosArray ShowAddin
+		internal PdfCosArray LabArray
 		{
 			get
 			{
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
 				double[] values = null;
 				// Assumes element 1 of the array is the parameter dictionary, which both
 				// constructors are expected to ensure.
-				PdfCosArray array = (ShowAddin[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
+				PdfCosArray array = (LabArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
 				if (array != null)
 				{
 					values = array.ToDoubleArray();
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					throw new ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
 				}
-				(ShowAddin[1] as PdfCosDictionary)[PdfNames.WhitePoint] = new PdfCosArray(value);
+				(LabArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] = new PdfCosArray(value);
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] values = null;
-				PdfCosArray array = (ShowAddin[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
+				PdfCosArray array = (LabArray[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
 				if (array != null)
 				{
 					values = array.ToDoubleArray();
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// Setting null stores null under the key instead of rejecting it, which leaves the
 				// entry optional.
-				var dictionary = ShowAddin[1] as PdfCosDictionary;
+				var dictionary = LabArray[1] as PdfCosDictionary;
 				if (value != null)
 				{
 					dictionary[PdfNames.BlackPoint] = new PdfCosArray(value);
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] values = null;
-				PdfCosArray array = (ShowAddin[1] as PdfCosDictionary)[PdfNames.Range] as PdfCosArray;
+				PdfCosArray array = (LabArray[1] as PdfCosDictionary)[PdfNames.Range] as PdfCosArray;
 				if (array != null)
 				{
 					values = array.ToDoubleArray();
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 				}
 
-				var dictionary = ShowAddin[1] as PdfCosDictionary;
+				var dictionary = LabArray[1] as PdfCosDictionary;
 				if (value != null)
 				{
 					dictionary[PdfNames.Range] = new PdfCosArray(value);
