@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.Graphics
 						paintColor = patternPen.UncoloredPatternPaintColor.ComponentArray;
 						string paintColorSpacePath = container.AddColorSpaceResource(patternPen.UncoloredPatternPaintColor.ColorSpace);
 						colorSpaceName = container.AddColorSpaceResource(pen.Color.ColorSpace);
-						((PdfPatternColorSpace)pen.Color.ColorSpace).HideGroup[1] = new PdfCosName(paintColorSpacePath);
+						((PdfPatternColorSpace)pen.Color.ColorSpace).PatternArray[1] = new PdfCosName(paintColorSpacePath);
 					}
 					else
 					{
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Graphics
 					paintColor = patternBrush.UncoloredPatternPaintColor.ComponentArray;
 					string paintColorSpacePath = container.AddColorSpaceResource(patternBrush.UncoloredPatternPaintColor.ColorSpace);
 					colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
-					((PdfPatternColorSpace)brush.Color.ColorSpace).HideGroup[1] = new PdfCosName(paintColorSpacePath);
+					((PdfPatternColorSpace)brush.Color.ColorSpace).PatternArray[1] = new PdfCosName(paintColorSpacePath);
 				}
 				else
 				{

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfPatternColorSpace : PdfColorSpace
     {
-        private PdfPattern optionsList;
+        private PdfPattern colorSpacePattern;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PdfPatternColorSpace"/> class.
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
         public PdfPatternColorSpace(PdfPattern pattern) : base(new PdfCosArray())
         {
             // The pattern is stored by reference, so later changes to it show through this space.
-            this.optionsList = pattern;
+            this.colorSpacePattern = pattern;
             // The type and the SCN and scn operators make fills and strokes in this space paint
             // with the pattern.
             type = PdfColorSpaceType.Pattern;
@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.Graphics
 
             // The order matters: Pattern must be the array's first element. DeviceRGB follows as
             // the underlying space of the pattern.
-            this.HideGroup.Add(Mivoza.Pdf.Core.PdfNames.Pattern);
-            this.HideGroup.Add(Mivoza.Pdf.Core.PdfNames.DeviceRGB);
+            this.PatternArray.Add(Mivoza.Pdf.Core.PdfNames.Pattern);
+            this.PatternArray.Add(Mivoza.Pdf.Core.PdfNames.DeviceRGB);
         }
 
         /// <summary>
         /// This property reads the same array passed to the base constructor, so adding to it
         /// changes the colour space's contents. It is null if ColorSpaceCosObject is not a PdfCosArray.
         /// </summary>
-        internal PdfCosArray HideGroup
+        internal PdfCosArray PatternArray
         {
             get
             {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.optionsList;
+                return this.colorSpacePattern;
             }
         }
 
