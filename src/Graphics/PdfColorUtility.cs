@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Pure black is handled first because max(r,g,b)=0 gives black=1 and the division by
 		/// 1-black would be by zero.
 		/// </summary>
-		internal static void BatchBuildGroup(double red, double green, double blue, out double cyan, out double magenta, out double yellow, out double black)
+		internal static void RgbToCmyk(double red, double green, double blue, out double cyan, out double magenta, out double yellow, out double black)
 		{
 			if (red == 0 && green == 0 && blue == 0)
 			{

@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Transforms
 
 				if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 				{
-					PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
+					PdfColorUtility.RgbToCmyk(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 				}
 				else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 				{
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Transforms
 
 				if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 				{
-					PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
+					PdfColorUtility.RgbToCmyk(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 				}
 				else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 				{
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Transforms
 
 					if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 					{
-						PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
+						PdfColorUtility.RgbToCmyk(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 					}
 					else if (mCurrentStrokeColorSpaceStack[mCurrentStrokeColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 					{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Transforms
 
 					if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Rgb)
 					{
-						PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
+						PdfColorUtility.RgbToCmyk(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 					}
 					else if (mCurrentFillColorSpaceStack[mCurrentFillColorSpaceStack.Count - 1].SpaceType == PdfColorSpaceType.Cmyk)
 					{
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Transforms
 				double[] rgb = { op.R, op.G, op.B };
 
 				double[] cmyk = new double[4];
-				PdfColorUtility.BatchBuildGroup(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+				PdfColorUtility.RgbToCmyk(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 
 				input = new PdfSetCmykStrokeOperator(cmyk[0], cmyk[1], cmyk[2], cmyk[3]);
 			}
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Transforms
 				double[] rgb = { op.R, op.G, op.B };
 
 				double[] cmyk = new double[4];
-				PdfColorUtility.BatchBuildGroup(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+				PdfColorUtility.RgbToCmyk(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 
 				input = new PdfSetCmykFillOperator(cmyk[0], cmyk[1], cmyk[2], cmyk[3]);
 			}
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Transforms
 
 					for (int i = 0; i < cmykColorsCount; i++)
 					{
-						PdfColorUtility.BatchBuildGroup(rgbColorTable[3 * i], rgbColorTable[3 * i + 1], rgbColorTable[3 * i + 2],
+						PdfColorUtility.RgbToCmyk(rgbColorTable[3 * i], rgbColorTable[3 * i + 1], rgbColorTable[3 * i + 2],
 														out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 						// Each 0..1 component is scaled to 0..255 and rounded by adding 0.5. For
 						// example, 0.5 gives 128.
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Transforms
 					info.ColorSpace.ConvertToRgbComponents(components, 0, mTempValues, 0);
 					if (info.ColorSpace.SpaceType == PdfColorSpaceType.Rgb)
 					{
-						PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+						PdfColorUtility.RgbToCmyk(mTempValues[0], mTempValues[1], mTempValues[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
 					}
 					else if (info.ColorSpace.SpaceType == PdfColorSpaceType.Cmyk)
 					{
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Transforms
 
 			if (actualColorSpace.SpaceType == PdfColorSpaceType.Rgb)
 			{
-				PdfColorUtility.BatchBuildGroup(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
+				PdfColorUtility.RgbToCmyk(mTempValues[0], mTempValues[1], mTempValues[2], out components[0], out components[1], out components[2], out components[3]);
 			}
 			else if (actualColorSpace.SpaceType == PdfColorSpaceType.Cmyk)
 			{
