@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null)
 			{
 				// make sure pen resource is initialized
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
 
 				// write draw line code
 				WindowScope.OrderToolbox(currentStream.InternalStream, x1, y1, x2, y2);
@@ -245,8 +245,8 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null)
 			{
 				// make sure pen resource is initialized (if pen is not specified then default is used)
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
 				// write draw rectangle code
 				WindowScope.JoinCommand(currentStream.InternalStream, x, y, width, height, rotation);
@@ -357,8 +357,8 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null)
 			{
 				// make sure pen resource is initialized (if pen is not specified then default is used)
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
 				// write draw round rectangle code
 				WindowScope.ResolveComponent(currentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
@@ -430,8 +430,8 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null)
 			{
 				// make sure pen resource is initialized (if pen is not specified then default is used)
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
 				// write path code
 				path.UpdateDockingPane.WriteTo(currentStream.InternalStream);
@@ -543,8 +543,8 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null)
             {
                 // make sure pen resource is initialized (if pen is not specified then default is used)
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write draw ellipse code
                 WindowScope.AddAssembly(currentStream.InternalStream, x, y, width, height, rotation);
@@ -653,8 +653,8 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null)
             {
                 // make sure pen resource is initialized (if pen is not specified then default is used)
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write arc drawing code
                 WindowScope.HideTemplate(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
@@ -769,8 +769,8 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null)
             {
                 // make sure pen resource is initialized (if pen is not specified then default is used)
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write pie drawing code
                 WindowScope.HideTemplate(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
@@ -885,8 +885,8 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null)
             {
                 // make sure pen resource is initialized (if pen is not specified then default is used)
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-                graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+                graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write chord drawing code
                 WindowScope.HideTemplate(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null)
 			{
 				// make sure pen resource is initialized
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
 
 				// write bezier curve code
 				WindowScope.CopyMenu(currentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
@@ -1203,7 +1203,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The brush is applied before the mask operators are written, because a stencil mask
 			// takes its paint from the current fill color.
-			graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+			graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
             // Unlike DrawImage, this method adds no structure element wrapping. Any tagging has to
             // be done around the call.
             WindowScope.OrderDatabase(currentStream.InternalStream, content, x, y, width, height, rotation, width, height,
@@ -1326,8 +1326,8 @@ namespace Mivoza.Pdf.Graphics
 			// make sure color resource is initialized 
 			if (pen != null || brush != null)
 			{
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, pen, graphicsContainer);
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, brush, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 			}
 
 			// select the specified font
@@ -1454,8 +1454,8 @@ namespace Mivoza.Pdf.Graphics
 				stringAppearanceOptions.Pen.Color != null || stringAppearanceOptions.Brush != null && stringAppearanceOptions.Brush.Color != null)
 			{
 				// make sure color resource is initialized 
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, stringAppearanceOptions.Pen, graphicsContainer);
-				graphicsState.Peek().CloseProject(currentStream.InternalStream, stringAppearanceOptions.Brush, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, stringAppearanceOptions.Pen, graphicsContainer);
+				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, stringAppearanceOptions.Brush, graphicsContainer);
 			}
 
 			// select the specified font
@@ -1824,7 +1824,7 @@ namespace Mivoza.Pdf.Graphics
 						if (line.Paragraph.BackgroundColor.Color != null)
 						{
 							// make sure brush resource is initialized
-							graphicsState.Peek().CloseProject(currentStream.InternalStream, line.Paragraph.BackgroundColor, graphicsContainer);
+							graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, line.Paragraph.BackgroundColor, graphicsContainer);
 
 							// write draw rectangle code
 							WindowScope.JoinCommand(currentStream.InternalStream, 0, bottomRow - line.Paragraph.BackgroundBaselineOffset, width, -(bottomRow - topRow + firstLineHeight), 0);
@@ -1903,7 +1903,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						if (block.BackgroundColor.Color != null)
 						{
-							graphicsState.Peek().CloseProject(currentStream.InternalStream, block.BackgroundColor, graphicsContainer);
+							graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, block.BackgroundColor, graphicsContainer);
 
 							WindowScope.JoinCommand(currentStream.InternalStream, leftPosition, bottomRow - block.BackgroundBaselineOffset, lineWidth, -line.MaxLineHeight, 0);
 							WindowScope.EnableResource(currentStream.InternalStream);
@@ -1941,7 +1941,7 @@ namespace Mivoza.Pdf.Graphics
 							{
 								if (script.BackgroundColor.Color != null)
 								{
-									graphicsState.Peek().CloseProject(currentStream.InternalStream, script.BackgroundColor, graphicsContainer);
+									graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, script.BackgroundColor, graphicsContainer);
 
 									// The offset is subtracted from bottomRow here. The text pass
 									// moves by +offset in text space, where y grows upward, while
@@ -2055,7 +2055,7 @@ namespace Mivoza.Pdf.Graphics
 						// make sure color resource is initialized 
 						if (uit.TextColor.Color != null)
 						{
-							graphicsState.Peek().CloseProject(currentStream.InternalStream, uit.TextColor, graphicsContainer);
+							graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, uit.TextColor, graphicsContainer);
 						}
 					}
 
@@ -2278,7 +2278,7 @@ namespace Mivoza.Pdf.Graphics
 						// make sure color resource is initialized 
 						if (uit.TextColor.Color != null)
 						{
-							graphicsState.Peek().CloseProject(currentStream.InternalStream, uit.TextColor, graphicsContainer);
+							graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, uit.TextColor, graphicsContainer);
 						}
 					}
 
@@ -2396,7 +2396,7 @@ namespace Mivoza.Pdf.Graphics
 								// a pen of 0.75.
 								double thickness = emSize == mSize ? emSize / 10 : emSize / 3;
 								PdfPen linePen = new PdfPen(block.TextColor.Color, thickness * 0.75);
-								graphicsState.Peek().CloseProject(currentStream.InternalStream, linePen, graphicsContainer);
+								graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, linePen, graphicsContainer);
 
 								if (block.Font.Underline)
 								{
@@ -2455,7 +2455,7 @@ namespace Mivoza.Pdf.Graphics
 										double mSize = script.Font.GetTextWidth("m");
 										double thickness = emSize == mSize ? emSize / 10 : emSize / 3;
 										PdfPen linePen = new PdfPen(script.TextColor.Color, thickness * 0.75);
-										graphicsState.Peek().CloseProject(currentStream.InternalStream, linePen, graphicsContainer);
+										graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, linePen, graphicsContainer);
 
 										if (script.Font.Underline)
 										{

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Graphics
 
 		private Mivoza.Pdf.Content.PdfPathVisualObject pathVisualObject;
 
-		private string changeEmulator;
+		private string graphicsStateName;
 
 		private double[] strokeColor;
 
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 			lineCap = PdfLineCap.Flat;
 			lineJoin = PdfLineJoin.Miter;
 			dashPhase = 0.0;
-			// A null dash pattern means a solid line; CloseProject compares against it and clones
+			// A null dash pattern means a solid line; WriteStateChanges compares against it and clones
 			// the pen's array when it changes.
 			dashPattern = null;
 			miterLimit = 10.0;
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
 			blendMode = PdfBlendMode.Normal;
 			// Empty here and copied unchanged by the copy constructor; nothing in this class reads
 			// it.
-			changeEmulator = "";
+			graphicsStateName = "";
 			this.pathVisualObject = null;
 		}
 
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 			fontDictionary = source.FontDictionary;
 			clipDepth = source.ClipDepth;
 			blendMode = source.BlendMode;
-			changeEmulator = source.ChangeEmulator;
+			graphicsStateName = source.GraphicsStateName;
 			// The path object is shared with the source, not copied.
 			pathVisualObject = source.pathVisualObject;
 		}
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal properties
 
-		internal Mivoza.Pdf.Content.PdfPathVisualObject BuildAssistant
+		internal Mivoza.Pdf.Content.PdfPathVisualObject PathVisualObject
 		{
 			get
 			{
@@ -185,15 +185,15 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal string ChangeEmulator
+		internal string GraphicsStateName
 		{
 			get
 			{
-				return changeEmulator;
+				return graphicsStateName;
 			}
 			set
 			{
-				changeEmulator = value;
+				graphicsStateName = value;
 			}
 		}
 
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Graphics
 		/// and updates the tracked value first so that later calls skip unchanged settings. A null
 		/// pen writes nothing.
 		/// </summary>
-		internal void CloseProject(System.IO.Stream stream, PdfPen pen, PdfContentStreamContainer container)
+		internal void WriteStateChanges(System.IO.Stream stream, PdfPen pen, PdfContentStreamContainer container)
 		{
 			if (pen == null)
 				return;
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Fill counterpart of the pen overload, with the same change tracking and pattern
 		/// handling. A brush with no color writes nothing.
 		/// </summary>
-		internal void CloseProject(System.IO.Stream stream, PdfBrush brush, PdfContentStreamContainer container)
+		internal void WriteStateChanges(System.IO.Stream stream, PdfBrush brush, PdfContentStreamContainer container)
 		{
 			if (brush == null || brush.Color == null)
 				return;
@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.Graphics
 		/// "/ABCDEF+Arial" gives "Arial", "/Arial" gives "Arial", and no font gives an empty
 		/// string.
 		/// </summary>
-		internal string SplitWindow()
+		internal string GetFontNameWithoutSubset()
 		{
 			string name = "";
 			if (fontDictionary != null)

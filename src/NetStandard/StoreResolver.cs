@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.NetStandard
                     // The Y part of the combined matrix scales the font size, e.g. size 10 with a
                     // scale of 2 gives 20.
                     textData.TransformedFontSize = (state.FontSize * pf.Y);
-                    textData.PostScriptFontName = state.SplitWindow();
+                    textData.PostScriptFontName = state.GetFontNameWithoutSubset();
                     textData.FontDictionary = state.FontDictionary;
                     textData.Glyphs = new PdfTextGlyphCollection(entry);
 
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfTextFragment textData = new PdfTextFragment();
                     textData.FontSize = state.FontSize;
                     textData.TransformedFontSize = (state.FontSize * pf.Y);
-                    textData.PostScriptFontName = state.SplitWindow();
+                    textData.PostScriptFontName = state.GetFontNameWithoutSubset();
                     textData.FontDictionary = state.FontDictionary;
                     textData.Glyphs = new PdfTextGlyphCollection(glyphData);
                     rootUserData.Add(textData);

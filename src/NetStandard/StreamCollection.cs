@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosName gsName = objectOperands[0] as PdfCosName;
 
-                gs.ChangeEmulator = gsName.Value;
+                gs.GraphicsStateName = gsName.Value;
 
                 PdfCosDictionary gsDict = FindExtGStateInResources((context as DatabaseScope).ReduceAction, gsName);
                 if (gsDict != null)
@@ -261,10 +261,10 @@ namespace Mivoza.Pdf.NetStandard
                         PdfVisualObject visualObject = new PdfImageVisualObject(image, currentFilter);
                         visualObject.CTM = new PdfMatrix(gs.CTM);
                         visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                        visualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
+                        visualObject.GraphicsState.ClippingPath = gs.PathVisualObject;
                         visualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                         visualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                        visualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
+                        visualObject.GraphicsState.ExtGStateResourceName = gs.GraphicsStateName;
                         visualObject.MarkContentID = fontSet;
 
                         dataDisposed.Add(visualObject);
@@ -329,8 +329,8 @@ namespace Mivoza.Pdf.NetStandard
                             formXObjectVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
                             formXObjectVisualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                             formXObjectVisualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                            formXObjectVisualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
-                            formXObjectVisualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
+                            formXObjectVisualObject.GraphicsState.ClippingPath = gs.PathVisualObject;
+                            formXObjectVisualObject.GraphicsState.ExtGStateResourceName = gs.GraphicsStateName;
 
                             formXObjectVisualObject.FormXObjectCorners = corners;
 
@@ -405,10 +405,10 @@ namespace Mivoza.Pdf.NetStandard
                 PdfVisualObject visualObject = new PdfImageVisualObject(retImage, currentFilter);
                 visualObject.CTM = new PdfMatrix(gs.CTM);
                 visualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                visualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
+                visualObject.GraphicsState.ClippingPath = gs.PathVisualObject;
                 visualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                 visualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                visualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
+                visualObject.GraphicsState.ExtGStateResourceName = gs.GraphicsStateName;
                 visualObject.MarkContentID = fontSet;
 
                 dataDisposed.Add(visualObject);
@@ -495,10 +495,10 @@ namespace Mivoza.Pdf.NetStandard
                         shadingVisualObject.ShadingID = shadingName.Value;
                         shadingVisualObject.CTM = new PdfMatrix(gs.CTM);
                         shadingVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                        shadingVisualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
+                        shadingVisualObject.GraphicsState.ClippingPath = gs.PathVisualObject;
                         shadingVisualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                         shadingVisualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                        shadingVisualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
+                        shadingVisualObject.GraphicsState.ExtGStateResourceName = gs.GraphicsStateName;
                         shadingVisualObject.MarkContentID = fontSet;
 
                         dataDisposed.Add(shadingVisualObject);
@@ -565,10 +565,10 @@ namespace Mivoza.Pdf.NetStandard
                     textVisualObject.CTM = new PdfMatrix(gs.CTM);
                     textVisualObject.TextMatrix = new PdfMatrix(gs.Tm);
                     textVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-                    textVisualObject.GraphicsState.ClippingPath = gs.BuildAssistant;
+                    textVisualObject.GraphicsState.ClippingPath = gs.PathVisualObject;
                     textVisualObject.GraphicsState.FillAlpha = gs.FillAlpha;
                     textVisualObject.GraphicsState.StrokeAlpha = gs.StrokeAlpha;
-                    textVisualObject.GraphicsState.ExtGStateResourceName = gs.ChangeEmulator;
+                    textVisualObject.GraphicsState.ExtGStateResourceName = gs.GraphicsStateName;
                     textVisualObject.CharacterSpacing = gs.CharacterSpacing;
                     textVisualObject.WordSpacing = gs.WordSpacing;
                     textVisualObject.HorizontalScaling = gs.HorizontalScaling;
@@ -654,10 +654,10 @@ namespace Mivoza.Pdf.NetStandard
 
             path.CTM = new PdfMatrix(currentUrl.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
+            path.GraphicsState.ClippingPath = currentUrl.PathVisualObject;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.GraphicsStateName;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
@@ -684,10 +684,10 @@ namespace Mivoza.Pdf.NetStandard
 
             path.CTM = new PdfMatrix(currentUrl.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
+            path.GraphicsState.ClippingPath = currentUrl.PathVisualObject;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.GraphicsStateName;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
@@ -716,10 +716,10 @@ namespace Mivoza.Pdf.NetStandard
 
             path.CTM = new PdfMatrix(currentUrl.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
+            path.GraphicsState.ClippingPath = currentUrl.PathVisualObject;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.GraphicsStateName;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
@@ -738,15 +738,15 @@ namespace Mivoza.Pdf.NetStandard
 
             path.CTM = new PdfMatrix(currentUrl.CTM);
             path.GraphicsState = new PdfVisualObjectGraphicsState();
-            path.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
+            path.GraphicsState.ClippingPath = currentUrl.PathVisualObject;
             path.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             path.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            path.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
+            path.GraphicsState.ExtGStateResourceName = currentUrl.GraphicsStateName;
             path.MarkContentID = fontSet;
 
             dataDisposed.Add(path);
 
-            currentUrl.BuildAssistant = path;
+            currentUrl.PathVisualObject = path;
         }
 
         private void UpdateTextFile(PdfGraphicsState currentUrl)
@@ -777,10 +777,10 @@ namespace Mivoza.Pdf.NetStandard
             lastPathObject.PathItems = new PdfPathItemCollection(pathItems);
             lastPathObject.CTM = new PdfMatrix(currentUrl.CTM);
             lastPathObject.GraphicsState = new PdfVisualObjectGraphicsState();
-            lastPathObject.GraphicsState.ClippingPath = currentUrl.BuildAssistant;
+            lastPathObject.GraphicsState.ClippingPath = currentUrl.PathVisualObject;
             lastPathObject.GraphicsState.FillAlpha = currentUrl.FillAlpha;
             lastPathObject.GraphicsState.StrokeAlpha = currentUrl.StrokeAlpha;
-            lastPathObject.GraphicsState.ExtGStateResourceName = currentUrl.ChangeEmulator;
+            lastPathObject.GraphicsState.ExtGStateResourceName = currentUrl.GraphicsStateName;
             lastPathObject.MarkContentID = fontSet;
 
             dataDisposed.Add(lastPathObject);

@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						fragment.TransformedFontSize = state.FontSize * scale.Y;
 
-						fragment.PostScriptFontName = state.SplitWindow();
+						fragment.PostScriptFontName = state.GetFontNameWithoutSubset();
 						fragment.FontDictionary = state.FontDictionary;
 						fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfTextFragment fragment = new PdfTextFragment();
 					fragment.FontSize = state.FontSize;
 					fragment.TransformedFontSize = state.FontSize * scale.Y;
-					fragment.PostScriptFontName = state.SplitWindow();
+					fragment.PostScriptFontName = state.GetFontNameWithoutSubset();
 					fragment.FontDictionary = state.FontDictionary;
 					fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 
