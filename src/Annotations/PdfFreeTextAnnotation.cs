@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// Any character above 0xFF cannot be held in a single-byte encoding. In
 						// that case, or when the font cannot take the text, the font is swapped
-						// for the one ShowContext returns before the text is encoded.
+						// for the one CreateParsedFont returns before the text is encoded.
 						if (usageText[i] > 0xFF)
 						{
 							unicodeText = true;
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Annotations
 
 					if (unicodeText || ttFont.FontEncoding.ContainsAllChars(usageText) == false)
 					{
-						font = ttFont.ShowContext();
+						font = ttFont.CreateParsedFont();
 					}
 
 					font.RegisterUsedGlyphs(usageText);

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Forms
                 if (trueType_ != null)
                 {
                     // Any character above 255, or text the TrueType font reports it cannot encode,
-                    // moves drawing to the font from ShowContext.
+                    // moves drawing to the font from CreateParsedFont.
                     bool chnFlag_ = false;
                     for (int i = 0; i < txt_.Length; i++)
                     {
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Forms
                     }
                     if (chnFlag_ || (!trueType_.FontEncoding.ContainsAllChars(txt_)))
                     {
-                        fontTemp_ = trueType_.ShowContext();
+                        fontTemp_ = trueType_.CreateParsedFont();
                         fontTemp_.RegisterUsedGlyphs(txt_);
                     }
                 }

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
         {
             Size = font.Size;
 
-            fontParser = font.DisposeEditor;
+            fontParser = font.FontParser;
 
             FontCosDictionary = font.FontCosDictionary;
             fontMetrics = font.fontMetrics;
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
             InitializeFromParser(firstFlag, secondFlag);
         }
 
-        internal OpenTypeFontParser DisposeEditor
+        internal OpenTypeFontParser FontParser
         {
             get
             {
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Graphics
         /// embedded /FontFile2 or from a stream found by name. If no font data can be found it
         /// returns this same instance.
         /// </summary>
-        internal PdfTrueTypeFont ShowContext()
+        internal PdfTrueTypeFont CreateParsedFont()
         {
             PdfTrueTypeFont font = this;
 
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Graphics
             if (fontParser != null)
             {
                 font = new PdfTrueTypeFont(FontCosDictionary, false);
-                font.DisposeEditor = fontParser;
+                font.FontParser = fontParser;
                 // The new font replaces the font dictionary it was built from with one the parser
                 // produces, and then reloads its metrics from that dictionary.
                 font.FontCosDictionary = fontParser.PrintXmlFile(true, true);
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Writes glyph ids as a hex string of two bytes each and skips negative ids.
         /// </summary>
-        internal byte[] BuildAssistant(int[] glyphIds)
+        internal byte[] EncodeGlyphIds(int[] glyphIds)
         {
             StringBuilder builder = new StringBuilder("<");
 
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Graphics
         /// Registers glyphs with the parser, and for composite fonts makes sure each glyph has an
         /// entry in the descendant /W array. Glyphs that are already covered are not added again.
         /// </summary>
-        internal void ChangeEmulator(int[] glyphIds)
+        internal void RegisterUsedGlyphIds(int[] glyphIds)
         {
             fontParser.ShowContext(glyphIds);
 
@@ -759,7 +759,7 @@ namespace Mivoza.Pdf.Graphics
                         glyphIds.Add(glyph);
                     }
                 }
-                ChangeEmulator(glyphIds.ToArray());
+                RegisterUsedGlyphIds(glyphIds.ToArray());
                 // Text passed to the parser only when text copy is on, keeping the characters
                 // alongside the glyphs.
                 if (enableTextCopy)
@@ -769,7 +769,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal ushort CloseProject(int glyph)
+        internal ushort GetGlyphWidth(int glyph)
         {
             ushort width = 0;
             if (fontParser != null)
@@ -782,12 +782,12 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Adds up the widths of the glyphs. It returns 0 when there is no parser.
         /// </summary>
-        internal int ReducePciture(int[] glyphIds)
+        internal int GetGlyphsWidth(int[] glyphIds)
         {
             int width = 0;
             for (int i = 0; i < glyphIds.Length; i++)
             {
-                width += CloseProject(glyphIds[i]);
+                width += GetGlyphWidth(glyphIds[i]);
             }
             return width;
         }
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Graphics
 
         public void UpdateGlyphsSubset(int[] glyphs)
         {
-            ChangeEmulator(glyphs);
+            RegisterUsedGlyphIds(glyphs);
         }
 
         internal override double GetCharWidth(char c)

@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.NetStandard
 									}
 									else
 									{
-										resultFont = actual.ShowContext();
+										resultFont = actual.CreateParsedFont();
 										activeNode["Font:" + actual.BaseFontNameWithoutSubset] = resultFont;
 									}
 								}

@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.NetStandard
                                     pdfFont = fontCache["Font:" + pdfTrueTypeFont.BaseFontNameWithoutSubset] as PdfTrueTypeFont;
                                 else
                                 {
-                                    pdfFont = pdfTrueTypeFont.ShowContext();
+                                    pdfFont = pdfTrueTypeFont.CreateParsedFont();
                                     fontCache["Font:" + pdfTrueTypeFont.BaseFontNameWithoutSubset] = pdfFont;
                                 }
                             }
