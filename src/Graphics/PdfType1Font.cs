@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.Graphics
                 editorTable = groupAttribute.BatchBuildStream(currentUrl);
             }
 
-            FontCosDictionary = EnableIcon(editorTable, namesInstance ? addressPosition : null);
+            FontCosDictionary = BuildFontDictionary(editorTable, namesInstance ? addressPosition : null);
             encoding = PcitureSettings.ReduceAction;
-            ExtractContext();
+            ReadFontMetrics();
         }
 
         internal PdfType1Font(PdfCosDictionary currentUrl)
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             encoding = PdfEncoding.CreateEncoding(currentUrl[PdfNames.Encoding]);
-            ExtractContext();
+            ReadFontMetrics();
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
         public static PdfType1Font CreateWithPfmMetrics(Stream metricsStream, Stream fontStream, double size, bool embed)
             => new PdfType1Font(metricsStream, false, fontStream, size, embed);
 
-        private PdfCosDictionaryContainer EnableIcon(ControlProvider currentUrl, System.IO.Stream dataMap)
+        private PdfCosDictionaryContainer BuildFontDictionary(ControlProvider currentUrl, System.IO.Stream dataMap)
         {
             fontWidths = new double[256];
             int i;
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
             return pdfCosDictionaryContainer2;
         }
 
-        private void ExtractContext()
+        private void ReadFontMetrics()
         {
             if (FontCosDictionary[PdfNames.FontDescriptor] is PdfCosDictionary pdfCosDictionary)
             {
