@@ -396,7 +396,7 @@ namespace Mivoza.Pdf
 			string xObjectName = "";
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
-				if (pair.Value == shading.SaveIcon)
+				if (pair.Value == shading.ShadingDictionary)
 				{
 					xObjectName = pair.Key.Value;
 					break;
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf
 					index++;
 					xObjectName = String.Format("/SH{0}", index);
 				}
-				xObject[xObjectName] = shading.SaveIcon;
+				xObject[xObjectName] = shading.ShadingDictionary;
 			}
 			return xObjectName;
 		}

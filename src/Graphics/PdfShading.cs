@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
                 colorSpaceImpl = PdfColorSpace.CreateFromCosColorSpace(colorSpaceObj);
             }
         }
-        internal Core.Cos.PdfCosDictionaryContainer SaveIcon
+        internal Core.Cos.PdfCosDictionaryContainer ShadingDictionary
         {
             get
             {
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
         /// Picks the subclass from /ShadingType; a missing key reads as 0 and falls to the plain
         /// PdfShading, as do types other than 1, 2 and 3.
         /// </summary>
-        internal static PdfShading ReduceTemplate(Core.Cos.PdfCosDictionaryContainer cosShadingDict)
+        internal static PdfShading CreateShading(Core.Cos.PdfCosDictionaryContainer cosShadingDict)
         {
             PdfShading result = null;
             // A fractional type is truncated by the cast, so 2.7 is treated as 2.

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
 			this.shading = shading;
 			this.ReduceStream[PdfNames.Type] = PdfNames.Pattern;
 			this.ReduceStream["/PatternType"] = new PdfCosNumber(2);
-			this.ReduceStream[PdfNames.Shading] = shading.SaveIcon;
+			this.ReduceStream[PdfNames.Shading] = shading.ShadingDictionary;
 		}
 
 		/// <summary>

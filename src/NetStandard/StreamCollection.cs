@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionaryContainer shadingDict = FindShadingInResources(ctx.ReduceAction, shadingName) as PdfCosDictionaryContainer;
                     if (shadingDict != null)
                     {
-                        PdfShading shading = PdfShading.ReduceTemplate(shadingDict);
+                        PdfShading shading = PdfShading.CreateShading(shadingDict);
                         PdfShadingVisualObject shadingVisualObject = new PdfShadingVisualObject(currentFilter);
                         shadingVisualObject.Shading = shading;
                         shadingVisualObject.ShadingID = shadingName.Value;

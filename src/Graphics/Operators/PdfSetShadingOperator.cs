@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				{
 					if (this.shadingContainer != null)
 					{
-						this.shading = PdfShading.ReduceTemplate(this.shadingContainer);
+						this.shading = PdfShading.CreateShading(this.shadingContainer);
 					}
 				}
 				return this.shading;
