@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (group != null)
 			{
-				this.transparencyGroup = PdfGroupXObject.ReduceStream(group);
+				this.transparencyGroup = PdfGroupXObject.CreateGroup(group);
 			}
 		}
 
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (this.transparencyGroup != null)
 				{
-					this.contentStreamContainer[PdfNames.Group] = this.transparencyGroup.BatchBuildStream;
+					this.contentStreamContainer[PdfNames.Group] = this.transparencyGroup.CosGroup;
 				}
 				else
 				{

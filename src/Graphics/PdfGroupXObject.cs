@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-		internal PdfCosDictionary BatchBuildStream
+		internal PdfCosDictionary CosGroup
 		{
 			get
 			{
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-		internal static PdfGroupXObject ReduceStream(PdfCosDictionary cosGroup)
+		internal static PdfGroupXObject CreateGroup(PdfCosDictionary cosGroup)
 		{
 			PdfGroupXObject rval = null;
 

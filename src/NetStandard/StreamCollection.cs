@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosDictionary grp = cosStream[PdfNames.Group] as PdfCosDictionary;
                             if (grp != null)
                             {
-                                formXObjectVisualObject.TransparencyGroup = PdfGroupXObject.ReduceStream(grp);
+                                formXObjectVisualObject.TransparencyGroup = PdfGroupXObject.CreateGroup(grp);
                             }
 
                             formXObjectVisualObject.MarkContentID = fontSet;
