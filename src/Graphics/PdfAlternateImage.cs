@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets cos representation of the alternative image.
 		/// </summary>
-		internal PdfCosDictionary ReduceStream
+		internal PdfCosDictionary AlternateDictionary
         {
             get { return dictionary; }
         }

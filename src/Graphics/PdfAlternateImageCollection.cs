@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.Graphics
         {
             // An alternate whose dictionary is already in the array is ignored without an error,
             // so indexes of the list and array stay aligned.
-            if (alternatesArray.IndexOf(alternateImage.ReduceStream) == -1)
+            if (alternatesArray.IndexOf(alternateImage.AlternateDictionary) == -1)
             {
                 base.InsertItem(index, alternateImage);
-                alternatesArray.Insert(index, alternateImage.ReduceStream);
+                alternatesArray.Insert(index, alternateImage.AlternateDictionary);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
         {
             base.SetItem(index, alternateImage);
             // Replaces by index, which relies on the list and the array having the same order.
-            alternatesArray[index] = alternateImage.ReduceStream;
+            alternatesArray[index] = alternateImage.AlternateDictionary;
         }
 
 		/// <summary>
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
             base.RemoveItem(index);
             // Removes by value, not by index, and is only valid because duplicates are never
             // inserted.
-            alternatesArray.Remove(alternateImage.ReduceStream);
+            alternatesArray.Remove(alternateImage.AlternateDictionary);
         }
 
 		/// <summary>
