@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets cos representation of the alternative image collection.
 		/// </summary>
-        internal PdfCosArray BatchBuildStream
+        internal PdfCosArray AlternatesArray
         {
             get { return alternatesArray; }
         }

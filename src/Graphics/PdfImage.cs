@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Graphics
                 if (alternateImages == null)
                     baseStream[PdfNames.Alternates] = null;
                 else
-                    baseStream[PdfNames.Alternates] = alternateImages.BatchBuildStream;
+                    baseStream[PdfNames.Alternates] = alternateImages.AlternatesArray;
             }
         }
 
