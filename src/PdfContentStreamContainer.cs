@@ -325,7 +325,7 @@ namespace Mivoza.Pdf
 			string xObjectName = "";
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
-				if (pair.Value == pattern.ReduceStream)
+				if (pair.Value == pattern.PatternDictionary)
 				{
 					xObjectName = pair.Key.Value;
 					break;
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf
 					index++;
 					xObjectName = String.Format("/PAT{0}", index);
 				}
-				xObject[xObjectName] = pattern.ReduceStream;
+				xObject[xObjectName] = pattern.PatternDictionary;
 			}
 
 			// Pattern space is this container's default space, so the pattern gets the y-down frame
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf
 				frame.Multiply(ctm);
 			if (pattern is PdfTilingPattern)
 				frame.Multiply(new PdfMatrix(1, 0, 0, -1, 0, ((PdfTilingPattern)pattern).Height));
-			pattern.ReduceStream["/Matrix"] = new PdfCosArray(new double[] { frame.M11, frame.M12, frame.M21, frame.M22, frame.TX, frame.TY });
+			pattern.PatternDictionary["/Matrix"] = new PdfCosArray(new double[] { frame.M11, frame.M12, frame.M21, frame.M22, frame.TX, frame.TY });
 			return xObjectName;
 		}
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The pattern dictionary (a stream for tiling patterns) that the Pattern resources refer to.
 		/// </summary>
-		internal PdfCosDictionary ReduceStream
+		internal PdfCosDictionary PatternDictionary
 		{
 			get { return this.patternDictionary; }
 		}

@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			this.shading = shading;
-			this.ReduceStream[PdfNames.Type] = PdfNames.Pattern;
-			this.ReduceStream["/PatternType"] = new PdfCosNumber(2);
-			this.ReduceStream[PdfNames.Shading] = shading.ShadingDictionary;
+			this.PatternDictionary[PdfNames.Type] = PdfNames.Pattern;
+			this.PatternDictionary["/PatternType"] = new PdfCosNumber(2);
+			this.PatternDictionary[PdfNames.Shading] = shading.ShadingDictionary;
 		}
 
 		/// <summary>
