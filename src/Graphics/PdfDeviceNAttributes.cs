@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Properties
 
-		internal PdfCosDictionary BatchBuildStream
+		internal PdfCosDictionary DeviceNAttributesDictionary
 		{
 			get { return attributesDictionary; }
 			set { attributesDictionary = value; }

@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 				_attributes = value;
 				if (_attributes != null)
 				{
-					Array[4] = _attributes.BatchBuildStream;
+					Array[4] = _attributes.DeviceNAttributesDictionary;
 				}
 			}
 		}
