@@ -281,7 +281,7 @@ namespace Mivoza.Pdf
 			string xObjectName = "";
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in xObject.BackingDictionary)
 			{
-				if (pair.Value == graphicState.BatchBuildStream)
+				if (pair.Value == graphicState.ExtGStateDictionary)
 				{
 					xObjectName = pair.Key.Value;
 					break;
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf
 					index++;
 					xObjectName = String.Format("/GS{0}", index);
 				}
-				xObject[xObjectName] = graphicState.BatchBuildStream;
+				xObject[xObjectName] = graphicState.ExtGStateDictionary;
 			}
 			return xObjectName;
 		}

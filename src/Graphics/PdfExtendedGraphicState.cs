@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Graphics
 			this.dictionary = dictionary;
 		}
 
-		internal PdfCosDictionaryContainer BatchBuildStream
+		internal PdfCosDictionaryContainer ExtGStateDictionary
 		{
 			get
 			{
