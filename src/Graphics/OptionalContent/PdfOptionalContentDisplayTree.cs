@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         /// Flattens the top-level nodes into a single Order array, so the top level is written
         /// without a wrapping array.
         /// </summary>
-        internal PdfCosArray BatchBuildStream()
+        internal PdfCosArray ToOrderArray()
         {
             return _nodes.BuildOrderArray();
         }
