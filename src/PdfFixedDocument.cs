@@ -223,7 +223,7 @@ namespace Mivoza.Pdf
                     {
                         // The search does not stop at the first match, so every matching group
                         // adds a node.
-                        if ((m_optionalContentProperties.OptionalContentGroups[f].DeployIcon as PdfCosDictionaryContainer).OriginalObjectNumber == cosRef.ObjectNumber)
+                        if ((m_optionalContentProperties.OptionalContentGroups[f].CosOptionalContentGroup as PdfCosDictionaryContainer).OriginalObjectNumber == cosRef.ObjectNumber)
                         {
                             // thisParent moves to the newest node, so a nested array that follows
                             // becomes that node's children.
@@ -2104,15 +2104,15 @@ namespace Mivoza.Pdf
                         // that event.
                         if (m_optionalContentProperties.OptionalContentGroups[i].VisibilityState != PdfOptionalContentGroupVisibilityState.VisibleWhenOn)
                         {
-                            viewArray.Add(m_optionalContentProperties.OptionalContentGroups[i].DeployIcon);
+                            viewArray.Add(m_optionalContentProperties.OptionalContentGroups[i].CosOptionalContentGroup);
                         }
                         if (m_optionalContentProperties.OptionalContentGroups[i].PrintState != PdfOptionalContentGroupPrintState.PrintWhenVisible)
                         {
-                            printArray.Add(m_optionalContentProperties.OptionalContentGroups[i].DeployIcon);
+                            printArray.Add(m_optionalContentProperties.OptionalContentGroups[i].CosOptionalContentGroup);
                         }
                         if (m_optionalContentProperties.OptionalContentGroups[i].ExportState != PdfOptionalContentGroupExportState.ExportWhenVisible)
                         {
-                            exportArray.Add(m_optionalContentProperties.OptionalContentGroups[i].DeployIcon);
+                            exportArray.Add(m_optionalContentProperties.OptionalContentGroups[i].CosOptionalContentGroup);
                         }
                     }
 

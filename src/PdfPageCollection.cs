@@ -99,7 +99,7 @@ namespace Mivoza.Pdf
                     {
                         // A layer already known to the document, matched by its COS object,
                         // replaces the page's own copy so the document holds no duplicate group.
-                        PdfOptionalContentGroup group = m_document.OptionalContentProperties.OptionalContentGroups.GetOptionalContentGroupForCosObject(item.OptionalContentGroups[i].DeployIcon);
+                        PdfOptionalContentGroup group = m_document.OptionalContentProperties.OptionalContentGroups.GetOptionalContentGroupForCosObject(item.OptionalContentGroups[i].CosOptionalContentGroup);
                         if (group == null)
                         {
                             m_document.OptionalContentProperties.OptionalContentGroups.Add(item.OptionalContentGroups[i]);

@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Maps the group's resource name to its dictionary so the marked-content operator
 			// written below can resolve it.
-			props[ocg.SaveIcon] = ocg.DeployIcon;
+			props[ocg.UniqueName] = ocg.CosOptionalContentGroup;
 			page.Document.OptionalContentProperties.OptionalContentGroups.Add(ocg);
 
 			// Duplicates are skipped, so the same group can be begun many times on one page.
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Graphics
 				page.OptionalContentGroups.BatchBuildStream = false;
 			}
 
-			WindowScope.DeploySelection(CurrentStream.InternalStream, ocg.SaveIcon);
+			WindowScope.DeploySelection(CurrentStream.InternalStream, ocg.UniqueName);
 		}
 
 		/// <summary>

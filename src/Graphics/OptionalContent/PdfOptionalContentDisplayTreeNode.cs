@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             {
                 // The group's own dictionary object is written, so the Order entry refers to the
                 // same object that appears in the OCGs array.
-                orderArrayElements.Add(_group.DeployIcon);
+                orderArrayElements.Add(_group.CosOptionalContentGroup);
                 if (_nodes.Count > 0)
                 {
                     orderArrayElements.Add(_nodes.BuildOrderArray());

@@ -48,13 +48,13 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         /// The underlying dictionary for this group. The lists and the Order tree find groups by
         /// this object's identity.
         /// </summary>
-        internal PdfCosDictionary DeployIcon 
+        internal PdfCosDictionary CosOptionalContentGroup 
         {
             get { return _cosOptionalContentGroup; }
             set { _cosOptionalContentGroup = value; }
         }
 
-        internal string SaveIcon
+        internal string UniqueName
         {
             get { return _uniqueName; }
             set { _uniqueName = value; }

@@ -80,17 +80,17 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                 base.InsertItem(index, newItem);
             }
 
-            if (_cosOCGArray.IndexOf(newItem.DeployIcon) == -1)
+            if (_cosOCGArray.IndexOf(newItem.CosOptionalContentGroup) == -1)
             {
                 // When the index is past the end of the COS array, the two lists may already be
                 // misaligned, so the entry is appended instead of inserted.
                 if (index <= _cosOCGArray.Length)
                 {
-                    _cosOCGArray.Insert(index, newItem.DeployIcon);
+                    _cosOCGArray.Insert(index, newItem.CosOptionalContentGroup);
                 }
                 else
                 {
-                    _cosOCGArray.Add(newItem.DeployIcon);
+                    _cosOCGArray.Add(newItem.CosOptionalContentGroup);
                 }
             }
         }
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         {
             base.SetItem(index, newItem);
             // Setting assumes the list and the COS array are aligned index for index.
-            _cosOCGArray[index] = newItem.DeployIcon;
+            _cosOCGArray[index] = newItem.CosOptionalContentGroup;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         {
             var item = this[index];
             base.RemoveItem(index);
-            var cosIndex = _cosOCGArray.IndexOf(item.DeployIcon);
+            var cosIndex = _cosOCGArray.IndexOf(item.CosOptionalContentGroup);
             if (cosIndex != -1)
             {
                 _cosOCGArray.RemoveAt(cosIndex);
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             {
                 // The group is matched by its dictionary, so the OCGs array and the list need not
                 // share indexes.
-                ocg = this.FirstOrDefault(g => Equals(g.DeployIcon, cosOCG));
+                ocg = this.FirstOrDefault(g => Equals(g.CosOptionalContentGroup, cosOCG));
             }
 
             return ocg;

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
             // second.
             for (int i = 0; i < _ocgs.Count; i++)
             {
-                if (ocOnArray.IndexOf(_ocgs[i].DeployIcon) != -1 || newArray)
+                if (ocOnArray.IndexOf(_ocgs[i].CosOptionalContentGroup) != -1 || newArray)
                 {
                     _ocgs[i].DefaultState = PdfOptionalContentGroupDefaultState.On;
                     // Adding to a list whose COS array already holds the entry only updates the
@@ -106,13 +106,13 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     _ocgOn.Add(_ocgs[i]);
                 }
 
-                if (cosOffArray.IndexOf(_ocgs[i].DeployIcon) != -1)
+                if (cosOffArray.IndexOf(_ocgs[i].CosOptionalContentGroup) != -1)
                 {
                     _ocgs[i].DefaultState = PdfOptionalContentGroupDefaultState.Off;
                     _ocgOff.Add(_ocgs[i]);
                 }
 
-                if (cosLockedArray.IndexOf(_ocgs[i].DeployIcon) != -1)
+                if (cosLockedArray.IndexOf(_ocgs[i].CosOptionalContentGroup) != -1)
                 {
                     _ocgs[i].Locked = true;
                     _ocgsLocked.Add(_ocgs[i]);
