@@ -1706,7 +1706,7 @@ namespace Mivoza.Pdf
                         {
                             // IsLoading brackets the adds so the collection can tell load-time
                             // additions apart from user additions.
-                            m_pages[i].OptionalContentGroups.BatchBuildStream = true;
+                            m_pages[i].OptionalContentGroups.IsInternalAccess = true;
 
                             foreach (string key in properties.Keys)
                             {
@@ -1726,7 +1726,7 @@ namespace Mivoza.Pdf
                                 }
                             }
 
-                            m_pages[i].OptionalContentGroups.BatchBuildStream = false;
+                            m_pages[i].OptionalContentGroups.IsInternalAccess = false;
                         }
                     }
                 }

@@ -247,7 +247,7 @@ namespace Mivoza.Pdf
 			{
 				// Batch mode stays on while groups are added in bulk and is switched off once the
 				// loop ends.
-				m_optionalContentGroups.BatchBuildStream = true;
+				m_optionalContentGroups.IsInternalAccess = true;
 
 				foreach (string key in properties.Keys)
 				{
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf
 					}
 				}
 
-				m_optionalContentGroups.BatchBuildStream = false;
+				m_optionalContentGroups.IsInternalAccess = false;
 			}
 		}
 

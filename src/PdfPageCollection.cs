@@ -106,11 +106,11 @@ namespace Mivoza.Pdf
                         }
                         else
                         {
-                            // BatchBuildStream is raised only around the swap, so the replacement
+                            // IsInternalAccess is raised only around the swap, so the replacement
                             // is not treated as a new group on the page.
-                            item.OptionalContentGroups.BatchBuildStream = true;
+                            item.OptionalContentGroups.IsInternalAccess = true;
                             item.OptionalContentGroups[i] = group;
-                            item.OptionalContentGroups.BatchBuildStream = false;
+                            item.OptionalContentGroups.IsInternalAccess = false;
                         }
                     }
                 }

@@ -215,9 +215,9 @@ namespace Mivoza.Pdf.Graphics
 			// Duplicates are skipped, so the same group can be begun many times on one page.
 			if (page.OptionalContentGroups.IndexOf(ocg) == -1)
 			{
-				page.OptionalContentGroups.BatchBuildStream = true;
+				page.OptionalContentGroups.IsInternalAccess = true;
 				page.OptionalContentGroups.Add(ocg);
-				page.OptionalContentGroups.BatchBuildStream = false;
+				page.OptionalContentGroups.IsInternalAccess = false;
 			}
 
 			WindowScope.DeploySelection(CurrentStream.InternalStream, ocg.UniqueName);

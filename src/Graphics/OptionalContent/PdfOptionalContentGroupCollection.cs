@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         /// Acts as an internal gate: inserting or setting items is allowed only while this flag is
         /// true, and removing or clearing is never allowed.
         /// </summary>
-        internal bool BatchBuildStream
+        internal bool IsInternalAccess
         {
             get { return _isInternalAccess; }
             set { _isInternalAccess = value; }
