@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Graphics
 				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
 				// write path code
-				path.UpdateDockingPane.WriteTo(currentStream.InternalStream);
+				path.StreamBuffer.WriteTo(currentStream.InternalStream);
 
 				// write path draw code
 				if (pen != null && brush != null)
@@ -2769,7 +2769,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("path", "path cannot be null.");
 
 			// write path code
-			path.UpdateDockingPane.WriteTo(currentStream.InternalStream);
+			path.StreamBuffer.WriteTo(currentStream.InternalStream);
 
 			// write clip operator, establish clipping area and avoid painting path
 			if (fillMode == PdfFillMode.NonZeroWinding)

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 
-		internal PdfBlockStream UpdateDockingPane
+		internal PdfBlockStream StreamBuffer
 		{
 			get
 			{
