@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Gets character code of the glyph.
 		/// </summary>
-        internal byte CopyMenu
+        internal byte GlyphCode
         {
             get { return code; }
         }

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
         {
             base.InsertItem(index, newItem);
 
-            string glyphName = String.Format("/{0:x02}", newItem.CopyMenu);
+            string glyphName = String.Format("/{0:x02}", newItem.GlyphCode);
             // A second glyph with the same code replaces the earlier CharProcs entry, while both
             // stay in the list.
             charProcs[glyphName] = newItem.ContentStreamContainer;
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
         {  
             base.SetItem(index, newItem);
 
-            string glyphName = String.Format("/{0:x02}", newItem.CopyMenu);
+            string glyphName = String.Format("/{0:x02}", newItem.GlyphCode);
             charProcs[glyphName] = newItem.ContentStreamContainer;
         }
 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 
             base.RemoveItem(index);
 
-            string glyphName = String.Format("/{0:x02}", glyph.CopyMenu);
+            string glyphName = String.Format("/{0:x02}", glyph.GlyphCode);
             charProcs.RemoveKey(glyphName);
         }
 
