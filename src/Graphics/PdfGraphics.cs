@@ -1147,7 +1147,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The cast result is used without a null check. The mask stream must therefore be a
 			// PdfCosStream, or the next line fails.
-			PdfCosStream maskStream = stencilMask.ReduceStream() as PdfCosStream;
+			PdfCosStream maskStream = stencilMask.GetMaskCosObject() as PdfCosStream;
 			string content = graphicsContainer.AddXObjectResource(maskStream);
 			// The source width and height are read from the mask dictionary, with 0 when an entry
 			// is absent. A missing /Height makes the ratio infinite, and a missing /Width makes it

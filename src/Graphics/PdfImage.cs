@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Graphics
                 imageMask = value;
                 if (imageMask != null)
                 {
-                    PdfCosObject dictOrStream = imageMask.ReduceStream();
+                    PdfCosObject dictOrStream = imageMask.GetMaskCosObject();
                     if (dictOrStream != null)
                     {
                         // Soft masks go under SMask; all other masks go under Mask.

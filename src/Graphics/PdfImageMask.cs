@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets cos representation of the mask.
         /// </summary>
-        internal virtual PdfCosObject ReduceStream()
+        internal virtual PdfCosObject GetMaskCosObject()
         {
             // Null by default, so Mask leaves the image without a mask entry.
             return null;

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets cos representation of the mask.
         /// </summary>
-        internal override PdfCosObject ReduceStream()
+        internal override PdfCosObject GetMaskCosObject()
         {
             return maskObject;
         }
