@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Channels are mixed with weights 100 and 10 before hashing, so equal colors hash
             // alike.
-            return (int)((red * 100) + (green * 10) + blue).GetHashCode();
+            return ((red * 100) + (green * 10) + blue).GetHashCode();
         }
 
         /// <summary>

@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics
                 int multiplier = multiply3 ? 3 : 1;
 
                 // Get the digit from the value string and convert into a number
-                int num = (int)checkData[i] - 48;
+                int num = checkData[i] - 48;
 
                 // Multiple digit by the multiplier and sum up the results
                 sum = sum + (num * multiplier);
@@ -510,11 +510,11 @@ namespace Mivoza.Pdf.Graphics
             else if (this.supplement.Length == 5)
             {
                 // Find the check code by adding digits 1,3 and 5, and multiplying by 3, then adding to the sum of digits 2 and 4 multiplied by 9, and take mod 10
-                int digit1 = (int)this.supplement[0] - 48;
-                int digit2 = (int)this.supplement[1] - 48;
-                int digit3 = (int)this.supplement[2] - 48;
-                int digit4 = (int)this.supplement[3] - 48;
-                int digit5 = (int)this.supplement[4] - 48;
+                int digit1 = this.supplement[0] - 48;
+                int digit2 = this.supplement[1] - 48;
+                int digit3 = this.supplement[2] - 48;
+                int digit4 = this.supplement[3] - 48;
+                int digit5 = this.supplement[4] - 48;
 
                 int sum1 = (digit1 + digit3 + digit5) * 3;
                 int sum2 = (digit2 + digit4) * 9;
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int k = 0; k < this.supplement.Length; k++)
             {
-                int digit = (int)this.supplement[k] - 48;
+                int digit = this.supplement[k] - 48;
 
                 // The parity row adds 0 or 16 to choose between the two left-hand pattern sets.
                 int code = digit + parity[k];

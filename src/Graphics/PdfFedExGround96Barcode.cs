@@ -75,11 +75,11 @@ namespace Mivoza.Pdf.Graphics
                 // % 10 = 3, and a sum of 40 gives 0.
                 if (i % 2 == 0)
                 {
-                    add += (int)checkData[i] - 48;
+                    add += checkData[i] - 48;
                 }
                 else
                 {
-                    mul += 3 * ((int)checkData[i] - 48);
+                    mul += 3 * (checkData[i] - 48);
                 }
             }
 

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
                 num += guidBytes[i] * (1 << (15 - i));
             }
 
-            Random random = new Random(((int)Environment.TickCount) + num);
+            Random random = new Random(Environment.TickCount + num);
             int c1 = random.Next(26) + 65;
             int c2 = random.Next(26) + 65;
             int c3 = random.Next(26) + 65;

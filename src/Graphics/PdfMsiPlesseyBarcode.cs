@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 
 				for (int i = data.Length - 1; i >= 0; i--)
 				{
-					int numberValue = (int) (data[i] - '0');
+					int numberValue = data[i] - '0';
 
 					sum = sum + numberValue * weightMax;
 

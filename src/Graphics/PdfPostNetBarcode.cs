@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
 				// The weights are all 1, so the direction of the loop does not matter.
 				for (int i = data.Length - 1; i >= 0; i--)
 				{
-					int numberValue = (int) (data[i] - '0');
+					int numberValue = data[i] - '0';
 
 					sum = sum + numberValue;
 				}

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
         internal override double RenderSymbol(char symbol, double left, double top, double height, double barDimension)
         {
             // The actual 1D barcode symbols are actually drawn.  
-            SelectionQueue subelement = (SelectionQueue)this.symbolTable[symbol];
+            SelectionQueue subelement = this.symbolTable[symbol];
 
             double original = left;
 

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < barcodeData.Length; i++)
 			{
-				SelectionQueue queue = (SelectionQueue) symbolTable[barcodeData[i]];
+				SelectionQueue queue = symbolTable[barcodeData[i]];
 				sum = sum + queue.SaveIcon * weight;
 
 				weight += 1;

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
 			this.alternateColorSpace = new PdfCmykColorSpace();
 			CosColorSpaces.Add(this.alternateColorSpace.ColorSpaceCosObject);
 
-			this.tintTransform = new PdfPostScriptFunction() as PdfFunction;
+			this.tintTransform = new PdfPostScriptFunction();
 			this.tintTransform.Domain = new double[] { 0, 1 };
 			this.tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
 			(this.tintTransform as PdfPostScriptFunction).PostScript = System.Text.Encoding.ASCII.GetBytes("{dup dup dup}");

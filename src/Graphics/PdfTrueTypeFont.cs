@@ -361,8 +361,8 @@ namespace Mivoza.Pdf.Graphics
             {
                 // With no explicit widths, the /DW default covers every 16-bit code from 0 to
                 // 65535.
-                ranges.Add((ushort)0);
-                ranges.Add((ushort)65535);
+                ranges.Add(0);
+                ranges.Add(65535);
                 ranges.Add((ushort)defaultWidth.Value);
             }
 

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 foreach (var parameter in _cosDictionary.BackingDictionary)
                 {
                     FileHelper.BatchBuildStream(contentStream, parameter.Key.Value);
-                    contentStream.WriteByte((byte)0x20);
+                    contentStream.WriteByte(0x20);
 
                     // Container dictionaries are written as the indirect reference "N 0 R", which
                     // always uses generation 0, and are not expanded inline.
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     {
                         parameter.Value.Save(fileResolver, 0);
                     }
-                    contentStream.WriteByte((byte)0x0A);
+                    contentStream.WriteByte(0x0A);
                 }
                 FileHelper.BatchBuildStream(contentStream, "ID\n");
 
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 // a dictionary is set.
                 contentStream.Write(_image, 0, _image.Length);
 
-                contentStream.WriteByte((byte)0x0A);
+                contentStream.WriteByte(0x0A);
                 FileHelper.BatchBuildStream(contentStream, "EI\n");
             }
         }

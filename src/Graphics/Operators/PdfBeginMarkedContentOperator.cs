@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if (_tag != null)
             {
                 FileHelper.BatchBuildStream(contentStream, _tag.Value);
-                contentStream.WriteByte((byte)0x20);
+                contentStream.WriteByte(0x20);
             }
 
             base.WriteOperatorTo(contentStream);

@@ -1139,7 +1139,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					// integral part of a number
 					hasNumber = true;
-					singleNumber = singleNumber * 10 + ((int)dString[i] - (int)'0');
+					singleNumber = singleNumber * 10 + (dString[i] - '0');
 					if (decialMode)
 					{
 						fraction = fraction * 10;
