@@ -587,11 +587,7 @@ namespace Mivoza.Pdf.Graphics
 
             builder.Append(">");
 
-            byte[] buffer = null;
-
-            buffer = PcitureSettings.ReduceAction.EncodeText(builder.ToString());
-
-            return buffer;
+            return PcitureSettings.ReduceAction.EncodeText(builder.ToString());
         }
 
         internal override byte[] EncodeJustifiedText(string text, double width, bool kerning)
