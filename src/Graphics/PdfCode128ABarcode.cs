@@ -163,11 +163,11 @@ namespace Mivoza.Pdf.Graphics
             // codes directly as single characters.
             symbolTable['\x00F2'] = new SelectionQueue('\x00F2', 96, new byte[] { 1, 1, 4, 3, 1, 1 });
             symbolTable['\x00F3'] = new SelectionQueue('\x00F3', 101, new byte[] { 3, 1, 1, 1, 4, 1 });
-            symbolTable['\x00F4'] = new SelectionQueue('\x00F4', 98, new byte[] { 4, 1, 1, 3, 1, 1 });
+            symbolTable[ShiftSymbol] = new SelectionQueue(ShiftSymbol, 98, new byte[] { 4, 1, 1, 3, 1, 1 });
             // 0xFC and 0xFB are the CodeCSymbol and CodeBSymbol constants, with values 99 and 100.
             // They are in the table but not in allowedSymbols.
-            symbolTable['\x00FC'] = new SelectionQueue('\x00FC', 99, new byte[] { 1, 1, 3, 1, 4, 1 });
-            symbolTable['\x00FB'] = new SelectionQueue('\x00FB', 100, new byte[] { 1, 1, 4, 1, 3, 1 });
+            symbolTable[CodeCSymbol] = new SelectionQueue(CodeCSymbol, 99, new byte[] { 1, 1, 3, 1, 4, 1 });
+            symbolTable[CodeBSymbol] = new SelectionQueue(CodeBSymbol, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
             // The start entry must exist, because startSymbol names this key.
             symbolTable['\x00F9'] = new SelectionQueue('\x00F9', 103, new byte[] { 2, 1, 1, 4, 1, 2 });
             // This is the only seven-width pattern, and the only entry with value -1. Its widths

@@ -153,9 +153,9 @@ namespace Mivoza.Pdf.Graphics {
 			symbolTable['ñ'] = new SelectionQueue('ñ', 97, new byte[] { 4, 1, 1, 1, 1, 3 });
 			symbolTable['ò'] = new SelectionQueue('ò', 96, new byte[] { 1, 1, 4, 3, 1, 1 });
 			symbolTable['ó'] = new SelectionQueue('ó', 100, new byte[] { 1, 1, 4, 1, 3, 1 });
-			symbolTable['ô'] = new SelectionQueue('ô', 98, new byte[] { 4, 1, 1, 3, 1, 1 });
-			symbolTable['ü'] = new SelectionQueue('ü', 99, new byte[] { 1, 1, 3, 1, 4, 1 });
-			symbolTable['ú'] = new SelectionQueue('ú', 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+			symbolTable[ShiftSymbol] = new SelectionQueue(ShiftSymbol, 98, new byte[] { 4, 1, 1, 3, 1, 1 });
+			symbolTable[CodeCSymbol] = new SelectionQueue(CodeCSymbol, 99, new byte[] { 1, 1, 3, 1, 4, 1 });
+			symbolTable[CodeASymbol] = new SelectionQueue(CodeASymbol, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
 			symbolTable['ý'] = new SelectionQueue('ý', 104, new byte[] { 2, 1, 1, 2, 1, 4 });
 			// Value -1 keeps this entry out of the 0..104 code range; its pattern has seven widths
 			// summing to 13, where every other entry has six widths summing to 11.

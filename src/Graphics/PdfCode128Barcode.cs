@@ -329,10 +329,10 @@ namespace Mivoza.Pdf.Graphics
 							currentBarcodeType = "C";
 							// Only the switch symbol is emitted here; position is unchanged, so
 							// the digits are consumed by the C block below.
-							sb.Append('ü');
-							symbolTable['ü'] = code128ABarcode.SymbolTable['ü'];
+							sb.Append(PdfCode128ABarcode.CodeCSymbol);
+							symbolTable[PdfCode128ABarcode.CodeCSymbol] = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeCSymbol];
 
-							barcodeSymbol = code128ABarcode.SymbolTable['ü'];
+							barcodeSymbol = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeCSymbol];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
@@ -355,24 +355,24 @@ namespace Mivoza.Pdf.Graphics
 							if (position + 1 < originalData.Length && code128BBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 							{
 								currentBarcodeType = "B";
-								sb.Append('û');
-								symbolTable['û'] = code128ABarcode.SymbolTable['û'];
+								sb.Append(PdfCode128ABarcode.CodeBSymbol);
+								symbolTable[PdfCode128ABarcode.CodeBSymbol] = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeBSymbol];
 
-								barcodeSymbol = code128ABarcode.SymbolTable['û'];
+								barcodeSymbol = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeBSymbol];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 							}
 							else
 							{
-								sb.Append('ô');
-								symbolTable['ô'] = code128ABarcode.SymbolTable['ô'];
+								sb.Append(PdfCode128ABarcode.ShiftSymbol);
+								symbolTable[PdfCode128ABarcode.ShiftSymbol] = code128ABarcode.SymbolTable[PdfCode128ABarcode.ShiftSymbol];
 								char cs = GetFreeSymbolKey(originalData[position]);
 								sb.Append(cs);
 								symbolTable[cs] = code128BBarcode.SymbolTable[originalData[position]];
 
 								// The shift and the shifted character each take their own weight,
 								// in the order they were appended.
-								barcodeSymbol = code128ABarcode.SymbolTable['ô'];
+								barcodeSymbol = code128ABarcode.SymbolTable[PdfCode128ABarcode.ShiftSymbol];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 								barcodeSymbol = code128BBarcode.SymbolTable[originalData[position]];
@@ -393,10 +393,10 @@ namespace Mivoza.Pdf.Graphics
 						if (pttrn >= 4)
 						{
 							currentBarcodeType = "C";
-							sb.Append('ü');
-							symbolTable['ü'] = code128BBarcode.SymbolTable['ü'];
+							sb.Append(PdfCode128BBarcode.CodeCSymbol);
+							symbolTable[PdfCode128BBarcode.CodeCSymbol] = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeCSymbol];
 
-							barcodeSymbol = code128BBarcode.SymbolTable['ü'];
+							barcodeSymbol = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeCSymbol];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
@@ -419,22 +419,22 @@ namespace Mivoza.Pdf.Graphics
 							if (position + 1 < originalData.Length && code128ABarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 							{
 								currentBarcodeType = "A";
-								sb.Append('ú');
-								symbolTable['ú'] = code128BBarcode.SymbolTable['ú'];
+								sb.Append(PdfCode128BBarcode.CodeASymbol);
+								symbolTable[PdfCode128BBarcode.CodeASymbol] = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeASymbol];
 
-								barcodeSymbol = code128BBarcode.SymbolTable['ú'];
+								barcodeSymbol = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeASymbol];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 							}
 							else
 							{
-								sb.Append('ô');
-								symbolTable['ô'] = code128BBarcode.SymbolTable['ô'];
+								sb.Append(PdfCode128BBarcode.ShiftSymbol);
+								symbolTable[PdfCode128BBarcode.ShiftSymbol] = code128BBarcode.SymbolTable[PdfCode128BBarcode.ShiftSymbol];
 								char cs = GetFreeSymbolKey(originalData[position]);
 								sb.Append(cs);
 								symbolTable[cs] = code128ABarcode.SymbolTable[originalData[position]];
 
-								barcodeSymbol = code128BBarcode.SymbolTable['ô'];
+								barcodeSymbol = code128BBarcode.SymbolTable[PdfCode128BBarcode.ShiftSymbol];
 								checkSum += barcodeSymbol.SaveIcon * weight;
 								weight++;
 								barcodeSymbol = code128ABarcode.SymbolTable[originalData[position]];
@@ -467,10 +467,10 @@ namespace Mivoza.Pdf.Graphics
 							code128BBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 						{
 							currentBarcodeType = "B";
-							sb.Append('û');
-							symbolTable['û'] = code128CBarcode.SymbolTable['û'];
+							sb.Append(PdfCode128CBarcode.CodeSetBSymbol);
+							symbolTable[PdfCode128CBarcode.CodeSetBSymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
 
-							barcodeSymbol = code128CBarcode.SymbolTable['û'];
+							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
@@ -479,30 +479,30 @@ namespace Mivoza.Pdf.Graphics
 							code128ABarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							currentBarcodeType = "A";
-							sb.Append('ú');
-							symbolTable['ú'] = code128CBarcode.SymbolTable['ú'];
+							sb.Append(PdfCode128CBarcode.CodeSetASymbol);
+							symbolTable[PdfCode128CBarcode.CodeSetASymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
 
-							barcodeSymbol = code128CBarcode.SymbolTable['ú'];
+							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
 						else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 						{
 							currentBarcodeType = "B";
-							sb.Append('û');
-							symbolTable['û'] = code128CBarcode.SymbolTable['û'];
+							sb.Append(PdfCode128CBarcode.CodeSetBSymbol);
+							symbolTable[PdfCode128CBarcode.CodeSetBSymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
 
-							barcodeSymbol = code128CBarcode.SymbolTable['û'];
+							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
 						else
 						{
 							currentBarcodeType = "A";
-							sb.Append('ú');
-							symbolTable['ú'] = code128CBarcode.SymbolTable['ú'];
+							sb.Append(PdfCode128CBarcode.CodeSetASymbol);
+							symbolTable[PdfCode128CBarcode.CodeSetASymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
 
-							barcodeSymbol = code128CBarcode.SymbolTable['ú'];
+							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
 							checkSum += barcodeSymbol.SaveIcon * weight;
 							weight++;
 						}
