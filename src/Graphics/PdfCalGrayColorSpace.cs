@@ -23,15 +23,15 @@ namespace Mivoza.Pdf.Graphics
         public PdfCalGrayColorSpace()
             : base(new PdfCosArray())
         {
-            _colorSpace.Add(PdfNames.CalGray);
-            _colorSpace.Add(new PdfCosDictionary());
+            CalGrayArray.Add(PdfNames.CalGray);
+            CalGrayArray.Add(new PdfCosDictionary());
             // Default white point values; Gamma 1 means the gray value is not curved.
             WhitePoint = new double[] { 0.9505, 1, 1.089 };
             Gamma = 1;
             type = PdfColorSpaceType.CalGray;
         }
 
-        internal PdfCosArray _colorSpace
+        internal PdfCosArray CalGrayArray
         {
             get { return ColorSpaceCosObject as PdfCosArray; }
         }
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 double[] values = null;
 
-                PdfCosArray whitePointArray = (_colorSpace[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
+                PdfCosArray whitePointArray = (CalGrayArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
 
                 if (whitePointArray != null)
                 {
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
                 }
 
-                (_colorSpace[1] as PdfCosDictionary)[PdfNames.WhitePoint] =
+                (CalGrayArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] =
                     new PdfCosArray(value);
             }
         }
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 double[] values = null;
 
-                PdfCosArray blackPointArray = (_colorSpace[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
+                PdfCosArray blackPointArray = (CalGrayArray[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
 
                 if (blackPointArray != null)
                 {
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                 }
 
-                PdfCosDictionary gammaDictionary = (_colorSpace[1] as PdfCosDictionary);
+                PdfCosDictionary gammaDictionary = (CalGrayArray[1] as PdfCosDictionary);
 
                 if (value != null)
                 {
@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // Gamma comes back as 1 when the key is missing.
-                return (_colorSpace[1] as PdfCosDictionary).GetKeyValueAsNumber("/Gamma", 1d);
+                return (CalGrayArray[1] as PdfCosDictionary).GetKeyValueAsNumber("/Gamma", 1d);
             }
             set
             {
-                (_colorSpace[1] as PdfCosDictionary)[PdfNames.Gamma] =
+                (CalGrayArray[1] as PdfCosDictionary)[PdfNames.Gamma] =
                     new PdfCosNumber(value);
             }
         }
