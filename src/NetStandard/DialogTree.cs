@@ -41,18 +41,18 @@ namespace Mivoza.Pdf.NetStandard
             pagesRenumberChildsObjNums = new List<long>();
         }
 
-        internal void ChangeOutline(string password)
+        internal void LoadSecurityHandler(string password)
         {
             secHandler = new ContextProvider();
 
             PdfCosIndirectReference encryptRef = streams[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptRef != null)
             {
-                PdfCosDictionaryContainer encryptDict = TogglePciture(encryptRef, secHandler, true) as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer encryptDict = ResolveIndirectObject(encryptRef, secHandler, true) as PdfCosDictionaryContainer;
 
                 if (encryptDict != null)
                 {
-                    BuildProcess(encryptDict, false);
+                    ResolveReferencesDeep(encryptDict, false);
 
                     byte[] id = null;
                     PdfCosArray idArr = streams[0]["/ID"] as PdfCosArray;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool AllocateDomain(string paswordUser, int encryption)
+        internal bool CheckPassword(string paswordUser, int encryption)
         {
             bool opened = true;
 
@@ -77,10 +77,10 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosIndirectReference encryptRef = streams[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptRef != null)
             {
-                PdfCosDictionaryContainer encryptDict = TogglePciture(encryptRef, secHandler, true) as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer encryptDict = ResolveIndirectObject(encryptRef, secHandler, true) as PdfCosDictionaryContainer;
                 if (encryptDict != null)
                 {
-                    BuildProcess(encryptDict, false);
+                    ResolveReferencesDeep(encryptDict, false);
                     byte[] id = ((streams[0]["/ID"] as PdfCosArray)[0] as PdfCosString).BinaryValue;
 
                     byte[] oKey;
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
             return opened;
         }
 
-        internal void AllocateConnection()
+        internal void ReadCatalog()
         {
             PdfCosIndirectReference rootRef = streams[0][PdfNames.Root] as PdfCosIndirectReference;
             if (rootRef == null)
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("Root entry is missing in file trailer.");
             }
 
-            PdfCosDictionaryContainer rootObj = TogglePciture(rootRef, secHandler, true) as PdfCosDictionaryContainer;
+            PdfCosDictionaryContainer rootObj = ResolveIndirectObject(rootRef, secHandler, true) as PdfCosDictionaryContainer;
             if (rootObj == null)
             {
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
             xreftable[rootObj.ExistingNumber].CosObject = trailer;
         }
 
-        internal void BuildDomain()
+        internal void LoadOptionalContentProperties()
         {
             ocPropertiesDict = trailer[PdfNames.OCProperties] as PdfCosDictionary;
             if (ocPropertiesDict == null)
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference OCPropertiesRef = trailer[PdfNames.OCProperties] as PdfCosIndirectReference;
                 if (OCPropertiesRef != null)
                 {
-                    ocPropertiesDict = TogglePciture(OCPropertiesRef, secHandler, true) as PdfCosDictionary;
+                    ocPropertiesDict = ResolveIndirectObject(OCPropertiesRef, secHandler, true) as PdfCosDictionary;
                 }
             }
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference DRef = ocPropertiesDict[PdfNames.D] as PdfCosIndirectReference;
                     if (DRef != null)
                     {
-                        DDict = TogglePciture(DRef, secHandler, true) as PdfCosDictionary;
+                        DDict = ResolveIndirectObject(DRef, secHandler, true) as PdfCosDictionary;
                         if (DDict != null)
                         {
                             ocPropertiesDict[PdfNames.D] = DDict;
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference ONRef = DDict[PdfNames.ON] as PdfCosIndirectReference;
                         if (ONRef != null)
                         {
-                            ONArr = TogglePciture(ONRef, secHandler, true) as PdfCosArray;
+                            ONArr = ResolveIndirectObject(ONRef, secHandler, true) as PdfCosArray;
                             if (ONArr != null)
                             {
                                 DDict[PdfNames.ON] = ONArr;
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference OFFRef = DDict[PdfNames.OFF] as PdfCosIndirectReference;
                         if (OFFRef != null)
                         {
-                            OFFArr = TogglePciture(OFFRef, secHandler, true) as PdfCosArray;
+                            OFFArr = ResolveIndirectObject(OFFRef, secHandler, true) as PdfCosArray;
                             if (OFFArr != null)
                             {
                                 DDict[PdfNames.OFF] = OFFArr;
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference LockedRef = DDict[PdfNames.Locked] as PdfCosIndirectReference;
                         if (LockedRef != null)
                         {
-                            LockedArr = TogglePciture(LockedRef, secHandler, true) as PdfCosArray;
+                            LockedArr = ResolveIndirectObject(LockedRef, secHandler, true) as PdfCosArray;
                             if (LockedArr != null)
                             {
                                 DDict[PdfNames.Locked] = LockedArr;
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void DisconnectBookmark()
+        internal void LoadAcroForm()
         {
             acroFormDict = trailer[PdfNames.AcroForm] as PdfCosDictionary;
             if (acroFormDict == null)
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference acroFormRef = trailer[PdfNames.AcroForm] as PdfCosIndirectReference;
                 if (acroFormRef != null)
                 {
-                    acroFormDict = TogglePciture(acroFormRef, secHandler, true) as PdfCosDictionary;
+                    acroFormDict = ResolveIndirectObject(acroFormRef, secHandler, true) as PdfCosDictionary;
                 }
             }
 
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference DRRef = acroFormDict[PdfNames.DR] as PdfCosIndirectReference;
                     if (DRRef != null)
                     {
-                        DRDict = TogglePciture(DRRef, secHandler, true) as PdfCosDictionary;
+                        DRDict = ResolveIndirectObject(DRRef, secHandler, true) as PdfCosDictionary;
                         if (DRDict != null)
                         {
                             acroFormDict[PdfNames.DR] = DRDict;
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference fontRef = DRDict[PdfNames.Font] as PdfCosIndirectReference;
                         if (fontRef != null)
                         {
-                            fontDictionary = TogglePciture(fontRef, secHandler, true) as PdfCosDictionary;
+                            fontDictionary = ResolveIndirectObject(fontRef, secHandler, true) as PdfCosDictionary;
                             if (fontDictionary != null)
                             {
                                 DRDict[PdfNames.Font] = fontDictionary;
@@ -250,30 +250,30 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (fontDictionary != null)
                     {
-                        BuildProcess(fontDictionary, false);
+                        ResolveReferencesDeep(fontDictionary, false);
                     }
                 }
             }
         }
 
-        internal void OpenPath()
+        internal void LoadInfoDictionary()
         {
             PdfCosIndirectReference infoRef = streams[0][PdfNames.Info] as PdfCosIndirectReference;
             if (infoRef != null)
             {
-                infoObj = TogglePciture(infoRef, secHandler, true) as PdfCosDictionaryContainer;
+                infoObj = ResolveIndirectObject(infoRef, secHandler, true) as PdfCosDictionaryContainer;
             }
         }
 
-        internal void UnregisterProcess()
+        internal void LoadPageTree()
         {
             PdfCosDictionary pagesDict = trailer[PdfNames.Pages] as PdfCosDictionary;
-            TestAddin(pagesDict);
+            LoadPageTreeKids(pagesDict);
             pagesRenumberChilds.Clear();
-            OrderStub(pagesDict);
+            ResolvePageTreeNode(pagesDict);
         }
 
-        internal PdfCosDictionary ToggleStore()
+        internal PdfCosDictionary ReadPagesDictionary()
         {
             PdfCosIndirectReference pagesRef = trailer[PdfNames.Pages] as PdfCosIndirectReference;
             if (pagesRef == null)
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             PdfCosDictionaryContainer pagesDict = null;
-            PdfCosObject pagesObj = TogglePciture(pagesRef, secHandler, true);
+            PdfCosObject pagesObj = ResolveIndirectObject(pagesRef, secHandler, true);
             if (pagesObj == null || (pagesObj.Type != PdfCosObjectType.Dictionary && pagesObj.Type != PdfCosObjectType.Cos))
             {
                 throw new PdfInvalidDataException("Pages object is missing in Pdf file.");
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (pagesDict[PdfNames.Count].Type == PdfCosObjectType.IndirectReference)
                 {
-                    PdfCosObject count = TogglePciture(pagesDict[PdfNames.Count] as PdfCosIndirectReference, secHandler, true);
+                    PdfCosObject count = ResolveIndirectObject(pagesDict[PdfNames.Count] as PdfCosIndirectReference, secHandler, true);
                     pagesDict[PdfNames.Count] = count;
                 }
             }
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.NetStandard
             return pagesDict;
         }
 
-        private void TestAddin(PdfCosDictionary pagesDict)
+        private void LoadPageTreeKids(PdfCosDictionary pagesDict)
         {
             if (pagesDict["/Visited"] != null)
                 return; //loop detected
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference kidsRef = pagesDict[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsRef != null)
                 {
-                    kidsObj = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                    kidsObj = ResolveIndirectObject(kidsRef, secHandler, true) as PdfCosArray;
                 }
             }
 
@@ -343,11 +343,11 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference kid = kidsObj[kidIndex] as PdfCosIndirectReference;
                         if (kid != null)
                         {
-                            PdfCosObject page = TogglePciture(kid, secHandler, true);
+                            PdfCosObject page = ResolveIndirectObject(kid, secHandler, true);
                             if (page != null)
                             {
                                 kidsObj[kidIndex] = page;
-                                TestAddin(page as PdfCosDictionaryContainer);
+                                LoadPageTreeKids(page as PdfCosDictionaryContainer);
                             }
                         }
                     }
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.NetStandard
             pagesDict.IsModified = (false);
         }
 
-        private void OrderStub(PdfCosDictionary pagesDict)
+        private void ResolvePageTreeNode(PdfCosDictionary pagesDict)
         {
             if (pagesDict["/Visited"] != null) return; //loop detected
             pagesDict["/Visited"] = PdfCosNull.SharedInstance;
@@ -377,14 +377,14 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference kidsRef = pagesDict[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsRef != null)
                 {
-                    kidsObj = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                    kidsObj = ResolveIndirectObject(kidsRef, secHandler, true) as PdfCosArray;
                 }
             }
 
             PdfCosIndirectReference parentRef = pagesDict[PdfNames.Parent] as PdfCosIndirectReference;
             if (parentRef != null)
             {
-                pagesDict[PdfNames.Parent] = TogglePciture(parentRef, secHandler, true);
+                pagesDict[PdfNames.Parent] = ResolveIndirectObject(parentRef, secHandler, true);
             }
 
             if (kidsObj != null)
@@ -397,14 +397,14 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference kidRef = kidsObj[kidIndex] as PdfCosIndirectReference;
                         if (kidRef != null)
                         {
-                            kidDict = TogglePciture(kidRef, secHandler, true) as PdfCosDictionary;
+                            kidDict = ResolveIndirectObject(kidRef, secHandler, true) as PdfCosDictionary;
                         }
                     }
 
                     if (kidDict != null)
                     {
                         kidsObj[kidIndex] = kidDict;
-                        OrderStub(kidDict as PdfCosDictionaryContainer);
+                        ResolvePageTreeNode(kidDict as PdfCosDictionaryContainer);
                     }
                     else
                     {
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosIndirectReference kidParentRef = kid[PdfNames.Parent] as PdfCosIndirectReference;
                                 if (kidParentRef != null)
                                 {
-                                    parent = TogglePciture(kidParentRef, secHandler, true) as PdfCosDictionary;
+                                    parent = ResolveIndirectObject(kidParentRef, secHandler, true) as PdfCosDictionary;
                                 }
                             }
                         }
@@ -449,13 +449,13 @@ namespace Mivoza.Pdf.NetStandard
             pagesDict.IsModified = (false);
         }
 
-        internal void ClearBitmap()
+        internal void CollectLeafPageNumbers()
         {
             PdfCosDictionary pagesDict = trailer[PdfNames.Pages] as PdfCosDictionary;
-            ClearBitmap(pagesDict);
+            CollectLeafPageNumbers(pagesDict);
         }
 
-        private void ClearBitmap(PdfCosDictionary pagesDict)
+        private void CollectLeafPageNumbers(PdfCosDictionary pagesDict)
         {
             if (pagesDict["/Visited"] != null)
                 return; //loop detected
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference kidsRef = pagesDict[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsRef != null)
                 {
-                    kidsObj = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                    kidsObj = ResolveIndirectObject(kidsRef, secHandler, true) as PdfCosArray;
                 }
             }
 
@@ -482,14 +482,14 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference kidRef = kidsObj[kidIndex] as PdfCosIndirectReference;
                         if (kidRef != null)
                         {
-                            kidDict = TogglePciture(kidRef, secHandler, true) as PdfCosDictionary;
+                            kidDict = ResolveIndirectObject(kidRef, secHandler, true) as PdfCosDictionary;
                         }
                     }
 
                     if (kidDict != null)
                     {
                         kidsObj[kidIndex] = kidDict;
-                        OrderStub(kidDict as PdfCosDictionaryContainer);
+                        ResolvePageTreeNode(kidDict as PdfCosDictionaryContainer);
                     }
                 }
 
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.NetStandard
             pagesDict.IsModified = (false);
         }
 
-        internal void ResolveMethod()
+        internal void LoadAllObjects()
         {
             for (int i = 0; i < xreftable.Length; i++)
             {
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (streamLenRef == null)
                                 continue;
 
-                            PdfCosNumber streamLen = TogglePciture(streamLenRef, secHandler, true) as PdfCosNumber;
+                            PdfCosNumber streamLen = ResolveIndirectObject(streamLenRef, secHandler, true) as PdfCosNumber;
                             if (streamLen == null)
                             {
                                 int width = stream.GetKeyValueAsInt(PdfNames.Width, 0);
@@ -555,12 +555,12 @@ namespace Mivoza.Pdf.NetStandard
                     case 'o':
                         {
                             PdfCosIndirectReference streamRef1 = new PdfCosIndirectReference((int)xreftable[i].SplitControl, 0);
-                            PdfCosStream objectsStm = TogglePciture(streamRef1, secHandler, true) as PdfCosStream;
+                            PdfCosStream objectsStm = ResolveIndirectObject(streamRef1, secHandler, true) as PdfCosStream;
 
                             if (objectsStm == null)
                                 continue;
 
-                            JoinNetwork(objectsStm, i);
+                            LoadObjectStream(objectsStm, i);
                             break;
                         }
                     // Object is deleted.
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void EditOptions(string name)
+        internal void LoadCatalogEntry(string name)
         {
             PdfCosDictionary objDict = trailer;
             PdfCosObject obj = objDict[name];
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
                     if (namesRef != null)
                     {
-                        namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                        namesDict = ResolveIndirectObject(namesRef, secHandler, true) as PdfCosDictionary;
                         if (namesDict != null)
                         {
                             trailer[PdfNames.Names] = namesDict;
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (obj.Type == PdfCosObjectType.IndirectReference)
                 {
-                    obj = TogglePciture(obj as PdfCosIndirectReference, secHandler, true);
+                    obj = ResolveIndirectObject(obj as PdfCosIndirectReference, secHandler, true);
                 }
             }
 
@@ -613,14 +613,14 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (obj.Type == PdfCosObjectType.Cos || obj.Type == PdfCosObjectType.Dictionary || obj.Type == PdfCosObjectType.Array)
                 {
-                    BuildProcess(obj, false);
+                    ResolveReferencesDeep(obj, false);
                 }
             }
         }
 
-        internal PdfCosDictionary AttachMenu()
+        internal PdfCosDictionary LoadOutlines()
         {
-            TestAddin(trailer[PdfNames.Pages] as PdfCosDictionary);
+            LoadPageTreeKids(trailer[PdfNames.Pages] as PdfCosDictionary);
 
             PdfCosDictionary outlinesDict = trailer[PdfNames.Outlines] as PdfCosDictionary;
             if (outlinesDict == null)
@@ -628,19 +628,19 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference outlinesRef = trailer[PdfNames.Outlines] as PdfCosIndirectReference;
                 if (outlinesRef != null)
                 {
-                    outlinesDict = TogglePciture(outlinesRef, secHandler, true) as PdfCosDictionary;
+                    outlinesDict = ResolveIndirectObject(outlinesRef, secHandler, true) as PdfCosDictionary;
                 }
             }
 
             if (outlinesDict != null)
             {
-                BuildProcess(outlinesDict, true);
+                ResolveReferencesDeep(outlinesDict, true);
             }
 
             return outlinesDict;
         }
 
-        internal void SelectToolbar()
+        internal void LoadJavaScriptNames()
         {
             PdfCosDictionary namesDict = trailer[PdfNames.Names] as PdfCosDictionary;
             if (namesDict == null)
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRef != null)
                 {
-                    namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                    namesDict = ResolveIndirectObject(namesRef, secHandler, true) as PdfCosDictionary;
                     if (namesDict != null)
                     {
                         trailer[PdfNames.Names] = namesDict;
@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference javaScriptRef = namesDict[PdfNames.JavaScript] as PdfCosIndirectReference;
                     if (javaScriptRef != null)
                     {
-                        javaScriptDict = TogglePciture(javaScriptRef, secHandler, true) as PdfCosDictionary;
+                        javaScriptDict = ResolveIndirectObject(javaScriptRef, secHandler, true) as PdfCosDictionary;
                     }
                 }
 
@@ -672,12 +672,12 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     namesDict[PdfNames.JavaScript] = javaScriptDict;
 
-                    BuildProcess(javaScriptDict, true);
+                    ResolveReferencesDeep(javaScriptDict, true);
                 }
             }
         }
 
-        internal void DisposeActivity()
+        internal void LoadEmbeddedFileNames()
         {
             PdfCosDictionary namesDict = trailer[PdfNames.Names] as PdfCosDictionary;
             if (namesDict == null)
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRef != null)
                 {
-                    namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                    namesDict = ResolveIndirectObject(namesRef, secHandler, true) as PdfCosDictionary;
                     if (namesDict != null)
                     {
                         trailer[PdfNames.Names] = namesDict;
@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference filesRef = namesDict[PdfNames.EmbeddedFiles] as PdfCosIndirectReference;
                     if (filesRef != null)
                     {
-                        filesDict = TogglePciture(filesRef, secHandler, true) as PdfCosDictionary;
+                        filesDict = ResolveIndirectObject(filesRef, secHandler, true) as PdfCosDictionary;
                     }
                 }
 
@@ -709,12 +709,12 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     namesDict[PdfNames.EmbeddedFiles] = filesDict;
 
-                    BuildProcess(filesDict, true);
+                    ResolveReferencesDeep(filesDict, true);
                 }
             }
         }
 
-        internal void CheckPlugin()
+        internal void LoadDestinationNames()
         {
             PdfCosDictionary namesDict = trailer[PdfNames.Names] as PdfCosDictionary;
             if (namesDict == null)
@@ -722,7 +722,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosIndirectReference namesRef = trailer[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesRef != null)
                 {
-                    namesDict = TogglePciture(namesRef, secHandler, true) as PdfCosDictionary;
+                    namesDict = ResolveIndirectObject(namesRef, secHandler, true) as PdfCosDictionary;
                     if (namesDict != null)
                     {
                         trailer[PdfNames.Names] = namesDict;
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference destsRef = namesDict[PdfNames.Dests] as PdfCosIndirectReference;
                     if (destsRef != null)
                     {
-                        destsDict = TogglePciture(destsRef, secHandler, true) as PdfCosDictionary;
+                        destsDict = ResolveIndirectObject(destsRef, secHandler, true) as PdfCosDictionary;
                     }
                 }
 
@@ -746,17 +746,17 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     namesDict[PdfNames.Dests] = destsDict;
 
-                    BuildProcess(destsDict, true);
+                    ResolveReferencesDeep(destsDict, true);
                 }
             }
         }
 
-        internal PdfCosDictionary DisableSolution(int pageNumber, bool loadAnnots, bool loadContents)
+        internal PdfCosDictionary LoadPage(int pageNumber, bool loadAnnots, bool loadContents)
         {
             if (pageNumber < 0 || pageNumber >= foundPages)
                 throw new ArgumentOutOfRangeException("pageNumber");
 
-            PdfCosDictionary pageDict = AddView(pageNumber);
+            PdfCosDictionary pageDict = FindPage(pageNumber);
 
             foreach (string key in pageDict.Keys)
             {
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (!loadAnnots)
                                 continue;
 
-                            BuildProcess(pageDict[PdfNames.Annots], false);
+                            ResolveReferencesDeep(pageDict[PdfNames.Annots], false);
                             break;
                         }
                     case "/Contents":
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosIndirectReference streamRef = contentsObj as PdfCosIndirectReference;
                             long streamNum = streamRef.ObjectNumber;
 
-                            contentsObj = (TogglePciture(streamRef, secHandler, true));
+                            contentsObj = (ResolveIndirectObject(streamRef, secHandler, true));
                             if (contentsObj == null || contentsObj.Type != PdfCosObjectType.Cos)
                                 continue;
 
@@ -798,7 +798,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosObject resObject = pageDict[PdfNames.Resources];
                             if (resObject.Type == PdfCosObjectType.IndirectReference)
-                                resObject = TogglePciture(resObject as PdfCosIndirectReference, secHandler);
+                                resObject = ResolveIndirectObject(resObject as PdfCosIndirectReference, secHandler);
 
                             if (resObject == null)
                                 continue;
@@ -809,27 +809,27 @@ namespace Mivoza.Pdf.NetStandard
 
                             PdfCosIndirectReference fontRef = resDict[PdfNames.Font] as PdfCosIndirectReference;
                             if (fontRef != null)
-                                resDict[PdfNames.Font] = TogglePciture(fontRef, secHandler);
+                                resDict[PdfNames.Font] = ResolveIndirectObject(fontRef, secHandler);
 
                             PdfCosIndirectReference xobjectRef = resDict[PdfNames.XObject] as PdfCosIndirectReference;
                             if (xobjectRef != null)
-                                resDict[PdfNames.XObject] = TogglePciture(xobjectRef, secHandler);
+                                resDict[PdfNames.XObject] = ResolveIndirectObject(xobjectRef, secHandler);
 
                             PdfCosIndirectReference colorspaceRef = resDict[PdfNames.ColorSpace] as PdfCosIndirectReference;
                             if (colorspaceRef != null)
-                                resDict[PdfNames.ColorSpace] = TogglePciture(colorspaceRef, secHandler);
+                                resDict[PdfNames.ColorSpace] = ResolveIndirectObject(colorspaceRef, secHandler);
 
                             PdfCosIndirectReference patternRef = resDict[PdfNames.Pattern] as PdfCosIndirectReference;
                             if (patternRef != null)
-                                resDict[PdfNames.Pattern] = TogglePciture(patternRef, secHandler);
+                                resDict[PdfNames.Pattern] = ResolveIndirectObject(patternRef, secHandler);
 
                             PdfCosIndirectReference shadingRef = resDict[PdfNames.Shading] as PdfCosIndirectReference;
                             if (shadingRef != null)
-                                resDict[PdfNames.Shading] = TogglePciture(shadingRef, secHandler);
+                                resDict[PdfNames.Shading] = ResolveIndirectObject(shadingRef, secHandler);
 
                             PdfCosIndirectReference propertiesRef = resDict[PdfNames.Properties] as PdfCosIndirectReference;
                             if (propertiesRef != null)
-                                resDict[PdfNames.Properties] = TogglePciture(propertiesRef, secHandler);
+                                resDict[PdfNames.Properties] = ResolveIndirectObject(propertiesRef, secHandler);
 
                             resDict.IsModified = (false);
                             break;
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosObject pageObj = pageDict[key];
                         if (pageObj.Type == PdfCosObjectType.IndirectReference)
                         {
-                            pageObj = TogglePciture(pageObj as PdfCosIndirectReference, secHandler);
+                            pageObj = ResolveIndirectObject(pageObj as PdfCosIndirectReference, secHandler);
 
                             pageDict[key] = pageObj;
                         }
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.NetStandard
             return pageDict;
         }
 
-        internal PdfCosDictionary[] Uncheck(int[] pageNumbers, bool renumberChilds, bool removeBrokenRefs)
+        internal PdfCosDictionary[] LoadPages(int[] pageNumbers, bool renumberChilds, bool removeBrokenRefs)
         {
             Disk[] tmpTabLe = xreftable;
             if (renumberChilds && !removeBrokenRefs)
@@ -872,9 +872,9 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionary[] pages = new PdfCosDictionary[pageNumbers.Length];
             for (int pagesIndex = 0; pagesIndex < pageNumbers.Length; pagesIndex++)
             {
-                PdfCosDictionary pageDict = AddView(pageNumbers[pagesIndex]);
+                PdfCosDictionary pageDict = FindPage(pageNumbers[pagesIndex]);
 
-                BatchBuildDialog(pageDict);
+                InheritResources(pageDict);
 
                 if (renumberChilds)
                 {
@@ -884,7 +884,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber = objNum;
 
-                    BuildProcess(pageDict, true);
+                    ResolveReferencesDeep(pageDict, true);
 
                     PdfCosArray annotsArr = pageDict[PdfNames.Annots] as PdfCosArray;
 
@@ -901,12 +901,12 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                GenerateTextFile(pageDict, PdfNames.MediaBox);
-                GenerateTextFile(pageDict, PdfNames.CropBox);
-                GenerateTextFile(pageDict, PdfNames.TrimBox);
-                GenerateTextFile(pageDict, PdfNames.BleedBox);
-                GenerateTextFile(pageDict, PdfNames.ArtBox);
-                RemoveIcon(pageDict);
+                InheritPageBox(pageDict, PdfNames.MediaBox);
+                InheritPageBox(pageDict, PdfNames.CropBox);
+                InheritPageBox(pageDict, PdfNames.TrimBox);
+                InheritPageBox(pageDict, PdfNames.BleedBox);
+                InheritPageBox(pageDict, PdfNames.ArtBox);
+                InheritRotate(pageDict);
 
                 pages[pagesIndex] = pageDict;
             }
@@ -916,7 +916,7 @@ namespace Mivoza.Pdf.NetStandard
             return pages;
         }
 
-        private void GenerateTextFile(PdfCosDictionary pageDict, PdfCosName name)
+        private void InheritPageBox(PdfCosDictionary pageDict, PdfCosName name)
         {
             if (pageDict[name] == null)
             {
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (disk.CosObject == null)
                                 {
-                                    disk.CosObject = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
+                                    disk.CosObject = ResolveIndirectObject(tmpRef, secHandler, true) as PdfCosArray;
                                 }
 
                                 result = disk.CosObject as PdfCosArray;
@@ -982,7 +982,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void RemoveIcon(PdfCosDictionary pageDict)
+        private void InheritRotate(PdfCosDictionary pageDict)
         {
             if (pageDict[PdfNames.Rotate] == null)
             {
@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (disk.CosObject == null)
                                 {
-                                    disk.CosObject = TogglePciture(tmpRef, secHandler, true) as PdfCosArray;
+                                    disk.CosObject = ResolveIndirectObject(tmpRef, secHandler, true) as PdfCosArray;
                                 }
 
                                 rotate = disk.CosObject as PdfCosNumber;
@@ -1048,7 +1048,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void BatchBuildDialog(PdfCosDictionary pageDict)
+        private void InheritResources(PdfCosDictionary pageDict)
         {
             if (pageDict[PdfNames.Resources] == null)
             {
@@ -1104,15 +1104,15 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionary OrderImage(int pageNumber)
+        internal PdfCosDictionary LoadPageContentCopy(int pageNumber)
         {
             if (pageNumber < 0 || pageNumber >= foundPages)
                 throw new ArgumentOutOfRangeException("pageNumber");
 
-            PdfCosDictionary pageDict = AddView(pageNumber);
+            PdfCosDictionary pageDict = FindPage(pageNumber);
 
-            GenerateTextFile(pageDict, PdfNames.MediaBox);
-            GenerateTextFile(pageDict, PdfNames.CropBox);
+            InheritPageBox(pageDict, PdfNames.MediaBox);
+            InheritPageBox(pageDict, PdfNames.CropBox);
 
             PdfCosDictionary newPageDict = new PdfCosDictionary();
 
@@ -1123,89 +1123,89 @@ namespace Mivoza.Pdf.NetStandard
             newPageDict[PdfNames.Resources] = pageDict[PdfNames.Resources];
             newPageDict[PdfNames.Group] = pageDict[PdfNames.Group];
 
-            BuildProcess(newPageDict, true);
+            ResolveReferencesDeep(newPageDict, true);
 
-            GenerateTextFile(newPageDict, PdfNames.MediaBox);
-            GenerateTextFile(newPageDict, PdfNames.CropBox);
+            InheritPageBox(newPageDict, PdfNames.MediaBox);
+            InheritPageBox(newPageDict, PdfNames.CropBox);
 
             return newPageDict;
         }
 
-        internal PcitureFactory ViewBuilder
+        internal PcitureFactory ObjectParser
         {
             get { return parser; }
         }
 
-        internal PdfSecurityHandler ListPartition
+        internal PdfSecurityHandler CurrentSecurityHandler
         {
             get { return secHandler; }
         }
 
-        internal string ExitAspect
+        internal string HeaderVersion
         {
             get { return pdfversion; }
         }
 
-        internal long RebuildIcon
+        internal long StartXrefOffset
         {
             get { return startxref; }
         }
 
-        internal bool SplitWindow
+        internal bool IsXrefStream
         {
             get { return streamDetected; }
         }
 
-        internal OutlineConverter EditMenuItem
+        internal OutlineConverter RootCatalog
         {
             get { return trailer; }
         }
 
-        internal PdfCosDictionary ReduceXmlFile
+        internal PdfCosDictionary OCPropertiesDictionary
         {
             get { return ocPropertiesDict; }
         }
 
-        internal PdfCosDictionary CloneView
+        internal PdfCosDictionary AcroFormDictionary
         {
             get { return acroFormDict; }
         }
 
-        internal PdfCosDictionaryContainer SortBuilder
+        internal PdfCosDictionaryContainer InfoDictionary
         {
             get { return infoObj; }
         }
 
-        internal Disk[] ResolvePane
+        internal Disk[] XrefTable
         {
             get { return xreftable; }
         }
 
-        internal List<PdfCosObject> AllocateMenuItem
+        internal List<PdfCosObject> PagesToRenumber
         {
             get { return pagesRenumberChilds; }
         }
 
-        internal int GenerateResource
+        internal int FoundPageCount
         {
             get { return foundPages; }
         }
 
-        internal long FreeDirectory
+        internal long XrefTableLength
         {
             get { return xreftable.Length; }
         }
 
-        internal bool DisconnectForm()
+        internal bool ReadXrefAndValidate()
         {
             bool cont = false;
 
-            if (OpenBuilder())
+            if (FindVersionHeader())
             {
-                startxref = BuildImage();
+                startxref = FindStartXref();
                 if (startxref > 0)
                 {
-                    if (ExtractDisk(buffer, startxref))
+                    if (ReadXrefChain(buffer, startxref))
                     {
                         cont = true;
                         for (int i = 0; i < xreftable.Length; i++)
@@ -1231,7 +1231,7 @@ namespace Mivoza.Pdf.NetStandard
             return cont;
         }
 
-        private void TogglePartition(long newSize)
+        private void EnsureXrefTableSize(long newSize)
         {
             if (xreftable == null)
             {
@@ -1246,7 +1246,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool OpenBuilder()
+        internal bool FindVersionHeader()
         {
             long pos = file.Seek(0, SeekOrigin.Begin);
 
@@ -1264,7 +1264,7 @@ namespace Mivoza.Pdf.NetStandard
             return headerOffset >= 0;
         }
 
-        internal long BuildImage()
+        internal long FindStartXref()
         {
             byte[] buffer = new byte[4096];
             long startxref = -1;
@@ -1301,31 +1301,31 @@ namespace Mivoza.Pdf.NetStandard
             return startxref;
         }
 
-        internal bool ExtractDisk(byte[] buffer, long offset)
+        internal bool ReadXrefChain(byte[] buffer, long offset)
         {
-            return ExtractDisk(buffer, offset, new HashSet<long>());
+            return ReadXrefChain(buffer, offset, new HashSet<long>());
         }
 
-        private bool ExtractDisk(byte[] buffer, long offset, HashSet<long> visitedOffsets)
+        private bool ReadXrefChain(byte[] buffer, long offset, HashSet<long> visitedOffsets)
         {
             if (!visitedOffsets.Add(offset))
                 return true;
 
-            if (AttachActivity(buffer, offset))
+            if (ReadXrefSection(buffer, offset))
             {
                 PdfCosStream stream = streams[streams.Count - 1];
 
                 long xrefstm = (long)stream.GetKeyValueAsNumber("/XRefStm", -1d);
                 if (xrefstm > 0)
                 {
-                    if (!ExtractDisk(buffer, xrefstm, visitedOffsets))
+                    if (!ReadXrefChain(buffer, xrefstm, visitedOffsets))
                         return false;
                 }
 
                 long prev = (long)stream.GetKeyValueAsNumber("/Prev", -1d);
                 if (prev > 0)
                 {
-                    if (!ExtractDisk(buffer, prev, visitedOffsets))
+                    if (!ReadXrefChain(buffer, prev, visitedOffsets))
                         return false;
                 }
 
@@ -1335,7 +1335,7 @@ namespace Mivoza.Pdf.NetStandard
             return false;
         }
 
-        internal bool AttachActivity(byte[] buffer, long offset)
+        internal bool ReadXrefSection(byte[] buffer, long offset)
         {
             bool result = false;
 
@@ -1355,7 +1355,7 @@ namespace Mivoza.Pdf.NetStandard
                     streamDetected = false;
                 }
 
-                result = OrderPath(buffer);
+                result = ReadXrefTable(buffer);
             }
             else if (peek >= (byte)'0' && peek <= (byte)'9')
             {
@@ -1365,13 +1365,13 @@ namespace Mivoza.Pdf.NetStandard
                     streamDetected = true;
                 }
 
-                result = RemoveDockingPane(buffer);
+                result = ReadXrefStream(buffer);
             }
 
             return result;
         }
 
-        private bool OrderPath(byte[] buffer)
+        private bool ReadXrefTable(byte[] buffer)
         {
             byte[] buff4 = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
             int offset = file.AllocateConnection(buffer);
@@ -1401,7 +1401,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (num < 0 || count < 0 || num + count > file.Length)
                     return false;
 
-                TogglePartition(num + count);
+                EnsureXrefTableSize(num + count);
 
                 for (int i = (int)num; i < num + count; i++)
                 {
@@ -1449,7 +1449,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        internal bool RemoveDockingPane(byte[] buffer)
+        internal bool ReadXrefStream(byte[] buffer)
         {
             bool result = false;
 
@@ -1463,11 +1463,11 @@ namespace Mivoza.Pdf.NetStandard
                 if (size < 0 || size > file.Length || stream.ExistingNumber < 0 || stream.ExistingNumber >= file.Length)
                     return false;
 
-                this.TogglePartition(size);
+                this.EnsureXrefTableSize(size);
 
                 if (stream.ExistingNumber >= xreftable.Length)
                 {
-                    this.TogglePartition(stream.ExistingNumber + 1);
+                    this.EnsureXrefTableSize(stream.ExistingNumber + 1);
                 }
 
                 PdfCosArray wArr = stream["/W"] as PdfCosArray;
@@ -1482,7 +1482,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosArray indexArr = stream["/Index"] as PdfCosArray;
                     if (indexArr == null)
                     {
-                        result = ResolveForm(decodedStream, 0, size, xrefentrysize1, xrefentrysize2, xrefentrysize3);
+                        result = ReadXrefStreamEntries(decodedStream, 0, size, xrefentrysize1, xrefentrysize2, xrefentrysize3);
                     }
                     else
                     {
@@ -1494,9 +1494,9 @@ namespace Mivoza.Pdf.NetStandard
                             if (first < 0 || count < 0 || (long)first + count > file.Length)
                                 return false;
 
-                            this.TogglePartition((long)first + count);
+                            this.EnsureXrefTableSize((long)first + count);
 
-                            result = ResolveForm(decodedStream, first, count, xrefentrysize1, xrefentrysize2, xrefentrysize3);
+                            result = ReadXrefStreamEntries(decodedStream, first, count, xrefentrysize1, xrefentrysize2, xrefentrysize3);
                         }
                     }
                 }
@@ -1505,7 +1505,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal bool ResolveForm(PdfBlockStream stream, int first, int count, int nxrefentrysize1, int nxrefentrysize2, int nxrefentrysize3)
+        internal bool ReadXrefStreamEntries(PdfBlockStream stream, int first, int count, int nxrefentrysize1, int nxrefentrysize2, int nxrefentrysize3)
         {
             int xrefentrysize1 = 0;
             int xrefentrysize2 = 0;
@@ -1545,7 +1545,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        internal PdfCosObject TogglePciture(PdfCosIndirectReference objRef, PdfSecurityHandler secHandler, bool lockObj = true)
+        internal PdfCosObject ResolveIndirectObject(PdfCosIndirectReference objRef, PdfSecurityHandler secHandler, bool lockObj = true)
         {
             PdfCosObject obj = null;
 
@@ -1577,7 +1577,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                         if (streamLenRef != null)
                                         {
-                                            PdfCosNumber streamLen = TogglePciture(streamLenRef, secHandler, true) as PdfCosNumber;
+                                            PdfCosNumber streamLen = ResolveIndirectObject(streamLenRef, secHandler, true) as PdfCosNumber;
 
                                             if (streamLen != null)
                                             {
@@ -1594,10 +1594,10 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     PdfCosIndirectReference objStmRef = new PdfCosIndirectReference((int)xreftableEntry.SplitControl, 0);
 
-                                    PdfCosStream objStm = TogglePciture(objStmRef, secHandler, true) as PdfCosStream;
+                                    PdfCosStream objStm = ResolveIndirectObject(objStmRef, secHandler, true) as PdfCosStream;
                                     if (objStm != null)
                                     {
-                                        JoinNetwork(objStm, (int)objNum);
+                                        LoadObjectStream(objStm, (int)objNum);
                                         obj = xreftable[objNum].CosObject;
 
                                         PdfCosDictionary dict = obj as PdfCosDictionary;
@@ -1629,7 +1629,7 @@ namespace Mivoza.Pdf.NetStandard
             return obj;
         }
 
-        private void JoinNetwork(PdfCosStream stream, int objNum)
+        private void LoadObjectStream(PdfCosStream stream, int objNum)
         {
             int number = stream.GetKeyValueAsInt("/N", 0);
 
@@ -1673,7 +1673,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void JoinDockingPane()
+        internal void ResolveAllReferences()
         {
             for (int i = 0; i < xreftable.Length; i++)
             {
@@ -1684,17 +1684,17 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         case PdfCosObjectType.Cos:
                         case PdfCosObjectType.Dictionary:
-                            ViewBookmark(xreftable[i].CosObject as PdfCosDictionary);
+                            ResolveDictionaryReferences(xreftable[i].CosObject as PdfCosDictionary);
                             break;
                         case PdfCosObjectType.Array:
-                            DeleteFile(xreftable[i].CosObject as PdfCosArray);
+                            ResolveArrayReferences(xreftable[i].CosObject as PdfCosArray);
                             break;
                     }
                 }
             }
         }
 
-        private void ViewBookmark(PdfCosDictionary dict)
+        private void ResolveDictionaryReferences(PdfCosDictionary dict)
         {
             foreach (string key in dict.Keys)
             {
@@ -1703,7 +1703,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.IndirectReference:
                         {
-                            PdfCosObject obj = this.TogglePciture(dict[key] as PdfCosIndirectReference, secHandler);
+                            PdfCosObject obj = this.ResolveIndirectObject(dict[key] as PdfCosIndirectReference, secHandler);
                             if (obj == null)
                                 obj = PdfCosNull.SharedInstance;
 
@@ -1711,16 +1711,16 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         }
                     case PdfCosObjectType.Dictionary:
-                        ViewBookmark(dict[key] as PdfCosDictionary);
+                        ResolveDictionaryReferences(dict[key] as PdfCosDictionary);
                         break;
                     case PdfCosObjectType.Array:
-                        DeleteFile(dict[key] as PdfCosArray);
+                        ResolveArrayReferences(dict[key] as PdfCosArray);
                         break;
                 }
             }
         }
 
-        private void DeleteFile(PdfCosArray array)
+        private void ResolveArrayReferences(PdfCosArray array)
         {
             for (int i = 0; i < array.Length; i++)
             {
@@ -1729,7 +1729,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.IndirectReference:
                         {
-                            PdfCosObject obj = this.TogglePciture(array[i] as PdfCosIndirectReference, secHandler);
+                            PdfCosObject obj = this.ResolveIndirectObject(array[i] as PdfCosIndirectReference, secHandler);
                             if (obj == null)
                                 obj = PdfCosNull.SharedInstance;
 
@@ -1737,21 +1737,21 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         }
                     case PdfCosObjectType.Dictionary:
-                        ViewBookmark(array[i] as PdfCosDictionary);
+                        ResolveDictionaryReferences(array[i] as PdfCosDictionary);
                         break;
                     case PdfCosObjectType.Array:
-                        DeleteFile(array[i] as PdfCosArray);
+                        ResolveArrayReferences(array[i] as PdfCosArray);
                         break;
                 }
             }
         }
 
-        internal int SortActivator(long objNum)
+        internal int IndexOfPageObject(long objNum)
         {
             return pagesRenumberChildsObjNums.IndexOf(objNum);
         }
 
-        internal PdfCosDictionary AddView(int pageNumber)
+        internal PdfCosDictionary FindPage(int pageNumber)
         {
             if (pageNumber < 0 || pageNumber >= foundPages)
                 throw new ArgumentOutOfRangeException("pageNumber");
@@ -1763,10 +1763,10 @@ namespace Mivoza.Pdf.NetStandard
 
             int firstPageNum = 0;
 
-            return AddView(pagesDict, pageNumber, ref firstPageNum);
+            return FindPage(pagesDict, pageNumber, ref firstPageNum);
         }
 
-        private PdfCosDictionary AddView(PdfCosDictionary pageNode, int pageNumber, ref int firstPageNum)
+        private PdfCosDictionary FindPage(PdfCosDictionary pageNode, int pageNumber, ref int firstPageNum)
         {
             if ((pageNode.GetKeyValueAsString("/Type", "") == "/Page" || pageNode[PdfNames.Kids] == null) && pageNumber == firstPageNum)
             {
@@ -1785,7 +1785,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference kidsRef = pageNode[PdfNames.Kids] as PdfCosIndirectReference;
                     if (kidsRef != null)
                     {
-                        kids = TogglePciture(kidsRef, secHandler, true) as PdfCosArray;
+                        kids = ResolveIndirectObject(kidsRef, secHandler, true) as PdfCosArray;
                     }
                 }
 
@@ -1802,14 +1802,14 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (kid != null)
                         {
-                            kidDict = TogglePciture(kid, secHandler, true) as PdfCosDictionary;
+                            kidDict = ResolveIndirectObject(kid, secHandler, true) as PdfCosDictionary;
                         }
                     }
 
                     if (kidDict == null)
                         continue;
 
-                    kidDict = AddView(kidDict, pageNumber, ref firstPageNum);
+                    kidDict = FindPage(kidDict, pageNumber, ref firstPageNum);
 
                     // Found target page.
                     if (kidDict != null)
@@ -1826,7 +1826,7 @@ namespace Mivoza.Pdf.NetStandard
             return null;
         }
 
-        private void BuildProcess(PdfCosObject o, bool lockObj)
+        private void ResolveReferencesDeep(PdfCosObject o, bool lockObj)
         {
             Stack<PdfCosObject> objects = new Stack<PdfCosObject>();
             objects.Push(o);
@@ -1860,7 +1860,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (type == PdfCosObjectType.IndirectReference)
                                 {
-                                    pdfCosObject = TogglePciture(pdfCosObject as PdfCosIndirectReference, secHandler, true);
+                                    pdfCosObject = ResolveIndirectObject(pdfCosObject as PdfCosIndirectReference, secHandler, true);
                                     if (pdfCosObject != null)
                                     {
                                         PdfCosObject prevKid = dict[keys[i]];
@@ -1906,7 +1906,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (type == PdfCosObjectType.IndirectReference)
                                 {
-                                    pdfCosObject = TogglePciture(pdfCosObject as PdfCosIndirectReference, secHandler, true);
+                                    pdfCosObject = ResolveIndirectObject(pdfCosObject as PdfCosIndirectReference, secHandler, true);
 
                                     if (pdfCosObject != null)
                                     {
@@ -1944,7 +1944,7 @@ namespace Mivoza.Pdf.NetStandard
             relocatedDicts.Clear();
         }
 
-        internal bool EditEmulator(long offset)
+        internal bool RebuildXrefTable(long offset)
         {
             file.Position = offset;
 
@@ -2008,7 +2008,7 @@ namespace Mivoza.Pdf.NetStandard
                             newObjCount = newObjNum;
                     }
 
-                    PdfCosDictionary trailerDict = OrderDialog(ref encrypt, ref id);
+                    PdfCosDictionary trailerDict = ParseObjectDictionary(ref encrypt, ref id);
 
                     if (trailerDict != null)
                     {
@@ -2081,7 +2081,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             while (ret != ToolboxEventArgs.addressToken);
 
-            this.TogglePartition(newObjCount + 1);
+            this.EnsureXrefTableSize(newObjCount + 1);
 
             // Updating xreftable.
             for (int i = 0; i < newEntries.Count; i++)
@@ -2098,7 +2098,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        private PdfCosDictionary OrderDialog(ref PdfCosObject encrypt, ref PdfCosObject id)
+        private PdfCosDictionary ParseObjectDictionary(ref PdfCosObject encrypt, ref PdfCosObject id)
         {
             long length = 0;
             long pos = 0;
@@ -2185,7 +2185,7 @@ namespace Mivoza.Pdf.NetStandard
             return trailerDict;
         }
 
-        internal void DeployImage()
+        internal void WrapLoadedCatalog()
         {
             PdfCosIndirectReference rootRef = streams[0][PdfNames.Root] as PdfCosIndirectReference;
             if (rootRef != null)

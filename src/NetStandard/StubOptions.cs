@@ -56,15 +56,15 @@ namespace Mivoza.Pdf.NetStandard
 			var filereader = new DialogTree(stream);
 
 			//load data
-			bool isXFDFFile = filereader.EditEmulator(start);
-			filereader.ResolveMethod();
+			bool isXFDFFile = filereader.RebuildXrefTable(start);
+			filereader.LoadAllObjects();
 
-			filereader.JoinDockingPane();
+			filereader.ResolveAllReferences();
 
-			filereader.DeployImage();
+			filereader.WrapLoadedCatalog();
 			// The field tree is read only from the FDF dictionary's Fields array; a missing root
 			// or array leaves Fields empty.
-			var root = filereader.EditMenuItem[PdfNames.FDF] as PdfCosDictionary;
+			var root = filereader.RootCatalog[PdfNames.FDF] as PdfCosDictionary;
 			if (root != null)
 			{
 				var fields = root[PdfNames.Fields] as PdfCosArray;
