@@ -517,12 +517,12 @@ namespace Mivoza.Pdf.NetStandard
                     continue;
                 }
 
-                switch (xreftable[i].EditEditor)
+                switch (xreftable[i].XrefEntryType)
                 {
                     // Object is in use.
                     case 'n':
                         {
-                            file.Seek(xreftable[i].SplitControl, SeekOrigin.Begin);
+                            file.Seek(xreftable[i].OffsetOrStreamNumber, SeekOrigin.Begin);
                             xreftable[i].CosObject = parser.ResolveProcess(buffer, true);
 
                             PdfCosStream stream = xreftable[i].CosObject as PdfCosStream;
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.NetStandard
                     // Object stream.
                     case 'o':
                         {
-                            PdfCosIndirectReference streamRef1 = new PdfCosIndirectReference((int)xreftable[i].SplitControl, 0);
+                            PdfCosIndirectReference streamRef1 = new PdfCosIndirectReference((int)xreftable[i].OffsetOrStreamNumber, 0);
                             PdfCosStream objectsStm = ResolveIndirectObject(streamRef1, secHandler, true) as PdfCosStream;
 
                             if (objectsStm == null)
@@ -1210,11 +1210,11 @@ namespace Mivoza.Pdf.NetStandard
                         cont = true;
                         for (int i = 0; i < xreftable.Length; i++)
                         {
-                            if (xreftable[i] != null && xreftable[i].EditEditor == 'n')
+                            if (xreftable[i] != null && xreftable[i].XrefEntryType == 'n')
                             {
-                                if (xreftable[i].SplitControl >= 0)
+                                if (xreftable[i].OffsetOrStreamNumber >= 0)
                                 {
-                                    if (xreftable[i].SplitControl < file.Length)
+                                    if (xreftable[i].OffsetOrStreamNumber < file.Length)
                                     {
                                         continue;
                                     }
@@ -1563,11 +1563,11 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (obj == null || alloc)
                     {
-                        switch (xreftableEntry.EditEditor)
+                        switch (xreftableEntry.XrefEntryType)
                         {
                             case 'n':
                                 {
-                                    long pos = file.Seek(xreftableEntry.SplitControl, SeekOrigin.Begin);
+                                    long pos = file.Seek(xreftableEntry.OffsetOrStreamNumber, SeekOrigin.Begin);
                                     obj = parser.ResolveProcess(buffer, lockObj);
 
                                     PdfCosStream tmpStream = obj as PdfCosStream;
@@ -1592,7 +1592,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             case 'o':
                                 {
-                                    PdfCosIndirectReference objStmRef = new PdfCosIndirectReference((int)xreftableEntry.SplitControl, 0);
+                                    PdfCosIndirectReference objStmRef = new PdfCosIndirectReference((int)xreftableEntry.OffsetOrStreamNumber, 0);
 
                                     PdfCosStream objStm = ResolveIndirectObject(objStmRef, secHandler, true) as PdfCosStream;
                                     if (objStm != null)
@@ -1665,9 +1665,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 PdfCosObject o = tmpParser.ParseObject(buffer, objNums[i]);
 
-                if (xreftable[objNums[i]].EditEditor == 'o')
+                if (xreftable[objNums[i]].XrefEntryType == 'o')
                 {
-                    if (xreftable[objNums[i]].SplitControl == stream.ExistingNumber)
+                    if (xreftable[objNums[i]].OffsetOrStreamNumber == stream.ExistingNumber)
                         xreftable[objNums[i]].CosObject = o;
                 }
             }

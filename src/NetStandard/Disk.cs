@@ -6,15 +6,15 @@ namespace Mivoza.Pdf.NetStandard {
     /// is filled in later.
     /// </summary>
     internal class Disk {
-        private long currentCancel;
-        private int previousManager;
-        private char activeNode;
-        private PdfCosObject namesInstance;
+        private long offsetOrStreamNumber;
+        private int generationOrIndex;
+        private char xrefEntryType;
+        private PdfCosObject resolvedObject;
 
         internal Disk(long currentCancel, int previousManager, char activeNode) {
-            this.currentCancel = currentCancel;
-            this.previousManager = previousManager;
-            this.activeNode = activeNode;
+            this.offsetOrStreamNumber = currentCancel;
+            this.generationOrIndex = previousManager;
+            this.xrefEntryType = activeNode;
         }
 
         /// <summary>
@@ -22,27 +22,27 @@ namespace Mivoza.Pdf.NetStandard {
         /// it.
         /// </summary>
         internal Disk(Disk currentCancel) {
-            this.currentCancel = currentCancel.currentCancel;
-            this.previousManager = currentCancel.previousManager;
-            this.activeNode = currentCancel.activeNode;
-            this.namesInstance = currentCancel.CosObject;
+            this.offsetOrStreamNumber = currentCancel.offsetOrStreamNumber;
+            this.generationOrIndex = currentCancel.generationOrIndex;
+            this.xrefEntryType = currentCancel.xrefEntryType;
+            this.resolvedObject = currentCancel.CosObject;
         }
 
-        internal long SplitControl {
-            get { return this.currentCancel; }
+        internal long OffsetOrStreamNumber {
+            get { return this.offsetOrStreamNumber; }
         }
 
-        internal int ExitForm {
-            get { return this.previousManager; }
+        internal int GenerationOrIndex {
+            get { return this.generationOrIndex; }
         }
 
-        internal char EditEditor {
-            get { return this.activeNode; }
+        internal char XrefEntryType {
+            get { return this.xrefEntryType; }
         }
 
         internal PdfCosObject CosObject {
-            get { return this.namesInstance; }
-            set { this.namesInstance = value; }
+            get { return this.resolvedObject; }
+            set { this.resolvedObject = value; }
         }
     }
 }

@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (_xrefEntries[i].CosObject == null)
                     {
-                        switch (_xrefEntries[i].EditEditor)
+                        switch (_xrefEntries[i].XrefEntryType)
                         {
                             case  'f':
                                 {
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             case 'o':
                                 {
-                                    PdfCosIndirectReference objrecIndRef = new PdfCosIndirectReference((int)_xrefEntries[i].SplitControl, 0);
+                                    PdfCosIndirectReference objrecIndRef = new PdfCosIndirectReference((int)_xrefEntries[i].OffsetOrStreamNumber, 0);
                                     PdfCosStream objrec = ResolveReference(objrecIndRef, _securityHandler) as PdfCosStream;
 
                                     if (objrec == null)
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             case 'n':
                                 {
-                                    long n = _sr.Seek(_xrefEntries[i].SplitControl, SeekOrigin.Begin);
+                                    long n = _sr.Seek(_xrefEntries[i].OffsetOrStreamNumber, SeekOrigin.Begin);
                                     _xrefEntries[i].CosObject = _lexer.ReduceContext(_commonBuffer, true);
 
                                     PdfCosStream stream = _xrefEntries[i].CosObject as PdfCosStream;
@@ -1443,9 +1443,9 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (_xrefEntries[i] != null)
                             {
-                                if (_xrefEntries[i].EditEditor == 'n')
+                                if (_xrefEntries[i].XrefEntryType == 'n')
                                 {
-                                    if ((_xrefEntries[i].SplitControl < 0) || (_xrefEntries[i].SplitControl >= _sr.Length))
+                                    if ((_xrefEntries[i].OffsetOrStreamNumber < 0) || (_xrefEntries[i].OffsetOrStreamNumber >= _sr.Length))
                                     {
                                         result = false;
                                         break;
@@ -1865,7 +1865,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if ((obj == null) || isObjectStream)
                     {
-                        switch (xrefEntry.EditEditor)
+                        switch (xrefEntry.XrefEntryType)
                         {
                             case 'f':
                                 {
@@ -1875,7 +1875,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             case 'o':
                                 {
-                                    PdfCosIndirectReference container = new PdfCosIndirectReference((int)xrefEntry.SplitControl, 0);
+                                    PdfCosIndirectReference container = new PdfCosIndirectReference((int)xrefEntry.OffsetOrStreamNumber, 0);
                                     PdfCosStream objrec = ResolveReference(container, securityHandler) as PdfCosStream;
                                     if (objrec != null)
                                     {
@@ -1898,7 +1898,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             case 'n':
                                 {
-                                    long n = _sr.Seek(xrefEntry.SplitControl, SeekOrigin.Begin);
+                                    long n = _sr.Seek(xrefEntry.OffsetOrStreamNumber, SeekOrigin.Begin);
                                     obj = _lexer.ReduceContext(_commonBuffer, resolveOdjectsLocation);
 
                                     bool loadStreamData = ((obj is PdfCosStream) && ((obj as PdfCosStream).StreamDataOffset > 0) && ((obj as PdfCosStream).InternalStream == null)) && resolveOdjectsLocation;
@@ -1973,9 +1973,9 @@ namespace Mivoza.Pdf.NetStandard
                 objrecstr.Seek(recfirst + recOffsets[i], SeekOrigin.Begin);
 
                 PdfCosObject obj = lobjstmlxr.PrintBitmap(_commonBuffer, recObjNums[i]);
-                if ((_xrefEntries[recObjNums[i]] != null) && (_xrefEntries[recObjNums[i]].EditEditor == 'o'))
+                if ((_xrefEntries[recObjNums[i]] != null) && (_xrefEntries[recObjNums[i]].XrefEntryType == 'o'))
                 {
-                    if (_xrefEntries[recObjNums[i]].SplitControl == objrec.ExistingNumber)
+                    if (_xrefEntries[recObjNums[i]].OffsetOrStreamNumber == objrec.ExistingNumber)
                     {
                         _xrefEntries[recObjNums[i]].CosObject = obj;
                     }
