@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 			{
                 // The stored name is a PDF name such as /Draft. The leading slash is removed
                 // before it is decoded.
-                return AssemblySerializer.SaveIcon(this.AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
+                return AssemblySerializer.UnescapeName(this.AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
 			}
 
 			set
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                     else
                     {
-                        this.AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + AssemblySerializer.DeployIcon(value));
+                        this.AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + AssemblySerializer.EscapeName(value));
                     }
                 }
 			}

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Annotations
 				// GetKeyValueAsString returns the name with its leading slash, so Substring(1) drops it; the
 				// default "/" gives an empty string.
 				string name = AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1);
-				return AssemblySerializer.SaveIcon(name);
+				return AssemblySerializer.UnescapeName(name);
 			}
 			set
 			{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(value));
+						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.EscapeName(value));
 					}
 				}
 			}

@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The stored name has a leading slash, which Substring(1) removes; when the entry is
             // missing, the default "/" yields an empty string before conversion.
-            get => AssemblySerializer.SaveIcon(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
+            get => AssemblySerializer.UnescapeName(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
             set
             {
                 // A null or empty name is rejected, because the stored name is built by prefixing
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                     else
                     {
-                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(value));
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.EscapeName(value));
                     }
                 }
             }

@@ -1101,9 +1101,9 @@ namespace Mivoza.Pdf.Content
 
                     if (nextByte == 73)
                     {
-                        if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()))
+                        if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
                         {
-                            if (AssemblySerializer.ReduceStream(prevNextByte) || prevNextByte == '>' || prevNextByte == '~')
+                            if (AssemblySerializer.IsPdfWhiteSpace(prevNextByte) || prevNextByte == '>' || prevNextByte == '~')
                             {
                                 break;
                             }

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 						{
 						    // The name is taken without its leading slash and decoded before use
 						    // as the export value.
-						    exportValue = AssemblySerializer.SaveIcon(name.Substring(1));
+						    exportValue = AssemblySerializer.UnescapeName(name.Substring(1));
 
 							// The option array is looked up on the widget first and then on its
 							// parent field.
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Forms
 
                 if (m_currentOption == -1)
                 {
-                    en = "/" + AssemblySerializer.DeployIcon(ExportValue);
+                    en = "/" + AssemblySerializer.EscapeName(ExportValue);
                 }
                 else
                 {
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Forms
                     // The old key is computed before exportValue changes. The on-state appearance
                     // stream is then moved from the old key to the new key, so the appearance
                     // survives a rename.
-                    var oldName = "/" + AssemblySerializer.DeployIcon(exportValue);
+                    var oldName = "/" + AssemblySerializer.EscapeName(exportValue);
 
                     exportValue = value;
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
                         {
                             var value1 = normalAppearanceDictionary[oldName];
                             normalAppearanceDictionary.RemoveKey(oldName);
-                            normalAppearanceDictionary["/" + AssemblySerializer.DeployIcon(exportValue)] = value1;
+                            normalAppearanceDictionary["/" + AssemblySerializer.EscapeName(exportValue)] = value1;
                         }
                     }
                 }
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Forms
 						{
 							// The selection value is decoded before it is stored as /AS.
 							// SetAppearanceState encodes the same name, so the two stay in step.
-							checkWidget.SelectionAP = AssemblySerializer.SaveIcon(checkWidget.SelectionValue);
+							checkWidget.SelectionAP = AssemblySerializer.UnescapeName(checkWidget.SelectionValue);
 
 							buttonField[PdfNames.V] = new PdfCosName(checkWidget.SelectionAP);
 						}
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Forms
 		{
 		    streamName = streamName.Substring(1);
 
-			streamName = AssemblySerializer.DeployIcon(streamName);
+			streamName = AssemblySerializer.EscapeName(streamName);
 
 			streamName = "/" + streamName;
 

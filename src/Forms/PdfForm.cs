@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Forms
                     if (value.StartsWith("/"))
                     {
                         value = value.Substring(1);
-                        value = AssemblySerializer.SaveIcon(value);
+                        value = AssemblySerializer.UnescapeName(value);
                     }
                     wr.WriteString(value);
                     wr.WriteEndElement();
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.Forms
                     if (value.StartsWith("/"))
                     {
                         value = value.Substring(1);
-                        value = AssemblySerializer.SaveIcon(value);
+                        value = AssemblySerializer.UnescapeName(value);
                     }
                     wr.WriteString(value);
                 }

@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Graphics
 		    string temp = tag.Value;
 		    // The tag value is converted before writing so it reaches the stream in the form a PDF
 		    // name requires; the same conversion is used for MP.
-		    temp = AssemblySerializer.DeployIcon(temp, true);
+		    temp = AssemblySerializer.EscapeName(temp, true);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, temp + " BMC ");
 		}
 
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Graphics
 		    string temp = tag.Value;
 		    // Same tag conversion as BeginMarkedContent, so BMC and MP tags are written
 		    // identically.
-		    temp = AssemblySerializer.DeployIcon(temp, true);
+		    temp = AssemblySerializer.EscapeName(temp, true);
 		    FileHelper.BatchBuildStream(this.graphics.CurrentStream.InternalStream, temp + " MP ");
 		}
 

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosName name = colorantsArray.GetElement(i) as PdfCosName;
 				if (name != null)
 				{
-					string colorName = AssemblySerializer.SaveIcon(name.Value.Substring(1));
+					string colorName = AssemblySerializer.UnescapeName(name.Value.Substring(1));
 					// The base insert avoids the override, which would write the name back into
 					// the array being read.
 					base.InsertItem(count, colorName);
@@ -47,13 +47,13 @@ namespace Mivoza.Pdf.Graphics
 		protected override void InsertItem(int index, string newItem)
 		{
 			base.InsertItem(index, newItem);
-			this.colorantsArray.Insert(index, new PdfCosName(@"/" + AssemblySerializer.DeployIcon(newItem)));
+			this.colorantsArray.Insert(index, new PdfCosName(@"/" + AssemblySerializer.EscapeName(newItem)));
 		}
 
 		protected override void SetItem(int index, string newItem)
 		{
 			base.SetItem(index, newItem);
-			this.colorantsArray[index] = new PdfCosName(@"/" + AssemblySerializer.DeployIcon(newItem));
+			this.colorantsArray[index] = new PdfCosName(@"/" + AssemblySerializer.EscapeName(newItem));
 		}
 
 		protected override void RemoveItem(int index)

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Drops the leading "/" of the stored name before decoding.
-				return AssemblySerializer.SaveIcon(CosColorSpaces.GetElementAsString(1).Substring(1));
+				return AssemblySerializer.UnescapeName(CosColorSpaces.GetElementAsString(1).Substring(1));
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("Colorant", "Colorant cannot be null or empty.");
 				}
 				// A "/" is prefixed because the array entry is stored as a PDF name.
-				CosColorSpaces[1] = new PdfCosName("/" + AssemblySerializer.DeployIcon(value));
+				CosColorSpaces[1] = new PdfCosName("/" + AssemblySerializer.EscapeName(value));
 			}
 		}
 

@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Graphics
             }
             if (fontDescriptor != null)
             {
-                string name = AssemblySerializer.SaveIcon(fontDescriptor.GetKeyValueAsString("/FontName", "/").Substring(1));
+                string name = AssemblySerializer.UnescapeName(fontDescriptor.GetKeyValueAsString("/FontName", "/").Substring(1));
                 PdfCosArray fontBBox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
                 if (fontBBox == null)
                 {

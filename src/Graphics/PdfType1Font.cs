@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
 
             PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
             pdfCosDictionaryContainer[PdfNames.Type] = PdfNames.FontDescriptor;
-            pdfCosDictionaryContainer[PdfNames.FontName] = new PdfCosName("/" + AssemblySerializer.DeployIcon(currentUrl.SplitLine));
+            pdfCosDictionaryContainer[PdfNames.FontName] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.SplitLine));
             pdfCosDictionaryContainer[PdfNames.CapHeight] = new PdfCosNumber(currentUrl.ChangeReference);
             pdfCosDictionaryContainer[PdfNames.Ascent] = new PdfCosNumber(currentUrl.EnableQueue);
             pdfCosDictionaryContainer[PdfNames.Descent] = new PdfCosNumber(currentUrl.DisposeEditor);
@@ -121,8 +121,8 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionaryContainer pdfCosDictionaryContainer2 = new PdfCosDictionaryContainer();
             pdfCosDictionaryContainer2[PdfNames.Type] = PdfNames.Font;
             pdfCosDictionaryContainer2[PdfNames.Subtype] = PdfNames.Type1;
-            pdfCosDictionaryContainer2[PdfNames.BaseFont] = new PdfCosName("/" + AssemblySerializer.DeployIcon(currentUrl.SplitLine));
-            pdfCosDictionaryContainer2[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.DeployIcon(currentUrl.SplitLine));
+            pdfCosDictionaryContainer2[PdfNames.BaseFont] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.SplitLine));
+            pdfCosDictionaryContainer2[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.SplitLine));
             pdfCosDictionaryContainer2[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
             pdfCosDictionaryContainer2[PdfNames.FirstChar] = new PdfCosNumber(0.0);
             pdfCosDictionaryContainer2[PdfNames.LastChar] = new PdfCosNumber(255.0);
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
         {
             if (FontCosDictionary[PdfNames.FontDescriptor] is PdfCosDictionary pdfCosDictionary)
             {
-                string familyName = AssemblySerializer.SaveIcon(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
+                string familyName = AssemblySerializer.UnescapeName(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
                 PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (pdfCosArray == null)
                 {

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 newItem = "/" + newItem;
             }
 
-            newItem = AssemblySerializer.DeployIcon(newItem, true);
+            newItem = AssemblySerializer.EscapeName(newItem, true);
 
             _cosArray.Insert(index, new PdfCosName(newItem));
         }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 newItem = "/" + newItem;
             }
 
-            newItem = AssemblySerializer.DeployIcon(newItem, true);
+            newItem = AssemblySerializer.EscapeName(newItem, true);
 
             _cosArray[index] = new PdfCosName(newItem);
         }

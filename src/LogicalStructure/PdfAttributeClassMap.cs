@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = AssemblySerializer.DeployIcon(name, true);
+            name = AssemblySerializer.EscapeName(name, true);
 
             // An existing key is overwritten, so creating a mapping also updates one.
             _cosDictionary[name] = attribute.CosDictionary;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = AssemblySerializer.DeployIcon(name, true);
+            name = AssemblySerializer.EscapeName(name, true);
 
             // A set of attributes maps a name to the collection's backing object instead of a
             // single dictionary.
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
 
             // Uses the same normalisation as CreateMapping so the key matches.
-            name = AssemblySerializer.DeployIcon(name, true);
+            name = AssemblySerializer.EscapeName(name, true);
 
             _cosDictionary.RemoveKey(name);
         }

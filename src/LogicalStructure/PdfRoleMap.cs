@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					// The stored name carries a leading slash, which is dropped before the name is
 					// returned.
 					structType = structType.Substring(1);
-					structType = AssemblySerializer.SaveIcon((structType));
+					structType = AssemblySerializer.UnescapeName((structType));
 				}
 
 				return structType;
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
 
 				if (value != null)
-					roleMapDictionary[structureType] = new PdfCosName(prefix + AssemblySerializer.DeployIcon(value, isStdType));
+					roleMapDictionary[structureType] = new PdfCosName(prefix + AssemblySerializer.EscapeName(value, isStdType));
 				else
 					roleMapDictionary[structureType] = null;
 			}

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			get
 			{
 				// A missing or unrecognised Type reads as Layout.
-				return AssemblySerializer.ReplaceDeployment<PdfStandardArtifactType>(CosDictionary.GetKeyValueAsString(PdfNames.Type, ""), PdfStandardArtifactType.Layout);
+				return AssemblySerializer.ParseEnumName<PdfStandardArtifactType>(CosDictionary.GetKeyValueAsString(PdfNames.Type, ""), PdfStandardArtifactType.Layout);
 			}
 			set
 			{
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			get
 			{
 				// A missing or unrecognised Subtype reads as Unknown.
-				return AssemblySerializer.ReplaceDeployment<PdfStandardArtifactSubtype>(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, ""), PdfStandardArtifactSubtype.Unknown);
+				return AssemblySerializer.ParseEnumName<PdfStandardArtifactSubtype>(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, ""), PdfStandardArtifactSubtype.Unknown);
 			}
 			set
 			{

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 // A missing or unrecognized entry reads back as None, so an absent key and an
                 // explicit None look the same.
-                return AssemblySerializer.ReplaceDeployment(CosDictionary.GetKeyValueAsString(PdfNames.ListNumbering, ""), PdfStandardListNumbering.None);
+                return AssemblySerializer.ParseEnumName(CosDictionary.GetKeyValueAsString(PdfNames.ListNumbering, ""), PdfStandardListNumbering.None);
             }
             set
             {

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // A missing or unrecognized scope reads back as Both.
-                return AssemblySerializer.ReplaceDeployment(CosDictionary.GetKeyValueAsString(PdfNames.Scope, ""), PdfStandardTableScope.Both);
+                return AssemblySerializer.ParseEnumName(CosDictionary.GetKeyValueAsString(PdfNames.Scope, ""), PdfStandardTableScope.Both);
             }
             set
             {

@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     result = result.Substring(1);
                 }
 
-                result = AssemblySerializer.SaveIcon(result);
+                result = AssemblySerializer.UnescapeName(result);
 
                 return result;
             }
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     value = "/" + value;
                 }
 
-                value = AssemblySerializer.DeployIcon(value, true);
+                value = AssemblySerializer.EscapeName(value, true);
 
                 dictionary[PdfNames.S] = new PdfCosName(value);
             }

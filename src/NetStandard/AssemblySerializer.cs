@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Returns the first index at or after startIndex where pattern occurs in data, or -1. An
         /// empty pattern matches at startIndex when startIndex is not past data.Length.
         /// </summary>
-        internal static int BatchBuildGroup(byte[] data, int startIndex, byte[] pattern)
+        internal static int IndexOfBytes(byte[] data, int startIndex, byte[] pattern)
         {
             int index = 0;
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Compares count bytes from each offset, and count 0 gives true. Both ranges must lie
         /// within their arrays, or indexing throws.
         /// </summary>
-        internal static bool BatchBuildStream(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
+        internal static bool BytesEqual(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
         {
             bool flag = true;
             for (int i = 0; i < count; i++)
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True only for NUL, tab, line feed, form feed, carriage return and space.
         /// </summary>
-        internal static bool ReduceStream(int ch)
+        internal static bool IsPdfWhiteSpace(int ch)
         {
             if (ch == 0)
                 return true;
@@ -92,10 +92,10 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// True for ( ) &lt; &gt; [ ] { } and /. Since % is not among them, DeployIcon tests it
+        /// True for ( ) &lt; &gt; [ ] { } and /. Since % is not among them, EscapeName tests it
         /// separately.
         /// </summary>
-        internal static bool DeletePage(int ch)
+        internal static bool IsPdfDelimiter(int ch)
         {
             if ((ch == 40) || 
                 (ch == 41) ||
@@ -114,15 +114,15 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Performs name object serialization.
         /// </summary>
-        internal static string DeployIcon(string name)
+        internal static string EscapeName(string name)
         {
-            return DeployIcon(name, false);
+            return EscapeName(name, false);
         }
 
         /// <summary>
         /// Performs name object serialization.
         /// </summary>
-        internal static string DeployIcon(string name, bool withSlash)
+        internal static string EscapeName(string name, bool withSlash)
         {
             // With withSlash, name[0] is replaced by "/" whatever it holds, and an empty name
             // gives just "/".
@@ -141,8 +141,8 @@ namespace Mivoza.Pdf.NetStandard
                     foreach (byte b in Encoding.UTF8.GetBytes(name[i].ToString()))
                         builder.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", b);
                 }
-                else if (DeletePage(name[i]) ||
-                    ReduceStream(name[i]) ||
+                else if (IsPdfDelimiter(name[i]) ||
+                    IsPdfWhiteSpace(name[i]) ||
                     name[i] > 127 ||
                     (name[i] == '#' && !escaped) ||
                     name[i] == '%')
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Replaces escape sequence in a name object
-        internal static string SaveIcon(string name)
+        internal static string UnescapeName(string name)
         {
             if (name == null)
                 return "";
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.NetStandard
             return Results.ToString();
         }
 		
-		internal static void ExitForm(byte[] array, byte value)
+		internal static void FillBytes(byte[] array, byte value)
 		{
 			// Sets up to 32 bytes directly, then doubles the filled prefix with BlockCopy.
 			int fillCount = 32;
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 		}
 
-        internal static byte[] EditEditor(int length)
+        internal static byte[] CreateRandomBytes(int length)
         {
             byte[] array = new byte[length];
             using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Drops the first character, so "/Foo" yields Foo when defined. A value of one character
         /// or less, or an unknown name, gives defaultValue.
         /// </summary>
-        internal static T ReplaceDeployment<T>(string value, T defaultValue)
+        internal static T ParseEnumName<T>(string value, T defaultValue)
         {
             T result = defaultValue;
             if (value.Length > 1)

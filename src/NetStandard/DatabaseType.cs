@@ -147,9 +147,9 @@ namespace Mivoza.Pdf.NetStandard
                             // EI ends the data only when it is followed by a delimiter and
                             // preceded by whitespace, '>' or '~'. This way, image bytes that
                             // merely contain "EI" do not end the image early.
-                            if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()))
+                            if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
                             {
-                                if (AssemblySerializer.ReduceStream(previous) || previous == 62/*>*/ || previous == 126/*~*/)
+                                if (AssemblySerializer.IsPdfWhiteSpace(previous) || previous == 62/*>*/ || previous == 126/*~*/)
                                 {
                                     break;
                                 }

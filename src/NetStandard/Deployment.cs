@@ -184,10 +184,10 @@ namespace Mivoza.Pdf.NetStandard
 				data.WriteByte((byte)current);
 				long length = data.Length;
 				byte[] buffer = data.GetBuffer();
-				if (length >= 3 && buffer[length - 2] == 'E' && buffer[length - 1] == 'I' && AssemblySerializer.ReduceStream(buffer[length - 3]))
+				if (length >= 3 && buffer[length - 2] == 'E' && buffer[length - 1] == 'I' && AssemblySerializer.IsPdfWhiteSpace(buffer[length - 3]))
 				{
 					int next = stream.Peek();
-					if (next == -1 || AssemblySerializer.ReduceStream(next))
+					if (next == -1 || AssemblySerializer.IsPdfWhiteSpace(next))
 					{
 						data.SetLength(length - 3);
 						break;

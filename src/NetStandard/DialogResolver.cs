@@ -123,9 +123,9 @@ namespace Mivoza.Pdf.NetStandard
 						currentByte = scanner.ProcessQueue.ReadByte();
 						if (currentByte == 0x49)
 						{
-							if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()))
+							if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
 							{
-								if (AssemblySerializer.ReduceStream(previousByte) || previousByte == 0x3E || previousByte == 0x7E)
+								if (AssemblySerializer.IsPdfWhiteSpace(previousByte) || previousByte == 0x3E || previousByte == 0x7E)
 								{
 									break;
 								}

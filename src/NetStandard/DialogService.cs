@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
                 as PdfCosDictionary)[PdfNames.FontDescriptor]
                 as PdfCosDictionary);
 
-            string fontName = AssemblySerializer.SaveIcon(descriptor.GetKeyValueAsString(@"/FontName", "/").Substring(1));
+            string fontName = AssemblySerializer.UnescapeName(descriptor.GetKeyValueAsString(@"/FontName", "/").Substring(1));
 
             PdfCosArray fontBBox = descriptor[PdfNames.FontBBox] as PdfCosArray;
             if (fontBBox == null)

@@ -1254,7 +1254,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // Searching for PDF/FDF version header (bytes 25 50 44 46 2D) anywhere withing first 1024 bytes.
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
-            int headerOffset = AssemblySerializer.BatchBuildGroup(buffer, 0, header);
+            int headerOffset = AssemblySerializer.IndexOfBytes(buffer, 0, header);
 
             if (headerOffset >= 0)
             {
@@ -1280,11 +1280,11 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i = read - keyword.Length; i >= 0; i--)
                 {
-                    if (AssemblySerializer.BatchBuildStream(buffer, i, keyword, 0, keyword.Length))
+                    if (AssemblySerializer.BytesEqual(buffer, i, keyword, 0, keyword.Length))
                     {
                         i += 9;
 
-                        while (AssemblySerializer.ReduceStream(buffer[i]) && i < read)
+                        while (AssemblySerializer.IsPdfWhiteSpace(buffer[i]) && i < read)
                             i++;
 
                         int start = i;
@@ -1342,7 +1342,7 @@ namespace Mivoza.Pdf.NetStandard
             long oldpos = file.Seek(offset, SeekOrigin.Begin);
 
             int peek = file.ReadByte();
-            while (AssemblySerializer.ReduceStream(peek))
+            while (AssemblySerializer.IsPdfWhiteSpace(peek))
                 peek = file.ReadByte();
 
             long newpos = file.Seek(-1, SeekOrigin.Current);
@@ -1375,7 +1375,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             byte[] buff4 = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
             int offset = file.AllocateConnection(buffer);
-            if (AssemblySerializer.BatchBuildGroup(buffer, 0, buff4) == -1)
+            if (AssemblySerializer.IndexOfBytes(buffer, 0, buff4) == -1)
                 return false;
 
             ToolboxEventArgs ret;
@@ -1956,7 +1956,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // Searching for PDF version header (bytes 25 50 44 46 2D) anywhere withing first 1024 bytes.
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
-            int versionOffset = AssemblySerializer.BatchBuildGroup(buffer, 0, header);
+            int versionOffset = AssemblySerializer.IndexOfBytes(buffer, 0, header);
 
             if (versionOffset >= 0)
             {
@@ -2162,7 +2162,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         int read = file.Read(buffer, 0, len);
 
-                        while (!AssemblySerializer.BatchBuildStream(buffer, 0, buff9, 0, len) && !AssemblySerializer.BatchBuildStream(buffer, 0, buff6, 0, len))
+                        while (!AssemblySerializer.BytesEqual(buffer, 0, buff9, 0, len) && !AssemblySerializer.BytesEqual(buffer, 0, buff6, 0, len))
                         {
                             b = file.ReadByte();
                             if (b == -1)

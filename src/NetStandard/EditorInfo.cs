@@ -1482,7 +1482,7 @@ namespace Mivoza.Pdf.NetStandard
             long n = _sr.Seek(0, SeekOrigin.Begin);
             int k = _sr.Read(_commonBuffer, 0, 1024);
             byte[] signature = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
-            int headerIndex = AssemblySerializer.BatchBuildGroup(_commonBuffer, 0, signature);
+            int headerIndex = AssemblySerializer.IndexOfBytes(_commonBuffer, 0, signature);
 
             if (headerIndex >= 0)
             {
@@ -1507,11 +1507,11 @@ namespace Mivoza.Pdf.NetStandard
                 byte[] signature = new byte[] { (byte)'s', (byte)'t', (byte)'a', (byte)'r', (byte)'t', (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
                 for (int i = count - signature.Length; i >= 0; i--)
                 {
-                    if (AssemblySerializer.BatchBuildStream(buffer, i, signature, 0, signature.Length))
+                    if (AssemblySerializer.BytesEqual(buffer, i, signature, 0, signature.Length))
                     {
                         i += 9;
 
-                        while (AssemblySerializer.ReduceStream(buffer[i]) && (i < count))
+                        while (AssemblySerializer.IsPdfWhiteSpace(buffer[i]) && (i < count))
                         {
                             i++;
                         }
@@ -1582,7 +1582,7 @@ namespace Mivoza.Pdf.NetStandard
             long n = _sr.Seek(pos, SeekOrigin.Begin);
             int ch = _sr.ReadByte();
 
-            while (AssemblySerializer.ReduceStream(ch))
+            while (AssemblySerializer.IsPdfWhiteSpace(ch))
             {
                 ch = _sr.ReadByte();
             }
@@ -1618,7 +1618,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] signaturebuf = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
             int i = _sr.AllocateConnection(block);
 
-            if (AssemblySerializer.BatchBuildGroup(block, 0, signaturebuf) == -1)
+            if (AssemblySerializer.IndexOfBytes(block, 0, signaturebuf) == -1)
             {
                 return false;
             }
@@ -2267,7 +2267,7 @@ namespace Mivoza.Pdf.NetStandard
             _sr.Position = start;
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
 
-            int index = AssemblySerializer.BatchBuildGroup(_commonBuffer, 0, header);
+            int index = AssemblySerializer.IndexOfBytes(_commonBuffer, 0, header);
 
             if (index >= 0)
             {
@@ -2506,7 +2506,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         int l = _sr.Read(_commonBuffer, 0, endLength);
 
-                        while (!AssemblySerializer.BatchBuildStream(_commonBuffer, 0, endstreamTest, 0, endLength) && !AssemblySerializer.BatchBuildStream(_commonBuffer, 0, endobjTest, 0, endLength))
+                        while (!AssemblySerializer.BytesEqual(_commonBuffer, 0, endstreamTest, 0, endLength) && !AssemblySerializer.BytesEqual(_commonBuffer, 0, endobjTest, 0, endLength))
                         {
                             c = _sr.ReadByte();
                             if (c == -1)

@@ -96,15 +96,15 @@ namespace Mivoza.Pdf.NetStandard
                 string subtype = stream.GetKeyValueAsString("/Subtype", "");
                 if (subtype.Length > 0)
                 {
-                    subtype = AssemblySerializer.SaveIcon(subtype.Substring(1));
+                    subtype = AssemblySerializer.UnescapeName(subtype.Substring(1));
                 }
                 return subtype;
             }
 
             set
 			{
-                // The value is passed to AssemblySerializer.DeployIcon before it is stored.
-                AssemblySerializer.DeployIcon(value);
+                // The value is passed to AssemblySerializer.EscapeName before it is stored.
+                AssemblySerializer.EscapeName(value);
                 // The value is stored as a PDF name, which needs the leading slash.
                 stream[PdfNames.Subtype] = new PdfCosName("/" + value);
             }

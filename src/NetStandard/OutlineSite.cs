@@ -114,9 +114,9 @@ namespace Mivoza.Pdf.NetStandard
 							// EI counts as the end only with whitespace after it and whitespace,
 							// '>' or '~' before it, so EI bytes inside the image data are not
 							// taken as the end.
-							if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()))
+							if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
 							{
-								if (AssemblySerializer.ReduceStream(last) || last == (int)'>' || last == (int)'~')
+								if (AssemblySerializer.IsPdfWhiteSpace(last) || last == (int)'>' || last == (int)'~')
 								{
 									return;
 								}

@@ -346,9 +346,9 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (upperCaseInsensitive == 'I')
                         {
-                            if (AssemblySerializer.ReduceStream(scanner.ProcessQueue.Peek()) == true)
+                            if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()) == true)
                             {
-                                if (AssemblySerializer.ReduceStream(onlyIfSet) == true || onlyIfSet == '>' || onlyIfSet == '~')
+                                if (AssemblySerializer.IsPdfWhiteSpace(onlyIfSet) == true || onlyIfSet == '>' || onlyIfSet == '~')
                                 {
                                     if (currentAddress > 0)
                                     {

@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        if (AssemblySerializer.ReduceStream(data))
+                        if (AssemblySerializer.IsPdfWhiteSpace(data))
                         {
                             continue;
                         }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    if (AssemblySerializer.ReduceStream(data))
+                    if (AssemblySerializer.IsPdfWhiteSpace(data))
                     {
                         continue;
                     }

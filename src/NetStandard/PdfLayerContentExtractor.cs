@@ -393,11 +393,11 @@ namespace Mivoza.Pdf.NetStandard
                         if (c == 73)// assume 'I' of EI operator
                         {
                             // peek next character
-                            if (AssemblySerializer.ReduceStream(this.scanner.ProcessQueue.Peek()))
+                            if (AssemblySerializer.IsPdfWhiteSpace(this.scanner.ProcessQueue.Peek()))
                             {
                                 // the previous character may not be whitespace
                                 // or also it may be delimiter
-                                if (AssemblySerializer.ReduceStream(previousChar) || 
+                                if (AssemblySerializer.IsPdfWhiteSpace(previousChar) || 
                                     previousChar == 62 || previousChar == 126)
                                 {
                                     // The whitespace after EI is peeked but not consumed, so a

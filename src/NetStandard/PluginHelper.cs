@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.NetStandard
                     destination.WriteByte((byte)decoded);
                     break;
                 }
-                else if (!AssemblySerializer.ReduceStream(input))
+                else if (!AssemblySerializer.IsPdfWhiteSpace(input))
                 {
                     break;
                 }
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     }
-                    else if (!AssemblySerializer.ReduceStream(input))
+                    else if (!AssemblySerializer.IsPdfWhiteSpace(input))
                     {
                         // invalid character
                         break;

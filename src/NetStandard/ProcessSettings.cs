@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Reads until a byte fails AssemblySerializer.ReduceStream, then steps back one byte so that
+        /// Reads until a byte fails AssemblySerializer.IsPdfWhiteSpace, then steps back one byte so that
         /// byte is left for the next read. The step is skipped at end of stream.
         /// </summary>
         internal void ViewForm()
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 c = stream.ReadByte();
 
-                if (!AssemblySerializer.ReduceStream(c))
+                if (!AssemblySerializer.IsPdfWhiteSpace(c))
                     break;
             }
 

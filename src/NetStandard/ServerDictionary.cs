@@ -1331,12 +1331,12 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// AssemblySerializer.DeployIcon is told whether the tag already starts with "/". Opens a
+		/// AssemblySerializer.EscapeName is told whether the tag already starts with "/". Opens a
 		/// marked-content sequence, which SortActivator must close with EMC.
 		/// </summary>
 		internal static void ViewBookmark(Stream currentCancel, string previousManager)
 		{
-			string value = AssemblySerializer.DeployIcon(previousManager, previousManager.StartsWith("/"));
+			string value = AssemblySerializer.EscapeName(previousManager, previousManager.StartsWith("/"));
 
 			FileHelper.BatchBuildStream(currentCancel, value + " BMC\n");
 		}
@@ -1347,7 +1347,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ViewBookmark(Stream currentCancel, string previousManager, PdfCosDictionary activeNode)
 		{
-			string value = AssemblySerializer.DeployIcon(previousManager, previousManager.StartsWith("/"));
+			string value = AssemblySerializer.EscapeName(previousManager, previousManager.StartsWith("/"));
 
 			FileHelper.BatchBuildStream(currentCancel, value + " ");
 			XmlFileResolver tempContext = new XmlFileResolver(0, currentCancel, new ContextProvider(), false);

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 i = this.currentUrl.ReadByte();
-                isEmptyLine = AssemblySerializer.ReduceStream(i);
+                isEmptyLine = AssemblySerializer.IsPdfWhiteSpace(i);
             } while (isEmptyLine);
 
             // Steps back over the first non-space byte so the next read sees it. Nothing is

@@ -1376,7 +1376,7 @@ namespace Mivoza.Pdf.NetStandard
 		static internal void RebuildSelection(IO.Stream stream, string resourceLabel)
 		{
 			// The flag tells the converter whether the label already carries its leading slash.
-			var convertedResourceLabel = AssemblySerializer.DeployIcon(resourceLabel, resourceLabel.StartsWith("/"));
+			var convertedResourceLabel = AssemblySerializer.EscapeName(resourceLabel, resourceLabel.StartsWith("/"));
 
 			FileHelper.BatchBuildStream(stream, convertedResourceLabel + " BMC\n");
 		}
@@ -1386,7 +1386,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		static internal void RebuildSelection(IO.Stream stream, string resourceLabel, Core.Cos.PdfCosDictionary dictionary)
 		{
-			var convertedResourceLabel = AssemblySerializer.DeployIcon(resourceLabel, resourceLabel.StartsWith("/"));
+			var convertedResourceLabel = AssemblySerializer.EscapeName(resourceLabel, resourceLabel.StartsWith("/"));
 
 			FileHelper.BatchBuildStream(stream, convertedResourceLabel + " ");
 

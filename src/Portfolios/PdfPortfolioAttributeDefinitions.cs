@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Portfolios
 					throw new ArgumentNullException("key", "key cannot be null or empty.");
 				}
 
-				// Lookup uses the same "/" plus DeployIcon form as the setter, so a get with the
+				// Lookup uses the same "/" plus EscapeName form as the setter, so a get with the
 				// plain key finds what a set stored.
-				key = "/" + AssemblySerializer.DeployIcon(key);
+				key = "/" + AssemblySerializer.EscapeName(key);
 				if (this._definitionsByKey.ContainsKey(key))
 				{
 					return this._definitionsByKey[key];
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Portfolios
 					throw new ArgumentException("'Type' is a reserved key.", "key");
 				}
 
-				key = "/" + AssemblySerializer.DeployIcon(key);
+				key = "/" + AssemblySerializer.EscapeName(key);
 				if (value != null)
 				{
 					// The schema dictionary holds the definition's COS object, not a copy of the
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Portfolios
 				for (int i = 0; i < keys.Length; i++)
 				{
 					//remove / from the key.
-					keys[i] = AssemblySerializer.SaveIcon(keys[i].Substring(1));
+					keys[i] = AssemblySerializer.UnescapeName(keys[i].Substring(1));
 				}
 				return keys;
 			}

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Portfolios
 
 				// Keys are encoded the same way as schema keys, so an attribute matches its
 				// definition by name.
-				attributeKey = "/" + AssemblySerializer.DeployIcon(attributeKey);
+				attributeKey = "/" + AssemblySerializer.EscapeName(attributeKey);
 
 				return this._attributesDictionary[attributeKey];
 			}
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Portfolios
 					throw new ArgumentException("'Type' is a reserved key, it cannot be used as an attribute key.", "attributeKey");
 				}
 
-				attributeKey = "/" + AssemblySerializer.DeployIcon(attributeKey);
+				attributeKey = "/" + AssemblySerializer.EscapeName(attributeKey);
 
 				if (value != null)
 				{
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Portfolios
 					// rest decoded back to the caller's form.
 					if (keys[i] != "/Type")
 					{
-						string key = AssemblySerializer.SaveIcon(keys[i].Substring(1));
+						string key = AssemblySerializer.UnescapeName(keys[i].Substring(1));
 						names.Add(key);
 					}
 				}

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Portfolios
                             value = value.Substring(1);
                         }
 
-                        value = Mivoza.Pdf.NetStandard.AssemblySerializer.SaveIcon(value);
+                        value = Mivoza.Pdf.NetStandard.AssemblySerializer.UnescapeName(value);
 
                         values[i] = value;
                     }
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Portfolios
                         string val = value[i];
                         // Each field is encoded and prefixed with a slash so it is stored as a
                         // name.
-                        val = "/" + Mivoza.Pdf.NetStandard.AssemblySerializer.DeployIcon(val);
+                        val = "/" + Mivoza.Pdf.NetStandard.AssemblySerializer.EscapeName(val);
 
                         array.Add(new PdfCosName(val));
                     }

@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in this.items)
 			{
-				FileHelper.BatchBuildStream(docSource.PrintBitmap, AssemblySerializer.DeployIcon(pair.Key.Value, true));
+				FileHelper.BatchBuildStream(docSource.PrintBitmap, AssemblySerializer.EscapeName(pair.Key.Value, true));
 				docSource.PrintBitmap.WriteByte((byte)' ');
 
 				// Indirect values are written as references such as "12 0 R" instead of being
