@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
             ControlProvider editorTable;
             if (dataMap)
             {
-                editorTable = EditorTable.BatchBuildGroup(currentUrl);
+                editorTable = EditorTable.ParseAfm(currentUrl);
             }
             else
             {
@@ -83,26 +83,26 @@ namespace Mivoza.Pdf.Graphics
             int i;
             for (i = 0; i < 256; i++)
             {
-                if (currentUrl.SelectMenuItem.ContainsKey(i))
+                if (currentUrl.AfmCharWidths.ContainsKey(i))
                 {
-                    fontWidths[i] = currentUrl.SelectMenuItem[i];
+                    fontWidths[i] = currentUrl.AfmCharWidths[i];
                 }
                 else
                 {
-                    fontWidths[i] = currentUrl.BuildAssistant;
+                    fontWidths[i] = currentUrl.AfmSpaceWidth;
                 }
             }
 
             PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
             pdfCosDictionaryContainer[PdfNames.Type] = PdfNames.FontDescriptor;
-            pdfCosDictionaryContainer[PdfNames.FontName] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.SplitLine));
-            pdfCosDictionaryContainer[PdfNames.CapHeight] = new PdfCosNumber(currentUrl.ChangeReference);
-            pdfCosDictionaryContainer[PdfNames.Ascent] = new PdfCosNumber(currentUrl.EnableQueue);
-            pdfCosDictionaryContainer[PdfNames.Descent] = new PdfCosNumber(currentUrl.DisposeEditor);
-            pdfCosDictionaryContainer[PdfNames.ItalicAngle] = new PdfCosNumber(currentUrl.ShowAddin);
-            pdfCosDictionaryContainer[PdfNames.StemV] = new PdfCosNumber(currentUrl.PrintXmlFile);
-            pdfCosDictionaryContainer[PdfNames.FontBBox] = new PdfCosArray(currentUrl.EnableIcon);
-            pdfCosDictionaryContainer[PdfNames.Flags] = new PdfCosNumber(currentUrl.ShowContext);
+            pdfCosDictionaryContainer[PdfNames.FontName] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.AfmFontName));
+            pdfCosDictionaryContainer[PdfNames.CapHeight] = new PdfCosNumber(currentUrl.AfmCapHeight);
+            pdfCosDictionaryContainer[PdfNames.Ascent] = new PdfCosNumber(currentUrl.AfmAscender);
+            pdfCosDictionaryContainer[PdfNames.Descent] = new PdfCosNumber(currentUrl.AfmDescender);
+            pdfCosDictionaryContainer[PdfNames.ItalicAngle] = new PdfCosNumber(currentUrl.AfmItalicAngle);
+            pdfCosDictionaryContainer[PdfNames.StemV] = new PdfCosNumber(currentUrl.AfmStdVW);
+            pdfCosDictionaryContainer[PdfNames.FontBBox] = new PdfCosArray(currentUrl.AfmFontBBox);
+            pdfCosDictionaryContainer[PdfNames.Flags] = new PdfCosNumber(currentUrl.AfmFlags);
             if (dataMap != null)
             {
                 int[] array = new int[3];
@@ -121,8 +121,8 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionaryContainer pdfCosDictionaryContainer2 = new PdfCosDictionaryContainer();
             pdfCosDictionaryContainer2[PdfNames.Type] = PdfNames.Font;
             pdfCosDictionaryContainer2[PdfNames.Subtype] = PdfNames.Type1;
-            pdfCosDictionaryContainer2[PdfNames.BaseFont] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.SplitLine));
-            pdfCosDictionaryContainer2[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.SplitLine));
+            pdfCosDictionaryContainer2[PdfNames.BaseFont] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.AfmFontName));
+            pdfCosDictionaryContainer2[PdfNames.Name] = new PdfCosName("/" + AssemblySerializer.EscapeName(currentUrl.AfmFontName));
             pdfCosDictionaryContainer2[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
             pdfCosDictionaryContainer2[PdfNames.FirstChar] = new PdfCosNumber(0.0);
             pdfCosDictionaryContainer2[PdfNames.LastChar] = new PdfCosNumber(255.0);

@@ -6,19 +6,19 @@ namespace Mivoza.Pdf.NetStandard
     internal class ControlProvider
     {
 
-        private string spanCount;
+        private string afmFontName;
 
         private string fullName;
 
-        private string selectID;
+        private string afmFamilyName;
 
-        private string findTimer;
+        private string afmWeight;
 
-        private double areItems;
+        private double afmItalicAngle;
 
-        private bool windowsPathGroup;
+        private bool afmIsFixedPitch;
 
-        private string addToolbox;
+        private string afmCharacterSet;
 
         private double[] fontBoundingBox;
 
@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.NetStandard
 
         private double ascender;
 
-        private double pathUrl;
+        private double afmDescender;
 
-        private double centerHandles;
+        private double afmStdHW;
 
         private double stemV;
 
@@ -46,19 +46,19 @@ namespace Mivoza.Pdf.NetStandard
 
         private int firstChar;
 
-        private int openEditor;
+        private int afmLastChar;
 
-        private string optionsList = "FontSpecific";
+        private string afmEncodingScheme = "FontSpecific";
 
         internal ControlProvider()
         {
-            spanCount = "";
+            afmFontName = "";
             fullName = "";
-            selectID = "";
-            findTimer = "";
-            areItems = 0.0;
-            windowsPathGroup = false;
-            addToolbox = "";
+            afmFamilyName = "";
+            afmWeight = "";
+            afmItalicAngle = 0.0;
+            afmIsFixedPitch = false;
+            afmCharacterSet = "";
             fontBoundingBox = new double[4]
             {
                 -50.0,
@@ -68,63 +68,63 @@ namespace Mivoza.Pdf.NetStandard
             };
             underlinePosition = -100.0;
             underlineThickness = 50.0;
-            optionsList = "FontSpecific";
+            afmEncodingScheme = "FontSpecific";
             capHeight = 700.0;
             xHeight = 480.0;
             ascender = 800.0;
-            pathUrl = -200.0;
-            centerHandles = 0.0;
+            afmDescender = -200.0;
+            afmStdHW = 0.0;
             stemV = 80.0;
             charWidths = new Dictionary<int, double>();
         }
 
-        internal string SplitLine { get => spanCount; set => spanCount = value; }
+        internal string AfmFontName { get => afmFontName; set => afmFontName = value; }
 
-        internal string FormatNode { get => fullName; set => fullName = value; }
+        internal string AfmFullName { get => fullName; set => fullName = value; }
 
-        internal string ClearVector { get => selectID; set => selectID = value; }
+        internal string AfmFamilyName { get => afmFamilyName; set => afmFamilyName = value; }
 
-        internal string DisableQueue { get => findTimer; set => findTimer = value; }
+        internal string AfmWeight { get => afmWeight; set => afmWeight = value; }
 
-        internal double ShowAddin { get => areItems; set => areItems = value; }
+        internal double AfmItalicAngle { get => afmItalicAngle; set => afmItalicAngle = value; }
 
-        internal bool HideGroup { get => windowsPathGroup; set => windowsPathGroup = value; }
+        internal bool AfmIsFixedPitch { get => afmIsFixedPitch; set => afmIsFixedPitch = value; }
 
-        internal string DisconnectContext { get => addToolbox; set => addToolbox = value; }
+        internal string AfmCharacterSet { get => afmCharacterSet; set => afmCharacterSet = value; }
 
-        internal double[] EnableIcon { get => fontBoundingBox; set => fontBoundingBox = value; }
+        internal double[] AfmFontBBox { get => fontBoundingBox; set => fontBoundingBox = value; }
 
-        internal double ExtractContext { get => underlinePosition; set => underlinePosition = value; }
+        internal double AfmUnderlinePosition { get => underlinePosition; set => underlinePosition = value; }
 
-        internal double RemoveDisk { get => underlineThickness; set => underlineThickness = value; }
+        internal double AfmUnderlineThickness { get => underlineThickness; set => underlineThickness = value; }
 
-        internal string FindProject { get => optionsList; set => optionsList = value; }
+        internal string AfmEncodingScheme { get => afmEncodingScheme; set => afmEncodingScheme = value; }
 
-        internal double ChangeReference { get => capHeight; set => capHeight = value; }
+        internal double AfmCapHeight { get => capHeight; set => capHeight = value; }
 
-        internal double EnableResource { get => xHeight; set => xHeight = value; }
+        internal double AfmXHeight { get => xHeight; set => xHeight = value; }
 
-        internal double EnableQueue { get => ascender; set => ascender = value; }
+        internal double AfmAscender { get => ascender; set => ascender = value; }
 
-        internal double DisposeEditor { get => pathUrl; set => pathUrl = value; }
+        internal double AfmDescender { get => afmDescender; set => afmDescender = value; }
 
-        internal double BuildProject { get => centerHandles; set => centerHandles = value; }
+        internal double AfmStdHW { get => afmStdHW; set => afmStdHW = value; }
 
-        internal double PrintXmlFile { get => stemV; set => stemV = value; }
+        internal double AfmStdVW { get => stemV; set => stemV = value; }
 
-        internal Dictionary<int, double> SelectMenuItem => charWidths;
+        internal Dictionary<int, double> AfmCharWidths => charWidths;
 
-        internal int ShowContext
+        internal int AfmFlags
         {
             get
             {
                 int num = 0;
-                if (HideGroup)
+                if (AfmIsFixedPitch)
                 {
                     num |= 1;
                 }
 
-                if (FindProject == "AdobeStandardEncoding" || FindProject == "StandardEncoding")
+                if (AfmEncodingScheme == "AdobeStandardEncoding" || AfmEncodingScheme == "StandardEncoding")
                 {
                     num |= 0x20;
                 }
@@ -133,17 +133,17 @@ namespace Mivoza.Pdf.NetStandard
                     num |= 0x4;
                 }
 
-                if (ShowAddin < 0.0)
+                if (AfmItalicAngle < 0.0)
                 {
                     num |= 0x40;
                 }
 
-                if (SplitLine.IndexOf("Caps") >= 0 || SplitLine.EndsWith("SC"))
+                if (AfmFontName.IndexOf("Caps") >= 0 || AfmFontName.EndsWith("SC"))
                 {
                     num |= 0x20000;
                 }
 
-                if (DisableQueue == "Bold")
+                if (AfmWeight == "Bold")
                 {
                     num |= 0x40000;
                 }
@@ -152,13 +152,13 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal double BuildAssistant { get => spaceWidth; set => spaceWidth = value; }
+        internal double AfmSpaceWidth { get => spaceWidth; set => spaceWidth = value; }
 
-        internal double ChangeEmulator { get => maxWidth; set => maxWidth = value; }
+        internal double AfmMaxWidth { get => maxWidth; set => maxWidth = value; }
 
-        internal int CloseProject { get => firstChar; set => firstChar = value; }
+        internal int AfmFirstChar { get => firstChar; set => firstChar = value; }
 
-        internal int ReducePciture { get => openEditor; set => openEditor = value; }
+        internal int AfmLastChar { get => afmLastChar; set => afmLastChar = value; }
     }
 
     internal class EditorTable
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static ControlProvider BatchBuildGroup(System.IO.Stream currentUrl)
+        internal static ControlProvider ParseAfm(System.IO.Stream currentUrl)
         {
             System.IO.StreamReader streamReader = new System.IO.StreamReader(currentUrl, System.Text.Encoding.UTF8);
             string text = streamReader.ReadLine();
@@ -203,40 +203,40 @@ namespace Mivoza.Pdf.NetStandard
                     switch (text2)
                     {
                         case "XHeight":
-                            controlProvider.EnableResource = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmXHeight = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "CapHeight":
-                            controlProvider.ChangeReference = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmCapHeight = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "Ascender":
-                            controlProvider.EnableQueue = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmAscender = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "Descender":
-                            controlProvider.DisposeEditor = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmDescender = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "UnderlinePosition":
-                            controlProvider.ExtractContext = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmUnderlinePosition = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "UnderlineThickness":
-                            controlProvider.RemoveDisk = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmUnderlineThickness = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "ItalicAngle":
-                            controlProvider.ShowAddin = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmItalicAngle = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "FontName":
-                            controlProvider.SplitLine = array[1];
+                            controlProvider.AfmFontName = array[1];
                             break;
                         case "FullName":
-                            controlProvider.FormatNode = array[1];
+                            controlProvider.AfmFullName = array[1];
                             break;
                         case "FamilyName":
-                            controlProvider.ClearVector = array[1];
+                            controlProvider.AfmFamilyName = array[1];
                             break;
                         case "Weight":
-                            controlProvider.DisableQueue = array[1];
+                            controlProvider.AfmWeight = array[1];
                             break;
                         case "FontBBox":
-                            controlProvider.EnableIcon = new double[4]
+                            controlProvider.AfmFontBBox = new double[4]
                             {
                             double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture),
                             double.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture),
@@ -245,22 +245,22 @@ namespace Mivoza.Pdf.NetStandard
                             };
                             break;
                         case "EncodingScheme":
-                            controlProvider.FindProject = array[1];
+                            controlProvider.AfmEncodingScheme = array[1];
                             break;
                         case "CharacterSet":
-                            controlProvider.DisconnectContext = array[1];
+                            controlProvider.AfmCharacterSet = array[1];
                             break;
                         case "IsFixedPitch":
-                            controlProvider.HideGroup = (array[1] == "true");
+                            controlProvider.AfmIsFixedPitch = (array[1] == "true");
                             break;
                         case "StartCharMetrics":
                             flag = true;
                             break;
                         case "StdHW":
-                            controlProvider.BuildProject = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmStdHW = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "StdVW":
-                            controlProvider.PrintXmlFile = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+                            controlProvider.AfmStdVW = double.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                             break;
                     }
                 }
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else if (text3 == "WX")
                     {
-                        controlProvider.SelectMenuItem[num2] = double.Parse(array[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+                        controlProvider.AfmCharWidths[num2] = double.Parse(array[i + 1], System.Globalization.CultureInfo.InvariantCulture);
                         flag3 = true;
                     }
 
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (num2 == 32)
                     {
-                        buildAssistant = controlProvider.SelectMenuItem[num2];
+                        buildAssistant = controlProvider.AfmCharWidths[num2];
                     }
 
                     if (num2 < num)
@@ -333,19 +333,19 @@ namespace Mivoza.Pdf.NetStandard
                         reducePciture = num2;
                     }
 
-                    if (controlProvider.SelectMenuItem[num2] > changeEmulator)
+                    if (controlProvider.AfmCharWidths[num2] > changeEmulator)
                     {
-                        changeEmulator = controlProvider.SelectMenuItem[num2];
+                        changeEmulator = controlProvider.AfmCharWidths[num2];
                     }
                 }
 
                 num2 = -1;
             }
 
-            controlProvider.BuildAssistant = buildAssistant;
-            controlProvider.CloseProject = num;
-            controlProvider.ReducePciture = reducePciture;
-            controlProvider.ChangeEmulator = changeEmulator;
+            controlProvider.AfmSpaceWidth = buildAssistant;
+            controlProvider.AfmFirstChar = num;
+            controlProvider.AfmLastChar = reducePciture;
+            controlProvider.AfmMaxWidth = changeEmulator;
             if (!flag2)
             {
                 throw new System.Exception("The EndCharMetrics section is missing in AFM stream.");

@@ -52,22 +52,22 @@ namespace Mivoza.Pdf.NetStandard
 
 			ControlProvider fontMetrics = new ControlProvider
 			{
-				SplitLine = fullname,
-				HideGroup = (header.previousValues & 0x1) == 1 || header.firstSession == header.nextGenerator,
-				EnableQueue = header.reasonCollection,
-				ChangeReference = extMetrics.addressPosition,
-				DisposeEditor = extMetrics.lastCaption,
-				EnableIcon = new double[] { 
+				AfmFontName = fullname,
+				AfmIsFixedPitch = (header.previousValues & 0x1) == 1 || header.firstSession == header.nextGenerator,
+				AfmAscender = header.reasonCollection,
+				AfmCapHeight = extMetrics.addressPosition,
+				AfmDescender = extMetrics.lastCaption,
+				AfmFontBBox = new double[] { 
 					((header.previousValues & 0x1) == 1 || header.firstSession == header.nextGenerator) ? -20 : -100,
 					-(extMetrics.lastCaption + 5),
                     header.nextGenerator + 10,
                     header.reasonCollection + 5 
 				},
-				ShowAddin = extMetrics.firstTimer / 10.0f,
-				PrintXmlFile = 80,
-				EnableResource = extMetrics.windowDisposed,
-				CloseProject = header.optionsHandle,
-				ReducePciture = header.syncObjectCount
+				AfmItalicAngle = extMetrics.firstTimer / 10.0f,
+				AfmStdVW = 80,
+				AfmXHeight = extMetrics.windowDisposed,
+				AfmFirstChar = header.optionsHandle,
+				AfmLastChar = header.syncObjectCount
 			};
 
 			// Stays zero when the character range does not include code 32.
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
 			// which is exactly what ReadCharWidths returns.
 			for (int i = header.optionsHandle; i <= header.syncObjectCount; i++)
 			{
-				fontMetrics.SelectMenuItem[i] = widths[i - header.optionsHandle];
+				fontMetrics.AfmCharWidths[i] = widths[i - header.optionsHandle];
 				if (i == 32)
 				{
 					// Code 32 is the space character, and its width is kept apart from the others.
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			fontMetrics.BuildAssistant = spaceWidth;
+			fontMetrics.AfmSpaceWidth = spaceWidth;
 
 			return fontMetrics;
 		}
