@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
             GenerateLookupTable();
         }
 
-        internal long EditEditor
+        internal long TotalBytesRead
         {
             get
             {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int HidePane
+        internal int Crc32Result
         {
             get
             {
@@ -61,21 +61,21 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int SortOutline(int crc, byte value)
+        internal int ComputeCrc32(int crc, byte value)
         {
-            return ConnectDirectory((uint)crc, value);
+            return InternalComputeCrc32((uint)crc, value);
         }
 
         /// <summary>
         /// Stateless one-byte step for a caller-supplied CRC, always in the right-shifting form,
         /// whatever the bit-reversal setting.
         /// </summary>
-        internal int ConnectDirectory(uint crc, byte value)
+        internal int InternalComputeCrc32(uint crc, byte value)
         {
             return (int)_table[(crc ^ value) & 0xff] ^ (int)(uint)(crc >> 8);
         }
 
-        internal void ResolveProcess(byte[] buffer, int start, int count)
+        internal void AddBytes(byte[] buffer, int start, int count)
         {
             if (buffer == null)
             {
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
             _length += count;
         }
 
-        internal void ChangeVector(byte value)
+        internal void UpdateCrc(byte value)
         {
             uint temporary;
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void ChangeVector(byte value, int repeatCount)
+        internal void UpdateCrc(byte value, int repeatCount)
         {
             // A count of zero or less does nothing.
             while (repeatCount-- > 0)
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.NetStandard
         /// whose CRC is otherCrc. Zeros are appended by repeated squaring, in O(log n) matrix
         /// steps.
         /// </summary>
-        internal void TestEditor(int otherCrc, int otherLength)
+        internal void CombineCrc(int otherCrc, int otherLength)
         {
             uint[] even = new uint[32];
             uint[] odd = new uint[32];
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.NetStandard
             _crc = ~result;
         }
 
-        internal void ChangeOutline()
+        internal void ResetCrc()
         {
             _crc = 0xffffffff;
         }

@@ -75,13 +75,13 @@ namespace Mivoza.Pdf.Imaging.Png
             }
 
             var crc32Helper = new AspectQueue();
-            crc32Helper.ResolveProcess(typeBytes, 0, typeBytes.Length);
+            crc32Helper.AddBytes(typeBytes, 0, typeBytes.Length);
             if (data != null)
             {
-                crc32Helper.ResolveProcess(data, 0, data.Length);
+                crc32Helper.AddBytes(data, 0, data.Length);
             }
 
-            int crc32Value = crc32Helper.HidePane;
+            int crc32Value = crc32Helper.Crc32Result;
 
             output.WriteByte((byte) ((crc32Value >> 24) & 0xff));
             output.WriteByte((byte) ((crc32Value >> 16) & 0xff));
@@ -120,18 +120,18 @@ namespace Mivoza.Pdf.Imaging.Png
             dataStream.WriteTo(output);
 
             var crc32Helper = new AspectQueue();
-            crc32Helper.ResolveProcess(typeBytes, 0, typeBytes.Length);
+            crc32Helper.AddBytes(typeBytes, 0, typeBytes.Length);
 
             dataStream.Position = 0;
 
             int readedLength = dataStream.Read(buffer, 0, buffer.Length);
             while (readedLength > 0)
             {
-                crc32Helper.ResolveProcess(buffer, 0, readedLength);
+                crc32Helper.AddBytes(buffer, 0, readedLength);
                 readedLength = dataStream.Read(buffer, 0, buffer.Length);
             }
 
-            int crc32Value = crc32Helper.HidePane;
+            int crc32Value = crc32Helper.Crc32Result;
 
             output.WriteByte((byte) ((crc32Value >> 24) & 0xff));
             output.WriteByte((byte) ((crc32Value >> 16) & 0xff));
