@@ -40,18 +40,18 @@ namespace Mivoza.Pdf.NetStandard
 			this.fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
 		}
 
-		internal PdfCosDictionary ReduceReference
+		internal PdfCosDictionary CurrentResources
 		{
 			get { return this.resources; }
 			set { this.resources = value; }
 		}
 
-		internal Dictionary<PdfCosDictionary, PdfFontTextDecoder> EnableOutline
+		internal Dictionary<PdfCosDictionary, PdfFontTextDecoder> FontDecoders
 		{
 			get { return this.fontDecoders; }
 		}
 
-		internal Dictionary<PdfCosDictionary, PdfFontMetrics> UnregisterServer
+		internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetricsCache
 		{
 			get { return this.fontMetrics; }
 		}
@@ -61,13 +61,13 @@ namespace Mivoza.Pdf.NetStandard
 			get { return this.formsInProgress; }
 		}
 
-		internal PdfEncodingCollection TestEditor
+		internal PdfEncodingCollection FontEncodings
 		{
 			get { return this.encodings; }
 			set { this.encodings = value; }
 		}
 
-		internal PdfTextExtractionOptions ChangeOutline
+		internal PdfTextExtractionOptions ExtractionOptions
 		{
 			get { return this.extractionOptions; }
 			set { this.extractionOptions = value; }

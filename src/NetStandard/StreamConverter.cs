@@ -114,13 +114,13 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
-				HandleInlineImage(new PdfContentStreamContainer(parseContext.ReduceReference as PdfCosDictionaryContainer), null, false);
+				HandleInlineImage(new PdfContentStreamContainer(parseContext.CurrentResources as PdfCosDictionaryContainer), null, false);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				parseContext = this.context as DeviceEventArgs;
 
-				PdfCosDictionary resources = parseContext.ReduceReference;
+				PdfCosDictionary resources = parseContext.CurrentResources;
 
 				PdfCosName xobjectName = objectOperands[0] as PdfCosName;
 
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
 						// The form's resources temporarily point back to the caller's, and the
 						// shared context switches to the form for the length of the nested parse.
 						xobject[PdfNames.Parent] = resources;
-						parseContext.ReduceReference = xobject;
+						parseContext.CurrentResources = xobject;
 
 						formParser.Context = parseContext;
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.NetStandard
 						// The parent link and the caller's resources are restored only when the
 						// nested parse succeeds.
 						xobject[PdfNames.Parent] = null;
-						parseContext.ReduceReference = resources;
+						parseContext.CurrentResources = resources;
 
 						// Fragments from the form are appended after those already collected,
 						// keeping drawing order.
@@ -191,26 +191,26 @@ namespace Mivoza.Pdf.NetStandard
 
 				state.FontDictionaryID = fontName != null ? fontName.Value : "";
 
-				state.FontDictionary = FindFontInResources(parseContext.ReduceReference, fontName);
+				state.FontDictionary = FindFontInResources(parseContext.CurrentResources, fontName);
 
 				if (state.FontDictionary != null)
 				{
 					// Decoders and metrics are cached per font dictionary and shared across forms
 					// through the context, so each font is built once.
-					if (!parseContext.EnableOutline.ContainsKey(state.FontDictionary))
+					if (!parseContext.FontDecoders.ContainsKey(state.FontDictionary))
 					{
-						parseContext.EnableOutline[state.FontDictionary] = new PdfFontTextDecoder(state.FontDictionary, parseContext.TestEditor);
+						parseContext.FontDecoders[state.FontDictionary] = new PdfFontTextDecoder(state.FontDictionary, parseContext.FontEncodings);
 					}
 
-					if (!parseContext.UnregisterServer.ContainsKey(state.FontDictionary))
+					if (!parseContext.FontMetricsCache.ContainsKey(state.FontDictionary))
 					{
-						PdfFontMetrics metrics = PdfFontMetrics.FromType1FontDescriptor(state.FontDictionary, parseContext.EnableOutline[state.FontDictionary].Encoding);
+						PdfFontMetrics metrics = PdfFontMetrics.FromType1FontDescriptor(state.FontDictionary, parseContext.FontDecoders[state.FontDictionary].Encoding);
 
 						// Fonts without metrics still get a decoder; their fragments are kept but
 						// receive no positions or text.
 						if (metrics != null)
 						{
-							parseContext.UnregisterServer[state.FontDictionary] = metrics;
+							parseContext.FontMetricsCache[state.FontDictionary] = metrics;
 						}
 					}
 				}
@@ -249,11 +249,11 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (state.FontDictionary != null)
 				{
-					if (parseContext.EnableOutline.ContainsKey(state.FontDictionary))
+					if (parseContext.FontDecoders.ContainsKey(state.FontDictionary))
 					{
 						List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-						PdfFontTextDecoder decoder = parseContext.EnableOutline[state.FontDictionary];
+						PdfFontTextDecoder decoder = parseContext.FontDecoders[state.FontDictionary];
 
 						double offset = 0;
 
@@ -308,11 +308,11 @@ namespace Mivoza.Pdf.NetStandard
 
 						JoinNetwork(fragment, state);
 
-						if (parseContext.UnregisterServer.ContainsKey(state.FontDictionary))
+						if (parseContext.FontMetricsCache.ContainsKey(state.FontDictionary))
 						{
-							PdfFontMetrics metrics = parseContext.UnregisterServer[state.FontDictionary];
+							PdfFontMetrics metrics = parseContext.FontMetricsCache[state.FontDictionary];
 
-							FreeProject(fragment, state, metrics, parseContext.ChangeOutline);
+							FreeProject(fragment, state, metrics, parseContext.ExtractionOptions);
 						}
 
 						if (adjustment != 0)
@@ -338,9 +338,9 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (state.FontDictionary != null)
 			{
-				if (parseContext.EnableOutline.ContainsKey(state.FontDictionary))
+				if (parseContext.FontDecoders.ContainsKey(state.FontDictionary))
 				{
-					List<PdfTextGlyph> glyphs = parseContext.EnableOutline[state.FontDictionary].DecodeGlyphs(textBytes);
+					List<PdfTextGlyph> glyphs = parseContext.FontDecoders[state.FontDictionary].DecodeGlyphs(textBytes);
 
 					PdfMatrix textMatrix = new PdfMatrix(state.CTM);
 					textMatrix.Multiply(state.Tm);
@@ -358,11 +358,11 @@ namespace Mivoza.Pdf.NetStandard
 
 					JoinNetwork(fragment, state);
 
-					if (parseContext.UnregisterServer.ContainsKey(state.FontDictionary))
+					if (parseContext.FontMetricsCache.ContainsKey(state.FontDictionary))
 					{
-						PdfFontMetrics metrics = parseContext.UnregisterServer[state.FontDictionary];
+						PdfFontMetrics metrics = parseContext.FontMetricsCache[state.FontDictionary];
 
-						FreeProject(fragment, state, metrics, parseContext.ChangeOutline);
+						FreeProject(fragment, state, metrics, parseContext.ExtractionOptions);
 					}
 				}
 			}

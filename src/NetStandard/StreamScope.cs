@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             : base(resources)
         {
             this.redactAreas = new System.Collections.Generic.List<PdfStandardRectangle>();
-            this.TestEditor = new PdfEncodingCollection();
+            this.FontEncodings = new PdfEncodingCollection();
             this.redactTypes = new System.Collections.Generic.List<PdfContentRedactType>();
             this.isFakeRedactArea = new System.Collections.Generic.List<bool>();
         }
