@@ -47,36 +47,36 @@ namespace Mivoza.Pdf.NetStandard
                 throw new TiffDecodeException("Invalid TIFF header.");
             }
             DatabaseAttribute reader = new DatabaseAttribute(stream, b0 == 'M');
-            if (reader.ProcessQueue() != 42)
+            if (reader.ReadUInt16() != 42)
             {
                 throw new TiffDecodeException("Invalid TIFF header.");
             }
 
-            long offset = reader.SaveIcon();
+            long offset = reader.ReadUInt32();
             HashSet<long> visited = new HashSet<long>();
             // A directory offset of zero ends the chain; one seen before would loop.
             while (offset != 0 && position + offset < stream.Length && visited.Add(offset))
             {
                 stream.Seek(position + offset, SeekOrigin.Begin);
                 SolutionManager frame = new SolutionManager(reader, !readData);
-                int count = reader.ProcessQueue();
+                int count = reader.ReadUInt16();
                 for (int i = 0; i < count; i++)
                 {
                     ReferenceAttribute entry = new ReferenceAttribute();
-                    entry.SaveIcon = (BitmapScope)reader.ProcessQueue();
-                    entry.ReduceTemplate = (ComponentAttribute)reader.ProcessQueue();
-                    entry.PrintBitmap = (int)reader.SaveIcon();
+                    entry.SaveIcon = (BitmapScope)reader.ReadUInt16();
+                    entry.ReduceTemplate = (ComponentAttribute)reader.ReadUInt16();
+                    entry.PrintBitmap = (int)reader.ReadUInt32();
                     long valuePosition = stream.Position;
                     int size = GetTypeSize((int)entry.ReduceTemplate) * entry.PrintBitmap;
                     if (size > 4 || size == 0)
                     {
-                        entry.UpdateDockingPane = reader.SaveIcon();
+                        entry.UpdateDockingPane = reader.ReadUInt32();
                         if (entry.ReduceTemplate == ComponentAttribute.windowDisposed)
                         {
                             // A rational is numerator over denominator.
                             stream.Seek(position + entry.UpdateDockingPane, SeekOrigin.Begin);
-                            uint numerator = reader.SaveIcon();
-                            uint denominator = reader.SaveIcon();
+                            uint numerator = reader.ReadUInt32();
+                            uint denominator = reader.ReadUInt32();
                             entry.ReplaceDeployment = denominator == 0 ? 0 : (double)numerator / denominator;
                         }
                     }
@@ -87,11 +87,11 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else if (entry.ReduceTemplate == ComponentAttribute.dataMap)
                     {
-                        entry.UpdateDockingPane = reader.ProcessQueue();
+                        entry.UpdateDockingPane = reader.ReadUInt16();
                     }
                     else if (entry.ReduceTemplate == ComponentAttribute.addressPosition)
                     {
-                        entry.UpdateDockingPane = reader.SaveIcon();
+                        entry.UpdateDockingPane = reader.ReadUInt32();
                     }
                     else
                     {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
                     frame.ReduceAction[entry.SaveIcon] = entry;
                     stream.Seek(valuePosition + 4, SeekOrigin.Begin);
                 }
-                offset = reader.SaveIcon();
+                offset = reader.ReadUInt32();
                 frames.Add(frame);
             }
 

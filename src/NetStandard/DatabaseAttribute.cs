@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads an unsigned 16-bit number.
         /// </summary>
-        internal ushort ProcessQueue()
+        internal ushort ReadUInt16()
         {
             int b0 = stream.ReadByte() & 0xFF;
             int b1 = stream.ReadByte() & 0xFF;
@@ -73,18 +73,18 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads a signed 16-bit number.
         /// </summary>
-        internal short ReduceStream()
+        internal short ReadInt16()
         {
-            return (short)ProcessQueue();
+            return (short)ReadUInt16();
         }
 
         /// <summary>
         /// Reads an unsigned 32-bit number.
         /// </summary>
-        internal uint SaveIcon()
+        internal uint ReadUInt32()
         {
-            uint w0 = ProcessQueue();
-            uint w1 = ProcessQueue();
+            uint w0 = ReadUInt16();
+            uint w1 = ReadUInt16();
             return bigEndian ? (w0 << 16) | w1 : (w1 << 16) | w0;
         }
     }
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal int DeployIcon()
         {
-            return (int)SaveIcon();
+            return (int)ReadUInt32();
         }
     }
 }

@@ -40,11 +40,11 @@ namespace Mivoza.Pdf.NetStandard
             #region Image Descriptor
 
             BitmapManager reader = new BitmapManager(stream);
-            left = reader.ProcessQueue();
-            top = reader.ProcessQueue();
+            left = reader.ReadUInt16();
+            top = reader.ReadUInt16();
 
-            width = reader.ProcessQueue();
-            height = reader.ProcessQueue();
+            width = reader.ReadUInt16();
+            height = reader.ReadUInt16();
 
             if (width < 0 || height < 0 || (long)width * height > int.MaxValue)
             {

@@ -97,42 +97,42 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			return new ProjectInfo
 			{
-				currentUrl = reader.ProcessQueue(),
-				dataMap = reader.SaveIcon(),
+				currentUrl = reader.ReadUInt16(),
+				dataMap = reader.ReadUInt32(),
 				addressPosition = reader.ReplaceDeployment(60),
-				windowDisposed = reader.ProcessQueue(),
-				namesInstance = reader.ProcessQueue(),
-				lastCaption = reader.ProcessQueue(),
-				firstTimer = reader.ProcessQueue(),
-				reasonCollection = reader.ProcessQueue(),
-				currentColor = reader.ProcessQueue(),
-				previousMessage = reader.ProcessQueue(),
+				windowDisposed = reader.ReadUInt16(),
+				namesInstance = reader.ReadUInt16(),
+				lastCaption = reader.ReadUInt16(),
+				firstTimer = reader.ReadUInt16(),
+				reasonCollection = reader.ReadUInt16(),
+				currentColor = reader.ReadUInt16(),
+				previousMessage = reader.ReadUInt16(),
 				optionsList = (byte)reader.ReduceTemplate(),
 				pathID = (byte)reader.ReduceTemplate(),
 				syncObjectID = (byte)reader.ReduceTemplate(),
-				nextUserData = reader.ProcessQueue(),
+				nextUserData = reader.ReadUInt16(),
 				addressToken = (byte)reader.ReduceTemplate(),
-				timer = reader.ProcessQueue(),
-				currentAddress = reader.ProcessQueue(),
+				timer = reader.ReadUInt16(),
+				currentAddress = reader.ReadUInt16(),
 				previousValues = (byte)reader.ReduceTemplate(),
-				firstSession = reader.ProcessQueue(),
-				nextGenerator = reader.ProcessQueue(),
+				firstSession = reader.ReadUInt16(),
+				nextGenerator = reader.ReadUInt16(),
 				optionsHandle = (byte)reader.ReduceTemplate(),
 				syncObjectCount = (byte)reader.ReduceTemplate(),
 				dataSet = (byte)reader.ReduceTemplate(),
 				rootGenerator = (byte)reader.ReduceTemplate(),
-				rootWindow = reader.ProcessQueue(),
-				userDataCollection = reader.SaveIcon(),
-				versionInitialized = reader.SaveIcon(),
-				filterEnabled = reader.SaveIcon(),
-				versionLength = reader.SaveIcon(),
-				cancelCollection = reader.ProcessQueue(),
-				generatorCount = reader.SaveIcon(),
-				optionsCache = reader.SaveIcon(),
-				rootUserData = reader.SaveIcon(),
-				currentFilter = reader.SaveIcon(),
-				manager = reader.SaveIcon(),
-				nameToken = reader.SaveIcon()
+				rootWindow = reader.ReadUInt16(),
+				userDataCollection = reader.ReadUInt32(),
+				versionInitialized = reader.ReadUInt32(),
+				filterEnabled = reader.ReadUInt32(),
+				versionLength = reader.ReadUInt32(),
+				cancelCollection = reader.ReadUInt16(),
+				generatorCount = reader.ReadUInt32(),
+				optionsCache = reader.ReadUInt32(),
+				rootUserData = reader.ReadUInt32(),
+				currentFilter = reader.ReadUInt32(),
+				manager = reader.ReadUInt32(),
+				nameToken = reader.ReadUInt32()
 			};
 		}
 
@@ -145,19 +145,19 @@ namespace Mivoza.Pdf.NetStandard
 			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
 			return new VectorLayout
 			{
-				currentUrl = reader.ProcessQueue(),
+				currentUrl = reader.ReadUInt16(),
 				dataMap = reader.ReplaceDeployment(12),
-				addressPosition = reader.ProcessQueue(),
-				windowDisposed = reader.ProcessQueue(),
-				namesInstance = reader.ProcessQueue(),
-				lastCaption = reader.ProcessQueue(),
-				firstTimer = reader.ReduceStream(),
-				reasonCollection = reader.ReduceStream(),
-				currentColor = reader.ReduceStream(),
-				previousMessage = reader.ReduceStream(),
-				optionsList = reader.ReduceStream(),
-				pathID = reader.ReduceStream(),
-				syncObjectID = reader.ReduceStream()
+				addressPosition = reader.ReadUInt16(),
+				windowDisposed = reader.ReadUInt16(),
+				namesInstance = reader.ReadUInt16(),
+				lastCaption = reader.ReadUInt16(),
+				firstTimer = reader.ReadInt16(),
+				reasonCollection = reader.ReadInt16(),
+				currentColor = reader.ReadInt16(),
+				previousMessage = reader.ReadInt16(),
+				optionsList = reader.ReadInt16(),
+				pathID = reader.ReadInt16(),
+				syncObjectID = reader.ReadInt16()
 			};
 		}
 
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.NetStandard
 			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
 			for (int i = 0; i < numbers.Length; i++)
 			{
-				numbers[i] = reader.ProcessQueue();
+				numbers[i] = reader.ReadUInt16();
 			}
 
 			return numbers;

@@ -17,21 +17,21 @@ namespace Mivoza.Pdf.NetStandard
         {
             DatabaseAttribute reader = new DatabaseAttribute(stream, true);
             width = height = components = 0;
-            if (reader.ProcessQueue() == 0xFF4F)
+            if (reader.ReadUInt16() == 0xFF4F)
             {
                 // SOC is followed by SIZ: Lsiz, Rsiz, Xsiz, Ysiz, XOsiz, YOsiz, four tile fields
                 // and Csiz.
-                if (reader.ProcessQueue() != 0xFF51)
+                if (reader.ReadUInt16() != 0xFF51)
                 {
                     throw new InvalidDataException("Missing SIZ marker in JPEG 2000 codestream.");
                 }
                 reader.ReplaceDeployment(4);
-                uint xsiz = reader.SaveIcon();
-                uint ysiz = reader.SaveIcon();
-                width = (int)(xsiz - reader.SaveIcon());
-                height = (int)(ysiz - reader.SaveIcon());
+                uint xsiz = reader.ReadUInt32();
+                uint ysiz = reader.ReadUInt32();
+                width = (int)(xsiz - reader.ReadUInt32());
+                height = (int)(ysiz - reader.ReadUInt32());
                 reader.ReplaceDeployment(16);
-                components = reader.ProcessQueue();
+                components = reader.ReadUInt16();
                 return;
             }
 
@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.NetStandard
             while (stream.Position + 8 <= end)
             {
                 long start = stream.Position;
-                long length = reader.SaveIcon();
-                uint type = reader.SaveIcon();
+                long length = reader.ReadUInt32();
+                uint type = reader.ReadUInt32();
                 if (length == 1)
                 {
-                    length = ((long)reader.SaveIcon() << 32) | reader.SaveIcon();
+                    length = ((long)reader.ReadUInt32() << 32) | reader.ReadUInt32();
                 }
                 else if (length == 0)
                 {
@@ -60,18 +60,18 @@ namespace Mivoza.Pdf.NetStandard
                 if (type == 0x69686472)
                 {
                     // 'ihdr': height, width, number of components.
-                    height = (int)reader.SaveIcon();
-                    width = (int)reader.SaveIcon();
-                    components = reader.ProcessQueue();
+                    height = (int)reader.ReadUInt32();
+                    width = (int)reader.ReadUInt32();
+                    components = reader.ReadUInt16();
                 }
                 else if (type == 0x63646566)
                 {
                     // 'cdef': channels of opacity (type 1, or 2 premultiplied) are no colour
                     // components.
-                    for (int n = reader.ProcessQueue(); n > 0; n--)
+                    for (int n = reader.ReadUInt16(); n > 0; n--)
                     {
                         reader.ReplaceDeployment(2);
-                        int kind = reader.ProcessQueue();
+                        int kind = reader.ReadUInt16();
                         reader.ReplaceDeployment(2);
                         if (kind == 1 || kind == 2)
                         {

@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.NetStandard
         internal bool AllocateStream(Stream stream)
         {
             BitmapManager reader = new BitmapManager(stream);
-            left = reader.ProcessQueue();
-            top = reader.ProcessQueue();
-            width = reader.ProcessQueue();
-            height = reader.ProcessQueue();
+            left = reader.ReadUInt16();
+            top = reader.ReadUInt16();
+            width = reader.ReadUInt16();
+            height = reader.ReadUInt16();
             if (width < 0 || height < 0 || (long)width * height > int.MaxValue)
                 return false;
             byte flags = (byte)reader.ReduceTemplate();

@@ -193,11 +193,11 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (pinup.ReduceTemplate == ComponentAttribute.addressPosition)
                         {
-                            objectStreamOffsets[i] = this.namesInstance.SaveIcon();
+                            objectStreamOffsets[i] = this.namesInstance.ReadUInt32();
                         }
                         else
                         {
-                            objectStreamOffsets[i] = this.namesInstance.ProcessQueue();
+                            objectStreamOffsets[i] = this.namesInstance.ReadUInt16();
                         }
                     }
                 }
@@ -218,11 +218,11 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (revert.ReduceTemplate == ComponentAttribute.addressPosition)
                         {
-                            objectStreamLengths[j] = this.namesInstance.SaveIcon();
+                            objectStreamLengths[j] = this.namesInstance.ReadUInt32();
                         }
                         else
                         {
-                            objectStreamLengths[j] = this.namesInstance.ProcessQueue();
+                            objectStreamLengths[j] = this.namesInstance.ReadUInt16();
                         }
                     }
                 }
@@ -269,11 +269,11 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (noLockCollection.ReduceTemplate == ComponentAttribute.addressPosition)
                         {
-                            this.firstTimer[el] = this.namesInstance.SaveIcon();
+                            this.firstTimer[el] = this.namesInstance.ReadUInt32();
                         }
                         else
                         {
-                            this.firstTimer[el] = this.namesInstance.ProcessQueue();
+                            this.firstTimer[el] = this.namesInstance.ReadUInt16();
                         }
                     }
                 }
@@ -295,11 +295,11 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (parentAttribute.ReduceTemplate == ComponentAttribute.addressPosition)
                         {
-                            this.reasonCollection[i] = this.namesInstance.SaveIcon();
+                            this.reasonCollection[i] = this.namesInstance.ReadUInt32();
                         }
                         else
                         {
-                            this.reasonCollection[i] = this.namesInstance.ProcessQueue();
+                            this.reasonCollection[i] = this.namesInstance.ReadUInt16();
                         }
                     }
                 }
@@ -453,11 +453,11 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (grayscaleAttribute.ReduceTemplate == ComponentAttribute.dataMap)
                     {
-                        this.pathID[j] = this.namesInstance.ProcessQueue();
+                        this.pathID[j] = this.namesInstance.ReadUInt16();
                     }
                     else
                     {
-                        this.pathID[j] = this.namesInstance.SaveIcon();
+                        this.pathID[j] = this.namesInstance.ReadUInt32();
                     }
                 }
             }
@@ -480,11 +480,11 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (enableContext.ReduceTemplate == ComponentAttribute.dataMap)
                     {
-                        this.syncObjectID[j] = this.namesInstance.ProcessQueue();
+                        this.syncObjectID[j] = this.namesInstance.ReadUInt16();
                     }
                     else
                     {
-                        this.syncObjectID[j] = this.namesInstance.SaveIcon();
+                        this.syncObjectID[j] = this.namesInstance.ReadUInt32();
                     }
                 }
             }

@@ -147,8 +147,8 @@ namespace Mivoza.Pdf.Imaging.Gif
 
         private void ReadLogicalScreenDescriptor(BitmapManager input)
         {
-            m_LogicalScreenWidth = input.ProcessQueue();
-            m_LogicalScreenHeight = input.ProcessQueue();
+            m_LogicalScreenWidth = input.ReadUInt16();
+            m_LogicalScreenHeight = input.ReadUInt16();
 
             byte packed = (byte) input.ReduceTemplate();
 
