@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads a signed 32-bit number.
         /// </summary>
-        internal int DeployIcon()
+        internal int ReadInt32()
         {
             return (int)ReadUInt32();
         }

@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.NetStandard
 
             while (continueReading)
             {
-                int length = reader.DeployIcon();
-                int chunkType = reader.DeployIcon();
+                int length = reader.ReadInt32();
+                int chunkType = reader.ReadInt32();
 
                 if (chunkType == 0)
                 {
@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.NetStandard
 
                             #region IHDR - Image header
 
-                            width = reader.DeployIcon();
+                            width = reader.ReadInt32();
                             dictionary[PdfNames.Columns] = new PdfCosNumber(width);
 
-                            height = reader.DeployIcon();
+                            height = reader.ReadInt32();
 
                             bitsPerComponent = reader.ReduceTemplate();
                             dictionary[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerComponent);

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.NetStandard
             bool readChunks = true;
             while (readChunks)
             {
-                int chunkLength = reader.DeployIcon();
-                int chunkVariant = reader.DeployIcon();
+                int chunkLength = reader.ReadInt32();
+                int chunkVariant = reader.ReadInt32();
 
                 if (chunkVariant == 0)
                 {
@@ -67,10 +67,10 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // IHDR.
                     case GroupSet.ImageHeaderChunk:
-                        m_Width = reader.DeployIcon();
+                        m_Width = reader.ReadInt32();
                         decodeParameters[PdfNames.Columns] = new PdfCosNumber(m_Width);
 
-                        m_Height = reader.DeployIcon();
+                        m_Height = reader.ReadInt32();
                         m_BitsPerComponent = reader.ReduceTemplate();
                         decodeParameters[PdfNames.BitsPerComponent] = new PdfCosNumber(m_BitsPerComponent);
 
