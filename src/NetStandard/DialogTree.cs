@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (streamLen == null)
                                 continue;
 
-                            long pos = file.Seek(stream.StreamDataOffset, SeekOrigin.Begin);
+                            file.Seek(stream.StreamDataOffset, SeekOrigin.Begin);
                             stream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)stream.ExistingNumber, (int)stream.Generation, secHandler, buffer));
                             break;
                         }
@@ -1248,9 +1248,9 @@ namespace Mivoza.Pdf.NetStandard
 
         internal bool FindVersionHeader()
         {
-            long pos = file.Seek(0, SeekOrigin.Begin);
+            file.Seek(0, SeekOrigin.Begin);
 
-            int read = file.Read(buffer, 0, 1024);
+            file.Read(buffer, 0, 1024);
 
             // Searching for PDF/FDF version header (bytes 25 50 44 46 2D) anywhere withing first 1024 bytes.
             byte[] header = new byte[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' };
@@ -1339,13 +1339,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             bool result = false;
 
-            long oldpos = file.Seek(offset, SeekOrigin.Begin);
+            file.Seek(offset, SeekOrigin.Begin);
 
             int peek = file.ReadByte();
             while (AssemblySerializer.IsPdfWhiteSpace(peek))
                 peek = file.ReadByte();
 
-            long newpos = file.Seek(-1, SeekOrigin.Current);
+            file.Seek(-1, SeekOrigin.Current);
 
             if (peek == 'x')
             {
@@ -1374,7 +1374,7 @@ namespace Mivoza.Pdf.NetStandard
         private bool ReadXrefTable(byte[] buffer)
         {
             byte[] buff4 = new byte[] { (byte)'x', (byte)'r', (byte)'e', (byte)'f' };
-            int offset = file.AllocateConnection(buffer);
+            file.AllocateConnection(buffer);
             if (AssemblySerializer.IndexOfBytes(buffer, 0, buff4) == -1)
                 return false;
 
@@ -1567,7 +1567,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             case 'n':
                                 {
-                                    long pos = file.Seek(xreftableEntry.OffsetOrStreamNumber, SeekOrigin.Begin);
+                                    file.Seek(xreftableEntry.OffsetOrStreamNumber, SeekOrigin.Begin);
                                     obj = parser.ResolveProcess(buffer, lockObj);
 
                                     PdfCosStream tmpStream = obj as PdfCosStream;
@@ -1581,7 +1581,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                             if (streamLen != null)
                                             {
-                                                long pos1 = file.Seek(tmpStream.StreamDataOffset, SeekOrigin.Begin);
+                                                file.Seek(tmpStream.StreamDataOffset, SeekOrigin.Begin);
                                                 tmpStream.InternalStream = (parser.CopyStreamContent((int)streamLen.Value, (int)tmpStream.ExistingNumber, (int)tmpStream.Generation, secHandler, buffer));
                                             }
                                         }
@@ -1661,7 +1661,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (objNums[i] < 1 || objNums[i] >= xreftable.Length)
                     throw new PdfInvalidDataException(string.Format("Object {0} is out of range (1..{1})", objNums[i], xreftable.Length - 1));
 
-                long pos = decodedStream.Seek(first + offsets[i], SeekOrigin.Begin);
+                decodedStream.Seek(first + offsets[i], SeekOrigin.Begin);
 
                 PdfCosObject o = tmpParser.ParseObject(buffer, objNums[i]);
 
@@ -1831,8 +1831,6 @@ namespace Mivoza.Pdf.NetStandard
             Stack<PdfCosObject> objects = new Stack<PdfCosObject>();
             objects.Push(o);
 
-            Dictionary<PdfCosDictionaryContainer, bool> relocatedDicts = new Dictionary<PdfCosDictionaryContainer, bool>();
-
             while (objects.Count > 0)
             {
                 PdfCosObject pdfCosObject = objects.Pop();
@@ -1940,8 +1938,6 @@ namespace Mivoza.Pdf.NetStandard
                         }
                 }
             }
-
-            relocatedDicts.Clear();
         }
 
         internal bool RebuildXrefTable(long offset)
@@ -1950,7 +1946,7 @@ namespace Mivoza.Pdf.NetStandard
 
             long currentPosition = file.Position;
 
-            int read = file.Read(buffer, 0, 1024);
+            file.Read(buffer, 0, 1024);
 
             file.Position = currentPosition;
 
@@ -2160,7 +2156,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] buff6 = new byte[] { (byte)'e', (byte)'n', (byte)'d', (byte)'o', (byte)'b', (byte)'j' };
                         int len = buff6.Length;
 
-                        int read = file.Read(buffer, 0, len);
+                        file.Read(buffer, 0, len);
 
                         while (!AssemblySerializer.BytesEqual(buffer, 0, buff9, 0, len) && !AssemblySerializer.BytesEqual(buffer, 0, buff6, 0, len))
                         {
