@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal int InternalComputeCrc32(uint crc, byte value)
         {
-            return (int)_table[(crc ^ value) & 0xff] ^ (int)(uint)(crc >> 8);
+            return (int)_table[(crc ^ value) & 0xff] ^ (int)(crc >> 8);
         }
 
         internal void AddBytes(byte[] buffer, int start, int count)
@@ -112,13 +112,13 @@ namespace Mivoza.Pdf.NetStandard
 
             if (_reverseBits)
             {
-                temporary = (uint)(_crc >> 24) ^ value;
-                _crc = (uint)((_crc << 8) ^ _table[temporary]);
+                temporary = (_crc >> 24) ^ value;
+                _crc = (_crc << 8) ^ _table[temporary];
             }
             else
             {
-                temporary = (uint)(_crc & 0xFF) ^ value;
-                _crc = (uint)((_crc >> 8) ^ _table[temporary]);
+                temporary = (_crc & 0xFF) ^ value;
+                _crc = (_crc >> 8) ^ _table[temporary];
             }
         }
 
@@ -131,15 +131,15 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (_reverseBits)
                 {
-                    temporary = (uint)(_crc >> 24) ^ value;
+                    temporary = (_crc >> 24) ^ value;
                     // The index is a uint, so the temporary >= 0 test is always true and the index
                     // is always temporary.
-                    _crc = (uint)((_crc << 8) ^ _table[temporary >= 0 ? temporary : temporary + 256]);
+                    _crc = (_crc << 8) ^ _table[temporary >= 0 ? temporary : temporary + 256];
                 }
                 else
                 {
-                    temporary = (uint)(_crc & 0xFF) ^ value;
-                    _crc = (uint)((_crc >> 8) ^ _table[temporary >= 0 ? temporary : temporary + 256]);
+                    temporary = (_crc & 0xFF) ^ value;
+                    _crc = (_crc >> 8) ^ _table[temporary >= 0 ? temporary : temporary + 256];
                 }
             }
         }
