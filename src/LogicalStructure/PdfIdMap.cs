@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfCosObject IdTreeObject
         {
-            get { return _cosDictionary.BatchBuildStream; }
+            get { return _cosDictionary.NameTreeDictionary; }
         }
 
         /// <summary>
@@ -88,12 +88,12 @@ namespace Mivoza.Pdf.LogicalStructure
                 if (value != null)
                 {
                     _dictionary[identifier] = value;
-                    _cosDictionary.ReduceStream(identifier, value.CosDictionary);
+                    _cosDictionary.InsertName(identifier, value.CosDictionary);
                 }
                 else
                 {
                     _dictionary.Remove(identifier);
-                    _cosDictionary.ProcessQueue(identifier);
+                    _cosDictionary.RemoveName(identifier);
                 }
             }
         }

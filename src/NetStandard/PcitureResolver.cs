@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionary BatchBuildStream
+        internal PdfCosDictionary NameTreeDictionary
         {
             get
             {
@@ -90,20 +90,20 @@ namespace Mivoza.Pdf.NetStandard
         /// Inserts in ordinal key order; an existing equal key is removed first, so a key holds one
         /// value.
         /// </summary>
-        internal void ReduceStream(string key, PdfCosObject value)
+        internal void InsertName(string key, PdfCosObject value)
         {
-            ProcessQueue(key);
+            RemoveName(key);
             if (this.nameTreeDictionary[PdfNames.Names] != null)
             {
-                ReduceTemplate(this.nameTreeDictionary[PdfNames.Names] as PdfCosArray, key, value);
+                InsertNamePair(this.nameTreeDictionary[PdfNames.Names] as PdfCosArray, key, value);
             }
             else
             {
                 PdfCosArray kids = this.nameTreeDictionary[PdfNames.Kids] as PdfCosArray;
                 // Limits are widened along the whole path before inserting, so every ancestor
                 // still covers the new key.
-                List<PdfCosDictionary> address = PrintBitmap(kids, key);
-                ReduceContext(address, key);
+                List<PdfCosDictionary> address = FindNameInsertPath(kids, key);
+                WidenNameLimits(address, key);
                 PdfCosDictionary rootNameTreeNode = address[address.Count - 1];
                 PdfCosArray names = rootNameTreeNode[PdfNames.Names] as PdfCosArray;
                 if (names == null)
@@ -111,48 +111,48 @@ namespace Mivoza.Pdf.NetStandard
                     names = new PdfCosArray();
                     rootNameTreeNode[PdfNames.Names] = names;
                 }
-                ReduceTemplate(names, key, value);
+                InsertNamePair(names, key, value);
             }
         }
 
-        internal void ProcessQueue(string key)
+        internal void RemoveName(string key)
         {
             if (this.nameTreeDictionary[PdfNames.Names] != null)
             {
-                UpdateDockingPane(this.nameTreeDictionary[PdfNames.Names] as PdfCosArray, key);
+                RemoveNamePair(this.nameTreeDictionary[PdfNames.Names] as PdfCosArray, key);
             }
             else
             {
                 PdfCosArray kids = this.nameTreeDictionary[PdfNames.Kids] as PdfCosArray;
                 // Lookup fails with a trailing null on the path when no kid's limits cover the
                 // key, which is checked before reading the leaf.
-                List<PdfCosDictionary> address = AllocateStream(kids, key);
+                List<PdfCosDictionary> address = FindNameLookupPath(kids, key);
                 PdfCosDictionary rootNameTreeNode = address[address.Count - 1];
                 if (rootNameTreeNode != null)
                 {
                     PdfCosArray names = rootNameTreeNode[PdfNames.Names] as PdfCosArray;
-                    UpdateDockingPane(names, key);
+                    RemoveNamePair(names, key);
                 }
             }
         }
 
-        internal PdfCosObject DeployIcon(string key)
+        internal PdfCosObject LookupName(string key)
         {
             PdfCosObject value = null;
 
             if (this.nameTreeDictionary[PdfNames.Names] != null)
             {
-                value = ReplaceDeployment(this.nameTreeDictionary[PdfNames.Names] as PdfCosArray, key);
+                value = FindNameValue(this.nameTreeDictionary[PdfNames.Names] as PdfCosArray, key);
             }
             else
             {
                 PdfCosArray kids = this.nameTreeDictionary[PdfNames.Kids] as PdfCosArray;
-                List<PdfCosDictionary> address = AllocateStream(kids, key);
+                List<PdfCosDictionary> address = FindNameLookupPath(kids, key);
                 PdfCosDictionary rootNameTreeNode = address[address.Count - 1];
                 if (rootNameTreeNode != null)
                 {
                     PdfCosArray names = rootNameTreeNode[PdfNames.Names] as PdfCosArray;
-                    value = ReplaceDeployment(names, key);
+                    value = FindNameValue(names, key);
                 }
             }
 
@@ -160,13 +160,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Names are appended unsorted and may duplicate keys; OpenComponent can restore order
+        /// Names are appended unsorted and may duplicate keys; SortNames can restore order
         /// afterwards.
         /// </summary>
-        internal void SaveIcon(PcitureResolver nameTree)
+        internal void AppendNames(PcitureResolver nameTree)
         {
             PdfCosArray names = this.nameTreeDictionary[PdfNames.Names] as PdfCosArray;
-            PdfCosArray nameTreeNames = nameTree.BatchBuildStream[PdfNames.Names] as PdfCosArray;
+            PdfCosArray nameTreeNames = nameTree.NameTreeDictionary[PdfNames.Names] as PdfCosArray;
             if (nameTreeNames != null)
             {
                 if (names == null)
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Stops at the first key greater than the new one, so a new key goes after all equal keys.
         /// With keys a, c and new key b, index ends at 2 and b lands between them.
         /// </summary>
-        private void ReduceTemplate(PdfCosArray names, string key, PdfCosObject value)
+        private void InsertNamePair(PdfCosArray names, string key, PdfCosObject value)
         {
             //find place and insert.
             int index = 0;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
             names.Insert(index + 1, value);
         }
 
-        private void UpdateDockingPane(PdfCosArray names, string key)
+        private void RemoveNamePair(PdfCosArray names, string key)
         {
             //find place and remove.
             int index = 0;
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private PdfCosObject ReplaceDeployment(PdfCosArray names, string key)
+        private PdfCosObject FindNameValue(PdfCosArray names, string key)
         {
             PdfCosObject result = null;
             //find value.
@@ -232,10 +232,10 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private List<PdfCosDictionary> PrintBitmap(PdfCosArray kids, string key)
+        private List<PdfCosDictionary> FindNameInsertPath(PdfCosArray kids, string key)
         {
             List<PdfCosDictionary> result = new List<PdfCosDictionary>();
-            PrintBitmap(kids, key, result);
+            FindNameInsertPath(kids, key, result);
             return result;
         }
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Picks the first kid whose upper limit is not below the key, or the last kid when the key
         /// is above every range, then recurses until a node without Kids.
         /// </summary>
-        private void PrintBitmap(PdfCosArray kids, string key, List<PdfCosDictionary> address)
+        private void FindNameInsertPath(PdfCosArray kids, string key, List<PdfCosDictionary> address)
         {
             PdfCosDictionary node = null;
             for (int index = 0; index < kids.Length; index++)
@@ -269,14 +269,14 @@ namespace Mivoza.Pdf.NetStandard
                     //leaf does not have Kids
                     if (descendantKids != null) //do recursion: find leaf node.
                     {
-                        PrintBitmap(descendantKids, key, address);
+                        FindNameInsertPath(descendantKids, key, address);
                     }
                     return;
                 }
             }
         }
 
-        private void ReduceContext(List<PdfCosDictionary> address, string key)
+        private void WidenNameLimits(List<PdfCosDictionary> address, string key)
         {
             for (int index = 0; index < address.Count; index++)
             {
@@ -299,10 +299,10 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private List<PdfCosDictionary> AllocateStream(PdfCosArray kids, string key)
+        private List<PdfCosDictionary> FindNameLookupPath(PdfCosArray kids, string key)
         {
             List<PdfCosDictionary> result = new List<PdfCosDictionary>();
-            AllocateStream(kids, key, result);
+            FindNameLookupPath(kids, key, result);
             return result;
         }
 
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Unlike insertion, a key must lie inside a kid's lower and upper limits; otherwise null
         /// marks the search as failed.
         /// </summary>
-        private void AllocateStream(PdfCosArray kids, string key, List<PdfCosDictionary> address)
+        private void FindNameLookupPath(PdfCosArray kids, string key, List<PdfCosDictionary> address)
         {
             bool found = false;
             for (int index = 0; index < kids.Length; index++)
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosArray descendantKids = current[PdfNames.Kids] as PdfCosArray;
                         if (descendantKids != null)
                         {
-                            AllocateStream(descendantKids, key, address);
+                            FindNameLookupPath(descendantKids, key, address);
                         }
                         found = true;
                         break;
@@ -345,14 +345,14 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects every key and value pair from the whole tree, depth first, into a flat Names
         /// array on the root.
         /// </summary>
-        internal void ReduceAction()
+        internal void FlattenNames()
         {
             PdfCosArray newNames = new PdfCosArray();
-            CloneAssistant(newNames, nameTreeDictionary);
+            CollectNamePairs(newNames, nameTreeDictionary);
             this.nameTreeDictionary[PdfNames.Names] = newNames;
         }
 
-        private void CloneAssistant(PdfCosArray names, PdfCosDictionary nameTreeDictionary)
+        private void CollectNamePairs(PdfCosArray names, PdfCosDictionary nameTreeDictionary)
         {
             PdfCosArray values = nameTreeDictionary[PdfNames.Names] as PdfCosArray;
             if (values != null)
@@ -375,14 +375,14 @@ namespace Mivoza.Pdf.NetStandard
                 for (int index = 0; index < kids.Length; index++)
                 {
                     PdfCosDictionary node = kids[index] as PdfCosDictionary;
-                    CloneAssistant(names, node);
+                    CollectNamePairs(names, node);
                 }
             }
         }
 
-        internal bool ReplacePackage()
+        internal bool HasNoNames()
         {
-            // Requires a Names array on the root, such as one built by ReduceAction.
+            // Requires a Names array on the root, such as one built by FlattenNames.
             return (this.nameTreeDictionary[PdfNames.Names] as PdfCosArray).Length == 0;
         }
 
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Bubble sort over pairs: keys at even indices are compared ordinally and each swap moves
         /// the value along with its key. Repeats until a pass makes no swap.
         /// </summary>
-        internal void OpenComponent()
+        internal void SortNames()
         {
             PdfCosArray names = this.nameTreeDictionary[PdfNames.Names] as PdfCosArray;
             bool completed = false;
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.NetStandard
         /// 1, then two parents, then one root. Names must be sorted first, because limits are taken
         /// from each bundle's first and last keys.
         /// </summary>
-        internal void AttachConnection(int maxLength)
+        internal void BuildBalancedTree(int maxLength)
         {
             var names = this.nameTreeDictionary[PdfNames.Names] as PdfCosArray;
             int count = names.Length / 2;

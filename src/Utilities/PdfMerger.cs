@@ -422,8 +422,8 @@ namespace Mivoza.Pdf.Utilities
                 if (set1 != null)
                 {
                     PcitureResolver nameTree = new PcitureResolver(set1);
-                    nameTree.ReduceAction();
-                    tree.SaveIcon(nameTree);
+                    nameTree.FlattenNames();
+                    tree.AppendNames(nameTree);
                 }
             }
         }
@@ -436,25 +436,25 @@ namespace Mivoza.Pdf.Utilities
         {
             PdfCosDictionary result = new PdfCosDictionary();
 
-            if (!destsNameTree.ReplacePackage())
+            if (!destsNameTree.HasNoNames())
             {
-                destsNameTree.OpenComponent();
-                destsNameTree.AttachConnection(32);
-                result[PdfNames.Dests] = destsNameTree.BatchBuildStream;
+                destsNameTree.SortNames();
+                destsNameTree.BuildBalancedTree(32);
+                result[PdfNames.Dests] = destsNameTree.NameTreeDictionary;
             }
 
-            if (!javaScriptNameTree.ReplacePackage())
+            if (!javaScriptNameTree.HasNoNames())
             {
-                javaScriptNameTree.OpenComponent();
-                javaScriptNameTree.AttachConnection(32);
-                result[PdfNames.JavaScript] = javaScriptNameTree.BatchBuildStream;
+                javaScriptNameTree.SortNames();
+                javaScriptNameTree.BuildBalancedTree(32);
+                result[PdfNames.JavaScript] = javaScriptNameTree.NameTreeDictionary;
             }
 
-            if (!embeddedFilesNameTree.ReplacePackage())
+            if (!embeddedFilesNameTree.HasNoNames())
             {
-                embeddedFilesNameTree.OpenComponent();
-                embeddedFilesNameTree.AttachConnection(32);
-                result[PdfNames.EmbeddedFiles] = embeddedFilesNameTree.BatchBuildStream;
+                embeddedFilesNameTree.SortNames();
+                embeddedFilesNameTree.BuildBalancedTree(32);
+                result[PdfNames.EmbeddedFiles] = embeddedFilesNameTree.NameTreeDictionary;
             }
 
             return result;
