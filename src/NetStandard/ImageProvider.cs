@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
             this.treeRoot = treeRoot;
         }
 
-        internal PdfCosDictionary FreeReference
+        internal PdfCosDictionary TreeRoot
         {
             get
             {
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Inserts a key/value pair without checking for an existing key, so inserting the same key
         /// twice stores two pairs. Lookup and removal then act only on the first of them.
         /// </summary>
-        internal void BatchBuildTextFile(int key, PdfCosObject value)
+        internal void InsertNumberEntry(int key, PdfCosObject value)
         {
             if (this.treeRoot[PdfNames.Nums] != null)
             {
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Removing a key that is not present leaves the tree unchanged. Limits are never narrowed
         /// after a removal, so a later lookup may descend into a leaf that no longer holds the key.
         /// </summary>
-        internal void DeletePage(int key)
+        internal void RemoveNumberEntry(int key)
         {
             if (this.treeRoot[PdfNames.Nums] != null)
             {
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns null when the key is absent or lies outside every node's limits.
         /// </summary>
-        internal PdfCosObject ViewForm(int key)
+        internal PdfCosObject LookupNumberEntry(int key)
         {
             PdfCosObject value = null;
             if (this.treeRoot[PdfNames.Nums] != null)
