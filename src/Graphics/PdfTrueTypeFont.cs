@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
                 if (fontFile != null && loadFontFile)
                 {
                     fontParser = new TrueTypeFontParser(fontFile.DecodedStream);
-                    fontName = fontParser.DisableQueue;
+                    fontName = fontParser.PostScriptName;
                 }
                 else
                 {
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (enableKerning && fontParser != null && fontParser.FindProject != null);
+                return (enableKerning && fontParser != null && fontParser.KerningPairs != null);
             }
         }
 
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
                 if (subsetFont)
                 {
                     subsetFont = value;
-                    fontParser.ShowAddin = subsetFont;
+                    fontParser.IsSubset = subsetFont;
                     if (!subsetFont)
                     {
                         string baseFont = FontCosDictionary.GetKeyValueAsString("/BaseFont", "");
@@ -233,9 +233,9 @@ namespace Mivoza.Pdf.Graphics
 
             encoding = PcitureSettings.ReduceAction;
 
-            fontParser.SelectMenuItem();
-            fontName = fontParser.DisableQueue;
-            FontCosDictionary = fontParser.PrintXmlFile(firstFlag, secondFlag);
+            fontParser.EnsureFontRead();
+            fontName = fontParser.PostScriptName;
+            FontCosDictionary = fontParser.BuildFontDictionary(firstFlag, secondFlag);
             LoadFontMetrics();
         }
 
@@ -389,15 +389,15 @@ namespace Mivoza.Pdf.Graphics
                     if (fontFile != null)
                     {
                         fontParser = new TrueTypeFontParser(fontFile.DecodedStream);
-                        fontParser.SelectMenuItem();
+                        fontParser.EnsureFontRead();
                     }
                     else
                     {
-                        Stream fontStream = OpenTypeFontParser.OrderToolbar(BaseFontNameWithoutSubset, 0);
+                        Stream fontStream = OpenTypeFontParser.OpenSystemFont(BaseFontNameWithoutSubset, 0);
                         if (fontStream != null)
                         {
                             fontParser = new TrueTypeFontParser(fontStream);
-                            fontParser.SelectMenuItem();
+                            fontParser.EnsureFontRead();
                         }
                     }
                 }
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Graphics
                 font.FontParser = fontParser;
                 // The new font replaces the font dictionary it was built from with one the parser
                 // produces, and then reloads its metrics from that dictionary.
-                font.FontCosDictionary = fontParser.PrintXmlFile(true, true);
+                font.FontCosDictionary = fontParser.BuildFontDictionary(true, true);
                 font.Size = Size;
                 font.LoadFontMetrics();
             }
@@ -433,14 +433,14 @@ namespace Mivoza.Pdf.Graphics
                         // The first glyph is measured alone. Each later glyph adds its own width
                         // plus the kerning between it and the one before it, all in glyph units
                         // per 1000 em.
-                        int previousGlyph = fontParser.UncheckConfig(text[0]);
-                        width = fontParser.AddSolution(previousGlyph);
+                        int previousGlyph = fontParser.GetGlyphIndex(text[0]);
+                        width = fontParser.GetGlyphWidth(previousGlyph);
                         for (int i = 1; i < text.Length; i++)
                         {
-                            int glyph = fontParser.UncheckConfig(text[i]);
-                            int glyphWidth = fontParser.AddSolution(glyph);
+                            int glyph = fontParser.GetGlyphIndex(text[i]);
+                            int glyphWidth = fontParser.GetGlyphWidth(glyph);
                             width += glyphWidth;
-                            short kerning = fontParser.EnableQueue(previousGlyph, glyph);
+                            short kerning = fontParser.GetKerning(previousGlyph, glyph);
                             width += kerning;
                             previousGlyph = glyph;
                         }
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Graphics
                     encoded = new byte[text.Length * 2];
                     for (int i = 0; i < text.Length; i++)
                     {
-                        int glyph = fontParser.UncheckConfig(text[i]);
+                        int glyph = fontParser.GetGlyphIndex(text[i]);
                         if (glyph >= 0)
                         {
                             // Each glyph is written as two bytes, high byte first. Unmapped
@@ -521,12 +521,12 @@ namespace Mivoza.Pdf.Graphics
                     // Kerning needs at least two characters. Shorter text takes the plain path.
                     if (kerning && text.Length > 1)
                     {
-                        int glyph = fontParser.UncheckConfig(text[0]);
+                        int glyph = fontParser.GetGlyphIndex(text[0]);
                         builder.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (byte)((glyph >> 8) & 0xFF), (byte)(glyph & 0xFF));
                         for (int i = 1; i < text.Length; i++)
                         {
-                            int nextGlyph = fontParser.UncheckConfig(text[i]);
-                            short kerningValue = fontParser.EnableQueue(glyph, nextGlyph);
+                            int nextGlyph = fontParser.GetGlyphIndex(text[i]);
+                            short kerningValue = fontParser.GetKerning(glyph, nextGlyph);
                             // In a TJ array a positive number moves the next glyph left. Negating
                             // the kerning value therefore makes a negative kern pull the glyphs
                             // closer together.
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         for (int i = 0; i < text.Length; i++)
                         {
-                            int glyph = fontParser.UncheckConfig(text[i]);
+                            int glyph = fontParser.GetGlyphIndex(text[i]);
                             if (glyph >= 0)
                             {
                                 builder.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (byte)((glyph >> 8) & 0xFF), (byte)(glyph & 0xFF));
@@ -624,13 +624,13 @@ namespace Mivoza.Pdf.Graphics
 
                 if (kerning && text.Length > 1)
                 {
-                    int glyph = fontParser.UncheckConfig(text[0]);
+                    int glyph = fontParser.GetGlyphIndex(text[0]);
                     builder.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (byte)((glyph >> 8) & 0xFF), (byte)(glyph & 0xFF));
 
                     for (int i = 1; i < text.Length; i++)
                     {
-                        int nextGlyph = fontParser.UncheckConfig(text[i]);
-                        short kerningValue = fontParser.EnableQueue(glyph, nextGlyph);
+                        int nextGlyph = fontParser.GetGlyphIndex(text[i]);
+                        short kerningValue = fontParser.GetKerning(glyph, nextGlyph);
                         if (kerningValue != 0)
                         {
                             builder.AppendFormat(CultureInfo.InvariantCulture, ">{0:0.####}<", -kerningValue);
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.Graphics
                             builder.Append(wordSpacing);
                         }
 
-                        int glyph = fontParser.UncheckConfig(text[i]);
+                        int glyph = fontParser.GetGlyphIndex(text[i]);
                         // An unmapped character becomes glyph 0 here, so every space still lines
                         // up with its spacing adjustment. The other methods drop unmapped glyphs
                         // instead.
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             // A missing glyph is added as a one-element array form, "glyph
                             // [width]", so later scans read it the same way.
-                            double glyphWidth = fontParser.AddSolution(glyph);
+                            double glyphWidth = fontParser.GetGlyphWidth(glyph);
                             PdfCosArray newWidths = new PdfCosArray(new double[] { glyphWidth });
                             widths.Add(new PdfCosNumber(glyph));
                             widths.Add(newWidths);
@@ -749,7 +749,7 @@ namespace Mivoza.Pdf.Graphics
                 List<int> glyphIds = new List<int>();
                 for (int i = 0; i < text.Length; i++)
                 {
-                    int glyph = fontParser.UncheckConfig(text[i]);
+                    int glyph = fontParser.GetGlyphIndex(text[i]);
                     if (glyph >= 0)
                     {
                         glyphIds.Add(glyph);
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Graphics
             ushort width = 0;
             if (fontParser != null)
             {
-                width = fontParser.OpenBuilder(glyph);
+                width = fontParser.GetAdvanceWidth(glyph);
             }
             return width;
         }
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.Graphics
             int width = 0;
             if (fontParser != null)
             {
-                width = fontParser.OpenBuilder(glyph);
+                width = fontParser.GetAdvanceWidth(glyph);
             }
             return width;
         }
@@ -814,8 +814,8 @@ namespace Mivoza.Pdf.Graphics
             double width = 0;
             if (fontParser != null)
             {
-                int glyph = fontParser.UncheckConfig(c);
-                width = fontParser.AddSolution(glyph);
+                int glyph = fontParser.GetGlyphIndex(c);
+                width = fontParser.GetGlyphWidth(glyph);
             }
             else
             {

@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.NetStandard
                             // Identity-H fonts get a generated ToUnicode map, so that their text
                             // can be extracted.
                             if (innerFont.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
-                                innerFont["/ToUnicode"] = fontSubset.BuildProject();
+                                innerFont["/ToUnicode"] = fontSubset.CreateToUnicodeStream();
 
                             // A font that is not embedded needs no more than its ToUnicode map.
                             if (!fontSubset.Embedded)
@@ -239,9 +239,9 @@ namespace Mivoza.Pdf.NetStandard
                                 continue;
                             }
 
-                            PdfBlockStream fontData = fontSubset.DisposeEditor();
-                            bool isSubset = fontSubset.ShowAddin;
-                            PdfBlockStream cidSet = fontSubset.ChangeReference;
+                            PdfBlockStream fontData = fontSubset.CreateFontProgram();
+                            bool isSubset = fontSubset.IsSubset;
+                            PdfBlockStream cidSet = fontSubset.CidSetStream;
 
                             string fontNameStr = innerFont.GetKeyValueAsString("/BaseFont", "");
 

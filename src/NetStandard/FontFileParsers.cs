@@ -7,29 +7,29 @@ using System .Collections .Generic ;
 /// </summary>
 internal class TrueTypeFontParser :OpenTypeFontParser {private int fontIndex ;
 internal TrueTypeFontParser (Stream stream ) {
-this .previousManager =stream ;
+this .fontFileStream =stream ;
 } internal int ChangeToolbox {get {return fontIndex ;} set {fontIndex =value ;}}
 /// <summary>
 /// If the version is not recognised, the table directory is left unread and the follow-up step
 /// below is skipped.
 /// </summary>
-protected override void OpenPath () {bool isValid =true ;if (this .previousManager !=null ){
+protected override void ReadTableDirectory () {bool isValid =true ;if (this .fontFileStream !=null ){
 // A collection header gives a version and a font count. The chosen index must lie in 0..count-1;
 // otherwise this throws before any offset is read.
-this .activeNode =new BinaryReader (this .previousManager );uint trueTag =0x74727565 ;uint openTypeTag =0x4F54544F ;uint collectionTag =0x74746366 ;uint sfntVersion =this .DeleteFile (this .activeNode );if (sfntVersion ==collectionTag ){uint collectionVersion =this .DeleteFile (this .activeNode );uint fontCount =this .DeleteFile (this .activeNode );if (this .fontIndex <0 ||this .fontIndex >=fontCount ){throw new ArgumentOutOfRangeException ("fontIndex","Font index cannot be less than zero or greater than number of fonts in the collection.");}
+this .binaryReader =new BinaryReader (this .fontFileStream );uint trueTag =0x74727565 ;uint openTypeTag =0x4F54544F ;uint collectionTag =0x74746366 ;uint sfntVersion =this .ReadU32 (this .binaryReader );if (sfntVersion ==collectionTag ){uint collectionVersion =this .ReadU32 (this .binaryReader );uint fontCount =this .ReadU32 (this .binaryReader );if (this .fontIndex <0 ||this .fontIndex >=fontCount ){throw new ArgumentOutOfRangeException ("fontIndex","Font index cannot be less than zero or greater than number of fonts in the collection.");}
 // The offsets are stored one after another, so this reads index+1 of them and keeps the last. For
 // index 2 it reads three and uses the third.
-uint fontOffset =0 ;for (int i =0 ;i <=this .fontIndex ;i ++){fontOffset =this .DeleteFile (this .activeNode );}
+uint fontOffset =0 ;for (int i =0 ;i <=this .fontIndex ;i ++){fontOffset =this .ReadU32 (this .binaryReader );}
 // Jumps to the chosen font's own header and reads its version in place of the collection tag.
-long position =this .activeNode .BaseStream .Seek (fontOffset ,SeekOrigin .Begin );sfntVersion =this .DeleteFile (this .activeNode );}
+long position =this .binaryReader .BaseStream .Seek (fontOffset ,SeekOrigin .Begin );sfntVersion =this .ReadU32 (this .binaryReader );}
 // The version is 16.16 fixed point, so 0x00010000 / 65536 gives 1.0. The two tag constants are
 // also accepted as valid versions.
-containerMap =new Mivoza .Pdf .Graphics .Fonts .TrueType .OffsetTable ();this .containerMap .SfntVersion =(float )sfntVersion /65536f ;if (this .containerMap .SfntVersion ==1d ||sfntVersion ==trueTag ||sfntVersion ==openTypeTag ){this .containerMap .NumTables =this .BuildProcess (this .activeNode );this .containerMap .SearchRange =this .BuildProcess (this .activeNode );this .containerMap .EntryRange =this .BuildProcess (this .activeNode );this .containerMap .RangeShift =this .BuildProcess (this .activeNode );
+offsetTable =new Mivoza .Pdf .Graphics .Fonts .TrueType .OffsetTable ();this .offsetTable .SfntVersion =(float )sfntVersion /65536f ;if (this .offsetTable .SfntVersion ==1d ||sfntVersion ==trueTag ||sfntVersion ==openTypeTag ){this .offsetTable .NumTables =this .ReadU16 (this .binaryReader );this .offsetTable .SearchRange =this .ReadU16 (this .binaryReader );this .offsetTable .EntryRange =this .ReadU16 (this .binaryReader );this .offsetTable .RangeShift =this .ReadU16 (this .binaryReader );
 // Table entries are keyed by tag name; a repeated tag replaces the earlier entry.
-this .nodeCount =new Dictionary <string ,Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry >();for (int k =0 ;k <this .containerMap .NumTables ;k ++){Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry entry =new Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry ();entry .Tag =this .DeleteFile (this .activeNode );entry .CheckSum =this .DeleteFile (this .activeNode );entry .Offset =this .DeleteFile (this .activeNode );entry .Length =this .DeleteFile (this .activeNode );this .ClearBitmap [entry .TagName ]=entry ;}
+this .tableDirectory =new Dictionary <string ,Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry >();for (int k =0 ;k <this .offsetTable .NumTables ;k ++){Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry entry =new Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry ();entry .Tag =this .ReadU32 (this .binaryReader );entry .CheckSum =this .ReadU32 (this .binaryReader );entry .Offset =this .ReadU32 (this .binaryReader );entry .Length =this .ReadU32 (this .binaryReader );this .TableDirectory [entry .TagName ]=entry ;}
 }else {isValid =false ;}
-}if (isValid ){this .SplitWindow ();this .activeNode =null ;}
-}protected override Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry UnregisterProcess (string tagName ) {Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry entry =null ;if (this .ClearBitmap .ContainsKey (tagName )){entry =this .ClearBitmap [tagName ];}
+}if (isValid ){this .ReadTables ();this .binaryReader =null ;}
+}protected override Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry GetTableEntry (string tagName ) {Mivoza .Pdf .Graphics .Fonts .TrueType .DirectoryEntry entry =null ;if (this .TableDirectory .ContainsKey (tagName )){entry =this .TableDirectory [tagName ];}
 // Returns null when the font has no table with this tag.
 return entry ;}
 }

@@ -18,10 +18,10 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		#region Fields
 
-		protected Stream previousManager;
-		protected BinaryReader activeNode;
-		protected OffsetTable containerMap;
-		protected Dictionary<string, DirectoryEntry> nodeCount;
+		protected Stream fontFileStream;
+		protected BinaryReader binaryReader;
+		protected OffsetTable offsetTable;
+		protected Dictionary<string, DirectoryEntry> tableDirectory;
 
 		private HeadTable head;
 		private HheaTable hhea;
@@ -48,19 +48,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The table directory, by tag name.
 		/// </summary>
-		internal Dictionary<string, DirectoryEntry> ClearBitmap
+		internal Dictionary<string, DirectoryEntry> TableDirectory
 		{
-			get { return this.nodeCount; }
+			get { return this.tableDirectory; }
 		}
 
 		/// <summary>
 		/// PostScript name of the font; reads the font first if it has not been read.
 		/// </summary>
-		internal string DisableQueue
+		internal string PostScriptName
 		{
 			get
 			{
-				this.SelectMenuItem();
+				this.EnsureFontRead();
 				return this.fontName;
 			}
 		}
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Kerning pairs (left glyph &lt;&lt; 16 | right glyph), or null when the font has none.
 		/// </summary>
-		internal Dictionary<int, short> FindProject
+		internal Dictionary<int, short> KerningPairs
 		{
 			get { return this.kerning; }
 		}
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Whether only the glyphs in use are embedded.
 		/// </summary>
-		internal bool ShowAddin
+		internal bool IsSubset
 		{
 			get { return this.subset; }
 			set { this.subset = value; }
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The CIDSet of a composite font: one bit for each glyph embedded; null for simple fonts.
 		/// </summary>
-		internal PdfBlockStream ChangeReference
+		internal PdfBlockStream CidSetStream
 		{
 			get
 			{
@@ -120,21 +120,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads the offset table and the table directory.
 		/// </summary>
-		protected abstract void OpenPath();
+		protected abstract void ReadTableDirectory();
 
 		/// <summary>
 		/// Directory entry of a table, or null when the font has no such table.
 		/// </summary>
-		protected abstract DirectoryEntry UnregisterProcess(string tagName);
+		protected abstract DirectoryEntry GetTableEntry(string tagName);
 
 		/// <summary>
 		/// Reads and parses the font.
 		/// </summary>
-		internal void SelectMenuItem()
+		internal void EnsureFontRead()
 		{
 			if (this.head == null)
 			{
-				this.OpenPath();
+				this.ReadTableDirectory();
 				if (this.head == null)
 				{
 					throw new InvalidDataException("The stream does not hold a TrueType or OpenType font.");
@@ -142,13 +142,13 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		protected uint DeleteFile(BinaryReader reader)
+		protected uint ReadU32(BinaryReader reader)
 		{
 			byte[] b = reader.ReadBytes(4);
 			return (uint)(b[0] << 24 | b[1] << 16 | b[2] << 8 | b[3]);
 		}
 
-		protected ushort BuildProcess(BinaryReader reader)
+		protected ushort ReadU16(BinaryReader reader)
 		{
 			byte[] b = reader.ReadBytes(2);
 			return (ushort)(b[0] << 8 | b[1]);
@@ -172,12 +172,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Loads the data of every table in the directory and parses the ones the fonts need.
 		/// </summary>
-		protected void SplitWindow()
+		protected void ReadTables()
 		{
-			foreach (DirectoryEntry entry in this.nodeCount.Values)
+			foreach (DirectoryEntry entry in this.tableDirectory.Values)
 			{
-				this.activeNode.BaseStream.Seek(entry.Offset, SeekOrigin.Begin);
-				entry.TableData = this.activeNode.ReadBytes((int)entry.Length);
+				this.binaryReader.BaseStream.Seek(entry.Offset, SeekOrigin.Begin);
+				entry.TableData = this.binaryReader.ReadBytes((int)entry.Length);
 			}
 
 			byte[] d = this.TableData("head");
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private byte[] TableData(string tag)
 		{
-			DirectoryEntry entry = this.UnregisterProcess(tag);
+			DirectoryEntry entry = this.GetTableEntry(tag);
 			return entry != null ? entry.TableData : null;
 		}
 
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Glyph of a character, or -1 when the font has none.
 		/// </summary>
-		internal int UncheckConfig(char c)
+		internal int GetGlyphIndex(char c)
 		{
 			int glyph;
 			if (this.charMap.EncodingMap.TryGetValue(c, out glyph))
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Advance width of a glyph in font units.
 		/// </summary>
-		internal ushort OpenBuilder(int glyph)
+		internal ushort GetAdvanceWidth(int glyph)
 		{
 			if (glyph < 0)
 			{
@@ -486,15 +486,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Advance width of a glyph in 1/1000 em.
 		/// </summary>
-		internal int AddSolution(int glyph)
+		internal int GetGlyphWidth(int glyph)
 		{
-			return (int)Math.Round(this.Scale(this.OpenBuilder(glyph)));
+			return (int)Math.Round(this.Scale(this.GetAdvanceWidth(glyph)));
 		}
 
 		/// <summary>
 		/// Kerning between two glyphs in 1/1000 em.
 		/// </summary>
-		internal short EnableQueue(int left, int right)
+		internal short GetKerning(int left, int right)
 		{
 			short value;
 			if (this.kerning != null && left >= 0 && right >= 0 && this.kerning.TryGetValue(left << 16 | right, out value))
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			for (int i = 0; i < text.Length; i++)
 			{
-				int glyph = this.UncheckConfig(text[i]);
+				int glyph = this.GetGlyphIndex(text[i]);
 				if (glyph >= 0 && !this.glyphText.ContainsKey(glyph))
 				{
 					this.glyphText[glyph] = text[i].ToString();
@@ -543,9 +543,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// embedded or unicode font carries this parser, so that the font program and the
 		/// ToUnicode map are written when the document is saved.
 		/// </summary>
-		internal PdfCosDictionary PrintXmlFile(bool embed, bool unicode)
+		internal PdfCosDictionary BuildFontDictionary(bool embed, bool unicode)
 		{
-			this.SelectMenuItem();
+			this.EnsureFontRead();
 			this.composite = unicode;
 			this.embedded = embed;
 			string baseFont = "/" + this.fontName;
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.NetStandard
 				cidFont[PdfNames.BaseFont] = new PdfCosName(baseFont);
 				cidFont[PdfNames.CIDSystemInfo] = systemInfo;
 				cidFont[PdfNames.FontDescriptor] = descriptor;
-				cidFont[PdfNames.DW] = new PdfCosNumber(this.AddSolution(0));
+				cidFont[PdfNames.DW] = new PdfCosNumber(this.GetGlyphWidth(0));
 				cidFont[PdfNames.W] = new PdfCosArray();
 				cidFont[PdfNames.CIDToGIDMap] = PdfNames.Identity;
 
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int code = 32; code < 256; code++)
 				{
 					char[] chars = PcitureSettings.ReduceAction.GetCharsForCode(code);
-					widths[code - 32] = this.AddSolution(this.UncheckConfig(chars[0]));
+					widths[code - 32] = this.GetGlyphWidth(this.GetGlyphIndex(chars[0]));
 				}
 				font[PdfNames.Subtype] = PdfNames.TrueType;
 				font[PdfNames.FirstChar] = new PdfCosNumber(32);
@@ -677,11 +677,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// The font program to embed. A subset keeps the tables a PDF font needs, with the outlines
 		/// of unused glyphs left empty, so glyph numbers stay the same.
 		/// </summary>
-		internal PdfBlockStream DisposeEditor()
+		internal PdfBlockStream CreateFontProgram()
 		{
 			SortedDictionary<string, byte[]> tables = new SortedDictionary<string, byte[]>(StringComparer.Ordinal);
 			string[] needed = new string[] { "cmap", "cvt ", "fpgm", "glyf", "head", "hhea", "hmtx", "loca", "maxp", "name", "OS/2", "post", "prep" };
-			foreach (DirectoryEntry entry in this.nodeCount.Values)
+			foreach (DirectoryEntry entry in this.tableDirectory.Values)
 			{
 				if (!this.subset || Array.IndexOf(needed, entry.TagName) >= 0)
 				{
@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The ToUnicode CMap of the glyphs whose text was recorded.
 		/// </summary>
-		internal PdfCosStream BuildProject()
+		internal PdfCosStream CreateToUnicodeStream()
 		{
 			StringBuilder cmap = new StringBuilder();
 			cmap.Append("/CIDInit /ProcSet findresource begin\n12 dict begin\nbegincmap\n");
@@ -835,7 +835,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Opens an installed font file whose name matches the font name (spaces, a leading slash
 		/// and a subset tag ignored), or returns null when none is found.
 		/// </summary>
-		internal static Stream OrderToolbar(string name, int index)
+		internal static Stream OpenSystemFont(string name, int index)
 		{
 			if (string.IsNullOrEmpty(name))
 			{

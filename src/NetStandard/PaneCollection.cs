@@ -171,10 +171,10 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         OpenTypeFontParser converter = paneManager.CopyMenu as OpenTypeFontParser;
                         if (cosDictionary2.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
-                            cosDictionary2["/ToUnicode"] = converter.BuildProject();
-                        PdfBlockStream blockStream1 = converter.DisposeEditor();
-                        bool orderStub = converter.ShowAddin;
-                        PdfBlockStream blockStream2 = converter.ChangeReference;
+                            cosDictionary2["/ToUnicode"] = converter.CreateToUnicodeStream();
+                        PdfBlockStream blockStream1 = converter.CreateFontProgram();
+                        bool orderStub = converter.IsSubset;
+                        PdfBlockStream blockStream2 = converter.CidSetStream;
                         string str = cosDictionary2.GetKeyValueAsString("/BaseFont", "");
                         // Drops a 7-character tag plus '+' ("ABCDEF+") when the font is not
                         // subset.

@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.NetStandard
 								}
 								else
 								{
-									Stream fontStream = OpenTypeFontParser.OrderToolbar(fontFile, 0);
+									Stream fontStream = OpenTypeFontParser.OpenSystemFont(fontFile, 0);
 									// When the font file cannot be loaded, the original font is
 									// kept.
 									if (fontStream != null)

@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pdfFont = fontCache[fontCacheKey] as PdfTrueTypeFont;
                             else
                             {
-                                Stream stream = OpenTypeFontParser.OrderToolbar(systemFontName, 0);
+                                Stream stream = OpenTypeFontParser.OpenSystemFont(systemFontName, 0);
                                 if (stream != null)
                                 {
                                     pdfFont = new PdfTrueTypeFont(stream, 10, true, true);
