@@ -133,7 +133,7 @@ namespace Mivoza.Pdf
                 objectStream[PdfNames.N] = new PdfCosNumber(streamIndexes.Count);
                 objectStream[PdfNames.First] = new PdfCosNumber(header.Length);
                 objectStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                objectStream.InternalStream = PluginHelper.UpdateDockingPane(data);
+                objectStream.InternalStream = PluginHelper.DeflateData(data);
 
                 objectStreamNumber = nextNumber;
                 nextNumber = objectStream.AssignObjectNumber(context, nextNumber);
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf
             xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfBlockStream entryData = new PdfBlockStream();
             entryData.Write(entries, 0, entries.Length);
-            xrefStream.InternalStream = PluginHelper.UpdateDockingPane(entryData);
+            xrefStream.InternalStream = PluginHelper.DeflateData(entryData);
 
             XmlFileResolver xrefContext = NewContext(stream, null);
             xrefStream.AssignObjectNumber(xrefContext, xrefNumber);

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf
                 // are stored unfiltered.
                 if (stream.Length > 32)
                 {
-                    stream = PluginHelper.UpdateDockingPane(stream);
+                    stream = PluginHelper.DeflateData(stream);
                     jsStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 }
                 else

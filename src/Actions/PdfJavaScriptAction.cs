@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Actions
 					// ones stay raw so no filter entry is written.
 					if (buffer.Length > 64)
 					{
-						stream.InternalStream = PluginHelper.UpdateDockingPane(new MemoryStream(buffer));
+						stream.InternalStream = PluginHelper.DeflateData(new MemoryStream(buffer));
 						stream[PdfNames.Filter] = PdfNames.FlateDecode;
 					}
 					else
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Actions
 
 				if (buffer.Length > 64)
 				{
-					stream.InternalStream = PluginHelper.UpdateDockingPane(new MemoryStream(buffer));
+					stream.InternalStream = PluginHelper.DeflateData(new MemoryStream(buffer));
 					stream[PdfNames.Filter] = PdfNames.FlateDecode;
 				}
 				else

@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("Content", "Content canot be null.");
                 }
 
-                ((PdfCosStream)pdfCosDictionary).InternalStream = PluginHelper.UpdateDockingPane(new MemoryStream(value));
+                ((PdfCosStream)pdfCosDictionary).InternalStream = PluginHelper.DeflateData(new MemoryStream(value));
 
                 // The filter is set with the new data because the stored bytes are compressed, and
                 // the two must be updated together.

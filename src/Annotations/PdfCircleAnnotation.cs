@@ -337,7 +337,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
 
       FileHelper.BatchBuildStream(stream.InternalStream, (fillmethod[filled]) + "\n");
 
-      stream.InternalStream = PluginHelper.UpdateDockingPane(stream.InternalStream);
+      stream.InternalStream = PluginHelper.DeflateData(stream.InternalStream);
 
       stream[PdfNames.Filter] = PdfNames.FlateDecode;
 

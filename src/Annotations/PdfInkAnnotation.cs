@@ -448,7 +448,7 @@ override void CreateAppearanceStream()
             }
             // The content is compressed before Filter is set to FlateDecode, so the stream data
             // and its declared filter stay in step.
-            stream.InternalStream = PluginHelper.UpdateDockingPane(stream.InternalStream);
+            stream.InternalStream = PluginHelper.DeflateData(stream.InternalStream);
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary apDictionary = new PdfCosDictionary();
             apDictionary[PdfNames.N] = stream;

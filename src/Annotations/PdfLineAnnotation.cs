@@ -596,9 +596,9 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			appearanceStream.InternalStream = PluginHelper.UpdateDockingPane(appearanceStream.InternalStream);
+			appearanceStream.InternalStream = PluginHelper.DeflateData(appearanceStream.InternalStream);
 			// The stream is marked FlateDecode once the content has been passed through
-			// UpdateDockingPane.
+			// DeflateData.
 			appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary apDictionary = new PdfCosDictionary();

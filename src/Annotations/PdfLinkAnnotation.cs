@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             // The content is compressed first, and /Filter FlateDecode is then declared to match.
-            cacheDictionary.InternalStream = PluginHelper.UpdateDockingPane(cacheDictionary.InternalStream);
+            cacheDictionary.InternalStream = PluginHelper.DeflateData(cacheDictionary.InternalStream);
             cacheDictionary[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary nDictionary = new PdfCosDictionary();
             nDictionary[PdfNames.N] = cacheDictionary;

@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Annotations
             }
             // The stream is processed before the FlateDecode filter is declared, so the declared
             // filter matches the stored data.
-            context.InternalStream = PluginHelper.UpdateDockingPane(context.InternalStream);
+            context.InternalStream = PluginHelper.DeflateData(context.InternalStream);
             context[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary theDictionary2 = new PdfCosDictionary();
             theDictionary2[PdfNames.N] = context;

@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Annotations
             FileHelper.BatchBuildStream(pdfCosStream.InternalStream, array[num] + "\n");
             // Compression runs after all operators are written, and /Filter is set to match the
             // compressed data.
-            pdfCosStream.InternalStream = PluginHelper.UpdateDockingPane(pdfCosStream.InternalStream);
+            pdfCosStream.InternalStream = PluginHelper.DeflateData(pdfCosStream.InternalStream);
             pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary pdfCosDictionary3 = new PdfCosDictionary();
             pdfCosDictionary3[PdfNames.N] = pdfCosStream;
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Annotations
                 FileHelper.BatchBuildStream(pdfCosStream.InternalStream, "re\n");
                 FileHelper.BatchBuildStream(pdfCosStream.InternalStream, array[num2] + "\n");
             }
-            pdfCosStream.InternalStream = PluginHelper.UpdateDockingPane(pdfCosStream.InternalStream);
+            pdfCosStream.InternalStream = PluginHelper.DeflateData(pdfCosStream.InternalStream);
             pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
             return pdfCosStream;
         }

@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The Filter entry has to match the stream just compressed here; the two are set
                 // together.
-                propValue.InternalStream = PluginHelper.UpdateDockingPane((Stream)propValue.InternalStream);
+                propValue.InternalStream = PluginHelper.DeflateData((Stream)propValue.InternalStream);
                 propValue[PdfNames.Filter] = PdfNames.FlateDecode;
             }
 

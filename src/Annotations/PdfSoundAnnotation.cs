@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Annotations
 				MemoryStream stream = new MemoryStream(value);
 				// The data is deflate-compressed, and /Filter is set to match so readers inflate
 				// it.
-				_soundStream.InternalStream = PluginHelper.UpdateDockingPane(stream);
+				_soundStream.InternalStream = PluginHelper.DeflateData(stream);
 				_soundStream[PdfNames.Filter] = PdfNames.FlateDecode;
 				stream.Dispose();
 				stream = null;

@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Annotations
             FileHelper.BatchBuildStream(stream.InternalStream, commandSet[commandSetIndex] + "\n");
 
 			// Encoding happens only after all content has been written.
-			stream.InternalStream = PluginHelper.UpdateDockingPane(stream.InternalStream);
+			stream.InternalStream = PluginHelper.DeflateData(stream.InternalStream);
 			stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();

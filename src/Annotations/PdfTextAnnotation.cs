@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
             }
             // The stream is replaced by the returned one before the filter entry is set, so the
             // entry describes the data as it is finally stored.
-            appearanceStream.InternalStream = PluginHelper.UpdateDockingPane(appearanceStream.InternalStream);
+            appearanceStream.InternalStream = PluginHelper.DeflateData(appearanceStream.InternalStream);
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
             var appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = appearanceStream;

@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The stream is replaced by the value returned here before /Filter is set to
 			// FlateDecode, so the data must already match that filter.
-			form.InternalStream = PluginHelper.UpdateDockingPane(form.InternalStream);
+			form.InternalStream = PluginHelper.DeflateData(form.InternalStream);
 
 			form[PdfNames.Filter] = PdfNames.FlateDecode;
 

@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Content
                             parser.OutputStream.Position = 0;
                             item = new PdfCosStream();
                             item[PdfNames.Filter] = PdfNames.FlateDecode;
-                            item.InternalStream = PluginHelper.UpdateDockingPane(parser.OutputStream);
+                            item.InternalStream = PluginHelper.DeflateData(parser.OutputStream);
                             // Removes the buffered run at its start index, then inserts the merged
                             // stream there; offset goes back to that slot, so the stream that ended
                             // the run is parsed next.
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Content
                             // stay unfiltered.
                             if (item[PdfNames.Filter] != null)
                             {
-                                item.InternalStream = PluginHelper.UpdateDockingPane(parser.OutputStream);
+                                item.InternalStream = PluginHelper.DeflateData(parser.OutputStream);
                             }
                             else
                             {

@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Content
 					// data.
 					hnp.SaveTreeNode.Position = 0;
 					PdfCosStream stream = new PdfCosStream();
-					stream.InternalStream = PluginHelper.UpdateDockingPane(hnp.SaveTreeNode);
+					stream.InternalStream = PluginHelper.DeflateData(hnp.SaveTreeNode);
 					// Marks the new stream as Flate-encoded, so readers decode its data with
 					// FlateDecode.
 					stream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		internal PdfStream FlateCompress()
 		{
-			return PluginHelper.UpdateDockingPane(this);
+			return PluginHelper.DeflateData(this);
 		}
 	}
 }

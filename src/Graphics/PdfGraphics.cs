@@ -2818,7 +2818,7 @@ namespace Mivoza.Pdf.Graphics
 			currentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			// replace the content with its compressed form
-			currentStream.InternalStream = PluginHelper.UpdateDockingPane(currentStream.InternalStream);
+			currentStream.InternalStream = PluginHelper.DeflateData(currentStream.InternalStream);
 		}
 
 		/// <summary>

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // The joined data is re-encoded, which is why the filter is set to FlateDecode.
-                contentStreamContainer.InternalStream = PluginHelper.UpdateDockingPane(contentStreamContainer.InternalStream);
+                contentStreamContainer.InternalStream = PluginHelper.DeflateData(contentStreamContainer.InternalStream);
 
                 contentStreamContainer[PdfNames.Filter] = PdfNames.FlateDecode;
             }

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
 			// a new stream inserted right after it, so the content order is kept.
 			CurrentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			
-			CurrentStream.InternalStream = PluginHelper.UpdateDockingPane(CurrentStream.InternalStream);
+			CurrentStream.InternalStream = PluginHelper.DeflateData(CurrentStream.InternalStream);
 
 			var cosArray = (PdfCosArray)graphicsContainer.ContentStreamContainer[PdfNames.Contents];
 			int index = cosArray.IndexOf(CurrentStream);

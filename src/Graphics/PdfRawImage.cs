@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Compression makes a Flate-compressed copy and marks the Filter to match; without
 				// it the stream is wrapped unchanged.
-				pdfBlockStream = PluginHelper.UpdateDockingPane(stream);
+				pdfBlockStream = PluginHelper.DeflateData(stream);
 				ImageCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			}
 			else

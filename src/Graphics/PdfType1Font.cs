@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
                 int[] array = new int[3];
                 PdfBlockStream pdfBlockStream = MenuItemList.BatchBuildGroup(dataMap, out array);
                 PdfCosStream pdfCosStream = new PdfCosStream();
-                pdfCosStream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                pdfCosStream.InternalStream = PluginHelper.DeflateData(pdfBlockStream);
                 pdfBlockStream.Dispose();
                 pdfBlockStream = null;
                 pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;

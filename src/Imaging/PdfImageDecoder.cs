@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Imaging
       }
 
       var retina = new PdfBlockStream();
-      PluginHelper.BatchBuildGroup(windowPatternCenter, filters, decodeParams, dataMap, currentUrl.DecodeFromCurrentPosition, ref retina, ref windowDisposed, ref namesInstance);
+      PluginHelper.DecodeFilters(windowPatternCenter, filters, decodeParams, dataMap, currentUrl.DecodeFromCurrentPosition, ref retina, ref windowDisposed, ref namesInstance);
       if (currentUrl.DecodeFromCurrentPosition)
       {
         currentUrl.InternalStream.Position = windowPatternCenter.Position;

@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 PdfCosStream streamFontFile2 = new PdfCosStream();
 
-                                streamFontFile2.InternalStream = PluginHelper.UpdateDockingPane(fontData);
+                                streamFontFile2.InternalStream = PluginHelper.DeflateData(fontData);
                                 streamFontFile2[PdfNames.Filter] = PdfNames.FlateDecode;
                                 // Length1 records the uncompressed font size, which is required
                                 // alongside the Flate-compressed FontFile2.
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     PdfCosStream cidSetStreamNew = new PdfCosStream();
 
-                                    cidSetStreamNew.InternalStream = PluginHelper.UpdateDockingPane(cidSet);
+                                    cidSetStreamNew.InternalStream = PluginHelper.DeflateData(cidSet);
                                     cidSetStreamNew[PdfNames.Filter] = PdfNames.FlateDecode;
 
                                     fontDescriptor[PdfNames.CIDSet] = cidSetStreamNew;

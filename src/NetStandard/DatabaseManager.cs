@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
                 sMask[PdfNames.Filter] = PdfNames.FlateDecode;
                 sMask[PdfNames.Subtype] = PdfNames.Image;
                 sMask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                sMask.InternalStream = PluginHelper.UpdateDockingPane(buffer);
+                sMask.InternalStream = PluginHelper.DeflateData(buffer);
                 // /Length has to match the compressed bytes, so it is set only after
                 // InternalStream has been replaced.
                 sMask[PdfNames.Length] = new PdfCosNumber(sMask.Stream.Length);
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The decoded mask is compressed again and stored back, so /Length is refreshed
                 // too.
-                sMask.InternalStream = PluginHelper.UpdateDockingPane(stream);
+                sMask.InternalStream = PluginHelper.DeflateData(stream);
                 sMask[PdfNames.Length] = new PdfCosNumber(sMask.Stream.Length);
             }
         }

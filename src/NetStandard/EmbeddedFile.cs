@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The bytes are stored through a new stream, and /Filter is set to FlateDecode so
                 // readers decode it as compressed data.
-                stream.InternalStream = PluginHelper.UpdateDockingPane(new System.IO.MemoryStream(value));
+                stream.InternalStream = PluginHelper.DeflateData(new System.IO.MemoryStream(value));
                 stream[PdfNames.Filter] = PdfNames.FlateDecode;
                 // /DL holds the decoded length, meaning the raw byte count before compression.
                 stream[PdfNames.DL] = new PdfCosNumber(value.Length);

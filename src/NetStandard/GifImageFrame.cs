@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
             stream[PdfNames.Width] = new PdfCosNumber(Width);
             stream[PdfNames.Height] = new PdfCosNumber(Height);
             stream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-            stream.InternalStream = PluginHelper.UpdateDockingPane(DecodeImageData());
+            stream.InternalStream = PluginHelper.DeflateData(DecodeImageData());
 
             if (transparentColorIndex != -1)
             {
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfCosStream colorSpaceStream = new PdfCosStream();
             colorSpaceStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            colorSpaceStream.InternalStream = PluginHelper.UpdateDockingPane(new MemoryStream(colorTable));
+            colorSpaceStream.InternalStream = PluginHelper.DeflateData(new MemoryStream(colorTable));
 
             PdfCosArray indexedArray = new PdfCosArray();
             indexedArray.Add(PdfNames.Indexed);

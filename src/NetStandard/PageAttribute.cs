@@ -516,14 +516,14 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						xObjectStream.InternalStream = PluginHelper.UpdateDockingPane(img.ImageStream);
+						xObjectStream.InternalStream = PluginHelper.DeflateData(img.ImageStream);
 						xObjectStream[PdfNames.Filter] = PdfNames.FlateDecode;
 						xObjectStream[PdfNames.DecodeParms] = null;
 					}
 				}
 				else
 				{
-					xObjectStream.InternalStream = PluginHelper.UpdateDockingPane(img.ImageStream);
+					xObjectStream.InternalStream = PluginHelper.DeflateData(img.ImageStream);
 					xObjectStream[PdfNames.Filter] = PdfNames.FlateDecode;
 					xObjectStream[PdfNames.DecodeParms] = null;	
 				}			
@@ -702,7 +702,7 @@ namespace Mivoza.Pdf.NetStandard
 			ru.DeploySelection.Position = 0;
 			// The form's content is replaced with the redacted operators, compressed with Flate.
 			xObjectStream[PdfNames.Filter] = PdfNames.FlateDecode;
-			xObjectStream.InternalStream = PluginHelper.UpdateDockingPane(ru.DeploySelection);
+			xObjectStream.InternalStream = PluginHelper.DeflateData(ru.DeploySelection);
 		}
 	}
 }

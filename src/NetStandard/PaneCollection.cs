@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             cosDictionary3[PdfNames.FontName] = new PdfCosName(str);
                             PdfCosStream pdfCosStream1 = new PdfCosStream();
-                            pdfCosStream1.InternalStream = PluginHelper.UpdateDockingPane(blockStream1);
+                            pdfCosStream1.InternalStream = PluginHelper.DeflateData(blockStream1);
                             pdfCosStream1[PdfNames.Filter] = PdfNames.FlateDecode;
                             // /Length1 records the uncompressed font-program size that the font
                             // file needs.
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (blockStream2 != null)
                             {
                                 PdfCosStream pdfCosStream2 = new PdfCosStream();
-                                pdfCosStream2.InternalStream = PluginHelper.UpdateDockingPane(blockStream2);
+                                pdfCosStream2.InternalStream = PluginHelper.DeflateData(blockStream2);
                                 pdfCosStream2[PdfNames.Filter] = PdfNames.FlateDecode;
                                 cosDictionary3[PdfNames.CIDSet] = pdfCosStream2;
                             }

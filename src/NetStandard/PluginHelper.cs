@@ -162,16 +162,16 @@ namespace Mivoza.Pdf.NetStandard
     internal class PluginHelper
     {
 
-        internal static PdfBlockStream BatchBuildGroup(Stream source, PdfCosArray filters, PdfCosArray decodeParameters)
+        internal static PdfBlockStream DecodeFilters(Stream source, PdfCosArray filters, PdfCosArray decodeParameters)
         {
             var result = new PdfBlockStream();
             int jpxValue1 = 0;
             int jpxValue2 = 0;
-            PluginHelper.BatchBuildGroup(source, filters, decodeParameters, true, false, ref result, ref jpxValue1, ref jpxValue2);
+            PluginHelper.DecodeFilters(source, filters, decodeParameters, true, false, ref result, ref jpxValue1, ref jpxValue2);
             return result;
         }
 
-        internal static void BatchBuildGroup(Stream source, PdfCosArray filters, PdfCosArray decodeParameters, bool decodeImages, bool alternateDecode, ref PdfBlockStream result, ref int jpxValue1, ref int jpxValue2)
+        internal static void DecodeFilters(Stream source, PdfCosArray filters, PdfCosArray decodeParameters, bool decodeImages, bool alternateDecode, ref PdfBlockStream result, ref int jpxValue1, ref int jpxValue2)
         {
             var resultStream = source;
             if (((filters != null) && (filters.Length > 0)))
@@ -202,17 +202,17 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         case "/ASCIIHexDecode":
                         case "/AHx":
-                            PluginHelper.ReduceStream(localPdfWriteStream, localPdfReadStream);
+                            PluginHelper.DecodeAsciiHex(localPdfWriteStream, localPdfReadStream);
                             fullDecode = true;
                             break;
                         case "/ASCII85Decode":
                         case "/A85":
-                            PluginHelper.ProcessQueue(localPdfWriteStream, localPdfReadStream);
+                            PluginHelper.DecodeAscii85(localPdfWriteStream, localPdfReadStream);
                             fullDecode = true;
                             break;
                         case "/RunLengthDecode":
                         case "/RL":
-                            PluginHelper.BatchBuildStream(localPdfWriteStream, localPdfReadStream);
+                            PluginHelper.DecodeRunLength(localPdfWriteStream, localPdfReadStream);
                             fullDecode = true;
                             break;
                         case "/FlateDecode":
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                ReduceTemplate(localPdfWriteStream, localPdfReadStream);
+                                InflateData(localPdfWriteStream, localPdfReadStream);
                             }
                             PdfCosDictionary cosDictionary = decodeParameters[i] as PdfCosDictionary;
                             if (cosDictionary != null)
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.NetStandard
                                 localPdfWriteStream = localPdfReadStream;
                                 localPdfReadStream = temp;
                                 localPdfReadStream.SetLength(0L, false);
-                                ReplaceDeployment(localPdfWriteStream, cosDictionary, localPdfReadStream);
+                                ApplyPredictor(localPdfWriteStream, cosDictionary, localPdfReadStream);
                             }
                             fullDecode = true;
                             break;
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal static void BatchBuildStream(Stream source, PdfBlockStream destination)
+        internal static void DecodeRunLength(Stream source, PdfBlockStream destination)
         {
             byte[] buffer = new byte[128];
             int length = 0;
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal static void ReduceStream(Stream source, PdfBlockStream destination)
+        internal static void DecodeAsciiHex(Stream source, PdfBlockStream destination)
         {
             // decode hex stream
             int char1 = 0;
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal static void ProcessQueue(Stream source, PdfBlockStream destination)
+        internal static void DecodeAscii85(Stream source, PdfBlockStream destination)
         {
             int char1 = 0;
             int decoded = 0;
@@ -572,20 +572,20 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal static PdfBlockStream ReduceTemplate(Stream source)
+        internal static PdfBlockStream InflateData(Stream source)
         {
             PdfBlockStream output = new PdfBlockStream();
             long bytesRead = ProcessZlib(source, output, DialogOptions.dataMap);
             return output;
         }
 
-        internal static void ReduceTemplate(Stream source, PdfBlockStream destination)
+        internal static void InflateData(Stream source, PdfBlockStream destination)
         {
             long bytesRead = ProcessZlib(source, destination, DialogOptions.dataMap);
             return;
         }
 
-        internal static PdfBlockStream UpdateDockingPane(Stream source)
+        internal static PdfBlockStream DeflateData(Stream source)
         {
             source.Position = 0L;
             PdfBlockStream output = new PdfBlockStream();
@@ -593,13 +593,13 @@ namespace Mivoza.Pdf.NetStandard
             return output;
         }
 
-        internal static long UpdateDockingPane(Stream source, Stream destination)
+        internal static long DeflateData(Stream source, Stream destination)
         {
             source.Position = 0L;
             return ProcessZlib(source, destination, DialogOptions.currentUrl);
         }
 
-        internal static void ReplaceDeployment(Stream source, PdfCosDictionary decodeParameters, PdfBlockStream destination)
+        internal static void ApplyPredictor(Stream source, PdfCosDictionary decodeParameters, PdfBlockStream destination)
         {
             int predictor = decodeParameters.GetKeyValueAsInt("/Predictor", 0);
             int bitsPerComponent = decodeParameters.GetKeyValueAsInt("/BitsPerComponent", 8);
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal static PdfBlockStream AllocateStream(Stream source, int width, int height, int bytesPerPixel, PdfBlockStream destination)
+        internal static PdfBlockStream UnfilterInterlacedPasses(Stream source, int width, int height, int bytesPerPixel, PdfBlockStream destination)
         {
             int[] widths = new int[7];
             int[] heights = new int[7];

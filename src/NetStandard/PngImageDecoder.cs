@@ -191,18 +191,18 @@ namespace Mivoza.Pdf.NetStandard
             }
             imageData.Position = 0;
 
-            PdfBlockStream uncompressedImageData = PluginHelper.ReduceTemplate(imageData);
+            PdfBlockStream uncompressedImageData = PluginHelper.InflateData(imageData);
             imageData.SetLength(0, false);
 
             if (interlaceMethod == 0)
             {
-                PluginHelper.ReplaceDeployment(uncompressedImageData, dictionary, imageData);
+                PluginHelper.ApplyPredictor(uncompressedImageData, dictionary, imageData);
                 return;
             }
 
             int bytesArrowLength = (bitsPerComponent * (int)colorsNumber.Value + 7) / 8;
 
-            PdfBlockStream defiltered = PluginHelper.AllocateStream(uncompressedImageData, width,
+            PdfBlockStream defiltered = PluginHelper.UnfilterInterlacedPasses(uncompressedImageData, width,
                 height, bytesArrowLength, imageData);
         }
 
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.NetStandard
                         #region Indexed image
 
                         PdfCosStream lookupTableStream = new PdfCosStream();
-                        lookupTableStream.InternalStream = PluginHelper.UpdateDockingPane(palette);
+                        lookupTableStream.InternalStream = PluginHelper.DeflateData(palette);
                         lookupTableStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
                         PdfCosArray indexedArray = new PdfCosArray();
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            imageStream.InternalStream = PluginHelper.UpdateDockingPane(imageData);
+            imageStream.InternalStream = PluginHelper.DeflateData(imageData);
 
             if (alphaChannelData != null)
             {
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.NetStandard
                     smaskStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     smaskStream[PdfNames.Subtype] = PdfNames.Image;
                     smaskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                    smaskStream.InternalStream = PluginHelper.UpdateDockingPane(alphaChannelData);
+                    smaskStream.InternalStream = PluginHelper.DeflateData(alphaChannelData);
                     imageStream[PdfNames.SMask] = smaskStream;
                 }
             }

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             m_ImageData.Position = 0;
-            var decodedDataStream = PluginHelper.ReduceTemplate(m_ImageData);
+            var decodedDataStream = PluginHelper.InflateData(m_ImageData);
             m_ImageData.SetLength(0, false);
             if (interlaceMethod != 0 && m_BitsPerComponent * (int) colors.Value < 8)
             {
@@ -151,11 +151,11 @@ namespace Mivoza.Pdf.NetStandard
             else if (interlaceMethod != 0)
             {
                 int bytesPerRow = (m_BitsPerComponent * (int) colors.Value + 7)/8;
-                PluginHelper.AllocateStream(decodedDataStream, m_Width, m_Height, bytesPerRow, m_ImageData);
+                PluginHelper.UnfilterInterlacedPasses(decodedDataStream, m_Width, m_Height, bytesPerRow, m_ImageData);
             }
             else
             {
-                PluginHelper.ReplaceDeployment(decodedDataStream, decodeParameters, m_ImageData);
+                PluginHelper.ApplyPredictor(decodedDataStream, decodeParameters, m_ImageData);
             }
         }
 
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 case 3:
                     var paletteStream = new PdfCosStream();
-                    paletteStream.InternalStream = PluginHelper.UpdateDockingPane(m_Palette);
+                    paletteStream.InternalStream = PluginHelper.DeflateData(m_Palette);
                     paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     var indexedColorSpace = new PdfCosArray();
                     indexedColorSpace.Add(PdfNames.Indexed);
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             pdfStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            pdfStream.InternalStream = PluginHelper.UpdateDockingPane(m_ImageData);
+            pdfStream.InternalStream = PluginHelper.DeflateData(m_ImageData);
 
             if (decodedTransparencyData != null)
             {
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.NetStandard
                     sMaskStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     sMaskStream[PdfNames.Subtype] = PdfNames.Image;
                     sMaskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                    sMaskStream.InternalStream = PluginHelper.UpdateDockingPane(decodedTransparencyData);
+                    sMaskStream.InternalStream = PluginHelper.DeflateData(decodedTransparencyData);
                     pdfStream[PdfNames.SMask] = sMaskStream;
                 }
             }

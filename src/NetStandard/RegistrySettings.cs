@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
             cosStream[PdfNames.Height] = new PdfCosNumber(ReduceContext);
             // each pixel is an index into the color table
             cosStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-            cosStream.InternalStream = PluginHelper.UpdateDockingPane(DecodeImageData());
+            cosStream.InternalStream = PluginHelper.DeflateData(DecodeImageData());
             if (transparentColorIndex != -1)
             {
                 PdfCosArray maskArray = new PdfCosArray();
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             PdfCosStream tableStream = new PdfCosStream();
             tableStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            tableStream.InternalStream = PluginHelper.UpdateDockingPane(new MemoryStream(colorTable));
+            tableStream.InternalStream = PluginHelper.DeflateData(new MemoryStream(colorTable));
             PdfCosArray colorSpaceArray = new PdfCosArray();
             colorSpaceArray.Add(PdfNames.Indexed);
             colorSpaceArray.Add(PdfNames.DeviceRGB);

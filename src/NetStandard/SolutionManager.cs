@@ -373,12 +373,12 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else if (compression != 1)
                 {
-                    tile = PluginHelper.ReduceTemplate(tile);
+                    tile = PluginHelper.InflateData(tile);
                 }
                 if (predictor != null)
                 {
                     PdfBlockStream unpredicted = new PdfBlockStream();
-                    PluginHelper.ReplaceDeployment(tile, predictor, unpredicted);
+                    PluginHelper.ApplyPredictor(tile, predictor, unpredicted);
                     tile = unpredicted;
                 }
                 byte[] data = new byte[tileRow * tileHeight];
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosStream paletteStream = new PdfCosStream();
                             paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
                             Stream stream = new MemoryStream(this.optionsList);
-                            paletteStream.InternalStream = PluginHelper.UpdateDockingPane(stream);
+                            paletteStream.InternalStream = PluginHelper.DeflateData(stream);
                             PdfCosArray colorSpace = new PdfCosArray();
                             colorSpace.Add(PdfNames.Indexed);
                             colorSpace.Add(PdfNames.DeviceRGB);
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
                             pdfBlockStream.Position = 0L;
-                            stream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                            stream.InternalStream = PluginHelper.DeflateData(pdfBlockStream);
                         }
                         stream[PdfNames.Filter] = PdfNames.FlateDecode;
                         break;
@@ -636,11 +636,11 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             for (int ec = 0; ec < this.currentColor.Count; ec++)
                             {
-                                PdfBlockStream fileChannel = new PdfBlockStream(new MemoryStream(this.SwapSamples(PluginHelper.ReduceTemplate(new MemoryStream(this.currentColor[ec])).ToArray())));
+                                PdfBlockStream fileChannel = new PdfBlockStream(new MemoryStream(this.SwapSamples(PluginHelper.InflateData(new MemoryStream(this.currentColor[ec])).ToArray())));
                                 if (dataMap == 2)
                                 {
                                     PdfBlockStream unpredicted = new PdfBlockStream();
-                                    PluginHelper.ReplaceDeployment(fileChannel, deflateParms, unpredicted);
+                                    PluginHelper.ApplyPredictor(fileChannel, deflateParms, unpredicted);
                                     fileChannel = unpredicted;
                                 }
                                 if (this.syncObjectID != null)
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.NetStandard
                                 fileChannel.WriteTo(pdfBlockStream);
                             }
                             pdfBlockStream.Position = 0L;
-                            stream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                            stream.InternalStream = PluginHelper.DeflateData(pdfBlockStream);
                         }
                         stream[PdfNames.Filter] = PdfNames.FlateDecode;
                         break;
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (dataMap == 2)
                                 {
                                     PdfBlockStream pdfBlockStream2 = new PdfBlockStream();
-                                    PluginHelper.ReplaceDeployment(imageStream, decodeParms2, pdfBlockStream2);
+                                    PluginHelper.ApplyPredictor(imageStream, decodeParms2, pdfBlockStream2);
                                     imageStream = pdfBlockStream2;
                                 }
                                 if (this.syncObjectID != null)
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                stream.InternalStream = PluginHelper.UpdateDockingPane(pdfBlockStream);
+                                stream.InternalStream = PluginHelper.DeflateData(pdfBlockStream);
                             }
                         }
                         break;
@@ -777,7 +777,7 @@ namespace Mivoza.Pdf.NetStandard
                 alphaStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 if (!this.currentUrl)
                 {
-                    alphaStream.InternalStream = PluginHelper.UpdateDockingPane(alphaData);
+                    alphaStream.InternalStream = PluginHelper.DeflateData(alphaData);
                 }
                 stream[PdfNames.SMask] = alphaStream;
             }

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
                 smask[PdfNames.Subtype] = PdfNames.Image;
                 smask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 
-                smask.InternalStream = PluginHelper.UpdateDockingPane(blockStream);
+                smask.InternalStream = PluginHelper.DeflateData(blockStream);
                 smask[PdfNames.Length] = new Mivoza.Pdf.Core.Cos.PdfCosNumber(smask.Stream.Length);
 
                 imageStream[PdfNames.SMask] = smask;
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
                     stream.WriteByte(b != 0 ? value : b);
                 }
 
-                smask.InternalStream = PluginHelper.UpdateDockingPane(stream);
+                smask.InternalStream = PluginHelper.DeflateData(stream);
                 smask[PdfNames.Length] = new Mivoza.Pdf.Core.Cos.PdfCosNumber(smask.Stream.Length);
             }
         }

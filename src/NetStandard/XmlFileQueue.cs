@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        image.InternalStream = PluginHelper.UpdateDockingPane(editingImage.ImageStream);
+                        image.InternalStream = PluginHelper.DeflateData(editingImage.ImageStream);
                         image[PdfNames.Filter] = PdfNames.FlateDecode;
                         // The old DecodeParms would describe the previous filter, so it is
                         // removed.
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    image.InternalStream = PluginHelper.UpdateDockingPane(editingImage.ImageStream);
+                    image.InternalStream = PluginHelper.DeflateData(editingImage.ImageStream);
                     image[PdfNames.Filter] = PdfNames.FlateDecode;
                     image[PdfNames.DecodeParms] = null;
                 }
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.NetStandard
             // The rebuilt content is always Flate encoded, whatever the form's original filter
             // was.
             applyTo[PdfNames.Filter] = PdfNames.FlateDecode;
-            applyTo.InternalStream = PluginHelper.UpdateDockingPane(redactSequenceHandler.SortActivator);
+            applyTo.InternalStream = PluginHelper.DeflateData(redactSequenceHandler.SortActivator);
         }
     }
 }

@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Redaction {
                             parser.DeploySelection.Position = 0;
                             cs = new PdfCosStream();
                             cs[PdfNames.Filter] = PdfNames.FlateDecode;
-                            cs.InternalStream = PluginHelper.UpdateDockingPane(parser.DeploySelection);
+                            cs.InternalStream = PluginHelper.DeflateData(parser.DeploySelection);
                             // Removing at the same index repeatedly deletes the whole run, because
                             // later items shift down each time.
                             for (; mergedCount > 0; mergedCount--) {
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Redaction {
                             parser.ParseContent(cs.DecodedStream, true, true);
                             parser.DeploySelection.Position = 0;
                             if (cs[PdfNames.Filter] != null) {
-                                cs.InternalStream = PluginHelper.UpdateDockingPane(parser.DeploySelection);
+                                cs.InternalStream = PluginHelper.DeflateData(parser.DeploySelection);
                             } else {
                                 // Left at its end after a line break, so drawing on the page
                                 // graphics, whose stream this may be, goes on after the kept content.

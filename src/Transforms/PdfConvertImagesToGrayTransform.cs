@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Transforms
                 {
                     [PdfNames.Filter] = PdfNames.FlateDecode,
                     [PdfNames.ColorSpace] = PdfNames.DeviceGray,
-                    InternalStream = PluginHelper.UpdateDockingPane(image.ImageStream)
+                    InternalStream = PluginHelper.DeflateData(image.ImageStream)
                 };
             }
             else if (image.ColorSpace.Type == PdfColorSpaceType.Indexed)
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Transforms
                 [PdfNames.Filter] = PdfNames.FlateDecode,
                 [PdfNames.ColorSpace] = PdfNames.DeviceGray,
                 [PdfNames.BitsPerComponent] = new PdfCosNumber(8),
-                InternalStream = PluginHelper.UpdateDockingPane(grayStream)
+                InternalStream = PluginHelper.DeflateData(grayStream)
             };
         }
 
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Transforms
             {
                 [PdfNames.Filter] = PdfNames.FlateDecode,
                 [PdfNames.ColorSpace] = grayIndexColorSpace.ColorSpaceCosObject,
-                InternalStream = PluginHelper.UpdateDockingPane(image.ImageStream)
+                InternalStream = PluginHelper.DeflateData(image.ImageStream)
             };
         }
 
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Transforms
                 [PdfNames.Filter] = PdfNames.FlateDecode,
                 [PdfNames.ColorSpace] = PdfNames.DeviceGray,
                 [PdfNames.BitsPerComponent] = new PdfCosNumber(8),
-                InternalStream = PluginHelper.UpdateDockingPane(grayStream)
+                InternalStream = PluginHelper.DeflateData(grayStream)
             };
         }
 

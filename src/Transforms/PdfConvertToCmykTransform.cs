@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Transforms
 			if (compress)
 			{
 				imageDictionary[PdfNames.Filter] = PdfNames.FlateDecode;
-				imageDictionary.InternalStream = PluginHelper.UpdateDockingPane(decodedImageStream);
+				imageDictionary.InternalStream = PluginHelper.DeflateData(decodedImageStream);
 			}
 			else
 			{

@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Only called for 8 bits per component. Width, height and an 8-bit DeviceGray color
         /// space are always written to the new dictionary. When saveAsResourceCommand is true, the
-        /// data is routed through UpdateDockingPane and tagged FlateDecode. When it is false, the
+        /// data is routed through DeflateData and tagged FlateDecode. When it is false, the
         /// raw bytes are kept, as inline image data is copied out directly.
         /// </summary>
         private PdfCosStream CreateGrayImageStream(PdfVisualImage intermediateImage, bool saveAsResourceCommand)
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Transforms
             if (saveAsResourceCommand)
             {
                 cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                cosStream.InternalStream = Mivoza.Pdf.NetStandard.PluginHelper.UpdateDockingPane(intermediateImageStream);
+                cosStream.InternalStream = Mivoza.Pdf.NetStandard.PluginHelper.DeflateData(intermediateImageStream);
             }
             else
             {

@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Core.Cos
                 PdfBlockStream bs = new PdfBlockStream();
                 int inlineBitsPerComponent = 0;
                 int inlineColorSpace = 0;
-                PluginHelper.BatchBuildGroup(stream, filters, decodeParams, true, DecodeFromCurrentPosition, ref bs, ref inlineBitsPerComponent, ref inlineColorSpace);
+                PluginHelper.DecodeFilters(stream, filters, decodeParams, true, DecodeFromCurrentPosition, ref bs, ref inlineBitsPerComponent, ref inlineColorSpace);
                 // The position reached by decoding is written back so the next read on the stored
                 // stream continues after the consumed data.
                 if (DecodeFromCurrentPosition)

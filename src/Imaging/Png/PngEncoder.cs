@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Imaging.Png
                 dataStream.Write(row, 0, row.Length);
             }
 
-            dataStream = PluginHelper.UpdateDockingPane(dataStream);
+            dataStream = PluginHelper.DeflateData(dataStream);
 
             var dataLength = dataStream.Length;
             output.WriteByte((byte) ((dataLength >> 24) & 0xff));

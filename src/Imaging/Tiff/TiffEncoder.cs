@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
 				long compressedLength = 0L;
 				if (compressionType == EditorDesigner.currentColor)
 				{
-					compressedLength = PluginHelper.UpdateDockingPane(input, outputStream);
+					compressedLength = PluginHelper.DeflateData(input, outputStream);
 				}
 				else
 				{
