@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Imaging
     {
       var activeGroup = new PdfArgbStream(dataMap * addressPosition);
       currentUrl.InternalStream.Position = 0;
-      new GroupStream(currentUrl) { DeployIcon = false }.ReduceTemplate(currentUrl.InternalStream, activeGroup, true, false);
+      new GroupStream(currentUrl) { AlternateDecode = false }.DecodeJpeg(currentUrl.InternalStream, activeGroup, true, false);
       return activeGroup;
     }
 

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal bool DeployIcon
+        internal bool AlternateDecode
         {
             get
             {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal void ReduceTemplate(Stream source, PdfStream destination, bool option, bool reserved)
+        internal void DecodeJpeg(Stream source, PdfStream destination, bool option, bool reserved)
         {
             WindowResolver decoder = new WindowResolver(source);
             decoder.OrderDatabase(this.isCmyk, this.height);
@@ -266,9 +266,9 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 GroupStream groupStream = new GroupStream(decodeParameters[i] as PdfCosDictionary)
                                 {
-                                    DeployIcon = alternateDecode
+                                    AlternateDecode = alternateDecode
                                 };
-                                groupStream.ReduceTemplate(localPdfWriteStream, localPdfReadStream, false, true);
+                                groupStream.DecodeJpeg(localPdfWriteStream, localPdfReadStream, false, true);
                             }
                             else
                             {
