@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal void ProcessQueue(Stream source)
+        internal void WriteCompressed(Stream source)
         {
             int len = source.Read(this.buffer, 0, this.buffer.Length);
             while ((len > 0))
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
             return;
         }
 
-        internal void DeployIcon()
+        internal void FinishCompression()
         {
             this.deflater.ReduceAction();
             this.deflater.CloneAssistant();
