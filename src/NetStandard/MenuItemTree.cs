@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard;
 
 internal class MenuItemTree
 {
-	internal int BatchBuildGroup(byte[] data, int offset)
+	internal int AddPadding(byte[] data, int offset)
 	{
 		byte padValue = (byte)(data.Length - offset);
 		while (offset < data.Length)
@@ -13,7 +13,7 @@ internal class MenuItemTree
 		return padValue;
 	}
 
-	internal int BatchBuildStream(byte[] data)
+	internal int GetPaddingLength(byte[] data)
 	{
 		int padLength = data[data.Length - 1] & 0xFF;
 		if (padLength < data.Length)
