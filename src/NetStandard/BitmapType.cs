@@ -115,11 +115,11 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// True when the pattern chosen by currentUrl applies at this position. False when
-        /// OptionsCollection.EnableResource rejects currentUrl or no case matches.
+        /// OptionsCollection.IsValidMaskPattern rejects currentUrl or no case matches.
         /// </summary>
         internal static bool DeployIcon(int currentUrl, int dataMap, int addressPosition)
         {
-            if (!OptionsCollection.EnableResource(currentUrl)) return false;
+            if (!OptionsCollection.IsValidMaskPattern(currentUrl)) return false;
 
             int num;
             switch (currentUrl)

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True for the eight data mask patterns a QR code defines, 0 to 7.
         /// </summary>
-        internal static bool EnableResource(int maskPattern)
+        internal static bool IsValidMaskPattern(int maskPattern)
         {
             return maskPattern >= 0 && maskPattern < 8;
         }
