@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 			// stays 3, so the image is still created as RGB with zero size.
 			try
 			{
-				jpxReader.ProcessQueue(ImageCosStream.InternalStream, out width, out height, out components);
+				jpxReader.ReadImageSize(ImageCosStream.InternalStream, out width, out height, out components);
 			}
 			catch
 			{

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal void ProcessQueue(Stream stream, out int width, out int height, out int components)
+        internal void ReadImageSize(Stream stream, out int width, out int height, out int components)
         {
             DatabaseAttribute reader = new DatabaseAttribute(stream, true);
             width = height = components = 0;
