@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The background covers the full computed width and height, quiet zones and text
 				// included.
-				barcodeRenderer.ProcessQueue(left, BarcodeTop, barcodePosX, barcodePosY, backgroundColor);
+				barcodeRenderer.FillBar(left, BarcodeTop, barcodePosX, barcodePosY, backgroundColor);
 			}
 
 			//update barcode Y with margin restriction
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Graphics
 			if (barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
 				PdfStringVerticalAlign textAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-				barcodeRenderer.DeployIcon(barcodeText, font, left, BarcodeTop + QuietZoneTop * xDimension, barcodeWidth, barcodePosY, barcodeTextTextWidth, textAlign, textColor, backgroundColor);
+				barcodeRenderer.DrawLabel(barcodeText, font, left, BarcodeTop + QuietZoneTop * xDimension, barcodeWidth, barcodePosY, barcodeTextTextWidth, textAlign, textColor, backgroundColor);
 			}
 		}
 
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Graphics
 					// shifting half of it, and skipped if nothing would remain.
 					if ((i % 2 == 0) && (currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction > 0))
 					{
-						barcodeRenderer.ProcessQueue(currentPosX + barWidthReduction / 2, currentPosY, currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction, moduleHeight, barColor);
+						barcodeRenderer.FillBar(currentPosX + barWidthReduction / 2, currentPosY, currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction, moduleHeight, barColor);
 					}
 					currentPosX = currentPosX + currentSymbol.ReduceTemplate[i] * moduleWidth;
 				}

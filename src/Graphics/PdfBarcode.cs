@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return barcodeRenderer.BatchBuildStream;
+				return barcodeRenderer.TargetGraphics;
 			}
 			set
 			{
-				barcodeRenderer.BatchBuildStream = value;
+				barcodeRenderer.TargetGraphics = value;
 			}
 		}
 
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (isBar)
 				{
-					barcodeRenderer.ProcessQueue(left, top, bars[i] * barWidth, barHeight, barColor);
+					barcodeRenderer.FillBar(left, top, bars[i] * barWidth, barHeight, barColor);
 				}
 				left += bars[i] * barWidth;
 				isBar = !(isBar);

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics
                             // The bar is narrowed by barWidthReduction and centered in its slot,
                             // while x still moves by the full slot width so the spacing stays the
                             // same.
-                            barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2),
+                            barcodeRenderer.FillBar(x + (barWidthReduction / 2),
                                                       y,
                                                       (narrowWidth * wideToNarrowRatio) - barWidthReduction,
                                                       height,
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                         else
                         {
-                            barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2),
+                            barcodeRenderer.FillBar(x + (barWidthReduction / 2),
                                                       y,
                                                       narrowWidth - barWidthReduction,
                                                       height,

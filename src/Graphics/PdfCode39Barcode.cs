@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Graphics
                 // Even indexes are bars, odd indexes are spaces.
                 if (i % 2 == 0)
                 {
-                    barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2), y, width - barWidthReduction, height, barColor);
+                    barcodeRenderer.FillBar(x + (barWidthReduction / 2), y, width - barWidthReduction, height, barColor);
                 }
 
                 x += width;

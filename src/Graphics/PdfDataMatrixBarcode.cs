@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The background covers the full Width by Height, including the margins, before
                 // the origin moves past them.
-                barcodeRenderer.ProcessQueue(xOrigin, yOrigin, Width, Height, backgroundColor);
+                barcodeRenderer.FillBar(xOrigin, yOrigin, Width, Height, backgroundColor);
             }
 
             xOrigin += QuietZoneLeft * xDimension;
@@ -427,14 +427,14 @@ namespace Mivoza.Pdf.Graphics
                     // Each region gets a solid left column and bottom row; only odd-indexed
                     // modules of its top row and right column are drawn, which gives alternating
                     // edges.
-                    barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide), xCursor, yLongSide, barColor);
-                    barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide) + yLongSide - yCursor, xLongSide, yCursor, barColor);
+                    barcodeRenderer.FillBar(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide), xCursor, yLongSide, barColor);
+                    barcodeRenderer.FillBar(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide) + yLongSide - yCursor, xLongSide, yCursor, barColor);
 
                     for (int k = 0; k < dataMap.ReduceContext; k++)
                     {
                         if (k % 2 == 1)
                         {
-                            barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide) + xCursor + (k * xCursor), yOrigin + (i * yLongSide), xCursor, yCursor, barColor);
+                            barcodeRenderer.FillBar(xOrigin + (j * xLongSide) + xCursor + (k * xCursor), yOrigin + (i * yLongSide), xCursor, yCursor, barColor);
                         }
                     }
 
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if (k % 2 == 1)
                         {
-                            barcodeRenderer.ProcessQueue(xOrigin + (j * xLongSide) + xLongSide - xCursor, yOrigin + (i * yLongSide) + (k * yCursor), xCursor, yCursor, barColor);
+                            barcodeRenderer.FillBar(xOrigin + (j * xLongSide) + xLongSide - xCursor, yOrigin + (i * yLongSide) + (k * yCursor), xCursor, yCursor, barColor);
                         }
                     }
                 }
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Graphics
                         // 1 marks a module that is dark regardless of the data.
                         if (p == 1)
                         {
-                            barcodeRenderer.ProcessQueue(pixelX, pixelY, xCursor, yCursor, barColor);
+                            barcodeRenderer.FillBar(pixelX, pixelY, xCursor, yCursor, barColor);
                         }
                         else
                         {
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Graphics
 
                             if (((byte)(modData[index] >> (8 - bit)) & 1) == 1)
                             {
-                                barcodeRenderer.ProcessQueue(pixelX, pixelY, xCursor, yCursor, barColor);
+                                barcodeRenderer.FillBar(pixelX, pixelY, xCursor, yCursor, barColor);
                             }
                         }
                     }

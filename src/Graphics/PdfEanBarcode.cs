@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (this.backgroundColor != null)
             {
-                this.barcodeRenderer.ProcessQueue(this.left, this.barcodeTop, totalWidth, currentPosition, this.backgroundColor);
+                this.barcodeRenderer.FillBar(this.left, this.barcodeTop, totalWidth, currentPosition, this.backgroundColor);
             }
 
             // From here on currentPosition is the height of the bar area without the top and
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.Graphics
                 embeddedTextTop = this.displayFirstDigitOnSameBaseline ? bottomPosition : bottomPosition + textHeight / 2;
                 embeddedTextHeight = this.displayFirstDigitOnSameBaseline ? currentPosition : currentPosition - textHeight;
 
-                this.barcodeRenderer.DeployIcon(
+                this.barcodeRenderer.DrawLabel(
                     this.GetFirstDigit(),
                     this.font,
                     this.left + (this.QuietZoneLeft * barDimension),
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Graphics
 
                 currentCheckWidth = this.font.GetTextWidth(g1Text);
 
-                this.barcodeRenderer.DeployIcon(
+                this.barcodeRenderer.DrawLabel(
                     g1Text,
                     this.font,
                     this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + separatorWidth,
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Graphics
 
                 currentCheckWidth = this.font.GetTextWidth(g2Text);
 
-                this.barcodeRenderer.DeployIcon(
+                this.barcodeRenderer.DrawLabel(
                     g2Text,
                     this.font,
                     this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + separatorWidth + g1 + separatorWidth + barDimension,
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Graphics
                     textValue = textValue.Substring(0, textValue.Length - 1);
                 }
 
-                this.barcodeRenderer.DeployIcon(textValue,
+                this.barcodeRenderer.DrawLabel(textValue,
                                      this.font,
                                      this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + 1 + separatorWidth,
                                      bottomPosition,
@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.Graphics
 
                 string checkDigitValue = barcodeText.Substring(barcodeText.Length - 1);
 
-                this.barcodeRenderer.DeployIcon(
+                this.barcodeRenderer.DrawLabel(
                     checkDigitValue,
                     this.font,
                     this.left + (this.QuietZoneLeft * barDimension) + currentFirstDigit + embeddedCheckDigitTextLeft,
@@ -902,7 +902,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if ((subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction > 0)
                         {
-                            this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), bottom, (subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction - shift, height, this.barColor);
+                            this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), bottom, (subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction - shift, height, this.barColor);
                         }
                     }
 
@@ -971,7 +971,7 @@ namespace Mivoza.Pdf.Graphics
                                                                                 ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
                     double currentSupplementCheckWidth = this.font.GetTextWidth(this.supplement);
-                    this.barcodeRenderer.DeployIcon(
+                    this.barcodeRenderer.DrawLabel(
                         this.supplement,
                         this.font,
                         this.left + this.Width - startPosition,

@@ -79,12 +79,12 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The bar is shrunk by barWidthReduction and shifted by half of it so it stays
 				// centred. The advance below still uses the full width, so spacing is unaffected.
-				barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2.0), y, barWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
+				barcodeRenderer.FillBar(x + (barWidthReduction / 2.0), y, barWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
 				x = x + (barWidth * wideToNarrowRatio);
 			}
 			else
 			{
-				barcodeRenderer.ProcessQueue(x + (barWidthReduction / 2.0), y, barWidth - barWidthReduction, height, barColor);
+				barcodeRenderer.FillBar(x + (barWidthReduction / 2.0), y, barWidth - barWidthReduction, height, barColor);
 				x = x + barWidth;
 			}
 

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (this.backgroundColor != null)
             {
-                this.barcodeRenderer.ProcessQueue(this.left, this.barcodeTop, currentWidth, currentBarHeight, this.backgroundColor);
+                this.barcodeRenderer.FillBar(this.left, this.barcodeTop, currentWidth, currentBarHeight, this.backgroundColor);
             }
 
             // Initialization of the first bars.
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
                                                               this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
                                                               ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-                this.barcodeRenderer.DeployIcon(
+                this.barcodeRenderer.DrawLabel(
                     barcodeText,
                     this.font,
                     this.left,
@@ -144,27 +144,27 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (subelement.ReduceTemplate[k] == 1)
                     {
-                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top + (height / 2), barDimension - this.barWidthReduction, height / 2, this.barColor);
+                        this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top + (height / 2), barDimension - this.barWidthReduction, height / 2, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 2)
                     {
-                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, height, this.barColor);
+                        this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, height, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 3)
                     {
-                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
+                        this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 0)
                     {
-                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.25 * height, this.barColor);
+                        this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.25 * height, this.barColor);
                     }
 
                     if (subelement.ReduceTemplate[k] == 6)
                     {
-                        this.barcodeRenderer.ProcessQueue(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
+                        this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
                     }
 
                     // Add Module width.

@@ -172,13 +172,13 @@ namespace Mivoza.Pdf.Graphics
             // paint over it.
             if (backgroundColor != null)
             {
-                barcodeRenderer.ProcessQueue(left, barcodeTop, qrCode.SaveIcon() * xDimension, qrCode.DeployIcon() * xDimension, backgroundColor);
+                barcodeRenderer.FillBar(left, barcodeTop, qrCode.SaveIcon() * xDimension, qrCode.DeployIcon() * xDimension, backgroundColor);
             }
 
             if (barColor != null)
             {
                 // With no barColor, only the background, if any, is drawn.
-                var contentStream = new PdfContentStream(barcodeRenderer.BatchBuildStream);
+                var contentStream = new PdfContentStream(barcodeRenderer.TargetGraphics);
 
                 contentStream.SetFillColorSpace(barColor.ColorSpace);
                 contentStream.SetFillColor(barColor.ComponentArray);

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (backgroundColor != null)
             {
-                barcodeRenderer.ProcessQueue(left, barcodeTop, effectiveWidth, effectiveHeight, backgroundColor);
+                barcodeRenderer.FillBar(left, barcodeTop, effectiveWidth, effectiveHeight, backgroundColor);
             }
 
             // Quiet-zone height is taken out before the text is placed.
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
             for (int i = 0; i < symbols.Length; i++)
             {
                 // Each symbol is drawn as a horizontal bar yDimension long and xDimension thick.
-                barcodeRenderer.ProcessQueue(dl, barCodeBoundY, yDimension, xDimension, barColor);
+                barcodeRenderer.FillBar(dl, barCodeBoundY, yDimension, xDimension, barColor);
 
                 // Step of two x-dimensions means a bar and then an equal gap.
                 barCodeBoundY += 2 * xDimension;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                 }
 
-                barcodeRenderer.DeployIcon(text, font, left, barcodeTop + QuietZoneTop * xDimension, barcodeActualWidth,
+                barcodeRenderer.DrawLabel(text, font, left, barcodeTop + QuietZoneTop * xDimension, barcodeActualWidth,
                     effectiveHeight, textWidth, align, textColor, backgroundColor);
             }
         }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 
         PdfGraphics graphics;
 
-        internal PdfGraphics BatchBuildStream
+        internal PdfGraphics TargetGraphics
         {
             get
             {
@@ -24,14 +24,14 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // draws a line
-        internal void ReduceStream(double x1, double y1, double x2, double y2, PdfColor color)
+        internal void DrawThinLine(double x1, double y1, double x2, double y2, PdfColor color)
         {
             PdfPen pen = new PdfPen(color, 0.3f);
             graphics.DrawLine(pen, x1, y1, x2, y2);
         }
 
         // draws a filled rectangle
-        internal void ProcessQueue(double x, double y, double width, double height, PdfColor color)
+        internal void FillBar(double x, double y, double width, double height, PdfColor color)
         {
             if (width == 0)
                 return;
@@ -40,13 +40,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // draws text
-        internal void DeployIcon(string st, PdfFont font, double x, double y, double width, double height, double padding, PdfStringVerticalAlign style, PdfColor txtcolor, PdfColor bgColor)
+        internal void DrawLabel(string st, PdfFont font, double x, double y, double width, double height, double padding, PdfStringVerticalAlign style, PdfColor txtcolor, PdfColor bgColor)
         {
-            DeployIcon(st, font, x, y, width, height, padding, PdfStringHorizontalAlign.Center, style, txtcolor, bgColor);
+            DrawLabel(st, font, x, y, width, height, padding, PdfStringHorizontalAlign.Center, style, txtcolor, bgColor);
         }
 
         // draws text
-        internal void DeployIcon(string st, PdfFont font, double x, double y, double width, double height, double padding, PdfStringHorizontalAlign align, PdfStringVerticalAlign style, PdfColor txtcolor, PdfColor bgColor)
+        internal void DrawLabel(string st, PdfFont font, double x, double y, double width, double height, double padding, PdfStringHorizontalAlign align, PdfStringVerticalAlign style, PdfColor txtcolor, PdfColor bgColor)
         {
             PdfBrush txtBrush = new PdfBrush(txtcolor);
             PdfBrush bg = null;
