@@ -1342,7 +1342,7 @@ namespace Mivoza.Pdf.Graphics
 				OutlineAttribute fd = font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 				if (fd != null) 
-					ttf.FontParser = fd.CopyMenu as OpenTypeFontParser;
+					ttf.FontParser = fd.WrappedValue as OpenTypeFontParser;
 				
 				// Records the characters in use on the TrueType font. Every text path does this
 				// before writing the encoded bytes.
@@ -1468,7 +1468,7 @@ namespace Mivoza.Pdf.Graphics
 				OutlineAttribute fd = stringAppearanceOptions.Font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 				if (fd != null) 
-					ttf.FontParser = fd.CopyMenu as OpenTypeFontParser;
+					ttf.FontParser = fd.WrappedValue as OpenTypeFontParser;
 
 				ttf.RegisterUsedGlyphs(s);
 			}
@@ -2078,7 +2078,7 @@ namespace Mivoza.Pdf.Graphics
 						OutlineAttribute fd = uit.Font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 						if (fd != null) 
-							ttf.FontParser = fd.CopyMenu as OpenTypeFontParser;
+							ttf.FontParser = fd.WrappedValue as OpenTypeFontParser;
 
 						ttf.RegisterUsedGlyphs(dataStat);
 					}
@@ -2298,7 +2298,7 @@ namespace Mivoza.Pdf.Graphics
 						OutlineAttribute fd = uit.Font.FontCosDictionary[PdfCustomNames.trueTypeParserName] as OutlineAttribute;
 
 						if (fd != null) 
-							ttf.FontParser = fd.CopyMenu as OpenTypeFontParser;
+							ttf.FontParser = fd.WrappedValue as OpenTypeFontParser;
 
 						ttf.RegisterUsedGlyphs(uit.Text);
 					}

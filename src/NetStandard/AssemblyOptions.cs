@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (outlineAttribute != null)
                         {
-                            OpenTypeFontParser fontSubset = outlineAttribute.CopyMenu as OpenTypeFontParser;
+                            OpenTypeFontParser fontSubset = outlineAttribute.WrappedValue as OpenTypeFontParser;
 
                             // Identity-H fonts get a generated ToUnicode map, so that their text
                             // can be extracted.

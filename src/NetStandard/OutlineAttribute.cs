@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal OutlineAttribute() { }
 		internal OutlineAttribute(object value) { this.value = value; }
 
-		internal object CopyMenu
+		internal object WrappedValue
 		{
 			get { return this.value; }
 			set { this.value = value; }

@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosName matchingName = PdfNames.GetMatchingName(key);
                     if (cosDictionary1[matchingName] is PdfCosDictionary cosDictionary2 && cosDictionary2[PdfCustomNames.trueTypeParserName] is OutlineAttribute paneManager)
                     {
-                        OpenTypeFontParser converter = paneManager.CopyMenu as OpenTypeFontParser;
+                        OpenTypeFontParser converter = paneManager.WrappedValue as OpenTypeFontParser;
                         if (cosDictionary2.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
                             cosDictionary2["/ToUnicode"] = converter.CreateToUnicodeStream();
                         PdfBlockStream blockStream1 = converter.CreateFontProgram();
