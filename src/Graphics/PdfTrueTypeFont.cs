@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
             Size = size;
 
             fontParser = new TrueTypeFontParser(stream);
-            ((TrueTypeFontParser)fontParser).ChangeToolbox = faceIndex;
+            ((TrueTypeFontParser)fontParser).FontIndex = faceIndex;
             InitializeFromParser(firstFlag, secondFlag);
         }
 

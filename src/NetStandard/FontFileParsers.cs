@@ -8,7 +8,7 @@ using System .Collections .Generic ;
 internal class TrueTypeFontParser :OpenTypeFontParser {private int fontIndex ;
 internal TrueTypeFontParser (Stream stream ) {
 this .fontFileStream =stream ;
-} internal int ChangeToolbox {get {return fontIndex ;} set {fontIndex =value ;}}
+} internal int FontIndex {get {return fontIndex ;} set {fontIndex =value ;}}
 /// <summary>
 /// If the version is not recognised, the table directory is left unread and the follow-up step
 /// below is skipped.
