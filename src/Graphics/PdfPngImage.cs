@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Graphics
 		private void Initialize(Stream stream)
 		{
 			ProcessCollection processCollection = new ProcessCollection();
-			processCollection.UpdateDockingPane(stream);
-			ImageCosStream = processCollection.ReplaceDeployment();
+			processCollection.ReadPngFile(stream);
+			ImageCosStream = processCollection.BuildImageStream();
 			// Read back from the dictionary so ColorSpace matches the decoded data.
 			base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);
 		}

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
             m_ImageData = new PdfBlockStream();
         }
 
-        internal void UpdateDockingPane(Stream input)
+        internal void ReadPngFile(Stream input)
         {
             byte[] buffer = new byte[1024];
             int readedLength = input.Read(buffer, 0, 8);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosStream ReplaceDeployment()
+        internal PdfCosStream BuildImageStream()
         {
             var pdfStream = new PdfCosStream();
             pdfStream[PdfNames.Subtype] = PdfNames.Image;
