@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
             // drawn symbol disagree.
             if (binaryData != null)
             {
-                qrCode = qrEncoder.BatchBuildStream(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else if (qrCharacterSet == PdfQrBarcodeCharacterSet.UTF8)
             {
@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.Graphics
                 Array.Copy(symbol, targetInfo, symbol.Length);
                 Array.Copy(agentSettings, 0, targetInfo, symbol.Length, agentSettings.Length);
 
-                qrCode = qrEncoder.BatchBuildStream(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else
             {
-                qrCode = qrEncoder.BatchBuildStream(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             // Height in user units: module rows times xDimension.
             return xDimension * qrCode.DeployIcon();
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
             // Same build as in GetActualHeight.
             if (binaryData != null)
             {
-                qrCode = qrEncoder.BatchBuildStream(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else if (qrCharacterSet == PdfQrBarcodeCharacterSet.UTF8)
             {
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.Graphics
                 Array.Copy(symbol, targetInfo, symbol.Length);
                 Array.Copy(agentSettings, 0, targetInfo, symbol.Length, agentSettings.Length);
 
-                qrCode = qrEncoder.BatchBuildStream(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else
             {
-                qrCode = qrEncoder.BatchBuildStream(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             // Width in user units: module columns times xDimension.
             return xDimension * qrCode.SaveIcon();
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
             // size query made with different settings.
             if (binaryData != null)
             {
-                qrCode = qrEncoder.BatchBuildStream(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(binaryData, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else if (qrCharacterSet == PdfQrBarcodeCharacterSet.UTF8)
             {
@@ -160,11 +160,11 @@ namespace Mivoza.Pdf.Graphics
                 Array.Copy(symbol, targetInfo, symbol.Length);
                 Array.Copy(agentSettings, 0, targetInfo, symbol.Length, agentSettings.Length);
 
-                qrCode = qrEncoder.BatchBuildStream(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(targetInfo, errorCorrectionLevel, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             else
             {
-                qrCode = qrEncoder.BatchBuildStream(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
+                qrCode = qrEncoder.EncodeSymbol(Data, errorCorrectionLevel, qrCharacterSet, (int)QuietZones.Left, (int)QuietZones.Right, (int)QuietZones.Top, (int)QuietZones.Bottom);
             }
             sbyte[][] tempText = qrCode.UpdateDockingPane();
 

@@ -37,16 +37,16 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Encodes text in the given character set.
         /// </summary>
-        internal MenuItemConverter BatchBuildStream(string data, PdfQrBarcodeErrorCorrectionLevel level, PdfQrBarcodeCharacterSet characterSet, int left, int right, int top, int bottom)
+        internal MenuItemConverter EncodeSymbol(string data, PdfQrBarcodeErrorCorrectionLevel level, PdfQrBarcodeCharacterSet characterSet, int left, int right, int top, int bottom)
         {
             System.Text.Encoding encoding = characterSet == PdfQrBarcodeCharacterSet.UTF8 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding("ISO-8859-1");
-            return BatchBuildStream(encoding.GetBytes(data ?? ""), level, left, right, top, bottom);
+            return EncodeSymbol(encoding.GetBytes(data ?? ""), level, left, right, top, bottom);
         }
 
         /// <summary>
         /// Encodes bytes in the smallest version that holds them.
         /// </summary>
-        internal MenuItemConverter BatchBuildStream(byte[] data, PdfQrBarcodeErrorCorrectionLevel level, int left, int right, int top, int bottom)
+        internal MenuItemConverter EncodeSymbol(byte[] data, PdfQrBarcodeErrorCorrectionLevel level, int left, int right, int top, int bottom)
         {
             int ecl = (int)level;
             int version = 1;
