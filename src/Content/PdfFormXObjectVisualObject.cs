@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Content
                 // Bounds come from the enclosing rectangle of the stored corner points, so they
                 // stay unset until FormXObjectCorners is assigned; Width and Height are not used
                 // here.
-                return Mivoza.Pdf.NetStandard.OutlineProvider.BatchBuildTextFile(m_FormXObjectCorners);
+                return Mivoza.Pdf.NetStandard.OutlineProvider.PointsBoundingBox(m_FormXObjectCorners);
             }
         }
     }

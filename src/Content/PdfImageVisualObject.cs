@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Content
             {
                 // Bounds follow the image's transformed corners rather than its pixel size, so a
                 // rotated image gets the axis-aligned box that encloses it.
-                return Mivoza.Pdf.NetStandard.OutlineProvider.BatchBuildTextFile(m_Image.ImageCorners);
+                return Mivoza.Pdf.NetStandard.OutlineProvider.PointsBoundingBox(m_Image.ImageCorners);
             }
         }
     }

@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Content
             {
                 // Bounds come from the fragment's corner points. This throws if the fragment is
                 // null, even though ToString allows a null fragment.
-                return Mivoza.Pdf.NetStandard.OutlineProvider.BatchBuildTextFile(m_TextFragment.FragmentCorners);
+                return Mivoza.Pdf.NetStandard.OutlineProvider.PointsBoundingBox(m_TextFragment.FragmentCorners);
             }
         }
 

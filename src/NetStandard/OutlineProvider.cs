@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Computes value * alpha / 255 with rounding, using shifts in place of a division. For
         /// value 255 and alpha 255: 65153 → (254 + 65153) &gt;&gt; 8 = 255.
         /// </summary>
-        internal static int BatchBuildAddin(int value, int alpha)
+        internal static int MultiplyByAlpha(int value, int alpha)
         {
             int num = value * alpha + 128;
             return ((num >> 8) + num) >> 8;
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Linear interpolation of x from [x1, x2] onto [y1, y2]. Equal x ends return y1 so there
         /// is no division by zero.
         /// </summary>
-        internal static double FreeReference(double x, double x1, double x2, double y1, double y2)
+        internal static double InterpolateLinear(double x, double x1, double x2, double y1, double y2)
         {
             if (x1 == x2)
                 return y1;
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Bounding box of the points, with Y growing downward (top is the minimum). With an empty
         /// array the sentinels stay in place and give a negative width and height.
         /// </summary>
-        internal static PdfVisualRectangle BatchBuildTextFile(PdfPoint[] points)
+        internal static PdfVisualRectangle PointsBoundingBox(PdfPoint[] points)
         {
             double left = 999999999.0;
             double right = -999999999.0;
