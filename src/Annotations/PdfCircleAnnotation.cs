@@ -292,14 +292,14 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       {
 
         length = BorderColor.WriteComponents(doubleBuffer, 0);
-        FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, length, true);
+        FileHelper.WriteColorOperator(stream.InternalStream, doubleBuffer, 0, length, true);
         filled = 2;            
       }
 
       if (InteriorColor != null)
       {
         length = InteriorColor.WriteComponents(doubleBuffer, 0);
-        FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, length, false);
+        FileHelper.WriteColorOperator(stream.InternalStream, doubleBuffer, 0, length, false);
         filled++;
       }
 

@@ -401,7 +401,7 @@ override void CreateAppearanceStream()
             {
                 //write Color
                 int endOfStream = this.InkColor.WriteComponents(this.doubleBuffer, 0);
-                FileHelper.BatchBuildGroup(stream.InternalStream, this.doubleBuffer, 0, endOfStream, true);
+                FileHelper.WriteColorOperator(stream.InternalStream, this.doubleBuffer, 0, endOfStream, true);
                 FileHelper.ProcessQueue(stream.InternalStream, new double[] { inkWidth });
                 FileHelper.BatchBuildStream(stream.InternalStream, "w\n");
                 // Round joins and round caps (1 j 1 J) make pen strokes look smooth at corners and

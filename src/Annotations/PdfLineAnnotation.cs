@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Annotations
 			if (LineColor != null && lineWidth > 0)
 			{
 				int entryCount = LineColor.WriteComponents(doubleBuffer, 0);
-				FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, entryCount, true);
+				FileHelper.WriteColorOperator(appearanceStream.InternalStream, doubleBuffer, 0, entryCount, true);
 				// Set to 2 rather than incremented so that adding an interior colour below gives
 				// 3, and an interior colour alone gives 1.
 				symCount = 2;
@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.Annotations
 			if (InteriorColor != null)
 			{
 				int count = InteriorColor.WriteComponents(doubleBuffer, 0);
-				FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, count, false);
+				FileHelper.WriteColorOperator(appearanceStream.InternalStream, doubleBuffer, 0, count, false);
 				symCount++;
 			}
 			if (lineWidth > 0)

@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 int indexValue = BorderColor.WriteComponents(doubleBuffer, 0);
 
-                FileHelper.BatchBuildGroup(cacheDictionary.InternalStream, doubleBuffer, 0, indexValue, true);
+                FileHelper.WriteColorOperator(cacheDictionary.InternalStream, doubleBuffer, 0, indexValue, true);
                 FileHelper.ProcessQueue(cacheDictionary.InternalStream, new double[] { lineWeight });
                 FileHelper.BatchBuildStream(cacheDictionary.InternalStream, "w\n");
                 // The stroke is centered on the path, so the rectangle is inset by half the width

@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Annotations
             if (BorderColor != null && borderWidth > 0.0)
             {
                 int pageStart = BorderColor.WriteComponents(doubleBuffer, 0);
-                FileHelper.BatchBuildGroup(pdfCosStream.InternalStream, doubleBuffer, 0, pageStart, true);
+                FileHelper.WriteColorOperator(pdfCosStream.InternalStream, doubleBuffer, 0, pageStart, true);
                 num = 2;
             }
             if (borderWidth > 0.0)
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Annotations
                 if (OverlayInteriorColor != null)
                 {
                     int pageStart = OverlayInteriorColor.WriteComponents(doubleBuffer, 0);
-                    FileHelper.BatchBuildGroup(pdfCosStream.InternalStream, doubleBuffer, 0, pageStart, false);
+                    FileHelper.WriteColorOperator(pdfCosStream.InternalStream, doubleBuffer, 0, pageStart, false);
                     num2++;
                 }
                 FileHelper.ProcessQueue(pdfCosStream.InternalStream, new double[] { num / 2.0, num / 2.0, pageWidth - num,

@@ -252,13 +252,13 @@ namespace Mivoza.Pdf.Annotations
 			if (this.BorderColor != null && borderWidth > 0)
 			{
                 int colorBytes = this.BorderColor.WriteComponents(doubleBuffer, 0);
-                FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, colorBytes, true);
+                FileHelper.WriteColorOperator(stream.InternalStream, doubleBuffer, 0, colorBytes, true);
 				commandSetIndex = 2;
 			}
 			if (this.InteriorColor != null)
 			{
                 int colorBytes = this.InteriorColor.WriteComponents(doubleBuffer, 0);
-                FileHelper.BatchBuildGroup(stream.InternalStream, doubleBuffer, 0, colorBytes, false);
+                FileHelper.WriteColorOperator(stream.InternalStream, doubleBuffer, 0, colorBytes, false);
 				commandSetIndex++;
 			}
 

@@ -85,13 +85,13 @@ namespace Mivoza.Pdf.Annotations
             // The outline colour is always emitted, because its getter falls back to black when no
             // colour is stored, so the stroke colour is defined before any icon path is drawn.
             int colorLength = OutlineColor.WriteComponents(doubleBuffer, 0);
-            FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, colorLength, true);
+            FileHelper.WriteColorOperator(appearanceStream.InternalStream, doubleBuffer, 0, colorLength, true);
             // With no interior colour stored, no fill colour is written and icons that fill use
             // the viewer's default fill colour.
             if (InteriorColor != null)
             {
                 colorLength = InteriorColor.WriteComponents(doubleBuffer, 0);
-                FileHelper.BatchBuildGroup(appearanceStream.InternalStream, doubleBuffer, 0, colorLength, false);
+                FileHelper.WriteColorOperator(appearanceStream.InternalStream, doubleBuffer, 0, colorLength, false);
             }
             // The match is exact and case-sensitive; an icon name not listed here leaves the
             // stream with only the opacity and colour operators, so no icon shape is drawn.

@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Annotations
 				switch (TextMarkupType)
 				{
 					case PdfTextMarkupAnnotationType.Highlight:
-						FileHelper.BatchBuildGroup(form.InternalStream, doubleBuffer, 0, markerComponentsLength, false);
+						FileHelper.WriteColorOperator(form.InternalStream, doubleBuffer, 0, markerComponentsLength, false);
 						FileHelper.BatchBuildStream(form.InternalStream, "0 0 ");
 						FileHelper.ProcessQueue(form.InternalStream, new double[] { width, height });
 						FileHelper.BatchBuildStream(form.InternalStream, "re f");
@@ -252,14 +252,14 @@ namespace Mivoza.Pdf.Annotations
 					case PdfTextMarkupAnnotationType.Underline:
 						// A 1-unit line drawn at y = 0.5 stays fully inside the bounding box.
 						FileHelper.BatchBuildStream(form.InternalStream, "1 w ");
-						FileHelper.BatchBuildGroup(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
+						FileHelper.WriteColorOperator(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
 						FileHelper.BatchBuildStream(form.InternalStream, "0 0.5 m ");
 						FileHelper.ProcessQueue(form.InternalStream, new double[] { width });
 						FileHelper.BatchBuildStream(form.InternalStream, "0.5 l S");
 						break;
 
 					case PdfTextMarkupAnnotationType.StrikeOut:
-						FileHelper.BatchBuildGroup(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
+						FileHelper.WriteColorOperator(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
 						FileHelper.BatchBuildStream(form.InternalStream, "0 ");
 						FileHelper.ProcessQueue(form.InternalStream, new double[] { height / 2 });
 						FileHelper.BatchBuildStream(form.InternalStream, "m ");
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Annotations
 						break;
 
 					case PdfTextMarkupAnnotationType.Squiggly:
-						FileHelper.BatchBuildGroup(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
+						FileHelper.WriteColorOperator(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
 						FileHelper.BatchBuildStream(form.InternalStream, "0 0 m ");
 
 						bool upHeight = true;

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		internal void WriteColor(double[] components, int start, int count, bool stroke)
 		{
-			FileHelper.BatchBuildGroup(this, components, start, count, stroke);
+			FileHelper.WriteColorOperator(this, components, start, count, stroke);
 		}
 
 		/// <summary>

@@ -931,7 +931,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The rendering mode is written through its integer value, the form the Tr operator
 			// expects.
-			FileHelper.DeployIcon (this.graphics.CurrentStream.InternalStream, (int) textRenderingMode);
+			FileHelper.WriteIntegers (this.graphics.CurrentStream.InternalStream, (int) textRenderingMode);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tr ");
 		}
 

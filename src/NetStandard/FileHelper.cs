@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Writes each integer followed by a space.
 		/// </summary>
-		internal static void DeployIcon(Stream stream, params long[] values)
+		internal static void WriteIntegers(Stream stream, params long[] values)
 		{
 			for (int i = 0; i < values.Length; i++)
 				BatchBuildStream(stream, values[i].ToString(CultureInfo.InvariantCulture) + " ");
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Writes a colour's components and its operator: g, rg or k for one, three or four
 		/// components, in capitals when stroke is set.
 		/// </summary>
-		internal static void BatchBuildGroup(Stream stream, double[] components, int start, int count, bool stroke)
+		internal static void WriteColorOperator(Stream stream, double[] components, int start, int count, bool stroke)
 		{
 			string colorOperator = null;
 			switch (count)

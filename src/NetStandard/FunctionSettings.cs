@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Marked as processed before writing, so a nested save of this stream does nothing.
 			saveContextID = saveContext.ReplaceDeployment;
 			saveContext.AllocateStream[AssignedNumber] = saveContext.PrintBitmap.Position;
-			FileHelper.DeployIcon(saveContext.PrintBitmap, new long[]
+			FileHelper.WriteIntegers(saveContext.PrintBitmap, new long[]
 				{
 					AssignedNumber
 				});

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 					// Record where the object starts before anything is written, so the
 					// cross-reference entry points at the object header.
 					saveContext.AllocateStream [this.AssignedNumber] = saveContext.PrintBitmap.Position;
-					FileHelper.DeployIcon (saveContext.PrintBitmap, new long [] {
+					FileHelper.WriteIntegers (saveContext.PrintBitmap, new long [] {
 						this.AssignedNumber
 					});
 					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "0 obj\n");

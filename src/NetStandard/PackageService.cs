@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.NetStandard
                                     FileHelper.ProcessQueue((Stream)nextGenerator, new double[] { dataMap.FontSize });
                                     FileHelper.BatchBuildStream(nextGenerator, "Tf\n");
                                 }
-                                FileHelper.DeployIcon(nextGenerator, new long[] { (int)dataMap.TextRenderingMode });
+                                FileHelper.WriteIntegers(nextGenerator, new long[] { (int)dataMap.TextRenderingMode });
                                 FileHelper.BatchBuildStream(nextGenerator, "Tr\n");
 
                                 FileHelper.ProcessQueue((Stream)nextGenerator, new double[] { dataMap.Tm.M11, dataMap.Tm.M12, dataMap.Tm.M21, dataMap.Tm.M22, dataMap.Tm.TX, dataMap.Tm.TY });
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.NetStandard
                 FileHelper.ProcessQueue(currentUrl, new double[] { dataMap.FontSize });
                 FileHelper.BatchBuildStream(currentUrl, "Tf\n");
             }
-            FileHelper.DeployIcon(currentUrl, new long[] { (int)dataMap.TextRenderingMode });
+            FileHelper.WriteIntegers(currentUrl, new long[] { (int)dataMap.TextRenderingMode });
             FileHelper.BatchBuildStream(currentUrl, "Tr\n");
             FileHelper.ProcessQueue(currentUrl, new double[] { dataMap.Tm.M11, dataMap.Tm.M12, dataMap.Tm.M21, dataMap.Tm.M22, dataMap.Tm.TX, dataMap.Tm.TY });
             FileHelper.BatchBuildStream(currentUrl, "Tm\n");

@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
 
                                 //Tr
-                                FileHelper.DeployIcon(this.m_layerContentStream, new long[] { (int)state.TextRenderingMode });
+                                FileHelper.WriteIntegers(this.m_layerContentStream, new long[] { (int)state.TextRenderingMode });
                                 FileHelper.BatchBuildStream(this.m_layerContentStream, "Tr\n");
 
                                 //Tm
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.NetStandard
                 FileHelper.BatchBuildStream(currentStream, "Tf\n");
             }
 
-            FileHelper.DeployIcon(currentStream, new long[] { (int)graphicsState.TextRenderingMode });
+            FileHelper.WriteIntegers(currentStream, new long[] { (int)graphicsState.TextRenderingMode });
             FileHelper.BatchBuildStream(currentStream, "Tr\n");
 
             FileHelper.ProcessQueue(currentStream, new double[] { graphicsState.Tm.M11, graphicsState.Tm.M12, graphicsState.Tm.M21, graphicsState.Tm.M22, graphicsState.Tm.TX, graphicsState.Tm.TY });

@@ -1273,7 +1273,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void ExtractDisk(Stream currentCancel, int previousManager)
 		{
-			FileHelper.DeployIcon(currentCancel, new long[] { previousManager });
+			FileHelper.WriteIntegers(currentCancel, new long[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "Tr\n");
 
 		}

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
 				// The file offset is recorded before the header bytes so the cross-reference
 				// points at the object number.
 				saveContext.AllocateStream[_objectNumber] = saveContext.PrintBitmap.Position;
-				FileHelper.DeployIcon(saveContext.PrintBitmap, new long[]
+				FileHelper.WriteIntegers(saveContext.PrintBitmap, new long[]
 					{
 						_objectNumber
 					});

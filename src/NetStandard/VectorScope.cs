@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
             // Records this object's start offset before any bytes of it are written.
             saveContext.AllocateStream[AssignedNumber] = saveContext.PrintBitmap.Position;
 
-            FileHelper.DeployIcon(saveContext.PrintBitmap, AssignedNumber);
+            FileHelper.WriteIntegers(saveContext.PrintBitmap, AssignedNumber);
             FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 obj\n");
             FileHelper.BatchBuildStream(saveContext.PrintBitmap, "<<\n");
 
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (kv.Value is PdfCosDictionaryContainer container)
                 {
                     FileHelper.BatchBuildStream(saveContext.PrintBitmap, kv.Key.Value + " ");
-                    FileHelper.DeployIcon(saveContext.PrintBitmap, container.AssignedNumber);
+                    FileHelper.WriteIntegers(saveContext.PrintBitmap, container.AssignedNumber);
                     FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 R\n");
                     continue;
                 }

@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		static internal void AddSolution(IO.Stream stream, int spacing)
 		{
-			FileHelper.DeployIcon(stream, spacing);
+			FileHelper.WriteIntegers(stream, spacing);
 			FileHelper.BatchBuildStream(stream, "Tr\n");
 		}
 

@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfCosDictionaryContainer container = this.items[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					FileHelper.DeployIcon(saveContext.PrintBitmap, container.AssignedNumber);
+					FileHelper.WriteIntegers(saveContext.PrintBitmap, container.AssignedNumber);
 					FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 R ");
 				}
 				else

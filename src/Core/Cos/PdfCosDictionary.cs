@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Core.Cos
 				PartitionSite indirectObject = pair.Value as PartitionSite;
 				if (indirectObject != null)
 				{
-					FileHelper.DeployIcon(docSource.PrintBitmap, indirectObject.Number);
+					FileHelper.WriteIntegers(docSource.PrintBitmap, indirectObject.Number);
 					FileHelper.BatchBuildStream(docSource.PrintBitmap, "0 R");
 				}
 				else

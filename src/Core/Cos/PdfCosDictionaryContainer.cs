@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// Records the object's byte offset under its number before writing any of it.
 			saveContext.AllocateStream[number] = saveContext.PrintBitmap.Position;
-			Mivoza.Pdf.NetStandard.FileHelper.DeployIcon(saveContext.PrintBitmap, number);
+			Mivoza.Pdf.NetStandard.FileHelper.WriteIntegers(saveContext.PrintBitmap, number);
 			saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 
 			base.Save(saveContext, number);

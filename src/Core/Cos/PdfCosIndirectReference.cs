@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(XmlFileResolver saveContext, long objectNumber)
         {
-            FileHelper.DeployIcon(saveContext.PrintBitmap, m_ObjectNumber, m_GenerationNumber);
+            FileHelper.WriteIntegers(saveContext.PrintBitmap, m_ObjectNumber, m_GenerationNumber);
             FileHelper.BatchBuildStream(saveContext.PrintBitmap, "R");
         }
 

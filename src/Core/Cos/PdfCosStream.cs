@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Core.Cos
             // The output offset of this object is recorded before any bytes of it are written, so
             // the offset points at the object header.
             saveContext.AllocateStream[this.AssignedNumber] = saveContext.PrintBitmap.Position;
-            FileHelper.DeployIcon(saveContext.PrintBitmap, new long[] { this.AssignedNumber });
+            FileHelper.WriteIntegers(saveContext.PrintBitmap, new long[] { this.AssignedNumber });
             saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
             this.WriteDictionary(saveContext, this.AssignedNumber);
             // The stream keyword block and data are written only when there is data; otherwise

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                     var indirectReference = parameter.Value as PdfCosDictionaryContainer;
                     if (indirectReference != null)
                     {
-                        FileHelper.DeployIcon(contentStream, new long[] { indirectReference.AssignedNumber });
+                        FileHelper.WriteIntegers(contentStream, new long[] { indirectReference.AssignedNumber });
                         FileHelper.BatchBuildStream(contentStream, "0 R");
                     }
                     else

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The enum is written as its integer value, so the enum values must match the codes
             // the operator expects.
-            FileHelper.DeployIcon(stream, new long[]
+            FileHelper.WriteIntegers(stream, new long[]
 			{
 				(int)this.lineJoin
 			});

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void WriteOperatorTo(Stream stream)
         {
-            FileHelper.DeployIcon(stream, new long[]
+            FileHelper.WriteIntegers(stream, new long[]
 			{
 				this.textRendering
 			});
