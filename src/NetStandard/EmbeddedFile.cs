@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
                 // /Size repeats the uncompressed length. An empty array gives 0.
                 paramsObject[PdfNames.Size] = new PdfCosNumber(value.Length);
                 // Every data change also stamps the modification date with the local time.
-                SplitControl = DateTime.Now;
+                ModificationDate = DateTime.Now;
             }
 		}
 
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets modification date. 
 		/// </summary>
-		public DateTime SplitControl
+		public DateTime ModificationDate
 		{
 			get
 			{

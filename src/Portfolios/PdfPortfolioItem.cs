@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Portfolios
 				this._embeddedFile.EmbeddedFiles.File.Data = value;
 				// Writing content resets both creation and modification dates to now.
 				this._embeddedFile.EmbeddedFiles.File.CreationDate = DateTime.Now;
-				this._embeddedFile.EmbeddedFiles.File.SplitControl = DateTime.Now;
+				this._embeddedFile.EmbeddedFiles.File.ModificationDate = DateTime.Now;
 			}
 		}
 
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Portfolios
 					this._embeddedFile.EmbeddedFiles.File = new EmbeddedFile();
 				}
 				this._embeddedFile.EmbeddedFiles.File.MimeType = value;
-				this._embeddedFile.EmbeddedFiles.File.SplitControl = DateTime.Now;				
+				this._embeddedFile.EmbeddedFiles.File.ModificationDate = DateTime.Now;				
 			}
 		}
 
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Portfolios
 				{
 					if (this._embeddedFile.EmbeddedFiles != null && this._embeddedFile.EmbeddedFiles.File != null)
 					{
-						date = this._embeddedFile.EmbeddedFiles.File.SplitControl;
+						date = this._embeddedFile.EmbeddedFiles.File.ModificationDate;
 					}
 				}
 				return date;
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Portfolios
 				{
 					this._embeddedFile.EmbeddedFiles.File = new EmbeddedFile();
 				}
-				this._embeddedFile.EmbeddedFiles.File.SplitControl = value;
+				this._embeddedFile.EmbeddedFiles.File.ModificationDate = value;
 			}
 		}
 
