@@ -21,7 +21,7 @@ this .binaryReader =new BinaryReader (this .fontFileStream );uint trueTag =0x747
 // index 2 it reads three and uses the third.
 uint fontOffset =0 ;for (int i =0 ;i <=this .fontIndex ;i ++){fontOffset =this .ReadU32 (this .binaryReader );}
 // Jumps to the chosen font's own header and reads its version in place of the collection tag.
-long position =this .binaryReader .BaseStream .Seek (fontOffset ,SeekOrigin .Begin );sfntVersion =this .ReadU32 (this .binaryReader );}
+this .binaryReader .BaseStream .Seek (fontOffset ,SeekOrigin .Begin );sfntVersion =this .ReadU32 (this .binaryReader );}
 // The version is 16.16 fixed point, so 0x00010000 / 65536 gives 1.0. The two tag constants are
 // also accepted as valid versions.
 offsetTable =new Mivoza .Pdf .Graphics .Fonts .TrueType .OffsetTable ();this .offsetTable .SfntVersion =(float )sfntVersion /65536f ;if (this .offsetTable .SfntVersion ==1d ||sfntVersion ==trueTag ||sfntVersion ==openTypeTag ){this .offsetTable .NumTables =this .ReadU16 (this .binaryReader );this .offsetTable .SearchRange =this .ReadU16 (this .binaryReader );this .offsetTable .EntryRange =this .ReadU16 (this .binaryReader );this .offsetTable .RangeShift =this .ReadU16 (this .binaryReader );
@@ -135,7 +135,7 @@ private ActivityLayout ReadExtTextMetrics (DatabaseAttribute reader ,long offset
 /// <summary>
 /// Always reads 256 bytes. The name ends at the first zero byte, or uses all 256 if there is none.
 /// </summary>
-private string ReadString (DatabaseAttribute reader ,long offset ) {long position =reader .UpdateDockingPane .Seek (offset ,SeekOrigin .Begin );byte [ ]buffer =reader .ReplaceDeployment (256 );int length =0 ;for (;length <256 ;length ++){if (buffer [length ]==0 ){break ;}}
+private string ReadString (DatabaseAttribute reader ,long offset ) {reader .UpdateDockingPane .Seek (offset ,SeekOrigin .Begin );byte [ ]buffer =reader .ReplaceDeployment (256 );int length =0 ;for (;length <256 ;length ++){if (buffer [length ]==0 ){break ;}}
 return PcitureSettings .ReduceAction .DecodeBytes (buffer ,0 ,length );}
 /// <summary>
 /// The count includes both ends of the range. For example, codes 32..255 give 224 widths.

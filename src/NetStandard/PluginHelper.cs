@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.NetStandard
             int len = source.Read(this.buffer, 0, this.buffer.Length);
             while ((len > 0))
             {
-                int n = this.deflater.AllocateStream(this.buffer, 0, len);
+                this.deflater.AllocateStream(this.buffer, 0, len);
                 len = source.Read(this.buffer, 0, this.buffer.Length);
             }
             return;
@@ -575,13 +575,13 @@ namespace Mivoza.Pdf.NetStandard
         internal static PdfBlockStream InflateData(Stream source)
         {
             PdfBlockStream output = new PdfBlockStream();
-            long bytesRead = ProcessZlib(source, output, DialogOptions.dataMap);
+            ProcessZlib(source, output, DialogOptions.dataMap);
             return output;
         }
 
         internal static void InflateData(Stream source, PdfBlockStream destination)
         {
-            long bytesRead = ProcessZlib(source, destination, DialogOptions.dataMap);
+            ProcessZlib(source, destination, DialogOptions.dataMap);
             return;
         }
 
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             source.Position = 0L;
             PdfBlockStream output = new PdfBlockStream();
-            long bytesRead = ProcessZlib(source, output, DialogOptions.currentUrl);
+            ProcessZlib(source, output, DialogOptions.currentUrl);
             return output;
         }
 

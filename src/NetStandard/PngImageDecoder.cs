@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
 
             int bytesArrowLength = (bitsPerComponent * (int)colorsNumber.Value + 7) / 8;
 
-            PdfBlockStream defiltered = PluginHelper.UnfilterInterlacedPasses(uncompressedImageData, width,
+            PluginHelper.UnfilterInterlacedPasses(uncompressedImageData, width,
                 height, bytesArrowLength, imageData);
         }
 
