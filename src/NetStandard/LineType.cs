@@ -16,15 +16,15 @@ namespace Mivoza.Pdf.NetStandard
 			int num = input.Read(buffer, 0, buffer.Length);
 			while (num > 0)
 			{
-				int num2 = deflater.AllocateStream(buffer, 0, num);
+				int num2 = deflater.WriteCodecData(buffer, 0, num);
 				num = input.Read(buffer, 0, buffer.Length);
 			}
 		}
 
 		internal void SplitControl()
 		{
-			deflater.ReduceAction();
-			deflater.CloneAssistant();
+			deflater.FlushCodec();
+			deflater.ReleaseCodec();
 			output.Position = 0L;
 		}
 	}

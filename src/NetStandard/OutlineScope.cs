@@ -67,7 +67,7 @@ internal class OutlineScope
             }
         }
 
-        internal int ReduceContext(byte[] buffer, int offset, int count)
+        internal int ReadCodecData(byte[] buffer, int offset, int count)
         {                      
             if (count == 0)
             {
@@ -143,7 +143,7 @@ internal class OutlineScope
             return result;
         }
 
-        internal int AllocateStream(byte[] buffer, int offset, int count)
+        internal int WriteCodecData(byte[] buffer, int offset, int count)
         {
             if (count == 0)
             {
@@ -175,7 +175,7 @@ internal class OutlineScope
             return this.codec.addressPosition;
         }
 
-        internal void ReduceAction()
+        internal void FlushCodec()
         {
             if (this.codec != null)
             {
@@ -204,7 +204,7 @@ internal class OutlineScope
             }
         }
 
-        internal void CloneAssistant()
+        internal void ReleaseCodec()
         {
             if (this.Codec != null)
             {

@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.NetStandard
             int len = source.Read(this.buffer, 0, this.buffer.Length);
             while ((len > 0))
             {
-                this.deflater.AllocateStream(this.buffer, 0, len);
+                this.deflater.WriteCodecData(this.buffer, 0, len);
                 len = source.Read(this.buffer, 0, this.buffer.Length);
             }
             return;
@@ -153,8 +153,8 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void FinishCompression()
         {
-            this.deflater.ReduceAction();
-            this.deflater.CloneAssistant();
+            this.deflater.FlushCodec();
+            this.deflater.ReleaseCodec();
             destination.Position = 0L;
         }
     }
@@ -527,12 +527,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 while (decodedLength > 0)
                 {
-                    zlibStream.AllocateStream(buffer, 0, decodedLength);
+                    zlibStream.WriteCodecData(buffer, 0, decodedLength);
                     decodedLength = source.Read(buffer, 0, ioBuffer);
                 }
 
-                zlibStream.ReduceAction();
-                zlibStream.CloneAssistant();
+                zlibStream.FlushCodec();
+                zlibStream.ReleaseCodec();
             }
             catch
             {
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.NetStandard
 
             while (decodedLength > 0)
             {
-                usedInput = zlibStream.AllocateStream(buffer, 0, decodedLength);
+                usedInput = zlibStream.WriteCodecData(buffer, 0, decodedLength);
                 if (usedInput > 0)
                 {
                     // unused input available
@@ -566,8 +566,8 @@ namespace Mivoza.Pdf.NetStandard
                 decodedLength = source.Read(buffer, 0, ioBuffer);
             }
 
-            zlibStream.ReduceAction();
-            zlibStream.CloneAssistant();
+            zlibStream.FlushCodec();
+            zlibStream.ReleaseCodec();
             destination.Position = 0L;
             return;
         }

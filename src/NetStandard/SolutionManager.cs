@@ -879,21 +879,21 @@ namespace Mivoza.Pdf.NetStandard
                                         buffer[num++] = array[k + 2];
                                     }
                                     stream.Position = 0L;
-                                    targetStream.AllocateStream(buffer, 0, num);
+                                    targetStream.WriteCodecData(buffer, 0, num);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
-                                    targetStream.AllocateStream(array, 0, num2);
+                                    targetStream.WriteCodecData(array, 0, num2);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                                 num2 = dataStream.Read(array, 0, array.Length);
                             }
                         }
                         stream.Position = 0L;
-                        targetStream.ReduceAction();
-                        targetStream.CloneAssistant();
+                        targetStream.FlushCodec();
+                        targetStream.ReleaseCodec();
                         resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                         resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
                         break;
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf.NetStandard
                             while (num2 > 0)
                             {
                                 workStream.Position = 0L;
-                                gifDataFilter.AllocateStream(array, 0, num2);
+                                gifDataFilter.WriteCodecData(array, 0, num2);
                                 currentArray = workStream.Buffer;
                                 arrayPosition = workStream.Position;
                                 if (this.syncObjectID != null)
@@ -933,20 +933,20 @@ namespace Mivoza.Pdf.NetStandard
                                         }
                                     }
                                     stream.Position = 0L;
-                                    targetStream.AllocateStream(buffer, 0, num);
+                                    targetStream.WriteCodecData(buffer, 0, num);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
-                                    int bytesWritten = targetStream.AllocateStream(currentArray, 0, (int)arrayPosition);
+                                    int bytesWritten = targetStream.WriteCodecData(currentArray, 0, (int)arrayPosition);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
                             workStream.Position = 0L;
-                            gifDataFilter.ReduceAction();
-                            gifDataFilter.CloneAssistant();
+                            gifDataFilter.FlushCodec();
+                            gifDataFilter.ReleaseCodec();
                             currentArray = workStream.Buffer;
                             arrayPosition = workStream.Position;
                             if (arrayPosition > 0L)
@@ -967,20 +967,20 @@ namespace Mivoza.Pdf.NetStandard
                                         }
                                     }
                                     stream.Position = 0L;
-                                    targetStream.AllocateStream(buffer, 0, num);
+                                    targetStream.WriteCodecData(buffer, 0, num);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
-                                    targetStream.AllocateStream(currentArray, 0, (int)arrayPosition);
+                                    targetStream.WriteCodecData(currentArray, 0, (int)arrayPosition);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                             }
                         }
                         stream.Position = 0L;
-                        targetStream.ReduceAction();
-                        targetStream.CloneAssistant();
+                        targetStream.FlushCodec();
+                        targetStream.ReleaseCodec();
                         resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                         resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
                         break;
@@ -1062,21 +1062,21 @@ namespace Mivoza.Pdf.NetStandard
                                         }
                                     }
                                     stream.Position = 0L;
-                                    targetStream.AllocateStream(buffer, 0, num);
+                                    targetStream.WriteCodecData(buffer, 0, num);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
-                                    int bytesWritten = targetStream.AllocateStream(currentArray, 0, (int)arrayPosition);
+                                    int bytesWritten = targetStream.WriteCodecData(currentArray, 0, (int)arrayPosition);
                                     resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 }
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
                         }
                         stream.Position = 0L;
-                        targetStream.ReduceAction();
-                        targetStream.CloneAssistant();
+                        targetStream.FlushCodec();
+                        targetStream.ReleaseCodec();
                         resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                         resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
                         break;
@@ -1149,14 +1149,14 @@ namespace Mivoza.Pdf.NetStandard
                                     buffer[num++] = array[k + 3];
                                 }
                                 stream.Position = 0L;
-                                targetStream.AllocateStream(buffer, 0, num);
+                                targetStream.WriteCodecData(buffer, 0, num);
                                 resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 num2 = dataStream.Read(array, 0, array.Length);
                             }
                         }
                         stream.Position = 0L;
-                        targetStream.ReduceAction();
-                        targetStream.CloneAssistant();
+                        targetStream.FlushCodec();
+                        targetStream.ReleaseCodec();
                         resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                         resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
                         break;
@@ -1177,7 +1177,7 @@ namespace Mivoza.Pdf.NetStandard
                             while (num2 > 0)
                             {
                                 workStream.Position = 0L;
-                                gifDataFilter.AllocateStream(array, 0, num2);
+                                gifDataFilter.WriteCodecData(array, 0, num2);
                                 currentArray = workStream.Buffer;
                                 arrayPosition = workStream.Position;
                                 num = 0;
@@ -1189,13 +1189,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                 }
                                 stream.Position = 0L;
-                                targetStream.AllocateStream(buffer, 0, num);
+                                targetStream.WriteCodecData(buffer, 0, num);
                                 resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
                             workStream.Position = 0L;
-                            gifDataFilter.ReduceAction();
-                            gifDataFilter.CloneAssistant();
+                            gifDataFilter.FlushCodec();
+                            gifDataFilter.ReleaseCodec();
                             currentArray = workStream.Buffer;
                             arrayPosition = workStream.Position;
                             if (arrayPosition > 0L)
@@ -1209,13 +1209,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                 }
                                 stream.Position = 0L;
-                                targetStream.AllocateStream(buffer, 0, num);
+                                targetStream.WriteCodecData(buffer, 0, num);
                                 resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                             }
                         }
                         stream.Position = 0L;
-                        targetStream.ReduceAction();
-                        targetStream.CloneAssistant();
+                        targetStream.FlushCodec();
+                        targetStream.ReleaseCodec();
                         resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                         resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
                         break;
@@ -1280,14 +1280,14 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                 }
                                 stream.Position = 0L;
-                                targetStream.AllocateStream(buffer, 0, num);
+                                targetStream.WriteCodecData(buffer, 0, num);
                                 resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
                         }
                         stream.Position = 0L;
-                        targetStream.ReduceAction();
-                        targetStream.CloneAssistant();
+                        targetStream.FlushCodec();
+                        targetStream.ReleaseCodec();
                         resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
                         resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
                         break;
