@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.output = output;
 			deflater = new OutlineScope(output, DialogOptions.currentUrl, SelectionSettings.currentColor);
 		}
-		internal void ViewForm(Stream input)
+		internal void CompressStream(Stream input)
 		{
 			int num = input.Read(buffer, 0, buffer.Length);
 			while (num > 0)
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal void SplitControl()
+		internal void EndCompression()
 		{
 			deflater.FlushCodec();
 			deflater.ReleaseCodec();
