@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 			int num = input.Read(buffer, 0, buffer.Length);
 			while (num > 0)
 			{
-				int num2 = deflater.WriteCodecData(buffer, 0, num);
+				deflater.WriteCodecData(buffer, 0, num);
 				num = input.Read(buffer, 0, buffer.Length);
 			}
 		}
