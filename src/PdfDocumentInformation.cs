@@ -84,8 +84,8 @@ namespace Mivoza.Pdf
         /// </summary>
         public DateTime CreationDate
         {
-            get { return QueueOptions.ReduceTemplate(GetText("/CreationDate")); }
-            set { dictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value)); }
+            get { return QueueOptions.ParsePdfDate(GetText("/CreationDate")); }
+            set { dictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.FormatPdfDate(value)); }
         }
 
         /// <summary>
@@ -93,8 +93,8 @@ namespace Mivoza.Pdf
         /// </summary>
         public DateTime ModifyDate
         {
-            get { return QueueOptions.ReduceTemplate(GetText("/ModDate")); }
-            set { dictionary[PdfNames.ModDate] = new PdfCosString(QueueOptions.SaveIcon(value)); }
+            get { return QueueOptions.ParsePdfDate(GetText("/ModDate")); }
+            set { dictionary[PdfNames.ModDate] = new PdfCosString(QueueOptions.FormatPdfDate(value)); }
         }
 
         private string GetText(string key)

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf
 
             // A new file gets an information dictionary that tells when it was created.
             PdfCosDictionaryContainer info = new PdfCosDictionaryContainer();
-            info[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
+            info[PdfNames.CreationDate] = new PdfCosString(QueueOptions.FormatPdfDate(DateTime.Now));
             Trailer = new PdfCosDictionary();
             Trailer[PdfNames.Info] = info;
         }

@@ -1496,7 +1496,7 @@ namespace Mivoza.Pdf
                                 fsigned = newBuffer;
                             }
 
-                            string cmsStr = QueueOptions.ReduceStream(fsigned);
+                            string cmsStr = QueueOptions.ToHexString(fsigned);
                             // The hex value is written over the placeholder that starts at
                             // SignatureOffset, after the byte range has been fixed. The signature
                             // is computed over the final byte range text.

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
                 // Returns the decoded bytes, so a script stored with FlateDecode reads back as
                 // plain text.
                 byte[] data = ((dictionary[PdfNames.JS] as PdfCosStream).DecodedStream as PdfBlockStream).ToArray();
-                return QueueOptions.BatchBuildStream(data, 0, data.Length);
+                return QueueOptions.DecodeTextString(data, 0, data.Length);
             }
 
             set

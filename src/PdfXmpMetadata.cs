@@ -488,9 +488,9 @@ namespace Mivoza.Pdf
                 createDate.ParentNode = xmpDesc;
             }
 
-            // Dates are passed through QueueOptions.ViewForm (XML date with the UTC offset)
+            // Dates are passed through QueueOptions.FormatXmlDate (XML date with the UTC offset)
             // before they are stored as element text.
-            createDate.Content = QueueOptions.ViewForm(info.CreationDate);
+            createDate.Content = QueueOptions.FormatXmlDate(info.CreationDate);
 
             XmlNode modifyDate = xmpDesc.SelectSingleNode("xmp:ModifyDate");
             if (modifyDate == null)
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf
                 modifyDate.ParentNode = xmpDesc;
             }
 
-            modifyDate.Content = QueueOptions.ViewForm(info.ModifyDate);
+            modifyDate.Content = QueueOptions.FormatXmlDate(info.ModifyDate);
         }
 
         private void FillPdfua(XmlNode pdfuaid, XmlNameCache cache)

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Actions
 				// Reads the decoded bytes, so a Flate-compressed script is returned inflated.
 				byte[] bytes = (stream.DecodedStream as PdfBlockStream).ToArray();
 
-				return QueueOptions.BatchBuildStream(bytes, 0, bytes.Length);
+				return QueueOptions.DecodeTextString(bytes, 0, bytes.Length);
 			}
 			set
 			{

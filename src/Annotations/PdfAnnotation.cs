@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
             // F holds the annotation flag bits. 4 is the Print bit, so a new annotation is
             // printable by default and no other flag is set.
             this.annotationCosDictionary[PdfNames.F] = new PdfCosNumber((int)PdfAnnotationFlags.Print);
-            this.annotationCosDictionary[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
+            this.annotationCosDictionary[PdfNames.M] = new PdfCosString(QueueOptions.FormatPdfDate(DateTime.Now));
             // NM gets a fresh GUID in "D" format, so every new annotation has a unique name until
             // ID is set.
             this.annotationCosDictionary[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D")); //Enforcing Guid                             
@@ -339,8 +339,8 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // A missing CreationDate comes back as an empty string and is parsed by
-                // ReduceTemplate.
-                return QueueOptions.ReduceTemplate(this.annotationCosDictionary.GetKeyValueAsString("/CreationDate", string.Empty));
+                // ParsePdfDate.
+                return QueueOptions.ParsePdfDate(this.annotationCosDictionary.GetKeyValueAsString("/CreationDate", string.Empty));
             }
 
             set
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
                 // dictionary.
                 if (value != this.CreationDate)
                 {
-                    this.annotationCosDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value));
+                    this.annotationCosDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.FormatPdfDate(value));
                 }
             }
         }
@@ -361,14 +361,14 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return QueueOptions.ReduceTemplate(this.annotationCosDictionary.GetKeyValueAsString("/M", string.Empty));
+                return QueueOptions.ParsePdfDate(this.annotationCosDictionary.GetKeyValueAsString("/M", string.Empty));
             }
 
             set
             {
                 if (value != this.ModifiedDate)
                 {
-                    this.annotationCosDictionary[PdfNames.M] = new PdfCosString(QueueOptions.SaveIcon(value));
+                    this.annotationCosDictionary[PdfNames.M] = new PdfCosString(QueueOptions.FormatPdfDate(value));
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         protected PdfMarkupAnnotation()
         {
-            AnnotationDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
+            AnnotationDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.FormatPdfDate(DateTime.Now));
             // The default subject is the runtime type name, so subclasses get their own class
             // name.
             this.Subject = GetType().Name;

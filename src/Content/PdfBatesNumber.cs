@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Content
                 // Assigning a new entry replaces any earlier Bates record on the page, so writing
                 // twice keeps one record but draws the number twice.
                 pieceInfo["/MIVOZA.PDF:BatesNumber"] = batesInfo;
-                batesInfo["/LastModified"] = new PdfCosString(QueueOptions.SaveIcon(DateTime.Now));
+                batesInfo["/LastModified"] = new PdfCosString(QueueOptions.FormatPdfDate(DateTime.Now));
                 // This Private value is the marker RemoveBatesPieceInfo looks for.
                 batesInfo["/Private"] = new PdfCosName("/BatesN");
                 batesInfo["/DocSettings"] = new PdfCosString(docSettings);

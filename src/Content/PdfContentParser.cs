@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Content
                             throw new PdfInvalidPageContentException("Too many operands in page content stream.");
                         }
                         operandDoubles[0] = operandDoubles[0] + 1;
-                        operandDoubles[(int)operandDoubles[0]] = QueueOptions.ProcessQueue(workBuffer, 0, retValueln);
+                        operandDoubles[(int)operandDoubles[0]] = QueueOptions.ParseAsciiNumber(workBuffer, 0, retValueln);
                         break;
                     case ToolboxEventArgs.rootGenerator:
 

@@ -90,12 +90,12 @@ namespace Mivoza.Pdf.DigitalSignatures
 				String date = _dictionary.GetKeyValueAsString(PdfNames.M, null);
 				// A missing date gives DateTime.MinValue, the same value the setter turns into the
 				// current time.
-				return date != null ? QueueOptions.ReduceTemplate(date) : DateTime.MinValue;
+				return date != null ? QueueOptions.ParsePdfDate(date) : DateTime.MinValue;
             }
             set
             {
 				// DateTime.MinValue stands for the current time.
-				String date = QueueOptions.SaveIcon(value == DateTime.MinValue ? DateTime.Now : value);
+				String date = QueueOptions.FormatPdfDate(value == DateTime.MinValue ? DateTime.Now : value);
 				_dictionary[PdfNames.M] = new PdfCosString(date);
             }
         }

@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary fdf1 = new PdfCosDictionary();
             fdf1[PdfNames.F] = new PdfCosString(fileName);
             PdfCosArray id = new PdfCosArray();
-            PdfCosRawString raw = new PdfCosRawString(QueueOptions.ReduceStream(m_document.ID));
+            PdfCosRawString raw = new PdfCosRawString(QueueOptions.ToHexString(m_document.ID));
             id.Add(raw);
             id.Add(raw);
             fdf1[PdfNames.ID] = id;
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.Forms
             wr.WriteAttributeString("href", fileName);
             wr.WriteEndElement();
             wr.WriteStartElement("ids");
-            string id = QueueOptions.ReduceStream(m_document.ID);
+            string id = QueueOptions.ToHexString(m_document.ID);
             // Drops the first and last characters of the hex string, so the ids attributes get
             // only the hex digits.
             id = id.Substring(1, id.Length - 2);

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
 			PdfCosString modDate = SignatureField.Signature.CosDictionary[PdfNames.M] as PdfCosString;
 			if (modDate != null)
 			{
-				line4 = string.Format(CultureInfo.InvariantCulture, "{0}", QueueOptions.ReduceTemplate(modDate.Value));
+				line4 = string.Format(CultureInfo.InvariantCulture, "{0}", QueueOptions.ParsePdfDate(modDate.Value));
 			}
 
 			double width1 = font.GetTextWidth(line1);

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
                         cosArray.Add(PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iLength)));
                         break;
                     case ToolboxEventArgs.dataMap:
-                        cosArray.Add(new PdfCosNumber(QueueOptions.ProcessQueue(buffer, 0, iLength)));
+                        cosArray.Add(new PdfCosNumber(QueueOptions.ParseAsciiNumber(buffer, 0, iLength)));
                         break;
                     case ToolboxEventArgs.rootGenerator:
                         {
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
                                 sanitizedBytes = new byte[0];
                             }
 
-                            PdfCosString pdfCosString = new PdfCosString(QueueOptions.BatchBuildStream(sanitizedBytes, 0, sanitizedBytes.Length));
+                            PdfCosString pdfCosString = new PdfCosString(QueueOptions.DecodeTextString(sanitizedBytes, 0, sanitizedBytes.Length));
                             pdfCosString.BinaryValue = sanitizedBytes;
                             cosArray.Add(pdfCosString);
                             break;
@@ -171,12 +171,12 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (iNumberState == 0)
                             {
-                                iReferenceObjectNumber = (int)QueueOptions.ProcessQueue(buffer, 0, iLength);
+                                iReferenceObjectNumber = (int)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
                             }
 
                             if (iNumberState == 1)
                             {
-                                iReferenceGenerationNumber = (int)QueueOptions.ProcessQueue(buffer, 0, iLength);
+                                iReferenceGenerationNumber = (int)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
                             }
 
                             iNumberState++;
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.NetStandard
                             value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iLength));
                             break;
                         case ToolboxEventArgs.dataMap:
-                            value = new PdfCosNumber(QueueOptions.ProcessQueue(buffer, 0, iLength));
+                            value = new PdfCosNumber(QueueOptions.ParseAsciiNumber(buffer, 0, iLength));
                             break;
                         case ToolboxEventArgs.rootGenerator:
                             {
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 if (sanitizedBytes != null)
                                 {
-                                    value = new PdfCosString(QueueOptions.BatchBuildStream(sanitizedBytes, 0, sanitizedBytes.Length));
+                                    value = new PdfCosString(QueueOptions.DecodeTextString(sanitizedBytes, 0, sanitizedBytes.Length));
                                     ((PdfCosString)value).BinaryValue = sanitizedBytes;
                                 }
                                 else
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
                         // value and that token is reprocessed as the next key.
                         case ToolboxEventArgs.currentUrl:
                             {
-                                long referenceObjectNumber = (long)QueueOptions.ProcessQueue(buffer, 0, iLength);
+                                long referenceObjectNumber = (long)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
 
                                 iLength = m_tokenizer.ReduceContext(buffer, out prevType);
 
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             if (prevType == ToolboxEventArgs.currentUrl)
                                             {
-                                                long referenceGenerationNumber = (long)QueueOptions.ProcessQueue(buffer, 0, iLength);
+                                                long referenceGenerationNumber = (long)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
 
                                                 iLength = m_tokenizer.ReduceContext(buffer, out prevType);
 
@@ -454,10 +454,10 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case ToolboxEventArgs.currentUrl:
                 case ToolboxEventArgs.dataMap:
-                    value = new PdfCosNumber(QueueOptions.ProcessQueue(buffer, 0, iCurrentToken));
+                    value = new PdfCosNumber(QueueOptions.ParseAsciiNumber(buffer, 0, iCurrentToken));
                     break;
                 case ToolboxEventArgs.rootGenerator:
-                    value = new PdfCosString(QueueOptions.BatchBuildStream(buffer, 0, iCurrentToken));
+                    value = new PdfCosString(QueueOptions.DecodeTextString(buffer, 0, iCurrentToken));
                     break;
                 case ToolboxEventArgs.windowDisposed:
                     value = new PdfCosBoolean(true);
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // The object number is truncated to int even though it is held in a long.
-            objectNumber = (int)QueueOptions.ProcessQueue(buffer, 0, iLength);
+            objectNumber = (int)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
 
             iLength = m_tokenizer.ReduceContext(buffer, out currentType);
 
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.NetStandard
                 return null;
             }
 
-            generation = (int)QueueOptions.ProcessQueue(buffer, 0, iLength);
+            generation = (int)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
 
             iLength = m_tokenizer.ReduceContext(buffer, out currentType);
 
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.NetStandard
                     cosObject = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(buffer, 0, iLength));
                     break;
                 case ToolboxEventArgs.dataMap:
-                    cosObject = new PdfCosNumber(QueueOptions.ProcessQueue(buffer, 0, iLength));
+                    cosObject = new PdfCosNumber(QueueOptions.ParseAsciiNumber(buffer, 0, iLength));
                     break;
                 case ToolboxEventArgs.rootGenerator:
                     {
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (sanitizedBytes != null)
                         {
-                            cosObject = new PdfCosString(QueueOptions.BatchBuildStream(sanitizedBytes, 0, sanitizedBytes.Length));
+                            cosObject = new PdfCosString(QueueOptions.DecodeTextString(sanitizedBytes, 0, sanitizedBytes.Length));
                             ((PdfCosString)cosObject).BinaryValue = sanitizedBytes;
                         }
                         else
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case ToolboxEventArgs.currentUrl:
                     {
-                        int iTokeType = (int)QueueOptions.ProcessQueue(buffer, 0, iLength);
+                        int iTokeType = (int)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
 
                         iLength = m_tokenizer.ReduceContext(buffer, out currentType);
 
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (currentType == ToolboxEventArgs.currentUrl)
                             {
-                                int iReferenceGeneration = (int)QueueOptions.ProcessQueue(buffer, 0, iLength);
+                                int iReferenceGeneration = (int)QueueOptions.ParseAsciiNumber(buffer, 0, iLength);
 
                                 iLength = m_tokenizer.ReduceContext(buffer, out currentType);
 

@@ -1292,7 +1292,7 @@ namespace Mivoza.Pdf.NetStandard
                         while (buffer[i] >= (byte)'0' && buffer[i] <= (byte)'9' && i < read)
                             i++;
 
-                        startxref = (long)QueueOptions.ProcessQueue(buffer, start, i - start);
+                        startxref = (long)QueueOptions.ParseAsciiNumber(buffer, start, i - start);
                         break;
                     }
                 }
@@ -1391,12 +1391,12 @@ namespace Mivoza.Pdf.NetStandard
                 number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                 if (ret != ToolboxEventArgs.currentUrl)
                     return false;
-                long num = (int)QueueOptions.ProcessQueue(buffer, 0, number);
+                long num = (int)QueueOptions.ParseAsciiNumber(buffer, 0, number);
 
                 number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                 if (ret != ToolboxEventArgs.currentUrl)
                     return false;
-                int count = (int)QueueOptions.ProcessQueue(buffer, 0, number);
+                int count = (int)QueueOptions.ParseAsciiNumber(buffer, 0, number);
 
                 if (num < 0 || count < 0 || num + count > file.Length)
                     return false;
@@ -1408,12 +1408,12 @@ namespace Mivoza.Pdf.NetStandard
                     number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                     if (ret != ToolboxEventArgs.currentUrl)
                         return false;
-                    long objOffset = (long)QueueOptions.ProcessQueue(buffer, 0, number);
+                    long objOffset = (long)QueueOptions.ParseAsciiNumber(buffer, 0, number);
 
                     number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                     if (ret != ToolboxEventArgs.currentUrl)
                         return false;
-                    int objGen = (int)QueueOptions.ProcessQueue(buffer, 0, number);
+                    int objGen = (int)QueueOptions.ParseAsciiNumber(buffer, 0, number);
 
                     number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                     char objFreeOrUsed = (char)buffer[0];
@@ -1646,13 +1646,13 @@ namespace Mivoza.Pdf.NetStandard
                 int num = tmpParser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                 if (ret == ToolboxEventArgs.currentUrl)
                 {
-                    objNums[i] = (int)QueueOptions.ProcessQueue(buffer, 0, num);
+                    objNums[i] = (int)QueueOptions.ParseAsciiNumber(buffer, 0, num);
                 }
 
                 num = tmpParser.TokenizerInternal.ConnectDirectory(buffer, out ret);
                 if (ret == ToolboxEventArgs.currentUrl)
                 {
-                    offsets[i] = (int)QueueOptions.ProcessQueue(buffer, 0, num);
+                    offsets[i] = (int)QueueOptions.ParseAsciiNumber(buffer, 0, num);
                 }
             }
 
@@ -1985,7 +1985,7 @@ namespace Mivoza.Pdf.NetStandard
                     buf = newObjOffset;
                     newObjNum = newObjGen;
                     newObjOffset = trailerOffset;
-                    newObjGen = (int)QueueOptions.ProcessQueue(buffer, 0, number);
+                    newObjGen = (int)QueueOptions.ParseAsciiNumber(buffer, 0, number);
                 }
 
                 if (ret == ToolboxEventArgs.firstTimer)

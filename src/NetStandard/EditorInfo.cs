@@ -1522,7 +1522,7 @@ namespace Mivoza.Pdf.NetStandard
                             i++;
                         }
 
-                        startXFrefPointer = (long)QueueOptions.ProcessQueue(buffer, j, (i - j));
+                        startXFrefPointer = (long)QueueOptions.ParseAsciiNumber(buffer, j, (i - j));
                         break;
                     }
                 }
@@ -1643,14 +1643,14 @@ namespace Mivoza.Pdf.NetStandard
                     return false;
                 }
 
-                int subsectionFirstInUseObjectNumber = (int)QueueOptions.ProcessQueue(block, 0, p);
+                int subsectionFirstInUseObjectNumber = (int)QueueOptions.ParseAsciiNumber(block, 0, p);
 
                 p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
                 if (tokenType != ToolboxEventArgs.currentUrl)
                 {
                     return false;
                 }
-                int subsectionObjectsCount = (int)QueueOptions.ProcessQueue(block, 0, p);
+                int subsectionObjectsCount = (int)QueueOptions.ParseAsciiNumber(block, 0, p);
 
                 if ((subsectionFirstInUseObjectNumber < 0) || (subsectionObjectsCount < 0) || (subsectionObjectsCount > _sr.Length - _sr.Position))
                 {
@@ -1668,7 +1668,7 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
 
-                    long objOffset = (long)QueueOptions.ProcessQueue(block, 0, p);
+                    long objOffset = (long)QueueOptions.ParseAsciiNumber(block, 0, p);
                     p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
 
                     if (tokenType != ToolboxEventArgs.currentUrl)
@@ -1676,7 +1676,7 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
 
-                    int objGenNum = (int)QueueOptions.ProcessQueue(block, 0, p);
+                    int objGenNum = (int)QueueOptions.ParseAsciiNumber(block, 0, p);
                     p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
                     var entryType = (char)block[0];
                     if ((objOffset == 0) && (objGenNum == 65535) && (entryType == 'f') && i2 == 1)
@@ -1953,13 +1953,13 @@ namespace Mivoza.Pdf.NetStandard
                 int len = lobjstmlxr.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
                 if (tokenType == ToolboxEventArgs.currentUrl)
                 {
-                    recObjNums[i] = (int)QueueOptions.ProcessQueue(_commonBuffer, 0, len);
+                    recObjNums[i] = (int)QueueOptions.ParseAsciiNumber(_commonBuffer, 0, len);
                 }
 
                 len = lobjstmlxr.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
                 if (tokenType == ToolboxEventArgs.currentUrl)
                 {
-                    recOffsets[i] = (int)QueueOptions.ProcessQueue(_commonBuffer, 0, len);
+                    recOffsets[i] = (int)QueueOptions.ParseAsciiNumber(_commonBuffer, 0, len);
                 }
             }
 
@@ -2306,7 +2306,7 @@ namespace Mivoza.Pdf.NetStandard
                     inUseInstanceLocation = lastNumberPosition;
                     objectNumber = objectType;
                     lastNumberPosition = n;
-                    objectType = (int)QueueOptions.ProcessQueue(_commonBuffer, 0, len);
+                    objectType = (int)QueueOptions.ParseAsciiNumber(_commonBuffer, 0, len);
                 }
 
                 if (tokenType == ToolboxEventArgs.firstTimer)

@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
                     string encodedDate = paramsObject.GetKeyValueAsString("/CreationDate", "");
                     if (encodedDate != "")
                     {
-                        creationDate = QueueOptions.ReduceTemplate(encodedDate);
+                        creationDate = QueueOptions.ParsePdfDate(encodedDate);
                     }
                 }
                 return creationDate;
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // The date is written as a PDF date string.
-                paramsObject[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value));
+                paramsObject[PdfNames.CreationDate] = new PdfCosString(QueueOptions.FormatPdfDate(value));
             }
 		}
 
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
                     string encodedDate = paramsObject.GetKeyValueAsString("/ModDate", "");
                     if (encodedDate != "")
                     {
-                        modDate = QueueOptions.ReduceTemplate(encodedDate);
+                        modDate = QueueOptions.ParsePdfDate(encodedDate);
                     }
                 }
                 return modDate;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
                     stream[PdfNames.Params] = paramsObject;
                 }
 
-                paramsObject[PdfNames.ModDate] = new PdfCosString(QueueOptions.SaveIcon(value));
+                paramsObject[PdfNames.ModDate] = new PdfCosString(QueueOptions.FormatPdfDate(value));
             }
 		}
 

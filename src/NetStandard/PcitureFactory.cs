@@ -128,11 +128,11 @@ namespace Mivoza.Pdf.NetStandard
                         // truncated before it is added as a number or used in a reference.
                         if (stage == 0)
                         {
-                            objNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+                            objNumber = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
                         }
                         if (stage == 1)
                         {
-                            genNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+                            genNumber = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
                         }
                         stage++;
                         break;
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
                         array.Add(PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength)));
                         break;
                     case ToolboxEventArgs.dataMap:
-                        array.Add(new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength)));
+                        array.Add(new PdfCosNumber(QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength)));
                         break;
                     case ToolboxEventArgs.rootGenerator:
                         byte[] literalBuffer = new byte[tokenLength];
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             literalBuffer = new byte[0];
                         }
-                        PdfCosString literalEscapedValue = new PdfCosString(QueueOptions.BatchBuildStream(literalBuffer, 0, literalBuffer.Length));
+                        PdfCosString literalEscapedValue = new PdfCosString(QueueOptions.DecodeTextString(literalBuffer, 0, literalBuffer.Length));
                         literalEscapedValue.BinaryValue = literalBuffer;
                         array.Add(literalEscapedValue);
                         break;
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.NetStandard
                             value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength));
                             break;
                         case ToolboxEventArgs.dataMap:
-                            value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));
+                            value = new PdfCosNumber(QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength));
                             break;
                         case ToolboxEventArgs.rootGenerator:
                             byte[] literalBuffer = new byte[tokenLength];
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.NetStandard
                             // path, which stores a null object.
                             if (literalBuffer != null)
                             {
-                                value = new PdfCosString(QueueOptions.BatchBuildStream(literalBuffer, 0, literalBuffer.Length));
+                                value = new PdfCosString(QueueOptions.DecodeTextString(literalBuffer, 0, literalBuffer.Length));
                                 (value as PdfCosString).BinaryValue = literalBuffer;
                             }
                             else
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.NetStandard
                             // One integer of look-ahead decides between a plain number and a
                             // reference. A second integer must be followed by activeNode,
                             // otherwise the whole dictionary fails.
-                            long obj = (long)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+                            long obj = (long)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
                             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                             if (tokenLength < 0)
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (token != ToolboxEventArgs.currentUrl)
                                 return null;
 
-                            long gen = (long)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+                            long gen = (long)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
                             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                             if (tokenLength < 0)
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.NetStandard
                 // done at this level.
                 case ToolboxEventArgs.currentUrl:
                 case ToolboxEventArgs.dataMap:
-                    value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));
+                    value = new PdfCosNumber(QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength));
                     break;
                 case ToolboxEventArgs.windowDisposed:
                     value = new PdfCosBoolean(true);
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.NetStandard
                     value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength));
                     break;
                 case ToolboxEventArgs.rootGenerator:
-                    value = new PdfCosString(QueueOptions.BatchBuildStream(tokenBuffer, 0, tokenLength));
+                    value = new PdfCosString(QueueOptions.DecodeTextString(tokenBuffer, 0, tokenLength));
                     break;
                 default:
                     return null;
@@ -468,14 +468,14 @@ namespace Mivoza.Pdf.NetStandard
                 return null;
             // The object and generation numbers read here are used as decryption input for every
             // string and stream inside this object.
-            parentObjectNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+            parentObjectNumber = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
             if (token != ToolboxEventArgs.currentUrl)
                 return null;
-            parentGenerationNumber = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+            parentGenerationNumber = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
             tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
             if (tokenLength < 0)
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.NetStandard
                     value = PdfNames.GetMatchingName("/" + PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength));
                     break;
                 case ToolboxEventArgs.dataMap:
-                    value = new PdfCosNumber(QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength));
+                    value = new PdfCosNumber(QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength));
                     break;
                 case ToolboxEventArgs.rootGenerator:
                     byte[] literalBuffer = new byte[tokenLength];
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.NetStandard
                     literalBuffer = securityHandler.DecryptData(literalBuffer, (int)parentObjectNumber, parentGenerationNumber);
                     if (literalBuffer != null)
                     {
-                        value = new PdfCosString(QueueOptions.BatchBuildStream(literalBuffer, 0, literalBuffer.Length));
+                        value = new PdfCosString(QueueOptions.DecodeTextString(literalBuffer, 0, literalBuffer.Length));
                         (value as PdfCosString).BinaryValue = literalBuffer;
                     }
                     else
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
                 // value, so readLength stops a second read that would skip it.
                 case ToolboxEventArgs.currentUrl:
 
-                    int length = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+                    int length = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
                     tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                     if (tokenLength < 0)
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.NetStandard
                         return null;
                     }
 
-                    int gen = (int)QueueOptions.ProcessQueue(tokenBuffer, 0, tokenLength);
+                    int gen = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
                     tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
                     if (tokenLength < 0)

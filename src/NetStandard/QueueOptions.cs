@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Null in gives null out.
         /// </summary>
-        internal static byte[] BatchBuildGroup(string currentCancel) {
+        internal static byte[] EncodeTextString(string currentCancel) {
             byte[] data = null;
 
             if (currentCancel != null) {
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Decodes a byte range as a text string. Null input or a non-positive length returns "".
         /// </summary>
-        internal static string BatchBuildStream(byte[] currentCancel, int previousManager, int activeNode) {
+        internal static string DecodeTextString(byte[] currentCancel, int previousManager, int activeNode) {
             if (currentCancel != null) {
                 if (activeNode > 0) {
                     if (currentCancel.Length >= previousManager + activeNode) {
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Writes the bytes as an uppercase hex string in angle brackets, so {0x0A, 0xFF} gives
         /// "&lt;0AFF&gt;" and null gives "&lt;&gt;".
         /// </summary>
-        internal static string ReduceStream(byte[] currentCancel) {
+        internal static string ToHexString(byte[] currentCancel) {
             StringBuilder hexSB = new StringBuilder();
             hexSB.Append("<");
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// '.' gives 0.5, then 2.5, then 12.5, then -12.5. Whitespace and any other bytes are
         /// skipped.
         /// </summary>
-        internal static double ProcessQueue(byte[] currentCancel, int previousManager, int activeNode) {
+        internal static double ParseAsciiNumber(byte[] currentCancel, int previousManager, int activeNode) {
             double value = 0;
             double divisor = 1;
 
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Writes an XML-style date with the local UTC offset, such as +02:00. MinValue stands for
         /// the current time.
         /// </summary>
-        internal static string ViewForm(DateTime currentCancel) {
+        internal static string FormatXmlDate(DateTime currentCancel) {
             if (currentCancel == DateTime.MinValue) {
                 currentCancel = DateTime.Now;
             }
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Writes a PDF date as "D:" followed by the date and time and an offset in the HH'mm'
         /// form. MinValue stands for the current time.
         /// </summary>
-        internal static string SaveIcon(DateTime currentCancel) {
+        internal static string FormatPdfDate(DateTime currentCancel) {
             if (currentCancel == DateTime.MinValue) {
                 currentCancel = DateTime.Now;
             }
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Parses a PDF date and converts it to local time. Empty input, null input or any parse
         /// failure returns DateTime.MinValue.
         /// </summary>
-        internal static DateTime ReduceTemplate(string currentCancel) {
+        internal static DateTime ParsePdfDate(string currentCancel) {
             DateTime value = DateTime.MinValue;
 
             if (currentCancel != "") {

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (dictionary[PdfNames.Contents] is PdfCosString stringObject)
             {
-                string rawString = QueueOptions.ReduceStream(stringObject.BinaryValue);
+                string rawString = QueueOptions.ToHexString(stringObject.BinaryValue);
                 this[PdfNames.Contents] = new PdfCosRawString(rawString);
             }
         }
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
             XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
             // A zero-filled buffer of the expected length, so the later signature value fits in
             // the same span without shifting any offsets.
-            string rawString = QueueOptions.ReduceStream(new byte[expectedLength]);
+            string rawString = QueueOptions.ToHexString(new byte[expectedLength]);
 
             this[PdfNames.Contents] = new PdfCosRawString(rawString);
             // Blank placeholder wide enough to be overwritten later with the four byte-range

@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     case ToolboxEventArgs.currentUrl:
                     case ToolboxEventArgs.dataMap:
-                        double arg = QueueOptions.ProcessQueue(buffer, 0, result);
+                        double arg = QueueOptions.ParseAsciiNumber(buffer, 0, result);
                         value = new Instruction(InstructionType.Number, arg);
                         commandTypeArray.Add(value);
                         break;

@@ -137,14 +137,14 @@ namespace Mivoza.Pdf.Portfolios
 				string localDate = this._folderDictionary.GetKeyValueAsString("/CreationDate", "");
 				if (localDate != "")
 				{
-					dt = QueueOptions.ReduceTemplate(localDate);
+					dt = QueueOptions.ParsePdfDate(localDate);
 				}
 				return dt;
 			}
 			set
 			{
 
-				this._folderDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.SaveIcon(value));
+				this._folderDictionary[PdfNames.CreationDate] = new PdfCosString(QueueOptions.FormatPdfDate(value));
 			}
 		}
 			
@@ -159,13 +159,13 @@ namespace Mivoza.Pdf.Portfolios
 				string localDate = this._folderDictionary.GetKeyValueAsString("/ModDate", "");
 				if (localDate != "")
 				{
-					dt = QueueOptions.ReduceTemplate(localDate);
+					dt = QueueOptions.ParsePdfDate(localDate);
 				}
 				return dt;
 			}
 			set
 			{
-				this._folderDictionary[PdfNames.ModDate] = new PdfCosString(QueueOptions.SaveIcon(value));
+				this._folderDictionary[PdfNames.ModDate] = new PdfCosString(QueueOptions.FormatPdfDate(value));
 			}
 		}
 

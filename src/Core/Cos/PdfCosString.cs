@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // rawData, when present, replaces the encoded text, so binary strings are saved byte
             // for byte as stored.
-            byte[] byteArrayData = QueueOptions.BatchBuildGroup(this.value);
+            byte[] byteArrayData = QueueOptions.EncodeTextString(this.value);
             if (this.rawData != null)
             {
                 byteArrayData = this.rawData;
