@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
 					// frame selected.
 					if (solutionManager.ReduceAction.ContainsKey(BitmapScope.lastCaption))
 					{
-						EditorDesigner compression = (EditorDesigner)(int)solutionManager.ReduceAction[BitmapScope.lastCaption].UpdateDockingPane;
+						EditorDesigner compression = (EditorDesigner)(int)solutionManager.ReduceAction[BitmapScope.lastCaption].ValueOrOffset;
 						if (compression == EditorDesigner.lastCaption || compression == EditorDesigner.firstTimer || compression == EditorDesigner.previousMessage)
 						{
 							throw new TiffDecodeException("Unsupported compression mode in TIFF image.");

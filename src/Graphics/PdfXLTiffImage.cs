@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
 			// built.
 			if (solutionManager.ReduceAction.ContainsKey(BitmapScope.lastCaption))
 			{
-				EditorDesigner compression = (EditorDesigner)(int)solutionManager.ReduceAction[BitmapScope.lastCaption].UpdateDockingPane;
+				EditorDesigner compression = (EditorDesigner)(int)solutionManager.ReduceAction[BitmapScope.lastCaption].ValueOrOffset;
 				if (compression == EditorDesigner.lastCaption || compression == EditorDesigner.firstTimer || compression == EditorDesigner.previousMessage)
 				{
 					throw new TiffDecodeException("Unsupported compression mode in TIFF image.");

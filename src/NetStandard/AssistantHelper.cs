@@ -63,41 +63,41 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = 0; i < count; i++)
                 {
                     ReferenceAttribute entry = new ReferenceAttribute();
-                    entry.SaveIcon = (BitmapScope)reader.ReadUInt16();
-                    entry.ReduceTemplate = (ComponentAttribute)reader.ReadUInt16();
-                    entry.PrintBitmap = (int)reader.ReadUInt32();
+                    entry.EntryTag = (BitmapScope)reader.ReadUInt16();
+                    entry.FieldType = (ComponentAttribute)reader.ReadUInt16();
+                    entry.ValueCount = (int)reader.ReadUInt32();
                     long valuePosition = stream.Position;
-                    int size = GetTypeSize((int)entry.ReduceTemplate) * entry.PrintBitmap;
+                    int size = GetTypeSize((int)entry.FieldType) * entry.ValueCount;
                     if (size > 4 || size == 0)
                     {
-                        entry.UpdateDockingPane = reader.ReadUInt32();
-                        if (entry.ReduceTemplate == ComponentAttribute.windowDisposed)
+                        entry.ValueOrOffset = reader.ReadUInt32();
+                        if (entry.FieldType == ComponentAttribute.windowDisposed)
                         {
                             // A rational is numerator over denominator.
-                            stream.Seek(position + entry.UpdateDockingPane, SeekOrigin.Begin);
+                            stream.Seek(position + entry.ValueOrOffset, SeekOrigin.Begin);
                             uint numerator = reader.ReadUInt32();
                             uint denominator = reader.ReadUInt32();
-                            entry.ReplaceDeployment = denominator == 0 ? 0 : (double)numerator / denominator;
+                            entry.RationalValue = denominator == 0 ? 0 : (double)numerator / denominator;
                         }
                     }
-                    else if (entry.PrintBitmap > 1)
+                    else if (entry.ValueCount > 1)
                     {
                         // Several values held in the entry itself are read from where they are.
-                        entry.UpdateDockingPane = (uint)valuePosition;
+                        entry.ValueOrOffset = (uint)valuePosition;
                     }
-                    else if (entry.ReduceTemplate == ComponentAttribute.dataMap)
+                    else if (entry.FieldType == ComponentAttribute.dataMap)
                     {
-                        entry.UpdateDockingPane = reader.ReadUInt16();
+                        entry.ValueOrOffset = reader.ReadUInt16();
                     }
-                    else if (entry.ReduceTemplate == ComponentAttribute.addressPosition)
+                    else if (entry.FieldType == ComponentAttribute.addressPosition)
                     {
-                        entry.UpdateDockingPane = reader.ReadUInt32();
+                        entry.ValueOrOffset = reader.ReadUInt32();
                     }
                     else
                     {
-                        entry.UpdateDockingPane = (uint)reader.ReduceTemplate();
+                        entry.ValueOrOffset = (uint)reader.ReduceTemplate();
                     }
-                    frame.ReduceAction[entry.SaveIcon] = entry;
+                    frame.ReduceAction[entry.EntryTag] = entry;
                     stream.Seek(valuePosition + 4, SeekOrigin.Begin);
                 }
                 offset = reader.ReadUInt32();

@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal BitmapScope SaveIcon { get; set; }
-        internal ComponentAttribute ReduceTemplate { get; set; }
-        internal uint UpdateDockingPane { get; set; }
+        internal BitmapScope EntryTag { get; set; }
+        internal ComponentAttribute FieldType { get; set; }
+        internal uint ValueOrOffset { get; set; }
 
-        internal double ReplaceDeployment { get; set; }
+        internal double RationalValue { get; set; }
 
-        internal int PrintBitmap { get; set; }
+        internal int ValueCount { get; set; }
     }
 }

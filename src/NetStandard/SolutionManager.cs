@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
                 int result = -1;
                 if (this.lastCaption.ContainsKey(BitmapScope.addressPosition))
                 {
-                    result = (int)this.lastCaption[BitmapScope.addressPosition].UpdateDockingPane;
+                    result = (int)this.lastCaption[BitmapScope.addressPosition].ValueOrOffset;
                 }
                 return result;
             }
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
                 int result = -1;
                 if (this.lastCaption.ContainsKey(BitmapScope.windowDisposed))
                 {
-                    result = (int)this.lastCaption[BitmapScope.windowDisposed].UpdateDockingPane;
+                    result = (int)this.lastCaption[BitmapScope.windowDisposed].ValueOrOffset;
                 }
                 return result;
             }
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
                 double result = 0.0;
                 if (this.lastCaption.ContainsKey(BitmapScope.dataSet))
                 {
-                    result = (int)this.lastCaption[BitmapScope.dataSet].ReplaceDeployment;
+                    result = (int)this.lastCaption[BitmapScope.dataSet].RationalValue;
                 }
                 return result;
             }
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
                 double result = 0.0;
                 if (this.lastCaption.ContainsKey(BitmapScope.rootGenerator))
                 {
-                    result = (int)this.lastCaption[BitmapScope.rootGenerator].ReplaceDeployment;
+                    result = (int)this.lastCaption[BitmapScope.rootGenerator].RationalValue;
                 }
                 return result;
             }
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
                 int result = -1;
                 if (this.lastCaption.ContainsKey(BitmapScope.dataHandle))
                 {
-                    result = (int)this.lastCaption[BitmapScope.dataHandle].UpdateDockingPane;
+                    result = (int)this.lastCaption[BitmapScope.dataHandle].ValueOrOffset;
                 }
                 return result;
             }
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
                 int result = -1;
                 if (this.lastCaption.ContainsKey(BitmapScope.childPath))
                 {
-                    result = (int)this.lastCaption[BitmapScope.childPath].UpdateDockingPane;
+                    result = (int)this.lastCaption[BitmapScope.childPath].ValueOrOffset;
                 }
                 return result;
             }
@@ -177,21 +177,21 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.parentValues) && this.lastCaption.ContainsKey(BitmapScope.currentKeywords))
             {
                 ReferenceAttribute pinup = this.lastCaption[BitmapScope.parentValues];
-                if (pinup.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)pinup.UpdateDockingPane), (long)pinup.PrintBitmap * 2L))
+                if (pinup.ValueCount > 1U && !this.FitsInStream((long)((ulong)pinup.ValueOrOffset), (long)pinup.ValueCount * 2L))
                 {
                     return;
                 }
-                uint[] objectStreamOffsets = new uint[(int)pinup.PrintBitmap];
+                uint[] objectStreamOffsets = new uint[(int)pinup.ValueCount];
                 if (objectStreamOffsets.Length == 1)
                 {
-                    objectStreamOffsets[0] = pinup.UpdateDockingPane;
+                    objectStreamOffsets[0] = pinup.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)pinup.UpdateDockingPane), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)pinup.ValueOrOffset), SeekOrigin.Begin);
                     for (int i = 0; i < objectStreamOffsets.Length; i++)
                     {
-                        if (pinup.ReduceTemplate == ComponentAttribute.addressPosition)
+                        if (pinup.FieldType == ComponentAttribute.addressPosition)
                         {
                             objectStreamOffsets[i] = this.namesInstance.ReadUInt32();
                         }
@@ -202,21 +202,21 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
                 ReferenceAttribute revert = this.lastCaption[BitmapScope.currentKeywords];
-                if (revert.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)revert.UpdateDockingPane), (long)revert.PrintBitmap * 2L))
+                if (revert.ValueCount > 1U && !this.FitsInStream((long)((ulong)revert.ValueOrOffset), (long)revert.ValueCount * 2L))
                 {
                     return;
                 }
-                uint[] objectStreamLengths = new uint[(int)revert.PrintBitmap];
+                uint[] objectStreamLengths = new uint[(int)revert.ValueCount];
                 if (objectStreamLengths.Length == 1)
                 {
-                    objectStreamLengths[0] = revert.UpdateDockingPane;
+                    objectStreamLengths[0] = revert.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)revert.UpdateDockingPane), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)revert.ValueOrOffset), SeekOrigin.Begin);
                     for (int j = 0; j < objectStreamLengths.Length; j++)
                     {
-                        if (revert.ReduceTemplate == ComponentAttribute.addressPosition)
+                        if (revert.FieldType == ComponentAttribute.addressPosition)
                         {
                             objectStreamLengths[j] = this.namesInstance.ReadUInt32();
                         }
@@ -252,22 +252,22 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.timer) && this.lastCaption.ContainsKey(BitmapScope.nextGenerator))
             {
                 ReferenceAttribute noLockCollection = this.lastCaption[BitmapScope.timer];
-                if (noLockCollection.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)noLockCollection.UpdateDockingPane), (long)noLockCollection.PrintBitmap * 2L))
+                if (noLockCollection.ValueCount > 1U && !this.FitsInStream((long)((ulong)noLockCollection.ValueOrOffset), (long)noLockCollection.ValueCount * 2L))
                 {
                     this.firstTimer = null;
                     return;
                 }
-                this.firstTimer = new uint[(int)noLockCollection.PrintBitmap];
+                this.firstTimer = new uint[(int)noLockCollection.ValueCount];
                 if (this.firstTimer.Length == 1)
                 {
-                    this.firstTimer[0] = noLockCollection.UpdateDockingPane;
+                    this.firstTimer[0] = noLockCollection.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)noLockCollection.UpdateDockingPane), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)noLockCollection.ValueOrOffset), SeekOrigin.Begin);
                     for (int el = 0; el < this.firstTimer.Length; el++)
                     {
-                        if (noLockCollection.ReduceTemplate == ComponentAttribute.addressPosition)
+                        if (noLockCollection.FieldType == ComponentAttribute.addressPosition)
                         {
                             this.firstTimer[el] = this.namesInstance.ReadUInt32();
                         }
@@ -278,22 +278,22 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
                 ReferenceAttribute parentAttribute = this.lastCaption[BitmapScope.nextGenerator];
-                if (parentAttribute.PrintBitmap > 1U && !this.FitsInStream((long)((ulong)parentAttribute.UpdateDockingPane), (long)parentAttribute.PrintBitmap * 2L))
+                if (parentAttribute.ValueCount > 1U && !this.FitsInStream((long)((ulong)parentAttribute.ValueOrOffset), (long)parentAttribute.ValueCount * 2L))
                 {
                     this.firstTimer = null;
                     return;
                 }
-                this.reasonCollection = new uint[(int)parentAttribute.PrintBitmap];
+                this.reasonCollection = new uint[(int)parentAttribute.ValueCount];
                 if (this.reasonCollection.Length == 1)
                 {
-                    this.reasonCollection[0] = parentAttribute.UpdateDockingPane;
+                    this.reasonCollection[0] = parentAttribute.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)parentAttribute.UpdateDockingPane), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)parentAttribute.ValueOrOffset), SeekOrigin.Begin);
                     for (int i = 0; i < this.reasonCollection.Length; i++)
                     {
-                        if (parentAttribute.ReduceTemplate == ComponentAttribute.addressPosition)
+                        if (parentAttribute.FieldType == ComponentAttribute.addressPosition)
                         {
                             this.reasonCollection[i] = this.namesInstance.ReadUInt32();
                         }
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private void JoinTiles()
         {
-            int compression = this.lastCaption.ContainsKey(BitmapScope.lastCaption) ? (int)this.lastCaption[BitmapScope.lastCaption].UpdateDockingPane : 1;
+            int compression = this.lastCaption.ContainsKey(BitmapScope.lastCaption) ? (int)this.lastCaption[BitmapScope.lastCaption].ValueOrOffset : 1;
             int tileWidth = this.FormatNode;
             int tileHeight = this.ClearVector;
             if (this.pathID == null || tileWidth <= 0 || tileHeight <= 0 || this.previousMessage.Count == 0 ||
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.NetStandard
             int across = (this.TestFile + tileWidth - 1) / tileWidth;
             byte[] image = new byte[row * this.SearchEmulator];
             PdfCosDictionary predictor = null;
-            if (this.lastCaption.ContainsKey(BitmapScope.handlerEnabled) && this.lastCaption[BitmapScope.handlerEnabled].UpdateDockingPane == 2)
+            if (this.lastCaption.ContainsKey(BitmapScope.handlerEnabled) && this.lastCaption[BitmapScope.handlerEnabled].ValueOrOffset == 2)
             {
                 predictor = new PdfCosDictionary();
                 predictor[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.NetStandard
             this.currentColor.Add(image);
             if (this.lastCaption.ContainsKey(BitmapScope.lastCaption))
             {
-                this.lastCaption[BitmapScope.lastCaption].UpdateDockingPane = 1;
+                this.lastCaption[BitmapScope.lastCaption].ValueOrOffset = 1;
             }
             this.lastCaption.Remove(BitmapScope.handlerEnabled);
         }
@@ -411,9 +411,9 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.managerToken))
             {
                 ReferenceAttribute array = this.lastCaption[BitmapScope.managerToken];
-                this.optionsList = new byte[(int)array.PrintBitmap];
-                int num = (int)(array.PrintBitmap / 3U);
-                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)array.UpdateDockingPane), SeekOrigin.Begin);
+                this.optionsList = new byte[(int)array.ValueCount];
+                int num = (int)(array.ValueCount / 3U);
+                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)array.ValueOrOffset), SeekOrigin.Begin);
                 byte[] shorts = new byte[2];
                 for (int k = 0; k < num; k++)
                 {
@@ -441,17 +441,17 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.namesInstance))
             {
                 ReferenceAttribute grayscaleAttribute = this.lastCaption[BitmapScope.namesInstance];
-                if (grayscaleAttribute.PrintBitmap == 1U)
+                if (grayscaleAttribute.ValueCount == 1U)
                 {
                     this.pathID = new uint[1];
-                    this.pathID[0] = grayscaleAttribute.UpdateDockingPane;
+                    this.pathID[0] = grayscaleAttribute.ValueOrOffset;
                     return;
                 }
-                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)grayscaleAttribute.UpdateDockingPane), SeekOrigin.Begin);
-                this.pathID = new uint[(int)grayscaleAttribute.PrintBitmap];
-                for (int j = 0; j < (int)grayscaleAttribute.PrintBitmap; j++)
+                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)grayscaleAttribute.ValueOrOffset), SeekOrigin.Begin);
+                this.pathID = new uint[(int)grayscaleAttribute.ValueCount];
+                for (int j = 0; j < (int)grayscaleAttribute.ValueCount; j++)
                 {
-                    if (grayscaleAttribute.ReduceTemplate == ComponentAttribute.dataMap)
+                    if (grayscaleAttribute.FieldType == ComponentAttribute.dataMap)
                     {
                         this.pathID[j] = this.namesInstance.ReadUInt16();
                     }
@@ -468,17 +468,17 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.syncObjectHandle))
             {
                 ReferenceAttribute enableContext = this.lastCaption[BitmapScope.syncObjectHandle];
-                if (enableContext.PrintBitmap == 1U)
+                if (enableContext.ValueCount == 1U)
                 {
                     this.syncObjectID = new uint[1];
-                    this.syncObjectID[0] = enableContext.UpdateDockingPane;
+                    this.syncObjectID[0] = enableContext.ValueOrOffset;
                     return;
                 }
-                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)enableContext.UpdateDockingPane), SeekOrigin.Begin);
-                this.syncObjectID = new uint[(int)enableContext.PrintBitmap];
-                for (int j = 0; j < (int)enableContext.PrintBitmap; j++)
+                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)enableContext.ValueOrOffset), SeekOrigin.Begin);
+                this.syncObjectID = new uint[(int)enableContext.ValueCount];
+                for (int j = 0; j < (int)enableContext.ValueCount; j++)
                 {
-                    if (enableContext.ReduceTemplate == ComponentAttribute.dataMap)
+                    if (enableContext.FieldType == ComponentAttribute.dataMap)
                     {
                         this.syncObjectID[j] = this.namesInstance.ReadUInt16();
                     }
@@ -499,18 +499,18 @@ namespace Mivoza.Pdf.NetStandard
                 throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
             }
             compressionAttribute = this.lastCaption[BitmapScope.firstTimer];
-            this.addressPosition = (DriveOptions)compressionAttribute.UpdateDockingPane;
+            this.addressPosition = (DriveOptions)compressionAttribute.ValueOrOffset;
             this.dataMap = EditorDesigner.currentUrl;
             if (this.lastCaption.ContainsKey(BitmapScope.lastCaption))
             {
                 ReferenceAttribute chromaConverginAttribute = this.lastCaption[BitmapScope.lastCaption];
-                this.dataMap = (EditorDesigner)chromaConverginAttribute.UpdateDockingPane;
+                this.dataMap = (EditorDesigner)chromaConverginAttribute.ValueOrOffset;
             }
             this.windowDisposed = 1;
             if (this.lastCaption.ContainsKey(BitmapScope.handlerEnabled))
             {
                 ReferenceAttribute decodeOrderAttribute = this.lastCaption[BitmapScope.handlerEnabled];
-                this.windowDisposed = (int)decodeOrderAttribute.UpdateDockingPane;
+                this.windowDisposed = (int)decodeOrderAttribute.ValueOrOffset;
             }
             PdfCosStream imageStream = this.ChangeReference(this.dataMap, this.windowDisposed, this.addressPosition, add);
             switch (this.addressPosition)
@@ -720,11 +720,11 @@ namespace Mivoza.Pdf.NetStandard
                                 int num3 = 1;
                                 if (this.lastCaption.ContainsKey(BitmapScope.firstSession))
                                 {
-                                    num2 = (int)this.lastCaption[BitmapScope.firstSession].UpdateDockingPane;
+                                    num2 = (int)this.lastCaption[BitmapScope.firstSession].ValueOrOffset;
                                 }
                                 if (this.lastCaption.ContainsKey(BitmapScope.optionsList))
                                 {
-                                    num3 = (int)this.lastCaption[BitmapScope.optionsList].UpdateDockingPane;
+                                    num3 = (int)this.lastCaption[BitmapScope.optionsList].ValueOrOffset;
                                 }
                                 QueueStack source = new QueueStack(currentUrl, this.TestFile, this.SearchEmulator, num2, this.currentColor, num3);
                                 pdfBlockStream = source.OrderToolbox();
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (this.lastCaption.ContainsKey(BitmapScope.firstSession))
                                 {
-                                    ccittParameters2[PdfNames.Rows] = new PdfCosNumber((double)this.lastCaption[BitmapScope.firstSession].UpdateDockingPane);
+                                    ccittParameters2[PdfNames.Rows] = new PdfCosNumber((double)this.lastCaption[BitmapScope.firstSession].ValueOrOffset);
                                 }
                                 StreamSet g3FParser = new StreamSet(ccittParameters2);
                                 for (int ed = 0; ed < this.currentColor.Count; ed++)

@@ -1793,7 +1793,7 @@ namespace Mivoza.Pdf.NetStandard
 			assistantHelper.ReduceStream(memoryStream, position, false, false);
 			if (assistantHelper.BatchBuildStream[0].ReduceAction.TryGetValue(BitmapScope.currentAddress, out ReferenceAttribute value))
 			{
-				previousCaption = (int)value.UpdateDockingPane;
+				previousCaption = (int)value.ValueOrOffset;
 			}
 		}
 
