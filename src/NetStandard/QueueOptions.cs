@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard {
 
             string formattedDate = currentCancel.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 
-            TimeSpan tz = ViewStream.BatchBuildAddin(currentCancel);
+            TimeSpan tz = ViewStream.GetLocalUtcOffset(currentCancel);
 
             string sign = tz.Ticks < 0 ? "-" : "+";
             int hours = tz.Hours < 0 ? -tz.Hours : tz.Hours;
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.NetStandard {
 
             string dateTimeString = "D:" + currentCancel.ToString("yyyyMMddHHmmss");
 
-            TimeSpan tz = ViewStream.BatchBuildAddin(currentCancel);
+            TimeSpan tz = ViewStream.GetLocalUtcOffset(currentCancel);
 
             string sign = tz.Ticks < 0 ? "-" : "+";
             int hours = tz.Hours < 0 ? -tz.Hours : tz.Hours;

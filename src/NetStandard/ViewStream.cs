@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Returns the local time zone's UTC offset in effect at the given date, including daylight
         /// saving.
         /// </summary>
-        internal static TimeSpan BatchBuildAddin(System.DateTime currentCancel) {
+        internal static TimeSpan GetLocalUtcOffset(System.DateTime currentCancel) {
             System.TimeSpan tz = System.TimeZoneInfo.Local.GetUtcOffset(currentCancel);
             return tz;
         }
