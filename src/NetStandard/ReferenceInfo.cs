@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// mixed-direction text. Throws on null, and throws ArgumentException rather than returning
 		/// on any rejected input.
 		/// </summary>
-		internal static string BatchBuildGroup(string currentUrl)
+		internal static string PreparePassword(string currentUrl)
 		{
 			
 			if (currentUrl == null)			
@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.NetStandard
 			var addressResult = new StringBuilder(currentUrl);
 
 			// Contains unassigned code points in the password 
-			if (BatchBuildStream(addressResult, AssistantInvoker.currentUrl))
+			if (ContainsListed(addressResult, AssistantInvoker.currentUrl))
 				throw new ArgumentException("Password contains unassigned codepoints.");
 
 			// Removes every occurrence of each listed character; the string can shrink, even to
 			// empty.
-			ReduceStream(addressResult, AssistantInvoker.dataMap);
+			RemoveListed(addressResult, AssistantInvoker.dataMap);
 
 			// Each character in this set becomes a plain space before normalisation, so the
 			// normalised form sees only ordinary spaces.
@@ -40,21 +40,21 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Entries in these tables are either one character or an inclusive start/end pair;
 			// entries of any other length are ignored.
-			if ((BatchBuildStream(addressResult, AssistantInvoker.reasonCollection))
+			if ((ContainsListed(addressResult, AssistantInvoker.reasonCollection))
 				// Contains prohibited characters in the password
-				|| (BatchBuildStream(addressResult, AssistantInvoker.currentColor))
-				|| (BatchBuildStream(addressResult, AssistantInvoker.previousMessage)) 
-				|| (BatchBuildStream(addressResult, AssistantInvoker.optionsList)) 
-				|| (BatchBuildStream(addressResult, AssistantInvoker.pathID))
-				|| (BatchBuildStream(addressResult, AssistantInvoker.syncObjectID)) 
-				|| (BatchBuildStream(addressResult, AssistantInvoker.nextUserData)) 
-				|| (BatchBuildStream(addressResult, AssistantInvoker.addressToken)) 
-				|| (BatchBuildStream(addressResult, AssistantInvoker.timer))
+				|| (ContainsListed(addressResult, AssistantInvoker.currentColor))
+				|| (ContainsListed(addressResult, AssistantInvoker.previousMessage)) 
+				|| (ContainsListed(addressResult, AssistantInvoker.optionsList)) 
+				|| (ContainsListed(addressResult, AssistantInvoker.pathID))
+				|| (ContainsListed(addressResult, AssistantInvoker.syncObjectID)) 
+				|| (ContainsListed(addressResult, AssistantInvoker.nextUserData)) 
+				|| (ContainsListed(addressResult, AssistantInvoker.addressToken)) 
+				|| (ContainsListed(addressResult, AssistantInvoker.timer))
 				)
 				throw new ArgumentException("Password contains prohibited characters.");
 			
-			bool hasRightToLeft = BatchBuildStream(addressResult, AssistantInvoker.currentAddress);
-			bool hasLeftToRight = BatchBuildStream(addressResult, AssistantInvoker.previousValues);
+			bool hasRightToLeft = ContainsListed(addressResult, AssistantInvoker.currentAddress);
+			bool hasLeftToRight = ContainsListed(addressResult, AssistantInvoker.previousValues);
 
 			// Text with right-to-left characters may not also contain left-to-right characters.
 			if (hasRightToLeft && hasLeftToRight)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
 				// Right-to-left text must also start and end with a right-to-left character. An
 				// empty result never gets here, because an empty string has no right-to-left
 				// characters.
-				if (!BatchBuildStream(addressResult[0], AssistantInvoker.currentAddress) || !BatchBuildStream(addressResult[addressResult.Length - 1], AssistantInvoker.currentAddress))
+				if (!ContainsListed(addressResult[0], AssistantInvoker.currentAddress) || !ContainsListed(addressResult[addressResult.Length - 1], AssistantInvoker.currentAddress))
 					throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
 			}
 
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// True if any listed character occurs anywhere in the text.
 		/// </summary>
-		private static bool BatchBuildStream(StringBuilder currentUrl, char[] dataMap)
+		private static bool ContainsListed(StringBuilder currentUrl, char[] dataMap)
 		{
 			for (int i = 0; i < dataMap.Length; i++)
 			{
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// True if any character falls on a single entry or inside an inclusive range entry. For
 		/// example, the pair {'a','c'} matches 'b'.
 		/// </summary>
-		private static bool BatchBuildStream(StringBuilder currentUrl, char[][] dataMap)
+		private static bool ContainsListed(StringBuilder currentUrl, char[][] dataMap)
 		{
 			for (int i = 0; i < dataMap.Length; i++)
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 			return false;
 		}
 
-		private static bool BatchBuildStream(char currentUrl, char[][] dataMap)
+		private static bool ContainsListed(char currentUrl, char[][] dataMap)
 		{
 			for (int i = 0; i < dataMap.Length; i++)
 			{
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Removes matches in place. The index only advances when nothing was removed, so
 		/// consecutive matches are not skipped.
 		/// </summary>
-		private static void ReduceStream(StringBuilder currentUrl, char[] dataMap)
+		private static void RemoveListed(StringBuilder currentUrl, char[] dataMap)
 		{
 			for (int i = 0; i < dataMap.Length; i++)
 			{
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private static void ReduceStream(StringBuilder currentUrl, char[][] dataMap)
+		private static void RemoveListed(StringBuilder currentUrl, char[][] dataMap)
 		{
 			for (int i = 0; i < dataMap.Length; i++)
 			{
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Replaces each occurrence of dataMap[i] with addressPosition[i]; a null entry just
 		/// deletes it. The two arrays must be the same length.
 		/// </summary>
-		private static void ProcessQueue(StringBuilder currentUrl, char[] dataMap, string[] addressPosition)
+		private static void ReplaceListed(StringBuilder currentUrl, char[] dataMap, string[] addressPosition)
 		{
 			for (int i = 0; i < dataMap.Length; i++)
 			{

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Core.Security
             if (password == null)
                 password = "";
 
-            string formattedPassword = ReferenceInfo.BatchBuildGroup(password);
+            string formattedPassword = ReferenceInfo.PreparePassword(password);
             byte[] passwordBytes = Encoding.UTF8.GetBytes(formattedPassword);
             
             int passwordLen = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Core.Security
             if (password == null)
                 password = "";
 
-            string formattedPassword = ReferenceInfo.BatchBuildGroup(password);
+            string formattedPassword = ReferenceInfo.PreparePassword(password);
             byte[] passwordBytes = Encoding.UTF8.GetBytes(formattedPassword);
             
             int passwordLen = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Core.Security
                 password = "";
             }
 
-            string formattedPassword = ReferenceInfo.BatchBuildGroup(password);
+            string formattedPassword = ReferenceInfo.PreparePassword(password);
             byte[] passwordBytes = Encoding.UTF8.GetBytes(formattedPassword);
             int passwordLen = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
 

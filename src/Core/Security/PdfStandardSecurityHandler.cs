@@ -528,7 +528,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             byte[] keySalt = new byte[8];
             Array.Copy(userValue, 32, validationSalt, 0, 8);
             Array.Copy(userValue, 40, keySalt, 0, 8);
-            string preparedPassword = ReferenceInfo.BatchBuildGroup(userPassword ?? "");
+            string preparedPassword = ReferenceInfo.PreparePassword(userPassword ?? "");
             byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
             int passwordLength = ((passwordBytes.Length > 127) ? 127 : passwordBytes.Length);
             byte[] hashInput = new byte[passwordLength + 8];
@@ -579,7 +579,7 @@ public abstract class PdfStandardSecurityHandler : PdfSecurityHandler
             byte[] keySalt = new byte[8];
             Array.Copy(ownerValue, 32, validationSalt, 0, 8);
             Array.Copy(ownerValue, 40, keySalt, 0, 8);
-            string preparedPassword = ReferenceInfo.BatchBuildGroup(ownerPassword ?? "");
+            string preparedPassword = ReferenceInfo.PreparePassword(ownerPassword ?? "");
             byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
             int passwordLength = ((passwordBytes.Length > 127) ? 127 : passwordBytes.Length);
             byte[] hashInput = new byte[passwordLength + 8 + 48];
