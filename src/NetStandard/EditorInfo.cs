@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     long objNum = (page as PdfCosDictionaryContainer).OriginalObjectNumber;
 
-                    page = XmlFileEditor.BatchBuildGroup(page);
+                    page = XmlFileEditor.ClonePageDictionary(page);
 
                     (page as PdfCosDictionaryContainer).OriginalObjectNumber = objNum;
 

@@ -10,17 +10,17 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static PdfCosDictionary BatchBuildGroup(PdfCosDictionary cosPage)
+        internal static PdfCosDictionary ClonePageDictionary(PdfCosDictionary cosPage)
         {
             // The page dictionary is copied first, so the later steps replace Annots and Contents
             // on the copy and leave the source page untouched.
-            cosPage = BatchBuildStream(cosPage);
-            ReduceStream(cosPage);
-            ProcessQueue(cosPage);
+            cosPage = ShallowCloneDictionary(cosPage);
+            CloneAnnotsArray(cosPage);
+            CloneContentsArray(cosPage);
             return cosPage; 
         }
 
-        internal static PdfCosDictionary BatchBuildStream(PdfCosDictionary cosDictionary)
+        internal static PdfCosDictionary ShallowCloneDictionary(PdfCosDictionary cosDictionary)
         {
             PdfCosDictionary aPageClone;
             if (cosDictionary is PdfCosDictionaryContainer)
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
             return aPageClone;
         }
 
-        internal static void ReduceStream(PdfCosDictionary cosPage)
+        internal static void CloneAnnotsArray(PdfCosDictionary cosPage)
         {
             PdfCosArray aAnnots = cosPage[PdfNames.Annots] as PdfCosArray;
             if (aAnnots != null)
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
                         // Annotations held directly in the array are copied one level deep;
                         // indirect references stay shared and point to the same annotation
                         // objects.
-                        aaAnnot = BatchBuildStream(aaAnnot);
+                        aaAnnot = ShallowCloneDictionary(aaAnnot);
                         aAnnotsClone.Add(aaAnnot);
                     }
                     else
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static void ProcessQueue(PdfCosDictionary cosPage)
+        internal static void CloneContentsArray(PdfCosDictionary cosPage)
         {
             PdfCosArray content = cosPage[Core.PdfNames.Contents] as PdfCosArray;
             // A single content stream, not held in an array, is left shared.
