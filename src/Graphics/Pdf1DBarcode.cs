@@ -423,15 +423,15 @@ namespace Mivoza.Pdf.Graphics
 			currentPosX = left + currentPosX;
 			if (currentSymbol != null)
 			{
-				for (int i = 0; i < currentSymbol.ReduceTemplate.Length; i++)
+				for (int i = 0; i < currentSymbol.BarWidths.Length; i++)
 				{
 					// Even entries are bars; each is narrowed by barWidthReduction, centred by
 					// shifting half of it, and skipped if nothing would remain.
-					if ((i % 2 == 0) && (currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction > 0))
+					if ((i % 2 == 0) && (currentSymbol.BarWidths[i] * moduleWidth - barWidthReduction > 0))
 					{
-						barcodeRenderer.FillBar(currentPosX + barWidthReduction / 2, currentPosY, currentSymbol.ReduceTemplate[i] * moduleWidth - barWidthReduction, moduleHeight, barColor);
+						barcodeRenderer.FillBar(currentPosX + barWidthReduction / 2, currentPosY, currentSymbol.BarWidths[i] * moduleWidth - barWidthReduction, moduleHeight, barColor);
 					}
-					currentPosX = currentPosX + currentSymbol.ReduceTemplate[i] * moduleWidth;
+					currentPosX = currentPosX + currentSymbol.BarWidths[i] * moduleWidth;
 				}
 			}
 			return currentPosX - left - prevPosX;
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				return 0;
 			}
-			return currentSymbol.ProcessQueue(1);
+			return currentSymbol.GetModuleWidth(1);
 		}
 
 		/// <summary>
@@ -486,9 +486,9 @@ namespace Mivoza.Pdf.Graphics
 			// table order decides which wins. Returns '\0' when none matches.
 			foreach (KeyValuePair<char, Mivoza.Pdf.NetStandard.SelectionQueue> pair in symbolTable)
 			{
-				if (pair.Value.SaveIcon == checkValue)
+				if (pair.Value.SymbolValue == checkValue)
 				{
-					return pair.Value.DeployIcon;
+					return pair.Value.BarcodeCharacter;
 				}
 			}
 			return '\0';

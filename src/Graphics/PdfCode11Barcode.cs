@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
 					Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[dataToCheck[i]];
 					if (currentSymbol != null)
 					{
-						weightedSum1 += (currentSymbol.SaveIcon * weight);
+						weightedSum1 += (currentSymbol.SymbolValue * weight);
 					}
 				}
 				sum = weightedSum1 % 11;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 						Mivoza.Pdf.NetStandard.SelectionQueue currentSymbol = symbolTable[dataToCheck[i]];
 						if (currentSymbol != null)
 						{
-							weightedSum2 += (currentSymbol.SaveIcon * weight);
+							weightedSum2 += (currentSymbol.SymbolValue * weight);
 						}
 					}
 					sum = weightedSum2 % 11;

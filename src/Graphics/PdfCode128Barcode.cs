@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 			if (enableCheckSum)
 			{
 				string s = GetDataToEncode(data);
-				int sum = symbolTable[startSymbol].SaveIcon;
+				int sum = symbolTable[startSymbol].SymbolValue;
 				SelectionQueue k;
 
 				for (int i = 0; i < s.Length; i++)
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 					k = symbolTable[s[i]];
 					if (k != null)
 					{
-						sum += k.SaveIcon * (i + 1);
+						sum += k.SymbolValue * (i + 1);
 					}
 				}
 
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
 					symbolTable[originalData[0]] = code128ABarcode.SymbolTable[originalData[0]];
 
 					barcodeSymbol = code128ABarcode.SymbolTable[originalData[0]];
-					checkSum = (checkSum + barcodeSymbol.SaveIcon) % 103;
+					checkSum = (checkSum + barcodeSymbol.SymbolValue) % 103;
 
 					char cs = GetFreeSymbolKey((char)checkSum);
 					checkSumSymbolOffset = cs - checkSum;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics
 					symbolTable[originalData[0]] = code128BBarcode.SymbolTable[originalData[0]];
 
 					barcodeSymbol = code128BBarcode.SymbolTable[originalData[0]];
-					checkSum = (checkSum + barcodeSymbol.SaveIcon) % 103;
+					checkSum = (checkSum + barcodeSymbol.SymbolValue) % 103;
 
 					char cs = GetFreeSymbolKey((char)checkSum);
 					checkSumSymbolOffset = cs - checkSum;
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics
 					position += 2;
 
 					barcodeSymbol = code128CBarcode.SymbolTable[c];
-					checkSum += barcodeSymbol.SaveIcon * weight;
+					checkSum += barcodeSymbol.SymbolValue * weight;
 					weight++;
 				}
 				else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && code128BBarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
@@ -247,11 +247,11 @@ namespace Mivoza.Pdf.Graphics
 					position += 2;
 
 					barcodeSymbol = code128BBarcode.SymbolTable[originalData[0]];
-					checkSum += barcodeSymbol.SaveIcon * weight;
+					checkSum += barcodeSymbol.SymbolValue * weight;
 					weight++;
 
 					barcodeSymbol = code128BBarcode.SymbolTable[originalData[1]];
-					checkSum += barcodeSymbol.SaveIcon * weight;
+					checkSum += barcodeSymbol.SymbolValue * weight;
 					weight++;
 				}
 				else if (code128ABarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && code128ABarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
@@ -270,11 +270,11 @@ namespace Mivoza.Pdf.Graphics
 					position += 2;
 
 					barcodeSymbol = code128ABarcode.SymbolTable[originalData[0]];
-					checkSum += barcodeSymbol.SaveIcon * weight;
+					checkSum += barcodeSymbol.SymbolValue * weight;
 					weight++;
 
 					barcodeSymbol = code128ABarcode.SymbolTable[originalData[1]];
-					checkSum += barcodeSymbol.SaveIcon * weight;
+					checkSum += barcodeSymbol.SymbolValue * weight;
 					weight++;
 				}
 				else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1)
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Graphics
 					position++;
 
 					barcodeSymbol = code128BBarcode.SymbolTable[originalData[0]];
-					checkSum += barcodeSymbol.SaveIcon * weight;
+					checkSum += barcodeSymbol.SymbolValue * weight;
 					weight++;
 				}
 				else
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Graphics
 					position++;
 
 					barcodeSymbol = code128ABarcode.SymbolTable[originalData[0]];
-					checkSum += barcodeSymbol.SaveIcon * weight;
+					checkSum += barcodeSymbol.SymbolValue * weight;
 					weight++;
 				}
 
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[PdfCode128ABarcode.CodeCSymbol] = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeCSymbol];
 
 							barcodeSymbol = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeCSymbol];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 						}
 						else if (code128ABarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[cs] = code128ABarcode.SymbolTable[originalData[position]];
 
 							barcodeSymbol = code128ABarcode.SymbolTable[originalData[position]];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 							position++;
 						}
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Graphics
 								symbolTable[PdfCode128ABarcode.CodeBSymbol] = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeBSymbol];
 
 								barcodeSymbol = code128ABarcode.SymbolTable[PdfCode128ABarcode.CodeBSymbol];
-								checkSum += barcodeSymbol.SaveIcon * weight;
+								checkSum += barcodeSymbol.SymbolValue * weight;
 								weight++;
 							}
 							else
@@ -373,10 +373,10 @@ namespace Mivoza.Pdf.Graphics
 								// The shift and the shifted character each take their own weight,
 								// in the order they were appended.
 								barcodeSymbol = code128ABarcode.SymbolTable[PdfCode128ABarcode.ShiftSymbol];
-								checkSum += barcodeSymbol.SaveIcon * weight;
+								checkSum += barcodeSymbol.SymbolValue * weight;
 								weight++;
 								barcodeSymbol = code128BBarcode.SymbolTable[originalData[position]];
-								checkSum += barcodeSymbol.SaveIcon * weight;
+								checkSum += barcodeSymbol.SymbolValue * weight;
 								weight++;
 								position++;
 							}
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[PdfCode128BBarcode.CodeCSymbol] = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeCSymbol];
 
 							barcodeSymbol = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeCSymbol];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 						}
 						else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[cs] = code128BBarcode.SymbolTable[originalData[position]];
 
 							barcodeSymbol = code128BBarcode.SymbolTable[originalData[position]];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 							position++;
 						}
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Graphics
 								symbolTable[PdfCode128BBarcode.CodeASymbol] = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeASymbol];
 
 								barcodeSymbol = code128BBarcode.SymbolTable[PdfCode128BBarcode.CodeASymbol];
-								checkSum += barcodeSymbol.SaveIcon * weight;
+								checkSum += barcodeSymbol.SymbolValue * weight;
 								weight++;
 							}
 							else
@@ -435,10 +435,10 @@ namespace Mivoza.Pdf.Graphics
 								symbolTable[cs] = code128ABarcode.SymbolTable[originalData[position]];
 
 								barcodeSymbol = code128BBarcode.SymbolTable[PdfCode128BBarcode.ShiftSymbol];
-								checkSum += barcodeSymbol.SaveIcon * weight;
+								checkSum += barcodeSymbol.SymbolValue * weight;
 								weight++;
 								barcodeSymbol = code128ABarcode.SymbolTable[originalData[position]];
-								checkSum += barcodeSymbol.SaveIcon * weight;
+								checkSum += barcodeSymbol.SymbolValue * weight;
 								weight++;
 								position++;
 							}
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Graphics
 							position += 2;
 
 							barcodeSymbol = code128CBarcode.SymbolTable[c];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 						}
 						else if (position + 1 < originalData.Length &&
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[PdfCode128CBarcode.CodeSetBSymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
 
 							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 						}
 						else if (position + 1 < originalData.Length &&
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[PdfCode128CBarcode.CodeSetASymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
 
 							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 						}
 						else if (code128BBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[PdfCode128CBarcode.CodeSetBSymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
 
 							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetBSymbol];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 						}
 						else
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Graphics
 							symbolTable[PdfCode128CBarcode.CodeSetASymbol] = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
 
 							barcodeSymbol = code128CBarcode.SymbolTable[PdfCode128CBarcode.CodeSetASymbol];
-							checkSum += barcodeSymbol.SaveIcon * weight;
+							checkSum += barcodeSymbol.SymbolValue * weight;
 							weight++;
 						}
 					}

@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The start symbol's value is added with weight 1 before any data pair.
                 Pdf.NetStandard.SelectionQueue queue = symbolTable[startSymbol];
-                int weightedSum = queue.SaveIcon;
+                int weightedSum = queue.SymbolValue;
                 string codeD = GetDataForChecksum();
 
                 // Padding must match GetDataToEncode so each checksum term lines up with an
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // The nth pair is weighted by n. For "1234": 105 + 12*1 + 34*2 = 185, and
                         // 185 % 103 = 82.
-                        weightedSum += queue.SaveIcon * (i / 2 + 1);
+                        weightedSum += queue.SymbolValue * (i / 2 + 1);
                     }
                 }
 

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
                 return 0;
             }
 
-            return item.ProcessQueue(this.wideToNarrowRatio);
+            return item.GetModuleWidth(this.wideToNarrowRatio);
         }
 
         /// <summary>
@@ -155,13 +155,13 @@ namespace Mivoza.Pdf.Graphics
 
             if (item != null)
             {
-                for (int i = 0; i < item.ReduceTemplate.Length; ++i)
+                for (int i = 0; i < item.BarWidths.Length; ++i)
                 {
                     // Even indexes are bars and get drawn; odd indexes are spaces and only move x
                     // forward.
                     if (i % 2 == 0)
                     {
-                        if (item.ReduceTemplate[i] > 1)
+                        if (item.BarWidths[i] > 1)
                         {
                             // The bar is narrowed by barWidthReduction and centered in its slot,
                             // while x still moves by the full slot width so the spacing stays the
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                     else
                     {
-                        if (item.ReduceTemplate[i] > 1)
+                        if (item.BarWidths[i] > 1)
                         {
                             x += (narrowWidth * wideToNarrowRatio);
                         }

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
                 int sum = 0;
                 for (int i = 0; i < symbols.Length; i++)
                 {
-                    sum += symbolTable[symbols[i]].SaveIcon;
+                    sum += symbolTable[symbols[i]].SymbolValue;
                 }
 
                 return new char[] { GetSymbolByValue(sum % 43) };
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns>Symbol width.</returns>
         internal override double GetSymbolWidth(char symbol)
         {
-            return symbolTable[symbol].ProcessQueue(this.wideToNarrowRatio);
+            return symbolTable[symbol].GetModuleWidth(this.wideToNarrowRatio);
         }
 
         /// <summary>
@@ -151,9 +151,9 @@ namespace Mivoza.Pdf.Graphics
 
             double startX = x;
             x = left + x;
-            for (int i = 0; i < item.ReduceTemplate.Length; ++i)
+            for (int i = 0; i < item.BarWidths.Length; ++i)
             {
-                double width = item.ReduceTemplate[i] > 1 ? narrowWidth * wideToNarrowRatio : narrowWidth;
+                double width = item.BarWidths[i] > 1 ? narrowWidth * wideToNarrowRatio : narrowWidth;
                 // Even indexes are bars, odd indexes are spaces.
                 if (i % 2 == 0)
                 {

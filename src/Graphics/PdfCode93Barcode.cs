@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (container != null)
 					{
-						sum = sum + container.SaveIcon * weight;
+						sum = sum + container.SymbolValue * weight;
 					}
 				}
 
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (container != null)
 					{
-						sum = sum + container.SaveIcon * weight;
+						sum = sum + container.SymbolValue * weight;
 					}
 				}
 

@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.Graphics
                     SelectionQueue subelement = this.symbolTable[symbols[index]];
                     // Each pattern element is summed as one module width to get the supplement
                     // width.
-                    supplementXOffset += subelement.ProcessQueue(1) * this.xDimension;
+                    supplementXOffset += subelement.GetModuleWidth(1) * this.xDimension;
                 }
 
                 // The width also includes the gap before the supplement and the right margin.
@@ -894,24 +894,24 @@ namespace Mivoza.Pdf.Graphics
             {
                 double shift = barDimension * total;
 
-                for (int k = 0; k < subelement.ReduceTemplate.Length; k++)
+                for (int k = 0; k < subelement.BarWidths.Length; k++)
                 {
                     // Even elements are bars and odd ones are spaces; a bar is drawn only if it
                     // stays wider than zero after barWidthReduction.
                     if (k % 2 == 0)
                     {
-                        if ((subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction > 0)
+                        if ((subelement.BarWidths[k] * barDimension) - this.barWidthReduction > 0)
                         {
-                            this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), bottom, (subelement.ReduceTemplate[k] * barDimension) - this.barWidthReduction - shift, height, this.barColor);
+                            this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), bottom, (subelement.BarWidths[k] * barDimension) - this.barWidthReduction - shift, height, this.barColor);
                         }
                     }
 
                     // Elements of zero width, such as a leading zero in a left pattern, neither
                     // move the position nor flip the direction.
-                    if (subelement.ReduceTemplate[k] > 0)
+                    if (subelement.BarWidths[k] > 0)
                     {
                         // Add Module width.
-                        left += (subelement.ReduceTemplate[k] * barDimension) + (dir * shift);
+                        left += (subelement.BarWidths[k] * barDimension) + (dir * shift);
 
                         dir = -dir;
                     }

@@ -106,10 +106,10 @@ namespace Mivoza.Pdf.Graphics
             // Both the data and its check digit go through the set C encoding, and a further Code
             // 128 checksum symbol follows them; it counts the leading character too.
             string symbols = startChar + this.GetDataToEncode(this.GetDataForChecksum());
-            int sum = this.symbolTable[this.startSymbol].SaveIcon;
+            int sum = this.symbolTable[this.startSymbol].SymbolValue;
             for (int i = 0; i < symbols.Length; i++)
             {
-                sum += this.symbolTable[symbols[i]].SaveIcon * (i + 1);
+                sum += this.symbolTable[symbols[i]].SymbolValue * (i + 1);
             }
 
             return beginBar + symbols + this.GetSymbolByValue(sum % 103) + endBar;

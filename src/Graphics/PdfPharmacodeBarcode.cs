@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
 			x = left + x;
 
 			// Element widths above 1 select the wide bar.
-			if (meta.ReduceTemplate[0] > 1)
+			if (meta.BarWidths[0] > 1)
 			{
 				// The bar is shrunk by barWidthReduction and shifted by half of it so it stays
 				// centred. The advance below still uses the full width, so spacing is unaffected.

@@ -140,29 +140,29 @@ namespace Mivoza.Pdf.Graphics
                 // Pattern values pick the bar shape: 2 is full height, 1 the lower half, 3 the top
                 // 62.5%, 0 a middle 25% band, and 6 the lower 62.5%; any other value leaves a
                 // blank slot.
-                for (int k = 0; k < subelement.ReduceTemplate.Length; k++)
+                for (int k = 0; k < subelement.BarWidths.Length; k++)
                 {
-                    if (subelement.ReduceTemplate[k] == 1)
+                    if (subelement.BarWidths[k] == 1)
                     {
                         this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top + (height / 2), barDimension - this.barWidthReduction, height / 2, this.barColor);
                     }
 
-                    if (subelement.ReduceTemplate[k] == 2)
+                    if (subelement.BarWidths[k] == 2)
                     {
                         this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, height, this.barColor);
                     }
 
-                    if (subelement.ReduceTemplate[k] == 3)
+                    if (subelement.BarWidths[k] == 3)
                     {
                         this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top, barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
                     }
 
-                    if (subelement.ReduceTemplate[k] == 0)
+                    if (subelement.BarWidths[k] == 0)
                     {
                         this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.25 * height, this.barColor);
                     }
 
-                    if (subelement.ReduceTemplate[k] == 6)
+                    if (subelement.BarWidths[k] == 6)
                     {
                         this.barcodeRenderer.FillBar(left + (this.barWidthReduction / 2), top + (0.375 * height), barDimension - this.barWidthReduction, 0.625 * height, this.barColor);
                     }
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
                     left += barDimension;
 
                     // Add the gap between bars.
-                    if (k != subelement.ReduceTemplate.Length - 1)
+                    if (k != subelement.BarWidths.Length - 1)
                     {
                         left += barDimension;
                     }

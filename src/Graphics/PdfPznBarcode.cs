@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 			for (int i = 0; i < barcodeData.Length; i++)
 			{
 				SelectionQueue queue = symbolTable[barcodeData[i]];
-				sum = sum + queue.SaveIcon * weight;
+				sum = sum + queue.SymbolValue * weight;
 
 				weight += 1;
 			}

@@ -107,8 +107,8 @@ namespace Mivoza.Pdf.Graphics
 					ToolboxOptions current = (ToolboxOptions) symbolTable[data[i]];
 
 					// The row and column parts of the value are summed separately.
-					weightClass = weightClass + (current.SaveIcon >> 8);
-					weightPosition = weightPosition + (current.SaveIcon & 0xFF);
+					weightClass = weightClass + (current.SymbolValue >> 8);
+					weightPosition = weightPosition + (current.SymbolValue & 0xFF);
 				}
 
 				weightClass = weightClass % 6;

@@ -111,10 +111,10 @@ namespace Mivoza.Pdf.Graphics
 
 			// FNC1, then the digits packed in pairs, then the modulo 103 check symbol of Code 128.
 			string symbols = gs1128 + GetDataToEncode("01" + data + checkSumSymbols);
-			int sum = symbolTable[startSymbol].SaveIcon;
+			int sum = symbolTable[startSymbol].SymbolValue;
 			for (int i = 0; i < symbols.Length; i++)
 			{
-				sum += symbolTable[symbols[i]].SaveIcon * (i + 1);
+				sum += symbolTable[symbols[i]].SymbolValue * (i + 1);
 			}
 
 			return start + symbols + GetSymbolByValue(sum % 103) + stop;

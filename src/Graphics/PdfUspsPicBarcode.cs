@@ -109,10 +109,10 @@ namespace Mivoza.Pdf.Graphics
             // FNC1, then the digits packed in pairs, then the modulo 103 check symbol of Code 128,
             // which counts FNC1 too.
             string symbols = specialChar + GetDataToEncode(GetDataForChecksum());
-            int sum = symbolTable[startSymbol].SaveIcon;
+            int sum = symbolTable[startSymbol].SymbolValue;
             for (int i = 0; i < symbols.Length; i++)
             {
-                sum += symbolTable[symbols[i]].SaveIcon * (i + 1);
+                sum += symbolTable[symbols[i]].SymbolValue * (i + 1);
             }
 
             return startChar + symbols + GetSymbolByValue(sum % 103) + stopChar;

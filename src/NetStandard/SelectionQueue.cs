@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets the attached data Char.
 		/// </summary>
-		internal char DeployIcon
+		internal char BarcodeCharacter
 		{
 			get
 			{
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets the attached data Value.
 		/// </summary>
-		internal int SaveIcon
+		internal int SymbolValue
 		{
 			get
 			{
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets the attached data Chars.
 		/// </summary>
-		internal byte[] ReduceTemplate
+		internal byte[] BarWidths
 		{
 			get
 			{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		/// <param name="moduleSize">The module size.</param>
 		/// <returns>The module width.</returns>
-		internal virtual double ProcessQueue(double moduleSize)
+		internal virtual double GetModuleWidth(double moduleSize)
 		{
 			double width = 0.0;
 			double barWidth = 1.0;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override double ProcessQueue(double moduleSize)
+		internal override double GetModuleWidth(double moduleSize)
 		{
 			double width = 0.0;
 			if (this.widths != null)
