@@ -118,8 +118,8 @@ namespace Mivoza.Pdf.NetStandard{
                 bool res = this.SetupDecoder();
             }
 
-            if (this.manager.currentUrl[0] == 0
-                && (this.manager.currentUrl[1] & 1) != 0)
+            if (this.manager.rawBuffer[0] == 0
+                && (this.manager.rawBuffer[1] & 1) != 0)
             {
                 if (!this.compatInitialized)
                 {
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard{
             this.bitBuffer      = 0;
             this.restartCount = 0;
             this.codeMask = InitialMaxCode;
-            this.bitsLeft = (long)this.manager.windowDisposed << 3 ;
+            this.bitsLeft = (long)this.manager.rawCount << 3 ;
             this.freeEntry = FirstCode;
             System.Array.Clear(this.decodeTable, this.freeEntry, CodeTableSize - FirstCode);
             
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.NetStandard{
             this.ratio            = 0;
             this.inCount        = 0;
             this.outCount        = 0;
-            this.outputLimit      = this.manager.dataMap - 1 - 4;
+            this.outputLimit      = this.manager.rawBufferSize - 1 - 4;
             this.ClearHash();
 
             this.oldCode     = -1;
@@ -418,11 +418,11 @@ namespace Mivoza.Pdf.NetStandard{
         // flush remaining codes
         private bool PostEncode()
         {
-            if (this.manager.addressPosition > 0)
+            if (this.manager.rawPosition > 0)
             {
-                this.manager.windowDisposed = this.manager.addressPosition;
-                this.manager.SaveIcon();
-                this.manager.addressPosition = 0;
+                this.manager.rawCount = this.manager.rawPosition;
+                this.manager.FlushRawBuffer();
+                this.manager.rawPosition = 0;
             }
             if (this.oldCode != -1)
             {
@@ -436,12 +436,12 @@ namespace Mivoza.Pdf.NetStandard{
             // flush remaining bits
             if (this.bitsInBuffer > 0)
             {
-                this.manager.currentUrl[this.manager.addressPosition] = (byte)(this.bitBuffer << (8 - this.bitsInBuffer));
-                this.manager.addressPosition++;
+                this.manager.rawBuffer[this.manager.rawPosition] = (byte)(this.bitBuffer << (8 - this.bitsInBuffer));
+                this.manager.rawPosition++;
             }
 
-            this.manager.windowDisposed = this.manager.addressPosition;
-            this.manager.SaveIcon();
+            this.manager.rawCount = this.manager.rawPosition;
+            this.manager.FlushRawBuffer();
             return true;
         }
 
@@ -511,12 +511,12 @@ namespace Mivoza.Pdf.NetStandard{
                         continue;
                     }
                 }
-                if (this.manager.addressPosition > this.outputLimit)
+                if (this.manager.rawPosition > this.outputLimit)
                 {
                     // if output buffer full
-                    this.manager.windowDisposed = this.manager.addressPosition;
-                    bool res = this.manager.SaveIcon();
-                    this.manager.addressPosition = 0;
+                    this.manager.rawCount = this.manager.rawPosition;
+                    bool res = this.manager.FlushRawBuffer();
+                    this.manager.rawPosition = 0;
                 }
 
                 this.PutCode(this.oldCode);
@@ -601,13 +601,13 @@ namespace Mivoza.Pdf.NetStandard{
             this.bitBuffer = ((this.bitBuffer << this.codeBits) | code);
             this.bitsInBuffer += this.codeBits;
 
-            this.manager.currentUrl[this.manager.addressPosition] = (byte)(this.bitBuffer >> (this.bitsInBuffer - 8));
-            this.manager.addressPosition++;
+            this.manager.rawBuffer[this.manager.rawPosition] = (byte)(this.bitBuffer >> (this.bitsInBuffer - 8));
+            this.manager.rawPosition++;
             this.bitsInBuffer -= 8;
             if (this.bitsInBuffer >= 8)
             {
-                this.manager.currentUrl[this.manager.addressPosition] = (byte)(this.bitBuffer >> (this.bitsInBuffer - 8));
-                this.manager.addressPosition++;
+                this.manager.rawBuffer[this.manager.rawPosition] = (byte)(this.bitBuffer >> (this.bitsInBuffer - 8));
+                this.manager.rawPosition++;
                 this.bitsInBuffer -= 8;
             }
             this.outCount += this.codeBits;
@@ -677,13 +677,13 @@ namespace Mivoza.Pdf.NetStandard{
 
         private void GetCodeMsb(out short code)
         {
-            this.bitBuffer = (this.bitBuffer << 8) | this.manager.currentUrl[this.manager.addressPosition];
-            this.manager.addressPosition++;
+            this.bitBuffer = (this.bitBuffer << 8) | this.manager.rawBuffer[this.manager.rawPosition];
+            this.manager.rawPosition++;
             this.bitsInBuffer += 8;
             if (this.bitsInBuffer < this.codeBits)
             {
-                this.bitBuffer = (this.bitBuffer << 8) | this.manager.currentUrl[this.manager.addressPosition];
-                this.manager.addressPosition++;
+                this.bitBuffer = (this.bitBuffer << 8) | this.manager.rawBuffer[this.manager.rawPosition];
+                this.manager.rawPosition++;
                 this.bitsInBuffer += 8;
             }
             code = (short)((this.bitBuffer >> (this.bitsInBuffer - this.codeBits)) & this.codeMask);
@@ -692,13 +692,13 @@ namespace Mivoza.Pdf.NetStandard{
 
         private void GetCodeCompat(out short code)
         {
-            this.bitBuffer |= this.manager.currentUrl[this.manager.addressPosition] << this.bitsInBuffer;
-            this.manager.addressPosition++;
+            this.bitBuffer |= this.manager.rawBuffer[this.manager.rawPosition] << this.bitsInBuffer;
+            this.manager.rawPosition++;
             this.bitsInBuffer += 8;
             if (this.bitsInBuffer < this.codeBits)
             {
-                this.bitBuffer |= this.manager.currentUrl[this.manager.addressPosition] << this.bitsInBuffer;
-                this.manager.addressPosition++;
+                this.bitBuffer |= this.manager.rawBuffer[this.manager.rawPosition] << this.bitsInBuffer;
+                this.manager.rawPosition++;
                 this.bitsInBuffer += 8;
             }
             code = (short)(this.bitBuffer & this.codeMask);

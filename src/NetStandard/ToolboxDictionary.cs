@@ -3,29 +3,29 @@ using System.IO;
 namespace Mivoza.Pdf.NetStandard{
     internal class ToolboxDictionary
     {
-        internal  byte[] currentUrl;    
-        internal   int dataMap;      
-        internal   int addressPosition;   
-        internal   int windowDisposed;  
+        internal  byte[] rawBuffer;    
+        internal   int rawBufferSize;      
+        internal   int rawPosition;   
+        internal   int rawCount;  
         
         private Stream stream;
         
         internal ToolboxDictionary(Stream stream)
         {
             this.stream = stream;
-            this.dataMap = 64 * 1024;
-            this.currentUrl = new byte[this.dataMap];
-            this.addressPosition = 0;
-            this.windowDisposed = 0;
+            this.rawBufferSize = 64 * 1024;
+            this.rawBuffer = new byte[this.rawBufferSize];
+            this.rawPosition = 0;
+            this.rawCount = 0;
         }
 
-        internal bool SaveIcon()
+        internal bool FlushRawBuffer()
         {
-            if (this.windowDisposed > 0)
+            if (this.rawCount > 0)
             {
-                this.stream.Write(this.currentUrl, 0, this.windowDisposed);
-                this.windowDisposed = 0;
-                this.addressPosition       = 0;
+                this.stream.Write(this.rawBuffer, 0, this.rawCount);
+                this.rawCount = 0;
+                this.rawPosition       = 0;
             }
             return true;
         }
