@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         /// maps listed characters to a space, applies NFKC normalization, and rejects
         /// prohibited or mixed-direction results. Returns the prepared string.
         /// </summary>
-        internal static string BatchBuildAddin(string password)
+        internal static string SaslPrepare(string password)
         {
             if (password == null)
                 throw new NullReferenceException();
