@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (dataMap.InsertContext == 1)
             {
-                byte[] eccBytes = ReferenceTable.BatchBuildStream(modData, dataMap.AttachConnection, 256, ALOGPOLY);
+                byte[] eccBytes = ReferenceTable.ComputeErrorCode(modData, dataMap.AttachConnection, 256, ALOGPOLY);
                 correctionCodeWords = new byte[modData.Length + eccBytes.Length - 1];
                 Array.Copy(modData, 0, correctionCodeWords, 0, modData.Length);
                 Array.Copy(eccBytes, 0, correctionCodeWords, modData.Length, eccBytes.Length - 1);
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    ecc[i] = ReferenceTable.BatchBuildStream(block[i], length, eccLength, 256, ALOGPOLY);
+                    ecc[i] = ReferenceTable.ComputeErrorCode(block[i], length, eccLength, 256, ALOGPOLY);
                 }
 
                 byte[] eccData = new byte[dataMap.AttachConnection];

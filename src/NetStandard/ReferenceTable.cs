@@ -43,9 +43,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="fieldSize">The field size.</param>
 		/// <param name="primitive">The primitive polynomial of the field.</param>
 		/// <returns>Returns an array containing the error code block.</returns>
-		public static byte[] BatchBuildStream(byte[] data, int eccCount, int fieldSize, int primitive)
+		public static byte[] ComputeErrorCode(byte[] data, int eccCount, int fieldSize, int primitive)
 		{
-			return BatchBuildStream(data, data.Length, eccCount, fieldSize, primitive);
+			return ComputeErrorCode(data, data.Length, eccCount, fieldSize, primitive);
 		}
 
 		/// <summary>
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="fieldSize">The field size.</param>
 		/// <param name="primitive">The primitive polynomial of the field.</param>
 		/// <returns>Returns an array containing the error code block.</returns>
-		public static byte[] BatchBuildStream(byte[] data, int dataLength, int eccCount, int fieldSize, int primitive)
+		public static byte[] ComputeErrorCode(byte[] data, int dataLength, int eccCount, int fieldSize, int primitive)
 		{
 			// Tables hold one entry per field element, so fieldSize must be a power of two
 			// matching the primitive polynomial's degree.
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <param name="fieldSize">The field size.</param>
 		/// <param name="primitive">The primitive polynomial of the field.</param>
 		/// <returns>Returns an array containing the error code block.</returns>
-		public static short[] BatchBuildStream(short[] data, int dataLength, int eccCount, int fieldSize, int primitive)
+		public static short[] ComputeErrorCode(short[] data, int dataLength, int eccCount, int fieldSize, int primitive)
 		{
 			int[] logTable = new int[fieldSize];
 			int[] expTable = new int[fieldSize];
