@@ -1618,7 +1618,7 @@ namespace Mivoza.Pdf
                 // entry already holds, so the two never share an identifier.
                 for (int i = 0; m_pages != null && m_structTreeRoot.ParentTree != null && i < m_pages.Count; i++)
                 {
-                    PdfCosArray marked = m_structTreeRoot.ParentTree.DeployIcon(m_pages[i].StructParentID) as PdfCosArray;
+                    PdfCosArray marked = m_structTreeRoot.ParentTree.FindValue(m_pages[i].StructParentID) as PdfCosArray;
                     if (marked != null && m_pages[i].Graphics != null)
                         m_pages[i].Graphics.McidCount = marked.Length;
                 }

@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Content
 
                         if (parentTree != null && contentItemID != -1)
                         {
-                            PdfCosObject structParents = parentTree.DeployIcon(contentItemID);
+                            PdfCosObject structParents = parentTree.FindValue(contentItemID);
                             var cosMarkedContentDictionary = structParents as PdfCosDictionary;
                             var cosStructParentArray = structParents as PdfCosArray;
 

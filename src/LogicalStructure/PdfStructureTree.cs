@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.LogicalStructure
             this.treeDictionary[PdfNames.Type] = PdfNames.StructTreeRoot;
             this.treeDictionary[PdfNames.ParentTreeNextKey] = new PdfCosNumber(0);
             this.parentTree = new SelectionTree();
-            this.treeDictionary[PdfNames.ParentTree] = this.parentTree.BatchBuildStream;
+            this.treeDictionary[PdfNames.ParentTree] = this.parentTree.RootDictionary;
             this.objectReferences = new Dictionary<PdfCosDictionary, PdfStructureElement>();
         }
 
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.LogicalStructure
             else
             {
                 this.parentTree = new SelectionTree();
-                this.treeDictionary[PdfNames.ParentTree] = this.parentTree.BatchBuildStream;
+                this.treeDictionary[PdfNames.ParentTree] = this.parentTree.RootDictionary;
             }
 
             PdfCosDictionary idTreeDictionary = dictionary[PdfNames.IDTree] as PdfCosDictionary;
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 // Each mapped image, form or annotation receives its own StructParent key pointing
                 // at its structure element.
                 pair.Key[PdfNames.StructParent] = new PdfCosNumber(structId);
-                this.parentTree.ReduceStream(structId, pair.Value.CosDictionary);
+                this.parentTree.InsertPair(structId, pair.Value.CosDictionary);
 
                 structId++;
             }
@@ -318,13 +318,13 @@ namespace Mivoza.Pdf.LogicalStructure
                     structId = dictionary.GetKeyValueAsInt(PdfNames.StructParents, 0);
                 }
 
-                PdfCosArray newAnnotsArray = this.parentTree.DeployIcon(structId) as PdfCosArray;
+                PdfCosArray newAnnotsArray = this.parentTree.FindValue(structId) as PdfCosArray;
                 // An array already in the tree is filled in place; only a new one is added, so
                 // the key is not listed twice.
                 if (newAnnotsArray == null)
                 {
                     newAnnotsArray = new PdfCosArray();
-                    this.parentTree.ReduceStream(structId, newAnnotsArray);
+                    this.parentTree.InsertPair(structId, newAnnotsArray);
                 }
 
                 // The array holds pairs of index and object, so it is read two at a time; an odd

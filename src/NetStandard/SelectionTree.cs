@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.treeRoot = treeRoot;
 		}
-		internal PdfCosDictionary BatchBuildStream
+		internal PdfCosDictionary RootDictionary
 		{
 			get
 			{
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// node's Limits on the path before adding to the leaf. Duplicate keys are not replaced: a
 		/// second pair is added after the first.
 		/// </summary>
-		internal void ReduceStream(int key, PdfCosObject value)
+		internal void InsertPair(int key, PdfCosObject value)
 		{
 			if (this.treeRoot[PdfNames.Nums] != null)
 			{
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Removes the first pair with this key; a missing key leaves the tree unchanged. Limits
 		/// are never narrowed afterwards.
 		/// </summary>
-		internal void ProcessQueue(int key)
+		internal void RemovePair(int key)
 		{
 			if (this.treeRoot[PdfNames.Nums] != null)
 			{
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Returns the value stored for the key, or null when no pair has it.
 		/// </summary>
-		internal PdfCosObject DeployIcon(int key)
+		internal PdfCosObject FindValue(int key)
 		{
 			PdfCosObject result = null;
 			if (this.treeRoot[PdfNames.Nums] != null)
