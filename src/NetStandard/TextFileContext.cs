@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets the widths by character code
 		/// </summary>
-		internal Dictionary<int, double> UnregisterServer
+		internal Dictionary<int, double> CodeWidths
 		{
 			get { return widths; }
 			set { widths = value; }
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets the default width
 		/// </summary>
-		internal double TestEditor
+		internal double DefaultCodeWidth
 		{
 			get { return defaultWidth; }
 			set { defaultWidth = value; }
