@@ -73,15 +73,15 @@ namespace Mivoza.Pdf.Graphics
 						activeFrame = 0;
 					}
 					RegistrySettings frame = gifDecoder.FrameDescriptors[activeFrame];
-					int width = frame.PrintBitmap;
-					int height = frame.ReduceContext;
+					int width = frame.FrameWidth;
+					int height = frame.FrameHeight;
 					// A zero-sized frame is rejected before its dictionary replaces the current
 					// one, so the previous frame stays selected.
 					if (width * height == 0)
 					{
 						throw new GifDecodeException("Invalid GIF image, width or height is zero.");
 					}
-					ImageCosStream = frame.ReduceAction(false);
+					ImageCosStream = frame.CreateIndexedImage(false);
 					// The colour space is read back from the new dictionary so it always matches
 					// the selected frame.
 					base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);

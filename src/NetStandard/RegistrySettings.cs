@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
         PdfBlockStream imageData;
 
         // Image width in pixels.
-        internal int PrintBitmap
+        internal int FrameWidth
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Image height in pixels.
-        internal int ReduceContext
+        internal int FrameHeight
         {
             get
             {
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Read values from stream
-        internal bool AllocateStream(Stream stream)
+        internal bool ReadImageDescriptor(Stream stream)
         {
             BitmapManager reader = new BitmapManager(stream);
             left = reader.ReadUInt16();
@@ -99,13 +99,13 @@ namespace Mivoza.Pdf.NetStandard
         /// Creates the PDF image object for the decoded indexed image.
         /// </summary>
         /// <returns>New instance of PdfCosStream class containing the Flate compressed image.</returns>
-        internal PdfCosStream ReduceAction(bool invertBitmap)
+        internal PdfCosStream CreateIndexedImage(bool invertBitmap)
         {
             PdfCosStream cosStream = new PdfCosStream();
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
             cosStream[PdfNames.Subtype] = PdfNames.Image;
-            cosStream[PdfNames.Width] = new PdfCosNumber(PrintBitmap);
-            cosStream[PdfNames.Height] = new PdfCosNumber(ReduceContext);
+            cosStream[PdfNames.Width] = new PdfCosNumber(FrameWidth);
+            cosStream[PdfNames.Height] = new PdfCosNumber(FrameHeight);
             // each pixel is an index into the color table
             cosStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
             cosStream.InternalStream = PluginHelper.DeflateData(DecodeImageData());

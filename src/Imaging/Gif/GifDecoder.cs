@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Imaging.Gif
                     case 0x2c:
                         var frameDescriptor = new RegistrySettings(m_GlobalColorTableSizeBase, transparentColorIndex,
                             m_GlobalColorTable);
-                        if (frameDescriptor.AllocateStream(input))
+                        if (frameDescriptor.ReadImageDescriptor(input))
                         {
                             m_FrameDescriptors.Add(frameDescriptor);
                         }
