@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.NetStandard
                             try
                             {
                                 QueueResolver queue = new QueueResolver(decodeParameters[i] as PdfCosDictionary);
-                                queue.BatchBuildStream(localPdfWriteStream, localPdfReadStream);
+                                queue.DecodeJbig2(localPdfWriteStream, localPdfReadStream);
                             }
                             catch
                             {
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
                                 try
                                 {
                                     TextFileSet resolver = new TextFileSet();
-                                    resolver.BatchBuildGroup(localPdfWriteStream, localPdfReadStream, ref jpxValue1, ref jpxValue2);
+                                    resolver.DecodeJpx(localPdfWriteStream, localPdfReadStream, ref jpxValue1, ref jpxValue2);
                                 }
                                 catch (Exception)
                                 {

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard{
             }
         }
 
-        internal void BatchBuildStream(Stream source, PdfBlockStream output)
+        internal void DecodeJbig2(Stream source, PdfBlockStream output)
         {
             byte[] input = new byte[source.Length];
 

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class TextFileSet
 	{
-		internal void BatchBuildGroup(Stream source, Stream destination, ref int width, ref int height)
+		internal void DecodeJpx(Stream source, Stream destination, ref int width, ref int height)
 		{
 			// A bare codestream starts with the SOC marker; anything else is read as a JP2 file.
 			long start = source.Position;
