@@ -34,8 +34,8 @@ namespace Mivoza.Pdf.Content
         /// </summary>
         public PdfTextExtractionOptions TextExtractionOptions
         {
-            set => textContext.AttachConnection = value;
-            get => textContext.AttachConnection;
+            set => textContext.ExtractionOptions = value;
+            get => textContext.ExtractionOptions;
         }
 
         internal DatabaseScope VisualObjectContext

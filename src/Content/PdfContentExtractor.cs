@@ -137,9 +137,9 @@ namespace Mivoza.Pdf.Content
                 // encodings, the image-data flag and the container flag.
                 StreamCollection hnp = new StreamCollection(m_page, -1);
 
-                context.VisualObjectContext.ReduceAction = m_page.ContentStreamContainer;
+                context.VisualObjectContext.CurrentResources = m_page.ContentStreamContainer;
 
-                context.VisualObjectContext.OpenComponent = m_encodings;
+                context.VisualObjectContext.FontEncodings = m_encodings;
 
                 context.VisualObjectContext.InsertContext = includeImageData;
 
@@ -422,20 +422,20 @@ namespace Mivoza.Pdf.Content
 
             if (contentStreams != null)
             {
-                if (context.TextContext.AttachConnection != null)
+                if (context.TextContext.ExtractionOptions != null)
                 {
-                    if (context.TextContext.AttachConnection.VisualExtractionBounds != null)
+                    if (context.TextContext.ExtractionOptions.VisualExtractionBounds != null)
                     {
                         // The visual bounds are converted with the page before parsing, so the
                         // parser receives the region in the coordinates it works in.
-                        context.TextContext.AttachConnection.ExtractionBounds = AssemblyOptions.ProcessQueue(context.TextContext.AttachConnection.VisualExtractionBounds, m_page);
+                        context.TextContext.ExtractionOptions.ExtractionBounds = AssemblyOptions.ProcessQueue(context.TextContext.ExtractionOptions.VisualExtractionBounds, m_page);
                     }
                 }
 
                 TParser hnp = new TParser();
 
-                context.TextContext.ReduceAction = m_page.ContentStreamContainer;
-                context.TextContext.OpenComponent = m_encodings;
+                context.TextContext.CurrentResources = m_page.ContentStreamContainer;
+                context.TextContext.FontEncodings = m_encodings;
 
                 (hnp as PdfContentParser).Context = context.TextContext;
 
@@ -465,9 +465,9 @@ namespace Mivoza.Pdf.Content
                 sliced.Position = 0;
                 (hnp as PdfContentParser).ParseContent(sliced, true, true);
 
-                if (context.TextContext.AttachConnection != null)
+                if (context.TextContext.ExtractionOptions != null)
                 {
-                    if (context.TextContext.AttachConnection.VisualExtractionBounds != null)
+                    if (context.TextContext.ExtractionOptions.VisualExtractionBounds != null)
                     {
                         // Walks backwards so RemoveAt does not shift items that are still to be
                         // checked. Fragments left with no glyphs after bounds filtering are

@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.NetStandard
             PdfGraphicsState state = graphicsState.Peek();
             if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
             {
-                HandleSetStrokeColorSpace(state, provider.ReduceAction, objectOperands[0] as PdfCosName);
+                HandleSetStrokeColorSpace(state, provider.CurrentResources, objectOperands[0] as PdfCosName);
             }
             else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
             {
-                HandleSetFillColorSpace(state, provider.ReduceAction, objectOperands[0] as PdfCosName);
+                HandleSetFillColorSpace(state, provider.CurrentResources, objectOperands[0] as PdfCosName);
             }
             else if (op == PdfContentStreamOperatorType.SetStrokeColor || op == PdfContentStreamOperatorType.SetStrokeColorN)
             {

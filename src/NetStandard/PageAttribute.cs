@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 			}			
 			else if( op == PdfContentStreamOperatorType.DisplayXObject)
 			{
-				PdfCosDictionary resource =  (this.context as ResourceProvider).ReduceAction;
+				PdfCosDictionary resource =  (this.context as ResourceProvider).CurrentResources;
 				PdfCosName name =  objectOperands[0] as PdfCosName;
 				PdfCosStream xobj = FindXObjectInResources(resource, name);
 				if( xobj != null )
@@ -206,10 +206,10 @@ namespace Mivoza.Pdf.NetStandard
 			ProcessEditor pdfCreateParameters = PdfContentCreateParameters as ProcessEditor;
 
 			//如果字体对象被判断过
-			if(PdfContentCreateParameters.CloneAssistant.ContainsKey(graphicsState.FontDictionary))
+			if(PdfContentCreateParameters.FontDecoders.ContainsKey(graphicsState.FontDictionary))
 			{
 				//编码后的字符值翻译为Unicode字符
-				List<PdfTextGlyph> gs = PdfContentCreateParameters.CloneAssistant[graphicsState.FontDictionary].DecodeGlyphs(bb);
+				List<PdfTextGlyph> gs = PdfContentCreateParameters.FontDecoders[graphicsState.FontDictionary].DecodeGlyphs(bb);
 
 				for(int i=0; i<gs.Count;i ++)
 				{
@@ -226,9 +226,9 @@ namespace Mivoza.Pdf.NetStandard
 				txf.TransformedFontSize=(graphicsState.FontSize*point.Y); 
 				txf.Glyphs = new PdfTextGlyphCollection(gs);
 				//从默认的字体度量获取字符宽度
-				if(PdfContentCreateParameters.ReplacePackage.ContainsKey(graphicsState.FontDictionary))
+				if(PdfContentCreateParameters.FontMetricsByFont.ContainsKey(graphicsState.FontDictionary))
 				{
-					PdfFontMetrics fontMetrics =  PdfContentCreateParameters.ReplacePackage[graphicsState.FontDictionary];					
+					PdfFontMetrics fontMetrics =  PdfContentCreateParameters.FontMetricsByFont[graphicsState.FontDictionary];					
 					DisableEditor(txf, graphicsState, fontMetrics, null);
 
 					int i;

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 			: base(currentProvider)
 		{
 			pts = new List<PdfStandardRectangle>();
-			OpenComponent = new Core.Encodings.PdfEncodingCollection();			
+			FontEncodings = new Core.Encodings.PdfEncodingCollection();			
 			stype = new List<PdfContentRedactType>();
 			mathchTypes = new List<bool>();
 		}

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Swapped to a form's resources while that form is parsed, then set back.
         /// </summary>
-        internal PdfCosDictionary ReduceAction
+        internal PdfCosDictionary CurrentResources
         {
             get { return resourcesDictionary; }
             set { resourcesDictionary = value; }
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Decoders per font dictionary, filled the first time a font is selected.
         /// </summary>
-        internal Dictionary<PdfCosDictionary, PdfFontTextDecoder> CloneAssistant
+        internal Dictionary<PdfCosDictionary, PdfFontTextDecoder> FontDecoders
         {
             get { return fontDecoders; }
         }
@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Metrics per font dictionary; a font whose metrics could not be built has no entry.
         /// </summary>
-        internal Dictionary<PdfCosDictionary, PdfFontMetrics> ReplacePackage
+        internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetricsByFont
         {
             get { return fontMetrics; }
         }
 
-        internal PdfEncodingCollection OpenComponent
+        internal PdfEncodingCollection FontEncodings
         {
             get { return encodings; }
             set { encodings = value; }
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// When null, no area filtering is done.
         /// </summary>
-        internal PdfTextExtractionOptions AttachConnection
+        internal PdfTextExtractionOptions ExtractionOptions
         {
             get { return extractionOptions; }
             set { extractionOptions = value; }

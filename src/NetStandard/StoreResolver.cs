@@ -121,14 +121,14 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                HandleInlineImage(new PdfContentStreamContainer(provider.ReduceAction as PdfCosDictionaryContainer), null, false);
+                HandleInlineImage(new PdfContentStreamContainer(provider.CurrentResources as PdfCosDictionaryContainer), null, false);
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
                 // The resources in effect before the form are kept so they can be put back once
                 // the form has been parsed.
                 provider = context as ResourceProvider;
-                PdfCosDictionary resources = provider.ReduceAction;
+                PdfCosDictionary resources = provider.CurrentResources;
 
 
                 PdfCosName xobjectName = objectOperands[0] as PdfCosName;
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
                         // The form's own resources temporarily become current, with the outer
                         // resources linked as its parent so names can fall back to them.
                         xobject[PdfNames.Parent] = resources;
-                        provider.ReduceAction = xobject;
+                        provider.CurrentResources = xobject;
                         formParser.Context = provider;
                         try
                         {
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard
                         // The link and the current resources are restored only on normal return;
                         // an exception leaves them pointing at the form.
                         xobject[PdfNames.Parent] = null;
-                        provider.ReduceAction = resources;
+                        provider.CurrentResources = resources;
 
                         // Nested fragments are appended after anything already collected, keeping
                         // drawing order.
@@ -195,24 +195,24 @@ namespace Mivoza.Pdf.NetStandard
                 // An operand that is not a name leaves an empty id, and the font lookup then works
                 // with a null name.
                 state.FontDictionaryID = fontName != null ? fontName.Value : "";
-                state.FontDictionary = FindFontInResources(provider.ReduceAction, fontName);
+                state.FontDictionary = FindFontInResources(provider.CurrentResources, fontName);
                 if (state.FontDictionary != null)
                 {
                     // Decoders and metrics are cached per font dictionary on the shared provider,
                     // so each font is prepared once across the page and its forms.
-                    if (!provider.CloneAssistant.ContainsKey(state.FontDictionary))
+                    if (!provider.FontDecoders.ContainsKey(state.FontDictionary))
                     {
-                        provider.CloneAssistant[state.FontDictionary] = new PdfFontTextDecoder(state.FontDictionary, provider.OpenComponent);
+                        provider.FontDecoders[state.FontDictionary] = new PdfFontTextDecoder(state.FontDictionary, provider.FontEncodings);
                     }
 
-                    if (!provider.ReplacePackage.ContainsKey(state.FontDictionary))
+                    if (!provider.FontMetricsByFont.ContainsKey(state.FontDictionary))
                     {
-                        PdfFontMetrics metrix = PdfFontMetrics.FromType1FontDescriptor(state.FontDictionary, provider.CloneAssistant[state.FontDictionary].Encoding);
+                        PdfFontMetrics metrix = PdfFontMetrics.FromType1FontDescriptor(state.FontDictionary, provider.FontDecoders[state.FontDictionary].Encoding);
                         // A font without usable metrics gets no cache entry; its text is still
                         // decoded but gets no positions or text string.
                         if (metrix != null)
                         {
-                            provider.ReplacePackage[state.FontDictionary] = metrix;
+                            provider.FontMetricsByFont[state.FontDictionary] = metrix;
                         }
                     }
                 }
@@ -245,10 +245,10 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosArray textArray = (objectOperands[0] as PdfCosArray);
                 provider = context as ResourceProvider;
                 // Text with no font set, or whose font has no decoder, is dropped silently.
-                if (state.FontDictionary != null && provider.CloneAssistant.ContainsKey(state.FontDictionary))
+                if (state.FontDictionary != null && provider.FontDecoders.ContainsKey(state.FontDictionary))
                 {
                     List<PdfTextGlyph> entry = new List<PdfTextGlyph>();
-                    PdfFontTextDecoder buildContext = provider.CloneAssistant[state.FontDictionary];
+                    PdfFontTextDecoder buildContext = provider.FontDecoders[state.FontDictionary];
                     double textDataX = 0, unscaledTextDataX = 0;
                     for (int i = 0; i < textArray.Length; i++)
                     {
@@ -299,10 +299,10 @@ namespace Mivoza.Pdf.NetStandard
                     rootUserData.Add(textData);
 
                     RegisterBuilder(textData, state);
-                    if (provider.ReplacePackage.ContainsKey(state.FontDictionary))
+                    if (provider.FontMetricsByFont.ContainsKey(state.FontDictionary))
                     {
-                        PdfFontMetrics metrix = provider.ReplacePackage[state.FontDictionary];
-                        DisableEditor(textData, state, metrix, provider.AttachConnection);
+                        PdfFontMetrics metrix = provider.FontMetricsByFont[state.FontDictionary];
+                        DisableEditor(textData, state, metrix, provider.ExtractionOptions);
                     }
 
                     // Trailing adjustments counted in the end position are undone so the line
@@ -329,9 +329,9 @@ namespace Mivoza.Pdf.NetStandard
             byte[] bytes = text.BinaryValue;
             if (state.FontDictionary != null)
             {
-                if (provider.CloneAssistant.ContainsKey(state.FontDictionary))
+                if (provider.FontDecoders.ContainsKey(state.FontDictionary))
                 {
-                    List<PdfTextGlyph> glyphData = provider.CloneAssistant[state.FontDictionary].DecodeGlyphs(bytes);
+                    List<PdfTextGlyph> glyphData = provider.FontDecoders[state.FontDictionary].DecodeGlyphs(bytes);
                     PdfMatrix ctm = new PdfMatrix(state.CTM);
                     ctm.Multiply(state.Tm);
                     PdfPoint pf = ctm.GetScaleFromMatrix();
@@ -345,10 +345,10 @@ namespace Mivoza.Pdf.NetStandard
                     rootUserData.Add(textData);
 
                     RegisterBuilder(textData, state);
-                    if (provider.ReplacePackage.ContainsKey(state.FontDictionary))
+                    if (provider.FontMetricsByFont.ContainsKey(state.FontDictionary))
                     {
-                        PdfFontMetrics metrix = provider.ReplacePackage[state.FontDictionary];
-                        DisableEditor(textData, state, metrix, provider.AttachConnection);
+                        PdfFontMetrics metrix = provider.FontMetricsByFont[state.FontDictionary];
+                        DisableEditor(textData, state, metrix, provider.ExtractionOptions);
                     }
                 }
             }

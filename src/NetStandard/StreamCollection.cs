@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 gs.GraphicsStateName = gsName.Value;
 
-                PdfCosDictionary gsDict = FindExtGStateInResources((context as DatabaseScope).ReduceAction, gsName);
+                PdfCosDictionary gsDict = FindExtGStateInResources((context as DatabaseScope).CurrentResources, gsName);
                 if (gsDict != null)
                 {
                     gs.FillAlpha = gsDict.GetKeyValueAsNumber(PdfNames.ca, gs.FillAlpha);
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.NetStandard
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
                 PdfCosName name = objectOperands[0] as PdfCosName;
-                Mivoza.Pdf.Core.Cos.PdfCosStream cosStream = FindXObjectInResources(ctx.ReduceAction, name);
+                Mivoza.Pdf.Core.Cos.PdfCosStream cosStream = FindXObjectInResources(ctx.CurrentResources, name);
 
                 if (cosStream != null)
                 {
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         dataDisposed.Add(visualObject);
                     }
-                    else if (subType == "/Form" && !IsFormInParseChain(ctx.ReduceAction, cosStream))
+                    else if (subType == "/Form" && !IsFormInParseChain(ctx.CurrentResources, cosStream))
                     {
                         PdfCosArray matrixA = cosStream[PdfNames.Matrix] as PdfCosArray;
                         if (matrixA != null)
@@ -281,13 +281,13 @@ namespace Mivoza.Pdf.NetStandard
 
                         StreamCollection ResDownloader = new StreamCollection(gs, new PdfFormXObject(cosStream), fontSet);
 
-                        cosStream[PdfNames.Parent] = ctx.ReduceAction;
-                        PdfCosDictionary oldRes = ctx.ReduceAction;
-                        ctx.ReduceAction = cosStream;
+                        cosStream[PdfNames.Parent] = ctx.CurrentResources;
+                        PdfCosDictionary oldRes = ctx.CurrentResources;
+                        ctx.CurrentResources = cosStream;
                         ResDownloader.Context = ctx;
                         ResDownloader.ParseContent(cosStream.DecodedStream, true, true);
                         cosStream[PdfNames.Parent] = null;
-                        ctx.ReduceAction = oldRes;
+                        ctx.CurrentResources = oldRes;
 
                         PdfPoint[] corners = null;
                         double minX = 0;
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.NetStandard
                     retImage.DpiY = (retImage.Height * 72) / retImage.DisplayHeight;
                 }
 
-                PdfContentStreamContainer parentRes = new PdfContentStreamContainer(ctx.ReduceAction as PdfCosDictionaryContainer);
+                PdfContentStreamContainer parentRes = new PdfContentStreamContainer(ctx.CurrentResources as PdfCosDictionaryContainer);
 
                 PdfVisualImage inlineImage = HandleInlineImage(parentRes, imageDictionary, ctx.InsertContext);
                 if (inlineImage != null)
@@ -415,11 +415,11 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
             {
-                HandleSetStrokeColorSpace(gs, ctx.ReduceAction, objectOperands[0] as PdfCosName);
+                HandleSetStrokeColorSpace(gs, ctx.CurrentResources, objectOperands[0] as PdfCosName);
             }
             else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
             {
-                HandleSetFillColorSpace(gs, ctx.ReduceAction, objectOperands[0] as PdfCosName);
+                HandleSetFillColorSpace(gs, ctx.CurrentResources, objectOperands[0] as PdfCosName);
             }
             else if (op == PdfContentStreamOperatorType.SetStrokeColor)
             {
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (objectOperands.Count > 0)
                 {
                     PdfCosName shadingName = objectOperands[0] as PdfCosName;
-                    PdfCosDictionaryContainer shadingDict = FindShadingInResources(ctx.ReduceAction, shadingName) as PdfCosDictionaryContainer;
+                    PdfCosDictionaryContainer shadingDict = FindShadingInResources(ctx.CurrentResources, shadingName) as PdfCosDictionaryContainer;
                     if (shadingDict != null)
                     {
                         PdfShading shading = PdfShading.CreateShading(shadingDict);

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
-                PdfCosDictionary resources = (this.context as ProcessEditor).ReduceAction;
+                PdfCosDictionary resources = (this.context as ProcessEditor).CurrentResources;
                 PdfCosName operand = objectOperands[0] as PdfCosName;
                 PdfCosStream xobject = this.FindXObjectInResources(resources, operand);
                 // An XObject name that does not resolve in the resources writes nothing, so the Do
@@ -228,11 +228,11 @@ namespace Mivoza.Pdf.NetStandard
             byte[] bytesText = text.BinaryValue;
             ProcessEditor streamManager = manager as ProcessEditor;
             //pokud existuje definice fontu pro daný font kreslený v textu
-            if (manager.CloneAssistant.ContainsKey(state.FontDictionary))
+            if (manager.FontDecoders.ContainsKey(state.FontDictionary))
             {
                 //operace s textem
                 //rozdělí data na jednotlivé znaky a zároveň zjistí jejich rozměry
-                System.Collections.Generic.List<PdfTextGlyph> encodedGlyphs = manager.CloneAssistant[state.FontDictionary].DecodeGlyphs(bytesText);
+                System.Collections.Generic.List<PdfTextGlyph> encodedGlyphs = manager.FontDecoders[state.FontDictionary].DecodeGlyphs(bytesText);
                 for (int i = 0; i < encodedGlyphs.Count; i++)
                 {
                     // Overwrites the x of the first corner of every glyph with the array offset
@@ -253,9 +253,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Without metrics the glyph positions cannot be computed, so the text is left as
                 // it is.
-                if (manager.ReplacePackage.ContainsKey(state.FontDictionary))
+                if (manager.FontMetricsByFont.ContainsKey(state.FontDictionary))
                 {
-                    PdfFontMetrics fontMetrics = manager.ReplacePackage[state.FontDictionary];
+                    PdfFontMetrics fontMetrics = manager.FontMetricsByFont[state.FontDictionary];
                     //zjištění pozice glyfů vykreslovaného textu
                     this.DisableEditor(textFragment, state, fontMetrics, null);
                     // Goes from the end so that removing an item does not shift indices that have
