@@ -160,7 +160,7 @@ namespace Mivoza.Pdf
                 {
                     SetEntry(entries, number, 1, xrefPosition, 0);
                 }
-                else if (number != 0 && context.AllocateStream.TryGetValue(number, out offset))
+                else if (number != 0 && context.ObjectOffsets.TryGetValue(number, out offset))
                 {
                     SetEntry(entries, number, 1, offset - start, 0);
                 }
@@ -263,9 +263,9 @@ namespace Mivoza.Pdf
             if (encrypt != null)
             {
                 nextNumber = encrypt.AssignObjectNumber(context, nextNumber);
-                XmlFileResolver plainContext = NewContext(context.PrintBitmap, null);
+                XmlFileResolver plainContext = NewContext(context.SaveOutput, null);
                 encrypt.Write(plainContext, encrypt.Number);
-                context.AllocateStream[encrypt.Number] = plainContext.AllocateStream[encrypt.Number];
+                context.ObjectOffsets[encrypt.Number] = plainContext.ObjectOffsets[encrypt.Number];
             }
             return nextNumber;
         }
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf
         /// </summary>
         private void WriteEnd(XmlFileResolver context, long start, long size, byte[] id, PdfCosDictionaryContainer encrypt)
         {
-            Stream stream = context.PrintBitmap;
+            Stream stream = context.SaveOutput;
             long xrefPosition = stream.Position - start;
 
             StringBuilder table = new StringBuilder();
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf
             for (long number = 1; number < size; number++)
             {
                 long offset;
-                if (context.AllocateStream.TryGetValue(number, out offset))
+                if (context.ObjectOffsets.TryGetValue(number, out offset))
                 {
                     table.AppendFormat(CultureInfo.InvariantCulture, "{0:D10} 00000 n\r\n", offset - start);
                 }

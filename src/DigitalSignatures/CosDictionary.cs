@@ -71,17 +71,17 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 			internal override void Save(XmlFileResolver saveContext, long objectNumber)
 			{
-				long position = saveContext.PrintBitmap.Position;
+				long position = saveContext.SaveOutput.Position;
 				if (byteRange)
 				{
 					owner.ByteRangePosition = position;
-					FileHelper.BatchBuildStream(saveContext.PrintBitmap, "[0 0 0 0]".PadRight(length, ' '));
+					FileHelper.BatchBuildStream(saveContext.SaveOutput, "[0 0 0 0]".PadRight(length, ' '));
 				}
 				else
 				{
 					owner.ByteRange1Position = position;
-					FileHelper.BatchBuildStream(saveContext.PrintBitmap, "<" + new string('0', length - 2) + ">");
-					owner.ByteRange2Position = saveContext.PrintBitmap.Position;
+					FileHelper.BatchBuildStream(saveContext.SaveOutput, "<" + new string('0', length - 2) + ">");
+					owner.ByteRange2Position = saveContext.SaveOutput.Position;
 				}
 			}
 		}

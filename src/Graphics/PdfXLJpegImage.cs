@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		private void CopyImageData(Stream stream, XmlFileResolver source, long length)
 		{
-			source.ReduceContext.EncryptStream(stream, source.PrintBitmap, (int)length, 0);
+			source.SaveSecurityHandler.EncryptStream(stream, source.SaveOutput, (int)length, 0);
 		}
 	}
 }

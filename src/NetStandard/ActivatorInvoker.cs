@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(XmlFileResolver saveContext, long objectNumber)
         {
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, value);
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, value);
         }
     }
 }

@@ -61,10 +61,10 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
-			if (IsModified || !saveContext.CloneAssistant)
+			if (IsModified || !saveContext.IsIncrementalSave)
 			{
 				// Writes at most once per save context.
-				if (saveContext.ReplaceDeployment != saveContextID)
+				if (saveContext.SaveContextId != saveContextID)
 				{
 					WriteNoCheck(saveContext, objectNumber);
 				}
@@ -76,25 +76,25 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
 			// Marked as processed before writing, so a nested save of this stream does nothing.
-			saveContextID = saveContext.ReplaceDeployment;
-			saveContext.AllocateStream[AssignedNumber] = saveContext.PrintBitmap.Position;
-			FileHelper.WriteIntegers(saveContext.PrintBitmap, new long[]
+			saveContextID = saveContext.SaveContextId;
+			saveContext.ObjectOffsets[AssignedNumber] = saveContext.SaveOutput.Position;
+			FileHelper.WriteIntegers(saveContext.SaveOutput, new long[]
 				{
 					AssignedNumber
 				});
-			saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
+			saveContext.SaveOutput.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 			// The dictionary, with Length as a reference, is written before the data.
 			WriteDictionary(saveContext, AssignedNumber);
-			saveContext.PrintBitmap.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
-			long streamPosition = saveContext.PrintBitmap.Position;
+			saveContext.SaveOutput.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
+			long streamPosition = saveContext.SaveOutput.Position;
 			if (StreamSaver != null)
 			{
 				StreamSaver(_rawData, saveContext, AssignedNumber);
 			}
 			// With no StreamSaver nothing is written and Length becomes 0.
-			long streamEnd = saveContext.PrintBitmap.Position;
-			saveContext.PrintBitmap.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
-			saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
+			long streamEnd = saveContext.SaveOutput.Position;
+			saveContext.SaveOutput.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
+			saveContext.SaveOutput.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
 			((this[PdfNames.Length] as StoreEditor).CosObject as PdfCosNumber).Value = streamEnd - streamPosition;
 			if (_ownRawData)
 			{

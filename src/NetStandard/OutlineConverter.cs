@@ -39,30 +39,30 @@ namespace Mivoza.Pdf.NetStandard
 		
 		internal override void Save (XmlFileResolver saveContext, long objectNumber)
 		{
-			if (this.IsModified || !saveContext.CloneAssistant) {
+			if (this.IsModified || !saveContext.IsIncrementalSave) {
 				// The context ID makes the body be written at most once per save pass, even if
 				// Save is reached again through several references.
-				if (saveContext.ReplaceDeployment != this.saveContextID) {
-					this.saveContextID = saveContext.ReplaceDeployment;
+				if (saveContext.SaveContextId != this.saveContextID) {
+					this.saveContextID = saveContext.SaveContextId;
 					// Record where the object starts before anything is written, so the
 					// cross-reference entry points at the object header.
-					saveContext.AllocateStream [this.AssignedNumber] = saveContext.PrintBitmap.Position;
-					FileHelper.WriteIntegers (saveContext.PrintBitmap, new long [] {
+					saveContext.ObjectOffsets [this.AssignedNumber] = saveContext.SaveOutput.Position;
+					FileHelper.WriteIntegers (saveContext.SaveOutput, new long [] {
 						this.AssignedNumber
 					});
-					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "0 obj\n");
+					FileHelper.BatchBuildStream (saveContext.SaveOutput, "0 obj\n");
 					this.WriteDictionary (saveContext, this.AssignedNumber);
-					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nstream\n");
+					FileHelper.BatchBuildStream (saveContext.SaveOutput, "\nstream\n");
 					// Length counts only the callback's bytes. The "\nstream\n" before and
 					// "\nendstream" after lie outside contentStart and contentEnd.
-					long contentStart = saveContext.PrintBitmap.Position;
+					long contentStart = saveContext.SaveOutput.Position;
 					// With no callback the stream body is empty and Length becomes 0.
 					if (this.childHandler != null) {
 						this.childHandler (this.containerMap, saveContext, this.AssignedNumber);
 					}
-					long contentEnd = saveContext.PrintBitmap.Position;
-					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nendstream");
-					FileHelper.BatchBuildStream (saveContext.PrintBitmap, "\nendobj\n");
+					long contentEnd = saveContext.SaveOutput.Position;
+					FileHelper.BatchBuildStream (saveContext.SaveOutput, "\nendstream");
+					FileHelper.BatchBuildStream (saveContext.SaveOutput, "\nendobj\n");
 					((this [PdfNames.Length] as StoreEditor).CosObject as PdfCosNumber).Value = contentEnd - contentStart;
 					// The source stream is disposed only when this object was told it owns it.
 					if (this.keywordsToken) {

@@ -861,7 +861,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case EditorDesigner.currentUrl:
                     {
-                        resolver.ReduceContext.BeginStreamEncryption((int)dataMap, 0);
+                        resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int j = 0; j < this.firstTimer.Length; j++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
@@ -880,13 +880,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     stream.Position = 0L;
                                     targetStream.WriteCodecData(buffer, 0, num);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
                                     targetStream.WriteCodecData(array, 0, num2);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                                 num2 = dataStream.Read(array, 0, array.Length);
                             }
@@ -894,8 +894,8 @@ namespace Mivoza.Pdf.NetStandard
                         stream.Position = 0L;
                         targetStream.FlushCodec();
                         targetStream.ReleaseCodec();
-                        resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
-                        resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
+                        resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
+                        resolver.SaveSecurityHandler.EndStreamEncryption(resolver.SaveOutput);
                         break;
                     }
                 case EditorDesigner.reasonCollection:
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.NetStandard
                         long arrayPosition = 0L;
                         PdfMemoryStream workStream = new PdfMemoryStream(8388608);
                         OutlineScope gifDataFilter = new OutlineScope(workStream, DialogOptions.dataMap, SelectionSettings.currentColor);
-                        resolver.ReduceContext.BeginStreamEncryption((int)dataMap, 0);
+                        resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int l = 0; l < this.firstTimer.Length; l++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
@@ -934,13 +934,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     stream.Position = 0L;
                                     targetStream.WriteCodecData(buffer, 0, num);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
                                     int bytesWritten = targetStream.WriteCodecData(currentArray, 0, (int)arrayPosition);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
@@ -968,21 +968,21 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     stream.Position = 0L;
                                     targetStream.WriteCodecData(buffer, 0, num);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
                                     targetStream.WriteCodecData(currentArray, 0, (int)arrayPosition);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                             }
                         }
                         stream.Position = 0L;
                         targetStream.FlushCodec();
                         targetStream.ReleaseCodec();
-                        resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
-                        resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
+                        resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
+                        resolver.SaveSecurityHandler.EndStreamEncryption(resolver.SaveOutput);
                         break;
                     }
                 case EditorDesigner.namesInstance:
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.NetStandard
                             bytesPerSample++;
                         }
                         int rgbSampleWidth = this.TestFile;
-                        resolver.ReduceContext.BeginStreamEncryption((int)dataMap, 0);
+                        resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int l = 0; l < this.firstTimer.Length; l++)
                         {
                             rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
@@ -1063,13 +1063,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     stream.Position = 0L;
                                     targetStream.WriteCodecData(buffer, 0, num);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                                 else
                                 {
                                     stream.Position = 0L;
                                     int bytesWritten = targetStream.WriteCodecData(currentArray, 0, (int)arrayPosition);
-                                    resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                    resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 }
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
@@ -1077,8 +1077,8 @@ namespace Mivoza.Pdf.NetStandard
                         stream.Position = 0L;
                         targetStream.FlushCodec();
                         targetStream.ReleaseCodec();
-                        resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
-                        resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
+                        resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
+                        resolver.SaveSecurityHandler.EndStreamEncryption(resolver.SaveOutput);
                         break;
                     }
                 case EditorDesigner.dataMap:
@@ -1107,8 +1107,8 @@ namespace Mivoza.Pdf.NetStandard
                         pdfBlockStream.Position = 0L;
                         CcittEncoder ccittEncoder = new CcittEncoder(this.TestFile, this.SearchEmulator, pdfBlockStream);
                         pdfBlockStream = (PdfBlockStream)ccittEncoder.Encode();
-                        pdfBlockStream = (PdfBlockStream)resolver.ReduceContext.EncryptData(pdfBlockStream, (int)dataMap, 0);
-                        pdfBlockStream.WriteTo(resolver.PrintBitmap);
+                        pdfBlockStream = (PdfBlockStream)resolver.SaveSecurityHandler.EncryptData(pdfBlockStream, (int)dataMap, 0);
+                        pdfBlockStream.WriteTo(resolver.SaveOutput);
                         break;
                     }
             }
@@ -1135,7 +1135,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case EditorDesigner.currentUrl:
                     {
-                        resolver.ReduceContext.BeginStreamEncryption((int)dataMap, 0);
+                        resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int j = 0; j < this.firstTimer.Length; j++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
@@ -1150,15 +1150,15 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 stream.Position = 0L;
                                 targetStream.WriteCodecData(buffer, 0, num);
-                                resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 num2 = dataStream.Read(array, 0, array.Length);
                             }
                         }
                         stream.Position = 0L;
                         targetStream.FlushCodec();
                         targetStream.ReleaseCodec();
-                        resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
-                        resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
+                        resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
+                        resolver.SaveSecurityHandler.EndStreamEncryption(resolver.SaveOutput);
                         break;
                     }
                 case EditorDesigner.reasonCollection:
@@ -1168,7 +1168,7 @@ namespace Mivoza.Pdf.NetStandard
                         long arrayPosition = 0L;
                         PdfMemoryStream workStream = new PdfMemoryStream(8388608);
                         OutlineScope gifDataFilter = new OutlineScope(workStream, DialogOptions.dataMap, SelectionSettings.currentColor);
-                        resolver.ReduceContext.BeginStreamEncryption((int)dataMap, 0);
+                        resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int l = 0; l < this.firstTimer.Length; l++)
                         {
                             currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
@@ -1190,7 +1190,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 stream.Position = 0L;
                                 targetStream.WriteCodecData(buffer, 0, num);
-                                resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
                             workStream.Position = 0L;
@@ -1210,14 +1210,14 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 stream.Position = 0L;
                                 targetStream.WriteCodecData(buffer, 0, num);
-                                resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                             }
                         }
                         stream.Position = 0L;
                         targetStream.FlushCodec();
                         targetStream.ReleaseCodec();
-                        resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
-                        resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
+                        resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
+                        resolver.SaveSecurityHandler.EndStreamEncryption(resolver.SaveOutput);
                         break;
                     }
                 case EditorDesigner.namesInstance:
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.NetStandard
                             bytesPerSample = 4;
                         }
                         int rgbSampleWidth = this.TestFile;
-                        resolver.ReduceContext.BeginStreamEncryption((int)dataMap, 0);
+                        resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int num3 = 0; num3 < this.firstTimer.Length; num3++)
                         {
                             rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
@@ -1281,15 +1281,15 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 stream.Position = 0L;
                                 targetStream.WriteCodecData(buffer, 0, num);
-                                resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
+                                resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
                                 num2 = lbDataStream.Read(array, 0, array.Length);
                             }
                         }
                         stream.Position = 0L;
                         targetStream.FlushCodec();
                         targetStream.ReleaseCodec();
-                        resolver.ReduceContext.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.PrintBitmap);
-                        resolver.ReduceContext.EndStreamEncryption(resolver.PrintBitmap);
+                        resolver.SaveSecurityHandler.EncryptStreamPart(dataBufferMemory, 0, (int)stream.Position, resolver.SaveOutput);
+                        resolver.SaveSecurityHandler.EndStreamEncryption(resolver.SaveOutput);
                         break;
                     }
             }

@@ -93,9 +93,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal long AssignNumber(XmlFileResolver saveContext, long objectNumber)
 		{
-			if (saveContext.ReplaceDeployment != _saveContextIDCheck)
+			if (saveContext.SaveContextId != _saveContextIDCheck)
 			{
-				_saveContextIDCheck = saveContext.ReplaceDeployment;
+				_saveContextIDCheck = saveContext.SaveContextId;
 				_objectNumber = objectNumber;
 				objectNumber++;
 			}
@@ -108,8 +108,8 @@ namespace Mivoza.Pdf.NetStandard
 		public bool ProcessObject(object saveContext)
 		{
 			XmlFileResolver ctx = saveContext as XmlFileResolver;
-			bool nextProcessed = _processedContextID != ctx.ReplaceDeployment;
-			_processedContextID = ctx.ReplaceDeployment;
+			bool nextProcessed = _processedContextID != ctx.SaveContextId;
+			_processedContextID = ctx.SaveContextId;
 			return nextProcessed;
 		}
 
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			_saveContextIDCheck = (saveContext as XmlFileResolver).ReplaceDeployment;
+			_saveContextIDCheck = (saveContext as XmlFileResolver).SaveContextId;
 			_objectNumber = objectNumber;
 			objectNumber++;
 			return objectNumber;
@@ -134,20 +134,20 @@ namespace Mivoza.Pdf.NetStandard
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
 			// Skips objects already written in this save, so shared objects appear once.
-			if (saveContext.ReplaceDeployment != _saveContextID)
+			if (saveContext.SaveContextId != _saveContextID)
 			{
-				_saveContextID = saveContext.ReplaceDeployment;
+				_saveContextID = saveContext.SaveContextId;
 				// The file offset is recorded before the header bytes so the cross-reference
 				// points at the object number.
-				saveContext.AllocateStream[_objectNumber] = saveContext.PrintBitmap.Position;
-				FileHelper.WriteIntegers(saveContext.PrintBitmap, new long[]
+				saveContext.ObjectOffsets[_objectNumber] = saveContext.SaveOutput.Position;
+				FileHelper.WriteIntegers(saveContext.SaveOutput, new long[]
 					{
 						_objectNumber
 					});
-				saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
+				saveContext.SaveOutput.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 				// Uses the assigned number; the objectNumber argument is not used.
 				CosObject.Save(saveContext, _objectNumber);
-				saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
+				saveContext.SaveOutput.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
 			}
 		}
 

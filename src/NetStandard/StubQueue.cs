@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Containers that IsProcessedInContext reports for the current deployment are skipped
                 // whole, children included.
                 if ((currentObject.Type == PdfCosObjectType.Cos) &&
-                    ((currentObject as PdfCosDictionaryContainer).IsProcessedInContext(saveContext.ReplaceDeployment)))
+                    ((currentObject as PdfCosDictionaryContainer).IsProcessedInContext(saveContext.SaveContextId)))
                 {
                     continue;
                 }

@@ -80,46 +80,46 @@ namespace Mivoza.Pdf.NetStandard
             this[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
 
             // Records this object's start offset before any bytes of it are written.
-            saveContext.AllocateStream[AssignedNumber] = saveContext.PrintBitmap.Position;
+            saveContext.ObjectOffsets[AssignedNumber] = saveContext.SaveOutput.Position;
 
-            FileHelper.WriteIntegers(saveContext.PrintBitmap, AssignedNumber);
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 obj\n");
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, "<<\n");
+            FileHelper.WriteIntegers(saveContext.SaveOutput, AssignedNumber);
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, "0 obj\n");
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, "<<\n");
 
             foreach (KeyValuePair<PdfCosName, PdfCosObject> kv in BackingDictionary)
             {
                 if (kv.Value is PdfCosDictionaryContainer container)
                 {
-                    FileHelper.BatchBuildStream(saveContext.PrintBitmap, kv.Key.Value + " ");
-                    FileHelper.WriteIntegers(saveContext.PrintBitmap, container.AssignedNumber);
-                    FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 R\n");
+                    FileHelper.BatchBuildStream(saveContext.SaveOutput, kv.Key.Value + " ");
+                    FileHelper.WriteIntegers(saveContext.SaveOutput, container.AssignedNumber);
+                    FileHelper.BatchBuildStream(saveContext.SaveOutput, "0 R\n");
                     continue;
                 }
 
-                FileHelper.BatchBuildStream(saveContext.PrintBitmap, kv.Key.Value + " ");
+                FileHelper.BatchBuildStream(saveContext.SaveOutput, kv.Key.Value + " ");
 
                 // Offsets are taken after the key and its space are written, so they point at the
                 // value itself.
                 if (kv.Key.Equals(PdfNames.ByteRange))
                 {
-                    m_Byte_Range_Data_Offset = saveContext.PrintBitmap.Position;
+                    m_Byte_Range_Data_Offset = saveContext.SaveOutput.Position;
                 }
 
                 if (kv.Key.Equals(PdfNames.Contents))
                 {
-                    m_Contents_Data_Offset = saveContext.PrintBitmap.Position;
+                    m_Contents_Data_Offset = saveContext.SaveOutput.Position;
                 }
 
                 kv.Value.Save(saveContext, objectNumber);
 
                 if (kv.Key.Equals(PdfNames.Contents))
                 {
-                    m_Contents_Data_End = saveContext.PrintBitmap.Position;
+                    m_Contents_Data_End = saveContext.SaveOutput.Position;
                 }
             }
 
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, ">>");
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, "\nendobj\r\n");
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, ">>");
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, "\nendobj\r\n");
         }
     }
 }

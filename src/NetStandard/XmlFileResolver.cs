@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Id of this save pass.
 		/// </summary>
-		internal int ReplaceDeployment
+		internal int SaveContextId
 		{
 			get { return this.contextId; }
 		}
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The stream objects are written to.
 		/// </summary>
-		internal Stream PrintBitmap
+		internal Stream SaveOutput
 		{
 			get { return this.output; }
 		}
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Security handler that encrypts strings and stream data.
 		/// </summary>
-		internal PdfSecurityHandler ReduceContext
+		internal PdfSecurityHandler SaveSecurityHandler
 		{
 			get { return this.securityHandler; }
 		}
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// True for an incremental save: only modified objects are written and existing objects keep
 		/// their numbers.
 		/// </summary>
-		internal bool CloneAssistant
+		internal bool IsIncrementalSave
 		{
 			get { return this.incremental; }
 		}
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Byte offset in the output of each indirect object written, by object number.
 		/// </summary>
-		internal Dictionary<long, long> AllocateStream
+		internal Dictionary<long, long> ObjectOffsets
 		{
 			get { return this.offsets; }
 		}

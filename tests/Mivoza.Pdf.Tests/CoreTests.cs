@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Tests
                 "<</Kids [1  2.5  ]/Title (a\\(b \u00e9)/N /A#20B/Real -0.125 /Int 42 /S 5 0 R>>" +
                 "5 0 obj\n<</Length 3 >>\nstream\nabc\nendstream\nendobj\r\n",
                 Encoding.Latin1.GetString(output.ToArray()));
-            Assert.Equal(streamOffset, context.AllocateStream[5]);
+            Assert.Equal(streamOffset, context.ObjectOffsets[5]);
         }
 
         [Fact]

@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
-			FileHelper.BatchBuildStream(saveContext.PrintBitmap, "[");
+			FileHelper.BatchBuildStream(saveContext.SaveOutput, "[");
 
 			for (int i = 0; i < this.items.Count; i++)
 			{
@@ -360,17 +360,17 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfCosDictionaryContainer container = this.items[i] as PdfCosDictionaryContainer;
 				if (container != null)
 				{
-					FileHelper.WriteIntegers(saveContext.PrintBitmap, container.AssignedNumber);
-					FileHelper.BatchBuildStream(saveContext.PrintBitmap, "0 R ");
+					FileHelper.WriteIntegers(saveContext.SaveOutput, container.AssignedNumber);
+					FileHelper.BatchBuildStream(saveContext.SaveOutput, "0 R ");
 				}
 				else
 				{
 					items[i].Save(saveContext, objectNumber);
-					FileHelper.BatchBuildStream(saveContext.PrintBitmap, " ");
+					FileHelper.BatchBuildStream(saveContext.SaveOutput, " ");
 				}
 			}
 
-			FileHelper.BatchBuildStream(saveContext.PrintBitmap, "]");
+			FileHelper.BatchBuildStream(saveContext.SaveOutput, "]");
 		}
 
 		internal override void ClearContent()

@@ -43,22 +43,22 @@ namespace Mivoza.Pdf.Core.Cos
 			int b = 0;
 			// The bytes pass through the save context's EncryptData with the object number and
 			// generation 0 before they are written, so the output can differ from Value.
-			byte[] encryptedData = saveContext.ReduceContext.EncryptData(this.value, (int)objectNumber, 0);
+			byte[] encryptedData = saveContext.SaveSecurityHandler.EncryptData(this.value, (int)objectNumber, 0);
 
-			saveContext.PrintBitmap.WriteByte((byte)'<');
+			saveContext.SaveOutput.WriteByte((byte)'<');
 
 			if (encryptedData != null)
 			{
 				for (int i = 0; i < encryptedData.Length; i++)
 				{
 					b = (encryptedData[i] >> 4) & 15;
-					saveContext.PrintBitmap.WriteByte((byte)hex[b]);
+					saveContext.SaveOutput.WriteByte((byte)hex[b]);
 					b = encryptedData[i] & 15;
-					saveContext.PrintBitmap.WriteByte((byte)hex[b]);
+					saveContext.SaveOutput.WriteByte((byte)hex[b]);
 				}
 			}
 
-			saveContext.PrintBitmap.WriteByte((byte)'>');
+			saveContext.SaveOutput.WriteByte((byte)'>');
 		}
 		/// <summary>
 		/// Determines whether objects are logical equal.

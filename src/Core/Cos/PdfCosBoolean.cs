@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
-			FileHelper.BatchBuildStream(saveContext.PrintBitmap, this.value == true ? "true" : "false");
+			FileHelper.BatchBuildStream(saveContext.SaveOutput, this.value == true ? "true" : "false");
 		}
 		/// <summary>
 		/// Determines whether objects are logical equal.

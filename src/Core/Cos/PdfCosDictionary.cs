@@ -387,25 +387,25 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal void WriteDictionary(XmlFileResolver docSource, long objectNumber)
 		{
-			FileHelper.BatchBuildStream(docSource.PrintBitmap, "<<");
+			FileHelper.BatchBuildStream(docSource.SaveOutput, "<<");
 			WriteEntries(docSource, objectNumber);
-			FileHelper.BatchBuildStream(docSource.PrintBitmap, ">>");
+			FileHelper.BatchBuildStream(docSource.SaveOutput, ">>");
 		}
 
 		internal void WriteEntries(XmlFileResolver docSource, long objectNumber)
 		{
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in this.items)
 			{
-				FileHelper.BatchBuildStream(docSource.PrintBitmap, AssemblySerializer.EscapeName(pair.Key.Value, true));
-				docSource.PrintBitmap.WriteByte((byte)' ');
+				FileHelper.BatchBuildStream(docSource.SaveOutput, AssemblySerializer.EscapeName(pair.Key.Value, true));
+				docSource.SaveOutput.WriteByte((byte)' ');
 
 				// Indirect values are written as references such as "12 0 R" instead of being
 				// written inline.
 				PartitionSite indirectObject = pair.Value as PartitionSite;
 				if (indirectObject != null)
 				{
-					FileHelper.WriteIntegers(docSource.PrintBitmap, indirectObject.Number);
-					FileHelper.BatchBuildStream(docSource.PrintBitmap, "0 R");
+					FileHelper.WriteIntegers(docSource.SaveOutput, indirectObject.Number);
+					FileHelper.BatchBuildStream(docSource.SaveOutput, "0 R");
 				}
 				else
 				{

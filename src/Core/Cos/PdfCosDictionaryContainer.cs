@@ -104,12 +104,12 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// A number is given only once per pass; later calls in the same pass return
 			// objectNumber unchanged.
-			if (this.setObjectNumberContextID != saveContext.ReplaceDeployment)
+			if (this.setObjectNumberContextID != saveContext.SaveContextId)
 			{
-				this.setObjectNumberContextID = saveContext.ReplaceDeployment;
-				if (saveContext.CloneAssistant == true)
+				this.setObjectNumberContextID = saveContext.SaveContextId;
+				if (saveContext.IsIncrementalSave == true)
 				{
-					// With CloneAssistant set, an object that already has a number keeps it and
+					// With IsIncrementalSave set, an object that already has a number keeps it and
 					// the counter does not move. A new object takes the next number, for example
 					// 7, and 8 is returned.
 					if (this.existingNumber == 0)
@@ -137,8 +137,8 @@ namespace Mivoza.Pdf.Core.Cos
 			XmlFileResolver invocationContext = saveContext as XmlFileResolver;
 
 			// True only on the first call within a pass, so each object is processed once.
-			bool result = (this.processContextID != invocationContext.ReplaceDeployment);
-			this.processContextID = invocationContext.ReplaceDeployment;
+			bool result = (this.processContextID != invocationContext.SaveContextId);
+			this.processContextID = invocationContext.SaveContextId;
 			return result;
 		}
 
@@ -156,17 +156,17 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.setObjectNumberContextID = (saveContext as XmlFileResolver).ReplaceDeployment;
+			this.setObjectNumberContextID = (saveContext as XmlFileResolver).SaveContextId;
 			this.number = objectNumber;
 			return ++objectNumber;
 		}
 		
 		internal override void Save(XmlFileResolver saveContext, long objectNumber)
 		{
-			// When CloneAssistant is set, only modified objects are written; otherwise every
+			// When IsIncrementalSave is set, only modified objects are written; otherwise every
 			// object is. In both cases each object is written at most once per pass.
-			if (this.IsModified == true || saveContext.CloneAssistant == false)
-				if (this.saveContextID != saveContext.ReplaceDeployment)
+			if (this.IsModified == true || saveContext.IsIncrementalSave == false)
+				if (this.saveContextID != saveContext.SaveContextId)
 					this.WriteNoCheck(saveContext, objectNumber);
 		}
 
@@ -183,16 +183,16 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// The pass id is recorded first, so a reference cycle that reaches this object again
 			// does not write it twice.
-			this.saveContextID = saveContext.ReplaceDeployment;
+			this.saveContextID = saveContext.SaveContextId;
 
 			// Records the object's byte offset under its number before writing any of it.
-			saveContext.AllocateStream[number] = saveContext.PrintBitmap.Position;
-			Mivoza.Pdf.NetStandard.FileHelper.WriteIntegers(saveContext.PrintBitmap, number);
-			saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
+			saveContext.ObjectOffsets[number] = saveContext.SaveOutput.Position;
+			Mivoza.Pdf.NetStandard.FileHelper.WriteIntegers(saveContext.SaveOutput, number);
+			saveContext.SaveOutput.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
 
 			base.Save(saveContext, number);
 
-			saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
+			saveContext.SaveOutput.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
 		}
 	}
 }

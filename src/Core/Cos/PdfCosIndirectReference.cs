@@ -38,8 +38,8 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(XmlFileResolver saveContext, long objectNumber)
         {
-            FileHelper.WriteIntegers(saveContext.PrintBitmap, m_ObjectNumber, m_GenerationNumber);
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, "R");
+            FileHelper.WriteIntegers(saveContext.SaveOutput, m_ObjectNumber, m_GenerationNumber);
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, "R");
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Written through an encoder, unlike ActivatorInvoker, which writes the text as it
             // stands.
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, AssemblySerializer.EscapeName(value, true));
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, AssemblySerializer.EscapeName(value, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(XmlFileResolver saveContext, long objectNumber)
         {
-            FileHelper.BatchBuildStream(saveContext.PrintBitmap, "null");
+            FileHelper.BatchBuildStream(saveContext.SaveOutput, "null");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch) => objectToMatch is PdfCosNull;

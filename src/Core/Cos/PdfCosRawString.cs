@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public override string ToString() => m_Value;
 
-        internal override void Save(XmlFileResolver saveContext, long objectNumber) => FileHelper.BatchBuildStream(saveContext.PrintBitmap, ToString());
+        internal override void Save(XmlFileResolver saveContext, long objectNumber) => FileHelper.BatchBuildStream(saveContext.SaveOutput, ToString());
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {

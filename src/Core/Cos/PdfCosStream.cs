@@ -225,9 +225,9 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Writing is skipped when the context was already saved with this object, which
             // prevents the same stream being emitted twice in one save.
-            if (IsModified || !saveContext.CloneAssistant)
+            if (IsModified || !saveContext.IsIncrementalSave)
             {
-                if (saveContext.ReplaceDeployment != this.saveContextID)
+                if (saveContext.SaveContextId != this.saveContextID)
                 {
                     this.WriteNoCheck(saveContext, objectNumber);
                 }
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Core.Cos
             XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
             // The context ID is recorded before writing so a later Save call in the same context
             // is recognised as a repeat.
-            this.saveContextID = saveContext.ReplaceDeployment;
+            this.saveContextID = saveContext.SaveContextId;
             var dataStream = InternalStream;
             if (dataStream != null)
             {
@@ -253,8 +253,8 @@ namespace Mivoza.Pdf.Core.Cos
                 // remains after an earlier read.
                 dataStream.Position = 0;
                 // With EncryptMetadata false the XMP stream (/Type /Metadata) is written unencrypted.
-                if (!(saveContext.ReduceContext is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && GetKeyValueAsString("/Type", "") == "/Metadata"))
-                    dataStream = saveContext.ReduceContext.EncryptData(dataStream, (int)this.AssignedNumber, 0) as PdfStream;
+                if (!(saveContext.SaveSecurityHandler is PdfStandardSecurityHandler standard && !standard.EncryptMetadata && GetKeyValueAsString("/Type", "") == "/Metadata"))
+                    dataStream = saveContext.SaveSecurityHandler.EncryptData(dataStream, (int)this.AssignedNumber, 0) as PdfStream;
 
                 // Length is set from the processed stream because that data, not the stored data,
                 // is what gets written below.
@@ -262,19 +262,19 @@ namespace Mivoza.Pdf.Core.Cos
             }
             // The output offset of this object is recorded before any bytes of it are written, so
             // the offset points at the object header.
-            saveContext.AllocateStream[this.AssignedNumber] = saveContext.PrintBitmap.Position;
-            FileHelper.WriteIntegers(saveContext.PrintBitmap, new long[] { this.AssignedNumber });
-            saveContext.PrintBitmap.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
+            saveContext.ObjectOffsets[this.AssignedNumber] = saveContext.SaveOutput.Position;
+            FileHelper.WriteIntegers(saveContext.SaveOutput, new long[] { this.AssignedNumber });
+            saveContext.SaveOutput.Write(PdfCosObject.ObjBuf, 0, PdfCosObject.ObjBufLength);
             this.WriteDictionary(saveContext, this.AssignedNumber);
             // The stream keyword block and data are written only when there is data; otherwise
             // only the dictionary and closing bytes follow.
             if (dataStream != null)
             {
-                saveContext.PrintBitmap.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
-                dataStream.WriteTo(saveContext.PrintBitmap);
-                saveContext.PrintBitmap.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
+                saveContext.SaveOutput.Write(PdfCosObject.StreamNoLengthBuf, 0, PdfCosObject.StreamNoLengthBufLength);
+                dataStream.WriteTo(saveContext.SaveOutput);
+                saveContext.SaveOutput.Write(PdfCosObject.EndStreamBuf, 0, PdfCosObject.EndStreamBufLength);
             }
-            saveContext.PrintBitmap.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
+            saveContext.SaveOutput.Write(PdfCosObject.EndObjBuf, 0, PdfCosObject.EndObjBufLength);
         }
         #endregion
     }

@@ -114,9 +114,9 @@ namespace Mivoza.Pdf.Core.Cos
             // Null data is still written, producing an empty pair of parentheses.
             if (byteArrayData != null)
             {
-                byteArrayData = saveContext.ReduceContext.EncryptData(byteArrayData, (int)objectNumber, 0);
+                byteArrayData = saveContext.SaveSecurityHandler.EncryptData(byteArrayData, (int)objectNumber, 0);
             }
-            this.WriteLiteralString(saveContext.PrintBitmap, byteArrayData);
+            this.WriteLiteralString(saveContext.SaveOutput, byteArrayData);
         }
 
         /// <summary>
