@@ -177,18 +177,18 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.parentValues) && this.lastCaption.ContainsKey(BitmapScope.currentKeywords))
             {
                 ReferenceAttribute pinup = this.lastCaption[BitmapScope.parentValues];
-                if (pinup.ValueCount > 1U && !this.FitsInStream((long)((ulong)pinup.ValueOrOffset), (long)pinup.ValueCount * 2L))
+                if (pinup.ValueCount > 1U && !this.FitsInStream(pinup.ValueOrOffset, (long)pinup.ValueCount * 2L))
                 {
                     return;
                 }
-                uint[] objectStreamOffsets = new uint[(int)pinup.ValueCount];
+                uint[] objectStreamOffsets = new uint[pinup.ValueCount];
                 if (objectStreamOffsets.Length == 1)
                 {
                     objectStreamOffsets[0] = pinup.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)pinup.ValueOrOffset), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek(pinup.ValueOrOffset, SeekOrigin.Begin);
                     for (int i = 0; i < objectStreamOffsets.Length; i++)
                     {
                         if (pinup.FieldType == ComponentAttribute.addressPosition)
@@ -202,18 +202,18 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
                 ReferenceAttribute revert = this.lastCaption[BitmapScope.currentKeywords];
-                if (revert.ValueCount > 1U && !this.FitsInStream((long)((ulong)revert.ValueOrOffset), (long)revert.ValueCount * 2L))
+                if (revert.ValueCount > 1U && !this.FitsInStream(revert.ValueOrOffset, (long)revert.ValueCount * 2L))
                 {
                     return;
                 }
-                uint[] objectStreamLengths = new uint[(int)revert.ValueCount];
+                uint[] objectStreamLengths = new uint[revert.ValueCount];
                 if (objectStreamLengths.Length == 1)
                 {
                     objectStreamLengths[0] = revert.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)revert.ValueOrOffset), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek(revert.ValueOrOffset, SeekOrigin.Begin);
                     for (int j = 0; j < objectStreamLengths.Length; j++)
                     {
                         if (revert.FieldType == ComponentAttribute.addressPosition)
@@ -232,12 +232,12 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 for (int k = 0; k < objectStreamOffsets.Length; k++)
                 {
-                    if (!this.FitsInStream((long)((ulong)objectStreamOffsets[k]), (long)((ulong)objectStreamLengths[k])))
+                    if (!this.FitsInStream(objectStreamOffsets[k], objectStreamLengths[k]))
                     {
                         return;
                     }
                     byte[] objectStreamBytes = new byte[(int)objectStreamLengths[k]];
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)objectStreamOffsets[k]), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek(objectStreamOffsets[k], SeekOrigin.Begin);
                     if (this.namesInstance.UpdateDockingPane.Read(objectStreamBytes, 0, objectStreamBytes.Length) != objectStreamBytes.Length)
                     {
                         return;
@@ -252,19 +252,19 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.timer) && this.lastCaption.ContainsKey(BitmapScope.nextGenerator))
             {
                 ReferenceAttribute noLockCollection = this.lastCaption[BitmapScope.timer];
-                if (noLockCollection.ValueCount > 1U && !this.FitsInStream((long)((ulong)noLockCollection.ValueOrOffset), (long)noLockCollection.ValueCount * 2L))
+                if (noLockCollection.ValueCount > 1U && !this.FitsInStream(noLockCollection.ValueOrOffset, (long)noLockCollection.ValueCount * 2L))
                 {
                     this.firstTimer = null;
                     return;
                 }
-                this.firstTimer = new uint[(int)noLockCollection.ValueCount];
+                this.firstTimer = new uint[noLockCollection.ValueCount];
                 if (this.firstTimer.Length == 1)
                 {
                     this.firstTimer[0] = noLockCollection.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)noLockCollection.ValueOrOffset), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek(noLockCollection.ValueOrOffset, SeekOrigin.Begin);
                     for (int el = 0; el < this.firstTimer.Length; el++)
                     {
                         if (noLockCollection.FieldType == ComponentAttribute.addressPosition)
@@ -278,19 +278,19 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
                 ReferenceAttribute parentAttribute = this.lastCaption[BitmapScope.nextGenerator];
-                if (parentAttribute.ValueCount > 1U && !this.FitsInStream((long)((ulong)parentAttribute.ValueOrOffset), (long)parentAttribute.ValueCount * 2L))
+                if (parentAttribute.ValueCount > 1U && !this.FitsInStream(parentAttribute.ValueOrOffset, (long)parentAttribute.ValueCount * 2L))
                 {
                     this.firstTimer = null;
                     return;
                 }
-                this.reasonCollection = new uint[(int)parentAttribute.ValueCount];
+                this.reasonCollection = new uint[parentAttribute.ValueCount];
                 if (this.reasonCollection.Length == 1)
                 {
                     this.reasonCollection[0] = parentAttribute.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)parentAttribute.ValueOrOffset), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek(parentAttribute.ValueOrOffset, SeekOrigin.Begin);
                     for (int i = 0; i < this.reasonCollection.Length; i++)
                     {
                         if (parentAttribute.FieldType == ComponentAttribute.addressPosition)
@@ -317,12 +317,12 @@ namespace Mivoza.Pdf.NetStandard
             {
                 for (int j = 0; j < this.firstTimer.Length; j++)
                 {
-                    if (!this.FitsInStream((long)((ulong)this.firstTimer[j]), (long)((ulong)this.reasonCollection[j])))
+                    if (!this.FitsInStream(this.firstTimer[j], this.reasonCollection[j]))
                     {
                         return;
                     }
                     byte[] text = new byte[(int)this.reasonCollection[j]];
-                    this.namesInstance.UpdateDockingPane.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
+                    this.namesInstance.UpdateDockingPane.Seek(this.firstTimer[j], SeekOrigin.Begin);
                     if (this.namesInstance.UpdateDockingPane.Read(text, 0, text.Length) != text.Length)
                     {
                         return;
@@ -411,9 +411,9 @@ namespace Mivoza.Pdf.NetStandard
             if (this.lastCaption.ContainsKey(BitmapScope.managerToken))
             {
                 ReferenceAttribute array = this.lastCaption[BitmapScope.managerToken];
-                this.optionsList = new byte[(int)array.ValueCount];
+                this.optionsList = new byte[array.ValueCount];
                 int num = (int)(array.ValueCount / 3U);
-                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)array.ValueOrOffset), SeekOrigin.Begin);
+                this.namesInstance.UpdateDockingPane.Seek(array.ValueOrOffset, SeekOrigin.Begin);
                 byte[] shorts = new byte[2];
                 for (int k = 0; k < num; k++)
                 {
@@ -447,9 +447,9 @@ namespace Mivoza.Pdf.NetStandard
                     this.pathID[0] = grayscaleAttribute.ValueOrOffset;
                     return;
                 }
-                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)grayscaleAttribute.ValueOrOffset), SeekOrigin.Begin);
-                this.pathID = new uint[(int)grayscaleAttribute.ValueCount];
-                for (int j = 0; j < (int)grayscaleAttribute.ValueCount; j++)
+                this.namesInstance.UpdateDockingPane.Seek(grayscaleAttribute.ValueOrOffset, SeekOrigin.Begin);
+                this.pathID = new uint[grayscaleAttribute.ValueCount];
+                for (int j = 0; j < grayscaleAttribute.ValueCount; j++)
                 {
                     if (grayscaleAttribute.FieldType == ComponentAttribute.dataMap)
                     {
@@ -474,9 +474,9 @@ namespace Mivoza.Pdf.NetStandard
                     this.syncObjectID[0] = enableContext.ValueOrOffset;
                     return;
                 }
-                this.namesInstance.UpdateDockingPane.Seek((long)((ulong)enableContext.ValueOrOffset), SeekOrigin.Begin);
-                this.syncObjectID = new uint[(int)enableContext.ValueCount];
-                for (int j = 0; j < (int)enableContext.ValueCount; j++)
+                this.namesInstance.UpdateDockingPane.Seek(enableContext.ValueOrOffset, SeekOrigin.Begin);
+                this.syncObjectID = new uint[enableContext.ValueCount];
+                for (int j = 0; j < enableContext.ValueCount; j++)
                 {
                     if (enableContext.FieldType == ComponentAttribute.dataMap)
                     {
@@ -864,7 +864,7 @@ namespace Mivoza.Pdf.NetStandard
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int j = 0; j < this.firstTimer.Length; j++)
                         {
-                            currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
+                            currentUrl.Seek(this.firstTimer[j], SeekOrigin.Begin);
                             PdfSubStream dataStream = new PdfSubStream(currentUrl, this.reasonCollection[j]);
                             num2 = dataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
@@ -908,7 +908,7 @@ namespace Mivoza.Pdf.NetStandard
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int l = 0; l < this.firstTimer.Length; l++)
                         {
-                            currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
+                            currentUrl.Seek(this.firstTimer[l], SeekOrigin.Begin);
                             PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.NetStandard
                             compression = 0;
                             instance.Initialize(null, true);
                             instance.ReduceContext();
-                            currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
+                            currentUrl.Seek(this.firstTimer[l], SeekOrigin.Begin);
                             PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
@@ -1098,7 +1098,7 @@ namespace Mivoza.Pdf.NetStandard
                         StreamSet g3FParser = new StreamSet(ccittParameters);
                         for (int m5 = 0; m5 < this.firstTimer.Length; m5++)
                         {
-                            currentUrl.Seek((long)((ulong)this.firstTimer[m5]), SeekOrigin.Begin);
+                            currentUrl.Seek(this.firstTimer[m5], SeekOrigin.Begin);
                             PdfSubStream mergeChunkStream = new PdfSubStream(currentUrl, this.reasonCollection[m5]);
                             pdfBlockStream.SetLength(0L, false);
                             g3FParser.SortBuilder(mergeChunkStream, fileChannel);
@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf.NetStandard
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int j = 0; j < this.firstTimer.Length; j++)
                         {
-                            currentUrl.Seek((long)((ulong)this.firstTimer[j]), SeekOrigin.Begin);
+                            currentUrl.Seek(this.firstTimer[j], SeekOrigin.Begin);
                             PdfSubStream dataStream = new PdfSubStream(currentUrl, this.reasonCollection[j]);
                             num2 = dataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.NetStandard
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
                         for (int l = 0; l < this.firstTimer.Length; l++)
                         {
-                            currentUrl.Seek((long)((ulong)this.firstTimer[l]), SeekOrigin.Begin);
+                            currentUrl.Seek(this.firstTimer[l], SeekOrigin.Begin);
                             PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
@@ -1244,7 +1244,7 @@ namespace Mivoza.Pdf.NetStandard
                             compression = 0;
                             instance.Initialize(null, true);
                             instance.ReduceContext();
-                            currentUrl.Seek((long)((ulong)this.firstTimer[num3]), SeekOrigin.Begin);
+                            currentUrl.Seek(this.firstTimer[num3], SeekOrigin.Begin);
                             PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[num3]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
