@@ -10,8 +10,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// saving.
         /// </summary>
         internal static TimeSpan GetLocalUtcOffset(System.DateTime currentCancel) {
-            System.TimeSpan tz = System.TimeZoneInfo.Local.GetUtcOffset(currentCancel);
-            return tz;
+            return System.TimeZoneInfo.Local.GetUtcOffset(currentCancel);
         }
     }
 }
