@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Redigované oblasti.
         /// </summary>
-        internal System.Collections.Generic.List<PdfStandardRectangle> ResolveProcess
+        internal System.Collections.Generic.List<PdfStandardRectangle> RedactAreas
         {
             get
             {
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Typy vykreslovaného obsahu v redagované oblasti
         /// </summary>
-        internal System.Collections.Generic.List<PdfContentRedactType> ChangeVector
+        internal System.Collections.Generic.List<PdfContentRedactType> RedactTypes
         {
             get
             {
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Nastavení falešného režimu pro redagované oblasti.
         /// </summary>
-        internal System.Collections.Generic.List<bool> GenerateBookmark
+        internal System.Collections.Generic.List<bool> IsFakeRedactArea
         {
             get
             {
