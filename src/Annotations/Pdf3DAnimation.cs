@@ -10,22 +10,22 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DAnimation
   {
-    private PdfCosDictionary currentUrl;
+    private PdfCosDictionary cosAnimation;
 
     public Pdf3DAnimation()
     {
-      BatchBuildStream = new PdfCosDictionaryContainer();
-      BatchBuildStream[PdfNames.Type] = PdfNames._3DAnimationStyle;
-      BatchBuildStream[PdfNames.Subtype] = PdfNames.None;
-      BatchBuildStream[PdfNames.TM] = new PdfCosNumber( 1.0 );
+      AnimationCosDictionary = new PdfCosDictionaryContainer();
+      AnimationCosDictionary[PdfNames.Type] = PdfNames._3DAnimationStyle;
+      AnimationCosDictionary[PdfNames.Subtype] = PdfNames.None;
+      AnimationCosDictionary[PdfNames.TM] = new PdfCosNumber( 1.0 );
     }
 
-    internal Pdf3DAnimation(PdfCosDictionary currentUrl) => BatchBuildStream = currentUrl;
+    internal Pdf3DAnimation(PdfCosDictionary currentUrl) => AnimationCosDictionary = currentUrl;
 
-    internal PdfCosDictionary BatchBuildStream
+    internal PdfCosDictionary AnimationCosDictionary
     {
-      get => currentUrl;
-      set => currentUrl = value;
+      get => cosAnimation;
+      set => cosAnimation = value;
     }
 
     public Pdf3DAnimationStyle Style
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         var style = Pdf3DAnimationStyle.None;
-        switch(BatchBuildStream.GetKeyValueAsString("/Subtype", "/None" ))
+        switch(AnimationCosDictionary.GetKeyValueAsString("/Subtype", "/None" ))
         {
         case "/None":
           style = Pdf3DAnimationStyle.None;
@@ -49,26 +49,26 @@ namespace Mivoza.Pdf.Annotations
       }
       // Writes the enum member name after "/", so the names must stay spelled as the getter's
       // cases, e.g. Linear gives "/Linear".
-      set => BatchBuildStream[PdfNames.Subtype] = new PdfCosName( "/" + value );
+      set => AnimationCosDictionary[PdfNames.Subtype] = new PdfCosName( "/" + value );
     }
 
     public int PlayCount
     {
       // A missing /PC reads as 0.
-      get => BatchBuildStream.GetKeyValueAsInt("/PC", 0 );
-      set => BatchBuildStream[PdfNames.PC] = new PdfCosNumber( value );
+      get => AnimationCosDictionary.GetKeyValueAsInt("/PC", 0 );
+      set => AnimationCosDictionary[PdfNames.PC] = new PdfCosNumber( value );
     }
 
     public double TimeMultiplier
     {
-      get => BatchBuildStream.GetKeyValueAsNumber("/TM", 1.0 );
+      get => AnimationCosDictionary.GetKeyValueAsNumber("/TM", 1.0 );
       set
       {
         // Zero or negative multipliers are replaced by 1.0 rather than rejected, e.g. -2 is stored
         // as 1.
         if (value <= 0.0)
           value = 1.0;
-        BatchBuildStream[PdfNames.TM] = new PdfCosNumber( value );
+        AnimationCosDictionary[PdfNames.TM] = new PdfCosNumber( value );
       }
     }
   }

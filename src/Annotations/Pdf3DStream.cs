@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
                 // Setting null removes "/AN" from the dictionary.
                 if (animation != null)
                 {
-                    pdfCosDictionary[PdfNames.AN] = animation.BatchBuildStream;
+                    pdfCosDictionary[PdfNames.AN] = animation.AnimationCosDictionary;
                 }
                 else
                 {
