@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DAnnotation : PdfAnnotation
   {
-    private Pdf3DStream timer;
-    private Pdf3DActivation currentAddress;
+    private Pdf3DStream stream3D;
+    private Pdf3DActivation activation3D;
 
     public Pdf3DAnnotation()
     {
@@ -23,21 +23,21 @@ namespace Mivoza.Pdf.Annotations
     {
       // Only dictionary values are wrapped; any other kind of entry leaves the field null.
       if (this.AnnotationDictionary[PdfNames._3DD] is PdfCosDictionary streamDictionary)
-        this.timer = new Pdf3DStream(streamDictionary);
+        this.stream3D = new Pdf3DStream(streamDictionary);
       if (this.AnnotationDictionary[PdfNames._3DA] is PdfCosDictionary activationDictionary)
-        this.currentAddress = new Pdf3DActivation(activationDictionary);
+        this.activation3D = new Pdf3DActivation(activationDictionary);
       this.annotationType = PdfAnnotationType._3D;
     }
 
     public Pdf3DStream Stream
     {
-      get => this.timer;
+      get => this.stream3D;
       set
       {
-        this.timer = value;
-        if (this.timer != null)
+        this.stream3D = value;
+        if (this.stream3D != null)
         {
-          this.AnnotationDictionary[PdfNames._3DD] = this.timer.SaveIcon;
+          this.AnnotationDictionary[PdfNames._3DD] = this.stream3D.SaveIcon;
         }
         else
         {
@@ -50,13 +50,13 @@ namespace Mivoza.Pdf.Annotations
 
     public Pdf3DActivation Activation
     {
-      get => this.currentAddress;
+      get => this.activation3D;
       set
       {
-        this.currentAddress = value;
-        if (this.currentAddress != null)
+        this.activation3D = value;
+        if (this.activation3D != null)
         {
-          this.AnnotationDictionary[PdfNames._3DA] = this.currentAddress.BatchBuildStream;
+          this.AnnotationDictionary[PdfNames._3DA] = this.activation3D.BatchBuildStream;
         }
         else
         {
