@@ -10,24 +10,24 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DBackground
   {
-    private PdfCosDictionary currentUrl;
+    private PdfCosDictionary cosBackground;
 
     public Pdf3DBackground()
     {
-      BatchBuildStream = new PdfCosDictionaryContainer();
-      BatchBuildStream[PdfNames.Subtype] = PdfNames.SC;
-      BatchBuildStream[PdfNames.Type] = PdfNames._3DBG;
-      BatchBuildStream[PdfNames.CS] = PdfNames.DeviceRGB;
-      BatchBuildStream[PdfNames.EA] = new PdfCosBoolean( false );
-      BatchBuildStream[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
+      BackgroundCosDictionary = new PdfCosDictionaryContainer();
+      BackgroundCosDictionary[PdfNames.Subtype] = PdfNames.SC;
+      BackgroundCosDictionary[PdfNames.Type] = PdfNames._3DBG;
+      BackgroundCosDictionary[PdfNames.CS] = PdfNames.DeviceRGB;
+      BackgroundCosDictionary[PdfNames.EA] = new PdfCosBoolean( false );
+      BackgroundCosDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
     }
 
-    internal Pdf3DBackground(PdfCosDictionary currentUrl) => BatchBuildStream = currentUrl;
+    internal Pdf3DBackground(PdfCosDictionary currentUrl) => BackgroundCosDictionary = currentUrl;
 
-    internal PdfCosDictionary BatchBuildStream
+    internal PdfCosDictionary BackgroundCosDictionary
     {
-      get => currentUrl;
-      set => currentUrl = value;
+      get => cosBackground;
+      set => cosBackground = value;
     }
 
     public PdfRgbColor Color
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         PdfRgbColor pdfRgbColor = null;
-        if (BatchBuildStream[PdfNames.C] is PdfCosArray pdfCosArray)
+        if (BackgroundCosDictionary[PdfNames.C] is PdfCosArray pdfCosArray)
         {
           if (pdfCosArray.Length == 3)
           {
@@ -58,18 +58,18 @@ namespace Mivoza.Pdf.Annotations
           element.Add(new PdfCosNumber( value.R / (double) byte.MaxValue ));
           element.Add(new PdfCosNumber( value.G / (double) byte.MaxValue ));
           element.Add(new PdfCosNumber( value.B / (double) byte.MaxValue ));
-          BatchBuildStream[PdfNames.C] = element;
+          BackgroundCosDictionary[PdfNames.C] = element;
         }
         else
-          BatchBuildStream[PdfNames.C] = null;
+          BackgroundCosDictionary[PdfNames.C] = null;
       }
     }
 
     public bool Extend
     {
       // A missing /EA reads as false.
-      get => BatchBuildStream.GetKeyValueAsBool("/EA", false );
-      set => BatchBuildStream[PdfNames.EA] = new PdfCosBoolean( value );
+      get => BackgroundCosDictionary.GetKeyValueAsBool("/EA", false );
+      set => BackgroundCosDictionary[PdfNames.EA] = new PdfCosBoolean( value );
     }
   }
 }

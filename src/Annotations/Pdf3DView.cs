@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Annotations
                 background = value;
                 if (background != null)
                 {
-                    dictionary[PdfNames.BG] = background.BatchBuildStream;
+                    dictionary[PdfNames.BG] = background.BackgroundCosDictionary;
                 }
                 else
                 {
