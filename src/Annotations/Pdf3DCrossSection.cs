@@ -10,21 +10,21 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DCrossSection
   {
-    private PdfCosDictionary currentUrl;
+    private PdfCosDictionary cosCrossSection;
 
     public Pdf3DCrossSection()
     {
-      BatchBuildStream = new PdfCosDictionaryContainer();
-      BatchBuildStream[PdfNames.PO] = new PdfCosNumber( 0.5 );
-      BatchBuildStream[PdfNames.IV] = new PdfCosBoolean( false );
+      CrossSectionCosDictionary = new PdfCosDictionaryContainer();
+      CrossSectionCosDictionary[PdfNames.PO] = new PdfCosNumber( 0.5 );
+      CrossSectionCosDictionary[PdfNames.IV] = new PdfCosBoolean( false );
     }
 
-    internal Pdf3DCrossSection(PdfCosDictionary currentUrl) => BatchBuildStream = currentUrl;
+    internal Pdf3DCrossSection(PdfCosDictionary currentUrl) => CrossSectionCosDictionary = currentUrl;
 
-    internal PdfCosDictionary BatchBuildStream
+    internal PdfCosDictionary CrossSectionCosDictionary
     {
-      get => currentUrl;
-      set => currentUrl = value;
+      get => cosCrossSection;
+      set => cosCrossSection = value;
     }
 
     public double[] CenterOfRotation
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         double[] numArray = null;
-        if (BatchBuildStream[PdfNames.C] is PdfCosArray pdfCosArray)
+        if (CrossSectionCosDictionary[PdfNames.C] is PdfCosArray pdfCosArray)
           numArray = pdfCosArray.ToDoubleArray();
         return numArray;
       }
@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Annotations
           if (value.Length != 3)
             throw new ArgumentOutOfRangeException("Center", "Center array must have 3 elements.");
           PdfCosArray element = new PdfCosArray(value);
-          BatchBuildStream[PdfNames.C] = element;
+          CrossSectionCosDictionary[PdfNames.C] = element;
         }
         else
-          BatchBuildStream[PdfNames.C] = null;
+          CrossSectionCosDictionary[PdfNames.C] = null;
       }
     }
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         object[] objArray = null;
-        if (BatchBuildStream[PdfNames.O] is PdfCosArray pdfCosArray)
+        if (CrossSectionCosDictionary[PdfNames.O] is PdfCosArray pdfCosArray)
         {
           // Null entries stay null so a free axis can be told apart from a fixed angle of 0.
           objArray = new object[pdfCosArray.Length];
@@ -86,17 +86,17 @@ namespace Mivoza.Pdf.Annotations
             else
               element.Add(new PdfCosNumber( (double) value[index] ));
           }
-          BatchBuildStream[PdfNames.O] = element;
+          CrossSectionCosDictionary[PdfNames.O] = element;
         }
         else
-          BatchBuildStream[PdfNames.O] = null;
+          CrossSectionCosDictionary[PdfNames.O] = null;
       }
     }
 
     public double Opacity
     {
       // A missing /PO reads as 0.5, the constructor default.
-      get => BatchBuildStream.GetKeyValueAsNumber("/PO", 0.5 );
+      get => CrossSectionCosDictionary.GetKeyValueAsNumber("/PO", 0.5 );
       set
       {
         // Clamped into 0..1, e.g. 1.4 is stored as 1.0.
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
           value = 0.0;
         if (value > 1.0)
           value = 1.0;
-        BatchBuildStream[PdfNames.PO] = new PdfCosNumber( value );
+        CrossSectionCosDictionary[PdfNames.PO] = new PdfCosNumber( value );
       }
     }
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
         PdfRgbColor pdfRgbColor = null;
         // The array is expected as a colour space name followed by three components, so reading
         // starts at index 1.
-        if (BatchBuildStream[PdfNames.PC] is PdfCosArray pdfCosArray && pdfCosArray.Length == 4)
+        if (CrossSectionCosDictionary[PdfNames.PC] is PdfCosArray pdfCosArray && pdfCosArray.Length == 4)
         {
           var r = (byte) (pdfCosArray.GetElementAsNumber(1) * byte.MaxValue + 0.5);
           var g = (byte) (pdfCosArray.GetElementAsNumber(2) * byte.MaxValue + 0.5);
@@ -133,17 +133,17 @@ namespace Mivoza.Pdf.Annotations
           element.Add(new PdfCosNumber( value.R / (double) byte.MaxValue ));
           element.Add(new PdfCosNumber( value.G / (double) byte.MaxValue ));
           element.Add(new PdfCosNumber( value.B / (double) byte.MaxValue ));
-          BatchBuildStream[PdfNames.PC] = element;
+          CrossSectionCosDictionary[PdfNames.PC] = element;
         }
         else
-          BatchBuildStream[PdfNames.PC] = null;
+          CrossSectionCosDictionary[PdfNames.PC] = null;
       }
     }
 
     public bool VisibleIntersection
     {
-      get => BatchBuildStream.GetKeyValueAsBool("/IV", false );
-      set => BatchBuildStream[PdfNames.IV] = new PdfCosBoolean( value );
+      get => CrossSectionCosDictionary.GetKeyValueAsBool("/IV", false );
+      set => CrossSectionCosDictionary[PdfNames.IV] = new PdfCosBoolean( value );
     }
 
     public PdfRgbColor IntersectionColor
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         PdfRgbColor pdfRgbColor = null;
-        if (BatchBuildStream[PdfNames.IC] is PdfCosArray pdfCosArray)
+        if (CrossSectionCosDictionary[PdfNames.IC] is PdfCosArray pdfCosArray)
         {
           if (pdfCosArray.Length == 4)
           {
@@ -173,10 +173,10 @@ namespace Mivoza.Pdf.Annotations
           element.Add(new PdfCosNumber( value.R / (double) byte.MaxValue ));
           element.Add(new PdfCosNumber( value.G / (double) byte.MaxValue ));
           element.Add(new PdfCosNumber( value.B / (double) byte.MaxValue ));
-          BatchBuildStream[PdfNames.IC] = element;
+          CrossSectionCosDictionary[PdfNames.IC] = element;
         }
         else
-          BatchBuildStream[PdfNames.IC] = null;
+          CrossSectionCosDictionary[PdfNames.IC] = null;
       }
     }
   }

@@ -40,10 +40,10 @@ namespace Mivoza.Pdf.Annotations
       }
       // Adding an item whose dictionary is already in the array is silently ignored, so duplicates
       // never enter either side.
-      if (pdfCosArray.IndexOf(newItem.BatchBuildStream) != -1)
+      if (pdfCosArray.IndexOf(newItem.CrossSectionCosDictionary) != -1)
         return;
       base.InsertItem(index, newItem);
-      pdfCosArray.Insert(index, newItem.BatchBuildStream);
+      pdfCosArray.Insert(index, newItem.CrossSectionCosDictionary);
     }
 
     protected override void SetItem(int index, Pdf3DCrossSection newItem)
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Annotations
         currentUrl[PdfNames.SA] = pdfCosArray;
       }
       base.SetItem(index, newItem);
-      pdfCosArray[index] = newItem.BatchBuildStream;
+      pdfCosArray[index] = newItem.CrossSectionCosDictionary;
     }
 
     protected override void RemoveItem(int index)
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
       // When the last entry goes, /SA is removed rather than left as an empty array.
       if (!(currentUrl[PdfNames.SA] is PdfCosArray pdfCosArray))
         return;
-      pdfCosArray.Remove(removedItem.BatchBuildStream);
+      pdfCosArray.Remove(removedItem.CrossSectionCosDictionary);
       if (pdfCosArray.Length != 0)
         return;
       currentUrl[PdfNames.SA] = null;
