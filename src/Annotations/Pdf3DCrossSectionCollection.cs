@@ -12,11 +12,11 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DCrossSectionCollection : Collection<Pdf3DCrossSection>
   {
-    private PdfCosDictionary currentUrl;
+    private PdfCosDictionary ownerViewDictionary;
 
     internal Pdf3DCrossSectionCollection(PdfCosDictionary currentUrl)
     {
-      this.currentUrl = currentUrl;
+      this.ownerViewDictionary = currentUrl;
       // Non-dictionary entries in /SA are skipped, so list indexes may then differ from array
       // indexes.
       if (!(currentUrl.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.Annotations
 
     protected override void InsertItem(int index, Pdf3DCrossSection newItem)
     {
-      if (!(currentUrl.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
+      if (!(ownerViewDictionary.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
       {
         pdfCosArray = new PdfCosArray();
-        currentUrl[PdfNames.SA] = pdfCosArray;
+        ownerViewDictionary[PdfNames.SA] = pdfCosArray;
       }
       // Adding an item whose dictionary is already in the array is silently ignored, so duplicates
       // never enter either side.
@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.Annotations
 
     protected override void SetItem(int index, Pdf3DCrossSection newItem)
     {
-      if (!(currentUrl.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
+      if (!(ownerViewDictionary.GetKeyValueAsArray("/SA", null) is PdfCosArray pdfCosArray))
       {
         pdfCosArray = new PdfCosArray();
-        currentUrl[PdfNames.SA] = pdfCosArray;
+        ownerViewDictionary[PdfNames.SA] = pdfCosArray;
       }
       base.SetItem(index, newItem);
       pdfCosArray[index] = newItem.CrossSectionCosDictionary;
@@ -62,18 +62,18 @@ namespace Mivoza.Pdf.Annotations
       Pdf3DCrossSection removedItem = this[index];
       base.RemoveItem(index);
       // When the last entry goes, /SA is removed rather than left as an empty array.
-      if (!(currentUrl[PdfNames.SA] is PdfCosArray pdfCosArray))
+      if (!(ownerViewDictionary[PdfNames.SA] is PdfCosArray pdfCosArray))
         return;
       pdfCosArray.Remove(removedItem.CrossSectionCosDictionary);
       if (pdfCosArray.Length != 0)
         return;
-      currentUrl[PdfNames.SA] = null;
+      ownerViewDictionary[PdfNames.SA] = null;
     }
 
     protected override void ClearItems()
     {
       base.ClearItems();
-      currentUrl[PdfNames.SA] = null;
+      ownerViewDictionary[PdfNames.SA] = null;
     }
   }
 }
