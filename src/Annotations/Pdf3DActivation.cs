@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
         // An unknown or missing /A value reads back as ExplicitActivation, the same result as
         // "/XA".
         var activationMode = Pdf3DActivationMode.ExplicitActivation;
-        string str = BatchBuildStream.GetKeyValueAsString("/A", "" );
+        string str = EntityCosDictionary.GetKeyValueAsString("/A", "" );
         switch(str)
         {
         case "/PO":
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
             str = "/PV";
             break;
         }
-        BatchBuildStream[PdfNames.A] = PdfNames.GetMatchingName( str );
+        EntityCosDictionary[PdfNames.A] = PdfNames.GetMatchingName( str );
       }
     }
 
@@ -69,13 +69,13 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing /AIS counts as "/L"; any value other than "/L", including an unknown one,
         // reads as Instantiated.
-        var str = BatchBuildStream.GetKeyValueAsString("/AIS", "/L" );
+        var str = EntityCosDictionary.GetKeyValueAsString("/AIS", "/L" );
         return str != "/L" ? Pdf3DActivationState.Instantiated : Pdf3DActivationState.Live;
       }
       set
       {
         var str = value == Pdf3DActivationState.Live ? "/L" : "/I";
-        BatchBuildStream[PdfNames.AIS] = PdfNames.GetMatchingName( str );
+        EntityCosDictionary[PdfNames.AIS] = PdfNames.GetMatchingName( str );
       }
     }
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing or unrecognised /D, including "/XD", falls through to ExplicitDeactivation.
         var deactivationMode = Pdf3DDeactivationMode.ExplicitDeactivation;
-        var str = BatchBuildStream.GetKeyValueAsString("/D", "" );
+        var str = EntityCosDictionary.GetKeyValueAsString("/D", "" );
         switch(str)
         {
         case "/PC":
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
             str = "/PI";
             break;
         }
-        BatchBuildStream[PdfNames.D] = PdfNames.GetMatchingName( str );
+        EntityCosDictionary[PdfNames.D] = PdfNames.GetMatchingName( str );
       }
     }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Annotations
         // A missing or unknown /DIS reads as Uninstantiated, matching the "/U" the setter writes
         // by default.
         var deactivationState = Pdf3DDeactivationState.Uninstantiated;
-        string str = BatchBuildStream.GetKeyValueAsString("/DIS", "" );
+        string str = EntityCosDictionary.GetKeyValueAsString("/DIS", "" );
         switch(str)
         {
         case "/L":
@@ -146,22 +146,22 @@ namespace Mivoza.Pdf.Annotations
             str = "/L";
             break;
         }
-        BatchBuildStream[PdfNames.DIS] = PdfNames.GetMatchingName( str );
+        EntityCosDictionary[PdfNames.DIS] = PdfNames.GetMatchingName( str );
       }
     }
 
     public bool ShowToolbar
     {
       // A missing /TB reads as true.
-      get => BatchBuildStream.GetKeyValueAsBool("/TB", true );
-      set => BatchBuildStream[PdfNames.TB] = new PdfCosBoolean( value );
+      get => EntityCosDictionary.GetKeyValueAsBool("/TB", true );
+      set => EntityCosDictionary[PdfNames.TB] = new PdfCosBoolean( value );
     }
 
     public bool ShowUserInterface
     {
       // A missing /NP reads as false, the PDF default, which the constructor also writes.
-      get => BatchBuildStream.GetKeyValueAsBool("/NP", false );
-      set => BatchBuildStream[PdfNames.NP] = new PdfCosBoolean( value );
+      get => EntityCosDictionary.GetKeyValueAsBool("/NP", false );
+      set => EntityCosDictionary[PdfNames.NP] = new PdfCosBoolean( value );
     }
   }
 }

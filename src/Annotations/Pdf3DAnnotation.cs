@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
         this.activation3D = value;
         if (this.activation3D != null)
         {
-          this.AnnotationDictionary[PdfNames._3DA] = this.activation3D.BatchBuildStream;
+          this.AnnotationDictionary[PdfNames._3DA] = this.activation3D.EntityCosDictionary;
         }
         else
         {

@@ -8,16 +8,16 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public abstract class Pdf3DEntity
   {
-    private PdfCosDictionary currentUrl;
+    private PdfCosDictionary cosEntity;
 
-    public Pdf3DEntity() => this.BatchBuildStream = new PdfCosDictionaryContainer();
+    public Pdf3DEntity() => this.EntityCosDictionary = new PdfCosDictionaryContainer();
 
-    internal Pdf3DEntity(PdfCosDictionary currentUrl) => this.BatchBuildStream = currentUrl;
+    internal Pdf3DEntity(PdfCosDictionary currentUrl) => this.EntityCosDictionary = currentUrl;
 
-    internal PdfCosDictionary BatchBuildStream
+    internal PdfCosDictionary EntityCosDictionary
     {
-      get => this.currentUrl;
-      set => this.currentUrl = value;
+      get => this.cosEntity;
+      set => this.cosEntity = value;
     }
   }
 }
