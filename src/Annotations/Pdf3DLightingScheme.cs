@@ -8,27 +8,27 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DLightingScheme
   {
-    private PdfCosDictionary currentUrl;
+    private PdfCosDictionary cosLightingScheme;
 
     public Pdf3DLightingScheme()
     {
-      BatchBuildStream = new PdfCosDictionary();
+      LightingSchemeCosDictionary = new PdfCosDictionary();
       Style = Pdf3DLightingStyle.Artwork;
     }
 
-    internal Pdf3DLightingScheme(PdfCosDictionary currentUrl) => BatchBuildStream = currentUrl;
+    internal Pdf3DLightingScheme(PdfCosDictionary currentUrl) => LightingSchemeCosDictionary = currentUrl;
 
-    internal PdfCosDictionary BatchBuildStream
+    internal PdfCosDictionary LightingSchemeCosDictionary
     {
-      get => currentUrl;
-      set => currentUrl = value;
+      get => cosLightingScheme;
+      set => cosLightingScheme = value;
     }
 
     public Pdf3DLightingStyle Style {
       get {
         // A missing or unknown /Subtype reads as Artwork.
         var style = Pdf3DLightingStyle.Artwork;
-        string str = currentUrl.GetKeyValueAsString("/Subtype", "/Artwork" );
+        string str = cosLightingScheme.GetKeyValueAsString("/Subtype", "/Artwork" );
         switch(str)
         {
         case "/Artwork":
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
       }
       // Writes the enum member name after "/", so names must match the getter's cases, e.g. CAD
       // gives "/CAD".
-      set => currentUrl[PdfNames.Subtype] = new PdfCosName( "/" + value );
+      set => cosLightingScheme[PdfNames.Subtype] = new PdfCosName( "/" + value );
     }
   }
 }

@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Annotations
                 lightingScheme = value;
                 if (lightingScheme != null)
                 {
-                    dictionary[PdfNames.LS] = lightingScheme.BatchBuildStream;
+                    dictionary[PdfNames.LS] = lightingScheme.LightingSchemeCosDictionary;
                 }
                 else
                 {
