@@ -6,38 +6,38 @@ namespace Mivoza.Pdf.Annotations
 {
     public class Pdf3DNode
   {
-    private PdfCosDictionary currentUrl;
+    private PdfCosDictionary cosNode;
 
     public Pdf3DNode()
     {
-      BatchBuildStream = new PdfCosDictionaryContainer();
+      NodeCosDictionary = new PdfCosDictionaryContainer();
       // The 100.0 is clamped by the setter, so a new node stores an opacity of 1.0.
       Opacity = 100.0;
     }
 
-    internal Pdf3DNode(PdfCosDictionary currentUrl) => BatchBuildStream = currentUrl;
+    internal Pdf3DNode(PdfCosDictionary currentUrl) => NodeCosDictionary = currentUrl;
 
-    internal PdfCosDictionary BatchBuildStream
+    internal PdfCosDictionary NodeCosDictionary
     {
-      get => currentUrl;
-      set => currentUrl = value;
+      get => cosNode;
+      set => cosNode = value;
     }
 
     public string Name
     {
-      get => (string) BatchBuildStream.GetKeyValueAsString("/N", null);
+      get => (string) NodeCosDictionary.GetKeyValueAsString("/N", null);
       set
       {
         // Null or empty names are rejected because a node is identified by its name.
         if (string.IsNullOrEmpty(value))
           throw new ArgumentNullException("Name", "Name cannot be null or empty.");
-        BatchBuildStream[PdfNames.N] = new PdfCosString( value );
+        NodeCosDictionary[PdfNames.N] = new PdfCosString( value );
       }
     }
 
     public double Opacity
     {
-      get => BatchBuildStream.GetKeyValueAsNumber("/O", 1.0 );
+      get => NodeCosDictionary.GetKeyValueAsNumber("/O", 1.0 );
       set
       {
         // Clamped into 0..1, so a value of 100 is stored as 1.0.
@@ -45,15 +45,15 @@ namespace Mivoza.Pdf.Annotations
           value = 0.0;
         if (value > 1.0)
           value = 1.0;
-        BatchBuildStream[PdfNames.O] = new PdfCosNumber( value );
+        NodeCosDictionary[PdfNames.O] = new PdfCosNumber( value );
       }
     }
 
     public bool Visible
     {
       // A missing /V reads as true.
-      get => BatchBuildStream.GetKeyValueAsBool("/V", true );
-      set => BatchBuildStream[PdfNames.V] = new PdfCosBoolean( value );
+      get => NodeCosDictionary.GetKeyValueAsBool("/V", true );
+      set => NodeCosDictionary[PdfNames.V] = new PdfCosBoolean( value );
     }
 
     public double[] Matrix
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         double[] numArray = null;
-        if (BatchBuildStream[PdfNames.M] is PdfCosArray pdfCosArray)
+        if (NodeCosDictionary[PdfNames.M] is PdfCosArray pdfCosArray)
           numArray = pdfCosArray.ToDoubleArray();
         return numArray;
       }
@@ -73,10 +73,10 @@ namespace Mivoza.Pdf.Annotations
           if (value.Length != 12)
             throw new ArgumentOutOfRangeException("Matrix", "Matrix array must have 12 elements.");
           PdfCosArray element = new PdfCosArray(value);
-          BatchBuildStream[PdfNames.M] = element;
+          NodeCosDictionary[PdfNames.M] = element;
         }
         else
-          BatchBuildStream[PdfNames.M] = null;
+          NodeCosDictionary[PdfNames.M] = null;
       }
     }
   }

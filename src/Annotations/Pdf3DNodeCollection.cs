@@ -56,14 +56,14 @@ namespace Mivoza.Pdf.Annotations
             }
 
             // Check if the node exists in the array
-            if (nodes.IndexOf(newItem.BatchBuildStream) == -1)
+            if (nodes.IndexOf(newItem.NodeCosDictionary) == -1)
             {
                 // A node whose dictionary is already in the array is ignored without error, so
                 // adding the same node twice leaves the count unchanged.
                 base.InsertItem(index, newItem);
                 // The list and the array are updated at the same index; this keeps them aligned
                 // only while no entries were skipped on load.
-                nodes.Insert(index, newItem.BatchBuildStream);
+                nodes.Insert(index, newItem.NodeCosDictionary);
             }
         }
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The node at this index is replaced rather than checked for duplicates, unlike
             // InsertItem.
-            nodes[index] = newItem.BatchBuildStream;
+            nodes[index] = newItem.NodeCosDictionary;
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Removal is by reference, not by index, so it finds the right entry even when
                 // list and array indexes differ.
-                nodes.Remove(removedItem.BatchBuildStream);
+                nodes.Remove(removedItem.NodeCosDictionary);
 
                 // An empty array is removed from the dictionary rather than written as an empty
                 // "/NA".
