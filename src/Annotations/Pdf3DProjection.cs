@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
             pdfCosDictionary = pdfDictionary;
         }
 
-        internal PdfCosDictionary BatchBuildStream
+        internal PdfCosDictionary ProjectionCosDictionary
         {
             get { return pdfCosDictionary; }
         }

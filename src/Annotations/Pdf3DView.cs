@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Annotations
                 projection = value;
                 if (projection != null)
                 {
-                    dictionary[PdfNames.P] = projection.BatchBuildStream;
+                    dictionary[PdfNames.P] = projection.ProjectionCosDictionary;
                 }
                 else
                 {
