@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Annotations
             pdfCosDictionary = pdfDictionary;
         }
 
-        internal PdfCosDictionary BatchBuildStream
+        internal PdfCosDictionary RenderModeCosDictionary
         {
             get { return pdfCosDictionary; }
             set { pdfCosDictionary = value; }

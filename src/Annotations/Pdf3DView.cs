@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Annotations
                 renderMode = value;
                 if (renderMode != null)
                 {
-                    dictionary[PdfNames.RM] = renderMode.BatchBuildStream;
+                    dictionary[PdfNames.RM] = renderMode.RenderModeCosDictionary;
                 }
                 else
                 {
