@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
         this.stream3D = value;
         if (this.stream3D != null)
         {
-          this.AnnotationDictionary[PdfNames._3DD] = this.stream3D.SaveIcon;
+          this.AnnotationDictionary[PdfNames._3DD] = this.stream3D.Stream3DCosDictionary;
         }
         else
         {

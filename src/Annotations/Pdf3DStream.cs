@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal PdfCosDictionary SaveIcon
+        internal PdfCosDictionary Stream3DCosDictionary
         {
             get
             {
