@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Actions
                 view = value;
                 if (value != null)
                 {
-                    this.CosAction[PdfNames.V] = value.UpdateDockingPane;
+                    this.CosAction[PdfNames.V] = value.ViewCosDictionary;
                 }
                 else
                 {

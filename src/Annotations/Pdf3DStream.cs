@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // DefaultView, DefaultViewIndex and DefaultViewName all write "/DV", so the
                     // last one set wins and the others may no longer read back.
-                    pdfCosDictionary[PdfNames.DV] = defaultView.UpdateDockingPane;
+                    pdfCosDictionary[PdfNames.DV] = defaultView.ViewCosDictionary;
                 }
                 else
                 {

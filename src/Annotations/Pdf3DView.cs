@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Exposes the backing dictionary so the owning collection can keep its array in step.
         /// </summary>
-        internal PdfCosDictionary UpdateDockingPane
+        internal PdfCosDictionary ViewCosDictionary
         {
             get
             {

@@ -32,10 +32,10 @@ namespace Mivoza.Pdf.Annotations
         {
             // A view whose dictionary is already in the array is silently ignored. No exception is
             // thrown and neither list changes.
-            if (array.IndexOf(newItem.UpdateDockingPane) == -1)
+            if (array.IndexOf(newItem.ViewCosDictionary) == -1)
             {
                 base.InsertItem(index, newItem);
-                array.Insert(index, newItem.UpdateDockingPane);
+                array.Insert(index, newItem.ViewCosDictionary);
             }
         }
 
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             // The array slot at the same index is overwritten, so both lists are assumed to line
             // up index for index.
             base.SetItem(index, newItem);
-            array[index] = newItem.UpdateDockingPane;
+            array[index] = newItem.ViewCosDictionary;
         }
 
         protected override void RemoveItem(int index)
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
             var removedItem = base[index];
             base.RemoveItem(index);
             // Removes the array entry by identity rather than by index.
-            array.Remove(removedItem.UpdateDockingPane);
+            array.Remove(removedItem.ViewCosDictionary);
         }
 
         protected override void ClearItems()
