@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Actions
                 nextActions = value;
                 if (value != null)
                 {
-                    cosDictionary[PdfNames.Next] = value.BatchBuildStream;
+                    cosDictionary[PdfNames.Next] = value.ActionsCosArray;
                 }
                 else
                 {

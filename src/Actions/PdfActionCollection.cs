@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Actions
             }
         }
 
-        internal PdfCosArray BatchBuildStream
+        internal PdfCosArray ActionsCosArray
         {
             get { return this.cosArray; }
         }
