@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The appearance's Matrix is rebuilt for the new angle, so the rendered
                     // content turns with the annotation.
-                    this.appearance.EnableResource = value;
+                    this.appearance.AppearanceRotation = value;
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
         /// Write-only in effect: reading always returns 0. Writing a quarter-turn angle rebuilds
         /// Matrix so the BBox is rotated and moved back to the origin. The form must have a BBox.
         /// </summary>
-        internal virtual int EnableResource
+        internal virtual int AppearanceRotation
         {
             get
             {
