@@ -11,14 +11,14 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
     /// The page whose dictionary holds the Annots array that this collection mirrors index for
     /// index.
     /// </summary>
-    private PdfPage currentUrl;
+    private PdfPage ownerPage;
 
     /// <summary>
     /// Initializes a new instance of the <seealso cref="PdfAnnotationCollection"/> using the specified <seealso cref="PdfPage"/>.
     /// </summary>
     internal PdfAnnotationCollection(PdfPage currentUrl)
     {
-      this.currentUrl = currentUrl;
+      this.ownerPage = currentUrl;
     }
 
     /// <summary>
@@ -37,22 +37,22 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
 
       // The Annots array is created on first insert, so a page without annotations carries no
       // empty array.
-      var collection = currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray;
+      var collection = ownerPage.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray;
 
       if (collection == null)
       {
         collection = new Mivoza.Pdf.Core.Cos.PdfCosArray();
-        currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] = collection;
+        ownerPage.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] = collection;
       }
 
       base.InsertItem(index, newItem);
-      newItem.Page = currentUrl;
+      newItem.Page = ownerPage;
       // The dictionary is written into Annots only when it is absent, and its P entry is pointed
       // back at the page dictionary.
       if (collection.IndexOf(newItem.AnnotationDictionary) == -1)
       {
         collection.Insert(index, newItem.AnnotationDictionary);
-        newItem.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = currentUrl.ContentStreamContainer;
+        newItem.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = ownerPage.ContentStreamContainer;
       }
     }
 
@@ -66,19 +66,19 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
       // Detach the outgoing annotation from the page before the new one takes its slot.
       Items[index].Page = null;
       base.SetItem(index, newItem);
-      newItem.Page = currentUrl;
+      newItem.Page = ownerPage;
 
-      var collection = currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray;
+      var collection = ownerPage.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray;
 
       if (collection == null)
       {
         collection = new Mivoza.Pdf.Core.Cos.PdfCosArray();
-        currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] = collection;
+        ownerPage.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] = collection;
       }
 
       // Replacing at the same index keeps the list and the Annots array aligned.
       collection[index] = newItem.AnnotationDictionary;
-      newItem.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = currentUrl.ContentStreamContainer;
+      newItem.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = ownerPage.ContentStreamContainer;
     }
 
     /// <summary>
@@ -89,7 +89,7 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
     {
       Items[index].Page = null;
       base.RemoveItem(index);
-      (currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray).RemoveAt(index);
+      (ownerPage.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray).RemoveAt(index);
     }
 
     /// <summary>
@@ -104,7 +104,7 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
         this[i].AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.P] = null;
       }
 
-      currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] = null;
+      ownerPage.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] = null;
       base.ClearItems();
     }
 
@@ -140,7 +140,7 @@ public class PdfAnnotationCollection : Collection<PdfAnnotation>
       base.RemoveItem(currentIndex);
       base.InsertItem(currentIndex + step, annotation);
 
-      var collection = currentUrl.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray;
+      var collection = ownerPage.ContentStreamContainer[Mivoza.Pdf.Core.PdfNames.Annots] as Pdf.Core.Cos.PdfCosArray;
 
       var tmp = collection[currentIndex];
       collection.RemoveAt(currentIndex);
