@@ -51,19 +51,19 @@ namespace Mivoza.Pdf.Forms
 
 							// The option array is looked up on the widget first and then on its
 							// parent field.
-							m_optionMap = AnnotationDictionary[PdfNames.Opt] as PdfCosArray;
+							m_exportValueArray = AnnotationDictionary[PdfNames.Opt] as PdfCosArray;
 
-							if (m_optionMap == null)
+							if (m_exportValueArray == null)
 							{
 							    var parent = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
 
 							    if (parent != null)
 							    {
-							        m_optionMap = parent[PdfNames.Opt] as PdfCosArray;
+							        m_exportValueArray = parent[PdfNames.Opt] as PdfCosArray;
 							    }
 							}
 
-							if (m_optionMap == null) break;
+							if (m_exportValueArray == null) break;
 
 							int index = -1;
 							// Only a name that parses as an integer and indexes into the option
@@ -72,9 +72,9 @@ namespace Mivoza.Pdf.Forms
 							if (!int.TryParse(exportValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out index)) break;
 
 							// A negative parsed index is not rejected here.
-							if (index >= m_optionMap.Length) break;
+							if (index >= m_exportValueArray.Length) break;
 
-							exportValue = m_optionMap.GetElementAsString(index);
+							exportValue = m_exportValueArray.GetElementAsString(index);
 
 							m_currentOption = index;
 
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Forms
                     exportValue = value;
                     // When the widget was bound to an option index, the option array entry is
                     // rewritten and the appearance keys stay as index names.
-                    m_optionMap[m_currentOption] = new PdfCosString(value);
+                    m_exportValueArray[m_currentOption] = new PdfCosString(value);
                 }
 			}
 		}
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-        private PdfCosArray m_optionMap;
+        private PdfCosArray m_exportValueArray;
 
         int m_currentOption;
 
