@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.Annotations
             else if (subType == "/Ink")
             {
                 annotation = new PdfInkAnnotation(annotationDictionary);
-                (annotation as PdfInkAnnotation).UnregisterContext();                
+                (annotation as PdfInkAnnotation).GrowRectToInkStrokes();                
             }
             else if (subType == "/Line")
             {

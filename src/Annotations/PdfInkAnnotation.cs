@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Annotations
         /// maximum corner falls outside the current rectangle. A rectangle that already covers the
         /// strokes is kept as it is, never shrunk.
         /// </summary>
-        internal void UnregisterContext()
+        internal void GrowRectToInkStrokes()
         {
             double minx = 999999;
             double miny = 999999;
