@@ -68,7 +68,7 @@ namespace Mivoza.Pdf
                     if (destString != null)
                     {
                         destination = new PdfNamedDestination();
-                        (destination as PdfNamedDestination).UpdateDockingPane = destString;
+                        (destination as PdfNamedDestination).NameCosString = destString;
                     }
                     else
                     {
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf
                         if (destName != null)
                         {
                             destination = new PdfNamedDestination();
-                            (destination as PdfNamedDestination).UpdateDockingPane = new PdfCosString(destName.Value);
+                            (destination as PdfNamedDestination).NameCosString = new PdfCosString(destName.Value);
                         }
                     }
                 }
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf
                         PdfNamedDestination namedDest = value as PdfNamedDestination;
                         if (namedDest != null)
                         {
-                            dictionary[PdfNames.Dest] = namedDest.UpdateDockingPane;
+                            dictionary[PdfNames.Dest] = namedDest.NameCosString;
                         }
                         else
                         {

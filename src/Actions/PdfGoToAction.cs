@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
                 if (destinationName != null)
                 {
                     this.destination = new Destinations.PdfNamedDestination();
-                    (destination as Destinations.PdfNamedDestination).UpdateDockingPane = destinationName;
+                    (destination as Destinations.PdfNamedDestination).NameCosString = destinationName;
                 }
             }
         }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Actions
                         var namedDestination = destination as Destinations.PdfNamedDestination;
                         if (namedDestination != null)
                         {
-                            CosAction[PdfNames.D] = namedDestination.UpdateDockingPane;
+                            CosAction[PdfNames.D] = namedDestination.NameCosString;
                         }
                         else
                         {

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
                 if (pdfCosObject != null)
                 {
                     destination = new Mivoza.Pdf.Destinations.PdfNamedDestination();
-                    (destination as Mivoza.Pdf.Destinations.PdfNamedDestination).UpdateDockingPane = pdfCosObject;
+                    (destination as Mivoza.Pdf.Destinations.PdfNamedDestination).NameCosString = pdfCosObject;
                 }
                 else
                 {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
                     if (pdfCosObject2 != null)
                     {
                         destination = new Mivoza.Pdf.Destinations.PdfNamedDestination();
-                        (destination as Mivoza.Pdf.Destinations.PdfNamedDestination).UpdateDockingPane = new PdfCosString(pdfCosObject2.Value.Substring(1));
+                        (destination as Mivoza.Pdf.Destinations.PdfNamedDestination).NameCosString = new PdfCosString(pdfCosObject2.Value.Substring(1));
                     }
                 }
             }
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Named destinations are written as their name string, others as their array.
                         var namedDestination = destination as Mivoza.Pdf.Destinations.PdfNamedDestination;
-                        AnnotationDictionary[PdfNames.Dest] = namedDestination != null ? (PdfCosObject)namedDestination.UpdateDockingPane : destination.CosArray;
+                        AnnotationDictionary[PdfNames.Dest] = namedDestination != null ? (PdfCosObject)namedDestination.NameCosString : destination.CosArray;
 
                         // A and Dest are mutually exclusive
                         AnnotationDictionary[PdfNames.A] = null;

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// The name as it is written in the file.
         /// </summary>
-        internal PdfCosString UpdateDockingPane
+        internal PdfCosString NameCosString
         {
             get { return name; }
             set { name = value; }

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Destinations
             }
 
             PdfNamedDestination namedDestination = new PdfNamedDestination();
-            namedDestination.UpdateDockingPane = name;
+            namedDestination.NameCosString = name;
             if (array[0] is PdfCosNumber)
             {
                 namedDestination.Destination = new PdfPageNumberDestination(array);
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Destinations
             {
                 if (sorted[i].Destination != null && sorted[i].Destination.CosArray != null)
                 {
-                    namesArray.Add(sorted[i].UpdateDockingPane);
+                    namesArray.Add(sorted[i].NameCosString);
                     namesArray.Add(sorted[i].Destination.CosArray);
                 }
             }
