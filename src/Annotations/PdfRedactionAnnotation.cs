@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class PdfRedactionAnnotation : PdfMarkupAnnotation
     {
-        private PdfFormXObject fontSet;
+        private PdfFormXObject overlayForm;
 
         public PdfRedactionAnnotation()
         {
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosStream stream = currentUrl[PdfNames.RO] as PdfCosStream;
             if (stream != null)
             {
-                fontSet = new PdfFormXObject(stream);
+                overlayForm = new PdfFormXObject(stream);
             }
         }
 
@@ -173,16 +173,16 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return fontSet;
+                return overlayForm;
             }
             set
             {
-                fontSet = value;
+                overlayForm = value;
                 // Like the colour setters this rebuilds, so the R and D streams show the new
                 // overlay.
-                if (fontSet != null)
+                if (overlayForm != null)
                 {
-                    AnnotationDictionary[PdfNames.RO] = fontSet.ContentStreamContainer;
+                    AnnotationDictionary[PdfNames.RO] = overlayForm.ContentStreamContainer;
                 }
                 else
                 {
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary pdfCosDictionary3 = new PdfCosDictionary();
             pdfCosDictionary3[PdfNames.N] = pdfCosStream;
             // Rollover and down appearances share one stream object.
-            PdfCosStream value = ToggleDialog();
+            PdfCosStream value = CreateOverlayAppearance();
             pdfCosDictionary3[PdfNames.R] = value;
             pdfCosDictionary3[PdfNames.D] = value;
             AnnotationDictionary[PdfNames.AP] = pdfCosDictionary3;
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds the overlay form: if an RO form exists it is scaled to fill the box, otherwise a
         /// rectangle filled with the interior colour is drawn.
         /// </summary>
-        internal PdfCosStream ToggleDialog()
+        internal PdfCosStream CreateOverlayAppearance()
         {
             PdfCosStream pdfCosStream = new PdfCosStream();
             pdfCosStream[PdfNames.Type] = PdfNames.XObject;
@@ -338,15 +338,15 @@ namespace Mivoza.Pdf.Annotations
             double[] values = WindowScope.ReduceStream(matrix, rotation);
             pdfCosStream[PdfNames.Matrix] = new PdfCosArray(values);
             pdfCosStream.InternalStream = new PdfBlockStream();
-            if (fontSet != null)
+            if (overlayForm != null)
             {
                 PdfCosDictionary pdfCosDictionary2 = new PdfCosDictionary();
                 pdfCosDictionary[PdfNames.XObject] = pdfCosDictionary2;
-                pdfCosDictionary2["/OverlayAppearance"] = fontSet.ContentStreamContainer;
+                pdfCosDictionary2["/OverlayAppearance"] = overlayForm.ContentStreamContainer;
                 // Scale factors stretch the overlay to the box, e.g. a 50x20 overlay in a 100x40
                 // box gets cm 2 0 0 2 0 0; a zero-sized overlay gives infinite scale.
-                FileHelper.ProcessQueue(pdfCosStream.InternalStream, new double[] { pageWidth / fontSet.Width, 0.0, 0.0,
-                    pageHeight / fontSet.Height, 0.0, 0.0 });
+                FileHelper.ProcessQueue(pdfCosStream.InternalStream, new double[] { pageWidth / overlayForm.Width, 0.0, 0.0,
+                    pageHeight / overlayForm.Height, 0.0, 0.0 });
                 FileHelper.BatchBuildStream(pdfCosStream.InternalStream, " cm\n/OverlayAppearance Do");
             }
             else

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Redaction {
             // annotation's appearance is painted over its area.
             RedactContent(rectangles, colors, types, partials);
             for (int i = 0; i < redactionAnnotations.Count; i++) {
-                PdfFormXObject xo = new PdfFormXObject(redactionAnnotations[i].ToggleDialog());
+                PdfFormXObject xo = new PdfFormXObject(redactionAnnotations[i].CreateOverlayAppearance());
                 PdfVisualRectangle vr = redactionAnnotations[i].VisualRectangle;
                 page.Graphics.DrawFormXObject(xo, vr.Left, vr.Top, vr.Width, vr.Height);
             }
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Redaction {
             // Content is removed first and the appearance drawn afterwards, so the new drawing is
             // not itself redacted.
             RedactContent(rectangles, colors, types, partials);
-            PdfFormXObject xo = new PdfFormXObject(redactionAnnotation.ToggleDialog());
+            PdfFormXObject xo = new PdfFormXObject(redactionAnnotation.CreateOverlayAppearance());
             PdfVisualRectangle vr = redactionAnnotation.VisualRectangle;
             page.Graphics.DrawFormXObject(xo, vr.Left, vr.Top, vr.Width, vr.Height);
         }
