@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.Actions
 	/// </summary>
 	public class PdfRemoteGoToAction : PdfAction
 	{
-		string lastCaption = null;
+		string remoteDestinationName = null;
 
-		PdfPageNumberDestination namesInstance;
+		PdfPageNumberDestination remoteDestination;
 
 		/// <summary>
 		/// Initialize new instanse of <see cref="PdfRemoteGoToAction"/> class.
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Actions
 
 			if (array != null)
 			{
-				this.namesInstance = new PdfPageNumberDestination(array);
+				this.remoteDestination = new PdfPageNumberDestination(array);
 			}
 			else
 			{
@@ -41,16 +41,16 @@ namespace Mivoza.Pdf.Actions
 				{
 					// A named destination is kept only for reading and is not exposed through
 					// Destination.
-					this.lastCaption = cosString.Value;
+					this.remoteDestinationName = cosString.Value;
 				}
 			}
 		}
 
-		internal string UpdateDockingPane
+		internal string RemoteDestinationName
 		{
 			get
 			{
-				return this.lastCaption;
+				return this.remoteDestinationName;
 			}
 		}
 
@@ -61,16 +61,16 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return this.namesInstance;
+				return this.remoteDestination;
 			}
 			set
 			{
 				// Assigning the same instance again skips rewriting /D.
-				if (this.namesInstance != value)
+				if (this.remoteDestination != value)
 				{
-					this.namesInstance = value;
+					this.remoteDestination = value;
 
-					if (this.namesInstance == null)
+					if (this.remoteDestination == null)
 					{
 						// Clearing the destination removes /D entirely, including a named
 						// destination string.
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Actions
 						return;
 					}
 
-					CosAction[PdfNames.D] = this.namesInstance.CosArray;
+					CosAction[PdfNames.D] = this.remoteDestination.CosArray;
 				}
 			}
 		}
