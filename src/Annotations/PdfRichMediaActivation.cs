@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Annotations
 	public class PdfRichMediaActivation
 	{
 		private PdfCosDictionary _element;
-		private PdfRichMediaConfiguration _dictionary;
+		private PdfRichMediaConfiguration _configuration;
 
 		/// <summary>
 		/// Creates new PdfRichMediaActivation object.
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
 			_element = element;
 		}
 
-		internal PdfCosDictionary ReduceStream
+		internal PdfCosDictionary ActivationCosDictionary
 		{
 			get { return _element; }
 		}
@@ -100,10 +100,10 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// For an activation loaded from a dictionary this stays null until it is assigned,
 			// even if /Configuration exists.
-			get { return _dictionary; }
+			get { return _configuration; }
 			set
 			{
-				_dictionary = value;
+				_configuration = value;
 				// Assigning null removes /Configuration from the dictionary.
 				_element[PdfNames.Configuration] = value != null ? value.ReduceStream : null;
 			}

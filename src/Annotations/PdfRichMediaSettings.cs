@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 activation = value;
                 // Setting null removes the Activation entry.
-                this.cosDictionary[PdfNames.Activation] = activation != null ? activation.ReduceStream : null;
+                this.cosDictionary[PdfNames.Activation] = activation != null ? activation.ActivationCosDictionary : null;
             }
         }
 
