@@ -104,9 +104,9 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (content.Assets.Count > 0)
                         {
-                            if (content.Assets[0].BatchBuildStream.EmbeddedFiles != null)
+                            if (content.Assets[0].AssetFileSpecification.EmbeddedFiles != null)
                             {
-                                result = content.Assets[0].BatchBuildStream.EmbeddedFiles.File.Data;
+                                result = content.Assets[0].AssetFileSpecification.EmbeddedFiles.File.Data;
                             }
                         }
                     }
@@ -286,13 +286,13 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (content.Assets.Count > 0)
                         {
-                            if (content.Assets[0].BatchBuildStream != null)
+                            if (content.Assets[0].AssetFileSpecification != null)
                             {
-                                if (content.Assets[0].BatchBuildStream.EmbeddedFiles != null)
+                                if (content.Assets[0].AssetFileSpecification.EmbeddedFiles != null)
                                 {
                                     // The name is returned only when the asset has data; otherwise
                                     // an empty string.
-                                    result = content.Assets[0].BatchBuildStream.FileName;
+                                    result = content.Assets[0].AssetFileSpecification.FileName;
                                 }
                             }
                         }
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("FlashFile", "FlashFile cannot be null or empty.");
                 }
                 // Requires an existing first asset; content and asset list are not created here.
-                content.Assets[0].BatchBuildStream.FileName = value;
+                content.Assets[0].AssetFileSpecification.FileName = value;
                 content.Assets[0].AssetName = value;
             }
         }

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 			AssetName = name;
 		}
 
-		internal FileSpecification BatchBuildStream
+		internal FileSpecification AssetFileSpecification
 		{
 			get { return _fileSpecification; }
 			set { _fileSpecification = value; }

@@ -71,12 +71,12 @@ namespace Mivoza.Pdf.Annotations
             var currentNamesArray = this.cosDictionary[PdfNames.Names] as PdfCosArray;
             // An asset whose dictionary is already in the array is ignored, so adding the same
             // asset twice leaves one entry.
-            if (currentNamesArray.IndexOf(newItem.BatchBuildStream.Dictionary) == -1)
+            if (currentNamesArray.IndexOf(newItem.AssetFileSpecification.Dictionary) == -1)
             {
                 // Asset index i maps to array slots 2*i and 2*i+1, e.g. index 3 gives slots 6 and
                 // 7.
                 currentNamesArray.Insert(2 * index, new PdfCosString(newItem.AssetName));
-                currentNamesArray.Insert(2 * index + 1, newItem.BatchBuildStream.Dictionary);
+                currentNamesArray.Insert(2 * index + 1, newItem.AssetFileSpecification.Dictionary);
 
                 base.InsertItem(index, newItem);
             }
@@ -92,10 +92,10 @@ namespace Mivoza.Pdf.Annotations
             var currentNamesArray = this.cosDictionary[PdfNames.Names] as PdfCosArray;
             // A replacement whose dictionary is already in the array is ignored, and the old item
             // stays.
-            if (currentNamesArray.IndexOf(newItem.BatchBuildStream.Dictionary) == -1)
+            if (currentNamesArray.IndexOf(newItem.AssetFileSpecification.Dictionary) == -1)
             {
                 currentNamesArray[2 * index] = new PdfCosString(newItem.AssetName);
-                currentNamesArray[2 * index + 1] = newItem.BatchBuildStream.Dictionary;
+                currentNamesArray[2 * index + 1] = newItem.AssetFileSpecification.Dictionary;
 
                 base.SetItem(index, newItem);
             }

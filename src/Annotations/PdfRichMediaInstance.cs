@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
             // shared collection; if several match, the last one is kept.
             while (i < assets.Count)
             {
-                if (assets[i].BatchBuildStream.Dictionary == assetObj)
+                if (assets[i].AssetFileSpecification.Dictionary == assetObj)
                 {
                     this.asset = assets[i];
                 }
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Only the asset dictionary is stored; the instance does not add the asset to
                     // any collection.
-                    cosDictionary[PdfNames.Asset] = asset.BatchBuildStream.Dictionary;
+                    cosDictionary[PdfNames.Asset] = asset.AssetFileSpecification.Dictionary;
                 }
                 else
                 {
