@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal PdfCosDictionary BatchBuildStream
+        internal PdfCosDictionary AssetsCosDictionary
         {
             get { return this.cosDictionary; }
         }

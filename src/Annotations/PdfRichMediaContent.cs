@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
                 if (assets != null)
                 {
                     // Setting null removes the Assets entry.
-                    cosDictionary[PdfNames.Assets] = assets.BatchBuildStream;
+                    cosDictionary[PdfNames.Assets] = assets.AssetsCosDictionary;
                 }
                 else
                 {
