@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				_configuration = value;
 				// Assigning null removes /Configuration from the dictionary.
-				_element[PdfNames.Configuration] = value != null ? value.ReduceStream : null;
+				_element[PdfNames.Configuration] = value != null ? value.ConfigurationCosDictionary : null;
 			}
 		}
 	}

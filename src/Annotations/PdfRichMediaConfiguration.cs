@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
             this.instances = new PdfRichMediaInstanceCollection(this, assets);
         }
 
-        internal PdfCosDictionary ReduceStream
+        internal PdfCosDictionary ConfigurationCosDictionary
         {
             get { return cosDictionary; }
             set { cosDictionary = value; }

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				base.InsertItem(index, newItem);
-				configurationArray.Insert(index, newItem.ReduceStream);
+				configurationArray.Insert(index, newItem.ConfigurationCosDictionary);
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
 				_owner.ProcessQueue[PdfNames.Configurations] = configurationArray;
 			}
 
-			configurationArray[index] = newItem.ReduceStream;
+			configurationArray[index] = newItem.ConfigurationCosDictionary;
 		}
 
 		protected override void RemoveItem(int index)

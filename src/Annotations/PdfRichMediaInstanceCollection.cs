@@ -17,11 +17,11 @@ namespace Mivoza.Pdf.Annotations
 
 			// Makes sure /Instances exists on the owning configuration so later edits have an
 			// array to write into.
-			PdfCosArray instanceArray = owner.ReduceStream[PdfNames.Instances] as PdfCosArray;
+			PdfCosArray instanceArray = owner.ConfigurationCosDictionary[PdfNames.Instances] as PdfCosArray;
 			if (instanceArray == null)
 			{
 				instanceArray = new PdfCosArray();
-				owner.ReduceStream[PdfNames.Instances] = instanceArray;
+				owner.ConfigurationCosDictionary[PdfNames.Instances] = instanceArray;
 			}
 
 			// Non-dictionary entries are skipped, so collection positions may not match array
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Annotations
 			// Duplicates are ignored silently; the element goes to the same index in the array.
 			if (IndexOf(newItem) == -1)
 			{
-				PdfCosArray instanceArray = _owner.ReduceStream[PdfNames.Instances] as PdfCosArray;
+				PdfCosArray instanceArray = _owner.ConfigurationCosDictionary[PdfNames.Instances] as PdfCosArray;
 				if (instanceArray == null)
 				{
 					instanceArray = new PdfCosArray();
-					_owner.ReduceStream[PdfNames.Instances] = instanceArray;
+					_owner.ConfigurationCosDictionary[PdfNames.Instances] = instanceArray;
 				}
 
 				base.InsertItem(index, newItem);
@@ -61,11 +61,11 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, newItem);
 
-			PdfCosArray instanceArray = _owner.ReduceStream[PdfNames.Instances] as PdfCosArray;
+			PdfCosArray instanceArray = _owner.ConfigurationCosDictionary[PdfNames.Instances] as PdfCosArray;
 			if (instanceArray == null)
 			{
 				instanceArray = new PdfCosArray();
-				_owner.ReduceStream[PdfNames.Instances] = instanceArray;
+				_owner.ConfigurationCosDictionary[PdfNames.Instances] = instanceArray;
 			}
 
 			instanceArray[index] = newItem.ProcessQueue;
@@ -76,13 +76,13 @@ namespace Mivoza.Pdf.Annotations
 			// Assumes the array is still present and aligned with the collection. After ClearItems
 			// it is null, and this cast fails.
 			base.RemoveItem(index);
-			((PdfCosArray) _owner.ReduceStream[PdfNames.Instances]).RemoveAt(index);
+			((PdfCosArray) _owner.ConfigurationCosDictionary[PdfNames.Instances]).RemoveAt(index);
 		}
 
 		protected override void ClearItems()
 		{
 			// Removes the /Instances key entirely.
-			_owner.ReduceStream[PdfNames.Instances] = null;
+			_owner.ConfigurationCosDictionary[PdfNames.Instances] = null;
 			base.ClearItems();
 		}
 	}
