@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Annotations
             AnnotationDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
             annotationType = PdfAnnotationType.RichMedia;
             content = new PdfRichMediaContent();
-            AnnotationDictionary[PdfNames.RichMediaContent] = content.ProcessQueue;
+            AnnotationDictionary[PdfNames.RichMediaContent] = content.ContentCosDictionary;
             settings = new PdfRichMediaSettings();
             AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
         }
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Annotations
                 if (content == null)
                 {
                     content = new PdfRichMediaContent();
-                    AnnotationDictionary[PdfNames.RichMediaContent] = content.ProcessQueue;
+                    AnnotationDictionary[PdfNames.RichMediaContent] = content.ContentCosDictionary;
                 }
                 // The payload always occupies asset slot 0, replacing any earlier first asset.
                 PdfRichMediaAsset pdfRichMediaAsset = new PdfRichMediaAsset("FlashData", value);

@@ -16,11 +16,11 @@ namespace Mivoza.Pdf.Annotations
 			this._owner = owner;
 
 			// Makes sure /Configurations exists so later edits always have an array to write into.
-			PdfCosArray configurationArray = owner.ProcessQueue[PdfNames.Configurations] as PdfCosArray;
+			PdfCosArray configurationArray = owner.ContentCosDictionary[PdfNames.Configurations] as PdfCosArray;
 			if (configurationArray == null)
 			{
 				configurationArray = new PdfCosArray();
-				owner.ProcessQueue[PdfNames.Configurations] = configurationArray;
+				owner.ContentCosDictionary[PdfNames.Configurations] = configurationArray;
 			}
 
 			// Entries that are not dictionaries are skipped, so collection indices can drift from
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Annotations
 			// silently. The element goes to the same index in the array.
 			if (IndexOf(newItem) == -1)
 			{
-				PdfCosArray configurationArray = _owner.ProcessQueue[PdfNames.Configurations] as PdfCosArray;
+				PdfCosArray configurationArray = _owner.ContentCosDictionary[PdfNames.Configurations] as PdfCosArray;
 				if (configurationArray == null)
 				{
 					configurationArray = new PdfCosArray();
-					_owner.ProcessQueue[PdfNames.Configurations] = configurationArray;
+					_owner.ContentCosDictionary[PdfNames.Configurations] = configurationArray;
 				}
 
 				base.InsertItem(index, newItem);
@@ -61,11 +61,11 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, newItem);
 
-			PdfCosArray configurationArray = _owner.ProcessQueue[PdfNames.Configurations] as PdfCosArray;
+			PdfCosArray configurationArray = _owner.ContentCosDictionary[PdfNames.Configurations] as PdfCosArray;
 			if (configurationArray == null)
 			{
 				configurationArray = new PdfCosArray();
-				_owner.ProcessQueue[PdfNames.Configurations] = configurationArray;
+				_owner.ContentCosDictionary[PdfNames.Configurations] = configurationArray;
 			}
 
 			configurationArray[index] = newItem.ConfigurationCosDictionary;
@@ -76,13 +76,13 @@ namespace Mivoza.Pdf.Annotations
 			// Assumes the array exists and lines up with the collection. After ClearItems removes
 			// it, this cast fails on a null value.
 			base.RemoveItem(index);
-			((PdfCosArray)_owner.ProcessQueue[PdfNames.Configurations]).RemoveAt(index);
+			((PdfCosArray)_owner.ContentCosDictionary[PdfNames.Configurations]).RemoveAt(index);
 		}
 
 		protected override void ClearItems()
 		{
 			// Clearing removes the /Configurations key entirely instead of leaving an empty array.
-			_owner.ProcessQueue[PdfNames.Configurations] = null;
+			_owner.ContentCosDictionary[PdfNames.Configurations] = null;
 			base.ClearItems();
 		}
 	}

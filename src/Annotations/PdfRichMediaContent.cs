@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
             this.configurations = new PdfRichMediaConfigurationCollection(this, assets);
         }
 
-        internal PdfCosDictionary ProcessQueue
+        internal PdfCosDictionary ContentCosDictionary
         {
             get { return cosDictionary; }
             set { cosDictionary = value; }
