@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Annotations
 			_element = element;
 		}
 
-		internal PdfCosDictionary BatchBuildStream
+		internal PdfCosDictionary DeactivationCosDictionary
 		{
 			get { return _element; }
 		}

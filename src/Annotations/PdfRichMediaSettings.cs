@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 deactivation = value;
                 // Setting null removes the Deactivation entry.
-                this.cosDictionary[PdfNames.Deactivation] = deactivation != null ? deactivation.BatchBuildStream : null;
+                this.cosDictionary[PdfNames.Deactivation] = deactivation != null ? deactivation.DeactivationCosDictionary : null;
             }
         }
     }
