@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal PdfCosDictionary ProcessQueue
+        internal PdfCosDictionary InstanceCosDictionary
         {
             get { return cosDictionary; }
             set { cosDictionary = value; }

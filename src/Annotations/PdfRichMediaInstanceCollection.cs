@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				base.InsertItem(index, newItem);
-				instanceArray.Insert(index, newItem.ProcessQueue);
+				instanceArray.Insert(index, newItem.InstanceCosDictionary);
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
 				_owner.ConfigurationCosDictionary[PdfNames.Instances] = instanceArray;
 			}
 
-			instanceArray[index] = newItem.ProcessQueue;
+			instanceArray[index] = newItem.InstanceCosDictionary;
 		}
 
 		protected override void RemoveItem(int index)
