@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Annotations
                 parameters = value;
                 if (parameters != null)
                 {
-                    cosDictionary[PdfNames.Params] = parameters.BatchBuildStream;
+                    cosDictionary[PdfNames.Params] = parameters.ParametersCosDictionary;
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations
             this.cosDictionary = cosDictionary;
         }
 
-        internal PdfCosDictionary BatchBuildStream
+        internal PdfCosDictionary ParametersCosDictionary
         {
             get { return cosDictionary; }
             set { cosDictionary = value; }
