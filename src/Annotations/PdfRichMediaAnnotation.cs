@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Annotations
             content = new PdfRichMediaContent();
             AnnotationDictionary[PdfNames.RichMediaContent] = content.ContentCosDictionary;
             settings = new PdfRichMediaSettings();
-            AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+            AnnotationDictionary[PdfNames.RichMediaSettings] = settings.SettingsCosDictionary;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary currentUrl) : base(currentUrl)
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
             else
             {
                 settings = new PdfRichMediaSettings();
-                AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = settings.SettingsCosDictionary;
             }
 
             PdfCosDictionary pdfCosDictionary2 = AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 settings = value;
                 // Null settings remove the entry from the dictionary.
-                AnnotationDictionary[PdfNames.RichMediaSettings] = settings?.ProcessQueue;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = settings?.SettingsCosDictionary;
             }
         }
 
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.SettingsCosDictionary;
                 }
                 // Assumes the settings object always supplies MediaActivation; the getter checks
                 // it for null but this does not.
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.ProcessQueue;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.SettingsCosDictionary;
                 }
                 settings.MediaDeactivation.DeactivationCondition = value;
             }

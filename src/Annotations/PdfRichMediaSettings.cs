@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal PdfCosDictionary ProcessQueue
+        internal PdfCosDictionary SettingsCosDictionary
         {
             get { return cosDictionary; }
             set { cosDictionary = value; }
