@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Only the standard names get a rebuilt appearance. A custom name is encoded
                     // and stored, and the old appearance is left as it is.
-                    if (PdfRubberStampAnnotationName.BatchBuildGroup(value))
+                    if (PdfRubberStampAnnotationName.IsStandardStampName(value))
                     {
                         this.AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
                         this.CreateAppearanceStream();
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					base.Opacity = value;
 
-                    if (PdfRubberStampAnnotationName.BatchBuildGroup(this.StampName))
+                    if (PdfRubberStampAnnotationName.IsStandardStampName(this.StampName))
                     {
                         this.CreateAppearanceStream();
                     }
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The appearance is rebuilt only for standard stamp names, like the Opacity and
 				// rectangle setters.
-				if (PdfRubberStampAnnotationName.BatchBuildGroup(this.StampName))
+				if (PdfRubberStampAnnotationName.IsStandardStampName(this.StampName))
 				{
 					this.CreateAppearanceStream();
 				}
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Changing the rectangle changes the BBox and the scaling, so standard stamps are
                 // redrawn to match.
-                if (PdfRubberStampAnnotationName.BatchBuildGroup(this.StampName))
+                if (PdfRubberStampAnnotationName.IsStandardStampName(this.StampName))
                 {
                     this.CreateAppearanceStream();
                 }

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
         /// Returns true only for the fourteen standard names listed above. The comparison is
         /// ordinal and case-sensitive, and null returns false.
         /// </summary>
-        internal static bool BatchBuildGroup(string frame)
+        internal static bool IsStandardStampName(string frame)
         {
             // A switch on a string compares ordinally and case-sensitively, so "draft" or "DRAFT"
             // is not standard. Those names are then stored in encoded form and never redrawn.
