@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Media clip action.
 		/// </summary>
-		private PartitionToken handlerEnabled;
+		private PartitionToken renditionAction;
 
 		/// <summary>
 		/// Icon of the annotation.
 		/// </summary>
-		private PdfFormXObject filterMap;
+		private PdfFormXObject placeholderForm;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="PdfScreenAnnotation"/> class.
@@ -34,17 +34,17 @@ namespace Mivoza.Pdf.Annotations
 
 			// The whole action chain is built up front so the media setters can follow it without
 			// null checks down to ProcessQueue.
-			this.handlerEnabled = new PartitionToken();
+			this.renditionAction = new PartitionToken();
 			// The action points back to this annotation.
-			this.handlerEnabled.PrintBitmap = this;
-			this.handlerEnabled.ReplaceDeployment = new AssistantLayout();
-			this.handlerEnabled.ReplaceDeployment.DeployIcon = new AspectCollection();
-			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon = new FileSpecification();
-			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles = new EmbeddedFileDictionary();
-			this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File = new EmbeddedFile();
+			this.renditionAction.PrintBitmap = this;
+			this.renditionAction.ReplaceDeployment = new AssistantLayout();
+			this.renditionAction.ReplaceDeployment.DeployIcon = new AspectCollection();
+			this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon = new FileSpecification();
+			this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles = new EmbeddedFileDictionary();
+			this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File = new EmbeddedFile();
 
 			// The action dictionary is stored as the A entry so it is saved with the annotation.
-			this.AnnotationDictionary[PdfNames.A] = this.handlerEnabled.CosAction;
+			this.AnnotationDictionary[PdfNames.A] = this.renditionAction.CosAction;
 		}
 
                 /// <summary>
@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.Annotations
 
 			if (jsObject != null)
 			{
-				this.handlerEnabled = new PartitionToken(jsObject);
-				this.handlerEnabled.PrintBitmap = this;
+				this.renditionAction = new PartitionToken(jsObject);
+				this.renditionAction.PrintBitmap = this;
 			}
 
 			PdfCosDictionary mkObject = currentUrl[PdfNames.MK] as PdfCosDictionary;
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
 				if (appearanceStreamObject != null)
 				{
 					// An existing MK /I icon stream is wrapped so that Placeholder returns it.
-					this.filterMap = new PdfFormXObject(appearanceStreamObject);
+					this.placeholderForm = new PdfFormXObject(appearanceStreamObject);
 				}
 			}
 
@@ -121,9 +121,9 @@ namespace Mivoza.Pdf.Annotations
 			{
 				byte[] clone = null;
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					clone = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.Data;
+					clone = this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.Data;
 				}
 
 				return clone;
@@ -136,9 +136,9 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("MoviePayload", "MoviePayload cannot be null.");
 				}
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.Data = value;
+					this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.Data = value;
 				}
 			}
 		}
@@ -152,9 +152,9 @@ namespace Mivoza.Pdf.Annotations
 			{
 				string insertPath = null;
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.MimeType;
+					insertPath = this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.MimeType;
 				}
 
 				return insertPath;
@@ -167,12 +167,12 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("MimeType", "MimeType cannot be null or empty.");
 				}
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
 					// The MIME type is written at two levels of the media chain, and the two have
 					// to stay equal.
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.DeployIcon = value;
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.MimeType = value;
+					this.renditionAction.ReplaceDeployment.DeployIcon.DeployIcon = value;
+					this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.EmbeddedFiles.File.MimeType = value;
 				}
 			}
 		}
@@ -184,18 +184,18 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return this.filterMap;
+				return this.placeholderForm;
 			}
 
 			set
 			{
 				// Reference comparison: assigning the same icon object again does not rebuild the
 				// appearance.
-				if ((object)this.filterMap != (object)value)
+				if ((object)this.placeholderForm != (object)value)
 				{
-					this.filterMap = value;
+					this.placeholderForm = value;
 
-					if (this.filterMap != null)
+					if (this.placeholderForm != null)
 					{
 						PdfCosDictionary queuePointer = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Annotations
 							this.AnnotationDictionary[PdfNames.MK] = queuePointer;
 						}
 
-						queuePointer[PdfNames.I] = this.filterMap.ContentStreamContainer;
+						queuePointer[PdfNames.I] = this.placeholderForm.ContentStreamContainer;
 					}
 					else
 					{
@@ -241,9 +241,9 @@ namespace Mivoza.Pdf.Annotations
 			{
 				bool wasUpdate = false;
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					wasUpdate = this.handlerEnabled.ReplaceDeployment.SaveIcon;
+					wasUpdate = this.renditionAction.ReplaceDeployment.SaveIcon;
 				}
 
 				return wasUpdate;
@@ -251,9 +251,9 @@ namespace Mivoza.Pdf.Annotations
 
 			set
 			{
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					this.handlerEnabled.ReplaceDeployment.SaveIcon = value;
+					this.renditionAction.ReplaceDeployment.SaveIcon = value;
 				}
 			}
 		}
@@ -267,9 +267,9 @@ namespace Mivoza.Pdf.Annotations
 			{
 				double clone = -1;
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					clone = this.handlerEnabled.ReplaceDeployment.ReduceTemplate;
+					clone = this.renditionAction.ReplaceDeployment.ReduceTemplate;
 				}
 
 				return clone;
@@ -277,9 +277,9 @@ namespace Mivoza.Pdf.Annotations
 
 			set
 			{
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					this.handlerEnabled.ReplaceDeployment.ReduceTemplate = value;
+					this.renditionAction.ReplaceDeployment.ReduceTemplate = value;
 				}
 			}
 		}
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
         {
             if (this.isStandardAppearance)
             {
-                if (this.filterMap != null)
+                if (this.placeholderForm != null)
                 {
                     double width = 0;
                     double height = 0;
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Annotations
 
                     PdfAnnotationAppearance updateResource = new PdfAnnotationAppearance(width, height);
                     // The icon is stretched to fill the whole appearance area.
-                    updateResource.Graphics.DrawFormXObject(this.filterMap, 0, 0, updateResource.Width, updateResource.Height);
+                    updateResource.Graphics.DrawFormXObject(this.placeholderForm, 0, 0, updateResource.Width, updateResource.Height);
                     this.NormalAppearance = updateResource;
                 }
                 else
@@ -340,9 +340,9 @@ namespace Mivoza.Pdf.Annotations
 				// Returns an empty string rather than null when there is no media action.
 				string insertPath = "";
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
-					insertPath = this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.FileName;
+					insertPath = this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.FileName;
 				}
 
 				return insertPath;
@@ -355,14 +355,14 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("MovieFile", "MovieFile cannot be null or empty.");
 				}
 
-				if (this.handlerEnabled != null)
+				if (this.renditionAction != null)
 				{
 					string file = value;
 					// The same path is written to three levels of the media chain so they stay
 					// consistent.
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.SaveIcon.FileName = file;
-					this.handlerEnabled.ReplaceDeployment.ProcessQueue = file;
-					this.handlerEnabled.ReplaceDeployment.DeployIcon.ProcessQueue = file;
+					this.renditionAction.ReplaceDeployment.DeployIcon.SaveIcon.FileName = file;
+					this.renditionAction.ReplaceDeployment.ProcessQueue = file;
+					this.renditionAction.ReplaceDeployment.DeployIcon.ProcessQueue = file;
 				}
 			}
 		}
