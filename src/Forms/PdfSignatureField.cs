@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					FieldDictionary[PdfNames.Lock] = lockFieldAction.BatchBuildStream;
+					FieldDictionary[PdfNames.Lock] = lockFieldAction.SignatureLockCosDictionary;
 				}
 			}
 		}

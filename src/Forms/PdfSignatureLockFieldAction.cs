@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 		}
-		internal PdfCosDictionary BatchBuildStream
+		internal PdfCosDictionary SignatureLockCosDictionary
 		{
 			get { return signatureLockDictionary; }
 		}
