@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Only a name accepted by this check causes the appearance to be rebuilt; any
                     // other name is converted and stored, but the existing appearance is kept.
-                    if (PdfTextAnnotationName.BatchBuildGroup(value))
+                    if (PdfTextAnnotationName.IsStandardIconName(value))
                     {
                         AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
                         CreateAppearanceStream();

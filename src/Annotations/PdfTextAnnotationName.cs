@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Returns true only for the fifteen icon names declared above. The match is exact and
 		/// case-sensitive, and null or any other string returns false.
 		/// </summary>
-		internal static bool BatchBuildGroup(string name)
+		internal static bool IsStandardIconName(string name)
 		{
 			// The case labels reuse the constants, so renaming a constant's value changes what is
 			// accepted here too.
