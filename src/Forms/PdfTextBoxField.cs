@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal bool DisconnectContext
+		internal bool IsRichText
 		{
 			get
 			{
