@@ -63,7 +63,7 @@ namespace Mivoza.Pdf
                 else
                 {
                     // A named destination can be a string or a name; a name is converted to a
-                    // string so UpdateDockingPane always holds a string.
+                    // string so NameCosString always holds a string.
                     PdfCosString destString = dictionary[PdfNames.Dest] as PdfCosString;
                     if (destString != null)
                     {

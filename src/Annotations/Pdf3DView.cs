@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 // The field is cached before the entry is written, so the getter returns this
-                // object even if its BatchBuildStream result differs.
+                // object even if its ProjectionCosDictionary result differs.
                 projection = value;
                 if (projection != null)
                 {

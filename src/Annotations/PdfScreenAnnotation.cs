@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			this.annotationType = PdfAnnotationType.Screen;
 
-			// When the dictionary has no A entry, handlerEnabled stays null. The media getters
+			// When the dictionary has no A entry, renditionAction stays null. The media getters
 			// then return their defaults and the setters do nothing.
 			PdfCosDictionary jsObject = currentUrl[PdfNames.A] as PdfCosDictionary;
 

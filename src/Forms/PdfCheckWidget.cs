@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Forms
 
 		internal override void CreateAppearanceStream()
 		{
-			// No appearance is built when the widget rectangle reports ProcessQueue.
+			// No appearance is built when the widget rectangle reports IsEmpty.
 			if (RawRectangle.IsEmpty) return;
 
 			PdfStandardRectangle widgetRectangle = RawRectangle;
