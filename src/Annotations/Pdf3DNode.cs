@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 
     public string Name
     {
-      get => (string) NodeCosDictionary.GetKeyValueAsString("/N", null);
+      get => NodeCosDictionary.GetKeyValueAsString("/N", null);
       set
       {
         // Null or empty names are rejected because a node is identified by its name.

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Reference comparison against a freshly built colour, so any non-null assignment
                 // normally rewrites /IC and rebuilds.
-                if ((object)OverlayInteriorColor != value)
+                if (OverlayInteriorColor != value)
                 {
                     if (value != null)
                     {

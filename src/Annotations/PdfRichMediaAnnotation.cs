@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                if ((object)placeholder != value)
+                if (placeholder != value)
                 {
                     placeholder = value;
                     if (placeholder != null)

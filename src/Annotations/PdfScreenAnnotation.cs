@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Reference comparison: assigning the same icon object again does not rebuild the
 				// appearance.
-				if ((object)this.placeholderForm != (object)value)
+				if (this.placeholderForm != value)
 				{
 					this.placeholderForm = value;
 
