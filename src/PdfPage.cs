@@ -614,7 +614,7 @@ namespace Mivoza.Pdf
 
 		internal override void ResetToPdfCoordinates()
 		{
-			WindowScope.ClearVector(m_graphics.CurrentStream.InternalStream);
+			WindowScope.WriteRestoreState(m_graphics.CurrentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -623,9 +623,9 @@ namespace Mivoza.Pdf
 		/// </summary>
 		internal override void SetUpVisualCoordinates()
 		{
-			WindowScope.FormatNode(m_graphics.CurrentStream.InternalStream);
+			WindowScope.WriteSaveState(m_graphics.CurrentStream.InternalStream);
 			PdfStandardRectangle cropOrMedia = m_cropBox != null ? m_cropBox : m_mediaBox;
-			WindowScope.ReplacePackage(m_graphics.CurrentStream.InternalStream, cropOrMedia.LLX, cropOrMedia.LLY, cropOrMedia.URX, cropOrMedia.URY, this.Rotation);
+			WindowScope.WritePageRotationTransform(m_graphics.CurrentStream.InternalStream, cropOrMedia.LLX, cropOrMedia.LLY, cropOrMedia.URX, cropOrMedia.URY, this.Rotation);
 		}
 
 		/// <summary>

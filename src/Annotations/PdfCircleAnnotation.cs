@@ -272,7 +272,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
       stream[PdfNames.BBox] = new PdfCosArray(bboxnum);
 
       ///Matrix
-      double[] matrix = WindowScope.ReduceStream(bboxnum, rotation);
+      double[] matrix = WindowScope.GetRotationOffsetMatrix(bboxnum, rotation);
       stream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
       stream.InternalStream = new PdfBlockStream();

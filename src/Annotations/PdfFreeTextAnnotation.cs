@@ -502,10 +502,10 @@ namespace Mivoza.Pdf.Annotations
 
 			// The clip rectangle is the box minus the border on every side, so the fill and text
 			// cannot paint over the border.
-			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, boundary[0], boundary[1],
+			WindowScope.WriteRotatedRectangle(appearance.Graphics.CurrentStream.InternalStream, boundary[0], boundary[1],
 				width - boundary[0] - boundary[2],
 				height - boundary[1] - boundary[3], 0);
-			WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
+			WindowScope.WriteClip(appearance.Graphics.CurrentStream.InternalStream);
 
 			PdfColor interiorColor = this.InteriorColor;
 			if (interiorColor != null)
@@ -646,17 +646,17 @@ namespace Mivoza.Pdf.Annotations
 
 				// The stroke path is inset by half the line width so the whole stroke stays inside
 				// the box. With width 2 the path runs at 1 from each edge.
-				WindowScope.BuildAssistant(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth / 2, borderWidth / 2);
-				WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width - (borderWidth / 2), borderWidth / 2);
-				WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
-				WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth / 2, height - (borderWidth / 2));
-				WindowScope.ShowContext(annotationAppearance.Graphics.CurrentStream.InternalStream);
+				WindowScope.WriteMoveTo(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+				WindowScope.WriteLineTo(annotationAppearance.Graphics.CurrentStream.InternalStream, width - (borderWidth / 2), borderWidth / 2);
+				WindowScope.WriteLineTo(annotationAppearance.Graphics.CurrentStream.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
+				WindowScope.WriteLineTo(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth / 2, height - (borderWidth / 2));
+				WindowScope.WriteClosePath(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
-				WindowScope.HideGroup(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace.ColorSpaceName);
+				WindowScope.WriteStrokeColorSpace(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace.ColorSpaceName);
 				int componentCount = borderColor.WriteComponents(this.doubleBuffer, 0);
-				WindowScope.EnableIcon(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, componentCount);
-				WindowScope.OpenComponent(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth);
-				WindowScope.ChangeReference(annotationAppearance.Graphics.CurrentStream.InternalStream);
+				WindowScope.WriteStrokeColor(annotationAppearance.Graphics.CurrentStream.InternalStream, borderColor.ColorSpace, this.doubleBuffer, 0, componentCount);
+				WindowScope.WriteLineWidth(annotationAppearance.Graphics.CurrentStream.InternalStream, borderWidth);
+				WindowScope.WriteStroke(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
 				// The insets returned here are left, bottom, right and top. CreateAppearanceStream uses them
 				// to clip and to place the text.
@@ -675,16 +675,16 @@ namespace Mivoza.Pdf.Annotations
 			double width = annotationAppearance.Width;
 			double height = annotationAppearance.Height;
 
-			WindowScope.BuildAssistant(annotationAppearance.Graphics.CurrentStream.InternalStream, 0, 0);
-			WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width, 0);
-			WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, width, height);
-			WindowScope.ChangeEmulator(annotationAppearance.Graphics.CurrentStream.InternalStream, 0, height);
-			WindowScope.ShowContext(annotationAppearance.Graphics.CurrentStream.InternalStream);
+			WindowScope.WriteMoveTo(annotationAppearance.Graphics.CurrentStream.InternalStream, 0, 0);
+			WindowScope.WriteLineTo(annotationAppearance.Graphics.CurrentStream.InternalStream, width, 0);
+			WindowScope.WriteLineTo(annotationAppearance.Graphics.CurrentStream.InternalStream, width, height);
+			WindowScope.WriteLineTo(annotationAppearance.Graphics.CurrentStream.InternalStream, 0, height);
+			WindowScope.WriteClosePath(annotationAppearance.Graphics.CurrentStream.InternalStream);
 
-			WindowScope.DisconnectContext(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace.ColorSpaceName);
+			WindowScope.WriteFillColorSpace(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace.ColorSpaceName);
 			int componentCount = color.WriteComponents(this.doubleBuffer, 0);
-			WindowScope.RemoveDisk(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, componentCount);
-			WindowScope.EnableResource(annotationAppearance.Graphics.CurrentStream.InternalStream);
+			WindowScope.WriteFillColor(annotationAppearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, componentCount);
+			WindowScope.WriteFill(annotationAppearance.Graphics.CurrentStream.InternalStream);
 		}
 	}
 }

@@ -384,14 +384,14 @@ override void CreateAppearanceStream()
             // the form Matrix (the turn back, about the rectangle) and the points land where they are.
             if (endAngle != 0)
             {
-                FileHelper.ProcessQueue(stream.InternalStream, WindowScope.ReduceStream(new double[] { 0, 0, rect.Width, rect.Height }, 360 - endAngle));
+                FileHelper.ProcessQueue(stream.InternalStream, WindowScope.GetRotationOffsetMatrix(new double[] { 0, 0, rect.Width, rect.Height }, 360 - endAngle));
                 FileHelper.BatchBuildStream(stream.InternalStream, "cm\n");
             }
             double[] BBox = new double[] { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(BBox);
             // The form matrix is derived from the bounding box and the rotation, so the appearance
             // turns with the annotation instead of being drawn in unrotated space.
-            double[] Matrix = WindowScope.ReduceStream(BBox, endAngle);
+            double[] Matrix = WindowScope.GetRotationOffsetMatrix(BBox, endAngle);
             stream[PdfNames.Matrix] = new PdfCosArray(Matrix);
             
             double inkWidth = this.InkWidth;

@@ -529,14 +529,14 @@ namespace Mivoza.Pdf.Annotations
 			// the form Matrix (the turn back, about the rectangle) and the points land where they are.
 			if (rotation != 0)
 			{
-				FileHelper.ProcessQueue(appearanceStream.InternalStream, WindowScope.ReduceStream(new double[] { 0, 0, rect.Width, rect.Height }, 360 - rotation));
+				FileHelper.ProcessQueue(appearanceStream.InternalStream, WindowScope.GetRotationOffsetMatrix(new double[] { 0, 0, rect.Width, rect.Height }, 360 - rotation));
 				FileHelper.BatchBuildStream(appearanceStream.InternalStream, "cm\n");
 			}
 
 			double[] bbox = { 0, 0, w, h };
 			appearanceStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-			double[] matrix = WindowScope.ReduceStream(bbox, rotation);
+			double[] matrix = WindowScope.GetRotationOffsetMatrix(bbox, rotation);
 
 			appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 

@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bboxData = new double[] { 0.0, 0.0, dimensionMinor, dimensionMajor };
             cacheDictionary[PdfNames.BBox] = new PdfCosArray(bboxData);
 
-            double[] matrixData = WindowScope.ReduceStream(bboxData, currentCaliber);
+            double[] matrixData = WindowScope.GetRotationOffsetMatrix(bboxData, currentCaliber);
             cacheDictionary[PdfNames.Matrix] = new PdfCosArray(matrixData);
 
             cacheDictionary.InternalStream = new PdfBlockStream();

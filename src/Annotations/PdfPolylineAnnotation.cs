@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Annotations
             context[PdfNames.BBox] = new PdfCosArray(boundingBox);
             // The form matrix is derived from the bounding box and the rotation, so the appearance
             // turns with the page.
-            double[] matrix = WindowScope.ReduceStream(boundingBox, rotation);
+            double[] matrix = WindowScope.GetRotationOffsetMatrix(boundingBox, rotation);
             context[PdfNames.Matrix] = new PdfCosArray(matrix);
             double lineWidth = LineWidth;
             string[] operators = { "", "f", "S", "B" };

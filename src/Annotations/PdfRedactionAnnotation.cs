@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Annotations
             pdfCosStream[PdfNames.BBox] = new PdfCosArray(matrix);
             // The form Matrix is derived from the BBox and rotation so the swapped box maps back
             // onto the annotation rectangle.
-            double[] values = WindowScope.ReduceStream(matrix, rotation);
+            double[] values = WindowScope.GetRotationOffsetMatrix(matrix, rotation);
             pdfCosStream[PdfNames.Matrix] = new PdfCosArray(values);
             pdfCosStream.InternalStream = new PdfBlockStream();
             FileHelper.BatchBuildStream(pdfCosStream.InternalStream, text);
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
                 pageHeight
             };
             pdfCosStream[PdfNames.BBox] = new PdfCosArray(matrix);
-            double[] values = WindowScope.ReduceStream(matrix, rotation);
+            double[] values = WindowScope.GetRotationOffsetMatrix(matrix, rotation);
             pdfCosStream[PdfNames.Matrix] = new PdfCosArray(values);
             pdfCosStream.InternalStream = new PdfBlockStream();
             if (overlayForm != null)

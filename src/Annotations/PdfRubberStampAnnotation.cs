@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Annotations
 
             propValue[PdfNames.BBox] = new PdfCosArray(offsetHeight);
 
-            double[] normalizeOrResampleObj = WindowScope.ReduceStream(offsetHeight, this.Rotation);
+            double[] normalizeOrResampleObj = WindowScope.GetRotationOffsetMatrix(offsetHeight, this.Rotation);
             propValue[PdfNames.Matrix] = new PdfCosArray(normalizeOrResampleObj);
 
             // Without a color, the stream holds only the optional opacity operator and stays
@@ -133,20 +133,20 @@ namespace Mivoza.Pdf.Annotations
             if (this.Color != null)
             {
                 int k = this.Color.WriteComponents(this.doubleBuffer, 0);
-                WindowScope.HideGroup(propValue.InternalStream, this.Color.ColorSpace.ColorSpaceName);
-                WindowScope.EnableIcon(propValue.InternalStream, this.Color.ColorSpace, this.doubleBuffer, 0, k);
-                WindowScope.DisconnectContext(propValue.InternalStream, this.Color.ColorSpace.ColorSpaceName);
-                WindowScope.RemoveDisk(propValue.InternalStream, this.Color.ColorSpace, this.doubleBuffer, 0, k);
+                WindowScope.WriteStrokeColorSpace(propValue.InternalStream, this.Color.ColorSpace.ColorSpaceName);
+                WindowScope.WriteStrokeColor(propValue.InternalStream, this.Color.ColorSpace, this.doubleBuffer, 0, k);
+                WindowScope.WriteFillColorSpace(propValue.InternalStream, this.Color.ColorSpace.ColorSpaceName);
+                WindowScope.WriteFillColor(propValue.InternalStream, this.Color.ColorSpace, this.doubleBuffer, 0, k);
 
-                WindowScope.OpenComponent(propValue.InternalStream, 1);
+                WindowScope.WriteLineWidth(propValue.InternalStream, 1);
                 // The rounded box is inset by 1 unit on each side, so its size is 2 less than the
                 // BBox in each dimension.
-                WindowScope.RemoveReference(propValue.InternalStream, 1, 1, offsetHeight[2] - 2, offsetHeight[3] - 2, 5, 5, 0);
-                WindowScope.ChangeReference(propValue.InternalStream);
-                WindowScope.EditAddin(propValue.InternalStream, 1, 0, 0, -1, 0, 10);
+                WindowScope.WriteCurvedCornerRectangle(propValue.InternalStream, 1, 1, offsetHeight[2] - 2, offsetHeight[3] - 2, 5, 5, 0);
+                WindowScope.WriteStroke(propValue.InternalStream);
+                WindowScope.WriteTransform(propValue.InternalStream, 1, 0, 0, -1, 0, 10);
                 // The label is scaled to fill the box width minus 8 and the full box height. For
                 // example, a 150-wide box and a 71-wide label give a scale of 142/71 = 2.
-                WindowScope.OrderDatabase(propValue.InternalStream, "/StampText", 4, 0, queryURL.Width, queryURL.Height, 0, (offsetHeight[2] - 8) / queryURL.Width, offsetHeight[3] / queryURL.Height, 1, 1);
+                WindowScope.WriteImageXObject(propValue.InternalStream, "/StampText", 4, 0, queryURL.Width, queryURL.Height, 0, (offsetHeight[2] - 8) / queryURL.Width, offsetHeight[3] / queryURL.Height, 1, 1);
 
                 // The Filter entry has to match the stream just compressed here; the two are set
                 // together.

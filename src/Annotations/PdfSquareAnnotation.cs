@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Annotations
 
 			double[] boundingBox = new double[] {0, 0, width, height};
 			stream[PdfNames.BBox] = new PdfCosArray(boundingBox);
-			double[] matrix = WindowScope.ReduceStream(boundingBox, rotation);
+			double[] matrix = WindowScope.GetRotationOffsetMatrix(boundingBox, rotation);
 			stream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			stream.InternalStream = new PdfBlockStream();

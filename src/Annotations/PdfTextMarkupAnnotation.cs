@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Annotations
 
 			form[PdfNames.BBox] = new PdfCosArray(streamBound);
 
-			double[] matrix = WindowScope.ReduceStream(streamBound, rotation);
+			double[] matrix = WindowScope.GetRotationOffsetMatrix(streamBound, rotation);
 
 			form[PdfNames.Matrix] = new PdfCosArray(matrix);
 

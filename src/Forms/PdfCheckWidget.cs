@@ -735,11 +735,11 @@ namespace Mivoza.Pdf.Forms
                 // the other marks are filled.
                 int dictIndex = textColor.WriteComponents(doubleBuffer, 0);
 
-                WindowScope.DisconnectContext(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ColorSpaceName);
-                WindowScope.RemoveDisk(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, dictIndex);
+                WindowScope.WriteFillColorSpace(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ColorSpaceName);
+                WindowScope.WriteFillColor(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, dictIndex);
 
-                WindowScope.HideGroup(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ColorSpaceName);
-                WindowScope.EnableIcon(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, dictIndex);
+                WindowScope.WriteStrokeColorSpace(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace.ColorSpaceName);
+                WindowScope.WriteStrokeColor(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, dictIndex);
 
 			    var checkStyle = CheckStyle;
 
@@ -750,48 +750,48 @@ namespace Mivoza.Pdf.Forms
                         // scale the fixed path to it. They then shift by the path's minimum point
                         // and flip the y axis. A width of 23.66 gives an x scale of 23.66 / 11.830
                         // = 2.
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0, 0, 1d, streamRectangle.LLX, streamRectangle.URY);
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.Width / 11.830D, 0, 0, streamRectangle.Height / 11.426D, 0D, 0);
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0d, 0d, 1d, -1.3007813D, 1.4000387D);
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1, 0, 0, -1, 0, 0);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0, 0, 1d, streamRectangle.LLX, streamRectangle.URY);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.Width / 11.830D, 0, 0, streamRectangle.Height / 11.426D, 0D, 0);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0d, 0d, 1d, -1.3007813D, 1.4000387D);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
 			            string checkPath = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
 
 			            FileHelper.BatchBuildStream(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, checkPath);
                         break;
 			        case PdfCheckStyle.Circle:
-			            WindowScope.AddAssembly(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY, streamRectangle.Width, streamRectangle.Height, 0);
-                        WindowScope.EnableResource(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
+			            WindowScope.WriteEllipse(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY, streamRectangle.Width, streamRectangle.Height, 0);
+                        WindowScope.WriteFill(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
 			            break;
 			        case PdfCheckStyle.Cross:
                         // The cross is two diagonals across the symbol area, stroked with width 1.
-                        WindowScope.OpenComponent(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d);
+                        WindowScope.WriteLineWidth(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d);
 
-                        WindowScope.OrderToolbox(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY, streamRectangle.URX, streamRectangle.URY);
-                        WindowScope.OrderToolbox(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.URY, streamRectangle.URX, streamRectangle.LLY);
+                        WindowScope.WriteLineSegment(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY, streamRectangle.URX, streamRectangle.URY);
+                        WindowScope.WriteLineSegment(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.URY, streamRectangle.URX, streamRectangle.LLY);
 
-                        WindowScope.ChangeReference(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
+                        WindowScope.WriteStroke(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
                         break;
 			        case PdfCheckStyle.Diamond:
                         // The diamond joins the midpoints of the four sides of the symbol area and
                         // is filled.
-                        WindowScope.BuildAssistant(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY + streamRectangle.Height / 2);
-                        WindowScope.ChangeEmulator(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX + streamRectangle.Width / 2, streamRectangle.URY);
-                        WindowScope.ChangeEmulator(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.URX, streamRectangle.LLY + streamRectangle.Height / 2);
-                        WindowScope.ChangeEmulator(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX + streamRectangle.Width / 2, streamRectangle.LLY);
-                        WindowScope.EnableResource(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
+                        WindowScope.WriteMoveTo(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY + streamRectangle.Height / 2);
+                        WindowScope.WriteLineTo(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX + streamRectangle.Width / 2, streamRectangle.URY);
+                        WindowScope.WriteLineTo(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.URX, streamRectangle.LLY + streamRectangle.Height / 2);
+                        WindowScope.WriteLineTo(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX + streamRectangle.Width / 2, streamRectangle.LLY);
+                        WindowScope.WriteFill(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
 			            break;
 			        case PdfCheckStyle.Square:
-                        WindowScope.JoinCommand(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY, streamRectangle.Width, streamRectangle.Height, 0);
-                        WindowScope.EnableResource(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
+                        WindowScope.WriteRotatedRectangle(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.LLX, streamRectangle.LLY, streamRectangle.Width, streamRectangle.Height, 0);
+                        WindowScope.WriteFill(appearanceStreamContainer.Graphics.CurrentStream.InternalStream);
 			            break;
 			        case PdfCheckStyle.Star:
                         // The star uses the same transform pattern as the check, with its own box
                         // size and offset.
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0, 0, 1d, streamRectangle.LLX, streamRectangle.URY);
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.Width / 11.9D, 0, 0, streamRectangle.Height / 11.324D, 0D, 0);
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0d, 0d, 1d, -1.7688802D, 3.052578D);
-                        WindowScope.EditAddin(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1, 0, 0, -1, 0, 0);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0, 0, 1d, streamRectangle.LLX, streamRectangle.URY);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, streamRectangle.Width / 11.9D, 0, 0, streamRectangle.Height / 11.324D, 0D, 0);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1d, 0d, 0d, 1d, -1.7688802D, 3.052578D);
+                        WindowScope.WriteTransform(appearanceStreamContainer.Graphics.CurrentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
 			            string starPath = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
 

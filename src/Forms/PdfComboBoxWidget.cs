@@ -78,9 +78,9 @@ namespace Mivoza.Pdf.Forms
 			double[] contentRect = DrawWidgetBorder(appearance, false);
 
 			// The clip area is the box minus the left/bottom/right/top insets returned just above.
-			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, contentRect[0], contentRect[1], width - contentRect[0] - contentRect[2], height - contentRect[1] - contentRect[3], 0);
+			WindowScope.WriteRotatedRectangle(appearance.Graphics.CurrentStream.InternalStream, contentRect[0], contentRect[1], width - contentRect[0] - contentRect[2], height - contentRect[1] - contentRect[3], 0);
 
-			WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
+			WindowScope.WriteClip(appearance.Graphics.CurrentStream.InternalStream);
 
 			// With no font, or no selection (SelectedIndex -1), only the empty border and
 			// background are drawn.

@@ -843,19 +843,19 @@ namespace Mivoza.Pdf.Forms
 
 
 				// Fills the full appearance rectangle from the origin.
-				WindowScope.BuildAssistant(appearance.Graphics.CurrentStream.InternalStream, 0, 0);
-				WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, width, 0);
-				WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, width, height);
-				WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, 0, height);
-				WindowScope.ShowContext(appearance.Graphics.CurrentStream.InternalStream);
+				WindowScope.WriteMoveTo(appearance.Graphics.CurrentStream.InternalStream, 0, 0);
+				WindowScope.WriteLineTo(appearance.Graphics.CurrentStream.InternalStream, width, 0);
+				WindowScope.WriteLineTo(appearance.Graphics.CurrentStream.InternalStream, width, height);
+				WindowScope.WriteLineTo(appearance.Graphics.CurrentStream.InternalStream, 0, height);
+				WindowScope.WriteClosePath(appearance.Graphics.CurrentStream.InternalStream);
 
 
-				WindowScope.DisconnectContext(appearance.Graphics.CurrentStream.InternalStream, appearance.AddColorSpaceResource(color.ColorSpace));
+				WindowScope.WriteFillColorSpace(appearance.Graphics.CurrentStream.InternalStream, appearance.AddColorSpaceResource(color.ColorSpace));
 
 				int count = color.WriteComponents(doubleBuffer, 0);
-				WindowScope.RemoveDisk(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
+				WindowScope.WriteFillColor(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
 
-				WindowScope.EnableResource(appearance.Graphics.CurrentStream.InternalStream);
+				WindowScope.WriteFill(appearance.Graphics.CurrentStream.InternalStream);
 			}
 		}
 
@@ -884,20 +884,20 @@ namespace Mivoza.Pdf.Forms
 
 					// The stroke path is inset by half the width, so a width of 2 in a 100-wide
 					// box runs from 1 to 99 and the line stays inside the box.
-					WindowScope.BuildAssistant(appearance.Graphics.CurrentStream.InternalStream, width / 2.0, width / 2.0);
-					WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, w - (width / 2.0), width / 2.0);
-					WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, w - (width / 2.0), h - (width / 2.0));
-					WindowScope.ChangeEmulator(appearance.Graphics.CurrentStream.InternalStream, width / 2.0, h - (width / 2.0));
-					WindowScope.ShowContext(appearance.Graphics.CurrentStream.InternalStream);
+					WindowScope.WriteMoveTo(appearance.Graphics.CurrentStream.InternalStream, width / 2.0, width / 2.0);
+					WindowScope.WriteLineTo(appearance.Graphics.CurrentStream.InternalStream, w - (width / 2.0), width / 2.0);
+					WindowScope.WriteLineTo(appearance.Graphics.CurrentStream.InternalStream, w - (width / 2.0), h - (width / 2.0));
+					WindowScope.WriteLineTo(appearance.Graphics.CurrentStream.InternalStream, width / 2.0, h - (width / 2.0));
+					WindowScope.WriteClosePath(appearance.Graphics.CurrentStream.InternalStream);
 
 
-					WindowScope.HideGroup(appearance.Graphics.CurrentStream.InternalStream, appearance.AddColorSpaceResource(color.ColorSpace));
+					WindowScope.WriteStrokeColorSpace(appearance.Graphics.CurrentStream.InternalStream, appearance.AddColorSpaceResource(color.ColorSpace));
 
 					int count = color.WriteComponents(doubleBuffer, 0);
-					WindowScope.EnableIcon(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
+					WindowScope.WriteStrokeColor(appearance.Graphics.CurrentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, count);
 
-					WindowScope.OpenComponent(appearance.Graphics.CurrentStream.InternalStream, width);
-					WindowScope.ChangeReference(appearance.Graphics.CurrentStream.InternalStream);
+					WindowScope.WriteLineWidth(appearance.Graphics.CurrentStream.InternalStream, width);
+					WindowScope.WriteStroke(appearance.Graphics.CurrentStream.InternalStream);
 
 					// The full border width is reported on every side as the inset for the
 					// contents. The inset is zero when there is no colour or the width is 0.

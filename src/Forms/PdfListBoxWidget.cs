@@ -67,9 +67,9 @@ namespace Mivoza.Pdf.Forms
 			double[] e = DrawWidgetBorder(appearance, false);
 			// The clip area is the rectangle inside the borders. For example, a 100x50 box with
 			// 1-point borders gives a 98x48 area starting at (1, 1).
-			WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, e[0], e[1], width - e[0] - e[2], height - e[1] - e[3], 0);
+			WindowScope.WriteRotatedRectangle(appearance.Graphics.CurrentStream.InternalStream, e[0], e[1], width - e[0] - e[2], height - e[1] - e[3], 0);
 			
-			WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
+			WindowScope.WriteClip(appearance.Graphics.CurrentStream.InternalStream);
 
 			// Without a font no text can be drawn, so only the border and background are produced.
 			if (Font == null)

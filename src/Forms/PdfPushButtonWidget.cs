@@ -480,8 +480,8 @@ namespace Mivoza.Pdf.Forms
 			// The edge widths are used in the order left, bottom, right, top. The pressed state
 			// (/D) passes true, so its border may differ.
 			double[] edgeWidths = DrawWidgetBorder(buttonAppearance, appearanceState == "/D");
-			WindowScope.JoinCommand(buttonAppearance.Graphics.CurrentStream.InternalStream, edgeWidths[0], edgeWidths[1], width - edgeWidths[0] - edgeWidths[2], height - edgeWidths[1] - edgeWidths[3], 0);
-			WindowScope.DisableQueue(buttonAppearance.Graphics.CurrentStream.InternalStream);
+			WindowScope.WriteRotatedRectangle(buttonAppearance.Graphics.CurrentStream.InternalStream, edgeWidths[0], edgeWidths[1], width - edgeWidths[0] - edgeWidths[2], height - edgeWidths[1] - edgeWidths[3], 0);
+			WindowScope.WriteClip(buttonAppearance.Graphics.CurrentStream.InternalStream);
 
 			// content
 			string caption = Caption;

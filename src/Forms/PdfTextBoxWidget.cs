@@ -95,8 +95,8 @@ namespace Mivoza.Pdf.Forms
             double[] swap2 = DrawWidgetBorder(appearance, false);
             // swap2 holds border insets as left, bottom, right, top; e.g. 200x20 with insets of 1
             // gives an inner box at (1,1) sized 198x18.
-            WindowScope.JoinCommand(appearance.Graphics.CurrentStream.InternalStream, swap2[0], swap2[1], width - swap2[0] - swap2[2], height - swap2[1] - swap2[3], 0.0);
-            WindowScope.DisableQueue(appearance.Graphics.CurrentStream.InternalStream);
+            WindowScope.WriteRotatedRectangle(appearance.Graphics.CurrentStream.InternalStream, swap2[0], swap2[1], width - swap2[0] - swap2[2], height - swap2[1] - swap2[3], 0.0);
+            WindowScope.WriteClip(appearance.Graphics.CurrentStream.InternalStream);
             double unit_ = 0.0;
             // Each comb cell is width/MaxLength wide, e.g. 100 wide with MaxLength 5 gives
             // 20-point cells.

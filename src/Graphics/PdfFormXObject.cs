@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics.CurrentStream = this.contentStreamContainer as PdfCosStream;
 			this.graphics.CurrentStream.InternalStream = new PdfBlockStream();
 			// The content stream is prepared for the box before anything is drawn.
-			WindowScope.ReplacePackage(this.graphics.CurrentStream.InternalStream, 0.0D, 0.0D, width, height, 0);
+			WindowScope.WritePageRotationTransform(this.graphics.CurrentStream.InternalStream, 0.0D, 0.0D, width, height, 0);
 		}
 
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics = new PdfGraphics(this);
 			this.graphics.CurrentStream = this.contentStreamContainer as PdfCosStream;
 			this.graphics.CurrentStream.InternalStream = new PdfBlockStream();
-			WindowScope.ReplacePackage(this.graphics.CurrentStream.InternalStream, 0.0D, 0.0D, w, h, 0);
+			WindowScope.WritePageRotationTransform(this.graphics.CurrentStream.InternalStream, 0.0D, 0.0D, w, h, 0);
 
 
 			// The orientation is cleared to TopLeft while drawing so the rotation and flip chosen
@@ -182,8 +182,8 @@ namespace Mivoza.Pdf.Graphics
 			// These two transforms are applied in this order: a shift up by Height, then a flip of
 			// the y axis. Together they map y to Height - y, so a top-left origin lands on the
 			// bottom edge.
-			WindowScope.EditAddin(this.graphics.CurrentStream.InternalStream, 1.0D, 0.0D, 0.0D, 1.0D, 0.0D, this.Height);
-			WindowScope.EditAddin(this.graphics.CurrentStream.InternalStream, 1.0D, 0.0D, 0.0D, -1.0D, 0.0D, 0.0D);
+			WindowScope.WriteTransform(this.graphics.CurrentStream.InternalStream, 1.0D, 0.0D, 0.0D, 1.0D, 0.0D, this.Height);
+			WindowScope.WriteTransform(this.graphics.CurrentStream.InternalStream, 1.0D, 0.0D, 0.0D, -1.0D, 0.0D, 0.0D);
 		}
 
 		/// <summary>
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Graphics
 			double urx = bbox.GetElementAsNumber(2);
 			double ury = bbox.GetElementAsNumber(3);
 
-			WindowScope.ReplacePackage(this.graphics.CurrentStream.InternalStream, llx, lly, urx, ury, 0);
+			WindowScope.WritePageRotationTransform(this.graphics.CurrentStream.InternalStream, llx, lly, urx, ury, 0);
 		}
 
 

@@ -145,8 +145,8 @@ namespace Mivoza.Pdf.Graphics
 				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
 
 				// write draw line code
-				WindowScope.OrderToolbox(currentStream.InternalStream, x1, y1, x2, y2);
-				WindowScope.ChangeReference(currentStream.InternalStream);
+				WindowScope.WriteLineSegment(currentStream.InternalStream, x1, y1, x2, y2);
+				WindowScope.WriteStroke(currentStream.InternalStream);
 			}
 		}
 
@@ -249,16 +249,16 @@ namespace Mivoza.Pdf.Graphics
 				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
 				// write draw rectangle code
-				WindowScope.JoinCommand(currentStream.InternalStream, x, y, width, height, rotation);
+				WindowScope.WriteRotatedRectangle(currentStream.InternalStream, x, y, width, height, rotation);
 
 				// Pen and brush together stroke and fill. A pen alone only strokes, and a brush
 				// alone only fills.
 				if (pen != null && brush != null)
-					WindowScope.DisposeEditor(currentStream.InternalStream);
+					WindowScope.WriteFillStroke(currentStream.InternalStream);
 				else if (pen != null)
-					WindowScope.ChangeReference(currentStream.InternalStream);
+					WindowScope.WriteStroke(currentStream.InternalStream);
 				else
-					WindowScope.EnableResource(currentStream.InternalStream);
+					WindowScope.WriteFill(currentStream.InternalStream);
 			}
 		}
 
@@ -361,14 +361,14 @@ namespace Mivoza.Pdf.Graphics
 				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
 				// write draw round rectangle code
-				WindowScope.ResolveComponent(currentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
+				WindowScope.WriteRoundedRectangle(currentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null)
-					WindowScope.DisposeEditor(currentStream.InternalStream);
+					WindowScope.WriteFillStroke(currentStream.InternalStream);
 				else if (pen != null)
-					WindowScope.ChangeReference(currentStream.InternalStream);
+					WindowScope.WriteStroke(currentStream.InternalStream);
 				else
-					WindowScope.EnableResource(currentStream.InternalStream);
+					WindowScope.WriteFill(currentStream.InternalStream);
 			}
 		}
 
@@ -442,20 +442,20 @@ namespace Mivoza.Pdf.Graphics
 					// Each non-zero-winding branch uses its own operator, and every other mode
 					// uses the even-odd variant. With a pen alone, the fill mode has no effect.
 					if (fillMode == PdfFillMode.NonZeroWinding)
-						WindowScope.DisposeEditor(currentStream.InternalStream);
+						WindowScope.WriteFillStroke(currentStream.InternalStream);
 					else
-						WindowScope.BuildProject(currentStream.InternalStream);
+						WindowScope.WriteEvenOddFillStroke(currentStream.InternalStream);
 				}
 				else if (pen != null)
 				{
-					WindowScope.ChangeReference(currentStream.InternalStream);
+					WindowScope.WriteStroke(currentStream.InternalStream);
 				}
 				else
 				{
 					if (fillMode == PdfFillMode.NonZeroWinding)
-						WindowScope.EnableResource(currentStream.InternalStream);
+						WindowScope.WriteFill(currentStream.InternalStream);
 					else
-						WindowScope.EnableQueue(currentStream.InternalStream);
+						WindowScope.WriteEvenOddFill(currentStream.InternalStream);
 				}
 			}
 		}
@@ -547,14 +547,14 @@ namespace Mivoza.Pdf.Graphics
                 graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write draw ellipse code
-                WindowScope.AddAssembly(currentStream.InternalStream, x, y, width, height, rotation);
+                WindowScope.WriteEllipse(currentStream.InternalStream, x, y, width, height, rotation);
 
                 if (pen != null && brush != null)
-                    WindowScope.DisposeEditor(currentStream.InternalStream);
+                    WindowScope.WriteFillStroke(currentStream.InternalStream);
                 else if (pen != null)
-                    WindowScope.ChangeReference(currentStream.InternalStream);
+                    WindowScope.WriteStroke(currentStream.InternalStream);
                 else
-                    WindowScope.EnableResource(currentStream.InternalStream);
+                    WindowScope.WriteFill(currentStream.InternalStream);
             }
 		}
 
@@ -657,14 +657,14 @@ namespace Mivoza.Pdf.Graphics
                 graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write arc drawing code
-                WindowScope.HideTemplate(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
+                WindowScope.WriteArc(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
 
                 if (pen != null && brush != null)
-                    WindowScope.DisposeEditor(currentStream.InternalStream);
+                    WindowScope.WriteFillStroke(currentStream.InternalStream);
                 else if (pen != null)
-                    WindowScope.ChangeReference(currentStream.InternalStream);
+                    WindowScope.WriteStroke(currentStream.InternalStream);
                 else
-                    WindowScope.EnableResource(currentStream.InternalStream);
+                    WindowScope.WriteFill(currentStream.InternalStream);
             }
 		}
 
@@ -773,14 +773,14 @@ namespace Mivoza.Pdf.Graphics
                 graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write pie drawing code
-                WindowScope.HideTemplate(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
+                WindowScope.WriteArc(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
                 if (pen != null && brush != null)
-                    WindowScope.DisposeEditor(currentStream.InternalStream);
+                    WindowScope.WriteFillStroke(currentStream.InternalStream);
                 else if (pen != null)
-                    WindowScope.ChangeReference(currentStream.InternalStream);
+                    WindowScope.WriteStroke(currentStream.InternalStream);
                 else
-                    WindowScope.EnableResource(currentStream.InternalStream);
+                    WindowScope.WriteFill(currentStream.InternalStream);
             }
 		}
 
@@ -889,14 +889,14 @@ namespace Mivoza.Pdf.Graphics
                 graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
 
                 // write chord drawing code
-                WindowScope.HideTemplate(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
+                WindowScope.WriteArc(currentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
                 if (pen != null && brush != null)
-                    WindowScope.DisposeEditor(currentStream.InternalStream);
+                    WindowScope.WriteFillStroke(currentStream.InternalStream);
                 else if (pen != null)
-                    WindowScope.ChangeReference(currentStream.InternalStream);
+                    WindowScope.WriteStroke(currentStream.InternalStream);
                 else
-                    WindowScope.EnableResource(currentStream.InternalStream);
+                    WindowScope.WriteFill(currentStream.InternalStream);
             }
 		}
 		
@@ -933,8 +933,8 @@ namespace Mivoza.Pdf.Graphics
 				graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, pen, graphicsContainer);
 
 				// write bezier curve code
-				WindowScope.CopyMenu(currentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
-				WindowScope.ChangeReference(currentStream.InternalStream);
+				WindowScope.WriteBezier(currentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
+				WindowScope.WriteStroke(currentStream.InternalStream);
 			}
 		}
 
@@ -1067,7 +1067,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // Width and height are passed twice here. For an image the scale equals the drawn
                 // size, whereas DrawFormXObject passes the size divided by the form's own size.
-                WindowScope.OrderDatabase(currentStream.InternalStream, content, x, y, width, height, rotation, width, height,
+                WindowScope.WriteImageXObject(currentStream.InternalStream, content, x, y, width, height, rotation, width, height,
                     reverseFlipFlagVertical, reverseFlipFlagHorizontal);
 
 			}
@@ -1206,7 +1206,7 @@ namespace Mivoza.Pdf.Graphics
 			graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, brush, graphicsContainer);
             // Unlike DrawImage, this method adds no structure element wrapping. Any tagging has to
             // be done around the call.
-            WindowScope.OrderDatabase(currentStream.InternalStream, content, x, y, width, height, rotation, width, height,
+            WindowScope.WriteImageXObject(currentStream.InternalStream, content, x, y, width, height, rotation, width, height,
                 reverseFlipFlagVertical, reverseFlipFlagHorizontal);
 
 			return actualSize;
@@ -1368,7 +1368,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			//Set up text location and write bytes of encoded text
-            WindowScope.AllocateGroup(currentStream.InternalStream, encodedText, resourceName, font.Size, textRenderingMode, x, y, rotation);
+            WindowScope.WriteTextObject(currentStream.InternalStream, encodedText, resourceName, font.Size, textRenderingMode, x, y, rotation);
 
 			if (structureElement != null)
 			{
@@ -1406,8 +1406,8 @@ namespace Mivoza.Pdf.Graphics
 					double x4 = y + thicknkess;
 					// The end points are rotated around the text origin x, y by the same angle as
 					// the text, so the line follows rotated text.
-					WindowScope.BatchBuildGroup(x, y, x1, x2, rotation, out x1, out x2);
-					WindowScope.BatchBuildGroup(x, y, x3, x4, rotation, out x3, out x4);
+					WindowScope.RotatePoint(x, y, x1, x2, rotation, out x1, out x2);
+					WindowScope.RotatePoint(x, y, x3, x4, rotation, out x3, out x4);
 					DrawLine(linePen, x1, x2, x3, x4);
 				}
 				if (font.Strikethrough)
@@ -1433,8 +1433,8 @@ namespace Mivoza.Pdf.Graphics
 						x4 -= thisStrikethroughOffset;
 					}
 					
-					WindowScope.BatchBuildGroup(x, y, x1, x2, rotation, out x1, out x2);
-					WindowScope.BatchBuildGroup(x, y, x3, x4, rotation, out x3, out x4);
+					WindowScope.RotatePoint(x, y, x1, x2, rotation, out x1, out x2);
+					WindowScope.RotatePoint(x, y, x3, x4, rotation, out x3, out x4);
 					DrawLine(linePen, x1, x2, x3, x4);
 				}
 
@@ -1508,10 +1508,10 @@ namespace Mivoza.Pdf.Graphics
                 double lineOffset = 0;
                 double lineY = verticalAlign;
 
-                WindowScope.ResolveToolbar(currentStream.InternalStream, textRenderingMode, tempx, tempy, stringLayoutOptions.Rotation);
+                WindowScope.WriteBeginText(currentStream.InternalStream, textRenderingMode, tempx, tempy, stringLayoutOptions.Rotation);
 
                 // Select the font and size
-                WindowScope.QuotePackage(currentStream.InternalStream, resourceName, stringAppearanceOptions.Font.Size);
+                WindowScope.WriteTextFont(currentStream.InternalStream, resourceName, stringAppearanceOptions.Font.Size);
 
                 int count = 0;
                 while (count < Lines.Count)
@@ -1551,7 +1551,7 @@ namespace Mivoza.Pdf.Graphics
                     }
 
                     // move to the start of the line
-                    WindowScope.ChangeBookmark(currentStream.InternalStream, lineXPositioning - previousXPositioning, lineOffset);
+                    WindowScope.WriteTextPosition(currentStream.InternalStream, lineXPositioning - previousXPositioning, lineOffset);
 
                     // process justify
                     byte[] buffEncodedText = null;
@@ -1574,7 +1574,7 @@ namespace Mivoza.Pdf.Graphics
                     }
 
                     // Write encoded text
-                    WindowScope.OpenBuilder(currentStream.InternalStream, buffEncodedText);
+                    WindowScope.WriteShowTextArray(currentStream.InternalStream, buffEncodedText);
 
                     // Three values are stored per line: x, y and width. The decoration loop reads
                     // them in steps of 3.
@@ -1591,7 +1591,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // Write end text command
-                WindowScope.RegisterBuilder(currentStream.InternalStream);
+                WindowScope.WriteEndText(currentStream.InternalStream);
 
                 if (structureElement != null)
                 {
@@ -1620,8 +1620,8 @@ namespace Mivoza.Pdf.Graphics
                             double y3 = underlineStrikethroughParameters[index + 1] + thicknkess;
                             double x4 = x3 + underlineStrikethroughParameters[index + 2];
                             double y4 = underlineStrikethroughParameters[index + 1] + thicknkess;
-                            WindowScope.BatchBuildGroup(x, y, x3, y3, stringLayoutOptions.Rotation, out x3, out y3);
-                            WindowScope.BatchBuildGroup(x, y, x4, y4, stringLayoutOptions.Rotation, out x4, out y4);
+                            WindowScope.RotatePoint(x, y, x3, y3, stringLayoutOptions.Rotation, out x3, out y3);
+                            WindowScope.RotatePoint(x, y, x4, y4, stringLayoutOptions.Rotation, out x4, out y4);
                             DrawLine(linePen, x3, y3, x4, y4);
                         }
                         if (stringAppearanceOptions.Font.Strikethrough)
@@ -1632,8 +1632,8 @@ namespace Mivoza.Pdf.Graphics
                             double y3 = underlineStrikethroughParameters[index + 1] - stringAppearanceOptions.Font.ScaledAscent / 2;
                             double x4 = x3 + underlineStrikethroughParameters[index + 2];
                             double y4 = underlineStrikethroughParameters[index + 1] - stringAppearanceOptions.Font.ScaledAscent / 2;
-                            WindowScope.BatchBuildGroup(x, y, x3, y3, stringLayoutOptions.Rotation, out x3, out y3);
-                            WindowScope.BatchBuildGroup(x, y, x4, y4, stringLayoutOptions.Rotation, out x4, out y4);
+                            WindowScope.RotatePoint(x, y, x3, y3, stringLayoutOptions.Rotation, out x3, out y3);
+                            WindowScope.RotatePoint(x, y, x4, y4, stringLayoutOptions.Rotation, out x4, out y4);
                             DrawLine(linePen, x3, y3, x4, y4);
                         }
                     }
@@ -1751,13 +1751,13 @@ namespace Mivoza.Pdf.Graphics
 			graphicsState.Push(newGraphicsState);
 
 			// Transform
-			WindowScope.FormatNode(currentStream.InternalStream);
+			WindowScope.WriteSaveState(currentStream.InternalStream);
 			PdfMatrix matrix = new PdfMatrix(1, 0, 0, 1, x, y);
 			// The translation is applied first and the rotation second, so the rotation pivots
 			// around the given x, y point.
 			matrix.Rotate(rotation);
-			WindowScope.EditAddin(currentStream.InternalStream, matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
-			WindowScope.EditAddin(currentStream.InternalStream, 1, 0, 0, 1, 0, rectHeight);
+			WindowScope.WriteTransform(currentStream.InternalStream, matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
+			WindowScope.WriteTransform(currentStream.InternalStream, 1, 0, 0, 1, 0, rectHeight);
 
 			// Write content
 			int count = formattedContent.CountFittingLines(height);
@@ -1785,7 +1785,7 @@ namespace Mivoza.Pdf.Graphics
 			EndMarkedContent();
 
 			// Restore
-			WindowScope.ClearVector(currentStream.InternalStream);
+			WindowScope.WriteRestoreState(currentStream.InternalStream);
 			graphicsState.Pop();
 
 			// Link rectangles are computed in page space from x and y + rectHeight, without the
@@ -1827,8 +1827,8 @@ namespace Mivoza.Pdf.Graphics
 							graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, line.Paragraph.BackgroundColor, graphicsContainer);
 
 							// write draw rectangle code
-							WindowScope.JoinCommand(currentStream.InternalStream, 0, bottomRow - line.Paragraph.BackgroundBaselineOffset, width, -(bottomRow - topRow + firstLineHeight), 0);
-							WindowScope.EnableResource(currentStream.InternalStream);
+							WindowScope.WriteRotatedRectangle(currentStream.InternalStream, 0, bottomRow - line.Paragraph.BackgroundBaselineOffset, width, -(bottomRow - topRow + firstLineHeight), 0);
+							WindowScope.WriteFill(currentStream.InternalStream);
 						}
 					}
 
@@ -1905,8 +1905,8 @@ namespace Mivoza.Pdf.Graphics
 						{
 							graphicsState.Peek().WriteStateChanges(currentStream.InternalStream, block.BackgroundColor, graphicsContainer);
 
-							WindowScope.JoinCommand(currentStream.InternalStream, leftPosition, bottomRow - block.BackgroundBaselineOffset, lineWidth, -line.MaxLineHeight, 0);
-							WindowScope.EnableResource(currentStream.InternalStream);
+							WindowScope.WriteRotatedRectangle(currentStream.InternalStream, leftPosition, bottomRow - block.BackgroundBaselineOffset, lineWidth, -line.MaxLineHeight, 0);
+							WindowScope.WriteFill(currentStream.InternalStream);
 						}
 					}
 
@@ -1946,8 +1946,8 @@ namespace Mivoza.Pdf.Graphics
 									// The offset is subtracted from bottomRow here. The text pass
 									// moves by +offset in text space, where y grows upward, while
 									// this pass measures downward from the top.
-									WindowScope.JoinCommand(currentStream.InternalStream, statwidth, -offset + bottomRow, width, -script.BlockAscent, 0);
-									WindowScope.EnableResource(currentStream.InternalStream);
+									WindowScope.WriteRotatedRectangle(currentStream.InternalStream, statwidth, -offset + bottomRow, width, -script.BlockAscent, 0);
+									WindowScope.WriteFill(currentStream.InternalStream);
 								}
 							}
 
@@ -2001,7 +2001,7 @@ namespace Mivoza.Pdf.Graphics
 			int textRenderingMode = 2;
 
 			// begin text
-			WindowScope.ResolveToolbar(currentStream.InternalStream, 2, 0, 0, 0);
+			WindowScope.WriteBeginText(currentStream.InternalStream, 2, 0, 0, 0);
 
 			for (int count = 0; count < lineCount; count++)
 			{
@@ -2025,7 +2025,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 					// Text-space y grows upward, so the space before is applied as a negative
 					// move.
-					WindowScope.ChangeBookmark(currentStream.InternalStream, 0, -line.Paragraph.SpacingBefore);
+					WindowScope.WriteTextPosition(currentStream.InternalStream, 0, -line.Paragraph.SpacingBefore);
 				}
 
 				blocks = line.Blocks;
@@ -2035,7 +2035,7 @@ namespace Mivoza.Pdf.Graphics
 				// the left edge.
 				if (ha != 0)
 				{
-					WindowScope.ChangeBookmark(currentStream.InternalStream, ha, 0);
+					WindowScope.WriteTextPosition(currentStream.InternalStream, ha, 0);
 				}
 
 				for (ordinaryPosition = 0; ordinaryPosition < blocks.Count; ordinaryPosition++)
@@ -2066,7 +2066,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						textRenderingMode = SolutionEventArgs.BatchBuildStream(null, uit.TextColor);
 					}
-                    WindowScope.AddSolution(currentStream.InternalStream, textRenderingMode);
+                    WindowScope.WriteTextRenderingMode(currentStream.InternalStream, textRenderingMode);
 
 					// select the specified font
 					string resourceName = graphicsContainer.AddFontResource(uit.Font);
@@ -2082,7 +2082,7 @@ namespace Mivoza.Pdf.Graphics
 
 						ttf.RegisterUsedGlyphs(dataStat);
 					}
-                    WindowScope.QuotePackage(currentStream.InternalStream, resourceName, uit.Font.Size);
+                    WindowScope.WriteTextFont(currentStream.InternalStream, resourceName, uit.Font.Size);
 
 					byte[] editAddin = null;
 					double allocateStream = 0;
@@ -2121,7 +2121,7 @@ namespace Mivoza.Pdf.Graphics
 							int da = (int)(pass / cw);
 							if (da > 0)
 							{
-                                WindowScope.ChangeBookmark(currentStream.InternalStream, pass - da * cw, 0);
+                                WindowScope.WriteTextPosition(currentStream.InternalStream, pass - da * cw, 0);
 								// Pads an empty string out to da copies of the filler character.
 								string da1 = "".PadLeft(da, uitobf.SearchEmulator);
 
@@ -2129,7 +2129,7 @@ namespace Mivoza.Pdf.Graphics
 
 								// filler characters are wrapped inside artifact marked content tags
 								BeginArtifactMarkedContent();
-                                WindowScope.OpenBuilder(currentStream.InternalStream, editAddin1);
+                                WindowScope.WriteShowTextArray(currentStream.InternalStream, editAddin1);
 								EndMarkedContent();
 
 								// After the filler, pass holds exactly the width the filler
@@ -2140,7 +2140,7 @@ namespace Mivoza.Pdf.Graphics
 						}
 
 						// arrange offset
-                        WindowScope.ChangeBookmark(currentStream.InternalStream, pass, 0);
+                        WindowScope.WriteTextPosition(currentStream.InternalStream, pass, 0);
 						// The position is set to where the block text starts, so that adding the
 						// block width and margin below makes ha match the right edge, the
 						// available width.
@@ -2154,7 +2154,7 @@ namespace Mivoza.Pdf.Graphics
 							BeginStructureElement(uit.StructureElement);
 						}
 					}
-                    WindowScope.OpenBuilder(currentStream.InternalStream, editAddin);
+                    WindowScope.WriteShowTextArray(currentStream.InternalStream, editAddin);
 					if (uit.StructureElement != null)
 					{
 						if (uit.StructureElement.GenerateMarkedContentSequence)
@@ -2164,12 +2164,12 @@ namespace Mivoza.Pdf.Graphics
 					}
 
 					// Move past the text
-                    WindowScope.ChangeBookmark(currentStream.InternalStream, allocateStream, 0);
+                    WindowScope.WriteTextPosition(currentStream.InternalStream, allocateStream, 0);
 
 					DrawScriptText(uit); // Write sub- superscript
 
 					//Skip right margin
-                    WindowScope.ChangeBookmark(currentStream.InternalStream, leftMargin, 0);
+                    WindowScope.WriteTextPosition(currentStream.InternalStream, leftMargin, 0);
 
 					ha = ha + allocateStream + leftMargin;
 
@@ -2193,26 +2193,26 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (line.NewPart)
 					{
-                        WindowScope.ChangeBookmark(currentStream.InternalStream, 0, -line.Paragraph.SpacingAfter);
+                        WindowScope.WriteTextPosition(currentStream.InternalStream, 0, -line.Paragraph.SpacingAfter);
                         // Moves back to the left edge by -ha and down by the next line's height,
                         // after the space after the paragraph. A paragraph's last line always uses
                         // the full height.
-                        WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight);
+                        WindowScope.WriteTextPosition(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight);
 					}
 					else
 					{
 						switch (layout[count + 1].Paragraph.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
-								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight);
+								WindowScope.WriteTextPosition(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight);
 								break;
 
 							case PdfFormattedParagraphLineSpacing.Exact:
-								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].Paragraph.LineSpacing);
+								WindowScope.WriteTextPosition(currentStream.InternalStream, -ha, -layout[count + 1].Paragraph.LineSpacing);
 								break;
 
 							case PdfFormattedParagraphLineSpacing.Multiple:
-								WindowScope.ChangeBookmark(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight * layout[count + 1].Paragraph.LineSpacing);
+								WindowScope.WriteTextPosition(currentStream.InternalStream, -ha, -layout[count + 1].MaxLineHeight * layout[count + 1].Paragraph.LineSpacing);
 								break;
 						}
 					}
@@ -2233,7 +2233,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// end text
-			WindowScope.RegisterBuilder(currentStream.InternalStream);
+			WindowScope.WriteEndText(currentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -2267,7 +2267,7 @@ namespace Mivoza.Pdf.Graphics
 				nr1 = 0;
 				// Lifts or lowers the text by the script's vertical offset before writing. The
 				// first argument is always 0 here, since nr1 has just been reset.
-				WindowScope.ChangeBookmark(currentStream.InternalStream, nr1, yy);
+				WindowScope.WriteTextPosition(currentStream.InternalStream, nr1, yy);
 
 				for (int num = 0; num < uitarray.Count; num++)
 				{
@@ -2287,7 +2287,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						type = SolutionEventArgs.BatchBuildStream(null, uit.TextColor);
 					}
-                    WindowScope.AddSolution(currentStream.InternalStream, type);
+                    WindowScope.WriteTextRenderingMode(currentStream.InternalStream, type);
 
 					string resName = graphicsContainer.AddFontResource(uit.Font);
 
@@ -2302,7 +2302,7 @@ namespace Mivoza.Pdf.Graphics
 
 						ttf.RegisterUsedGlyphs(uit.Text);
 					}
-                    WindowScope.QuotePackage(currentStream.InternalStream, resName, uit.Font.Size);
+                    WindowScope.WriteTextFont(currentStream.InternalStream, resName, uit.Font.Size);
 
 					byte[] editAddin = null;
 					double allocateStream = 0;
@@ -2331,7 +2331,7 @@ namespace Mivoza.Pdf.Graphics
 							BeginStructureElement(tag);
 						}
 					}
-                    WindowScope.OpenBuilder(currentStream.InternalStream, editAddin);
+                    WindowScope.WriteShowTextArray(currentStream.InternalStream, editAddin);
 
 					if (tag != null)
 					{
@@ -2342,14 +2342,14 @@ namespace Mivoza.Pdf.Graphics
 					}
 
 					// move to the position of the next superscript or subscript
-                    WindowScope.ChangeBookmark(currentStream.InternalStream, allocateStream + spacebehind, 0);
+                    WindowScope.WriteTextPosition(currentStream.InternalStream, allocateStream + spacebehind, 0);
 
 					nr1 += allocateStream + spacebehind; // Record the current starting position
 				}
 
                 // Undoes both the horizontal advance of the scripts and the vertical offset.
                 // Leaving this out would move all later text on the line.
-                WindowScope.ChangeBookmark(currentStream.InternalStream, -nr1, -yy);
+                WindowScope.WriteTextPosition(currentStream.InternalStream, -nr1, -yy);
 			}
 		}
 
@@ -2402,8 +2402,8 @@ namespace Mivoza.Pdf.Graphics
 								{
 									// The underline is drawn 1.5 thicknesses below the baseline,
 									// because this pass measures downward.
-									WindowScope.BuildAssistant(currentStream.InternalStream, leftPosition, bottomRow + thickness * 1.5);
-									WindowScope.ChangeEmulator(currentStream.InternalStream, leftPosition + lineWidth, bottomRow + thickness * 1.5);
+									WindowScope.WriteMoveTo(currentStream.InternalStream, leftPosition, bottomRow + thickness * 1.5);
+									WindowScope.WriteLineTo(currentStream.InternalStream, leftPosition + lineWidth, bottomRow + thickness * 1.5);
 								}
 								if (block.Font.Strikethrough)
 								{
@@ -2411,12 +2411,12 @@ namespace Mivoza.Pdf.Graphics
 									// ScaledAscent". Otherwise the font's offset is used,
 									// measured upward from the baseline.
 									double strikethroughOffset = block.Font.StrikethroughOffset == 0 ? block.Font.ScaledAscent / 2 : block.Font.StrikethroughOffset;
-									WindowScope.BuildAssistant(currentStream.InternalStream, leftPosition, bottomRow - strikethroughOffset);
-									WindowScope.ChangeEmulator(currentStream.InternalStream, leftPosition + lineWidth, bottomRow - strikethroughOffset);
+									WindowScope.WriteMoveTo(currentStream.InternalStream, leftPosition, bottomRow - strikethroughOffset);
+									WindowScope.WriteLineTo(currentStream.InternalStream, leftPosition + lineWidth, bottomRow - strikethroughOffset);
 								}
 								// Underline and strikethrough share one stroke, so both segments
 								// use the same pen.
-								WindowScope.ChangeReference(currentStream.InternalStream);
+								WindowScope.WriteStroke(currentStream.InternalStream);
 							}
 						}
 					}
@@ -2459,18 +2459,18 @@ namespace Mivoza.Pdf.Graphics
 
 										if (script.Font.Underline)
 										{
-											WindowScope.BuildAssistant(currentStream.InternalStream, statwidth, -offset + bottomRow + thickness * 1.5);
-											WindowScope.ChangeEmulator(currentStream.InternalStream, statwidth + width, -offset + bottomRow + thickness * 1.5);
+											WindowScope.WriteMoveTo(currentStream.InternalStream, statwidth, -offset + bottomRow + thickness * 1.5);
+											WindowScope.WriteLineTo(currentStream.InternalStream, statwidth + width, -offset + bottomRow + thickness * 1.5);
 										}
 										if (script.Font.Strikethrough)
 										{
 											// Script strikethrough always uses half of
 											// ScaledAscent. StrikethroughOffset is not consulted
 											// here.
-											WindowScope.BuildAssistant(currentStream.InternalStream, statwidth, -offset + bottomRow - script.Font.ScaledAscent / 2);
-											WindowScope.ChangeEmulator(currentStream.InternalStream, statwidth + width, -offset + bottomRow - script.Font.ScaledAscent / 2);
+											WindowScope.WriteMoveTo(currentStream.InternalStream, statwidth, -offset + bottomRow - script.Font.ScaledAscent / 2);
+											WindowScope.WriteLineTo(currentStream.InternalStream, statwidth + width, -offset + bottomRow - script.Font.ScaledAscent / 2);
 										}
-										WindowScope.ChangeReference(currentStream.InternalStream);
+										WindowScope.WriteStroke(currentStream.InternalStream);
 									}
 								}
 							}
@@ -2746,7 +2746,7 @@ namespace Mivoza.Pdf.Graphics
 			// The shading becomes a container resource, and its name is what the paint operator
 			// refers to.
 			string shadingName = graphicsContainer.AddShadingResource(shading);
-			WindowScope.SelectMenuItem(currentStream.InternalStream, shadingName);
+			WindowScope.WriteShading(currentStream.InternalStream, shadingName);
 		}
 
 		/// <summary>
@@ -2773,9 +2773,9 @@ namespace Mivoza.Pdf.Graphics
 
 			// write clip operator, establish clipping area and avoid painting path
 			if (fillMode == PdfFillMode.NonZeroWinding)
-                WindowScope.DisableQueue(currentStream.InternalStream);
+                WindowScope.WriteClip(currentStream.InternalStream);
 			else
-                WindowScope.ShowAddin(currentStream.InternalStream);
+                WindowScope.WriteEvenOddClip(currentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -2788,7 +2788,7 @@ namespace Mivoza.Pdf.Graphics
 			graphicsState.Push(newState);
 
 			// also write save graphics state operator
-            WindowScope.FormatNode(currentStream.InternalStream);
+            WindowScope.WriteSaveState(currentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -2803,7 +2803,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new InvalidOperationException("Invalid graphics state restore.");
 
 			// write restore graphics state operator
-            WindowScope.ClearVector(currentStream.InternalStream);
+            WindowScope.WriteRestoreState(currentStream.InternalStream);
 
 			// remove the top state and discard it
 			graphicsState.Pop();
@@ -2830,7 +2830,7 @@ namespace Mivoza.Pdf.Graphics
 			// The extended state is registered as a resource first, and only its name goes into
 			// the stream.
 			string gss = graphicsContainer.AddExtGStateResource(extendedGraphicState);
-            WindowScope.SplitLine(currentStream.InternalStream, gss);
+            WindowScope.WriteExtGState(currentStream.InternalStream, gss);
 		}
 
 		/// <summary>
@@ -2856,7 +2856,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </param>
 		public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
 		{
-            WindowScope.EditAddin(currentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+            WindowScope.WriteTransform(currentStream.InternalStream, m11, m12, m21, m22, tx, ty);
 			// Kept in the state (saved and restored with it) so that patterns follow the transform.
 			CurrentGraphicsState.CTM.Multiply(new PdfMatrix(m11, m12, m21, m22, tx, ty));
 		}
@@ -3021,7 +3021,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The scale is the target size over the form's own size. Example: a 200-wide target on
             // a 100-wide form gives 2.
-            WindowScope.OrderDatabase(currentStream.InternalStream, content, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height,
+            WindowScope.WriteImageXObject(currentStream.InternalStream, content, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height,
                 reverseFlipFlagVertical, reverseFlipFlagHorizontal);
 
 
@@ -3035,7 +3035,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="tag">A string value indicating the name of the mark used as a marked content tag.</param>
 		public void BeginMarkedContent(string tag)
 		{
-            WindowScope.RebuildSelection(currentStream.InternalStream, tag);
+            WindowScope.WriteBeginMarkedContent(currentStream.InternalStream, tag);
 		}
 
 		/// <summary>
@@ -3045,7 +3045,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="inlineDictionary">Dictionary with marked content properties.</param>
 		public void BeginMarkedContent(string tag, PdfCosDictionary inlineDictionary)
 		{
-            WindowScope.RebuildSelection(currentStream.InternalStream, tag, inlineDictionary);
+            WindowScope.WriteBeginMarkedContent(currentStream.InternalStream, tag, inlineDictionary);
 		}
 
 		/// <summary>
@@ -3065,7 +3065,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void EndMarkedContent()
 		{
-			WindowScope.AllocateToolbar(currentStream.InternalStream);
+			WindowScope.WriteEndMarkedContent(currentStream.InternalStream);
 		}
 
 		/// <summary>

@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Graphics
 				if (!pen.Color.EqualsComponents(strokeColor))
 				{
 					if (!pen.Color.ColorSpace.Equals(strokeColorSpace))
-						Mivoza.Pdf.NetStandard.WindowScope.HideGroup(stream, colorSpaceName);
+						Mivoza.Pdf.NetStandard.WindowScope.WriteStrokeColorSpace(stream, colorSpaceName);
 
 					// The pen's color array is stored by reference, not cloned.
 					strokeColor = pen.Color.ComponentArray;
@@ -656,11 +656,11 @@ namespace Mivoza.Pdf.Graphics
 					// Three forms: plain components, pattern name alone for colored patterns, or
 					// pattern name with paint components for uncolored ones.
 					if (patternName == null)
-						Mivoza.Pdf.NetStandard.WindowScope.EnableIcon(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
+						Mivoza.Pdf.NetStandard.WindowScope.WriteStrokeColor(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
 					else if (paintColor == null)
-						Mivoza.Pdf.NetStandard.WindowScope.ExtractContext(stream, strokeColorSpace, patternName, null, 0, 0);
+						Mivoza.Pdf.NetStandard.WindowScope.WriteStrokePatternColor(stream, strokeColorSpace, patternName, null, 0, 0);
 					else
-						Mivoza.Pdf.NetStandard.WindowScope.ExtractContext(stream, strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
+						Mivoza.Pdf.NetStandard.WindowScope.WriteStrokePatternColor(stream, strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
 				}
 			}
 
@@ -668,19 +668,19 @@ namespace Mivoza.Pdf.Graphics
 			if (pen.Width != lineWidth)
 			{
 				lineWidth = pen.Width;
-				Mivoza.Pdf.NetStandard.WindowScope.OpenComponent(stream, lineWidth);
+				Mivoza.Pdf.NetStandard.WindowScope.WriteLineWidth(stream, lineWidth);
 			}
 
 			if (pen.LineCap != lineCap)
 			{
 				lineCap = pen.LineCap;
-				Mivoza.Pdf.NetStandard.WindowScope.InsertContext(stream, (int)lineCap);
+				Mivoza.Pdf.NetStandard.WindowScope.WriteLineCap(stream, (int)lineCap);
 			}
 
 			if (pen.LineJoin != lineJoin)
 			{
 				lineJoin = pen.LineJoin;
-				Mivoza.Pdf.NetStandard.WindowScope.TestFile(stream, (int)lineJoin);
+				Mivoza.Pdf.NetStandard.WindowScope.WriteLineJoin(stream, (int)lineJoin);
 			}
 
 			// Arrays are compared by reference, so a different array holding the same numbers
@@ -690,7 +690,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				dashPhase = pen.DashOffset;
 				dashPattern = pen.DashPattern != null ? (double[])pen.DashPattern.Clone() : null;
-				Mivoza.Pdf.NetStandard.WindowScope.SearchEmulator(stream, dashPattern, dashPhase);
+				Mivoza.Pdf.NetStandard.WindowScope.WriteDashPattern(stream, dashPattern, dashPhase);
 			}
 		}
 
@@ -736,16 +736,16 @@ namespace Mivoza.Pdf.Graphics
 			if (!brush.Color.EqualsComponents(fillColor))
 			{
 				if (!brush.Color.ColorSpace.Equals(fillColorSpace))
-					Mivoza.Pdf.NetStandard.WindowScope.DisconnectContext(stream, colorSpaceName);
+					Mivoza.Pdf.NetStandard.WindowScope.WriteFillColorSpace(stream, colorSpaceName);
 
 				fillColor = brush.Color.ComponentArray;
 				fillColorSpace = brush.Color.ColorSpace;
 				if (patternName == null)
-					Mivoza.Pdf.NetStandard.WindowScope.RemoveDisk(stream, fillColorSpace, fillColor, 0, fillColor.Length);
+					Mivoza.Pdf.NetStandard.WindowScope.WriteFillColor(stream, fillColorSpace, fillColor, 0, fillColor.Length);
 				else if (paintColor == null)
-					Mivoza.Pdf.NetStandard.WindowScope.FindProject(stream, fillColorSpace, patternName, null, 0, 0);
+					Mivoza.Pdf.NetStandard.WindowScope.WriteFillPatternColor(stream, fillColorSpace, patternName, null, 0, 0);
 				else
-					Mivoza.Pdf.NetStandard.WindowScope.FindProject(stream, fillColorSpace, patternName, paintColor, 0, paintColor.Length);
+					Mivoza.Pdf.NetStandard.WindowScope.WriteFillPatternColor(stream, fillColorSpace, patternName, paintColor, 0, paintColor.Length);
 			}
 		}
 

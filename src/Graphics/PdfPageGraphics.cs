@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
 			var page = (PdfPage)graphicsContainer;
 			var pageRotation = page.Rotation;
 
-			WindowScope.ReplacePackage(m_overlayContent.InternalStream, pageSize.LLX, pageSize.LLY, pageSize.URX, pageSize.URY, pageRotation);
+			WindowScope.WritePageRotationTransform(m_overlayContent.InternalStream, pageSize.LLX, pageSize.LLY, pageSize.URX, pageSize.URY, pageRotation);
 		}
 
 		/// <summary>
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Graphics
 				page.OptionalContentGroups.IsInternalAccess = false;
 			}
 
-			WindowScope.DeploySelection(CurrentStream.InternalStream, ocg.UniqueName);
+			WindowScope.WriteBeginOptionalContent(CurrentStream.InternalStream, ocg.UniqueName);
 		}
 
 		/// <summary>
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Graphics
 		public void EndOptionalContentGroup()
 		{
 			// Must pair with an earlier BeginOptionalContentGroup on the same stream.
-			WindowScope.AllocateToolbar(CurrentStream.InternalStream);
+			WindowScope.WriteEndMarkedContent(CurrentStream.InternalStream);
 		}
 	}
 }

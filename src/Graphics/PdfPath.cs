@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subPathStartPoint.X = x;
 			this.subPathStartPoint.Y = y;
 
-			WindowScope.BuildAssistant(this.streamBuffer, x, y);
+			WindowScope.WriteMoveTo(this.streamBuffer, x, y);
 			// A new subpath ends any smooth-curve chain.
 			this.nextToLastControlPoint = null;
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subPathStartPoint.X = this.subPathEndPoint.X;
 			this.subPathStartPoint.Y = this.subPathEndPoint.Y;
 
-			WindowScope.BuildAssistant(this.streamBuffer, this.subPathEndPoint.X, this.subPathEndPoint.Y);
+			WindowScope.WriteMoveTo(this.streamBuffer, this.subPathEndPoint.X, this.subPathEndPoint.Y);
 			this.nextToLastControlPoint = null;
 
 			this.UpdateBounds(this.subPathEndPoint.X, this.subPathEndPoint.Y);
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subPathEndPoint.X = x;
 			this.subPathEndPoint.Y = y;
 
-			WindowScope.ChangeEmulator(this.streamBuffer, x, y);
+			WindowScope.WriteLineTo(this.streamBuffer, x, y);
 			this.nextToLastControlPoint = null;
 
 			this.UpdateBounds(subPathEndPoint.X, this.subPathEndPoint.Y);
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subPathEndPoint.X = this.subPathEndPoint.X + addrPositionOffsetX;
 			this.subPathEndPoint.Y = this.subPathEndPoint.Y + addrPositionOffsetY;
 
-			WindowScope.ChangeEmulator(this.streamBuffer, this.subPathEndPoint.X, this.subPathEndPoint.Y);
+			WindowScope.WriteLineTo(this.streamBuffer, this.subPathEndPoint.X, this.subPathEndPoint.Y);
 			this.nextToLastControlPoint = null;
 
 			this.UpdateBounds(subPathEndPoint.X, this.subPathEndPoint.Y);
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int j = 0; j < points.Length; j++)
 			{
-				WindowScope.ChangeEmulator(this.streamBuffer, points[j].X, points[j].Y);
+				WindowScope.WriteLineTo(this.streamBuffer, points[j].X, points[j].Y);
 
 				this.UpdateBounds(points[j].X, points[j].Y);
 			}
@@ -191,19 +191,19 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("points", "points cannot be null or empty.");
 			}
 
-			WindowScope.BuildAssistant(this.streamBuffer, points[0].X, points[0].Y);
+			WindowScope.WriteMoveTo(this.streamBuffer, points[0].X, points[0].Y);
 			this.UpdateBounds(points[0].X, points[0].Y);
 
 			for (int j = 1; j < points.Length; j++)
 			{
-				WindowScope.ChangeEmulator(this.streamBuffer, points[j].X, points[j].Y);
+				WindowScope.WriteLineTo(this.streamBuffer, points[j].X, points[j].Y);
 
 				this.UpdateBounds(points[j].X, points[j].Y);
 			}
 
 			// The polygon is closed, yet the current point stays at the last vertex rather than
 			// the first.
-			WindowScope.ShowContext(this.streamBuffer);
+			WindowScope.WriteClosePath(this.streamBuffer);
 
 			subPathEndPoint.X = points[points.Length - 1].X;
 			subPathEndPoint.Y = points[points.Length - 1].Y;
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The current point is not changed by adding a rectangle, ellipse or rounded
 			// rectangle.
-			WindowScope.JoinCommand(this.streamBuffer, left, top, width, height, 0.0D);
+			WindowScope.WriteRotatedRectangle(this.streamBuffer, left, top, width, height, 0.0D);
 
 			this.UpdateBounds(left, top);
 			// Only two corners are recorded; with a negative width or height they still span the
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="ellipseHeight">Height of a specified ellipse.</param>
 		public void AddRoundRectangle(double left, double top, double width, double height, double ellipseWidth, double ellipseHeight)
 		{
-			WindowScope.RemoveReference(this.streamBuffer, left, top, width, height, ellipseWidth, ellipseHeight, 0.0D);
+			WindowScope.WriteCurvedCornerRectangle(this.streamBuffer, left, top, width, height, ellipseWidth, ellipseHeight, 0.0D);
 
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y3">Y coordinate of the ending point in default coordinate space.</param>
 		public void AddBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			WindowScope.CloseProject(this.streamBuffer, x1, y1, x2, y2, x3, y3);
+			WindowScope.WriteCurveTo(this.streamBuffer, x1, y1, x2, y2, x3, y3);
 
 
 			this.subPathEndPoint.X = x3;
@@ -302,12 +302,12 @@ namespace Mivoza.Pdf.Graphics
 			// uses the current point.
 			if (this.nextToLastControlPoint != null)
 			{
-				WindowScope.CloseProject(this.streamBuffer, this.nextToLastControlPoint.X, this.nextToLastControlPoint.Y, x2, y2, x3, y3);
+				WindowScope.WriteCurveTo(this.streamBuffer, this.nextToLastControlPoint.X, this.nextToLastControlPoint.Y, x2, y2, x3, y3);
 				this.UpdateBounds(this.nextToLastControlPoint.X, this.nextToLastControlPoint.Y);
 			}
 			else
 			{
-				WindowScope.CloseProject(this.streamBuffer, this.subPathEndPoint.X, this.subPathEndPoint.Y, x2, y2, x3, y3);
+				WindowScope.WriteCurveTo(this.streamBuffer, this.subPathEndPoint.X, this.subPathEndPoint.Y, x2, y2, x3, y3);
 				this.UpdateBounds(this.subPathEndPoint.X, this.subPathEndPoint.Y);
 			}
 
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Graphics
 			double cp2x = (x2 * 2.0D / 3.0D) + (x3 * 1.0D / 3.0D);
 			double cp2y = (y2 * 2.0D / 3.0D) + (y3 * 1.0D / 3.0D);
 
-			WindowScope.CloseProject(this.streamBuffer, cp1x, cp1y, cp2x, cp2y, x3, y3);
+			WindowScope.WriteCurveTo(this.streamBuffer, cp1x, cp1y, cp2x, cp2y, x3, y3);
 
 
 			this.subPathEndPoint.X = x3;
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">Height of a specified ellipse.</param>
 		public void AddEllipse(double left, double top, double width, double height)
 		{
-			WindowScope.AddAssembly(this.streamBuffer, left, top, width, height, 0.0D);
+			WindowScope.WriteEllipse(this.streamBuffer, left, top, width, height, 0.0D);
 
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subPathEndPoint.X = this.subPathStartPoint.X;
 			this.subPathEndPoint.Y = this.subPathStartPoint.Y;
 
-			WindowScope.ShowContext(this.streamBuffer);
+			WindowScope.WriteClosePath(this.streamBuffer);
 		}
 
 

@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Graphics
 		//Create rectangle from points
 		internal PdfPoint[] RectFromPoints(PdfPoint[] pts)
 		{
-			return WindowScope.SaveIcon(new[] { new PdfPoint(LLX, LLY), new PdfPoint(URX, URY) }, pts);
+			return WindowScope.ClipPolygon(new[] { new PdfPoint(LLX, LLY), new PdfPoint(URX, URY) }, pts);
 		}
 	}
 }

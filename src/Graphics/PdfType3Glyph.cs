@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Called with the glyph's width and height and no rotation, after the d0 or d1
             // operator has been written.
-            WindowScope.ReplacePackage(graphics.CurrentStream.InternalStream, 0, 0, size.Width, size.Height, 0);
+            WindowScope.WritePageRotationTransform(graphics.CurrentStream.InternalStream, 0, 0, size.Width, size.Height, 0);
         }
 
 		/// <summary>

@@ -596,35 +596,35 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         void WriteGraphicsState(Stream currentUrl, PdfGraphicsState dataMap)
         {
-            WindowScope.EditAddin(currentUrl, dataMap.CTM.M11, dataMap.CTM.M12, dataMap.CTM.M21, dataMap.CTM.M22, dataMap.CTM.TX, dataMap.CTM.TY);
-            WindowScope.InsertContext(currentUrl, (int)dataMap.LineCap);
-            WindowScope.TestFile(currentUrl, (int)dataMap.LineJoin);
-            WindowScope.OpenComponent(currentUrl, dataMap.LineWidth);
-            WindowScope.AttachConnection(currentUrl, dataMap.MiterLimit);
-            WindowScope.HideGroup(currentUrl, dataMap.StrokeColorSpaceID);
+            WindowScope.WriteTransform(currentUrl, dataMap.CTM.M11, dataMap.CTM.M12, dataMap.CTM.M21, dataMap.CTM.M22, dataMap.CTM.TX, dataMap.CTM.TY);
+            WindowScope.WriteLineCap(currentUrl, (int)dataMap.LineCap);
+            WindowScope.WriteLineJoin(currentUrl, (int)dataMap.LineJoin);
+            WindowScope.WriteLineWidth(currentUrl, dataMap.LineWidth);
+            WindowScope.WriteMiterLimit(currentUrl, dataMap.MiterLimit);
+            WindowScope.WriteStrokeColorSpace(currentUrl, dataMap.StrokeColorSpaceID);
 
             // Pattern colour spaces need the pattern name as well as the colour components.
             if (dataMap.StrokeColorSpaceID == "/Pattern" || (dataMap.StrokeColorSpace != null && dataMap.StrokeColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                WindowScope.ExtractContext(currentUrl, dataMap.StrokeColorSpace, dataMap.StrokePatternColorID, dataMap.StrokeColor, 0, dataMap.StrokeColor.Length);
+                WindowScope.WriteStrokePatternColor(currentUrl, dataMap.StrokeColorSpace, dataMap.StrokePatternColorID, dataMap.StrokeColor, 0, dataMap.StrokeColor.Length);
             }
             else
             {
-                WindowScope.EnableIcon(currentUrl, dataMap.StrokeColorSpace, dataMap.StrokeColor, 0, dataMap.StrokeColor.Length);
+                WindowScope.WriteStrokeColor(currentUrl, dataMap.StrokeColorSpace, dataMap.StrokeColor, 0, dataMap.StrokeColor.Length);
             }
 
-            WindowScope.DisconnectContext(currentUrl, dataMap.FillColorSpaceID);
+            WindowScope.WriteFillColorSpace(currentUrl, dataMap.FillColorSpaceID);
 
             if (dataMap.FillColorSpaceID == "/Pattern" || (dataMap.FillColorSpace != null && dataMap.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                WindowScope.FindProject(currentUrl, dataMap.FillColorSpace, dataMap.FillPatternColorID, dataMap.FillColor, 0, dataMap.FillColor.Length);
+                WindowScope.WriteFillPatternColor(currentUrl, dataMap.FillColorSpace, dataMap.FillPatternColorID, dataMap.FillColor, 0, dataMap.FillColor.Length);
             }
             else
             {
-                WindowScope.RemoveDisk(currentUrl, dataMap.FillColorSpace, dataMap.FillColor, 0, dataMap.FillColor.Length);
+                WindowScope.WriteFillColor(currentUrl, dataMap.FillColorSpace, dataMap.FillColor, 0, dataMap.FillColor.Length);
             }
 
-            WindowScope.SearchEmulator(currentUrl, dataMap.DashPattern, dataMap.DashPhase);
+            WindowScope.WriteDashPattern(currentUrl, dataMap.DashPattern, dataMap.DashPhase);
 
             FileHelper.BatchBuildStream(currentUrl, "BT\n");
             if (!string.IsNullOrEmpty(dataMap.FontDictionaryID))

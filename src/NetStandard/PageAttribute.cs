@@ -256,12 +256,12 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								bool flag;
 								// When AllocateStream is true, the glyph is tested with
-								// DeployIcon; when false, it is tested with ProcessQueue.
-								if(pdfCreateParameters.AllocateStream[k]&&WindowScope.DeployIcon(pdfCreateParameters.PrintBitmap[k], gs[j].GlyphCorners))
+								// AnyPointInRectangle; when false, it is tested with AllPointsInRectangle.
+								if(pdfCreateParameters.AllocateStream[k]&&WindowScope.AnyPointInRectangle(pdfCreateParameters.PrintBitmap[k], gs[j].GlyphCorners))
 								{
 									flag = true;
 								}
-								else if(!pdfCreateParameters.AllocateStream[k] && WindowScope.ProcessQueue(pdfCreateParameters.PrintBitmap[k], gs[j].GlyphCorners) )
+								else if(!pdfCreateParameters.AllocateStream[k] && WindowScope.AllPointsInRectangle(pdfCreateParameters.PrintBitmap[k], gs[j].GlyphCorners) )
 								{
 									flag = true;
 								}

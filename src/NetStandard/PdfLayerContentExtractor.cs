@@ -672,14 +672,14 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private void RestoreGraphicsState(Stream currentStream, PdfGraphicsState graphicsState)
         {
-            WindowScope.EditAddin(currentStream, graphicsState.CTM.M11, graphicsState.CTM.M12, graphicsState.CTM.M21, graphicsState.CTM.M22, graphicsState.CTM.TX, graphicsState.CTM.TY);
+            WindowScope.WriteTransform(currentStream, graphicsState.CTM.M11, graphicsState.CTM.M12, graphicsState.CTM.M21, graphicsState.CTM.M22, graphicsState.CTM.TX, graphicsState.CTM.TY);
 
-            WindowScope.InsertContext(currentStream, (int)graphicsState.LineCap);
-            WindowScope.TestFile(currentStream, (int)graphicsState.LineJoin);
-            WindowScope.OpenComponent(currentStream, graphicsState.LineWidth);
-            WindowScope.AttachConnection(currentStream, graphicsState.MiterLimit);
+            WindowScope.WriteLineCap(currentStream, (int)graphicsState.LineCap);
+            WindowScope.WriteLineJoin(currentStream, (int)graphicsState.LineJoin);
+            WindowScope.WriteLineWidth(currentStream, graphicsState.LineWidth);
+            WindowScope.WriteMiterLimit(currentStream, graphicsState.MiterLimit);
 
-            WindowScope.HideGroup(currentStream, graphicsState.StrokeColorSpaceID);
+            WindowScope.WriteStrokeColorSpace(currentStream, graphicsState.StrokeColorSpaceID);
 
             // Pattern colour is recognised either by the space name or by the resolved colour
             // space type, and it is written with its pattern name.
@@ -687,27 +687,27 @@ namespace Mivoza.Pdf.NetStandard
                 (graphicsState.StrokeColorSpace != null &&
                  graphicsState.StrokeColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                WindowScope.ExtractContext(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokePatternColorID, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
+                WindowScope.WriteStrokePatternColor(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokePatternColorID, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
             }
             else
             {
-                WindowScope.EnableIcon(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
+                WindowScope.WriteStrokeColor(currentStream, graphicsState.StrokeColorSpace, graphicsState.StrokeColor, 0, graphicsState.StrokeColor.Length);
             }
 
-            WindowScope.DisconnectContext(currentStream, graphicsState.FillColorSpaceID);
+            WindowScope.WriteFillColorSpace(currentStream, graphicsState.FillColorSpaceID);
 
             if (graphicsState.FillColorSpaceID == "/Pattern" ||
                 (graphicsState.FillColorSpace != null &&
                  graphicsState.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                WindowScope.FindProject(currentStream, graphicsState.FillColorSpace, graphicsState.FillPatternColorID, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
+                WindowScope.WriteFillPatternColor(currentStream, graphicsState.FillColorSpace, graphicsState.FillPatternColorID, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
             }
             else
             {
-                WindowScope.RemoveDisk(currentStream, graphicsState.FillColorSpace, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
+                WindowScope.WriteFillColor(currentStream, graphicsState.FillColorSpace, graphicsState.FillColor, 0, graphicsState.FillColor.Length);
             }
 
-            WindowScope.SearchEmulator(currentStream, graphicsState.DashPattern, graphicsState.DashPhase);
+            WindowScope.WriteDashPattern(currentStream, graphicsState.DashPattern, graphicsState.DashPhase);
 
             //text state
             FileHelper.BatchBuildStream(currentStream, "BT\n");

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
             var shiftedY = y + offsetY;
 
             // The shifted point is rotated around the original anchor by the given angle.
-            WindowScope.BatchBuildGroup(x, y, shiftedX, shiftedY, angle, out x, out y);
+            WindowScope.RotatePoint(x, y, shiftedX, shiftedY, angle, out x, out y);
         }
 
         /// <summary>

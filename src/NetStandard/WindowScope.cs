@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// = 10 and a = 90, so the result is (0,-10). A zero distance returns the prior point
 		/// itself.
 		/// </summary>
-		static internal void BatchBuildGroup( 
+		static internal void RotatePoint( 
 			double priorAddress, 
 			double priorNumber, 
 			double  currentAddress, 
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			outboundNumber = priorNumber - r * Math.Sin(a * Math.PI / 180);
 		}
 
-		static internal double BatchBuildStream(
+		static internal double GetMatrixAngle(
 			double[] matrix)
 		{
 			var transformMatrix = new Graphics.PdfMatrix(matrix);
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds a matrix that undoes the page offset for a page rotated by rotangle. Only 0, 90,
 		/// 180 and 270 are handled. Any other value, including -90, returns null.
 		/// </summary>
-		static internal double[] ReduceStream(
+		static internal double[] GetRotationOffsetMatrix(
 			double[] matrix, 
 			int rotangle)
 		{
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// True only when every point lies inside rect. An empty array gives true.
 		/// </summary>
-		internal static bool ProcessQueue(
+		internal static bool AllPointsInRectangle(
 			Graphics.PdfStandardRectangle rect, 
 			Graphics.PdfPoint[] points)
 		{
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal static bool DeployIcon(
+		internal static bool AnyPointInRectangle(
 			Graphics.PdfStandardRectangle rect, 
 			Graphics.PdfPoint[] points)
 		{
@@ -106,14 +106,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// bounds[0] the lower ones. Each pass reads the previous pass's output, so a polygon that
 		/// lies wholly outside one edge comes back empty.
 		/// </summary>
-		static internal Graphics.PdfPoint[] SaveIcon(
+		static internal Graphics.PdfPoint[] ClipPolygon(
 			Graphics.PdfPoint[] bounds,
 			Graphics.PdfPoint[] points)
 		{
-			var brePoints = ReduceTemplate(bounds[1].Y, new List<Graphics.PdfPoint>(points));
-			brePoints = UpdateDockingPane(bounds[1].X, brePoints);
-			brePoints = ReplaceDeployment(bounds[0].Y, brePoints);
-			brePoints = PrintBitmap(bounds[0].X, brePoints);
+			var brePoints = ClipToMaxY(bounds[1].Y, new List<Graphics.PdfPoint>(points));
+			brePoints = ClipToMaxX(bounds[1].X, brePoints);
+			brePoints = ClipToMinY(bounds[0].Y, brePoints);
+			brePoints = ClipToMinX(bounds[0].X, brePoints);
 
 			return brePoints.ToArray();
 		}
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// point is added. A vertex that lies exactly on the line is kept once and adds no
 		/// crossing. The last vertex pairs with the first, so the polygon is treated as closed.
 		/// </summary>
-		static private List<Graphics.PdfPoint> ReduceTemplate(
+		static private List<Graphics.PdfPoint> ClipToMaxY(
 			double y, 
 			List<Graphics.PdfPoint> points)
 		{
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						var pi = AllocateStream(y, p1, p2);
+						var pi = IntersectAtY(y, p1, p2);
 						newPoints.Add(pi);
 					}
 				}
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Same as the Y pass, but it keeps the vertices with X at or below x.
 		/// </summary>
-		static private List<Graphics.PdfPoint> UpdateDockingPane(
+		static private List<Graphics.PdfPoint> ClipToMaxX(
 			double x, 
 			List<Graphics.PdfPoint> points)
 		{
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						var pi = ReduceContext(x, p1, p2);
+						var pi = IntersectAtX(x, p1, p2);
 						newPoints.Add(pi);
 					}
 				}
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Mirror of the upper-Y pass: it keeps the vertices with Y at or above y.
 		/// </summary>
-		static private List<Graphics.PdfPoint> ReplaceDeployment(
+		static private List<Graphics.PdfPoint> ClipToMinY(
 			double y, 
 			List<Graphics.PdfPoint> points)
 		{
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						var pi = AllocateStream(y, p1, p2);
+						var pi = IntersectAtY(y, p1, p2);
 						newPoints.Add(pi);
 					}
 				}
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Mirror of the upper-X pass: it keeps the vertices with X at or above x.
 		/// </summary>
-		static private List<Graphics.PdfPoint> PrintBitmap(
+		static private List<Graphics.PdfPoint> ClipToMinX(
 			double x, 
 			List<Graphics.PdfPoint> points)
 		{
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						var pi = ReduceContext(x, p1, p2);
+						var pi = IntersectAtX(x, p1, p2);
 						newPoints.Add(pi);
 					}
 				}
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Y on the line through p1 and p2 at the given x. Callers reach this only on a strict X
 		/// crossing, so p1.X and p2.X differ.
 		/// </summary>
-		static private Graphics.PdfPoint ReduceContext(
+		static private Graphics.PdfPoint IntersectAtX(
 			double x, 
 			Graphics.PdfPoint p1, 
 			Graphics.PdfPoint p2)
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.NetStandard
 			double a;
 			double b;
 
-			ReduceAction(p1, p2, out a, out b);
+			GetLineCoefficients(p1, p2, out a, out b);
 
 			return new Graphics.PdfPoint { X = x, Y = a * x + b };
 		}
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// X on the line through p1 and p2 at the given y. A strict Y crossing means the slope is
 		/// not zero, and vertical edges are handled before this is called.
 		/// </summary>
-		static private Graphics.PdfPoint AllocateStream(
+		static private Graphics.PdfPoint IntersectAtY(
 			double y, 
 			Graphics.PdfPoint p1, 
 			Graphics.PdfPoint p2)
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.NetStandard
 			double a;
 			double b;
 
-			ReduceAction(p1, p2, out a, out b);
+			GetLineCoefficients(p1, p2, out a, out b);
 
 			return new Graphics.PdfPoint { X = (y - b) / a, Y = y };
 		}
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Slope a and intercept b of y = a*x + b through both points. For example, (0,1) and (2,5)
 		/// give a = 2 and b = 1.
 		/// </summary>
-		static private void ReduceAction(
+		static private void GetLineCoefficients(
 			Graphics.PdfPoint p1,
 			Graphics.PdfPoint p2,
 			out double a, 
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// The result holds 8 values per segment: start point, two control points and end point. cx
 		/// and cy are the box corner, not the centre. Angles are measured with y growing downward.
 		/// </summary>
-		static internal double[] CloneAssistant(
+		static internal double[] GetArcBezierPoints(
 			double cx, 
 			double cy, 
 			double bbw, 
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// first cm translates to that corner. The next ones rotate and then flip y. A rotangle of
 		/// -90 is treated as 270. Any other value writes nothing.
 		/// </summary>
-		static internal void ReplacePackage(
+		static internal void WritePageRotationTransform(
 			IO.Stream stream,
 			double tlCornerAddress,
 			double tlCornerNumber,
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		static internal void OpenComponent(
+		static internal void WriteLineWidth(
 			IO.Stream stream,
 			double pageWidth)
 		{
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "w\n");
 		}
 
-		static internal void AttachConnection(
+		static internal void WriteMiterLimit(
 			IO.Stream stream, 
 			double x)
 		{
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "M\n");
 		}
 
-		static internal void InsertContext(
+		static internal void WriteLineCap(
 			IO.Stream stream, 
 			int cap)
 		{
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "J\n");
 		}
 
-		static internal void TestFile(
+		static internal void WriteLineJoin(
 			IO.Stream stream, 
 			int join)
 		{
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// A null pattern writes an empty array with phase 0, which is a solid line.
 		/// </summary>
-		static internal void SearchEmulator(
+		static internal void WriteDashPattern(
 			IO.Stream stream,
 			double[] pattern,
 			double phase)
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		static internal void EditAddin(
+		static internal void WriteTransform(
 			IO.Stream stream,
 			double a,
 			double b,
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "cm\n");
 		}
 
-		static internal void SplitLine(
+		static internal void WriteExtGState(
 			IO.Stream stream, 
 			string gsDictionaryObjectResourceLabel)
 		{
@@ -529,13 +529,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Every q written here must be matched by a later Q, or the graphics state stack is left
 		/// unbalanced.
 		/// </summary>
-		static internal void FormatNode(
+		static internal void WriteSaveState(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "q\n");
 		}
 
-		static internal void ClearVector(
+		static internal void WriteRestoreState(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "Q\n");
@@ -544,19 +544,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// W followed by n sets the clip from the current path without painting it.
 		/// </summary>
-		static internal void DisableQueue(
+		static internal void WriteClip(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "W\nn\n");
 		}
 
-		static internal void ShowAddin(
+		static internal void WriteEvenOddClip(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "W*\nn\n");
 		}
 
-		static internal void HideGroup(
+		static internal void WriteStrokeColorSpace(
 			IO.Stream stream, 
 			string operStringName)
 		{
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, " CS\n");
 		}
 
-		static internal void DisconnectContext(
+		static internal void WriteFillColorSpace(
 			IO.Stream stream, 
 			string operStringName)
 		{
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, " cs\n");
 		}
 
-		static internal void EnableIcon(
+		static internal void WriteStrokeColor(
 			IO.Stream stream,
 			Graphics.PdfColorSpace colorSpace,
 			double[] arguments,
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// arguments and the pattern name are each optional. SCN is always written, so the operands
 		/// must match the current stroking colour space.
 		/// </summary>
-		static internal void ExtractContext(
+		static internal void WriteStrokePatternColor(
 			IO.Stream stream,
 			Graphics.PdfColorSpace colorSpace,
 			string patternResouceName,
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "SCN\n");
 		}
 
-		static internal void RemoveDisk(
+		static internal void WriteFillColor(
 			IO.Stream stream,
 			Graphics.PdfColorSpace colorSpace,
 			double[] arguments,
@@ -623,7 +623,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Non-stroking counterpart of the method above. It writes scn.
 		/// </summary>
-		static internal void FindProject(
+		static internal void WriteFillPatternColor(
 			IO.Stream stream,
 			Graphics.PdfColorSpace colorSpace,
 			string patternResourceName,
@@ -643,43 +643,43 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "scn\n");
 		}
 
-		static internal void ChangeReference(
+		static internal void WriteStroke(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "S\n");
 		}
 
-		static internal void EnableResource(
+		static internal void WriteFill(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "f\n");
 		}
 
-		static internal void EnableQueue(
+		static internal void WriteEvenOddFill(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "f*\n");
 		}
 
-		static internal void DisposeEditor(
+		static internal void WriteFillStroke(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "B\n");
 		}
 
-		static internal void BuildProject(
+		static internal void WriteEvenOddFillStroke(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "B*\n");
 		}
 
-		static internal void PrintXmlFile(
+		static internal void WriteEndPath(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "n\n");
 		}
 
-		static internal void SelectMenuItem(
+		static internal void WriteShading(
 			IO.Stream stream, 
 			string name)
 		{
@@ -687,13 +687,13 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, " sh\n");
 		}
 
-		static internal void ShowContext(
+		static internal void WriteClosePath(
 			IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "h\n");
 		}
 
-		static internal void BuildAssistant(
+		static internal void WriteMoveTo(
 			IO.Stream stream, 
 			double x, 
 			double y)
@@ -702,7 +702,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "m\n");
 		}
 
-		static internal void ChangeEmulator(
+		static internal void WriteLineTo(
 			IO.Stream stream, 
 			double x, 
 			double y)
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "l\n");
 		}
 
-		static internal void CloseProject(
+		static internal void WriteCurveTo(
 			IO.Stream stream,
 			double x1,
 			double y1,
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "c\n");
 		}
 
-		static internal void ReducePciture(
+		static internal void WriteCurveToV(
 			IO.Stream stream, 
 			double x2,
 			double y2,
@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "v\n");
 		}
 
-		static internal void Publish(
+		static internal void WriteCurveToY(
 			IO.Stream stream, 
 			double x1,
 			double y1,
@@ -746,22 +746,22 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "y\n");
 		}
 
-		static internal void OrderToolbox(
+		static internal void WriteLineSegment(
 			IO.Stream stream, 
 			double x, 
 			double y,
 			double x1,
 			double y1)
 		{
-			BuildAssistant(stream, x, y);
-			ChangeEmulator(stream, x1, y1);
+			WriteMoveTo(stream, x, y);
+			WriteLineTo(stream, x1, y1);
 		}
 
 		/// <summary>
 		/// A rectangle rotated by theta about its bottom-left corner, written as a closed path. The
 		/// first corner is the pivot, so it is left unrotated.
 		/// </summary>
-		static internal void JoinCommand(
+		static internal void WriteRotatedRectangle(
 			IO.Stream stream, 
 			double left,
 			double baseline,
@@ -771,21 +771,21 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			double x1;
 			double y1;
-			BatchBuildGroup(left, baseline, left + width, baseline, theta, out x1, out y1);
+			RotatePoint(left, baseline, left + width, baseline, theta, out x1, out y1);
 
 			double x2;
 			double y2;
-			BatchBuildGroup(left, baseline, left + width, baseline + height, theta, out x2, out y2);
+			RotatePoint(left, baseline, left + width, baseline + height, theta, out x2, out y2);
 
 			double x3;
 			double y3;
-			BatchBuildGroup(left, baseline, left, baseline + height, theta, out x3, out y3);
+			RotatePoint(left, baseline, left, baseline + height, theta, out x3, out y3);
 
-			BuildAssistant(stream, left, baseline);
-			ChangeEmulator(stream, x1, y1);
-			ChangeEmulator(stream, x2, y2);
-			ChangeEmulator(stream, x3, y3);
-			ShowContext(stream);
+			WriteMoveTo(stream, left, baseline);
+			WriteLineTo(stream, x1, y1);
+			WriteLineTo(stream, x2, y2);
+			WriteLineTo(stream, x3, y3);
+			WriteClosePath(stream);
 		}
 
 		/// <summary>
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// of the corner. A y curve then uses the true corner as its single control point, which
 		/// rounds the join. All points are rotated about (left, baseline).
 		/// </summary>
-		static internal void RemoveReference(
+		static internal void WriteCurvedCornerRectangle(
 			IO.Stream stream,
 			double left,
 			double baseline,
@@ -839,29 +839,29 @@ namespace Mivoza.Pdf.NetStandard
 			var i8X = x1;
 			var i8Y = y1 + lineHeight / 2.0;
 
-			BatchBuildGroup(left, baseline, x2, y2, theta, out x2, out y2);
-			BatchBuildGroup(left, baseline, x3, y3, theta, out x3, out y3);
-			BatchBuildGroup(left, baseline, x4, y4, theta, out x4, out y4);
+			RotatePoint(left, baseline, x2, y2, theta, out x2, out y2);
+			RotatePoint(left, baseline, x3, y3, theta, out x3, out y3);
+			RotatePoint(left, baseline, x4, y4, theta, out x4, out y4);
 
-			BatchBuildGroup(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);
-			BatchBuildGroup(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);
-			BatchBuildGroup(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);
-			BatchBuildGroup(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);
-			BatchBuildGroup(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);
-			BatchBuildGroup(left, baseline, i6X, i6Y, theta, out i6X, out i6Y);
-			BatchBuildGroup(left, baseline, i7X, i7Y, theta, out i7X, out i7Y);
-			BatchBuildGroup(left, baseline, i8X, i8Y, theta, out i8X, out i8Y);
+			RotatePoint(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);
+			RotatePoint(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);
+			RotatePoint(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);
+			RotatePoint(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);
+			RotatePoint(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);
+			RotatePoint(left, baseline, i6X, i6Y, theta, out i6X, out i6Y);
+			RotatePoint(left, baseline, i7X, i7Y, theta, out i7X, out i7Y);
+			RotatePoint(left, baseline, i8X, i8Y, theta, out i8X, out i8Y);
 
-			BuildAssistant(stream, i1X, i1Y);
-			ChangeEmulator(stream, i2X, i2Y);
-			Publish(stream, x2, y2, i3X, i3Y);
-			ChangeEmulator(stream, i4X, i4Y);
-			Publish(stream, x3, y3, i5X, i5Y);
-			ChangeEmulator(stream, i6X, i6Y);
-			Publish(stream, x4, y4, i7X, i7Y);
-			ChangeEmulator(stream, i8X, i8Y);
+			WriteMoveTo(stream, i1X, i1Y);
+			WriteLineTo(stream, i2X, i2Y);
+			WriteCurveToY(stream, x2, y2, i3X, i3Y);
+			WriteLineTo(stream, i4X, i4Y);
+			WriteCurveToY(stream, x3, y3, i5X, i5Y);
+			WriteLineTo(stream, i6X, i6Y);
+			WriteCurveToY(stream, x4, y4, i7X, i7Y);
+			WriteLineTo(stream, i8X, i8Y);
 			// Ends on the first point, so the outline closes without an h.
-			Publish(stream, x1, y1, i1X, i1Y);
+			WriteCurveToY(stream, x1, y1, i1X, i1Y);
 		}
 
 		/// <summary>
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// is close to the 0.5523 that makes a quarter-ellipse, so the corners are slightly flatter
 		/// than a true ellipse.
 		/// </summary>
-		static internal void ResolveComponent(
+		static internal void WriteRoundedRectangle(
 			IO.Stream stream,
 			double left,
 			double baseline,
@@ -935,63 +935,63 @@ namespace Mivoza.Pdf.NetStandard
 			var x9 = left + px;
 			var y9 = baseline;
 
-			BatchBuildGroup(left, baseline, x1, y1, theta, out x1, out y1);
-			BatchBuildGroup(left, baseline, x2, y2, theta, out x2, out y2);
-			BatchBuildGroup(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);
-			BatchBuildGroup(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);
-			BatchBuildGroup(left, baseline, x4, y4, theta, out x4, out y4);
-			BatchBuildGroup(left, baseline, x5, y5, theta, out x5, out y5);
-			BatchBuildGroup(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);
-			BatchBuildGroup(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);
-			BatchBuildGroup(left, baseline, x6, y6, theta, out x6, out y6);
-			BatchBuildGroup(left, baseline, x7, y7, theta, out x7, out y7);
-			BatchBuildGroup(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);
-			BatchBuildGroup(left, baseline, x8, y8, theta, out x8, out y8);
-			BatchBuildGroup(left, baseline, i7X, i7Y, theta, out i7X, out i7Y);
-			BatchBuildGroup(left, baseline, i8X, i8Y, theta, out i8X, out i8Y);
-			BatchBuildGroup(left, baseline, i9X, i9Y, theta, out i9X, out i9Y);
-			BatchBuildGroup(left, baseline, i10X, i10Y, theta, out i10X, out i10Y);
-			BatchBuildGroup(left, baseline, x9, y9, theta, out x9, out y9);
+			RotatePoint(left, baseline, x1, y1, theta, out x1, out y1);
+			RotatePoint(left, baseline, x2, y2, theta, out x2, out y2);
+			RotatePoint(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);
+			RotatePoint(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);
+			RotatePoint(left, baseline, x4, y4, theta, out x4, out y4);
+			RotatePoint(left, baseline, x5, y5, theta, out x5, out y5);
+			RotatePoint(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);
+			RotatePoint(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);
+			RotatePoint(left, baseline, x6, y6, theta, out x6, out y6);
+			RotatePoint(left, baseline, x7, y7, theta, out x7, out y7);
+			RotatePoint(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);
+			RotatePoint(left, baseline, x8, y8, theta, out x8, out y8);
+			RotatePoint(left, baseline, i7X, i7Y, theta, out i7X, out i7Y);
+			RotatePoint(left, baseline, i8X, i8Y, theta, out i8X, out i8Y);
+			RotatePoint(left, baseline, i9X, i9Y, theta, out i9X, out i9Y);
+			RotatePoint(left, baseline, i10X, i10Y, theta, out i10X, out i10Y);
+			RotatePoint(left, baseline, x9, y9, theta, out x9, out y9);
 
-			BuildAssistant(stream, x1, y1);
-			ChangeEmulator(stream, x2, y2);
-			CloseProject(stream, i1X, i1Y, i2X, i2Y, x4, y4);
-			ChangeEmulator(stream, x5, y5);
-			CloseProject(stream, i3X, i3Y, i4X, i4Y, x6, y6);
-			ChangeEmulator(stream, x7, y7);
-			CloseProject(stream, i5X, i5Y, i7X, i7Y, x8, y8);
-			ChangeEmulator(stream, i8X, i8Y);
-			CloseProject(stream, i9X, i9Y, i10X, i10Y, x9, y9);
+			WriteMoveTo(stream, x1, y1);
+			WriteLineTo(stream, x2, y2);
+			WriteCurveTo(stream, i1X, i1Y, i2X, i2Y, x4, y4);
+			WriteLineTo(stream, x5, y5);
+			WriteCurveTo(stream, i3X, i3Y, i4X, i4Y, x6, y6);
+			WriteLineTo(stream, x7, y7);
+			WriteCurveTo(stream, i5X, i5Y, i7X, i7Y, x8, y8);
+			WriteLineTo(stream, i8X, i8Y);
+			WriteCurveTo(stream, i9X, i9Y, i10X, i10Y, x9, y9);
 		}
 
 		/// <summary>
 		/// points is a flat list of x,y pairs and must hold at least one pair. The polygon is
 		/// closed with h.
 		/// </summary>
-		static internal void BuildStore(
+		static internal void WritePolygon(
 			IO.Stream stream, 
 			double[] points)
 		{
-			BuildAssistant(stream, points[0], points[1]);
+			WriteMoveTo(stream, points[0], points[1]);
 
 			for (var i = 2; i < points.Length; i += 2)
 			{
-				ChangeEmulator(stream, points[i], points[i + 1]);
+				WriteLineTo(stream, points[i], points[i + 1]);
 			}
 
-			ShowContext(stream);
+			WriteClosePath(stream);
 		}
 
 		/// <summary>
 		/// Each inner array becomes its own closed subpath in the same path.
 		/// </summary>
-		static internal void UnregisterDomain(
+		static internal void WritePolygons(
 			IO.Stream stream, 
 			double[][] points)
 		{
 			for (var i = 0; i < points.Length; i++)
 			{
-				BuildStore(stream, points[i]);
+				WritePolygon(stream, points[i]);
 			}
 		}
 
@@ -999,7 +999,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Draws an ellipse inscribed in the box as four Béziers, starting and ending at the middle
 		/// of the right side. It writes no h and no paint operator.
 		/// </summary>
-		static internal void AddAssembly(
+		static internal void WriteEllipse(
 			IO.Stream stream,
 			double left,
 			double baseline,
@@ -1053,25 +1053,25 @@ namespace Mivoza.Pdf.NetStandard
 			var x7 = left + width;
 			var y7 = baseline + py;
 
-			BatchBuildGroup(left, baseline, x1, y1, theta, out x1, out y1);	
-			BatchBuildGroup(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);	
-			BatchBuildGroup(left, baseline, x2, y2, theta, out x2, out y2);	
-			BatchBuildGroup(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);	
-			BatchBuildGroup(left, baseline, x3, y3, theta, out x3, out y3);	
-			BatchBuildGroup(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);	
-			BatchBuildGroup(left, baseline, x4, y4, theta, out x4, out y4);	
-			BatchBuildGroup(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);	
-			BatchBuildGroup(left, baseline, x5, y5, theta, out x5, out y5);	
-			BatchBuildGroup(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);	
-			BatchBuildGroup(left, baseline, x6, y6, theta, out x6, out y6);	
-			BatchBuildGroup(left, baseline, i6X, i6Y, theta, out i6X, out i6Y);	
-			BatchBuildGroup(left, baseline, x7, y7, theta, out x7, out y7);	
+			RotatePoint(left, baseline, x1, y1, theta, out x1, out y1);	
+			RotatePoint(left, baseline, i1X, i1Y, theta, out i1X, out i1Y);	
+			RotatePoint(left, baseline, x2, y2, theta, out x2, out y2);	
+			RotatePoint(left, baseline, i2X, i2Y, theta, out i2X, out i2Y);	
+			RotatePoint(left, baseline, x3, y3, theta, out x3, out y3);	
+			RotatePoint(left, baseline, i3X, i3Y, theta, out i3X, out i3Y);	
+			RotatePoint(left, baseline, x4, y4, theta, out x4, out y4);	
+			RotatePoint(left, baseline, i4X, i4Y, theta, out i4X, out i4Y);	
+			RotatePoint(left, baseline, x5, y5, theta, out x5, out y5);	
+			RotatePoint(left, baseline, i5X, i5Y, theta, out i5X, out i5Y);	
+			RotatePoint(left, baseline, x6, y6, theta, out x6, out y6);	
+			RotatePoint(left, baseline, i6X, i6Y, theta, out i6X, out i6Y);	
+			RotatePoint(left, baseline, x7, y7, theta, out x7, out y7);	
 
-			BuildAssistant(stream, x1, y1);
-			CloseProject(stream, i1X, i1Y, x2, y2, i2X, i2Y);
-			CloseProject(stream, x3, y3, i3X, i3Y, x4, y4);
-			CloseProject(stream, i4X, i4Y, x5, y5, i5X, i5Y);
-			CloseProject(stream, x6, y6, i6X, i6Y, x7, y7);
+			WriteMoveTo(stream, x1, y1);
+			WriteCurveTo(stream, i1X, i1Y, x2, y2, i2X, i2Y);
+			WriteCurveTo(stream, x3, y3, i3X, i3Y, x4, y4);
+			WriteCurveTo(stream, i4X, i4Y, x5, y5, i5X, i5Y);
+			WriteCurveTo(stream, x6, y6, i6X, i6Y, x7, y7);
 		}
 
 		/// <summary>
@@ -1079,7 +1079,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// arc. Case 1 starts at the centre, which gives a pie shape. Case 2 closes straight back
 		/// to the start, which gives a chord. Cases 1 and 2 end with h.
 		/// </summary>
-		static internal void HideTemplate(
+		static internal void WriteArc(
 			IO.Stream stream,
 			double left,
 			double baseline,
@@ -1156,41 +1156,41 @@ namespace Mivoza.Pdf.NetStandard
 				}
 
 				// The centre is rotated too, because case 1 moves to it.
-				BatchBuildGroup(left, baseline, ppX, ppY, theta, out ppX, out ppY);
-				BatchBuildGroup(left, baseline, points[0], points[1], theta, out points[0], out points[1]);
-				BatchBuildGroup(left, baseline, points[2], points[3], theta, out points[2], out points[3]);
-				BatchBuildGroup(left, baseline, points[4], points[5], theta, out points[4], out points[5]);
-				BatchBuildGroup(left, baseline, points[6], points[7], theta, out points[6], out points[7]);
+				RotatePoint(left, baseline, ppX, ppY, theta, out ppX, out ppY);
+				RotatePoint(left, baseline, points[0], points[1], theta, out points[0], out points[1]);
+				RotatePoint(left, baseline, points[2], points[3], theta, out points[2], out points[3]);
+				RotatePoint(left, baseline, points[4], points[5], theta, out points[4], out points[5]);
+				RotatePoint(left, baseline, points[6], points[7], theta, out points[6], out points[7]);
 
 				if (isFirstPoint)
 				{
 					switch (startPointCase)
 					{
 						case 0:
-							BuildAssistant(stream, points[0], points[1]);
+							WriteMoveTo(stream, points[0], points[1]);
 							break;
 						case 1:
-							BuildAssistant(stream, ppX, ppY);
-							ChangeEmulator(stream, points[0], points[1]);
+							WriteMoveTo(stream, ppX, ppY);
+							WriteLineTo(stream, points[0], points[1]);
 							break;
 						case 2:
-							BuildAssistant(stream, points[0], points[1]);
+							WriteMoveTo(stream, points[0], points[1]);
 							break;
 					}
 
 					isFirstPoint = false;
 				}
 			
-				CloseProject(stream, points[2], points[3], points[4], points[5], points[6], points[7]);
+				WriteCurveTo(stream, points[2], points[3], points[4], points[5], points[6], points[7]);
 			}
 
 			if (startPointCase == 1 || startPointCase == 2)
 			{
-				ShowContext(stream);
+				WriteClosePath(stream);
 			}
 		}
 
-		static internal void CopyMenu(
+		static internal void WriteBezier(
 			IO.Stream stream,
 			double x0,
 			double y0,
@@ -1201,27 +1201,27 @@ namespace Mivoza.Pdf.NetStandard
 			double x3,
 			double y3)
 		{
-			BuildAssistant(stream, x0, y0);
+			WriteMoveTo(stream, x0, y0);
 
-			CloseProject(stream, x1, y1, x2, y2, x3, y3);
+			WriteCurveTo(stream, x1, y1, x2, y2, x3, y3);
 		}
 
 		/// <summary>
 		/// A start pair followed by groups of six values, each group one curve. The path is closed
 		/// with h.
 		/// </summary>
-		static internal void ClearTextFile(
+		static internal void WriteClosedBeziers(
 			IO.Stream stream,
 			double[] points)
 		{
-			BuildAssistant(stream, points[0], points[1]);
+			WriteMoveTo(stream, points[0], points[1]);
 
 			for (var i = 2; i < points.Length; i += 6)
 			{
-				CloseProject(stream, points[i + 0], points[i + 1], points[i + 2], points[i + 3], points[i + 4], points[i + 5]);
+				WriteCurveTo(stream, points[i + 0], points[i + 1], points[i + 2], points[i + 3], points[i + 4], points[i + 5]);
 			}
 
-			ShowContext(stream);
+			WriteClosePath(stream);
 		}
 
 		/// <summary>
@@ -1230,7 +1230,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// frame. Multipliers of -1 mirror it, and the origin moves to the corner the mirrored
 		/// image must start from.
 		/// </summary>
-		static internal void OrderDatabase(
+		static internal void WriteImageXObject(
 			IO.Stream stream,
 			string resourceName,
 			double left,
@@ -1257,7 +1257,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (hMultiplier == -1 && vMultiplier == -1)
 			{
-				BatchBuildGroup(left, baseline, left + width, baseline, -theta, out x, out y);
+				RotatePoint(left, baseline, left + width, baseline, -theta, out x, out y);
 			}
 			else if (hMultiplier == -1)
 			{
@@ -1266,7 +1266,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (vMultiplier == -1)
 			{
-				BatchBuildGroup(left, baseline, left + width, baseline + height, -theta, out x, out y);
+				RotatePoint(left, baseline, left + width, baseline + height, -theta, out x, out y);
 			}	
 
 			FileHelper.BatchBuildStream(stream, "q\n");
@@ -1282,7 +1282,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// The order is required: BT and Tm first, then the font, then the glyphs, then ET. Text
 		/// operators outside BT and ET are not valid.
 		/// </summary>
-		static internal void AllocateGroup(
+		static internal void WriteTextObject(
 			IO.Stream stream,
 			byte[] arr,
 			string fontResourceName,
@@ -1292,13 +1292,13 @@ namespace Mivoza.Pdf.NetStandard
 			double baseline,
 			double theta)
 		{
-			ResolveToolbar(stream, mode, left, baseline, theta);
-			QuotePackage(stream, fontResourceName, fontSize);
-			OpenBuilder(stream, arr);
-			RegisterBuilder(stream);
+			WriteBeginText(stream, mode, left, baseline, theta);
+			WriteTextFont(stream, fontResourceName, fontSize);
+			WriteShowTextArray(stream, arr);
+			WriteEndText(stream);
 		}
 
-		static internal void ResolveToolbar(
+		static internal void WriteBeginText(
 			IO.Stream stream,
 			int renderingMode,
 			double left,
@@ -1317,7 +1317,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, renderingMode.ToString() + " Tr\n");
 		}
 
-		static internal void AddSolution(IO.Stream stream, int spacing)
+		static internal void WriteTextRenderingMode(IO.Stream stream, int spacing)
 		{
 			FileHelper.WriteIntegers(stream, spacing);
 			FileHelper.BatchBuildStream(stream, "Tr\n");
@@ -1327,26 +1327,26 @@ namespace Mivoza.Pdf.NetStandard
 		/// arr is written as raw bytes between the brackets. It must already be encoded TJ array
 		/// content.
 		/// </summary>
-		static internal void OpenBuilder(IO.Stream stream, byte[] arr)
+		static internal void WriteShowTextArray(IO.Stream stream, byte[] arr)
 		{
 			stream.WriteByte((byte)'[');
 			stream.Write(arr, 0, arr.Length);
 			FileHelper.BatchBuildStream(stream, "] TJ\n");
 		}
 
-		static internal void UncheckConfig(IO.Stream stream, double wspacing)
+		static internal void WriteWordSpacing(IO.Stream stream, double wspacing)
 		{
 			FileHelper.ProcessQueue(stream, wspacing);
 			FileHelper.BatchBuildStream(stream, "Tw\n");
 		}
 
-		static internal void ChangeBookmark(IO.Stream stream, double left, double baseline)
+		static internal void WriteTextPosition(IO.Stream stream, double left, double baseline)
 		{
 			FileHelper.ProcessQueue(stream, left, baseline);
 			FileHelper.BatchBuildStream(stream, "Td\n");
 		}
 
-		static internal void QuotePackage(
+		static internal void WriteTextFont(
 			IO.Stream stream, 
 			string fontResourceName, 
 			double fontSize)
@@ -1356,24 +1356,24 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(stream, "Tf\n");
 		}
 
-		static internal void RegisterBuilder(IO.Stream stream)
+		static internal void WriteEndText(IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "ET\n");
 		}
 
-		static internal void GenerateLine(IO.Stream stream, double cspacing)
+		static internal void WriteCharacterSpacing(IO.Stream stream, double cspacing)
 		{
 			FileHelper.ProcessQueue(stream, cspacing);
 			FileHelper.BatchBuildStream(stream, "Tc\n");
 		}
 
-		static internal void CleanBookmark(IO.Stream stream, double scale)
+		static internal void WriteHorizontalScaling(IO.Stream stream, double scale)
 		{
 			FileHelper.ProcessQueue(stream, scale);
 			FileHelper.BatchBuildStream(stream, "Tz\n");
 		}
 
-		static internal void RebuildSelection(IO.Stream stream, string resourceLabel)
+		static internal void WriteBeginMarkedContent(IO.Stream stream, string resourceLabel)
 		{
 			// The flag tells the converter whether the label already carries its leading slash.
 			var convertedResourceLabel = AssemblySerializer.EscapeName(resourceLabel, resourceLabel.StartsWith("/"));
@@ -1384,7 +1384,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The property dictionary is written inline between the tag and BDC.
 		/// </summary>
-		static internal void RebuildSelection(IO.Stream stream, string resourceLabel, Core.Cos.PdfCosDictionary dictionary)
+		static internal void WriteBeginMarkedContent(IO.Stream stream, string resourceLabel, Core.Cos.PdfCosDictionary dictionary)
 		{
 			var convertedResourceLabel = AssemblySerializer.EscapeName(resourceLabel, resourceLabel.StartsWith("/"));
 
@@ -1400,7 +1400,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Marks optional content. resourceLabel must be a name that is already in the resources.
 		/// </summary>
-		static internal void DeploySelection(IO.Stream stream, string resourceLabel)
+		static internal void WriteBeginOptionalContent(IO.Stream stream, string resourceLabel)
 		{
 			FileHelper.BatchBuildStream(stream, "/OC " + resourceLabel + " BDC\n");
 		}
@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Closes the innermost BMC or BDC. Each one needs exactly one EMC.
 		/// </summary>
-		static internal void AllocateToolbar(IO.Stream stream)
+		static internal void WriteEndMarkedContent(IO.Stream stream)
 		{
 			FileHelper.BatchBuildStream(stream, "EMC\n");
 		}

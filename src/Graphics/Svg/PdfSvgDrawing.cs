@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				contentStreamContainer[PdfNames.BBox] = pdfBBox;
 
 				this.Graphics.CurrentStream.InternalStream = new PdfBlockStream();
-				WindowScope.ReplacePackage(this.Graphics.CurrentStream.InternalStream, 0, 0, svgWidth, svgHeight, 0);
+				WindowScope.WritePageRotationTransform(this.Graphics.CurrentStream.InternalStream, 0, 0, svgWidth, svgHeight, 0);
 
 				PdfGraphics g = Graphics;
 				PdfSize targetSize = new PdfSize(svgWidth, svgHeight);
@@ -1410,7 +1410,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 						// s2[2], s2[3] is the origin. They are rotated by theta and moved back.
 						// The three transforms must run in this order, or the arc turns about the
 						// wrong pivot.
-						double[] s3 = WindowScope.CloneAssistant(x, y, center_x, center_y, tulkintaRx, tulkintaRy);
+						double[] s3 = WindowScope.GetArcBezierPoints(x, y, center_x, center_y, tulkintaRx, tulkintaRy);
 						PdfMatrix m1 = new PdfMatrix();
 						m1.Translate(-s2[2], -s2[3]);
 						m1.TransformPoints(s3);
