@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// ancestor's "defs". The attribute value is resolved through the inherited style lookup
 		/// (GetStyleAttributeValue), so it may come from a parent, an inline style or the stylesheet.
 		/// </summary>
-		internal static XmlNode FreeReference(XmlNode currentCancel, XmlName previousManager, string activeNode)
+		internal static XmlNode FindReferencedElement(XmlNode currentCancel, XmlName previousManager, string activeNode)
 		{
 			XmlNode clipPath = null;
 			XmlName idName = new XmlName("id");
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Same search as FreeReference, but fixed to "clipPath" elements and reading the reference
+		/// Same search as FindReferencedElement, but fixed to "clipPath" elements and reading the reference
 		/// only from the element's own attribute, with no inheritance.
 		/// </summary>
 		internal static XmlNode GetClipPathElement(XmlNode currentCancel, XmlName previousManager)
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				XmlNode maskNode;
 
-				maskNode = SVGConverter.FreeReference(currentCancel, new XmlName("mask"), "mask");
+				maskNode = SVGConverter.FindReferencedElement(currentCancel, new XmlName("mask"), "mask");
 
 				if (maskNode != null)
 				{
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// recursively, so a reference cycle never terminates. If the href cannot be resolved, the
 		/// result is null, not the original gradient.
 		/// </summary>
-		internal static XmlNode ViewForm(XmlNode currentCancel, XmlName previousManager)
+		internal static XmlNode GetGradientElement(XmlNode currentCancel, XmlName previousManager)
 		{
 			XmlNode grad = null;
 			XmlName idName = new XmlName("id");
@@ -389,10 +389,10 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (grad.Attributes.ContainsKey(hyperref))
 				{
-					XmlNode grad2 = ViewForm(grad, hyperref);
+					XmlNode grad2 = GetGradientElement(grad, hyperref);
 
 					if (grad2 != null)
-						SplitControl(grad, grad2, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
+						CopyAttributes(grad, grad2, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
 
 					grad = grad2;
 				}
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Copies each listed attribute from the first node to the second, only when the source has
 		/// it. The destination node is modified in place.
 		/// </summary>
-		private static void SplitControl(XmlNode currentCancel, XmlNode previousManager, string[] activeNode)
+		private static void CopyAttributes(XmlNode currentCancel, XmlNode previousManager, string[] activeNode)
 		{
 			for (int j = 0; j < activeNode.Length; j++)
 			{
@@ -420,18 +420,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns the default colour when no gradient is found or its element name is not linear
 		/// or radial.
 		/// </summary>
-		internal static PdfColor ExitForm(XmlNode currentCancel, XmlName previousManager, PdfVisualRectangle activeNode, PdfColor namesInstance)
+		internal static PdfColor GetGradientColor(XmlNode currentCancel, XmlName previousManager, PdfVisualRectangle activeNode, PdfColor namesInstance)
 		{
 			PdfColor result = namesInstance;
-			XmlNode grad = ViewForm(currentCancel, previousManager);
+			XmlNode grad = GetGradientElement(currentCancel, previousManager);
 
 			if (grad != null)
 			{
 				if (grad.Name.Value == "linearGradient")
-					result = EditEditor(grad, activeNode);
+					result = CreateLinearGradientColor(grad, activeNode);
 
 				if (grad.Name.Value == "radialGradient")
-					result = HidePane(grad, activeNode);
+					result = CreateRadialGradientColor(grad, activeNode);
 			}
 
 			return result;
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Defaults run from (0,0) to (1,0), horizontal as in SVG. In objectBoundingBox units they are
 		/// mapped into the rectangle. Example: Left 10, Width 100 and x2 = 1 give x2 = 110.
 		/// </summary>
-		private static PdfColor EditEditor(XmlNode currentCancel, PdfVisualRectangle previousManager)
+		private static PdfColor CreateLinearGradientColor(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
 			double x1 = GetGradientValue(currentCancel, "x1", 0);
 			double y1 = GetGradientValue(currentCancel, "y1", 0);
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.NetStandard
 				y2 = previousManager.Top + previousManager.Height * y2;
 			}
 
-			PdfFunction func = SortOutline(currentCancel);
+			PdfFunction func = CreateGradientFunction(currentCancel);
 
 			return new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(new PdfAxialShading()
 			{
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// rectangle. The centre defaults to the middle, the focus to the centre, and the start
 		/// circle has radius 0 at the focus.
 		/// </summary>
-		private static PdfColor HidePane(XmlNode currentCancel, PdfVisualRectangle previousManager)
+		private static PdfColor CreateRadialGradientColor(XmlNode currentCancel, PdfVisualRectangle previousManager)
 		{
 			double cx = GetGradientValue(currentCancel, "cx", .5);
 			double cy = GetGradientValue(currentCancel, "cy", .5);
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.NetStandard
 				fy = previousManager.Top + previousManager.Height * fy;
 			}
 
-			PdfFunction func = SortOutline(currentCancel);
+			PdfFunction func = CreateGradientFunction(currentCancel);
 
 			return new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(new PdfRadialShading()
 			{
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds the colour function from the stop children, in document order. At least one child
 		/// is required; with none, offsets[0] throws.
 		/// </summary>
-		private static PdfFunction SortOutline(XmlNode currentCancel)
+		private static PdfFunction CreateGradientFunction(XmlNode currentCancel)
 		{
 			PdfFunction finalFunc = null;
 			List<double> offsets = new List<double>();
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				offsets.Add(curOffset);
 
-				PdfColor curStopCol = EnableOutline(stop, new XmlName("stop-color"), PdfRgbColor.Black);
+				PdfColor curStopCol = GetAttributeColor(stop, new XmlName("stop-color"), PdfRgbColor.Black);
 
 				stopColor.Add(curStopCol);
 			}
@@ -626,9 +626,9 @@ namespace Mivoza.Pdf.NetStandard
 
 			string strokeVal = GetStyleAttributeValue(currentCancel, previousManager);
 			if (strokeVal.StartsWith("url"))
-				stroke = ExitForm(currentCancel, previousManager, namesInstance, null);
+				stroke = GetGradientColor(currentCancel, previousManager, namesInstance, null);
 			else
-				stroke = UnregisterServer(strokeVal, null);
+				stroke = ParseColor(strokeVal, null);
 
 			string lwVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-width"));
 			double lw = 1;
@@ -639,13 +639,13 @@ namespace Mivoza.Pdf.NetStandard
 			PdfLineCap lc = PdfLineCap.Flat;
 
 			if (lcVal.Length > 0)
-				lc = ResolveProcess(lcVal, lc);
+				lc = GetLineCap(lcVal, lc);
 
 			string ljVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-linejoin"));
 			PdfLineJoin lj = PdfLineJoin.Miter;
 
 			if (ljVal.Length > 0)
-				lj = ChangeVector(ljVal, lj);
+				lj = GetLineJoin(ljVal, lj);
 
 			string lpOffVal = GetStyleAttributeValue(currentCancel, new XmlName("stroke-dashoffset"));
 			double lpOff = 0;
@@ -680,9 +680,9 @@ namespace Mivoza.Pdf.NetStandard
 
 			string fillVal = GetStyleAttributeValue(currentCancel, activeNode);
 			if (fillVal.StartsWith("url"))
-				fill = ExitForm(currentCancel, activeNode, namesInstance, null);
+				fill = GetGradientColor(currentCancel, activeNode, namesInstance, null);
 			else
-				fill = UnregisterServer(fillVal, PdfRgbColor.Black);
+				fill = ParseColor(fillVal, PdfRgbColor.Black);
 
 			string fillOpacity = GetStyleAttributeValue(currentCancel, new XmlName("fill-opacity"));
 			double fOpaInt = 1.0f;
@@ -714,7 +714,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Unknown cap and join names keep the supplied default.
 		/// </summary>
-		internal static PdfLineCap ResolveProcess(string currentCancel, PdfLineCap previousManager)
+		internal static PdfLineCap GetLineCap(string currentCancel, PdfLineCap previousManager)
 		{
 			switch (currentCancel)
 			{
@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.NetStandard
 			return previousManager;
 		}
 
-		internal static PdfLineJoin ChangeVector(string currentCancel, PdfLineJoin previousManager)
+		internal static PdfLineJoin GetLineJoin(string currentCancel, PdfLineJoin previousManager)
 		{
 			switch (currentCancel)
 			{
@@ -829,12 +829,12 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal static PdfColor EnableOutline(XmlNode currentCancel, XmlName previousManager, PdfColor activeNode)
+		internal static PdfColor GetAttributeColor(XmlNode currentCancel, XmlName previousManager, PdfColor activeNode)
 		{
 			PdfColor result = activeNode;
 			string val = null;
 			if (currentCancel.Attributes.TryGetValue(previousManager, out val))
-				result = UnregisterServer(val, result);
+				result = ParseColor(val, result);
 
 			return result;
 		}
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// becomes (255, 136, 0). Hex strings of other lengths can make Substring throw, and values
 		/// that fail to parse become 0.
 		/// </summary>
-		internal static PdfColor UnregisterServer(string currentCancel, PdfColor previousManager)
+		internal static PdfColor ParseColor(string currentCancel, PdfColor previousManager)
 		{
 			PdfColor result = previousManager;
 			currentCancel = currentCancel.Trim();
@@ -1349,7 +1349,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Parses an inline "a:b;c:d" style. Later duplicates override earlier ones. A declaration
 		/// without ":" makes keyval[1] throw, and a value containing ":" is cut at the first colon.
 		/// </summary>
-		internal static Dictionary<string, string> TestEditor(string currentCancel)
+		internal static Dictionary<string, string> ParseStyle(string currentCancel)
 		{
 			Dictionary<string, string> styleTable = new Dictionary<string, string>();
 

@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Core.Xml
                     continue;
                 }
 
-                Dictionary<string, string> declarations = Mivoza.Pdf.NetStandard.SVGConverter.TestEditor(rules[i].Substring(open + 1));
+                Dictionary<string, string> declarations = Mivoza.Pdf.NetStandard.SVGConverter.ParseStyle(rules[i].Substring(open + 1));
                 string[] selectors = rules[i].Substring(0, open).Split(',');
                 for (int j = 0; j < selectors.Length; j++)
                 {

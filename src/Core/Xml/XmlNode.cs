@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Core.Xml
 
                 if (!object.ReferenceEquals(text, this.styleText))
                 {
-                    this.style = Mivoza.Pdf.NetStandard.SVGConverter.TestEditor(text);
+                    this.style = Mivoza.Pdf.NetStandard.SVGConverter.ParseStyle(text);
                     this.styleText = text;
                 }
 
