@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             double shiftedX = x - offsetX;
             double shiftedY = y + offsetY;
-            ServerDictionary.BatchBuildAddin(x, y, shiftedX, shiftedY, angle, out x, out y);
+            ServerDictionary.RotateAboutPoint(x, y, shiftedX, shiftedY, angle, out x, out y);
         }
 
         /// <summary>

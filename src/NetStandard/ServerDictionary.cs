@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// is measured with Y pointing down. Example: centre (0,0), point (10,0), 90 degrees gives
 		/// length 10 and angle 90, so the result is about (0,-10).
 		/// </summary>
-		internal static void BatchBuildAddin(double currentCancel, double previousManager, double activeNode, double namesInstance, double outputInstance, out double containerMap, out double keywordsToken)
+		internal static void RotateAboutPoint(double currentCancel, double previousManager, double activeNode, double namesInstance, double outputInstance, out double containerMap, out double keywordsToken)
 		{
 			// The outputs are written first because out parameters must be assigned, and callers
 			// often pass the same variables as input and output. The input values are already
@@ -155,16 +155,16 @@ namespace Mivoza.Pdf.NetStandard
 					continue;
 				}
 
-				// A vertical edge has no finite slope, so ChangeVector cannot be used and the X is
+				// A vertical edge has no finite slope, so GetSlopeIntercept cannot be used and the X is
 				// taken directly. A horizontal edge cannot strictly cross a horizontal line, so
-				// the slope reaching ResolveProcess is never zero.
+				// the slope reaching PointOnLineAtY is never zero.
 				if (currentPoint.X == nextPoint.X)
 				{
 					resultedPointList.Add(new PdfPoint(currentPoint.X, currentCancel));
 				}
 				else
 				{
-					PdfPoint newPoint = ResolveProcess(currentCancel, currentPoint, nextPoint);
+					PdfPoint newPoint = PointOnLineAtY(currentCancel, currentPoint, nextPoint);
 
 					resultedPointList.Add(newPoint);
 				}
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					PdfPoint newPoint = ConnectDirectory(currentCancel, currentPoint, nextPoint);
+					PdfPoint newPoint = PointOnLineAtX(currentCancel, currentPoint, nextPoint);
 
 					resultedPointList.Add(newPoint);
 				}
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						PdfPoint newPoint = ResolveProcess(currentCancel, currentPoint, nextPoint);
+						PdfPoint newPoint = PointOnLineAtY(currentCancel, currentPoint, nextPoint);
 
 						resultedPointList.Add(newPoint);
 					}
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						PdfPoint newPoint = ConnectDirectory(currentCancel, currentPoint, nextPoint);
+						PdfPoint newPoint = PointOnLineAtX(currentCancel, currentPoint, nextPoint);
 
 						resultedPointList.Add(newPoint);
 					}
@@ -295,12 +295,12 @@ namespace Mivoza.Pdf.NetStandard
 
 		/// <summary>
 		/// Returns the point on the segment's line at X = currentCancel. Callers have already
-		/// excluded vertical segments, so the slope from ChangeVector is finite.
+		/// excluded vertical segments, so the slope from GetSlopeIntercept is finite.
 		/// </summary>
-		static PdfPoint ConnectDirectory(double currentCancel, PdfPoint previousManager, PdfPoint activeNode)
+		static PdfPoint PointOnLineAtX(double currentCancel, PdfPoint previousManager, PdfPoint activeNode)
 		{
 			double tetta, alfa;
-			ChangeVector(previousManager, activeNode, out tetta, out alfa);
+			GetSlopeIntercept(previousManager, activeNode, out tetta, out alfa);
 
 			double y = tetta * currentCancel + alfa;
 
@@ -312,10 +312,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// x. Callers make sure the segment is neither vertical nor horizontal, so k is finite and
 		/// non-zero.
 		/// </summary>
-		static PdfPoint ResolveProcess(double currentCancel, PdfPoint previousManager, PdfPoint activeNode)
+		static PdfPoint PointOnLineAtY(double currentCancel, PdfPoint previousManager, PdfPoint activeNode)
 		{
 			double tetta, alfa;
-			ChangeVector(previousManager, activeNode, out tetta, out alfa);
+			GetSlopeIntercept(previousManager, activeNode, out tetta, out alfa);
 
 			double x = (currentCancel - alfa) / tetta;
 
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// the form y = k*x + b. Example: (0,1) and (2,5) give k = 2, b = 1. The two X values must
 		/// differ.
 		/// </summary>
-		static void ChangeVector(PdfPoint currentCancel, PdfPoint previousManager,
+		static void GetSlopeIntercept(PdfPoint currentCancel, PdfPoint previousManager,
 										out double activeNode, out double namesInstance)
 		{
 			activeNode = (previousManager.Y - currentCancel.Y) / (previousManager.X - currentCancel.X);
@@ -673,26 +673,26 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(currentCancel, " sh\n");
 		}
 
-		internal static void BatchBuildDialog(Stream currentCancel)
+		internal static void AppendClosePath(Stream currentCancel)
 		{
 			FileHelper.BatchBuildStream(currentCancel, "h\n");
 		}
 
-		internal static void OrderImage(Stream currentCancel, double previousManager, double activeNode)
+		internal static void AppendMoveTo(Stream currentCancel, double previousManager, double activeNode)
 		{
 			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
 			FileHelper.BatchBuildStream(currentCancel, "m\n");
 
 		}
 
-		internal static void ViewBuilder(Stream currentCancel, double previousManager, double activeNode)
+		internal static void AppendLineTo(Stream currentCancel, double previousManager, double activeNode)
 		{
 			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
 			FileHelper.BatchBuildStream(currentCancel, "l\n");
 
 		}
 
-		internal static void ListPartition(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
+		internal static void AppendCurveTo(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													  double outputInstance, double containerMap, double keywordsToken)
 		{
 			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
@@ -720,8 +720,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SplitWindow(Stream currentCancel, double previousManager, double activeNode, double namesInstance, double outputInstance)
 		{
-			OrderImage(currentCancel, previousManager, activeNode);
-			ViewBuilder(currentCancel, namesInstance, outputInstance);
+			AppendMoveTo(currentCancel, previousManager, activeNode);
+			AppendLineTo(currentCancel, namesInstance, outputInstance);
 		}
 
 		/// <summary>
@@ -736,22 +736,22 @@ namespace Mivoza.Pdf.NetStandard
 			double xTopLeft, yTopLeft;
 			double xBottomLeft, yBottomLeft;
 
-			BatchBuildAddin(previousManager, activeNode, previousManager + namesInstance, activeNode, containerMap,
+			RotateAboutPoint(previousManager, activeNode, previousManager + namesInstance, activeNode, containerMap,
 								out xBottomRight, out yBottomRight);
 
-			BatchBuildAddin(previousManager, activeNode, previousManager + namesInstance, activeNode + outputInstance, containerMap,
+			RotateAboutPoint(previousManager, activeNode, previousManager + namesInstance, activeNode + outputInstance, containerMap,
 								out xTopLeft, out yTopLeft);
 
-			BatchBuildAddin(previousManager, activeNode, previousManager, activeNode + outputInstance, containerMap,
+			RotateAboutPoint(previousManager, activeNode, previousManager, activeNode + outputInstance, containerMap,
 								out xBottomLeft, out yBottomLeft);
 
-			OrderImage(currentCancel, previousManager, activeNode);
+			AppendMoveTo(currentCancel, previousManager, activeNode);
 
-			ViewBuilder(currentCancel, xBottomRight, yBottomRight);
-			ViewBuilder(currentCancel, xTopLeft, yTopLeft);
-			ViewBuilder(currentCancel, xBottomLeft, yBottomLeft);
+			AppendLineTo(currentCancel, xBottomRight, yBottomRight);
+			AppendLineTo(currentCancel, xTopLeft, yTopLeft);
+			AppendLineTo(currentCancel, xBottomLeft, yBottomLeft);
 
-			BatchBuildDialog(currentCancel);
+			AppendClosePath(currentCancel);
 		}
 
 		/// <summary>
@@ -804,27 +804,27 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Every corner and arc point is rotated about the same origin, so the whole outline
 			// turns as one shape. The rotation must come after the points are offset.
-			BatchBuildAddin(previousManager, activeNode, xTopLeft, yTopLeft, childHandler, out xTopLeft, out yTopLeft);
-			BatchBuildAddin(previousManager, activeNode, xBottomLeft, yBottomLeft, childHandler, out xBottomLeft, out yBottomLeft);
-			BatchBuildAddin(previousManager, activeNode, xTopRight, yTopRight, childHandler, out xTopRight, out yTopRight);
-			BatchBuildAddin(previousManager, activeNode, xBottomRightArcP1, yBottomRightArcP1, childHandler, out xBottomRightArcP1, out yBottomRightArcP1);
-			BatchBuildAddin(previousManager, activeNode, xBottomRightArcP2, yBottomRightArcP2, childHandler, out xBottomRightArcP2, out yBottomRightArcP2);
-			BatchBuildAddin(previousManager, activeNode, xBottomRightArcP3, yBottomRightArcP3, childHandler, out xBottomRightArcP3, out yBottomRightArcP3);
-			BatchBuildAddin(previousManager, activeNode, xTopLeftArcP1, yTopLeftArcP1, childHandler, out xTopLeftArcP1, out yTopLeftArcP1);
-			BatchBuildAddin(previousManager, activeNode, xTopLeftArcP2, yTopLeftArcP2, childHandler, out xTopLeftArcP2, out yTopLeftArcP2);
-			BatchBuildAddin(previousManager, activeNode, xTopLeftArcP3, yTopLeftArcP3, childHandler, out xTopLeftArcP3, out yTopLeftArcP3);
-			BatchBuildAddin(previousManager, activeNode, xTopRightArcP1, yTopRightArcP1, childHandler, out xTopRightArcP1, out yTopRightArcP1);
-			BatchBuildAddin(previousManager, activeNode, xTopRightArcP2, yTopRightArcP2, childHandler, out xTopRightArcP2, out yTopRightArcP2);
+			RotateAboutPoint(previousManager, activeNode, xTopLeft, yTopLeft, childHandler, out xTopLeft, out yTopLeft);
+			RotateAboutPoint(previousManager, activeNode, xBottomLeft, yBottomLeft, childHandler, out xBottomLeft, out yBottomLeft);
+			RotateAboutPoint(previousManager, activeNode, xTopRight, yTopRight, childHandler, out xTopRight, out yTopRight);
+			RotateAboutPoint(previousManager, activeNode, xBottomRightArcP1, yBottomRightArcP1, childHandler, out xBottomRightArcP1, out yBottomRightArcP1);
+			RotateAboutPoint(previousManager, activeNode, xBottomRightArcP2, yBottomRightArcP2, childHandler, out xBottomRightArcP2, out yBottomRightArcP2);
+			RotateAboutPoint(previousManager, activeNode, xBottomRightArcP3, yBottomRightArcP3, childHandler, out xBottomRightArcP3, out yBottomRightArcP3);
+			RotateAboutPoint(previousManager, activeNode, xTopLeftArcP1, yTopLeftArcP1, childHandler, out xTopLeftArcP1, out yTopLeftArcP1);
+			RotateAboutPoint(previousManager, activeNode, xTopLeftArcP2, yTopLeftArcP2, childHandler, out xTopLeftArcP2, out yTopLeftArcP2);
+			RotateAboutPoint(previousManager, activeNode, xTopLeftArcP3, yTopLeftArcP3, childHandler, out xTopLeftArcP3, out yTopLeftArcP3);
+			RotateAboutPoint(previousManager, activeNode, xTopRightArcP1, yTopRightArcP1, childHandler, out xTopRightArcP1, out yTopRightArcP1);
+			RotateAboutPoint(previousManager, activeNode, xTopRightArcP2, yTopRightArcP2, childHandler, out xTopRightArcP2, out yTopRightArcP2);
 
 
-			OrderImage(currentCancel, xBottomRightArcP1, yBottomRightArcP1);
-			ViewBuilder(currentCancel, xBottomRightArcP2, yBottomRightArcP2);
+			AppendMoveTo(currentCancel, xBottomRightArcP1, yBottomRightArcP1);
+			AppendLineTo(currentCancel, xBottomRightArcP2, yBottomRightArcP2);
 			RebuildIcon(currentCancel, xTopLeft, yTopLeft, xBottomRightArcP3, yBottomRightArcP3);
-			ViewBuilder(currentCancel, xTopLeftArcP1, yTopLeftArcP1);
+			AppendLineTo(currentCancel, xTopLeftArcP1, yTopLeftArcP1);
 			RebuildIcon(currentCancel, xBottomLeft, yBottomLeft, xTopLeftArcP2, yTopLeftArcP2);
-			ViewBuilder(currentCancel, xTopLeftArcP3, yTopLeftArcP3);
+			AppendLineTo(currentCancel, xTopLeftArcP3, yTopLeftArcP3);
 			RebuildIcon(currentCancel, xTopRight, yTopRight, xTopRightArcP1, yTopRightArcP1);
-			ViewBuilder(currentCancel, xTopRightArcP2, yTopRightArcP2);
+			AppendLineTo(currentCancel, xTopRightArcP2, yTopRightArcP2);
 			// The last curve returns to the starting point, so the outline is closed by its
 			// geometry. No "h" is written, and no paint operator either.
 			RebuildIcon(currentCancel, previousManager, activeNode, xBottomRightArcP1, yBottomRightArcP1);
@@ -898,37 +898,37 @@ namespace Mivoza.Pdf.NetStandard
 
 
 
-			BatchBuildAddin(previousManager, activeNode, xBottomRight, yBottomRight, childHandler, out xBottomRight, out yBottomRight);
-			BatchBuildAddin(previousManager, activeNode, xBottomRightArcP1, yBottomRightArcP1, childHandler, out xBottomRightArcP1, out yBottomRightArcP1);
-			BatchBuildAddin(previousManager, activeNode, xBottomRightArcP2, yBottomRightArcP2, childHandler, out xBottomRightArcP2, out yBottomRightArcP2);
-			BatchBuildAddin(previousManager, activeNode, xBottomRightArcP3, yBottomRightArcP3, childHandler, out xBottomRightArcP3, out yBottomRightArcP3);
-			BatchBuildAddin(previousManager, activeNode, xTopLeft, yTopLeft, childHandler, out xTopLeft, out yTopLeft);
-			BatchBuildAddin(previousManager, activeNode, xTopLeftArcP1, yTopLeftArcP1, childHandler, out xTopLeftArcP1, out yTopLeftArcP1);
-			BatchBuildAddin(previousManager, activeNode, xTopLeftArcP2, yTopLeftArcP2, childHandler, out xTopLeftArcP2, out yTopLeftArcP2);
-			BatchBuildAddin(previousManager, activeNode, xTopLeftArcP3, yTopLeftArcP3, childHandler, out xTopLeftArcP3, out yTopLeftArcP3);
-			BatchBuildAddin(previousManager, activeNode, xBottomLeft, yBottomLeft, childHandler, out xBottomLeft, out yBottomLeft);
-			BatchBuildAddin(previousManager, activeNode, xBottomLeftArcP1, yBottomLeftArcP1, childHandler, out xBottomLeftArcP1, out yBottomLeftArcP1);
-			BatchBuildAddin(previousManager, activeNode, xBottomLeftArcP2, yBottomLeftArcP2, childHandler, out xBottomLeftArcP2, out yBottomLeftArcP2);
-			BatchBuildAddin(previousManager, activeNode, xBottomLeftArcP3, yBottomLeftArcP3, childHandler, out xBottomLeftArcP3, out yBottomLeftArcP3);
-			BatchBuildAddin(previousManager, activeNode, xTopRight, yTopRight, childHandler, out xTopRight, out yTopRight);
-			BatchBuildAddin(previousManager, activeNode, xTopRightArcP1, yTopRightArcP1, childHandler, out xTopRightArcP1, out yTopRightArcP1);
-			BatchBuildAddin(previousManager, activeNode, xTopRightArcP2, yTopRightArcP2, childHandler, out xTopRightArcP2, out yTopRightArcP2);
-			BatchBuildAddin(previousManager, activeNode, xTopRightArcP3, yTopRightArcP3, childHandler, out xTopRightArcP3, out yTopRightArcP3);
+			RotateAboutPoint(previousManager, activeNode, xBottomRight, yBottomRight, childHandler, out xBottomRight, out yBottomRight);
+			RotateAboutPoint(previousManager, activeNode, xBottomRightArcP1, yBottomRightArcP1, childHandler, out xBottomRightArcP1, out yBottomRightArcP1);
+			RotateAboutPoint(previousManager, activeNode, xBottomRightArcP2, yBottomRightArcP2, childHandler, out xBottomRightArcP2, out yBottomRightArcP2);
+			RotateAboutPoint(previousManager, activeNode, xBottomRightArcP3, yBottomRightArcP3, childHandler, out xBottomRightArcP3, out yBottomRightArcP3);
+			RotateAboutPoint(previousManager, activeNode, xTopLeft, yTopLeft, childHandler, out xTopLeft, out yTopLeft);
+			RotateAboutPoint(previousManager, activeNode, xTopLeftArcP1, yTopLeftArcP1, childHandler, out xTopLeftArcP1, out yTopLeftArcP1);
+			RotateAboutPoint(previousManager, activeNode, xTopLeftArcP2, yTopLeftArcP2, childHandler, out xTopLeftArcP2, out yTopLeftArcP2);
+			RotateAboutPoint(previousManager, activeNode, xTopLeftArcP3, yTopLeftArcP3, childHandler, out xTopLeftArcP3, out yTopLeftArcP3);
+			RotateAboutPoint(previousManager, activeNode, xBottomLeft, yBottomLeft, childHandler, out xBottomLeft, out yBottomLeft);
+			RotateAboutPoint(previousManager, activeNode, xBottomLeftArcP1, yBottomLeftArcP1, childHandler, out xBottomLeftArcP1, out yBottomLeftArcP1);
+			RotateAboutPoint(previousManager, activeNode, xBottomLeftArcP2, yBottomLeftArcP2, childHandler, out xBottomLeftArcP2, out yBottomLeftArcP2);
+			RotateAboutPoint(previousManager, activeNode, xBottomLeftArcP3, yBottomLeftArcP3, childHandler, out xBottomLeftArcP3, out yBottomLeftArcP3);
+			RotateAboutPoint(previousManager, activeNode, xTopRight, yTopRight, childHandler, out xTopRight, out yTopRight);
+			RotateAboutPoint(previousManager, activeNode, xTopRightArcP1, yTopRightArcP1, childHandler, out xTopRightArcP1, out yTopRightArcP1);
+			RotateAboutPoint(previousManager, activeNode, xTopRightArcP2, yTopRightArcP2, childHandler, out xTopRightArcP2, out yTopRightArcP2);
+			RotateAboutPoint(previousManager, activeNode, xTopRightArcP3, yTopRightArcP3, childHandler, out xTopRightArcP3, out yTopRightArcP3);
 
-			OrderImage(currentCancel, xBottomRight, yBottomRight);
-			ViewBuilder(currentCancel, xBottomRightArcP1, yBottomRightArcP1);
-			ListPartition(currentCancel, xBottomRightArcP2, yBottomRightArcP2, xBottomRightArcP3, yBottomRightArcP3, xTopLeft, yTopLeft);
+			AppendMoveTo(currentCancel, xBottomRight, yBottomRight);
+			AppendLineTo(currentCancel, xBottomRightArcP1, yBottomRightArcP1);
+			AppendCurveTo(currentCancel, xBottomRightArcP2, yBottomRightArcP2, xBottomRightArcP3, yBottomRightArcP3, xTopLeft, yTopLeft);
 
-			ViewBuilder(currentCancel, xTopLeftArcP1, yTopLeftArcP1);
-			ListPartition(currentCancel, xTopLeftArcP2, yTopLeftArcP2, xTopLeftArcP3, yTopLeftArcP3, xBottomLeft, yBottomLeft);
+			AppendLineTo(currentCancel, xTopLeftArcP1, yTopLeftArcP1);
+			AppendCurveTo(currentCancel, xTopLeftArcP2, yTopLeftArcP2, xTopLeftArcP3, yTopLeftArcP3, xBottomLeft, yBottomLeft);
 
-			ViewBuilder(currentCancel, xBottomLeftArcP1, yBottomLeftArcP1);
-			ListPartition(currentCancel, xBottomLeftArcP2, yBottomLeftArcP2, xBottomLeftArcP3, yBottomLeftArcP3, xTopRight, yTopRight);
+			AppendLineTo(currentCancel, xBottomLeftArcP1, yBottomLeftArcP1);
+			AppendCurveTo(currentCancel, xBottomLeftArcP2, yBottomLeftArcP2, xBottomLeftArcP3, yBottomLeftArcP3, xTopRight, yTopRight);
 
-			ViewBuilder(currentCancel, xTopRightArcP1, yTopRightArcP1);
+			AppendLineTo(currentCancel, xTopRightArcP1, yTopRightArcP1);
 			// The last curve ends at the first point, which closes the outline without "h".
 			// Painting is left to the caller.
-			ListPartition(currentCancel, xTopRightArcP2, yTopRightArcP2, xTopRightArcP3, yTopRightArcP3, xBottomRight, yBottomRight);
+			AppendCurveTo(currentCancel, xTopRightArcP2, yTopRightArcP2, xTopRightArcP3, yTopRightArcP3, xBottomRight, yBottomRight);
 		}
 
 
@@ -939,14 +939,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SortBuilder(Stream currentCancel, double[] previousManager)
 		{
-			OrderImage(currentCancel, previousManager[0], previousManager[1]);
+			AppendMoveTo(currentCancel, previousManager[0], previousManager[1]);
 
 			for (int i = 2; i < previousManager.Length; i += 2)
 			{
-				ViewBuilder(currentCancel, previousManager[i], previousManager[i + 1]);
+				AppendLineTo(currentCancel, previousManager[i], previousManager[i + 1]);
 			}
 
-			BatchBuildDialog(currentCancel);
+			AppendClosePath(currentCancel);
 		}
 
 		/// <summary>
@@ -1013,25 +1013,25 @@ namespace Mivoza.Pdf.NetStandard
 			double xRightBottom = previousManager + namesInstance;
 			double yRightBottom = activeNode + ry;
 
-			BatchBuildAddin(previousManager, activeNode, xRightTop, yRightTop, containerMap, out xRightTop, out yRightTop);
-			BatchBuildAddin(previousManager, activeNode, xRightTopArcP1, yRightTopArcP1, containerMap, out xRightTopArcP1, out yRightTopArcP1);
-			BatchBuildAddin(previousManager, activeNode, xRightTopArcP2, yRightTopArcP2, containerMap, out xRightTopArcP2, out yRightTopArcP2);
-			BatchBuildAddin(previousManager, activeNode, xTop, yTop, containerMap, out xTop, out yTop);
-			BatchBuildAddin(previousManager, activeNode, xTopArcP1, yTopArcP1, containerMap, out xTopArcP1, out yTopArcP1);
-			BatchBuildAddin(previousManager, activeNode, xTopArcP2, yTopArcP2, containerMap, out xTopArcP2, out yTopArcP2);
-			BatchBuildAddin(previousManager, activeNode, xLeftTop, yLeftTop, containerMap, out xLeftTop, out yLeftTop);
-			BatchBuildAddin(previousManager, activeNode, xLeftTopArcP1, yLeftTopArcP1, containerMap, out xLeftTopArcP1, out yLeftTopArcP1);
-			BatchBuildAddin(previousManager, activeNode, xLeftTopArcP2, yLeftTopArcP2, containerMap, out xLeftTopArcP2, out yLeftTopArcP2);
-			BatchBuildAddin(previousManager, activeNode, xLeftTopArcP3, yLeftTopArcP3, containerMap, out xLeftTopArcP3, out yLeftTopArcP3);
-			BatchBuildAddin(previousManager, activeNode, xBottomArcP1, yBottomArcP1, containerMap, out xBottomArcP1, out yBottomArcP1);
-			BatchBuildAddin(previousManager, activeNode, xBottomArcP2, yBottomArcP2, containerMap, out xBottomArcP2, out yBottomArcP2);
-			BatchBuildAddin(previousManager, activeNode, xRightBottom, yRightBottom, containerMap, out xRightBottom, out yRightBottom);
+			RotateAboutPoint(previousManager, activeNode, xRightTop, yRightTop, containerMap, out xRightTop, out yRightTop);
+			RotateAboutPoint(previousManager, activeNode, xRightTopArcP1, yRightTopArcP1, containerMap, out xRightTopArcP1, out yRightTopArcP1);
+			RotateAboutPoint(previousManager, activeNode, xRightTopArcP2, yRightTopArcP2, containerMap, out xRightTopArcP2, out yRightTopArcP2);
+			RotateAboutPoint(previousManager, activeNode, xTop, yTop, containerMap, out xTop, out yTop);
+			RotateAboutPoint(previousManager, activeNode, xTopArcP1, yTopArcP1, containerMap, out xTopArcP1, out yTopArcP1);
+			RotateAboutPoint(previousManager, activeNode, xTopArcP2, yTopArcP2, containerMap, out xTopArcP2, out yTopArcP2);
+			RotateAboutPoint(previousManager, activeNode, xLeftTop, yLeftTop, containerMap, out xLeftTop, out yLeftTop);
+			RotateAboutPoint(previousManager, activeNode, xLeftTopArcP1, yLeftTopArcP1, containerMap, out xLeftTopArcP1, out yLeftTopArcP1);
+			RotateAboutPoint(previousManager, activeNode, xLeftTopArcP2, yLeftTopArcP2, containerMap, out xLeftTopArcP2, out yLeftTopArcP2);
+			RotateAboutPoint(previousManager, activeNode, xLeftTopArcP3, yLeftTopArcP3, containerMap, out xLeftTopArcP3, out yLeftTopArcP3);
+			RotateAboutPoint(previousManager, activeNode, xBottomArcP1, yBottomArcP1, containerMap, out xBottomArcP1, out yBottomArcP1);
+			RotateAboutPoint(previousManager, activeNode, xBottomArcP2, yBottomArcP2, containerMap, out xBottomArcP2, out yBottomArcP2);
+			RotateAboutPoint(previousManager, activeNode, xRightBottom, yRightBottom, containerMap, out xRightBottom, out yRightBottom);
 
-			OrderImage(currentCancel, xRightTop, yRightTop);
-			ListPartition(currentCancel, xRightTopArcP1, yRightTopArcP1, xRightTopArcP2, yRightTopArcP2, xTop, yTop);
-			ListPartition(currentCancel, xTopArcP1, yTopArcP1, xTopArcP2, yTopArcP2, xLeftTop, yLeftTop);
-			ListPartition(currentCancel, xLeftTopArcP1, yLeftTopArcP1, xLeftTopArcP2, yLeftTopArcP2, xLeftTopArcP3, yLeftTopArcP3);
-			ListPartition(currentCancel, xBottomArcP1, yBottomArcP1, xBottomArcP2, yBottomArcP2, xRightBottom, yRightBottom);
+			AppendMoveTo(currentCancel, xRightTop, yRightTop);
+			AppendCurveTo(currentCancel, xRightTopArcP1, yRightTopArcP1, xRightTopArcP2, yRightTopArcP2, xTop, yTop);
+			AppendCurveTo(currentCancel, xTopArcP1, yTopArcP1, xTopArcP2, yTopArcP2, xLeftTop, yLeftTop);
+			AppendCurveTo(currentCancel, xLeftTopArcP1, yLeftTopArcP1, xLeftTopArcP2, yLeftTopArcP2, xLeftTopArcP3, yLeftTopArcP3);
+			AppendCurveTo(currentCancel, xBottomArcP1, yBottomArcP1, xBottomArcP2, yBottomArcP2, xRightBottom, yRightBottom);
 		}
 
 		/// <summary>
@@ -1117,14 +1117,14 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The centre is rotated too, because the pie shape (nodeCount 1) starts its path
 				// there.
-				BatchBuildAddin(previousManager, activeNode, lx, ly, childHandler, out lx, out ly);
-				BatchBuildAddin(previousManager, activeNode, controlPoints[0], controlPoints[1], childHandler, out controlPoints[0], out controlPoints[1]);
+				RotateAboutPoint(previousManager, activeNode, lx, ly, childHandler, out lx, out ly);
+				RotateAboutPoint(previousManager, activeNode, controlPoints[0], controlPoints[1], childHandler, out controlPoints[0], out controlPoints[1]);
 
-				BatchBuildAddin(previousManager, activeNode, controlPoints[2], controlPoints[3], childHandler, out controlPoints[2], out controlPoints[3]);
+				RotateAboutPoint(previousManager, activeNode, controlPoints[2], controlPoints[3], childHandler, out controlPoints[2], out controlPoints[3]);
 
-				BatchBuildAddin(previousManager, activeNode, controlPoints[4], controlPoints[5], childHandler, out controlPoints[4], out controlPoints[5]);
+				RotateAboutPoint(previousManager, activeNode, controlPoints[4], controlPoints[5], childHandler, out controlPoints[4], out controlPoints[5]);
 
-				BatchBuildAddin(previousManager, activeNode, controlPoints[6], controlPoints[7], childHandler, out controlPoints[6], out controlPoints[7]);
+				RotateAboutPoint(previousManager, activeNode, controlPoints[6], controlPoints[7], childHandler, out controlPoints[6], out controlPoints[7]);
 
 				// Only the first segment starts the path. Later segments continue from the end of
 				// the previous curve, which is their start point.
@@ -1135,27 +1135,27 @@ namespace Mivoza.Pdf.NetStandard
 						case 0:
 						case 2:
 							{
-								OrderImage(currentCancel, controlPoints[0], controlPoints[1]);
+								AppendMoveTo(currentCancel, controlPoints[0], controlPoints[1]);
 								break;
 							}
 						case 1:
 							{
-								OrderImage(currentCancel, lx, ly);
-								ViewBuilder(currentCancel, controlPoints[0], controlPoints[1]);
+								AppendMoveTo(currentCancel, lx, ly);
+								AppendLineTo(currentCancel, controlPoints[0], controlPoints[1]);
 								break;
 							}
 					}
 					needFirstPoint = false;
 				}
 
-				ListPartition(currentCancel, controlPoints[2], controlPoints[3], controlPoints[4], controlPoints[5],
+				AppendCurveTo(currentCancel, controlPoints[2], controlPoints[3], controlPoints[4], controlPoints[5],
 								   controlPoints[6], controlPoints[7]);
 			}
 
 			// Pie and chord close the path back to its start. An arc is left open.
 			if ((nodeCount == 1) || (nodeCount == 2))
 			{
-				BatchBuildDialog(currentCancel);
+				AppendClosePath(currentCancel);
 			}
 		}
 
@@ -1163,8 +1163,8 @@ namespace Mivoza.Pdf.NetStandard
 													  double outputInstance, double containerMap, double keywordsToken, double childHandler,
 													  double nodeCount)
 		{
-			OrderImage(currentCancel, previousManager, activeNode);
-			ListPartition(currentCancel, namesInstance, outputInstance, containerMap, keywordsToken, childHandler, nodeCount);
+			AppendMoveTo(currentCancel, previousManager, activeNode);
+			AppendCurveTo(currentCancel, namesInstance, outputInstance, containerMap, keywordsToken, childHandler, nodeCount);
 		}
 
 		/// <summary>
@@ -1173,16 +1173,16 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void DisconnectForm(Stream currentCancel, double[] previousManager)
 		{
-			OrderImage(currentCancel, previousManager[0], previousManager[1]);
+			AppendMoveTo(currentCancel, previousManager[0], previousManager[1]);
 
 			for (int i = 2; i < previousManager.Length; i += 6)
 			{
-				ListPartition(currentCancel, previousManager[i],
+				AppendCurveTo(currentCancel, previousManager[i],
 								   previousManager[i + 1], previousManager[i + 2],
 								   previousManager[i + 3], previousManager[i + 4], previousManager[i + 5]);
 			}
 
-			BatchBuildDialog(currentCancel);
+			AppendClosePath(currentCancel);
 		}
 
 		/// <summary>
@@ -1210,7 +1210,7 @@ namespace Mivoza.Pdf.NetStandard
 			// the origin, so the image stays inside its box.
 			if ((captionInitialized == -1) && (nextId == -1))
 			{
-				BatchBuildAddin(activeNode, namesInstance, activeNode + outputInstance, namesInstance, -keywordsToken,
+				RotateAboutPoint(activeNode, namesInstance, activeNode + outputInstance, namesInstance, -keywordsToken,
 									 out xRight, out yRight);
 			}
 			else if (captionInitialized == -1)
@@ -1220,7 +1220,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (nextId == -1)
 			{
-				BatchBuildAddin(activeNode, namesInstance, activeNode + outputInstance, namesInstance + containerMap,
+				RotateAboutPoint(activeNode, namesInstance, activeNode + outputInstance, namesInstance + containerMap,
 									 -keywordsToken, out xRight, out yRight);
 			}
 
