@@ -41,8 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static double FreeReference(double[] currentCancel)
 		{
-			PdfMatrix matrix = new PdfMatrix(currentCancel);
-			return matrix.GetAngle();
+			return new PdfMatrix(currentCancel).GetAngle();
 		}
 
 		/// <summary>

@@ -40,9 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 		static internal double GetMatrixAngle(
 			double[] matrix)
 		{
-			var transformMatrix = new Graphics.PdfMatrix(matrix);
-
-			return transformMatrix.GetAngle();
+			return new Graphics.PdfMatrix(matrix).GetAngle();
 		}
 
 		/// <summary>
