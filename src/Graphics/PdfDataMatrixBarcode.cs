@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Square sizes ascend first, then six rectangular entries. An explicit BarcodeSize is used
         /// directly as an index, so this order must match the DataMatrixBarcodeSize values. In Auto
-        /// mode the first entry whose OpenComponent holds the data wins, so the last six are never
+        /// mode the first entry whose DataCodewordCount holds the data wins, so the last six are never
         /// picked automatically: each is matched or beaten by an earlier entry (49 is beaten by the
         /// 62 of the tenth entry).
         /// </summary>
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (actualMatrixDimension != null)
             {
-                actualWidth = (actualMatrixDimension.ReplaceDeployment * xDimension) + ((QuietZoneLeft + QuietZoneRight) * xDimension);
+                actualWidth = (actualMatrixDimension.SymbolColumns * xDimension) + ((QuietZoneLeft + QuietZoneRight) * xDimension);
             }
 
             return actualWidth;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (actualMatrixDimension != null)
             {
-                actualHeight = (actualMatrixDimension.UpdateDockingPane * xDimension) + ((QuietZoneTop + QuietZoneBottom) * xDimension);
+                actualHeight = (actualMatrixDimension.SymbolRows * xDimension) + ((QuietZoneTop + QuietZoneBottom) * xDimension);
             }
 
             return actualHeight;
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 matrixDimension = matrixSizes[(int)barcodeSize];
 
-                if (data.Length > matrixDimension.OpenComponent)
+                if (data.Length > matrixDimension.DataCodewordCount)
                 {
                     matrixDimension = null;
                 }
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 for (int i = 0; i < matrixSizes.Length; i++)
                 {
-                    if (data.Length <= matrixSizes[i].OpenComponent)
+                    if (data.Length <= matrixSizes[i].DataCodewordCount)
                     {
                         matrixDimension = matrixSizes[i];
                         break;
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// Pads the codewords up to OpenComponent. The first pad is 129 as is; later pads are
+        /// Pads the codewords up to DataCodewordCount. The first pad is 129 as is; later pads are
         /// randomized by their zero-based position. When the data already fills the size, the same
         /// array is returned without a copy; getMatrixSize keeps it from being longer.
         /// </summary>
@@ -269,9 +269,9 @@ namespace Mivoza.Pdf.Graphics
         {
             byte[] copyData = data;
 
-            if (data.Length < dataMap.OpenComponent)
+            if (data.Length < dataMap.DataCodewordCount)
             {
-                copyData = new byte[dataMap.OpenComponent];
+                copyData = new byte[dataMap.DataCodewordCount];
 
                 Array.Copy(data, 0, copyData, 0, data.Length);
 
@@ -299,35 +299,35 @@ namespace Mivoza.Pdf.Graphics
 
             byte[] modData = mapLayout(data, dataMap);
 
-            if (dataMap.InsertContext == 1)
+            if (dataMap.InterleavedBlockCount == 1)
             {
-                byte[] eccBytes = ReferenceTable.ComputeErrorCode(modData, dataMap.AttachConnection, 256, ALOGPOLY);
+                byte[] eccBytes = ReferenceTable.ComputeErrorCode(modData, dataMap.ErrorCodewordCount, 256, ALOGPOLY);
                 correctionCodeWords = new byte[modData.Length + eccBytes.Length - 1];
                 Array.Copy(modData, 0, correctionCodeWords, 0, modData.Length);
                 Array.Copy(eccBytes, 0, correctionCodeWords, modData.Length, eccBytes.Length - 1);
             }
             else
             {
-                // Several blocks: codeword n goes to block n mod InsertContext at slot n /
-                // InsertContext. With 2 blocks, codewords 0, 2, 4 form block 0.
-                bool corner = dataMap.UpdateDockingPane == 144 && dataMap.ReplaceDeployment == 144;
+                // Several blocks: codeword n goes to block n mod InterleavedBlockCount at slot n /
+                // InterleavedBlockCount. With 2 blocks, codewords 0, 2, 4 form block 0.
+                bool corner = dataMap.SymbolRows == 144 && dataMap.SymbolColumns == 144;
 
-                byte[][] block = new byte[dataMap.InsertContext][];
-                byte[][] ecc = new byte[dataMap.InsertContext][];
+                byte[][] block = new byte[dataMap.InterleavedBlockCount][];
+                byte[][] ecc = new byte[dataMap.InterleavedBlockCount][];
 
-                int blockSize = dataMap.TestFile;
-                int eccLength = dataMap.AttachConnection / dataMap.InsertContext;
+                int blockSize = dataMap.BlockErrorCodewordCount;
+                int eccLength = dataMap.ErrorCodewordCount / dataMap.InterleavedBlockCount;
 
-                for (int i = 0; i < dataMap.InsertContext; i++)
+                for (int i = 0; i < dataMap.InterleavedBlockCount; i++)
                 {
                     block[i] = new byte[blockSize];
                 }
 
                 for (int i = 0; i < blockSize; i++)
                 {
-                    for (int j = 0; j < dataMap.InsertContext; j++)
+                    for (int j = 0; j < dataMap.InterleavedBlockCount; j++)
                     {
-                        int index = i * dataMap.InsertContext + j;
+                        int index = i * dataMap.InterleavedBlockCount + j;
 
                         // Slots past the padded data stay zero. For example, 10 blocks of 156 over
                         // 1558 codewords leave the last slot of the last two blocks empty.
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                 }
 
-                for (int i = 0; i < dataMap.InsertContext; i++)
+                for (int i = 0; i < dataMap.InterleavedBlockCount; i++)
                 {
                     int length = block[i].Length;
 
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Graphics
                     if (corner)
                     {
                         //special case rearrange data matrix for "corner"
-                        if (i >= dataMap.InsertContext - 2)
+                        if (i >= dataMap.InterleavedBlockCount - 2)
                         {
                             length--;
                         }
@@ -356,15 +356,15 @@ namespace Mivoza.Pdf.Graphics
                     ecc[i] = ReferenceTable.ComputeErrorCode(block[i], length, eccLength, 256, ALOGPOLY);
                 }
 
-                byte[] eccData = new byte[dataMap.AttachConnection];
+                byte[] eccData = new byte[dataMap.ErrorCodewordCount];
 
                 // ECC codewords are interleaved the same way as the data, so codeword i of block j
-                // lands at i * InsertContext + j.
+                // lands at i * InterleavedBlockCount + j.
                 for (int i = 0; i < eccLength; i++)
                 {
-                    for (int j = 0; j < dataMap.InsertContext; j++)
+                    for (int j = 0; j < dataMap.InterleavedBlockCount; j++)
                     {
-                        eccData[(i * dataMap.InsertContext) + j] = ecc[j][i];
+                        eccData[(i * dataMap.InterleavedBlockCount) + j] = ecc[j][i];
                     }
                 }
 
@@ -395,8 +395,8 @@ namespace Mivoza.Pdf.Graphics
 
             NetworkDictionary placementBitMatrixBuilder = new NetworkDictionary();
 
-            // One int per module, row-major over CloneAssistant rows by ReplacePackage columns.
-            int[] placeMent = placementBitMatrixBuilder.PrintBitmap(dataMap.CloneAssistant, dataMap.ReplacePackage);
+            // One int per module, row-major over DataRows rows by DataColumns columns.
+            int[] placeMent = placementBitMatrixBuilder.PrintBitmap(dataMap.DataRows, dataMap.DataColumns);
 
             // Modules are square, one xDimension on each side.
             double xCursor = xDimension;
@@ -416,13 +416,13 @@ namespace Mivoza.Pdf.Graphics
             yOrigin += QuietZoneTop * xDimension;
 
             // Each region spans its data modules plus two pattern modules in each direction.
-            double xLongSide = (dataMap.ReduceContext + 2) * xCursor;
-            double yLongSide = (dataMap.PrintBitmap + 2) * yCursor;
+            double xLongSide = (dataMap.RegionColumns + 2) * xCursor;
+            double yLongSide = (dataMap.RegionRows + 2) * yCursor;
 
             //solid line
-            for (int i = 0; i < dataMap.ReduceAction; i++)
+            for (int i = 0; i < dataMap.VerticalRegionCount; i++)
             {
-                for (int j = 0; j < dataMap.AllocateStream; j++)
+                for (int j = 0; j < dataMap.HorizontalRegionCount; j++)
                 {
                     // Each region gets a solid left column and bottom row; only odd-indexed
                     // modules of its top row and right column are drawn, which gives alternating
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Graphics
                     barcodeRenderer.FillBar(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide), xCursor, yLongSide, barColor);
                     barcodeRenderer.FillBar(xOrigin + (j * xLongSide), yOrigin + (i * yLongSide) + yLongSide - yCursor, xLongSide, yCursor, barColor);
 
-                    for (int k = 0; k < dataMap.ReduceContext; k++)
+                    for (int k = 0; k < dataMap.RegionColumns; k++)
                     {
                         if (k % 2 == 1)
                         {
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    for (int k = 0; k < dataMap.PrintBitmap; k++)
+                    for (int k = 0; k < dataMap.RegionRows; k++)
                     {
                         if (k % 2 == 1)
                         {
@@ -452,11 +452,11 @@ namespace Mivoza.Pdf.Graphics
             xOrigin = left + (QuietZoneLeft * xDimension) + xCursor;
             yOrigin = barcodeTop + (QuietZoneTop * xDimension) + yCursor;
 
-            for (int i = 0; i < dataMap.CloneAssistant; i++)
+            for (int i = 0; i < dataMap.DataRows; i++)
             {
-                for (int j = 0; j < dataMap.ReplacePackage; j++)
+                for (int j = 0; j < dataMap.DataColumns; j++)
                 {
-                    int p = placeMent[i * dataMap.ReplacePackage + j];
+                    int p = placeMent[i * dataMap.DataColumns + j];
 
                     // 0 leaves the module light.
                     if (p != 0)
@@ -466,8 +466,8 @@ namespace Mivoza.Pdf.Graphics
 
                         // Skips two pattern modules for every region boundary already crossed, so
                         // a column in the second region shifts right by two modules.
-                        pixelX += (j / dataMap.ReduceContext) * 2 * xCursor;
-                        pixelY += (i / dataMap.PrintBitmap) * 2 * yCursor;
+                        pixelX += (j / dataMap.RegionColumns) * 2 * xCursor;
+                        pixelY += (i / dataMap.RegionRows) * 2 * yCursor;
 
                         // 1 marks a module that is dark regardless of the data.
                         if (p == 1)

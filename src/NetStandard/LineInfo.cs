@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
             this.blockErrorCodewords = blockErrorCodewords;
         }
 
-        internal int UpdateDockingPane
+        internal int SymbolRows
         {
             get
             {
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int ReplaceDeployment
+        internal int SymbolColumns
         {
             get
             {
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Rows of one data region.
-        internal int PrintBitmap
+        internal int RegionRows
         {
             get
             {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Columns of one data region.
-        internal int ReduceContext
+        internal int RegionColumns
         {
             get
             {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int AllocateStream
+        internal int HorizontalRegionCount
         {
             get
             {
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int ReduceAction
+        internal int VerticalRegionCount
         {
             get
             {
@@ -68,24 +68,24 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // Rows of all data regions together.
-        internal int CloneAssistant
+        internal int DataRows
         {
             get
             {
-                return PrintBitmap * verticalRegions;
+                return RegionRows * verticalRegions;
             }
         }
 
         // Columns of all data regions together.
-        internal int ReplacePackage
+        internal int DataColumns
         {
             get
             {
-                return ReduceContext * horizontalRegions;
+                return RegionColumns * horizontalRegions;
             }
         }
 
-        internal int OpenComponent
+        internal int DataCodewordCount
         {
             get
             {
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int AttachConnection
+        internal int ErrorCodewordCount
         {
             get
             {
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int InsertContext
+        internal int InterleavedBlockCount
         {
             get
             {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int TestFile
+        internal int BlockErrorCodewordCount
         {
             get
             {
