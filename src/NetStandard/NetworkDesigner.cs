@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard{
         {   
         }
 
-        internal int DeployIcon
+        internal int IntValue
         {
             get
             {
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard{
             }
         }
 
-        internal ushort SaveIcon
+        internal ushort ShortValue
         {
             get
             {
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard{
             }
         }
 
-        internal byte ReduceTemplate
+        internal byte FirstByte
         {
             get
             {
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard{
             }
         }
 
-        internal byte UpdateDockingPane
+        internal byte SecondByte
         {
             get
             {
