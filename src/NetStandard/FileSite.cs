@@ -21,18 +21,18 @@ namespace Mivoza.Pdf.NetStandard
 
 	/// <summary>
 	/// zlib (RFC 1950) compressor and decompressor working on caller buffers: input is taken from
-	/// currentUrl at dataMap (addressPosition bytes available), output is put into namesInstance at
-	/// lastCaption (firstTimer bytes of room). The deflate data itself is handled by DeflateStream;
+	/// inBuffer at inOffset (inAvailable bytes available), output is put into outBuffer at
+	/// outOffset (outAvailable bytes of room). The deflate data itself is handled by DeflateStream;
 	/// this class writes the zlib header and the Adler-32 trailer and skips them on reading.
 	/// </summary>
 	internal class FileSite
 	{
-		internal byte[] currentUrl;
-		internal int dataMap;
-		internal int addressPosition;
-		internal byte[] namesInstance;
-		internal int lastCaption;
-		internal int firstTimer;
+		internal byte[] inBuffer;
+		internal int inOffset;
+		internal int inAvailable;
+		internal byte[] outBuffer;
+		internal int outOffset;
+		internal int outAvailable;
 		internal ResourceService addressToken;
 
 		private DeflateStream deflater;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Starts decompression; with zlibHeader false the data is raw deflate data.
 		/// </summary>
-		internal void OpenComponent(bool zlibHeader)
+		internal void StartInflate(bool zlibHeader)
 		{
 			this.feeder = new InputFeeder(this);
 			this.deflater = new DeflateStream(this.feeder, CompressionMode.Decompress, true);
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Starts compression, writing the zlib header first when zlibHeader is set.
 		/// </summary>
-		internal void SearchEmulator(SelectionSettings level, bool zlibHeader)
+		internal void StartDeflate(SelectionSettings level, bool zlibHeader)
 		{
 			this.pending = new MemoryStream();
 			if (zlibHeader)
@@ -79,15 +79,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// Compresses all available input; with OutlineEditor.namesInstance the data is finished and
 		/// the Adler-32 trailer written. Returns namesInstance once everything has been handed out.
 		/// </summary>
-		internal int AttachConnection(OutlineEditor flush)
+		internal int Deflate(OutlineEditor flush)
 		{
-			if (this.addressPosition > 0)
+			if (this.inAvailable > 0)
 			{
-				this.adler = this.adler32.Update(this.adler, this.currentUrl, this.dataMap, this.addressPosition);
-				this.deflater.Write(this.currentUrl, this.dataMap, this.addressPosition);
+				this.adler = this.adler32.Update(this.adler, this.inBuffer, this.inOffset, this.inAvailable);
+				this.deflater.Write(this.inBuffer, this.inOffset, this.inAvailable);
 				this.written = true;
-				this.dataMap += this.addressPosition;
-				this.addressPosition = 0;
+				this.inOffset += this.inAvailable;
+				this.inAvailable = 0;
 			}
 
 			if (flush == OutlineEditor.namesInstance && !this.finished)
@@ -106,13 +106,13 @@ namespace Mivoza.Pdf.NetStandard
 				this.finished = true;
 			}
 
-			int count = (int)Math.Min(this.firstTimer, this.pending.Length - this.pendingPosition);
+			int count = (int)Math.Min(this.outAvailable, this.pending.Length - this.pendingPosition);
 			if (count > 0)
 			{
-				Buffer.BlockCopy(this.pending.GetBuffer(), this.pendingPosition, this.namesInstance, this.lastCaption, count);
+				Buffer.BlockCopy(this.pending.GetBuffer(), this.pendingPosition, this.outBuffer, this.outOffset, count);
 				this.pendingPosition += count;
-				this.lastCaption += count;
-				this.firstTimer -= count;
+				this.outOffset += count;
+				this.outAvailable -= count;
 			}
 			if (this.pendingPosition == this.pending.Length && !this.finished)
 			{
@@ -128,26 +128,26 @@ namespace Mivoza.Pdf.NetStandard
 		/// the compressed data (input after it is left unread), currentUrl for data that is not
 		/// valid.
 		/// </summary>
-		internal int SplitLine(OutlineEditor flush)
+		internal int Inflate(OutlineEditor flush)
 		{
 			if (this.finished)
 				return (int)SelectionCriteria.namesInstance;
 
 			// The two header bytes (six with a preset dictionary id) are skipped.
-			while (this.headerLength >= 0 && this.headerLength < 2 && this.addressPosition > 0)
+			while (this.headerLength >= 0 && this.headerLength < 2 && this.inAvailable > 0)
 			{
-				this.header[this.headerLength++] = this.currentUrl[this.dataMap++];
-				this.addressPosition--;
+				this.header[this.headerLength++] = this.inBuffer[this.inOffset++];
+				this.inAvailable--;
 				if (this.headerLength == 2 && (((this.header[0] << 8) | this.header[1]) % 31 != 0 || (this.header[0] & 0x0F) != 8))
 					return (int)SelectionCriteria.currentUrl;
 			}
 			if (this.headerLength == 2 && (this.header[1] & 0x20) != 0)
 			{
-				while (this.headerLength < 6 && this.addressPosition > 0)
+				while (this.headerLength < 6 && this.inAvailable > 0)
 				{
 					this.headerLength++;
-					this.dataMap++;
-					this.addressPosition--;
+					this.inOffset++;
+					this.inAvailable--;
 				}
 				if (this.headerLength < 6)
 					return (int)SelectionCriteria.reasonCollection;
@@ -159,16 +159,16 @@ namespace Mivoza.Pdf.NetStandard
 
 			try
 			{
-				while (this.firstTimer > 0)
+				while (this.outAvailable > 0)
 				{
 					this.feeder.Starved = false;
-					int read = this.deflater.Read(this.namesInstance, this.lastCaption, this.firstTimer);
+					int read = this.deflater.Read(this.outBuffer, this.outOffset, this.outAvailable);
 					if (read > 0)
 					{
 						if (this.headerLength >= 0)
-							this.adler = this.adler32.Update(this.adler, this.namesInstance, this.lastCaption, read);
-						this.lastCaption += read;
-						this.firstTimer -= read;
+							this.adler = this.adler32.Update(this.adler, this.outBuffer, this.outOffset, read);
+						this.outOffset += read;
+						this.outAvailable -= read;
 						continue;
 					}
 					// Nothing came out though input was not lacking: the deflate data has ended.
@@ -195,17 +195,17 @@ namespace Mivoza.Pdf.NetStandard
 		// found in the last piece handed over.
 		private void SkipTrailer()
 		{
-			if (this.headerLength < 0 || this.feeder.LastBuffer != this.currentUrl)
+			if (this.headerLength < 0 || this.feeder.LastBuffer != this.inBuffer)
 				return;
 
-			int end = this.dataMap + this.addressPosition;
+			int end = this.inOffset + this.inAvailable;
 			for (int i = this.feeder.LastStart; i + 4 <= end; i++)
 			{
-				if (this.currentUrl[i] == (byte)(this.adler >> 24) && this.currentUrl[i + 1] == (byte)(this.adler >> 16) &&
-					this.currentUrl[i + 2] == (byte)(this.adler >> 8) && this.currentUrl[i + 3] == (byte)this.adler)
+				if (this.inBuffer[i] == (byte)(this.adler >> 24) && this.inBuffer[i + 1] == (byte)(this.adler >> 16) &&
+					this.inBuffer[i + 2] == (byte)(this.adler >> 8) && this.inBuffer[i + 3] == (byte)this.adler)
 				{
-					this.dataMap = i + 4;
-					this.addressPosition = end - this.dataMap;
+					this.inOffset = i + 4;
+					this.inAvailable = end - this.inOffset;
 					return;
 				}
 			}
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Ends decompression.
 		/// </summary>
-		internal void FormatNode()
+		internal void EndInflate()
 		{
 			this.deflater.Dispose();
 		}
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Ends compression.
 		/// </summary>
-		internal void InsertContext()
+		internal void EndDeflate()
 		{
 			if (!this.finished)
 				this.deflater.Dispose();
@@ -247,17 +247,17 @@ namespace Mivoza.Pdf.NetStandard
 
 			public override int Read(byte[] buffer, int offset, int count)
 			{
-				count = System.Math.Min(count, this.codec.addressPosition);
+				count = System.Math.Min(count, this.codec.inAvailable);
 				if (count <= 0)
 				{
 					this.Starved = true;
 					return 0;
 				}
-				this.LastBuffer = this.codec.currentUrl;
-				this.LastStart = this.codec.dataMap;
-				Buffer.BlockCopy(this.codec.currentUrl, this.codec.dataMap, buffer, offset, count);
-				this.codec.dataMap += count;
-				this.codec.addressPosition -= count;
+				this.LastBuffer = this.codec.inBuffer;
+				this.LastStart = this.codec.inOffset;
+				Buffer.BlockCopy(this.codec.inBuffer, this.codec.inOffset, buffer, offset, count);
+				this.codec.inOffset += count;
+				this.codec.inAvailable -= count;
 				return count;
 			}
 

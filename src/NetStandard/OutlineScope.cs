@@ -31,7 +31,7 @@ internal class OutlineScope
             this.mode     = mode;
             this.level      = level;
             
-            this.Codec.addressPosition = 0;
+            this.Codec.inAvailable = 0;
         }
 
         private FileSite Codec
@@ -43,12 +43,12 @@ internal class OutlineScope
                     this.codec = new FileSite();
                     if (this.mode == DialogOptions.dataMap)
                     {
-                        this.codec.OpenComponent(true);
+                        this.codec.StartInflate(true);
                     }
                     else
                     {
                         this.codec.addressToken = this.codecService;
-                        this.codec.SearchEmulator(this.level, true);
+                        this.codec.StartDeflate(this.level, true);
                     }
                 }
                 return this.codec;
@@ -96,23 +96,23 @@ internal class OutlineScope
 
             int result = 0;
 
-            this.codec.namesInstance = buffer;
-            this.codec.lastCaption = offset;
-            this.codec.firstTimer = count;
-            this.codec.currentUrl = this.WorkBuffer;
+            this.codec.outBuffer = buffer;
+            this.codec.outOffset = offset;
+            this.codec.outAvailable = count;
+            this.codec.inBuffer = this.WorkBuffer;
             
             do
             {
-                if (this.codec.addressPosition == 0 && !this.endOfStream)
+                if (this.codec.inAvailable == 0 && !this.endOfStream)
                 {
-                    this.codec.dataMap = 0;
-                    this.codec.addressPosition = this.baseStream.Read(this.workBuffer, 0, this.workBuffer.Length);
-                    if (this.codec.addressPosition == 0)
+                    this.codec.inOffset = 0;
+                    this.codec.inAvailable = this.baseStream.Read(this.workBuffer, 0, this.workBuffer.Length);
+                    if (this.codec.inAvailable == 0)
                     {
                         this.endOfStream = true;
                     }                        
                 }
-                result = this.mode == DialogOptions.dataMap ? this.codec.SplitLine(this.flushMode) : this.codec.AttachConnection(this.flushMode);
+                result = this.mode == DialogOptions.dataMap ? this.codec.Inflate(this.flushMode) : this.codec.Deflate(this.flushMode);
                 if (this.endOfStream && result == (int)SelectionCriteria.addressPosition)
                 {
                     return 0;
@@ -121,25 +121,25 @@ internal class OutlineScope
                 {
                     return 0;
                 }
-                if ((this.endOfStream || result == (int)SelectionCriteria.namesInstance) && this.codec.firstTimer == count)
+                if ((this.endOfStream || result == (int)SelectionCriteria.namesInstance) && this.codec.outAvailable == count)
                 {
                     break;
                 }
-            } while (this.codec.firstTimer > 0 && !this.endOfStream && result == (int)SelectionCriteria.reasonCollection);
+            } while (this.codec.outAvailable > 0 && !this.endOfStream && result == (int)SelectionCriteria.reasonCollection);
 
-            if (this.codec.firstTimer > 0)
+            if (this.codec.outAvailable > 0)
             {
                 if (this.endOfStream && this.mode == DialogOptions.dataMap)
                 {
                     // feed end of block.
-                    result = this.codec.SplitLine(OutlineEditor.namesInstance);
+                    result = this.codec.Inflate(OutlineEditor.namesInstance);
                     if (result != (int)SelectionCriteria.reasonCollection && result != (int)SelectionCriteria.namesInstance)
                     {
                         return 0;
                     }
                 }
             }
-            result = count - this.codec.firstTimer;
+            result = count - this.codec.outAvailable;
             return result;
         }
 
@@ -150,29 +150,29 @@ internal class OutlineScope
                 return 0;
             }
 
-            this.Codec.currentUrl   = buffer;
-            this.codec.dataMap         = offset;
-            this.codec.addressPosition = count;
+            this.Codec.inBuffer   = buffer;
+            this.codec.inOffset         = offset;
+            this.codec.inAvailable = count;
 
             bool done = false;
             
             do
             {
-                this.codec.namesInstance     = this.WorkBuffer;
-                this.codec.lastCaption  = 0;
-                this.codec.firstTimer = this.workBuffer.Length;
-                int res = this.mode == DialogOptions.dataMap ? this.codec.SplitLine(this.flushMode) : this.codec.AttachConnection(this.flushMode);
+                this.codec.outBuffer     = this.WorkBuffer;
+                this.codec.outOffset  = 0;
+                this.codec.outAvailable = this.workBuffer.Length;
+                int res = this.mode == DialogOptions.dataMap ? this.codec.Inflate(this.flushMode) : this.codec.Deflate(this.flushMode);
 
                 if (res != (int)SelectionCriteria.reasonCollection && res != (int)SelectionCriteria.namesInstance)
                 {
                     return 0;
                 }
-                this.baseStream.Write(this.workBuffer, 0, this.workBuffer.Length - this.codec.firstTimer);
+                this.baseStream.Write(this.workBuffer, 0, this.workBuffer.Length - this.codec.outAvailable);
 
-                done = (this.codec.addressPosition == 0 && this.codec.firstTimer != 0) || (this.workBuffer.Length - this.codec.firstTimer == 0);
+                done = (this.codec.inAvailable == 0 && this.codec.outAvailable != 0) || (this.workBuffer.Length - this.codec.outAvailable == 0);
 
             } while (!done);
-            return this.codec.addressPosition;
+            return this.codec.inAvailable;
         }
 
         internal void FlushCodec()
@@ -182,23 +182,23 @@ internal class OutlineScope
                 bool done = false;
                 do
                 {
-                    this.codec.namesInstance = this.WorkBuffer;
-                    this.codec.lastCaption = 0;
-                    this.codec.firstTimer = this.workBuffer.Length;
+                    this.codec.outBuffer = this.WorkBuffer;
+                    this.codec.outOffset = 0;
+                    this.codec.outAvailable = this.workBuffer.Length;
 
-                    int res = this.mode == DialogOptions.dataMap ? this.codec.SplitLine(OutlineEditor.namesInstance) : this.codec.AttachConnection(OutlineEditor.namesInstance);
+                    int res = this.mode == DialogOptions.dataMap ? this.codec.Inflate(OutlineEditor.namesInstance) : this.codec.Deflate(OutlineEditor.namesInstance);
                 
                     if (res != (int)SelectionCriteria.reasonCollection && res != (int)SelectionCriteria.namesInstance)
                     {
                         return;
                     }
                 
-                    if (this.workBuffer.Length - this.codec.firstTimer > 0)
+                    if (this.workBuffer.Length - this.codec.outAvailable > 0)
                     {
-                        this.baseStream.Write(this.workBuffer, 0, this.workBuffer.Length - this.codec.firstTimer);
+                        this.baseStream.Write(this.workBuffer, 0, this.workBuffer.Length - this.codec.outAvailable);
                     }
                 
-                    done = (this.codec.addressPosition == 0 && this.codec.firstTimer != 0) || (this.workBuffer.Length - this.codec.firstTimer == 0);
+                    done = (this.codec.inAvailable == 0 && this.codec.outAvailable != 0) || (this.workBuffer.Length - this.codec.outAvailable == 0);
 
                 } while (!done);
             }
@@ -210,11 +210,11 @@ internal class OutlineScope
             {
                 if (this.mode == DialogOptions.dataMap)
                 {
-                    this.codec.FormatNode();
+                    this.codec.EndInflate();
                 }
                 else
                 {
-                    this.codec.InsertContext();
+                    this.codec.EndDeflate();
                 }
                 this.codec = null;
             }
