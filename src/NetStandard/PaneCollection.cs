@@ -12,13 +12,13 @@ namespace Mivoza.Pdf.NetStandard
         /// there is no crop box. The input point is copied, because the overload below changes its
         /// argument in place.
         /// </summary>
-        internal static PdfPoint BatchBuildAddin(PdfPoint point, PdfPage page)
+        internal static PdfPoint PageToScreen(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle pdfStandardRectangle = page.CropBox;
             if (pdfStandardRectangle == null)
                 pdfStandardRectangle = page.MediaBox;
             PdfPoint pdfPoint = new PdfPoint(point.X, point.Y);
-            PaneCollection.BatchBuildAddin(pdfPoint, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.URX, pdfStandardRectangle.URY, page.Rotation);
+            PaneCollection.PageToScreen(pdfPoint, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.URX, pdfStandardRectangle.URY, page.Rotation);
             return pdfPoint;
         }
 
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         /// handled like its positive counterpart plus 360 (−270 like 90, −180 like 180, −90 like
         /// 270).
         /// </summary>
-        internal static void BatchBuildAddin(PdfPoint point, double left, double bottom, double right, double top, int rotation)
+        internal static void PageToScreen(PdfPoint point, double left, double bottom, double right, double top, int rotation)
         {
             double num1 = 0.0;
             double num2 = 0.0;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
             point.Y = num2;
         }
 
-        internal static PdfPoint FreeReference(PdfPoint point, PdfPage page)
+        internal static PdfPoint ScreenToPage(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle pdfStandardRectangle = page.CropBox;
             if (pdfStandardRectangle == null)
@@ -78,14 +78,14 @@ namespace Mivoza.Pdf.NetStandard
             double right = pdfStandardRectangle.URX;
             double top = pdfStandardRectangle.URY;
             int rotation = page.Rotation;
-            return PaneCollection.FreeReference(point, left, bottom, right, top, rotation);
+            return PaneCollection.ScreenToPage(point, left, bottom, right, top, rotation);
         }
 
         /// <summary>
         /// Inverse of the page-to-screen mapping above, for the same seven rotation values. It
         /// returns a new point and does not change its input.
         /// </summary>
-        internal static PdfPoint FreeReference(
+        internal static PdfPoint ScreenToPage(
           PdfPoint point,
           double left,
           double bottom,
@@ -129,10 +129,10 @@ namespace Mivoza.Pdf.NetStandard
             return new PdfPoint(x, y);
         }
 
-        internal static PdfVisualRectangle BatchBuildTextFile(PdfStandardRectangle rectangle, PdfPage page)
+        internal static PdfVisualRectangle PageToScreenRectangle(PdfStandardRectangle rectangle, PdfPage page)
         {
-            PdfPoint ll = PaneCollection.BatchBuildAddin(rectangle.LL, page);
-            PdfPoint ur = PaneCollection.BatchBuildAddin(rectangle.UR, page);
+            PdfPoint ll = PaneCollection.PageToScreen(rectangle.LL, page);
+            PdfPoint ur = PaneCollection.PageToScreen(rectangle.UR, page);
             // Rotation can swap the corners, so the rectangle is rebuilt from the min and abs of
             // the two mapped corners.
             double left = Math.Min(ll.X, ur.X);
@@ -142,10 +142,10 @@ namespace Mivoza.Pdf.NetStandard
             return new PdfVisualRectangle(left, top, width, height);
         }
 
-        internal static PdfStandardRectangle DeletePage(PdfVisualRectangle rectangle, PdfPage page)
+        internal static PdfStandardRectangle ScreenToPageRectangle(PdfVisualRectangle rectangle, PdfPage page)
         {
-            PdfPoint pdfPoint1 = PaneCollection.FreeReference(new PdfPoint(rectangle.Left, rectangle.Top), page);
-            PdfPoint pdfPoint2 = PaneCollection.FreeReference(new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
+            PdfPoint pdfPoint1 = PaneCollection.ScreenToPage(new PdfPoint(rectangle.Left, rectangle.Top), page);
+            PdfPoint pdfPoint2 = PaneCollection.ScreenToPage(new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
             // The mapped corners can come out reversed, so LL and UR are rebuilt from the min and
             // max of the two.
             return new PdfStandardRectangle(Math.Min(pdfPoint1.X, pdfPoint2.X), Math.Min(pdfPoint1.Y, pdfPoint2.Y), Math.Max(pdfPoint1.X, pdfPoint2.X), Math.Max(pdfPoint1.Y, pdfPoint2.Y));
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
         /// XObjects. The /SubsetInProgress marker stops endless recursion when forms refer to each
         /// other in a cycle.
         /// </summary>
-        internal static void ViewForm(PdfCosDictionary resources)
+        internal static void EmbedFontSubsets(PdfCosDictionary resources)
         {
             if (resources["/SubsetInProgress"] != null)
                 return;
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     matchingName = PdfNames.GetMatchingName(keys[index]);
                     if (cosDictionary5[matchingName] is PdfCosDictionary cosDictionary6 && cosDictionary6.GetKeyValueAsString("/Subtype", "") == "/Form" && cosDictionary6[PdfNames.Resources] is PdfCosDictionary formResources)
-                        PaneCollection.ViewForm(formResources);
+                        PaneCollection.EmbedFontSubsets(formResources);
                 }
             }
             // The marker is removed only after the recursion has finished.
@@ -240,23 +240,23 @@ namespace Mivoza.Pdf.NetStandard
         /// are copied after those from first, so second wins when names collide. Either argument
         /// may be null.
         /// </summary>
-        internal static PdfCosDictionary SplitControl(PdfCosDictionary first, PdfCosDictionary second)
+        internal static PdfCosDictionary MergeResources(PdfCosDictionary first, PdfCosDictionary second)
         {
             PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
-            PaneCollection.SplitControl("/Font", pdfCosDictionary, first);
-            PaneCollection.SplitControl("/XObject", pdfCosDictionary, first);
-            PaneCollection.SplitControl("/ExtGState", pdfCosDictionary, first);
-            PaneCollection.SplitControl("/Shading", pdfCosDictionary, first);
-            PaneCollection.SplitControl("/Pattern", pdfCosDictionary, first);
-            PaneCollection.SplitControl("/Properties", pdfCosDictionary, first);
-            PaneCollection.SplitControl("/ColorSpace", pdfCosDictionary, first);
-            PaneCollection.SplitControl("/Font", pdfCosDictionary, second);
-            PaneCollection.SplitControl("/XObject", pdfCosDictionary, second);
-            PaneCollection.SplitControl("/ExtGState", pdfCosDictionary, second);
-            PaneCollection.SplitControl("/Shading", pdfCosDictionary, second);
-            PaneCollection.SplitControl("/Pattern", pdfCosDictionary, second);
-            PaneCollection.SplitControl("/Properties", pdfCosDictionary, second);
-            PaneCollection.SplitControl("/ColorSpace", pdfCosDictionary, second);
+            PaneCollection.MergeResources("/Font", pdfCosDictionary, first);
+            PaneCollection.MergeResources("/XObject", pdfCosDictionary, first);
+            PaneCollection.MergeResources("/ExtGState", pdfCosDictionary, first);
+            PaneCollection.MergeResources("/Shading", pdfCosDictionary, first);
+            PaneCollection.MergeResources("/Pattern", pdfCosDictionary, first);
+            PaneCollection.MergeResources("/Properties", pdfCosDictionary, first);
+            PaneCollection.MergeResources("/ColorSpace", pdfCosDictionary, first);
+            PaneCollection.MergeResources("/Font", pdfCosDictionary, second);
+            PaneCollection.MergeResources("/XObject", pdfCosDictionary, second);
+            PaneCollection.MergeResources("/ExtGState", pdfCosDictionary, second);
+            PaneCollection.MergeResources("/Shading", pdfCosDictionary, second);
+            PaneCollection.MergeResources("/Pattern", pdfCosDictionary, second);
+            PaneCollection.MergeResources("/Properties", pdfCosDictionary, second);
+            PaneCollection.MergeResources("/ColorSpace", pdfCosDictionary, second);
             PdfCosArray pdfCosArray = new PdfCosArray();
             pdfCosArray.Add(new PdfCosName("/Pdf"));
             pdfCosArray.Add(new PdfCosName("/Text"));
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
             return pdfCosDictionary;
         }
 
-        private static void SplitControl(
+        private static void MergeResources(
           string key,
           PdfCosDictionary target,
           PdfCosDictionary source)
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Looks up an inheritable key, walking /Parent links up the page tree. The walk stops when
         /// a node names itself as parent, which prevents one kind of loop.
         /// </summary>
-        internal static PdfCosObject ExitForm(
+        internal static PdfCosObject GetInheritedValue(
           PdfCosDictionary dictionary,
           PdfCosName key)
         {
