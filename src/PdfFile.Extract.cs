@@ -18,7 +18,7 @@ namespace Mivoza.Pdf
         /// <returns>The pages, destinations in their links pointing at page numbers of this file.</returns>
         internal PdfPage[] ExtractPages(int[] pageNumbers, bool withResources)
         {
-            PdfCosDictionary[] pageDictionaries = this.parser.EnableQueue(pageNumbers, withResources, false);
+            PdfCosDictionary[] pageDictionaries = this.parser.ReadPages(pageNumbers, withResources, false);
             PdfPage[] pages = new PdfPage[pageDictionaries.Length];
 
             for (int i = 0; i < pages.Length; i++)
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf
         {
             // The items hang under a stand-in root item until they are inserted into a document.
             PdfOutlineItemCollection outlines = new PdfOutlineItemCollection(new PdfOutlineItem());
-            PdfCosDictionary outlinesDictionary = this.parser.ExtractContext();
+            PdfCosDictionary outlinesDictionary = this.parser.ReadOutlines();
 
             if (outlinesDictionary != null)
             {
@@ -89,8 +89,8 @@ namespace Mivoza.Pdf
         /// <param name="copyDestinations">True to copy the destination arrays.</param>
         internal PdfNamedDestinationCollection ExtractNamedDestinations(bool copyDestinations)
         {
-            this.parser.ChangeReference();
-            this.parser.EnableIcon("/Dests");
+            this.parser.ReadDestinationNames();
+            this.parser.ReadCatalogEntry("/Dests");
 
             PdfNamedDestinationCollection namedDestinations = new PdfNamedDestinationCollection(this.parser.Root, copyDestinations);
             for (int i = 0; i < namedDestinations.Count; i++)
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf
         /// </summary>
         internal PdfJavaScriptBlockCollection ExtractJavaScriptFragments()
         {
-            this.parser.RemoveDisk();
+            this.parser.ReadJavaScriptNames();
             return new PdfJavaScriptBlockCollection(this.parser.Root);
         }
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
         /// </summary>
         internal PdfDocumentFileAttachmentCollection ExtractFileAttachments()
         {
-            this.parser.FindProject();
+            this.parser.ReadEmbeddedFileNames();
             return new PdfDocumentFileAttachmentCollection(this.parser.Root);
         }
 

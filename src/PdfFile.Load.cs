@@ -34,14 +34,14 @@ namespace Mivoza.Pdf
         {
             this.parser = Open(stream, password);
 
-            this.parser.SplitLine();
-            this.parser.DisconnectContext();
+            this.parser.ReadInfo();
+            this.parser.ResolveAllObjects();
             this.parser.RegisterBuilder();
 
             this.PdfCatalog = this.parser.Root;
             this.SecurityHandler = this.parser.SecurityHandler;
             this.Trailer = new PdfCosDictionary();
-            this.Trailer[PdfNames.Info] = this.parser.RemoveReference;
+            this.Trailer[PdfNames.Info] = this.parser.DocumentInfo;
             this.Trailer[PdfNames.ID] = this.parser.Trailer[PdfNames.ID];
         }
 
@@ -50,16 +50,16 @@ namespace Mivoza.Pdf
             EditorInfo fileParser = new EditorInfo(stream);
 
             // A damaged cross-reference section is rebuilt from the objects found in the file.
-            if (!fileParser.HideTemplate())
+            if (!fileParser.ReadCrossReferences())
             {
-                fileParser.ConnectCondition(0);
+                fileParser.RebuildXrefEntries(0);
             }
 
-            fileParser.AttachConnection(password);
-            fileParser.TestFile();
-            fileParser.ClearVector();
-            fileParser.FormatNode();
-            fileParser.SearchEmulator();
+            fileParser.InitializeSecurityHandler(password);
+            fileParser.ReadRootCatalog();
+            fileParser.ReadPagesRoot();
+            fileParser.ReadPageTree();
+            fileParser.ReadOptionalContentProperties();
 
             return fileParser;
         }

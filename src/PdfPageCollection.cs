@@ -38,14 +38,14 @@ namespace Mivoza.Pdf
                 m_internalPageTreeNode[PdfNames.Kids] = kids;
                 m_internalPageTreeNode[PdfNames.Count] = new PdfCosNumber(0);
             }
-            // When a ReplacePackage exists, its BuildStore length overrides the tree's Count.
+            // When a ReplacePackage exists, its PageObjects length overrides the tree's Count.
             // Without it, a nonzero Count still reads pages from ReplacePackage, so a null
             // ReplacePackage with pages fails here.
             if (document.pdfFile.Parser != null)
-                pageCount = document.pdfFile.Parser.BuildStore.Count;
+                pageCount = document.pdfFile.Parser.PageObjects.Count;
             for (int i = 0; i < pageCount; i++)
             {
-                PdfPage page2 = new PdfPage(document.pdfFile.Parser.BuildStore[i] as PdfCosDictionaryContainer, ignoreRendering, reorderDocumentParts, page);
+                PdfPage page2 = new PdfPage(document.pdfFile.Parser.PageObjects[i] as PdfCosDictionaryContainer, ignoreRendering, reorderDocumentParts, page);
                 page2.Document = document;
                 page2.ContentStreamContainer.IsModified = false;
                 // The base insert skips the override below, so loaded pages are not re-added to

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             _pagesTemp = new List<long>();
         }
 
-        internal void AttachConnection(string password)
+        internal void InitializeSecurityHandler(string password)
         {
             _securityHandler = new ContextProvider();
 
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (encryptDictionary != null)
                 {
-                    AllocateToolbar(encryptDictionary, false);
+                    ResolveReferencesInTree(encryptDictionary, false);
 
                     byte[] id = null;
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool InsertContext(string password, int openMode)
+        internal bool IsPasswordValid(string password, int openMode)
         {
             bool result = true;
 
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (encryptDictionary != null)
                 {
-                    AllocateToolbar(encryptDictionary, false);
+                    ResolveReferencesInTree(encryptDictionary, false);
 
                     byte[] id = ((_xrefs[0]["/ID"] as PdfCosArray)[0] as PdfCosString).BinaryValue;
 
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal void TestFile()
+        internal void ReadRootCatalog()
         {
             PdfCosIndirectReference rootEntryIndRef = _xrefs[0][PdfNames.Root] as PdfCosIndirectReference;
 
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
             _xrefEntries[rootDictionary.ExistingNumber].CosObject = _root;
         }
 
-        internal void SearchEmulator()
+        internal void ReadOptionalContentProperties()
         {
             _ocprops = _root[PdfNames.OCProperties] as PdfCosDictionary;
 
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void EditAddin()
+        internal void ReadAcroForm()
         {
             _acroform = _root[PdfNames.AcroForm] as PdfCosDictionary;
 
@@ -269,13 +269,13 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (fontEntry != null)
                     {
-                        AllocateToolbar(fontEntry, false);
+                        ResolveReferencesInTree(fontEntry, false);
                     }
                 }
             }
         }
 
-        internal void SplitLine()
+        internal void ReadInfo()
         {
             PdfCosIndirectReference infoEntryIndRef = _xrefs[0][PdfNames.Info] as PdfCosIndirectReference;
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void FormatNode()
+        internal void ReadPageTree()
         {
             PdfCosDictionary pagesEntry = _root[PdfNames.Pages] as PdfCosDictionary;
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.NetStandard
             this.ShowAddin(pagesEntry);
         }
 
-        internal PdfCosDictionary ClearVector()
+        internal PdfCosDictionary ReadPagesRoot()
         {
             PdfCosIndirectReference pagesEntryIndRef = _root[PdfNames.Pages] as PdfCosIndirectReference;
 
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.NetStandard
             pages.IsModified = false;
         }
 
-        internal void DisconnectContext()
+        internal void ResolveAllObjects()
         {
             for (int i = 0; i < _xrefEntries.Length; i++)
             {
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void EnableIcon(string setName)
+        internal void ReadCatalogEntry(string setName)
         {
             PdfCosDictionary settings = _root;
             PdfCosObject setValue = settings[setName];
@@ -682,12 +682,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 if ((setValue.Type == PdfCosObjectType.Cos) || (setValue.Type == PdfCosObjectType.Dictionary) || (setValue.Type == PdfCosObjectType.Array))
                 {
-                    AllocateToolbar(setValue, false);
+                    ResolveReferencesInTree(setValue, false);
                 }
             }
         }
 
-        internal PdfCosDictionary ExtractContext()
+        internal PdfCosDictionary ReadOutlines()
         {
             DisableQueue(_root[PdfNames.Pages] as PdfCosDictionary);
 
@@ -705,13 +705,13 @@ namespace Mivoza.Pdf.NetStandard
 
             if (outlinesEntry != null)
             {
-                AllocateToolbar(outlinesEntry, true);
+                ResolveReferencesInTree(outlinesEntry, true);
             }
 
             return outlinesEntry;
         }
 
-        internal void RemoveDisk()
+        internal void ReadJavaScriptNames()
         {
             PdfCosDictionary namesEntry = _root[PdfNames.Names] as PdfCosDictionary;
 
@@ -747,12 +747,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (javaScriptEntry != null)
                 {
                     namesEntry[PdfNames.JavaScript] = javaScriptEntry;
-                    AllocateToolbar(javaScriptEntry, true);
+                    ResolveReferencesInTree(javaScriptEntry, true);
                 }
             }
         }
 
-        internal void FindProject()
+        internal void ReadEmbeddedFileNames()
         {
             PdfCosDictionary namesEntry = _root[PdfNames.Names] as PdfCosDictionary;
 
@@ -788,12 +788,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (embeddedFilesEntry != null)
                 {
                     namesEntry[PdfNames.EmbeddedFiles] = embeddedFilesEntry;
-                    AllocateToolbar(embeddedFilesEntry, true);
+                    ResolveReferencesInTree(embeddedFilesEntry, true);
                 }
             }
         }
 
-        internal void ChangeReference()
+        internal void ReadDestinationNames()
         {
             PdfCosDictionary namesEntry = _root[PdfNames.Names] as PdfCosDictionary;
 
@@ -829,19 +829,19 @@ namespace Mivoza.Pdf.NetStandard
                 if (destsEntry != null)
                 {
                     namesEntry[PdfNames.Dests] = destsEntry;
-                    AllocateToolbar(destsEntry, true);
+                    ResolveReferencesInTree(destsEntry, true);
                 }
             }
         }
 
-        internal PdfCosDictionary EnableResource(int pageNumber, bool resolveContent, bool resolveResources)
+        internal PdfCosDictionary ReadPage(int pageNumber, bool resolveContent, bool resolveResources)
         {
             if ((pageNumber < 0) || (pageNumber >= _pagesCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary page = DeploySelection(pageNumber);
+            PdfCosDictionary page = GetPageDictionary(pageNumber);
 
             foreach (string keyName in page.Keys)
             {
@@ -854,7 +854,7 @@ namespace Mivoza.Pdf.NetStandard
                                 continue;
                             }
 
-                            AllocateToolbar(page[PdfNames.Annots], false);
+                            ResolveReferencesInTree(page[PdfNames.Annots], false);
 
                             break;
                         }
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.NetStandard
             return page;
         }
 
-        internal PdfCosDictionary[] EnableQueue(int[] pageNumbers, bool resolutionMode, bool remove)
+        internal PdfCosDictionary[] ReadPages(int[] pageNumbers, bool resolutionMode, bool remove)
         {
             // Find the input page and save its resources and contents content-streams to a dedicated array.
             // This array will be later attached back to the pages.
@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (i = 0; i < pageNumbers.Length; i++)
             {
-                PdfCosDictionary page = DeploySelection(pageNumbers[i]);
+                PdfCosDictionary page = GetPageDictionary(pageNumbers[i]);
 
                 PrintXmlFile(page);
 
@@ -1030,7 +1030,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     (page as PdfCosDictionaryContainer).OriginalObjectNumber = objNum;
 
-                    this.AllocateToolbar(page, true);
+                    this.ResolveReferencesInTree(page, true);
 
                     PdfCosArray arr = page[PdfNames.Annots] as PdfCosArray;
                     if (arr != null)
@@ -1293,7 +1293,7 @@ namespace Mivoza.Pdf.NetStandard
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary page = DeploySelection(pageNumber);
+            PdfCosDictionary page = GetPageDictionary(pageNumber);
 
             this.DisposeEditor(page, PdfNames.MediaBox);
             this.DisposeEditor(page, PdfNames.CropBox);
@@ -1305,7 +1305,7 @@ namespace Mivoza.Pdf.NetStandard
             shrinkedPage[PdfNames.Contents] = page[PdfNames.Contents];
             shrinkedPage[PdfNames.Resources] = page[PdfNames.Resources];
             shrinkedPage[PdfNames.Group] = page[PdfNames.Group];
-            this.AllocateToolbar(shrinkedPage, true);
+            this.ResolveReferencesInTree(shrinkedPage, true);
 
             this.DisposeEditor(shrinkedPage, PdfNames.MediaBox);
             this.DisposeEditor(shrinkedPage, PdfNames.CropBox);
@@ -1337,7 +1337,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal long CloseProject
+        internal long StartXref
         {
             get
             {
@@ -1345,7 +1345,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool ReducePciture
+        internal bool IsXrefCompressed
         {
             get
             {
@@ -1377,7 +1377,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionary JoinCommand
+        internal PdfCosDictionary AcroFormDictionary
         {
             get
             {
@@ -1385,7 +1385,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosDictionaryContainer RemoveReference
+        internal PdfCosDictionaryContainer DocumentInfo
         {
             get
             {
@@ -1401,7 +1401,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal List<PdfCosObject> BuildStore
+        internal List<PdfCosObject> PageObjects
         {
             get
             {
@@ -1417,7 +1417,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal long AddAssembly
+        internal long XrefEntryCount
         {
             get
             {
@@ -1425,17 +1425,17 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool HideTemplate()
+        internal bool ReadCrossReferences()
         {
             bool result = false;
 
-            if (this.ClearTextFile())
+            if (this.ReadVersionHeader())
             {
-                _startXref = this.OrderDatabase();
+                _startXref = this.LocateStartXref();
 
                 if (_startXref > 0)
                 {
-                    if (this.AllocateGroup(_commonBuffer, _startXref))
+                    if (this.ReadXrefSections(_commonBuffer, _startXref))
                     {
                         result = true;
 
@@ -1477,7 +1477,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool ClearTextFile()
+        internal bool ReadVersionHeader()
         {
             long n = _sr.Seek(0, SeekOrigin.Begin);
             int k = _sr.Read(_commonBuffer, 0, 1024);
@@ -1492,7 +1492,7 @@ namespace Mivoza.Pdf.NetStandard
             return (headerIndex >= 0);
         }
 
-        internal long OrderDatabase()
+        internal long LocateStartXref()
         {
             byte[] buffer = new byte[4 * 1024];
             long startXFrefPointer = -1;
@@ -1531,16 +1531,16 @@ namespace Mivoza.Pdf.NetStandard
             return startXFrefPointer;
         }
 
-        internal bool AllocateGroup(byte[] block, long pos)
+        internal bool ReadXrefSections(byte[] block, long pos)
         {
-            if (ResolveToolbar(block, pos))
+            if (ReadXrefAt(block, pos))
             {
                 PdfCosStream xrefStream = _xrefs[_xrefs.Count - 1];
 
                 long xRefStmPos = (long)xrefStream.GetKeyValueAsNumber("/XRefStm", -1);
                 if (xRefStmPos > 0)
                 {
-                    if (!AllocateGroup(block, xRefStmPos))
+                    if (!ReadXrefSections(block, xRefStmPos))
                     {
                         return false;
                     }
@@ -1560,7 +1560,7 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
 
-                    bool prevResult = AllocateGroup(block, prev);
+                    bool prevResult = ReadXrefSections(block, prev);
                     _xrefChain.Remove(prev);
 
                     if (!prevResult)
@@ -1575,7 +1575,7 @@ namespace Mivoza.Pdf.NetStandard
             return false;
         }
 
-        internal bool ResolveToolbar(byte[] block, long pos)
+        internal bool ReadXrefAt(byte[] block, long pos)
         {
             bool result = false;
 
@@ -1607,7 +1607,7 @@ namespace Mivoza.Pdf.NetStandard
                     _xrefCompressed = true;
                 }
 
-                result = OpenBuilder(block);
+                result = ReadXrefStreamObject(block);
             }
 
             return result;
@@ -1716,7 +1716,7 @@ namespace Mivoza.Pdf.NetStandard
             return true;
         }
 
-        internal bool OpenBuilder(byte[] block)
+        internal bool ReadXrefStreamObject(byte[] block)
         {
             bool result = false;
 
@@ -1753,7 +1753,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (indexArray == null)
                     {
-                        result = UncheckConfig(dataStream, 0, size, col1size, col2size, col3size);
+                        result = ReadXrefStreamSubsection(dataStream, 0, size, col1size, col2size, col3size);
                     }
                     else
                     {
@@ -1762,7 +1762,7 @@ namespace Mivoza.Pdf.NetStandard
                             int subsectionFirstInUseObjectNumber = indexArray.GetElementAsInt(i);
                             int subsectionObjectsCount = indexArray.GetElementAsInt(i + 1);
 
-                            result = UncheckConfig(dataStream, subsectionFirstInUseObjectNumber, subsectionObjectsCount, col1size, col2size, col3size);
+                            result = ReadXrefStreamSubsection(dataStream, subsectionFirstInUseObjectNumber, subsectionObjectsCount, col1size, col2size, col3size);
 
                             if (!result)
                             {
@@ -1784,7 +1784,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal bool UncheckConfig(PdfBlockStream stream, int subsectionFirstInUseObjectNumber, int subsectionObjectsCount, int col1size, int col2size, int col3size)
+        internal bool ReadXrefStreamSubsection(PdfBlockStream stream, int subsectionFirstInUseObjectNumber, int subsectionObjectsCount, int col1size, int col2size, int col3size)
         {
             int c1data;
             int c2data;
@@ -2088,7 +2088,7 @@ namespace Mivoza.Pdf.NetStandard
             return _pagesTemp.IndexOf(matchedKidNode);
         }
 
-        internal PdfCosDictionary DeploySelection(int pageNumber)
+        internal PdfCosDictionary GetPageDictionary(int pageNumber)
         {
             if ((pageNumber < 0) || (pageNumber >= _pagesCount))
             {
@@ -2098,10 +2098,10 @@ namespace Mivoza.Pdf.NetStandard
 
             int toIgnore = 0;
 
-            return DeploySelection(pages, pageNumber, ref toIgnore);
+            return GetPageDictionary(pages, pageNumber, ref toIgnore);
         }
 
-        PdfCosDictionary DeploySelection(PdfCosDictionary context, int pageNumber, ref int toIgnore)
+        PdfCosDictionary GetPageDictionary(PdfCosDictionary context, int pageNumber, ref int toIgnore)
         {
             if (((context.GetKeyValueAsString("/Type", string.Empty) == "/Page") || (context[PdfNames.Kids] == null)) && (pageNumber == toIgnore))
             {
@@ -2138,7 +2138,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    result = DeploySelection(result, pageNumber, ref toIgnore);
+                    result = GetPageDictionary(result, pageNumber, ref toIgnore);
 
                     if (result != null)
                     {
@@ -2154,7 +2154,7 @@ namespace Mivoza.Pdf.NetStandard
             return null;
         }
 
-        private void AllocateToolbar(PdfCosObject obj, bool toRemove)
+        private void ResolveReferencesInTree(PdfCosObject obj, bool toRemove)
         {
             Stack<PdfCosObject> toCheck = new Stack<PdfCosObject>();
             toCheck.Push(obj);
@@ -2257,7 +2257,7 @@ namespace Mivoza.Pdf.NetStandard
             visited.Clear();
         }
 
-        internal bool ConnectCondition(long pos)
+        internal bool RebuildXrefEntries(long pos)
         {
             _sr.Position = pos;
 
