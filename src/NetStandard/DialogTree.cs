@@ -1383,17 +1383,17 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                parser.TokenizerInternal.ViewForm();
+                parser.TokenizerInternal.SkipWhiteSpace();
                 int peek = file.Peek();
                 if (peek < (byte)'0' || peek > (byte)'9')
                     break;
 
-                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
                 if (ret != ToolboxEventArgs.currentUrl)
                     return false;
                 long num = (int)QueueOptions.ParseAsciiNumber(buffer, 0, number);
 
-                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
                 if (ret != ToolboxEventArgs.currentUrl)
                     return false;
                 int count = (int)QueueOptions.ParseAsciiNumber(buffer, 0, number);
@@ -1405,17 +1405,17 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i = (int)num; i < num + count; i++)
                 {
-                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                    number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
                     if (ret != ToolboxEventArgs.currentUrl)
                         return false;
                     long objOffset = (long)QueueOptions.ParseAsciiNumber(buffer, 0, number);
 
-                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                    number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
                     if (ret != ToolboxEventArgs.currentUrl)
                         return false;
                     int objGen = (int)QueueOptions.ParseAsciiNumber(buffer, 0, number);
 
-                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                    number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
                     char objFreeOrUsed = (char)buffer[0];
 
                     // Creating dummy object for 0 object number.
@@ -1431,11 +1431,11 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+            number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
             if (ret != ToolboxEventArgs.lastCaption)
                 return false;
 
-            number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+            number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
             if (ret != ToolboxEventArgs.currentAddress)
                 return false;
 
@@ -1643,13 +1643,13 @@ namespace Mivoza.Pdf.NetStandard
             ToolboxEventArgs ret = ToolboxEventArgs.currentColor;
             for (int i = 0; i < number; i++)
             {
-                int num = tmpParser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                int num = tmpParser.TokenizerInternal.ReadNextToken(buffer, out ret);
                 if (ret == ToolboxEventArgs.currentUrl)
                 {
                     objNums[i] = (int)QueueOptions.ParseAsciiNumber(buffer, 0, num);
                 }
 
-                num = tmpParser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                num = tmpParser.TokenizerInternal.ReadNextToken(buffer, out ret);
                 if (ret == ToolboxEventArgs.currentUrl)
                 {
                     offsets[i] = (int)QueueOptions.ParseAsciiNumber(buffer, 0, num);
@@ -1979,7 +1979,7 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 trailerOffset = file.Position;
-                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
                 if (ret == ToolboxEventArgs.currentUrl)
                 {
                     buf = newObjOffset;
@@ -2102,7 +2102,7 @@ namespace Mivoza.Pdf.NetStandard
 
             ToolboxEventArgs ret;
 
-            int number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+            int number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
             if (ret == ToolboxEventArgs.currentAddress)
             {
                 trailerDict = parser.ParseDictionary(buffer, 0, 0);
@@ -2128,7 +2128,7 @@ namespace Mivoza.Pdf.NetStandard
             while (ret != ToolboxEventArgs.previousMessage && ret != ToolboxEventArgs.reasonCollection &&
                 ret != ToolboxEventArgs.timer && ret != ToolboxEventArgs.addressToken)
             {
-                number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
             }
 
             if (ret == ToolboxEventArgs.previousMessage)
@@ -2147,7 +2147,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     file.Position = pos + length;
 
-                    number = parser.TokenizerInternal.ConnectDirectory(buffer, out ret);
+                    number = parser.TokenizerInternal.ReadNextToken(buffer, out ret);
                     if (ret != ToolboxEventArgs.optionsList)
                     {
                         file.Position = pos;

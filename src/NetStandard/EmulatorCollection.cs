@@ -264,7 +264,7 @@ PcitureFactory reader = new PcitureFactory(stream);
 while (!done)
 {
 ToolboxEventArgs tokenType;
-length = reader.TokenizerInternal.ConnectDirectory(tokenBuffer, out tokenType);
+length = reader.TokenizerInternal.ReadNextToken(tokenBuffer, out tokenType);
 if (length < 0)
 {
 done = true;
@@ -296,7 +296,7 @@ while (tokenType != ToolboxEventArgs.nextGenerator && tokenType != ToolboxEventA
   }
   entryBuffer[entryLength++] = 0x3e;
   }
-  length = reader.TokenizerInternal.ConnectDirectory(tokenBuffer, out tokenType);
+  length = reader.TokenizerInternal.ReadNextToken(tokenBuffer, out tokenType);
   if (length < 0)
   {
   break;
@@ -439,7 +439,7 @@ inDestination = false;
 }
 else if (inHex)
 {
-value = (value << 4) + ProcessSettings.BatchBuildTextFile(data[i]);
+value = (value << 4) + ProcessSettings.HexValue(data[i]);
 ++digitCount;
 if (digitCount == 4 && inDestination)
 {
@@ -515,7 +515,7 @@ digitCount = 0;
 }
 else if (inHex)
 {
-value = (value << 4) + ProcessSettings.BatchBuildTextFile(data[i]);
+value = (value << 4) + ProcessSettings.HexValue(data[i]);
 ++digitCount;
 if (digitCount == 4 && inDestination)
 {

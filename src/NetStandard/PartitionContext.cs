@@ -289,18 +289,18 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 }
 
-                if (ProcessSettings.FreeReference(data))
+                if (ProcessSettings.IsHexChar(data))
                 {
                     if (oddByte == false)
                     {
-                        data = ProcessSettings.BatchBuildTextFile(data);
+                        data = ProcessSettings.HexValue(data);
                         hex = data;
 
                         oddByte = true;
                     }
                     else
                     {
-                        data = ProcessSettings.BatchBuildTextFile(data);
+                        data = ProcessSettings.HexValue(data);
                         hex = (hex << 4) | data;
 
                         output.WriteByte((byte)hex);

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 ToolboxEventArgs token;
 
-                int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                int tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                 if (tokenLength < 0)
                     return null;
 
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 ToolboxEventArgs token;
 
-                int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                int tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                 if (tokenLength < 0)
                     return null;
 
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.NetStandard
                     // name object is looked up.
                     keyname = PcitureSettings.ReduceAction.DecodeBytes(tokenBuffer, 0, tokenLength);
 
-                    tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                    tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                     if (tokenLength < 0)
                         return null;
 
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
                             // otherwise the whole dictionary fails.
                             long obj = (long)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
-                            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                            tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                             if (tokenLength < 0)
                                 return null;
 
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             long gen = (long)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
-                            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                            tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                             if (tokenLength < 0)
                                 return null;
 
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
 
             ToolboxEventArgs token;
 
-            int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            int tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
 
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.NetStandard
 
             ToolboxEventArgs token;
 
-            int tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            int tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
             if (token != ToolboxEventArgs.currentUrl)
@@ -470,20 +470,20 @@ namespace Mivoza.Pdf.NetStandard
             // string and stream inside this object.
             parentObjectNumber = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
-            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
             if (token != ToolboxEventArgs.currentUrl)
                 return null;
             parentGenerationNumber = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
-            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
             if (token != ToolboxEventArgs.firstTimer)
                 return null;
 
-            tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+            tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
             if (tokenLength < 0)
                 return null;
 
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     int length = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
-                    tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                    tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                     if (tokenLength < 0)
                         return null;
                     if (token == ToolboxEventArgs.previousMessage || token == ToolboxEventArgs.reasonCollection)
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     int gen = (int)QueueOptions.ParseAsciiNumber(tokenBuffer, 0, tokenLength);
 
-                    tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                    tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                     if (tokenLength < 0)
                         return null;
                     if (token != ToolboxEventArgs.addressPosition)
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (!readLength)
             {
-                tokenLength = tokenizer.ConnectDirectory(tokenBuffer, out token);
+                tokenLength = tokenizer.ReadNextToken(tokenBuffer, out token);
                 if (tokenLength < 0)
                     return null;
             }

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True for ASCII hex digits 0-9, A-F and a-f only.
         /// </summary>
-        internal static bool FreeReference(int value)
+        internal static bool IsHexChar(int value)
         {
             return (value >= '0' && value <= '9') ||
                 (value >= 'A' && value <= 'F') ||
@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Hex digit value, for example 'c' gives 12. Any non-hex input gives 0, so callers test
-        /// with FreeReference first.
+        /// with IsHexChar first.
         /// </summary>
-        internal static int BatchBuildTextFile(int value)
+        internal static int HexValue(int value)
         {
             if (value >= '0' && value <= '9')
             {
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         /// For example, "true" gives namesInstance and "trueX" falls through. A zero length or an
         /// unmatched word gives propStoreEnabled.
         /// </summary>
-        internal static ToolboxEventArgs DeletePage(
+        internal static ToolboxEventArgs ParseKeyword(
             byte[] buffer, int length)
         {
             if (length > 0)
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads until a byte fails AssemblySerializer.IsPdfWhiteSpace, then steps back one byte so that
         /// byte is left for the next read. The step is skipped at end of stream.
         /// </summary>
-        internal void ViewForm()
+        internal void SkipWhiteSpace()
         {
             int c;
 
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Skip comment.
         /// </summary>
-        internal void SplitControl()
+        internal void SkipComment()
         {
             // Stops after consuming LF, CR or end of stream. The line ending is consumed, and
             // after CR a following LF is left in the stream.
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
         /// that is not part of the number is pushed back. tokenType stays currentCancel unless a
         /// '.' was read. The result is never more than buffer.Length bytes.
         /// </summary>
-        internal int ExitForm(byte[] buffer,
+        internal int ReadNumber(byte[] buffer,
             out ToolboxEventArgs tokenType)
         {
             int count = 0;
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a name up to the next delimiter or whitespace, which is pushed back. #hh escapes
         /// decode to one byte. The result stops at buffer.Length without error.
         /// </summary>
-        internal int EditEditor(byte[] buffer)
+        internal int ReadName(byte[] buffer)
         {
             int count = 0;
             bool escape = false;
@@ -392,16 +392,16 @@ namespace Mivoza.Pdf.NetStandard
                         c = stream.ReadByte();
                         if (c != -1)
                         {
-                            if (FreeReference(c))
+                            if (IsHexChar(c))
                             {
-                                initial = BatchBuildTextFile(c) << 4;
+                                initial = HexValue(c) << 4;
                                 c = stream.ReadByte();
                                 if (c != -1)
                                 {
-                                    if (FreeReference(c))
+                                    if (IsHexChar(c))
                                     {
                                         buffer[count++] = (byte)
-                                            (initial + BatchBuildTextFile(c));
+                                            (initial + HexValue(c));
 
                                         break;
                                     }
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.NetStandard
         /// parentheses are kept literally, and the matching ')' ends the string without being
         /// stored.
         /// </summary>
-        internal int HidePane(byte[] buffer)
+        internal int ReadLiteralString(byte[] buffer)
         {
             int start = 0, limit = buffer.Length;
             int level = 1;
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.NetStandard
         /// byte is ignored silently. A trailing odd digit is dropped, so "&lt;4&gt;" gives no
         /// bytes.
         /// </summary>
-        internal int SortOutline(byte[] buffer)
+        internal int ReadHexString(byte[] buffer)
         {
             int start = 0, limit = -1;
             bool cur = false;
@@ -644,12 +644,12 @@ namespace Mivoza.Pdf.NetStandard
                             // High nibble first. For example, "4A" stores 4 * 16 + 10, which is
                             // 74.
                             buffer[start] = (byte)
-                                ((tmp * 16) + BatchBuildTextFile(c));
+                                ((tmp * 16) + HexValue(c));
                             start++;
                         }
                         else
                         {
-                            tmp = BatchBuildTextFile(c);
+                            tmp = HexValue(c);
                         }
 
                         cur = !cur;
@@ -682,7 +682,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Skips whitespace and % comments, then reads one token into buffer and returns its
         /// length. tokenType tells how to read the bytes. End of stream gives previousFilter.
         /// </summary>
-        internal int ConnectDirectory(byte[] buffer,
+        internal int ReadNextToken(byte[] buffer,
             out ToolboxEventArgs tokenType)
         {
             int startPosition = 0;
@@ -704,23 +704,23 @@ namespace Mivoza.Pdf.NetStandard
                     case 0x09: // HTAB
                     case 0x0c: // FF
                     case 0x20: // space
-                        // ViewForm also skips the rest of the whitespace run, so one pass of this
+                        // SkipWhiteSpace also skips the rest of the whitespace run, so one pass of this
                         // loop handles the whole run.
-                        ViewForm();
+                        SkipWhiteSpace();
                         continue;
 
                     case '%':
-                        SplitControl();
+                        SkipComment();
                         continue;
 
                     case '/':
-                        startPosition = EditEditor(buffer);
+                        startPosition = ReadName(buffer);
                         tokenType =
                             ToolboxEventArgs.dataSet;
                         return startPosition;
 
                     case '(':
-                        startPosition = HidePane(buffer);
+                        startPosition = ReadLiteralString(buffer);
                         tokenType =
                             ToolboxEventArgs.rootGenerator;
                         return startPosition;
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.NetStandard
                         else
                         {
                             stream.Seek(-1, System.IO.SeekOrigin.Current);
-                            startPosition = SortOutline(buffer);
+                            startPosition = ReadHexString(buffer);
                             tokenType =
                                 ToolboxEventArgs.rootGenerator;
                         }
@@ -802,20 +802,20 @@ namespace Mivoza.Pdf.NetStandard
                     case '7':
                     case '8':
                     case '9':
-                        // The first byte is pushed back so ExitForm sees the sign, digit or '.'
+                        // The first byte is pushed back so ReadNumber sees the sign, digit or '.'
                         // itself.
                         stream.Seek(-1, System.IO.SeekOrigin.Current);
-                        startPosition = ExitForm(buffer,
+                        startPosition = ReadNumber(buffer,
                             out tokenType);
                         return startPosition;
 
                     default:
-                        // Any other byte starts a bare word. It is read as a name, and DeletePage
+                        // Any other byte starts a bare word. It is read as a name, and ParseKeyword
                         // then sorts it as a keyword or an unknown token.
                         stream.Seek(-1, System.IO.SeekOrigin.Current);
-                        startPosition = EditEditor(buffer);
+                        startPosition = ReadName(buffer);
                         tokenType =
-                            DeletePage(buffer, startPosition);
+                            ParseKeyword(buffer, startPosition);
                         return startPosition;
                 }
             }
