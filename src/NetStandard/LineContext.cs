@@ -261,17 +261,17 @@ namespace Mivoza.Pdf.NetStandard
             var inbuffer = new byte[1024 * 1024];
             var decompressor = new PageDictionary(new ToolboxDictionary(outdata), "");
 
-            var bs2 = decompressor.Publish();
-            var bs3 = decompressor.BuildProject();
+            var bs2 = decompressor.CreateHashTable();
+            var bs3 = decompressor.BeginEncode();
 
             var size = indata.Read(inbuffer, 0, inbuffer.Length);
             while (size > 0)
             {
-                var inflated = decompressor.RemoveReference(inbuffer, 0, size);
+                var inflated = decompressor.EncodeBytes(inbuffer, 0, size);
                 size = indata.Read(inbuffer, 0, inbuffer.Length);
             }
 
-            decompressor.PrintXmlFile();
+            decompressor.EndEncode();
         }
         #endregion
     }

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard{
             this.manager = manager;
         }
             
-        internal bool EnableQueue()
+        internal bool ResetCodec()
         {
             this.decodeTable = null;
             this.compatInitialized = false;
@@ -70,22 +70,22 @@ namespace Mivoza.Pdf.NetStandard{
             return true;
         }
 
-        internal bool DisposeEditor(short scheme)
+        internal bool BeginDecode(short scheme)
         {
             return this.PreDecode(scheme);
         }
 
-        internal bool BuildProject()
+        internal bool BeginEncode()
         {
             return this.PreEncode();
         }
 
-        internal bool PrintXmlFile()
+        internal bool EndEncode()
         {
             return this.PostEncode();
         }
 
-        internal void  SelectMenuItem()
+        internal void  EndCodec()
         {
             this.Cleanup();
         }
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.NetStandard{
 
         // encoder functions
 
-        internal bool Publish()
+        internal bool CreateHashTable()
         {
             this.hashTable = new PageDictionary.HashEntry[HashSize];
             return true;
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.NetStandard{
         {
             if (this.hashTable == null)
             {
-                bool res = this.Publish();
+                bool res = this.CreateHashTable();
             }
             
             this.codeBits  = MinBits;     // initial code size
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.NetStandard{
         }
 
         // do the actual encode
-        internal bool RemoveReference(byte[] buffer, int offset, int count)
+        internal bool EncodeBytes(byte[] buffer, int offset, int count)
         {
             // string table index and character to append
 
