@@ -63,23 +63,23 @@ namespace Mivoza.Pdf.Graphics
 					SolutionManager solutionManager = tiffDecoder.BatchBuildStream[frameIndex];
 					// Frames using one of these compression modes throw and leave the previous
 					// frame selected.
-					if (solutionManager.ReduceAction.ContainsKey(BitmapScope.lastCaption))
+					if (solutionManager.DirectoryEntries.ContainsKey(BitmapScope.lastCaption))
 					{
-						EditorDesigner compression = (EditorDesigner)(int)solutionManager.ReduceAction[BitmapScope.lastCaption].ValueOrOffset;
+						EditorDesigner compression = (EditorDesigner)(int)solutionManager.DirectoryEntries[BitmapScope.lastCaption].ValueOrOffset;
 						if (compression == EditorDesigner.lastCaption || compression == EditorDesigner.firstTimer || compression == EditorDesigner.previousMessage)
 						{
 							throw new TiffDecodeException("Unsupported compression mode in TIFF image.");
 						}
 					}
-					int width = solutionManager.TestFile;
-					int height = solutionManager.SearchEmulator;
+					int width = solutionManager.PixelWidth;
+					int height = solutionManager.PixelHeight;
 					// A zero width or height throws before the current dictionary is replaced.
 					if (width * height == 0)
 					{
 						throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
 					}
 					// Passing false means the source stream is not disposed along with this frame.
-					ImageCosStream = solutionManager.FindProject(false);
+					ImageCosStream = solutionManager.CreateFrameStream(false);
 					activeFrame = frameIndex;
 					base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);
 				}
@@ -122,14 +122,14 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return tiffDecoder.BatchBuildStream[activeFrame].EditAddin;
+				return tiffDecoder.BatchBuildStream[activeFrame].ResolutionX;
 			}
 		}
 		public double SourceYResolution
 		{
 			get
 			{
-				return tiffDecoder.BatchBuildStream[activeFrame].SplitLine;
+				return tiffDecoder.BatchBuildStream[activeFrame].ResolutionY;
 			}
 		}
 	}

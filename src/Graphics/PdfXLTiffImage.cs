@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return tiffDecoder.BatchBuildStream[activeFrame].EditAddin;
+				return tiffDecoder.BatchBuildStream[activeFrame].ResolutionX;
 			}
 		}
 		public double SourceYResolution
 		{
 			get
 			{
-				return tiffDecoder.BatchBuildStream[activeFrame].SplitLine;
+				return tiffDecoder.BatchBuildStream[activeFrame].ResolutionY;
 			}
 		}
 		private void SelectFrame(int frameIndex, bool disposeStream)
@@ -110,22 +110,22 @@ namespace Mivoza.Pdf.Graphics
 			SolutionManager solutionManager = tiffDecoder.BatchBuildStream[frameIndex];
 			// Frames using one of these compression modes are refused before any dictionary is
 			// built.
-			if (solutionManager.ReduceAction.ContainsKey(BitmapScope.lastCaption))
+			if (solutionManager.DirectoryEntries.ContainsKey(BitmapScope.lastCaption))
 			{
-				EditorDesigner compression = (EditorDesigner)(int)solutionManager.ReduceAction[BitmapScope.lastCaption].ValueOrOffset;
+				EditorDesigner compression = (EditorDesigner)(int)solutionManager.DirectoryEntries[BitmapScope.lastCaption].ValueOrOffset;
 				if (compression == EditorDesigner.lastCaption || compression == EditorDesigner.firstTimer || compression == EditorDesigner.previousMessage)
 				{
 					throw new TiffDecodeException("Unsupported compression mode in TIFF image.");
 				}
 			}
-			int width = solutionManager.TestFile;
-			int height = solutionManager.SearchEmulator;
+			int width = solutionManager.PixelWidth;
+			int height = solutionManager.PixelHeight;
 			// Only the product is tested, so either dimension being zero throws.
 			if (width * height == 0)
 			{
 				throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
 			}
-			ImageCosStream = solutionManager.FindProject(disposeStream);
+			ImageCosStream = solutionManager.CreateFrameStream(disposeStream);
 			base.colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageCosStream[PdfNames.ColorSpace]);
 		}
 	}

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         entry.ValueOrOffset = (uint)reader.ReduceTemplate();
                     }
-                    frame.ReduceAction[entry.EntryTag] = entry;
+                    frame.DirectoryEntries[entry.EntryTag] = entry;
                     stream.Seek(valuePosition + 4, SeekOrigin.Begin);
                 }
                 offset = reader.ReadUInt32();
@@ -107,15 +107,15 @@ namespace Mivoza.Pdf.NetStandard
             // Each pass runs over all frames once the whole chain is read.
             foreach (SolutionManager frame in frames)
             {
-                frame.ExtractContext();
-                frame.RemoveDisk();
+                frame.ReadBitsPerSample();
+                frame.ReadExtraSamples();
                 if (readData)
                 {
-                    frame.DisableQueue();
+                    frame.ReadImageData();
                 }
                 if (readColorMap)
                 {
-                    frame.EnableIcon();
+                    frame.ReadColorMap();
                 }
             }
         }

@@ -13,170 +13,170 @@ namespace Mivoza.Pdf.NetStandard
     {
         internal SolutionManager(DatabaseAttribute validator, bool currentUrl)
         {
-            this.namesInstance = validator;
-            this.currentUrl = currentUrl;
-            this.lastCaption = new Dictionary<BitmapScope, ReferenceAttribute>();
-            this.currentColor = new List<byte[]>();
-            this.previousMessage = new List<byte[]>();
+            this.tiffReader = validator;
+            this.deferData = currentUrl;
+            this.directoryEntries = new Dictionary<BitmapScope, ReferenceAttribute>();
+            this.stripDataList = new List<byte[]>();
+            this.tileDataList = new List<byte[]>();
         }
 
-        internal Dictionary<BitmapScope, ReferenceAttribute> ReduceAction
+        internal Dictionary<BitmapScope, ReferenceAttribute> DirectoryEntries
         {
             get
             {
-                return this.lastCaption;
+                return this.directoryEntries;
             }
         }
 
-        internal List<byte[]> CloneAssistant
+        internal List<byte[]> StripData
         {
             get
             {
-                return this.currentColor;
+                return this.stripDataList;
             }
         }
 
-        internal List<byte[]> ReplacePackage
+        internal List<byte[]> TileData
         {
             get
             {
-                return this.previousMessage;
+                return this.tileDataList;
             }
         }
 
-        internal byte[] OpenComponent
+        internal byte[] ColorPalette
         {
             get
             {
-                return this.optionsList;
+                return this.colorPalette;
             }
             set
             {
-                this.optionsList = value;
+                this.colorPalette = value;
             }
         }
 
-        internal uint[] AttachConnection
+        internal uint[] SampleBitCounts
         {
             get
             {
-                return this.pathID;
+                return this.sampleBitCounts;
             }
             set
             {
-                this.pathID = value;
+                this.sampleBitCounts = value;
             }
         }
 
-        internal uint[] InsertContext
+        internal uint[] ExtraSamples
         {
             get
             {
-                return this.syncObjectID;
+                return this.extraSamples;
             }
             set
             {
-                this.syncObjectID = value;
+                this.extraSamples = value;
             }
         }
 
-        internal int TestFile
+        internal int PixelWidth
         {
             get
             {
                 int result = -1;
-                if (this.lastCaption.ContainsKey(BitmapScope.addressPosition))
+                if (this.directoryEntries.ContainsKey(BitmapScope.addressPosition))
                 {
-                    result = (int)this.lastCaption[BitmapScope.addressPosition].ValueOrOffset;
+                    result = (int)this.directoryEntries[BitmapScope.addressPosition].ValueOrOffset;
                 }
                 return result;
             }
         }
 
-        internal int SearchEmulator
+        internal int PixelHeight
         {
             get
             {
                 int result = -1;
-                if (this.lastCaption.ContainsKey(BitmapScope.windowDisposed))
+                if (this.directoryEntries.ContainsKey(BitmapScope.windowDisposed))
                 {
-                    result = (int)this.lastCaption[BitmapScope.windowDisposed].ValueOrOffset;
+                    result = (int)this.directoryEntries[BitmapScope.windowDisposed].ValueOrOffset;
                 }
                 return result;
             }
         }
 
-        internal double EditAddin
+        internal double ResolutionX
         {
             get
             {
                 double result = 0.0;
-                if (this.lastCaption.ContainsKey(BitmapScope.dataSet))
+                if (this.directoryEntries.ContainsKey(BitmapScope.dataSet))
                 {
-                    result = (int)this.lastCaption[BitmapScope.dataSet].RationalValue;
+                    result = (int)this.directoryEntries[BitmapScope.dataSet].RationalValue;
                 }
                 return result;
             }
         }
 
-        internal double SplitLine
+        internal double ResolutionY
         {
             get
             {
                 double result = 0.0;
-                if (this.lastCaption.ContainsKey(BitmapScope.rootGenerator))
+                if (this.directoryEntries.ContainsKey(BitmapScope.rootGenerator))
                 {
-                    result = (int)this.lastCaption[BitmapScope.rootGenerator].RationalValue;
+                    result = (int)this.directoryEntries[BitmapScope.rootGenerator].RationalValue;
                 }
                 return result;
             }
         }
 
-        internal int FormatNode
+        internal int TilePixelWidth
         {
             get
             {
                 int result = -1;
-                if (this.lastCaption.ContainsKey(BitmapScope.dataHandle))
+                if (this.directoryEntries.ContainsKey(BitmapScope.dataHandle))
                 {
-                    result = (int)this.lastCaption[BitmapScope.dataHandle].ValueOrOffset;
+                    result = (int)this.directoryEntries[BitmapScope.dataHandle].ValueOrOffset;
                 }
                 return result;
             }
         }
 
-        internal int ClearVector
+        internal int TilePixelHeight
         {
             get
             {
                 int result = -1;
-                if (this.lastCaption.ContainsKey(BitmapScope.childPath))
+                if (this.directoryEntries.ContainsKey(BitmapScope.childPath))
                 {
-                    result = (int)this.lastCaption[BitmapScope.childPath].ValueOrOffset;
+                    result = (int)this.directoryEntries[BitmapScope.childPath].ValueOrOffset;
                 }
                 return result;
             }
         }
 
-        internal void DisableQueue()
+        internal void ReadImageData()
         {
-            if (this.lastCaption.ContainsKey(BitmapScope.parentValues) && this.lastCaption.ContainsKey(BitmapScope.currentKeywords))
+            if (this.directoryEntries.ContainsKey(BitmapScope.parentValues) && this.directoryEntries.ContainsKey(BitmapScope.currentKeywords))
             {
-                this.ShowAddin();
+                this.ReadTiles();
                 this.JoinTiles();
                 return;
             }
-            if (this.lastCaption.ContainsKey(BitmapScope.timer) && this.lastCaption.ContainsKey(BitmapScope.nextGenerator))
+            if (this.directoryEntries.ContainsKey(BitmapScope.timer) && this.directoryEntries.ContainsKey(BitmapScope.nextGenerator))
             {
-                this.DisconnectContext();
+                this.ReadStrips();
             }
         }
 
-        internal void ShowAddin()
+        internal void ReadTiles()
         {
-            if (this.lastCaption.ContainsKey(BitmapScope.parentValues) && this.lastCaption.ContainsKey(BitmapScope.currentKeywords))
+            if (this.directoryEntries.ContainsKey(BitmapScope.parentValues) && this.directoryEntries.ContainsKey(BitmapScope.currentKeywords))
             {
-                ReferenceAttribute pinup = this.lastCaption[BitmapScope.parentValues];
+                ReferenceAttribute pinup = this.directoryEntries[BitmapScope.parentValues];
                 if (pinup.ValueCount > 1U && !this.FitsInStream(pinup.ValueOrOffset, (long)pinup.ValueCount * 2L))
                 {
                     return;
@@ -188,20 +188,20 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek(pinup.ValueOrOffset, SeekOrigin.Begin);
+                    this.tiffReader.UpdateDockingPane.Seek(pinup.ValueOrOffset, SeekOrigin.Begin);
                     for (int i = 0; i < objectStreamOffsets.Length; i++)
                     {
                         if (pinup.FieldType == ComponentAttribute.addressPosition)
                         {
-                            objectStreamOffsets[i] = this.namesInstance.ReadUInt32();
+                            objectStreamOffsets[i] = this.tiffReader.ReadUInt32();
                         }
                         else
                         {
-                            objectStreamOffsets[i] = this.namesInstance.ReadUInt16();
+                            objectStreamOffsets[i] = this.tiffReader.ReadUInt16();
                         }
                     }
                 }
-                ReferenceAttribute revert = this.lastCaption[BitmapScope.currentKeywords];
+                ReferenceAttribute revert = this.directoryEntries[BitmapScope.currentKeywords];
                 if (revert.ValueCount > 1U && !this.FitsInStream(revert.ValueOrOffset, (long)revert.ValueCount * 2L))
                 {
                     return;
@@ -213,16 +213,16 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek(revert.ValueOrOffset, SeekOrigin.Begin);
+                    this.tiffReader.UpdateDockingPane.Seek(revert.ValueOrOffset, SeekOrigin.Begin);
                     for (int j = 0; j < objectStreamLengths.Length; j++)
                     {
                         if (revert.FieldType == ComponentAttribute.addressPosition)
                         {
-                            objectStreamLengths[j] = this.namesInstance.ReadUInt32();
+                            objectStreamLengths[j] = this.tiffReader.ReadUInt32();
                         }
                         else
                         {
-                            objectStreamLengths[j] = this.namesInstance.ReadUInt16();
+                            objectStreamLengths[j] = this.tiffReader.ReadUInt16();
                         }
                     }
                 }
@@ -237,136 +237,136 @@ namespace Mivoza.Pdf.NetStandard
                         return;
                     }
                     byte[] objectStreamBytes = new byte[(int)objectStreamLengths[k]];
-                    this.namesInstance.UpdateDockingPane.Seek(objectStreamOffsets[k], SeekOrigin.Begin);
-                    if (this.namesInstance.UpdateDockingPane.Read(objectStreamBytes, 0, objectStreamBytes.Length) != objectStreamBytes.Length)
+                    this.tiffReader.UpdateDockingPane.Seek(objectStreamOffsets[k], SeekOrigin.Begin);
+                    if (this.tiffReader.UpdateDockingPane.Read(objectStreamBytes, 0, objectStreamBytes.Length) != objectStreamBytes.Length)
                     {
                         return;
                     }
-                    this.previousMessage.Add(objectStreamBytes);
+                    this.tileDataList.Add(objectStreamBytes);
                 }
             }
         }
 
-        private void HideGroup()
+        private void ReadStripLayout()
         {
-            if (this.lastCaption.ContainsKey(BitmapScope.timer) && this.lastCaption.ContainsKey(BitmapScope.nextGenerator))
+            if (this.directoryEntries.ContainsKey(BitmapScope.timer) && this.directoryEntries.ContainsKey(BitmapScope.nextGenerator))
             {
-                ReferenceAttribute noLockCollection = this.lastCaption[BitmapScope.timer];
+                ReferenceAttribute noLockCollection = this.directoryEntries[BitmapScope.timer];
                 if (noLockCollection.ValueCount > 1U && !this.FitsInStream(noLockCollection.ValueOrOffset, (long)noLockCollection.ValueCount * 2L))
                 {
-                    this.firstTimer = null;
+                    this.stripOffsets = null;
                     return;
                 }
-                this.firstTimer = new uint[noLockCollection.ValueCount];
-                if (this.firstTimer.Length == 1)
+                this.stripOffsets = new uint[noLockCollection.ValueCount];
+                if (this.stripOffsets.Length == 1)
                 {
-                    this.firstTimer[0] = noLockCollection.ValueOrOffset;
+                    this.stripOffsets[0] = noLockCollection.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek(noLockCollection.ValueOrOffset, SeekOrigin.Begin);
-                    for (int el = 0; el < this.firstTimer.Length; el++)
+                    this.tiffReader.UpdateDockingPane.Seek(noLockCollection.ValueOrOffset, SeekOrigin.Begin);
+                    for (int el = 0; el < this.stripOffsets.Length; el++)
                     {
                         if (noLockCollection.FieldType == ComponentAttribute.addressPosition)
                         {
-                            this.firstTimer[el] = this.namesInstance.ReadUInt32();
+                            this.stripOffsets[el] = this.tiffReader.ReadUInt32();
                         }
                         else
                         {
-                            this.firstTimer[el] = this.namesInstance.ReadUInt16();
+                            this.stripOffsets[el] = this.tiffReader.ReadUInt16();
                         }
                     }
                 }
-                ReferenceAttribute parentAttribute = this.lastCaption[BitmapScope.nextGenerator];
+                ReferenceAttribute parentAttribute = this.directoryEntries[BitmapScope.nextGenerator];
                 if (parentAttribute.ValueCount > 1U && !this.FitsInStream(parentAttribute.ValueOrOffset, (long)parentAttribute.ValueCount * 2L))
                 {
-                    this.firstTimer = null;
+                    this.stripOffsets = null;
                     return;
                 }
-                this.reasonCollection = new uint[parentAttribute.ValueCount];
-                if (this.reasonCollection.Length == 1)
+                this.stripByteCounts = new uint[parentAttribute.ValueCount];
+                if (this.stripByteCounts.Length == 1)
                 {
-                    this.reasonCollection[0] = parentAttribute.ValueOrOffset;
+                    this.stripByteCounts[0] = parentAttribute.ValueOrOffset;
                 }
                 else
                 {
-                    this.namesInstance.UpdateDockingPane.Seek(parentAttribute.ValueOrOffset, SeekOrigin.Begin);
-                    for (int i = 0; i < this.reasonCollection.Length; i++)
+                    this.tiffReader.UpdateDockingPane.Seek(parentAttribute.ValueOrOffset, SeekOrigin.Begin);
+                    for (int i = 0; i < this.stripByteCounts.Length; i++)
                     {
                         if (parentAttribute.FieldType == ComponentAttribute.addressPosition)
                         {
-                            this.reasonCollection[i] = this.namesInstance.ReadUInt32();
+                            this.stripByteCounts[i] = this.tiffReader.ReadUInt32();
                         }
                         else
                         {
-                            this.reasonCollection[i] = this.namesInstance.ReadUInt16();
+                            this.stripByteCounts[i] = this.tiffReader.ReadUInt16();
                         }
                     }
                 }
-                if (this.reasonCollection.Length != this.firstTimer.Length)
+                if (this.stripByteCounts.Length != this.stripOffsets.Length)
                 {
-                    this.firstTimer = null;
+                    this.stripOffsets = null;
                 }
             }
         }
 
-        private void DisconnectContext()
+        private void ReadStrips()
         {
-            this.HideGroup();
-            if (this.firstTimer != null)
+            this.ReadStripLayout();
+            if (this.stripOffsets != null)
             {
-                for (int j = 0; j < this.firstTimer.Length; j++)
+                for (int j = 0; j < this.stripOffsets.Length; j++)
                 {
-                    if (!this.FitsInStream(this.firstTimer[j], this.reasonCollection[j]))
+                    if (!this.FitsInStream(this.stripOffsets[j], this.stripByteCounts[j]))
                     {
                         return;
                     }
-                    byte[] text = new byte[(int)this.reasonCollection[j]];
-                    this.namesInstance.UpdateDockingPane.Seek(this.firstTimer[j], SeekOrigin.Begin);
-                    if (this.namesInstance.UpdateDockingPane.Read(text, 0, text.Length) != text.Length)
+                    byte[] text = new byte[(int)this.stripByteCounts[j]];
+                    this.tiffReader.UpdateDockingPane.Seek(this.stripOffsets[j], SeekOrigin.Begin);
+                    if (this.tiffReader.UpdateDockingPane.Read(text, 0, text.Length) != text.Length)
                     {
                         return;
                     }
-                    this.currentColor.Add(text);
+                    this.stripDataList.Add(text);
                 }
             }
         }
 
         /// <summary>
-        /// Puts the tiles read by ShowAddin together, row by row, into one uncompressed strip and
+        /// Puts the tiles read by ReadTiles together, row by row, into one uncompressed strip and
         /// marks the frame uncompressed; tiles of other compressions are left as they are.
         /// </summary>
         private void JoinTiles()
         {
-            int compression = this.lastCaption.ContainsKey(BitmapScope.lastCaption) ? (int)this.lastCaption[BitmapScope.lastCaption].ValueOrOffset : 1;
-            int tileWidth = this.FormatNode;
-            int tileHeight = this.ClearVector;
-            if (this.pathID == null || tileWidth <= 0 || tileHeight <= 0 || this.previousMessage.Count == 0 ||
+            int compression = this.directoryEntries.ContainsKey(BitmapScope.lastCaption) ? (int)this.directoryEntries[BitmapScope.lastCaption].ValueOrOffset : 1;
+            int tileWidth = this.TilePixelWidth;
+            int tileHeight = this.TilePixelHeight;
+            if (this.sampleBitCounts == null || tileWidth <= 0 || tileHeight <= 0 || this.tileDataList.Count == 0 ||
                 (compression != 1 && compression != 5 && compression != 8 && compression != 32946))
             {
                 return;
             }
             int bits = 0;
-            foreach (uint sampleBits in this.pathID)
+            foreach (uint sampleBits in this.sampleBitCounts)
             {
                 bits += (int)sampleBits;
             }
             int tileRow = (tileWidth * bits + 7) / 8;
-            int row = (this.TestFile * bits + 7) / 8;
-            int across = (this.TestFile + tileWidth - 1) / tileWidth;
-            byte[] image = new byte[row * this.SearchEmulator];
+            int row = (this.PixelWidth * bits + 7) / 8;
+            int across = (this.PixelWidth + tileWidth - 1) / tileWidth;
+            byte[] image = new byte[row * this.PixelHeight];
             PdfCosDictionary predictor = null;
-            if (this.lastCaption.ContainsKey(BitmapScope.handlerEnabled) && this.lastCaption[BitmapScope.handlerEnabled].ValueOrOffset == 2)
+            if (this.directoryEntries.ContainsKey(BitmapScope.handlerEnabled) && this.directoryEntries[BitmapScope.handlerEnabled].ValueOrOffset == 2)
             {
                 predictor = new PdfCosDictionary();
-                predictor[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
-                predictor[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                predictor[PdfNames.Colors] = new PdfCosNumber((double)this.sampleBitCounts.Length);
+                predictor[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.sampleBitCounts[0]);
                 predictor[PdfNames.Columns] = new PdfCosNumber((double)tileWidth);
                 predictor[PdfNames.Predictor] = new PdfCosNumber(2.0);
             }
-            for (int t = 0; t < this.previousMessage.Count; t++)
+            for (int t = 0; t < this.tileDataList.Count; t++)
             {
-                Stream tile = new MemoryStream(this.previousMessage[t]);
+                Stream tile = new MemoryStream(this.tileDataList[t]);
                 if (compression == 5)
                 {
                     tile = new LineContext((PdfCosDictionary)null).AllocateStream(tile);
@@ -387,132 +387,132 @@ namespace Mivoza.Pdf.NetStandard
                 // dropped.
                 int x = (t % across) * tileRow;
                 int top = (t / across) * tileHeight;
-                for (int y = 0; y < tileHeight && top + y < this.SearchEmulator && x < row; y++)
+                for (int y = 0; y < tileHeight && top + y < this.PixelHeight && x < row; y++)
                 {
                     Array.Copy(data, y * tileRow, image, (top + y) * row + x, Math.Min(tileRow, row - x));
                 }
             }
-            this.currentColor.Add(image);
-            if (this.lastCaption.ContainsKey(BitmapScope.lastCaption))
+            this.stripDataList.Add(image);
+            if (this.directoryEntries.ContainsKey(BitmapScope.lastCaption))
             {
-                this.lastCaption[BitmapScope.lastCaption].ValueOrOffset = 1;
+                this.directoryEntries[BitmapScope.lastCaption].ValueOrOffset = 1;
             }
-            this.lastCaption.Remove(BitmapScope.handlerEnabled);
+            this.directoryEntries.Remove(BitmapScope.handlerEnabled);
         }
 
         private bool FitsInStream(long offset, long length)
         {
-            Stream source = this.namesInstance.UpdateDockingPane;
+            Stream source = this.tiffReader.UpdateDockingPane;
             return offset >= 0L && length >= 0L && length <= int.MaxValue && offset <= source.Length && length <= source.Length - offset;
         }
 
-        internal void EnableIcon()
+        internal void ReadColorMap()
         {
-            if (this.lastCaption.ContainsKey(BitmapScope.managerToken))
+            if (this.directoryEntries.ContainsKey(BitmapScope.managerToken))
             {
-                ReferenceAttribute array = this.lastCaption[BitmapScope.managerToken];
-                this.optionsList = new byte[array.ValueCount];
+                ReferenceAttribute array = this.directoryEntries[BitmapScope.managerToken];
+                this.colorPalette = new byte[array.ValueCount];
                 int num = (int)(array.ValueCount / 3U);
-                this.namesInstance.UpdateDockingPane.Seek(array.ValueOrOffset, SeekOrigin.Begin);
+                this.tiffReader.UpdateDockingPane.Seek(array.ValueOrOffset, SeekOrigin.Begin);
                 byte[] shorts = new byte[2];
                 for (int k = 0; k < num; k++)
                 {
-                    int sample = this.namesInstance.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample = this.tiffReader.UpdateDockingPane.Read(shorts, 0, shorts.Length);
                     int sample2 = (int)shorts[0] * 256 + (int)shorts[1];
-                    this.optionsList[3 * k] = (byte)(255.0 * (double)sample2 / 65535.0 + 0.5);
+                    this.colorPalette[3 * k] = (byte)(255.0 * (double)sample2 / 65535.0 + 0.5);
                 }
                 for (int l = 0; l < num; l++)
                 {
-                    int sample3 = this.namesInstance.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample3 = this.tiffReader.UpdateDockingPane.Read(shorts, 0, shorts.Length);
                     int sample4 = (int)shorts[0] * 256 + (int)shorts[1];
-                    this.optionsList[3 * l + 1] = (byte)(255.0 * (double)sample4 / 65535.0 + 0.5);
+                    this.colorPalette[3 * l + 1] = (byte)(255.0 * (double)sample4 / 65535.0 + 0.5);
                 }
                 for (int j = 0; j < num; j++)
                 {
-                    int sample5 = this.namesInstance.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample5 = this.tiffReader.UpdateDockingPane.Read(shorts, 0, shorts.Length);
                     int sample6 = (int)shorts[0] * 256 + (int)shorts[1];
-                    this.optionsList[3 * j + 2] = (byte)(255.0 * (double)sample6 / 65535.0 + 0.5);
+                    this.colorPalette[3 * j + 2] = (byte)(255.0 * (double)sample6 / 65535.0 + 0.5);
                 }
             }
         }
 
-        internal void ExtractContext()
+        internal void ReadBitsPerSample()
         {
-            if (this.lastCaption.ContainsKey(BitmapScope.namesInstance))
+            if (this.directoryEntries.ContainsKey(BitmapScope.namesInstance))
             {
-                ReferenceAttribute grayscaleAttribute = this.lastCaption[BitmapScope.namesInstance];
+                ReferenceAttribute grayscaleAttribute = this.directoryEntries[BitmapScope.namesInstance];
                 if (grayscaleAttribute.ValueCount == 1U)
                 {
-                    this.pathID = new uint[1];
-                    this.pathID[0] = grayscaleAttribute.ValueOrOffset;
+                    this.sampleBitCounts = new uint[1];
+                    this.sampleBitCounts[0] = grayscaleAttribute.ValueOrOffset;
                     return;
                 }
-                this.namesInstance.UpdateDockingPane.Seek(grayscaleAttribute.ValueOrOffset, SeekOrigin.Begin);
-                this.pathID = new uint[grayscaleAttribute.ValueCount];
+                this.tiffReader.UpdateDockingPane.Seek(grayscaleAttribute.ValueOrOffset, SeekOrigin.Begin);
+                this.sampleBitCounts = new uint[grayscaleAttribute.ValueCount];
                 for (int j = 0; j < grayscaleAttribute.ValueCount; j++)
                 {
                     if (grayscaleAttribute.FieldType == ComponentAttribute.dataMap)
                     {
-                        this.pathID[j] = this.namesInstance.ReadUInt16();
+                        this.sampleBitCounts[j] = this.tiffReader.ReadUInt16();
                     }
                     else
                     {
-                        this.pathID[j] = this.namesInstance.ReadUInt32();
+                        this.sampleBitCounts[j] = this.tiffReader.ReadUInt32();
                     }
                 }
             }
         }
 
-        internal void RemoveDisk()
+        internal void ReadExtraSamples()
         {
-            if (this.lastCaption.ContainsKey(BitmapScope.syncObjectHandle))
+            if (this.directoryEntries.ContainsKey(BitmapScope.syncObjectHandle))
             {
-                ReferenceAttribute enableContext = this.lastCaption[BitmapScope.syncObjectHandle];
+                ReferenceAttribute enableContext = this.directoryEntries[BitmapScope.syncObjectHandle];
                 if (enableContext.ValueCount == 1U)
                 {
-                    this.syncObjectID = new uint[1];
-                    this.syncObjectID[0] = enableContext.ValueOrOffset;
+                    this.extraSamples = new uint[1];
+                    this.extraSamples[0] = enableContext.ValueOrOffset;
                     return;
                 }
-                this.namesInstance.UpdateDockingPane.Seek(enableContext.ValueOrOffset, SeekOrigin.Begin);
-                this.syncObjectID = new uint[enableContext.ValueCount];
+                this.tiffReader.UpdateDockingPane.Seek(enableContext.ValueOrOffset, SeekOrigin.Begin);
+                this.extraSamples = new uint[enableContext.ValueCount];
                 for (int j = 0; j < enableContext.ValueCount; j++)
                 {
                     if (enableContext.FieldType == ComponentAttribute.dataMap)
                     {
-                        this.syncObjectID[j] = this.namesInstance.ReadUInt16();
+                        this.extraSamples[j] = this.tiffReader.ReadUInt16();
                     }
                     else
                     {
-                        this.syncObjectID[j] = this.namesInstance.ReadUInt32();
+                        this.extraSamples[j] = this.tiffReader.ReadUInt32();
                     }
                 }
             }
         }
 
-        internal PdfCosStream FindProject(bool add)
+        internal PdfCosStream CreateFrameStream(bool add)
         {
             this.addressPosition = DriveOptions.currentUrl;
             ReferenceAttribute compressionAttribute;
-            if (!this.lastCaption.ContainsKey(BitmapScope.firstTimer))
+            if (!this.directoryEntries.ContainsKey(BitmapScope.firstTimer))
             {
                 throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
             }
-            compressionAttribute = this.lastCaption[BitmapScope.firstTimer];
+            compressionAttribute = this.directoryEntries[BitmapScope.firstTimer];
             this.addressPosition = (DriveOptions)compressionAttribute.ValueOrOffset;
             this.dataMap = EditorDesigner.currentUrl;
-            if (this.lastCaption.ContainsKey(BitmapScope.lastCaption))
+            if (this.directoryEntries.ContainsKey(BitmapScope.lastCaption))
             {
-                ReferenceAttribute chromaConverginAttribute = this.lastCaption[BitmapScope.lastCaption];
+                ReferenceAttribute chromaConverginAttribute = this.directoryEntries[BitmapScope.lastCaption];
                 this.dataMap = (EditorDesigner)chromaConverginAttribute.ValueOrOffset;
             }
             this.windowDisposed = 1;
-            if (this.lastCaption.ContainsKey(BitmapScope.handlerEnabled))
+            if (this.directoryEntries.ContainsKey(BitmapScope.handlerEnabled))
             {
-                ReferenceAttribute decodeOrderAttribute = this.lastCaption[BitmapScope.handlerEnabled];
+                ReferenceAttribute decodeOrderAttribute = this.directoryEntries[BitmapScope.handlerEnabled];
                 this.windowDisposed = (int)decodeOrderAttribute.ValueOrOffset;
             }
-            PdfCosStream imageStream = this.ChangeReference(this.dataMap, this.windowDisposed, this.addressPosition, add);
+            PdfCosStream imageStream = this.CreateImageDataStream(this.dataMap, this.windowDisposed, this.addressPosition, add);
             switch (this.addressPosition)
             {
                 case DriveOptions.currentUrl:
@@ -528,16 +528,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 case DriveOptions.windowDisposed:
                     {
-                        if (this.optionsList != null)
+                        if (this.colorPalette != null)
                         {
                             PdfCosStream paletteStream = new PdfCosStream();
                             paletteStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            Stream stream = new MemoryStream(this.optionsList);
+                            Stream stream = new MemoryStream(this.colorPalette);
                             paletteStream.InternalStream = PluginHelper.DeflateData(stream);
                             PdfCosArray colorSpace = new PdfCosArray();
                             colorSpace.Add(PdfNames.Indexed);
                             colorSpace.Add(PdfNames.DeviceRGB);
-                            colorSpace.Add(new PdfCosNumber((double)(this.optionsList.Length / 3 - 1)));
+                            colorSpace.Add(new PdfCosNumber((double)(this.colorPalette.Length / 3 - 1)));
                             colorSpace.Add(paletteStream);
                             imageStream[PdfNames.ColorSpace] = colorSpace;
                         }
@@ -556,25 +556,25 @@ namespace Mivoza.Pdf.NetStandard
             return imageStream;
         }
 
-        private PdfCosStream ChangeReference(EditorDesigner currentUrl, int dataMap, DriveOptions addressPosition, bool windowDisposed)
+        private PdfCosStream CreateImageDataStream(EditorDesigner currentUrl, int dataMap, DriveOptions addressPosition, bool windowDisposed)
         {
             PdfCosStream stream = null;
-            if (!this.currentUrl)
+            if (!this.deferData)
             {
                 stream = new PdfCosStream();
             }
             else
             {
-                FunctionSettings webHelpFile = new FunctionSettings(this.namesInstance.UpdateDockingPane, windowDisposed && this.syncObjectID == null);
-                webHelpFile.StreamSaver += new DeploymentEventArgs(this.EnableQueue);
+                FunctionSettings webHelpFile = new FunctionSettings(this.tiffReader.UpdateDockingPane, windowDisposed && this.extraSamples == null);
+                webHelpFile.StreamSaver += new DeploymentEventArgs(this.SaveImageData);
                 stream = webHelpFile;
             }
             stream[PdfNames.Subtype] = PdfNames.Image;
-            stream[PdfNames.Width] = new PdfCosNumber((double)this.TestFile);
-            stream[PdfNames.Height] = new PdfCosNumber((double)this.SearchEmulator);
-            if (this.pathID != null)
+            stream[PdfNames.Width] = new PdfCosNumber((double)this.PixelWidth);
+            stream[PdfNames.Height] = new PdfCosNumber((double)this.PixelHeight);
+            if (this.sampleBitCounts != null)
             {
-                stream[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                stream[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.sampleBitCounts[0]);
             }
             else
             {
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.NetStandard
                 stream[PdfNames.BitsPerComponent] = new PdfCosNumber(1.0);
             }
             PdfBlockStream alphaData = null;
-            if (this.syncObjectID != null)
+            if (this.extraSamples != null)
             {
                 alphaData = new PdfBlockStream();
                 this.alphaNonOpaque = false;
@@ -595,20 +595,20 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case EditorDesigner.currentUrl:
                     {
-                        if (!this.currentUrl)
+                        if (!this.deferData)
                         {
-                            if (this.syncObjectID != null)
+                            if (this.extraSamples != null)
                             {
-                                for (int il = 0; il < this.currentColor.Count; il++)
+                                for (int il = 0; il < this.stripDataList.Count; il++)
                                 {
-                                    this.EnableResource(new MemoryStream(this.SwapSamples(this.currentColor[il])), addressPosition, alphaData).WriteTo(pdfBlockStream);
+                                    this.SplitRgbAlpha(new MemoryStream(this.SwapSamples(this.stripDataList[il])), addressPosition, alphaData).WriteTo(pdfBlockStream);
                                 }
                             }
                             else
                             {
-                                for (int im = 0; im < this.currentColor.Count; im++)
+                                for (int im = 0; im < this.stripDataList.Count; im++)
                                 {
-                                    byte[] strip = this.SwapSamples(this.currentColor[im]);
+                                    byte[] strip = this.SwapSamples(this.stripDataList[im]);
                                     pdfBlockStream.Write(strip, 0, strip.Length);
                                 }
                             }
@@ -624,28 +624,28 @@ namespace Mivoza.Pdf.NetStandard
                         // Horizontal differencing (predictor 2) is undone as for LZW strips; data
                         // written later keeps it and declares it in DecodeParms.
                         PdfCosDictionary deflateParms = new PdfCosDictionary();
-                        deflateParms[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
-                        deflateParms[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                        deflateParms[PdfNames.Colors] = new PdfCosNumber((double)this.sampleBitCounts.Length);
+                        deflateParms[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.sampleBitCounts[0]);
                         deflateParms[PdfNames.Columns] = stream[PdfNames.Width];
                         deflateParms[PdfNames.Predictor] = new PdfCosNumber(2.0);
-                        if (this.currentUrl && dataMap == 2 && this.syncObjectID == null)
+                        if (this.deferData && dataMap == 2 && this.extraSamples == null)
                         {
                             stream[PdfNames.DecodeParms] = deflateParms;
                         }
-                        if (!this.currentUrl)
+                        if (!this.deferData)
                         {
-                            for (int ec = 0; ec < this.currentColor.Count; ec++)
+                            for (int ec = 0; ec < this.stripDataList.Count; ec++)
                             {
-                                PdfBlockStream fileChannel = new PdfBlockStream(new MemoryStream(this.SwapSamples(PluginHelper.InflateData(new MemoryStream(this.currentColor[ec])).ToArray())));
+                                PdfBlockStream fileChannel = new PdfBlockStream(new MemoryStream(this.SwapSamples(PluginHelper.InflateData(new MemoryStream(this.stripDataList[ec])).ToArray())));
                                 if (dataMap == 2)
                                 {
                                     PdfBlockStream unpredicted = new PdfBlockStream();
                                     PluginHelper.ApplyPredictor(fileChannel, deflateParms, unpredicted);
                                     fileChannel = unpredicted;
                                 }
-                                if (this.syncObjectID != null)
+                                if (this.extraSamples != null)
                                 {
-                                    fileChannel = this.EnableResource(fileChannel, addressPosition, alphaData);
+                                    fileChannel = this.SplitRgbAlpha(fileChannel, addressPosition, alphaData);
                                 }
                                 fileChannel.WriteTo(pdfBlockStream);
                             }
@@ -658,37 +658,37 @@ namespace Mivoza.Pdf.NetStandard
                 case EditorDesigner.namesInstance:
                     {
                         stream[PdfNames.Filter] = PdfNames.FlateDecode;
-                        if (!this.currentUrl)
+                        if (!this.deferData)
                         {
                             PdfCosDictionary decodeParms2 = new PdfCosDictionary();
-                            decodeParms2[PdfNames.Colors] = new PdfCosNumber((double)this.pathID.Length);
-                            decodeParms2[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.pathID[0]);
+                            decodeParms2[PdfNames.Colors] = new PdfCosNumber((double)this.sampleBitCounts.Length);
+                            decodeParms2[PdfNames.BitsPerComponent] = new PdfCosNumber((double)this.sampleBitCounts[0]);
                             decodeParms2[PdfNames.Columns] = stream[PdfNames.Width];
                             decodeParms2[PdfNames.Predictor] = new PdfCosNumber(2.0);
                             LineContext testDefinition = new LineContext((PdfCosDictionary)null);
-                            for (int bf = 0; bf < this.currentColor.Count; bf++)
+                            for (int bf = 0; bf < this.stripDataList.Count; bf++)
                             {
                                 testDefinition.Initialize(null, false);
-                                PdfBlockStream imageStream = new PdfBlockStream(new MemoryStream(this.SwapSamples(testDefinition.AllocateStream(new MemoryStream(this.currentColor[bf])).ToArray())));
+                                PdfBlockStream imageStream = new PdfBlockStream(new MemoryStream(this.SwapSamples(testDefinition.AllocateStream(new MemoryStream(this.stripDataList[bf])).ToArray())));
                                 if (dataMap == 2)
                                 {
                                     PdfBlockStream pdfBlockStream2 = new PdfBlockStream();
                                     PluginHelper.ApplyPredictor(imageStream, decodeParms2, pdfBlockStream2);
                                     imageStream = pdfBlockStream2;
                                 }
-                                if (this.syncObjectID != null)
+                                if (this.extraSamples != null)
                                 {
-                                    imageStream = this.EnableResource(imageStream, addressPosition, alphaData);
+                                    imageStream = this.SplitRgbAlpha(imageStream, addressPosition, alphaData);
                                 }
                                 imageStream.WriteTo(pdfBlockStream);
                             }
                             pdfBlockStream.Position = 0L;
-                            if (this.pathID[0] == 1U)
+                            if (this.sampleBitCounts[0] == 1U)
                             {
-                                CcittEncoder ccittEncoder = new CcittEncoder(this.TestFile, this.SearchEmulator, pdfBlockStream);
+                                CcittEncoder ccittEncoder = new CcittEncoder(this.PixelWidth, this.PixelHeight, pdfBlockStream);
                                 stream.InternalStream = ccittEncoder.Encode();
                                 PdfCosDictionary ccittParameters = new PdfCosDictionary();
-                                ccittParameters[PdfNames.Columns] = new PdfCosNumber((double)this.TestFile);
+                                ccittParameters[PdfNames.Columns] = new PdfCosNumber((double)this.PixelWidth);
                                 ccittParameters[PdfNames.K] = new PdfCosNumber(-1.0);
                                 ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(addressPosition != DriveOptions.currentUrl);
                                 stream[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
@@ -706,47 +706,47 @@ namespace Mivoza.Pdf.NetStandard
                 case EditorDesigner.windowDisposed:
                     {
                         PdfCosDictionary ccittParameters2 = new PdfCosDictionary();
-                        ccittParameters2[PdfNames.Columns] = new PdfCosNumber((double)this.TestFile);
+                        ccittParameters2[PdfNames.Columns] = new PdfCosNumber((double)this.PixelWidth);
                         ccittParameters2[PdfNames.K] = new PdfCosNumber((double)((currentUrl == EditorDesigner.dataMap) ? 1 : ((currentUrl == EditorDesigner.addressPosition) ? 0 : -1)));
                         if (addressPosition == DriveOptions.currentUrl)
                         {
                             ccittParameters2[PdfNames.BlackIs1] = new PdfCosBoolean(true);
                         }
-                        if (!this.currentUrl)
+                        if (!this.deferData)
                         {
                             if (currentUrl == EditorDesigner.windowDisposed || currentUrl == EditorDesigner.dataMap)
                             {
                                 int num2 = 0;
                                 int num3 = 1;
-                                if (this.lastCaption.ContainsKey(BitmapScope.firstSession))
+                                if (this.directoryEntries.ContainsKey(BitmapScope.firstSession))
                                 {
-                                    num2 = (int)this.lastCaption[BitmapScope.firstSession].ValueOrOffset;
+                                    num2 = (int)this.directoryEntries[BitmapScope.firstSession].ValueOrOffset;
                                 }
-                                if (this.lastCaption.ContainsKey(BitmapScope.optionsList))
+                                if (this.directoryEntries.ContainsKey(BitmapScope.optionsList))
                                 {
-                                    num3 = (int)this.lastCaption[BitmapScope.optionsList].ValueOrOffset;
+                                    num3 = (int)this.directoryEntries[BitmapScope.optionsList].ValueOrOffset;
                                 }
-                                QueueStack source = new QueueStack(currentUrl, this.TestFile, this.SearchEmulator, num2, this.currentColor, num3);
+                                QueueStack source = new QueueStack(currentUrl, this.PixelWidth, this.PixelHeight, num2, this.stripDataList, num3);
                                 pdfBlockStream = source.OrderToolbox();
                             }
                             else
                             {
-                                if (this.lastCaption.ContainsKey(BitmapScope.firstSession))
+                                if (this.directoryEntries.ContainsKey(BitmapScope.firstSession))
                                 {
-                                    ccittParameters2[PdfNames.Rows] = new PdfCosNumber((double)this.lastCaption[BitmapScope.firstSession].ValueOrOffset);
+                                    ccittParameters2[PdfNames.Rows] = new PdfCosNumber((double)this.directoryEntries[BitmapScope.firstSession].ValueOrOffset);
                                 }
                                 StreamSet g3FParser = new StreamSet(ccittParameters2);
-                                for (int ed = 0; ed < this.currentColor.Count; ed++)
+                                for (int ed = 0; ed < this.stripDataList.Count; ed++)
                                 {
                                     PdfBlockStream faxedData = new PdfBlockStream();
-                                    g3FParser.SortBuilder(new PdfMemoryStream(this.currentColor[ed]), faxedData);
+                                    g3FParser.SortBuilder(new PdfMemoryStream(this.stripDataList[ed]), faxedData);
                                     faxedData.WriteTo(pdfBlockStream);
                                     g3FParser.OrderImage();
                                 }
                                 ccittParameters2[PdfNames.Rows] = null;
                             }
                             pdfBlockStream.Position = 0L;
-                            CcittEncoder ccittEncoder2 = new CcittEncoder(this.TestFile, this.SearchEmulator, pdfBlockStream);
+                            CcittEncoder ccittEncoder2 = new CcittEncoder(this.PixelWidth, this.PixelHeight, pdfBlockStream);
                             stream.InternalStream = ccittEncoder2.Encode();
                         }
                         stream[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
@@ -756,26 +756,26 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     }
             }
-            if (alphaData != null && alphaData.Length > 0L && this.alphaNonOpaque || (this.currentUrl && this.syncObjectID != null))
+            if (alphaData != null && alphaData.Length > 0L && this.alphaNonOpaque || (this.deferData && this.extraSamples != null))
             {
                 PdfCosStream alphaStream = null;
-                if (this.currentUrl)
+                if (this.deferData)
                 {
-                    FunctionSettings alphaSettings = new FunctionSettings(this.namesInstance.UpdateDockingPane, windowDisposed);
-                    alphaSettings.StreamSaver += new DeploymentEventArgs(this.DisposeEditor);
+                    FunctionSettings alphaSettings = new FunctionSettings(this.tiffReader.UpdateDockingPane, windowDisposed);
+                    alphaSettings.StreamSaver += new DeploymentEventArgs(this.SaveAlphaData);
                     alphaStream = alphaSettings;
                 }
                 else
                 {
                     alphaStream = new PdfCosStream();
                 }
-                alphaStream[PdfNames.Width] = new PdfCosNumber((double)this.TestFile);
-                alphaStream[PdfNames.Height] = new PdfCosNumber((double)this.SearchEmulator);
+                alphaStream[PdfNames.Width] = new PdfCosNumber((double)this.PixelWidth);
+                alphaStream[PdfNames.Height] = new PdfCosNumber((double)this.PixelHeight);
                 alphaStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8.0);
                 alphaStream[PdfNames.Subtype] = PdfNames.Image;
                 alphaStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
                 alphaStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                if (!this.currentUrl)
+                if (!this.deferData)
                 {
                     alphaStream.InternalStream = PluginHelper.DeflateData(alphaData);
                 }
@@ -790,7 +790,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private byte[] SwapSamples(byte[] data)
         {
-            if (this.pathID == null || this.pathID[0] != 16 || this.namesInstance.BigEndian)
+            if (this.sampleBitCounts == null || this.sampleBitCounts[0] != 16 || this.tiffReader.BigEndian)
             {
                 return data;
             }
@@ -803,16 +803,16 @@ namespace Mivoza.Pdf.NetStandard
             return swapped;
         }
 
-        private PdfBlockStream EnableResource(Stream enableContext, DriveOptions dataMap, Stream addressPosition)
+        private PdfBlockStream SplitRgbAlpha(Stream enableContext, DriveOptions dataMap, Stream addressPosition)
         {
             PdfBlockStream rgbStream = new PdfBlockStream();
             int num = 0;
             int num2 = 0;
-            int num3 = this.TestFile;
+            int num3 = this.PixelWidth;
             bool removeNonOpaquePixels = false;
             if (dataMap == DriveOptions.addressPosition)
             {
-                num = this.pathID.Length * num3;
+                num = this.sampleBitCounts.Length * num3;
                 num2 = 3 * num3;
             }
             byte[] buffer = new byte[num];
@@ -821,7 +821,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 for (int i = 0; i < num3; i++)
                 {
-                    Array.Copy(buffer, i * this.pathID.Length, buffer2, 3 * i, 3);
+                    Array.Copy(buffer, i * this.sampleBitCounts.Length, buffer2, 3 * i, 3);
                 }
                 if (addressPosition != null)
                 {
@@ -843,10 +843,10 @@ namespace Mivoza.Pdf.NetStandard
             return rgbStream;
         }
 
-        private void EnableQueue(Stream currentUrl, XmlFileResolver resolver, long dataMap)
+        private void SaveImageData(Stream currentUrl, XmlFileResolver resolver, long dataMap)
         {
-            this.HideGroup();
-            if (this.firstTimer == null)
+            this.ReadStripLayout();
+            if (this.stripOffsets == null)
             {
                 return;
             }
@@ -862,14 +862,14 @@ namespace Mivoza.Pdf.NetStandard
                 case EditorDesigner.currentUrl:
                     {
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
-                        for (int j = 0; j < this.firstTimer.Length; j++)
+                        for (int j = 0; j < this.stripOffsets.Length; j++)
                         {
-                            currentUrl.Seek(this.firstTimer[j], SeekOrigin.Begin);
-                            PdfSubStream dataStream = new PdfSubStream(currentUrl, this.reasonCollection[j]);
+                            currentUrl.Seek(this.stripOffsets[j], SeekOrigin.Begin);
+                            PdfSubStream dataStream = new PdfSubStream(currentUrl, this.stripByteCounts[j]);
                             num2 = dataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
-                                if (this.syncObjectID != null)
+                                if (this.extraSamples != null)
                                 {
                                     num = 0;
                                     for (int k = 0; k < num2; k += 4)
@@ -906,10 +906,10 @@ namespace Mivoza.Pdf.NetStandard
                         PdfMemoryStream workStream = new PdfMemoryStream(8388608);
                         OutlineScope gifDataFilter = new OutlineScope(workStream, DialogOptions.dataMap, SelectionSettings.currentColor);
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
-                        for (int l = 0; l < this.firstTimer.Length; l++)
+                        for (int l = 0; l < this.stripOffsets.Length; l++)
                         {
-                            currentUrl.Seek(this.firstTimer[l], SeekOrigin.Begin);
-                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
+                            currentUrl.Seek(this.stripOffsets[l], SeekOrigin.Begin);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.stripByteCounts[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.NetStandard
                                 gifDataFilter.WriteCodecData(array, 0, num2);
                                 currentArray = workStream.Buffer;
                                 arrayPosition = workStream.Position;
-                                if (this.syncObjectID != null)
+                                if (this.extraSamples != null)
                                 {
                                     num = 0;
                                     for (int m = 0; m < arrayPosition; m += 4)
@@ -951,7 +951,7 @@ namespace Mivoza.Pdf.NetStandard
                             arrayPosition = workStream.Position;
                             if (arrayPosition > 0L)
                             {
-                                if (this.syncObjectID != null)
+                                if (this.extraSamples != null)
                                 {
                                     num = 0;
                                     for (int m2 = 0; m2 < arrayPosition; m2 += 4)
@@ -1005,21 +1005,21 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             bytesPerSample = 4;
                         }
-                        if (this.syncObjectID != null)
+                        if (this.extraSamples != null)
                         {
                             bytesPerSample++;
                         }
-                        int rgbSampleWidth = this.TestFile;
+                        int rgbSampleWidth = this.PixelWidth;
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
-                        for (int l = 0; l < this.firstTimer.Length; l++)
+                        for (int l = 0; l < this.stripOffsets.Length; l++)
                         {
                             rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
                             rgbCompression = 0;
                             compression = 0;
                             instance.Initialize(null, true);
                             instance.ReduceContext();
-                            currentUrl.Seek(this.firstTimer[l], SeekOrigin.Begin);
-                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
+                            currentUrl.Seek(this.stripOffsets[l], SeekOrigin.Begin);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.stripByteCounts[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -1046,7 +1046,7 @@ namespace Mivoza.Pdf.NetStandard
                                         }
                                     }
                                 }
-                                if (this.syncObjectID != null)
+                                if (this.extraSamples != null)
                                 {
                                     num = 0;
                                     for (int m4 = 0; m4 < arrayPosition; m4 += 4)
@@ -1086,7 +1086,7 @@ namespace Mivoza.Pdf.NetStandard
                 case EditorDesigner.windowDisposed:
                     {
                         PdfCosDictionary ccittParameters = new PdfCosDictionary();
-                        ccittParameters[PdfNames.Columns] = new PdfCosNumber((double)this.TestFile);
+                        ccittParameters[PdfNames.Columns] = new PdfCosNumber((double)this.PixelWidth);
                         int num3 = (this.dataMap != EditorDesigner.dataMap) ? ((this.dataMap == EditorDesigner.addressPosition) ? 0 : -1) : 1;
                         ccittParameters[PdfNames.K] = new PdfCosNumber((double)num3);
                         if (this.addressPosition == DriveOptions.currentUrl)
@@ -1096,16 +1096,16 @@ namespace Mivoza.Pdf.NetStandard
                         PdfBlockStream pdfBlockStream = new PdfBlockStream();
                         PdfBlockStream fileChannel = new PdfBlockStream();
                         StreamSet g3FParser = new StreamSet(ccittParameters);
-                        for (int m5 = 0; m5 < this.firstTimer.Length; m5++)
+                        for (int m5 = 0; m5 < this.stripOffsets.Length; m5++)
                         {
-                            currentUrl.Seek(this.firstTimer[m5], SeekOrigin.Begin);
-                            PdfSubStream mergeChunkStream = new PdfSubStream(currentUrl, this.reasonCollection[m5]);
+                            currentUrl.Seek(this.stripOffsets[m5], SeekOrigin.Begin);
+                            PdfSubStream mergeChunkStream = new PdfSubStream(currentUrl, this.stripByteCounts[m5]);
                             pdfBlockStream.SetLength(0L, false);
                             g3FParser.SortBuilder(mergeChunkStream, fileChannel);
                             fileChannel.WriteTo(pdfBlockStream);
                         }
                         pdfBlockStream.Position = 0L;
-                        CcittEncoder ccittEncoder = new CcittEncoder(this.TestFile, this.SearchEmulator, pdfBlockStream);
+                        CcittEncoder ccittEncoder = new CcittEncoder(this.PixelWidth, this.PixelHeight, pdfBlockStream);
                         pdfBlockStream = (PdfBlockStream)ccittEncoder.Encode();
                         pdfBlockStream = (PdfBlockStream)resolver.SaveSecurityHandler.EncryptData(pdfBlockStream, (int)dataMap, 0);
                         pdfBlockStream.WriteTo(resolver.SaveOutput);
@@ -1114,13 +1114,13 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void DisposeEditor(Stream currentUrl, XmlFileResolver resolver, long dataMap)
+        private void SaveAlphaData(Stream currentUrl, XmlFileResolver resolver, long dataMap)
         {
-            if (this.firstTimer == null)
+            if (this.stripOffsets == null)
             {
-                this.HideGroup();
+                this.ReadStripLayout();
             }
-            if (this.firstTimer == null)
+            if (this.stripOffsets == null)
             {
                 return;
             }
@@ -1136,10 +1136,10 @@ namespace Mivoza.Pdf.NetStandard
                 case EditorDesigner.currentUrl:
                     {
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
-                        for (int j = 0; j < this.firstTimer.Length; j++)
+                        for (int j = 0; j < this.stripOffsets.Length; j++)
                         {
-                            currentUrl.Seek(this.firstTimer[j], SeekOrigin.Begin);
-                            PdfSubStream dataStream = new PdfSubStream(currentUrl, this.reasonCollection[j]);
+                            currentUrl.Seek(this.stripOffsets[j], SeekOrigin.Begin);
+                            PdfSubStream dataStream = new PdfSubStream(currentUrl, this.stripByteCounts[j]);
                             num2 = dataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -1169,10 +1169,10 @@ namespace Mivoza.Pdf.NetStandard
                         PdfMemoryStream workStream = new PdfMemoryStream(8388608);
                         OutlineScope gifDataFilter = new OutlineScope(workStream, DialogOptions.dataMap, SelectionSettings.currentColor);
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
-                        for (int l = 0; l < this.firstTimer.Length; l++)
+                        for (int l = 0; l < this.stripOffsets.Length; l++)
                         {
-                            currentUrl.Seek(this.firstTimer[l], SeekOrigin.Begin);
-                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[l]);
+                            currentUrl.Seek(this.stripOffsets[l], SeekOrigin.Begin);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.stripByteCounts[l]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -1231,21 +1231,21 @@ namespace Mivoza.Pdf.NetStandard
                         int rgbCompression = 0;
                         int compression = 0;
                         int bytesPerSample = 3;
-                        if (this.syncObjectID != null)
+                        if (this.extraSamples != null)
                         {
                             bytesPerSample = 4;
                         }
-                        int rgbSampleWidth = this.TestFile;
+                        int rgbSampleWidth = this.PixelWidth;
                         resolver.SaveSecurityHandler.BeginStreamEncryption((int)dataMap, 0);
-                        for (int num3 = 0; num3 < this.firstTimer.Length; num3++)
+                        for (int num3 = 0; num3 < this.stripOffsets.Length; num3++)
                         {
                             rgbPredictionBytes[3] = (rgbPredictionBytes[2] = (rgbPredictionBytes[1] = (rgbPredictionBytes[0] = 0)));
                             rgbCompression = 0;
                             compression = 0;
                             instance.Initialize(null, true);
                             instance.ReduceContext();
-                            currentUrl.Seek(this.firstTimer[num3], SeekOrigin.Begin);
-                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.reasonCollection[num3]);
+                            currentUrl.Seek(this.stripOffsets[num3], SeekOrigin.Begin);
+                            PdfSubStream lbDataStream = new PdfSubStream(currentUrl, this.stripByteCounts[num3]);
                             num2 = lbDataStream.Read(array, 0, array.Length);
                             while (num2 > 0)
                             {
@@ -1295,7 +1295,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private bool currentUrl;
+        private bool deferData;
 
         private EditorDesigner dataMap;
 
@@ -1303,23 +1303,23 @@ namespace Mivoza.Pdf.NetStandard
 
         private int windowDisposed;
 
-        private DatabaseAttribute namesInstance;
+        private DatabaseAttribute tiffReader;
 
-        private Dictionary<BitmapScope, ReferenceAttribute> lastCaption;
+        private Dictionary<BitmapScope, ReferenceAttribute> directoryEntries;
 
-        private uint[] firstTimer;
+        private uint[] stripOffsets;
 
-        private uint[] reasonCollection;
+        private uint[] stripByteCounts;
 
-        private List<byte[]> currentColor;
+        private List<byte[]> stripDataList;
 
-        private List<byte[]> previousMessage;
+        private List<byte[]> tileDataList;
 
-        private byte[] optionsList;
+        private byte[] colorPalette;
 
-        private uint[] pathID;
+        private uint[] sampleBitCounts;
 
-        private uint[] syncObjectID;
+        private uint[] extraSamples;
 
         private bool alphaNonOpaque;
     }

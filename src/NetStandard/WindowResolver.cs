@@ -1791,7 +1791,7 @@ namespace Mivoza.Pdf.NetStandard
 			long position = memoryStream.Position;
 			AssistantHelper assistantHelper = new AssistantHelper();
 			assistantHelper.ReduceStream(memoryStream, position, false, false);
-			if (assistantHelper.BatchBuildStream[0].ReduceAction.TryGetValue(BitmapScope.currentAddress, out ReferenceAttribute value))
+			if (assistantHelper.BatchBuildStream[0].DirectoryEntries.TryGetValue(BitmapScope.currentAddress, out ReferenceAttribute value))
 			{
 				previousCaption = (int)value.ValueOrOffset;
 			}
