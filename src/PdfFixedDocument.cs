@@ -1135,7 +1135,7 @@ namespace Mivoza.Pdf
                                 {
                                     // Field-level /DR entries are folded into the form's /DR one
                                     // at a time, each merge building on the previous result.
-                                    drDict = AssemblyOptions.SaveIcon(drDict, fieldDr);
+                                    drDict = AssemblyOptions.MergeResources(drDict, fieldDr);
                                 }
                             }
                             i++;
@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf
             RemoveReferenceToPageDictionary();
             WriteSharedDictEntriesForSigCreation();
             WritePendingFontSubsets();
-            AssemblyOptions.DeployIcon(m_stream.pendingFontResources, new Dictionary<PdfCosDictionary, PdfCosDictionary>());
+            AssemblyOptions.FinishFontSubsets(m_stream.pendingFontResources, new Dictionary<PdfCosDictionary, PdfCosDictionary>());
 
             if (m_stream.standardFormatter != null)
             {

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf
 			// A missing MediaBox falls back to US Letter, 612 x 792 points. A MediaBox array of
 			// any length other than 4 is rejected, but malformed Art, Trim or Bleed boxes are just
 			// ignored.
-			PdfCosArray mediaBoxArray = AssemblyOptions.ReduceTemplate(dictionary, PdfNames.MediaBox) as PdfCosArray;
+			PdfCosArray mediaBoxArray = AssemblyOptions.GetInheritedEntry(dictionary, PdfNames.MediaBox) as PdfCosArray;
 
 			if (mediaBoxArray != null)
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf
 				this.MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
 			}
 
-			PdfCosArray cropBoxArray = AssemblyOptions.ReduceTemplate(dictionary, PdfNames.CropBox) as PdfCosArray;
+			PdfCosArray cropBoxArray = AssemblyOptions.GetInheritedEntry(dictionary, PdfNames.CropBox) as PdfCosArray;
 
 			if (cropBoxArray != null)
 			{
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray artBoxArray = AssemblyOptions.ReduceTemplate(dictionary, PdfNames.ArtBox) as PdfCosArray;
+			PdfCosArray artBoxArray = AssemblyOptions.GetInheritedEntry(dictionary, PdfNames.ArtBox) as PdfCosArray;
 
 			if (artBoxArray != null)
 			{
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray trimBoxArray = AssemblyOptions.ReduceTemplate(dictionary, PdfNames.TrimBox) as PdfCosArray;
+			PdfCosArray trimBoxArray = AssemblyOptions.GetInheritedEntry(dictionary, PdfNames.TrimBox) as PdfCosArray;
 
 			if (trimBoxArray != null)
 			{
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray bleedBoxArray = AssemblyOptions.ReduceTemplate(dictionary, PdfNames.BleedBox) as PdfCosArray;
+			PdfCosArray bleedBoxArray = AssemblyOptions.GetInheritedEntry(dictionary, PdfNames.BleedBox) as PdfCosArray;
 
 			if (bleedBoxArray != null)
 			{
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosNumber rotate = AssemblyOptions.ReduceTemplate(dictionary, PdfNames.Rotate) as PdfCosNumber;
+			PdfCosNumber rotate = AssemblyOptions.GetInheritedEntry(dictionary, PdfNames.Rotate) as PdfCosNumber;
 
 			if (rotate != null)
 			{
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf
 
 			if (dictionaryClone != null)
 			{
-				AssemblyOptions.DeployIcon(dictionaryClone, replacedDictDict);
+				AssemblyOptions.FinishFontSubsets(dictionaryClone, replacedDictDict);
 			}
 
 			if (m_annotations != null)
@@ -1058,9 +1058,9 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				// The value may be inherited through ReduceTemplate and is normalized into 0..359.
+				// The value may be inherited through GetInheritedEntry and is normalized into 0..359.
 				// An absent /Rotate reads as 0.
-				PdfCosNumber rotate = AssemblyOptions.ReduceTemplate(this.contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
+				PdfCosNumber rotate = AssemblyOptions.GetInheritedEntry(this.contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
 
 				int rot = (rotate != null) ? (int)rotate.Value : 0;
 
@@ -1405,7 +1405,7 @@ namespace Mivoza.Pdf
 		/// <returns>A point in the transformation.</returns>
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
 		{
-			return AssemblyOptions.BatchBuildStream(point, this);
+			return AssemblyOptions.VisualToPagePoint(point, this);
 		}
 
 		/// <summary>
@@ -1416,7 +1416,7 @@ namespace Mivoza.Pdf
 		/// <returns>A point in the visual page coordinate system taking into account page rotation and crop box.</returns>
 		public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
 		{
-			return AssemblyOptions.BatchBuildGroup(point, this);
+			return AssemblyOptions.PageToVisualPoint(point, this);
 		}
 
 		/// <summary>

@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Rectangle normalises corner order, so the converted rectangle may come
                         // out with its corners swapped into order.
-                        this.RawRectangle = AssemblyOptions.ProcessQueue(this.visualRectangle, this.page);
+                        this.RawRectangle = AssemblyOptions.VisualToPageRectangle(this.visualRectangle, this.page);
                     }
 
                     if (this.Rotation == 0)
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    return AssemblyOptions.ReduceStream(this.RawRectangle, this.Page);
+                    return AssemblyOptions.PageToVisualRectangle(this.RawRectangle, this.Page);
                 }
             }
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Annotations
                 // is known, and otherwise when Page is assigned.
                 if (this.page != null)
                 {
-                    this.RawRectangle = AssemblyOptions.ProcessQueue(value, this.page);
+                    this.RawRectangle = AssemblyOptions.VisualToPageRectangle(value, this.page);
                 }
             }
         }
@@ -1082,7 +1082,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary resources = appearanceState[PdfNames.Resources] as PdfCosDictionary;
                 if (resources != null)
                 {
-                    AssemblyOptions.DeployIcon(resources, registry);
+                    AssemblyOptions.FinishFontSubsets(resources, registry);
                 }
             }
             else
@@ -1099,7 +1099,7 @@ namespace Mivoza.Pdf.Annotations
                         PdfCosDictionary resources = appearanceSubstate[PdfNames.Resources] as PdfCosDictionary;
                         if (resources != null)
                         {
-                            AssemblyOptions.DeployIcon(resources, registry);
+                            AssemblyOptions.FinishFontSubsets(resources, registry);
                         }
                     }
                 }

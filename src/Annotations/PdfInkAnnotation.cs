@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
                                     // unconverted.
                                     if (this.Page != null)
                                     {
-                                        result[i][j] = AssemblyOptions.BatchBuildGroup(new PdfPoint(x, y), this.Page);
+                                        result[i][j] = AssemblyOptions.PageToVisualPoint(new PdfPoint(x, y), this.Page);
                                     }
                                     else
                                     {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                // Stored points depend on the page through AssemblyOptions.BatchBuildStream, so
+                // Stored points depend on the page through AssemblyOptions.VisualToPagePoint, so
                 // the annotation must already be on a page before points can be set.
                 if (this.Page == null)
                 {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Annotations
                         {
                             if (value[i][j] != null)
                             {
-                                PdfPoint temp = AssemblyOptions.BatchBuildStream(value[i][j], this.Page);
+                                PdfPoint temp = AssemblyOptions.VisualToPagePoint(value[i][j], this.Page);
                                 line.Add(new PdfCosNumber(temp.X));
                                 line.Add(new PdfCosNumber(temp.Y));
                                 if (temp.X < minx)

@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Annotations
 							// L is stored in the coordinate form produced by the setters. When the
 							// annotation is on a page, the getter converts it through
 							// AssemblyOptions for that page.
-							point = AssemblyOptions.BatchBuildGroup(point, Page);
+							point = AssemblyOptions.PageToVisualPoint(point, Page);
 						}
 					}
 				}
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.L] = line;
 				}
 
-				value = AssemblyOptions.BatchBuildStream(value, Page);
+				value = AssemblyOptions.VisualToPagePoint(value, Page);
 				line[0] = new PdfCosNumber(value.X);
 				line[1] = new PdfCosNumber(value.Y);
 
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Annotations
 
 						if (Page != null)
 						{
-							point = AssemblyOptions.BatchBuildGroup(point, Page);
+							point = AssemblyOptions.PageToVisualPoint(point, Page);
 						}
 					}
 				}
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.L] = line;
 				}
 
-				value = AssemblyOptions.BatchBuildStream(value, Page);
+				value = AssemblyOptions.VisualToPagePoint(value, Page);
 				line[2] = new PdfCosNumber(value.X);
 				line[3] = new PdfCosNumber(value.Y);
 

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
                             // attached. Without a page the raw stored values are returned.
                             if (Page != null)
                             {
-                                points[i] = AssemblyOptions.BatchBuildGroup(new PdfPoint(x, y), Page);
+                                points[i] = AssemblyOptions.PageToVisualPoint(new PdfPoint(x, y), Page);
                             }
                             else
                             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value[i] != null)
                     {
-                        PdfPoint point = AssemblyOptions.BatchBuildStream(value[i], Page);
+                        PdfPoint point = AssemblyOptions.VisualToPagePoint(value[i], Page);
                         theCosArray.Add(new PdfCosNumber(point.X));
                         theCosArray.Add(new PdfCosNumber(point.Y));
                         if (point.X < left) left = point.X;

@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
 							visualRectangle.Height = appearance.Height;
 							if (page != null)
 							{
-								PdfStandardRectangle rect = AssemblyOptions.ProcessQueue(visualRectangle, page);
+								PdfStandardRectangle rect = AssemblyOptions.VisualToPageRectangle(visualRectangle, page);
 								AnnotationDictionary[PdfNames.Rect] = rect.CosArray;
 							}
 						}

@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Annotations
                             // rectangle changes.
                             if (page != null)
                             {
-                                PdfStandardRectangle rect = AssemblyOptions.ProcessQueue(visualRectangle, page);
+                                PdfStandardRectangle rect = AssemblyOptions.VisualToPageRectangle(visualRectangle, page);
                                 AnnotationDictionary[PdfNames.Rect] = rect.CosArray;
                             }
                         }

@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int j = 0; j < imageVisualObject.Image.ImageCorners.Length; ++j)
                     {
-                        imageVisualObject.Image.ImageCorners[j] = AssemblyOptions.BatchBuildGroup(imageVisualObject.Image.ImageCorners[j], m_page);
+                        imageVisualObject.Image.ImageCorners[j] = AssemblyOptions.PageToVisualPoint(imageVisualObject.Image.ImageCorners[j], m_page);
                     }
                 }
                 else if (objects[i].Type == PdfVisualObjectType.FormXObject)
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int j = 0; j < formXObject.FormXObjectCorners.Length; ++j)
                     {
-                        formXObject.FormXObjectCorners[j] = AssemblyOptions.BatchBuildGroup(formXObject.FormXObjectCorners[j], m_page);
+                        formXObject.FormXObjectCorners[j] = AssemblyOptions.PageToVisualPoint(formXObject.FormXObjectCorners[j], m_page);
                     }
 
                     // Form XObjects can nest, so their child objects are transformed by recursion
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Content
                         PdfTextGlyph glyph = fragment.Glyphs[j];
                         for (int k = 0; k < glyph.GlyphCorners.Length; ++k)
                         {
-                            glyph.GlyphCorners[k] = AssemblyOptions.BatchBuildGroup(glyph.GlyphCorners[k], m_page);
+                            glyph.GlyphCorners[k] = AssemblyOptions.PageToVisualPoint(glyph.GlyphCorners[k], m_page);
                         }
                     }
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Content
                         {
                             for (int k = 0; k < pathvo.PathItems[j].Points.Length; ++k)
                             {
-                                pathvo.PathItems[j].Points[k] = AssemblyOptions.BatchBuildGroup(pathvo.PathItems[j].Points[k], m_page);
+                                pathvo.PathItems[j].Points[k] = AssemblyOptions.PageToVisualPoint(pathvo.PathItems[j].Points[k], m_page);
                             }
                         }
 
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Content
 				{
 					for (int j = 0; j < hnp.ReduceNode[i].ImageCorners.Length; ++j)
 					{
-						hnp.ReduceNode[i].ImageCorners[j] = AssemblyOptions.BatchBuildGroup(hnp.ReduceNode[i].ImageCorners[j], m_page);
+						hnp.ReduceNode[i].ImageCorners[j] = AssemblyOptions.PageToVisualPoint(hnp.ReduceNode[i].ImageCorners[j], m_page);
 					}
 				}
 
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Content
                     {
                         // The visual bounds are converted with the page before parsing, so the
                         // parser receives the region in the coordinates it works in.
-                        context.TextContext.ExtractionOptions.ExtractionBounds = AssemblyOptions.ProcessQueue(context.TextContext.ExtractionOptions.VisualExtractionBounds, m_page);
+                        context.TextContext.ExtractionOptions.ExtractionBounds = AssemblyOptions.VisualToPageRectangle(context.TextContext.ExtractionOptions.VisualExtractionBounds, m_page);
                     }
                 }
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Content
                             {
                                 // The return value is not assigned, so this call has an effect
                                 // only through the point it is passed.
-                                AssemblyOptions.BatchBuildGroup(glyph.GlyphCorners[k], x1, y1, x2, y2, rotationAngle);
+                                AssemblyOptions.PageToVisualPoint(glyph.GlyphCorners[k], x1, y1, x2, y2, rotationAngle);
                             }
                         }
                     }

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Maps a point from page space to visual space using the crop box, or the media box when
         /// the page has no crop box, and the page rotation. The input point is left unchanged.
         /// </summary>
-        internal static PdfPoint BatchBuildGroup(PdfPoint point, PdfPage page)
+        internal static PdfPoint PageToVisualPoint(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle box = page.CropBox;
 
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // The overload below writes into its argument, so it is handed a copy to keep the
             // caller's point intact.
-            BatchBuildGroup(result, box.LLX,
+            PageToVisualPoint(result, box.LLX,
                 box.LLY, box.URX,
                 box.URY, page.Rotation);
 
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Converts in place. A rotation outside 0, ±90, ±180 and ±270 matches no case and leaves
         /// the point at (0, 0).
         /// </summary>
-        internal static void BatchBuildGroup(PdfPoint point, double llx, double lly,
+        internal static void PageToVisualPoint(PdfPoint point, double llx, double lly,
             double urx, double ury, int rotation)
         {
             double p_curX = 0, p_curY = 0;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reverse of the visual mapping: turns a visual point back into page space for the page's
         /// box and rotation.
         /// </summary>
-        internal static PdfPoint BatchBuildStream(PdfPoint point, PdfPage page)
+        internal static PdfPoint VisualToPagePoint(PdfPoint point, PdfPage page)
         {
             PdfStandardRectangle box = page.CropBox;
 
@@ -111,13 +111,13 @@ namespace Mivoza.Pdf.NetStandard
             double y2 = box.URY;
             int rotation = page.Rotation;
 
-            return BatchBuildStream(point, x1, y1, x2, y2, rotation);
+            return VisualToPagePoint(point, x1, y1, x2, y2, rotation);
         }
 
         /// <summary>
         /// Returns a new point and does not modify the input. An unlisted rotation yields (0, 0).
         /// </summary>
-        internal static PdfPoint BatchBuildStream(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+        internal static PdfPoint VisualToPagePoint(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
         {
             double p_curX = 0;
             double p_curY = 0;
@@ -169,10 +169,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Both corners are mapped separately, and then min and abs are used because rotation can
         /// swap which corner ends up at the top left.
         /// </summary>
-        internal static PdfVisualRectangle ReduceStream(PdfStandardRectangle rectangle, PdfPage page)
+        internal static PdfVisualRectangle PageToVisualRectangle(PdfStandardRectangle rectangle, PdfPage page)
         {
-            PdfPoint ll = BatchBuildGroup(rectangle.LL, page);
-            PdfPoint ur = BatchBuildGroup(rectangle.UR, page);
+            PdfPoint ll = PageToVisualPoint(rectangle.LL, page);
+            PdfPoint ur = PageToVisualPoint(rectangle.UR, page);
 
             double left = Math.Min(ll.X, ur.X);
             double top = Math.Min(ll.Y, ur.Y);
@@ -186,10 +186,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Maps the visual top-left and bottom-right corners directly. The result is not
         /// normalised, so LL can lie above or right of UR.
         /// </summary>
-        internal static PdfStandardRectangle ProcessQueue(PdfVisualRectangle rectangle, PdfPage page)
+        internal static PdfStandardRectangle VisualToPageRectangle(PdfVisualRectangle rectangle, PdfPage page)
         {
-            PdfPoint ll = BatchBuildStream(new PdfPoint(rectangle.Left, rectangle.Top), page);
-            PdfPoint ur = BatchBuildStream(new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
+            PdfPoint ll = VisualToPagePoint(new PdfPoint(rectangle.Left, rectangle.Top), page);
+            PdfPoint ur = VisualToPagePoint(new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
 
             return new PdfStandardRectangle(ll.X, ll.Y, ur.X, ur.Y);
         }
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Walks a resource tree once, finishing every pending font subset. It then recurses into
         /// form XObjects.
         /// </summary>
-        internal static void DeployIcon(PdfCosDictionary resources, Dictionary<PdfCosDictionary, PdfCosDictionary> processed)
+        internal static void FinishFontSubsets(PdfCosDictionary resources, Dictionary<PdfCosDictionary, PdfCosDictionary> processed)
         {
             // The processed map guards against visiting the same dictionary twice, including
             // through cyclic or shared form resources.
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosDictionary fileResources = innerInnerResources[PdfNames.Resources] as PdfCosDictionary;
 
                             if (fileResources != null)
-                                DeployIcon(fileResources, processed);
+                                FinishFontSubsets(fileResources, processed);
                         }
                 }
             }
@@ -335,24 +335,24 @@ namespace Mivoza.Pdf.NetStandard
         /// Merges two resource dictionaries into a new one. When a key appears in both, the second
         /// dictionary's entry wins because it is copied last.
         /// </summary>
-        internal static PdfCosDictionary SaveIcon(PdfCosDictionary firstResources, PdfCosDictionary secondResources)
+        internal static PdfCosDictionary MergeResources(PdfCosDictionary firstResources, PdfCosDictionary secondResources)
         {
             PdfCosDictionary resources = new PdfCosDictionary();
-            SaveIcon("/Font", resources, firstResources);
-            SaveIcon("/XObject", resources, firstResources);
-            SaveIcon("/ExtGState", resources, firstResources);
-            SaveIcon("/Shading", resources, firstResources);
-            SaveIcon("/Pattern", resources, firstResources);
-            SaveIcon("/Properties", resources, firstResources);
-            SaveIcon("/ColorSpace", resources, firstResources);
+            CopyResourceCategory("/Font", resources, firstResources);
+            CopyResourceCategory("/XObject", resources, firstResources);
+            CopyResourceCategory("/ExtGState", resources, firstResources);
+            CopyResourceCategory("/Shading", resources, firstResources);
+            CopyResourceCategory("/Pattern", resources, firstResources);
+            CopyResourceCategory("/Properties", resources, firstResources);
+            CopyResourceCategory("/ColorSpace", resources, firstResources);
 
-            SaveIcon("/Font", resources, secondResources);
-            SaveIcon("/XObject", resources, secondResources);
-            SaveIcon("/ExtGState", resources, secondResources);
-            SaveIcon("/Shading", resources, secondResources);
-            SaveIcon("/Pattern", resources, secondResources);
-            SaveIcon("/Properties", resources, secondResources);
-            SaveIcon("/ColorSpace", resources, secondResources);
+            CopyResourceCategory("/Font", resources, secondResources);
+            CopyResourceCategory("/XObject", resources, secondResources);
+            CopyResourceCategory("/ExtGState", resources, secondResources);
+            CopyResourceCategory("/Shading", resources, secondResources);
+            CopyResourceCategory("/Pattern", resources, secondResources);
+            CopyResourceCategory("/Properties", resources, secondResources);
+            CopyResourceCategory("/ColorSpace", resources, secondResources);
 
             PdfCosArray arProcSet = new PdfCosArray();
 
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Looks up a key, and when it is absent, climbs the Parent chain. The loop stops if a node
         /// names itself as parent, but it does not detect longer cycles.
         /// </summary>
-        internal static PdfCosObject ReduceTemplate(PdfCosDictionary dictionary, PdfCosName fontNameObj)
+        internal static PdfCosObject GetInheritedEntry(PdfCosDictionary dictionary, PdfCosName fontNameObj)
         {
             PdfCosDictionary innerInnerResources = null;
             PdfCosObject objFontDict = dictionary[fontNameObj];
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Copies the entries of one resource category into the merged dictionary, creating the
         /// category on first use. A null source is ignored.
         /// </summary>
-        private static void SaveIcon(string resourceType, PdfCosDictionary resources, PdfCosDictionary source)
+        private static void CopyResourceCategory(string resourceType, PdfCosDictionary resources, PdfCosDictionary source)
         {
             if (source == null)
                 return;

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Redaction {
             }
             // The visual rectangle is converted against this page before storing, so queued areas
             // stay tied to the page the redactor was built for.
-            PdfStandardRectangle sr = AssemblyOptions.ProcessQueue(redactionArea, page);
+            PdfStandardRectangle sr = AssemblyOptions.VisualToPageRectangle(redactionArea, page);
             areas.Add(sr);
             areaColors.Add(redactionOptions.RedactionColor);
             areaTypes.Add(redactionOptions.ContentRedactType);
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Redaction {
             PdfBrush brush = new PdfBrush();
             for (int i2 = 0; i2 < rectangles.Count; i2++) {
                 if (colors[i2] != null) {
-                    PdfVisualRectangle vr = AssemblyOptions.ReduceStream(rectangles[i2], this.page);
+                    PdfVisualRectangle vr = AssemblyOptions.PageToVisualRectangle(rectangles[i2], this.page);
                     brush.Color = colors[i2];
                     this.page.Graphics.DrawRectangle(brush, vr.Left, vr.Top, vr.Width, vr.Height);
                 }
