@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Content
 
                 ToolboxEventArgs token;
                 //指向命令|得到下一个标记
-                retValueln = scanner.DeployIcon.ReduceContext(workBuffer, out token);
+                retValueln = scanner.ObjectTokenizer.ReduceContext(workBuffer, out token);
                 // A negative length from the tokenizer is treated as malformed content and aborts
                 // the whole parse.
                 if (retValueln < 0)
@@ -153,14 +153,14 @@ namespace Mivoza.Pdf.Content
                         endOperator = true;
                         break;
                     case ToolboxEventArgs.firstSession:
-                        cosObject = scanner.ReduceTemplate(workBuffer, 0, 0);
+                        cosObject = scanner.ReadArray(workBuffer, 0, 0);
                         operandObjects.Add(cosObject);
 
 
                         break;
                     case ToolboxEventArgs.currentAddress:
 
-                        cosObject = scanner.UpdateDockingPane(workBuffer, 0, 0);
+                        cosObject = scanner.ReadDictionary(workBuffer, 0, 0);
                         operandObjects.Add(cosObject);
 
                         break;
@@ -915,18 +915,18 @@ namespace Mivoza.Pdf.Content
         {
             if (imageDictionary == null)
             {
-                imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
+                imageDictionary = scanner.ReadDictionary(workBuffer, 0, 0);
             }
 
             // A single CR, LF or space after the image dictionary is consumed, and a CR LF pair
             // counts as one separator, so image data starts exactly at the first data byte.
-            int nextByte = scanner.ProcessQueue.Peek();
+            int nextByte = scanner.InputStream.Peek();
             if (nextByte == 13 || nextByte == 10 || nextByte == 32)
             {
-                scanner.ProcessQueue.ReadByte();
-                if (nextByte == 13 && scanner.ProcessQueue.Peek() == 10)
+                scanner.InputStream.ReadByte();
+                if (nextByte == 13 && scanner.InputStream.Peek() == 10)
                 {
-                    nextByte = scanner.ProcessQueue.ReadByte();
+                    nextByte = scanner.InputStream.ReadByte();
                 }
             }
 
@@ -1009,23 +1009,23 @@ namespace Mivoza.Pdf.Content
             {
                 // The decoder reads straight from the content stream, so after decoding the stream
                 // position marks the end of the image data.
-                inlineImageStream.InternalStream = scanner.ProcessQueue;
+                inlineImageStream.InternalStream = scanner.InputStream;
                 inlineImageStream.DecodeFromCurrentPosition = true;
 
-                long positionBeforeDecode = scanner.ProcessQueue.Position;
+                long positionBeforeDecode = scanner.InputStream.Position;
                 result = PdfImageDecoder.Decode(inlineImageStream, true, true, null);
-                operatorPosition = scanner.ProcessQueue.Position;
+                operatorPosition = scanner.InputStream.Position;
 
                 // An unchanged position means the decoder read nothing; the data is then skipped
                 // by the decoded image's stream length instead.
                 if (positionBeforeDecode == operatorPosition)
                 {
                     //decoding failed - skip the data
-                    scanner.ProcessQueue.Position += result.ImageStream.Length;
+                    scanner.InputStream.Position += result.ImageStream.Length;
                 }
 
                 //check for EI operator
-                nextByte = scanner.ProcessQueue.Peek();
+                nextByte = scanner.InputStream.Peek();
 
                 // When the data is followed directly by the end marker, the previous byte is set
                 // to a space so the scan below accepts the marker.
@@ -1041,7 +1041,7 @@ namespace Mivoza.Pdf.Content
                     prevNextByte = 32;
 
                     //skip the character
-                    int ch = scanner.ProcessQueue.ReadByte();
+                    int ch = scanner.InputStream.ReadByte();
                 }
             }
             else
@@ -1080,7 +1080,7 @@ namespace Mivoza.Pdf.Content
                             break;
                     }
 
-                    scanner.ProcessQueue.Position += height * rowSize;
+                    scanner.InputStream.Position += height * rowSize;
 
                     // Forces the scan to start by reading a fresh byte with a separator as the
                     // previous byte.
@@ -1097,11 +1097,11 @@ namespace Mivoza.Pdf.Content
                 // first, the loop stops at -1.
                 if (nextByte == 69)
                 {
-                    nextByte = scanner.ProcessQueue.ReadByte();
+                    nextByte = scanner.InputStream.ReadByte();
 
                     if (nextByte == 73)
                     {
-                        if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
+                        if (AssemblySerializer.IsPdfWhiteSpace(scanner.InputStream.Peek()))
                         {
                             if (AssemblySerializer.IsPdfWhiteSpace(prevNextByte) || prevNextByte == '>' || prevNextByte == '~')
                             {
@@ -1112,7 +1112,7 @@ namespace Mivoza.Pdf.Content
                 }
 
                 prevNextByte = nextByte;
-                nextByte = scanner.ProcessQueue.ReadByte();
+                nextByte = scanner.InputStream.ReadByte();
             }//end while
 
             // The result is null when decoding was not requested; in that case the data is only

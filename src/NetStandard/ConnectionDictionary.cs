@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
             m_securityHandler = new ContextProvider();
         }
 
-        internal PdfStream ProcessQueue
+        internal PdfStream InputStream
         {
             get
             {
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal StubInvoker DeployIcon
+        internal StubInvoker ObjectTokenizer
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Gets or sets the security handler.
         /// </summary>
-        internal PdfSecurityHandler SaveIcon
+        internal PdfSecurityHandler DecryptionHandler
         {
             get
             {
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
         /// fails the outer array too. objectNumber and generationNumber are passed only so that
         /// strings can be decrypted with the owning object's key.
         /// </summary>
-        internal PdfCosArray ReduceTemplate(byte[] buffer, long objectNumber, int generationNumber)
+        internal PdfCosArray ReadArray(byte[] buffer, long objectNumber, int generationNumber)
         {
             int iReferenceObjectNumber = 0;
             int iReferenceGenerationNumber = 0;
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case ToolboxEventArgs.firstSession:
                         {
-                            PdfCosArray subArray = ReduceTemplate(buffer, objectNumber, generationNumber);
+                            PdfCosArray subArray = ReadArray(buffer, objectNumber, generationNumber);
 
                             if (subArray == null)
                             {
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case ToolboxEventArgs.currentAddress:
                         {
-                            PdfCosDictionary dictionary = ReplaceDeployment(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
+                            PdfCosDictionary dictionary = ReadDictionaryEntries(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
 
                             if (dictionary == null)
                             {
@@ -209,17 +209,17 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // A dictionary that fails to parse comes back empty, so content-stream and recovery readers
-        // go on; the readers in this class check ReplaceDeployment instead, so the failure fails them.
-        internal PdfCosDictionary UpdateDockingPane(byte[] buffer, long objectNumber, int generationNumber)
+        // go on; the readers in this class check ReadDictionaryEntries instead, so the failure fails them.
+        internal PdfCosDictionary ReadDictionary(byte[] buffer, long objectNumber, int generationNumber)
         {
-            return new PdfCosDictionary(ReplaceDeployment(buffer, objectNumber, generationNumber));
+            return new PdfCosDictionary(ReadDictionaryEntries(buffer, objectNumber, generationNumber));
         }
 
         /// <summary>
         /// Reads key/value pairs up to the closing token. An "ID" keyword also ends the dictionary,
         /// which lets inline image parameters stop where their data begins.
         /// </summary>
-        internal Dictionary<PdfCosName, PdfCosObject> ReplaceDeployment(byte[] buffer, long objectNumber, int generationNumber)
+        internal Dictionary<PdfCosName, PdfCosObject> ReadDictionaryEntries(byte[] buffer, long objectNumber, int generationNumber)
         {
             string key = null;
             bool currentIsMandatory = true;
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.NetStandard
                     switch (prevType)
                     {
                         case ToolboxEventArgs.firstSession:
-                            value = ReduceTemplate(buffer, objectNumber, generationNumber);
+                            value = ReadArray(buffer, objectNumber, generationNumber);
 
                             if (value == null)
                             {
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             break;
                         case ToolboxEventArgs.currentAddress:
-                            value = ReplaceDeployment(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
+                            value = ReadDictionaryEntries(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
 
                             if (value == null)
                             {
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.NetStandard
         /// plain number even when "n g R" follows, and strings stay raw. objectNumber is only
         /// stamped on a dictionary result.
         /// </summary>
-        internal PdfCosObject PrintBitmap(byte[] buffer, int objectNumber)
+        internal PdfCosObject ReadDirectValue(byte[] buffer, int objectNumber)
         {
             PdfCosObject value = null;
 
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (currentType)
             {
                 case ToolboxEventArgs.firstSession:
-                    value = ReduceTemplate(buffer, 0, 0);
+                    value = ReadArray(buffer, 0, 0);
 
                     if (value == null)
                     {
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     break;
                 case ToolboxEventArgs.currentAddress:
-                    Dictionary<PdfCosName, PdfCosObject> dictObj = ReplaceDeployment(buffer, 0, 0);
+                    Dictionary<PdfCosName, PdfCosObject> dictObj = ReadDictionaryEntries(buffer, 0, 0);
 
                     if (dictObj == null)
                     {
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads "n g obj", then one value, then the next token to check for a stream keyword. Any
         /// deviation returns null.
         /// </summary>
-        internal PdfCosObject ReduceContext(byte[] buffer, bool loadStreamData = true)
+        internal PdfCosObject ReadIndirectObject(byte[] buffer, bool loadStreamData = true)
         {
             PdfCosObject cosObject = null;
             long objectNumber = 0;
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case ToolboxEventArgs.firstSession:
                     {
-                        cosObject = ReduceTemplate(buffer, objectNumber, generation);
+                        cosObject = ReadArray(buffer, objectNumber, generation);
 
                         if (cosObject == null)
                         {
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case ToolboxEventArgs.currentAddress:
                     {
-                        cosObject = ReplaceDeployment(buffer, objectNumber, generation) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
+                        cosObject = ReadDictionaryEntries(buffer, objectNumber, generation) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
 
                         if (cosObject == null)
                         {
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         byte[] sanitizedBytes = new byte[iLength];
                         Array.Copy(buffer, sanitizedBytes, iLength);
-                        sanitizedBytes = this.SaveIcon.DecryptData(sanitizedBytes, (int)objectNumber, generation);
+                        sanitizedBytes = this.DecryptionHandler.DecryptData(sanitizedBytes, (int)objectNumber, generation);
 
                         if (sanitizedBytes != null)
                         {
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.NetStandard
                 // the stream as not yet loaded, so the bytes can be read later from StreamDataOffset.
                 if (length >= 0 && loadStreamData)
                 {
-                    bodyStream = AllocateStream(length, (int)objectNumber, generation, this.m_securityHandler, buffer, (PdfCosDictionary)cosObject);
+                    bodyStream = ReadStreamData(length, (int)objectNumber, generation, this.m_securityHandler, buffer, (PdfCosDictionary)cosObject);
                 }
             }
             else if (currentType == ToolboxEventArgs.reasonCollection)
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal PdfBlockStream AllocateStream(int length, int objectNumber, int generationNumber, PdfSecurityHandler securityHandler, byte[] buffer, PdfCosDictionary dictionary)
+        internal PdfBlockStream ReadStreamData(int length, int objectNumber, int generationNumber, PdfSecurityHandler securityHandler, byte[] buffer, PdfCosDictionary dictionary)
         {
             int iChunkSize = 0;
             int iReadBytes = 0;

@@ -123,15 +123,15 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
+                PdfCosDictionary imageDictionary = scanner.ReadDictionary(workBuffer, 0, 0);
 
                 // Skips the single whitespace byte after ID, treating CR LF as one.
-                int current = scanner.ProcessQueue.ReadByte();
+                int current = scanner.InputStream.ReadByte();
                 if (current == (int)'\r')
                 {
-                    if (scanner.ProcessQueue.Peek() == '\n')
+                    if (scanner.InputStream.Peek() == '\n')
                     {
-                        current = scanner.ProcessQueue.ReadByte();
+                        current = scanner.InputStream.ReadByte();
                     }
                 }
 
@@ -141,13 +141,13 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (current == 'E')
                     {
-                        current = scanner.ProcessQueue.ReadByte();
+                        current = scanner.InputStream.ReadByte();
                         if (current == 'I')
                         {
                             // EI ends the data only when it is followed by a delimiter and
                             // preceded by whitespace, '>' or '~'. This way, image bytes that
                             // merely contain "EI" do not end the image early.
-                            if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
+                            if (AssemblySerializer.IsPdfWhiteSpace(scanner.InputStream.Peek()))
                             {
                                 if (AssemblySerializer.IsPdfWhiteSpace(previous) || previous == 62/*>*/ || previous == 126/*~*/)
                                 {
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                     previous = current;
-                    nextByte = scanner.ProcessQueue.ReadByte();
+                    nextByte = scanner.InputStream.ReadByte();
                 }
             }
             else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -228,11 +228,11 @@ namespace Mivoza.Pdf.NetStandard
                 if (op != PdfContentStreamOperatorType.EndMarkedContent || batesStartIndex < 0)
                 {
                     base.HandleOperator(op, doubleOperands, objectOperands);
-                    scanner.ProcessQueue.Position = this.operatorStartIndex;
+                    scanner.InputStream.Position = this.operatorStartIndex;
                     while (remaining > 0)
                     {
                         int count = (int)System.Math.Min(remaining, copyBuffer.Length);
-                        count = scanner.ProcessQueue.Read(copyBuffer, 0, count);
+                        count = scanner.InputStream.Read(copyBuffer, 0, count);
                         outputStream.Write(copyBuffer, 0, count);
                         remaining -= count;
                     }

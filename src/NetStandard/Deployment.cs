@@ -137,11 +137,11 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			// Operators without their own class are written back as they were read.
-			long end = scanner.ProcessQueue.Position;
+			long end = scanner.InputStream.Position;
 			byte[] source = new byte[operatorEndIndex - operatorStartIndex];
-			scanner.ProcessQueue.Position = operatorStartIndex;
-			scanner.ProcessQueue.Read(source, 0, source.Length);
-			scanner.ProcessQueue.Position = end;
+			scanner.InputStream.Position = operatorStartIndex;
+			scanner.InputStream.Read(source, 0, source.Length);
+			scanner.InputStream.Position = end;
 			return new SourceOperator(op, source);
 		}
 
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private PdfBeginImageDataOperator ReadInlineImage()
 		{
-			PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
+			PdfCosDictionary imageDictionary = scanner.ReadDictionary(workBuffer, 0, 0);
 			// Abbreviated keys are written in full, as the image code reads the full keys.
 			string[] keys = { "/CS", "/ColorSpace", "/W", "/Width", "/H", "/Height", "/BPC", "/BitsPerComponent", "/D", "/Decode", "/IM", "/ImageMask", "/DP", "/DecodeParms", "/F", "/Filter", "/I", "/Interpolate" };
 			for (int i = 0; i < keys.Length; i += 2)
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			PdfStream stream = scanner.ProcessQueue;
+			PdfStream stream = scanner.InputStream;
 			int first = stream.ReadByte();
 			if (first == '\r' && stream.Peek() == '\n')
 			{

@@ -106,13 +106,13 @@ namespace Mivoza.Pdf.NetStandard
 				// Inline image data is skipped byte by byte up to an EI that is preceded by
 				// whitespace, '>' or '~' and followed by whitespace, so image bytes are not parsed
 				// as operators. A CR LF after ID counts as one separator.
-				PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
-				int currentByte = scanner.ProcessQueue.ReadByte();
+				PdfCosDictionary imageDictionary = scanner.ReadDictionary(workBuffer, 0, 0);
+				int currentByte = scanner.InputStream.ReadByte();
 				if (currentByte == 0x0D)
 				{
-					if (scanner.ProcessQueue.Peek() == 0x0A)
+					if (scanner.InputStream.Peek() == 0x0A)
 					{
-						currentByte = scanner.ProcessQueue.ReadByte();
+						currentByte = scanner.InputStream.ReadByte();
 					}
 				}
 				int previousByte = 0;
@@ -120,10 +120,10 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (currentByte == 0x45)
 					{
-						currentByte = scanner.ProcessQueue.ReadByte();
+						currentByte = scanner.InputStream.ReadByte();
 						if (currentByte == 0x49)
 						{
-							if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
+							if (AssemblySerializer.IsPdfWhiteSpace(scanner.InputStream.Peek()))
 							{
 								if (AssemblySerializer.IsPdfWhiteSpace(previousByte) || previousByte == 0x3E || previousByte == 0x7E)
 								{
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 					}
 					previousByte = currentByte;
-					currentByte = scanner.ProcessQueue.ReadByte();
+					currentByte = scanner.InputStream.ReadByte();
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -200,11 +200,11 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					base.HandleOperator(op, doubleOperands, objectOperands);
 					// Rewinds to the operator's start so its original bytes are copied unchanged.
-					scanner.ProcessQueue.Position = operatorStartIndex;
+					scanner.InputStream.Position = operatorStartIndex;
 					while (bytesToCopy > 0)
 					{
 						int length = (int)Math.Min(bytesToCopy, copyBuffer.Length);
-						length = scanner.ProcessQueue.Read(copyBuffer, 0, length);
+						length = scanner.InputStream.Read(copyBuffer, 0, length);
 						outputStream.Write(copyBuffer, 0, length);
 						bytesToCopy -= length;
 					}

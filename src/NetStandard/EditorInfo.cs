@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     _securityHandler = PdfStandardSecurityHandler.CreateSecurityHandler(encryptDictionary, id, password);
 
-                    _lexer.SaveIcon = _securityHandler;
+                    _lexer.DecryptionHandler = _securityHandler;
                 }
             }
         }
@@ -587,7 +587,7 @@ namespace Mivoza.Pdf.NetStandard
                             case 'n':
                                 {
                                     long n = _sr.Seek(_xrefEntries[i].OffsetOrStreamNumber, SeekOrigin.Begin);
-                                    _xrefEntries[i].CosObject = _lexer.ReduceContext(_commonBuffer, true);
+                                    _xrefEntries[i].CosObject = _lexer.ReadIndirectObject(_commonBuffer, true);
 
                                     PdfCosStream stream = _xrefEntries[i].CosObject as PdfCosStream;
 
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.NetStandard
                                     }
 
                                     _sr.Seek(stream.StreamDataOffset, SeekOrigin.Begin);
-                                    stream.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream.ExistingNumber, (int)stream.Generation, _securityHandler, _commonBuffer, stream);
+                                    stream.InternalStream = _lexer.ReadStreamData((int)length.Value, (int)stream.ExistingNumber, (int)stream.Generation, _securityHandler, _commonBuffer, stream);
 
                                     break;
                                 }
@@ -1628,7 +1628,7 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                _lexer.DeployIcon.DeployIcon();
+                _lexer.ObjectTokenizer.DeployIcon();
 
                 p = _sr.Peek();
 
@@ -1636,7 +1636,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     break;
                 }
-                p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
+                p = _lexer.ObjectTokenizer.ReduceContext(block, out tokenType);
 
                 if (tokenType != ToolboxEventArgs.currentUrl)
                 {
@@ -1645,7 +1645,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 int subsectionFirstInUseObjectNumber = (int)QueueOptions.ParseAsciiNumber(block, 0, p);
 
-                p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
+                p = _lexer.ObjectTokenizer.ReduceContext(block, out tokenType);
                 if (tokenType != ToolboxEventArgs.currentUrl)
                 {
                     return false;
@@ -1661,7 +1661,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int i2 = subsectionFirstInUseObjectNumber; i2 < subsectionFirstInUseObjectNumber + subsectionObjectsCount; i2++)
                 {
-                    p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
+                    p = _lexer.ObjectTokenizer.ReduceContext(block, out tokenType);
 
                     if (tokenType != ToolboxEventArgs.currentUrl)
                     {
@@ -1669,7 +1669,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     long objOffset = (long)QueueOptions.ParseAsciiNumber(block, 0, p);
-                    p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
+                    p = _lexer.ObjectTokenizer.ReduceContext(block, out tokenType);
 
                     if (tokenType != ToolboxEventArgs.currentUrl)
                     {
@@ -1677,7 +1677,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     int objGenNum = (int)QueueOptions.ParseAsciiNumber(block, 0, p);
-                    p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
+                    p = _lexer.ObjectTokenizer.ReduceContext(block, out tokenType);
                     var entryType = (char)block[0];
                     if ((objOffset == 0) && (objGenNum == 65535) && (entryType == 'f') && i2 == 1)
                     {
@@ -1691,19 +1691,19 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
+            p = _lexer.ObjectTokenizer.ReduceContext(block, out tokenType);
 
             if (tokenType != ToolboxEventArgs.lastCaption)
             {
                 return false;
             }
-            p = _lexer.DeployIcon.ReduceContext(block, out tokenType);
+            p = _lexer.ObjectTokenizer.ReduceContext(block, out tokenType);
             if (tokenType != ToolboxEventArgs.currentAddress)
             {
                 return false;
             }
 
-            PdfCosDictionary trailer = _lexer.UpdateDockingPane(block, 0, 0);
+            PdfCosDictionary trailer = _lexer.ReadDictionary(block, 0, 0);
 
             if (trailer == null)
             {
@@ -1720,7 +1720,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             bool result = false;
 
-            PdfCosStream xrefStream = _lexer.ReduceContext(block, true) as PdfCosStream;
+            PdfCosStream xrefStream = _lexer.ReadIndirectObject(block, true) as PdfCosStream;
 
             if (xrefStream != null)
             {
@@ -1899,7 +1899,7 @@ namespace Mivoza.Pdf.NetStandard
                             case 'n':
                                 {
                                     long n = _sr.Seek(xrefEntry.OffsetOrStreamNumber, SeekOrigin.Begin);
-                                    obj = _lexer.ReduceContext(_commonBuffer, resolveOdjectsLocation);
+                                    obj = _lexer.ReadIndirectObject(_commonBuffer, resolveOdjectsLocation);
 
                                     bool loadStreamData = ((obj is PdfCosStream) && ((obj as PdfCosStream).StreamDataOffset > 0) && ((obj as PdfCosStream).InternalStream == null)) && resolveOdjectsLocation;
 
@@ -1916,7 +1916,7 @@ namespace Mivoza.Pdf.NetStandard
                                             if (length != null)
                                             {
                                                 long n1 = _sr.Seek(stream1.StreamDataOffset, SeekOrigin.Begin);
-                                                stream1.InternalStream = _lexer.AllocateStream((int)length.Value, (int)stream1.ExistingNumber, (int)stream1.Generation, securityHandler, _commonBuffer, stream1);
+                                                stream1.InternalStream = _lexer.ReadStreamData((int)length.Value, (int)stream1.ExistingNumber, (int)stream1.Generation, securityHandler, _commonBuffer, stream1);
                                             }
                                         }
                                     }
@@ -1950,13 +1950,13 @@ namespace Mivoza.Pdf.NetStandard
             ToolboxEventArgs tokenType = ToolboxEventArgs.currentColor;
             for (int i = 0; i < reclen; i++)
             {
-                int len = lobjstmlxr.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
+                int len = lobjstmlxr.ObjectTokenizer.ReduceContext(_commonBuffer, out tokenType);
                 if (tokenType == ToolboxEventArgs.currentUrl)
                 {
                     recObjNums[i] = (int)QueueOptions.ParseAsciiNumber(_commonBuffer, 0, len);
                 }
 
-                len = lobjstmlxr.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
+                len = lobjstmlxr.ObjectTokenizer.ReduceContext(_commonBuffer, out tokenType);
                 if (tokenType == ToolboxEventArgs.currentUrl)
                 {
                     recOffsets[i] = (int)QueueOptions.ParseAsciiNumber(_commonBuffer, 0, len);
@@ -1972,7 +1972,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 objrecstr.Seek(recfirst + recOffsets[i], SeekOrigin.Begin);
 
-                PdfCosObject obj = lobjstmlxr.PrintBitmap(_commonBuffer, recObjNums[i]);
+                PdfCosObject obj = lobjstmlxr.ReadDirectValue(_commonBuffer, recObjNums[i]);
                 if ((_xrefEntries[recObjNums[i]] != null) && (_xrefEntries[recObjNums[i]].XrefEntryType == 'o'))
                 {
                     if (_xrefEntries[recObjNums[i]].OffsetOrStreamNumber == objrec.ExistingNumber)
@@ -2299,7 +2299,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Save the position of the first token, this means first valid token after the startXFref (if startXFref is correct)
                 n = _sr.Position;
 
-                len = _lexer.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
+                len = _lexer.ObjectTokenizer.ReduceContext(_commonBuffer, out tokenType);
 
                 if (tokenType == ToolboxEventArgs.currentUrl)
                 {
@@ -2369,7 +2369,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (tokenType == ToolboxEventArgs.currentAddress)
                 {
-                    PdfCosDictionary trailer = _lexer.UpdateDockingPane(_commonBuffer, 0, 0);
+                    PdfCosDictionary trailer = _lexer.ReadDictionary(_commonBuffer, 0, 0);
 
                     if (trailer[PdfNames.Encrypt] != null)
                     {
@@ -2436,11 +2436,11 @@ namespace Mivoza.Pdf.NetStandard
             long pos = 0;
             PdfCosDictionary trailer = null;
             ToolboxEventArgs tokenType;
-            int len = _lexer.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
+            int len = _lexer.ObjectTokenizer.ReduceContext(_commonBuffer, out tokenType);
 
             if (tokenType == ToolboxEventArgs.currentAddress)
             {
-                trailer = _lexer.UpdateDockingPane(_commonBuffer, 0, 0);
+                trailer = _lexer.ReadDictionary(_commonBuffer, 0, 0);
 
                 if (trailer == null)
                 {
@@ -2470,7 +2470,7 @@ namespace Mivoza.Pdf.NetStandard
 
             while ((tokenType != ToolboxEventArgs.previousMessage) && (tokenType != ToolboxEventArgs.reasonCollection) && (tokenType != ToolboxEventArgs.timer) && (tokenType != ToolboxEventArgs.addressToken))
             {
-                len = _lexer.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
+                len = _lexer.ObjectTokenizer.ReduceContext(_commonBuffer, out tokenType);
             }
 
             if (tokenType == ToolboxEventArgs.previousMessage)
@@ -2493,7 +2493,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     _sr.Position = pos + lenght;
 
-                    len = _lexer.DeployIcon.ReduceContext(_commonBuffer, out tokenType);
+                    len = _lexer.ObjectTokenizer.ReduceContext(_commonBuffer, out tokenType);
 
                     if (tokenType != ToolboxEventArgs.optionsList)
                     {

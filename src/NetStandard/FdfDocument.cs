@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (open >= 0)
                 {
                     data.Position = open + 2;
-                    trailer = parser.UpdateDockingPane(buffer, 0, 0);
+                    trailer = parser.ReadDictionary(buffer, 0, 0);
                 }
             }
         }
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.NetStandard
             foreach (KeyValuePair<long, long> entry in offsets)
             {
                 data.Position = entry.Value;
-                PdfCosObject value = parser.ReduceContext(buffer, true);
+                PdfCosObject value = parser.ReadIndirectObject(buffer, true);
                 if (value != null)
                 {
                     objects[entry.Key] = value;

@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
+                PdfCosDictionary imageDictionary = scanner.ReadDictionary(workBuffer, 0, 0);
                 PdfVisualImage image = new PdfVisualImage();
                 image.ImageID = null;
                 PdfPoint[] imageCorners = new PdfPoint[] { new PdfPoint(0, 0), new PdfPoint(1, 0), new PdfPoint(1, 1), new PdfPoint(0, 1) };
@@ -183,12 +183,12 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // Skips the single whitespace byte after ID, treating CR LF as one.
-                int current = scanner.ProcessQueue.ReadByte();
+                int current = scanner.InputStream.ReadByte();
                 if (current == (int)'\r')
                 {
-                    if (scanner.ProcessQueue.Peek() == '\n')
+                    if (scanner.InputStream.Peek() == '\n')
                     {
-                        current = scanner.ProcessQueue.ReadByte();
+                        current = scanner.InputStream.ReadByte();
                     }
                 }
 

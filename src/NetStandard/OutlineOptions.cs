@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Inline images may use abbreviated keys, so each full name is tried first, then
                 // the short form.
-                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0, 0);
+                PdfCosDictionary imageDictionary = scanner.ReadDictionary(workBuffer, 0, 0);
 
                 PdfVisualImage image = new PdfVisualImage();
                 image.ImageID = null;

@@ -94,13 +94,13 @@ namespace Mivoza.Pdf.NetStandard
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
 				// Inline image data is binary and is skipped here rather than parsed as operators.
-				PdfCosDictionary dictionary = scanner.UpdateDockingPane(workBuffer, 0L, 0);
+				PdfCosDictionary dictionary = scanner.ReadDictionary(workBuffer, 0L, 0);
 
-				int curr = scanner.ProcessQueue.ReadByte();
+				int curr = scanner.InputStream.ReadByte();
 				// A CR LF after ID counts as one separator, so data starts after the LF.
-				if (curr == 13 && scanner.ProcessQueue.Peek() == 10)
+				if (curr == 13 && scanner.InputStream.Peek() == 10)
 				{
-					curr = scanner.ProcessQueue.ReadByte();
+					curr = scanner.InputStream.ReadByte();
 				}
 
 				int last = 0;
@@ -108,13 +108,13 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (curr == (int)'E')
 					{
-						curr = scanner.ProcessQueue.ReadByte();
+						curr = scanner.InputStream.ReadByte();
 						if (curr == (int)'I')
 						{
 							// EI counts as the end only with whitespace after it and whitespace,
 							// '>' or '~' before it, so EI bytes inside the image data are not
 							// taken as the end.
-							if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()))
+							if (AssemblySerializer.IsPdfWhiteSpace(scanner.InputStream.Peek()))
 							{
 								if (AssemblySerializer.IsPdfWhiteSpace(last) || last == (int)'>' || last == (int)'~')
 								{
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					last = curr;
-					curr = scanner.ProcessQueue.ReadByte();
+					curr = scanner.InputStream.ReadByte();
 				}
 
 				// Reaching end of stream without EI just ends the scan.

@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Inline images are read byte by byte even when they are outside the layer,
                 // because the parser must get past their binary data either way. Bytes are echoed
                 // to the output only while currentAddress is greater than zero.
-                var ackInvocation = scanner.UpdateDockingPane(workBuffer, 0L, 0);
+                var ackInvocation = scanner.ReadDictionary(workBuffer, 0L, 0);
                 if (currentAddress > 0)
                 {
                     FileHelper.BatchBuildStream(nextGenerator, "\nBI\n");
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // ID is followed by a single whitespace byte, or by CR LF, which is consumed as a
                 // pair.
-                var upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
+                var upperCaseInsensitive = scanner.InputStream.ReadByte();
 
                 if (currentAddress > 0)
                 {
@@ -264,9 +264,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (upperCaseInsensitive == '\r')
                 {
-                    if (scanner.ProcessQueue.Peek() == '\n')
+                    if (scanner.InputStream.Peek() == '\n')
                     {
-                        upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
+                        upperCaseInsensitive = scanner.InputStream.ReadByte();
                         if (currentAddress > 0)
                         {
                             nextGenerator.WriteByte((byte)upperCaseInsensitive);
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (state > 0)
                 {
                     oreoembed = new byte[state];
-                    var scaleY = scanner.ProcessQueue.Read(oreoembed, 0, state);
+                    var scaleY = scanner.InputStream.Read(oreoembed, 0, state);
                     if (currentAddress > 0)
                     {
                         nextGenerator.Write(oreoembed, 0, state);
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
+                    upperCaseInsensitive = scanner.InputStream.ReadByte();
                     if (currentAddress > 0)
                     {
                         nextGenerator.WriteByte((byte)upperCaseInsensitive);
@@ -339,14 +339,14 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (upperCaseInsensitive == 'E')
                     {
-                        upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
+                        upperCaseInsensitive = scanner.InputStream.ReadByte();
                         if (currentAddress > 0)
                         {
                             nextGenerator.WriteByte((byte)upperCaseInsensitive);
                         }
                         if (upperCaseInsensitive == 'I')
                         {
-                            if (AssemblySerializer.IsPdfWhiteSpace(scanner.ProcessQueue.Peek()) == true)
+                            if (AssemblySerializer.IsPdfWhiteSpace(scanner.InputStream.Peek()) == true)
                             {
                                 if (AssemblySerializer.IsPdfWhiteSpace(onlyIfSet) == true || onlyIfSet == '>' || onlyIfSet == '~')
                                 {
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                     onlyIfSet = upperCaseInsensitive;
-                    upperCaseInsensitive = scanner.ProcessQueue.ReadByte();
+                    upperCaseInsensitive = scanner.InputStream.ReadByte();
                     if (currentAddress > 0)
                     {
                         nextGenerator.WriteByte((byte)upperCaseInsensitive);

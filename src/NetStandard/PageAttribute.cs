@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.NetStandard
 			else
 			{
 				base.HandleOperator(op, doubleOperands, objectOperands);
-				long parsedPosition = scanner.ProcessQueue.Position;
+				long parsedPosition = scanner.InputStream.Position;
 
 				// Every other operator is copied to the output byte for byte from its source span,
 				// so content that is not redacted keeps its exact encoding.
-				scanner.ProcessQueue.Position = operatorStartIndex;
+				scanner.InputStream.Position = operatorStartIndex;
 				// A short read would leave the remaining length positive and the loop would read
 				// again from where it stopped; copying is done in chunks no larger than the 16 KB
 				// buffer. Parsing goes on past an inline image's data, which the next operator
@@ -104,13 +104,13 @@ namespace Mivoza.Pdf.NetStandard
 				while(length > 0)
 				{
 					int readed = (int)Math.Min(length, copyBuffer.Length);
-					readed = scanner.ProcessQueue.Read(copyBuffer, 0, readed);
+					readed = scanner.InputStream.Read(copyBuffer, 0, readed);
 					outputStream.Write(copyBuffer, 0, readed);   
 					length -= readed;
 				}
 				if (op == PdfContentStreamOperatorType.BeginImage)
 				{
-					scanner.ProcessQueue.Position = parsedPosition;
+					scanner.InputStream.Position = parsedPosition;
 				}
 			}
 			// The operator is recorded after it is handled, including the ones that are redacted
@@ -135,12 +135,12 @@ namespace Mivoza.Pdf.NetStandard
 			else
 			{
 				//重写原指令到流
-				scanner.ProcessQueue.Position = operatorStartIndex;
+				scanner.InputStream.Position = operatorStartIndex;
 				long length = this.operatorEndIndex - this.operatorStartIndex;	
 				while(length > 0)
 				{
 					int readed = (int) Math.Min(length, copyBuffer.Length);
-					readed = scanner.ProcessQueue.Read(copyBuffer, 0, readed);
+					readed = scanner.InputStream.Read(copyBuffer, 0, readed);
 					outputStream.Write(copyBuffer, 0, readed);   
 					length -= readed;
 				}

@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.NetStandard
             while (!stop)
             {
                 ToolboxEventArgs token;
-                int size = lexer.DeployIcon.ReduceContext(word, out token);
+                int size = lexer.ObjectTokenizer.ReduceContext(word, out token);
                 if (size < 0)
                 {
                     stop = true;
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard
                                 bytes[count++] = 0x3e;
                             }
 
-                            size = lexer.DeployIcon.ReduceContext(word, out token);
+                            size = lexer.ObjectTokenizer.ReduceContext(word, out token);
                         }
                         while (token != ToolboxEventArgs.nextGenerator && token != ToolboxEventArgs.optionsList && token != ToolboxEventArgs.addressToken);
 

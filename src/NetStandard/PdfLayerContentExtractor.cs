@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The inline image dictionary is read from the lexer up to ID, and the image bytes
                 // follow after that.
-                PdfCosDictionary imageDictionary = this.scanner.UpdateDockingPane(this.workBuffer, 0L, 0);
+                PdfCosDictionary imageDictionary = this.scanner.ReadDictionary(this.workBuffer, 0L, 0);
                 if (this.m_layerNameFilterDepth > 0)
                 {
                     FileHelper.BatchBuildStream(this.m_layerContentStream, "\nBI\n");
@@ -298,16 +298,16 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 //read white space
-                int c = this.scanner.ProcessQueue.ReadByte();
+                int c = this.scanner.InputStream.ReadByte();
                 if (this.m_layerNameFilterDepth > 0)
                     this.m_layerContentStream.WriteByte((byte)c);
 
                 // A CR followed by LF is consumed as one separator after ID.
                 if (c == 13)
                 {
-                    if (this.scanner.ProcessQueue.Peek() == 10)
+                    if (this.scanner.InputStream.Peek() == 10)
                     {
-                        c = this.scanner.ProcessQueue.ReadByte();
+                        c = this.scanner.InputStream.ReadByte();
                         if (this.m_layerNameFilterDepth > 0)
                             this.m_layerContentStream.WriteByte((byte)c);
                     }
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.NetStandard
                     long remaining = expectedLength;
                     while (remaining > 0)
                     {
-                        int readBytes = this.scanner.ProcessQueue.Read(buffer, 0, (int)Math.Min(remaining, (long)buffer.Length));
+                        int readBytes = this.scanner.InputStream.Read(buffer, 0, (int)Math.Min(remaining, (long)buffer.Length));
                         // Reading stops early at the end of the stream, even if fewer bytes
                         // arrived than expected.
                         if (readBytes <= 0)
@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     //in all other cases just read byte by byte
                     //expecting to find EI operator
-                    c = this.scanner.ProcessQueue.ReadByte();
+                    c = this.scanner.InputStream.ReadByte();
                     if (this.m_layerNameFilterDepth > 0)
                         this.m_layerContentStream.WriteByte((byte)c);
                 }
@@ -386,14 +386,14 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (c == 69) // assume 'E' begin of EI operator
                     {
-                        c = this.scanner.ProcessQueue.ReadByte();
+                        c = this.scanner.InputStream.ReadByte();
                         if (this.m_layerNameFilterDepth > 0)
                             this.m_layerContentStream.WriteByte((byte)c);
 
                         if (c == 73)// assume 'I' of EI operator
                         {
                             // peek next character
-                            if (AssemblySerializer.IsPdfWhiteSpace(this.scanner.ProcessQueue.Peek()))
+                            if (AssemblySerializer.IsPdfWhiteSpace(this.scanner.InputStream.Peek()))
                             {
                                 // the previous character may not be whitespace
                                 // or also it may be delimiter
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     // previousChar lets the EI test check the byte just before E.
                     previousChar = c;
-                    c = this.scanner.ProcessQueue.ReadByte();
+                    c = this.scanner.InputStream.ReadByte();
                     if (this.m_layerNameFilterDepth > 0)
                         this.m_layerContentStream.WriteByte((byte)c);
                 }

@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfCosDictionary imageDictionary = scanner.UpdateDockingPane(workBuffer, 0L, 0);
+                PdfCosDictionary imageDictionary = scanner.ReadDictionary(workBuffer, 0L, 0);
 
                 PdfVisualImage retImage = new PdfVisualImage();
 

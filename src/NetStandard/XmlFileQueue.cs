@@ -109,13 +109,13 @@ namespace Mivoza.Pdf.NetStandard
                 // Rewind to the operator start and copy its exact bytes in chunks of at most
                 // copyBuffer.Length, so operators that are not redacted keep their original
                 // formatting.
-                this.scanner.ProcessQueue.Position = this.operatorStartIndex;
+                this.scanner.InputStream.Position = this.operatorStartIndex;
                 while (length > 0)
                 {
                     int read = (int)Math.Min(length, this.copyBuffer.Length);
                     // Read may return fewer bytes than requested; only the bytes actually read are
                     // written and subtracted from the remaining length.
-                    read = this.scanner.ProcessQueue.Read(this.copyBuffer, 0, read);
+                    read = this.scanner.InputStream.Read(this.copyBuffer, 0, read);
                     this.outputStream.Write(this.copyBuffer, 0, read);
                     length -= read;
                 }
@@ -147,12 +147,12 @@ namespace Mivoza.Pdf.NetStandard
             else
             {
                 //jestliže se neodstranil žádný znak, tak pouze zkopíruji obsah operátoru, aby odpovídal originálnímu obsahu
-                this.scanner.ProcessQueue.Position = this.operatorStartIndex;
+                this.scanner.InputStream.Position = this.operatorStartIndex;
                 long length = this.operatorEndIndex - this.operatorStartIndex;
                 while (length > 0)
                 {
                     int read = (int)Math.Min(length, this.copyBuffer.Length);
-                    read = this.scanner.ProcessQueue.Read(this.copyBuffer, 0, read);
+                    read = this.scanner.InputStream.Read(this.copyBuffer, 0, read);
                     this.outputStream.Write(this.copyBuffer, 0, read);
                     length -= read;
                 }
