@@ -12,59 +12,59 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal ConnectionManager(char character, int index, byte[] data)
 		{
-			this.currentCancel = character;
-			this.previousManager = index;
-			this.activeNode = data;
+			this.charValue = character;
+			this.charIndex = index;
+			this.charData = data;
 		}
 		
 		/// <summary>
 		/// Gets or sets the character
 		/// </summary>
-		internal char SplitControl
+		internal char CharValue
 		{
-			get { return currentCancel; }
-			set { currentCancel = value; }
+			get { return charValue; }
+			set { charValue = value; }
 		}
 
 		/// <summary>
 		/// Gets or sets the index
 		/// </summary>
-		internal int ExitForm
+		internal int CharIndex
 		{
-			get { return previousManager; }
-			set { previousManager = value; }
+			get { return charIndex; }
+			set { charIndex = value; }
 		}
 		
 		/// <summary>
 		/// Gets or sets the data
 		/// </summary>
-		internal byte[] EditEditor
+		internal byte[] CharData
 		{
-			get { return activeNode; }
-			set { activeNode = value; }
+			get { return charData; }
+			set { charData = value; }
 		}
 		
-		internal virtual double ViewForm(double factor)
+		internal virtual double ComputeTotal(double factor)
 		{
 			double total = 0;
 
 			double num = 1;
 
-			if (activeNode != null)
+			if (charData != null)
 			{
 				if (factor == 1)
 				{
-					for (int i = 0; i < activeNode.Length; i++)
+					for (int i = 0; i < charData.Length; i++)
 					{
-						total += activeNode[i];
+						total += charData[i];
 					}
 				}
 				else
 				{
 
-					for (int i = 0; i < activeNode.Length; i++)
+					for (int i = 0; i < charData.Length; i++)
 					{
-						if (activeNode[i] > 1)
+						if (charData[i] > 1)
 						{
 							total += ((factor * num));
 						}
@@ -78,11 +78,11 @@ namespace Mivoza.Pdf.NetStandard
 			return total;
 		}
 
-		protected char currentCancel;
+		protected char charValue;
 
-		protected int previousManager;
+		protected int charIndex;
 
-		protected byte[] activeNode;
+		protected byte[] charData;
 	}
 
 	
@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal ConfigQueue(char character, int index, byte[] data) : base(character, index, data) { }
 		
-		internal override double ViewForm(double factor)
+		internal override double ComputeTotal(double factor)
 		{
 			double total = 0;
 
-			if (activeNode != null)
+			if (charData != null)
 			{
-				total = ((2*activeNode.Length)-1);
+				total = ((2*charData.Length)-1);
 			}
 
 			return total;
