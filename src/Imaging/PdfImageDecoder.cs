@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Imaging
           for (int i = 0; i < addressPosition; i++)
           {
             targetIndex = currentUrl.Peek();
-            targetIndex = _initializerDown[i] + ConnectionStream.BatchBuildGroup(targetIndex, _initializerUp[i]);
+            targetIndex = _initializerDown[i] + ConnectionStream.MultiplyDiv255(targetIndex, _initializerUp[i]);
             if (targetIndex > 255)
             {
               targetIndex = 255;

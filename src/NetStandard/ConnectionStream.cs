@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Fast 8-bit multiply with rounding, computing value*factor/255. Example: 255 * 255 gives
         /// 255.
         /// </summary>
-        internal static int BatchBuildGroup(int value, int factor)
+        internal static int MultiplyDiv255(int value, int factor)
         {
             var product = value * factor + 128;
             return (product + (product >> 8)) >> 8;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Linear interpolation from h0..h1 onto v0..v1. A degenerate range returns v0.
         /// </summary>
-        internal static double BatchBuildStream(double value, double h0, double h1,
+        internal static double InterpolateLinear(double value, double h0, double h1,
             double v0, double v1)
         {
             if (h0 == h1)
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Bounding box of the points. An empty array gives a huge negative width and height.
         /// </summary>
-        internal static PdfVisualRectangle ReduceStream(PdfPoint[] offsets)
+        internal static PdfVisualRectangle GetBoundingBox(PdfPoint[] offsets)
         {
             double minX = 9.99999999E8, maxX = -9.99999999E8;
             double minY = 9.99999999E8, maxY = -9.99999999E8;
