@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Hangul; 3 CJK ideographs; 4 kana. Hangul and kana end the scan at once, and an ideograph
         /// can still be overridden by a later kana.
         /// </summary>
-        internal static int BatchBuildAddin(string text)
+        internal static int GetScriptType(string text)
         {
             int num = 0;
             for (int index = 0; index < text.Length; ++index)
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Paint mode: 0 means fill only, 1 stroke only, 2 both, 3 neither. A pen or brush without
         /// a colour counts as absent.
         /// </summary>
-        internal static int FreeReference(PdfPen pen, PdfBrush brush)
+        internal static int GetPaintMode(PdfPen pen, PdfBrush brush)
         {
             int num = 3;
             if (pen != null && pen.Color != null && brush != null && brush.Color != null)
@@ -51,16 +51,16 @@ namespace Mivoza.Pdf.NetStandard
             return num;
         }
 
-        internal static void BatchBuildTextFile(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
+        internal static void AlignTextAnchor(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
-            DatabaseSite.BatchBuildTextFile(font.GetTextWidth(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+            DatabaseSite.AlignTextAnchor(font.GetTextWidth(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
 
         /// <summary>
         /// Moves the anchor (x, y) by the alignment offsets, rotated by angle about the original
         /// point. Center on a 100-wide text shifts x left by 50.
         /// </summary>
-        internal static void BatchBuildTextFile(double textWidth, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
+        internal static void AlignTextAnchor(double textWidth, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
             double offsetX = 0.0;
             double offsetY = 0.0;
@@ -76,10 +76,10 @@ namespace Mivoza.Pdf.NetStandard
                 offsetX = textWidth / 2.0;
             if (horizontalAlign == PdfStringHorizontalAlign.Right)
                 offsetX = textWidth;
-            DatabaseSite.DeletePage(ref x, ref y, offsetX, offsetY, angle);
+            DatabaseSite.ApplyRotatedOffset(ref x, ref y, offsetX, offsetY, angle);
         }
 
-        internal static void DeletePage(ref double x, ref double y, double offsetX, double offsetY, double angle)
+        internal static void ApplyRotatedOffset(ref double x, ref double y, double offsetX, double offsetY, double angle)
         {
             double shiftedX = x - offsetX;
             double shiftedY = y + offsetY;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
         /// treated as its absolute value. A fit of 0 stops the loop, so text that cannot fit is
         /// dropped.
         /// </summary>
-        internal static List<string> ViewForm(string text, PdfFont font, PdfStringLayoutOptions options)
+        internal static List<string> WrapLines(string text, PdfFont font, PdfStringLayoutOptions options)
         {
             List<string> stringList = new List<string>();
             int num = 0;
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
         /// baseline offset of the first line. A height ≤ 0 means unlimited, so every line is kept.
         /// The offset stays NaN when no line is placed.
         /// </summary>
-        internal static List<string> SplitControl(List<string> lines, PdfStringAppearanceOptions appearance, PdfStringLayoutOptions layout, out double firstLineOffset)
+        internal static List<string> FitLinesToHeight(List<string> lines, PdfStringAppearanceOptions appearance, PdfStringLayoutOptions layout, out double firstLineOffset)
         {
             firstLineOffset = double.NaN;
             double num1 = appearance.Font.FontLineHeight;
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Counts occurrences of character in text. A null text gives 0.
         /// </summary>
-        internal static int ExitForm(string text, char character)
+        internal static int CountCharacter(string text, char character)
         {
             int num = 0;
             if (text != null)

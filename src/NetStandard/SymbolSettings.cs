@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.NetStandard
 			Graphics.PdfFont resultFont = currentCancel;
 			if (!string.IsNullOrEmpty(previousManager))
 			{
-				int fontKind = DatabaseSite.BatchBuildAddin(previousManager);
+				int fontKind = DatabaseSite.GetScriptType(previousManager);
 				switch (fontKind)
 				{
 					case ArialIdentityFont:
