@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             batesStartIndex = -1;
         }
 
-        internal bool DisconnectProject
+        internal bool IsRemoveMode
         {
             get
             {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfBlockStream ClearAssistant
+        internal PdfBlockStream RemovalOutputStream
         {
             get
             {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal List<string> OrderToolbox
+        internal List<string> BatesTexts
         {
             get
             {
@@ -75,15 +75,15 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (removeMode)
             {
-                SortDisk(op, doubleOperands, objectOperands);
+                CopyWithoutBates(op, doubleOperands, objectOperands);
             }
             else
             {
-                ResolveActivator(op, doubleOperands, objectOperands);
+                CollectBatesTexts(op, doubleOperands, objectOperands);
             }
         }
 
-        internal void ResolveActivator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
+        internal void CollectBatesTexts(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
         {
             if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
@@ -106,12 +106,12 @@ namespace Mivoza.Pdf.NetStandard
                             // afterwards.
                             xObject[PdfNames.Parent] = context as PdfCosDictionary;
                             formParser.Context = xObject;
-                            formParser.DisconnectProject = removeMode;
+                            formParser.IsRemoveMode = removeMode;
                             formParser.ParseContent(xObject.DecodedStream, false, true);
                             xObject[PdfNames.Parent] = null;
-                            for (int i = 0; i < formParser.OrderToolbox.Count; i++)
+                            for (int i = 0; i < formParser.BatesTexts.Count; i++)
                             {
-                                batesTexts.Add(formParser.OrderToolbox[i]);
+                                batesTexts.Add(formParser.BatesTexts[i]);
                             }
                         }
                         finally
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void SortDisk(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
+        internal void CopyWithoutBates(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
         {
             // The operator's byte span is taken before the handlers run, because the copy below
             // repositions the stream to the operator's start.
