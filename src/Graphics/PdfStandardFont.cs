@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Graphics
 
             }
 
-            return cidStandardFont.DisconnectContext(c);
+            return cidStandardFont.GetCidCharWidth(c);
         }
 
         internal override double ScaledAscent

@@ -18,25 +18,25 @@ namespace Mivoza.Pdf.NetStandard
             int faceValue = ((int)fontFace);
             this.fontFace = (PathOptions)(faceValue - 100);
             this.Size = size;
-            this.FontCosDictionary = this.EnableIcon();
-            this.ExtractContext();
+            this.FontCosDictionary = this.CreateCidFontDictionary();
+            this.LoadCidFontMetrics();
         }
 
         internal DialogService(PathOptions fontFace, double size)
         {
             this.fontFace = fontFace;
             this.Size = size;
-            this.FontCosDictionary = this.EnableIcon();
-            this.ExtractContext();
+            this.FontCosDictionary = this.CreateCidFontDictionary();
+            this.LoadCidFontMetrics();
         }
 
         internal DialogService(PdfCosDictionary fontDictionary)
         {
             this.FontCosDictionary = fontDictionary;
-            this.ExtractContext();
+            this.LoadCidFontMetrics();
         }
 
-        internal PathOptions HideGroup
+        internal PathOptions CidFontFace
         {
             get { return this.fontFace; }
             set
@@ -44,17 +44,17 @@ namespace Mivoza.Pdf.NetStandard
                 if (value != this.fontFace)
                 {
                     this.fontFace = value;
-                    this.FontCosDictionary = this.EnableIcon();
+                    this.FontCosDictionary = this.CreateCidFontDictionary();
                 }
             }
         }
 
         internal override double GetCharWidth(char ch)
         {
-            return this.DisconnectContext(ch);
+            return this.GetCidCharWidth(ch);
         }
 
-        internal double DisconnectContext(char ch)
+        internal double GetCidCharWidth(char ch)
         {
             if (ch < 256)
                 return 500;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
             return 1000;
         }
 
-        private PdfCosDictionaryContainer EnableIcon()
+        private PdfCosDictionaryContainer CreateCidFontDictionary()
         {
             int faceIndex = ((int)this.fontFace);
             int groupIndex = faceIndex / 4;
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
             return font;
         }
 
-        private void ExtractContext()
+        private void LoadCidFontMetrics()
         {
             PdfCosDictionary descriptor = (((this.FontCosDictionary
                 [PdfNames.DescendantFonts] as PdfCosArray)[0]
