@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        entry.ValueOrOffset = (uint)reader.ReduceTemplate();
+                        entry.ValueOrOffset = (uint)reader.ReadNextByte();
                     }
                     frame.DirectoryEntries[entry.EntryTag] = entry;
                     stream.Seek(valuePosition + 4, SeekOrigin.Begin);

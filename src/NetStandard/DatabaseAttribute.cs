@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Gets the stream that is read.
         /// </summary>
-        internal Stream UpdateDockingPane
+        internal Stream SourceStream
         {
             get { return stream; }
         }
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads one byte; -1 at the end of the stream.
         /// </summary>
-        internal int ReduceTemplate()
+        internal int ReadNextByte()
         {
             return stream.ReadByte();
         }
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads count bytes; fewer at the end of the stream.
         /// </summary>
-        internal byte[] ReplaceDeployment(int count)
+        internal byte[] ReadByteArray(int count)
         {
             byte[] buffer = new byte[count];
             int read = 0;

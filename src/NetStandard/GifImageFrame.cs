@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
             }
 
-            byte packedFields = (byte)reader.ReduceTemplate();
+            byte packedFields = (byte)reader.ReadNextByte();
 
             bool hasGlobalColorTable = (packedFields & 0x80) == 0x80;
             int globalTableSize = 1 << ((packedFields & 0x7) + 1);

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				currentUrl = reader.ReadUInt16(),
 				dataMap = reader.ReadUInt32(),
-				addressPosition = reader.ReplaceDeployment(60),
+				addressPosition = reader.ReadByteArray(60),
 				windowDisposed = reader.ReadUInt16(),
 				namesInstance = reader.ReadUInt16(),
 				lastCaption = reader.ReadUInt16(),
@@ -107,20 +107,20 @@ namespace Mivoza.Pdf.NetStandard
 				reasonCollection = reader.ReadUInt16(),
 				currentColor = reader.ReadUInt16(),
 				previousMessage = reader.ReadUInt16(),
-				optionsList = (byte)reader.ReduceTemplate(),
-				pathID = (byte)reader.ReduceTemplate(),
-				syncObjectID = (byte)reader.ReduceTemplate(),
+				optionsList = (byte)reader.ReadNextByte(),
+				pathID = (byte)reader.ReadNextByte(),
+				syncObjectID = (byte)reader.ReadNextByte(),
 				nextUserData = reader.ReadUInt16(),
-				addressToken = (byte)reader.ReduceTemplate(),
+				addressToken = (byte)reader.ReadNextByte(),
 				timer = reader.ReadUInt16(),
 				currentAddress = reader.ReadUInt16(),
-				previousValues = (byte)reader.ReduceTemplate(),
+				previousValues = (byte)reader.ReadNextByte(),
 				firstSession = reader.ReadUInt16(),
 				nextGenerator = reader.ReadUInt16(),
-				optionsHandle = (byte)reader.ReduceTemplate(),
-				syncObjectCount = (byte)reader.ReduceTemplate(),
-				dataSet = (byte)reader.ReduceTemplate(),
-				rootGenerator = (byte)reader.ReduceTemplate(),
+				optionsHandle = (byte)reader.ReadNextByte(),
+				syncObjectCount = (byte)reader.ReadNextByte(),
+				dataSet = (byte)reader.ReadNextByte(),
+				rootGenerator = (byte)reader.ReadNextByte(),
 				rootWindow = reader.ReadUInt16(),
 				userDataCollection = reader.ReadUInt32(),
 				versionInitialized = reader.ReadUInt32(),
@@ -142,11 +142,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private VectorLayout ReadExtendedMetrics(DatabaseAttribute reader, long offset)
 		{
-			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
+			reader.SourceStream.Seek(offset, SeekOrigin.Begin);
 			return new VectorLayout
 			{
 				currentUrl = reader.ReadUInt16(),
-				dataMap = reader.ReplaceDeployment(12),
+				dataMap = reader.ReadByteArray(12),
 				addressPosition = reader.ReadUInt16(),
 				windowDisposed = reader.ReadUInt16(),
 				namesInstance = reader.ReadUInt16(),
@@ -163,10 +163,10 @@ namespace Mivoza.Pdf.NetStandard
 
 		private string ReadFontName(DatabaseAttribute reader, long offset)
 		{
-			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
+			reader.SourceStream.Seek(offset, SeekOrigin.Begin);
 			// The name is read as a fixed 256-byte block and ends at the first zero byte, or after
 			// 256 bytes when there is none.
-			byte[] buffer = reader.ReplaceDeployment(256);
+			byte[] buffer = reader.ReadByteArray(256);
 			int length = 0;
 			for (; length < 256; length++)
 			{
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Both bounds are inclusive; a last character below the first gives a negative length,
 			// and the array allocation throws.
 			int[] numbers = new int[lastChar - firstChar + 1];
-			reader.UpdateDockingPane.Seek(offset, SeekOrigin.Begin);
+			reader.SourceStream.Seek(offset, SeekOrigin.Begin);
 			for (int i = 0; i < numbers.Length; i++)
 			{
 				numbers[i] = reader.ReadUInt16();

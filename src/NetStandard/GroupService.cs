@@ -25,12 +25,12 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     throw new InvalidDataException("Missing SIZ marker in JPEG 2000 codestream.");
                 }
-                reader.ReplaceDeployment(4);
+                reader.ReadByteArray(4);
                 uint xsiz = reader.ReadUInt32();
                 uint ysiz = reader.ReadUInt32();
                 width = (int)(xsiz - reader.ReadUInt32());
                 height = (int)(ysiz - reader.ReadUInt32());
-                reader.ReplaceDeployment(16);
+                reader.ReadByteArray(16);
                 components = reader.ReadUInt16();
                 return;
             }
@@ -70,9 +70,9 @@ namespace Mivoza.Pdf.NetStandard
                     // components.
                     for (int n = reader.ReadUInt16(); n > 0; n--)
                     {
-                        reader.ReplaceDeployment(2);
+                        reader.ReadByteArray(2);
                         int kind = reader.ReadUInt16();
-                        reader.ReplaceDeployment(2);
+                        reader.ReadByteArray(2);
                         if (kind == 1 || kind == 2)
                         {
                             components--;

@@ -83,10 +83,10 @@ namespace Mivoza.Pdf.NetStandard
 
                             height = reader.ReadInt32();
 
-                            bitsPerComponent = reader.ReduceTemplate();
+                            bitsPerComponent = reader.ReadNextByte();
                             dictionary[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerComponent);
 
-                            colorType = reader.ReduceTemplate();
+                            colorType = reader.ReadNextByte();
                             switch (colorType)
                             {
                                 case 0:
@@ -112,9 +112,9 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                             }
 
-                            int compressionMethod = reader.ReduceTemplate();
-                            int filterMethod = reader.ReduceTemplate();
-                            interlaceMethod = reader.ReduceTemplate();
+                            int compressionMethod = reader.ReadNextByte();
+                            int filterMethod = reader.ReadNextByte();
+                            interlaceMethod = reader.ReadNextByte();
 
                             break;
 

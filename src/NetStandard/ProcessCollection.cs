@@ -71,10 +71,10 @@ namespace Mivoza.Pdf.NetStandard
                         decodeParameters[PdfNames.Columns] = new PdfCosNumber(m_Width);
 
                         m_Height = reader.ReadInt32();
-                        m_BitsPerComponent = reader.ReduceTemplate();
+                        m_BitsPerComponent = reader.ReadNextByte();
                         decodeParameters[PdfNames.BitsPerComponent] = new PdfCosNumber(m_BitsPerComponent);
 
-                        m_ColorType = reader.ReduceTemplate();
+                        m_ColorType = reader.ReadNextByte();
                         switch (m_ColorType)
                         {
                             case 0:
@@ -95,9 +95,9 @@ namespace Mivoza.Pdf.NetStandard
                                 break;
                         }
 
-                        int compressionMethod = reader.ReduceTemplate();
-                        int filterMethod = reader.ReduceTemplate();
-                        interlaceMethod = reader.ReduceTemplate();
+                        int compressionMethod = reader.ReadNextByte();
+                        int filterMethod = reader.ReadNextByte();
+                        interlaceMethod = reader.ReadNextByte();
 
                         break;
 

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
             height = reader.ReadUInt16();
             if (width < 0 || height < 0 || (long)width * height > int.MaxValue)
                 return false;
-            byte flags = (byte)reader.ReduceTemplate();
+            byte flags = (byte)reader.ReadNextByte();
             bool hasColorTable = (flags & 0x80) == 0x80;
             int colorCount = (1 << ((flags & 0x07) + 1));
 

@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    this.tiffReader.UpdateDockingPane.Seek(pinup.ValueOrOffset, SeekOrigin.Begin);
+                    this.tiffReader.SourceStream.Seek(pinup.ValueOrOffset, SeekOrigin.Begin);
                     for (int i = 0; i < objectStreamOffsets.Length; i++)
                     {
                         if (pinup.FieldType == ComponentAttribute.addressPosition)
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    this.tiffReader.UpdateDockingPane.Seek(revert.ValueOrOffset, SeekOrigin.Begin);
+                    this.tiffReader.SourceStream.Seek(revert.ValueOrOffset, SeekOrigin.Begin);
                     for (int j = 0; j < objectStreamLengths.Length; j++)
                     {
                         if (revert.FieldType == ComponentAttribute.addressPosition)
@@ -237,8 +237,8 @@ namespace Mivoza.Pdf.NetStandard
                         return;
                     }
                     byte[] objectStreamBytes = new byte[(int)objectStreamLengths[k]];
-                    this.tiffReader.UpdateDockingPane.Seek(objectStreamOffsets[k], SeekOrigin.Begin);
-                    if (this.tiffReader.UpdateDockingPane.Read(objectStreamBytes, 0, objectStreamBytes.Length) != objectStreamBytes.Length)
+                    this.tiffReader.SourceStream.Seek(objectStreamOffsets[k], SeekOrigin.Begin);
+                    if (this.tiffReader.SourceStream.Read(objectStreamBytes, 0, objectStreamBytes.Length) != objectStreamBytes.Length)
                     {
                         return;
                     }
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    this.tiffReader.UpdateDockingPane.Seek(noLockCollection.ValueOrOffset, SeekOrigin.Begin);
+                    this.tiffReader.SourceStream.Seek(noLockCollection.ValueOrOffset, SeekOrigin.Begin);
                     for (int el = 0; el < this.stripOffsets.Length; el++)
                     {
                         if (noLockCollection.FieldType == ComponentAttribute.addressPosition)
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    this.tiffReader.UpdateDockingPane.Seek(parentAttribute.ValueOrOffset, SeekOrigin.Begin);
+                    this.tiffReader.SourceStream.Seek(parentAttribute.ValueOrOffset, SeekOrigin.Begin);
                     for (int i = 0; i < this.stripByteCounts.Length; i++)
                     {
                         if (parentAttribute.FieldType == ComponentAttribute.addressPosition)
@@ -322,8 +322,8 @@ namespace Mivoza.Pdf.NetStandard
                         return;
                     }
                     byte[] text = new byte[(int)this.stripByteCounts[j]];
-                    this.tiffReader.UpdateDockingPane.Seek(this.stripOffsets[j], SeekOrigin.Begin);
-                    if (this.tiffReader.UpdateDockingPane.Read(text, 0, text.Length) != text.Length)
+                    this.tiffReader.SourceStream.Seek(this.stripOffsets[j], SeekOrigin.Begin);
+                    if (this.tiffReader.SourceStream.Read(text, 0, text.Length) != text.Length)
                     {
                         return;
                     }
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool FitsInStream(long offset, long length)
         {
-            Stream source = this.tiffReader.UpdateDockingPane;
+            Stream source = this.tiffReader.SourceStream;
             return offset >= 0L && length >= 0L && length <= int.MaxValue && offset <= source.Length && length <= source.Length - offset;
         }
 
@@ -413,23 +413,23 @@ namespace Mivoza.Pdf.NetStandard
                 ReferenceAttribute array = this.directoryEntries[BitmapScope.managerToken];
                 this.colorPalette = new byte[array.ValueCount];
                 int num = (int)(array.ValueCount / 3U);
-                this.tiffReader.UpdateDockingPane.Seek(array.ValueOrOffset, SeekOrigin.Begin);
+                this.tiffReader.SourceStream.Seek(array.ValueOrOffset, SeekOrigin.Begin);
                 byte[] shorts = new byte[2];
                 for (int k = 0; k < num; k++)
                 {
-                    int sample = this.tiffReader.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample = this.tiffReader.SourceStream.Read(shorts, 0, shorts.Length);
                     int sample2 = (int)shorts[0] * 256 + (int)shorts[1];
                     this.colorPalette[3 * k] = (byte)(255.0 * (double)sample2 / 65535.0 + 0.5);
                 }
                 for (int l = 0; l < num; l++)
                 {
-                    int sample3 = this.tiffReader.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample3 = this.tiffReader.SourceStream.Read(shorts, 0, shorts.Length);
                     int sample4 = (int)shorts[0] * 256 + (int)shorts[1];
                     this.colorPalette[3 * l + 1] = (byte)(255.0 * (double)sample4 / 65535.0 + 0.5);
                 }
                 for (int j = 0; j < num; j++)
                 {
-                    int sample5 = this.tiffReader.UpdateDockingPane.Read(shorts, 0, shorts.Length);
+                    int sample5 = this.tiffReader.SourceStream.Read(shorts, 0, shorts.Length);
                     int sample6 = (int)shorts[0] * 256 + (int)shorts[1];
                     this.colorPalette[3 * j + 2] = (byte)(255.0 * (double)sample6 / 65535.0 + 0.5);
                 }
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.sampleBitCounts[0] = grayscaleAttribute.ValueOrOffset;
                     return;
                 }
-                this.tiffReader.UpdateDockingPane.Seek(grayscaleAttribute.ValueOrOffset, SeekOrigin.Begin);
+                this.tiffReader.SourceStream.Seek(grayscaleAttribute.ValueOrOffset, SeekOrigin.Begin);
                 this.sampleBitCounts = new uint[grayscaleAttribute.ValueCount];
                 for (int j = 0; j < grayscaleAttribute.ValueCount; j++)
                 {
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.extraSamples[0] = enableContext.ValueOrOffset;
                     return;
                 }
-                this.tiffReader.UpdateDockingPane.Seek(enableContext.ValueOrOffset, SeekOrigin.Begin);
+                this.tiffReader.SourceStream.Seek(enableContext.ValueOrOffset, SeekOrigin.Begin);
                 this.extraSamples = new uint[enableContext.ValueCount];
                 for (int j = 0; j < enableContext.ValueCount; j++)
                 {
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                FunctionSettings webHelpFile = new FunctionSettings(this.tiffReader.UpdateDockingPane, windowDisposed && this.extraSamples == null);
+                FunctionSettings webHelpFile = new FunctionSettings(this.tiffReader.SourceStream, windowDisposed && this.extraSamples == null);
                 webHelpFile.StreamSaver += new DeploymentEventArgs(this.SaveImageData);
                 stream = webHelpFile;
             }
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosStream alphaStream = null;
                 if (this.deferData)
                 {
-                    FunctionSettings alphaSettings = new FunctionSettings(this.tiffReader.UpdateDockingPane, windowDisposed);
+                    FunctionSettings alphaSettings = new FunctionSettings(this.tiffReader.SourceStream, windowDisposed);
                     alphaSettings.StreamSaver += new DeploymentEventArgs(this.SaveAlphaData);
                     alphaStream = alphaSettings;
                 }

@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Imaging.Gif
             m_LogicalScreenWidth = input.ReadUInt16();
             m_LogicalScreenHeight = input.ReadUInt16();
 
-            byte packed = (byte) input.ReduceTemplate();
+            byte packed = (byte) input.ReadNextByte();
 
             bool hasGlobalColorTable = ((packed & 0x80) == 0x80);
 
@@ -162,8 +162,8 @@ namespace Mivoza.Pdf.Imaging.Gif
 
             m_GlobalColorTableSizeBase = (byte) (((packed >> 4) & 0x07) + 1);
 
-            int backgroundColorIndex = input.ReduceTemplate();
-            int pixelAspectRatio = input.ReduceTemplate();
+            int backgroundColorIndex = input.ReadNextByte();
+            int pixelAspectRatio = input.ReadNextByte();
         }
     }
 }
