@@ -17,40 +17,40 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>True once the end of data has been met.</summary>
-		internal bool PrintBitmap { get; set; }
+		internal bool IsEndOfData { get; set; }
 
 		/// <summary>The EarlyChange parameter.</summary>
-		internal int ReduceContext { get; set; }
+		internal int EarlyChangeValue { get; set; }
 
 		/// <summary>Code width in bits.</summary>
-		internal int AllocateStream { get; set; }
+		internal int CodeWidth { get; set; }
 
 		/// <summary>Current code.</summary>
-		internal int ReduceAction { get; set; }
+		internal int CurrentCode { get; set; }
 
 		/// <summary>Previous code, -1 after a clear.</summary>
-		internal int CloneAssistant { get; set; }
+		internal int PreviousCode { get; set; }
 
 		/// <summary>Next free table entry.</summary>
-		internal int ReplacePackage { get; set; }
+		internal int NextFreeEntry { get; set; }
 
 		/// <summary>The string table.</summary>
-		internal DomainSet[] OpenComponent
+		internal DomainSet[] StringTable
 		{
 			get { return this.entries; }
 		}
 
 		/// <summary>Bytes of the string being written out.</summary>
-		internal byte[] AttachConnection
+		internal byte[] OutputBytes
 		{
 			get { return this.output; }
 		}
 
-		/// <summary>Next byte of AttachConnection to write.</summary>
-		internal int InsertContext { get; set; }
+		/// <summary>Next byte of OutputBytes to write.</summary>
+		internal int OutputPosition { get; set; }
 
-		/// <summary>Length of the string in AttachConnection.</summary>
-		internal int TestFile { get; set; }
+		/// <summary>Length of the string in OutputBytes.</summary>
+		internal int OutputLength { get; set; }
 	}
 
 	/// <summary>

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             get { return _maxBits; }
             // The table keeps its own copy of the width, which ReduceContext reads back.
-            set { _maxBits = value; _table.AllocateStream = _maxBits; }
+            set { _maxBits = value; _table.CodeWidth = _maxBits; }
         }
         #endregion
 
@@ -52,33 +52,33 @@ namespace Mivoza.Pdf.NetStandard
                 _table = new DiskScope();
             }
 
-            _table.PrintBitmap = false;
+            _table.IsEndOfData = false;
             // EarlyChange defaults to 1 when there are no parameters or the key is absent.
-            _table.ReduceContext = (parms == null ? 1 : parms.GetKeyValueAsInt("/EarlyChange", 1));
+            _table.EarlyChangeValue = (parms == null ? 1 : parms.GetKeyValueAsInt("/EarlyChange", 1));
 
             // Literal entries are one byte long and have no parent, which ends the back walk.
             for (var i = 0; i < 256; i++)
             {
-                _table.OpenComponent[i].ReduceTemplate = (byte)i;
-                _table.OpenComponent[i].UpdateDockingPane = (byte)i;
-                _table.OpenComponent[i].SaveIcon = 1;
-                _table.OpenComponent[i].DeployIcon = -1;
+                _table.StringTable[i].ReduceTemplate = (byte)i;
+                _table.StringTable[i].UpdateDockingPane = (byte)i;
+                _table.StringTable[i].SaveIcon = 1;
+                _table.StringTable[i].DeployIcon = -1;
             }
 
-            for (var i = 256; i < _table.OpenComponent.Length; i++)
+            for (var i = 256; i < _table.StringTable.Length; i++)
             {
-                _table.OpenComponent[i].ReduceTemplate = 0;
-                _table.OpenComponent[i].UpdateDockingPane = 0;
-                _table.OpenComponent[i].SaveIcon = 0;
-                _table.OpenComponent[i].DeployIcon = -1;
+                _table.StringTable[i].ReduceTemplate = 0;
+                _table.StringTable[i].UpdateDockingPane = 0;
+                _table.StringTable[i].SaveIcon = 0;
+                _table.StringTable[i].DeployIcon = -1;
             }
 
-            _table.AllocateStream = _maxBits;
-            _table.ReduceAction = -1;
+            _table.CodeWidth = _maxBits;
+            _table.CurrentCode = -1;
             // Codes 256 and 257 are reserved for clear and end of data, so 258 is the first free
             // entry.
-            _table.ReplacePackage = 258;
-            _table.CloneAssistant = -1;
+            _table.NextFreeEntry = 258;
+            _table.PreviousCode = -1;
 
             if (useObjectDictionary)
             {
@@ -93,16 +93,16 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void PrintBitmap()
         {
-            _table.PrintBitmap = false;
+            _table.IsEndOfData = false;
         }
 
         internal void ReduceContext()
         {
-            _codeLength = _table.AllocateStream;
-            _code = _table.ReduceAction;
+            _codeLength = _table.CodeWidth;
+            _code = _table.CurrentCode;
 
-            _previousCode = _table.CloneAssistant;
-            _nextCode = _table.ReplacePackage;
+            _previousCode = _table.PreviousCode;
+            _nextCode = _table.NextFreeEntry;
 
             _outputLength = 0;
         }
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                if (_table.PrintBitmap) break;
+                if (_table.IsEndOfData) break;
 
                 _code = _bitReader.ReadBits(_codeLength);
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (_bitReader.NoMoreData)
                     {
-                        _table.PrintBitmap = true;
+                        _table.IsEndOfData = true;
                         return;
                     }
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (_code == 257)
                 {
-                    _table.PrintBitmap = true;
+                    _table.IsEndOfData = true;
                     return;
                 }
 
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 //a code must refer to an entry that already exists or is the next one to be added
-                if (_code < 0 || _code >= _table.OpenComponent.Length)
+                if (_code < 0 || _code >= _table.StringTable.Length)
                 {
                     break;
                 }
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     //if dictionary is full then stop
-                    if (_nextCode >= _table.OpenComponent.Length)
+                    if (_nextCode >= _table.StringTable.Length)
                     {
                         break;
                     }
@@ -187,18 +187,18 @@ namespace Mivoza.Pdf.NetStandard
 
                     // Each new entry is the previous string plus one byte: it links to the
                     // previous code, keeps its first byte and is one byte longer.
-                    _table.OpenComponent[_nextCode].DeployIcon = (int)_previousCode;
-                    _table.OpenComponent[_nextCode].UpdateDockingPane = _table.OpenComponent[_previousCode].UpdateDockingPane;
-                    _table.OpenComponent[_nextCode].SaveIcon = (ushort)(_table.OpenComponent[_previousCode].SaveIcon + 1);
+                    _table.StringTable[_nextCode].DeployIcon = (int)_previousCode;
+                    _table.StringTable[_nextCode].UpdateDockingPane = _table.StringTable[_previousCode].UpdateDockingPane;
+                    _table.StringTable[_nextCode].SaveIcon = (ushort)(_table.StringTable[_previousCode].SaveIcon + 1);
 
 
                     if (_code < _nextCode)
                     {
-                        _table.OpenComponent[_nextCode].ReduceTemplate = _table.OpenComponent[_code].UpdateDockingPane;
+                        _table.StringTable[_nextCode].ReduceTemplate = _table.StringTable[_code].UpdateDockingPane;
                     }
                     else if (_code == _nextCode)
                     {
-                        _table.OpenComponent[_nextCode].ReduceTemplate = _table.OpenComponent[_nextCode].UpdateDockingPane;
+                        _table.StringTable[_nextCode].ReduceTemplate = _table.StringTable[_nextCode].UpdateDockingPane;
                     }
 
                     _nextCode++;
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.NetStandard
                     // 9 bits and EarlyChange 1 that limit is 510, so the switch to 10 bits happens
                     // when _nextCode reaches 511; with EarlyChange 0 it happens at 512. Width
                     // never exceeds 12 bits.
-                    if (_nextCode > ((1 << _codeLength) - _table.ReduceContext - 1))
+                    if (_nextCode > ((1 << _codeLength) - _table.EarlyChangeValue - 1))
                     {
                         _codeLength++;
                         if (_codeLength > 12)
@@ -222,33 +222,33 @@ namespace Mivoza.Pdf.NetStandard
                 //codes above 255 expand to a string from the dictionary
                 if (_code > 255)
                 {
-                    _outputLength = _table.OpenComponent[_code].SaveIcon;
+                    _outputLength = _table.StringTable[_code].SaveIcon;
 
-                    _table.InsertContext = 0;
-                    _table.TestFile = _outputLength;
+                    _table.OutputPosition = 0;
+                    _table.OutputLength = _outputLength;
 
-                    var v = _table.TestFile;
+                    var v = _table.OutputLength;
 
                     // Entries hold only their last byte, so the string is filled from the end by
                     // following the parent links back to a literal, whose parent is -1.
                     do
                     {
-                        _table.AttachConnection[--v] = _table.OpenComponent[_code].ReduceTemplate;
-                        _code = _table.OpenComponent[_code].DeployIcon;
+                        _table.OutputBytes[--v] = _table.StringTable[_code].ReduceTemplate;
+                        _code = _table.StringTable[_code].DeployIcon;
                         if (_code < 0) break;
                     }
                     while (v > 0);
                 }
                 else
                 {
-                    _table.AttachConnection[0] = (byte)_code;
-                    _table.InsertContext = 0;
-                    _table.TestFile = 1;
+                    _table.OutputBytes[0] = (byte)_code;
+                    _table.OutputPosition = 0;
+                    _table.OutputLength = 1;
                 }
 
-                while (_table.InsertContext < _table.TestFile)
+                while (_table.OutputPosition < _table.OutputLength)
                 {
-                    output.WriteByte(_table.AttachConnection[_table.InsertContext++]);
+                    output.WriteByte(_table.OutputBytes[_table.OutputPosition++]);
                 }
             }
 
