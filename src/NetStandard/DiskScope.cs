@@ -58,9 +58,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class DomainSet
 	{
-		internal byte ReduceTemplate;
-		internal byte UpdateDockingPane;
-		internal ushort SaveIcon;
-		internal int DeployIcon;
+		internal byte LastByte;
+		internal byte FirstByte;
+		internal ushort StringLength;
+		internal int PrefixCode;
 	}
 }

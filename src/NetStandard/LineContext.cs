@@ -59,18 +59,18 @@ namespace Mivoza.Pdf.NetStandard
             // Literal entries are one byte long and have no parent, which ends the back walk.
             for (var i = 0; i < 256; i++)
             {
-                _table.StringTable[i].ReduceTemplate = (byte)i;
-                _table.StringTable[i].UpdateDockingPane = (byte)i;
-                _table.StringTable[i].SaveIcon = 1;
-                _table.StringTable[i].DeployIcon = -1;
+                _table.StringTable[i].LastByte = (byte)i;
+                _table.StringTable[i].FirstByte = (byte)i;
+                _table.StringTable[i].StringLength = 1;
+                _table.StringTable[i].PrefixCode = -1;
             }
 
             for (var i = 256; i < _table.StringTable.Length; i++)
             {
-                _table.StringTable[i].ReduceTemplate = 0;
-                _table.StringTable[i].UpdateDockingPane = 0;
-                _table.StringTable[i].SaveIcon = 0;
-                _table.StringTable[i].DeployIcon = -1;
+                _table.StringTable[i].LastByte = 0;
+                _table.StringTable[i].FirstByte = 0;
+                _table.StringTable[i].StringLength = 0;
+                _table.StringTable[i].PrefixCode = -1;
             }
 
             _table.CodeWidth = _maxBits;
@@ -187,18 +187,18 @@ namespace Mivoza.Pdf.NetStandard
 
                     // Each new entry is the previous string plus one byte: it links to the
                     // previous code, keeps its first byte and is one byte longer.
-                    _table.StringTable[_nextCode].DeployIcon = (int)_previousCode;
-                    _table.StringTable[_nextCode].UpdateDockingPane = _table.StringTable[_previousCode].UpdateDockingPane;
-                    _table.StringTable[_nextCode].SaveIcon = (ushort)(_table.StringTable[_previousCode].SaveIcon + 1);
+                    _table.StringTable[_nextCode].PrefixCode = (int)_previousCode;
+                    _table.StringTable[_nextCode].FirstByte = _table.StringTable[_previousCode].FirstByte;
+                    _table.StringTable[_nextCode].StringLength = (ushort)(_table.StringTable[_previousCode].StringLength + 1);
 
 
                     if (_code < _nextCode)
                     {
-                        _table.StringTable[_nextCode].ReduceTemplate = _table.StringTable[_code].UpdateDockingPane;
+                        _table.StringTable[_nextCode].LastByte = _table.StringTable[_code].FirstByte;
                     }
                     else if (_code == _nextCode)
                     {
-                        _table.StringTable[_nextCode].ReduceTemplate = _table.StringTable[_nextCode].UpdateDockingPane;
+                        _table.StringTable[_nextCode].LastByte = _table.StringTable[_nextCode].FirstByte;
                     }
 
                     _nextCode++;
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.NetStandard
                 //codes above 255 expand to a string from the dictionary
                 if (_code > 255)
                 {
-                    _outputLength = _table.StringTable[_code].SaveIcon;
+                    _outputLength = _table.StringTable[_code].StringLength;
 
                     _table.OutputPosition = 0;
                     _table.OutputLength = _outputLength;
@@ -233,8 +233,8 @@ namespace Mivoza.Pdf.NetStandard
                     // following the parent links back to a literal, whose parent is -1.
                     do
                     {
-                        _table.OutputBytes[--v] = _table.StringTable[_code].ReduceTemplate;
-                        _code = _table.StringTable[_code].DeployIcon;
+                        _table.OutputBytes[--v] = _table.StringTable[_code].LastByte;
+                        _code = _table.StringTable[_code].PrefixCode;
                         if (_code < 0) break;
                     }
                     while (v > 0);
