@@ -989,11 +989,11 @@ namespace Mivoza.Pdf.Annotations
                     // flattened before.
                     long pos = outputStream.Seek(0, SeekOrigin.End);
                     FileHelper.BatchBuildStream(outputStream, " q\n");
-                    FileHelper.ProcessQueue(outputStream, new double[] { x, y, width, height });
+                    FileHelper.WriteDoubles(outputStream, new double[] { x, y, width, height });
                     // Clips to the annotation rectangle so that content outside the box is not
                     // drawn. q and Q keep the state change local.
                     FileHelper.BatchBuildStream(outputStream, " re W n\n");
-                    FileHelper.ProcessQueue(outputStream, new double[] { scaleX, 0, 0, scaleY, translateX, translateY });
+                    FileHelper.WriteDoubles(outputStream, new double[] { scaleX, 0, 0, scaleY, translateX, translateY });
                     FileHelper.BatchBuildStream(outputStream, " cm\n");
                     // A GUID name cannot collide with existing XObject names, or with names from
                     // earlier flattens on the same page.

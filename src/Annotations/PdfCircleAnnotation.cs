@@ -305,7 +305,7 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
 
       if (bw > 0)
       {
-        FileHelper.ProcessQueue(stream.InternalStream, bw);
+        FileHelper.WriteDoubles(stream.InternalStream, bw);
         FileHelper.BatchBuildStream(stream.InternalStream, "w\n");
       }
 
@@ -323,16 +323,16 @@ public class PdfCircleAnnotation : PdfMarkupAnnotation
 
       // The path starts at the rightmost point and runs as four quarter arcs through top, left and
       // bottom, back to the start.
-      FileHelper.ProcessQueue(stream.InternalStream, pw + gx, ph);
+      FileHelper.WriteDoubles(stream.InternalStream, pw + gx, ph);
       FileHelper.BatchBuildStream(stream.InternalStream, "m\n");
 
-      FileHelper.ProcessQueue(stream.InternalStream, pw + gx, ph + gy * magic, pw + gx * magic, ph + gy, pw, ph + gy);
+      FileHelper.WriteDoubles(stream.InternalStream, pw + gx, ph + gy * magic, pw + gx * magic, ph + gy, pw, ph + gy);
       FileHelper.BatchBuildStream(stream.InternalStream, "c\n");
-      FileHelper.ProcessQueue(stream.InternalStream, pw - gx * magic, ph + gy, pw - gx, ph + gy * magic, pw - gx, ph);
+      FileHelper.WriteDoubles(stream.InternalStream, pw - gx * magic, ph + gy, pw - gx, ph + gy * magic, pw - gx, ph);
       FileHelper.BatchBuildStream(stream.InternalStream, "c\n");
-      FileHelper.ProcessQueue(stream.InternalStream, pw - gx, ph - gy * magic, pw - gx * magic, ph - gy, pw, ph - gy);
+      FileHelper.WriteDoubles(stream.InternalStream, pw - gx, ph - gy * magic, pw - gx * magic, ph - gy, pw, ph - gy);
       FileHelper.BatchBuildStream(stream.InternalStream, "c\n");
-      FileHelper.ProcessQueue(stream.InternalStream, pw + gx * magic, ph - gy, pw + gx, ph - gy * magic, pw + gx, ph);
+      FileHelper.WriteDoubles(stream.InternalStream, pw + gx * magic, ph - gy, pw + gx, ph - gy * magic, pw + gx, ph);
       FileHelper.BatchBuildStream(stream.InternalStream, "c\n");
 
       FileHelper.BatchBuildStream(stream.InternalStream, (fillmethod[filled]) + "\n");

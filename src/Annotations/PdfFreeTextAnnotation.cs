@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Annotations
 			for (int num = 0; num < lines.Count; num++)
 			{
 				xoff = Math.Max(boundary[0] * 2, 2);
-				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { xoff - px, yOff });
+				FileHelper.WriteDoubles(appearance.Graphics.CurrentStream.InternalStream, new double[] { xoff - px, yOff });
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 				// Line breaks left by the layout are trimmed, so they are not written into the
 				// string shown with Tj.

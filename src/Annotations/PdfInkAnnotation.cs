@@ -384,7 +384,7 @@ override void CreateAppearanceStream()
             // the form Matrix (the turn back, about the rectangle) and the points land where they are.
             if (endAngle != 0)
             {
-                FileHelper.ProcessQueue(stream.InternalStream, WindowScope.GetRotationOffsetMatrix(new double[] { 0, 0, rect.Width, rect.Height }, 360 - endAngle));
+                FileHelper.WriteDoubles(stream.InternalStream, WindowScope.GetRotationOffsetMatrix(new double[] { 0, 0, rect.Width, rect.Height }, 360 - endAngle));
                 FileHelper.BatchBuildStream(stream.InternalStream, "cm\n");
             }
             double[] BBox = new double[] { 0, 0, width, height };
@@ -402,7 +402,7 @@ override void CreateAppearanceStream()
                 //write Color
                 int endOfStream = this.InkColor.WriteComponents(this.doubleBuffer, 0);
                 FileHelper.WriteColorOperator(stream.InternalStream, this.doubleBuffer, 0, endOfStream, true);
-                FileHelper.ProcessQueue(stream.InternalStream, new double[] { inkWidth });
+                FileHelper.WriteDoubles(stream.InternalStream, new double[] { inkWidth });
                 FileHelper.BatchBuildStream(stream.InternalStream, "w\n");
                 // Round joins and round caps (1 j 1 J) make pen strokes look smooth at corners and
                 // at the ends of each line.
@@ -429,12 +429,12 @@ override void CreateAppearanceStream()
                                     // from its own origin. Subtracting the rectangle's lower-left
                                     // corner moves each point into form space. For example, with
                                     // LLX 75 a point at x 100 is drawn at 25.
-                                    FileHelper.ProcessQueue(stream.InternalStream, new double[] { realValues[0] - rect.LLX, realValues[1] - rect.LLY });
+                                    FileHelper.WriteDoubles(stream.InternalStream, new double[] { realValues[0] - rect.LLX, realValues[1] - rect.LLY });
                                     FileHelper.BatchBuildStream(stream.InternalStream, "m\n");
                                 }
                                 for (int j = 2; j < realValues.Length; j += 2)
                                 {
-                                    FileHelper.ProcessQueue(stream.InternalStream, new double[] { realValues[j] - rect.LLX, realValues[j + 1] - rect.LLY });
+                                    FileHelper.WriteDoubles(stream.InternalStream, new double[] { realValues[j] - rect.LLX, realValues[j + 1] - rect.LLY });
                                     FileHelper.BatchBuildStream(stream.InternalStream, "l\n");
                                 }
                                 if (realValues.Length > 3)

@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.Annotations
 			// the form Matrix (the turn back, about the rectangle) and the points land where they are.
 			if (rotation != 0)
 			{
-				FileHelper.ProcessQueue(appearanceStream.InternalStream, WindowScope.GetRotationOffsetMatrix(new double[] { 0, 0, rect.Width, rect.Height }, 360 - rotation));
+				FileHelper.WriteDoubles(appearanceStream.InternalStream, WindowScope.GetRotationOffsetMatrix(new double[] { 0, 0, rect.Width, rect.Height }, 360 - rotation));
 				FileHelper.BatchBuildStream(appearanceStream.InternalStream, "cm\n");
 			}
 
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 			if (lineWidth > 0)
 			{
-				FileHelper.ProcessQueue(appearanceStream.InternalStream, new double[] { lineWidth });
+				FileHelper.WriteDoubles(appearanceStream.InternalStream, new double[] { lineWidth });
 				FileHelper.BatchBuildStream(appearanceStream.InternalStream, "w\n");
 			}
 
@@ -587,9 +587,9 @@ namespace Mivoza.Pdf.Annotations
 					// of running through them.
 					var firstPoint = DrawStartSymbol(appearanceStream.InternalStream, start, end);
 					var secondPoint = DrawEndSymbol(appearanceStream.InternalStream, start, end);
-					FileHelper.ProcessQueue(appearanceStream.InternalStream, new double[]{firstPoint.X, firstPoint.Y});
+					FileHelper.WriteDoubles(appearanceStream.InternalStream, new double[]{firstPoint.X, firstPoint.Y});
 					FileHelper.BatchBuildStream(appearanceStream.InternalStream, "m\n");
-					FileHelper.ProcessQueue(appearanceStream.InternalStream, new double[]{secondPoint.X, secondPoint.Y});
+					FileHelper.WriteDoubles(appearanceStream.InternalStream, new double[]{secondPoint.X, secondPoint.Y});
 					// One painting operator covers the whole path, so symbol outlines are painted
 					// with the same fill and stroke as the line.
 					FileHelper.BatchBuildStream(appearanceStream.InternalStream, "l " + symbols[symCount] + "\n");
@@ -671,11 +671,11 @@ namespace Mivoza.Pdf.Annotations
 			double otherLineX = baseX + markLength / 2 * Math.Sin(angle);
 			double otherLineY = baseY + markLength / 2 * Math.Cos(angle);
 
-			FileHelper.ProcessQueue(stream, new double[] { lineX, lineY });
+			FileHelper.WriteDoubles(stream, new double[] { lineX, lineY });
 			FileHelper.BatchBuildStream(stream, "m ");
-			FileHelper.ProcessQueue(stream, new double[] { tip.X, tip.Y });
+			FileHelper.WriteDoubles(stream, new double[] { tip.X, tip.Y });
 			FileHelper.BatchBuildStream(stream, "l ");
-			FileHelper.ProcessQueue(stream, new double[] { otherLineX, otherLineY });
+			FileHelper.WriteDoubles(stream, new double[] { otherLineX, otherLineY });
 			FileHelper.BatchBuildStream(stream, "l ");
 			if (!openArrow)
 			{
@@ -702,19 +702,19 @@ namespace Mivoza.Pdf.Annotations
 			// The four "c" segments trace a full circle counter-clockwise from its rightmost
 			// point.
 			double arcKappa = 0.552299976348877;
-			FileHelper.ProcessQueue(stream, new double[] { center.X + markLength, center.Y });
+			FileHelper.WriteDoubles(stream, new double[] { center.X + markLength, center.Y });
 			FileHelper.BatchBuildStream(stream, "m\n");
 
-			FileHelper.ProcessQueue(stream, new double[] { center.X + markLength, center.Y + markLength * arcKappa, center.X + markLength * arcKappa,
+			FileHelper.WriteDoubles(stream, new double[] { center.X + markLength, center.Y + markLength * arcKappa, center.X + markLength * arcKappa,
 				center.Y + markLength, center.X, center.Y + markLength });
 			FileHelper.BatchBuildStream(stream, "c\n");
-			FileHelper.ProcessQueue(stream, new double[] { center.X - markLength * arcKappa, center.Y + markLength,
+			FileHelper.WriteDoubles(stream, new double[] { center.X - markLength * arcKappa, center.Y + markLength,
 				 center.X - markLength, center.Y + markLength * arcKappa, center.X - markLength, center.Y });
 			FileHelper.BatchBuildStream(stream, "c\n");
-			FileHelper.ProcessQueue(stream, new double[] { center.X - markLength, center.Y - markLength * arcKappa, center.X - markLength * arcKappa,
+			FileHelper.WriteDoubles(stream, new double[] { center.X - markLength, center.Y - markLength * arcKappa, center.X - markLength * arcKappa,
 				center.Y - markLength, center.X, center.Y - markLength });
 			FileHelper.BatchBuildStream(stream, "c\n");
-			FileHelper.ProcessQueue(stream, new double[] { center.X + markLength * arcKappa, center.Y - markLength, center.X + markLength, center.Y - markLength * arcKappa,
+			FileHelper.WriteDoubles(stream, new double[] { center.X + markLength * arcKappa, center.Y - markLength, center.X + markLength, center.Y - markLength * arcKappa,
 				center.X + markLength, center.Y });
 			FileHelper.BatchBuildStream(stream, "c\n");
 

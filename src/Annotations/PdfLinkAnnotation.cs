@@ -361,12 +361,12 @@ namespace Mivoza.Pdf.Annotations
                 int indexValue = BorderColor.WriteComponents(doubleBuffer, 0);
 
                 FileHelper.WriteColorOperator(cacheDictionary.InternalStream, doubleBuffer, 0, indexValue, true);
-                FileHelper.ProcessQueue(cacheDictionary.InternalStream, new double[] { lineWeight });
+                FileHelper.WriteDoubles(cacheDictionary.InternalStream, new double[] { lineWeight });
                 FileHelper.BatchBuildStream(cacheDictionary.InternalStream, "w\n");
                 // The stroke is centered on the path, so the rectangle is inset by half the width
                 // on each side. For example, with width 2 on a 100x20 box, the path is 1 1 98 18
                 // and the stroke stays inside the BBox.
-                FileHelper.ProcessQueue(cacheDictionary.InternalStream, new double[] { lineWeight / 2.0,
+                FileHelper.WriteDoubles(cacheDictionary.InternalStream, new double[] { lineWeight / 2.0,
 																					   lineWeight / 2.0,
 																					  dimensionMinor - lineWeight,
 																					  dimensionMajor - lineWeight});

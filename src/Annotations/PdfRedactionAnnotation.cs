@@ -280,12 +280,12 @@ namespace Mivoza.Pdf.Annotations
             }
             if (borderWidth > 0.0)
             {
-                FileHelper.ProcessQueue(pdfCosStream.InternalStream, new double[] { borderWidth });
+                FileHelper.WriteDoubles(pdfCosStream.InternalStream, new double[] { borderWidth });
                 FileHelper.BatchBuildStream(pdfCosStream.InternalStream, "w\n");
             }
             // Insetting by half the width keeps the whole stroke inside the BBox, e.g. width 2 on
             // a 100x40 box gives rectangle 1 1 98 38.
-            FileHelper.ProcessQueue(pdfCosStream.InternalStream, new double[] { borderWidth / 2.0, borderWidth / 2.0,
+            FileHelper.WriteDoubles(pdfCosStream.InternalStream, new double[] { borderWidth / 2.0, borderWidth / 2.0,
                 pageWidth - borderWidth, pageHeight - borderWidth });
             FileHelper.BatchBuildStream(pdfCosStream.InternalStream, "re\n");
             FileHelper.BatchBuildStream(pdfCosStream.InternalStream, array[num] + "\n");
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Annotations
                 pdfCosDictionary2["/OverlayAppearance"] = overlayForm.ContentStreamContainer;
                 // Scale factors stretch the overlay to the box, e.g. a 50x20 overlay in a 100x40
                 // box gets cm 2 0 0 2 0 0; a zero-sized overlay gives infinite scale.
-                FileHelper.ProcessQueue(pdfCosStream.InternalStream, new double[] { pageWidth / overlayForm.Width, 0.0, 0.0,
+                FileHelper.WriteDoubles(pdfCosStream.InternalStream, new double[] { pageWidth / overlayForm.Width, 0.0, 0.0,
                     pageHeight / overlayForm.Height, 0.0, 0.0 });
                 FileHelper.BatchBuildStream(pdfCosStream.InternalStream, " cm\n/OverlayAppearance Do");
             }
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Annotations
                     FileHelper.WriteColorOperator(pdfCosStream.InternalStream, doubleBuffer, 0, pageStart, false);
                     num2++;
                 }
-                FileHelper.ProcessQueue(pdfCosStream.InternalStream, new double[] { num / 2.0, num / 2.0, pageWidth - num,
+                FileHelper.WriteDoubles(pdfCosStream.InternalStream, new double[] { num / 2.0, num / 2.0, pageWidth - num,
                     pageHeight - num });
                 FileHelper.BatchBuildStream(pdfCosStream.InternalStream, "re\n");
                 FileHelper.BatchBuildStream(pdfCosStream.InternalStream, array[num2] + "\n");

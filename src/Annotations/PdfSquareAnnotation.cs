@@ -264,13 +264,13 @@ namespace Mivoza.Pdf.Annotations
 
 			if (borderWidth > 0)
 			{
-                FileHelper.ProcessQueue(stream.InternalStream, new double[] { borderWidth });
+                FileHelper.WriteDoubles(stream.InternalStream, new double[] { borderWidth });
                 FileHelper.BatchBuildStream(stream.InternalStream, "w\n");
 			}
 
             // The rectangle is inset by half the border width so the stroke stays inside the box:
             // width 2 on a 100 by 40 box draws re 1 1 98 38.
-            FileHelper.ProcessQueue(stream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+            FileHelper.WriteDoubles(stream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
             FileHelper.BatchBuildStream(stream.InternalStream, "re\n");
             FileHelper.BatchBuildStream(stream.InternalStream, commandSet[commandSetIndex] + "\n");
 

@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations
 					case PdfTextMarkupAnnotationType.Highlight:
 						FileHelper.WriteColorOperator(form.InternalStream, doubleBuffer, 0, markerComponentsLength, false);
 						FileHelper.BatchBuildStream(form.InternalStream, "0 0 ");
-						FileHelper.ProcessQueue(form.InternalStream, new double[] { width, height });
+						FileHelper.WriteDoubles(form.InternalStream, new double[] { width, height });
 						FileHelper.BatchBuildStream(form.InternalStream, "re f");
 						break;
 
@@ -254,16 +254,16 @@ namespace Mivoza.Pdf.Annotations
 						FileHelper.BatchBuildStream(form.InternalStream, "1 w ");
 						FileHelper.WriteColorOperator(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
 						FileHelper.BatchBuildStream(form.InternalStream, "0 0.5 m ");
-						FileHelper.ProcessQueue(form.InternalStream, new double[] { width });
+						FileHelper.WriteDoubles(form.InternalStream, new double[] { width });
 						FileHelper.BatchBuildStream(form.InternalStream, "0.5 l S");
 						break;
 
 					case PdfTextMarkupAnnotationType.StrikeOut:
 						FileHelper.WriteColorOperator(form.InternalStream, doubleBuffer, 0, markerComponentsLength, true);
 						FileHelper.BatchBuildStream(form.InternalStream, "0 ");
-						FileHelper.ProcessQueue(form.InternalStream, new double[] { height / 2 });
+						FileHelper.WriteDoubles(form.InternalStream, new double[] { height / 2 });
 						FileHelper.BatchBuildStream(form.InternalStream, "m ");
-						FileHelper.ProcessQueue(form.InternalStream, new double[] { width, height / 2 });
+						FileHelper.WriteDoubles(form.InternalStream, new double[] { width, height / 2 });
 						FileHelper.BatchBuildStream(form.InternalStream, " l S");
 						break;
 
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Annotations
 
 						for (double i = w; i < width; i = i + w)
 						{
-							FileHelper.ProcessQueue(form.InternalStream, new double[] { i, upHeight ? w : 0 });
+							FileHelper.WriteDoubles(form.InternalStream, new double[] { i, upHeight ? w : 0 });
 							FileHelper.BatchBuildStream(form.InternalStream, "l ");
 
 							upHeight = !upHeight;

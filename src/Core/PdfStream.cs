@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Core
 		/// </summary>
 		internal void WriteNumbers(double[] values)
 		{
-			FileHelper.ProcessQueue(this, values);
+			FileHelper.WriteDoubles(this, values);
 		}
 
 		/// <summary>

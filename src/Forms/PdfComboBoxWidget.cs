@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Forms
 				// Left indent is twice the left inset, with a minimum of 2.
 				double txx = Math.Max(contentRect[0] * 2, 2);
 
-				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { txx, txy });
+				FileHelper.WriteDoubles(appearance.Graphics.CurrentStream.InternalStream, new double[] { txx, txy });
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
 				// Text is encoded by the font before being written as a Tj operand.

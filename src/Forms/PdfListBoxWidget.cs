@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Forms
 
 			for (int i = listTopIdx; i <= listBottomIdx; i++)
 			{
-				FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, tmpYOffs, tmpXOffs);
+				FileHelper.WriteDoubles(appearance.Graphics.CurrentStream.InternalStream, tmpYOffs, tmpXOffs);
 				FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
 
 				byte[] txtBuf = Font.EncodeStringOperand(ListBoxField.Items[i].Name, false);

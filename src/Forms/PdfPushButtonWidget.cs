@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.Forms
 			// In the IconOnly layout the text object is opened with BT but gets no Td or Tj.
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				FileHelper.ProcessQueue(buttonAppearance.Graphics.CurrentStream.InternalStream, new double[] { textX, textY });
+				FileHelper.WriteDoubles(buttonAppearance.Graphics.CurrentStream.InternalStream, new double[] { textX, textY });
 
 				FileHelper.BatchBuildStream(buttonAppearance.Graphics.CurrentStream.InternalStream, "Td\n");
 

@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Forms
                     }
                     // Td moves relative to the previous line start, so the x offset is the
                     // difference from prevPw; later lines step down 1.2 times the font size.
-                    FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { currentPw - prevPw, offsetY_ });
+                    FileHelper.WriteDoubles(appearance.Graphics.CurrentStream.InternalStream, new double[] { currentPw - prevPw, offsetY_ });
                     FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
                     byte[] dataBuf_ = fontTemp_.EncodeStringOperand(textlist_[i].TrimEnd(new char[] { '\r', '\n' }), false);
                     appearance.Graphics.CurrentStream.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Forms
                     double x_ = (begInx_ + i) * unit_ + (unit_ - textlenth_) / 2.0;
                     double offx_ = x_ - currentPw;
 
-                    FileHelper.ProcessQueue(appearance.Graphics.CurrentStream.InternalStream, new double[] { offx_, offsetY_ });
+                    FileHelper.WriteDoubles(appearance.Graphics.CurrentStream.InternalStream, new double[] { offx_, offsetY_ });
                     FileHelper.BatchBuildStream(appearance.Graphics.CurrentStream.InternalStream, "Td\n");
                     byte[] dataBuf_ = fontTemp_.EncodeStringOperand(txt_.Substring(i, 1), false);
                     appearance.Graphics.CurrentStream.InternalStream.Write(dataBuf_, 0, dataBuf_.Length);

@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Graphics
 		public void CCurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 		    // All six operands are written before the operator, as PDF postfix syntax requires.
-		    FileHelper.ProcessQueue(this.graphics.CurrentStream.InternalStream, x1, y1, x2, y2, x3, y3);
+		    FileHelper.WriteDoubles(this.graphics.CurrentStream.InternalStream, x1, y1, x2, y2, x3, y3);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "c ");
 		}
 
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		    // The six values form the matrix [a b c d e f]; for example 1 0 0 1 50 100 translates
 		    // by (50, 100).
-		    FileHelper.ProcessQueue(this.graphics.CurrentStream.InternalStream, a, b, c, d, e, f);
+		    FileHelper.WriteDoubles(this.graphics.CurrentStream.InternalStream, a, b, c, d, e, f);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "cm ");
 		}
 
@@ -304,13 +304,13 @@ namespace Mivoza.Pdf.Graphics
 			// still written after the array.
 			if (dashPattern != null && dashPattern.Length != 0)
 			{
-				FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, dashPattern);
+				FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, dashPattern);
 			}
 
             // The array is closed before the phase because d takes the array first, giving for
             // example "[3 2]0 d".
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "]");
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, dashPhase);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, dashPhase);
 
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "d ");
 		}
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Graphics
 			// writes 1.
 			g = g < 0.0 ? 0.0 : g > 1.0 ? 1.0 : g;
 
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, g);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, g);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "g ");
 		}
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Graphics
 			// instead of raising an error.
 			g = g < 0.0 ? 0.0 : g > 1.0 ? 1.0 : g;
 
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, g);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, g);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "G ");
 		}
 
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Graphics
 			// writes 100 and -3 writes 0.
 			flatness = flatness < 0.0 ? 0.0 : flatness > 100.0 ? 100.0 : flatness;
 
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, flatness);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, flatness);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "i ");
 		}
 
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SetLineJoin(PdfLineJoin lineJoin)
 		{
 			// The enum is cast to int because j takes an integer style code.
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, (int) lineJoin);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, (int) lineJoin);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "j ");
 		}
 
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SetLineCap(PdfLineCap lineCap)
 		{
 			// The enum is cast to int because J takes an integer cap code.
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, (int) lineCap);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, (int) lineCap);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "J ");
 		}
 
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Unlike the gray setters, CMYK components are written without clamping, so callers
 			// must keep each one within 0.0 to 1.0.
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, c, m, y, k);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, c, m, y, k);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "k ");
 		}
 
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="k">A number in the range 0.0 to 1.0 specifying the black component.</param>
 		public void SetCmykStrokeColor(double c, double m, double y, double k)
 		{
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, c, m, y, k);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, c, m, y, k);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "K ");
 		}
 
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y">y-coordinate of point.</param>
 		public void LineTo(double x, double y)
 		{
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x, y);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, x, y);
 			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "l ");
 		}
 
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>This operator begins a new subpath.</remarks>
 		public void MoveTo(double x, double y)
 		{
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x, y);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, x, y);
 			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "m ");
 		}
 
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="miterLimit">A numeric value specifying the miter limit.</param>
 		public void SetMiterLimit(double miterLimit)
 		{
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, miterLimit);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, miterLimit);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "M ");
 		}
 
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="height">Height of the rectangle.</param>
 		public void Rectangle(double x, double y, double width, double height)
 		{
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x, y, width, height);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, x, y, width, height);
 			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "re ");
 		}
 
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// RGB components are not clamped here; values outside 0.0 to 1.0 reach the stream
 			// unchanged.
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, r, g, b);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, r, g, b);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "rg ");
 		}
 
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="b">A number in the range 0.0 to 1.0 specifying the blue component of the color to be used for stroking.</param>
 		public void SetRgbStrokeColor(double r, double g, double b)
 		{
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, r, g, b);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, r, g, b);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "RG ");
 		}
 
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="color">Array of numbers specifying the color value.</param>
 		public void SetFillColor(double[] color)
 		{
-		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
+		    FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, color);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "sc ");
 		}
 
@@ -690,7 +690,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="color">Array of numbers specifying the stroking color value.</param>
 		public void SetStrokeColor(double[] color)
 		{
-		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
+		    FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, color);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "SC ");
 		}
 
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.Graphics
 			// a pattern only, just its name is written before scn.
 			if (color != null)
 			{
-				FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
+				FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, color);
 			}
 
 			/* set the pattern */
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.Graphics
 			// SCN operator.
 			if (color != null)
 			{
-				FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, color);
+				FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, color);
 			}
 
 			/* set the pattern */
@@ -813,7 +813,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="characterSpacing">Character spacing to set.</param>
 		public void SetCharacterSpacing(double characterSpacing)
 		{
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, characterSpacing);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, characterSpacing);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tc ");
         }
 
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="ty">y-coordinate of the next line.</param>
 		public void MoveTextPosition(double tx, double ty)
 		{
-		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, tx, ty);
+		    FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, tx, ty);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Td ");
 		}
 
@@ -836,7 +836,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>As a side effect, this operator sets the leading parameter in the text state.</remarks>
 		public void MoveTextPositionAndSetLeading(double tx, double ty)
 		{
-		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, tx, ty);
+		    FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, tx, ty);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "TD ");
 		}
 
@@ -855,7 +855,7 @@ namespace Mivoza.Pdf.Graphics
 		    // Tf expects the font resource name followed by the size, for example "/F1 12 Tf".
 		    string name = graphics.GraphicsContainer.AddFontResource(font);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, name + " ");
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, size);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, size);
 
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tf ");
 		}
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="textLeading">Text leading parameter to set.</param>
 		public void SetTextLeading(double textLeading)
 		{
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, textLeading);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, textLeading);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "TL ");
         }
 
@@ -919,7 +919,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="f">The y-coordinate offset of the text matrix.</param>
 		public void SetTextMatrix(double a, double b, double c, double d, double e, double f)
 		{
-		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, a, b, c, d, e, f);
+		    FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, a, b, c, d, e, f);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tm ");
 		}
 
@@ -941,7 +941,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="textRise">Text rise parameter.</param>
 		public void SetTextRise(double textRise)
 		{
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, textRise);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, textRise);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Ts ");
         }
 
@@ -951,7 +951,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="wordSpacing">Word spacing to set.</param>
 		public void SetWordSpacing(double wordSpacing)
 		{
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, wordSpacing);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, wordSpacing);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tw ");
         }
 
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="horizontalScaling">Horizontal scaling to set.</param>
 		public void SetTextHorizontalScaling(double horizontalScaling)
 		{
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, horizontalScaling);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, horizontalScaling);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "Tz ");
         }
 
@@ -974,7 +974,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y3">y-coordinate of the point, at which curve will end.</param>
 		public void VCurveTo(double x2, double y2, double x3, double y3)
 		{
-		    FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x2, y2, x3, y3);
+		    FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, x2, y2, x3, y3);
 		    FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "v ");
 		}
 
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="lineWidth">Line width to set.</param>
 		public void SetLineWidth(double lineWidth)
 		{
-			FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, lineWidth);
+			FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, lineWidth);
 			FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "w ");
 		}
         
@@ -1011,7 +1011,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="y3">y-coordinate of the point, at which curve will end.</param>
 		public void YCurveTo(double x1, double y1, double x3, double y3)
 		{
-            FileHelper.ProcessQueue (this.graphics.CurrentStream.InternalStream, x1, y1, x3, y3);
+            FileHelper.WriteDoubles (this.graphics.CurrentStream.InternalStream, x1, y1, x3, y3);
             FileHelper.BatchBuildStream (this.graphics.CurrentStream.InternalStream, "y ");
         }
 

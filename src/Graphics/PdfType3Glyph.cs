@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.Graphics
             {
 				// for colored glyph we specify (d0) operator instead of (d1) operator
 				// ref: PDF 32000 specs section: 9.2.2.2.2)
-                FileHelper.ProcessQueue(graphics.CurrentStream.InternalStream, new double[] { size.Width });
+                FileHelper.WriteDoubles(graphics.CurrentStream.InternalStream, new double[] { size.Width });
                 FileHelper.BatchBuildStream(graphics.CurrentStream.InternalStream, " 0 d0\n");
             }
             else
             {
                 // Uncolored glyphs write the width, a zero vertical advance and the bounding box
                 // before d1.
-                FileHelper.ProcessQueue(graphics.CurrentStream.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
+                FileHelper.WriteDoubles(graphics.CurrentStream.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
                 FileHelper.BatchBuildStream(graphics.CurrentStream.InternalStream, " d1\n");
             }
 

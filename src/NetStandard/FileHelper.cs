@@ -24,15 +24,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// Writes each number followed by a space, as an integer when it has no fraction and else
 		/// with up to nine decimals and no exponent.
 		/// </summary>
-		internal static void ProcessQueue(Stream stream, params double[] values)
+		internal static void WriteDoubles(Stream stream, params double[] values)
 		{
-			ProcessQueue(stream, values, 0, values.Length);
+			WriteDoubles(stream, values, 0, values.Length);
 		}
 
 		/// <summary>
 		/// Writes count numbers of values from index start, each followed by a space.
 		/// </summary>
-		internal static void ProcessQueue(Stream stream, double[] values, int start, int count)
+		internal static void WriteDoubles(Stream stream, double[] values, int start, int count)
 		{
 			for (int i = start; i < start + count; i++)
 			{
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (colorOperator == null)
 				return;
 
-			ProcessQueue(stream, components, start, count);
+			WriteDoubles(stream, components, start, count);
 			BatchBuildStream(stream, (stroke ? colorOperator.ToUpperInvariant() : colorOperator) + "\n");
 		}
 	}

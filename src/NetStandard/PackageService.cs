@@ -492,13 +492,13 @@ namespace Mivoza.Pdf.NetStandard
                                 if (!string.IsNullOrEmpty(dataMap.FontDictionaryID))
                                 {
                                     FileHelper.BatchBuildStream(nextGenerator, dataMap.FontDictionaryID + " ");
-                                    FileHelper.ProcessQueue((Stream)nextGenerator, new double[] { dataMap.FontSize });
+                                    FileHelper.WriteDoubles((Stream)nextGenerator, new double[] { dataMap.FontSize });
                                     FileHelper.BatchBuildStream(nextGenerator, "Tf\n");
                                 }
                                 FileHelper.WriteIntegers(nextGenerator, new long[] { (int)dataMap.TextRenderingMode });
                                 FileHelper.BatchBuildStream(nextGenerator, "Tr\n");
 
-                                FileHelper.ProcessQueue((Stream)nextGenerator, new double[] { dataMap.Tm.M11, dataMap.Tm.M12, dataMap.Tm.M21, dataMap.Tm.M22, dataMap.Tm.TX, dataMap.Tm.TY });
+                                FileHelper.WriteDoubles((Stream)nextGenerator, new double[] { dataMap.Tm.M11, dataMap.Tm.M12, dataMap.Tm.M21, dataMap.Tm.M22, dataMap.Tm.TX, dataMap.Tm.TY });
                                 FileHelper.BatchBuildStream(nextGenerator, "Tm\n");
                             }
                         }
@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.NetStandard
                     // from index 1.
                     if (doubleOperands[0] > 0)
                     {
-                        FileHelper.ProcessQueue((Stream)nextGenerator, doubleOperands, 1, (int)doubleOperands[0]);
+                        FileHelper.WriteDoubles((Stream)nextGenerator, doubleOperands, 1, (int)doubleOperands[0]);
                     }
                     for (counter = 0; counter < objectOperands.Count; counter++)
                     {
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     if (doubleOperands[0] > 0)
                     {
-                        FileHelper.ProcessQueue((Stream)nextGenerator, doubleOperands, 1, (int)doubleOperands[0]);
+                        FileHelper.WriteDoubles((Stream)nextGenerator, doubleOperands, 1, (int)doubleOperands[0]);
                     }
                 }
 
@@ -630,12 +630,12 @@ namespace Mivoza.Pdf.NetStandard
             if (!string.IsNullOrEmpty(dataMap.FontDictionaryID))
             {
                 FileHelper.BatchBuildStream(currentUrl, dataMap.FontDictionaryID + " ");
-                FileHelper.ProcessQueue(currentUrl, new double[] { dataMap.FontSize });
+                FileHelper.WriteDoubles(currentUrl, new double[] { dataMap.FontSize });
                 FileHelper.BatchBuildStream(currentUrl, "Tf\n");
             }
             FileHelper.WriteIntegers(currentUrl, new long[] { (int)dataMap.TextRenderingMode });
             FileHelper.BatchBuildStream(currentUrl, "Tr\n");
-            FileHelper.ProcessQueue(currentUrl, new double[] { dataMap.Tm.M11, dataMap.Tm.M12, dataMap.Tm.M21, dataMap.Tm.M22, dataMap.Tm.TX, dataMap.Tm.TY });
+            FileHelper.WriteDoubles(currentUrl, new double[] { dataMap.Tm.M11, dataMap.Tm.M12, dataMap.Tm.M21, dataMap.Tm.M22, dataMap.Tm.TX, dataMap.Tm.TY });
             FileHelper.BatchBuildStream(currentUrl, "Tm\n");
             FileHelper.BatchBuildStream(currentUrl, "ET\n");
         }

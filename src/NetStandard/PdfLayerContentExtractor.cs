@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (!string.IsNullOrEmpty(state.FontDictionaryID))
                                 {
                                     FileHelper.BatchBuildStream(this.m_layerContentStream, state.FontDictionaryID + " ");
-                                    FileHelper.ProcessQueue(this.m_layerContentStream, new double[] { state.FontSize });
+                                    FileHelper.WriteDoubles(this.m_layerContentStream, new double[] { state.FontSize });
                                     FileHelper.BatchBuildStream(this.m_layerContentStream, "Tf\n");
                                 }
 
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.NetStandard
                                 FileHelper.BatchBuildStream(this.m_layerContentStream, "Tr\n");
 
                                 //Tm
-                                FileHelper.ProcessQueue(this.m_layerContentStream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
+                                FileHelper.WriteDoubles(this.m_layerContentStream, new double[] { state.Tm.M11, state.Tm.M12, state.Tm.M21, state.Tm.M22, state.Tm.TX, state.Tm.TY });
                                 FileHelper.BatchBuildStream(this.m_layerContentStream, "Tm\n");
                             }
                         }
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.NetStandard
                     // doubleOperands[0] holds the count of numeric operands, and the values start
                     // at index 1.
                     if (doubleOperands[0] > 0)
-                        FileHelper.ProcessQueue(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        FileHelper.WriteDoubles(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
 
                     for (int i = 0; i < objectOperands.Count; ++i)
                     {
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     if (doubleOperands[0] > 0)
-                        FileHelper.ProcessQueue(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        FileHelper.WriteDoubles(this.m_layerContentStream, doubleOperands, 1, (int)doubleOperands[0]);
                 }
 
                 string pdfOperator = Mivoza.Pdf.Graphics.Operators.PdfContentStreamOperator.GetOperatorName(op);
@@ -715,14 +715,14 @@ namespace Mivoza.Pdf.NetStandard
             if (!string.IsNullOrEmpty(graphicsState.FontDictionaryID))
             {
                 FileHelper.BatchBuildStream(currentStream, graphicsState.FontDictionaryID + " ");
-                FileHelper.ProcessQueue(currentStream, new double[] { graphicsState.FontSize });
+                FileHelper.WriteDoubles(currentStream, new double[] { graphicsState.FontSize });
                 FileHelper.BatchBuildStream(currentStream, "Tf\n");
             }
 
             FileHelper.WriteIntegers(currentStream, new long[] { (int)graphicsState.TextRenderingMode });
             FileHelper.BatchBuildStream(currentStream, "Tr\n");
 
-            FileHelper.ProcessQueue(currentStream, new double[] { graphicsState.Tm.M11, graphicsState.Tm.M12, graphicsState.Tm.M21, graphicsState.Tm.M22, graphicsState.Tm.TX, graphicsState.Tm.TY });
+            FileHelper.WriteDoubles(currentStream, new double[] { graphicsState.Tm.M11, graphicsState.Tm.M12, graphicsState.Tm.M21, graphicsState.Tm.M22, graphicsState.Tm.TX, graphicsState.Tm.TY });
             FileHelper.BatchBuildStream(currentStream, "Tm\n");
             FileHelper.BatchBuildStream(currentStream, "ET\n");
         }

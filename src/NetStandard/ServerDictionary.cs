@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (containerMap == 0)
 			{
 				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
-				FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, outputInstance });
+				FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, outputInstance });
 				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 				// After this flip, later drawing in this class can use Y pointing down. That
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (containerMap == 90)
 			{
 				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
-				FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+				FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode });
 				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 				FileHelper.BatchBuildStream(currentCancel, "0 1 -1 0 0 0 cm\n");
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (containerMap == 180)
 			{
 				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
-				FileHelper.ProcessQueue(currentCancel, new double[] { namesInstance, activeNode });
+				FileHelper.WriteDoubles(currentCancel, new double[] { namesInstance, activeNode });
 				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 				// At 180 degrees the Y flip is absent and only X is mirrored. Together with the
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.NetStandard
 			if ((containerMap == 270) || (containerMap == -90))
 			{
 				FileHelper.BatchBuildStream(currentCancel, "1 0 0 1 ");
-				FileHelper.ProcessQueue(currentCancel, new double[] { namesInstance, outputInstance });
+				FileHelper.WriteDoubles(currentCancel, new double[] { namesInstance, outputInstance });
 				FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 				FileHelper.BatchBuildStream(currentCancel, "0 -1 1 0 0 0 cm\n");
@@ -471,26 +471,26 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void EnableOutline(Stream currentCancel, double previousManager)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "w\n");
 		}
 
 		internal static void UnregisterServer(Stream currentCancel, double previousManager)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "M\n");
 		}
 
 		internal static void TestEditor(Stream currentCancel, int previousManager)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "J\n");
 
 		}
 
 		internal static void ChangeOutline(Stream currentCancel, int previousManager)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "j\n");
 
 		}
@@ -508,9 +508,9 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			FileHelper.BatchBuildStream(currentCancel, "[");
-			FileHelper.ProcessQueue(currentCancel, previousManager);
+			FileHelper.WriteDoubles(currentCancel, previousManager);
 			FileHelper.BatchBuildStream(currentCancel, "] ");
-			FileHelper.ProcessQueue(currentCancel, new double[] { activeNode });
+			FileHelper.WriteDoubles(currentCancel, new double[] { activeNode });
 			FileHelper.BatchBuildStream(currentCancel, "d\n");
 		}
 
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void AllocateConnection(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													   double outputInstance, double containerMap, double keywordsToken)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
 			FileHelper.BatchBuildStream(currentCancel, "cm\n");
 		}
 
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void ClearBitmap(Stream currentCancel, PdfColorSpace previousManager, double[] activeNode, int namesInstance,
 														 int outputInstance)
 		{
-			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
+			FileHelper.WriteDoubles(currentCancel, activeNode, namesInstance, outputInstance);
 			FileHelper.BatchBuildStream(currentCancel, previousManager.FillOperator + "\n");
 		}
 
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (namesInstance != null)
 			{
-				FileHelper.ProcessQueue(currentCancel, namesInstance, outputInstance, containerMap);
+				FileHelper.WriteDoubles(currentCancel, namesInstance, outputInstance, containerMap);
 			}
 
 			if (activeNode != null)
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void EditOptions(Stream currentCancel, PdfColorSpace previousManager, double[] activeNode, int namesInstance, int outputInstance)
 		{
-			FileHelper.ProcessQueue(currentCancel, activeNode, namesInstance, outputInstance);
+			FileHelper.WriteDoubles(currentCancel, activeNode, namesInstance, outputInstance);
 			FileHelper.BatchBuildStream(currentCancel, previousManager.StrokeOperator + "\n");
 		}
 
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (namesInstance != null)
 			{
-				FileHelper.ProcessQueue(currentCancel, namesInstance, outputInstance, containerMap);
+				FileHelper.WriteDoubles(currentCancel, namesInstance, outputInstance, containerMap);
 			}
 
 			if (activeNode != null)
@@ -679,14 +679,14 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void AppendMoveTo(Stream currentCancel, double previousManager, double activeNode)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode });
 			FileHelper.BatchBuildStream(currentCancel, "m\n");
 
 		}
 
 		internal static void AppendLineTo(Stream currentCancel, double previousManager, double activeNode)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode });
 			FileHelper.BatchBuildStream(currentCancel, "l\n");
 
 		}
@@ -694,14 +694,14 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void AppendCurveTo(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													  double outputInstance, double containerMap, double keywordsToken)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance, containerMap, keywordsToken });
 			FileHelper.BatchBuildStream(currentCancel, "c\n");
 		}
 
 		internal static void ExitAspect(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													  double outputInstance)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
 			FileHelper.BatchBuildStream(currentCancel, "v\n");
 
 		}
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void RebuildIcon(Stream currentCancel, double previousManager, double activeNode, double namesInstance,
 													  double outputInstance)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode, namesInstance, outputInstance });
 			FileHelper.BatchBuildStream(currentCancel, "y\n");
 		}
 
@@ -1226,12 +1226,12 @@ namespace Mivoza.Pdf.NetStandard
 
 
 			FileHelper.BatchBuildStream(currentCancel, "q\n");
-			FileHelper.ProcessQueue(currentCancel, new double[] { cosinus, sinus, -sinus, cosinus, xRight, yRight });
+			FileHelper.WriteDoubles(currentCancel, new double[] { cosinus, sinus, -sinus, cosinus, xRight, yRight });
 			FileHelper.BatchBuildStream(currentCancel, "cm\n");
 
 			// A -1 flag mirrors that axis. The height is negated once more so that an unmirrored
 			// image is upright in the flipped-Y space.
-			FileHelper.ProcessQueue(currentCancel, new double[] { childHandler * nextId, 0, 0, -nodeCount * captionInitialized, 0, 0 });
+			FileHelper.WriteDoubles(currentCancel, new double[] { childHandler * nextId, 0, 0, -nodeCount * captionInitialized, 0, 0 });
 			FileHelper.BatchBuildStream(currentCancel, "cm\n");// Воссоздание масштаба
 
 			FileHelper.BatchBuildStream(currentCancel, previousManager + " Do\nQ\n");
@@ -1265,7 +1265,7 @@ namespace Mivoza.Pdf.NetStandard
 			FileHelper.BatchBuildStream(currentCancel, "BT\n");
 			// The fourth entry is -cos, which flips the text's Y axis back so that glyphs are
 			// upright under the flipped page matrix.
-			FileHelper.ProcessQueue(currentCancel, new double[] { cosinus, sinus, sinus, -cosinus, activeNode, namesInstance });
+			FileHelper.WriteDoubles(currentCancel, new double[] { cosinus, sinus, sinus, -cosinus, activeNode, namesInstance });
 			FileHelper.BatchBuildStream(currentCancel, "Tm\n");
 			FileHelper.BatchBuildStream(currentCancel, previousManager.ToString() + " Tr\n");
 		}
@@ -1292,14 +1292,14 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void OrderPath(Stream currentCancel, double previousManager)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "Tw\n");
 		}
 
 		internal static void RemoveDockingPane(Stream currentCancel, double previousManager, double activeNode)
 		{
 
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager, activeNode });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager, activeNode });
 			FileHelper.BatchBuildStream(currentCancel, "Td\n");
 
 		}
@@ -1307,7 +1307,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void ResolveForm(Stream currentCancel, string previousManager, double activeNode)
 		{
 			FileHelper.BatchBuildStream(currentCancel, previousManager + " ");
-			FileHelper.ProcessQueue(currentCancel, new double[] { activeNode });
+			FileHelper.WriteDoubles(currentCancel, new double[] { activeNode });
 			FileHelper.BatchBuildStream(currentCancel, "Tf\n");
 		}
 
@@ -1318,14 +1318,14 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void JoinNetwork(Stream currentCancel, double previousManager)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "Tc\n");
 
 		}
 
 		internal static void JoinDockingPane(Stream currentCancel, double previousManager)
 		{
-			FileHelper.ProcessQueue(currentCancel, new double[] { previousManager });
+			FileHelper.WriteDoubles(currentCancel, new double[] { previousManager });
 			FileHelper.BatchBuildStream(currentCancel, "Tz\n");
 		}
 

@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (rotangle == 0)
 			{
 				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
-				FileHelper.ProcessQueue(stream, tlCornerAddress, brCornerNumber);
+				FileHelper.WriteDoubles(stream, tlCornerAddress, brCornerNumber);
 				FileHelper.BatchBuildStream(stream, "cm\n");
 				// The y flip comes last, so that later coordinates can be given with y growing
 				// downward.
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (rotangle == 90)
 			{
 				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
-				FileHelper.ProcessQueue(stream, tlCornerAddress, tlCornerNumber);
+				FileHelper.WriteDoubles(stream, tlCornerAddress, tlCornerNumber);
 				FileHelper.BatchBuildStream(stream, "cm\n");
 				FileHelper.BatchBuildStream(stream, "0 1 -1 0 0 0 cm\n");
 				FileHelper.BatchBuildStream(stream, "1 0 0 -1 0 0 cm\n");
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (rotangle == 180)
 			{
 				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
-				FileHelper.ProcessQueue(stream, brCornerAddress, tlCornerNumber);
+				FileHelper.WriteDoubles(stream, brCornerAddress, tlCornerNumber);
 				FileHelper.BatchBuildStream(stream, "cm\n");
 				// At 180 degrees a single x mirror, combined with the corner chosen here, gives
 				// the same y-down result.
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (rotangle == 270 || rotangle == -90)
 			{
 				FileHelper.BatchBuildStream(stream, "1 0 0 1 ");
-				FileHelper.ProcessQueue(stream, brCornerAddress, brCornerNumber);
+				FileHelper.WriteDoubles(stream, brCornerAddress, brCornerNumber);
 				FileHelper.BatchBuildStream(stream, "cm\n");
 				FileHelper.BatchBuildStream(stream, "0 -1 1 0 0 0 cm\n");
 				FileHelper.BatchBuildStream(stream, "1 0 0 -1 0 0 cm\n");
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.NetStandard
 			IO.Stream stream,
 			double pageWidth)
 		{
-			FileHelper.ProcessQueue(stream, pageWidth);
+			FileHelper.WriteDoubles(stream, pageWidth);
 			FileHelper.BatchBuildStream(stream, "w\n");
 		}
 
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.NetStandard
 			IO.Stream stream, 
 			double x)
 		{
-			FileHelper.ProcessQueue(stream, x);
+			FileHelper.WriteDoubles(stream, x);
 			FileHelper.BatchBuildStream(stream, "M\n");
 		}
 
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
 			IO.Stream stream, 
 			int cap)
 		{
-			FileHelper.ProcessQueue(stream, cap);
+			FileHelper.WriteDoubles(stream, cap);
 			FileHelper.BatchBuildStream(stream, "J\n");
 		}
 
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.NetStandard
 			IO.Stream stream, 
 			int join)
 		{
-			FileHelper.ProcessQueue(stream, join);
+			FileHelper.WriteDoubles(stream, join);
 			FileHelper.BatchBuildStream(stream, "j\n");
 		}
 
@@ -495,9 +495,9 @@ namespace Mivoza.Pdf.NetStandard
 			else
 			{
 				FileHelper.BatchBuildStream(stream, "[");
-				FileHelper.ProcessQueue(stream, pattern);
+				FileHelper.WriteDoubles(stream, pattern);
 				FileHelper.BatchBuildStream(stream, "] ");
-				FileHelper.ProcessQueue(stream, phase);
+				FileHelper.WriteDoubles(stream, phase);
 				FileHelper.BatchBuildStream(stream, "d\n");
 			}
 		}
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.NetStandard
 			double e,
 			double f)
 		{
-			FileHelper.ProcessQueue(stream, a, b, c, d, e, f);
+			FileHelper.WriteDoubles(stream, a, b, c, d, e, f);
 			FileHelper.BatchBuildStream(stream, "cm\n");
 		}
 
@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.NetStandard
 			int isPatternColorSpace,
 			int isDesignColorSpace)
 		{
-			FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+			FileHelper.WriteDoubles(stream, arguments, isPatternColorSpace, isDesignColorSpace);
 
 			FileHelper.BatchBuildStream(stream, colorSpace.StrokeOperator + "\n");
 		}
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (arguments != null)
 			{
-				FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+				FileHelper.WriteDoubles(stream, arguments, isPatternColorSpace, isDesignColorSpace);
 			}
 			if (patternResouceName != null)
 			{
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.NetStandard
 			int isPatternColorSpace,
 			int isDesignColorSpace)
 		{
-			FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+			FileHelper.WriteDoubles(stream, arguments, isPatternColorSpace, isDesignColorSpace);
 
 			FileHelper.BatchBuildStream(stream, colorSpace.FillOperator + "\n");
 		}
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (arguments != null)
 			{
-				FileHelper.ProcessQueue(stream, arguments, isPatternColorSpace, isDesignColorSpace);
+				FileHelper.WriteDoubles(stream, arguments, isPatternColorSpace, isDesignColorSpace);
 			}
 			if (patternResourceName != null)
 			{
@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.NetStandard
 			double x, 
 			double y)
 		{
-			FileHelper.ProcessQueue(stream, x, y);
+			FileHelper.WriteDoubles(stream, x, y);
 			FileHelper.BatchBuildStream(stream, "m\n");
 		}
 
@@ -705,7 +705,7 @@ namespace Mivoza.Pdf.NetStandard
 			double x, 
 			double y)
 		{
-			FileHelper.ProcessQueue(stream, x, y);
+			FileHelper.WriteDoubles(stream, x, y);
 			FileHelper.BatchBuildStream(stream, "l\n");
 		}
 
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.NetStandard
 			double x3,
 			double y3)
 		{
-			FileHelper.ProcessQueue(stream, x1, y1, x2, y2, x3, y3);
+			FileHelper.WriteDoubles(stream, x1, y1, x2, y2, x3, y3);
 			FileHelper.BatchBuildStream(stream, "c\n");
 		}
 
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.NetStandard
 			double x3,
 			double y3)
 		{
-			FileHelper.ProcessQueue(stream, x2, y2, x3, y3);
+			FileHelper.WriteDoubles(stream, x2, y2, x3, y3);
 			FileHelper.BatchBuildStream(stream, "v\n");
 		}
 
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.NetStandard
 			double x3,
 			double y3)
 		{
-			FileHelper.ProcessQueue(stream, x1, y1, x3, y3);
+			FileHelper.WriteDoubles(stream, x1, y1, x3, y3);
 			FileHelper.BatchBuildStream(stream, "y\n");
 		}
 
@@ -1268,9 +1268,9 @@ namespace Mivoza.Pdf.NetStandard
 			}	
 
 			FileHelper.BatchBuildStream(stream, "q\n");
-			FileHelper.ProcessQueue(stream, r2, r1, -r1, r2, x, y);
+			FileHelper.WriteDoubles(stream, r2, r1, -r1, r2, x, y);
 			FileHelper.BatchBuildStream(stream, "cm\n");
-			FileHelper.ProcessQueue(stream, lineWidth * vMultiplier, 0d, 0d, -lineHeight * hMultiplier, 0d, 0d);
+			FileHelper.WriteDoubles(stream, lineWidth * vMultiplier, 0d, 0d, -lineHeight * hMultiplier, 0d, 0d);
 			FileHelper.BatchBuildStream(stream, "cm\n");
 			// The extra q and Q keep the image matrices from leaking into later drawing.
 			FileHelper.BatchBuildStream(stream, resourceName + " Do\nQ\n");
@@ -1310,7 +1310,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			FileHelper.BatchBuildStream(stream, "BT\n");
 			// The negated d entry flips text upright again under the y-down page transform.
-			FileHelper.ProcessQueue(stream, r2, r1, r1, -r2, left, baseline);
+			FileHelper.WriteDoubles(stream, r2, r1, r1, -r2, left, baseline);
 			FileHelper.BatchBuildStream(stream, "Tm\n");
 			FileHelper.BatchBuildStream(stream, renderingMode.ToString() + " Tr\n");
 		}
@@ -1334,13 +1334,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		static internal void WriteWordSpacing(IO.Stream stream, double wspacing)
 		{
-			FileHelper.ProcessQueue(stream, wspacing);
+			FileHelper.WriteDoubles(stream, wspacing);
 			FileHelper.BatchBuildStream(stream, "Tw\n");
 		}
 
 		static internal void WriteTextPosition(IO.Stream stream, double left, double baseline)
 		{
-			FileHelper.ProcessQueue(stream, left, baseline);
+			FileHelper.WriteDoubles(stream, left, baseline);
 			FileHelper.BatchBuildStream(stream, "Td\n");
 		}
 
@@ -1350,7 +1350,7 @@ namespace Mivoza.Pdf.NetStandard
 			double fontSize)
 		{
 			FileHelper.BatchBuildStream(stream, fontResourceName + " ");
-			FileHelper.ProcessQueue(stream, fontSize);
+			FileHelper.WriteDoubles(stream, fontSize);
 			FileHelper.BatchBuildStream(stream, "Tf\n");
 		}
 
@@ -1361,13 +1361,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		static internal void WriteCharacterSpacing(IO.Stream stream, double cspacing)
 		{
-			FileHelper.ProcessQueue(stream, cspacing);
+			FileHelper.WriteDoubles(stream, cspacing);
 			FileHelper.BatchBuildStream(stream, "Tc\n");
 		}
 
 		static internal void WriteHorizontalScaling(IO.Stream stream, double scale)
 		{
-			FileHelper.ProcessQueue(stream, scale);
+			FileHelper.WriteDoubles(stream, scale);
 			FileHelper.BatchBuildStream(stream, "Tz\n");
 		}
 

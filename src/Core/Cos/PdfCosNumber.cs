@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Core.Cos
             return m_Value.ToString("0.#########", CultureInfo.InvariantCulture);
         }
 
-        internal override void Save(XmlFileResolver saveContext, long objectNumber) => FileHelper.ProcessQueue(saveContext.SaveOutput, m_Value);
+        internal override void Save(XmlFileResolver saveContext, long objectNumber) => FileHelper.WriteDoubles(saveContext.SaveOutput, m_Value);
 
         /// <summary>
         /// Exact double comparison; values that differ in the last bit do not match.

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Order matters: the first control point, then the second, then the end point, as PDF
 			// expects.
-			FileHelper.ProcessQueue(stream, new double[6]
+			FileHelper.WriteDoubles(stream, new double[6]
 			{
 				x,
 				y,

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Operands follow the PDF order a b c d e f; a translation by (10, 20) is 1 0 0 1 10
 			// 20.
-			FileHelper.ProcessQueue(stream, new double[6]
+			FileHelper.WriteDoubles(stream, new double[6]
 			{
 				_m11,
 				_m12,

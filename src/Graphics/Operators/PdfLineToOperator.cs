@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void WriteOperatorTo(Stream stream)
 		{
 			// The operands must come before the operator: "X Y l".
-			FileHelper.ProcessQueue(stream, new double[2]
+			FileHelper.WriteDoubles(stream, new double[2]
 			{
 				x,
 				y

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void WriteOperatorTo(Stream stream)
 		{
-			FileHelper.ProcessQueue(stream, new double[2]
+			FileHelper.WriteDoubles(stream, new double[2]
 			{
 				x,
 				y

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void WriteOperatorTo(Stream stream)
 		{
 			// The operand order must be x y width height.
-			FileHelper.ProcessQueue(stream, new double[4]
+			FileHelper.WriteDoubles(stream, new double[4]
 			{
 				x,
 				y,

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void WriteOperatorTo(Stream stream)
 		{
-			FileHelper.ProcessQueue(stream, new double[1]
+			FileHelper.WriteDoubles(stream, new double[1]
 			{
 				characterSpacing
 			});

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void WriteOperatorTo(Stream stream)
 		{
-			FileHelper.ProcessQueue(stream, new double[4]
+			FileHelper.WriteDoubles(stream, new double[4]
 			{
 				cyan,
 				magenta,

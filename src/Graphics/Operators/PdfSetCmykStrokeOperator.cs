@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void WriteOperatorTo(Stream stream)
 		{
-			FileHelper.ProcessQueue(stream, new double[4]
+			FileHelper.WriteDoubles(stream, new double[4]
 			{
 				this.cyan,
 				this.magenta,

@@ -52,11 +52,11 @@ namespace Mivoza.Pdf.Graphics.Operators
             stream.WriteByte(91);
             if (this.dashArray != null)
             {
-                FileHelper.ProcessQueue(stream, this.dashArray);
+                FileHelper.WriteDoubles(stream, this.dashArray);
             }
             stream.WriteByte(93);
             stream.WriteByte(32);
-            FileHelper.ProcessQueue(stream, new double[]
+            FileHelper.WriteDoubles(stream, new double[]
 			{
 				this.dashPhase
 			});

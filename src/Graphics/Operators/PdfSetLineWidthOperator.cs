@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void WriteOperatorTo(Stream stream)
         {
-            FileHelper.ProcessQueue(stream, new double[]
+            FileHelper.WriteDoubles(stream, new double[]
 			{
 				this.lineWidth
 			});

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void WriteOperatorTo(Stream stream)
         {
-            FileHelper.ProcessQueue(stream, new double[]
+            FileHelper.WriteDoubles(stream, new double[]
 			{
 				this.red,
 				this.green,

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if ((this.colorComponents != null))
             {
-                FileHelper.ProcessQueue(stream, this.colorComponents);
+                FileHelper.WriteDoubles(stream, this.colorComponents);
             }
             if ((this.patternID != null))
             {

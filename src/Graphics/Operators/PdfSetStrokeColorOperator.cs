@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void WriteOperatorTo(Stream stream)
         {
-            FileHelper.ProcessQueue(stream, this.colorComponents);
+            FileHelper.WriteDoubles(stream, this.colorComponents);
             base.WriteOperatorTo(stream);
         }
 	}

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 FileHelper.BatchBuildStream(stream, this.fontID.Value);
                 stream.WriteByte(32);
-                FileHelper.ProcessQueue(stream, new double[]
+                FileHelper.WriteDoubles(stream, new double[]
 				{
 					this.fontSize
 				});
