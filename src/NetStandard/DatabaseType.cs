@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Skips the single whitespace byte after ID, treating CR LF as one.
                 int current = scanner.InputStream.ReadByte();
-                if (current == (int)'\r')
+                if (current == '\r')
                 {
                     if (scanner.InputStream.Peek() == '\n')
                     {
