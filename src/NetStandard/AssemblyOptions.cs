@@ -105,13 +105,7 @@ namespace Mivoza.Pdf.NetStandard
             if (box == null)
                 box = page.MediaBox;
 
-            double x1 = box.LLX;
-            double y1 = box.LLY;
-            double x2 = box.URX;
-            double y2 = box.URY;
-            int rotation = page.Rotation;
-
-            return VisualToPagePoint(point, x1, y1, x2, y2, rotation);
+            return VisualToPagePoint(point, box.LLX, box.LLY, box.URX, box.URY, page.Rotation);
         }
 
         /// <summary>

@@ -101,14 +101,12 @@ namespace Mivoza.Pdf.NetStandard
             string remaining = builder.ToString();
             while (true)
             {
-                double width = options.Width;
-                num = font.GetFittedTextLength(remaining, width + 0.009999999776482582, options);
+                num = font.GetFittedTextLength(remaining, options.Width + 0.009999999776482582, options);
                 if (num != 0)
                 {
                     if (num < 0)
                         num = -num;
-                    string str = remaining.Substring(0, num);
-                    stringList.Add(str);
+                    stringList.Add(remaining.Substring(0, num));
                     if (num != remaining.Length)
                         remaining = remaining.Substring(num);
                     else

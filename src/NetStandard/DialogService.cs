@@ -15,8 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal DialogService(PdfStandardFontFace fontFace, double size)
         {
-            int faceValue = ((int)fontFace);
-            this.fontFace = (PathOptions)(faceValue - 100);
+            this.fontFace = (PathOptions)((int)fontFace - 100);
             this.Size = size;
             this.FontCosDictionary = this.CreateCidFontDictionary();
             this.LoadCidFontMetrics();
