@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case ToolboxEventArgs.currentAddress:
                         {
-                            PdfCosDictionary dictionary = ReadDictionaryEntries(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
+                            PdfCosDictionary dictionary = ReadDictionaryOrNull(buffer, objectNumber, generationNumber);
 
                             if (dictionary == null)
                             {
@@ -209,10 +209,16 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // A dictionary that fails to parse comes back empty, so content-stream and recovery readers
-        // go on; the readers in this class check ReadDictionaryEntries instead, so the failure fails them.
+        // go on; the readers in this class use ReadDictionaryOrNull instead, so the failure fails them.
         internal PdfCosDictionary ReadDictionary(byte[] buffer, long objectNumber, int generationNumber)
         {
             return new PdfCosDictionary(ReadDictionaryEntries(buffer, objectNumber, generationNumber));
+        }
+
+        private PdfCosDictionary ReadDictionaryOrNull(byte[] buffer, long objectNumber, int generationNumber)
+        {
+            Dictionary<PdfCosName, PdfCosObject> items = ReadDictionaryEntries(buffer, objectNumber, generationNumber);
+            return items != null ? new PdfCosDictionary(items) : null;
         }
 
         /// <summary>
@@ -280,7 +286,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             break;
                         case ToolboxEventArgs.currentAddress:
-                            value = ReadDictionaryEntries(buffer, objectNumber, generationNumber) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
+                            value = ReadDictionaryOrNull(buffer, objectNumber, generationNumber);
 
                             if (value == null)
                             {
@@ -552,7 +558,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case ToolboxEventArgs.currentAddress:
                     {
-                        cosObject = ReadDictionaryEntries(buffer, objectNumber, generation) is Dictionary<PdfCosName, PdfCosObject> items ? new PdfCosDictionary(items) : null;
+                        cosObject = ReadDictionaryOrNull(buffer, objectNumber, generation);
 
                         if (cosObject == null)
                         {
