@@ -178,12 +178,7 @@ namespace Mivoza.Pdf.Graphics
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
 		{
-			if (colorOffset != 0)
-			{
-				double[] components = new double[ColorComponentCount];
-				System.Array.Copy(color, colorOffset, components, 0, components.Length);
-				color = components;
-			}
+			color = ComponentsAt(color, colorOffset);
 
 			if (color.Length > 1)
 			{
@@ -217,14 +212,21 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
+		// The components of one color, starting at colorOffset.
+		private double[] ComponentsAt(double[] color, int colorOffset)
+		{
+			if (colorOffset == 0)
+			{
+				return color;
+			}
+			double[] components = new double[ColorComponentCount];
+			System.Array.Copy(color, colorOffset, components, 0, components.Length);
+			return components;
+		}
+
 		internal override void ConvertToRgbComponents(double[] color, int colorOffset, double[] device, int deviceOffset)
 		{
-			if (colorOffset != 0)
-			{
-				double[] components = new double[ColorComponentCount];
-				System.Array.Copy(color, colorOffset, components, 0, components.Length);
-				color = components;
-			}
+			color = ComponentsAt(color, colorOffset);
 
 			double[] alternateColor = _tintTransform.Calculate(color);
 			_alternateColorSpace.ConvertToRgbComponents(alternateColor, 0, device, deviceOffset);
