@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.Forms
                 // Names that are not valid XML element names, such as those starting with a digit,
                 // are written as a "field" element with the real name in xfdf:original, which
                 // ImportXml reads back.
-                if (char.IsDigit(name[0]) || !IsXmlNCName(name)) //node name not valid in XML, in this case write using attribute element name
+                if (!IsXmlNCName(name)) //node name not valid in XML, in this case write using attribute element name
                 {
                     wr.WriteStartElement("field");
                     wr.WriteAttributeString("xfdf", "original", "http://ns.adobe.com/xfdf/", name);
