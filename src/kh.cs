@@ -145,15 +145,15 @@ internal static class PnmReader
         }
         else if (pamType == 1)
         {
-            var buff = new byte[4];
+            var tupleStack = new Stack<uint>(width);
             for (i = 0; i < width * height; i++)
             {
-                if (a.Read(buff, 0, 4) != 4)
+                if (tupleStack.Count == 0)
                 {
-                    break;
+                    ReadAsciiValues(a, tupleStack);
                 }
 
-                tuple = ((uint)buff[0] | ((uint)buff[1] << 8)) | ((uint)buff[2] << 16) | ((uint)buff[3] << 24);
+                tuple = tupleStack.Pop();
                 axVar.arc[0].aqt[i] = tuple != 0 ? 0 : 255;
             }
         }
