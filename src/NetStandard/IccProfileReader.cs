@@ -8,22 +8,22 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class ProjectFactory
     {
-        private static readonly int        currentCancel = messageList + 4;
         private static readonly int        previousManager = pathPosition + 4;
+        private static readonly int        previousFilter = previousManager + 4;
+        private static readonly int        nextOptions = previousFilter + AddinProvider.currentCancel;
         private static readonly int        activeNode = nextOptions + 4;
-        private static readonly int        namesInstance = captionInitialized + QueueSettings.currentCancel;
+        private static readonly int        nextId = activeNode + 4;
         private static readonly int        outputInstance = nextId + 4;
-        private static readonly int        containerMap = nodeCount + 4;
-        private static readonly int        keywordsToken = containerMap + 4;
+        private static readonly int        propStoreEnabled = outputInstance + AddinConverter.currentCancel;
+        private static readonly int        messageList = propStoreEnabled + 4;
+        private static readonly int        currentCancel = messageList + 4;
         private static readonly int        childHandler = currentCancel + 4;
         private static readonly int        nodeCount = childHandler + 4;
-        private static readonly int        captionInitialized = variableCollection + 4;
-        private static readonly int        nextId = activeNode + 4;
-        private static readonly int        messageList = propStoreEnabled + 4;
-        private static readonly int        nextOptions = previousFilter + AddinProvider.currentCancel;
-        private static readonly int        propStoreEnabled = outputInstance + AddinConverter.currentCancel;
-        private static readonly int        previousFilter = previousManager + 4;
+        private static readonly int        containerMap = nodeCount + 4;
+        private static readonly int        keywordsToken = containerMap + 4;
         private static readonly int        variableCollection = keywordsToken + 4;
+        private static readonly int        captionInitialized = variableCollection + 4;
+        private static readonly int        namesInstance = captionInitialized + QueueSettings.currentCancel;
         private static readonly int        rootHandler = namesInstance + 4;
         internal static int                previousOutput = ResourceLoader.AttachActivity(Encoding.UTF8.GetBytes("psca"), 0);
         private static        int          pathPosition;
