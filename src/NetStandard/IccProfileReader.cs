@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
             captionInstance = ResourceLoader.AttachActivity(data, ProjectFactory.currentCancel);
             colorToken = ResourceLoader.AttachActivity(data, childHandler);
             childCategory = ResourceLoader.AttachActivity(data, nodeCount);
-            lineToken = ResourceLoader.AttachActivity(data, keywordsToken);
+            lineToken = ResourceLoader.AttachActivity(data, containerMap);
             currentUserData = ResourceLoader.AttachActivity(data, keywordsToken);
             lastLog = ResourceLoader.AttachActivity(data, variableCollection);
             activeUserData = ResourceLoader.AttachActivity(data, namesInstance);
