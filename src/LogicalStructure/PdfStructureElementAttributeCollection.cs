@@ -17,12 +17,17 @@ namespace Mivoza.Pdf.LogicalStructure
         }
 
         /// <summary>
-        /// Wraps an existing array read from a document; items already in the array are not added
-        /// to the managed list by this constructor.
+        /// Wraps an existing array read from a document and fills the list at the same indexes; an
+        /// entry that is not a dictionary (such as a revision number) becomes a null item.
         /// </summary>
         internal PdfStructureElementAttributeCollection(PdfCosArray cosArray)
         {
             this.cosArray = cosArray;
+            for (int i = 0; i < cosArray.Length; i++)
+            {
+                PdfCosDictionary attribute = cosArray[i] as PdfCosDictionary;
+                base.InsertItem(i, attribute == null ? null : Core.PdfNames.UserProperties.Equals(attribute[Core.PdfNames.O]) ? new PdfUserProperties(attribute) : new PdfStructureElementAttribute(attribute));
+            }
         }
 
         internal PdfCosObject AttributesArray

@@ -24,12 +24,16 @@ namespace Mivoza.Pdf.LogicalStructure
         }
 
         /// <summary>
-        /// The loaded constructor does not build a collection, so Properties is null for attributes
-        /// read from a file.
+        /// The loaded constructor wraps the P array, when there is one, in Properties.
         /// </summary>
         internal PdfUserProperties(PdfCosDictionary dictionary)
             : base(dictionary)
         {
+            PdfCosArray properties = dictionary[PdfNames.P] as PdfCosArray;
+            if (properties != null)
+            {
+                this.properties = new PdfUserPropertyCollection(properties);
+            }
         }
 
         /// <summary>

@@ -22,12 +22,17 @@ namespace Mivoza.Pdf.LogicalStructure
         }
 
         /// <summary>
-        /// The loaded constructor wraps the array but does not fill the list, so Count starts at 0
-        /// even when the array has entries.
+        /// The loaded constructor fills the list from the array at the same indexes; an entry that
+        /// is not a dictionary becomes a null item.
         /// </summary>
         internal PdfUserPropertyCollection(PdfCosArray cosArray)
         {
             this.cosArray = cosArray;
+            for (int i = 0; i < cosArray.Length; i++)
+            {
+                PdfCosDictionary property = cosArray[i] as PdfCosDictionary;
+                base.InsertItem(i, property != null ? new PdfUserProperty(property) : null);
+            }
         }
 
         internal PdfCosObject CosArray

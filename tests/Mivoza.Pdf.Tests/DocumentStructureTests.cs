@@ -280,5 +280,30 @@ namespace Mivoza.Pdf.Tests
             PdfAAggregateException error = Assert.Throws<PdfAAggregateException>(() => PdfAFormatter.Save(document, new MemoryStream(), PdfAFormat.PdfA1b));
             Assert.Contains(error.InnerExceptions, e => e.ErrorCode == PdfAError.StandardPdfFontIsNotAllowed);
         }
+
+        [Fact]
+        public void UserPropertiesOfALoadedElementAreReadAndAddedAfterThem()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.StructureTree = new PdfStructureTree();
+            PdfStructureElement root = new PdfStructureElement("Document");
+            document.StructureTree.StructureElements = root;
+            document.Pages.Add().Graphics.DrawString("Tagged", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), Black, 72, 72, root);
+            PdfUserProperties properties = new PdfUserProperties();
+            properties.Properties.Add(new PdfUserProperty { Name = "Width", Value = new Core.Cos.PdfCosString("10") });
+            properties.Properties.Add(new PdfUserProperty { Name = "Height", Value = new Core.Cos.PdfCosString("20") });
+            root.Attributes = new PdfStructureElementAttributeCollection { properties };
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Save(document)));
+            PdfStructureElement loadedRoot = (PdfStructureElement)loaded.StructureTree.StructureElements;
+            PdfUserProperties loadedProperties = Assert.IsType<PdfUserProperties>(Assert.Single(loadedRoot.Attributes));
+            Assert.Equal(new[] { "Width", "Height" }, loadedProperties.Properties.Select(p => p.Name));
+            loadedProperties.Properties.Add(new PdfUserProperty { Name = "Depth", Value = new Core.Cos.PdfCosString("30") });
+            loadedRoot.Attributes.Add(new PdfStructureElementAttribute());
+
+            PdfStructureElement again = (PdfStructureElement)new PdfFixedDocument(new MemoryStream(Save(loaded))).StructureTree.StructureElements;
+            Assert.Equal(2, again.Attributes.Count);
+            Assert.Equal(new[] { "Width", "Height", "Depth" }, Assert.IsType<PdfUserProperties>(again.Attributes[0]).Properties.Select(p => p.Name));
+        }
     }
 }
