@@ -100,8 +100,8 @@ namespace Mivoza.Pdf.Spatial {
 				return cosNumberFormat.GetKeyValueAsInt("/D", -1);
 			}
 			set {
-				//restrictions based on real implementation
-				if (value % 10 != 0) {
+				//restrictions based on real implementation: a power of ten (1, 10, 100, ...)
+				if (value.ToString(System.Globalization.CultureInfo.InvariantCulture).TrimEnd('0') != "1") {
 					throw new System.ArgumentOutOfRangeException("Precision");
 				}
 

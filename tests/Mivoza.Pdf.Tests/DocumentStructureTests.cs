@@ -305,5 +305,19 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal(2, again.Attributes.Count);
             Assert.Equal(new[] { "Width", "Height", "Depth" }, Assert.IsType<PdfUserProperties>(again.Attributes[0]).Properties.Select(p => p.Name));
         }
+
+        [Fact]
+        public void WholeNumberPrecisionOfAMeasureIsWrittenAndAPrecisionThatIsNotAPowerOfTenIsRefused()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfNumberFormat feet = new PdfNumberFormat { MeasureUnit = "ft", ConversionFactor = 10, Precision = 1 };
+            Assert.Throws<ArgumentOutOfRangeException>(() => feet.Precision = 20);
+            page.Viewports = new PdfViewportCollection();
+            page.Viewports.Add(new PdfViewport { Name = "Plan", Bounds = new PdfStandardRectangle(0, 0, 300, 300), Measure = new PdfRectilinearMeasure { ScaleRatio = "1 in = 10 ft", X = new PdfNumberFormatCollection { feet } } });
+
+            PdfViewport viewport = Assert.Single(new PdfFixedDocument(new MemoryStream(Save(document))).Pages[0].Viewports);
+            Assert.Equal(1, Assert.Single(Assert.IsType<PdfRectilinearMeasure>(viewport.Measure).X).Precision);
+        }
     }
 }
