@@ -44,9 +44,10 @@ namespace Mivoza.Pdf.Portfolios
 				{
 					_loadedDictionaries.Add(childFolderDictionary);
 					PdfPortfolioFolder childFolder = new PdfPortfolioFolder(childFolderDictionary);
-					// base.InsertItem skips LinkItem and the Parent setter, so loading never
-					// rewrites the links it is reading.
+					// base.InsertItem skips LinkItem, so loading never rewrites the /Child and /Next
+					// links it is reading; Parent is set to the folder that holds the collection.
 					base.InsertItem(index, childFolder);
+					childFolder.Parent = this._parentFolder;
 					index++;
 					childFolderDictionary = childFolderDictionary[Core.PdfNames.Next] as Core.Cos.PdfCosDictionary;
 				}

@@ -319,5 +319,23 @@ namespace Mivoza.Pdf.Tests
             PdfViewport viewport = Assert.Single(new PdfFixedDocument(new MemoryStream(Save(document))).Pages[0].Viewports);
             Assert.Equal(1, Assert.Single(Assert.IsType<PdfRectilinearMeasure>(viewport.Measure).X).Precision);
         }
+
+        [Fact]
+        public void LoadedPortfolioSubfolderKnowsItsParent()
+        {
+            PdfPortfolio portfolio = new PdfPortfolio();
+            PdfPortfolioFolder reports = new PdfPortfolioFolder("Reports");
+            portfolio.Folders.Add(reports);
+            reports.Folders.Add(new PdfPortfolioFolder("2024"));
+            portfolio.Items.Add(new PdfPortfolioItem { FileName = "a.txt", Payload = Encoding.ASCII.GetBytes("a") });
+            MemoryStream saved = new MemoryStream();
+            portfolio.Save(saved);
+
+            saved.Position = 0;
+            PdfPortfolioFolder loadedReports = Assert.Single(new PdfPortfolio(saved).Folders);
+            PdfPortfolioFolder loadedYear = Assert.Single(loadedReports.Folders);
+            Assert.Same(loadedReports, loadedYear.Parent);
+            Assert.NotNull(loadedReports.Parent);
+        }
     }
 }
