@@ -165,6 +165,12 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected override void ClearItems()
 		{
+			// Each widget goes as RemoveItem takes one: unlinked from the field and taken off its page.
+			while (Count > 0)
+			{
+				RemoveItem(Count - 1);
+			}
+
 			base.ClearItems();
 		}
 	}

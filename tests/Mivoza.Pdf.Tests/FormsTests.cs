@@ -450,6 +450,26 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void ClearedWidgetsLeaveTheFieldAndCanJoinAnother()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfTextBoxField first = new PdfTextBoxField("first");
+            page.Fields.Add(first);
+            PdfFieldWidget widget = first.Widgets[0];
+            first.Widgets.Clear();
+
+            PdfTextBoxField second = new PdfTextBoxField("second");
+            page.Fields.Add(second);
+            second.Widgets.Add(widget);
+            page.Annotations.Add(widget);
+
+            PdfForm form = SaveAndLoad(document).Form;
+            Assert.Empty(form.Fields["first"].Widgets);
+            Assert.Equal(2, form.Fields["second"].Widgets.Count);
+        }
+
+        [Fact]
         public void ValueOutsideTheOptionsClearsTheSelectionUnlessTheFieldIsEditable()
         {
             PdfComboBoxField colour = new PdfComboBoxField("colour");
