@@ -470,6 +470,27 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void ListFlagsComeFromASetOrClearMaskGivenAlone()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfListBoxField sorted = new PdfListBoxField("sorted") { Sort = true, CommitOnSelectionChange = true };
+            page.Fields.Add(sorted);
+            PdfListBoxField plain = new PdfListBoxField("plain");
+            page.Fields.Add(plain);
+
+            // An FDF that clears Sort (bit 20) on one list and sets it on the other, with no /Ff.
+            string fdf = "%FDF-1.2\n1 0 obj << /FDF << /Fields [<< /T (sorted) /ClrFf 524288 >> << /T (plain) /SetFf 524288 >>] >> >> endobj\n" +
+                "trailer << /Root 1 0 R >>\n%%EOF\n";
+            document.Form.ImportData(new MemoryStream(Encoding.ASCII.GetBytes(fdf)), PdfFormDataFormat.FDF);
+
+            Assert.False(sorted.Sort);
+            Assert.True(sorted.CommitOnSelectionChange);
+            Assert.True(plain.Sort);
+            Assert.False(plain.CommitOnSelectionChange);
+        }
+
+        [Fact]
         public void ValueOutsideTheOptionsClearsTheSelectionUnlessTheFieldIsEditable()
         {
             PdfComboBoxField colour = new PdfComboBoxField("colour");
