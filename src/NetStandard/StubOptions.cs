@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			m_sourcePDF = root.GetKeyValueAsString("/F", "");
+			m_sourcePDF = root?.GetKeyValueAsString("/F", "");
 
 			// The stream is disposed only when a file name was given; the overload taking only a
 			// stream leaves it open for the caller.
