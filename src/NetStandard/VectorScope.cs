@@ -66,18 +66,21 @@ namespace Mivoza.Pdf.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void WriteNoCheck(object saveContextObj, long objectNumber)
         {
-            // Needs the signature passed to the first constructor; an instance built from a
-            // dictionary has none here.
-            int expectedLength = m_DigitalSignature.GetSignatureReserveSize();
             XmlFileResolver saveContext = saveContextObj as XmlFileResolver;
-            // A zero-filled buffer of the expected length, so the later signature value fits in
-            // the same span without shifting any offsets.
-            string rawString = QueueOptions.ToHexString(new byte[expectedLength]);
+            // Only an instance given a signature by the first constructor reserves placeholders;
+            // one built from a dictionary writes its copied /Contents and /ByteRange as they are.
+            if (m_DigitalSignature != null)
+            {
+                int expectedLength = m_DigitalSignature.GetSignatureReserveSize();
+                // A zero-filled buffer of the expected length, so the later signature value fits in
+                // the same span without shifting any offsets.
+                string rawString = QueueOptions.ToHexString(new byte[expectedLength]);
 
-            this[PdfNames.Contents] = new PdfCosRawString(rawString);
-            // Blank placeholder wide enough to be overwritten later with the four byte-range
-            // numbers, without changing the file length.
-            this[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
+                this[PdfNames.Contents] = new PdfCosRawString(rawString);
+                // Blank placeholder wide enough to be overwritten later with the four byte-range
+                // numbers, without changing the file length.
+                this[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
+            }
 
             // Records this object's start offset before any bytes of it are written.
             saveContext.ObjectOffsets[AssignedNumber] = saveContext.SaveOutput.Position;
