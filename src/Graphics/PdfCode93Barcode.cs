@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
 			this.symbolTable['1'] = new SelectionQueue('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
 			this.symbolTable['2'] = new SelectionQueue('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
 			this.symbolTable['3'] = new SelectionQueue('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
-			this.symbolTable['4'] = new SelectionQueue('4', 4, new byte[] { 1, 2, 1, 1, 1, 2 });
+			this.symbolTable['4'] = new SelectionQueue('4', 4, new byte[] { 1, 2, 1, 1, 1, 3 });
 			this.symbolTable['5'] = new SelectionQueue('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
 			this.symbolTable['6'] = new SelectionQueue('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
 			this.symbolTable['7'] = new SelectionQueue('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });

@@ -357,6 +357,8 @@ namespace Mivoza.Pdf.Tests
         [Theory]
         // The C check symbol of CODEAK0 is the ($) shift symbol (value 43).
         [InlineData("code93", "CODEAK0", "CODE-93:CODEAK0")]
+        // The digit 4 has its own bar pattern (1 2 1 1 1 3).
+        [InlineData("code93", "A4", "CODE-93:A4")]
         [InlineData("codabar", "31117013206375", "Codabar:A31117013206375B")]
         public void LinearBarcodeWithShiftOrStopSymbolDecodes(string kind, string value, string expected)
         {
