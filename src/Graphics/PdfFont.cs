@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else if (fontType == @"/Type0")
             {
-                if (Array.IndexOf(ImageDesigner.currentUrl, baseFontName) > 0)
+                if (Array.IndexOf(ImageDesigner.currentUrl, baseFontName) != -1)
                 {
                     font = new DialogService(fontDictionary);
                 }

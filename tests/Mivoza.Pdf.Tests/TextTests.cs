@@ -402,6 +402,32 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("Привет 7", loaded.Pages[0].Annotations.OfType<PdfFreeTextAnnotation>().Single().Contents);
         }
 
+        [Fact]
+        public void FieldWithTheFirstCjkStandardFaceIsRefilledAsBeforeAfterLoading()
+        {
+            // HeiseiKakuGo-W5 comes first in the list of CJK standard faces. Loaded back it is the
+            // same standard font, so text filled in again sits where the first fill put it.
+            string pdf = SavePage(page =>
+            {
+                var field = new PdfTextBoxField("name");
+                page.Fields.Add(field);
+                field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 50, 250, 24);
+                field.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.HeiseiKakuGothicW5, 12);
+                field.Text = "Hello";
+            });
+            var loaded = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(pdf)));
+            ((PdfTextBoxField)loaded.Form.Fields["name"]).Text = "Hello";
+            string again = Path.Combine(Path.GetTempPath(), "text-" + Guid.NewGuid().ToString("N") + ".pdf");
+            files.Add(again);
+            using (var file = File.Create(again))
+                loaded.Save(file);
+
+            string box = "<word [^>]*>Hello<";
+            string first = System.Text.RegularExpressions.Regex.Match(Run("pdftotext", "-bbox \"" + pdf + "\" -"), box).Value;
+            Assert.NotEqual("", first);
+            Assert.Equal(first, System.Text.RegularExpressions.Regex.Match(Run("pdftotext", "-bbox \"" + again + "\" -"), box).Value);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
