@@ -358,6 +358,23 @@ namespace Mivoza.Pdf.Tests
 			AssertColor((128, 0, 128), saved.Pixel(70, 50));
 		}
 
+		[Theory]
+		// A nested array with no node before it, at the top of the Order array and inside one.
+		[InlineData("[[4 0 R 5 0 R 6 0 R]]", "A B C")]
+		[InlineData("[4 0 R [[5 0 R 6 0 R]]]", "A(B C)")]
+		public void LoadedLayerOrderKeepsEveryGroupOfANestedArrayWithNoNodeBeforeIt(string order, string expected)
+		{
+			string text = "%PDF-1.7\n1 0 obj << /Type /Catalog /Pages 2 0 R /OCProperties << /OCGs [4 0 R 5 0 R 6 0 R] /D << /Order " + order + " >> >> >> endobj\n" +
+				"2 0 obj << /Type /Pages /Kids [3 0 R] /Count 1 >> endobj\n3 0 obj << /Type /Page /Parent 2 0 R /MediaBox [0 0 200 200] >> endobj\n" +
+				"4 0 obj << /Type /OCG /Name (A) >> endobj\n5 0 obj << /Type /OCG /Name (B) >> endobj\n6 0 obj << /Type /OCG /Name (C) >> endobj\n" +
+				"trailer << /Root 1 0 R /Size 7 >>\n%%EOF\n";
+			PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(text)));
+
+			Func<PdfOptionalContentDisplayTreeNodeCollection, string> names = null;
+			names = nodes => string.Join(" ", nodes.Select(n => n.Group.Name + (n.Nodes.Count > 0 ? "(" + names(n.Nodes) + ")" : "")));
+			Assert.Equal(expected, names(document.OptionalContentProperties.DisplayTree.Nodes));
+		}
+
 		[Fact]
 		public void BrushesAcceptOnlyTheirKindOfColor()
 		{

@@ -70,13 +70,13 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     }
                     else
                     {
-                        // With no node before it, only the first top-level node parsed from the
-                        // subarray is kept and the rest are dropped. For example, ["Label" A B]
-                        // yields the "Label" node, with A and B beneath it.
+                        // With no node before it, every top-level node parsed from the subarray
+                        // is added at the top level. For example, ["Label" A B] yields the "Label"
+                        // node, with A and B beneath it, and [A B] yields A and B.
                         var dissambigousArray = new PdfOptionalContentDisplayTreeNodeCollection(subarray, dataMap);
-                        if (dissambigousArray.Count > 0)
+                        for (int j = 0; j < dissambigousArray.Count; j++)
                         {
-                            _nodes.Add(dissambigousArray[0]);
+                            _nodes.Add(dissambigousArray[j]);
                         }
                     }
                 }

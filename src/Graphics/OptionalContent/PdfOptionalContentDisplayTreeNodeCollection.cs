@@ -57,10 +57,18 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 
                 PdfCosArray subarray = orderArray[i] as PdfCosArray;
 
-                // A subarray seen before any node has been created is ignored.
+                // A subarray seen before any node has been created adds its nodes to the current
+                // collection.
                 if (subarray != null && currentNode != null)
                 {
                     currentNode.Nodes = new PdfOptionalContentDisplayTreeNodeCollection(subarray, dataMap);
+                }
+                else if (subarray != null)
+                {
+                    foreach (PdfOptionalContentDisplayTreeNode node in new PdfOptionalContentDisplayTreeNodeCollection(subarray, dataMap))
+                    {
+                        currentCollection.Add(node);
+                    }
                 }
             }
         }
