@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Core.Cos
@@ -183,8 +184,7 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// Only the text Value is compared, so two strings differing only in BinaryValue count as a
-        /// match.
+        /// Both the text Value and the BinaryValue bytes must match.
         /// </summary>
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 return false;
             }
-            return stringObject.Value == this.Value;
+            return stringObject.Value == this.Value && (stringObject.rawData == this.rawData || (stringObject.rawData != null && this.rawData != null && stringObject.rawData.SequenceEqual(this.rawData)));
         }
 
         internal override PdfCosObject DeepClone()
