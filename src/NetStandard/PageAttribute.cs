@@ -341,7 +341,8 @@ namespace Mivoza.Pdf.NetStandard
 							LayoutInformation = 0.0;
 							for(int k =start; k < start + size; k++)
 							{
-								LayoutInformation+= gs[k].Width;
+								// 字符间距不在字形宽度内，但每个被遮蔽的字符后也有
+								LayoutInformation+= gs[k].Width + graphicsState.CharacterSpacing * graphicsState.HorizontalScaling * point.X;
 							}
 							if(LayoutInformation>0)
 							{

@@ -353,12 +353,14 @@ namespace Mivoza.Pdf.NetStandard
                             kern = 0;
                             for (int j = removedIndex; j < removedIndex + removedLength; j++)
                             {
-                                kern += encodedGlyphs[j].Width;
+                                // Character spacing follows every removed glyph but is not part
+                                // of its width.
+                                kern += encodedGlyphs[j].Width + state.CharacterSpacing * state.HorizontalScaling * scale.X;
                             }
                             if (kern > 0)
                             {
                                 // TJ numbers are in thousandths of text space and are subtracted
-                                // from the position, so the negated sum of widths moves the next
+                                // from the position, so the negated sum of advances moves the next
                                 // glyph to where it originally stood. Example: width 6 at size 12
                                 // gives -500.
                                 PdfCosNumber editedKern = new PdfCosNumber(-kern * 1000 / textFragment.TransformedFontSize);

@@ -341,6 +341,23 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void RedactionInTextWithCharacterSpacingLeavesTheTextAfterItInPlace()
+        {
+            PdfFixedDocument document = RawTextPage("BT /F1 12 Tf 2 Tc 72 700 Td (Secret ab) Tj (After it) Tj ET", "/WinAnsiEncoding");
+            PdfTextFragment before = new PdfContentExtractor(document.Pages[0]).ExtractTextFragments().Last();
+            PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(70, 84, 30, 10));
+            redactor.ApplyRedaction();
+
+            PdfTextFragmentCollection fragments = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractTextFragments();
+            Assert.DoesNotContain(fragments, f => f.Text.Contains("Secret"));
+            PdfTextFragment after = fragments.Last();
+            Assert.Equal(before.Text, after.Text);
+            Assert.Equal(before.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)), after.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
+        }
+
+        [Fact]
         public void GrayTransformLeavesNoRgbColour()
         {
             PdfFixedDocument document = MakeLoadedPage();
