@@ -126,6 +126,19 @@ namespace Mivoza.Pdf.NetStandard
 			//如果已经被修改
 			if(array != null )
 			{
+				 //' 与 " 先换行（" 还先设置字间距和字符间距），TJ 不会做这些；另起一行，不与前一个操作符相连
+				 if(operatorType == PdfContentStreamOperatorType.ShowText4)
+				 {
+					 FileHelper.BatchBuildStream(outputStream, "\n");
+					 FileHelper.WriteDoubles(outputStream, graphicsState.WordSpacing);
+					 FileHelper.BatchBuildStream(outputStream, "Tw ");
+					 FileHelper.WriteDoubles(outputStream, graphicsState.CharacterSpacing);
+					 FileHelper.BatchBuildStream(outputStream, "Tc");
+				 }
+				 if(operatorType != PdfContentStreamOperatorType.ShowText)
+				 {
+					 FileHelper.BatchBuildStream(outputStream, "\nT*\n");
+				 }
 				 //写入修改后的TJ操作符参数
 				 XmlFileResolver aaa = new XmlFileResolver(0, outputStream,new ContextProvider(), false);
 				 array.Save(aaa,0);

@@ -138,6 +138,20 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosArray editedText = this.RedactText(state, manager, text, 0);
             if (editedText != null)
             {
+                // TJ does not move to the next line nor set spacing as ' and " do, so those are
+                // written first, on a line of their own.
+                if (_operator == PdfContentStreamOperatorType.ShowText4)
+                {
+                    FileHelper.BatchBuildStream(this.outputStream, "\n");
+                    FileHelper.WriteDoubles(this.outputStream, state.WordSpacing);
+                    FileHelper.BatchBuildStream(this.outputStream, "Tw ");
+                    FileHelper.WriteDoubles(this.outputStream, state.CharacterSpacing);
+                    FileHelper.BatchBuildStream(this.outputStream, "Tc");
+                }
+                if (_operator != PdfContentStreamOperatorType.ShowText)
+                {
+                    FileHelper.BatchBuildStream(this.outputStream, "\nT*\n");
+                }
                 // The edited pieces are saved as an array and closed with TJ, so a removed run
                 // becomes a negative kerning number that keeps the following glyphs in place.
                 XmlFileResolver writer = new XmlFileResolver(0, this.outputStream, new ContextProvider(), false);

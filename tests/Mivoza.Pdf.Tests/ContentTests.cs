@@ -358,6 +358,28 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void RedactionInTextShownWithQuoteOperatorsLeavesTheTextAfterItInPlace()
+        {
+            // ' moves to the next line before showing its string; " also sets word and character
+            // spacing, which stay in force for the text after it.
+            foreach (string content in new[] { "BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj (Secret ab) ' (After it) Tj ET", "BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj 3 1 (Secret ab) \" (After it) Tj ET" })
+            {
+                PdfFixedDocument document = RawTextPage(content, "/WinAnsiEncoding");
+                PdfTextFragment before = new PdfContentExtractor(document.Pages[0]).ExtractTextFragments().Last();
+                PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
+                redactor.BeginRedaction();
+                redactor.RedactArea(new PdfVisualRectangle(70, 98, 30, 10));
+                redactor.ApplyRedaction();
+
+                PdfTextFragmentCollection fragments = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractTextFragments();
+                Assert.DoesNotContain(fragments, f => f.Text.Contains("Secret"));
+                PdfTextFragment after = fragments.Last();
+                Assert.Equal(before.Text, after.Text);
+                Assert.Equal(before.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)), after.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
+            }
+        }
+
+        [Fact]
         public void GrayTransformLeavesNoRgbColour()
         {
             PdfFixedDocument document = MakeLoadedPage();
