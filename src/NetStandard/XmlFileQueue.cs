@@ -523,7 +523,8 @@ namespace Mivoza.Pdf.NetStandard
             if (editingImage != null)
             {
                 //monochromatické grafiky se ukládají kódováním CCITT, pokud jím byly kódovány, jinak flate kódováním
-                if (editingImage.BitsPerComponent * editingImage.ColorSpace.ColorComponentCount == 1)
+                // A stencil mask has no colour space and one component.
+                if (editingImage.BitsPerComponent * (editingImage.ColorSpace != null ? editingImage.ColorSpace.ColorComponentCount : 1) == 1)
                 {
                     string filters = image.GetKeyValueAsString("/Filter", "");
                     if (filters.IndexOf("CCITT") != -1 || filters.IndexOf("CCF") != -1)
