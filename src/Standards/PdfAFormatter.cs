@@ -19,6 +19,9 @@ namespace Mivoza.Pdf.Standards
 		private List<PdfAException> m_aggregatedExceptions;
 		private bool m_rgbProfile;
 		private bool m_cmykProfile;
+		// Resources dictionaries on the current walk, so a form or pattern whose resources lead
+		// back to themselves is not walked again.
+		private HashSet<PdfCosDictionary> m_resourcesOnWalk;
 
 		#endregion
 
@@ -31,6 +34,7 @@ namespace Mivoza.Pdf.Standards
 		{
 			// add everything to aggregated exception.
 			m_aggregatedExceptions = new List<PdfAException>();
+			m_resourcesOnWalk = new HashSet<PdfCosDictionary>();
 		}
 
 		/// <summary>
@@ -680,13 +684,13 @@ namespace Mivoza.Pdf.Standards
 		}
 
 		/// <summary>
-		/// A null resources dictionary is allowed and checks nothing. Sub-dictionaries are checked
-		/// only when they are dictionaries.
+		/// A null resources dictionary is allowed and checks nothing, and so is one already on the
+		/// current walk. Sub-dictionaries are checked only when they are dictionaries.
 		/// </summary>
 		private void ValidateResources(PdfCosDictionary resources, string location, bool checkTrueTypeEmbedding,
 		                               PdfAFormat format, string formatName)
 		{
-			if (resources == null)
+			if (resources == null || !m_resourcesOnWalk.Add(resources))
 			{
 				return;
 			}
@@ -726,6 +730,7 @@ namespace Mivoza.Pdf.Standards
 			{
 				ValidateShadings(shadings, location);
 			}
+			m_resourcesOnWalk.Remove(resources);
 		}
 
 		private void ValidateXObjects(PdfCosDictionary xObjects, string location, bool checkTrueTypeEmbedding,
@@ -759,9 +764,9 @@ namespace Mivoza.Pdf.Standards
 					                                             $"{location} {xObjectKey} XObject resource: PostScript form XObject is not allowed in a {formatName} document."));
 				}
 
-				// Nested resources are checked with the outer location label. The recursion has no
-				// depth limit or record of visited nodes, so it follows the resource graph exactly
-				// as it is.
+				// Nested resources are checked with the outer location label. The recursion stops
+				// only at resources already on the current walk, so shared resources reached by
+				// separate paths are checked on each.
 				PdfCosDictionary resources = xObject[PdfNames.Resources] as PdfCosDictionary;
 				if (resources != null)
 				{

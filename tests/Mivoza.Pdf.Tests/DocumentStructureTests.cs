@@ -337,5 +337,33 @@ namespace Mivoza.Pdf.Tests
             Assert.Same(loadedReports, loadedYear.Parent);
             Assert.NotNull(loadedReports.Parent);
         }
+
+        [Fact]
+        public void PdfAChecksAFormAndAPatternWhoseResourcesHoldThemselves()
+        {
+            // Before the walk stopped at resources already on it, this overflowed the stack.
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /XObject << /Fm1 5 0 R >> /Pattern << /P1 7 0 R >> >> >>",
+                "<< /Length 7 >>\nstream\n/Fm1 Do\nendstream",
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 612 792] /Resources << /Font << /F1 6 0 R >> /XObject << /Fm1 5 0 R >> >> /Length 35 >>\nstream\nBT /F1 12 Tf 72 700 Td (Form) Tj ET\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Type /Pattern /PatternType 1 /PaintType 1 /TilingType 1 /XStep 10 /YStep 10 /BBox [0 0 10 10] /Resources << /Pattern << /P1 7 0 R >> >> /Length 0 >>\nstream\n\nendstream",
+            };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            StringBuilder xref = new StringBuilder("xref\n0 8\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Length; i++)
+            {
+                xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
+                pdf.Append(i + 1 + " 0 obj\n" + objects[i] + "\nendobj\n");
+            }
+            pdf.Append(xref + "trailer\n<< /Size 8 /Root 1 0 R >>\nstartxref\n" + pdf.Length + "\n%%EOF\n");
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+
+            PdfAAggregateException error = Assert.Throws<PdfAAggregateException>(() => PdfAFormatter.Save(document, new MemoryStream(), PdfAFormat.PdfA1b));
+            Assert.Contains(error.InnerExceptions, e => e.ErrorCode == PdfAError.StandardPdfFontIsNotAllowed);
+        }
     }
 }
