@@ -234,8 +234,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // This form sets word and character spacing first, and those values stay in the
                 // state for later text.
-                state.WordSpacing = doubleOperands[0];
-                state.CharacterSpacing = doubleOperands[1];
+                state.WordSpacing = doubleOperands[1];
+                state.CharacterSpacing = doubleOperands[2];
                 HandleMoveStartNextTextLine(state);
                 PdfCosString text = (objectOperands[0] as PdfCosString);
                 QuotePackage(state, context as ResourceProvider, text, op);

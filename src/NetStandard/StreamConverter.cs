@@ -233,8 +233,8 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// The first operand becomes word spacing and the second character spacing before
 				// the line move, so the new spacing applies to this string.
-				state.WordSpacing = doubleOperands[0];
-				state.CharacterSpacing = doubleOperands[1];
+				state.WordSpacing = doubleOperands[1];
+				state.CharacterSpacing = doubleOperands[2];
 				HandleMoveStartNextTextLine(state);
 
 				PdfCosString text = objectOperands[0] as PdfCosString;

@@ -366,6 +366,10 @@ namespace Mivoza.Pdf.Tests
             {
                 PdfFixedDocument document = RawTextPage(content, "/WinAnsiEncoding");
                 PdfTextFragment before = new PdfContentExtractor(document.Pages[0]).ExtractTextFragments().Last();
+                // The same text with the move and the spacing written out stands in the same place.
+                string spelledOut = content.Replace("(Secret ab) '", "T* (Secret ab) Tj").Replace("3 1 (Secret ab) \"", "3 Tw 1 Tc T* (Secret ab) Tj");
+                PdfTextFragment expected = new PdfContentExtractor(RawTextPage(spelledOut, "/WinAnsiEncoding").Pages[0]).ExtractTextFragments().Last();
+                Assert.Equal(expected.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)), before.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
                 PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
                 redactor.BeginRedaction();
                 redactor.RedactArea(new PdfVisualRectangle(70, 98, 30, 10));
