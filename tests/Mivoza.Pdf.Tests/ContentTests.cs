@@ -341,28 +341,12 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void RedactionInTextWithCharacterSpacingLeavesTheTextAfterItInPlace()
+        public void RedactionInTextWithCharacterSpacingOrShownWithQuoteOperatorsLeavesTheTextAfterItInPlace()
         {
-            PdfFixedDocument document = RawTextPage("BT /F1 12 Tf 2 Tc 72 700 Td (Secret ab) Tj (After it) Tj ET", "/WinAnsiEncoding");
-            PdfTextFragment before = new PdfContentExtractor(document.Pages[0]).ExtractTextFragments().Last();
-            PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
-            redactor.BeginRedaction();
-            redactor.RedactArea(new PdfVisualRectangle(70, 84, 30, 10));
-            redactor.ApplyRedaction();
-
-            PdfTextFragmentCollection fragments = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractTextFragments();
-            Assert.DoesNotContain(fragments, f => f.Text.Contains("Secret"));
-            PdfTextFragment after = fragments.Last();
-            Assert.Equal(before.Text, after.Text);
-            Assert.Equal(before.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)), after.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
-        }
-
-        [Fact]
-        public void RedactionInTextShownWithQuoteOperatorsLeavesTheTextAfterItInPlace()
-        {
-            // ' moves to the next line before showing its string; " also sets word and character
-            // spacing, which stay in force for the text after it.
-            foreach (string content in new[] { "BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj (Secret ab) ' (After it) Tj ET", "BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj 3 1 (Secret ab) \" (After it) Tj ET" })
+            // Character spacing follows each redacted glyph too. ' moves to the next line before
+            // showing its string; " also sets word and character spacing, which stay in force for
+            // the text after it.
+            foreach ((string content, double bottom) in new[] { ("BT /F1 12 Tf 2 Tc 72 700 Td (Secret ab) Tj (After it) Tj ET", 84.0), ("BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj (Secret ab) ' (After it) Tj ET", 98.0), ("BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj 3 1 (Secret ab) \" (After it) Tj ET", 98.0) })
             {
                 PdfFixedDocument document = RawTextPage(content, "/WinAnsiEncoding");
                 PdfTextFragment before = new PdfContentExtractor(document.Pages[0]).ExtractTextFragments().Last();
@@ -372,7 +356,7 @@ namespace Mivoza.Pdf.Tests
                 Assert.Equal(expected.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)), before.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
                 PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
                 redactor.BeginRedaction();
-                redactor.RedactArea(new PdfVisualRectangle(70, 98, 30, 10));
+                redactor.RedactArea(new PdfVisualRectangle(70, bottom, 30, 10));
                 redactor.ApplyRedaction();
 
                 PdfTextFragmentCollection fragments = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractTextFragments();

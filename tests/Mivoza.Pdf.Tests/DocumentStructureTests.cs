@@ -67,6 +67,20 @@ namespace Mivoza.Pdf.Tests
             Assert.Equal("Document", loadedRoot.Type);
         }
 
+        // A file written from the given objects, numbered from 1, with the first as the catalog.
+        private static PdfFixedDocument LoadObjects(string[] objects)
+        {
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            StringBuilder xref = new StringBuilder("xref\n0 " + (objects.Length + 1) + "\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Length; i++)
+            {
+                xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
+                pdf.Append(i + 1 + " 0 obj\n" + objects[i] + "\nendobj\n");
+            }
+            pdf.Append(xref + "trailer\n<< /Size " + (objects.Length + 1) + " /Root 1 0 R >>\nstartxref\n" + pdf.Length + "\n%%EOF\n");
+            return new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+        }
+
         private static PdfFixedDocument PdfADocument()
         {
             PdfFixedDocument document = new PdfFixedDocument();
@@ -267,15 +281,7 @@ namespace Mivoza.Pdf.Tests
                 "<< /Length 42 >>\nstream\nBT /F1 12 Tf 72 700 Td (Nested page) Tj ET\nendstream",
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
             };
-            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
-            StringBuilder xref = new StringBuilder("xref\n0 7\n0000000000 65535 f \n");
-            for (int i = 0; i < objects.Length; i++)
-            {
-                xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
-                pdf.Append(i + 1 + " 0 obj\n" + objects[i] + "\nendobj\n");
-            }
-            pdf.Append(xref + "trailer\n<< /Size 7 /Root 1 0 R >>\nstartxref\n" + pdf.Length + "\n%%EOF\n");
-            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+            PdfFixedDocument document = LoadObjects(objects);
 
             PdfAAggregateException error = Assert.Throws<PdfAAggregateException>(() => PdfAFormatter.Save(document, new MemoryStream(), PdfAFormat.PdfA1b));
             Assert.Contains(error.InnerExceptions, e => e.ErrorCode == PdfAError.StandardPdfFontIsNotAllowed);
@@ -352,15 +358,7 @@ namespace Mivoza.Pdf.Tests
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
                 "<< /Type /Pattern /PatternType 1 /PaintType 1 /TilingType 1 /XStep 10 /YStep 10 /BBox [0 0 10 10] /Resources << /Pattern << /P1 7 0 R >> >> /Length 0 >>\nstream\n\nendstream",
             };
-            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
-            StringBuilder xref = new StringBuilder("xref\n0 8\n0000000000 65535 f \n");
-            for (int i = 0; i < objects.Length; i++)
-            {
-                xref.Append(pdf.Length.ToString("D10") + " 00000 n \n");
-                pdf.Append(i + 1 + " 0 obj\n" + objects[i] + "\nendobj\n");
-            }
-            pdf.Append(xref + "trailer\n<< /Size 8 /Root 1 0 R >>\nstartxref\n" + pdf.Length + "\n%%EOF\n");
-            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+            PdfFixedDocument document = LoadObjects(objects);
 
             PdfAAggregateException error = Assert.Throws<PdfAAggregateException>(() => PdfAFormatter.Save(document, new MemoryStream(), PdfAFormat.PdfA1b));
             Assert.Contains(error.InnerExceptions, e => e.ErrorCode == PdfAError.StandardPdfFontIsNotAllowed);
