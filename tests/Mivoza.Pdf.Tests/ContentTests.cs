@@ -346,6 +346,7 @@ namespace Mivoza.Pdf.Tests
             // Character spacing follows each redacted glyph too. ' moves to the next line before
             // showing its string; " also sets word and character spacing, which stay in force for
             // the text after it.
+            IEnumerable<string> Corners(PdfTextFragment fragment) => fragment.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3));
             foreach ((string content, double bottom) in new[] { ("BT /F1 12 Tf 2 Tc 72 700 Td (Secret ab) Tj (After it) Tj ET", 84.0), ("BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj (Secret ab) ' (After it) Tj ET", 98.0), ("BT /F1 12 Tf 14 TL 72 700 Td (Top) Tj 3 1 (Secret ab) \" (After it) Tj ET", 98.0) })
             {
                 PdfFixedDocument document = RawTextPage(content, "/WinAnsiEncoding");
@@ -353,7 +354,7 @@ namespace Mivoza.Pdf.Tests
                 // The same text with the move and the spacing written out stands in the same place.
                 string spelledOut = content.Replace("(Secret ab) '", "T* (Secret ab) Tj").Replace("3 1 (Secret ab) \"", "3 Tw 1 Tc T* (Secret ab) Tj");
                 PdfTextFragment expected = new PdfContentExtractor(RawTextPage(spelledOut, "/WinAnsiEncoding").Pages[0]).ExtractTextFragments().Last();
-                Assert.Equal(expected.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)), before.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
+                Assert.Equal(Corners(expected), Corners(before));
                 PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
                 redactor.BeginRedaction();
                 redactor.RedactArea(new PdfVisualRectangle(70, bottom, 30, 10));
@@ -363,7 +364,7 @@ namespace Mivoza.Pdf.Tests
                 Assert.DoesNotContain(fragments, f => f.Text.Contains("Secret"));
                 PdfTextFragment after = fragments.Last();
                 Assert.Equal(before.Text, after.Text);
-                Assert.Equal(before.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)), after.FragmentCorners.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
+                Assert.Equal(Corners(before), Corners(after));
             }
         }
 
