@@ -189,20 +189,20 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (fieldInfo.SetFlags != long.MaxValue)
 				{
-					Editable = (fieldInfo.SetFlags & 262144L) == 262144L;
-					Sort = (fieldInfo.SetFlags & 524288L) == 524288L;
-					EnableSpellCheck = !((fieldInfo.SetFlags & 4194304L) == 4194304L);
-					CommitOnSelectionChange = (fieldInfo.SetFlags & 67108864L) == 67108864L;
+					Editable = Editable || (fieldInfo.SetFlags & 262144L) == 262144L;
+					Sort = Sort || (fieldInfo.SetFlags & 524288L) == 524288L;
+					EnableSpellCheck = EnableSpellCheck && !((fieldInfo.SetFlags & 4194304L) == 4194304L);
+					CommitOnSelectionChange = CommitOnSelectionChange || (fieldInfo.SetFlags & 67108864L) == 67108864L;
 				}
 
-				// ReplacePackage acts as a clear mask, so each bit is inverted. When both masks
-				// are supplied, it runs after CloneAssistant and its values win.
+				// /ClrFf acts as a clear mask, so only the flags whose bits it holds are turned off.
+				// When both masks are supplied, it runs after /SetFf and its values win.
 				if (fieldInfo.ClearFlags != long.MaxValue)
 				{
-					Editable = !((fieldInfo.ClearFlags & 262144L) == 262144L);
-					Sort = !((fieldInfo.ClearFlags & 524288L) == 524288L);
-					EnableSpellCheck = (fieldInfo.ClearFlags & 4194304L) == 4194304L;
-					CommitOnSelectionChange = !((fieldInfo.ClearFlags & 67108864L) == 67108864L);
+					Editable = Editable && !((fieldInfo.ClearFlags & 262144L) == 262144L);
+					Sort = Sort && !((fieldInfo.ClearFlags & 524288L) == 524288L);
+					EnableSpellCheck = EnableSpellCheck || (fieldInfo.ClearFlags & 4194304L) == 4194304L;
+					CommitOnSelectionChange = CommitOnSelectionChange && !((fieldInfo.ClearFlags & 67108864L) == 67108864L);
 				}
 			}
 		}

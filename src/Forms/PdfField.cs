@@ -928,8 +928,8 @@ namespace Mivoza.Pdf.Forms
 
 		internal virtual void ImportValue(FdfFieldEntry fieldInfo)
 		{
-            // ReduceAction sets the flags directly and takes priority. CloneAssistant sets them,
-            // and then ReplacePackage clears them with inverted bits. long.MaxValue marks an
+            // /Ff sets the flags directly and takes priority. /SetFf turns on the flags whose bits
+            // it holds, and then /ClrFf turns off those whose bits it holds. long.MaxValue marks an
             // absent source.
             if (fieldInfo.Flags != long.MaxValue) {
                 ReadOnly = (fieldInfo.Flags & 1L) == 1L;
@@ -938,15 +938,15 @@ namespace Mivoza.Pdf.Forms
             }
             else {
                 if (fieldInfo.SetFlags != long.MaxValue) {
-                    ReadOnly = (fieldInfo.SetFlags & 1L) == 1L;
-                    Required = (fieldInfo.SetFlags & 2L) == 2L;
-                    Export = !((fieldInfo.SetFlags & 4L) == 4L);
+                    ReadOnly = ReadOnly || (fieldInfo.SetFlags & 1L) == 1L;
+                    Required = Required || (fieldInfo.SetFlags & 2L) == 2L;
+                    Export = Export && !((fieldInfo.SetFlags & 4L) == 4L);
                 }
 
                 if (fieldInfo.ClearFlags != long.MaxValue) {
-                    ReadOnly = !((fieldInfo.ClearFlags & 1L) == 1L);
-                    Required = !((fieldInfo.ClearFlags & 2L) == 2L);
-                    Export = (fieldInfo.ClearFlags & 4L) == 4L;
+                    ReadOnly = ReadOnly && !((fieldInfo.ClearFlags & 1L) == 1L);
+                    Required = Required && !((fieldInfo.ClearFlags & 2L) == 2L);
+                    Export = Export || (fieldInfo.ClearFlags & 4L) == 4L;
                 }
             }
         }

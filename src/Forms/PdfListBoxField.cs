@@ -157,13 +157,13 @@ namespace Mivoza.Pdf.Forms
 			}
 			else if (streamEditor.SetFlags != long.MaxValue)
 			{
-				this.Sort = (streamEditor.SetFlags & (1 << 19)) == (1 << 19);
-				this.CommitOnSelectionChange = (streamEditor.SetFlags & (1 << 26)) == (1 << 26);
+				this.Sort = this.Sort || (streamEditor.SetFlags & (1 << 19)) == (1 << 19);
+				this.CommitOnSelectionChange = this.CommitOnSelectionChange || (streamEditor.SetFlags & (1 << 26)) == (1 << 26);
 			}
 			if (streamEditor.ClearFlags != long.MaxValue)
 			{
-				this.Sort = !((streamEditor.ClearFlags & (1 << 19)) == (1 << 19));
-				this.CommitOnSelectionChange = !((streamEditor.ClearFlags & (1 << 26)) == (1 << 26));
+				this.Sort = this.Sort && !((streamEditor.ClearFlags & (1 << 19)) == (1 << 19));
+				this.CommitOnSelectionChange = this.CommitOnSelectionChange && !((streamEditor.ClearFlags & (1 << 26)) == (1 << 26));
 			}
 		}
 	}

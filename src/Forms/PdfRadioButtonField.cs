@@ -301,9 +301,9 @@ namespace Mivoza.Pdf.Forms
 
 			base.ImportValue(stream);
 
-			// A flag value of long.MaxValue means "not given". The first source that is present
-			// decides, except that a later source may override the one checked before it. The last
-			// source sets the flag inverted.
+			// A flag value of long.MaxValue means "not given". /Ff, when given, decides alone;
+			// otherwise /SetFf turns the flag on if it holds its bit, and then /ClrFf turns it off
+			// if it holds its bit.
 			if (stream.Flags != long.MaxValue)
 			{
 				NoToggleToOff = (stream.Flags & (1L << 14)) == (1L << 14);
@@ -312,12 +312,12 @@ namespace Mivoza.Pdf.Forms
 
 			if (stream.SetFlags != long.MaxValue)
 			{
-				NoToggleToOff = (stream.SetFlags & (1L << 14)) == (1L << 14);
+				NoToggleToOff = NoToggleToOff || (stream.SetFlags & (1L << 14)) == (1L << 14);
 			}
 
 			if (stream.ClearFlags != long.MaxValue)
 			{
-				NoToggleToOff = !((stream.ClearFlags & (1L << 14)) == (1L << 14));
+				NoToggleToOff = NoToggleToOff && !((stream.ClearFlags & (1L << 14)) == (1L << 14));
 			}
 		}
 

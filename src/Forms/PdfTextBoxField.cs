@@ -369,9 +369,10 @@ namespace Mivoza.Pdf.Forms
 
 			base.ImportValue(reader);
 
-			// long.MaxValue marks a flag set as absent. The first flag set present is applied, and
-			// then the method returns. The bits match the properties above, and because of the
-			// exclusion rules the later assignments among Multiline, Password and Comb win.
+			// long.MaxValue marks a flag set as absent. /Ff, when present, is applied and the method
+			// returns; else /SetFf turns on, and then /ClrFf turns off, the flags whose bits they
+			// hold. The bits match the properties above, and because of the exclusion rules the
+			// later assignments among Multiline, Password and Comb win.
 			if (reader.Flags != long.MaxValue)
 			{
 				Multiline		= (reader.Flags & 0x1000) == 0x1000;
@@ -383,19 +384,19 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (reader.SetFlags != long.MaxValue)
 			{
-				Multiline		= (reader.SetFlags & 0x1000) == 0x1000;
-				Password		= (reader.SetFlags & 0x2000) == 0x2000;
-				SpellCheck		= !((reader.SetFlags & 0x400000) == 0x400000);
-				Scroll			= !((reader.SetFlags & 0x800000) == 0x800000);
-				Comb			= (reader.SetFlags & 0x1000000) == 0x1000000;
+				Multiline		= Multiline || (reader.SetFlags & 0x1000) == 0x1000;
+				Password		= Password || (reader.SetFlags & 0x2000) == 0x2000;
+				SpellCheck		= SpellCheck && !((reader.SetFlags & 0x400000) == 0x400000);
+				Scroll			= Scroll && !((reader.SetFlags & 0x800000) == 0x800000);
+				Comb			= Comb || (reader.SetFlags & 0x1000000) == 0x1000000;
 			}
 			if (reader.ClearFlags != long.MaxValue)
 			{
-				Multiline		= !((reader.ClearFlags & 0x1000) == 0x1000);
-				Password		= !((reader.ClearFlags & 0x2000) == 0x2000);
-				SpellCheck		= (reader.ClearFlags & 0x400000) == 0x400000;
-				Scroll			= (reader.ClearFlags & 0x800000) == 0x800000;
-				Comb			= !((reader.ClearFlags & 0x1000000) == 0x1000000);
+				Multiline		= Multiline && !((reader.ClearFlags & 0x1000) == 0x1000);
+				Password		= Password && !((reader.ClearFlags & 0x2000) == 0x2000);
+				SpellCheck		= SpellCheck || (reader.ClearFlags & 0x400000) == 0x400000;
+				Scroll			= Scroll || (reader.ClearFlags & 0x800000) == 0x800000;
+				Comb			= Comb && !((reader.ClearFlags & 0x1000000) == 0x1000000);
 			}
 		}
 

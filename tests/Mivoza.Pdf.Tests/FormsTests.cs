@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void ListFlagsComeFromASetOrClearMaskGivenAlone()
+        public void SetAndClearMasksChangeOnlyTheFlagsWhoseBitsTheyHold()
         {
             PdfFixedDocument document = new PdfFixedDocument();
             PdfPage page = document.Pages.Add();
@@ -478,9 +478,12 @@ namespace Mivoza.Pdf.Tests
             page.Fields.Add(sorted);
             PdfListBoxField plain = new PdfListBoxField("plain");
             page.Fields.Add(plain);
+            PdfTextBoxField note = new PdfTextBoxField("note");
+            page.Fields.Add(note);
 
-            // An FDF that clears Sort (bit 20) on one list and sets it on the other, with no /Ff.
-            string fdf = "%FDF-1.2\n1 0 obj << /FDF << /Fields [<< /T (sorted) /ClrFf 524288 >> << /T (plain) /SetFf 524288 >>] >> >> endobj\n" +
+            // An FDF that clears Sort (bit 20) on one list and sets it on the other, and sets
+            // Multiline (bit 13) and clears Password (bit 14) on the text box, with no /Ff.
+            string fdf = "%FDF-1.2\n1 0 obj << /FDF << /Fields [<< /T (sorted) /ClrFf 524288 >> << /T (plain) /SetFf 524288 >> << /T (note) /SetFf 4096 /ClrFf 8192 >>] >> >> endobj\n" +
                 "trailer << /Root 1 0 R >>\n%%EOF\n";
             document.Form.ImportData(new MemoryStream(Encoding.ASCII.GetBytes(fdf)), PdfFormDataFormat.FDF);
 
@@ -488,6 +491,10 @@ namespace Mivoza.Pdf.Tests
             Assert.True(sorted.CommitOnSelectionChange);
             Assert.True(plain.Sort);
             Assert.False(plain.CommitOnSelectionChange);
+            Assert.True(note.Multiline);
+            Assert.False(note.Comb);
+            Assert.False(note.ReadOnly);
+            Assert.True(note.Scroll);
         }
 
         [Fact]
