@@ -79,41 +79,48 @@ namespace Mivoza.Pdf.NetStandard
         internal virtual void BatchBuildDialog(Stream stream)
         {
             long dataHeaderPos                = stream.Seek(pathPosition,      SeekOrigin.Begin);
-            stream.WriteByte((byte) dataHeader);
+            WriteBigEndian(stream, dataHeader);
             long             parentNamePos    = stream.Seek(previousManager,   SeekOrigin.Begin);
-            stream.WriteByte((byte) parentName);
+            WriteBigEndian(stream, parentName);
             long             sessionPos       = stream.Seek(previousFilter,    SeekOrigin.Begin);
             currentSession.ExitForm(stream);
             long             captionTokenPos  = stream.Seek(nextOptions, SeekOrigin.Begin);
-            stream.WriteByte((byte) captionToken);
+            WriteBigEndian(stream, captionToken);
             stream.Seek(activeNode, SeekOrigin.Begin);
-            stream.WriteByte((byte) childOutput);
+            WriteBigEndian(stream, childOutput);
             stream.Seek(nextId, SeekOrigin.Begin);
-            stream.WriteByte((byte) sessionPosition);
+            WriteBigEndian(stream, sessionPosition);
             stream.Seek(outputInstance, SeekOrigin.Begin);
             windowID.HidePane(stream);
             long             firstUserDataPos = stream.Seek(propStoreEnabled, SeekOrigin.Begin);
-            stream.WriteByte((byte) firstUserData);
+            WriteBigEndian(stream, firstUserData);
             long             captionIdPos = stream.Seek(messageList, SeekOrigin.Begin);
-            stream.WriteByte((byte) captionID);
+            WriteBigEndian(stream, captionID);
             long             captionInstancePos = stream.Seek(ProjectFactory.currentCancel, SeekOrigin.Begin);
-            stream.WriteByte((byte) captionInstance);
+            WriteBigEndian(stream, captionInstance);
             long             colorTokenPos = stream.Seek(childHandler, SeekOrigin.Begin);
-            stream.WriteByte((byte) colorToken);
+            WriteBigEndian(stream, colorToken);
             stream.Seek(nodeCount, SeekOrigin.Begin);
-            stream.WriteByte((byte) childCategory);
+            WriteBigEndian(stream, childCategory);
             long             lineTokenPos = stream.Seek(containerMap, SeekOrigin.Begin);
-            stream.WriteByte((byte) lineToken);
+            WriteBigEndian(stream, lineToken);
             long             currentUserDataPos = stream.Seek(keywordsToken, SeekOrigin.Begin);
-            stream.WriteByte((byte) currentUserData);
+            WriteBigEndian(stream, currentUserData);
             long             lastLogPos = stream.Seek(variableCollection, SeekOrigin.Begin);
-            stream.WriteByte((byte) lastLog);
+            WriteBigEndian(stream, lastLog);
             long             addressPos = stream.Seek(captionInitialized, SeekOrigin.Begin);
             addressCollection.SplitControl(stream);
             long activeUserDataPos = stream.Seek(namesInstance, SeekOrigin.Begin);
-            stream.WriteByte((byte) activeUserData);
+            WriteBigEndian(stream, activeUserData);
             stream.Seek(rootHandler, SeekOrigin.Begin);
             stream.Write(optionsAvailable, 0, optionsAvailable.Length);
+        }
+        internal static void WriteBigEndian(Stream stream, int value)
+        {
+            stream.WriteByte((byte) (value >> 24));
+            stream.WriteByte((byte) (value >> 16));
+            stream.WriteByte((byte) (value >> 8));
+            stream.WriteByte((byte) value);
         }
     }
 
@@ -164,9 +171,9 @@ namespace Mivoza.Pdf.NetStandard
         }
         internal virtual void SplitControl(Stream stream)
         {
-            new BinaryWriter(stream).Write(previousManager);
-            new BinaryWriter(stream).Write(activeNode);
-            new BinaryWriter(stream).Write(namesInstance);
+            ProjectFactory.WriteBigEndian(stream, previousManager);
+            ProjectFactory.WriteBigEndian(stream, activeNode);
+            ProjectFactory.WriteBigEndian(stream, namesInstance);
         }
     }
 
