@@ -336,17 +336,17 @@ namespace Mivoza.Pdf.NetStandard
             int entriesOffset = countOffset + 4;                                    // entries offset
             int dataOffset = entriesOffset + 3 * count * 4;                         // data offset
             long position = stream.Seek(countOffset, SeekOrigin.Begin);
-            new BinaryWriter(stream).Write(count);
+            ProjectFactory.WriteBigEndian(stream, count);
             int entryOffset = entriesOffset;
             int dataPosition = dataOffset;
             foreach (ConfigStream entry in namesInstance)
             {
                 ComponentTable table = (ComponentTable) this[entry.namesInstance];
                 stream.Seek(entryOffset, SeekOrigin.Begin);
-                new BinaryWriter(stream).Write(table.nextId);
-                new BinaryWriter(stream).Write(dataPosition);
-                new BinaryWriter(stream).Write(table.previousUrl);
-                entryOffset += 3 * ConfigStream.currentCancel;
+                ProjectFactory.WriteBigEndian(stream, table.nextId);
+                ProjectFactory.WriteBigEndian(stream, dataPosition);
+                ProjectFactory.WriteBigEndian(stream, table.previousUrl);
+                entryOffset += ConfigStream.currentCancel;
                 long seekPosition = stream.Seek(dataPosition, SeekOrigin.Begin);
                 stream.Write(table.dataList, table.outputCount, table.previousUrl);
                 dataPosition += table.previousUrl;
