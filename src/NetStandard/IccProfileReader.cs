@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.NetStandard
         }
         internal static AssemblyContext EditEditor(OptionsSet curve, int size, int maxValue)
         {
-            if (curve.previousUrl == 1) return new ConditionOptions(curve, size, maxValue);
+            if (curve.previousManager == 1) return new ConditionOptions(curve, size, maxValue);
 
             return new VectorInfo(curve, size, maxValue);
         }
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         internal VectorInfo(OptionsSet curve, int size, int maxValue) : base(curve, size, maxValue)
         {
-            double step = (curve.previousUrl - 1) / (float) (size - 1);
+            double step = (curve.previousManager - 1) / (float) (size - 1);
             for (int index = 0; index < size; index++)
             {
                 double position  = index * step;
