@@ -118,7 +118,7 @@ internal static class PnmReader
                     }
 
                     tuple = tupleStack.Pop();
-                    axVar.arc[j].aqt[i] = (int)(tuple * 255) / bbufs.MaxValue;
+                    axVar.arc[j].aqt[i] = (int)(tuple * ((1L << precision) - 1) / bbufs.MaxValue);
                 }
             }
         }
