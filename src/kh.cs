@@ -198,19 +198,21 @@ internal static class PnmReader
             return;
         }
 
-        int format = int.Parse(text.Substring(1));
+        int format = int.Parse(text.Substring(1, 1));
         if (format < 1 || format > 7)
         {
             return;
         }
 
         b.Format = format;
+        string rest = text.Substring(2).Trim();
         bool sizeRead = false;
         bool endFound = false;
         bool tupleTypeFound = false;
         while (a.Position < a.Length)
         {
-            text = ReadLine(a);
+            text = rest.Length != 0 ? rest : ReadLine(a);
+            rest = string.Empty;
             if (text[0] != '#')
             {
                 int endIndex = 0;
