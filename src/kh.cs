@@ -133,7 +133,7 @@ internal static class PnmReader
 
                     if (byteSample)
                     {
-                        axVar.arc[j].aqt[i] = hiByte;
+                        axVar.arc[j].aqt[i] = hiByte * 255 / bbufs.MaxValue;
                     }
                     else
                     {
