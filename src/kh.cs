@@ -112,7 +112,7 @@ internal static class PnmReader
             {
                 for (j = 0; j < componentCount; j++)
                 {
-                    if (tupleStack.Count == 0)
+                    while (tupleStack.Count == 0 && a.Position < a.Length)
                     {
                         ReadAsciiValues(a, tupleStack);
                     }
@@ -148,7 +148,7 @@ internal static class PnmReader
             var tupleStack = new Stack<uint>(width);
             for (i = 0; i < width * height; i++)
             {
-                if (tupleStack.Count == 0)
+                while (tupleStack.Count == 0 && a.Position < a.Length)
                 {
                     ReadAsciiValues(a, tupleStack);
                 }
@@ -213,7 +213,7 @@ internal static class PnmReader
         {
             text = rest.Length != 0 ? rest : ReadLine(a);
             rest = string.Empty;
-            if (text[0] != '#')
+            if (text.Length != 0 && text[0] != '#')
             {
                 int endIndex = 0;
                 if (format == 7)
@@ -499,8 +499,8 @@ internal static class PnmReader
 
             if (num == 13 || num == 10)
             {
-                int next = a.ReadByte();
-                if (next != -1 && next != 13 && next != 10)
+                int next = num == 13 ? a.ReadByte() : -1;
+                if (next != -1 && next != 10)
                 {
                     a.Position--;
                 }
