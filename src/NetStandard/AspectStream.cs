@@ -56,9 +56,10 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                // When /Folders is absent an empty folder is created and written, so loading a
-                // collection adds /Folders to its dictionary.
-                this.ResolveProcess = new PdfPortfolioFolder();
+                // When /Folders is absent an empty folder is created but not written, so loading a
+                // collection leaves its dictionary as it is; ResolveProcess links the folder once it
+                // holds one.
+                this.folders = new PdfPortfolioFolder();
             }
         }
 
@@ -191,6 +192,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
+                // A folder that the loading constructor left unlinked is linked once it holds a folder.
+                if (this.folders != null && this.folders.Folders.Count > 0 && this.collectionDictionary[PdfNames.Folders] == null)
+                {
+                    this.collectionDictionary[PdfNames.Folders] = this.folders.FolderDictionary;
+                }
                 return this.folders;
             }
             set

@@ -54,7 +54,9 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else
 			{
-				this.RootFolder = new PdfPortfolioFolder();
+				// Without /Folders the empty root folder is kept unlinked, so reading the collection
+				// leaves its dictionary as it is; RootFolder links it once it holds a folder.
+				this._rootFolder = new PdfPortfolioFolder();
 			}
 		}
 #endregion Constructors
@@ -158,6 +160,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
+				// A root folder that the loading constructor left unlinked is linked once it holds a folder.
+				if (this._rootFolder != null && this._rootFolder.Folders.Count > 0 && this._portfolioDictionary[PdfNames.Folders] == null)
+				{
+					this._portfolioDictionary[PdfNames.Folders] = this._rootFolder.FolderDictionary;
+				}
 				return this._rootFolder;
 			}
 			set

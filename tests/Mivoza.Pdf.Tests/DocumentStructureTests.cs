@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Tests
         }
 
         // A file written from the given objects, numbered from 1, with the first as the catalog.
-        private static PdfFixedDocument LoadObjects(string[] objects)
+        private static MemoryStream ObjectsFile(string[] objects)
         {
             StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
             StringBuilder xref = new StringBuilder("xref\n0 " + (objects.Length + 1) + "\n0000000000 65535 f \n");
@@ -78,8 +78,10 @@ namespace Mivoza.Pdf.Tests
                 pdf.Append(i + 1 + " 0 obj\n" + objects[i] + "\nendobj\n");
             }
             pdf.Append(xref + "trailer\n<< /Size " + (objects.Length + 1) + " /Root 1 0 R >>\nstartxref\n" + pdf.Length + "\n%%EOF\n");
-            return new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+            return new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString()));
         }
+
+        private static PdfFixedDocument LoadObjects(string[] objects) => new PdfFixedDocument(ObjectsFile(objects));
 
         private static PdfFixedDocument PdfADocument()
         {
@@ -342,6 +344,28 @@ namespace Mivoza.Pdf.Tests
             PdfPortfolioFolder loadedYear = Assert.Single(loadedReports.Folders);
             Assert.Same(loadedReports, loadedYear.Parent);
             Assert.NotNull(loadedReports.Parent);
+        }
+
+        [Fact]
+        public void LoadedPortfolioWithoutFoldersIsSavedWithoutThemUntilOneIsAdded()
+        {
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R /Collection << /Type /Collection /View /T >> >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] >>",
+            };
+            PdfPortfolio portfolio = new PdfPortfolio(ObjectsFile(objects));
+            Assert.Empty(portfolio.Folders);
+            MemoryStream saved = new MemoryStream();
+            portfolio.Save(saved);
+            Assert.DoesNotContain("/Folders", Qpdf(saved.ToArray(), false));
+
+            portfolio.Folders.Add(new PdfPortfolioFolder("Reports"));
+            saved = new MemoryStream();
+            portfolio.Save(saved);
+            saved.Position = 0;
+            Assert.Equal("Reports", Assert.Single(new PdfPortfolio(saved).Folders).Name);
         }
 
         [Fact]
