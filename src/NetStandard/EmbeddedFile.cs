@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
             set
 			{
                 // The value is passed to AssemblySerializer.EscapeName before it is stored.
-                AssemblySerializer.EscapeName(value);
+                value = AssemblySerializer.EscapeName(value);
                 // The value is stored as a PDF name, which needs the leading slash.
                 stream[PdfNames.Subtype] = new PdfCosName("/" + value);
             }

@@ -139,6 +139,9 @@ namespace Mivoza.Pdf.Tests
             portfolio.Folders.Add(folder);
             PdfPortfolioItem first = new PdfPortfolioItem { FileName = "first.txt", Payload = Encoding.ASCII.GetBytes("first file") };
             first.Folder = folder;
+            // A number sign, allowed in MIME type names, is stored escaped and reads back as set.
+            first.MimeType = "text/x-c#";
+            Assert.Equal("text/x-c#", first.MimeType);
             portfolio.Items.Add(first);
             portfolio.Items.Add(new PdfPortfolioItem { FileName = "second.txt", Payload = Encoding.ASCII.GetBytes("second file") });
             MemoryStream saved = new MemoryStream();
