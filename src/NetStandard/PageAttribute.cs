@@ -714,8 +714,10 @@ namespace Mivoza.Pdf.NetStandard
 			ru.ParseContent(xObjectStream.DecodedStream, true,true);
 			//将输出流返回到开始处
 			ru.DeploySelection.Position = 0;
-			// The form's content is replaced with the redacted operators, compressed with Flate.
+			// The form's content is replaced with the redacted operators, compressed with Flate;
+			// the old DecodeParms described the previous data, so it is removed.
 			xObjectStream[PdfNames.Filter] = PdfNames.FlateDecode;
+			xObjectStream[PdfNames.DecodeParms] = null;
 			xObjectStream.InternalStream = PluginHelper.DeflateData(ru.DeploySelection);
 		}
 	}

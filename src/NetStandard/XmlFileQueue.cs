@@ -733,8 +733,9 @@ namespace Mivoza.Pdf.NetStandard
             redactSequenceHandler.ParseContent(applyTo.DecodedStream, true, true);
             redactSequenceHandler.SortActivator.Position = 0;
             // The rebuilt content is always Flate encoded, whatever the form's original filter
-            // was.
+            // was, and the old DecodeParms, which described the previous data, is removed.
             applyTo[PdfNames.Filter] = PdfNames.FlateDecode;
+            applyTo[PdfNames.DecodeParms] = null;
             applyTo.InternalStream = PluginHelper.DeflateData(redactSequenceHandler.SortActivator);
         }
     }

@@ -168,6 +168,13 @@ namespace Mivoza.Pdf.Tests
                 "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding " + encoding + " >>",
             };
+            return LoadObjects(objects);
+        }
+
+        // A file written from the given objects, numbered from 1, with the first as the catalog;
+        // each character stands for one byte.
+        private static PdfFixedDocument LoadObjects(string[] objects)
+        {
             StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
             List<int> offsets = new List<int>();
             for (int i = 0; i < objects.Length; i++)
@@ -176,10 +183,10 @@ namespace Mivoza.Pdf.Tests
                 pdf.Append((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
             }
             int xref = pdf.Length;
-            pdf.Append("xref\n0 6\n0000000000 65535 f \n");
+            pdf.Append("xref\n0 " + (objects.Length + 1) + "\n0000000000 65535 f \n");
             offsets.ForEach(o => pdf.Append(o.ToString("D10") + " 00000 n \n"));
-            pdf.Append("trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
-            return new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+            pdf.Append("trailer\n<< /Size " + (objects.Length + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
+            return new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(pdf.ToString())));
         }
 
         [Fact]
@@ -366,6 +373,37 @@ namespace Mivoza.Pdf.Tests
                 Assert.Equal(before.Text, after.Text);
                 Assert.Equal(Corners(before), Corners(after));
             }
+        }
+
+        [Fact]
+        public void RedactionInAFormWhoseContentHasAPredictorLeavesTheRestOfTheFormReadable()
+        {
+            // The form's content is Flate-compressed behind a PNG predictor: one row, filter byte 0.
+            string form = "BT /F1 12 Tf 72 700 Td (Secret text) Tj ET BT /F1 12 Tf 72 650 Td (Kept text) Tj ET";
+            MemoryStream packed = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(packed, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(Encoding.ASCII.GetBytes("\0" + form));
+            }
+            string data = Encoding.Latin1.GetString(packed.ToArray());
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /XObject << /Fm1 5 0 R >> >> >>",
+                "<< /Length 7 >>\nstream\n/Fm1 Do\nendstream",
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 612 792] /Resources << /Font << /F1 6 0 R >> >> /Filter /FlateDecode /DecodeParms << /Predictor 12 /Columns " + form.Length + " >> /Length " + data.Length + " >>\nstream\n" + data + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+            };
+            PdfFixedDocument document = LoadObjects(objects);
+            PdfContentRedactor redactor = new PdfContentRedactor(document.Pages[0]);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(60, 80, 300, 16));
+            redactor.ApplyRedaction();
+
+            string text = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractText();
+            Assert.Contains("Kept text", text);
+            Assert.DoesNotContain("Secret", text);
         }
 
         [Fact]
