@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Graphics
 							{
 								temp[j] = (double)lookupTable[i * baseCS + j] / 255;
 							}
-							_baseColorSpace.ConvertToRgbComponents(temp, 0, _colorTable, i * baseCS);
+							_baseColorSpace.ConvertToRgbComponents(temp, 0, _colorTable, i * colorSpaceLen);
 						}
 						break;
 				}

@@ -6,6 +6,7 @@ using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.OptionalContent;
 using Mivoza.Pdf.Graphics.Operators;
 using Mivoza.Pdf.PdfFunctions;
+using Mivoza.Pdf.Transforms;
 using Xunit;
 
 namespace Mivoza.Pdf.Tests
@@ -479,6 +480,26 @@ namespace Mivoza.Pdf.Tests
 				AssertColor(White, saved.Pixel(left + 2, 22));
 				AssertColor(White, saved.Pixel(left + 117, 77));
 			}
+		}
+
+		[Fact]
+		public void CmykTransformKeepsTheColorsOfAnIndexedSpaceOverASeparation()
+		{
+			// The spot's RGB alternate takes tint 0 to green and tint 1 to blue; index 0 holds tint 0, index 1 tint 1.
+			Func<PdfIndexedColorSpace> indexed = () => new PdfIndexedColorSpace
+			{
+				BaseColorSpace = new PdfSeparationColorSpace { Colorant = "Spot", AlternateColorSpace = new PdfRgbColorSpace(), TintTransform = new PdfExponentialFunction(new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }, 1) { Domain = new double[] { 0, 1 } } },
+				ColorCount = 2,
+				ColorTable = new byte[] { 0, 255 },
+			};
+			PdfFixedDocument document = new PdfFixedDocument();
+			PdfPage page = document.Pages.Add();
+			page.Graphics.DrawImage(new PdfRawImage(new MemoryStream(new byte[] { 0, 1 })) { Width = 2, Height = 1, BitsPerComponent = 8, ColorSpace = indexed() }, 0, 0, 100, 50);
+			new PdfPageTransformer(page).ApplyTransform(new PdfConvertToCmykTransform());
+
+			Saved saved = Save(document);
+			AssertColor((0, 166, 80), saved.Pixel(25, 25));
+			AssertColor((46, 49, 146), saved.Pixel(75, 25));
 		}
 	}
 }
