@@ -342,6 +342,15 @@ namespace Mivoza.Pdf.Graphics
 		{
 			int index = (int)(color[colorOffset]);
 			int blockSize = _baseColorSpace.ColorComponentCount;
+			// Separation and DeviceN entries were stored in Init as components of their alternate space.
+			if (_baseColorSpace is PdfSeparationColorSpace)
+			{
+				blockSize = (_baseColorSpace as PdfSeparationColorSpace).AlternateColorSpace.ColorComponentCount;
+			}
+			else if (_baseColorSpace is PdfDeviceNColorSpace)
+			{
+				blockSize = (_baseColorSpace as PdfDeviceNColorSpace).AlternateColorSpace.ColorComponentCount;
+			}
 
 			if (index < 0 || (long)blockSize * index + blockSize > _colorTable.Length)
 			{

@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Tests
 		}
 
 		[Fact]
-		public void CmykTransformKeepsTheColorsOfAnIndexedSpaceOverASeparation()
+		public void CmykTransformKeepsTheColorsOfIndexedSpacesOverASeparationOrDeviceN()
 		{
 			// The spot's RGB alternate takes tint 0 to green and tint 1 to blue; index 0 holds tint 0, index 1 tint 1.
 			Func<PdfIndexedColorSpace> indexed = () => new PdfIndexedColorSpace
@@ -495,11 +495,25 @@ namespace Mivoza.Pdf.Tests
 			PdfFixedDocument document = new PdfFixedDocument();
 			PdfPage page = document.Pages.Add();
 			page.Graphics.DrawImage(new PdfRawImage(new MemoryStream(new byte[] { 0, 1 })) { Width = 2, Height = 1, BitsPerComponent = 8, ColorSpace = indexed() }, 0, 0, 100, 50);
+			PdfIndexedColorSpace fill = indexed();
+			page.Graphics.DrawRectangle(new PdfBrush(new PdfIndexedColor(fill) { ColorIndex = 0 }), 0, 100, 50, 50);
+			page.Graphics.DrawRectangle(new PdfBrush(new PdfIndexedColor(fill) { ColorIndex = 1 }), 50, 100, 50, 50);
+			// Two colorants whose gray alternate is the second one; index 1 holds (1, 0.2).
+			PdfDeviceNColorSpace deviceN = new PdfDeviceNColorSpace { AlternateColorSpace = new PdfGrayColorSpace() };
+			deviceN.ColorantNames.Add("A");
+			deviceN.ColorantNames.Add("B");
+			deviceN.TintTransform = new PdfPostScriptFunction(Encoding.ASCII.GetBytes("{exch pop}")) { Domain = new double[] { 0, 1, 0, 1 }, Range = new double[] { 0, 1 } };
+			PdfIndexedColorSpace overDeviceN = new PdfIndexedColorSpace { BaseColorSpace = deviceN, ColorCount = 2, ColorTable = new byte[] { 0, 255, 255, 51 } };
+			page.Graphics.DrawRectangle(new PdfBrush(new PdfIndexedColor(overDeviceN) { ColorIndex = 1 }), 0, 200, 50, 50);
 			new PdfPageTransformer(page).ApplyTransform(new PdfConvertToCmykTransform());
 
 			Saved saved = Save(document);
-			AssertColor((0, 166, 80), saved.Pixel(25, 25));
-			AssertColor((46, 49, 146), saved.Pixel(75, 25));
+			foreach (int y in new[] { 25, 125 })
+			{
+				AssertColor((0, 166, 80), saved.Pixel(25, y));
+				AssertColor((46, 49, 146), saved.Pixel(75, y));
+			}
+			AssertColor((79, 76, 77), saved.Pixel(25, 225));
 		}
 	}
 }
