@@ -206,6 +206,9 @@ namespace Mivoza.Pdf.Graphics
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void Init()
 		{
+			// The tables are built again on each call, so a changed ColorTable, BaseColorSpace or ColorCount is picked up.
+			_rgbColorTable = null;
+			_colorTable = null;
 			if (_rgbColorTable == null)
 			{
 				PdfColorSpaceType compatibleColorSpace = _baseColorSpace.Type;

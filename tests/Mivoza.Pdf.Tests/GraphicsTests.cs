@@ -515,5 +515,21 @@ namespace Mivoza.Pdf.Tests
 			}
 			AssertColor((79, 76, 77), saved.Pixel(25, 225));
 		}
+
+		[Fact]
+		public void IndexedColorFollowsANewColorTableOrBaseSpaceOnceInitRunsAgain()
+		{
+			PdfIndexedColorSpace indexed = new PdfIndexedColorSpace { ColorCount = 2, ColorTable = new byte[] { 255, 0, 0, 0, 0, 255 } };
+			PdfIndexedColor color = new PdfIndexedColor(indexed) { ColorIndex = 1 };
+			indexed.Init();
+			Assert.Equal(new PdfRgbColor(0, 0, 255), color.ToRgbColor());
+			indexed.ColorTable = new byte[] { 255, 0, 0, 0, 255, 0 };
+			indexed.Init();
+			Assert.Equal(new PdfRgbColor(0, 255, 0), color.ToRgbColor());
+			indexed.BaseColorSpace = new PdfGrayColorSpace();
+			indexed.ColorTable = new byte[] { 0, 128 };
+			indexed.Init();
+			Assert.Equal(new PdfRgbColor(128, 128, 128), color.ToRgbColor());
+		}
 	}
 }
