@@ -35,7 +35,10 @@ namespace Mivoza.Pdf.Internal
 			if (buffer == null)
 				throw new ArgumentNullException("buffer");
 
-			m_memoryStream = new MemoryStream(buffer, index, count);
+			// The bytes are copied into an expandable stream, so bits can be written past their end.
+			m_memoryStream = new MemoryStream(count);
+			m_memoryStream.Write(buffer, index, count);
+			m_memoryStream.Position = 0;
 			// A stream built over existing bytes starts with every bit of the buffer counted as
 			// data.
 			m_bitLength = GetBitLength();
@@ -48,7 +51,9 @@ namespace Mivoza.Pdf.Internal
 
 			// The source stream's bytes are copied, so later writes here never touch the caller's
 			// stream.
-			m_memoryStream = new MemoryStream(stream.ToArray());
+			m_memoryStream = new MemoryStream();
+			stream.WriteTo(m_memoryStream);
+			m_memoryStream.Position = 0;
 			m_bitLength = GetBitLength();
 		}
 
@@ -359,6 +364,7 @@ namespace Mivoza.Pdf.Internal
 			{
 				byte[] buf = new byte[1] { (byte)(bit << 7) };
 				m_memoryStream.Write(buf, 0, 1);
+				m_memoryStream.Seek(-1, SeekOrigin.Current);
 			}
 			else
 			{

@@ -5,6 +5,7 @@ using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.OptionalContent;
 using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Internal;
 using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Transforms;
 using Xunit;
@@ -530,6 +531,17 @@ namespace Mivoza.Pdf.Tests
 			indexed.ColorTable = new byte[] { 0, 128 };
 			indexed.Init();
 			Assert.Equal(new PdfRgbColor(128, 128, 128), color.ToRgbColor());
+		}
+
+		[Fact]
+		public void BitStreamOverExistingBytesGrowsWhenBitsAreWrittenPastItsEnd()
+		{
+			foreach (MemoryStreamWithBits bits in new[] { new MemoryStreamWithBits(new byte[] { 0xA0 }), new MemoryStreamWithBits(new MemoryStream(new byte[] { 0xA0 })) })
+			{
+				bits.Position = 8;
+				Assert.Equal(3, bits.Write(5, 3));
+				Assert.Equal("10100000101", bits.ToString());
+			}
 		}
 	}
 }
