@@ -306,6 +306,9 @@ namespace Mivoza.Pdf.Internal
 				m_memoryStream.Seek(-1, SeekOrigin.Current);
 			}
 
+			// As in ReadInternal, the bits before the start offset are masked away.
+			value &= (BigInteger.One << bitsCount) - 1;
+
 			return value;
 		}
 

@@ -534,13 +534,14 @@ namespace Mivoza.Pdf.Tests
 		}
 
 		[Fact]
-		public void BitStreamOverExistingBytesGrowsWhenBitsAreWrittenPastItsEnd()
+		public void BitStreamOverExistingBytesGrowsPastItsEndAndReadsFromAnyBit()
 		{
 			foreach (MemoryStreamWithBits bits in new[] { new MemoryStreamWithBits(new byte[] { 0xA0 }), new MemoryStreamWithBits(new MemoryStream(new byte[] { 0xA0 })) })
 			{
 				bits.Position = 8;
 				Assert.Equal(3, bits.Write(5, 3));
 				Assert.Equal("10100000101", bits.ToString());
+				Assert.Equal(2, (int)bits.ToBigInteger(1, 3));
 			}
 		}
 	}
