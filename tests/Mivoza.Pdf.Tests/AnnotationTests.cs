@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Text;
 using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Graphics;
 using Xunit;
 
@@ -110,6 +111,29 @@ namespace Mivoza.Pdf.Tests
             process.WaitForExit();
             File.Delete(path);
             Assert.Contains("/OverlayAppearance Do", qdf);
+        }
+
+        [Fact]
+        public void AnnotationOnAPageWithOneContentStreamIsFlattened()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("Kept", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 72, 72);
+            PdfSquareAnnotation square = new PdfSquareAnnotation { InteriorColor = new PdfRgbColor(255, 0, 0) };
+            page.Annotations.Add(square);
+            square.VisualRectangle = new PdfVisualRectangle(100, 100, 100, 50);
+
+            // qpdf joins the content streams into one, and a page loaded without page graphics keeps it so.
+            string path = Path.Combine(Path.GetTempPath(), "flatten-" + Guid.NewGuid().ToString("N"));
+            document.Save(path + ".pdf");
+            Process.Start("qpdf", "--coalesce-contents " + path + ".pdf " + path + "-one.pdf").WaitForExit();
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(path + "-one.pdf")), null, new PdfDocumentFeatures { EnablePageAnnotations = true });
+            File.Delete(path + ".pdf");
+            File.Delete(path + "-one.pdf");
+            loaded.Pages[0].Annotations[0].Flatten();
+
+            Assert.Empty(loaded.Pages[0].Annotations);
+            Assert.Equal(new[] { PdfVisualObjectType.Text, PdfVisualObjectType.Path }, new PdfContentExtractor(loaded.Pages[0]).ExtractVisualObjects(false).Select(o => o.Type).Distinct());
         }
 
         [Fact]
