@@ -209,9 +209,15 @@ namespace Mivoza.Pdf.Redaction {
         /// every area that has a color. The lists must be the same length and in matching order.
         /// </summary>
         void RedactContent(List<PdfStandardRectangle> rectangles, List<PdfColor> colors, List<PdfContentRedactType> types, List<bool> partials) {
-            // Only a Contents array is rewritten; for any other form only the fill boxes are
-            // drawn.
-            PdfCosArray contents = this.page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            // A Contents array is rewritten; a single stream, as a page loaded without page
+            // graphics may have, is first put in an array. For any other form only the fill boxes
+            // are drawn.
+            PdfCosObject pageContents = this.page.ContentStreamContainer[PdfNames.Contents];
+            PdfCosArray contents = pageContents as PdfCosArray;
+            if (pageContents is PdfCosStream) {
+                contents = new PdfCosArray(pageContents);
+                this.page.ContentStreamContainer[PdfNames.Contents] = contents;
+            }
             if (contents != null) {
                 PageAttribute parser = new PageAttribute();
                 ProcessEditor editor = new ProcessEditor(this.page.ContentStreamContainer);
@@ -274,6 +280,21 @@ namespace Mivoza.Pdf.Redaction {
                     }
                     index++;
                 } while (index < contents.Length);
+                // A run that reaches the end of Contents, as on a page loaded without page
+                // graphics, has no graphics stream after it and is merged here.
+                if (buffer.Position > 0) {
+                    buffer.Position = 0;
+                    parser.DeploySelection = new PdfBlockStream();
+                    parser.ParseContent(buffer, true, true);
+                    parser.DeploySelection.Position = 0;
+                    PdfCosStream cs = new PdfCosStream();
+                    cs[PdfNames.Filter] = PdfNames.FlateDecode;
+                    cs.InternalStream = PluginHelper.DeflateData(parser.DeploySelection);
+                    for (; mergedCount > 0; mergedCount--) {
+                        contents.RemoveAt(firstIndex);
+                    }
+                    contents.Insert(firstIndex, cs);
+                }
             }
             // One brush is reused, with its color set again for each area.
             PdfBrush brush = new PdfBrush();

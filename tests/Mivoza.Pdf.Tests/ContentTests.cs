@@ -283,6 +283,18 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void RedactionOnAPageLoadedWithoutPageGraphicsRemovesTheTextUnderTheRectangle()
+        {
+            // Without page graphics the page keeps its single content stream.
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(QpdfFile())), null, new PdfDocumentFeatures { EnablePageGraphics = false });
+            new PdfContentRedactor(document.Pages[0]).RedactArea(new PdfVisualRectangle(30, 70, 58, 40));
+
+            string text = SaveAndRun(document, "pdftotext", "-l 1 {0} -");
+            Assert.DoesNotContain("First", text);
+            Assert.Contains("page", text);
+        }
+
+        [Fact]
         public void RedactionClearsOnlyThePixelsOfOneBitImagesUnderTheRectangle()
         {
             // A white 16 x 1 gray image and, below it, a 16 x 1 stencil mask, both one bit a pixel
