@@ -236,12 +236,14 @@ namespace Mivoza.Pdf.Redaction {
                     if (cs != null) {
                         // Streams for which IsGraphicsStream is false are collected into one buffer,
                         // so an operator sequence split across several streams is parsed as a
-                        // whole.
+                        // whole. A line break follows each, as streams are joined with white space
+                        // between them.
                         if (!cs.IsGraphicsStream) {
                             if (firstIndex == -1) {
                                 firstIndex = index;
                             }
                             cs.DecodedStream.WriteTo(buffer);
+                            FileHelper.BatchBuildStream(buffer, "\n");
                             mergedCount++;
                         } else if (buffer.Position > 0) {
                             buffer.Position = 0;

@@ -295,6 +295,24 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void RedactionKeepsTheContentOfStreamsJoinedWithoutWhiteSpace()
+        {
+            // The first stream ends with the rectangle's fill operator and the second starts with a colour operand.
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            PdfBrush black = new PdfBrush(new PdfRgbColor(0, 0, 0));
+            page.Graphics.DrawString("Secret number 4711", font, black, 72, 100);
+            new PdfContentStream(page.Graphics).WriteBytes(Encoding.ASCII.GetBytes("0 0 1 rg 72 300 100 50 re f"));
+            page.Graphics.Compress();
+            page.Graphics.DrawString("Kept", font, black, 72, 150);
+            document = SaveAndLoad(document);
+            new PdfContentRedactor(document.Pages[0]).RedactArea(new PdfVisualRectangle(60, 88, 300, 16));
+
+            Assert.Equal(new[] { "0,0,255" }, Colours(document, 120, 325));
+        }
+
+        [Fact]
         public void RedactionClearsOnlyThePixelsOfOneBitImagesUnderTheRectangle()
         {
             // A white 16 x 1 gray image and, below it, a 16 x 1 stencil mask, both one bit a pixel
