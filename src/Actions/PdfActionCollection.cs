@@ -59,11 +59,12 @@ namespace Mivoza.Pdf.Actions
         }
 
         /// <summary>
-        /// The new dictionary takes the old one's slot in the array.
+        /// The new dictionary takes the old one's slot in the array; an action of unknown type,
+        /// held as null, has its slot at the same index.
         /// </summary>
         protected override void SetItem(int index, PdfAction action)
         {
-            int slot = cosArray.IndexOf(base[index].CosAction);
+            int slot = base[index] != null ? cosArray.IndexOf(base[index].CosAction) : index;
             base.SetItem(index, action);
             this.cosArray[slot] = action.CosAction;
         }
@@ -73,8 +74,11 @@ namespace Mivoza.Pdf.Actions
             PdfAction removedAction = base[index];
             base.RemoveItem(index);
             // The first array entry equal to that dictionary is removed, found by value rather
-            // than by index.
-            this.cosArray.Remove(removedAction.CosAction);
+            // than by index. An action of unknown type, held as null, is removed at its index.
+            if (removedAction != null)
+                this.cosArray.Remove(removedAction.CosAction);
+            else
+                this.cosArray.RemoveAt(index);
         }
 
         protected override void ClearItems()

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Text;
+using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Graphics;
@@ -134,6 +135,23 @@ namespace Mivoza.Pdf.Tests
 
             Assert.Empty(loaded.Pages[0].Annotations);
             Assert.Equal(new[] { PdfVisualObjectType.Text, PdfVisualObjectType.Path }, new PdfContentExtractor(loaded.Pages[0]).ExtractVisualObjects(false).Select(o => o.Type).Distinct());
+        }
+
+        [Fact]
+        public void NextActionsOfAnUnknownTypeAreRemovedAndReplacedInTheirSlots()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfUriAction action = new PdfUriAction("http://a.example/") { Actions = new PdfActionCollection { new PdfUriAction("http://b.example/"), new PdfUriAction("http://c.example/"), new PdfUriAction("http://d.example/") } };
+            document.Pages.Add().Annotations.Add(new PdfLinkAnnotation { Action = action });
+
+            // A file from elsewhere: the first two next actions are renditions, which load as null.
+            PdfFixedDocument loaded = Load(SaveText(document).Replace("/S /URI/URI (http://b.example/)", "/S /Rendition").Replace("/S /URI/URI (http://c.example/)", "/S /Rendition"));
+            PdfActionCollection next = ((PdfLinkAnnotation)loaded.Pages[0].Annotations[0]).Action.Actions;
+            Assert.Null(next[0]);
+            next.RemoveAt(0);
+            next[0] = new PdfUriAction("http://e.example/");
+
+            Assert.Contains("/Next [<</S /URI/URI (http://e.example/)>> <</S /URI/URI (http://d.example/)>> ]", SaveText(loaded));
         }
 
         [Fact]
