@@ -5,12 +5,13 @@ namespace Mivoza.Pdf
 {
 	/// <summary>
 	/// One page label range; its page number lives outside the dictionary and is written by the
-	/// owning collection into the Nums array.
+	/// owning collection into the Nums array, also when it is changed later.
 	/// </summary>
 	public class PdfPageLabelingRange
 	{
 		private PdfCosDictionary dictionary;
 		private int documentPageNumber;
+		internal PdfPageLabelingRangeCollection owner;
 		public PdfPageLabelingRange()
 		{
 			dictionary = new PdfCosDictionary();
@@ -38,6 +39,12 @@ namespace Mivoza.Pdf
 			set
 			{
 				documentPageNumber = value;
+				// A range held in a collection has its key in the Nums array rewritten too.
+				int index = owner != null ? owner.IndexOf(this) : -1;
+				if(index >= 0)
+				{
+					owner[index] = this;
+				}
 			}
 		}
 		public int LabelPageNumber

@@ -48,6 +48,7 @@ namespace Mivoza.Pdf
 					int pageNumber = nums.GetElementAsInt(j);
 					PdfPageLabelingRange range = new PdfPageLabelingRange(nums[j + 1] as PdfCosDictionary);
 					range.DocumentPageNumber = pageNumber;
+					range.owner = this;
 					base.InsertItem(Count, range);
 				}
 			}
@@ -95,6 +96,7 @@ namespace Mivoza.Pdf
 			}
 			PdfCosArray nums = GetNumsArray(true);
 			base.InsertItem (index, newItem);
+			newItem.owner = this;
 			nums.Insert(2 * index, new PdfCosNumber(newItem.DocumentPageNumber));
 			nums.Insert(2 * index + 1, newItem.PageLabelDictionary);
 		}
@@ -105,6 +107,7 @@ namespace Mivoza.Pdf
 				throw new System.ArgumentNullException("PageLabelingRange");
 			}
 			base.SetItem (index, newItem);
+			newItem.owner = this;
 			PdfCosArray nums = GetNumsArray(true);
 			nums[2 * index] = new PdfCosNumber(newItem.DocumentPageNumber);
 			nums[2 * index + 1] = newItem.PageLabelDictionary;
