@@ -98,9 +98,12 @@ namespace Mivoza.Pdf.Content
         /// <returns>Bates number that exists on the specified document page.</returns>
         public static string ReadBatesNumber(PdfPage page)
         {
-            // Returns an empty string when the page has no content array or no Bates marker.
+            // Returns an empty string when the page has no content or no Bates marker. A single
+            // content stream, as a page loaded without page graphics may have, is read as an
+            // array of one.
             string batesNumber = "";
-            PdfCosArray contentArray = page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            PdfCosObject contents = page.ContentStreamContainer[PdfNames.Contents];
+            PdfCosArray contentArray = contents is PdfCosStream ? new PdfCosArray(contents) : contents as PdfCosArray;
             if (contentArray != null)
             {
                 DialogResolver parser = new DialogResolver();

@@ -592,6 +592,21 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void BatesNumberIsReadFromAPageWithOneContentStream()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfBatesNumber.WriteBatesNumber(document, new PdfBatesNumberProvider { Prefix = "ACME-" }, new PdfBatesNumberAppearance());
+
+            // qpdf joins the content streams into one, and a page loaded without page graphics keeps it so.
+            string path = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N") + ".pdf");
+            SaveAndRun(document, "qpdf", "--coalesce-contents {0} " + path);
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(path)), null, new PdfDocumentFeatures());
+            File.Delete(path);
+            Assert.Equal("ACME-000001", PdfBatesNumber.ReadBatesNumber(loaded.Pages[0]));
+        }
+
+        [Fact]
         public void BatesNumberWrittenOnALoadedPageIsRemovedAndLaterDrawingKeepsItsColour()
         {
             PdfFixedDocument document = MakeLoadedPage();
