@@ -530,7 +530,15 @@ namespace Mivoza.Pdf
 
 			if (this.contentStreamContainer != null)
 			{
-				PdfCosArray contentsArray = this.contentStreamContainer[PdfNames.Contents] as PdfCosArray;
+				PdfCosObject contents = this.contentStreamContainer[PdfNames.Contents];
+				PdfCosArray contentsArray = contents as PdfCosArray;
+				if (contentsArray == null)
+				{
+					// A page loaded without page graphics may hold a single content stream, or
+					// none; it is put in an array so the flattened fields can be added after it.
+					contentsArray = contents != null ? new PdfCosArray(contents) : new PdfCosArray();
+					this.contentStreamContainer[PdfNames.Contents] = contentsArray;
+				}
 
 				for (int i = 0; i < contentsArray.Length; i++)
 				{

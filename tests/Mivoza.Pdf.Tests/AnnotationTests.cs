@@ -3,6 +3,7 @@ using System.Text;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
 using Xunit;
 
@@ -115,7 +116,7 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void AnnotationOnAPageWithOneContentStreamIsFlattened()
+        public void AnnotationsAndFieldsOnAPageWithOneContentStreamAreFlattened()
         {
             PdfFixedDocument document = new PdfFixedDocument();
             PdfPage page = document.Pages.Add();
@@ -123,18 +124,25 @@ namespace Mivoza.Pdf.Tests
             PdfSquareAnnotation square = new PdfSquareAnnotation { InteriorColor = new PdfRgbColor(255, 0, 0) };
             page.Annotations.Add(square);
             square.VisualRectangle = new PdfVisualRectangle(100, 100, 100, 50);
+            PdfTextBoxField field = new PdfTextBoxField("name");
+            document.Pages.Add().Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(100, 200, 200, 30);
+            field.Text = "Filled in";
 
             // qpdf joins the content streams into one, and a page loaded without page graphics keeps it so.
             string path = Path.Combine(Path.GetTempPath(), "flatten-" + Guid.NewGuid().ToString("N"));
             document.Save(path + ".pdf");
             Process.Start("qpdf", "--coalesce-contents " + path + ".pdf " + path + "-one.pdf").WaitForExit();
-            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(path + "-one.pdf")), null, new PdfDocumentFeatures { EnablePageAnnotations = true });
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(path + "-one.pdf")), null, new PdfDocumentFeatures { EnablePageAnnotations = true, EnableDocumentFormFields = true });
             File.Delete(path + ".pdf");
             File.Delete(path + "-one.pdf");
             loaded.Pages[0].Annotations[0].Flatten();
+            loaded.Form.FlattenFields();
 
             Assert.Empty(loaded.Pages[0].Annotations);
+            Assert.Empty(loaded.Pages[1].Annotations);
             Assert.Equal(new[] { PdfVisualObjectType.Text, PdfVisualObjectType.Path }, new PdfContentExtractor(loaded.Pages[0]).ExtractVisualObjects(false).Select(o => o.Type).Distinct());
+            Assert.Contains("Filled in", new PdfContentExtractor(loaded.Pages[1]).ExtractText());
         }
 
         [Fact]
