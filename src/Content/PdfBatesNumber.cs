@@ -151,7 +151,15 @@ namespace Mivoza.Pdf.Content
         /// </summary>
         private static void RemoveBatesContent(PdfPage page)
         {
-            PdfCosArray contentArray = page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            // A single content stream, as a page loaded without page graphics may have, is first
+            // put in an array that becomes the page's Contents.
+            PdfCosObject contents = page.ContentStreamContainer[PdfNames.Contents];
+            PdfCosArray contentArray = contents as PdfCosArray;
+            if (contents is PdfCosStream)
+            {
+                contentArray = new PdfCosArray(contents);
+                page.ContentStreamContainer[PdfNames.Contents] = contentArray;
+            }
             if (contentArray != null)
             {
                 DialogResolver parser = new DialogResolver();
@@ -225,6 +233,24 @@ namespace Mivoza.Pdf.Content
 
                     offset++;
                 } while (offset < contentArray.Length);
+                // A run that reaches the end of Contents, as on a page loaded without page
+                // graphics, has no graphics stream after it and is merged here.
+                if (stream.Position > 0)
+                {
+                    stream.Position = 0;
+                    parser.OutputStream = new PdfBlockStream();
+                    parser.ParseContent(stream, true, true);
+                    parser.OutputStream.Position = 0;
+                    PdfCosStream item = new PdfCosStream();
+                    item[PdfNames.Filter] = PdfNames.FlateDecode;
+                    item.InternalStream = PluginHelper.DeflateData(parser.OutputStream);
+                    for (; minInd > 0; minInd--)
+                    {
+                        contentArray.RemoveAt(units);
+                    }
+
+                    contentArray.Insert(units, item);
+                }
             }
         }
 

@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void BatesNumberIsReadFromAPageWithOneContentStream()
+        public void BatesNumberIsReadFromAndRemovedFromAPageWithOneContentStream()
         {
             PdfFixedDocument document = new PdfFixedDocument();
             document.Pages.Add();
@@ -604,6 +604,8 @@ namespace Mivoza.Pdf.Tests
             PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(path)), null, new PdfDocumentFeatures());
             File.Delete(path);
             Assert.Equal("ACME-000001", PdfBatesNumber.ReadBatesNumber(loaded.Pages[0]));
+            PdfBatesNumber.RemoveBatesNumber(loaded.Pages[0]);
+            Assert.DoesNotContain("ACME", SaveAndRun(loaded, "pdftotext", "{0} -"));
         }
 
         [Fact]
