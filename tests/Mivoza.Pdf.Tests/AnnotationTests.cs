@@ -163,25 +163,6 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void PageLabelStartPageChangedAfterTheRangeIsAddedIsSaved()
-        {
-            PdfFixedDocument document = new PdfFixedDocument();
-            for (int i = 0; i < 3; i++)
-            {
-                document.Pages.Add();
-            }
-            PdfPageLabelingRange roman = new PdfPageLabelingRange { PageLabelNumberStyle = PdfPageLabelNumberStyle.LowercaseRoman };
-            document.PageLabelingRanges.Add(new PdfPageLabelingRange());
-            document.PageLabelingRanges.Add(roman);
-            roman.DocumentPageNumber = 1;
-
-            PdfFixedDocument loaded = Load(SaveText(document));
-            Assert.Equal(new[] { 0, 1 }, loaded.PageLabelingRanges.Select(r => r.DocumentPageNumber));
-            loaded.PageLabelingRanges[1].DocumentPageNumber = 2;
-            Assert.Equal(new[] { 0, 2 }, Load(SaveText(loaded)).PageLabelingRanges.Select(r => r.DocumentPageNumber));
-        }
-
-        [Fact]
         public void LineAnnotationOnATurnedPageIsDrawnWhereItsPointsAre()
         {
             PdfFixedDocument document = new PdfFixedDocument();

@@ -341,6 +341,25 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void PageLabelStartPageChangedAfterTheRangeIsAddedIsSaved()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            for (int i = 0; i < 3; i++)
+            {
+                document.Pages.Add();
+            }
+            PdfPageLabelingRange roman = new PdfPageLabelingRange { PageLabelNumberStyle = PdfPageLabelNumberStyle.LowercaseRoman };
+            document.PageLabelingRanges.Add(new PdfPageLabelingRange());
+            document.PageLabelingRanges.Add(roman);
+            roman.DocumentPageNumber = 1;
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(Save(document)));
+            Assert.Equal(new[] { 0, 1 }, loaded.PageLabelingRanges.Select(r => r.DocumentPageNumber));
+            loaded.PageLabelingRanges[1].DocumentPageNumber = 2;
+            Assert.Equal(new[] { 0, 2 }, new PdfFixedDocument(new MemoryStream(Save(loaded))).PageLabelingRanges.Select(r => r.DocumentPageNumber));
+        }
+
+        [Fact]
         public void ScriptsKeepTheirKeysAndShortScriptsReadBack()
         {
             PdfFixedDocument document = LoadText("1 0 obj << /Type /Catalog /Pages 2 0 R /Names << /JavaScript << /Names [(b) 4 0 R (a) 5 0 R] >> >> >> endobj\n" +
