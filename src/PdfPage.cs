@@ -314,14 +314,10 @@ namespace Mivoza.Pdf
 		}
 
 		/// <summary>
-		/// Wraps the existing page content so that new drawing can go both under and over it.
-		/// Contents may be missing, a single stream, a single reference or an array, and it is
-		/// first turned into an array. The final order is: under-graphics streams, a " q" stream,
-		/// the original content, a " Q" stream, then the over-graphics streams. The q/Q pair keeps
-		/// any graphics state the original content leaves behind from leaking into the
-		/// over-graphics streams.
+		/// Contents may be missing, a single stream, a single reference or an array; it is turned
+		/// into an array that becomes the page's Contents, and that array is returned.
 		/// </summary>
-		internal void WrapExistingContent()
+		internal PdfCosArray ContentsArray()
 		{
 			PdfCosArray contentsArray = null;
 
@@ -356,6 +352,20 @@ namespace Mivoza.Pdf
 
 				this.contentStreamContainer[PdfNames.Contents] = contentsArray;
 			}
+
+			return contentsArray;
+		}
+
+		/// <summary>
+		/// Wraps the existing page content so that new drawing can go both under and over it.
+		/// Contents is first turned into an array. The final order is: under-graphics streams, a
+		/// " q" stream, the original content, a " Q" stream, then the over-graphics streams. The
+		/// q/Q pair keeps any graphics state the original content leaves behind from leaking into
+		/// the over-graphics streams.
+		/// </summary>
+		internal void WrapExistingContent()
+		{
+			PdfCosArray contentsArray = ContentsArray();
 
 			m_underGraphics = new PdfPageGraphics(this);
 			m_graphics = new PdfPageGraphics(this);
@@ -530,15 +540,9 @@ namespace Mivoza.Pdf
 
 			if (this.contentStreamContainer != null)
 			{
-				PdfCosObject contents = this.contentStreamContainer[PdfNames.Contents];
-				PdfCosArray contentsArray = contents as PdfCosArray;
-				if (contentsArray == null)
-				{
-					// A page loaded without page graphics may hold a single content stream, or
-					// none; it is put in an array so the flattened fields can be added after it.
-					contentsArray = contents != null ? new PdfCosArray(contents) : new PdfCosArray();
-					this.contentStreamContainer[PdfNames.Contents] = contentsArray;
-				}
+				// A page loaded without page graphics may hold a single content stream, or none;
+				// it is put in an array so the flattened fields can be added after it.
+				PdfCosArray contentsArray = ContentsArray();
 
 				for (int i = 0; i < contentsArray.Length; i++)
 				{

@@ -662,15 +662,9 @@ namespace Mivoza.Pdf.Annotations
             PdfCosStream pageContentStream = null;
             bool createContent = true;
 
-            PdfCosObject contents = this.Page.ContentStreamContainer[PdfNames.Contents];
-            PdfCosArray contentsArray = contents as PdfCosArray;
-            if (contentsArray == null)
-            {
-                // A page loaded without page graphics may hold a single content stream, or none;
-                // it is put in an array so the flattened content can be added after it.
-                contentsArray = contents != null ? new PdfCosArray(contents) : new PdfCosArray();
-                this.Page.ContentStreamContainer[PdfNames.Contents] = contentsArray;
-            }
+            // A page loaded without page graphics may hold a single content stream, or none; it
+            // is put in an array so the flattened content can be added after it.
+            PdfCosArray contentsArray = this.Page.ContentsArray();
 
             // Looks for a content stream this class created on an earlier flatten. The marker
             // key/value identifies it, so repeated flattens add to one stream instead of adding a

@@ -154,12 +154,7 @@ namespace Mivoza.Pdf.Content
             // A single content stream, as a page loaded without page graphics may have, is first
             // put in an array that becomes the page's Contents.
             PdfCosObject contents = page.ContentStreamContainer[PdfNames.Contents];
-            PdfCosArray contentArray = contents as PdfCosArray;
-            if (contents is PdfCosStream)
-            {
-                contentArray = new PdfCosArray(contents);
-                page.ContentStreamContainer[PdfNames.Contents] = contentArray;
-            }
+            PdfCosArray contentArray = contents is PdfCosStream ? page.ContentsArray() : contents as PdfCosArray;
             if (contentArray != null)
             {
                 DialogResolver parser = new DialogResolver();

@@ -213,11 +213,7 @@ namespace Mivoza.Pdf.Redaction {
             // graphics may have, is first put in an array. For any other form only the fill boxes
             // are drawn.
             PdfCosObject pageContents = this.page.ContentStreamContainer[PdfNames.Contents];
-            PdfCosArray contents = pageContents as PdfCosArray;
-            if (pageContents is PdfCosStream) {
-                contents = new PdfCosArray(pageContents);
-                this.page.ContentStreamContainer[PdfNames.Contents] = contents;
-            }
+            PdfCosArray contents = pageContents is PdfCosStream ? this.page.ContentsArray() : pageContents as PdfCosArray;
             if (contents != null) {
                 PageAttribute parser = new PageAttribute();
                 ProcessEditor editor = new ProcessEditor(this.page.ContentStreamContainer);
