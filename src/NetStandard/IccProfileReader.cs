@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
             if (this.previousManager < 0 || (long) offset + 12 + (long) this.previousManager * 2 > data.Length)
                 throw new ArgumentException("Curve entry count exceeds the profile data.", nameof(data));
             this.currentCancel     = new int[this.previousManager];
-            for (int index = 0; index < this.previousManager; index++) this.currentCancel[this.previousManager - 1 - index] = ResourceLoader.OpenBuilder(data, offset + 12 + index * 2) & 0xFFFF;
+            for (int index = 0; index < this.previousManager; index++) this.currentCancel[index] = ResourceLoader.OpenBuilder(data, offset + 12 + index * 2) & 0xFFFF;
         }
         internal static double BuildProcess(int value)
         {
