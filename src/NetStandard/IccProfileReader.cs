@@ -434,9 +434,9 @@ namespace Mivoza.Pdf.NetStandard
             byte[] mapBytes = ResourceLoader.ExtractDisk(wrapperMap);
             byte[] countBytes  = ResourceLoader.ExtractDisk(wrapperCount);
             byte[] optionsBytes = ResourceLoader.ExtractDisk(previousOptions);
-            stream.Write(mapBytes, 4, 0);
-            stream.Write(countBytes,   4, 0);
-            stream.Write(optionsBytes,   4, 0);
+            stream.Write(mapBytes, 0, 4);
+            stream.Write(countBytes,   0, 4);
+            stream.Write(optionsBytes,   0, 4);
         }
     }
 
