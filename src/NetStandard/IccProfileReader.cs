@@ -587,9 +587,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             namesInstance        = ResourceLoader.AttachActivity(data, offset);
             this.activeNode      = ResourceLoader.AttachActivity(data, offset + 4);
-            generatorHeader   = ResourceLoader.GenerateResource(data, offset + 4);
-            optionsPosition = ResourceLoader.GenerateResource(data, offset + 12);
-            nodeCount    = ResourceLoader.AttachActivity(data, offset + 12);
+            generatorHeader   = ResourceLoader.GenerateResource(data, offset + 8);
+            optionsPosition = ResourceLoader.GenerateResource(data, offset + 20);
+            nodeCount    = ResourceLoader.AttachActivity(data, offset + 32);
         }
     }
 }
