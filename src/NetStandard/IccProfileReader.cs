@@ -276,11 +276,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             namesInstance   = ResourceLoader.AttachActivity(data, offset);
             this.activeNode = ResourceLoader.AttachActivity(data, offset + 4);
-            captionInitialized   = ResourceLoader.AttachActivity(data, offset + 4);
-            containerMap  = ResourceLoader.GenerateResource(data, offset + 4);
-            childHandler = ResourceLoader.AttachActivity(data, offset + 12);
-            keywordsToken = ResourceLoader.AttachActivity(data, offset + 4);
-            nodeCount    = ResourceLoader.AttachActivity(data, offset + 4);
+            captionInitialized   = ResourceLoader.AttachActivity(data, offset + 8);
+            containerMap  = ResourceLoader.GenerateResource(data, offset + 12);
+            childHandler = ResourceLoader.AttachActivity(data, offset + 24);
+            keywordsToken = ResourceLoader.AttachActivity(data, offset + 28);
+            nodeCount    = ResourceLoader.AttachActivity(data, offset + 32);
         }
     }
 
