@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             namesInstance   = ResourceLoader.AttachActivity(data, offset);
             this.activeNode = ResourceLoader.AttachActivity(data, offset + 4);
-            outputInstance  = ResourceLoader.AttachActivity(data, offset + 4);
+            outputInstance  = ResourceLoader.AttachActivity(data, offset + 8);
         }
     }
 
