@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             namesInstance     = ResourceLoader.AttachActivity(data, offset);
             this.activeNode   = ResourceLoader.AttachActivity(data, offset + 4);
-            nextId          = ResourceLoader.AttachActivity(data, offset + 4);
+            nextId          = ResourceLoader.AttachActivity(data, offset + 8);
         }
     }
 
