@@ -449,6 +449,26 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void GrayTransformKeepsMarkedContentTagsThatNeedEscaping()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfBrush black = new PdfBrush(new PdfRgbColor(0, 0, 0));
+            page.Graphics.BeginMarkedContent("/My Span");
+            page.Graphics.DrawString("Tagged text", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), black, 72, 72);
+            page.Graphics.EndMarkedContent();
+            page.Graphics.BeginMarkedContent("/My Span", new Core.Cos.PdfCosDictionary());
+            page.Graphics.DrawString("More text", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), black, 72, 100);
+            page.Graphics.EndMarkedContent();
+            document = SaveAndLoad(document);
+            new PdfPageTransformer(document.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
+
+            var operators = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractContentStreamOperators();
+            Assert.Equal("/My Span", Assert.Single(operators.OfType<Graphics.Operators.PdfBeginMarkedContentOperator>()).Tag.Value);
+            Assert.Equal("/My Span", Assert.Single(operators.OfType<Graphics.Operators.PdfBeginMarkedContentPropertyListOperator>()).Tag.Value);
+        }
+
+        [Fact]
         public void GrayTransformConvertsACompressedInlineImage()
         {
             PdfFixedDocument document = InlineImagePage();

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_tag != null)
             {
-                FileHelper.BatchBuildStream(contentStream, _tag.Value);
+                FileHelper.BatchBuildStream(contentStream, AssemblySerializer.EscapeName(_tag.Value, true));
                 contentStream.WriteByte(0x20);
             }
 

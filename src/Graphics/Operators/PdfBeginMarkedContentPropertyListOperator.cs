@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// constructor emits the bare operator.
 			if (tag != null)
 			{
-				FileHelper.BatchBuildStream(stream, tag.Value);
+				FileHelper.BatchBuildStream(stream, AssemblySerializer.EscapeName(tag.Value, true));
 				stream.WriteByte(32);
 			}
 			if (properties != null)
