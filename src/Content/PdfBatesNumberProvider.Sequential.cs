@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Content
 
         internal string GetSettingsXml()
         {
-            return String.Format(CultureInfo.InvariantCulture, "<Bates start=\"{0}\" ndigits=\"{1}\" prefix=\"{2}\" suffix=\"{3}\"/>", m_start, m_numberOfDigits, m_prefix, m_suffix);
+            return String.Format(CultureInfo.InvariantCulture, "<Bates start=\"{0}\" ndigits=\"{1}\" prefix=\"{2}\" suffix=\"{3}\"/>", m_start, m_numberOfDigits, System.Security.SecurityElement.Escape(m_prefix), System.Security.SecurityElement.Escape(m_suffix));
         }
         internal string FormatBatesNumber(int pageOffset)
         {

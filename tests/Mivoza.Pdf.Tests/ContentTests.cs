@@ -612,6 +612,20 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
+        public void BatesNumberSettingsAreSavedAsXmlThatParses()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfBatesNumber.WriteBatesNumber(document, new PdfBatesNumberProvider { Prefix = "Smith & Co-" }, new PdfBatesNumberAppearance());
+
+            Core.Cos.PdfCosDictionary pieceInfo = (Core.Cos.PdfCosDictionary)SaveAndLoad(document).Pages[0].CosDictionary["/PieceInfo"];
+            Core.Cos.PdfCosString settings = (Core.Cos.PdfCosString)((Core.Cos.PdfCosDictionary)pieceInfo["/MIVOZA.PDF:BatesNumber"])["/DocSettings"];
+            System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+            xml.LoadXml(settings.Value);
+            Assert.Equal("Smith & Co-", xml.DocumentElement.GetAttribute("prefix"));
+        }
+
+        [Fact]
         public void BatesNumberIsReadFromAndRemovedFromAPageWithOneContentStream()
         {
             PdfFixedDocument document = new PdfFixedDocument();
