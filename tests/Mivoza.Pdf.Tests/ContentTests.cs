@@ -460,12 +460,17 @@ namespace Mivoza.Pdf.Tests
             page.Graphics.BeginMarkedContent("/My Span", new Core.Cos.PdfCosDictionary());
             page.Graphics.DrawString("More text", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), black, 72, 100);
             page.Graphics.EndMarkedContent();
+            PdfContentStream content = new PdfContentStream(page.Graphics);
+            content.DefineMarkedContentPoint(new Core.Cos.PdfCosName("/My Span"));
+            content.DefineMarkedContentPointWithPropertyList(new Core.Cos.PdfCosName("/My Span"), new Core.Cos.PdfCosDictionary());
             document = SaveAndLoad(document);
             new PdfPageTransformer(document.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
 
             var operators = new PdfContentExtractor(SaveAndLoad(document).Pages[0]).ExtractContentStreamOperators();
             Assert.Equal("/My Span", Assert.Single(operators.OfType<Graphics.Operators.PdfBeginMarkedContentOperator>()).Tag.Value);
             Assert.Equal("/My Span", Assert.Single(operators.OfType<Graphics.Operators.PdfBeginMarkedContentPropertyListOperator>()).Tag.Value);
+            Assert.Equal("/My Span", Assert.Single(operators.OfType<Graphics.Operators.PdfDefineMarkedContentOperator>()).Tag.Value);
+            Assert.Equal("/My Span", Assert.Single(operators.OfType<Graphics.Operators.PdfDefineMarkedContentPropertyListOperator>()).Tag.Value);
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// A missing tag is skipped instead of throwing, which leaves MP without its operand.
 			if (tag != null)
 			{
-				FileHelper.BatchBuildStream(stream, tag.Value);
+				FileHelper.BatchBuildStream(stream, AssemblySerializer.EscapeName(tag.Value, true));
 				stream.WriteByte(32);
 			}
 			base.WriteOperatorTo(stream);

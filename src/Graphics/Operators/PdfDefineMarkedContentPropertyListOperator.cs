@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// Operand order is tag, then properties, then DP; each unset operand is left out.
 			if (tag != null)
 			{
-				FileHelper.BatchBuildStream(stream, tag.Value);
+				FileHelper.BatchBuildStream(stream, AssemblySerializer.EscapeName(tag.Value, true));
 				stream.WriteByte(32);
 			}
 			if (properties != null)
